@@ -1,0 +1,84 @@
+using UnityEngine;
+using Civilization.Launch.Delegate;
+using Civilization.Core.Var;
+using Civilization.Lanuch.Serializer;
+using Civilization.Launch.Helpers;
+
+//功能：内城据点铁矿详细信息界面
+
+namespace Civilization.GameLogic.BuildDetailsLogic
+{
+    /// <summary>
+    /// Detail screen for the outpost mine. It keeps each level's output.
+    /// </summary>
+    public class SubMetalBuildDetail : BaseBuildDetail
+    {
+        public SubMetalBuildDetail()
+        {
+        }
+
+        /// <summary>
+        /// Data stays empty until the asynchronous load calls back. SetTile must come first,
+        /// because the handler reads mTile.
+        /// </summary>
+        public override void Init(int type, int level)
+        {
+            this.buildType = (Logic.InnerCity.BuildType)type;
+            CurrentLevel = level;
+            SetTile();
+            Data.Clear();
+            API.Serial.GetSerializerAsync<MetalDetailSubSerializer>(new OnSerializerLoaded(this.OnConfigLoadHanlder));
+        }
+
+        /// <summary>
+        /// Rebuilds Data and adds the current level's output. OnFinishInit is dispatched only for a
+        /// non-null serializer.
+        /// </summary>
+        private void OnConfigLoadHanlder(string strSerializerName, Lanuch.Serializer.Serializer serializer, VarStore varStore)
+        {
+            Data.Clear();
+            if (serializer != null)
+            {
+                MetalDetailSubSerializer serializer2 = serializer as MetalDetailSubSerializer;
+                if (serializer2 != null)
+                {
+                    int num = serializer2.Count;
+                    MetalDetailSubInfo config = null;
+                    for (int i = 0; i < num; i++)
+                    {
+                        config = serializer2.GetMetalDetailInfo(i);
+
+                        if (config != null)
+                        {
+                            VarStore vs = VarStore.CreateVarStore();
+                            // Each row holds the level at position 0 and the output at position 1.
+                            vs.AddString(config.Level.ToString());
+                            vs.AddString(config.Output);
+                            // A repeated level keeps its first entry and is skipped without a
+                            // warning.
+                            if (!Data.ContainsKey(config.Level))
+                            {
+                                this.Data.Add(config.Level, vs);
+                            }
+                            if (config.Level == CurrentLevel)
+                            {
+                                // mTile slot 1 is read, so SetTile must have produced at least two
+                                // tiles.
+                                int Index = 1;
+                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                {
+                                    mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
+                                            mTile[Index].TileName, config.Output));
+                                }
+                            }
+                        }
+                    }
+                }
+                // The serializer is destroyed after its values are copied, and then completion is
+                // signalled.
+                serializer.Destroy();
+                DispatchEvent(new Launch.Event.BubbleEvent(OnFinishInit));
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace Civilization.GameLogic.GameFuncSwitch
+{
+    public enum SWITCH_UPDATA_MODULE
+    {
+        SWITCH_UPDATA_MODULE_ID_MIN = 0,
+
+        SWITCH_UPDATA_MODULE_ID_GUILD_SHOP = 1, // ID1> 联盟商店模块
+        SWITCH_UPDATA_MODULE_ID_NEWLAND,
+        SWITCH_UPDATA_MODULE_ID_ANCIENT,
+        SWITCH_UPDATA_MODULE_ID_EXPANSION,
+        SWITCH_UPDATA_MODULE_ID_PROTECT,
+        SWITCH_UPDATA_MODULE_ID_NEWPLAYERPROTECT,
+        SWITCH_UPDATA_MODULE_ID_TRESURE,
+        SWITCH_UPDATA_MODULE_ID_CAMP,
+        SWITCH_UPDATA_MODULE_ID_CROSS,
+        SWITCH_UPDATA_MODULE_ID_MATCH,
+        SWITCH_UPDATA_MODULE_ID_CIVILIZATION,
+
+        /// <summary>
+        /// The implicit ids run from 1 to 11 (CIVILIZATION). MODULE jumps to 100, and MAX is 101.
+        /// </summary>
+        SWITCH_UPDATA_MODULE_ID_MODULE = 100, // 模块开关的tab
+
+        SWITCH_UPDATA_MODULE_ID_MAX = 101,
+    }
+}

@@ -1,0 +1,43 @@
+using Civilization.Launch.Event;
+
+namespace Civilization.GameLogic.RedPoint
+{
+    public class WelfareWeekRedPoint:BaseRedPoint
+    {
+        public WelfareWeekRedPoint()
+            :base(RedPointType.RED_TYPE_WELFARE_WEEK)
+        {
+
+        }
+        public override bool Init()
+        {
+            API.Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
+            return true;
+        }
+
+        /// <summary>
+        /// Same 409 payload as the other welfare badges; event id 11 selects this one, and slot 3
+        /// equal to 1 shows it.
+        /// </summary>
+        void OnRedPointChangeHanlder(Core.Var.VarStore args)
+        {
+            int index = 2;
+            int eventId = args.GetInt(index++);
+            if (eventId != 11)
+            { return; }
+
+            Value= args.GetInt(index++) == 1;
+
+            Core.Var.VarStore store = Core.Var.VarStore.CreateVarStore();
+            // Tab id first, then the flag, matching the order listeners read.
+            store.AddInt((int)MenuLogic.BarTabType.WelfareWeek);
+            store.AddBool(Value);
+            API.Event.Send(EventDefine.OnRedPointChange, store);
+        }
+        public override void Destroy()
+        {
+            // Unregister the handler added in Init so no callback fires after destroy.
+            API.Recived.UnRegistCustomCallback(409, OnRedPointChangeHanlder);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Civilization.Core.Net;
+using Civilization.Core.Var;
+
+namespace Civilization.GameLogic.ServerData
+{
+    public class PersonalBuildRecord : Record<PersonalBuildRecordData>
+    {
+        public PersonalBuildRecord() : base("PersonalBuildingRec")
+        {
+        }
+
+        /// <summary>
+        /// Each row is handed whole to PersonalBuildRecordData, which reads its own columns.
+        /// </summary>
+        protected override void ReadItemData(int row, PersonalBuildRecordData item, VarStore varStore)
+        {
+            // The method name SetDate is the existing member name on the data class.
+            item.SetDate(varStore);
+        }
+    }
+}

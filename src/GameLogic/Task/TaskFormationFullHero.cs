@@ -1,0 +1,57 @@
+using UnityEngine;
+using Civilization.GameLogic.ServerData;
+using MiscUtil.Collections;
+using Civilization.GameLogic.Xml.Serializer;
+using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Component.Behaviour;
+using Civilization.Logic;
+using Civilization.Logic.InnerCity;
+using Civilization.GameLogic.Delegate;
+using Civilization.Logic.GameModule.CopyMap;
+using Civilization.Launch.Event;
+using Civilization.Launch.Helpers;
+using Civilization.GameLogic.Scene.World;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Component.Path.Algorithm;
+using Civilization.Core.Helpers;
+using Civilization.Core.Timer;
+using Civilization.GameLogic.Service;
+using Civilization.GameLogic.Event;
+using Civilization.Lanuch.Serializer;
+using Civilization.Logic.MainCity;
+using Civilization.Logic.GameModule.Scene.WorldMap;
+
+namespace Civilization.GameLogic.Task
+{
+    /// <summary>
+    /// Describes filling a named formation with heroes.
+    /// </summary>
+    public class TaskFormationFullHero : TaskTypeBase
+    {
+        private string Fromat = "TaskFormationFullHero";
+        public TaskFormationFullHero() : base()
+        {
+            TaskCriteriaType = TaskCriteriaTypes.TASK_CRITERIA_TYPE_FULL_HERO;
+        }
+
+        public override void Init()
+        {
+
+        }
+        public override string ResolveCriteriaSingle(TaskData taskData, TaskMainInfo mainInfo)
+        {
+            // An empty CriteriaInfo yields an empty description because the formation name cannot
+            // be built.
+            if (taskData != null && mainInfo != null && !string.IsNullOrEmpty(mainInfo.CriteriaInfo))
+            {
+                // The formation's display name is looked up under "FormationName" joined with
+                // CriteriaInfo, e.g. "FormationName" + "2".
+                string name = API.Text.GetUIString(API.StringHelper.StringBuilder(new object[] { "FormationName", mainInfo.CriteriaInfo }));
+                return API.Text.GetTaskString(Fromat, name, taskData.CurrentProgress, taskData.TotalProgress);
+            }
+
+            return string.Empty;
+        }
+    }
+
+}

@@ -1,0 +1,66 @@
+using Civilization.Core.Exoticisms;
+using UnityEngine;
+using Civilization.GameLogic.ServerData;
+using MiscUtil.Collections;
+using Civilization.GameLogic.Xml.Serializer;
+using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Component.Behaviour;
+using Civilization.Logic;
+using Civilization.Logic.InnerCity;
+using Civilization.GameLogic.Delegate;
+using Civilization.Logic.GameModule.CopyMap;
+using Civilization.Launch.Event;
+using Civilization.Launch.Helpers;
+using Civilization.GameLogic.Scene.World;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Component.Path.Algorithm;
+using Civilization.Core.Helpers;
+using Civilization.Core.Timer;
+using Civilization.GameLogic.Service;
+using Civilization.GameLogic.Event;
+using Civilization.Lanuch.Serializer;
+using Civilization.Logic.MainCity;
+using Civilization.Logic.GameModule.Scene.WorldMap;
+
+namespace Civilization.GameLogic.Task
+{
+    /// <summary>
+    /// Describes guild transport progress; this task never moves the view.
+    /// </summary>
+    public class TaskGuildTransport : TaskTypeBase
+    {
+        private string Format = "TaskGuildTransport";
+
+        public TaskGuildTransport() : base()
+        {
+            TaskCriteriaType = TaskCriteriaTypes.TASK_CRITERIA_TYPE_GUILD_TRANSPORT;
+        }
+
+        public override void Init()
+        {
+
+        }
+
+        public override string ResolveCriteriaSingle(TaskData taskData, TaskMainInfo mainInfo)
+        {
+            if (taskData != null && mainInfo != null)
+            {
+                // The format receives current then total progress.
+                return API.Text.GetTaskString(Format, taskData.CurrentProgress, taskData.TotalProgress);
+            }
+
+            return string.Empty;
+        }
+
+        public override bool LocationTask(TaskMainInfo mainInfo)
+        {
+            // Returning false tells the caller there is no place to move to.
+            return false;
+        }
+
+        public override void Destroy()
+        {
+            base.Destroy();
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using Civilization.Core.Exoticisms;
+using System;
+using UnityEngine;
+using Civilization.GameLogic.ServerData;
+using MiscUtil.Collections;
+using Civilization.GameLogic.Xml.Serializer;
+using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Component.Behaviour;
+using Civilization.Logic;
+using Civilization.Logic.InnerCity;
+using Civilization.GameLogic.Delegate;
+using Civilization.Logic.GameModule.CopyMap;
+using Civilization.Launch.Event;
+using Civilization.Launch.Helpers;
+using Civilization.GameLogic.Scene.World;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Component.Path.Algorithm;
+using Civilization.Core.Helpers;
+using Civilization.Core.Timer;
+using Civilization.GameLogic.Service;
+using Civilization.GameLogic.Event;
+using Civilization.Lanuch.Serializer;
+using Civilization.Logic.MainCity;
+using Civilization.Logic.GameModule.Scene.WorldMap;
+using Civilization.Core.Debug;
+
+namespace Civilization.GameLogic.Task
+{
+    /// <summary>
+    /// Describes hero property gains using the "TaskScrollDesc" text.
+    /// </summary>
+    public class TaskHeroProp : TaskTypeBase
+    {
+        private string Fromat = "TaskScrollDesc";
+        public TaskHeroProp() : base()
+        {
+            TaskCriteriaType = TaskCriteriaTypes.TASK_CRITERIA_HERO_PRO_ADD;
+        }
+
+        public override void Init()
+        {
+
+        }
+
+        public override string ResolveCriteriaSingle(TaskData taskData, TaskMainInfo mainInfo)
+        {
+            if (taskData != null && mainInfo != null)
+            {
+                string[] taskStr = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                // CriteriaInfo must hold exactly one non-empty part; anything else gives an empty
+                // description.
+                if (taskStr.Length == 1)
+                {
+                    string heroProps = taskStr[0];
+                    // The argument order differs from other tasks: total first, then the property
+                    // text, then current progress.
+                    return API.Text.GetTaskString(Fromat, taskData.TotalProgress, heroProps, taskData.CurrentProgress);
+                }
+            }
+
+            return string.Empty;
+        }
+
+        public override void Destroy()
+        {
+            base.Destroy();
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using Civilization.Core.Exoticisms;
+using System;
+using UnityEngine;
+using Civilization.GameLogic.ServerData;
+using MiscUtil.Collections;
+using Civilization.GameLogic.Xml.Serializer;
+using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Component.Behaviour;
+using Civilization.Logic;
+using Civilization.Logic.InnerCity;
+using Civilization.GameLogic.Delegate;
+using Civilization.Logic.GameModule.CopyMap;
+using Civilization.Launch.Event;
+using Civilization.Launch.Helpers;
+using Civilization.GameLogic.Scene.World;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Component.Path.Algorithm;
+using Civilization.Core.Helpers;
+using Civilization.Core.Timer;
+using Civilization.GameLogic.Service;
+using Civilization.GameLogic.Event;
+using Civilization.Lanuch.Serializer;
+using Civilization.Logic.MainCity;
+using Civilization.Logic.GameModule.Scene.WorldMap;
+
+namespace Civilization.GameLogic.Task
+{
+    /// <summary>
+    /// Describes raising a hero's stage; CriteriaInfo is a hero reference, or "-1" for any hero.
+    /// </summary>
+    public class TaskHeroStageUp : TaskTypeBase
+    {
+        private string Fromat = "TaskHeroStageUp";
+        public TaskHeroStageUp() : base()
+        {
+            TaskCriteriaType = TaskCriteriaTypes.TASK_CRITERIA_TYPE_STAGE_UP;
+        }
+
+        public override void Init()
+        {
+
+        }
+
+        public override string ResolveCriteriaSingle(TaskData taskData, TaskMainInfo mainInfo)
+        {
+            if (taskData != null && mainInfo != null && !string.IsNullOrEmpty(mainInfo.CriteriaInfo))
+            {
+                string criteriaInfo = mainInfo.CriteriaInfo;
+                if (criteriaInfo.Equals("-1"))//任意英雄
+                {
+                    // The localized "any hero" text replaces "-1" and is then looked up as a name
+                    // key like a hero reference.
+                    criteriaInfo = API.Text.GetTaskString("Arbitrary");
+                }
+                return API.Text.GetTaskString(Fromat, API.Text.GetNameString(criteriaInfo.Replace("Hero", "HeroSuit_1")), taskData.CurrentProgress, taskData.TotalProgress);
+            }
+
+            return string.Empty;
+        }
+    }
+
+}

@@ -1,0 +1,86 @@
+using Civilization.Core.Var;
+using Civilization.Launch.Event;
+using UnityEngine;
+
+namespace Civilization.GameLogic.UI
+{
+    /// <summary>
+    /// Pop effect that scales in from zero and reports 94008 when the tween ends, so the manager
+    /// can pool it.
+    /// </summary>
+    public class CritEffect : EffectBase
+    {
+        TweenScale mScale = null;
+
+        public CritEffect()
+        {
+        }
+
+        public override void Create(GameObject prefab)
+        {
+            base.Create(prefab);
+            if (prefab != null)
+            {
+                // The clone must carry a TweenScale, because Create calls it without a null check.
+                mScale = prefab.GetComponent<TweenScale>();
+                mScale.SetOnFinished(OnPlayFinished);
+            }
+        }
+
+        public override void Init()
+        {
+            if (Prefab != null)
+            {
+                // Scale is reset to zero on every reuse, so the tween grows from nothing again.
+                Prefab.transform.localScale = Vector3.zero;
+            }
+        }
+
+        public override void Play(VarStore varStore)
+        {
+            if (mScale != null)
+            {
+                Active = true;
+                mScale.PlayForward();
+            }
+        }
+
+        public override void Clear()
+        {
+            if (mScale != null)
+            {
+                mScale.ResetToBeginning();
+            }
+        }
+
+        /// <summary>
+        /// The effect sends itself in the store, because the finish handler reads it back to return
+        /// it to the pool.
+        /// </summary>
+        protected override void OnPlayFinished()
+        {
+            VarStore varStore = VarStore.CreateVarStore();
+            varStore.AddObject(this);
+            DispatchEvent(new BubbleEvent(94008, varStore));
+        }
+
+        public override Vector2 Position2D
+        {
+            get
+            {
+                if (Prefab != null)
+                {
+                    return rectTransform.anchoredPosition;
+                }
+                return Vector2.zero;
+            }
+            set
+            {
+                if (Prefab != null)
+                {
+                    rectTransform.anchoredPosition = value;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Civilization.GameLogic.Utils;
+using System.Xml;
+using Civilization.GameLogic.Xml.Serializer;
+using Civilization.Launch.XML;
+using Civilization.GameLogic.Tools;
+using LuaInterface;
+namespace Civilization.GameLogic.Xml.Serializer
+{
+    /// <summary>
+    /// 0 means the frame needs no condition to obtain.
+    /// </summary>
+    public enum HeadFrameObainType
+    {
+        Unconditional = 0,         // 无条件
+        Buy = 1,    // 购买
+        UseItem = 2,         // 使用道具
+    }
+}

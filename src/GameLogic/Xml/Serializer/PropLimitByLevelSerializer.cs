@@ -1,0 +1,68 @@
+using UnityEngine;
+using System.Xml;
+using System.Xml.Serialization;
+using Civilization.Lanuch.Utils;
+using Civilization.Lanuch.XML;
+using Civilization.GameLogic.API;
+using LibLoader;
+
+namespace Civilization.GameLogic.Xml.Serializer
+{
+    /// <summary>
+    /// Item limits per level, one row per level.
+    /// </summary>
+    public class PropLimitByLevelSerializer : XmlSerializer
+    {
+
+        public const string FileName = "PropLimitByLevel";
+        [SerializeField]
+        private PropLimitByLevelInfo[] mArrays;
+        public PropLimitByLevelSerializer() : base()
+        {
+        }
+
+
+        /// <summary>
+        /// The array is sized from iMaxRows on the first row. Any row index that is not delivered
+        /// stays null.
+        /// </summary>
+        public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)
+        {
+            if (null == mArrays)
+            {
+                mArrays = new PropLimitByLevelInfo[iMaxRows];
+            }
+            mArrays[iRow] = new PropLimitByLevelInfo(table);
+        }
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
+        /// <summary>
+        /// Stops at the first row whose Level equals level and skips null rows. Returns null when
+        /// the table is not loaded.
+        /// </summary>
+        public PropLimitByLevelInfo GetPropLimitByLevelInfoByLevel(int level)
+        {
+            PropLimitByLevelInfo PropLimitByLeveinfo = null;
+            if (null != mArrays)
+            {
+                for (int i = 0; i < mArrays.Length; i++)
+                {
+                    PropLimitByLeveinfo = mArrays[i];
+                    if (null != PropLimitByLeveinfo)
+                    {
+                        if (PropLimitByLeveinfo.Level == level)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+            return PropLimitByLeveinfo;
+        }
+    }
+}

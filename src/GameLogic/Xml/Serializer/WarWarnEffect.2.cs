@@ -1,0 +1,32 @@
+using API;
+using Civilization.Lanuch.XML;
+namespace Civilization.GameLogic.Xml.Serializer
+{
+    public class WarWarnEffect
+    {
+
+        /// <summary>
+        /// This constructor reads the same attribute set as WarFortEffectInfo.
+        /// </summary>
+        public WarWarnEffect(XMLNode table)
+        {
+            EffectID = Tools.IntParse(table.GetValue("@EffectID"));
+            Name = table.GetValue("@Name");
+            Desc = table.GetValue("@Desc");
+            LimitLevel = Tools.IntParse(table.GetValue("@LimitLevel"));
+            EffectTime = table.GetValue("@EffectTime");
+            CDTime = table.GetValue("@CDTime");
+            Consume = Tools.IntParse(table.GetValue("@Consume"));
+            Params = Tools.IntParse(table.GetValue("@Params"));
+        }
+
+        public int EffectID { get; private set; }
+        public string Name { get; private set; }
+        public string Desc { get; private set; }
+        public int LimitLevel { get; private set; }
+        public string EffectTime { get; private set; }
+        public string CDTime { get; private set; }
+        public int Consume { get; private set; }
+        public int Params { get; private set; }
+    }
+}

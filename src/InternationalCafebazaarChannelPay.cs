@@ -1,0 +1,72 @@
+using UnityEngine;
+using Civilization.Core.Var;
+using Civilization.Core.Helpers;
+using Civilization.Launch;
+using Civilization.Launch.Language;
+using Civilization.Launch.Utils;
+using Civilization.Launch.Helpers;
+using Civilization.GameLogic.API;
+using Civilization.GameLogic.Net;
+using Civilization.Lanuch.SystemText;
+
+
+public class InternationalCafebazaarChannelPay : AndroidPay
+{
+    public const string ChannelId = "android_official_oversea_cafebazaar";
+
+    public InternationalCafebazaarChannelPay()
+    {
+
+    }
+
+    /// <summary>
+    /// Same oversea flow as the other official oversea channels; the SDK sees only the localised
+    /// product name.
+    /// </summary>
+    public override GamePay.PayResult Pay(PaymentConfigData data)
+    {
+        this.data = data;
+        LogHelper.LogWarning(" GamePay.PayResult Payandroid_official_oversea_cafebazaar" + Role.Inited);
+        if (Role.Inited)
+        {
+            // Localise a copy so data.Name stays unchanged for the report in GetOrderIdStr.
+            string nameCn = data.Name;
+            StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref nameCn);
+            Helper.Sdk.Pay.ChannelCreateOrderOverseaOffical(
+                Role.ServerID.ToString(),
+                Role.AccountID.ToString(),
+                Role.AccountUID,
+                data.ProductID,
+                StringHelper.FloatParse(data.MoneyCost, 0),
+                nameCn, data.ProductID, GetOrderIdStr);
+            return GamePay.PayResult.SUCCESS;
+        }
+        return GamePay.PayResult.CODE_3;
+    }
+
+    /// <summary>
+    /// Reports the order only on Android, with channel type 0, after checking the order ID is not
+    /// empty.
+    /// </summary>
+    protected override void GetOrderIdStr(string orderId, string param2, string param3)
+    {
+        if (string.IsNullOrEmpty(orderId))
+        {
+            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
+            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            return;
+        }
+        if (!LaunchInfo.bAndroid)
+            return;
+        if (Application.platform != RuntimePlatform.Android)
+            return;
+        VarStore vs = VarStore.CreateVarStore();
+        vs.AddInt(1);
+        vs.AddString(data.ID);
+        vs.AddString(orderId);
+        vs.AddInt(0);
+        vs.AddString(data.Name);
+        vs.AddString(Config.payCallBackURL);
+        Helper.Net.SendCustom(600, vs);
+    }
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+using Civilization.Core.Var;
+using Civilization.Core.Helpers;
+using Civilization.Launch;
+using Civilization.Launch.Language;
+using Civilization.Launch.Utils;
+using Civilization.Launch.Helpers;
+using Civilization.GameLogic.API;
+using Civilization.GameLogic.Net;
+using Civilization.Lanuch.SystemText;
+
+public class InternationalMyketChannelPay : AndroidPay
+{
+    public const string ChannelId = "android_official_oversea_myket";
+
+    public InternationalMyketChannelPay()
+    {
+
+    }
+
+    /// <summary>
+    /// Oversea order creation; fails with CODE_3 when the role is not initialised.
+    /// </summary>
+    public override GamePay.PayResult Pay(PaymentConfigData data)
+    {
+        this.data = data;
+        LogHelper.LogWarning(" GamePay.PayResult Payandroid_official_oversea_myket" + Role.Inited);
+        if (Role.Inited)
+        {
+            // A copy is localised for the SDK, leaving data.Name raw for the server report.
+            string nameCn = data.Name;
+            StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref nameCn);
+            Helper.Sdk.Pay.ChannelCreateOrderOverseaOffical(
+                Role.ServerID.ToString(),
+                Role.AccountID.ToString(),
+                Role.AccountUID,
+                data.ProductID,
+                StringHelper.FloatParse(data.MoneyCost, 0),
+                nameCn, data.ProductID, GetOrderIdStr);
+            return GamePay.PayResult.SUCCESS;
+        }
+        return GamePay.PayResult.CODE_3;
+    }
+
+    /// <summary>
+    /// On an empty orderId, param3 is turned into a localised error text and nothing is sent.
+    /// </summary>
+    protected override void GetOrderIdStr(string orderId, string param2, string param3)
+    {
+        if (string.IsNullOrEmpty(orderId))
+        {
+            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
+            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            return;
+        }
+        if (!LaunchInfo.bAndroid)
+            return;
+        if (Application.platform != RuntimePlatform.Android)
+            return;
+        VarStore vs = VarStore.CreateVarStore();
+        vs.AddInt(1);
+        vs.AddString(data.ID);
+        vs.AddString(orderId);
+        vs.AddInt(0);
+        vs.AddString(data.Name);
+        vs.AddString(Config.payCallBackURL);
+        Helper.Net.SendCustom(600, vs);
+    }
+}

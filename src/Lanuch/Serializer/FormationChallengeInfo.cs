@@ -1,0 +1,31 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    /// <summary>
+    /// Formation challenge row. Fields are bound by name to the table columns.
+    /// </summary>
+    [System.Serializable]
+    public class FormationChallengeInfo
+    {
+        [SerializeField]
+        private int mDifficultID;
+        [SerializeField]
+        private int mArmyIndex; 
+        [SerializeField]
+        private int mTerrian;
+        [SerializeField]
+        private int mNpcID;
+        [SerializeField]
+        private string mShowMessage;
+        [SerializeField]
+        private string mReward;
+
+        public int DifficultID { get { return mDifficultID; } }
+        public int ArmyIndex { get { return mArmyIndex; } }
+        public int Terrian { get { return mTerrian; } }
+        public int NpcID { get { return mNpcID; } }
+        public string ShowMessage { get { return mShowMessage; } }
+        public string Reward { get { return mReward; } }
+    }
+}

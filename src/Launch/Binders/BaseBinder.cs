@@ -1,0 +1,15 @@
+using Civilization.Launch.Reflect;
+using Civilization.Lanuch.Serializer;
+using Civilization.Lanuch.Resource;
+using Civilization.Core.Var;
+using Civilization.Launch.Delegate;
+using LuaInterface;
+
+
+namespace Civilization.Launch.Binders
+{
+    /// <summary>
+    /// Receives the GameObject once binding finishes.
+    /// </summary>
+    public delegate void FinishedCallback(UnityEngine.GameObject go);
+}

@@ -1,0 +1,59 @@
+using Civilization.Core.Var;
+using Civilization.GameLogic.API;
+using Civilization.GameLogic.Data;
+using Civilization.GameLogic.Net;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
+using Civilization.Launch.Define;
+using Civilization.Launch.Delegate;
+using Civilization.Launch.Fixedpoint.Calculation;
+using Civilization.Launch.Net.Protocol;
+using Civilization.UI.Code.Common;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Civilization.Logic.InnerCity
+{
+    /// <summary>
+    /// Generic NPC model with no head info.
+    /// </summary>
+    public class CommonObject : ModelObject
+    {
+        public CommonObject() : base()
+        {
+
+        }
+
+
+        public override bool Init(VarStore varstore = null)
+        {
+            if (base.Init(varstore))
+            {
+                bInit = true;
+                //第一个参数是npcinfo表，第二个是模型。第三个参数是sprite图
+                npcInfo = varstore.GetObject(2) as Lanuch.Serializer.NpcInfo;
+                GameObject sprite = varstore.GetObject(3) as GameObject;
+                if (npcInfo != null)
+                {
+                    //设置模型，并添加头信息
+                    SetModel(sprite);
+                }
+            }
+            // Succeeds even when NpcInfo is missing and no model is set.
+            return true;
+        }
+       
+
+        protected override void OnModelLoad()
+        {
+            base.OnModelLoad();
+            SetSpriteSortLayer("High");
+        }
+
+	public override CharacterType GetCharacterType()
+{
+     return CharacterType.CommonNpc;
+}
+    }
+}
