@@ -185,7 +185,7 @@ namespace UnityEngine
             if (obj.m_Destroyed) return;
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy) HierarchyActiveChanged(go, false);
+                if (go.activeInHierarchy) { go.m_ActiveSelf = false; HierarchyActiveChanged(go, false); }
                 DestroyTree(go);
                 var t = go.transform;
                 if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);

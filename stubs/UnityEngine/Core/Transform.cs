@@ -265,8 +265,7 @@ namespace UnityEngine
         Vector2 AnchorReference()
         {
             var pr = ParentRect();
-            var a = Vector2.Lerp(m_AnchorMin, m_AnchorMax, 0.5f);
-            a = new Vector2(Mathf.Lerp(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x), Mathf.Lerp(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
+            var a = new Vector2(Mathf.Lerp(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x), Mathf.Lerp(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
             return new Vector2(pr.x + a.x * pr.width, pr.y + a.y * pr.height);
         }
 

@@ -147,19 +147,32 @@ namespace UnityEngine
         public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; } }
         public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); } }
 
-        /// <summary>The renderer's own copy of its first material, made on first use.</summary>
+        bool m_Instanced;
+
+        /// <summary>The renderer's own copies of its materials, made on first use.</summary>
+        public Material[] materials
+        {
+            get
+            {
+                if (!m_Instanced)
+                {
+                    for (int i = 0; i < m_Materials.Length; i++) m_Materials[i] = m_Materials[i] != null ? new Material(m_Materials[i]) : null;
+                    m_Instanced = true;
+                }
+                return sharedMaterials;
+            }
+            set { sharedMaterials = value; m_Instanced = false; }
+        }
+
         public Material material
         {
             get
             {
-                if (m_Materials.Length == 0) m_Materials = new[] { new Material((Shader)null) };
-                if (!m_Instanced[0]) { m_Materials[0] = m_Materials[0] != null ? new Material(m_Materials[0]) : new Material((Shader)null); m_Instanced[0] = true; }
-                return m_Materials[0];
+                if (m_Materials.Length == 0) { m_Materials = new[] { new Material((Shader)null) }; m_Instanced = true; }
+                return materials[0];
             }
-            set { sharedMaterial = value; }
+            set { sharedMaterial = value; m_Instanced = false; }
         }
-        public Material[] materials { get { var m = material; return sharedMaterials; } set { sharedMaterials = value; } }
-        readonly bool[] m_Instanced = new bool[1];
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -181,8 +194,16 @@ namespace UnityEngine
         [field: SerializeField] public Transform rootBone { get; set; }
     }
 
+    public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
+    public enum LineAlignment { View = 0, Local = 1, TransformZ = 1 }
+
     public sealed class LineRenderer : Renderer
     {
+        [field: SerializeField] public LineTextureMode textureMode { get; set; }
+        [field: SerializeField] public LineAlignment alignment { get; set; }
+        [field: SerializeField] public int numCornerVertices { get; set; }
+        [field: SerializeField] public int numCapVertices { get; set; }
+        [field: SerializeField] public Gradient colorGradient { get; set; } = new Gradient();
         [SerializeField] List<Vector3> m_Positions = new List<Vector3>();
         public int positionCount
         {
@@ -285,6 +306,7 @@ namespace UnityEngine
         [field: SerializeField] public float speed { get; set; } = 1f;
         [field: SerializeField] public bool applyRootMotion { get; set; }
         public bool isInitialized { get { return true; } }
+        public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
 
         public static int StringToHash(string name)
         {
@@ -418,6 +440,12 @@ namespace UnityEngine
         [field: SerializeField] public float minDistance { get; set; } = 1f;
         [field: SerializeField] public float maxDistance { get; set; } = 500f;
         [field: SerializeField] public float dopplerLevel { get; set; } = 1f;
+        [field: SerializeField] public float spread { get; set; }
+        [field: SerializeField] public float panStereo { get; set; }
+        [field: SerializeField] public float reverbZoneMix { get; set; } = 1f;
+        [field: SerializeField] public bool bypassEffects { get; set; }
+        [field: SerializeField] public bool bypassListenerEffects { get; set; }
+        [field: SerializeField] public bool bypassReverbZones { get; set; }
         [field: SerializeField] public AudioRolloffMode rolloffMode { get; set; }
         [field: SerializeField] public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float time { get { return m_Playing ? Time.time - m_Started : 0; } set { m_Started = Time.time - value; } }

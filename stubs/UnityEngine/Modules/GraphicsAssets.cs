@@ -49,6 +49,9 @@ namespace UnityEngine
             for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
             return r;
         }
+        public Color32[] GetPixels32() { return Array.ConvertAll(m_Pixels, c => (Color32)c); }
+        public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
+        public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors) { SetPixels(x, y, blockWidth, blockHeight, Array.ConvertAll(colors, c => (Color)c)); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {

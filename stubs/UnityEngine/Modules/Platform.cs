@@ -31,6 +31,19 @@ namespace UnityEngine
         public virtual AndroidJavaObject Invoke(string methodName, object[] args) { return null; }
     }
 
+    /// <summary>No screen: gizmos draw nothing.</summary>
+    public sealed class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+    }
+
+    public sealed class UISystemProfilerApi
+    {
+        public static void AddMarker(string name, Object obj) { }
+    }
+
     [Serializable]
     public sealed class GUIStyleState
     {

@@ -552,11 +552,12 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Types characters at the end as a keyboard would: each passes onValidateInput, the validation and the limit.</summary>
-        internal void Type(string input)
+        /// <summary>Replaces the text by typing as a keyboard would: each character passes onValidateInput, the validation and the limit.</summary>
+        internal void TypeText(string input)
         {
             if (m_ReadOnly || !IsActive() || !IsInteractable()) return;
             ActivateInputField();
+            SetText("", true);
             foreach (var ch in input)
             {
                 if (ch == '\n' && !multiLine) break;

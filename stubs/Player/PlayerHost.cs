@@ -1,0 +1,196 @@
+// Stands in for the Unity player's screen and input device: the first scene, frames, and the typed commands tree, click, type, toggle, frames and quit.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public sealed class PlayerHost
+{
+    readonly TextWriter m_Out;
+
+    public PlayerHost(TextWriter output) { m_Out = output; }
+
+    /// <summary>Set by quit or by the game's Application.Quit.</summary>
+    public bool Stopped { get { return m_Quit || Application.s_QuitRequested; } }
+    /// <summary>Frames a frames command still waits for before the next command is read.</summary>
+    public int FramesToRun { get; private set; }
+    bool m_Quit;
+
+    /// <summary>The first scene: the UI camera, the event system and the game's start script.</summary>
+    public void CreateFirstScene()
+    {
+        var cam = new GameObject("UICamera");
+        cam.tag = "UICamera";
+        cam.layer = LayerMask.NameToLayer("UI");
+        var c = cam.AddComponent<Camera>();
+        c.orthographic = true;
+        c.clearFlags = CameraClearFlags.Depth;
+        c.cullingMask = LayerMask.GetMask("UI");
+
+        var events = new GameObject("EventSystem");
+        events.AddComponent<EventSystem>();
+        events.AddComponent<StandaloneInputModule>();
+
+        new GameObject("GameStartInit").AddComponent<GameStartInit>();
+    }
+
+    public void Frame(float dt)
+    {
+        Engine.Tick(dt);
+        if (FramesToRun > 0) FramesToRun--;
+    }
+
+    /// <summary>Runs one command line; unknown commands print the list.</summary>
+    public void Execute(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return;
+        var cmd = TakeWord(ref line);
+        try
+        {
+            switch (cmd)
+            {
+                case "tree": Tree(line.Length == 0 ? null : TakeWord(ref line)); break;
+                case "click": Click(TakeWord(ref line)); break;
+                case "type": Type(TakeWord(ref line), line); break;
+                case "toggle": Toggle(TakeWord(ref line)); break;
+                case "frames":
+                    if (!int.TryParse(line, out var n) || n < 0) { m_Out.WriteLine("frames N: N is a count of frames"); break; }
+                    FramesToRun = n;
+                    break;
+                case "quit": m_Quit = true; break;
+                default: m_Out.WriteLine("commands: tree [path] | click PATH | type PATH TEXT | toggle PATH | frames N | quit"); break;
+            }
+        }
+        catch (Exception e) { m_Out.WriteLine("error: " + e.Message); }
+    }
+
+    static string TakeWord(ref string line)
+    {
+        line = line.TrimStart();
+        string word;
+        if (line.StartsWith("\""))
+        {
+            int end = line.IndexOf('"', 1);
+            if (end < 0) end = line.Length;
+            word = line.Substring(1, end - 1);
+            line = end + 1 < line.Length ? line.Substring(end + 1) : "";
+        }
+        else
+        {
+            int sp = line.IndexOf(' ');
+            word = sp < 0 ? line : line.Substring(0, sp);
+            line = sp < 0 ? "" : line.Substring(sp + 1);
+        }
+        line = line.TrimStart();
+        return word;
+    }
+
+    /// <summary>An active object by its path from a scene root, e.g. UIRoot/LoginPanel/BtnLogin.</summary>
+    static GameObject Find(string path)
+    {
+        if (string.IsNullOrEmpty(path)) throw new ArgumentException("no path given");
+        var parts = path.Trim('/').Split(new[] { '/' }, 2);
+        foreach (var root in Engine.Roots())
+        {
+            if (root.name != parts[0] || !root.activeInHierarchy) continue;
+            var t = parts.Length == 1 ? root.transform : root.transform.FindExisting(parts[1]);
+            if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+        }
+        throw new ArgumentException("no active object at " + path);
+    }
+
+    static string PathOf(Transform t)
+    {
+        var sb = new StringBuilder(t.name);
+        for (var p = t.parent; p != null; p = p.parent) sb.Insert(0, p.name + "/");
+        return sb.ToString();
+    }
+
+    void Tree(string path)
+    {
+        if (path == null) foreach (var r in Engine.Roots()) { if (r.activeInHierarchy) Print(r.transform, 0); }
+        else Print(Find(path).transform, 0);
+    }
+
+    void Print(Transform t, int depth)
+    {
+        var sb = new StringBuilder();
+        sb.Append(' ', depth * 2).Append(t.name);
+        foreach (var c in t.gameObject.GetComponents<Component>())
+        {
+            switch (c)
+            {
+                case Text x when x.isActiveAndEnabled: sb.Append(" \"").Append(x.text.Replace("\n", "\\n")).Append('"'); break;
+                case InputField x when x.isActiveAndEnabled: sb.Append(" [input \"").Append(x.text).Append("\"").Append(x.IsInteractable() ? "" : " disabled").Append(']'); break;
+                case Toggle x when x.isActiveAndEnabled: sb.Append(" [toggle ").Append(x.isOn ? "on" : "off").Append(x.IsInteractable() ? "" : " disabled").Append(']'); break;
+                case Slider x when x.isActiveAndEnabled: sb.Append(" [slider ").Append(x.value).Append(" of ").Append(x.minValue).Append("..").Append(x.maxValue).Append(']'); break;
+                case Dropdown x when x.isActiveAndEnabled: sb.Append(" [dropdown ").Append(x.value).Append(']'); break;
+                case Button x when x.isActiveAndEnabled: sb.Append(x.IsInteractable() ? " [button]" : " [button disabled]"); break;
+                case Scrollbar x when x.isActiveAndEnabled: sb.Append(" [scrollbar ").Append(x.value.ToString("0.##")).Append(']'); break;
+                case ScrollRect x when x.isActiveAndEnabled: sb.Append(" [scroll]"); break;
+                case Image x when x.isActiveAndEnabled && x.sprite != null && !string.IsNullOrEmpty(x.sprite.name): sb.Append(" <").Append(x.sprite.name).Append('>'); break;
+                case IPointerClickHandler _ when c is Behaviour b && b.isActiveAndEnabled && !(c is Selectable): sb.Append(" [clickable]"); break;
+            }
+        }
+        m_Out.WriteLine(sb.ToString());
+        foreach (Transform child in t)
+            if (child.gameObject.activeSelf) Print(child, depth + 1);
+    }
+
+    static PointerEventData Pointer(GameObject target)
+    {
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1 };
+        data.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+        data.pointerPressRaycast = data.pointerCurrentRaycast;
+        var rt = target.transform as RectTransform;
+        data.position = data.pressPosition = rt != null ? (Vector2)rt.TransformPoint(rt.rect.center) : (Vector2)target.transform.position;
+        return data;
+    }
+
+    /// <summary>A tap as the input module sends it: enter, down, up, click (to the object that took the press), exit.</summary>
+    void Click(string path)
+    {
+        var go = Find(path);
+        var data = Pointer(go);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
+        var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+        if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+        data.pointerPress = pressed;
+        data.rawPointerPress = go;
+        data.eligibleForClick = true;
+        ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+        var clicked = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+        bool handled = clicked != null && clicked == pressed && ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerClickHandler);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+        m_Out.WriteLine(handled ? "clicked " + PathOf(clicked.transform) : "nothing takes a click at " + path);
+    }
+
+    void Type(string path, string text)
+    {
+        var go = Find(path);
+        var field = Lookup<InputField>(go);
+        if (field == null) { m_Out.WriteLine("no input field at " + path); return; }
+        field.TypeText(text);
+        m_Out.WriteLine("typed \"" + field.text + "\" into " + PathOf(field.transform));
+    }
+
+    /// <summary>The control on the object or the first under it; nothing is made on a placeholder.</summary>
+    static T Lookup<T>(GameObject go) where T : Component
+    {
+        var all = go.GetComponentsInChildren<T>();
+        return all.Length > 0 ? all[0] : null;
+    }
+
+    void Toggle(string path)
+    {
+        var go = Find(path);
+        var toggle = Lookup<Toggle>(go);
+        if (toggle == null) { m_Out.WriteLine("no toggle at " + path); return; }
+        ExecuteEvents.Execute(toggle.gameObject, Pointer(toggle.gameObject), ExecuteEvents.pointerClickHandler);
+        m_Out.WriteLine("toggle " + PathOf(toggle.transform) + " is " + (toggle.isOn ? "on" : "off"));
+    }
+}
