@@ -105,7 +105,7 @@ namespace Civilization.GameLogic.Service
             return true;
         }
 
-        override public bool Start(Var.VarStore varStore = null)
+        override public bool Start(VarStore varStore = null)
         {
             if (!base.Start(varStore))
                 return false;
@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
             return true;
         }
 
-        private void OnSingularityMsgHandler(Core.Var.VarStore args)
+        private void OnSingularityMsgHandler(Core.VarStore args)
         {
             WorldSceneService scene = API.SceneService.Get<WorldSceneService>();
             // Slots 0 and 1 of the message are not read here. The sub-message type is at slot 2,
@@ -234,7 +234,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         public void SendQuerySingularity(int x, int y)
         {
-            Var.VarStore arg = Var.VarStore.CreateVarStore();
+            VarStore arg = Var.VarStore.CreateVarStore();
             arg.AddInt((int)SingularityC2S.CS_SINGULARITY_SUB_MSG_QUERY_INFO);
             arg.AddInt(x);
             arg.AddInt(y);
@@ -243,7 +243,7 @@ namespace Civilization.GameLogic.Service
 
         public void SendQuerySingularityArmy(int x, int y)
         {
-            Var.VarStore arg = Var.VarStore.CreateVarStore();
+            VarStore arg = Var.VarStore.CreateVarStore();
             arg.AddInt((int)SingularityC2S.CS_SINGULARITY_SUB_MSG_SINGULARTY_ARMY_STUDY);
             arg.AddInt(x);
             arg.AddInt(y);

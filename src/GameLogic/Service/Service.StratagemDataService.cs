@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         /// <param name="varStore"></param>
         /// <returns></returns>
-        public override bool Start(Var.VarStore varStore = null)
+        public override bool Start(VarStore varStore = null)
         {
             if (base.Start(varStore) == false)
             {
@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.Service
             }
                 
             
-            Var.VarStore varStore = Var.VarStore.CreateVarStore();
+            VarStore varStore = Var.VarStore.CreateVarStore();
             // Sub-command 2 means query, followed by the coordinates, on custom message 321.
             varStore.AddInt(2);//查询
             varStore.AddInt(x);
@@ -216,7 +216,7 @@ namespace Civilization.GameLogic.Service
 
         }
 
-        private void OnStratagem(Var.VarStore args)
+        private void OnStratagem(VarStore args)
         {
             // Messages with fewer than three values are ignored and the previous state is kept.
             if (args == null || args.GetCount() < 3)
