@@ -1,0 +1,7 @@
+namespace UnityEngine.UI.Extends
+{
+    [AddComponentMenu("UI/Extends/CText", 50)]
+    public class CText : Text
+    {
+    }
+}

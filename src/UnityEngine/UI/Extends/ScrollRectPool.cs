@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+
+namespace UnityEngine.UI.Extends
+{
+    /// <summary>
+    /// Makes copies of one prefab (by default the pool's first child, the template the prefab
+    /// keeps under it) for scroll lists, and keeps the copies handed back for reuse.
+    /// </summary>
+    [AddComponentMenu("UI/Extends/ScrollRectPool")]
+    public class ScrollRectPool : MonoBehaviour
+    {
+        public GameObject poolObjectPrefab;
+
+        private Stack<PoolObject> mAvailable = new Stack<PoolObject>();
+
+        /// <summary>
+        /// A copy of the prefab, reused when one was handed back; null when there is no prefab.
+        /// </summary>
+        public GameObject NextAvailableObject(bool active)
+        {
+            PoolObject poolObject = null;
+            while (poolObject == null && mAvailable.Count > 0)
+            {
+                poolObject = mAvailable.Pop();
+            }
+            if (poolObject == null)
+            {
+                if (poolObjectPrefab == null && transform.childCount > 0)
+                {
+                    poolObjectPrefab = transform.GetChild(0).gameObject;
+                    poolObjectPrefab.SetActive(false);
+                }
+                if (poolObjectPrefab == null)
+                {
+                    Debug.LogError("ScrollRectPool has no prefab: " + name);
+                    return null;
+                }
+                GameObject go = Instantiate(poolObjectPrefab);
+                poolObject = go.GetComponent<PoolObject>();
+                if (poolObject == null)
+                {
+                    poolObject = go.AddComponent<PoolObject>();
+                }
+                poolObject.pool = this;
+            }
+            poolObject.gameObject.SetActive(active);
+            return poolObject.gameObject;
+        }
+
+        public void ReturnObjectToPool(PoolObject poolObject)
+        {
+            if (poolObject == null)
+            {
+                return;
+            }
+            poolObject.gameObject.SetActive(false);
+            poolObject.transform.SetParent(transform, false);
+            if (!mAvailable.Contains(poolObject))
+            {
+                mAvailable.Push(poolObject);
+            }
+        }
+    }
+}
