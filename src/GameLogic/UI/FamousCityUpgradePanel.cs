@@ -17,7 +17,6 @@ using Signalling;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using UnityEngine.UI.Extends.Scroll;
 using UnityEngine.EventSystems;
 using Callback = Civilization.Launch.Layer.Callback;
 using Page = Civilization.Launch.Page;
@@ -25,8 +24,6 @@ using PageMode = Civilization.Launch.PageMode;
 using SceneObserver = Civilization.Launch.SceneObserver;
 using SignalsFunc00 = SignalsFunc0.SignalsFunc00;
 using CText = UnityEngine.UI.Extends.CText;
-using EventTriggerListener = UnityEngine.UI.Extends.EventTriggerListener;
-using Invoke = UnityEngine.UI.Extends.Invoke;
 
 namespace Civilization.GameLogic.UI
 {

@@ -6,7 +6,6 @@ using Civilization.Launch.Resource;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 using Civilization.Lanuch.Resource;
-using UnityEngine.UI.Extends.Tweens;
 
 
 namespace Civilization.GameLogic.UI

@@ -11,7 +11,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch;
 using API;
-using UnityEngine.UI.Extends.Grid;
 using Civilization.Launch.Event;
 using Civilization.Launch.Face;
 using Civilization.Launch.Delegate;
