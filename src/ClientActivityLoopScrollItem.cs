@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.API;
 
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Lanuch.XML;
 using Civilization.GameLogic.Xml.Serializer;
-using API;
 
 /// <summary>
 /// 登陆奖励数据解析

@@ -1,4 +1,3 @@
-using API;
 using DG.Tweening;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
@@ -8,7 +7,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.UI.Polaris;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Scene;

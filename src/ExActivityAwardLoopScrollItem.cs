@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.UI;
-using API;
 using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;

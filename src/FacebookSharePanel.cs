@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using UnityEngine.Events;
-using Civilization.GameLogic.API;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
 using UnityEngine.EventSystems;

@@ -1,5 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.Core.Interface;
 using Civilization.Launch.Helpers;

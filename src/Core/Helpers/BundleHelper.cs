@@ -1,5 +1,4 @@
 using Civilization.Core.Asset;
-using Civilization.GameLogic.API;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.XML;

@@ -7,7 +7,6 @@ using CL_Game.Logic.MVC.GUI.Info;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Pools;
-using Civilization.GameLogic.API;
 
 namespace Civilization.Core.Helpers
 {

@@ -4,7 +4,6 @@ using Civilization.Core.Interface;
 using Civilization.Launch;
 using Civilization.Launch.Log;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
 
 namespace Civilization.Core.Helpers

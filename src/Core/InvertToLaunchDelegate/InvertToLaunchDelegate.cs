@@ -1,5 +1,4 @@
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;

@@ -3,7 +3,6 @@ using ClientNet;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.API;
 
 namespace Civilization.Core.Net
 {

@@ -2,7 +2,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using UnityEngine.UI.Extends;
-using Civilization.SoundEngine;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.Launch.Utils;
 using Civilization.Launch.Delegate;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using static API;
+using static Civilization.GameLogic.API;
 using Civilization.Launch.Define;
 using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
@@ -10,7 +10,6 @@ using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.DownLoad;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Guide;
-using Civilization.GameLogic.DataCenter;
 
 namespace Civilization.GameLogic.Guide
 {

@@ -4,7 +4,6 @@ using Civilization.Core.Singleton;
 using Civilization.Launch.Language;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Loader;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Timer;
 

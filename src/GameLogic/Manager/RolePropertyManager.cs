@@ -2,8 +2,6 @@ using Civilization.Core.Managers;
 using Civilization.Core.Proto;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Define.ServerMsgDefine;
-using Civilization.GameLogic.MsgDefine;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;

@@ -1,6 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;

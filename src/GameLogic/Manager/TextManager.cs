@@ -5,7 +5,6 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.LoadUtils;
-using Civilization.GameLogic.Interface;
 using System.Text.RegularExpressions;
 using Match = System.Text.RegularExpressions.Match;
 using Civilization.Lanuch.Serializer;

@@ -4,7 +4,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Gauss.LitJson;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Serial.ProData;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.Manager

@@ -4,11 +4,9 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Gauss.LitJson;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Serial.ProData;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Scene.Map;
 
 namespace Civilization.GameLogic.Manager
 {

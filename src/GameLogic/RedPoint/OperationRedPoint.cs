@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;

@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Net;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using API;
 using Civilization.Core.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;

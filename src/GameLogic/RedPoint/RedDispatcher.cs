@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
-using API;
 using Civilization.Launch.Delegate;
 
 namespace Civilization.GameLogic.RedPoint

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using ClientNet.VirtualObejct;
-using API;
 
 namespace Civilization.GameLogic.ServerData
 {

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
-using API;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Data;
-using Civilization.GameLogic.Service.BuildingService;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.ServerData

@@ -8,7 +8,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using UnityEngine;
-using API = Civilization.GameLogic.Tool.API;
 
 namespace Civilization.GameLogic.Service
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using API;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;

@@ -22,7 +22,6 @@ namespace Civilization.GameLogic.Service
     using System.Text;
     using UnityEngine;
     using UnityEngine.Networking;
-    using API;
     using System.Collections.Generic;
     using Core.Net;
     /// <summary>

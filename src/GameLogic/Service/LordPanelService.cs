@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.Service
 {
-    using API;
     using Core.Helpers;
     using Core.Var;
     using Core.Event;

@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.Service
 {
-    using API;
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Model;
     using Civilization.GameLogic.Net;

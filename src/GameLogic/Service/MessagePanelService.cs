@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.Service
 {
-    using API;
     using Civilization.GameLogic.UI;
     using Civilization.Launch.Event;
     using Civilization.GameLogic.Utils;

@@ -11,7 +11,6 @@ using Civilization.Core.Res;
 using System.IO;
 using Civilization.Launch.Loader;
 using Civilization.Core.Helpers;
-using API.LintCode;
 using Civilization.Core.Log;
 using Civilization.Core.Tpl;
 using Civilization.GameLogic.Xml.Serializer;
@@ -21,7 +20,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Effect.Property;
 
 namespace Civilization.GameLogic.Service
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using CharacterController = Civilization.Launch.Utils.Character.CharacterController;
 using System.Collections.Generic;
-using API;
 using Civilization.Launch.Utils.Character;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Lanuch.Serializer;

@@ -1,4 +1,3 @@
-using API;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;

@@ -1,4 +1,3 @@
-using API;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 using System;

@@ -10,7 +10,6 @@ using System.Linq;
 using UnityEngine;
 using Civilization.Core.Var;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.Logic;
 
 namespace Civilization.GameLogic.Tools
 {

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.ServerCMD;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Define.ServerMsgDefine;
 using Internal;
 using MSG;
 

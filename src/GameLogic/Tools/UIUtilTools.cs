@@ -1,11 +1,9 @@
-using Civilization.GameLogic.Camera;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.MainCity;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
@@ -38,8 +36,6 @@ using System.Security;
 using Civilization.Launch.Debug;
 
 using Object = UnityEngine.Object;
-using Civilization.GameLogic.UI.Store;
-using Civilization.GameLogic.Unity.Image.Tex;
 
 namespace Civilization.GameLogic.Tools
 {

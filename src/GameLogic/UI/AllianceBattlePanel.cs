@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
-using API;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Util;
 using Civilization.Launch.Event;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

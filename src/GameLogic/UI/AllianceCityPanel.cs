@@ -1,11 +1,9 @@
-using API;
 using System;
 using System.Collections;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Const;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;

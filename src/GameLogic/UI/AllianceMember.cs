@@ -9,7 +9,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;
-using API;
 using Civilization.GameLogic.Define;
 
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using API;
 
 using Civilization.Core;
 
@@ -15,7 +14,6 @@ using Civilization.Core.Interface;
 
 using Civilization.Core.Helpers;
 
-using Civilization.GameLogic.Forms;
 
 using Civilization.Core.Var;
 

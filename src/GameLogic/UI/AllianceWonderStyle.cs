@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Var;
-using Civilization.API;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 

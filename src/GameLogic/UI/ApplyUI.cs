@@ -1,4 +1,3 @@
-using API;
 
 using System.Collections;
 

@@ -4,7 +4,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using API;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 

@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using UnityEngine.UI.Extends;

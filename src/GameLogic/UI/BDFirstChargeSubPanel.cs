@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;

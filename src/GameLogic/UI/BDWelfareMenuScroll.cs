@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Var;
 using Civilization.GameLogic.RedPoint;
 using Civilization.Launch.Event;

@@ -12,7 +12,6 @@ using UnityEngine.UI;
 using Civilization.Launch.Define;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Event;
-using API;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

@@ -2,7 +2,6 @@ using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using API;
 using Civilization.GameLogic.BuildDetailsLogic;
 
 namespace Civilization.GameLogic.UI

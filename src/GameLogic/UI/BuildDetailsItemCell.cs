@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using API;
 using System;
 using Civilization.GameLogic.BuildDetailsLogic;
 

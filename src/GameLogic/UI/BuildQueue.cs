@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using API;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using UnityEngine.UI.Extends;

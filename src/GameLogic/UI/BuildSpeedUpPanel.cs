@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using API;
 using Civilization.Core.Interface;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.Serializer;

@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Helpers;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Var;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Civilization.Core.Interface;
 using UnityEngine.UI;
-using API;
 using System.Collections;
 using System.Collections.Generic;
 using Civilization.Core.Event;

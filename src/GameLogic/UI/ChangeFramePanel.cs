@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using API;
 
 namespace Civilization.GameLogic.UI
 {

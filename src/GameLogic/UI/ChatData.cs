@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
-using API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using Civilization.GameLogic.Service;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Civilization.API;
 using Civilization.Core;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

@@ -6,7 +6,6 @@ using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 
 using Civilization.GameLogic.Scene.World;
-using API;
 using UnityEngine;
 using Civilization.Core.Services;
 using Civilization.GameLogic.Service;

@@ -13,7 +13,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using LibLoader.Net.Domain;
 using LibLoader.Net.Api;
-using API;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

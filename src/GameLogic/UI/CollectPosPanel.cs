@@ -13,7 +13,6 @@ using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
-using API;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
 using UnityEngine.UI.Extends;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Civilization.API;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;

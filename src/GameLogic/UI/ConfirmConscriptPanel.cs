@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.API;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;

@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using API;
 using Civilization.Core.Net;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;

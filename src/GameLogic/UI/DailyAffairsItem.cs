@@ -4,7 +4,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
-using API;
 
 /// <summary>
 /// Immutable row model for one speech bubble; every value is fixed at construction and SetData

@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.UI
 {
-    using API;
     using Civilization.GameLogic.Define;
     using UnityEngine;
     using UnityEngine.UI.Extends;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using API;
 using Civilization.Core.APIExtends;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;

@@ -16,7 +16,6 @@ using Civilization.Launch.Delegate;
 
 namespace Civilization.GameLogic.UI
 {
-    using API;
     /// <summary>
     /// Formation list beside the hero's current formation. Choosing an entry shows its upgrade cost
     /// (materials, silver, hero level) or its reset cost, and the buttons raise switch or reset

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
-using API;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;

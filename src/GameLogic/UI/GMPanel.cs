@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Civilization.Launch.Event;
-using API;
 using Civilization.Launch;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Tools;

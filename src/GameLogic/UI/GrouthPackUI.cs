@@ -15,13 +15,10 @@ using Civilization.GameLogic.Define;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Language;
-using API;
 using Civilization;
 using Civilization.Lanuch.Special;
 using Civilization.Lanuch.Language;
 using Civilization.GameLogic.ServerData;
-using Civilization.Resource;
-using Civilization.GameLogic.Battle;
 
 namespace Civilization.GameLogic.UI
 {

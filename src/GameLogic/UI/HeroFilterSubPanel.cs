@@ -10,7 +10,6 @@ using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI
 {
-    using API;
 
     /// <summary>
     /// Sub-panel that turns its toggle groups into a hero filter and raises ON_CLICK_FILTER with

@@ -14,7 +14,6 @@ using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI
 {
-    using API;
     /// <summary>
     /// Shows one formation's name, description, effect, requirement, picture and up to five troop
     /// slots, and hosts FormationUpgradeSubPanel for switching or resetting it.

@@ -12,14 +12,12 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.SystemText;
 using Civilization.Launch.Helpers;
 
-using API;
 
 using Civilization.Core.Var;
 
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Serializer;
 
 using Civilization.Lanuch.Serializer;
 

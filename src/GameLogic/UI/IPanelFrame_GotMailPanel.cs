@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using API;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using UnityEngine;

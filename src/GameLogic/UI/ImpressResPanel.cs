@@ -1,5 +1,4 @@
 using UnityEngine;
-using API;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 using System;

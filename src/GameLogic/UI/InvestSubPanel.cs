@@ -1,4 +1,3 @@
-using API;
 using System;
 using System.Collections;
 using Civilization.Core.Helpers;

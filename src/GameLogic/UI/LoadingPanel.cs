@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Helpers;
 using Civilization.Core.Audio;
-using API;
 using Civilization.Launch.Define;
 using UnityEngine.UI.Extends;
 

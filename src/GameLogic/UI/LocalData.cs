@@ -7,7 +7,6 @@ namespace Civilization.GameLogic.UI
     using System.Text;
     using System.IO;
     using System.Threading;
-    using API;
     using Civilization.GameLogic.UI;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.ServerData;
@@ -21,8 +20,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.GameLogic;
     using Civilization.Core;
     using Civilization.GameLogic.Tools;
-    using API.Event;
-    using Civilization.GameLogic.Ta;
     public class LocalSecretMsg
     {
         public LocalSecretMsg()

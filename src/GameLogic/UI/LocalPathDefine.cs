@@ -1,4 +1,3 @@
-using API;
 using Civilization.Logic.InnerCity;
 
 namespace Civilization.GameLogic.UI

@@ -5,7 +5,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Helpers;
-using API;
 using Civilization.Core.Var;
 using Civilization.Core.Timer;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using API;
 using Civilization.GameLogic.Delegate;
 using UnityEngine;
 namespace Civilization.GameLogic.UI

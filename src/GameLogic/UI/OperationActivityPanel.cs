@@ -5,7 +5,6 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Event;
-using API;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

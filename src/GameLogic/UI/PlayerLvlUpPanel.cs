@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using API;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using UnityEngine.Events;

@@ -9,7 +9,6 @@ using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
-using API;
 using Net.Msg;
 using Tables;
 using Civilization.Core.Task;

@@ -7,7 +7,6 @@ using UnityEngine.Events;
 using Civilization.Core;
 using Civilization.Core.Event;
 using Civilization.Core.Delegate;
-using API;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Launch;

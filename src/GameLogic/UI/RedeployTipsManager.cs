@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
 namespace Civilization.GameLogic.UI

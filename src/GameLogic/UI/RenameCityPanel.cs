@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Interface;
-using Civilization.API;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;

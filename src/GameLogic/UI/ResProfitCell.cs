@@ -2,12 +2,10 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.API;
 using Civilization.Core;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.GameLogic.Resource;
 using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI

@@ -8,7 +8,6 @@ using Civilization.Lanuch.SystemText;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 using UnityEngine;
-using API;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Helpers;

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using WebSocketSharp.Net;
 
-using API;
 
 using Civilization.Core.Event;
 using Civilization.Core.Interface;

@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.UI
 {
-    using API;
     using Civilization.Core.Extension;
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;

@@ -9,7 +9,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Delegate;

@@ -6,7 +6,6 @@ namespace Civilization.GameLogic.UI
 	using UnityEngine;
 	using UnityEngine.UI;
 	using UnityEngine.UI.Extends;
-	using API;
 	using XmlSer = Civilization.GameLogic.Xml.Serializer;
 	using Civilization.Core.Interface;
 	using Civilization.Core.Event;

@@ -8,7 +8,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.Launch.Event;
     using Civilization.Launch.Delegate;
     using Civilization.Core.Helpers;
-    using API;
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Service;
     using Civilization.Logic.InnerCity;

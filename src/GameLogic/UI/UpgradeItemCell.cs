@@ -9,9 +9,7 @@ namespace  Civilization.GameLogic.UI
     using Civilization.Core.Interface;
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;
-    using API;
     using Civilization.GameLogic.Service;
-    using Civilization.GameLogic.Serializer;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.GameLogic.Define;
     using Civilization.Logic.InnerCity;

@@ -1,10 +1,8 @@
 namespace Civilization.GameLogic.UI
 {
     using UnityEngine;
-    using API;
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Service;
-    using Civilization.GameLogic.Serializer;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.GameLogic.ServerData;
     using Civilization.Lanuch.Serializer;

@@ -3,9 +3,7 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.DataTemp;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Res;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
@@ -14,7 +12,6 @@ using LitJson;
 
 using System.Collections;
 using System.Collections.Generic;
-using API;
 using Civilization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using API;
-using Civilization.GameLogic.Tools.MapTools;
 
 namespace Civilization.GameLogic.UI
 {

@@ -2,7 +2,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Define;
 using System;
-using Civilization.Resource;
 using System.IO;
 using UnityEngine;
 

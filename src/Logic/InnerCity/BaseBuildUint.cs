@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.Core.Var;
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;
@@ -7,7 +6,6 @@ using Civilization.Launch.Utils.Character.Data;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using Civilization.GameLogic.LoadUtils;
-using Civilization.Resource;
 
 namespace Civilization.Logic.InnerCity
 {

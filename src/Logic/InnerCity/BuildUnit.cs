@@ -22,7 +22,7 @@ using Civilization.Core.Var;
 
 using Civilization.Core.Helpers;
 
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 
 using System.Collections.Generic;
 

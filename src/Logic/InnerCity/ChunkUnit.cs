@@ -12,7 +12,7 @@ using Civilization.Core.Helpers;
 
 using Civilization.GameLogic.Define;
 
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {

@@ -1,6 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
@@ -9,7 +7,6 @@ using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Fixedpoint.Calculation;
 using Civilization.Launch.Net.Protocol;
-using Civilization.UI.Code.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,10 +1,8 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Define;
-using Civilization.UI.Code;
 using UnityEngine;
 
 namespace Civilization.Logic.InnerCity

@@ -21,7 +21,6 @@ namespace Civilization.Logic.InnerCity
 	using Core.Var;
 	using Lanuch.Model.Collection;
 	using GameLogic.Model.Collection;
-	using GameLogic.API;
 
 	/// <summary>
 	/// 路径中点数据

@@ -28,7 +28,7 @@ using Civilization.Core.Var;
 
 using Civilization.Core.Helpers;
 
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {

@@ -3,7 +3,6 @@ namespace Civilization.Logic.InnerCity
     using UnityEngine;
     using Core.Var;
     using Lanuch.Serializer;
-    using GameLogic.API;
     using GameLogic.Service;
     using Launch.Define;
     using GameLogic;

@@ -6,12 +6,10 @@ using Civilization.Lanuch.Serializer;
 using System.IO;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Utils;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.VirtualObject;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Task;
@@ -22,7 +20,7 @@ using Civilization.Launch.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Pools;
 using Civilization.Core.Var;
-using EventAPI = Civilization.GameLogic.API.Event;
+using API = Civilization.GameLogic.API;
 using SoldierType = Civilization.Launch.Define.GameDefine.SoldierType;
 
 namespace Civilization.Logic.InnerCity
@@ -188,10 +186,10 @@ namespace Civilization.Logic.InnerCity
             CreatTrainGeneralNpc();     
             CreatRuinsBattleNpc();
 
-            EventAPI.Add(EventDefine.OnDailyAffairsRecordChange, OnDailyAffairsRecordChange);
-            EventAPI.Add(EventDefine.OnUnlockLineRecordChange, OnUnlockLineRecordChange);         //所有区域类型的  行军队伍
-            EventAPI.Add(EventDefine.OnCityArmyRecordChange, OnArmychange);                       //阵型发生变化
-            EventAPI.Add(EventDefine.OnTranferArmyRecordChange, OnTranferArmyChange);
+            API.Event.Add(EventDefine.OnDailyAffairsRecordChange, OnDailyAffairsRecordChange);
+            API.Event.Add(EventDefine.OnUnlockLineRecordChange, OnUnlockLineRecordChange);         //所有区域类型的  行军队伍
+            API.Event.Add(EventDefine.OnCityArmyRecordChange, OnArmychange);                       //阵型发生变化
+            API.Event.Add(EventDefine.OnTranferArmyRecordChange, OnTranferArmyChange);
             LogHelper.LogWarning( "Scene Npc Object Creat  Complete");
         }
         /// <summary>
@@ -213,7 +211,7 @@ namespace Civilization.Logic.InnerCity
         }
         private void NextExecute(VarStore varStore)
         { 
-            EventAPI.Send(EventDefine.OnInnerNpcLoadComplete);
+            API.Event.Send(EventDefine.OnInnerNpcLoadComplete);
             HookTask();
         }
         /// <summary>
@@ -2292,10 +2290,10 @@ namespace Civilization.Logic.InnerCity
         /// </summary>
         public void Destroy()
         {
-            EventAPI.Remove(EventDefine.OnDailyAffairsRecordChange, OnDailyAffairsRecordChange);
-            EventAPI.Remove(EventDefine.OnUnlockLineRecordChange, OnUnlockLineRecordChange);         //所有区域类型的  行军队伍
-            EventAPI.Remove(EventDefine.OnCityArmyRecordChange, OnArmychange);                       //阵型发生变化
-            EventAPI.Remove(EventDefine.OnTranferArmyRecordChange, OnTranferArmyChange);
+            API.Event.Remove(EventDefine.OnDailyAffairsRecordChange, OnDailyAffairsRecordChange);
+            API.Event.Remove(EventDefine.OnUnlockLineRecordChange, OnUnlockLineRecordChange);         //所有区域类型的  行军队伍
+            API.Event.Remove(EventDefine.OnCityArmyRecordChange, OnArmychange);                       //阵型发生变化
+            API.Event.Remove(EventDefine.OnTranferArmyRecordChange, OnTranferArmyChange);
             if (Npclist != null)
             {
                 foreach (KeyValuePair<string, DictionaryEx<int, PathingObject>> VARPAIR in Npclist)

@@ -1,10 +1,8 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Define;
-using Civilization.Resource;
 
 namespace Civilization.Logic.InnerCity
 {

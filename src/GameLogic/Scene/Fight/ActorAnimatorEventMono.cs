@@ -1,5 +1,4 @@
 using UnityEngine;
-using Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Scene.Fight
 {

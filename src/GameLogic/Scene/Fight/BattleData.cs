@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Civilization.Launch.Event;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Scene.Fight;
-using API;
 
 
 namespace Civilization.GameLogic.Scene.Fight

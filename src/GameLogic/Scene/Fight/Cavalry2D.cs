@@ -1,10 +1,8 @@
 using System;
-using Civilization.GameLogic.Scene.Fight.Actor;
 using UnityEngine;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Utils;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Scene.Fight
 {

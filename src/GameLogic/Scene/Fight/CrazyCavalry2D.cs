@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.Scene.Fight.Actor;
 
 namespace Civilization.GameLogic.Scene.Fight
 {

@@ -6,7 +6,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Scene.Fight;
 using Civilization.Launch.Utils.Character;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Utility;
 using UnityEngine;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Define;
@@ -15,7 +14,6 @@ using Civilization.Launch.Utils.Character.Data;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Helpers;
-using API;
 
 namespace Civilization.GameLogic.Scene.Fight
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Core.Helpers;

@@ -1,5 +1,4 @@
 using Civilization.Core.Pools;
-using API;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.Scene.World

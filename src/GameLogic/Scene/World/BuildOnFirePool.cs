@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Pools;
 using Civilization.GameLogic.Define;
 

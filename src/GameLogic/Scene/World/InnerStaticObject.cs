@@ -1,4 +1,3 @@
-using API;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Com.Game.Module;

@@ -2,8 +2,6 @@ using Civilization.Core.Var;
 using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Launch.Utils.Character;
-using Civilization.UI.Vfx;
-using Civilization.UI.Scene.Dynamic.Vfx.Scene;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;

@@ -3,11 +3,8 @@ namespace Civilization.GameLogic.Scene.World
     using Civilization.Core;
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;
-    using Civilization.Game.WorldMap.Tools;
     using Civilization.GameLogic.Event;
     using Civilization.GameLogic.Manager;
-    using Civilization.GameLogic.Prefs;
-    using Civilization.GameLogic.Prefs.PlayerInfo;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.ServerData;
     using Civilization.Launch;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using API;
 using Civilization;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;

@@ -1,7 +1,5 @@
-using API;
 using Civilization.Core.Pools;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Utils.Coroutine;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Utils;

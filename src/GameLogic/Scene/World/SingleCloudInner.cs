@@ -1,5 +1,4 @@
 using Civilization.Core.Pools;
-using Civilization.GameLogic.Utils.Coroutine;
 using Civilization.Launch.Utils;
 using System;
 using UnityEngine;

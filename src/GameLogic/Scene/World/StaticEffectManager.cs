@@ -1,10 +1,7 @@
-using API;
 using Civilization.Core.Pools;
 using Civilization.Core.Timer;
 using Civilization.Core.Utillly;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.ServiceLocator;
-using Civilization.Module;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Loader;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using API;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using API;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;

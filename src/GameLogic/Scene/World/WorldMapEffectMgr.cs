@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using API;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;

@@ -2,7 +2,6 @@ using Civilization.Lanuch.XML;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
-    using API;
     using Civilization.GameLogic;
     using Civilization.GameLogic.Scene.World;
     using Civilization.Lanuch.XML;

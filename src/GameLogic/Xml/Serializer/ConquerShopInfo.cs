@@ -1,6 +1,5 @@
 using Civilization.Lanuch.XML;
 using System;
-using API;
 using UnityEngine;
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
-    using API;
     using Civilization.Lanuch.XML;
     using System.Collections.Generic;
     using UnityEngine;

@@ -1,4 +1,3 @@
-using API;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.XML;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Civilization.Lanuch.XML;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

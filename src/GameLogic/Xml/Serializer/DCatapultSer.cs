@@ -1,5 +1,4 @@
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
 using Civilization.Logic;
 
 namespace Civilization.GameLogic.Xml.Serializer

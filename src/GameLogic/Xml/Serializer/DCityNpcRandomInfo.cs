@@ -1,6 +1,5 @@
 using System;
 using Civilization.Lanuch.XML;
-using API;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
-using API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Civilization.Lanuch.Utils;
-using API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;

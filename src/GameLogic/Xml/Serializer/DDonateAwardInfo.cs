@@ -1,5 +1,4 @@
 using Civilization.Lanuch.Utils;
-using API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using Civilization.Lanuch.Utils;
-using API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;

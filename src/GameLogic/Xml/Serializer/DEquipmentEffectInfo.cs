@@ -1,6 +1,5 @@
 using System;
 using Civilization.Lanuch.XML;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

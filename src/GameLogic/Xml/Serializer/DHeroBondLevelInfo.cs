@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.Serializer;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

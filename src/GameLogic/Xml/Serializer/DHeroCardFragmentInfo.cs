@@ -2,7 +2,6 @@ using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
 using Civilization.Lanuch.Utils;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

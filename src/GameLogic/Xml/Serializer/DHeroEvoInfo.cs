@@ -1,6 +1,5 @@
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
-using API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

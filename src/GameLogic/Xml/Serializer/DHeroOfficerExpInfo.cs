@@ -1,7 +1,6 @@
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
-using API;
 using Civilization.Lanuch.Utils;
 using Client;
 

@@ -1,4 +1,3 @@
-using API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
 using System.Collections.Generic;

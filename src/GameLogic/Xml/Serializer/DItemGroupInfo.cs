@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Framework.XML;
 using System.Xml;
 using UnityEngine;
-using API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Civilization.Lanuch.XML;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

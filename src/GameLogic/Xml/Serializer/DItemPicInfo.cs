@@ -1,6 +1,5 @@
 using Framework.XML;
 using System.Xml;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

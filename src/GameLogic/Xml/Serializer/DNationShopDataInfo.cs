@@ -1,7 +1,6 @@
 using Framework.XML;
 using System.Xml;
 using UnityEngine;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

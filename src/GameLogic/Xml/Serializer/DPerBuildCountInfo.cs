@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Framework.XML;
 using System.Xml;
-using API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer

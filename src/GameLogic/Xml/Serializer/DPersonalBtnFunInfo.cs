@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Framework.XML;
 using System.Xml;
-using API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,4 +1,3 @@
-using Civilization.Logic.CityManager;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using API;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using API;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 using Civilization.GameLogic.Manager;

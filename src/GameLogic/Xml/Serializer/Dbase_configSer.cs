@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

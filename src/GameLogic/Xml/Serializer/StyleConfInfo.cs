@@ -1,7 +1,6 @@
 using System;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.XML;
-using API;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer

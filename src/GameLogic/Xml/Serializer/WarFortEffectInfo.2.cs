@@ -1,4 +1,3 @@
-using API;
 using Civilization.Lanuch.XML;
 namespace Civilization.GameLogic.Xml.Serializer
 {

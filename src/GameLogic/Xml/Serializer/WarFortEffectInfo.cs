@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
 using UnityEngine;
-using Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,4 +1,3 @@
-using API;
 using Civilization.Lanuch.XML;
 using Civilization.Launch.Helpers;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.Core.Pools;
 using Civilization.Launch.Define;
 using Civilization.Launch.Tools;

@@ -1,11 +1,7 @@
-using Civilization.Bussiness.API;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.Launch.Define;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using Civilization.Logic.UI;
-using Civilization.Resource;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UGUI = UnityEngine.UI;

@@ -1,7 +1,5 @@
 using Civilization.Core.Interface;
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
-using Civilization.UI.Code;
 using System.Collections.Generic;
 
 namespace Civilization.Logic.InnerCity.AI

@@ -1,7 +1,6 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
