@@ -5,6 +5,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 public class AbroadPay : AndroidPay
 {
@@ -15,17 +16,17 @@ public class AbroadPay : AndroidPay
 	public override GamePay.PayResult Pay(PaymentConfigData data)
 	{
 		this.data = data;
-		LogHelper.LogWarning(" GamePay.PayResult Pay Inited = " + Role.Inited + " data = " + data.ToString());
-		if(Role.Inited)
+		LogHelper.LogWarning(" GamePay.PayResult Pay Inited = " + API.Role.Inited + " data = " + data.ToString());
+		if(API.Role.Inited)
 		{
 			string payName = data.Name;
 
 			//取多语言版本名
-			StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref payName);
+			API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref payName);
 
 			// The price goes through FloatParse with a fallback of 0, so a malformed MoneyCost is
 			// sent as 0. The product ID is passed twice.
-			Helper.Sdk.Pay.ChannelCreateOrderOverseaOffical(Role.ServerID.ToString(), Role.AccountID.ToString(),Role.AccountUID, data.ProductID, StringHelper.FloatParse(data.MoneyCost,0),payName ,data.ProductID, GetOrderIdStr);
+			Helper.Sdk.Pay.ChannelCreateOrderOverseaOffical(API.Role.ServerID.ToString(), API.Role.AccountID.ToString(),API.Role.AccountUID, data.ProductID, API.StringHelper.FloatParse(data.MoneyCost,0),payName ,data.ProductID, GetOrderIdStr);
 			
 			return GamePay.PayResult.SUCCESS;
 		}

@@ -149,7 +149,7 @@ public class ActivityBox : ISubUI
                 }
                 // Reaching the threshold exactly counts as claimable, which is the same rule the
                 // panel's get button uses.
-                if (Role.ActivityVaule >= NodeInfo.VitalityCount)
+                if (API.Role.ActivityVaule >= NodeInfo.VitalityCount)
                 {
                     mEffect.SetActive(true);
                     stage = ActivityBox.BoxStage.CanGet;

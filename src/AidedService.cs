@@ -8,6 +8,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Utils;
 using LitJson;
+using API = Civilization.GameLogic.API;
 
 public class AidedService : IPlatformService
 {
@@ -165,7 +166,7 @@ public class AidedService : IPlatformService
 
                 if (isforce != null && forceUpdatePath != null)
                 {
-                    bool isForceUpdate = StringHelper.BoolParse(isforce.ToString(), false);
+                    bool isForceUpdate = API.StringHelper.BoolParse(isforce.ToString(), false);
                     // appversion is not null-checked, unlike isforce and apppath, so a file
                     // without it fails here instead of logging the parse warning.
                     if (AidedService.CheckAppVersion(Config.LocalVersion, appversion.ToString()))
@@ -175,7 +176,7 @@ public class AidedService : IPlatformService
                             // Forced update: the box has only OK, so the player can only leave.
                             // Steam builds set ForceQuit and quit; other builds open the apppath
                             // URL.
-                            CommonUI.ShowMsgBox(Text.GetUIString("Force_Update_Desc"), MessageBoxType.OK, (varMsgBoxCb) =>
+                            API.CommonUI.ShowMsgBox(API.Text.GetUIString("Force_Update_Desc"), MessageBoxType.OK, (varMsgBoxCb) =>
                             {
                                 if (LaunchInfo.bSteam)
                                 {
@@ -193,7 +194,7 @@ public class AidedService : IPlatformService
                             // Optional update: OK_CANCEL lets the player dismiss it. The same
                             // callback runs on confirm, and the last argument is false here where
                             // the forced branch passes true.
-                            CommonUI.ShowMsgBox(Text.GetUIString("Force_Update_Desc"), MessageBoxType.OK_CANCEL, (varMsgBoxCb) =>
+                            API.CommonUI.ShowMsgBox(API.Text.GetUIString("Force_Update_Desc"), MessageBoxType.OK_CANCEL, (varMsgBoxCb) =>
                             {
                                 if (LaunchInfo.bSteam)
                                 {
@@ -229,16 +230,16 @@ public class AidedService : IPlatformService
     /// </summary>
     public static bool CheckAppVersion(string localversion, string remoteversion)
     { 
-        string[] arr1 = StringHelper.Split(localversion, '.', StringSplitOptions.RemoveEmptyEntries);
-        string[] arr2 = StringHelper.Split(remoteversion, '.', StringSplitOptions.RemoveEmptyEntries);
+        string[] arr1 = API.StringHelper.Split(localversion, '.', StringSplitOptions.RemoveEmptyEntries);
+        string[] arr2 = API.StringHelper.Split(remoteversion, '.', StringSplitOptions.RemoveEmptyEntries);
         int maxLength = Mathf.Max(arr1.Length, arr2.Length);
 
         // The loop walks the longer array so that trailing fields on either side still count. For
         // example, "1.2" against "1.2.1" gives true.
         for (int i = 0; i < maxLength; i++)
         {
-            int num1 = i < arr1.Length ? StringHelper.IntParse(arr1[i], 0) : 0;
-            int num2 = i < arr2.Length ? StringHelper.IntParse(arr2[i], 0) : 0;
+            int num1 = i < arr1.Length ? API.StringHelper.IntParse(arr1[i], 0) : 0;
+            int num2 = i < arr2.Length ? API.StringHelper.IntParse(arr2[i], 0) : 0;
 
             if (num2 > num1)
             {

@@ -7,6 +7,7 @@ using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using API = Civilization.GameLogic.API;
 
 
 /// <summary>
@@ -25,15 +26,15 @@ public class AliChannelPay : AndroidPay
     {
         // Kept so GetOrderIdStr can read the same product when the SDK calls back later.
         this.data = data;
-        LogHelper.LogWarning(" GamePay.PayResult Payandroid_4399" + Role.Inited);
+        LogHelper.LogWarning(" GamePay.PayResult Payandroid_4399" + API.Role.Inited);
         // Without an initialised role there are no server or account IDs, so CODE_3 is returned
         // and no order is created.
-        if (Role.Inited)
+        if (API.Role.Inited)
         {
             Helper.Sdk.Pay.ChannelCreateOrderNew(
-                Role.ServerID.ToString(),
-                Role.AccountID.ToString(),
-                StringHelper.FloatParse(data.MoneyCost, 0),
+                API.Role.ServerID.ToString(),
+                API.Role.AccountID.ToString(),
+                API.StringHelper.FloatParse(data.MoneyCost, 0),
                 data.ProductID, GetOrderIdStr);
             return GamePay.PayResult.SUCCESS;
         }
@@ -47,8 +48,8 @@ public class AliChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         if (!LaunchInfo.bAndroid)

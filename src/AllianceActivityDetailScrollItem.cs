@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Detail line for an alliance activity: label text chosen by panel data type and a value taken
@@ -30,21 +31,21 @@ public class AllianceActivityDetailScrollItem : ScrollCellBase
 		        {//天下第一联盟奖类型显示
 			        // For the explain type, Content holds a guild level number rather than display
 			        // text.
-			        int level = StringHelper.IntParse(uiType.Content);
+			        int level = API.StringHelper.IntParse(uiType.Content);
 			        // Levels outside the listed cases leave mText with whatever text it had
 			        // before.
 			        switch (level)
 			        {
 				        case (int)GuildLevel.None:
 				        case (int)GuildLevel.Alliance:
-					        mText.text = Text.GetUIString("AllianceActivityPanel003");
+					        mText.text = API.Text.GetUIString("AllianceActivityPanel003");
 					        break;
 				        case (int)GuildLevel.Duchy:
 				        case (int)GuildLevel.Realm:
 				        case (int)GuildLevel.Empire:
 				        case (int)GuildLevel.SuperEmpire:
 				        case (int)GuildLevel.Overlod:
-					        mText.text = Text.GetUIString("AllianceActivityPanel004");
+					        mText.text = API.Text.GetUIString("AllianceActivityPanel004");
 					        break;
 			        }
 		        }
@@ -52,18 +53,18 @@ public class AllianceActivityDetailScrollItem : ScrollCellBase
 		        {//国宝显示
                     // The string key is the class name followed by the numeric type, so each type
                     // needs its own entry in the text table.
-                    string str = StringHelper.StringBuilder("AllianceActivityDetailScrollItem", uiType.Type);
-                    mText.text = Text.GetUIString(str, uiType.Title);
+                    string str = API.StringHelper.StringBuilder("AllianceActivityDetailScrollItem", uiType.Type);
+                    mText.text = API.Text.GetUIString(str, uiType.Title);
 		        }
 		        else if (uiType.Type == (int) PanelDataType.TYPE_DATA_ALLIANCE_CTIZEN_RULE)
 		        {//公民规则显示
-                    string str = StringHelper.StringBuilder("AllianceActivityDetailScrollItem", uiType.Type);
-                    mText.text = Text.GetUIString(str, uiType.Title);
+                    string str = API.StringHelper.StringBuilder("AllianceActivityDetailScrollItem", uiType.Type);
+                    mText.text = API.Text.GetUIString(str, uiType.Title);
 		        }
 		        else
 		        {
-                   string str = StringHelper.StringBuilder("AllianceActivityDetailScrollItem", uiType.Type);
-                   mText.text = Text.GetUIString(str);
+                   string str = API.StringHelper.StringBuilder("AllianceActivityDetailScrollItem", uiType.Type);
+                   mText.text = API.Text.GetUIString(str);
                 }
 	        }
 
@@ -73,8 +74,8 @@ public class AllianceActivityDetailScrollItem : ScrollCellBase
 		        {//天下第一联盟奖类型显示
 			        // The level is parsed a second time here so that the number column shows the
 			        // level name.
-			        int level = StringHelper.IntParse(uiType.Content);
-			        mNum.text = UITools.GetContryLevel(level);
+			        int level = API.StringHelper.IntParse(uiType.Content);
+			        mNum.text = API.UITools.GetContryLevel(level);
 		        }
 		        else
 		        {

@@ -7,6 +7,7 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.Core.Var;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// 联盟活动滚动条目
@@ -57,8 +58,8 @@ public class AllianceActivityScrollItem : ScrollCellBase
         {
             if (mTypeLabel != null)
             {
-                string uiKey = StringHelper.StringBuilder("AllianceActivityScrollItem", mAllianceActivityMain.MainID);
-                mTypeLabel.text = Text.GetUIString(uiKey);
+                string uiKey = API.StringHelper.StringBuilder("AllianceActivityScrollItem", mAllianceActivityMain.MainID);
+                mTypeLabel.text = API.Text.GetUIString(uiKey);
             }
             if (mRedPoint != null)
             {
@@ -67,7 +68,7 @@ public class AllianceActivityScrollItem : ScrollCellBase
                 AllianceActivityPanel panel = Helper.GUI.GetPanel<AllianceActivityPanel>();
                 if (panel != null && panel.mAllianceActivityRecord != null)
                 {
-                    mRedPoint.SetActive(panel.mAllianceActivityRecord.IsRedPoint(StringHelper.IntParse(mAllianceActivityMain.MainID)));
+                    mRedPoint.SetActive(panel.mAllianceActivityRecord.IsRedPoint(API.StringHelper.IntParse(mAllianceActivityMain.MainID)));
                 }
             }
 

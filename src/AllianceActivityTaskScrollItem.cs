@@ -8,6 +8,7 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// 联盟活动任务滚动条目
@@ -97,7 +98,7 @@ public class AllianceActivityTaskScrollItem : ScrollCellBase
         {
             // The icon follows the row position, not the task: the first row (index 0) shows
             // "UI_Welfare_Num_1".
-            string tsrKey = StringHelper.StringBuilder("UI_Welfare_Num_", (index + 1));
+            string tsrKey = API.StringHelper.StringBuilder("UI_Welfare_Num_", (index + 1));
             mQualityLvl.ChangeSprite(tsrKey);
             // Sprites differ in size per rank, so the image is resized to each new sprite.
             mQualityLvl.SetNativeSize();
@@ -112,11 +113,11 @@ public class AllianceActivityTaskScrollItem : ScrollCellBase
                 // otherwise a single space fills the description's placeholder.
                 if (!string.IsNullOrEmpty(val.occupyGuild) && val.occupySecond > 0)
                 {
-                    desc = Text.GetUIString(mVal.TaskDesc, StringHelper.StringBuilder("（", mVal.occupyGuild, "：", UITools.GetTimeContent2(mVal.occupySecond), "）"));
+                    desc = API.Text.GetUIString(mVal.TaskDesc, API.StringHelper.StringBuilder("（", mVal.occupyGuild, "：", API.UITools.GetTimeContent2(mVal.occupySecond), "）"));
                 }
                 else
                 {
-                    desc = Text.GetUIString(mVal.TaskDesc, " ");
+                    desc = API.Text.GetUIString(mVal.TaskDesc, " ");
                 }
                 mQuality.text = desc;
 
@@ -128,7 +129,7 @@ public class AllianceActivityTaskScrollItem : ScrollCellBase
                 int exploit = 0;
                 bool isFight = false;   // 是否是PK
                 bool isCountryFight = false;    // 是否是国战
-                RuinsBattleDataService rbs = DataService.Get<RuinsBattleDataService>();
+                RuinsBattleDataService rbs = API.DataService.Get<RuinsBattleDataService>();
                 if (rbs != null)
                 {
                     score = rbs.PlayerPoint;
@@ -144,7 +145,7 @@ public class AllianceActivityTaskScrollItem : ScrollCellBase
                 }
                 if (mConditionText != null)
                 {
-                    mConditionText.text = Text.GetUIString("AllianceActivityTaskScrollItem001", score);
+                    mConditionText.text = API.Text.GetUIString("AllianceActivityTaskScrollItem001", score);
                 }
                 // A score of 0 never counts, even when the task's range starts at 0.
                 if (isFight && score != 0 && score >= val.MinLoseScore && score <= val.MaxLoseScore)
@@ -173,7 +174,7 @@ public class AllianceActivityTaskScrollItem : ScrollCellBase
                 {
                     if (mConditionText2 != null)
                     {
-                        mConditionText2.text = Text.GetUIString("AllianceActivityTaskScrollItem001", exploit);
+                        mConditionText2.text = API.Text.GetUIString("AllianceActivityTaskScrollItem001", exploit);
                     }
 
                     if (isCountryFight && exploit != 0 && exploit >= val.MinExploit && exploit <= val.MaxExplot)

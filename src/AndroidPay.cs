@@ -15,7 +15,7 @@ public abstract class AndroidPay : BasePay
 
 	public override bool Init()
 	{
-		return Role.Inited;
+		return API.Role.Inited;
 	}
 
 	public override GamePay.PayResult Pay( PaymentConfigData data )
@@ -23,10 +23,10 @@ public abstract class AndroidPay : BasePay
 		// data is kept so that GetOrderIdStr can report the same product once the order ID
 		// arrives.
 		this.data = data;
-		LogHelper.LogWarning(" GamePay.PayResult Pay" +Role.Inited );
-		if(Role.Inited)
+		LogHelper.LogWarning(" GamePay.PayResult Pay" +API.Role.Inited );
+		if(API.Role.Inited)
 		{
-			Helper.Sdk.Pay.ChannelCreateOrder(Role.ServerID.ToString(), Role.AccountID.ToString(),data.ProductID, GetOrderIdStr);
+			Helper.Sdk.Pay.ChannelCreateOrder(API.Role.ServerID.ToString(), API.Role.AccountID.ToString(),data.ProductID, GetOrderIdStr);
 			// SUCCESS only means the order request was sent. The order ID comes back later through
 			// GetOrderIdStr.
 			return GamePay.PayResult.SUCCESS;
@@ -68,7 +68,7 @@ public abstract class AndroidPay : BasePay
 			
 			LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack orderId = " + orderId + " orderIndex = " + orderIndex
 			                     + " chanelOrderId = " + chanelOrderId + " chanelSing = " + chanelSing);
-			if(Role.Inited) 
+			if(API.Role.Inited) 
 			{
 				string param3 = ResolveToken(Civilization.GameLogic.Net.GameNetData.ValidateString);
 					string productId = string.Empty;
@@ -80,12 +80,12 @@ public abstract class AndroidPay : BasePay
 					if(paymentData != null) 
 					{
 						productId = paymentData.ProductID;
-						price = StringHelper.FloatParse(paymentData.MoneyCost, 0);
+						price = API.StringHelper.FloatParse(paymentData.MoneyCost, 0);
 						productName = paymentData.Name;
 						
-						StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref productName);
+						API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref productName);
 						
-                        Helper.Sdk.Pay.ChannelDoPay(orderId, productId, 1, price, productName, productName, Role.AccountUID, string.Empty, Config.payCallBackURL, param3,
+                        Helper.Sdk.Pay.ChannelDoPay(orderId, productId, 1, price, productName, productName, API.Role.AccountUID, string.Empty, Config.payCallBackURL, param3,
                             chanelOrderId, chanelSing, string.Empty, string.Empty , OnPayHandler);
 
 					}
@@ -94,7 +94,7 @@ public abstract class AndroidPay : BasePay
 						LogHelper.LogWarning("!!!!!!!!!!!!!!!!!!!! BargainSub PaymentConfigData is null");
 					}
 			}else {
-				LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack API.Role.Inited = " + Role.Inited);
+				LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack API.Role.Inited = " + API.Role.Inited);
 			}
 		}
 	}

@@ -6,6 +6,7 @@ using Civilization.Lanuch.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 public class AndroidShopDataMgr : ShopDataManager
 {
@@ -93,7 +94,7 @@ public class AndroidShopDataMgr : ShopDataManager
 
 		string aa1 = param1.ToString();
 		string bb1 = param2.ToString();
-		LogHelper.Log("TTT RequestAndroidAppData:  " + StringHelper.StringBuilder(aa1, bb1));
+		LogHelper.Log("TTT RequestAndroidAppData:  " + API.StringHelper.StringBuilder(aa1, bb1));
 		
 		// Only the android_galvorio channel gets prices back through ChangePaymentConfigList. Every
 		// other channel asks the Java side for SKU details, and the prices return later through

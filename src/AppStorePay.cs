@@ -7,6 +7,7 @@ using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Table;
 using System.Collections.Generic;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 public class AppStorePay : BasePay 
 {
@@ -15,8 +16,8 @@ public class AppStorePay : BasePay
 		// Returns false and saves nothing for App Store payment until a role exists.
 		if (Role != null)
 		{
-			string strAccount = Role.Account;
-			string strUniqueId = Role.UniqueId;
+			string strAccount = API.Role.Account;
+			string strUniqueId = API.Role.UniqueId;
 			// Reads the last server IP saved on the device, or an empty string if none is stored.
 			string LastLoginSeverIP = Helper.Sdk.Aided.GetDataFromDevice("ServerIP", string.Empty);
 			Helper.Sdk.Pay.iOSSaveUserInfoForPayInAppStore(strAccount, strUniqueId, LastLoginSeverIP,Config.gameId);
@@ -50,7 +51,7 @@ public class AppStorePay : BasePay
         if (!string.IsNullOrEmpty(aId))
             PurchasedTransaction(aId, orderId);
         else
-            CommonUI.ShowSystemText(Text.GetSysString("sys_pay_buy_card_error"), SystemType.Text, false);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString("sys_pay_buy_card_error"), SystemType.Text, false);
     }
 
     public override void Pay_CanPayItem(VarStore var,int index)
@@ -63,7 +64,7 @@ public class AppStorePay : BasePay
             string sID = Helper.shopHelper.GetAppProduceId(iID);
             if (!string.IsNullOrEmpty(sID))
                 GetProductOrder(sID);
-            else CommonUI.ShowSystemText(Text.GetSysString("sys_pay_buy_card_error"), SystemType.Text, false);
+            else API.CommonUI.ShowSystemText(API.Text.GetSysString("sys_pay_buy_card_error"), SystemType.Text, false);
         }else LogHelper.LogWarning("Cant buy ShopItem");
     }
 
@@ -73,8 +74,8 @@ public class AppStorePay : BasePay
         // Off-device or in the editor, no order is created, yet true is still returned.
         if (LaunchInfo.bIPhone && !LaunchInfo.bEditor)
         {
-            int channelID = Role.ServerID;
-            int accountID = Role.AccountID;
+            int channelID = API.Role.ServerID;
+            int accountID = API.Role.AccountID;
             Helper.Sdk.Pay.iOSCreateOrder(accountID.ToString(), Config.strDeviceCid, channelID.ToString(), pid, OnAppStoreOrder);
         }
         return true;
@@ -107,8 +108,8 @@ public class AppStorePay : BasePay
 				LogHelper.LogWarning("@@@@接收苹果订单保存@@@@orderId：PaymentConfigData is null.");
 			}
 		}else {
-			string code = StringHelper.StringBuilder("ErrorCode", errorStr);
-			CommonUI.ShowSystemText(Text.GetSysString(code), SystemType.Text, false);
+			string code = API.StringHelper.StringBuilder("ErrorCode", errorStr);
+			API.CommonUI.ShowSystemText(API.Text.GetSysString(code), SystemType.Text, false);
 			LogHelper.LogWarning("@@@@保存订单号失败@@@@");
 		}
 	}
@@ -120,13 +121,13 @@ public class AppStorePay : BasePay
 		// In the editor the purchase is skipped, but true is returned anyway.
 		if(!LaunchInfo.bEditor)
 		{
-			int channelID = Role.ServerID;
-			int accountID = Role.AccountID;
+			int channelID = API.Role.ServerID;
+			int accountID = API.Role.AccountID;
 			
 			LitJson.JsonData info = new LitJson.JsonData();
 			info["CID"] = Config.strDeviceCid;
 			info["IDFA"] = Config.strDeviceIDFA;
-			info["roleUid"] = Role.UniqueId;
+			info["roleUid"] = API.Role.UniqueId;
 			info["useAid"] = "true";
 			if(!ProductOrder.ContainsKey(orderId))
 			{
@@ -155,10 +156,10 @@ public class AppStorePay : BasePay
 					
 					// This rewrites data.Name in the shared config entry to the localized name, so
 					// later readers see the changed value.
-					StringHelper.ResolveMoreLanguage(Civilization.Launch.Language.Language.LanguageVersion, ref data.Name);
+					API.StringHelper.ResolveMoreLanguage(Civilization.Launch.Language.Language.LanguageVersion, ref data.Name);
 					// The price is parsed as an integer with a fallback of 0, so a cost like
 					// "6.99" is tracked as 0.
-					Helper.Sdk.TrackChannel.ChannelTrackPurchase(data.ID, data.Name, data.ID, 1, "appstore", "￥", StringHelper.IntParse(data.MoneyCost,0), true);
+					Helper.Sdk.TrackChannel.ChannelTrackPurchase(data.ID, data.Name, data.ID, 1, "appstore", "￥", API.StringHelper.IntParse(data.MoneyCost,0), true);
 				}
 			}
 		}

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Civilization.Launch.Utils;
 using Civilization.Launch.ResSystem;
 using UnityEngine.UI.Extends;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Full-screen warning overlay for an incoming attack. It uses its own screen-space canvas, and its
@@ -90,7 +91,7 @@ public class BeAttackEffect
         if (mMeshRedners != null)
         {
             // BattleAlert is read as a percentage. For example, 60 gives alpha 0.6.
-            float curTransparent = Setting.BattleAlert / 100f;
+            float curTransparent = API.Setting.BattleAlert / 100f;
             for (int i = 0; i < mMeshRedners.Length; ++i)
             {
                 if (mMeshRedners[i] != null)

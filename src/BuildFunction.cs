@@ -3,6 +3,7 @@ using UnityEngine;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.UI;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// One function button in the function menu; it reports its function id through the callback given
@@ -39,10 +40,10 @@ public class BuildFunction
     {
         if (mRoot == null)
             return;
-        mFuncBtn = UITools.GetChild<CButton>("Bg", mRoot);
+        mFuncBtn = API.UITools.GetChild<CButton>("Bg", mRoot);
         mFuncBtn.onClick.AddListener(OnClickFunc);
-        mFuncIcon = UITools.GetChild<CImage>("Icon", mRoot);
-        mImgText = UITools.GetChild<CText>("imgTxt",mRoot);
+        mFuncIcon = API.UITools.GetChild<CImage>("Icon", mRoot);
+        mImgText = API.UITools.GetChild<CText>("imgTxt",mRoot);
         binit = true;
 
         OnShow();
@@ -56,7 +57,7 @@ public class BuildFunction
             mFuncIcon.ChangeSprite(mInfo.FuncIcon);
             // Fits the icon rect within 37 after the sprite change, so icons of different sizes
             // show at one size.
-            UITools.AdjustRectEnclosure(mFuncIcon, 37);
+            API.UITools.AdjustRectEnclosure(mFuncIcon, 37);
             mImgText.text = Civilization.GameLogic.API.Text.GetUIString(mInfo.FuncName);
         }
     }

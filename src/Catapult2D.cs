@@ -5,6 +5,7 @@ using Civilization.Core.Pools;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene.Fight;
 using Civilization.Launch.Event;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Siege engine actor that plays attack animations from the native state and fires pooled
@@ -158,7 +159,7 @@ public class Catapult2D : ActorBase2D
             return;
         }
 
-        string[] keys = StringHelper.Split(keyParam, ';', StringSplitOptions.RemoveEmptyEntries);
+        string[] keys = API.StringHelper.Split(keyParam, ';', StringSplitOptions.RemoveEmptyEntries);
         if (keys.Length >= 2)
         {
             // Refreshes TargetPos before any projectile copies it.
@@ -180,7 +181,7 @@ public class Catapult2D : ActorBase2D
 
             for (int i = 1; i < keys.Length; i++)
             {
-                Vector3 bePos = StringHelper.ParseVector3(keys[i]);
+                Vector3 bePos = API.StringHelper.ParseVector3(keys[i]);
                 
                 // A missing pool or an empty pop skips that projectile silently; the rest still
                 // fire.

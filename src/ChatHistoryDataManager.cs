@@ -6,6 +6,7 @@ using Civilization.GameLogic.Chat;
 
 using Civilization.Lanuch.Utils;
 using Civilization.Core.Var;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Static chat history per channel, keyed by message timestamp. System broadcasts are held in a
@@ -46,16 +47,16 @@ public static class ChatHistoryDataManager
     {
         // History is cleared only once the role has an id. Before login, Init only binds the
         // region listener.
-        if (!string.IsNullOrEmpty(Role.UniqueId))
+        if (!string.IsNullOrEmpty(API.Role.UniqueId))
         {
-            RoleUID = Role.UniqueId;
+            RoleUID = API.Role.UniqueId;
             ClearAllChatData();
         }
 
         // The handler is unbound before it is bound, so calling Init again does not register a
         // second handler.
-        Role.UnBindProp("BornRegion", OnPropChange);
-        Role.BindProp("BornRegion", OnPropChange, false);
+        API.Role.UnBindProp("BornRegion", OnPropChange);
+        API.Role.BindProp("BornRegion", OnPropChange, false);
     }
 
     public static void ClearAllChatData()
@@ -143,16 +144,16 @@ public static class ChatHistoryDataManager
 
         // This returns null when the friends service is not running, so nothing is shown rather
         // than showing messages from blocked senders.
-        if (DataService.StateRunning<FriendsDataService>())
+        if (API.DataService.StateRunning<FriendsDataService>())
         {
-            FriendsDataService fds = DataService.Get<FriendsDataService>();
+            FriendsDataService fds = API.DataService.Get<FriendsDataService>();
             if (fds != null)
             {
                 foreach (var pair in mWorldChatList)
                 {
-                    if (!fds.IsBlack(pair.Value.Name) && !ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
+                    if (!fds.IsBlack(pair.Value.Name) && !API.ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
                     {
-                        if (ChatDataTool.FilterChanelChat(pair.Value))
+                        if (API.ChatDataTool.FilterChanelChat(pair.Value))
                         {
                             continue;
                         }
@@ -164,9 +165,9 @@ public static class ChatHistoryDataManager
 
                 foreach (var pair in mNewWorldList)
                 {
-                    if (!fds.IsBlack(pair.Value.Name) && !ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
+                    if (!fds.IsBlack(pair.Value.Name) && !API.ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
                     {
-                        if (ChatDataTool.FilterChanelChat(pair.Value))
+                        if (API.ChatDataTool.FilterChanelChat(pair.Value))
                         {
                             continue;
                         }
@@ -178,9 +179,9 @@ public static class ChatHistoryDataManager
 
                 foreach (var pair in mAncientList)
                 {
-                    if (!fds.IsBlack(pair.Value.Name) && !ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
+                    if (!fds.IsBlack(pair.Value.Name) && !API.ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
                     {
-                        if (ChatDataTool.FilterChanelChat(pair.Value))
+                        if (API.ChatDataTool.FilterChanelChat(pair.Value))
                         {
                             continue;
                         }
@@ -192,9 +193,9 @@ public static class ChatHistoryDataManager
 
                 foreach (var pair in mAreaChatList)
                 {
-                    if (!fds.IsBlack(pair.Value.Name) && !ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
+                    if (!fds.IsBlack(pair.Value.Name) && !API.ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
                     {
-                        if (ChatDataTool.FilterChanelChat(pair.Value))
+                        if (API.ChatDataTool.FilterChanelChat(pair.Value))
                         {
                             continue;
                         }
@@ -209,9 +210,9 @@ public static class ChatHistoryDataManager
                     // This check is strictly greater, so a guild message with the same time as one
                     // already found does not replace it. The other channel lists use >= and take
                     // the later-scanned message on a tie.
-                    if (!fds.IsBlack(pair.Value.Name) && !ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer > maxTimer)
+                    if (!fds.IsBlack(pair.Value.Name) && !API.ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer > maxTimer)
                     {
-                        if (ChatDataTool.FilterChanelChat(pair.Value))
+                        if (API.ChatDataTool.FilterChanelChat(pair.Value))
                         {
                             continue;
                         }
@@ -223,9 +224,9 @@ public static class ChatHistoryDataManager
 
                 foreach (var pair in mGroupChatList)
                 {
-                    if (!fds.IsBlack(pair.Value.Name) && !ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
+                    if (!fds.IsBlack(pair.Value.Name) && !API.ChatDataTool.FilterChanelChat(pair.Value) && pair.Value.Timer >= maxTimer)
                     {
-                        if (ChatDataTool.FilterChanelChat(pair.Value))
+                        if (API.ChatDataTool.FilterChanelChat(pair.Value))
                         {
                             continue;
                         }
@@ -301,10 +302,10 @@ public static class ChatHistoryDataManager
             signalData.timeStr = varStore.GetString(5);
             bool isSelf = varStore.GetInt(6).Equals(1);
 
-            long tempTime = Chat.StrToLongTime(signalData.timeStr);
+            long tempTime = API.Chat.StrToLongTime(signalData.timeStr);
 
             ChatData data = new ChatData(signalData.channelId, signalData.senderName, signalData.sendContent, tempTime,
-                signalData.senderName.Equals(Role.Name), signalData.senderDesc);
+                signalData.senderName.Equals(API.Role.Name), signalData.senderDesc);
             // Broadcasts are keyed by their parsed time. A second broadcast with the same
             // timestamp is dropped, not overwritten.
             if (!mSystemWorldChatList.ContainsKey(data.Timer))

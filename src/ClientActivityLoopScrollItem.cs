@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using API = Civilization.GameLogic.API;
 
 
 /// <summary>
@@ -56,7 +57,7 @@ public class ClientActivityLoopScrollItem : ScrollCellBase
 
             if (mLoginActivityName != null)
             {
-                mLoginActivityName.text = Text.GetNameString(cai.Name);
+                mLoginActivityName.text = API.Text.GetNameString(cai.Name);
                 mLoginActivityName.gameObject.SetActive(true);
             }
             if (mGetBtn != null && mGetBtnText != null)
@@ -68,31 +69,31 @@ public class ClientActivityLoopScrollItem : ScrollCellBase
                     case GetAwardState.ACT_AWARD_STATE_CAN:
                         mGetBtn.gameObject.SetActive(true);
                         mGetBtn.interactable = true;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         if (mLoginActivityName != null) { mLoginActivityName.gameObject.SetActive(false); }
                         break;
                     case GetAwardState.ACT_AWARD_STATE_CANNOT:
                         mGetBtn.gameObject.SetActive(false);
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         break;
                     case GetAwardState.ACT_AWARD_STATE_GOT:
                         // A reward already claimed shows a disabled button with the claimed text
                         // rather than hiding it.
                         mGetBtn.gameObject.SetActive(true);
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_03");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_03");
                         if (mLoginActivityName != null) { mLoginActivityName.gameObject.SetActive(false); }
                         break;
                     case GetAwardState.ACT_AWARD_STATE_UNKOWN:
                         mGetBtn.gameObject.SetActive(false);
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         break;
                     default:
                         mGetBtn.gameObject.SetActive(false);
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         break;
                 }
             }

@@ -5,6 +5,7 @@ using Civilization.Launch;
 using Civilization.Launch.Utils;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// 通用的渠道处理
@@ -26,8 +27,8 @@ public class CommonChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         // The report is sent only on a real Android device, never in the editor.

@@ -3,6 +3,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.SystemText;
 using System.Collections.Generic;
+using API = Civilization.GameLogic.API;
 
 #region CrossSceneCustomData
 
@@ -58,12 +59,12 @@ public class ArenaBattleCustomData : CrossSceneCustomData
     {
         // 竞技场数据
         ArenaGrade newgrade = BattleArenaDataService.GetBattleArenaStage(
-            (Grade)Role.ArenaGrade);
+            (Grade)API.Role.ArenaGrade);
         if (newgrade != null)
         {
             // The branches rank in order: 30 or more wins gives only the 30-win tip, a grade
             // change comes next, and a plain reward tip comes last.
-            int winCount = Role.ArenaTodayVictoryCount;
+            int winCount = API.Role.ArenaTodayVictoryCount;
             Grade newGradeData = Grade.None;
             int tempCount = 0;
             RewardID = newgrade.GetRewardIDByWinCount(
@@ -71,7 +72,7 @@ public class ArenaBattleCustomData : CrossSceneCustomData
             // 每日达到30胜提示
             if (winCount >= 30)
             {
-                ContentTip = Text.GetUIString("UI_BattleArena_ReportTip2",
+                ContentTip = API.Text.GetUIString("UI_BattleArena_ReportTip2",
                     winCount.ToString());
             }
             // 升级
@@ -83,16 +84,16 @@ public class ArenaBattleCustomData : CrossSceneCustomData
                 if (tempCount == winCount)
                 {
                     RewardID = string.Empty;
-                    string gradeName = Text.GetUIString(
-                        StringHelper.StringBuilder(
+                    string gradeName = API.Text.GetUIString(
+                        API.StringHelper.StringBuilder(
                             "UI_BattleArena_Rank_", (int)newGradeData - 1));
-                    ContentTip = Text.GetUIString("UI_BattleArena_ReportTip3",
+                    ContentTip = API.Text.GetUIString("UI_BattleArena_ReportTip3",
                         winCount.ToString(), gradeName);
                 }
             }
             else if (!string.IsNullOrEmpty(RewardID))
             {
-                ContentTip = Text.GetUIString("UI_BattleArena_ReportTip1",
+                ContentTip = API.Text.GetUIString("UI_BattleArena_ReportTip1",
                     winCount.ToString());
             }
         }
@@ -126,11 +127,11 @@ public class ArenaBattleCustomData : CrossSceneCustomData
                 Data.strItemRewardContent = ContentTip;
                 Civilization.Core.Var.VarStore store = Civilization.Core.Var.VarStore.CreateVarStore();
                 store.AddObject(Data);
-                UIService.Open<FullRewardPanelService>(store);
+                API.UIService.Open<FullRewardPanelService>(store);
             }
             else
             {
-                CommonUI.ShowSystemText(ContentTip, SystemType.Text, false);
+                API.CommonUI.ShowSystemText(ContentTip, SystemType.Text, false);
             }
         }
     }

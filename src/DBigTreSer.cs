@@ -3,6 +3,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Holds the BigTreasure rows, whose file name is derived through Role.WorldIndex.
@@ -14,7 +15,7 @@ public class DBigTreSer : XmlSerializer
 
     public string FileName
     {
-        get { return Role.WorldIndex("BigTreasure"); }
+        get { return API.Role.WorldIndex("BigTreasure"); }
     }
 
     public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Keeps the rows as loaded and builds an ID index from them on the first lookup.
@@ -17,7 +18,7 @@ public class DBigTreasureSerializer : XmlSerializer
     {
         get
         {
-            return Role.WorldIndex("BigTreasureData");
+            return API.Role.WorldIndex("BigTreasureData");
         }
     }
 

@@ -3,6 +3,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Keeps the card pack rows both as an array and grouped by CardPackID.
@@ -18,7 +19,7 @@ public class DCardPackInfoSer : XmlSerializer
     {
         get
         {
-            return Role.WorldIndex("CardPack");
+            return API.Role.WorldIndex("CardPack");
         }
     }
 

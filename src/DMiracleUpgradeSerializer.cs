@@ -1,5 +1,6 @@
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 public class DMiracleUpgradeSerializer : XmlSerializer
 {
@@ -14,12 +15,12 @@ public class DMiracleUpgradeSerializer : XmlSerializer
     {
         get
         {
-            if (Role.IsNewWorld3)
+            if (API.Role.IsNewWorld3)
             {
                 return "MiracleUpgrade_NewWorld4";
             }
 
-            if (Role.IsNewWorld2)
+            if (API.Role.IsNewWorld2)
             {
                 return "MiracleUpgrade_NewWorld3";
             }

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI.Extends;
 using Helpers = Civilization.Core.Helpers;
 using Launch = Civilization.Launch;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Cloud transition that slides two halves in on entering and out on leaving, and blocks input
@@ -181,7 +182,7 @@ public class EnterCityEffect : EventDispatcher
         {
             return;
         }
-        Sound.PlayUIAudio("ChangeScene");
+        API.Sound.PlayUIAudio("ChangeScene");
         CurrentStyle = Style.Forward;
         SetPlayDirection();
         mLeftTween.gameObject.SetActive(true);

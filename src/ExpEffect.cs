@@ -55,11 +55,11 @@ public class ExpEffect
     RectTransform rectTransform;
     public void OnStart()
     {
-        mEffect = UITools.GetChild("Effect_UI_GetRes", mRoot);
+        mEffect = API.UITools.GetChild("Effect_UI_GetRes", mRoot);
         mStartPos = mRoot.transform.position;
-        mExpIcon = UITools.GetChild<CImage>("imgIcon", mRoot);
-        mExpNum = UITools.GetChild<NumText>("NumText", mRoot);
-        mTxtTitle = UITools.GetChild<CText>("Title", mRoot);
+        mExpIcon = API.UITools.GetChild<CImage>("imgIcon", mRoot);
+        mExpNum = API.UITools.GetChild<NumText>("NumText", mRoot);
+        mTxtTitle = API.UITools.GetChild<CText>("Title", mRoot);
         rectTransform = mRoot.GetComponent<RectTransform>();
     }
 
@@ -132,7 +132,7 @@ public class ExpEffect
         if (mExpNum != null)
         {
             mExpNum.Num = num;
-            mTxtTitle.text = Text.GetUIString("UI_EXP");
+            mTxtTitle.text = API.Text.GetUIString("UI_EXP");
             // The number is placed 25 units right of the title's measured width, so it follows the
             // localized text length.
             float offset = mTxtTitle.preferredWidth + 25;
@@ -243,9 +243,9 @@ public class ExpEffect
         // The effect's current position is the fallback when the config string is missing or does
         // not parse.
         Vector3 pos = mEffect.transform.position;
-        string target = StringHelper.StringBuilder("FlyTarget_", index);
-        string posStr = Text.GetGameConfigString(target);
-        StringHelper.TryParseVector3(posStr, out pos);
+        string target = API.StringHelper.StringBuilder("FlyTarget_", index);
+        string posStr = API.Text.GetGameConfigString(target);
+        API.StringHelper.TryParseVector3(posStr, out pos);
 
         return pos;
     }
@@ -295,7 +295,7 @@ public class ExpEffect
 
     public void OnShow()
     {
-        Recived.RegistCustomCallback(222, OnExpMessage);
+        API.Recived.RegistCustomCallback(222, OnExpMessage);
     }
 
     public void OnHide()
@@ -303,7 +303,7 @@ public class ExpEffect
         // Hidden and reset before the callback is removed, so a popup that is still in flight does
         // not stay on screen.
         OnFlyFinishHandler(null);
-        Recived.UnRegistCustomCallback(222, OnExpMessage);
+        API.Recived.UnRegistCustomCallback(222, OnExpMessage);
     }
 
     public void OnDestroy()

@@ -7,6 +7,7 @@ using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using API = Civilization.GameLogic.API;
 
 public class GalvoRioChannelPay : AndroidPay
 {
@@ -27,8 +28,8 @@ public class GalvoRioChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         if (!LaunchInfo.bAndroid)

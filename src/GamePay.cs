@@ -5,6 +5,7 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Picks the payment implementation once per process and sends server pay messages to it.
@@ -20,7 +21,7 @@ public class GamePay
     public bool Init()
     {
         this.SetPlatform();
-        Recived.RegistCustomCallback(500, new Civilization.GameLogic.Net.NetReciveManager.OnCustom(this.OnGamePayCallBack));
+        API.Recived.RegistCustomCallback(500, new Civilization.GameLogic.Net.NetReciveManager.OnCustom(this.OnGamePayCallBack));
         return this.mPay.Init();
     }
 
@@ -89,8 +90,8 @@ public class GamePay
     {
         if (!LaunchInfo.bInternet)
         {
-            var text = Text.GetUIString("PayPlatformRestrict");
-            CommonUI.ShowMsgBox(text, MessageBoxType.OK, null, null, null, null, string.Empty, string.Empty, string.Empty, false, false);
+            var text = API.Text.GetUIString("PayPlatformRestrict");
+            API.CommonUI.ShowMsgBox(text, MessageBoxType.OK, null, null, null, null, string.Empty, string.Empty, string.Empty, false, false);
             return GamePay.PayResult.CODE_1;
         }
         if (data == null)

@@ -20,6 +20,7 @@ using GAMEAPI;
 using GameStruct;
 using UnityEngine;
 using UnityEngine.UI;
+using API = Civilization.GameLogic.API;
 
 public class GlobalPoolManager : IDestroy, IEventDispatcher
 {
@@ -95,51 +96,51 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 
 	public Dictionary<string, string> StaticPoolRelationPathDic { get; private set; }
 
-	public string LoginBackground_Path => StringHelper.StringBuilder("Local/Textures/", "LoginBackground");
+	public string LoginBackground_Path => API.StringHelper.StringBuilder("Local/Textures/", "LoginBackground");
 
-	public string CommonBackground_Path => StringHelper.StringBuilder(ResourceDefine.BackgroundPath, "CommonBackground");
+	public string CommonBackground_Path => API.StringHelper.StringBuilder(ResourceDefine.BackgroundPath, "CommonBackground");
 
-	public string LoadingBackground_Path => StringHelper.StringBuilder(ResourceDefine.BackgroundPath, "LoadingBackground");
+	public string LoadingBackground_Path => API.StringHelper.StringBuilder(ResourceDefine.BackgroundPath, "LoadingBackground");
 
 	private string PropItemPrefabName_Path => ResourceDefine.PropItemPath;
 
-	private string HeroItemPrefabName_Path => StringHelper.StringBuilder(ResourceDefine.HeroItemPath, "HeroItem");
+	private string HeroItemPrefabName_Path => API.StringHelper.StringBuilder(ResourceDefine.HeroItemPath, "HeroItem");
 
-	private string March_A1_01_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "March_A1_01");
+	private string March_A1_01_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "March_A1_01");
 
-	private string March_A2_01_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "March_A2_01");
+	private string March_A2_01_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "March_A2_01");
 
-	private string Euro_FootMan_Blue_Path => StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Euro_FootMan_Blue");
+	private string Euro_FootMan_Blue_Path => API.StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Euro_FootMan_Blue");
 
-	private string Euro_Archer_Blue_Path => StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Archer3001_Blue");
+	private string Euro_Archer_Blue_Path => API.StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Archer3001_Blue");
 
-	private string Euro_Rider_Blue_Path => StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Cavalry2001_Blue");
+	private string Euro_Rider_Blue_Path => API.StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Cavalry2001_Blue");
 
-	private string Asia_FootMan_Blue_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_FootMan_Blue");
+	private string Asia_FootMan_Blue_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_FootMan_Blue");
 
-	private string Asia_Archer_Blue_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Map_Archer_Blue");
+	private string Asia_Archer_Blue_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Map_Archer_Blue");
 
-	private string Asia_Rider_Blue_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Rider_Blue");
+	private string Asia_Rider_Blue_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Rider_Blue");
 
-	private string Asia_Lancer_Blue_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Lancer_Blue");
+	private string Asia_Lancer_Blue_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Lancer_Blue");
 
-	private string Euro_FootMan_Red_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Euro_FootMan_Red");
+	private string Euro_FootMan_Red_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Euro_FootMan_Red");
 
-	private string Euro_Archer_Red_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Archer_Red");
+	private string Euro_Archer_Red_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Archer_Red");
 
-	private string Euro_Rider_Red_Path => StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Cavalry2001_Red");
+	private string Euro_Rider_Red_Path => API.StringHelper.StringBuilder(ResourceDefine.SoldierModel, "Cavalry2001_Red");
 
-	private string Asia_FootMan_Red_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_FootMan_Red");
+	private string Asia_FootMan_Red_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_FootMan_Red");
 
-	private string Asia_Archer_Red_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Map_Archer_Red");
+	private string Asia_Archer_Red_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Map_Archer_Red");
 
-	private string Asia_Rider_Red_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Rider_Red");
+	private string Asia_Rider_Red_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Rider_Red");
 
-	private string Asia_Lancer_Red_Path => StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Lancer_Red");
+	private string Asia_Lancer_Red_Path => API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, "Asia_Lancer_Red");
 
 	public static string GetBoatName(int boatType, int level = 0)
 	{
-		StyleConfSerializer xmlSerializer = Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
+		StyleConfSerializer xmlSerializer = API.Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
 		if (xmlSerializer != null)
 		{
 			StyleConfInfo dataByID = xmlSerializer.GetDataByID(boatType, STYLE_TYPE.STYLE_TYPE_SHIPFLAG);
@@ -167,7 +168,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 
 	private static string GetBoatPath(int boatType)
 	{
-		return StringHelper.StringBuilder(ResourceDefine.ArmyModel, GetBoatName(boatType));
+		return API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, GetBoatName(boatType));
 	}
 
 	/// <summary>
@@ -175,7 +176,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 	/// </summary>
 	public static string GetMarchName(int marchType, int level = 0)
 	{
-		StyleConfSerializer xmlSerializer = Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
+		StyleConfSerializer xmlSerializer = API.Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
 		if (xmlSerializer != null)
 		{
 			StyleConfInfo dataByID = xmlSerializer.GetDataByID(marchType, STYLE_TYPE.STYLE_TYPE_MARCHFLAG);
@@ -194,28 +195,28 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 
 	private static string GetMarchPath(int marchType)
 	{
-		return StringHelper.StringBuilder(ResourceDefine.ArmyModel, GetMarchName(marchType));
+		return API.StringHelper.StringBuilder(ResourceDefine.ArmyModel, GetMarchName(marchType));
 	}
 
-	private string CloudSinglePath => StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "CloudSingle");
+	private string CloudSinglePath => API.StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "CloudSingle");
 
-	private string CloudMutliPath => StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "CloudMutli");
+	private string CloudMutliPath => API.StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "CloudMutli");
 
-	private string BlackBirdPath => StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "BlackBird");
+	private string BlackBirdPath => API.StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "BlackBird");
 
-	private string WhiteBirdPath => StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "WhiteBird");
+	private string WhiteBirdPath => API.StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "WhiteBird");
 
 	private string BuildHeadItem_Path => ResourceDefine.BuildHeadItem_Path;
 
 	private string CharacterItem_Path => ResourceDefine.CharacterItem_Path;
 
-	private string ChooseArmySureItem_Path => StringHelper.StringBuilder(ResourceDefine.HeroItemPath, "ChooseArmySureItem");
+	private string ChooseArmySureItem_Path => API.StringHelper.StringBuilder(ResourceDefine.HeroItemPath, "ChooseArmySureItem");
 
-	private string BuildLevelUpEffect_Path => StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_UI_BuildUpgrade");
+	private string BuildLevelUpEffect_Path => API.StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_UI_BuildUpgrade");
 
-	private string TaskFinish_WorldMap_Path => StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_UI_TaskFinush_1");
+	private string TaskFinish_WorldMap_Path => API.StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_UI_TaskFinush_1");
 
-	private string TaskFinish_MainCity_Path => StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_UI_TaskFinush_2");
+	private string TaskFinish_MainCity_Path => API.StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_UI_TaskFinush_2");
 
 	public bool CreateState { get; private set; }
 
@@ -236,7 +237,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 			// Set before any loading, so a second call made while this one is still running
 			// returns at once.
 			HasInit = true;
-			CityPool.Init();
+			API.CityPool.Init();
 			CreatBackGoud();
 			AddPool<PrefabPools>("PropItem", PropItemPrefabName_Path, 40);
 			AddPool<PrefabPools>("HeroItem", HeroItemPrefabName_Path, 20);
@@ -256,7 +257,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 			// The base boat pool is created even when the style config is absent or lists no ship
 			// entries.
 			AddPool<PrefabPools>(GetBoatName(0), GetBoatPath(0), 3);
-			StyleConfSerializer xmlSerializer = Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
+			StyleConfSerializer xmlSerializer = API.Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
 			if (xmlSerializer != null)
 			{
 				List<StyleConfInfo> data = xmlSerializer.GetData(STYLE_TYPE.STYLE_TYPE_SHIPFLAG);
@@ -411,9 +412,9 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 	/// </summary>
 	private void PreLoadEntryCity()
 	{
-		if (Helper.Asset.LoadSerializer(StringHelper.StringBuilder(ResourceDefine.XMLPath, "PreEnTryCity"), null) is PreEnTryCitySerializer preEnTryCitySerializer)
+		if (Helper.Asset.LoadSerializer(API.StringHelper.StringBuilder(ResourceDefine.XMLPath, "PreEnTryCity"), null) is PreEnTryCitySerializer preEnTryCitySerializer)
 		{
-			curInnerCityStyle = (BuildStyle)Role.InnerCityStyle;
+			curInnerCityStyle = (BuildStyle)API.Role.InnerCityStyle;
 			// The candidate list holds every style except the current one, so CheckLanguage can
 			// reject paths that name any of the other styles.
 			List<string> list = new List<string>(Enum.GetNames(typeof(BuildStyle)));
@@ -452,14 +453,14 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 	/// </summary>
 	public void ReloadEntryCity()
 	{
-		if ((int)curInnerCityStyle == Role.InnerCityStyle)
+		if ((int)curInnerCityStyle == API.Role.InnerCityStyle)
 		{
 			return;
 		}
-		curInnerCityStyle = (BuildStyle)Role.InnerCityStyle;
-		if (Helper.Asset.LoadSerializer(StringHelper.StringBuilder(ResourceDefine.XMLPath, "PreEnTryCity"), null) is PreEnTryCitySerializer preEnTryCitySerializer)
+		curInnerCityStyle = (BuildStyle)API.Role.InnerCityStyle;
+		if (Helper.Asset.LoadSerializer(API.StringHelper.StringBuilder(ResourceDefine.XMLPath, "PreEnTryCity"), null) is PreEnTryCitySerializer preEnTryCitySerializer)
 		{
-			BuildStyle buildStyle = (BuildStyle)Role.InnerCityStyle;
+			BuildStyle buildStyle = (BuildStyle)API.Role.InnerCityStyle;
 			List<string> list = new List<string>(Enum.GetNames(typeof(BuildStyle)));
 			string item = buildStyle.ToString();
 			if (list.Contains(item))
@@ -485,7 +486,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 				{
 					// Paths rejected here belong to another style, so they are released from
 					// CityPool.
-					CityPool.Clear(assetPath);
+					API.CityPool.Clear(assetPath);
 				}
 			}
 		}
@@ -524,13 +525,13 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 	/// </summary>
 	private void AddInnerCityPool(string poolname, string poolpath)
 	{
-		if (!CityPool.Contains(poolpath))
+		if (!API.CityPool.Contains(poolpath))
 		{
 			UnityEngine.Object @object = Helper.Asset.LoadAsset(poolpath);
 			if (@object != null)
 			{
 				GameObject go = UnityEngine.Object.Instantiate(@object) as GameObject;
-				CityPool.PushItem(poolname, go);
+				API.CityPool.PushItem(poolname, go);
 			}
 		}
 	}
@@ -626,7 +627,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 	/// </summary>
 	public PrefabPools PopSoldierPool(bool self, int type, int level)
 	{
-		StyleConfSerializer xmlSerializer = Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
+		StyleConfSerializer xmlSerializer = API.Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
 		if (xmlSerializer == null)
 		{
 			return null;

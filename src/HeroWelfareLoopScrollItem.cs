@@ -7,6 +7,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// List cell for one welfare task; Init binds child widgets once, SetData refreshes them each time
@@ -46,23 +47,23 @@ public class HeroWelfareLoopScrollItem : ScrollCellBase
             {
                 // The title string takes progress and max count as format arguments, so the
                 // localized text decides how "Process/MaxCount" is shown.
-                mName.text = Text.GetUIString(info.TaskName, info.Process, info.MaxCount);
+                mName.text = API.Text.GetUIString(info.TaskName, info.Process, info.MaxCount);
             }
             if (this.mDesc != null)
             {
-                this.mDesc.text = Text.GetUIString(info.TaskDesc);
+                this.mDesc.text = API.Text.GetUIString(info.TaskDesc);
             }
             if (this.mReward != null)
             {
                 // Both branches currently set the same reward text; the world type check changes
                 // nothing shown.
-                if (Role.WorldType >= 2)
+                if (API.Role.WorldType >= 2)
                 {
-                    this.mReward.text = Text.GetUIString(info.RewardDesc);
+                    this.mReward.text = API.Text.GetUIString(info.RewardDesc);
                 }
                 else
                 {
-                    this.mReward.text = Text.GetUIString(info.RewardDesc);
+                    this.mReward.text = API.Text.GetUIString(info.RewardDesc);
                 }
             }
             if (this.mBtn != null)
@@ -75,7 +76,7 @@ public class HeroWelfareLoopScrollItem : ScrollCellBase
                         this.mBtn.interactable = false;
                         if (this.mBtnText != null)
                         {
-                            this.mBtnText.text = Text.GetUIString("MailPanel8");
+                            this.mBtnText.text = API.Text.GetUIString("MailPanel8");
                         }
                         break;
                     // Already claimed: disabled with a different label, so the player can tell
@@ -84,14 +85,14 @@ public class HeroWelfareLoopScrollItem : ScrollCellBase
                         this.mBtn.interactable = false;
                         if (this.mBtnText != null)
                         {
-                            this.mBtnText.text = Text.GetUIString("MailPanel22");
+                            this.mBtnText.text = API.Text.GetUIString("MailPanel22");
                         }
                         break;
                     case HeroWelfareState.HERO_WELFARE_STATE_CAN_GET:
                         this.mBtn.interactable = true;
                         if (this.mBtnText != null)
                         {
-                            this.mBtnText.text = Text.GetUIString("MailPanel8");
+                            this.mBtnText.text = API.Text.GetUIString("MailPanel8");
                         }
                         break;
                     // Any other state leaves the button as the previous task left it, since cells

@@ -8,6 +8,7 @@ using Civilization.Core.Pools;
 using Civilization.Launch.Define;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.GameLogic.Scene.World;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Keeps the inner-city ambient effects alive: a repeating timer spawns clouds and birds, and a
@@ -55,10 +56,10 @@ public class InnerCitySceneEffectHelper: EventDispatcher
     }
     private void InitPools()
     {
-        coludSinglePools = (GlobalPool.PopPool("CloudSingle") as CloudPools);
-        coludMulitPools = (GlobalPool.PopPool("CloudMutli") as CloudPools);
-        whiteBirdPools = (GlobalPool.PopPool("WhiteBird") as BirdsPools);
-        blackBirdPools = (GlobalPool.PopPool("BlackBird") as BirdsPools);
+        coludSinglePools = (API.GlobalPool.PopPool("CloudSingle") as CloudPools);
+        coludMulitPools = (API.GlobalPool.PopPool("CloudMutli") as CloudPools);
+        whiteBirdPools = (API.GlobalPool.PopPool("WhiteBird") as BirdsPools);
+        blackBirdPools = (API.GlobalPool.PopPool("BlackBird") as BirdsPools);
     }
 
     /// <summary>
@@ -67,9 +68,9 @@ public class InnerCitySceneEffectHelper: EventDispatcher
     /// </summary>
     public void Start()
     {
-        if (!UpdateFrame.Has(this))
+        if (!API.UpdateFrame.Has(this))
         {
-            UpdateFrame.Add(this, OnUpdate);
+            API.UpdateFrame.Add(this, OnUpdate);
         }
         if (!Helper.Timer.IsHaveTimer(INNERCITY_TIME_KEY))
         {
@@ -83,7 +84,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
 
     public void Stop()
     {
-        UpdateFrame.Remove(this);
+        API.UpdateFrame.Remove(this);
         if (Helper.Timer.IsHaveTimer(INNERCITY_TIME_KEY))
         {
             Helper.Timer.DestroyTimer(INNERCITY_TIME_KEY);
@@ -163,7 +164,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
             {
                 // The name suffix is the list count at spawn time, so names can repeat once
                 // effects have been removed.
-                SingleCloudInner data = new SingleCloudInner(StringHelper.StringBuilder("SingleCloud", curMapEffects.Count), coludSinglePools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
+                SingleCloudInner data = new SingleCloudInner(API.StringHelper.StringBuilder("SingleCloud", curMapEffects.Count), coludSinglePools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
                 // Event 1001 is treated as the effect's end; the handler removes it from the list
                 // and destroys it.
                 data.AddEventListener(1001, OnColudDeadHandler);
@@ -176,7 +177,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
         {
             if (Check<BaseCloud>(pos))
             {
-                SingleCloudInner data = new SingleCloudInner(StringHelper.StringBuilder("MultiCloud", curMapEffects.Count), coludMulitPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
+                SingleCloudInner data = new SingleCloudInner(API.StringHelper.StringBuilder("MultiCloud", curMapEffects.Count), coludMulitPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
                 data.AddEventListener(1001, OnColudDeadHandler);
 
                 curMapEffects.Add(data);
@@ -198,7 +199,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
             {
                 if (Check<WhiteBirds>(pos))
                 {
-                    WhiteBirds data = new WhiteBirds(StringHelper.StringBuilder("WhiteBird", curMapEffects.Count), whiteBirdPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
+                    WhiteBirds data = new WhiteBirds(API.StringHelper.StringBuilder("WhiteBird", curMapEffects.Count), whiteBirdPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
                     data.AddEventListener(1001, OnColudDeadHandler);
 
                     curMapEffects.Add(data);
@@ -208,7 +209,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
             else if (radom == 2)
             {if (Check<BlackBirds>(pos))
                 {
-                    BlackBirds data = new BlackBirds(StringHelper.StringBuilder("BlackBirds", curMapEffects.Count), blackBirdPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
+                    BlackBirds data = new BlackBirds(API.StringHelper.StringBuilder("BlackBirds", curMapEffects.Count), blackBirdPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
                     data.AddEventListener(1001, OnColudDeadHandler);
 
                     curMapEffects.Add(data);

@@ -7,6 +7,7 @@ using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using API = Civilization.GameLogic.API;
 
 public class InternationalMyketChannelPay : AndroidPay
 {
@@ -23,18 +24,18 @@ public class InternationalMyketChannelPay : AndroidPay
     public override GamePay.PayResult Pay(PaymentConfigData data)
     {
         this.data = data;
-        LogHelper.LogWarning(" GamePay.PayResult Payandroid_official_oversea_myket" + Role.Inited);
-        if (Role.Inited)
+        LogHelper.LogWarning(" GamePay.PayResult Payandroid_official_oversea_myket" + API.Role.Inited);
+        if (API.Role.Inited)
         {
             // A copy is localised for the SDK, leaving data.Name raw for the server report.
             string nameCn = data.Name;
-            StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref nameCn);
+            API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref nameCn);
             Helper.Sdk.Pay.ChannelCreateOrderOverseaOffical(
-                Role.ServerID.ToString(),
-                Role.AccountID.ToString(),
-                Role.AccountUID,
+                API.Role.ServerID.ToString(),
+                API.Role.AccountID.ToString(),
+                API.Role.AccountUID,
                 data.ProductID,
-                StringHelper.FloatParse(data.MoneyCost, 0),
+                API.StringHelper.FloatParse(data.MoneyCost, 0),
                 nameCn, data.ProductID, GetOrderIdStr);
             return GamePay.PayResult.SUCCESS;
         }
@@ -48,8 +49,8 @@ public class InternationalMyketChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         if (!LaunchInfo.bAndroid)

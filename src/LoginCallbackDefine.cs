@@ -11,6 +11,7 @@ using Civilization.Launch.Utils;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Callback names that the native SDKs send back to Unity. RegisterHandler routes each name to a
@@ -172,7 +173,7 @@ public class LoginService : IPlatformService
         {
             // Opens a modal wait panel with a very long duration; the panel is not closed here, so
             // the login result path has to close it.
-            CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_MODAL);
+            API.CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_MODAL);
             LoginServerUWP.UWPRequestToLogin();
         }
     }

@@ -10,6 +10,7 @@ using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using API = Civilization.GameLogic.API;
 
 
 /// <summary>
@@ -30,8 +31,8 @@ public class MeiZuChannelPay : AndroidPay
             return;
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         if (!LaunchInfo.bAndroid)
@@ -87,7 +88,7 @@ public class MeiZuChannelPay : AndroidPay
             msgSign = args.GetString(6);
             string chanelSing = string.Empty;
             chanelSing = args.GetString(7);
-            if (Role.Inited)
+            if (API.Role.Inited)
             {
                 var token = ResolveToken(GameNetData.ValidateString);
                 var productid = string.Empty;
@@ -100,9 +101,9 @@ public class MeiZuChannelPay : AndroidPay
                 if(pconfig != null)
                 {
                     productid = pconfig.ProductID;
-                    amount = StringHelper.FloatParse(pconfig.MoneyCost);
+                    amount = API.StringHelper.FloatParse(pconfig.MoneyCost);
                     des = pconfig.Name;
-                    StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref des);
+                    API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref des);
                     ////x3那边需要这样的格式
                     if (productid.Contains("product_point"))
                         productid = productid.Replace("product_point", "money");
@@ -116,7 +117,7 @@ public class MeiZuChannelPay : AndroidPay
                         productid = productid.Replace("oneweek", "ow");
                     if (productid.Contains("autoassist"))
                         productid = productid.Replace("autoassist", "aa");
-                    Helper.Sdk.Pay.ChannelDoPay(orderId, productid, 1, amount, des, des, Role.AccountUID, string.Empty,
+                    Helper.Sdk.Pay.ChannelDoPay(orderId, productid, 1, amount, des, des, API.Role.AccountUID, string.Empty,
                         Config.payCallBackURL, token,
                         msgSign, chanelSing, string.Empty, string.Empty, OnPayHandler);
                 }

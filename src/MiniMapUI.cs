@@ -6,6 +6,7 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Utils;
 using UnityEngine;
 using UnityEngine.UI;
+using API = Civilization.GameLogic.API;
 
 
 /// <summary>
@@ -72,18 +73,18 @@ public class MiniMapUI:ISubUI
         base.OnStart();
         // Cleared before the child lookups so no entry can refer to images from an earlier start.
         mFragmentsDic.Clear();
-        mMainRect = UITools.GetChild<RectTransform>("Rect", mGo);
-        mMapFragmentsParent = UITools.GetChild("Rect/MapFragments", mGo);
-        mAreaFragmentsParent = UITools.GetChild("Rect/AreaFragments", mGo);
-        mFogFragmentsParent = UITools.GetChild("Rect/FogFragments", mGo);
+        mMainRect = API.UITools.GetChild<RectTransform>("Rect", mGo);
+        mMapFragmentsParent = API.UITools.GetChild("Rect/MapFragments", mGo);
+        mAreaFragmentsParent = API.UITools.GetChild("Rect/AreaFragments", mGo);
+        mFogFragmentsParent = API.UITools.GetChild("Rect/FogFragments", mGo);
         // The fog layer is hidden from the start and never shown again in this class.
         mFogFragmentsParent.SetActive(false);
-        mPointRect = UITools.GetChild<RectTransform>("Rect/Point", mGo);
+        mPointRect = API.UITools.GetChild<RectTransform>("Rect/Point", mGo);
         // Region colours are only gathered while the region service runs; otherwise the colour
         // list stays empty until OnRegionStatesChange.
-        if (DataService.StateRunning<WorldRegionService>())
+        if (API.DataService.StateRunning<WorldRegionService>())
         {
-            SortRegions(DataService.Get<WorldRegionService>().mRegionStates);
+            SortRegions(API.DataService.Get<WorldRegionService>().mRegionStates);
         }
     }
 
@@ -98,7 +99,7 @@ public class MiniMapUI:ISubUI
         mOriginCenter.x = store.GetInt(0);
         mOriginCenter.y = store.GetInt(1);
         // 碎片
-        mFragmentNumbersOld = MapTools.MiniMapFragmentNumbers(mOriginCenter);
+        mFragmentNumbersOld = API.MapTools.MiniMapFragmentNumbers(mOriginCenter);
         CreateFragments(mFragmentNumbersOld);
         
         // 设置小红点位置
@@ -112,7 +113,7 @@ public class MiniMapUI:ISubUI
             if (mPreviousPos.x == 0 && mPreviousPos.y == 0)
             {
                 // 设置为城池坐标
-                UpdatePosition(Role.MainCityPos.x,Role.MainCityPos.y);
+                UpdatePosition(API.Role.MainCityPos.x,API.Role.MainCityPos.y);
             }
             else
             {
@@ -148,9 +149,9 @@ public class MiniMapUI:ISubUI
     {
         // Cleared first because SortRegions only appends.
         mColorpoints.Clear();
-        if (DataService.StateRunning<WorldRegionService>())
+        if (API.DataService.StateRunning<WorldRegionService>())
         {
-            SortRegions(DataService.Get<WorldRegionService>().mRegionStates);
+            SortRegions(API.DataService.Get<WorldRegionService>().mRegionStates);
         }
     }
     
@@ -168,28 +169,28 @@ public class MiniMapUI:ISubUI
         if (info == null || info.AreaID == 0) 
             return null;
         //迷雾是否开启
-        if (DataService.StateRunning<FogWarService>())
+        if (API.DataService.StateRunning<FogWarService>())
         {
             // With fog active, only regions the fog service reports as cleared get a colour; with
             // fog off every region with an area counts.
-            if (!DataService.Get<FogWarService>().bMapClearRegion(info.AreaID))
+            if (!API.DataService.Get<FogWarService>().bMapClearRegion(info.AreaID))
             {
                 return null;
             }
         }
 
-        var color = MapRelationTools.GetMinimapColorByRegionState(info);
+        var color = API.MapRelationTools.GetMinimapColorByRegionState(info);
         var center = WorldMapManager.Instance.GetAreaCenter(info.AreaID);
         center = WorldMapManager.Instance.DataCoordToMiniMap(center);
         // Splits the minimap point into a fragment index and an offset inside it; with a fragment
         // size of 64, x = 130 gives index 2 and offset 2.
-        int xNumber = center.x / MapTools.FragmentVec.x;
-        center.x = center.x % MapTools.FragmentVec.x;
-        int yNumber = center.y / MapTools.FragmentVec.y;
-        center.y = center.y % MapTools.FragmentVec.y;
+        int xNumber = center.x / API.MapTools.FragmentVec.x;
+        center.x = center.x % API.MapTools.FragmentVec.x;
+        int yNumber = center.y / API.MapTools.FragmentVec.y;
+        center.y = center.y % API.MapTools.FragmentVec.y;
         // Fragment numbers are 1-based and row-major; column 2 of row 1 with MaxXNumber 4 gives 2
         // + 4 + 1 = 7.
-        int fragmentNumber = xNumber + yNumber * MapTools.MaxXNumber + 1;
+        int fragmentNumber = xNumber + yNumber * API.MapTools.MaxXNumber + 1;
 
         return new ColorPointInFragment(fragmentNumber,color,center);
     }
@@ -253,12 +254,12 @@ public class MiniMapUI:ISubUI
         Vector2 limitV2 = new Vector2(0f, 0f);
         // Clamps the marker offset within MapTools.LimitVec and puts the overflow into limitV2,
         // which scrolls the map instead of the marker.
-        MapTools.LimitDeltaVectMinMap(ref mapV2, ref limitV2, MapTools.LimitVec, mOriginCenter);
+        API.MapTools.LimitDeltaVectMinMap(ref mapV2, ref limitV2, API.MapTools.LimitVec, mOriginCenter);
         // The marker sits at the negated clamped offset; the map container takes the overflow.
         mPointRect.anchoredPosition = -mapV2;
         mMainRect.anchoredPosition = limitV2;
         
-        List<int> fragmentNumbers = MapTools.MiniMapFragmentNumbers(pos);
+        List<int> fragmentNumbers = API.MapTools.MiniMapFragmentNumbers(pos);
         // All shown fragments are destroyed first; CreateFragments then rebuilds every number in
         // the new list.
         RemoveFragments(mFragmentNumbersOld);
@@ -301,12 +302,12 @@ public class MiniMapUI:ISubUI
         mapV2.y = pos.y - mOriginCenter.y;
         
         Vector2 limitV2 = new Vector2(0f, 0f);
-        MapTools.LimitDeltaVectMinMap(ref mapV2, ref limitV2, MapTools.LimitVec, mOriginCenter);
+        API.MapTools.LimitDeltaVectMinMap(ref mapV2, ref limitV2, API.MapTools.LimitVec, mOriginCenter);
         mPointRect.anchoredPosition = -mapV2;
         mMainRect.anchoredPosition = limitV2;
         
         // 当前中心点碎片
-        List<int> fragmentNumbers = MapTools.MiniMapFragmentNumbers(pos);
+        List<int> fragmentNumbers = API.MapTools.MiniMapFragmentNumbers(pos);
         
         // 添加新的碎片
         List<int> newFragments = GetNewMapFragments(fragmentNumbers);
@@ -341,7 +342,7 @@ public class MiniMapUI:ISubUI
         for (int i = 0; i < fragmentNumbers.Count; i++)
         {
             int fragmentNumber = fragmentNumbers[i];
-            var list =  MapTools.CreateMiniAreaFragmentTexture(
+            var list =  API.MapTools.CreateMiniAreaFragmentTexture(
                 mOriginCenter, fragmentNumber, mAreaFragmentsParent.transform);
             if (mFragmentsDic.ContainsKey(fragmentNumber))
             {

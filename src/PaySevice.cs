@@ -102,7 +102,7 @@ public class PaySevice : IPlatformService
         // the send still finds it.
         onPayHandler = handler;
         //打开等待窗口
-        CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_MODAL);
+        API.CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_MODAL);
         // The wait panel is opened with a very long timeout and is not closed anywhere in this
         // class, so it stays up until other code closes it.
         InterOp.SendMessageToNative(2, serial);
@@ -465,7 +465,7 @@ public class PaySevice : IPlatformService
     /// <param name="data"></param>
     private void OnGetProductsListCallback(string data)
     {
-        LogHelper.Log(StringHelper.StringBuilder("TTT OnGetProductsListCallback"));
+        LogHelper.Log(API.StringHelper.StringBuilder("TTT OnGetProductsListCallback"));
         // An empty handler causes the product list to be ignored.
         if (LaunchInfo.bIPhone && isDelegateNotEmpty(onProductListHandler))
         {
@@ -643,7 +643,7 @@ public class PaySevice : IPlatformService
             // 一定要拿到3个数值才做判定，否则不予没做
             if (result != null && result.Length == 3)
             {
-                System.DateTime curDateTime = GameTime.GetLocalDataTime;
+                System.DateTime curDateTime = API.GameTime.GetLocalDataTime;
                 int mCheckResult = result[1].IntParse();
                 int lMinute = result[2].IntParse();
                 bool bIsWeekend = false;
@@ -675,17 +675,17 @@ public class PaySevice : IPlatformService
                     {
                         // OK and close both go through TipsCallBack, so the player is always sent
                         // back to login.
-                        CommonUI.ShowMsgBox(Text.GetSysString("ErrorCode55011"), MessageBoxType.OK, TipsCallBack, null, TipsCallBack);
+                        API.CommonUI.ShowMsgBox(API.Text.GetSysString("ErrorCode55011"), MessageBoxType.OK, TipsCallBack, null, TipsCallBack);
                         LogHelper.Log("1.5hour limit!!!", lMinute);
                     }
                     else if (lMinute > 180)
                     {
-                        CommonUI.ShowMsgBox(Text.GetSysString("ErrorCode55011"), MessageBoxType.OK, TipsCallBack, null, TipsCallBack);
+                        API.CommonUI.ShowMsgBox(API.Text.GetSysString("ErrorCode55011"), MessageBoxType.OK, TipsCallBack, null, TipsCallBack);
                         LogHelper.Log("3hour limit!!!", lMinute);
                     }
                     else if (bIsPeriod)
                     {
-                        CommonUI.ShowMsgBox(Text.GetSysString("ErrorCode55011"), MessageBoxType.OK, TipsCallBack, null, TipsCallBack);
+                        API.CommonUI.ShowMsgBox(API.Text.GetSysString("ErrorCode55011"), MessageBoxType.OK, TipsCallBack, null, TipsCallBack);
                         LogHelper.Log("Period limit!!!", curDateTime.Hour);
                     }                  
                 }
@@ -699,7 +699,7 @@ public class PaySevice : IPlatformService
     void TipsCallBack(VarStore var)
     {
         //返回登录
-        Setting.BackToLogin();
+        API.Setting.BackToLogin();
     }
 
 
@@ -710,9 +710,9 @@ public class PaySevice : IPlatformService
     private void OnPlatformCallbackGalvorioCantCreateOrderByAdultFalse(string data)
     {
         // Runs on any platform, because there is no platform check.
-        string strMsg = Text.GetSysString("ErrorCode96015");
+        string strMsg = API.Text.GetSysString("ErrorCode96015");
 
-        CommonUI.ShowSystemText(strMsg, SystemText.SystemType.Text, false);
+        API.CommonUI.ShowSystemText(strMsg, SystemText.SystemType.Text, false);
     }
 
 

@@ -10,6 +10,7 @@ using Civilization.Launch.Utils;
 using LitJson;
 using UnityEngine;
 using WebSocketSharp.Net;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// PC web checkout. It creates an order through a signed HTTP call, registers it with the game
@@ -22,7 +23,7 @@ public class PcPay : BasePay
     public override bool Init()
     {
         // Init succeeds only once the role is initialised.
-        return Role.Inited;
+        return API.Role.Inited;
     }
 
     /// <summary>
@@ -32,18 +33,18 @@ public class PcPay : BasePay
     public override GamePay.PayResult Pay(PaymentConfigData data)
     {
         this.data = data;
-        LogHelper.LogWarning(new object[]{" GamePay.PayResult Pay" + Role.Inited});
-        if (Role.Inited)
+        LogHelper.LogWarning(new object[]{" GamePay.PayResult Pay" + API.Role.Inited});
+        if (API.Role.Inited)
         {
             var accessVersion = "1.0";
             var url = "/api/v1/imprest/create";
             var request = new JsonData();
-            request["account"] = Role.Account;
-            request["accountId"] = Role.AccountID.ToString();
+            request["account"] = API.Role.Account;
+            request["accountId"] = API.Role.AccountID.ToString();
             request["issuerId"] = "1";
-            request["roleUid"] = Role.UniqueId;
+            request["roleUid"] = API.Role.UniqueId;
             request["gameId"] = Config.gameId;
-            request["serverId"] = Role.ServerID.ToString();
+            request["serverId"] = API.Role.ServerID.ToString();
             request["productCode"] = data.ProductID;
             request["userLang"] = "en";
             request["country"] = "USA";
@@ -51,24 +52,24 @@ public class PcPay : BasePay
             jsonData["productcode"] = data.ProductID;
             request["ext"] = jsonData.ToJson();
             // This localizes data.Name in place, and the same name is sent later in GetOrderIdStr.
-            StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref data.Name);
+            API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref data.Name);
             request["productName"] = data.Name;
             request["webtype"] = "web";
             var dictionary2 = new System.Collections.Generic.Dictionary<string, string>();
             dictionary2.Add("accessId", Config.accessId);
             dictionary2.Add("accessType", Config.accessType);
             dictionary2.Add("accessPasswd", Config.accessPassword);
-            dictionary2.Add("second", GameTime.GetServerTimestamp.ToString());
+            dictionary2.Add("second", API.GameTime.GetServerTimestamp.ToString());
             dictionary2.Add("signVersion", accessVersion);
             dictionary2.Add("Content-Type", "application/json");
             // The signature covers the URL, the method, the exact body string and the header
             // dictionary, so every header has to be added before signing. accessVerify is added
             // after it and so is not part of the signed input.
-            var signature = Tools.signature(url, "POST", request.ToJson(), dictionary2, null, Config.accessKey);
+            var signature = API.Tools.signature(url, "POST", request.ToJson(), dictionary2, null, Config.accessKey);
             dictionary2.Add("accessVerify", signature);
             // The body is serialised again here. It has to match the string that was signed, so
             // request must not change in between.
-            Tools.StartUnityWebRequestPost(StringHelper.StringBuilder(new object[]{Config.uscloudUrl, url}), request.ToJson(), dictionary2, delegate (bool result, string value) {
+            API.Tools.StartUnityWebRequestPost(API.StringHelper.StringBuilder(new object[]{Config.uscloudUrl, url}), request.ToJson(), dictionary2, delegate (bool result, string value) {
                 if (result)
                 {
                     var jsonObj = JsonMapper.ToObject(value);
@@ -90,13 +91,13 @@ public class PcPay : BasePay
                             // Any code other than "success" shows the server's message to the
                             // player.
                             var message = jsonObj["message"].ToString();
-                            CommonUI.ShowSystemText(message, SystemType.Text, false);
+                            API.CommonUI.ShowSystemText(message, SystemType.Text, false);
                         }
                     }
                 }
                 else
                 {
-                    CommonUI.ShowSystemText(Text.GetUIString("sys_pay_buy_card_error"), SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("sys_pay_buy_card_error"), SystemType.Text, false);
                 }
             });
             return GamePay.PayResult.SUCCESS;
@@ -108,8 +109,8 @@ public class PcPay : BasePay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            var str = StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
-            CommonUI.ShowSystemText(Text.GetSysString(str), SystemType.Text, false);
+            var str = API.StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(str), SystemType.Text, false);
         }
         else
         {
@@ -138,12 +139,12 @@ public class PcPay : BasePay
         if (data != null)
         {
             var url = "/payment/page";
-            var str4 = StringHelper.StringBuilder(new object[]{Config.cashierUrl, url, "?"});
+            var str4 = API.StringHelper.StringBuilder(new object[]{Config.cashierUrl, url, "?"});
             foreach (var str5 in ((IDictionary)data).Keys)
             {
                 // Every pair ends with '&', so the URL keeps a trailing '&', for example
                 // "...page?a=1&b=2&".
-                str4 = StringHelper.StringBuilder(new object[]{str4, str5, "=", HttpUtility.UrlEncode(data[str5.ToString()].ToString()), "&"});
+                str4 = API.StringHelper.StringBuilder(new object[]{str4, str5, "=", HttpUtility.UrlEncode(data[str5.ToString()].ToString()), "&"});
             }
             Application.OpenURL(str4);
         }

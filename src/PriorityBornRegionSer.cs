@@ -4,6 +4,7 @@ using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
 using Civilization.GameLogic.Xml.Serializer;
+using API = Civilization.GameLogic.API;
 
 public class PriorityBornRegionSer : XmlSerializer
 {
@@ -17,7 +18,7 @@ public class PriorityBornRegionSer : XmlSerializer
     {
         get
         {
-            return Role.WorldIndex("PriorityBornRegion");
+            return API.Role.WorldIndex("PriorityBornRegion");
         }
     }
 

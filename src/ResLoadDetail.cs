@@ -4,6 +4,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using API = Civilization.GameLogic.API;
 /// <summary>
 /// ResLoadDetail.cs
 /// </summary>
@@ -54,9 +55,9 @@ public class ResLoadDetail
     public static void LogLoading()
     {
 
-        string ystrInfo = StringHelper.StringBuilder("开始加载场景： ", mStartLoading);
-        string endInfo = StringHelper.StringBuilder("加载场景结束： ", Time.time);
-        string useInfo = StringHelper.StringBuilder("加载用时： ", Time.time - mStartLoading);
+        string ystrInfo = API.StringHelper.StringBuilder("开始加载场景： ", mStartLoading);
+        string endInfo = API.StringHelper.StringBuilder("加载场景结束： ", Time.time);
+        string useInfo = API.StringHelper.StringBuilder("加载用时： ", Time.time - mStartLoading);
 
 
         UnityEngine.Debug.LogError(ystrInfo);

@@ -26,8 +26,8 @@ public class SharkChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         if (!LaunchInfo.bAndroid)
@@ -41,7 +41,7 @@ public class SharkChannelPay : AndroidPay
         vs.AddInt(9);
 
         //此渠道需要回调数据到SDK
-        StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref data.Name);
+        API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref data.Name);
         vs.AddString(data.Name);
         vs.AddString(Config.payCallBackURL);
         vs.AddString(param2);
@@ -69,7 +69,7 @@ public class SharkChannelPay : AndroidPay
             string msgSign = string.Empty;
             msgSign = args.GetString(6);
             LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack orderId = ", orderId, " orderIndex = ", orderIndex, " msgSign = ", msgSign);
-            if (Role.Inited)
+            if (API.Role.Inited)
             {
                 var token = ResolveToken(GameNetData.ValidateString);
                 var productid = string.Empty;
@@ -79,12 +79,12 @@ public class SharkChannelPay : AndroidPay
                 if (pconfig != null)
                 {
                     productid = pconfig.ProductID;
-                    amount = StringHelper.FloatParse(pconfig.MoneyCost);
+                    amount = API.StringHelper.FloatParse(pconfig.MoneyCost);
                     des = pconfig.Name;
-                    StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref des);
+                    API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref des);
                     // The sign goes in the twelfth argument and the eleventh stays empty, unlike
                     // MeiZu, which fills both.
-                    Helper.Sdk.Pay.ChannelDoPay(orderId, productid, 1, amount, des, des, Role.AccountUID, string.Empty,
+                    Helper.Sdk.Pay.ChannelDoPay(orderId, productid, 1, amount, des, des, API.Role.AccountUID, string.Empty,
                         Config.payCallBackURL, token,string.Empty, msgSign, string.Empty, string.Empty, OnPayHandler);
                 }
                 else
@@ -94,7 +94,7 @@ public class SharkChannelPay : AndroidPay
             }
             else
             {
-                LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", Role.Inited);
+                LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", API.Role.Inited);
             }
         }
     }

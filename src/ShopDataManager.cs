@@ -72,7 +72,7 @@ public class ShopDataManager
         {
             if (ShopProductData.mProductDic == null || ShopProductData.mProductDic.Count <= 0)
             {
-                string strFileName = StringHelper.StringBuilder(ResourceDefine.XMLPath ,"shop_item_full");
+                string strFileName = API.StringHelper.StringBuilder(ResourceDefine.XMLPath ,"shop_item_full");
             
                 Helper.Asset.LoadAssetAsync(strFileName, LoadXmlCall, null);
             }
@@ -543,7 +543,7 @@ public class ShopDataManager
                     // catch.
                     if (LaunchInfo.bMiddleEast)
                     {
-                        payInfo.ShowPrice = StringHelper.StringBuilder(payRule["PersianPrice"] ,payRule["PersianName"]);
+                        payInfo.ShowPrice = API.StringHelper.StringBuilder(payRule["PersianPrice"] ,payRule["PersianName"]);
                     }
 
                     // A price already cached from the store for this ProductID takes precedence
@@ -641,7 +641,7 @@ public class ShopDataManager
             if (cData.ProductID == pid)
             {
                 PaymentConfigData tConfigData = cData;
-                LogHelper.Log(StringHelper.StringBuilder(
+                LogHelper.Log(API.StringHelper.StringBuilder(
                     "TTT SetProductPaymentPrice  Name: " ,cData.Name, "ProductID: " ,cData.ProductID, " price = " ,price ));
                 tConfigData.ShowPrice = price;
                 paymentConfigDict[tConfigData.ID] = tConfigData;
@@ -656,7 +656,7 @@ public class ShopDataManager
     /// </summary>
     public string GetAppProduceId(string id)
     {
-        LogHelper.Log(StringHelper.StringBuilder("TTTT GetAppProduceId: " ,id ));
+        LogHelper.Log(API.StringHelper.StringBuilder("TTTT GetAppProduceId: " ,id ));
         if (string.IsNullOrEmpty(id))
         {
             return string.Empty;
@@ -664,7 +664,7 @@ public class ShopDataManager
         string str = "TTTT GetAppProduceId paymentConfigDict List:";
         foreach (KeyValuePair<string, PaymentConfigData> key in paymentConfigDict)
         {
-            str = StringHelper.StringBuilder(str, key.Value.ID, "  -  " ,key.Value.ProductID );
+            str = API.StringHelper.StringBuilder(str, key.Value.ID, "  -  " ,key.Value.ProductID );
         }
         LogHelper.Log(str);
         PaymentConfigData data;
@@ -751,7 +751,7 @@ public class ShopDataManager
     public void FreshShopListFile(bool bDomainAddress)
     {
         string strUrlRoot = Config.GetResServerPath(bDomainAddress);
-        string strFileName = StringHelper.StringBuilder(strUrlRoot ,"Config/" ,Config.strShopItemFullName, ".xml");
+        string strFileName = API.StringHelper.StringBuilder(strUrlRoot ,"Config/" ,Config.strShopItemFullName, ".xml");
         
         VarStore varStore = VarStore.CreateVarStore();
         varStore.AddBool(bDomainAddress); 

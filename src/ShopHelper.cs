@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using System;
+using API = Civilization.GameLogic.API;
 
 public class ShopHelper : BaseHelper
 {
@@ -35,7 +36,7 @@ public class ShopHelper : BaseHelper
         }
         else
         {
-            string key = StringHelper.StringBuilder(iOS_SHOP_ITEM_SHOWPRICE,id.Replace('.','_'));
+            string key = API.StringHelper.StringBuilder(iOS_SHOP_ITEM_SHOWPRICE,id.Replace('.','_'));
             return PlayerPrefs.GetString(key);
         }
     }
@@ -57,8 +58,8 @@ public class ShopHelper : BaseHelper
         {
             iOSPriceCache.Add(id, showPrice);
         }
-        string key = StringHelper.StringBuilder(iOS_SHOP_ITEM_SHOWPRICE, id.Replace('.', '_'));
-        LogHelper.Log(StringHelper.StringBuilder("TTT Save iOS price: ", key, "  -  " , showPrice));
+        string key = API.StringHelper.StringBuilder(iOS_SHOP_ITEM_SHOWPRICE, id.Replace('.', '_'));
+        LogHelper.Log(API.StringHelper.StringBuilder("TTT Save iOS price: ", key, "  -  " , showPrice));
         PlayerPrefs.SetString(key, showPrice);  
     }
     //---------------------------------------------------------------
@@ -129,7 +130,7 @@ public class ShopHelper : BaseHelper
                 bool isNeedRequest = false;
                 foreach (var key in shopDataManager.PaymentConfigDict)
                 {
-                    LogHelper.Log(StringHelper.StringBuilder("TTT  ",key.Value.ProductID, " ShowPrice: ",key.Value.ShowPrice));
+                    LogHelper.Log(API.StringHelper.StringBuilder("TTT  ",key.Value.ProductID, " ShowPrice: ",key.Value.ShowPrice));
                 }
                 for (int i = 0; i < shopDataManager.PaymentConfigDict.mList.Count; ++i)
                 {

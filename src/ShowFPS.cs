@@ -1,5 +1,6 @@
 using Civilization.Launch.Utils;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Shows the FPS readout when the config flag is on, and lets F1 or F4 toggle rendering when
@@ -29,7 +30,7 @@ public class ShowFps : MonoBehaviour
     {
         if (showFps)
         {
-            string fpsText = StringHelper.StringBuilder("FPS:", GameTime.GameFPS, "AVG:", GameTime.AverageGameFps);
+            string fpsText = API.StringHelper.StringBuilder("FPS:", API.GameTime.GameFPS, "AVG:", API.GameTime.AverageGameFps);
             // The label is pushed down the screen so it sits about 60 pixels above the bottom
             // edge, since GUILayout stacks from the top.
             GUILayout.Space(Screen.height - 60);

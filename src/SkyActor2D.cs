@@ -10,6 +10,7 @@ using Civilization.Launch.Manager;
 using Civilization.Launch.Annotation;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Flying unit that, on landing, sinks its flying model and shadow, then loads a foot soldier that
@@ -154,7 +155,7 @@ public class SkyActor2D : ActorBase2D
         // Only a flying unit sinks on death; a ground unit keeps its position.
         if (mActorLayer == ActorLayer.Sky)
         {
-            this.ballonLandSecond = GameTime.Time;
+            this.ballonLandSecond = API.GameTime.Time;
         }
     }
 
@@ -195,11 +196,11 @@ public class SkyActor2D : ActorBase2D
             return;
         }
 
-        if (GameTime.Time >= footmanJumpSecond)
+        if (API.GameTime.Time >= footmanJumpSecond)
         {
             FootmanJumpHandler(deltaTime);
         }
-        if (GameTime.Time >= ballonLandSecond)
+        if (API.GameTime.Time >= ballonLandSecond)
         {
             BallonLandHandler(deltaTime);
         }
@@ -237,12 +238,12 @@ public class SkyActor2D : ActorBase2D
         {
             // keyParam is "prefabName;offset". Empty entries are dropped, so fewer than two parts
             // fires nothing.
-            string[] param = StringHelper.Split(keyParam, ';', System.StringSplitOptions.RemoveEmptyEntries);
+            string[] param = API.StringHelper.Split(keyParam, ';', System.StringSplitOptions.RemoveEmptyEntries);
             if (param.Length >= 2)
             {
                 string prefabName = param[0];
                 //选取中心发射点
-                Vector3 initPos = StringHelper.ParseVector3(param[1]);
+                Vector3 initPos = API.StringHelper.ParseVector3(param[1]);
                 Pools pools = null;
                 PrefabPools prefabPools = null;
                 if (Helper.Pool.TryGetPools(prefabName, out pools))
@@ -363,7 +364,7 @@ public class SkyActor2D : ActorBase2D
                     // A dead unit keeps its death pose while it still sinks.
                     if(actorController.AnimationName != "Death")
                         actorController.Play("Land");
-                    ballonLandSecond = GameTime.Time;
+                    ballonLandSecond = API.GameTime.Time;
                     SetEffectsLayerHandler();
                     break;
                 }
@@ -470,7 +471,7 @@ public class SkyActor2D : ActorBase2D
             if (mFlyModel.transform.localPosition.y <= BallonLandScale && isTransformed)
             {
                 LoadFootMan();
-                footmanJumpSecond = GameTime.Time;
+                footmanJumpSecond = API.GameTime.Time;
             }
         }
 
@@ -517,9 +518,9 @@ public class SkyActor2D : ActorBase2D
             // Only Left_Blue and Right_Red load a soldier; other directions load none but still
             // finish the transformation.
             if(showDirection == Civilization.GameLogic.Scene.Fight.Direction.Left_Blue){                
-                LoadSoldier(StringHelper.StringBuilder(prefabPath, "_Blue"), FootmanJumpHeight);
+                LoadSoldier(API.StringHelper.StringBuilder(prefabPath, "_Blue"), FootmanJumpHeight);
             }else if(showDirection == Civilization.GameLogic.Scene.Fight.Direction.Right_Red){
-                LoadSoldier(StringHelper.StringBuilder(prefabPath, "_Red"), FootmanJumpHeight);
+                LoadSoldier(API.StringHelper.StringBuilder(prefabPath, "_Red"), FootmanJumpHeight);
             }
         }else{
             LogHelper.LogError("Loaded model " + mSubSoliderType.ToString() + " failure!");

@@ -6,6 +6,7 @@ using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using API = Civilization.GameLogic.API;
 
 
 public class SnailChannelPay : AndroidPay
@@ -23,13 +24,13 @@ public class SnailChannelPay : AndroidPay
     public override GamePay.PayResult Pay(PaymentConfigData data)
     {
         this.data = data;
-        LogHelper.LogWarning(" GamePay.PayResult Payandroid_snail" + Role.Inited);
-        if (Role.Inited)
+        LogHelper.LogWarning(" GamePay.PayResult Payandroid_snail" + API.Role.Inited);
+        if (API.Role.Inited)
         {
             Helper.Sdk.Pay.ChannelCreateOrderNew(
-                Role.ServerID.ToString(),
-                Role.AccountID.ToString(),
-                StringHelper.FloatParse(data.MoneyCost, 0),
+                API.Role.ServerID.ToString(),
+                API.Role.AccountID.ToString(),
+                API.StringHelper.FloatParse(data.MoneyCost, 0),
                 data.ProductID, GetOrderIdStr);
             return GamePay.PayResult.SUCCESS;
         }
@@ -44,8 +45,8 @@ public class SnailChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         if (!LaunchInfo.bAndroid)

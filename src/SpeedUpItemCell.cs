@@ -6,7 +6,7 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Text = Civilization.GameLogic.API.Text;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// List cell for a speed-up option; the look depends on the type: free, gem cost, or an item.
@@ -57,12 +57,12 @@ public class SpeedUpItemCell : ScrollCellBase
         var Data = (BuildSpeedUpInfo)value;
         if (Data == null) return;
 
-        mItemName.text = Text.GetUIString(Data.OptionTitle);
-        mDes.text = Text.GetUIString(Data.OptionDesc);
+        mItemName.text = API.Text.GetUIString(Data.OptionTitle);
+        mDes.text = API.Text.GetUIString(Data.OptionDesc);
         // The count is only shown when there is more than one.
         if (Data.Count > 1)
         {
-            mCount.text = StringHelper.StringBuilder("X", Data.Count);
+            mCount.text = API.StringHelper.StringBuilder("X", Data.Count);
         }
         else
         {
@@ -72,7 +72,7 @@ public class SpeedUpItemCell : ScrollCellBase
         // instead.
         if (Data.Type == (int)ItemTpye.FreeSpeed)
         {
-            mCost.text = Text.GetUIString("UIImmediately");
+            mCost.text = API.Text.GetUIString("UIImmediately");
             mIcon.gameObject.SetActive(true);
             mIcon.ChangeSprite(Data.PicID);
             image.gameObject.SetActive(false);
@@ -80,7 +80,7 @@ public class SpeedUpItemCell : ScrollCellBase
         }
         else if (Data.Type == (int)ItemTpye.Gem)
         {
-            mCost.text = Text.GetUIString("UIUnLockRegion014", Data.Cost);
+            mCost.text = API.Text.GetUIString("UIUnLockRegion014", Data.Cost);
             mIcon.gameObject.SetActive(true);
             mIcon.ChangeSprite(Data.PicID);
             image.gameObject.SetActive(false);
@@ -88,12 +88,12 @@ public class SpeedUpItemCell : ScrollCellBase
         }
         else
         {
-            mCost.text = Text.GetUIString("UI_ItemUse_01");
+            mCost.text = API.Text.GetUIString("UI_ItemUse_01");
             mIcon.gameObject.SetActive(false);
             image.gameObject.SetActive(true);
             BackGroud.gameObject.SetActive(true);
-            UITools.SetRawImage(image, ResourceDefine.ItemIcon, Data.PicID);
-            UITools.SetRawImage(BackGroud, ResourceDefine.ItemIcon, Data.BackIGround);
+            API.UITools.SetRawImage(image, ResourceDefine.ItemIcon, Data.PicID);
+            API.UITools.SetRawImage(BackGroud, ResourceDefine.ItemIcon, Data.BackIGround);
         }
     }
 

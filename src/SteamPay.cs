@@ -3,6 +3,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
+using API = Civilization.GameLogic.API;
 /// <summary>
 /// steam大块支付
 /// </summary>
@@ -96,7 +97,7 @@ public class SteamPay : BasePay
             PaymentConfigData pcd = Helper.shopHelper.GetProduceIndexByAppProduceId(ID);
             if (pcd != null)
             {
-                string account = Role.Account;
+                string account = API.Role.Account;
                 var ids = account.Split('_', System.StringSplitOptions.RemoveEmptyEntries);
                 if (ids != null && ids.Length > 0)
                 {
@@ -117,7 +118,7 @@ public class SteamPay : BasePay
                         string itemStrId = pcd.SteamID;
                         _var.AddString(itemStrId);
                         _var.AddString("1");
-                        StringHelper.ResolveMoreLanguage(Civilization.Launch.Language.Language.LanguageVersion, ref pcd.Name);
+                        API.StringHelper.ResolveMoreLanguage(Civilization.Launch.Language.Language.LanguageVersion, ref pcd.Name);
                         _var.AddWideStr(pcd.Name);
                         _var.AddString(Config.serverId);
                         _var.AddString(Helper.Net.GetLocalAddress());
@@ -133,7 +134,7 @@ public class SteamPay : BasePay
             }
             else
             {
-                CommonUI.ShowSystemText(Text.GetSysString(("sys_pay_buy_card_error")), Civilization.Lanuch.SystemText.SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetSysString(("sys_pay_buy_card_error")), Civilization.Lanuch.SystemText.SystemType.Text);
             }
         }
         else
@@ -147,7 +148,7 @@ public class SteamPay : BasePay
         string paymentSerial = var.GetString(index++);
         if (!string.IsNullOrEmpty(paymentSerial))
         {
-            string account = Role.Account;
+            string account = API.Role.Account;
             var ids = account.Split('_', System.StringSplitOptions.RemoveEmptyEntries);
             if (ids != null && ids.Length > 0)
             {

@@ -53,7 +53,7 @@ public class SubVitalityPart : ISubUI
         {
             if (null == _activityTaskSerializer)
             {
-                _activityTaskSerializer = Serial.GetSerializer<VitalityRewardSerializer>();
+                _activityTaskSerializer = API.Serial.GetSerializer<VitalityRewardSerializer>();
             }
             return _activityTaskSerializer;
         }
@@ -65,7 +65,7 @@ public class SubVitalityPart : ISubUI
         {
             if (null == _vitalityTaskSerializer)
             {
-                _vitalityTaskSerializer = Serial.GetSerializer<VitalityTaskSerializer>();
+                _vitalityTaskSerializer = API.Serial.GetSerializer<VitalityTaskSerializer>();
             }
             return _vitalityTaskSerializer;
         }
@@ -74,14 +74,14 @@ public class SubVitalityPart : ISubUI
     /// The field initializer already fetches the service once; the getter fetches it again only if
     /// that first call gave null.
     /// </summary>
-    private TaskDataService _taskDataService = DataService.Get<TaskDataService>();
+    private TaskDataService _taskDataService = API.DataService.Get<TaskDataService>();
     private TaskDataService taskDataService
     {
         get
         {
             if (null == _taskDataService)
             {
-                _taskDataService = DataService.Get<TaskDataService>();
+                _taskDataService = API.DataService.Get<TaskDataService>();
             }
             return _taskDataService;
         }
@@ -117,9 +117,9 @@ public class SubVitalityPart : ISubUI
         mGetRewardTxt = GetChild<CText>("BtnGet/Text");
         // These bindings and the server callback are removed in OnDestroy, so both methods have to
         // keep the same names and arguments.
-        Role.BindProp("VitalityValue", OnActivityVauleChange);
-        Role.BindProp("VitalityRecv", OnActivityAwardChange);
-        Recived.RegistCustomCallback((int)S2CClientSub.Activity, OnReciveVitalityMsg);
+        API.Role.BindProp("VitalityValue", OnActivityVauleChange);
+        API.Role.BindProp("VitalityRecv", OnActivityAwardChange);
+        API.Recived.RegistCustomCallback((int)S2CClientSub.Activity, OnReciveVitalityMsg);
         API.Event.Add(EventDefine.OnVitalityTaskRecordChange, OnVitalityTaskRecordChange);
         // Runs last because box creation needs mTempBox and mBoxParent to be assigned.
         InitVitalityUI();
@@ -137,9 +137,9 @@ public class SubVitalityPart : ISubUI
             ActivityBoxDic.Clear();
             // Age 0 is the fallback when the world trend service is not running.
             int worldNum = 0;
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService ws = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService ws = API.DataService.Get<WorldTrendDataService>();
                 if (null != ws)
                 {
                     worldNum = (int)ws.CurAgeId;
@@ -285,7 +285,7 @@ public class SubVitalityPart : ISubUI
     /// </summary>
     private void FreshBox()
     {
-        List<int> numList = ToBinaryBits(Role.ActivityAward);
+        List<int> numList = ToBinaryBits(API.Role.ActivityAward);
 
         if (null != numList && numList.Count > 0)
         {
@@ -342,7 +342,7 @@ public class SubVitalityPart : ISubUI
         {
             // Fill is the current value divided by the highest threshold. For example, 60 / 100
             // gives 0.6. Values above the maximum are clamped by the Slider.
-            slider.value = (Role.ActivityVaule * 1.0f) / MaxVaule;
+            slider.value = (API.Role.ActivityVaule * 1.0f) / MaxVaule;
         }
     }
     private void OnBoxTogHandler(CToggle toggle)
@@ -362,9 +362,9 @@ public class SubVitalityPart : ISubUI
         if (null != activityTaskSerializer && null != ActivityBoxStateDic)
         {
             int worldNum = 0;
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService ws = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService ws = API.DataService.Get<WorldTrendDataService>();
                 if (null != ws)
                 {
                     worldNum = (int)ws.CurAgeId;
@@ -420,7 +420,7 @@ public class SubVitalityPart : ISubUI
                 {
                     mGetRewardTxt.text = API.Text.GetUIString("UI_Activity_02");
                     // 领取条件不足
-                    mGetRewardBtn.interactable = (rewardInfo.VitalityCount <= Role.ActivityVaule);
+                    mGetRewardBtn.interactable = (rewardInfo.VitalityCount <= API.Role.ActivityVaule);
                 }
             }
             else
@@ -431,7 +431,7 @@ public class SubVitalityPart : ISubUI
         }
         if (null != rewardInfo && null != mActivityNumTxt)
         {
-            mActivityNumTxt.text = API.Text.GetUIString("UI_DailyActivity_12", new object[]{ Role.ActivityVaule, rewardInfo.VitalityCount.ToString() });
+            mActivityNumTxt.text = API.Text.GetUIString("UI_DailyActivity_12", new object[]{ API.Role.ActivityVaule, rewardInfo.VitalityCount.ToString() });
         }
     }
     //显示奖励
@@ -440,9 +440,9 @@ public class SubVitalityPart : ISubUI
         if (null != activityTaskSerializer && null != ActivityBoxStateDic)
         {
             int worldNum = 0;
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService ws = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService ws = API.DataService.Get<WorldTrendDataService>();
                 if (null != ws)
                 {
                     worldNum = (int)ws.CurAgeId;
@@ -456,7 +456,7 @@ public class SubVitalityPart : ISubUI
                 for (int i = 0; i < dic.Count; i++)
                 {
                     ActivityBoxStateDic.TryGetValue(dic[i].Index, out hasGet);
-                    if (dic[i].VitalityCount <= Role.ActivityVaule)
+                    if (dic[i].VitalityCount <= API.Role.ActivityVaule)
                     {
                         if (!hasGet)
                         {
@@ -548,9 +548,9 @@ public class SubVitalityPart : ISubUI
     /// </summary>
     public override void OnDestroy()
     {
-        Role.UnBindProp("VitalityValue", OnActivityVauleChange);
-        Role.UnBindProp("VitalityRecv", OnActivityAwardChange);
-        Recived.UnRegistCustomCallback((int)S2CClientSub.Activity, OnReciveVitalityMsg);
+        API.Role.UnBindProp("VitalityValue", OnActivityVauleChange);
+        API.Role.UnBindProp("VitalityRecv", OnActivityAwardChange);
+        API.Recived.UnRegistCustomCallback((int)S2CClientSub.Activity, OnReciveVitalityMsg);
         API.Event.Remove(EventDefine.OnVitalityTaskRecordChange, OnVitalityTaskRecordChange);
         if(null != mGetRewardBtn)
         {

@@ -1,3 +1,4 @@
+using API = Civilization.GameLogic.API;
 
 
 /// <summary>
@@ -13,7 +14,7 @@ public class TimeWatchTools
         public int invokeCount;
         public override string ToString()
         {
-            return StringHelper.StringBuilder(" key =", key, " count = ", invokeCount, " totalTime = ", totalTime);
+            return API.StringHelper.StringBuilder(" key =", key, " count = ", invokeCount, " totalTime = ", totalTime);
         }
 
         /// <summary>

@@ -25,13 +25,13 @@ public class UCChannelPay : AndroidPay
     public override GamePay.PayResult Pay(PaymentConfigData data)
     {
         this.data = data;
-        LogHelper.LogWarning(" GamePay.PayResult Payandroid_uc" + Role.Inited);
-        if (Role.Inited)
+        LogHelper.LogWarning(" GamePay.PayResult Payandroid_uc" + API.Role.Inited);
+        if (API.Role.Inited)
         {
             Helper.Sdk.Pay.ChannelCreateOrderNew(
-                Role.ServerID.ToString(),
-                Role.AccountID.ToString(),
-                StringHelper.FloatParse(data.MoneyCost, 0),
+                API.Role.ServerID.ToString(),
+                API.Role.AccountID.ToString(),
+                API.StringHelper.FloatParse(data.MoneyCost, 0),
                 data.ProductID, GetOrderIdStr);
             return GamePay.PayResult.SUCCESS;
         }
@@ -61,7 +61,7 @@ public class UCChannelPay : AndroidPay
             ucAccount = args.GetString(7);
             LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack orderId = ", orderId, " orderIndex = ", orderIndex, " chanelSing = ", chanelSing,
                 " ucAccount = ", ucAccount);
-            if (Role.Inited)
+            if (API.Role.Inited)
             {
                 var token = ResolveToken(GameNetData.ValidateString);
                 var productid = string.Empty;
@@ -71,12 +71,12 @@ public class UCChannelPay : AndroidPay
                 if (pconfig != null)
                 {
                     productid = pconfig.ProductID;
-                    amount = StringHelper.FloatParse(pconfig.MoneyCost);
+                    amount = API.StringHelper.FloatParse(pconfig.MoneyCost);
                     des = pconfig.Name;
-                    StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref des);
+                    API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref des);
                     // The UC account goes in the thirteenth argument and the channel sign in the
                     // twelfth.
-                    Helper.Sdk.Pay.ChannelDoPay(orderId, productid, 1, amount, des, des, Role.AccountUID, string.Empty,
+                    Helper.Sdk.Pay.ChannelDoPay(orderId, productid, 1, amount, des, des, API.Role.AccountUID, string.Empty,
                         Config.payCallBackURL, token,string.Empty, chanelSing, ucAccount, string.Empty, OnPayHandler);
                 }
                 else
@@ -86,7 +86,7 @@ public class UCChannelPay : AndroidPay
             }
             else
             {
-                LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", Role.Inited);
+                LogHelper.LogWarning("AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", API.Role.Inited);
             }
         }
     }
@@ -98,8 +98,8 @@ public class UCChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string errorInfo = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(errorInfo), SystemType.Text);
+            string errorInfo = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(errorInfo), SystemType.Text);
             return;
         }
         if (!LaunchInfo.bAndroid)

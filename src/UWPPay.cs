@@ -6,11 +6,12 @@ using Civilization.Launch.Utils;
 using System.Collections;
 using Civilization.Launch.Helpers;
 using UnityEngine.Networking;
+using API = Civilization.GameLogic.API;
 public class UWPPay : BasePay {
     protected PaymentConfigData data;
     public override bool Init()
     {
-        return Role.Inited;
+        return API.Role.Inited;
     }
     static string GetMacAddress()
     {
@@ -36,18 +37,18 @@ public class UWPPay : BasePay {
     public override GamePay.PayResult Pay(PaymentConfigData data)
     {
         this.data = data;
-        LogHelper.LogWarning(" GamePay.PayResult Pay" + Role.Inited);
-        if (Role.Inited)
+        LogHelper.LogWarning(" GamePay.PayResult Pay" + API.Role.Inited);
+        if (API.Role.Inited)
         {
-            var aid = Role.AccountID.ToString();
+            var aid = API.Role.AccountID.ToString();
             var nPartnerId = "803";
-            var gserverId = Role.ServerID.ToString();
+            var gserverId = API.Role.ServerID.ToString();
             var sClientIp = GetMacAddress();
             var extends = string.Empty;
             var extendInfo = string.Empty;
             var paymentId = string.Empty;
             var returnType = "json";
-            var sVerifyStr = Civilization.Lanuch.Utils.LaunchUtils.GetStringMd5(StringHelper.StringBuilder(Civilization.Launch.Utils.Config.accessId, 
+            var sVerifyStr = Civilization.Lanuch.Utils.LaunchUtils.GetStringMd5(API.StringHelper.StringBuilder(Civilization.Launch.Utils.Config.accessId, 
                 Civilization.Launch.Utils.Config.accessPassword, 
                 Civilization.Launch.Utils.Config.accessType, 
                 aid,
@@ -59,7 +60,7 @@ public class UWPPay : BasePay {
                 paymentId,
                 returnType,                
                 Civilization.Launch.Utils.Config.accessKey));
-            var url = StringHelper.StringBuilder(Civilization.Launch.Utils.Config.uscloudUrl,
+            var url = API.StringHelper.StringBuilder(Civilization.Launch.Utils.Config.uscloudUrl,
                 "/passport/login/createImprestOrder.do",
                 "?accessId=",Civilization.Launch.Utils.Config.accessId,
                 "&accessPasswd=",Civilization.Launch.Utils.Config.accessPassword,
@@ -67,8 +68,8 @@ public class UWPPay : BasePay {
                 "&aid=", aid, 
                 "&nPartnerId=", nPartnerId, "&gserverId=",
                 gserverId, "&sClientIp=", sClientIp, "&extends=", extends, "&extendInfo=", extendInfo, "&paymentId=", paymentId, "&returnType=", returnType, "&sVerifyStr=", sVerifyStr);
-            LogHelper.Log(StringHelper.StringBuilder(Civilization.Launch.Utils.Config.uscloudUrl, "/passport/login/createImprestOrder.do"));
-            UpdateFrame.StartCoroutine.Invoke(GetOrder(url));
+            LogHelper.Log(API.StringHelper.StringBuilder(Civilization.Launch.Utils.Config.uscloudUrl, "/passport/login/createImprestOrder.do"));
+            API.UpdateFrame.StartCoroutine.Invoke(GetOrder(url));
         }
         return GamePay.PayResult.CODE_3;
     }
@@ -94,7 +95,7 @@ public class UWPPay : BasePay {
                 else
                 {
                     var message = clientPayData["message"].ToString();
-                    CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text);
+                    API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text);
                 }
             }
         }
@@ -104,8 +105,8 @@ public class UWPPay : BasePay {
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            string sb = StringHelper.StringBuilder("ErrorCode", param3);
-            CommonUI.ShowSystemText(Text.GetSysString(sb), Civilization.Lanuch.SystemText.SystemType.Text);
+            string sb = API.StringHelper.StringBuilder("ErrorCode", param3);
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(sb), Civilization.Lanuch.SystemText.SystemType.Text);
             return;
         }
         Civilization.Core.Var.VarStore _var = Civilization.Core.Var.VarStore.CreateVarStore();
@@ -126,7 +127,7 @@ public class UWPPay : BasePay {
         PaymentConfigData pcd = Civilization.Core.Helpers.Helper.shopHelper.GetPaymentConfigData(payOrderId);
         if (pcd != null && !string.IsNullOrEmpty(pcd.UWPID))
         {
-            Civilization.Core.Helpers.Helper.Sdk.Pay.UWPDoPay(StringHelper.StringBuilder(iapID,",", pcd.UWPID , "," , pcd.MoneyCost), OnPayHandler);
+            Civilization.Core.Helpers.Helper.Sdk.Pay.UWPDoPay(API.StringHelper.StringBuilder(iapID,",", pcd.UWPID , "," , pcd.MoneyCost), OnPayHandler);
         }
     }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Receives messages from native code, moves them onto the game's main thread and hands them to the
@@ -63,7 +64,7 @@ public class V_Main : MonoBehaviour
                 case InterOpCommand.CloseBlockPanel:
                     // Unity UI may only be touched on the main thread, which is why this runs
                     // inside the queued block.
-                    CommonUI.CloseWaitPanel();
+                    API.CommonUI.CloseWaitPanel();
                     break;
                 case InterOpCommand.GetPushToken:
                     F_ReceiveFromNative(LoginCallbackDefine.UWP_ON_GET_PUSH_TOKEN, message);

@@ -64,9 +64,9 @@ public class VitalityPartScoll : ScrollCellBase
         if (data != null)
         {
             // The title string is formatted with the current count and the maximum count.
-            txtTitle.text = Text.GetUIString(data.Tile, data.Count, data.MaxCount);
-            txtDesc.text = Text.GetUIString(data.Des);
-            txtCountNum.text = Text.GetUIString("UI_DailyActivity_11", data.Vaule);
+            txtTitle.text = API.Text.GetUIString(data.Tile, data.Count, data.MaxCount);
+            txtDesc.text = API.Text.GetUIString(data.Des);
+            txtCountNum.text = API.Text.GetUIString("UI_DailyActivity_11", data.Vaule);
 
             // The go button is active by default. Only operation-activity rows whose dynamic
             // function is open, and the alliance rule below, change that.
@@ -78,7 +78,7 @@ public class VitalityPartScoll : ScrollCellBase
                 case LocalType.LocalOperationActivity:
                     GotoActive = false;
                     // LocalPos holds a numeric ACT_DYNAMIC_TYPE for operation-activity rows.
-                    if (OperationActivityService.OpenDynamicFun((ACT_DYNAMIC_TYPE)Tools.IntParse(data.LocalPos)))
+                    if (OperationActivityService.OpenDynamicFun((ACT_DYNAMIC_TYPE)API.Tools.IntParse(data.LocalPos)))
                     {
                         GotoActive = true;
                     }
@@ -108,19 +108,19 @@ public class VitalityPartScoll : ScrollCellBase
                 if (data.FinishedTask)
                 {
                     BtnGo.interactable = false;
-                    BtnGoTxt.text = Text.GetUIString("UI_HeroGPInter02");
+                    BtnGoTxt.text = API.Text.GetUIString("UI_HeroGPInter02");
                 }
                 else
                 {
                     if (GotoActive)
                     {
                         BtnGo.interactable = true;
-                        BtnGoTxt.text = Text.GetUIString("UICollect8");
+                        BtnGoTxt.text = API.Text.GetUIString("UICollect8");
                     }
                     else
                     {
                         BtnGo.interactable = false;
-                        BtnGoTxt.text = Text.GetUIString("UI_HeroGPInter04");
+                        BtnGoTxt.text = API.Text.GetUIString("UI_HeroGPInter04");
                     }
                 }
             }
@@ -146,7 +146,7 @@ public class VitalityPartScoll : ScrollCellBase
         VitalityPartScollData data = GetData() as VitalityPartScollData;
         if (data != null)
         {
-            VarStore store = UITools.ParseParams(data.Params);
+            VarStore store = API.UITools.ParseParams(data.Params);
 
             // An empty LocalPos skips navigation, yet CloseActivity is still applied.
             if (!string.IsNullOrEmpty(data.LocalPos))
@@ -161,17 +161,17 @@ public class VitalityPartScoll : ScrollCellBase
                         LocalWorld(data.LocalPos);
                         // The world jump always closes the activity panel, even when CloseActivity
                         // is not 1.
-                        UIService.Close<OperationActivityService>();
+                        API.UIService.Close<OperationActivityService>();
                         break;
                     case LocalType.OpenPanel://UI面板
                         OpenPanel(data.LocalPos, store);
                         break;
 
                     case LocalType.LocalOperationActivity:
-                        OperationActivityService svr = UIService.Get<OperationActivityService>();
+                        OperationActivityService svr = API.UIService.Get<OperationActivityService>();
                         if (svr != null)
                         {
-                            svr.SelectIndex((ACT_DYNAMIC_TYPE)Tools.IntParse(data.LocalPos));
+                            svr.SelectIndex((ACT_DYNAMIC_TYPE)API.Tools.IntParse(data.LocalPos));
                         }
                         break;
 
@@ -189,7 +189,7 @@ public class VitalityPartScoll : ScrollCellBase
             // started.
             if (data.CloseActivity == 1)
             {
-                UIService.Close<OperationActivityService>();
+                API.UIService.Close<OperationActivityService>();
             }
         }
     }
@@ -206,8 +206,8 @@ public class VitalityPartScoll : ScrollCellBase
             // only has to be non-empty.
             int posx = Civilization.GameLogic.API.Role.MainCityPos.x;
             int posy = Civilization.GameLogic.API.Role.MainCityPos.y;
-            UIService.Close<ResearchPanelService>();
-            if (Scene.CurSceneType != Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
+            API.UIService.Close<ResearchPanelService>();
+            if (API.Scene.CurSceneType != Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
             {
                 Civilization.GameLogic.API.CommonUI.GotoWorldScene(Civilization.GameLogic.API.Role.MainCityPos.x, Civilization.GameLogic.API.Role.MainCityPos.y, null, null);
                 // Outside the world scene the move waits for the scene-switch effect to end, and
@@ -235,7 +235,7 @@ public class VitalityPartScoll : ScrollCellBase
         {
             int posx = Civilization.GameLogic.API.Role.MainCityPos.x;
             int posy = Civilization.GameLogic.API.Role.MainCityPos.y;
-            if (Scene.CurSceneType != Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
+            if (API.Scene.CurSceneType != Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
             {
                 Civilization.GameLogic.API.CommonUI.GotoWorldScene(Civilization.GameLogic.API.Role.MainCityPos.x, Civilization.GameLogic.API.Role.MainCityPos.y, null, null);
                 Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.OnEffectPlayCompleteReverse, OnEffectPlayCompleteReverse2);
@@ -243,7 +243,7 @@ public class VitalityPartScoll : ScrollCellBase
             }
             else
             {
-                CommonUI.ShowSystemText(Text.GetUIString(tip));
+                API.CommonUI.ShowSystemText(API.Text.GetUIString(tip));
             }
         }
     }
@@ -265,7 +265,7 @@ public class VitalityPartScoll : ScrollCellBase
         int posy = Civilization.GameLogic.API.Role.MainCityPos.y;
         Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.OnEffectPlayCompleteReverse, OnEffectPlayCompleteReverse2);
         WorldMapManager.Instance.OnWorldMapGotoPos(posx, posy, true, true);
-        CommonUI.ShowSystemText(Text.GetUIString(mtip));
+        API.CommonUI.ShowSystemText(API.Text.GetUIString(mtip));
     }
 
     /// <summary>
@@ -292,12 +292,12 @@ public class VitalityPartScoll : ScrollCellBase
                 VarStore varCdi = VarStore.CreateVarStore();
                 varCdi.AddObject(new CDialogDataFromOuter(var.GetInt(0), var.GetString(1), null, null));
 
-                UIService.Open<CDialogPanelService>(varCdi);
+                API.UIService.Open<CDialogPanelService>(varCdi);
             }
             else
             {
                 Type type = obj.GetType();
-                UIService.Open(type, var);
+                API.UIService.Open(type, var);
             }
 
         }
@@ -312,7 +312,7 @@ public class VitalityPartScoll : ScrollCellBase
     private bool OpenInnerCityFunUI(int varChunkID, VarStore varParams = null)
     {
         //集中式管理，此处所有弹框全部统一在此处添加
-        MainCityDataService svr = DataService.Get<MainCityDataService>();
+        MainCityDataService svr = API.DataService.Get<MainCityDataService>();
         if (svr == null)
         {
             return false;
@@ -338,7 +338,7 @@ public class VitalityPartScoll : ScrollCellBase
                     varMisc.AddVar(varParams.GetVar(i));
                 }
             }
-            DCDialogInnerNPCKVSer serializer = Serial.GetXmlSerializer<DCDialogInnerNPCKVSer>("");
+            DCDialogInnerNPCKVSer serializer = API.Serial.GetXmlSerializer<DCDialogInnerNPCKVSer>("");
             if (serializer != null)
             {
                 DCDialogInnerNPCKVInfo info = serializer.GetByID(innerDialogId);
@@ -346,7 +346,7 @@ public class VitalityPartScoll : ScrollCellBase
                 {
                     VarStore varCdi = VarStore.CreateVarStore();
                     varCdi.AddObject(new CDialogDataFromOuter(innerDialogId, logstr, varMisc, null));
-                    UIService.Open<CDialogPanelService>(varCdi);
+                    API.UIService.Open<CDialogPanelService>(varCdi);
 
                     return true;
                 }
@@ -357,12 +357,12 @@ public class VitalityPartScoll : ScrollCellBase
         // a building dialog.
         if(sBuildingInfo==null && varChunkID == 22)
         {
-            UIService.Open<AssistInteractPanelService>(null);
+            API.UIService.Open<AssistInteractPanelService>(null);
             return true;
         }
         if(varChunkID == 6)
         {
-            UIService.Open<PubRecruitPanelService>(null);
+            API.UIService.Open<PubRecruitPanelService>(null);
             return true;
         }
         
@@ -371,7 +371,7 @@ public class VitalityPartScoll : ScrollCellBase
             VarStore varShow = VarStore.CreateVarStore();
             varShow.AddInt(sBuildingInfo.mBuildType);
             varShow.AddInt(sBuildingInfo.mChunkID);
-            varShow.AddString(Role.MainCityUID);
+            varShow.AddString(API.Role.MainCityUID);
             varShow.AddObject(svr.GetVirtualCityObject());
             if (varParams != null)
             {
@@ -392,7 +392,7 @@ public class VitalityPartScoll : ScrollCellBase
                 }
             }
 
-            if (UITools.OnShowDialogue(varShow, sBuildingInfo.mBuildType, sBuildingInfo.mBuildLevel, sBuildingInfo.mChunkID, funType))
+            if (API.UITools.OnShowDialogue(varShow, sBuildingInfo.mBuildType, sBuildingInfo.mBuildLevel, sBuildingInfo.mChunkID, funType))
             {
                 return true;
             }
@@ -412,10 +412,10 @@ public class VitalityPartScoll : ScrollCellBase
         {
             //由: 分割的不仅有功能建筑ID，还有Panel。格式:功能ID:Panel
             //如果没传Panel,则传缺省
-            string[] zgStrs = StringHelper.Split(TargetPos, ':', StringSplitOptions.RemoveEmptyEntries);
+            string[] zgStrs = API.StringHelper.Split(TargetPos, ':', StringSplitOptions.RemoveEmptyEntries);
             if (zgStrs.Length >= 1)
             {
-                int innerCityFunID = StringHelper.IntParse(zgStrs[0]); //第一个就是对应的ID
+                int innerCityFunID = API.StringHelper.IntParse(zgStrs[0]); //第一个就是对应的ID
                 string panelSvrName = string.Empty; //PanelName，缺省
                 string fullNameSpacePanelSvrName = string.Empty; //完整的命名空间Panel名
                 if (zgStrs.Length >= 2)
@@ -423,7 +423,7 @@ public class VitalityPartScoll : ScrollCellBase
                     panelSvrName = zgStrs[1];
                     if (!string.IsNullOrEmpty(panelSvrName))
                     {
-                        fullNameSpacePanelSvrName = StringHelper.StringBuilder("Civilization.GameLogic.Service.", panelSvrName);
+                        fullNameSpacePanelSvrName = API.StringHelper.StringBuilder("Civilization.GameLogic.Service.", panelSvrName);
                     }
                 }
 
@@ -467,12 +467,12 @@ public class VitalityPartScoll : ScrollCellBase
                                 varShow.AddInt(innerchunkinfo.BuildTypeList[0]); //空地，默认显示第1种
                                 varShow.AddInt(innerchunkinfo.ChunkID);
                                 varShow.AddInt(0);
-                                if (!UITools.OnShowDialogue(varShow, innerchunkinfo.BuildTypeList[0], 0, 0, DCDialogInnerBuildKVInfo.EnumFunType.Construct))
+                                if (!API.UITools.OnShowDialogue(varShow, innerchunkinfo.BuildTypeList[0], 0, 0, DCDialogInnerBuildKVInfo.EnumFunType.Construct))
                                 {
-                                    UIService.Open<UpgradeBuildPanelService>(varShow);
+                                    API.UIService.Open<UpgradeBuildPanelService>(varShow);
                                 }
                                 //对话框打开，不能保证一次行为就一定在下一帧要打开的界面之前完成，如果是弹对话框，等对话框完成关闭时才打开指定界面．之所以加后面代码是因为对话框里面没有引导任务的刷新。以后对话框会重写
-                                CDialogPanelService svr = UIService.Get<CDialogPanelService>();
+                                CDialogPanelService svr = API.UIService.Get<CDialogPanelService>();
                                 if (svr != null)
                                 {
                                     // 100001 is the event the dialog panel bubbles. Only a payload
@@ -497,13 +497,13 @@ public class VitalityPartScoll : ScrollCellBase
                                         int type = be.data.GetInt(1);
                                         if (pname.Contains("CDialogPanel") && type == 0)
                                         {
-                                            UIService.Hide<OperationActivityService>(null);
+                                            API.UIService.Hide<OperationActivityService>(null);
                                             // The follow-ups are spread over later frames (6, then
                                             // 10 and 11) so the rebuild request and the reopened
                                             // dialog land after the dialog has fully closed; the
                                             // activity panel is hidden meanwhile and shown again
                                             // at frame 11.
-                                            NextFrame.Add(6, delegate (VarStore bbbbbbb)
+                                            API.NextFrame.Add(6, delegate (VarStore bbbbbbb)
                                             {
                                                 SBuildingInfo buildInfo = svrMainCity.GetSBuildingInfo(varChunkID);
                                                 //中途还是没造，补充引导任务，需要显示引导任务箭头
@@ -514,16 +514,16 @@ public class VitalityPartScoll : ScrollCellBase
                                                     varBuild.AddInt(buildInfo.mBuildType);
                                                     varBuild.AddInt(buildInfo.mChunkID);
                                                     varBuild.AddInt(-2);
-                                                    varBuild.AddString(Role.MainCityUID);
+                                                    varBuild.AddString(API.Role.MainCityUID);
                                                     Civilization.Core.Helpers.Helper.Net.SendCustom(104, varBuild);
-                                                    NextFrame.Add(10, delegate (VarStore cccccccc)
+                                                    API.NextFrame.Add(10, delegate (VarStore cccccccc)
                                                     {
                                                         OpenInnerCityFunUI(varChunkID, varParams);
                                                     });
                                                 }
-                                                NextFrame.Add(11, delegate (VarStore fffffff)
+                                                API.NextFrame.Add(11, delegate (VarStore fffffff)
                                                 {
-                                                    UIService.Show<OperationActivityService>(null);
+                                                    API.UIService.Show<OperationActivityService>(null);
                                                 });
                                             });
                                         }
@@ -569,27 +569,27 @@ public class VitalityPartScoll : ScrollCellBase
                                 default:
                                     break;
                             }
-                            MainCitySceneService svrCitySecen = SceneService.Get<MainCitySceneService>();
+                            MainCitySceneService svrCitySecen = API.SceneService.Get<MainCitySceneService>();
                             if (svrCitySecen != null)
                             {
                                 ChallengeObject chObj = svrCitySecen.SceneHelper.GetPathingObject("ChallengeNpc", type) as ChallengeObject;
                                 if (chObj != null)
                                 {
-                                    if (DataService.StateRunning<WorldTrendDataService>() && chObj.EraOpen > (int)DataService.Get<WorldTrendDataService>().CurAgeId)
+                                    if (API.DataService.StateRunning<WorldTrendDataService>() && chObj.EraOpen > (int)API.DataService.Get<WorldTrendDataService>().CurAgeId)
                                     {
-                                        CommonUI.ShowSystemText(Text.GetSysString(chObj.EraCondition));
+                                        API.CommonUI.ShowSystemText(API.Text.GetSysString(chObj.EraCondition));
                                     }
-                                    else if (Role.MainCityLevel < chObj.CastleLvOpen)
+                                    else if (API.Role.MainCityLevel < chObj.CastleLvOpen)
                                     {
-                                        CommonUI.ShowSystemText(Text.GetSysString(chObj.CastleLvCondition));
+                                        API.CommonUI.ShowSystemText(API.Text.GetSysString(chObj.CastleLvCondition));
                                     }
-                                    else if (DataService.StateRunning<ChallengeDataService>() && !DataService.Get<ChallengeDataService>().HasChallenge(chObj.ChallengeType))
+                                    else if (API.DataService.StateRunning<ChallengeDataService>() && !API.DataService.Get<ChallengeDataService>().HasChallenge(chObj.ChallengeType))
                                     {
-                                        CommonUI.ShowSystemText(Text.GetSysString(chObj.OpenCondition));
+                                        API.CommonUI.ShowSystemText(API.Text.GetSysString(chObj.OpenCondition));
                                     }
-                                    else if (DataService.StateRunning<ChallengeDataService>())
+                                    else if (API.DataService.StateRunning<ChallengeDataService>())
                                     {
-                                        ChallengeDataService svrChallenge = DataService.Get<ChallengeDataService>();
+                                        ChallengeDataService svrChallenge = API.DataService.Get<ChallengeDataService>();
                                         if (svrChallenge != null)
                                         {
                                             svrChallenge.OpenChallenge(chObj.ChallengeType);
@@ -603,20 +603,20 @@ public class VitalityPartScoll : ScrollCellBase
                             object obj = Assembly.GetExecutingAssembly().CreateInstance(fullNameSpacePanelSvrName);
                             if (obj == null)
                             {
-                                LogHelper.LogError(StringHelper.StringBuilder("Open Panel is Error! by PanelName=", fullNameSpacePanelSvrName));
+                                LogHelper.LogError(API.StringHelper.StringBuilder("Open Panel is Error! by PanelName=", fullNameSpacePanelSvrName));
                                 return;
                             }
                             Type type = obj.GetType();
-                            UIService.Open(type, varParams);
+                            API.UIService.Open(type, varParams);
                         }
                     };
                 }
 
                 // If the task service is not running, the camera target stays at the origin.
                 Vector3 targetPos = Vector3.zero;
-                if (DataService.StateRunning<TaskDataService>())
+                if (API.DataService.StateRunning<TaskDataService>())
                 {
-                    TaskDataService svrTask = DataService.Get<TaskDataService>();
+                    TaskDataService svrTask = API.DataService.Get<TaskDataService>();
                     if (svrTask != null)
                     {
                         targetPos = svrTask.GetInnerCityChunckPosition(innerCityFunID);
@@ -627,7 +627,7 @@ public class VitalityPartScoll : ScrollCellBase
 
                 // Inside the city the camera jumps and the action runs at once. Anywhere else,
                 // GotoCityScene is given the action and varGoto to run after the load.
-                if (Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
+                if (API.Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
                 {
                     UnityEngine.Camera c = Civilization.GameLogic.API.Camera.MainCityCamera;
                     if (c != null)
@@ -671,7 +671,7 @@ public class VitalityPartScoll : ScrollCellBase
         {
             int posx = Civilization.GameLogic.API.Role.MainCityPos.x;
             int posy = Civilization.GameLogic.API.Role.MainCityPos.y;
-            if (Scene.CurSceneType != Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
+            if (API.Scene.CurSceneType != Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
             {
                 //跳转世界
                 Civilization.GameLogic.API.CommonUI.GotoWorldScene(Civilization.GameLogic.API.Role.MainCityPos.x, Civilization.GameLogic.API.Role.MainCityPos.y, null, null);
@@ -689,7 +689,7 @@ public class VitalityPartScoll : ScrollCellBase
                     return;
                 }
                 Type type = obj.GetType();
-                UIService.Open(type, var);
+                API.UIService.Open(type, var);
             }
         }
     }
@@ -713,7 +713,7 @@ public class VitalityPartScoll : ScrollCellBase
             return;
         }
         Type type = obj.GetType();
-        UIService.Open(type, null);
+        API.UIService.Open(type, null);
 
     }
 }
@@ -799,7 +799,7 @@ public class RewardReview : ISubUI
                 List<string> AwardIdList = new List<string>();
                 AwardIdList.Add(AwardID);
                 List<AwardItemCellData> AwardItemCellDataList = new List<AwardItemCellData>();
-                CommonUI.GetAward(AwardIdList, ref AwardItemCellDataList);
+                API.CommonUI.GetAward(AwardIdList, ref AwardItemCellDataList);
 
                 // Old cells are cleared before refilling, so a failed award lookup shows an empty
                 // list rather than stale rewards.

@@ -7,6 +7,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Scroll cell showing one award entry: a prop icon, a localized description, and a hero or unit
@@ -29,7 +30,7 @@ public class VitalityTaskAwardItem : ScrollCellBase
         {
             if(_heroSerializer==null)
             {
-                _heroSerializer = Serial.GetSerializer<HeroSerializer>();
+                _heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
             }
             return _heroSerializer;
         }

@@ -5,6 +5,7 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Android channel payment for the vivo store, chosen when the channel name matches ChannelId.
@@ -25,8 +26,8 @@ public class VivoChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            var str = StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
-            CommonUI.ShowSystemText(Text.GetSysString(str), SystemType.Text, false);
+            var str = API.StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(str), SystemType.Text, false);
         }
         else if (LaunchInfo.bAndroid)
         {

@@ -8,6 +8,7 @@ using Civilization.Core.Helpers;
 using Civilization.Launch.LoginEx;
 using LitJson;
 using WebSocketSharp.Net;
+using API = Civilization.GameLogic.API;
 /// <summary>
 /// Win平台的支付
 /// </summary>
@@ -49,7 +50,7 @@ public class WinPay : BasePay
             else
             {
                 //获取错误码失败
-                CommonUI.ShowSystemText(Text.GetSysString(StringHelper.StringBuilder("QQ_ErrorCode", status)), Civilization.Lanuch.SystemText.SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetSysString(API.StringHelper.StringBuilder("QQ_ErrorCode", status)), Civilization.Lanuch.SystemText.SystemType.Text);
             }
         }
     }
@@ -100,7 +101,7 @@ public class WinPay : BasePay
             PaymentConfigData pcd = Helper.shopHelper.GetProduceIndexByAppProduceId(id);
             if (pcd != null)
             {
-                int t = StringHelper.IntParse(pcd.MoneyCost, 0);
+                int t = API.StringHelper.IntParse(pcd.MoneyCost, 0);
                 var _var = Civilization.Core.Var.VarStore.CreateVarStore();
                 _var.AddInt((int)ServerMsgType.PAYMENT_PARAMETERS);
 
@@ -111,22 +112,22 @@ public class WinPay : BasePay
                 //商品配置的价格转化为 元宝，10元宝 = 1人民币
                 _var.AddString((t * 10).ToString());
                 //商品描述拆分 1:商品ID 2:元宝 3:个数 组合方式为用 * 隔开 *前为QQ要求缺一不可
-                _var.AddString(StringHelper.StringBuilder(pcd.ID, "*", (t * 10).ToString(),"*", "1"));
+                _var.AddString(API.StringHelper.StringBuilder(pcd.ID, "*", (t * 10).ToString(),"*", "1"));
                 //商品名称 猜测用于QQ支付页面显示  因为此处固化转化 将  \n 和 额外空格删除了
                 string item_name = pcd.Name;
-                StringHelper.ResolveMoreLanguage(Civilization.Launch.Language.Language.LanguageVersion, ref item_name);
-                string item_name_format = StringHelper.StringBuilder(item_name, "*", item_name);
+                API.StringHelper.ResolveMoreLanguage(Civilization.Launch.Language.Language.LanguageVersion, ref item_name);
+                string item_name_format = API.StringHelper.StringBuilder(item_name, "*", item_name);
                 item_name_format = item_name_format.Replace("\n", string.Empty).Replace(" ", string.Empty).Replace("\t", string.Empty).Replace("\r", string.Empty);
                 _var.AddWideStr(item_name_format);
                 _var.AddString("http://images.example/pc/hero2-logo.png");
                 //游戏区服ID 需要在此处转化为QQ支付所需整数部分
                 string xyxid = Config.serverId.Substring(4);
-                _var.AddString(StringHelper.IntParse(xyxid, 0).ToString());//1-C 5-C     9001 9005 9021
+                _var.AddString(API.StringHelper.IntParse(xyxid, 0).ToString());//1-C 5-C     9001 9005 9021
                 Helper.Net.SendCustom(ChargeSigComfig.ProtoIndex, _var);
             }
             else
             {
-                CommonUI.ShowSystemText(Text.GetSysString(("sys_pay_buy_card_error")), Civilization.Lanuch.SystemText.SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetSysString(("sys_pay_buy_card_error")), Civilization.Lanuch.SystemText.SystemType.Text);
             }
         }
         else

@@ -25,8 +25,8 @@ public class XiaoQiChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            var str = StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
-            CommonUI.ShowSystemText(Text.GetSysString(str), SystemType.Text, false);
+            var str = API.StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(str), SystemType.Text, false);
         }
         else if (LaunchInfo.bAndroid)
         {
@@ -39,7 +39,7 @@ public class XiaoQiChannelPay : AndroidPay
                 store.AddInt(8);
                 // This rewrites data.Name in place, so the localized name stays on the shared
                 // config object after the call.
-                StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref data.Name);
+                API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref data.Name);
                 store.AddString(data.Name);
                 store.AddString(Config.payCallBackURL);
                 Helper.Net.SendCustom(600, store);
@@ -76,7 +76,7 @@ public class XiaoQiChannelPay : AndroidPay
             LogHelper.LogWarning(new object[]{"AndroidPay::OnChannelPayMentCallBack orderId = ", orderId, " orderIndex = ", orderIndex, " msgSign = ", msgSign, " account = ", account});
             // No payment starts before the role is initialised, because the token, account UID and
             // server all come from the role.
-            if (Role.Inited)
+            if (API.Role.Inited)
             {
                 var token = AndroidPay.ResolveToken(GameNetData.ValidateString);
                 var str3 = string.Empty;
@@ -87,12 +87,12 @@ public class XiaoQiChannelPay : AndroidPay
                 {
                     str3 = paymentConfigData.ProductID;
                     // If MoneyCost does not parse, cost falls back to 0 rather than throwing.
-                    cost = StringHelper.FloatParse(paymentConfigData.MoneyCost, 0f);
+                    cost = API.StringHelper.FloatParse(paymentConfigData.MoneyCost, 0f);
                     str5 = paymentConfigData.Name;
-                    StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref str5);
+                    API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref str5);
                     // Quantity is always 1 here. msgSign and account from the callback go into the
                     // two channel-specific slots.
-                    Helper.Sdk.Pay.ChannelDoPay(orderId, str3, 1, cost, str5, str5, Role.AccountUID, string.Empty, Config.payCallBackURL, token, msgSign, account, string.Empty, string.Empty, new PaySevice.OnPayHandler(OnPayHandler));
+                    Helper.Sdk.Pay.ChannelDoPay(orderId, str3, 1, cost, str5, str5, API.Role.AccountUID, string.Empty, Config.payCallBackURL, token, msgSign, account, string.Empty, string.Empty, new PaySevice.OnPayHandler(OnPayHandler));
                 }
                 else
                 {
@@ -101,7 +101,7 @@ public class XiaoQiChannelPay : AndroidPay
             }
             else
             {
-                LogHelper.LogWarning(new object[]{"AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", Role.Inited});
+                LogHelper.LogWarning(new object[]{"AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", API.Role.Inited});
             }
         }
     }

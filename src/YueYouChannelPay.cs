@@ -26,8 +26,8 @@ public class YueYouChannelPay : AndroidPay
     {
         if (string.IsNullOrEmpty(orderId))
         {
-            var str = StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
-            CommonUI.ShowSystemText(Text.GetSysString(str), SystemType.Text, false);
+            var str = API.StringHelper.StringBuilder(new object[]{"ErrorCode", param3});
+            API.CommonUI.ShowSystemText(API.Text.GetSysString(str), SystemType.Text, false);
         }
         else if (LaunchInfo.bAndroid)
         {
@@ -72,7 +72,7 @@ public class YueYouChannelPay : AndroidPay
             var chanelSing = string.Empty;
             chanelSing = args.GetString(7);
             LogHelper.LogWarning(new object[]{"AndroidPay::OnChannelPayMentCallBack orderId = ", orderId, " orderIndex = ", orderIndex, " chanelOrderId = ", chanelOrderId, " chanelSing = ", chanelSing});
-            if (Role.Inited)
+            if (API.Role.Inited)
             {
                 var token = AndroidPay.ResolveToken(GameNetData.ValidateString);
                 var str3 = string.Empty;
@@ -82,15 +82,15 @@ public class YueYouChannelPay : AndroidPay
                 if (paymentConfigData != null)
                 {
                     str3 = paymentConfigData.ProductID;
-                    cost = StringHelper.FloatParse(paymentConfigData.MoneyCost, 0f);
+                    cost = API.StringHelper.FloatParse(paymentConfigData.MoneyCost, 0f);
                     str5 = paymentConfigData.Name;
-                    StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref str5);
+                    API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref str5);
                     // extInfo becomes something like {"server_id":"12"}, so the channel can route
                     // the purchase to the role's server.
                     var dicValue = new Dictionary<string, string>();
-                    dicValue["server_id"] = Role.ServerID.ToString();
+                    dicValue["server_id"] = API.Role.ServerID.ToString();
                     var extInfo = JsonMapper.ToJson(dicValue);
-                    Helper.Sdk.Pay.ChannelDoPay(orderId, str3, 1, cost, str5, str5, Role.AccountUID, string.Empty, Config.payCallBackURL, token, chanelOrderId, chanelSing, string.Empty, extInfo, new PaySevice.OnPayHandler(OnPayHandler));
+                    Helper.Sdk.Pay.ChannelDoPay(orderId, str3, 1, cost, str5, str5, API.Role.AccountUID, string.Empty, Config.payCallBackURL, token, chanelOrderId, chanelSing, string.Empty, extInfo, new PaySevice.OnPayHandler(OnPayHandler));
                 }
                 else
                 {
@@ -99,7 +99,7 @@ public class YueYouChannelPay : AndroidPay
             }
             else
             {
-                LogHelper.LogWarning(new object[]{"AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", Role.Inited});
+                LogHelper.LogWarning(new object[]{"AndroidPay::OnChannelPayMentCallBack API.Role.Inited = ", API.Role.Inited});
             }
         }
     }

@@ -6,6 +6,7 @@ using Civilization.Core.Helpers;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Helpers;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// iOS shop data. Product prices are fetched from the App Store in batches and retried for the
@@ -67,7 +68,7 @@ public class iOSShopDataMgr : ShopDataManager
         foreach (var data in requestPaymentConfigDict.Values)
         {
             list.Add(data);
-            str = StringHelper.StringBuilder(new object[]{
+            str = API.StringHelper.StringBuilder(new object[]{
                 str, 
                 " ID: ", 
                 data.ID, 
@@ -80,7 +81,7 @@ public class iOSShopDataMgr : ShopDataManager
             if (paymentConfigDict != null && paymentConfigDict.ContainsKey(data.ID))
             {
                 paymentConfigDict.Remove(data.ID);
-                str = StringHelper.StringBuilder(new object[]{
+                str = API.StringHelper.StringBuilder(new object[]{
                     "( paymentConfigDict.Remove: ", 
                     data.ID, 
                     ") | "

@@ -7,8 +7,6 @@ using Civilization.GameLogic.Xml;
 using Civilization.GameLogic;
 using UnityEngine;
 using Civilization.Core.Var;
-using S_MSG = Civilization.GameLogic.TableMsgHelper.SSendMsg;
-using C_MSG = Civilization.GameLogic.TableMsgHelper.CNetMsg;
 using MSG_TRADE_HOUSE = Civilization.GameLogic.Service.SearborneTradeDataService.SC_TRADE_HOUSE_SUB_MSG_GET_NEW_TASK_IDState;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Net;

@@ -232,7 +232,7 @@ namespace Civilization.Core.Asset
             {
                 return;
             }
-            string strRelativePath = StringHelper.StringBuilder("Assets/Resources/", strFileName);
+            string strRelativePath = API.StringHelper.StringBuilder("Assets/Resources/", strFileName);
             if (BundleHelper.IsContainAsset(strFileName))
             {
                 LoadingInfo info;
@@ -266,7 +266,7 @@ namespace Civilization.Core.Asset
             {
                 return;
             }
-            string strRelativePath = StringHelper.StringBuilder("Assets/Resources/", strFileName);
+            string strRelativePath = API.StringHelper.StringBuilder("Assets/Resources/", strFileName);
             if (BundleHelper.IsContainAsset(strFileName))
             {
                 LoadingInfo info;

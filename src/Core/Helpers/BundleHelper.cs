@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Core.Helpers
 {
@@ -145,7 +146,7 @@ namespace Civilization.Core.Helpers
             {
                 if (BundleHelper._bundleLoadIns == null)
                 {
-                    GameObject gameObject = GameObject.Find(StringHelper.StringBuilder(new object[]
+                    GameObject gameObject = GameObject.Find(API.StringHelper.StringBuilder(new object[]
                     {
                         "Bundle",
                         "Load",
@@ -153,7 +154,7 @@ namespace Civilization.Core.Helpers
                     }));
                     if (gameObject == null)
                     {
-                        gameObject = new GameObject(StringHelper.StringBuilder(new object[]
+                        gameObject = new GameObject(API.StringHelper.StringBuilder(new object[]
                         {
                             "Bundle",
                             "Load",
@@ -178,7 +179,7 @@ namespace Civilization.Core.Helpers
             {
                 return;
             }
-            AssetBundleManifest assetBundleManifest = assetBundle.LoadAsset(StringHelper.StringBuilder(new object[]
+            AssetBundleManifest assetBundleManifest = assetBundle.LoadAsset(API.StringHelper.StringBuilder(new object[]
             {
                 "AssetBundle",
                 "Manifest"
@@ -212,7 +213,7 @@ namespace Civilization.Core.Helpers
             // the list still readable.
             BundleHelper.DeleteFile(assetbundletPath);
             BundleHelper.DeleteFile(LaunchInfo.GetAssetbundletPath(ResConfigName));
-            BundleHelper.DeleteFile(LaunchInfo.GetAssetbundletPath(StringHelper.StringBuilder(new object[]
+            BundleHelper.DeleteFile(LaunchInfo.GetAssetbundletPath(API.StringHelper.StringBuilder(new object[]
             {
                 ABConfigName,
                 ".xml"
@@ -279,7 +280,7 @@ namespace Civilization.Core.Helpers
             {
                 // The manifest is kept after its bundle is unloaded. mABManifest stays null when
                 // ab is null, and every later load then fails validation.
-                BundleHelper.mABManifest = (ab.LoadAsset(StringHelper.StringBuilder(new object[]
+                BundleHelper.mABManifest = (ab.LoadAsset(API.StringHelper.StringBuilder(new object[]
                 {
                     "AssetBundle",
                     "Manifest"
@@ -344,7 +345,7 @@ namespace Civilization.Core.Helpers
                         XMLParser xMLParser = new XMLParser();
                         XMLNode xMLNode = xMLParser.Parse(text);
                         XMLNodeList xMLNodeList = (XMLNodeList)xMLNode["Assets"];
-                        XMLNode node = xMLNode.GetNode(StringHelper.StringBuilder(new object[]
+                        XMLNode node = xMLNode.GetNode(API.StringHelper.StringBuilder(new object[]
                         {
                             "Assets",
                             ">",
@@ -472,7 +473,7 @@ namespace Civilization.Core.Helpers
             {
                 LogHelper.LogWarning(new object[]
                 {
-                    StringHelper.StringBuilder(new object[]
+                    API.StringHelper.StringBuilder(new object[]
                     {
                         "A", ":", ":", "mABManifest", " ", "is", " ", "null", " ", "or", " ", "mResABInfoDic", " ", "not", " ", "has", " ", "this", " ", "path", "!", strFileName
                     })
@@ -488,7 +489,7 @@ namespace Civilization.Core.Helpers
             {
                 LogHelper.LogWarning(new object[]
                 {
-                    StringHelper.StringBuilder(new object[]
+                    API.StringHelper.StringBuilder(new object[]
                     {
                         "A",
                         ":",
@@ -516,7 +517,7 @@ namespace Civilization.Core.Helpers
             {
                 LogHelper.LogWarning(new object[]
                 {
-                    StringHelper.StringBuilder(new object[]
+                    API.StringHelper.StringBuilder(new object[]
                     {
                         "A",
                         ":",
@@ -643,7 +644,7 @@ namespace Civilization.Core.Helpers
                                 {
                                     LogHelper.LogError(new object[]
                                     {
-                                        StringHelper.StringBuilder(new object[]
+                                        API.StringHelper.StringBuilder(new object[]
                                         {
                                             "A",
                                             ":",
@@ -777,7 +778,7 @@ namespace Civilization.Core.Helpers
                                 {
                                     LogHelper.LogWarning(new object[]
                                     {
-                                        StringHelper.StringBuilder(new object[]
+                                        API.StringHelper.StringBuilder(new object[]
                                         {
                                             "A",
                                             ":",
@@ -894,7 +895,7 @@ namespace Civilization.Core.Helpers
                                     {
                                         LogHelper.LogWarning(new object[]
                                         {
-                                            StringHelper.StringBuilder(new object[]
+                                            API.StringHelper.StringBuilder(new object[]
                                             {
                                                 "A",
                                                 ":",
@@ -995,7 +996,7 @@ namespace Civilization.Core.Helpers
                 {
                     LogHelper.LogWarning(new object[]
                     {
-                        StringHelper.StringBuilder(new object[]
+                        API.StringHelper.StringBuilder(new object[]
                         {
                             "mABManifest",
                             " ",
@@ -1013,7 +1014,7 @@ namespace Civilization.Core.Helpers
                 {
                     LogHelper.LogWarning(new object[]
                     {
-                        StringHelper.StringBuilder(new object[]
+                        API.StringHelper.StringBuilder(new object[]
                         {
                             "LoadAsset",
                             ":",
@@ -1032,7 +1033,7 @@ namespace Civilization.Core.Helpers
                 {
                     LogHelper.LogWarning(new object[]
                     {
-                        StringHelper.StringBuilder(new object[]
+                        API.StringHelper.StringBuilder(new object[]
                         {
                             "hash",
                             " ",
@@ -1161,7 +1162,7 @@ namespace Civilization.Core.Helpers
             {
                 LogHelper.LogWarning(new object[]
                 {
-                    StringHelper.StringBuilder(new object[]
+                    API.StringHelper.StringBuilder(new object[]
                     {
                         "LoadAssetObject",
                         " ",
@@ -1207,7 +1208,7 @@ namespace Civilization.Core.Helpers
             {
                 LogHelper.LogWarning(new object[]
                 {
-                    StringHelper.StringBuilder(new object[]
+                    API.StringHelper.StringBuilder(new object[]
                     {
                         "LoadAssetObject",
                         " ",

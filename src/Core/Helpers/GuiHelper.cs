@@ -7,6 +7,7 @@ using CL_Game.Logic.MVC.GUI.Info;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Pools;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Core.Helpers
 {
@@ -313,7 +314,7 @@ namespace Civilization.Core.Helpers
         {
             string strPanel = typeof(T).ToString();
             // Logs before the call, so the hide is recorded even if there is no GUI system.
-            LogHelper.Log(StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
+            LogHelper.Log(API.StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
 
             if (mGuiSystem != null)
             {
@@ -330,7 +331,7 @@ namespace Civilization.Core.Helpers
         public void DestroyPanel(string strPanel)
         {
             // The log text reads HidePanel even though this destroys the panel.
-            LogHelper.Log(StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
+            LogHelper.Log(API.StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
             if (mGuiSystem != null)
             {
                 mGuiSystem.DestroyPanel(strPanel);

@@ -5,6 +5,7 @@ using Civilization.Launch;
 using Civilization.Launch.Log;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.UI;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Core.Helpers
 {
@@ -97,7 +98,7 @@ namespace Civilization.Core.Helpers
 
 		public static void ShowChatText(string text)
 		{
-			CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_BLOCK, string.Empty);		
+			API.CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_BLOCK, string.Empty);		
 		}
 
 		/// <summary>

@@ -9,6 +9,7 @@ using Civilization.Core.Var;
 using Civilization.Core.Timer;
 using Civilization.Launch.Tools;
 using Civilization.Core.Interface;
+using API = Civilization.GameLogic.API;
 
 
 namespace Civilization.Core.Helpers
@@ -118,7 +119,7 @@ namespace Civilization.Core.Helpers
             {
                 // Entries become eligible for removal once updateCDSecond (60) seconds have passed
                 // since their last refresh.
-                if (GameTime.GetServerTimestamp - item.Value.lDataFreshTime >= updateCDSecond)//超过cd清除
+                if (API.GameTime.GetServerTimestamp - item.Value.lDataFreshTime >= updateCDSecond)//超过cd清除
                 {
                     if (item.Value != null)
                     {
@@ -146,11 +147,11 @@ namespace Civilization.Core.Helpers
         {
             // Outside the running world scene there are no march objects, so the list is left as
             // it is.
-            if (!SceneService.StateRunning<WorldSceneService>())
+            if (!API.SceneService.StateRunning<WorldSceneService>())
             {
                 return;
             }
-            List<MarchObject> marchObjects = SceneService.Get<WorldSceneService>().GetMovingMarchObjects();
+            List<MarchObject> marchObjects = API.SceneService.Get<WorldSceneService>().GetMovingMarchObjects();
             if (marchObjects == null)
                 return;
 
@@ -246,11 +247,11 @@ namespace Civilization.Core.Helpers
             uint tileServerId = MathTools.SpellInt(posX, posY);
             if (mTileQueryDic.ContainsKey(tileServerId))
             {
-                mTileQueryDic[tileServerId] = GameTime.GetServerTimestamp;
+                mTileQueryDic[tileServerId] = API.GameTime.GetServerTimestamp;
             }
             else
             {
-                mTileQueryDic.Add(tileServerId,GameTime.GetServerTimestamp);
+                mTileQueryDic.Add(tileServerId,API.GameTime.GetServerTimestamp);
             }
 
         }
@@ -271,7 +272,7 @@ namespace Civilization.Core.Helpers
                 // A cached entry is returned even when a refresh is due; the refresh only queues a
                 // request, so callers see the old data until the server reply reaches
                 // UpdateTileDetailInfo.
-                if (bRequestDetailInfo && GameTime.GetServerTimestamp - detail.lDataFreshTime >= requesetCDSecond)
+                if (bRequestDetailInfo && API.GameTime.GetServerTimestamp - detail.lDataFreshTime >= requesetCDSecond)
                 {
                     RequestTileDedailInfo(posX, posY);
                 }
@@ -353,7 +354,7 @@ namespace Civilization.Core.Helpers
                 // The timer name is built from the coordinates, for example
                 // "RequestTileDedailInfo12-34", so each tile has at most one pending request and
                 // repeated calls while it waits are dropped.
-                string timerName = StringHelper.StringBuilder("RequestTileDedailInfo", posX, "-", posY);
+                string timerName = API.StringHelper.StringBuilder("RequestTileDedailInfo", posX, "-", posY);
                 if (!Helper.Timer.IsHaveTimer(timerName))
                 {
                     VarStore var = VarStore.CreateVarStore();
@@ -363,7 +364,7 @@ namespace Civilization.Core.Helpers
                     // Data at least requesetCDSecond (2) seconds old is requested after a 0.3
                     // second delay; fresher data waits the full 2 seconds, so bursts of calls for
                     // one tile send one request.
-                    if (GameTime.GetServerTimestamp - detail.lDataFreshTime >= requesetCDSecond && Helper.worldTileCache != null)
+                    if (API.GameTime.GetServerTimestamp - detail.lDataFreshTime >= requesetCDSecond && Helper.worldTileCache != null)
                     {
                         Helper.Timer.CreateNormalTimer(timerName, 0.3f, RequestTileDedailInfoTimerHandler, var);
                     }

@@ -2,6 +2,7 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Core.InvertToLaunchDelegate
 {
@@ -30,16 +31,16 @@ namespace Civilization.Core.InvertToLaunchDelegate
         /// </summary>
         public void SetDelegate()
         {
-            DelegateProxy.Instance.SetGetUIStringProxy(Text.GetUIString);
+            DelegateProxy.Instance.SetGetUIStringProxy(API.Text.GetUIString);
             DelegateProxy.Instance.SetResourceHeadPath(GetAtlasResourceHead);
             DelegateProxy.Instance.SetLoadAssetProxy(Helper.Asset.LoadAsset);
             DelegateProxy.Instance.SetLoadShaderProxy(Helper.Asset.LoadShader);
             DelegateProxy.Instance.SetAsyncLoadAsset(Helper.Asset.LoadAssetAsync);
             DelegateProxy.Instance.SetInstanceProxy(Helper.Asset.Instantiate);
             DelegateProxy.Instance.SetGetSpritesProxy(Helper.Asset.LoadAllSpriteAsset);
-            DelegateProxy.Instance.SetPlayUISound(Sound.PlayUIAudio);
+            DelegateProxy.Instance.SetPlayUISound(API.Sound.PlayUIAudio);
             DelegateProxy.Instance.SetBillingLanguageProxy(Helper.Sdk.Abroad.SetBillingLanguage);
-            DelegateProxy.Instance.SetGetViewDistanceProxy(Setting.GetViewDistance);
+            DelegateProxy.Instance.SetGetViewDistanceProxy(API.Setting.GetViewDistance);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using ClientNet;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Launch.Helpers;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Core.Net
 {
@@ -84,7 +85,7 @@ namespace Civilization.Core.Net
             // sent at most every 5 time units.
             if (m_BeatDuration == 0)
             {
-                m_BeatStartTime = GameTime.Time;
+                m_BeatStartTime = API.GameTime.Time;
                 m_BeatDuration = GameRecv.GetBeatInterval();
                 if (m_BeatDuration < MINDURATION)
                 {
@@ -92,7 +93,7 @@ namespace Civilization.Core.Net
                 }
             }
 
-            float now = GameTime.Time;
+            float now = API.GameTime.Time;
             // The first beat is sent one full interval after the start, not on the first call.
             if ((now - m_BeatStartTime) >= m_BeatDuration)
             {

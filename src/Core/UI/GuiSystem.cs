@@ -11,6 +11,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Event;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Core.UI
 {
@@ -209,9 +210,9 @@ namespace Civilization.Core.UI
                 }
 
                 //主场景的特殊处理
-                if (SceneService.StateRunning<Civilization.GameLogic.Service.MainCitySceneService>())
+                if (API.SceneService.StateRunning<Civilization.GameLogic.Service.MainCitySceneService>())
                 {
-                    Civilization.GameLogic.Service.MainCitySceneService main = SceneService.Get<Civilization.GameLogic.Service.MainCitySceneService>();
+                    Civilization.GameLogic.Service.MainCitySceneService main = API.SceneService.Get<Civilization.GameLogic.Service.MainCitySceneService>();
                     if (main != null)
                     {
                         main.FreshBounds();
@@ -219,19 +220,19 @@ namespace Civilization.Core.UI
                 }
 
                 //引导的特殊处理
-                if (DataService.StateRunning<Civilization.GameLogic.Service.GuideDataService>())
+                if (API.DataService.StateRunning<Civilization.GameLogic.Service.GuideDataService>())
                 {
                     // The guide refresh runs a few frames later, presumably once panels have
                     // finished laying out at the new size; Goto is queued for frame 2 and
                     // RefreshCurrentUI for frame 4.
-                    NextFrame.Add(2, (args) =>
+                    API.NextFrame.Add(2, (args) =>
                     {
-                        DataService.Get<Civilization.GameLogic.Service.GuideDataService>().Goto();
+                        API.DataService.Get<Civilization.GameLogic.Service.GuideDataService>().Goto();
                     });
 
-                    NextFrame.Add(4, (args) =>
+                    API.NextFrame.Add(4, (args) =>
                     {
-                        DataService.Get<Civilization.GameLogic.Service.GuideDataService>().RefreshCurrentUI();
+                        API.DataService.Get<Civilization.GameLogic.Service.GuideDataService>().RefreshCurrentUI();
                     });
                 }
 
@@ -590,10 +591,10 @@ namespace Civilization.Core.UI
 
             if (!string.IsNullOrEmpty(overridePrefabID))
             {
-                name = StringHelper.StringBuilder("Civilization.GameLogic.UI.", overridePrefabID);
+                name = API.StringHelper.StringBuilder("Civilization.GameLogic.UI.", overridePrefabID);
             }
 
-            LogHelper.Log(StringHelper.StringBuilder("GUISystem.ShowPanel\t", name));
+            LogHelper.Log(API.StringHelper.StringBuilder("GUISystem.ShowPanel\t", name));
 
             // An existing panel is shown again and moved to the top of its depth band.
             if (TryGetPanel(name, out panel))

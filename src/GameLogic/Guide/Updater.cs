@@ -44,7 +44,7 @@ namespace Civilization.GameLogic.Guide
         {
             LogHelper.LogWarning("Updater  Start");
 
-            CommonUI.Init();
+            API.CommonUI.Init();
             Singleton<GameDataCollection>.Instance.StartCollect(DataCollectionEvent.resource_update);
             // Everything else starts from the config-loaded callback, because the SDK setup and
             // the CDN paths read values from Config.
@@ -119,12 +119,12 @@ namespace Civilization.GameLogic.Guide
 
         private void InitDownText()
         {
-            mStrDownLoading = StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("UpdateRemoteConfig"));
-            mStrDownLoadSpeed = StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("DownLoadSpeed"));
-            mStrHasDownLoad = StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("HasDownLoad"));
-            mStrMaxDownLoad = StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("MaxDownLoad"));
-            mStrExtracting = StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("Extracting"));
-            mStrDownLoadComplete = StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("DownloadComplete"));
+            mStrDownLoading = API.StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("UpdateRemoteConfig"));
+            mStrDownLoadSpeed = API.StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("DownLoadSpeed"));
+            mStrHasDownLoad = API.StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("HasDownLoad"));
+            mStrMaxDownLoad = API.StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("MaxDownLoad"));
+            mStrExtracting = API.StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("Extracting"));
+            mStrDownLoadComplete = API.StringHelper.StringBuilder(LaunchInfo.GetUdpateLangage("DownloadComplete"));
         }
         private void CheckResUpdate(bool bDomainAddress)
         {
@@ -158,11 +158,11 @@ namespace Civilization.GameLogic.Guide
             // The result is treated as "this is a first install": when it is true, the local
             // bundles are wiped and the installation version is recorded, so the next launch
             // returns false.
-            bool bInstall = Setting.GetClientVersion(Config.InstallationVersion);
+            bool bInstall = API.Setting.GetClientVersion(Config.InstallationVersion);
             if (bInstall)
             {
                 Core.Helpers.BundleHelper.ClearLocalCacheAB();
-                Setting.SetClientVersion(Config.InstallationVersion);
+                API.Setting.SetClientVersion(Config.InstallationVersion);
             }
             return bInstall;
         }
@@ -325,7 +325,7 @@ namespace Civilization.GameLogic.Guide
             {
                 contentTest = error;
                 LogHelper.LogWarning(error);
-                GuideUI.Instance.ShowMBox(3, LaunchInfo.GetUdpateLangage(StringHelper.StringBuilder("DownloadErrorCode_", error)), OnErrorQuit, LaunchUtils.OnErrorQuit, string.Empty);
+                GuideUI.Instance.ShowMBox(3, LaunchInfo.GetUdpateLangage(API.StringHelper.StringBuilder("DownloadErrorCode_", error)), OnErrorQuit, LaunchUtils.OnErrorQuit, string.Empty);
             }
         }
 
@@ -374,7 +374,7 @@ namespace Civilization.GameLogic.Guide
 
         private void ExtractABProgress(float fProgress, float fSinglePackageProgress)
         {
-            GuideUI.Instance.ShowInfo(StringHelper.StringBuilder(mStrExtracting, fProgress, "%"));
+            GuideUI.Instance.ShowInfo(API.StringHelper.StringBuilder(mStrExtracting, fProgress, "%"));
             GuideUI.Instance.SetRate((int)fProgress);
         }
 
@@ -399,8 +399,8 @@ namespace Civilization.GameLogic.Guide
             // only logged.
             Core.Helpers.Helper.Sdk.Aided.CheckNewVersionUpdate(Config.ClientInstallUrl, OnCheckVersionUpdate);
             Core.Helpers.Helper.GUI.SetPrefabPath(ResourceDefine.UIPath);
-            Scene.Init();
-            GameFunc.Init();
+            API.Scene.Init();
+            API.GameFunc.Init();
             GuideUI.Instance.Hide();
 
             var store = Core.Var.VarStore.CreateVarStore();
@@ -410,7 +410,7 @@ namespace Civilization.GameLogic.Guide
             // The updater object is destroyed immediately after the switch event is sent. Nothing
             // on this object may run after this point except the static CommonUI call below.
             DestroyImmediate(gameObject);
-            CommonUI.InitDelayService();
+            API.CommonUI.InitDelayService();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override bool Init()
         {
-            Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
             // Polls every 0.1 seconds rather than waiting for a panel event, so the dot clears
             // within a tenth of a second of the panel showing.
             Helper.Timer.CreateRepeatTimer(strTimerKey, 0.1f, RepeatGetPanel, null);
@@ -30,7 +30,7 @@ namespace Civilization.GameLogic.RedPoint
 
         void RepeatGetPanel(VarStore varStore)
         {
-            IPanel thePane = Helper.GUI.GetPanel(StringHelper.StringBuilder(new object[] { "Civilization.GameLogic.UI.WorldTrendPanel" }));
+            IPanel thePane = Helper.GUI.GetPanel(API.StringHelper.StringBuilder(new object[] { "Civilization.GameLogic.UI.WorldTrendPanel" }));
             if (thePane != null && thePane.IsShow())
             {
                 // Only ever clears the dot here. Turning it back on is left to the server message.
@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override void Destroy()
         {
-            Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnRedPointChangeHanlder);
+            API.Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnRedPointChangeHanlder);
             // Checked first so that destroying twice, or before Init, does not try to remove a
             // timer that is gone.
             if (Helper.Timer.IsHaveTimer(strTimerKey))

@@ -27,9 +27,9 @@ namespace Civilization.GameLogic.RedPoint
         public override bool Init()
         {
             // 福利界面
-            Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
             // 活动界面
-            Recived.RegistCustomCallback(215, OnActivityEventHandler);
+            API.Recived.RegistCustomCallback(215, OnActivityEventHandler);
 
             // 子红点 7天 擂台 体力 突袭 公民广场
             this.CombinedSubRedPoint(new RedPointType[] { RedPointType.RED_TYPE_LOGIN_ACTIVITY, RedPointType.RED_TYPE_BATTLEARENA,
@@ -99,8 +99,8 @@ namespace Civilization.GameLogic.RedPoint
 
         public override void Destroy()
         {
-            Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnRedPointChangeHanlder);
-            Recived.UnRegistCustomCallback(215, OnActivityEventHandler);
+            API.Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnRedPointChangeHanlder);
+            API.Recived.UnRegistCustomCallback(215, OnActivityEventHandler);
         }
     }
 }

@@ -35,8 +35,8 @@ namespace Civilization.GameLogic.RedPoint
             FreshRedPoint();
 
             API.Event.Add(EventDefine.OnTaskRecordChange, OnTaskRecordChange);
-            Role.BindProp(RolePropName.CS_CurBuyCount, TimesChange);
-            Role.BindProp(RolePropName.CurAtkCityValue, OnCurAtkCityValueChange);
+            API.Role.BindProp(RolePropName.CS_CurBuyCount, TimesChange);
+            API.Role.BindProp(RolePropName.CurAtkCityValue, OnCurAtkCityValueChange);
 
             // The global dot dispatch is joined after 3 seconds, once, probably because the
             // service may not exist yet at Init. If it is still missing then, no listener is ever
@@ -75,8 +75,8 @@ namespace Civilization.GameLogic.RedPoint
             }
 
             API.Event.Remove(EventDefine.OnTaskRecordChange, OnTaskRecordChange);
-            Role.UnBindProp(RolePropName.CS_CurBuyCount, TimesChange);
-            Role.UnBindProp(RolePropName.CurAtkCityValue, OnCurAtkCityValueChange);
+            API.Role.UnBindProp(RolePropName.CS_CurBuyCount, TimesChange);
+            API.Role.UnBindProp(RolePropName.CurAtkCityValue, OnCurAtkCityValueChange);
             RedPointDataService redPointService = API.DataService.Get<RedPointDataService>();
             if (redPointService != null) {
                 // 总红点分发注销
@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.RedPoint
             // last value.
             if (API.DataService.StateRunning<TaskDataService>())
             {
-                TaskDataService service = DataService.Get<TaskDataService>();
+                TaskDataService service = API.DataService.Get<TaskDataService>();
                 if (null != service)
                 {
                     bRedPoint = service.GetOtherTaskRedPoint(TaskTypes.TASK_TYPE_GROW) ||

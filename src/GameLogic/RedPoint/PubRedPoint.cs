@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override bool Init()
         {
-            Recived.RegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
+            API.Recived.RegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
             return true;
         }
 
@@ -33,7 +33,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override void Destroy()
         {
-            Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
+            API.Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
             // The count is reset so that nothing reading RedNum after teardown sees the old
             // number.
             this.RedNum = 0;

@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.ServerData
                 // less means no countdown and returns 0.
                 if (RecruitEndTime>0)
                 {
-                    long serverTime =GameTime.GetServerTimestamp;
+                    long serverTime =API.GameTime.GetServerTimestamp;
                     int tiem = (int)(RecruitEndTime - serverTime);
                     return tiem;
                 }

@@ -219,7 +219,7 @@ namespace Civilization.GameLogic.ServerData
         {
             get
             {
-                return Tools.ParseIntArray(strFormationID, ',');
+                return API.Tools.ParseIntArray(strFormationID, ',');
             }
         }
 
@@ -232,7 +232,7 @@ namespace Civilization.GameLogic.ServerData
         {
             get
             {
-                MaterialInfoService srv = DataService.Get<MaterialInfoService>();
+                MaterialInfoService srv = API.DataService.Get<MaterialInfoService>();
                 if (srv != null)
                 {
                     return (nStage < 5) && (srv.GetMaterialCardCount(strID) > 0);
@@ -295,7 +295,7 @@ namespace Civilization.GameLogic.ServerData
 
             // Deep-copied so that later edits to this card's change types do not reach the shared
             // table row.
-            nChangeType = Tools.DeepCopy(info.ChangeType);
+            nChangeType = API.Tools.DeepCopy(info.ChangeType);
 
             nColSoldierType = info.ColSoldierType;
 

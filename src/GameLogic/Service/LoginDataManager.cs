@@ -145,8 +145,8 @@ namespace Civilization.GameLogic.Service
         {
             Clear();
 
-            strCurrentUserName = PlayerPrefs.GetString(KeyUserName, Text.GetUIString("pleaseinputname"));
-            strCurrentPassword = PlayerPrefs.GetString(KeyPassword, Text.GetUIString("pleaseinputpsw"));
+            strCurrentUserName = PlayerPrefs.GetString(KeyUserName, API.Text.GetUIString("pleaseinputname"));
+            strCurrentPassword = PlayerPrefs.GetString(KeyPassword, API.Text.GetUIString("pleaseinputpsw"));
             //devices
             LoadLastLoginSvrId();
             if (LastSvrIDList.Count == 0)
@@ -165,7 +165,7 @@ namespace Civilization.GameLogic.Service
                         ServerInfo server = serverInfo.Value;
                         if (LastSvrIDList[i].Equals(server.ID))
                         {
-                            string name = Helper.Sdk.Aided.GetDataFromDevice(StringHelper.StringBuilder(KeyLastServer, LastSvrIDList[i]), string.Empty);
+                            string name = Helper.Sdk.Aided.GetDataFromDevice(API.StringHelper.StringBuilder(KeyLastServer, LastSvrIDList[i]), string.Empty);
                             if (server.Name == name || string.IsNullOrEmpty(name))
                             {
                                 strCurrentSvrIP = server.IP;
@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.Service
             }
 
             LastSvrIDList.Clear();
-            string totalSvrStr = Helper.Sdk.Aided.GetDataFromDevice(StringHelper.StringBuilder(strCurrentUserName,KeyLastServerID), string.Empty);
+            string totalSvrStr = Helper.Sdk.Aided.GetDataFromDevice(API.StringHelper.StringBuilder(strCurrentUserName,KeyLastServerID), string.Empty);
             if (string.IsNullOrEmpty(totalSvrStr))
             {
                 return;
@@ -203,7 +203,7 @@ namespace Civilization.GameLogic.Service
 
             for (int i = 0; i < LastSvrIDList.Count; i++)
             {                   
-                string name = Helper.Sdk.Aided.GetDataFromDevice(StringHelper.StringBuilder(KeyLastServer, LastSvrIDList[i]), string.Empty);
+                string name = Helper.Sdk.Aided.GetDataFromDevice(API.StringHelper.StringBuilder(KeyLastServer, LastSvrIDList[i]), string.Empty);
                 if (!string.IsNullOrEmpty(name))
                 {
                     if (LastSvrIDDic.ContainsKey(LastSvrIDList[i]))
@@ -315,20 +315,20 @@ namespace Civilization.GameLogic.Service
             {
                 if (i == (LastSvrIDList.Count - 1))
                 {
-                    totalSvrs = StringHelper.StringBuilder(totalSvrs, LastSvrIDList[i]);
+                    totalSvrs = API.StringHelper.StringBuilder(totalSvrs, LastSvrIDList[i]);
                 }
                 else
                 {
-                    totalSvrs = StringHelper.StringBuilder(totalSvrs, LastSvrIDList[i], ',');
+                    totalSvrs = API.StringHelper.StringBuilder(totalSvrs, LastSvrIDList[i], ',');
                 }
 
                 if (LastSvrIDDic.ContainsKey(LastSvrIDList[i]))
                 {
-                    Helper.Sdk.Aided.SaveDataToDevice(StringHelper.StringBuilder(KeyLastServer, LastSvrIDList[i]), LastSvrIDDic[LastSvrIDList[i]], true);
+                    Helper.Sdk.Aided.SaveDataToDevice(API.StringHelper.StringBuilder(KeyLastServer, LastSvrIDList[i]), LastSvrIDDic[LastSvrIDList[i]], true);
                 }
             }
 
-            Helper.Sdk.Aided.SaveDataToDevice(StringHelper.StringBuilder(strCurrentUserName, KeyLastServerID), totalSvrs, true);
+            Helper.Sdk.Aided.SaveDataToDevice(API.StringHelper.StringBuilder(strCurrentUserName, KeyLastServerID), totalSvrs, true);
 
             Helper.Sdk.Aided.SaveDataToDevice(KeyLastServerID, string.Empty, true);
         }

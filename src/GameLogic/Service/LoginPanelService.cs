@@ -113,19 +113,19 @@ namespace Civilization.GameLogic.Service
         IEnumerator GetAid()
         {
             //登录生成
-            string account = Tools.enCode(Encoding.GetEncoding("GBK").GetBytes(LoginDataManager.Instance.strCurrentUserName));
+            string account = API.Tools.enCode(Encoding.GetEncoding("GBK").GetBytes(LoginDataManager.Instance.strCurrentUserName));
             string pwd = LaunchUtils.GetStringMd5(LoginDataManager.Instance.strCurrentPassword);
             // The same address string is sent again in GetText's path and signature, so both
             // requests describe the same device.
-            string uuid = Tools.enCode(Encoding.GetEncoding("GBK").GetBytes(GetMacAddress()));
+            string uuid = API.Tools.enCode(Encoding.GetEncoding("GBK").GetBytes(GetMacAddress()));
             string gameid = Config.gameId;
             string returnType = "json";
             // The verify hash joins the same values as the query string, in this exact order,
             // ending with the access key. Reordering the arguments or changing a query value
             // without changing this line would make the two disagree.
-            string sVerifyStr = LaunchUtils.GetStringMd5(StringHelper.StringBuilder(Config.accessId, Config.accessPassword, Config.accessType, account, pwd, uuid, gameid, returnType, Config.accessKey));
+            string sVerifyStr = LaunchUtils.GetStringMd5(API.StringHelper.StringBuilder(Config.accessId, Config.accessPassword, Config.accessType, account, pwd, uuid, gameid, returnType, Config.accessKey));
 
-            var url = StringHelper.StringBuilder(
+            var url = API.StringHelper.StringBuilder(
                 Config.passportUrl, "/passport/generalLogin.do",
                 "?accessId=", Config.accessId,
                 "&accessPasswd=", Config.accessPassword,
@@ -190,9 +190,9 @@ namespace Civilization.GameLogic.Service
             // The signed path has to match the request path exactly: gameId, aid and address, in
             // that order and joined by "/". The timestamp in "second" is both signed and sent, so
             // the signature depends on the current server time.
-            var accessVerify = Tools.signature(path + "/" + Config.gameId + "/" + aid + "/" + GetMacAddress(), "GET", null, header, null, Config.accessKey);
+            var accessVerify = API.Tools.signature(path + "/" + Config.gameId + "/" + aid + "/" + GetMacAddress(), "GET", null, header, null, Config.accessKey);
 
-            var url = StringHelper.StringBuilder(
+            var url = API.StringHelper.StringBuilder(
                 Config.uscloudUrl,
                 path, "/",
                 Config.gameId, "/",

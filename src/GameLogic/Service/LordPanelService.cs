@@ -374,7 +374,7 @@ namespace Civilization.GameLogic.Service
             // The server total is used only while the army info service is not running. When it is
             // running, its general count replaces that total.
             int hasArmy = canArmy;
-            if (DataService.StateRunning<ArmyInfoService>())
+            if (API.DataService.StateRunning<ArmyInfoService>())
             {
                 ArmyInfoService mArmyService = API.DataService.Get<ArmyInfoService>();
 
@@ -395,9 +395,9 @@ namespace Civilization.GameLogic.Service
         public void ShowBuff()
         {
             // Nothing is shown until the lord data service is running.
-            if (DataService.StateRunning<LordDataService>())
+            if (API.DataService.StateRunning<LordDataService>())
             {
-                mPanel.ShowGrid(DataService.Get<LordDataService>().AllBuffList);
+                mPanel.ShowGrid(API.DataService.Get<LordDataService>().AllBuffList);
             }
         }
     }

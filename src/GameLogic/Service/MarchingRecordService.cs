@@ -20,7 +20,6 @@ using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.UI;
-using Date = Civilization.Framework.Time.DateTimeExtensions;
 using System.IO;
 using ProtoBuf;
 namespace Civilization.GameLogic.Service

@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (heroSerializer == null)
                 {
-                    heroSerializer = Serial.GetSerializer<HeroSerializer>();
+                    heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
                 }
                 return heroSerializer;
             }
@@ -80,9 +80,9 @@ namespace Civilization.GameLogic.Service
                 // If the main city data service is not running, the city UID, level and city
                 // object stay unset, and OpenPanle then shows nothing because cityObject is null,
                 // yet Start still returns true.
-                if (DataService.StateRunning<MainCityDataService>())
+                if (API.DataService.StateRunning<MainCityDataService>())
                 {
-                    MainCityDataService mMainCityDataService = DataService.Get<MainCityDataService>();
+                    MainCityDataService mMainCityDataService = API.DataService.Get<MainCityDataService>();
                     if (mMainCityDataService != null)
                     {
                         mCityUID = mMainCityDataService.strCityUID;
@@ -105,7 +105,7 @@ namespace Civilization.GameLogic.Service
 
                 // The reply callback is registered before the panel opens, so a purchase reply can
                 // never arrive with no handler.
-                Recived.RegistCustomCallback(NetCustomDataHelper.enumNetCustomType.Msg_MarKetExchange_S2C, OnMarketReg);
+                API.Recived.RegistCustomCallback(NetCustomDataHelper.enumNetCustomType.Msg_MarKetExchange_S2C, OnMarketReg);
                 OpenPanle();
                 return true;
             }
@@ -119,7 +119,7 @@ namespace Civilization.GameLogic.Service
         {
             // Goods configs are read from combined serializer 1; the same index is used in the
             // refresh and purchase-reply paths and must stay in step with them.
-            MarketGoodsSerializer marketGoodsSerializer = Serial.GetCombineSerializer<MarketGoodsSerializer>(1);
+            MarketGoodsSerializer marketGoodsSerializer = API.Serial.GetCombineSerializer<MarketGoodsSerializer>(1);
             if (marketGoodsSerializer != null && cityObject != null)
             {
                 // The panel opens only when the city has a goods record; with no record, Start
@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.Service
 
                     // Both the event and the property binding are added only once the panel
                     // exists, and Stop removes both.
-                    Event.Add(EventDefine.MarketGoodRecord_Change, OnMarketGoodRecordChangeHandler);
+                    API.Event.Add(EventDefine.MarketGoodRecord_Change, OnMarketGoodRecordChangeHandler);
                     // The false argument is passed so the callback is not run straight away; the
                     // cost shown comes from the count already put in the store.
                     cityObject.BindProp("MarketRefresh", OnFreshCountChange, false);
@@ -219,13 +219,13 @@ namespace Civilization.GameLogic.Service
                     //处理世界npc
                     if (itemInof.Script == "WorldNpc")
                     {
-                        ItemName = Text.GetNameString(itemInof.Name);
-                        ItemPath = StringHelper.StringBuilder(ResourceDefine.WorldResNPCPath, itemInof.Photo);
+                        ItemName = API.Text.GetNameString(itemInof.Name);
+                        ItemPath = API.StringHelper.StringBuilder(ResourceDefine.WorldResNPCPath, itemInof.Photo);
                     }
                     else
                     {
-                        ItemName = Text.GetNameString(itemInof.Name);
-                        ItemPath = StringHelper.StringBuilder(ResourceDefine.ItemIcon, itemInof.Photo);
+                        ItemName = API.Text.GetNameString(itemInof.Name);
+                        ItemPath = API.StringHelper.StringBuilder(ResourceDefine.ItemIcon, itemInof.Photo);
                     }
                     return true;
                 }
@@ -260,8 +260,8 @@ namespace Civilization.GameLogic.Service
                 if (heroInof != null)
                 {
                     color = heroInof.Color;
-                    ItemName = Text.GetNameString(heroInof.Name);
-                    ItemPath = StringHelper.StringBuilder(ResourceDefine.HeroPhotoPath, heroInof.ImgBg);
+                    ItemName = API.Text.GetNameString(heroInof.Name);
+                    ItemPath = API.StringHelper.StringBuilder(ResourceDefine.HeroPhotoPath, heroInof.ImgBg);
                     // Only IDs starting with "Hero" are flagged as heroes; other entries found in
                     // this table still get their color and icon.
                     if (heroInof.ID.StartsWith("Hero"))
@@ -300,7 +300,7 @@ namespace Civilization.GameLogic.Service
         {
             // Rebuilds the whole list from the city record whenever it changes, in the same way as
             // OpenPanle, and replaces the grid contents.
-            MarketGoodsSerializer marketGoodsSerializer = Serial.GetCombineSerializer<MarketGoodsSerializer>(1);
+            MarketGoodsSerializer marketGoodsSerializer = API.Serial.GetCombineSerializer<MarketGoodsSerializer>(1);
             if (mPanel != null && marketGoodsSerializer != null)
             {
                 List<CShopItemInfo> cacheList = new List<CShopItemInfo>();
@@ -392,7 +392,7 @@ namespace Civilization.GameLogic.Service
                         MarketData mData = cityObject.GetMarketGoodRecord.GetDataByRow(row);
                         if (mData != null)
                         {
-                            MarketGoodsSerializer serializer = Serial.GetCombineSerializer<MarketGoodsSerializer>(1);
+                            MarketGoodsSerializer serializer = API.Serial.GetCombineSerializer<MarketGoodsSerializer>(1);
                             if (serializer != null)
                             {
                                 //显示物品
@@ -416,7 +416,7 @@ namespace Civilization.GameLogic.Service
                                             awardItemCellDataList.Add(aictData);
                                         }
                                     }
-                                    CommonUI.ShowAwardPanel(awardItemCellDataList);
+                                    API.CommonUI.ShowAwardPanel(awardItemCellDataList);
                                     DSuperItemInfo infoS = null;
                                     if (DSerMgr.Ins.SuperItemSer.GetItemConfigInfo(info.GetRes.ConfigID, ref infoS))
                                     {
@@ -424,7 +424,7 @@ namespace Civilization.GameLogic.Service
                                         // go to the main city location on the world map.
                                         if (infoS != null && infoS.ObtainType == 1)
                                         {
-                                            CommonUI.ShowMsgBox(Text.GetUIString("UIMarketPanel008", infoS.Name),
+                                            API.CommonUI.ShowMsgBox(API.Text.GetUIString("UIMarketPanel008", infoS.Name),
                                                 MessageBoxType.OK_CANCEL, OnSure, null);
                                         }
                                     }
@@ -438,16 +438,16 @@ namespace Civilization.GameLogic.Service
 
         private void OnSure(VarStore var)
         { 
-            UIService.Close<MarketPanelService>();
+            API.UIService.Close<MarketPanelService>();
             // In the main scene the map only moves to the city; from any other scene a scene
             // switch to the world is needed.
-            if (Scene.CurSceneType == Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
+            if (API.Scene.CurSceneType == Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
             {
-                WorldMapManager.Instance.OnWorldMapGotoPos((int)Role.MainCityPos.x, (int)Role.MainCityPos.y, true);
+                WorldMapManager.Instance.OnWorldMapGotoPos((int)API.Role.MainCityPos.x, (int)API.Role.MainCityPos.y, true);
             }
             else
             {
-                CommonUI.GotoWorldScene((int)Role.MainCityPos.x, (int)Role.MainCityPos.y);
+                API.CommonUI.GotoWorldScene((int)API.Role.MainCityPos.x, (int)API.Role.MainCityPos.y);
             }
         }
 
@@ -461,7 +461,7 @@ namespace Civilization.GameLogic.Service
                 {
                     cityObject.UnBindProp("MarketRefresh", OnFreshCountChange);
                 }
-                Event.Remove(EventDefine.MarketGoodRecord_Change, OnMarketGoodRecordChangeHandler);
+                API.Event.Remove(EventDefine.MarketGoodRecord_Change, OnMarketGoodRecordChangeHandler);
                 if (mPanel != null)
                 {
                     mPanel.RemoveEventListener(99001, OnCloseHandler);
@@ -471,7 +471,7 @@ namespace Civilization.GameLogic.Service
                     Helper.GUI.HidePanel<MarketPanel>();
                     mPanel = null;
                 }
-                Recived.UnRegistCustomCallback(NetCustomDataHelper.enumNetCustomType.Msg_MarKetExchange_S2C, OnMarketReg);
+                API.Recived.UnRegistCustomCallback(NetCustomDataHelper.enumNetCustomType.Msg_MarKetExchange_S2C, OnMarketReg);
                 return true;
             }
             return false;
@@ -499,7 +499,7 @@ namespace Civilization.GameLogic.Service
 
         private void OnCloseHandler(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
-            UIService.Close<MarketPanelService>();
+            API.UIService.Close<MarketPanelService>();
         }
 
     }

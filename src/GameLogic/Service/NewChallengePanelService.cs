@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (_heroSerializer == null)
                 {
-                    _heroSerializer = Serial.GetSerializer<HeroSerializer>();
+                    _heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
                 }
                 return _heroSerializer;
             }
@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (_heroLevelSerializer == null)
                 {
-                    _heroLevelSerializer = Serial.GetSerializer<HeroLevelSerializer>();
+                    _heroLevelSerializer = API.Serial.GetSerializer<HeroLevelSerializer>();
                 }
                 return _heroLevelSerializer;
             }
@@ -98,9 +98,9 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 //数据服务
-                if (DataService.StateRunning<ChallengeDataService>())
+                if (API.DataService.StateRunning<ChallengeDataService>())
                 {
-                    challengeDataService = DataService.Get<ChallengeDataService>();
+                    challengeDataService = API.DataService.Get<ChallengeDataService>();
                 }
                 if (challengeDataService == null)
                 {
@@ -109,7 +109,7 @@ namespace Civilization.GameLogic.Service
                 }
                 // The callback is registered only after the data service check, so a failed Start
                 // leaves nothing registered.
-                Recived.RegistCustomCallback(VarCustomCallbackDefine.Msg_SC_MajorCityGrandeChallenge, OnReciveMsg);
+                API.Recived.RegistCustomCallback(VarCustomCallbackDefine.Msg_SC_MajorCityGrandeChallenge, OnReciveMsg);
                 // Slot 0 of the start arguments is the challenge type, used to look up the attempt
                 // count and passed on to army selection.
                 mChallengeType = varStore.GetInt(0);
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
         /// </summary> 
         private void OnGetRewardHandler(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
-            UIService.Open<HeroChallengeRewardPanelService>(null);
+            API.UIService.Open<HeroChallengeRewardPanelService>(null);
         }
 
         private void OnClickHeroHandler(Civilization.Launch.Event.BubbleEventBase bEvent)
@@ -159,7 +159,7 @@ namespace Civilization.GameLogic.Service
                 UIEvent oEvent = bEvent as UIEvent;
                 if (oEvent != null)
                 {
-                    UIService.Open<NewHeroCardInfoPanelSvr>(oEvent.data);
+                    API.UIService.Open<NewHeroCardInfoPanelSvr>(oEvent.data);
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace Civilization.GameLogic.Service
                     {
                         List<string> showRewardItem = new List<string>();
                         showRewardItem.Add(nlevel.ToString());
-                        CommonUI.ShowAwardPanel(showRewardItem);
+                        API.CommonUI.ShowAwardPanel(showRewardItem);
                     }
                     break;
                 case 2:
@@ -235,7 +235,7 @@ namespace Civilization.GameLogic.Service
 
                         // Type and ID are merged into one key; a repeated pair keeps its first
                         // entry.
-                        int nMergerKey = Tools.Mergeint(type, GetID);
+                        int nMergerKey = API.Tools.Mergeint(type, GetID);
                         if (!mRewardDic.ContainsKey(nMergerKey))
                         {
                             GernalRewardItemData mRewardItemdata = new GernalRewardItemData();
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.Service
         private void TryChallenge()
         {
             int type = -1;
-            MainCitySceneService mainCitySvr = SceneService.Get<MainCitySceneService>();
+            MainCitySceneService mainCitySvr = API.SceneService.Get<MainCitySceneService>();
             if (mainCitySvr != null)
             {
                 // 0 means the player is in the main city scene and 1 means elsewhere; it stays -1
@@ -314,12 +314,12 @@ namespace Civilization.GameLogic.Service
                     var tempCount = data.TotalChallengeCount - data.ChallengeCount; ;
                     if (tempCount <= 0)
                     {
-                        CommonUI.ShowSystemText(Text.GetUIString("UIChallenge002"), Civilization.Lanuch.SystemText.SystemType.Text);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge002"), Civilization.Lanuch.SystemText.SystemType.Text);
                         return;
                     }
                 }
             }
-            MainCityDataService mMainCityDataService = DataService.Get<MainCityDataService>();
+            MainCityDataService mMainCityDataService = API.DataService.Get<MainCityDataService>();
             // 切换场景太快时候有可能该场景MainCityDataService为空
             if (mMainCityDataService == null)
             {
@@ -347,11 +347,11 @@ namespace Civilization.GameLogic.Service
 
                     ChooseArmyLogicChallenge logic = new ChooseArmyLogicChallenge(logicStore);
                     store.AddObject(logic);
-                    UIService.Open<ChooseArmyPanelService>(store);
+                    API.UIService.Open<ChooseArmyPanelService>(store);
                     // The main panel is stopped and this screen closed only after army selection
                     // has opened.
-                    UIService.Stop<MainPanelService>();
-                    UIService.Close<NewChallengePanelService>();
+                    API.UIService.Stop<MainPanelService>();
+                    API.UIService.Close<NewChallengePanelService>();
                 }
                 else
                 {
@@ -369,9 +369,9 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         private City GetCity(string CityUID)
         {
-            if (!string.IsNullOrEmpty(CityUID) && DataService.StateRunning<CityInfoService>())
+            if (!string.IsNullOrEmpty(CityUID) && API.DataService.StateRunning<CityInfoService>())
             {
-                CityInfoService cityService = DataService.Get<CityInfoService>();
+                CityInfoService cityService = API.DataService.Get<CityInfoService>();
                 if (cityService != null)
                 {
                     return cityService.GetCityByUID(CityUID);
@@ -386,9 +386,9 @@ namespace Civilization.GameLogic.Service
         /// <returns></returns>
         private string GetCityUID()
         {
-            if (DataService.StateRunning<MainCityDataService>())
+            if (API.DataService.StateRunning<MainCityDataService>())
             {
-                return DataService.Get<MainCityDataService>().strCityUID;
+                return API.DataService.Get<MainCityDataService>().strCityUID;
             }
             return string.Empty;
         }
@@ -439,7 +439,7 @@ namespace Civilization.GameLogic.Service
 
         private void OnCloseHandler(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
-            UIService.Close<NewChallengePanelService>();
+            API.UIService.Close<NewChallengePanelService>();
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Civilization.GameLogic.Service
                 // Each timer counts as running only while its end time is later than the server
                 // clock, so an end time equal to now no longer shows the overlay.
                 if( tileInfo.CoolArmyCount > 0 || tileInfo.DefendArmyCount > 0 || 
-                    tileInfo.AbandonTime - GameTime.GetServerTimestamp > 0 || tileInfo.OccupiedRestTime - GameTime.GetServerTimestamp > 0 ||
+                    tileInfo.AbandonTime - API.GameTime.GetServerTimestamp > 0 || tileInfo.OccupiedRestTime - API.GameTime.GetServerTimestamp > 0 ||
                     !string.IsNullOrEmpty( GetTileResName( coord ) ) )
                 {
                     return true;
@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         public static string GetTileResName( uint coord  )
         {
-            if( !Setting.WorldSceneName )
+            if( !API.Setting.WorldSceneName )
             {
                 return string.Empty;
             }
@@ -62,20 +62,20 @@ namespace Civilization.GameLogic.Service
                 var resBlockInfo = blockSerializer.GetRessourceInfo( tile.resId,tile.resLevel );
                 if( resBlockInfo != null && resBlockInfo.bShowTag )
                 {
-                    ret = Text.GetUIString( "ui_landinfo_cityname", Text.GetUIString( resBlockInfo.Remark ), tile.resLevel.ToString()  );
+                    ret = API.Text.GetUIString( "ui_landinfo_cityname", API.Text.GetUIString( resBlockInfo.Remark ), tile.resLevel.ToString()  );
                     // Only occupy type 1 resources show the owning alliance. Inside a hidden
                     // ruins-battle area, another player's holding shows a question mark, while the
                     // local player's own holding keeps the "[short]name" form.
                     if( resBlockInfo.OccupyType == 1 && tileInfo != null && !string.IsNullOrEmpty( tileInfo.AllianceName ) )
                     {
-                        if( DataService.StateRunning<RuinsBattleDataService>() && 
-                            DataService.Get<RuinsBattleDataService>().InvisiblePosInfo( (int)tile.areaID ) &&
-                            tileInfo.PlayerName != Role.Name )
+                        if( API.DataService.StateRunning<RuinsBattleDataService>() && 
+                            API.DataService.Get<RuinsBattleDataService>().InvisiblePosInfo( (int)tile.areaID ) &&
+                            tileInfo.PlayerName != API.Role.Name )
                         {
-                            ret = Text.GetUIString( "UI_QuestionMask");
+                            ret = API.Text.GetUIString( "UI_QuestionMask");
                         }
                         else
-                            ret = StringHelper.StringBuilder( "[",tileInfo.AllianceShort,"]", ret );
+                            ret = API.StringHelper.StringBuilder( "[",tileInfo.AllianceShort,"]", ret );
                     }
                 }
             }
@@ -101,16 +101,16 @@ namespace Civilization.GameLogic.Service
             bool isInvisible = false;
             // Hiding applies only while the ruins battle service runs, and never to the local
             // player's own buildings.
-            if (tile != null && DataService.StateRunning<RuinsBattleDataService>() && Role.Name != buildInfo.PlayerName)
+            if (tile != null && API.DataService.StateRunning<RuinsBattleDataService>() && API.Role.Name != buildInfo.PlayerName)
             {
-                isInvisible = DataService.Get<RuinsBattleDataService>().InvisiblePosInfo((int)tile.areaID);
+                isInvisible = API.DataService.Get<RuinsBattleDataService>().InvisiblePosInfo((int)tile.areaID);
             }
             string buildName = string.Empty;
             // A building with no player UID but with a name gets the level-formatted city name; an
             // owned building keeps its raw name.
             if( string.IsNullOrEmpty( buildInfo.PlayerUID ) && !string.IsNullOrEmpty( buildInfo.Name ) )
             {
-                buildName =  Text.GetUIString( "ui_landinfo_cityname", buildInfo.Name, buildInfo.Level );
+                buildName =  API.Text.GetUIString( "ui_landinfo_cityname", buildInfo.Name, buildInfo.Level );
             }
             else
             {
@@ -119,19 +119,19 @@ namespace Civilization.GameLogic.Service
             // Owner name rules, in order. If both the player and the alliance are empty, the
             // unowned text is used. Otherwise a hidden owner shows a question mark. Otherwise the
             // player name is shown, prefixed with "[alliance]" when an alliance short name exists.
-            string ownerName = string.IsNullOrEmpty( buildInfo.PlayerName ) && string.IsNullOrEmpty( buildInfo.AllianceShort ) ? Text.GetUIString( "UIRedeploy8" ) :
-                isInvisible? Text.GetUIString("UI_QuestionMask"): 
-                string.IsNullOrEmpty( buildInfo.AllianceShort ) ? buildInfo.PlayerName : StringHelper.StringBuilder( "[",buildInfo.AllianceShort,"]",buildInfo.PlayerName );
+            string ownerName = string.IsNullOrEmpty( buildInfo.PlayerName ) && string.IsNullOrEmpty( buildInfo.AllianceShort ) ? API.Text.GetUIString( "UIRedeploy8" ) :
+                isInvisible? API.Text.GetUIString("UI_QuestionMask"): 
+                string.IsNullOrEmpty( buildInfo.AllianceShort ) ? buildInfo.PlayerName : API.StringHelper.StringBuilder( "[",buildInfo.AllianceShort,"]",buildInfo.PlayerName );
             var ret = new BuildNameInfo();
             // Both colours start from the relation to the viewer; the alliance-city branch below
             // then resets the building colour to white.
-            ret.mStrBuildColor = ret.mStrOwnerColor = MapRelationTools.GetSceneRelationColor( buildInfo );
+            ret.mStrBuildColor = ret.mStrOwnerColor = API.MapRelationTools.GetSceneRelationColor( buildInfo );
             //联盟
             if( buildInfo.CityType == CityType.CONF_CITY_TYPE_S || buildInfo.isWonder() )
             {
                 // Alliance cities and wonders show the alliance's full name rather than ownerName,
                 // but the same hiding rule still applies.
-                ret.mStrOwnerName = isInvisible? Text.GetUIString("UI_QuestionMask"): buildInfo.AllianceName;
+                ret.mStrOwnerName = isInvisible? API.Text.GetUIString("UI_QuestionMask"): buildInfo.AllianceName;
                 ret.mStrOwnerIcon = "WorldMap_Alliance";
                 ret.mStrBuildIcon = buildInfo.isWonder() ? "WorldMap_Miracle" : "WorldMap_FamousCityIcon";
                 ret.mStrBuildName = buildInfo.Name;
@@ -140,13 +140,13 @@ namespace Civilization.GameLogic.Service
             else if( buildInfo.CityType == CityType.CONF_CITY_TYPE_BIG_TREASURE)
             {
                 //大秘宝
-                if( !Setting.WorldSceneName )
+                if( !API.Setting.WorldSceneName )
                 {
                     ret.mStrBuildName = ret.mStrBuildIcon = ret.mStrOwnerName = ret.mStrOwnerIcon = string.Empty;
                 }
                 else
                 {
-                    ret.mStrBuildName = Text.GetUIString( StringHelper.StringBuilder( "BigTreasure_",buildInfo.bigtreasureType ) );
+                    ret.mStrBuildName = API.Text.GetUIString( API.StringHelper.StringBuilder( "BigTreasure_",buildInfo.bigtreasureType ) );
                     ret.mStrBuildIcon = ret.mStrOwnerIcon = string.Empty;
                     ret.mStrOwnerName = string.Empty;
                 }
@@ -154,7 +154,7 @@ namespace Civilization.GameLogic.Service
             else if( buildInfo.CityType == CityType.CONF_CITY_TYPE_BRIDGE || buildInfo.CityType == CityType.CONF_CITY_TYPE_PORT )
             {
                 //港口类型
-                if( !Setting.WorldSceneName && string.IsNullOrEmpty( buildInfo.PlayerName ) )
+                if( !API.Setting.WorldSceneName && string.IsNullOrEmpty( buildInfo.PlayerName ) )
                 {
                     ret.mStrBuildName = ret.mStrBuildIcon = ret.mStrOwnerName = ret.mStrOwnerIcon = string.Empty;
                     
@@ -163,20 +163,20 @@ namespace Civilization.GameLogic.Service
                 {
                     ret.mStrOwnerName = ownerName;
                     ret.mStrOwnerIcon = string.Empty;
-                    ret.mStrBuildName = Text.GetUIString( "ui_landinfo_cityname", buildInfo.Name, buildInfo.Level );
+                    ret.mStrBuildName = API.Text.GetUIString( "ui_landinfo_cityname", buildInfo.Name, buildInfo.Level );
                 }
                 else
                 {
                     ret.mStrOwnerName = ownerName;
                     ret.mStrOwnerIcon = "WorldMap_Player";
-                    ret.mStrBuildName = Text.GetUIString( "ui_landinfo_cityname", buildInfo.Name, buildInfo.Level );
+                    ret.mStrBuildName = API.Text.GetUIString( "ui_landinfo_cityname", buildInfo.Name, buildInfo.Level );
                 }
                 ret.mStrBuildIcon = "WorldMap_Port";
             }
             else if( (int)buildInfo.CityType >= 101 && (int)buildInfo.CityType <= 147 )
             {
                 ret.mStrOwnerIcon= string.Empty;
-                ret.mStrOwnerName = StringHelper.StringBuilder( "[",buildInfo.AllianceShort,"]",buildInfo.Name );
+                ret.mStrOwnerName = API.StringHelper.StringBuilder( "[",buildInfo.AllianceShort,"]",buildInfo.Name );
                 ret.mStrBuildIcon = string.Empty;
                 ret.mStrBuildName = string.Empty;
             }
@@ -193,7 +193,7 @@ namespace Civilization.GameLogic.Service
                     case WorldBuildInfo.eCitySort.FuShuCity:
                         // An empty PlayerName means the building is unowned. That case gets no
                         // player icon, and its name is not tagged as an extra city.
-                        if( !Setting.WorldSceneName && string.IsNullOrEmpty( buildInfo.PlayerName ) )
+                        if( !API.Setting.WorldSceneName && string.IsNullOrEmpty( buildInfo.PlayerName ) )
                         {
                             ret.mStrBuildName = ret.mStrBuildIcon = ret.mStrOwnerName = ret.mStrOwnerIcon = string.Empty;
 
@@ -209,7 +209,7 @@ namespace Civilization.GameLogic.Service
                         {
                             ret.mStrOwnerIcon = "WorldMap_Player";
                             ret.mStrOwnerName = ownerName;
-                            ret.mStrBuildName =  StringHelper.StringBuilder(buildName, "[", Text.GetUIString("EXTRA_CITY"), "]");
+                            ret.mStrBuildName =  API.StringHelper.StringBuilder(buildName, "[", API.Text.GetUIString("EXTRA_CITY"), "]");
                             ret.mStrBuildIcon = "WorldMap_SubCity";
                         }
                         break;
@@ -225,20 +225,20 @@ namespace Civilization.GameLogic.Service
                         {
                             ret.mStrOwnerIcon = "WorldMap_Player";
                             ret.mStrOwnerName = ownerName;
-                            ret.mStrBuildName =StringHelper.StringBuilder( buildName, "[", Text.GetUIString("UISUBCITY"),"]");
+                            ret.mStrBuildName =API.StringHelper.StringBuilder( buildName, "[", API.Text.GetUIString("UISUBCITY"),"]");
                             ret.mStrBuildIcon = "WorldMap_MainCity";
                         }
                         break;
                     case WorldBuildInfo.eCitySort.PersonalBuild:
                         // When map names are off, personal buildings are always blanked, whether
                         // or not they have an owner.
-                        if( !Setting.WorldSceneName )
+                        if( !API.Setting.WorldSceneName )
                         {
                             ret.mStrBuildName = ret.mStrBuildIcon = ret.mStrOwnerName = ret.mStrOwnerIcon = string.Empty;
                         }
                         else
                         {
-                            var buildSer = Serial.GetXmlSerializer<Xml.Serializer.DPersonalBuildInfoSer>();
+                            var buildSer = API.Serial.GetXmlSerializer<Xml.Serializer.DPersonalBuildInfoSer>();
                             // When the config is missing or the owner is hidden, none of the
                             // fields are set and all of them stay null.
                             if( buildSer != null && !isInvisible)
@@ -271,20 +271,20 @@ namespace Civilization.GameLogic.Service
                                     // building carries no name of its own.
                                     if( string.IsNullOrEmpty( ret.mStrBuildName ) )
                                     {
-                                        ret.mStrBuildName = Text.GetUIString( item.Name );
+                                        ret.mStrBuildName = API.Text.GetUIString( item.Name );
                                     }
                                     //添加X区域名字
                                     if (item.ShowRegionName == 1)
                                     {
-                                        string regionName =Text.GetRegionString(WorldMapManager.Instance.GetRegionCityName2(buildInfo.ServerX, buildInfo.ServerY));
-                                        ret.mStrBuildName = StringHelper.StringBuilder(regionName, ret.mStrBuildName);
+                                        string regionName =API.Text.GetRegionString(WorldMapManager.Instance.GetRegionCityName2(buildInfo.ServerX, buildInfo.ServerY));
+                                        ret.mStrBuildName = API.StringHelper.StringBuilder(regionName, ret.mStrBuildName);
                                     }
                                 }
                             }
                         }
                         break;
                     default:
-                        if( !Setting.WorldSceneName && string.IsNullOrEmpty( buildInfo.PlayerName ) )
+                        if( !API.Setting.WorldSceneName && string.IsNullOrEmpty( buildInfo.PlayerName ) )
                         {
                             ret.mStrBuildName = ret.mStrBuildIcon = ret.mStrOwnerName = ret.mStrOwnerIcon = string.Empty;
                         }
@@ -310,7 +310,7 @@ namespace Civilization.GameLogic.Service
                                 ret.mStrOwnerIcon = "WorldMap_Player";
                                 ret.mStrOwnerName = ownerName;
                                 // Hiding replaces the building name here, not just the owner.
-                                ret.mStrBuildName = isInvisible? Text.GetUIString("UI_QuestionMask"): buildName;
+                                ret.mStrBuildName = isInvisible? API.Text.GetUIString("UI_QuestionMask"): buildName;
                             }
                         }
                         break;
@@ -554,7 +554,7 @@ namespace Civilization.GameLogic.Service
 
             //调整走路的速度
             float _speed = 1.0f;
-            var styleConSer = Serial.GetXmlSerializer<Xml.Serializer.StyleConfSerializer>();
+            var styleConSer = API.Serial.GetXmlSerializer<Xml.Serializer.StyleConfSerializer>();
             if (styleConSer != null)
             {
                 var ssStyle = styleConSer.GetDataByID(boatStyle, UI.STYLE_TYPE.STYLE_TYPE_SHIPFLAG);
@@ -685,7 +685,7 @@ namespace Civilization.GameLogic.Service
             }
             //调整走路的速度
             float _speed = 1.0f;
-            var styleConSer = Serial.GetXmlSerializer<Xml.Serializer.StyleConfSerializer>();
+            var styleConSer = API.Serial.GetXmlSerializer<Xml.Serializer.StyleConfSerializer>();
             if (styleConSer != null)
             {
                 var ssStyle = styleConSer.GetDataByID(marchStyle, UI.STYLE_TYPE.STYLE_TYPE_MARCHFLAG);

@@ -28,23 +28,23 @@ namespace Civilization.GameLogic.Task {
                 string TrueName = string.Empty;
                 // CriteriaInfo must hold exactly one area ID; any other count of parts yields an
                 // empty string.
-                string[] strtemp = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] strtemp = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                 if (strtemp.Length == 1) {
                     AreaID = strtemp[0].IntParse();
                     // If the area table or the area is missing, the text is still built with an
                     // empty region name.
-                    WorldAreaSerializer allarea = Serial.GetSerializer<Civilization.Lanuch.Serializer.WorldAreaSerializer>();
+                    WorldAreaSerializer allarea = API.Serial.GetSerializer<Civilization.Lanuch.Serializer.WorldAreaSerializer>();
                     if (allarea != null)
                     {
                         WorldAreaInfo areainfo = allarea.GetWorldAreaInfo(AreaID);
                         if (areainfo != null)
                         {
-                           TrueName = Text.GetRegionString( areainfo.TrueName);
+                           TrueName = API.Text.GetRegionString( areainfo.TrueName);
                         }
                     }
                     // Argument order is name, current, total, so the format must place them to
                     // match.
-                    return Text.GetTaskString(this.Fromat,TrueName, taskData.CurrentProgress, taskData.TotalProgress);
+                    return API.Text.GetTaskString(this.Fromat,TrueName, taskData.CurrentProgress, taskData.TotalProgress);
                 }
             }
             return string.Empty;
@@ -57,20 +57,20 @@ namespace Civilization.GameLogic.Task {
                 string TrueName = string.Empty;
                 // Same parsing as the criteria line, but the format comes from the per-task
                 // description instead of the fixed key.
-                string[] strtemp = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] strtemp = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                 if (strtemp.Length == 1)
                 {
                     AreaID = strtemp[0].IntParse();
-                    WorldAreaSerializer allarea = Serial.GetSerializer<Civilization.Lanuch.Serializer.WorldAreaSerializer>();
+                    WorldAreaSerializer allarea = API.Serial.GetSerializer<Civilization.Lanuch.Serializer.WorldAreaSerializer>();
                     if (allarea != null)
                     {
                         WorldAreaInfo areainfo = allarea.GetWorldAreaInfo(AreaID);
                         if (areainfo != null)
                         {
-                            TrueName = Text.GetRegionString(areainfo.TrueName);
+                            TrueName = API.Text.GetRegionString(areainfo.TrueName);
                         }
                     }
-                    return Text.GetTaskString(TaskDefine.TaskDes(taskData.TaskID), TrueName, taskData.CurrentProgress, taskData.TotalProgress);
+                    return API.Text.GetTaskString(TaskDefine.TaskDes(taskData.TaskID), TrueName, taskData.CurrentProgress, taskData.TotalProgress);
                 }
             }
             // Falls back to the base description when CriteriaInfo does not have exactly one part.

@@ -21,16 +21,16 @@ namespace Civilization.GameLogic.Task {
                 string chunName ="";string typeName="";
                 // CriteriaInfo is "region:type", for example "3:2" looks up "Born_SuperRigon3" and
                 // "BigTreasure_2".
-                string[] strarr = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] strarr = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                 // Any part count other than two gives an empty string, so malformed criteria show
                 // no text.
                 if (strarr.Length == 2)
                 {
                     string chunid = strarr[0];
-                    chunName = Text.GetUIString("Born_SuperRigon" + chunid);
+                    chunName = API.Text.GetUIString("Born_SuperRigon" + chunid);
                     string  typeid= strarr[1];
-                    typeName = Text.GetUIString("BigTreasure_" + typeid);
-                   return Text.GetTaskString(this.Fromat, chunName, typeName, taskData.CurrentProgress, taskData.TotalProgress);
+                    typeName = API.Text.GetUIString("BigTreasure_" + typeid);
+                   return API.Text.GetTaskString(this.Fromat, chunName, typeName, taskData.CurrentProgress, taskData.TotalProgress);
                 }
             }
             return string.Empty;
@@ -40,16 +40,16 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo != null)
             {
                 string chunName = "";string typeName = "";
-                string[] strarr = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] strarr = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                 if (strarr.Length == 2)
                 {
                     string chunid = strarr[0];
-                    chunName = Text.GetUIString("Born_SuperRigon" + chunid);
+                    chunName = API.Text.GetUIString("Born_SuperRigon" + chunid);
                     string typeid = strarr[1];
-                    typeName = Text.GetUIString("BigTreasure_" + typeid);
+                    typeName = API.Text.GetUIString("BigTreasure_" + typeid);
                     // Same lookups as the criteria line, formatted with the per-task description
                     // key.
-                    return Text.GetTaskString(TaskDefine.TaskDes(taskData.TaskID), chunName, typeName, taskData.CurrentProgress, taskData.TotalProgress);
+                    return API.Text.GetTaskString(TaskDefine.TaskDes(taskData.TaskID), chunName, typeName, taskData.CurrentProgress, taskData.TotalProgress);
                 }
             }
             // With malformed criteria the base description is used instead.

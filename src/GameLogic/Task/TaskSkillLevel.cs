@@ -20,14 +20,14 @@ namespace Civilization.GameLogic.Task {
                 int starlevel = 0; int heroskilllevel = 0;
                 // CriteriaInfo is "skillLevel:star"; the first part is the skill level, the second
                 // the star count.
-                string[] strarr = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] strarr = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                 if (strarr.Length == 2)
                 {
                     heroskilllevel = strarr[0].IntParse();
                     starlevel = strarr[1].IntParse();
                     // Arguments go total, star, skill level, current, an order unlike most other
                     // task formats, which the format key must follow.
-                    return Text.GetTaskString(this.Fromat, taskData.TotalProgress, starlevel, heroskilllevel, taskData.CurrentProgress);
+                    return API.Text.GetTaskString(this.Fromat, taskData.TotalProgress, starlevel, heroskilllevel, taskData.CurrentProgress);
                 }
             }
             return string.Empty;

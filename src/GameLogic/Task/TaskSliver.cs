@@ -20,7 +20,7 @@ namespace Civilization.GameLogic.Task {
         {
             if (taskData != null && mainInfo != null) {
                 // CriteriaInfo is not read; the text depends only on progress.
-                return Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
+                return API.Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
             }
             return string.Empty;
         }

@@ -19,14 +19,14 @@ namespace Civilization.GameLogic.Task {
             {
                   int starlevel=0,heroskilllevel=0;
                   // CriteriaInfo is "level:star"; for "10:3", level is 10 and star is 3.
-                  string[] strarr = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                  string[] strarr = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                   if(strarr.Length==2)
                   {
                       heroskilllevel=strarr[0].IntParse();
                       starlevel=strarr[1].IntParse();
                       // Arguments go total, star, level, current, so the format must place them in
                       // that order.
-                      return Text.GetTaskString(this.Fromat, taskData.TotalProgress, starlevel, heroskilllevel, taskData.CurrentProgress);
+                      return API.Text.GetTaskString(this.Fromat, taskData.TotalProgress, starlevel, heroskilllevel, taskData.CurrentProgress);
                   }
             }
             return string.Empty;

@@ -22,13 +22,13 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo!=null && !string.IsNullOrEmpty(mainInfo.CriteriaInfo)) {
 
                 string s = mainInfo.CriteriaInfo;
-              string[] strarr= StringHelper.Split(s, ':', StringSplitOptions.RemoveEmptyEntries);
+              string[] strarr= API.StringHelper.Split(s, ':', StringSplitOptions.RemoveEmptyEntries);
               string HeroName =string.Empty ,LV=string.Empty;
               // One part means any hero qualifies: the name becomes the localized "Arbitrary" and
               // the part is the level.
               if (strarr.Length == 1)
               {
-                  HeroName = Text.GetTaskString("Arbitrary");
+                  HeroName = API.Text.GetTaskString("Arbitrary");
                   LV = strarr[0];
               }
               else if (strarr.Length==2)
@@ -41,8 +41,8 @@ namespace Civilization.GameLogic.Task {
                   {
                       // Replaces "Hero" with "HeroSuit_1" in the name before lookup; this also
                       // touches the "Arbitrary" text if it contains "Hero".
-                      HeroName = Text.GetNameString(HeroName.Replace("Hero","HeroSuit_1"));
-                      return Text.GetTaskString(this.Fromat, HeroName, LV, taskData.CurrentProgress, taskData.TotalProgress);
+                      HeroName = API.Text.GetNameString(HeroName.Replace("Hero","HeroSuit_1"));
+                      return API.Text.GetTaskString(this.Fromat, HeroName, LV, taskData.CurrentProgress, taskData.TotalProgress);
                   }
             }
           

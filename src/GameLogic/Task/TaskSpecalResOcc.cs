@@ -14,7 +14,7 @@ namespace Civilization.GameLogic.Task {
             get
             {
                 if (_iconSerializer == null)
-                    _iconSerializer = Serial.GetSerializer<ResourcesBlockSerializer>();
+                    _iconSerializer = API.Serial.GetSerializer<ResourcesBlockSerializer>();
                 return _iconSerializer;
             }
         }
@@ -29,22 +29,22 @@ namespace Civilization.GameLogic.Task {
                 int Lv = 0;
                 int BlockType = 0;
                 // CriteriaInfo is "blockType:level"; a block type of -1 means any resource block.
-                string[] strarr = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] strarr = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                 string ResTypeName = string.Empty;
                 if (strarr.Length == 2)
                 {
-                   BlockType = StringHelper.IntParse(strarr[0]);
-                  Lv = StringHelper.IntParse(strarr[1]);
+                   BlockType = API.StringHelper.IntParse(strarr[0]);
+                  Lv = API.StringHelper.IntParse(strarr[1]);
                    if(BlockType ==-1)
                    {
-                       ResTypeName = Text.GetTaskString("Arbitrary");
+                       ResTypeName = API.Text.GetTaskString("Arbitrary");
                    }
                    else
                    {
                        ResTypeName = GetResTypeName(BlockType, Lv);
                    }
                     // The level is still shown even when the type is "Arbitrary".
-                    return Text.GetTaskString(this.Fromat,Lv, ResTypeName, taskData.CurrentProgress, taskData.TotalProgress);
+                    return API.Text.GetTaskString(this.Fromat,Lv, ResTypeName, taskData.CurrentProgress, taskData.TotalProgress);
                 }
             }
             return string.Empty;

@@ -18,7 +18,7 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo != null)
             {
                 // CriteriaInfo is not read; the format receives total then current.
-                return Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
+                return API.Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
             }
             return string.Empty;
         }

@@ -18,7 +18,7 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo != null)
             {
                 // Only progress is shown, passed as total then current.
-                return Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
+                return API.Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
             }
             return string.Empty;
         }

@@ -17,12 +17,12 @@ namespace Civilization.GameLogic.Task {
                 int lv = 0;
                 // CriteriaInfo must be a single talent level; otherwise an empty string is
                 // returned.
-                string[] strarr = StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] strarr = API.StringHelper.Split(mainInfo.CriteriaInfo, ':', StringSplitOptions.RemoveEmptyEntries);
                 if (strarr.Length == 1)
                 {
                     lv= strarr[0].IntParse();
                     // Arguments go total, level, current.
-                    return Text.GetTaskString(this.Fromat, taskData.TotalProgress, lv, taskData.CurrentProgress);
+                    return API.Text.GetTaskString(this.Fromat, taskData.TotalProgress, lv, taskData.CurrentProgress);
                 }
             }
             return string.Empty;

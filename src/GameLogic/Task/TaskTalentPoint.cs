@@ -19,8 +19,8 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo!=null) {
                 // CriteriaInfo is a single number used as the target point count, separate from
                 // TotalProgress.
-                int totle = StringHelper.IntParse(mainInfo.CriteriaInfo);
-                return Text.GetTaskString(this.Format,totle,taskData.CurrentProgress,taskData.TotalProgress);
+                int totle = API.StringHelper.IntParse(mainInfo.CriteriaInfo);
+                return API.Text.GetTaskString(this.Format,totle,taskData.CurrentProgress,taskData.TotalProgress);
             }
             return string.Empty;
         }

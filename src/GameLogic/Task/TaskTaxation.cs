@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.Task {
                 Vector3 pos = GetLocalPosition(mainInfo.Position);
                 // Inside the main city the camera jumps directly; elsewhere the city scene is
                 // loaded at the position.
-                if (Scene.CurSceneType==Manager.SceneManager.SceneType.MainCityScene)
+                if (API.Scene.CurSceneType==Manager.SceneManager.SceneType.MainCityScene)
                 {
                    UnityEngine.Camera maincameracontrol =  API.Camera.MainCityCamera;
                     if(maincameracontrol!=null)
@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.Task {
                 }
                 else
                 {
-                    API.CommonUI.GotoCityScene(Role.MainCityUID,true,pos);
+                    API.CommonUI.GotoCityScene(API.Role.MainCityUID,true,pos);
                     return true;
                 }
             }
@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.Task {
         }  public override string ResolveCriteriaSingle(TaskData taskData, TaskMainInfo mainInfo)
         {
             if (taskData != null && mainInfo!=null) {
-                return Text.GetTaskString(this.Fromat,taskData.CurrentProgress , taskData.TotalProgress);
+                return API.Text.GetTaskString(this.Fromat,taskData.CurrentProgress , taskData.TotalProgress);
             }
             return string.Empty;
         }

@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.Task {
         public override string ResolveCriteriaSingle(TaskData taskData ,TaskMainInfo mainInfo)
         {
             if (taskData != null && mainInfo != null) {
-                return Text.GetTaskString(this.Fromat, taskData.CurrentProgress, taskData.TotalProgress);
+                return API.Text.GetTaskString(this.Fromat, taskData.CurrentProgress, taskData.TotalProgress);
             }
             return string.Empty;
         }

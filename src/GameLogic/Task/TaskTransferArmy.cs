@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo != null)
             {
                 // Only progress is shown, current before total.
-                return Text.GetTaskString(this.Format, taskData.CurrentProgress, taskData.TotalProgress);
+                return API.Text.GetTaskString(this.Format, taskData.CurrentProgress, taskData.TotalProgress);
             }
             return string.Empty;
         }

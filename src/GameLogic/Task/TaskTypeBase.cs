@@ -32,8 +32,8 @@ namespace Civilization.GameLogic.Task {
         protected Vector3 GetLocalPosition(int chunkID) {
           // A zero vector stands for "not found", which triggers the NPC spawn fallback.
           Vector3 pos = Vector3.zero;
-          if (DataService.StateRunning<TaskDataService>()) {
-              TaskDataService dataser = DataService.Get<TaskDataService>();
+          if (API.DataService.StateRunning<TaskDataService>()) {
+              TaskDataService dataser = API.DataService.Get<TaskDataService>();
               if (dataser!=null)
               {
                    pos =  dataser.GetInnerCityChunckPosition(chunkID);
@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Task {
           }
           // A chunk that really lies at the origin also falls through to this fallback.
           if (pos == Vector3.zero) {
-              MainCitySceneService sceneser = SceneService.Get<MainCitySceneService>();
+              MainCitySceneService sceneser = API.SceneService.Get<MainCitySceneService>();
               if (sceneser != null && sceneser.SceneHelper!=null) {
                   pos = sceneser.SceneHelper.GetNpcBronPosition(chunkID);
               }
@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Task {
         /// <returns></returns>
         public virtual string ResolveDes(TaskData taskData, TaskMainInfo mainInfo) {
             // Assumes taskData is not null; subclasses call it only after their own checks fail.
-            return Text.GetTaskString(TaskDefine.TaskDes(taskData.TaskID));
+            return API.Text.GetTaskString(TaskDefine.TaskDes(taskData.TaskID));
         }
         /// <summary>
         /// 定位任务
@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.Task {
                 if (info.NeedLoc && info.Position == 0) {
                     // PanelName is "x,ClassName"; only the second part is used, qualified with the
                     // Service namespace.
-                    string[] temspace = StringHelper.Split(info.PanelName, ',', StringSplitOptions.RemoveEmptyEntries);
+                    string[] temspace = API.StringHelper.Split(info.PanelName, ',', StringSplitOptions.RemoveEmptyEntries);
                     if (temspace.Length == 2)
                     {
 
@@ -91,7 +91,7 @@ namespace Civilization.GameLogic.Task {
                             return false;
                         }
                         var type = temInstance.GetType();
-                        UIService.Open(type);
+                        API.UIService.Open(type);
                     }
                 }
             }

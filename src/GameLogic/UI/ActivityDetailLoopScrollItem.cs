@@ -90,21 +90,21 @@ namespace Civilization.GameLogic.UI
                 {
                     // The progress is truncated to int before formatting, so 2.9 of 3 reads as
                     // 2/3.
-                    var formatStr = Text.GetUIString("ActivityDetailLoopScrollItem", (int)activityAward.AwardCurCondition, activityAward.AwardCondition);
+                    var formatStr = API.Text.GetUIString("ActivityDetailLoopScrollItem", (int)activityAward.AwardCurCondition, activityAward.AwardCondition);
 
                     // Red while progress is below the target, green once it is reached or
                     // exceeded.
                     if (activityAward.AwardCurCondition < activityAward.AwardCondition)
-                        formatStr = StringHelper.SetColor(formatStr, "FF0000FF");
+                        formatStr = API.StringHelper.SetColor(formatStr, "FF0000FF");
 
                     else
-                        formatStr = StringHelper.SetColor(formatStr, "00FF00FF");
+                        formatStr = API.StringHelper.SetColor(formatStr, "00FF00FF");
 
                     // Once the reward is claimed the progress suffix is dropped and only the name
                     // shows.
                     if (activityAward.GState != GetAwardState.ACT_AWARD_STATE_GOT)
                     {
-                        var name = StringHelper.StringBuilder(activityAward.Name, formatStr);
+                        var name = API.StringHelper.StringBuilder(activityAward.Name, formatStr);
                         mName.text = name;
                     }
                     else
@@ -126,27 +126,27 @@ namespace Civilization.GameLogic.UI
                 {
                     case GetAwardState.ACT_AWARD_STATE_CAN://可领取
                         mGetBtn.interactable = true;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         break;
 
                     case GetAwardState.ACT_AWARD_STATE_CANNOT://不可领取
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         break;
 
                     case GetAwardState.ACT_AWARD_STATE_GOT://已领取
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_03");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_03");
                         break;
 
                     case GetAwardState.ACT_AWARD_STATE_UNKOWN://未知
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         break;
 
                     default:
                         mGetBtn.interactable = false;
-                        mGetBtnText.text = Text.GetUIString("UI_Activity_02");
+                        mGetBtnText.text = API.Text.GetUIString("UI_Activity_02");
                         break;
                 }
             }

@@ -107,7 +107,7 @@ namespace Civilization.GameLogic.UI
 			{
 				// MainID is a string; it is parsed to look up the activity, and when nothing is
 				// found activityEndTime stays 0.
-				AllianceActivity allianceActivity = dataService.GetAllianceActivity(StringHelper.IntParse(data.MainID));
+				AllianceActivity allianceActivity = dataService.GetAllianceActivity(API.StringHelper.IntParse(data.MainID));
 				if (allianceActivity != null)
 				{
 					activityEndTime = allianceActivity.EndTime;
@@ -116,7 +116,7 @@ namespace Civilization.GameLogic.UI
 
 			if (mMiddleText != null)
 			{
-				mMiddleText.text = Text.GetUIString(StringHelper.StringBuilder("AllianceActivityScrollItem", data.MainID));
+				mMiddleText.text = API.Text.GetUIString(API.StringHelper.StringBuilder("AllianceActivityScrollItem", data.MainID));
 			}
 			if (mAllianceDescTxt != null)
 			{
@@ -124,29 +124,29 @@ namespace Civilization.GameLogic.UI
 				// Order matters: a future end time shows the formatted date; a past positive one
 				// shows the in-progress text; -1 shows claimed; 0 or any other value shows
 				// unfinished.
-				if (activityEndTime > GameTime.GetServerTimestamp)
+				if (activityEndTime > API.GameTime.GetServerTimestamp)
 				{
-					DateTime dt3 = GameTime.ConvertSecsToServerDataTime(activityEndTime);
+					DateTime dt3 = API.GameTime.ConvertSecsToServerDataTime(activityEndTime);
 					// The server timestamp in seconds is converted to server time before
 					// formatting, so the shown time follows the server clock and not the device
 					// clock.
 					string activityEndTime2 = dt3.ToString("yyyy-MM-dd HH:mm");
-					mAllianceDescTxt.text = Text.GetUIString(data.MainDesc, activityEndTime2);
+					mAllianceDescTxt.text = API.Text.GetUIString(data.MainDesc, activityEndTime2);
 				}
 				else if (activityEndTime > 0)
 				{
-					state = Text.GetUIString("UI_AllianceActivity_41");//进行中
-					mAllianceDescTxt.text = Text.GetUIString(data.MainDesc, state);
+					state = API.Text.GetUIString("UI_AllianceActivity_41");//进行中
+					mAllianceDescTxt.text = API.Text.GetUIString(data.MainDesc, state);
 				}
 				else if (activityEndTime == -1)
 				{
-					state = Text.GetUIString("UI_AllianceActivity_43");//已领取
-					mAllianceDescTxt.text = Text.GetUIString(data.MainDesc, state);
+					state = API.Text.GetUIString("UI_AllianceActivity_43");//已领取
+					mAllianceDescTxt.text = API.Text.GetUIString(data.MainDesc, state);
 				}
 				else
 				{
-					state = Text.GetUIString("AllianceActivityPanel006");//未完成
-					mAllianceDescTxt.text = Text.GetUIString(data.MainDesc, state);
+					state = API.Text.GetUIString("AllianceActivityPanel006");//未完成
+					mAllianceDescTxt.text = API.Text.GetUIString(data.MainDesc, state);
 				}
 			}
 		}

@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.UI
                     // If the service state is not running, the value is not stored either, so
                     // TabIndex keeps its old value and a later assignment of the same value will
                     // still refill.
-                    if (UIService.StateRunning<AllianceBattlePanelService>())
+                    if (API.UIService.StateRunning<AllianceBattlePanelService>())
                     {
                         mTabIndex = value;
                         switch (value)
@@ -63,11 +63,11 @@ namespace Civilization.GameLogic.UI
                                 // The service list is copied into a new ArrayList, so later
                                 // changes to the service's list do not alter what the scroll was
                                 // filled with.
-                                mBattleScroll.SetObjectsToFill(new ArrayList(UIService.Get<AllianceBattlePanelService>().DefenseBattleDatas));
+                                mBattleScroll.SetObjectsToFill(new ArrayList(API.UIService.Get<AllianceBattlePanelService>().DefenseBattleDatas));
                                 break; 
                             case BattleType.Attack:
                                 mBattleScroll.ClearCells();
-                                mBattleScroll.SetObjectsToFill(new ArrayList(UIService.Get<AllianceBattlePanelService>().AttackBattleDatas));
+                                mBattleScroll.SetObjectsToFill(new ArrayList(API.UIService.Get<AllianceBattlePanelService>().AttackBattleDatas));
                                 break;
                             default:
                                 break;
@@ -83,13 +83,13 @@ namespace Civilization.GameLogic.UI
             mBg = GetChild<CRawImage>("Bg");
             if (mBg != null)
             {
-                UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             mMask = GetChild<CRawImage>("Mask");
             if (mMask != null)
             {
-                UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             mBtnToggles = GetChild<CToggleGroup>("TabGroup");
@@ -131,11 +131,11 @@ namespace Civilization.GameLogic.UI
                             // in-place refresh of the current tab clears differently from
                             // switching tabs.
                             mBattleScroll.ClearCells(false);
-                            mBattleScroll.SetObjectsToFill(new ArrayList(UIService.Get<AllianceBattlePanelService>().AttackBattleDatas));
+                            mBattleScroll.SetObjectsToFill(new ArrayList(API.UIService.Get<AllianceBattlePanelService>().AttackBattleDatas));
                             break;
                         case BattleType.Defense:
                             mBattleScroll.ClearCells(false);
-                            mBattleScroll.SetObjectsToFill(new ArrayList(UIService.Get<AllianceBattlePanelService>().DefenseBattleDatas));
+                            mBattleScroll.SetObjectsToFill(new ArrayList(API.UIService.Get<AllianceBattlePanelService>().DefenseBattleDatas));
                             break;
                     }
                 }
@@ -206,7 +206,7 @@ namespace Civilization.GameLogic.UI
         {
             // Battle data can arrive after the panel's state has stopped; it is dropped rather
             // than touching the scroll.
-            if (!UIService.StateRunning<AllianceBattlePanelService>())
+            if (!API.UIService.StateRunning<AllianceBattlePanelService>())
             {
                 return;
             }
@@ -222,7 +222,7 @@ namespace Civilization.GameLogic.UI
                             mBattleScroll.ClearCells();
                             mBattleScroll.SetObjectsToFill(new ArrayList(cellInfos));
                         }
-                        else if(TabIndex != BattleType.Attack && UIService.Get<AllianceBattlePanelService>().DefenseBattleDatas.Count==0)
+                        else if(TabIndex != BattleType.Attack && API.UIService.Get<AllianceBattlePanelService>().DefenseBattleDatas.Count==0)
                         {
                             mBtnToggles.SelectedIndex(2);
                         }
@@ -238,7 +238,7 @@ namespace Civilization.GameLogic.UI
                             // attack if no attack battles exist, and on the first defence-side
                             // arrival after OnStart always switch to the defence tab; mbInitShow
                             // is cleared so this forced switch happens only once.
-                            if (UIService.Get<AllianceBattlePanelService>().AttackBattleDatas.Count==0 || mbInitShow)
+                            if (API.UIService.Get<AllianceBattlePanelService>().AttackBattleDatas.Count==0 || mbInitShow)
                             {
                                 mbInitShow = false;
                                 mBtnToggles.SelectedIndex(1);

@@ -74,12 +74,12 @@ namespace Civilization.GameLogic.UI
             mBg = GetChild<RawImage>("Bg");
             if (mBg != null)
             {
-                UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false, null);
+                API.UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false, null);
             }
             mMask = GetChild<RawImage>("Mask");
             if (mMask != null)
             {
-                UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false, null);
+                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false, null);
             }
             mPic = GetChild<RawImage>("CityDecs/Icon");
             mbtnClose = GetChild<Button>("UIFrame/btnClose");
@@ -109,11 +109,11 @@ namespace Civilization.GameLogic.UI
         public override void OnShow(VarStore varStore = null)
         {
             base.OnShow();
-            if (UIService.StateRunning<AlliancePanelService>() && DataService.StateRunning<AllianceService>())
+            if (API.UIService.StateRunning<AlliancePanelService>() && API.DataService.StateRunning<AllianceService>())
             {
-                AllianceService service = DataService.Get<AllianceService>();
+                AllianceService service = API.DataService.Get<AllianceService>();
                 //读取CityFilter是否缓存，缓存则反绑
-                AlliancePanelService panelService = UIService.Get<AlliancePanelService>();
+                AlliancePanelService panelService = API.UIService.Get<AlliancePanelService>();
                 if (panelService != null)
                 {
                     // An empty or null saved set means no filter was ever switched off. The full
@@ -160,10 +160,10 @@ namespace Civilization.GameLogic.UI
 
         public override void OnDestroy()
         {
-            if (UIService.StateRunning<AlliancePanelService>())
+            if (API.UIService.StateRunning<AlliancePanelService>())
             {
                 // Queries the alliance city info again as the panel closes.
-                UIService.Get<AlliancePanelService>().QueryCityInfo();
+                API.UIService.Get<AlliancePanelService>().QueryCityInfo();
             }
             if (mbtnClose != null)
             {
@@ -260,7 +260,7 @@ namespace Civilization.GameLogic.UI
                 string str = API.Text.GetUIString("AllianceMember023", evt.data.GetInt(0), evt.data.GetInt(1));
                 // The original event is dispatched again only after OK is pressed. Cancel drops
                 // the jump.
-                CommonUI.ShowMsgBox(str, MessageBoxType.OK_CANCEL, delegate (VarStore store)
+                API.CommonUI.ShowMsgBox(str, MessageBoxType.OK_CANCEL, delegate (VarStore store)
                 {
                     DispatchEvent(bEvent);
                 });
@@ -292,7 +292,7 @@ namespace Civilization.GameLogic.UI
                 newStore.AddInt(coordX);
                 newStore.AddInt(coordY);
                 Helper.Net.SendCustom(303, newStore);
-                AlliancePanelService allianceService = UIService.Get<AlliancePanelService>();
+                AlliancePanelService allianceService = API.UIService.Get<AlliancePanelService>();
                 if (allianceService != null)
                 {
                     //删除指定城市
@@ -340,7 +340,7 @@ namespace Civilization.GameLogic.UI
         /// <returns></returns>
         private ArrayList CityListFilter()
         {
-            AlliancePanelService targetService = UIService.Get<AlliancePanelService>();
+            AlliancePanelService targetService = API.UIService.Get<AlliancePanelService>();
             if (targetService == null)
             {
                 return null;
@@ -396,7 +396,7 @@ namespace Civilization.GameLogic.UI
         /// <param name="list"></param>
         private void ObjectsToFill(ArrayList list)
         {
-            AlliancePanelService allianceService = UIService.Get<AlliancePanelService>();
+            AlliancePanelService allianceService = API.UIService.Get<AlliancePanelService>();
             if (allianceService == null || list == null)
             {
                 return;
@@ -511,11 +511,11 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void SaveToggleState()
         {
-            if (!DataService.StateRunning<AllianceService>())
+            if (!API.DataService.StateRunning<AllianceService>())
             {
                 return;
             }
-            AllianceService service = DataService.Get<AllianceService>();
+            AllianceService service = API.DataService.Get<AllianceService>();
             if (mWallFilter != null && !mWallFilter.isOn)
             {
                 service.CityFilter.Add(3);
@@ -564,7 +564,7 @@ namespace Civilization.GameLogic.UI
                 // and skip the style lookup below.
                 if (type == CityType.CONF_CITY_TYPE_ALLIANCEGOLD || type == CityType.CONF_CITY_TYPE_GOLD)
                 {
-                    UITools.SetRawImage(mPic, ResourceDefine.ResourceResearchPath, "res_10010");
+                    API.UITools.SetRawImage(mPic, ResourceDefine.ResourceResearchPath, "res_10010");
                     mPic.rectTransform.sizeDelta = new Vector2(300, 300);
                     mPic.rectTransform.anchoredPosition = new Vector2(320, 140.8f);
                 }
@@ -572,7 +572,7 @@ namespace Civilization.GameLogic.UI
                 {
                     //需要根据城市坐标获取对应流派样式等资源
                     Area code = WorldMapManager.Instance.GetArea(cityInfo.CoordX, cityInfo.CorrdY);
-                    RegionStyleSerializer styleSer = Serial.GetSerializer<RegionStyleSerializer>();
+                    RegionStyleSerializer styleSer = API.Serial.GetSerializer<RegionStyleSerializer>();
                     if (styleSer != null && code != null)
                     {
                         int provinceId = WorldMapManager.Instance.GetRegionProvinceId(code.index);
@@ -581,7 +581,7 @@ namespace Civilization.GameLogic.UI
                         // 10105. It is combined with level 1 only, whatever the entry's real
                         // level.
                         uint cityResID = (uint)(10000 + cityInfo.Type);
-                        uint combineid = MapTools.GetCombinResID(cityResID, 1, 0); //要塞只有L1
+                        uint combineid = API.MapTools.GetCombinResID(cityResID, 1, 0); //要塞只有L1
                         ResIDMaperPair targetResource = ResIDMaper.Get().GetResoucePairWithStyleID(combineid, styleId);
                         // If the style or resource is not found, the texture from the previous
                         // entry stays. Only the size and position below change.
@@ -615,14 +615,14 @@ namespace Civilization.GameLogic.UI
             // rather than stale.
             mBuffDescText.text = string.Empty;
             mCityDescText.text = string.Empty;
-            var worldSer = Serial.GetSerializer<WorldAreaSerializer>();
-            var sBufferSer = Serial.GetSerializer<BufferSerializer>();
-            var xmlAlliance = Serial.GetXmlSerializer<DAllianceBuildSer>();
+            var worldSer = API.Serial.GetSerializer<WorldAreaSerializer>();
+            var sBufferSer = API.Serial.GetSerializer<BufferSerializer>();
+            var xmlAlliance = API.Serial.GetXmlSerializer<DAllianceBuildSer>();
             switch ((CityType)cityInfo.Type)
             {
                 case CityType.CONF_CITY_TYPE_ALLIANCEGOLD:
                     {
-                        var resBlockSer = Serial.GetSerializer<ResourcesBlockSerializer>();
+                        var resBlockSer = API.Serial.GetSerializer<ResourcesBlockSerializer>();
                         if (xmlAlliance != null)
                         {
                             Civilization.GameLogic.Xml.Serializer.DAllianceBuildInfo bInfo = xmlAlliance.GetByType(cityInfo.Type);
@@ -636,11 +636,11 @@ namespace Civilization.GameLogic.UI
                             ResourcesblockInfo info = resBlockSer.GetResourcesblockInfo(cityInfo.ID);
                             if (info != null)
                             {
-                                if (UITools.BeAllianceUnlockRes(info))
+                                if (API.UITools.BeAllianceUnlockRes(info))
                                 {
                                     // Once the alliance has unlocked the resource, the text key
                                     // gains a suffix of the role's world type.
-                                    mBuffDescText.text = API.Text.GetUIString(info.OccupyDesc + "-" + Role.WorldType);   // 秘银资源 - 世界
+                                    mBuffDescText.text = API.Text.GetUIString(info.OccupyDesc + "-" + API.Role.WorldType);   // 秘银资源 - 世界
                                 }
                                 else
                                 {
@@ -658,7 +658,7 @@ namespace Civilization.GameLogic.UI
                             WorldAreaInfo info = worldSer.GetWorldAreaInfo(cityInfo.ID);
                             if (info != null)
                             {
-                                BufferSerializer ser = Serial.GetSerializer<BufferSerializer>();
+                                BufferSerializer ser = API.Serial.GetSerializer<BufferSerializer>();
                                 if (ser != null)
                                 {
                                     BufferInfo bufferInfo = ser.GetBufferInfo(info.OccupyBuffID);
@@ -678,7 +678,7 @@ namespace Civilization.GameLogic.UI
                 default:
                     if (cityInfo.Type >= 101 && cityInfo.Type <= 147)
                     {
-                        GuidBuildLevelConfSerializer guidSer = Serial.GetSerializer<GuidBuildLevelConfSerializer>();
+                        GuidBuildLevelConfSerializer guidSer = API.Serial.GetSerializer<GuidBuildLevelConfSerializer>();
                         if (guidSer != null)
                         {
                             GuidBuildLevelConfInfo info = guidSer.GetGuidBuildLevelConfInfo(cityInfo.Type, cityInfo.Level);
@@ -811,13 +811,13 @@ namespace Civilization.GameLogic.UI
                 gameObject.SetActive(true);
                 if (mName != null)
                 {
-                    string name = ChatDataTool.ProcessBuildName(mCityInfo.NaturalName);
+                    string name = API.ChatDataTool.ProcessBuildName(mCityInfo.NaturalName);
                     mName.text = name;
                     // A processed name that still contains "_" is taken as a key. It is replaced
                     // by the region name from the world area table.
                     if (name.Contains("_"))
                     {
-                        WorldAreaSerializer serializer = Serial.GetSerializer<WorldAreaSerializer>();
+                        WorldAreaSerializer serializer = API.Serial.GetSerializer<WorldAreaSerializer>();
                         if (serializer != null)
                         {
                             WorldAreaInfo info = serializer.GetWorldAreaInfo(mCityInfo.ID);
@@ -849,7 +849,7 @@ namespace Civilization.GameLogic.UI
                 }
                 if (mBtnDel != null)
                 {
-                    if (Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_DESTORY_GUILD_BUILD))
+                    if (API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_DESTORY_GUILD_BUILD))
                     {
                         //属于要塞类型
                         if (mCityInfo.Type >= 101 && mCityInfo.Type <= 147 && mCityInfo.Type != 147)
@@ -930,7 +930,7 @@ namespace Civilization.GameLogic.UI
             private void OnClickDel()
             {
                 // The delete is sent only after OK; cancelling sends nothing.
-                CommonUI.ShowMsgBox(API.Text.GetUIString("AllianceFortInfoPanel8"), MessageBoxType.OK_CANCEL, OnClickDeleteSure);
+                API.CommonUI.ShowMsgBox(API.Text.GetUIString("AllianceFortInfoPanel8"), MessageBoxType.OK_CANCEL, OnClickDeleteSure);
             }
             private void OnClickDeleteSure(VarStore var)
             {

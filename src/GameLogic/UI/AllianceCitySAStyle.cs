@@ -35,9 +35,9 @@ namespace Civilization.GameLogic.UI
         public override void Create( VarStore varStore)
         {
             base.Create(varStore);
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService worldTrendDataService = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
                 if (worldTrendDataService != null)
                 {
                     if (worldTrendDataService.InPeaceWorld())
@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.UI
             {
                 // Sweep shows when the OpenFamousCitySaoDang config is 1 or the local
                 // Setting.OpenAutoSaoDang flag is set; a missing config value parses as 0.
-                if ( Tools.IntParse(gameConfigSer.GetGameConfigById("OpenFamousCitySaoDang"),0 ) == 1 || Setting.OpenAutoSaoDang)
+                if ( API.Tools.IntParse(gameConfigSer.GetGameConfigById("OpenFamousCitySaoDang"),0 ) == 1 || API.Setting.OpenAutoSaoDang)
                 {
                     scanToChance = true;
                 }
@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.UI
             bool autoAndToChance = false;
             // Auto sweep depends only on the server config OpenAutoSaoDang, not on the local
             // setting that can enable plain sweep.
-            if ( gameConfigSer != null && Tools.IntParse(gameConfigSer.GetGameConfigById("OpenAutoSaoDang"), 0) == 1)
+            if ( gameConfigSer != null && API.Tools.IntParse(gameConfigSer.GetGameConfigById("OpenAutoSaoDang"), 0) == 1)
             {
                 autoAndToChance = true;
             }

@@ -34,13 +34,13 @@ namespace Civilization.GameLogic.UI
         {
             base.Create(varStore );
 
-            Recived.RegistCustomCallback((int)ECustomCallback.CityQueryDeclare, OnQueryDeclareHandler);
+            API.Recived.RegistCustomCallback((int)ECustomCallback.CityQueryDeclare, OnQueryDeclareHandler);
             if (WorldMapManager.Instance != null && WorldMapManager.Instance.WorldBuild != null)
                 buildInfo = WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)mnDatax, (ushort)mnDatay);
 
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService worldTrendDataService = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
                 if (worldTrendDataService != null)
                 {
                     // In a peace world the method returns before the PVP check and before
@@ -77,14 +77,14 @@ namespace Civilization.GameLogic.UI
             WorldBuildInfo tmpWorldBuildInfo = WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort) mnDatax, (ushort) mnDatay);
             // The declare state is queried only for non-S cities and only by members with the
             // relationship right; the answer arrives later in OnQueryDeclareHandler.
-            if (tmpWorldBuildInfo != null && Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_HANDLE_RELATIONSHIP) && tmpWorldBuildInfo.CityType != CityType.CONF_CITY_TYPE_S)
+            if (tmpWorldBuildInfo != null && API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_HANDLE_RELATIONSHIP) && tmpWorldBuildInfo.CityType != CityType.CONF_CITY_TYPE_S)
             {
                 this.QueryDeclare();
             }
 
             if (buildInfo != null)
             {
-                if (Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_MANAGE_GUILD_BUILD))
+                if (API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_MANAGE_GUILD_BUILD))
                 {
                     // If the protection cannot be passed through, only the cancel button is
                     // offered; a manual protection is refused in a ruins battle.
@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.UI
                     {
                         mAvoid = CreateButton(RedeployStyle.RedeployButtonStyle.CancelAvoid, mParent.OnClickGuildMemberCancelAvoid);
                     }
-                    else if (buildInfo.CanManualOpenProtect() && !UITools.bRuinsBattle(buildInfo.ServerX, buildInfo.ServerY)) //遗迹战中的城池，不能手动开启保护罩
+                    else if (buildInfo.CanManualOpenProtect() && !API.UITools.bRuinsBattle(buildInfo.ServerX, buildInfo.ServerY)) //遗迹战中的城池，不能手动开启保护罩
                     {
                         mAvoid = CreateButton(RedeployStyle.RedeployButtonStyle.Avoid, mParent.OnClickGuildMemberAvoid);
                     }
@@ -158,7 +158,7 @@ namespace Civilization.GameLogic.UI
         public override void Hide()
         {
             base.Hide();
-            Recived.UnRegistCustomCallback((int)ECustomCallback.CityQueryDeclare, OnQueryDeclareHandler);
+            API.Recived.UnRegistCustomCallback((int)ECustomCallback.CityQueryDeclare, OnQueryDeclareHandler);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Civilization.GameLogic.UI
             // other tile always gets one.
             if (mLayerType == 0 && mTileInfo != null && mTileInfo.Adscription == 0)
             {
-                var gameConfigSer = Serial.GetSerializer<GameConfigSerializer>();
+                var gameConfigSer = API.Serial.GetSerializer<GameConfigSerializer>();
                 //海面判断
                 if (!bChancelPoint && gameConfigSer != null && gameConfigSer.GetGameConfigById("ShowSeaDefend") == "1")
                 {

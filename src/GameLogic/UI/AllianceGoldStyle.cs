@@ -29,11 +29,11 @@ namespace Civilization.GameLogic.UI
         {
             base.Create(varStore);
             // Registered before the peace check so Hide always has a matching unregister.
-            Recived.RegistCustomCallback((int) ECustomCallback.Abandon, OnChangeAbandonButton);
+            API.Recived.RegistCustomCallback((int) ECustomCallback.Abandon, OnChangeAbandonButton);
 
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService worldTrendDataService = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
                 if (worldTrendDataService != null)
                 {
                     // In a peace world this returns before SetPostion, and only auto garrison is
@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.UI
             if (gameConfigSer != null)
             {
                 // Gold mine sweep uses the OpenGoldSaoDang key, unlike cities and wonders.
-                if (Tools.IntParse(gameConfigSer.GetGameConfigById("OpenGoldSaoDang"), 0) == 1 || Setting.OpenAutoSaoDang)
+                if (API.Tools.IntParse(gameConfigSer.GetGameConfigById("OpenGoldSaoDang"), 0) == 1 || API.Setting.OpenAutoSaoDang)
                 {
                     scanToChance = true;
                 }
@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.UI
                 mSaoDang = CreateButton(RedeployStyle.RedeployButtonStyle.SaoDang, mParent.OnClickSaoDang);
             }
             bool autoAndToChance = false;
-            if (gameConfigSer != null && Tools.IntParse(gameConfigSer.GetGameConfigById("OpenAutoSaoDang"), 0) == 1)
+            if (gameConfigSer != null && API.Tools.IntParse(gameConfigSer.GetGameConfigById("OpenAutoSaoDang"), 0) == 1)
             {
                 autoAndToChance = true;
             }
@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.UI
         {
             // ButtonCool.Click gates repeated clicks on the same button object; Hide removes that
             // entry.
-            if (ButtonCool.Click(mAbandon.gameObject))
+            if (API.ButtonCool.Click(mAbandon.gameObject))
             {
                 mParent.OnClickAbandonTile();
             }
@@ -123,7 +123,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickCancelAbandon()
         {
-            if (ButtonCool.Click(mAbandon.gameObject))
+            if (API.ButtonCool.Click(mAbandon.gameObject))
             {
                 mParent.OnClickCancelAbandonTile();
             }
@@ -134,9 +134,9 @@ namespace Civilization.GameLogic.UI
             // The cooldown entry is removed before the button may be destroyed by base.Hide.
             if (mAbandon != null)
             {
-                ButtonCool.Remove(mAbandon.gameObject);
+                API.ButtonCool.Remove(mAbandon.gameObject);
             }
-            Recived.UnRegistCustomCallback((int)ECustomCallback.Abandon, OnChangeAbandonButton);
+            API.Recived.UnRegistCustomCallback((int)ECustomCallback.Abandon, OnChangeAbandonButton);
             base.Hide();
         }
     }

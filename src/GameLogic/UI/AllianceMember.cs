@@ -39,12 +39,12 @@ namespace Civilization.GameLogic.UI
             mBg = GetChild<RawImage>("Bg");
             if (mBg != null)
             {
-                UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
             mMask = GetChild<RawImage>("Mask");
             if (mMask != null)
             {
-                UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             mbtnClose = GetChild<Button>("UIFrame/btnClose"); 

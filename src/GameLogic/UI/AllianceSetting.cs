@@ -166,7 +166,7 @@ namespace Civilization.GameLogic.UI
                     var info = xmlSer.GetEraRegionInfoByEra(curId);
                     if (info != null)
                     {
-                        return Tools.IntParse(info.Level);
+                        return API.Tools.IntParse(info.Level);
                     }
                 }
                 // Used when the era table, the service or the current era's entry is missing.

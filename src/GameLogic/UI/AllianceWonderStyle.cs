@@ -24,9 +24,9 @@ namespace Civilization.GameLogic.UI
         public override void Create(VarStore varStore)
         {
             base.Create(varStore);
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService worldTrendDataService = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
                 if (worldTrendDataService != null)
                 {
                     if (worldTrendDataService.InPeaceWorld())
@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.UI
                 GameConfigSerializer gameConfigSer = API.Serial.GetSerializer<GameConfigSerializer>();
                 if (gameConfigSer != null)
                 {
-                    if (Tools.IntParse(gameConfigSer.GetGameConfigById("OpenFamousCitySaoDang"), 0) == 1 || Setting.OpenAutoSaoDang)
+                    if (API.Tools.IntParse(gameConfigSer.GetGameConfigById("OpenFamousCitySaoDang"), 0) == 1 || API.Setting.OpenAutoSaoDang)
                     {
                         scanToChance = true;
                     }
@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.UI
                 }
                 //自动扫荡
                 bool autoAndToChance = false;
-                if (gameConfigSer != null && Tools.IntParse(gameConfigSer.GetGameConfigById("OpenAutoSaoDang"), 0) == 1)
+                if (gameConfigSer != null && API.Tools.IntParse(gameConfigSer.GetGameConfigById("OpenAutoSaoDang"), 0) == 1)
                 {
                     autoAndToChance = true;
                 }

@@ -88,7 +88,7 @@ namespace Civilization.GameLogic.UI
             // Start from an empty list so a restarted panel carries no stale applier flags.
             list.Clear();
 
-            mRect = UITools.GetChild<LoopScrollRect>("Scroll",mGo);
+            mRect = API.UITools.GetChild<LoopScrollRect>("Scroll",mGo);
 
 
 
@@ -106,13 +106,13 @@ namespace Civilization.GameLogic.UI
 
 
 
-            mAgreeAll = UITools.GetChild<CButton>("BtnAllAgree", mGo);
+            mAgreeAll = API.UITools.GetChild<CButton>("BtnAllAgree", mGo);
 
             mAgreeAll.onClick.AddListener(OnAgreeAllHandler);
 
 
 
-            mRefuseAll = UITools.GetChild<CButton>("BtnAllRefuse", mGo);
+            mRefuseAll = API.UITools.GetChild<CButton>("BtnAllRefuse", mGo);
 
             mRefuseAll.onClick.AddListener(RefuseAllHandler);
 
@@ -551,7 +551,7 @@ namespace Civilization.GameLogic.UI
                 {
 
                     // For example, MainPosX 120 and MainPosY 45 display as "(120,45)".
-                    mMainPos.text = StringHelper.StringBuilder("(",mApplier.MainPosX,",",mApplier.MainPosY,")");
+                    mMainPos.text = API.StringHelper.StringBuilder("(",mApplier.MainPosX,",",mApplier.MainPosY,")");
 
                 }
 

@@ -474,44 +474,44 @@ namespace Civilization.GameLogic.UI
                 {
                     // 显示结果文本
                     mlbNomalAttackDamage.gameObject.SetActive(true);
-                    mlbNomalAttackDamage.text = StringHelper.StringBuilder(teamResult.comAtkDamageSum);
+                    mlbNomalAttackDamage.text = API.StringHelper.StringBuilder(teamResult.comAtkDamageSum);
 
                     mlbAttackTimeSum.gameObject.SetActive(true);
-                    mlbAttackTimeSum.text = StringHelper.StringBuilder(teamResult.attackTimeSum);
+                    mlbAttackTimeSum.text = API.StringHelper.StringBuilder(teamResult.attackTimeSum);
 
                     mlbHelpNums.gameObject.SetActive(true);
-                    mlbHelpNums.text = StringHelper.StringBuilder(teamResult.teamSkillCountSum);
+                    mlbHelpNums.text = API.StringHelper.StringBuilder(teamResult.teamSkillCountSum);
 
                     mlbSaveNums.gameObject.SetActive(true);
-                    mlbSaveNums.text = StringHelper.StringBuilder(teamResult.restoreSoliderCountSum);
+                    mlbSaveNums.text = API.StringHelper.StringBuilder(teamResult.restoreSoliderCountSum);
 
                     mlbLoseNums.gameObject.SetActive(true);
-                    mlbLoseNums.text = StringHelper.StringBuilder(teamResult.loseSoliderCountSum);
+                    mlbLoseNums.text = API.StringHelper.StringBuilder(teamResult.loseSoliderCountSum);
 
                     mlbWoundNums.gameObject.SetActive(true);
-                    mlbWoundNums.text = StringHelper.StringBuilder(teamResult.wounderSoliderCountSum);
+                    mlbWoundNums.text = API.StringHelper.StringBuilder(teamResult.wounderSoliderCountSum);
                 }
                 else
                 {
                     // With no result, the card shows zeros for the statistics, but the attack
                     // count is left empty rather than set to zero.
                     mlbNomalAttackDamage.gameObject.SetActive(true);
-                    mlbNomalAttackDamage.text = StringHelper.StringBuilder(0);
+                    mlbNomalAttackDamage.text = API.StringHelper.StringBuilder(0);
 
                     mlbAttackTimeSum.gameObject.SetActive(true);
                     mlbAttackTimeSum.text = string.Empty;
 
                     mlbHelpNums.gameObject.SetActive(true);
-                    mlbHelpNums.text = StringHelper.StringBuilder(0);
+                    mlbHelpNums.text = API.StringHelper.StringBuilder(0);
 
                     mlbSaveNums.gameObject.SetActive(true);
-                    mlbSaveNums.text = StringHelper.StringBuilder(0);
+                    mlbSaveNums.text = API.StringHelper.StringBuilder(0);
 
                     mlbLoseNums.gameObject.SetActive(true);
-                    mlbLoseNums.text = StringHelper.StringBuilder(0);
+                    mlbLoseNums.text = API.StringHelper.StringBuilder(0);
 
                     mlbWoundNums.gameObject.SetActive(true);
-                    mlbWoundNums.text = StringHelper.StringBuilder(0);
+                    mlbWoundNums.text = API.StringHelper.StringBuilder(0);
                 }
             }
 
@@ -608,7 +608,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (mIcon != null)
                 {
-                    mIcon.SetTexture(UITools.GetHeroPath(hero.HeroId), null);
+                    mIcon.SetTexture(API.UITools.GetHeroPath(hero.HeroId), null);
                     mIcon.gameObject.SetActive(true);
                 }
             }
@@ -624,7 +624,7 @@ namespace Civilization.GameLogic.UI
 
                 if (mTeam != null)
                 {
-                    mTeam.text = StringHelper.StringBuilder(nowNums, "/", oldNums);
+                    mTeam.text = API.StringHelper.StringBuilder(nowNums, "/", oldNums);
                 }
             }
 

@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (_formationSerializer == null)
                 {
-                    _formationSerializer = Serial.GetXmlSerializer<DFormationSer>(string.Empty);
+                    _formationSerializer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
                 }
                 return _formationSerializer;
             }
@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.UI
 
             txtPosition.text = API.Text.GetUIString(stationName);
 
-            mRawImageGeneral.SetTexture(UITools.GetHeroPath(general.strID));
+            mRawImageGeneral.SetTexture(API.UITools.GetHeroPath(general.strID));
         }
 
         /// <summary>

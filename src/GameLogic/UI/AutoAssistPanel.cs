@@ -32,12 +32,12 @@ namespace Civilization.GameLogic.UI
             CRawImage mBg = GetChild<CRawImage>("TitleBg");
             if (mBg != null)
             {
-                UITools.SetRawImage(mBg, ResourceDefine.ChinaActivityTexPath,"WelfareTitle");
+                API.UITools.SetRawImage(mBg, ResourceDefine.ChinaActivityTexPath,"WelfareTitle");
             }
 
             // Bound once at start and unbound in OnDestroy so a changed end date redraws the
             // remaining time.
-            Role.BindProp("AutoDefendEndDate", OnAssistPropChange);
+            API.Role.BindProp("AutoDefendEndDate", OnAssistPropChange);
         }
 
         public override void Open(VarStore store)
@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.UI
         void OnAssistPropChange()
         {
             //设置自动防御结束时间
-            long end = Role.AutoAssistEndDate - GameTime.GetServerTimestamp;
+            long end = API.Role.AutoAssistEndDate - API.GameTime.GetServerTimestamp;
             if (end > 0)
             {
                 // Partial hours are dropped, e.g. 93,600 s is 26 h, shown as 1 day 2 hours;
@@ -62,11 +62,11 @@ namespace Civilization.GameLogic.UI
                 long mod = hour % 24;
                 if (mod == 0)
                 {
-                    mDayTxt.text = Text.GetUIString("FortTimeRemaining", Text.GetUIString("TimeType5", day));
+                    mDayTxt.text = API.Text.GetUIString("FortTimeRemaining", API.Text.GetUIString("TimeType5", day));
                 }
                 else
                 {
-                    mDayTxt.text = Text.GetUIString("FortTimeRemaining", Text.GetUIString("TimeType4", day, mod));
+                    mDayTxt.text = API.Text.GetUIString("FortTimeRemaining", API.Text.GetUIString("TimeType4", day, mod));
                 }
                 mDayTxt.gameObject.SetActive(true);
             }
@@ -102,7 +102,7 @@ namespace Civilization.GameLogic.UI
                 mBtnGet = null;
             }
 
-            Role.UnBindProp("AutoDefendEndDate", OnAssistPropChange);
+            API.Role.UnBindProp("AutoDefendEndDate", OnAssistPropChange);
             base.OnDestroy();
         }
 

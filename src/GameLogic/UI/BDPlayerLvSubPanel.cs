@@ -82,7 +82,7 @@ namespace Civilization.GameLogic.UI
 
             // Claimed-level changes update single rows through OnBJNoteLVDataRecordChange instead
             // of rebuilding the whole list.
-            NWelfareDataService wdService = DataService.Get<NWelfareDataService>();
+            NWelfareDataService wdService = API.DataService.Get<NWelfareDataService>();
             if (wdService != null && wdService.mBJNoteLvRecord != null)
             {
                 wdService.mBJNoteLvRecord.RegistCallback(OnBJNoteLVDataRecordChange);
@@ -181,7 +181,7 @@ namespace Civilization.GameLogic.UI
             API.Role.UnBindProp("BJ_CurDrawTime1", UpdateUI);
             API.Role.UnBindProp("BJ_CurDrawTime2", UpdateUI);
 
-            NWelfareDataService wdService = DataService.Get<NWelfareDataService>();
+            NWelfareDataService wdService = API.DataService.Get<NWelfareDataService>();
             if (wdService != null && wdService.mBJNoteLvRecord != null)
             {
                 wdService.mBJNoteLvRecord.UnRegistCallback(OnBJNoteLVDataRecordChange);
@@ -324,7 +324,7 @@ namespace Civilization.GameLogic.UI
         public override void SetData(object value)
         {
             base.SetData(value);
-            NWelfareDataService wdService = DataService.Get<NWelfareDataService>();
+            NWelfareDataService wdService = API.DataService.Get<NWelfareDataService>();
 
             mData = value as BDPlayerLvCellData;
 

@@ -5,64 +5,6 @@ using Civilization.GameLogic.Model;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
-using Account=API.Account;
-using Type=API.Type;
-using UIControl = API.UIControl;
-using NewUserGuide=API.NewUserGuide;
-using Command=API.Command;
-using StringHelper=API.StringHelper;
-using UITools=API.UITools;
-using UpdateAsset = Civilization.GameLogic.Update.UpdateAsset;
-using TimeStampManager = API.TimeStampManager;
-using UpdateSystem = Civilization.GameLogic.System.UpdateSystem;
-using ConfigManager = API.ConfigManager;
-using Command_HeroSet = API.Command_HeroSet;
-using Refernece = API.Refernece;
-using GameMapModel = API.GameMapModel;
-using UIService = API.UIService;
-using NetWorkService = API.NetWorkService;
-using DialogUI = API.DialogUI;
-using MapUIModel = API.MapUIModel;
-using Session = API.Session;
-using UIModel = API.UIModel;
-using BubblePromptManager = API.BubblePromptManager;
-using Daily = API.Daily;
-using HeroList = API.HeroList;
-using HeroModel = API.HeroModel;
-using CityDataManage = API.CityDataManage;
-using Text = API.Text;
-using Version = API.Version;
-using ViewData = API.ViewData;
-using UmengMobileAgent = API.UmengMobileAgent;
-using ConfigLoader = API.ConfigLoader;
-using MessagePanel = API.MessagePanel;
-using CommonUI = API.CommonUI;
-using LocalDataManager = API.LocalDataManager;
-using UserGuideUI = API.UserGuideUI;
-using MapCityUIManager = API.MapCityUIManager;
-using CityMotion = API.CityMotion;
-using UnityScheduleSys = API.UnityScheduleSys;
-using MapEntity = API.MapEntity;
-using Role = API.Role;
-using StateSwitch = API.StateSwitch;
-using SexualSkeleton = API.SexualSkeleton;
-using ScheduleSys = API.ScheduleSys;
-using SDK = API.SDK;
-using FlowManager = API.FlowManager;
-using Equip = API.Equip;
-using TroopBubbleManager = API.TroopBubbleManager;
-using ParamUpdateManager = API.ParamUpdateManager;
-using BloodManager = API.BloodManager;
-using LanguageKeys = API.LanguageKeys;
-using UpdateControl = API.UpdateControl;
-using TaskModule = API.TaskModule;
-using FlowText = API.FlowText;
-using ActivityModule = API.ActivityModule;
-using NetWorkSystem = API.NetWorkSystem;
-using Transmit = API.Transmit;
-using LuaSvrProxy = API.LuaSvrProxy;
-using EventEngineSys = API.EventEngineSys;
-using ReconnectSys = API.ReconnectSys;
 
 namespace Civilization.GameLogic.UI
 {
@@ -147,7 +89,7 @@ namespace Civilization.GameLogic.UI
 					}
 					if(mStateText != null)
 					{
-						mStateText.text = Text.GetUIString("BattleArenaPanel001",data.DeltaRank); 
+						mStateText.text = API.Text.GetUIString("BattleArenaPanel001",data.DeltaRank); 
 					}
 					
 				}
@@ -160,7 +102,7 @@ namespace Civilization.GameLogic.UI
 					}
 					if(mStateText != null)
 					{
-						mStateText.text = Text.GetUIString("BattleArenaPanel002",Mathf.Abs(data.DeltaRank)); 
+						mStateText.text = API.Text.GetUIString("BattleArenaPanel002",Mathf.Abs(data.DeltaRank)); 
 					}
 				}
 				else
@@ -175,7 +117,7 @@ namespace Civilization.GameLogic.UI
 				
 				if(mImage != null)
 				{
-					UITools.SetPortrait(mImage,data.PhotoID);
+					API.UITools.SetPortrait(mImage,data.PhotoID);
 				}
 				
 				if(mPlayerName!=null)
@@ -184,7 +126,7 @@ namespace Civilization.GameLogic.UI
 					// player names are shown as given.
 					if(data.DType ==DataType.SYSTEM)
 					{
-						mPlayerName.text = Text.GetUIString(data.PlayerName);
+						mPlayerName.text = API.Text.GetUIString(data.PlayerName);
 					}
 					else
 					{
@@ -212,11 +154,11 @@ namespace Civilization.GameLogic.UI
 				
 				if(mYesterday != null)
 				{
-					mYesterday.text = Text.GetUIString("UI_BattleArena_08",data.YestodayWinNum);
+					mYesterday.text = API.Text.GetUIString("UI_BattleArena_08",data.YestodayWinNum);
 				}
 				if(mBeforeYesterday!=null)
 				{
-					mBeforeYesterday.text = Text.GetUIString("UI_BattleArena_09",data.BeforeYestodayWinNum);
+					mBeforeYesterday.text = API.Text.GetUIString("UI_BattleArena_09",data.BeforeYestodayWinNum);
 				}
 				if(mScore!=null)
 				{

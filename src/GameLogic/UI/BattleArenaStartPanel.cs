@@ -8,65 +8,7 @@ using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Model;
-using Account=API.Account;
-using Type=API.Type;
-using UIControl = API.UIControl;
 using UnityEngine.UI;
-using NewUserGuide=API.NewUserGuide;
-using Command=API.Command;
-using StringHelper=API.StringHelper;
-using UITools=API.UITools;
-using UpdateAsset = Civilization.GameLogic.Update.UpdateAsset;
-using TimeStampManager = API.TimeStampManager;
-using UpdateSystem = Civilization.GameLogic.System.UpdateSystem;
-using ConfigManager = API.ConfigManager;
-using Command_HeroSet = API.Command_HeroSet;
-using Refernece = API.Refernece;
-using GameMapModel = API.GameMapModel;
-using UIService = API.UIService;
-using NetWorkService = API.NetWorkService;
-using DialogUI = API.DialogUI;
-using MapUIModel = API.MapUIModel;
-using Session = API.Session;
-using UIModel = API.UIModel;
-using BubblePromptManager = API.BubblePromptManager;
-using Daily = API.Daily;
-using HeroList = API.HeroList;
-using HeroModel = API.HeroModel;
-using CityDataManage = API.CityDataManage;
-using Text = API.Text;
-using Version = API.Version;
-using ViewData = API.ViewData;
-using UmengMobileAgent = API.UmengMobileAgent;
-using ConfigLoader = API.ConfigLoader;
-using MessagePanel = API.MessagePanel;
-using CommonUI = API.CommonUI;
-using LocalDataManager = API.LocalDataManager;
-using UserGuideUI = API.UserGuideUI;
-using MapCityUIManager = API.MapCityUIManager;
-using CityMotion = API.CityMotion;
-using UnityScheduleSys = API.UnityScheduleSys;
-using MapEntity = API.MapEntity;
-using Role = API.Role;
-using StateSwitch = API.StateSwitch;
-using SexualSkeleton = API.SexualSkeleton;
-using ScheduleSys = API.ScheduleSys;
-using SDK = API.SDK;
-using FlowManager = API.FlowManager;
-using Equip = API.Equip;
-using TroopBubbleManager = API.TroopBubbleManager;
-using ParamUpdateManager = API.ParamUpdateManager;
-using BloodManager = API.BloodManager;
-using LanguageKeys = API.LanguageKeys;
-using UpdateControl = API.UpdateControl;
-using TaskModule = API.TaskModule;
-using FlowText = API.FlowText;
-using ActivityModule = API.ActivityModule;
-using NetWorkSystem = API.NetWorkSystem;
-using Transmit = API.Transmit;
-using LuaSvrProxy = API.LuaSvrProxy;
-using EventEngineSys = API.EventEngineSys;
-using ReconnectSys = API.ReconnectSys;
 
 namespace Civilization.GameLogic.UI
 {
@@ -143,12 +85,12 @@ namespace Civilization.GameLogic.UI
 			mBgTex = GetChild<UnityEngine.UI.RawImage>("Frame/BG");
 			if(mBgTex != null)
 			{
-				UITools.SetRawImage(mBgTex,Civilization.GameLogic.Define.ResourceDefine.BackgroundPath,ViewData.Background_Path,"default");
+				API.UITools.SetRawImage(mBgTex,Civilization.GameLogic.Define.ResourceDefine.BackgroundPath,ViewData.Background_Path,"default");
 			}
 			mBgMask = GetChild<UnityEngine.UI.RawImage>("Frame/Mask");
 			if(mBgMask != null)
 			{
-				UITools.SetRawImage(mBgMask,Civilization.GameLogic.Define.ResourceDefine.BackgroundPath,ViewData.Background_Path,"default");
+				API.UITools.SetRawImage(mBgMask,Civilization.GameLogic.Define.ResourceDefine.BackgroundPath,ViewData.Background_Path,"default");
 			}
 			
 			mEnemyScroll = GetChild<LoopHorizontalScrollRect>("AemySelect/EnemyScroll");
@@ -414,7 +356,7 @@ namespace Civilization.GameLogic.UI
 					{
 						if(mStartBtnTxt != null)
 						{
-							mStartBtnTxt.text = Text.GetUIString("BattleArenaPanel008");
+							mStartBtnTxt.text = API.Text.GetUIString("BattleArenaPanel008");
 						}
 						
 						EnemySoldierInfo soldierItem = item as EnemySoldierInfo;
@@ -450,8 +392,8 @@ namespace Civilization.GameLogic.UI
 							}
 							else
 							{
-								string strContent = Text.GetUIString("BattleArenaPanel020");
-								CommonUI.ShowSystemText(strContent,Civilization.Lanuch.SystemText.SystemType.Text,false);
+								string strContent = API.Text.GetUIString("BattleArenaPanel020");
+								API.CommonUI.ShowSystemText(strContent,Civilization.Lanuch.SystemText.SystemType.Text,false);
 							}
 						}
 					}
@@ -459,7 +401,7 @@ namespace Civilization.GameLogic.UI
 					{
 						if(mStartBtnTxt != null)
 						{
-							mStartBtnTxt.text = Text.GetUIString("UI_BattleArena_34");
+							mStartBtnTxt.text = API.Text.GetUIString("UI_BattleArena_34");
 						}
 						if(mSpecialCardObj != null & mBaseHeroObj!=null)
 						{
@@ -485,7 +427,7 @@ namespace Civilization.GameLogic.UI
 								// A system army's name is a text key and is looked up.
 								if(armyItem.Type == DataType.SYSTEM)
 								{
-									name = Text.GetUIString(armyItem.Name);
+									name = API.Text.GetUIString(armyItem.Name);
 								}
 								else
 								{
@@ -558,8 +500,8 @@ namespace Civilization.GameLogic.UI
 					}
 					else
 					{
-						string strContent = Text.GetUIString("BattleArenaPanel010");
-						CommonUI.ShowSystemText(strContent,Civilization.Lanuch.SystemText.SystemType.Text,false);
+						string strContent = API.Text.GetUIString("BattleArenaPanel010");
+						API.CommonUI.ShowSystemText(strContent,Civilization.Lanuch.SystemText.SystemType.Text,false);
 					}
 				}
 			}
@@ -609,28 +551,28 @@ namespace Civilization.GameLogic.UI
 
 					// Sprite and text keys are numbered from zero, so grade 1 maps to
 					// "UI_BattleArena_Rank_0".
-					string gradeImageName = StringHelper.StringBuilder("UI_BattleArena_Rank_",grade-1);
+					string gradeImageName = API.StringHelper.StringBuilder("UI_BattleArena_Rank_",grade-1);
                     if (mImgStage != null)
 						mImgStage.ChangeSprite(gradeImageName);
 
                     if (mStageNameTxt != null)
-                        mStageNameTxt.text = Text.GetUIString(gradeImageName);
+                        mStageNameTxt.text = API.Text.GetUIString(gradeImageName);
 
                     if (mRankTxt != null)
-                        mRankTxt.text = Text.GetUIString("UI_BattleArena_30", rank);
+                        mRankTxt.text = API.Text.GetUIString("UI_BattleArena_30", rank);
 					
 					if(mNowScore!=null)
 					{
-						mNowScore.text =  Text.GetUIString("UI_BattleArena_32", score);
+						mNowScore.text =  API.Text.GetUIString("UI_BattleArena_32", score);
 					}
 					
 					if(mMinScore!=null)
 					{
-						mMinScore.text =  Text.GetUIString("UI_BattleArena_33", minScore);
+						mMinScore.text =  API.Text.GetUIString("UI_BattleArena_33", minScore);
 					}					
-					CommonUI.ShowMsgBox(API.Text.GetSysString("sys_anera_success_no_data",index1),MessageBoxType.OK,(VarStore temp)=>
+					API.CommonUI.ShowMsgBox(API.Text.GetSysString("sys_anera_success_no_data",index1),MessageBoxType.OK,(VarStore temp)=>
 					{
-						UIService.Close<BattleArenaStartPanelService>();
+						API.UIService.Close<BattleArenaStartPanelService>();
 					});
 				}
 				else
@@ -663,42 +605,42 @@ namespace Civilization.GameLogic.UI
 							mSelfScroll.RefreshCells();
 						}
 						
-						string gradeImageName = StringHelper.StringBuilder("UI_BattleArena_Rank_",(mBattleArenaArmyInfo.CurGrade-1));
+						string gradeImageName = API.StringHelper.StringBuilder("UI_BattleArena_Rank_",(mBattleArenaArmyInfo.CurGrade-1));
 		                
 						if(mImgStage != null)
 							mImgStage.ChangeSprite(gradeImageName);
 		
 		                if (mStageNameTxt != null)
-		                    mStageNameTxt.text = Text.GetUIString(gradeImageName);
+		                    mStageNameTxt.text = API.Text.GetUIString(gradeImageName);
 		
 		                if (mRankTxt != null)
-		                    mRankTxt.text = Text.GetUIString("UI_BattleArena_30", mBattleArenaArmyInfo.Rank);
+		                    mRankTxt.text = API.Text.GetUIString("UI_BattleArena_30", mBattleArenaArmyInfo.Rank);
 						
 						if(mNowScore!=null)
 						{
-							mNowScore.text =  Text.GetUIString("UI_BattleArena_32",mBattleArenaArmyInfo.CurScore);
+							mNowScore.text =  API.Text.GetUIString("UI_BattleArena_32",mBattleArenaArmyInfo.CurScore);
 						}
 						
 						if(mMinScore!=null)
 						{
-							mMinScore.text =  Text.GetUIString("UI_BattleArena_33",mBattleArenaArmyInfo.MinScore);
+							mMinScore.text =  API.Text.GetUIString("UI_BattleArena_33",mBattleArenaArmyInfo.MinScore);
 						}
 						
 						if(mRoundTxt!=null)
 						{
-							mRoundTxt.text =  Text.GetUIString("UI_BattleArena_26",mBattleArenaArmyInfo.ChallengCount);
+							mRoundTxt.text =  API.Text.GetUIString("UI_BattleArena_26",mBattleArenaArmyInfo.ChallengCount);
 						}
 						
 						if(mProgressTxt!=null)
 						{
 							// Losses are worked out as challenges minus wins minus draws; for
 							// example 10 challenges, 6 wins and 1 draw give 3.
-							mProgressTxt.text =  Text.GetUIString("UI_BattleArena_27", mBattleArenaArmyInfo.VictoryCount,mBattleArenaArmyInfo.ChallengCount - mBattleArenaArmyInfo.VictoryCount - mBattleArenaArmyInfo.DrawToday,mBattleArenaArmyInfo.DrawToday);
+							mProgressTxt.text =  API.Text.GetUIString("UI_BattleArena_27", mBattleArenaArmyInfo.VictoryCount,mBattleArenaArmyInfo.ChallengCount - mBattleArenaArmyInfo.VictoryCount - mBattleArenaArmyInfo.DrawToday,mBattleArenaArmyInfo.DrawToday);
 						}
 						
 						if(mRecoverCountTxt!=null)
 						{
-							mRecoverCountTxt.text =  Text.GetUIString("BattleArenaPanel014",mBattleArenaArmyInfo.RecoverCount,mBattleArenaArmyInfo.RecoverTotalCount);
+							mRecoverCountTxt.text =  API.Text.GetUIString("BattleArenaPanel014",mBattleArenaArmyInfo.RecoverCount,mBattleArenaArmyInfo.RecoverTotalCount);
 						}
 					}
 				}
@@ -736,11 +678,11 @@ namespace Civilization.GameLogic.UI
 			{
 				if(self == 0 && enemy == 0)
 				{
-					mTips.text = Text.GetUIString("UI_BattleArena_45");
+					mTips.text = API.Text.GetUIString("UI_BattleArena_45");
 				}
 				else if(self >=enemy)
 				{
-					mTips.text = Text.GetUIString("UI_BattleArena_46", enemy);
+					mTips.text = API.Text.GetUIString("UI_BattleArena_46", enemy);
 				}
 				else
 				{
@@ -755,7 +697,7 @@ namespace Civilization.GameLogic.UI
 						}
 						int temp = (int)(enemy * weightValue);
 						
-						mTips.text = Text.GetUIString("UI_BattleArena_47", enemy,temp);
+						mTips.text = API.Text.GetUIString("UI_BattleArena_47", enemy,temp);
 					}
 				}
 			}

@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.UI
             mBgTex = GetChild<CRawImage>("UIFrame/Bg");
             if (mBgTex != null)
             {
-                UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false);
+                API.UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false);
             }
         }
         void OnClickUrl(string url, ImageText arg1)

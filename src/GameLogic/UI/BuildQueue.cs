@@ -69,20 +69,20 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            mLoaclPosition = UITools.GetChild<UnityEngine.UI.Extends.CButton>("BG", mRoot);
+            mLoaclPosition = API.UITools.GetChild<UnityEngine.UI.Extends.CButton>("BG", mRoot);
             mLoaclPosition.onClick.AddListener(OnLocalHanlder);
-            mTimerRoot = UITools.GetChild("TimeRoot", mRoot);
-            mTimerBg = UITools.GetChild("TimeRoot/imgTxtBg", mRoot);
-            mTimer = UITools.GetChild<UnityEngine.UI.Extends.CText>("TimeRoot/imgTxtBg/CText", mRoot);
-            mFreeBtn = UITools.GetChild<UnityEngine.UI.Button>("TimeRoot/FreeButton", mRoot);
-            mItemIcon = UITools.GetChild("State", mRoot);
-            autoRotate = UITools.GetChild<AutoRotateMono>("State", mRoot);
-            mFreeObj = UITools.GetChild("State/Sleep", mRoot);
+            mTimerRoot = API.UITools.GetChild("TimeRoot", mRoot);
+            mTimerBg = API.UITools.GetChild("TimeRoot/imgTxtBg", mRoot);
+            mTimer = API.UITools.GetChild<UnityEngine.UI.Extends.CText>("TimeRoot/imgTxtBg/CText", mRoot);
+            mFreeBtn = API.UITools.GetChild<UnityEngine.UI.Button>("TimeRoot/FreeButton", mRoot);
+            mItemIcon = API.UITools.GetChild("State", mRoot);
+            autoRotate = API.UITools.GetChild<AutoRotateMono>("State", mRoot);
+            mFreeObj = API.UITools.GetChild("State/Sleep", mRoot);
             autoRotate.enabled = false;
             mFreeBtn.onClick.AddListener(OnClickFreeHandler);
             mFreeBtn.gameObject.SetActive(false);
-            mFreeBtnImg = UITools.GetChild<UnityEngine.UI.CRawImage>("TimeRoot/FreeButton", mRoot);
-            UITools.SetRawImage(mFreeBtnImg, ResourceDefine.LanguageTexPath, "UI_BuildFunc_FreeSpeed");
+            mFreeBtnImg = API.UITools.GetChild<UnityEngine.UI.CRawImage>("TimeRoot/FreeButton", mRoot);
+            API.UITools.SetRawImage(mFreeBtnImg, ResourceDefine.LanguageTexPath, "UI_BuildFunc_FreeSpeed");
             // Falls back to 0 when the config is missing or unparsable, so the free button then
             // only appears at zero seconds left.
             mFreeTime = API.StringHelper.LongParse(API.Text.GetGameConfigString("FreeTime"),0);
@@ -158,7 +158,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void SetTimer(SBuildingInfo Item)
         {
-            string mKEY = StringHelper.StringBuilder("TIME_ITME_", mIndex);
+            string mKEY = API.StringHelper.StringBuilder("TIME_ITME_", mIndex);
             if (Civilization.Core.Helpers.Helper.Timer.IsHaveTimer(mKEY))
             {
                 Civilization.Core.Helpers.Helper.Timer.DestroyTimer(mKEY);
@@ -237,7 +237,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void OnDestroy()
         {
-            string mKEY = StringHelper.StringBuilder("TIME_ITME_", mIndex);
+            string mKEY = API.StringHelper.StringBuilder("TIME_ITME_", mIndex);
             if (Civilization.Core.Helpers.Helper.Timer.IsHaveTimer(mKEY))
             {
                 Civilization.Core.Helpers.Helper.Timer.DestroyTimer(mKEY);

@@ -396,7 +396,7 @@ namespace Civilization.GameLogic.UI
                     if (mSBuildInfo.Timer > 0)
                     {
                         //mTimer 结束时间戳
-                        if (Free(mTimer - GameTime.GetServerTimestamp))
+                        if (Free(mTimer - API.GameTime.GetServerTimestamp))
                         {
                             // 免费对应二个事件 免费立刻完成  免费加速
                             if (data.ID == -1)
@@ -427,7 +427,7 @@ namespace Civilization.GameLogic.UI
                                 }
                                 else
                                 {
-                                     mStore.AddInt64(mTimer - GameTime.GetServerTimestamp - data.Time);
+                                     mStore.AddInt64(mTimer - API.GameTime.GetServerTimestamp - data.Time);
                                 }
                                
                                 mStore.AddBool(bOver);
@@ -449,7 +449,7 @@ namespace Civilization.GameLogic.UI
                                 bool bOver = mSBuildInfo.Timer < data.Time;
                                 VarStore mStore = VarStore.CreateVarStore();
                                 mStore.AddString(data.ConfigID);
-                                mStore.AddInt64(mTimer - GameTime.GetServerTimestamp - data.Time);
+                                mStore.AddInt64(mTimer - API.GameTime.GetServerTimestamp - data.Time);
                                 API.CommonUI.ShowMsgBox(API.Text.GetUIString("UISpeedUpCost01", API.Text.GetUIString(data.OptionTitle)),
                                     MessageBoxType.OK_CANCEL, OnSureUseCard, mStore);
                             }                        

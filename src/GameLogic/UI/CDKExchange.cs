@@ -71,8 +71,8 @@ namespace Civilization.GameLogic.UI
                 if(string.IsNullOrEmpty(mInput.text))
                   {
                     //输入不能为空
-                    string text = Text.GetUIString("CDKExchange001");
-                    CommonUI.ShowSystemText(text, SystemType.Text);
+                    string text = API.Text.GetUIString("CDKExchange001");
+                    API.CommonUI.ShowSystemText(text, SystemType.Text);
                 }
                 else
                 {

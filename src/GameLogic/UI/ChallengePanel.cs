@@ -168,7 +168,7 @@ namespace Civilization.GameLogic.UI
                 // The key joins the account and server id, so each account on each server keeps
                 // its own skip-movie choice; the toggle is on only when the stored value is
                 // exactly 1, and a missing key reads as 0, which is off.
-                string userDataKey = StringHelper.StringBuilder("SkipChallengeMovie" , Role.Account , Role.ServerID);
+                string userDataKey = API.StringHelper.StringBuilder("SkipChallengeMovie" , API.Role.Account , API.Role.ServerID);
                 int skipMovie = PlayerPrefs.GetInt(userDataKey);
                 if (skipMovie == 1 )
                 {
@@ -185,7 +185,7 @@ namespace Civilization.GameLogic.UI
         {
             // Must build the same key as OnStart, or the saved choice would not be read back on
             // the next start.
-            string userDataKey = StringHelper.StringBuilder("SkipChallengeMovie", Role.Account, Role.ServerID);
+            string userDataKey = API.StringHelper.StringBuilder("SkipChallengeMovie", API.Role.Account, API.Role.ServerID);
             if (toggle != null)
             {
                 if (toggle.isOn)

@@ -67,13 +67,13 @@ namespace Civilization.GameLogic.UI
 			mBgTex = GetChild<CRawImage>("UI/Image");
 			if (mBgTex != null)
 			{
-				UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath,
+				API.UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath,
 					ViewData.Background_Path, "default");
 			}
 			mMask = GetChild<CRawImage>("Mask");
 			if (mMask != null)
 			{
-				UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, 
+				API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, 
 					ViewData.Background_Path, "default");
 			}
 
@@ -187,12 +187,12 @@ namespace Civilization.GameLogic.UI
 			else
 			{
 				// Without stored details the player's own current data is shown instead.
-				info = new ChallengeRankInfo(Role.Nobility_Rank,
-					Role.Level,
-					Role.PlayerCityCounts,
-					Role.GuildName,
-					Role.GridAmount,
-					Role.Name);
+				info = new ChallengeRankInfo(API.Role.Nobility_Rank,
+					API.Role.Level,
+					API.Role.PlayerCityCounts,
+					API.Role.GuildName,
+					API.Role.GridAmount,
+					API.Role.Name);
 			}
 			ShowPersonalInfo(info);
 		}
@@ -265,8 +265,8 @@ namespace Civilization.GameLogic.UI
 			// The rank data is reset before the two own-rank queries are sent, each time the panel
 			// is shown.
 			mChallengeRankData.Init();
-			API.Rank.GetGlobalRank(mChallengeRankData.RECORDNAME, Role.UniqueId);
-			API.Rank.GetGlobalScore(mChallengeRankData.RECORDNAME, Role.UniqueId);
+			API.Rank.GetGlobalRank(mChallengeRankData.RECORDNAME, API.Role.UniqueId);
+			API.Rank.GetGlobalScore(mChallengeRankData.RECORDNAME, API.Role.UniqueId);
 		}
 		public override void OnHide()
 		{

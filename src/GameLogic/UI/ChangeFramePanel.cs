@@ -64,11 +64,11 @@ namespace Civilization.GameLogic.UI
             mBuffTextList = new List<CText>();
             for (int i = 1; i <= mBuffTransParent.childCount; ++i)
             {
-                mBuffTextList.Add(GetChild<CText>(StringHelper.StringBuilder("Right/Buff/Item", i, "/val")));
+                mBuffTextList.Add(GetChild<CText>(API.StringHelper.StringBuilder("Right/Buff/Item", i, "/val")));
             }
             // The binding re-runs the selection whenever the equipped frame changes, so the Use
             // button greys out right after an equip reply.
-            Role.BindProp("HeadFrameID", OnHeadFramePropChange, false);
+            API.Role.BindProp("HeadFrameID", OnHeadFramePropChange, false);
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -93,7 +93,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            var serializer = Serial.GetXmlSerializer<DHeadFrameSerializer>();
+            var serializer = API.Serial.GetXmlSerializer<DHeadFrameSerializer>();
             if (serializer != null)
             {
                 DHeadFrameInfo[] dHeadFrameInfos = serializer.GetAll();
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.UI
                 {
                     for (int i = 0; i < dHeadFrameInfos.Length; ++i)
                     {
-                        HeadFrameCellData headFrameCellData = new HeadFrameCellData(Role.RoleIconID, dHeadFrameInfos[i]);
+                        HeadFrameCellData headFrameCellData = new HeadFrameCellData(API.Role.RoleIconID, dHeadFrameInfos[i]);
                         if (dHeadFrameInfos[i].ID == mSelHeadFrameData.headFrameInfo.ID)
                         {
                             SelHeadFrame(headFrameCellData);
@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.UI
 
         public void UpdateUI()
         {
-            DHeadFrameSerializer serializer = Serial.GetXmlSerializer<DHeadFrameSerializer>();
+            DHeadFrameSerializer serializer = API.Serial.GetXmlSerializer<DHeadFrameSerializer>();
             if (serializer != null)
             {
                 DHeadFrameInfo[] dHeadFrameInfos = serializer.GetAll();
@@ -122,10 +122,10 @@ namespace Civilization.GameLogic.UI
                     List<HeadFrameCellData> headFrameDataList = new List<HeadFrameCellData>();
                     for (int i = 0; i < dHeadFrameInfos.Length; ++i)
                     {
-                        HeadFrameCellData headFrameCellData = new HeadFrameCellData(Role.RoleIconID, dHeadFrameInfos[i]);
+                        HeadFrameCellData headFrameCellData = new HeadFrameCellData(API.Role.RoleIconID, dHeadFrameInfos[i]);
                         // The equipped frame is what the right pane shows first, and it need not
                         // be at index 0 even though SelectedIndex is set to 0 below.
-                        if (dHeadFrameInfos[i].ID == Role.HeadFrame)
+                        if (dHeadFrameInfos[i].ID == API.Role.HeadFrame)
                         {
                             SelHeadFrame(headFrameCellData);
                         }
@@ -161,8 +161,8 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            UITools.SetPortrait(mHeadImg, data.headID);
-            UITools.SetHeadFrame(mHeadFrameImg, data.headFrameInfo.Img, 170f);
+            API.UITools.SetPortrait(mHeadImg, data.headID);
+            API.UITools.SetHeadFrame(mHeadFrameImg, data.headFrameInfo.Img, 170f);
             bool bHasFrame = framePanelServ.HasFrame(data.headFrameInfo.ID);
             bool vIsEnough = false;
             // MoneyType 1 checks Copprer and 2 checks Silver. Any other type leaves vIsEnough
@@ -191,7 +191,7 @@ namespace Civilization.GameLogic.UI
                     mBtnUse.gameObject.SetActive(bHasFrame);
                     mBtnUse.interactable = API.Role.HeadFrame != data.headFrameInfo.ID;
                     mDescText.gameObject.SetActive(!bHasFrame);
-                    mDescText.text = Text.GetUIString(data.headFrameInfo.Desc);
+                    mDescText.text = API.Text.GetUIString(data.headFrameInfo.Desc);
                     break;
                 case HeadFrameObainType.Buy:
                     mBtnBuy.gameObject.SetActive(!bHasFrame);
@@ -225,8 +225,8 @@ namespace Civilization.GameLogic.UI
                 mBuffTextList[i].text = string.Empty;
             }
 
-            BufferSerializer bufferSerializer = Serial.GetSerializer<BufferSerializer>();
-            HeroPropPackSerializer heroPropPackSerializer = Serial.GetSerializer<HeroPropPackSerializer>();
+            BufferSerializer bufferSerializer = API.Serial.GetSerializer<BufferSerializer>();
+            HeroPropPackSerializer heroPropPackSerializer = API.Serial.GetSerializer<HeroPropPackSerializer>();
             if (bufferSerializer == null || heroPropPackSerializer == null)
             {
                 return;
@@ -324,7 +324,7 @@ namespace Civilization.GameLogic.UI
 
         public override void OnDestroy()
         {
-            Role.UnBindProp("HeadFrameID", OnHeadFramePropChange);
+            API.Role.UnBindProp("HeadFrameID", OnHeadFramePropChange);
             if (mHeadSrollRect != null)
             {
                 mHeadSrollRect.ClearCells();

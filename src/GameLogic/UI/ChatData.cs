@@ -102,7 +102,7 @@ namespace Civilization.GameLogic.UI
         {
             get
             {
-                return ChatDataTool.IsShareTransContent(_context);
+                return API.ChatDataTool.IsShareTransContent(_context);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Civilization.GameLogic.UI
             {
                 // A battle report is recognised by a leading character code 3 followed by
                 // "BattleHead_".
-                var battleKey = StringHelper.StringBuilder((char)3, "BattleHead_");
+                var battleKey = API.StringHelper.StringBuilder((char)3, "BattleHead_");
                 return Context != null && Context.StartsWith(battleKey);
             }
         }
@@ -203,13 +203,13 @@ namespace Civilization.GameLogic.UI
                         var seg = _context.Length / 6;
                         for (var i = 0; i < 6; ++i)
                         {
-                            segKey = StringHelper.StringBuilder(segKey, _context.Substring(i * seg, 1));
+                            segKey = API.StringHelper.StringBuilder(segKey, _context.Substring(i * seg, 1));
                         }
                     }
                 }
                 // strTimer is publicly settable and can still be null when this is read, so the
                 // key changes once it is assigned.
-                return StringHelper.StringBuilder(segKey, strTimer);
+                return API.StringHelper.StringBuilder(segKey, strTimer);
             }
         }
 
@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.UI
             Name = name;
 			// Name must not be null here, or Equals throws; a message counts as system only when
 			// the sender name equals the localised "UIChatSys" string.
-			this.System = Name.Equals(Text.GetUIString("UIChatSys"));
+			this.System = Name.Equals(API.Text.GetUIString("UIChatSys"));
             Timer = time;
             Context = context;
             Self = self;
@@ -267,14 +267,14 @@ namespace Civilization.GameLogic.UI
                             {
                                 temp = temp.Replace("(", string.Empty);
                                 temp = temp.Replace(")", string.Empty);
-                                string[] positions = StringHelper.Split(temp, ',', StringSplitOptions.RemoveEmptyEntries);
+                                string[] positions = API.StringHelper.Split(temp, ',', StringSplitOptions.RemoveEmptyEntries);
                                 if (positions.Length == 2)
                                 {
                                     // A failed parse gives 0, which fails the range check.
                                     // SharePosX and SharePosY keep the last pair parsed even when
                                     // the method returns false.
-                                    SharePosX = StringHelper.IntParse(positions[0],0);
-                                    SharePosY = StringHelper.IntParse(positions[1],0);
+                                    SharePosX = API.StringHelper.IntParse(positions[0],0);
+                                    SharePosY = API.StringHelper.IntParse(positions[1],0);
                                     if (SharePosX > 0 && SharePosX < MapSize && SharePosY > 0 && SharePosY < MapSize)
                                     {
                                         return true;
@@ -296,11 +296,11 @@ namespace Civilization.GameLogic.UI
                             {
                                 temp = temp.Replace("(", string.Empty);
                                 temp = temp.Replace(")", string.Empty);
-                                string[] positions = StringHelper.Split(temp, '，', StringSplitOptions.RemoveEmptyEntries);
+                                string[] positions = API.StringHelper.Split(temp, '，', StringSplitOptions.RemoveEmptyEntries);
                                 if (positions.Length == 2)
                                 {
-                                    SharePosX = StringHelper.IntParse(positions[0],0);
-                                    SharePosY = StringHelper.IntParse(positions[1],0);
+                                    SharePosX = API.StringHelper.IntParse(positions[0],0);
+                                    SharePosY = API.StringHelper.IntParse(positions[1],0);
                                     if (SharePosX > 0 && SharePosX < MapSize
                                         && SharePosY > 0 && SharePosY < MapSize)
                                     {
@@ -325,20 +325,20 @@ namespace Civilization.GameLogic.UI
                 return;
 
             // StringSplitOptions.None keeps empty fields so that later fields keep their index.
-            var contents = StringHelper.Split(senderDesc, ',', StringSplitOptions.None);
+            var contents = API.StringHelper.Split(senderDesc, ',', StringSplitOptions.None);
             if (contents == null)
                 return;
 
             if (contents.Length > 0)
                 UID = contents[0];
             if (contents.Length > 1)
-                Level = StringHelper.IntParse(contents[1], 0);
+                Level = API.StringHelper.IntParse(contents[1], 0);
             if (contents.Length > 2)
-                MainCityLevel = StringHelper.IntParse(contents[2], 0);
+                MainCityLevel = API.StringHelper.IntParse(contents[2], 0);
             if (contents.Length > 3)
-                MainCityPosX = StringHelper.IntParse(contents[3], 0);
+                MainCityPosX = API.StringHelper.IntParse(contents[3], 0);
             if (contents.Length > 4)
-                MainCityPosY = StringHelper.IntParse(contents[4], 0);
+                MainCityPosY = API.StringHelper.IntParse(contents[4], 0);
             if (contents.Length > 5)
                 GuildName = contents[5];
             if (contents.Length > 6)
@@ -348,18 +348,18 @@ namespace Civilization.GameLogic.UI
                 GuildPosition = contents[7];
 
             if (contents.Length > 8)
-                HeadIcon = StringHelper.IntParse(contents[8], 0);
+                HeadIcon = API.StringHelper.IntParse(contents[8], 0);
 
             if (contents.Length > 9)
             {
                 // The nobility text comes from the UI string "NobilityName_" plus the numeric
                 // value; a field that fails to parse gives "NobilityName_0".
-                Nobility = Text.GetUIString(StringHelper.StringBuilder("NobilityName_", StringHelper.IntParse(contents[9], 0)));
+                Nobility = API.Text.GetUIString(API.StringHelper.StringBuilder("NobilityName_", API.StringHelper.IntParse(contents[9], 0)));
             }
 
             if (contents.Length > 10)
             {
-                GuildState = StringHelper.IntParse(contents[10], 0);
+                GuildState = API.StringHelper.IntParse(contents[10], 0);
             }
 
             if (contents.Length > 11)
@@ -369,7 +369,7 @@ namespace Civilization.GameLogic.UI
 
             if (contents.Length > 12)
             {
-                HeadFrame = StringHelper.IntParse(contents[12], 0);
+                HeadFrame = API.StringHelper.IntParse(contents[12], 0);
             }
 
             // GuildPosition is expected as "id;name;flag". Any other number of parts leaves
@@ -387,11 +387,11 @@ namespace Civilization.GameLogic.UI
                         // otherwise positions[1] is used as a UI string key.
                         if (GuildState > 1)
                         {
-                            RealGuildPositioName = Text.GetUIString(StringHelper.StringBuilder("PositionID1_Desc_", GuildState));
+                            RealGuildPositioName = API.Text.GetUIString(API.StringHelper.StringBuilder("PositionID1_Desc_", GuildState));
                         }
                         else
                         {
-                            RealGuildPositioName = Text.GetUIString(positions[1]);
+                            RealGuildPositioName = API.Text.GetUIString(positions[1]);
                         }
                     }
                     else
@@ -403,13 +403,13 @@ namespace Civilization.GameLogic.UI
                         var raw = API.Tools.IntParse(positions[2], 0);
                         if (raw == 0)
                         {
-                            var serializer = Serial.GetSerializer<PositionConfSerializer>();
+                            var serializer = API.Serial.GetSerializer<PositionConfSerializer>();
                             if (serializer != null)
                             {
                                 var conf = serializer.GetPositionConfInfoByID(positionId);
                                 if (conf != null)
                                 {
-                                    RealGuildPositioName = Text.GetUIString(conf.Desc);
+                                    RealGuildPositioName = API.Text.GetUIString(conf.Desc);
                                 }
                             }
                         }

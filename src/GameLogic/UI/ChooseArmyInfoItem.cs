@@ -31,16 +31,16 @@ namespace Civilization.GameLogic.UI
 
         public void OnStart()
         {
-            mRawImage = UITools.GetChild<RawImage>("image", mRoot);
-            mTextGeneralName = UITools.GetChild<CText>("NameBg/name", mRoot);
-            mTextGeneralLv = UITools.GetChild<CText>("LevelBG/Lv", mRoot);
+            mRawImage = API.UITools.GetChild<RawImage>("image", mRoot);
+            mTextGeneralName = API.UITools.GetChild<CText>("NameBg/name", mRoot);
+            mTextGeneralLv = API.UITools.GetChild<CText>("LevelBG/Lv", mRoot);
 
             mObjStartList = new List<GameObject>();
             // Stars are looked up as "Stars/0" to "Stars/4" and start hidden; a missing child
             // throws here.
             for (int i = 0; i < 5; ++i)
             {
-                GameObject starObj = UITools.GetChild(API.StringHelper.StringBuilder("Stars/", i), mRoot);
+                GameObject starObj = API.UITools.GetChild(API.StringHelper.StringBuilder("Stars/", i), mRoot);
                 starObj.SetActive(false);
                 mObjStartList.Add(starObj);
             }
@@ -61,9 +61,9 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            UITools.SetHeroImage(mRawImage, general.strID, false);
-            mTextGeneralName.text = Text.GetNameString(general.strID);
-            mTextGeneralLv.text = Text.GetUIString("UIUnLockRegion007", general.nLevel);
+            API.UITools.SetHeroImage(mRawImage, general.strID, false);
+            mTextGeneralName.text = API.Text.GetNameString(general.strID);
+            mTextGeneralLv.text = API.Text.GetUIString("UIUnLockRegion007", general.nLevel);
 
             // nColor is the star count; values above 5 index past the list and throw. Stars are
             // only switched on, so a lower count after a higher one keeps the extra stars lit.

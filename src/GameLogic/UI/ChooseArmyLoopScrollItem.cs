@@ -96,7 +96,7 @@ namespace Civilization.GameLogic.UI
             {
                 DateTime date = new DateTime().AddSeconds(Timer);
 
-                string str = StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
+                string str = API.StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
                 StrTimer = str;
             }
             else if (CanReach == -1)     //不能到达
@@ -137,7 +137,7 @@ namespace Civilization.GameLogic.UI
             {
                 DateTime date = new DateTime().AddSeconds(Timer);
 
-                string str = StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
+                string str = API.StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
                 StrTimer = str;
             }
             else if (CanReach == -1)     //不能到达

@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (mSerializer == null)
                 {
-                    mSerializer = Serial.GetSerializer<SoldierSubTypeLvSerializer>();
+                    mSerializer = API.Serial.GetSerializer<SoldierSubTypeLvSerializer>();
                 }
                 return mSerializer;
             }
@@ -97,7 +97,7 @@ namespace Civilization.GameLogic.UI
             mSodierType = null;
             mLayout = null;
             mStar = null;
-            NextFrame.Remove(NextFrameHandler);
+            API.NextFrame.Remove(NextFrameHandler);
             base.Destroy();
         }
 
@@ -109,13 +109,13 @@ namespace Civilization.GameLogic.UI
                 return;
             // The timer key includes the army UID, so each row keeps its own countdown even when
             // cells are reused.
-            strTimeKeyListRecruit = StringHelper.StringBuilder("UpdateArmyYime", mItem.strArmyUID);
+            strTimeKeyListRecruit = API.StringHelper.StringBuilder("UpdateArmyYime", mItem.strArmyUID);
             // A zero or negative max avoids dividing by zero, so the bar shows full and the count
             // shows "?".
             if (mItem.nSoldierMax > 0)
             {
                 mSliderTroops.value = mItem.nSoldier * 1.0f / mItem.nSoldierMax;
-                mTroopsNumTxt.text = StringHelper.StringBuilder(mItem.nSoldier, "/", mItem.nSoldierMax);
+                mTroopsNumTxt.text = API.StringHelper.StringBuilder(mItem.nSoldier, "/", mItem.nSoldierMax);
             }
             else
             {
@@ -123,7 +123,7 @@ namespace Civilization.GameLogic.UI
                 mTroopsNumTxt.text = "?";
             }
 
-            mIcon.SetTexture(UITools.GetHeroPath(mItem.strGeneralID));
+            mIcon.SetTexture(API.UITools.GetHeroPath(mItem.strGeneralID));
 
             if (mTextPlayerName != null)
             {
@@ -147,7 +147,7 @@ namespace Civilization.GameLogic.UI
             }
             if (mSuitName != null)
             {
-                mSuitName.text = API.Text.GetNameString(StringHelper.StringBuilder("HeroSuit_", mItem.nCharacterSuitID));
+                mSuitName.text = API.Text.GetNameString(API.StringHelper.StringBuilder("HeroSuit_", mItem.nCharacterSuitID));
             }
             if (mLvl != null)
             {
@@ -168,7 +168,7 @@ namespace Civilization.GameLogic.UI
 
                 // The star layout is applied one frame later. Destroy removes this callback so it
                 // cannot run on a destroyed cell.
-                NextFrame.Add(1, NextFrameHandler, varstore);
+                API.NextFrame.Add(1, NextFrameHandler, varstore);
             }
             UpdateArmyState();
         }
@@ -183,23 +183,23 @@ namespace Civilization.GameLogic.UI
                 // then clear.
                 if (moveStatus != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_NONE)
                 {
-                    this.SetTextGeneralState(API.Text.GetUIString(StringHelper.StringBuilder("ArmyDynamicStatus", (int)moveStatus)));
+                    this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyDynamicStatus", (int)moveStatus)));
                     this.SetHeroIconColor(Color.grey);
                 }
                 else if (staticStatus != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
                 {
-                    this.SetTextGeneralState(API.Text.GetUIString("StaticsFontColorRed2", API.Text.GetUIString(StringHelper.StringBuilder("ArmyStaticStatus", (int)staticStatus))));
+                    this.SetTextGeneralState(API.Text.GetUIString("StaticsFontColorRed2", API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyStaticStatus", (int)staticStatus))));
                     this.SetHeroIconColor(Color.grey);
                     // Hurt is checked before tired here, while Status picks the later-ending one.
                     // When both are active, the label can name tired while the countdown shows
                     // hurt time.
-                    if (mItem.ArmyHurtTime > GameTime.GetServerTimestamp)
+                    if (mItem.ArmyHurtTime > API.GameTime.GetServerTimestamp)
                     {
-                        this.SetArmyStateTime(mItem.ArmyHurtTime - GameTime.GetServerTimestamp, Color.red);
+                        this.SetArmyStateTime(mItem.ArmyHurtTime - API.GameTime.GetServerTimestamp, Color.red);
                     }
-                    else if (mItem.ArmyTiredToTime > GameTime.GetServerTimestamp)
+                    else if (mItem.ArmyTiredToTime > API.GameTime.GetServerTimestamp)
                     {
-                        this.SetArmyStateTime(mItem.ArmyTiredToTime - GameTime.GetServerTimestamp, Color.red);
+                        this.SetArmyStateTime(mItem.ArmyTiredToTime - API.GameTime.GetServerTimestamp, Color.red);
                     }
                     else
                     {
@@ -283,7 +283,7 @@ namespace Civilization.GameLogic.UI
                 // or more wraps around.
                 System.DateTime datetime20 = new System.DateTime();
                 System.DateTime datetime = datetime20.AddSeconds(iCount); //多少秒  
-                mTextTime.text = StringHelper.StringBuilder(datetime.Hour.ToString("00"), ":", datetime.Minute.ToString("00"), ":", datetime.Second.ToString("00"));
+                mTextTime.text = API.StringHelper.StringBuilder(datetime.Hour.ToString("00"), ":", datetime.Minute.ToString("00"), ":", datetime.Second.ToString("00"));
             }
         }
 

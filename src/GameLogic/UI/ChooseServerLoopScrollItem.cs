@@ -133,10 +133,10 @@ namespace Civilization.GameLogic.UI
 
                     // The badge textures come from the language texture path, so they follow the
                     // current language.
-                    UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_xin", "default", true);
+                    API.UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_xin", "default", true);
                     break;
                 case ServerStyle.Recommend:
-                    UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_jian", "default", true);
+                    API.UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_jian", "default", true);
                     break;
                 default:
                     LogHelper.LogWarning("SetServerStyle type is error!:" + currentStatus);

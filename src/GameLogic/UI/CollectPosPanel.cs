@@ -72,14 +72,14 @@ namespace Civilization.GameLogic.UI
 
             mTitle = GetChild<CText>("UIFrame/Title");
 
-            string blockFilePath = StringHelper.StringBuilder(ResourceDefine.XMLPath, "ResourcesBlock");
+            string blockFilePath = API.StringHelper.StringBuilder(ResourceDefine.XMLPath, "ResourcesBlock");
             blockSer = Civilization.Core.Helpers.Helper.Asset.LoadSerializer(blockFilePath) as ResourcesBlockSerializer;
             
             // Without a running CollectPosService the list stays null, so the title and cells are
             // never filled.
-            if (DataService.StateRunning<CollectPosService>())
+            if (API.DataService.StateRunning<CollectPosService>())
             {
-                mCollectPosSvr = DataService.Get<CollectPosService>();
+                mCollectPosSvr = API.DataService.Get<CollectPosService>();
             }
             BindCallBack();
         }
@@ -219,7 +219,7 @@ namespace Civilization.GameLogic.UI
 
             if (mTitle != null)
             {
-                mTitle.text = StringHelper.StringBuilder(API.Text.GetUIString("UICollect0"), "(", dataList.Count, "/", CollectMax, ")");
+                mTitle.text = API.StringHelper.StringBuilder(API.Text.GetUIString("UICollect0"), "(", dataList.Count, "/", CollectMax, ")");
             }
 
             return dataList;
@@ -239,9 +239,9 @@ namespace Civilization.GameLogic.UI
             }
 
             List<string> list = null;
-            if (UIService.StateRunning<CollectPosPanelService>())
+            if (API.UIService.StateRunning<CollectPosPanelService>())
             {
-                list = UIService.Get<CollectPosPanelService>().BelongList;
+                list = API.UIService.Get<CollectPosPanelService>().BelongList;
             }
 
             if (list != null)
@@ -253,7 +253,7 @@ namespace Civilization.GameLogic.UI
             }
 
             // Unlike RefreshTitle this does not check mTitle for null.
-            mTitle.text = StringHelper.StringBuilder(API.Text.GetUIString("UICollect0"), "(", dataList.Count, "/", CollectMax, ")");
+            mTitle.text = API.StringHelper.StringBuilder(API.Text.GetUIString("UICollect0"), "(", dataList.Count, "/", CollectMax, ")");
             
 
             if (mRect != null)
@@ -408,7 +408,7 @@ namespace Civilization.GameLogic.UI
 
             private void OnClickShareHandler()
             {
-                RuinsBattleDataService ruinsBattSer = DataService.Get<RuinsBattleDataService>();
+                RuinsBattleDataService ruinsBattSer = API.DataService.Get<RuinsBattleDataService>();
 
                 if (mCollectPos == null)
                 {
@@ -418,7 +418,7 @@ namespace Civilization.GameLogic.UI
                 // instead.
                 if (ruinsBattSer.InvisiblePosInfo(mCollectPos.nPosX, mCollectPos.nPosY))
                 {
-                    CommonUI.ShowSystemText(API.Text.GetUIString("UI_IslandForbidden"), SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_IslandForbidden"), SystemType.Text, false);
                     return;
                 }
                 VarStore varStore = VarStore.CreateVarStore();
@@ -428,7 +428,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddInt(mCollectPos.nPosX);
                 varStore.AddInt(mCollectPos.nPosY);
                 varStore.AddString(mCollectPos.strName);
-                UIService.Open<SharePosSubPanelService>(varStore);
+                API.UIService.Open<SharePosSubPanelService>(varStore);
             }
 
             private void OnClickDeleteHandler()
@@ -442,9 +442,9 @@ namespace Civilization.GameLogic.UI
                 // Stays 0 when CollectPosService is not running.
                 int nIndex = 0;
 
-                if (DataService.StateRunning<CollectPosService>())
+                if (API.DataService.StateRunning<CollectPosService>())
                 {
-                    nIndex = DataService.Get<CollectPosService>().GetIndex(mCollectPos.nPosX, mCollectPos.nPosY);
+                    nIndex = API.DataService.Get<CollectPosService>().GetIndex(mCollectPos.nPosX, mCollectPos.nPosY);
                 }
                 // Leading code 3 precedes index, X and Y in the delete payload.
                 varStore.AddInt(3);
@@ -475,7 +475,7 @@ namespace Civilization.GameLogic.UI
 
                 // Hidden positions show question marks in place of coordinates, but the region and
                 // distance are still computed from the real position.
-                if (DataService.StateRunning<RuinsBattleDataService>() && DataService.Get<RuinsBattleDataService>().InvisiblePosInfo(mCollectPos.nPosX, mCollectPos.nPosY))
+                if (API.DataService.StateRunning<RuinsBattleDataService>() && API.DataService.Get<RuinsBattleDataService>().InvisiblePosInfo(mCollectPos.nPosX, mCollectPos.nPosY))
                 {
                     mLocation.text = API.Text.GetUIString("UICollect1", API.Text.GetUIString("UI_QuestionMask"), API.Text.GetUIString("UI_QuestionMask"));
                 }
@@ -503,7 +503,7 @@ namespace Civilization.GameLogic.UI
                 Vector2 vp1 = new Vector2(mCollectPos.nPosX, mCollectPos.nPosY);
                 // Straight-line distance in map cells from the main city, truncated: main city
                 // (10,10) to (13,14) gives 5.
-                float dis = (new Vector2(Role.MainCityPos.x, Role.MainCityPos.y) - vp1).magnitude;
+                float dis = (new Vector2(API.Role.MainCityPos.x, API.Role.MainCityPos.y) - vp1).magnitude;
                 float dis2 = (new Vector2(WorldMapManager.Instance.CurDataCoord.x, WorldMapManager.Instance.CurDataCoord.y) - vp1).magnitude;
 
                 mDistance.text = ((int)dis).ToString();

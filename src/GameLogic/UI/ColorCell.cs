@@ -54,9 +54,9 @@ namespace Civilization.GameLogic.UI
         {
             // The choice only goes through while the nation-build service is running; otherwise
             // the click does nothing.
-            if (UIService.StateRunning<AllianceBuildNationService>())
+            if (API.UIService.StateRunning<AllianceBuildNationService>())
             {
-                var serBuildNation = UIService.Get<AllianceBuildNationService>();
+                var serBuildNation = API.UIService.Get<AllianceBuildNationService>();
                 serBuildNation.ChoseNationClr(mClrData);
             }
         }

@@ -65,19 +65,19 @@ namespace Civilization.GameLogic.UI
         public void UpdateUI(int nNeedRecruitCount = -1, int nGuildOrderAmount = -1)
         {
             // A negative recruit count shows "?"; zero is shown as 0.
-            mContentText.text = Text.GetUIString("UI_GroupConscript01",
+            mContentText.text = API.Text.GetUIString("UI_GroupConscript01",
             nNeedRecruitCount >= 0 ? nNeedRecruitCount.ToString() : "?");
 
             // Colour rule: a positive order amount is green, zero or less is red, and -1 becomes a
             // red "?".
-            string nGuildOrderAmountTxt = Text.GetUIString(
+            string nGuildOrderAmountTxt = API.Text.GetUIString(
             nGuildOrderAmount > 0 ? "StaticsFontColorGreen" : "StaticsFontColorRed",
             nGuildOrderAmount);
             if (nGuildOrderAmount == -1)
             {
-                nGuildOrderAmountTxt = Text.GetUIString("StaticsFontColorRed", "?");
+                nGuildOrderAmountTxt = API.Text.GetUIString("StaticsFontColorRed", "?");
             }
-            mAllianceOrderTxt.text = Text.GetUIString("UI_AllianceOrderAmount01", nGuildOrderAmountTxt);
+            mAllianceOrderTxt.text = API.Text.GetUIString("UI_AllianceOrderAmount01", nGuildOrderAmountTxt);
 
             // Confirm is enabled only when both counts are positive, so the placeholder state of
             // -1 and -1 cannot confirm.
@@ -93,9 +93,9 @@ namespace Civilization.GameLogic.UI
             // 刷新炮车筹备界面
             API.NextFrame.Add(15, delegate (VarStore args)
             {
-                if (UIService.StateRunning<ChooseFortPanelService>())
+                if (API.UIService.StateRunning<ChooseFortPanelService>())
                 {
-                    UIService.Get<ChooseFortPanelService>().QueryAllFortInfo();
+                    API.UIService.Get<ChooseFortPanelService>().QueryAllFortInfo();
                 }
             });
 

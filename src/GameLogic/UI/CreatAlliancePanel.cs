@@ -83,13 +83,13 @@ namespace Civilization.GameLogic.UI
             mBg = GetChild<RawImage>("UI/Image");
             if(mBg != null)
             {
-                UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mBg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             mMask = GetChild<RawImage>("Mask");
             if(mMask != null)
             {
-                UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
             mBtnCreat = GetChild<Button>("UI/BtnCreat");
             mBtnCreat.onClick.AddListener(OnClickBtnCreatHandler);
@@ -117,7 +117,7 @@ namespace Civilization.GameLogic.UI
             mBgTex = GetChild<RawImage>("UI/Image");
             if(mBgTex != null)
             {
-                UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             mBtnSearch = GetChild<Button>("UI/BtnSearch");
@@ -142,7 +142,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnChangeCreatName(string arg0)
         {
-            int len = UITools.GetStrLength(mInputCreatName.text);
+            int len = API.UITools.GetStrLength(mInputCreatName.text);
 
             if (len > ALLIANCE_NAME_LENGHT)
             {
@@ -155,7 +155,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnChangeCreatAbb(string arg0)
         {
-            int len = UITools.GetStrLength(mInputCreatAbb.text);
+            int len = API.UITools.GetStrLength(mInputCreatAbb.text);
 
             if (len > ALLIANCE_ABB_LENGHT)
             {
@@ -170,15 +170,15 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public override void OnShow(VarStore varStore = null)
         {
-            Recived.AddTable("Game.GuildRecNew", 9);
+            API.Recived.AddTable("Game.GuildRecNew", 9);
             table.m_callbacks = this.GetVirTableData;
-            Recived.RegistVirtualTableCallback("Game.GuildRecNew", table);
+            API.Recived.RegistVirtualTableCallback("Game.GuildRecNew", table);
             SendAllianceInfoByPage();
             mAreaText.text = GetAreaDesc();
             mTipsTxt.text = GetTipsDesc();
             // Seconds left before the player may join again. The value is zero or negative when
             // there is no wait, and then the label is hidden.
-            long timeCount = Role.JoinGuildSecond - GameTime.GetServerTimestamp;
+            long timeCount = API.Role.JoinGuildSecond - API.GameTime.GetServerTimestamp;
             if (timeCount > 0)
             {
                 // Any old countdown is destroyed first, because reopening the panel would
@@ -201,21 +201,21 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private string GetTipsDesc()
         {
-            if (Role.MainCityAncient == 5 && Role.NomadicFlag)
+            if (API.Role.MainCityAncient == 5 && API.Role.NomadicFlag)
             {//另一血族流浪者
-                return Text.GetUIString("UIJoinLeague31");
+                return API.Text.GetUIString("UIJoinLeague31");
             }
-            else if (Role.AncientID == 0 && API.GameFunc.GetUpdateModuleGameFuncSate(SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_TRESURE))
+            else if (API.Role.AncientID == 0 && API.GameFunc.GetUpdateModuleGameFuncSate(SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_TRESURE))
             {//热土改造期间新字段
-                return Text.GetUIString("UIJoinLeague33");
+                return API.Text.GetUIString("UIJoinLeague33");
             }
-            else if (Role.MainCityAncient > 0)
+            else if (API.Role.MainCityAncient > 0)
             {//加入时流浪
-                return Text.GetUIString("UIJoinLeague28");
+                return API.Text.GetUIString("UIJoinLeague28");
             }
             else
             {//普通加入
-                return Text.GetUIString("UIJoinLeague22");
+                return API.Text.GetUIString("UIJoinLeague22");
             }
         }
         /// <summary>
@@ -224,21 +224,21 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private string GetCreateAllianceTipDesc()
         {
-            if (Role.AncientID == 0 && API.GameFunc.GetUpdateModuleGameFuncSate(SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_TRESURE))
+            if (API.Role.AncientID == 0 && API.GameFunc.GetUpdateModuleGameFuncSate(SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_TRESURE))
             {//热土改造期间新字段
-                return Text.GetUIString("UIJoinLeague32", mAreaText.text);
+                return API.Text.GetUIString("UIJoinLeague32", mAreaText.text);
             }
-            else if (Role.MainCityAncient == 5 && Role.NomadicFlag)
+            else if (API.Role.MainCityAncient == 5 && API.Role.NomadicFlag)
             {//另一血族流浪者
-                return Text.GetUIString("UIJoinLeague30");
+                return API.Text.GetUIString("UIJoinLeague30");
             }
-            else if (Role.AncientID == 0)
+            else if (API.Role.AncientID == 0)
             {//创建 id = 0
-                return Text.GetUIString("UIJoinLeague25", mAreaText.text, mAreaText.text);
+                return API.Text.GetUIString("UIJoinLeague25", mAreaText.text, mAreaText.text);
             }
             else
             {//创建 
-                return Text.GetUIString("UIJoinLeague29", mAreaText.text, mAreaText.text);
+                return API.Text.GetUIString("UIJoinLeague29", mAreaText.text, mAreaText.text);
             }
         }
         //获取所属地
@@ -246,17 +246,17 @@ namespace Civilization.GameLogic.UI
         {
             // Region name for AncientID 0 comes from BornRegion. Otherwise it is the
             // ancient-country string keyed by the id, or by MainCityAncient for the wanderer case.
-            if (Role.MainCityAncient == 5 && Role.NomadicFlag)
+            if (API.Role.MainCityAncient == 5 && API.Role.NomadicFlag)
             {//另一血族流浪者
-                return Text.GetUIString("AncientCountry_" + Role.MainCityAncient);
+                return API.Text.GetUIString("AncientCountry_" + API.Role.MainCityAncient);
             }
-            else if (Role.AncientID == 0)
+            else if (API.Role.AncientID == 0)
             {//创建 id = 0
-                return Text.GetRegionName(Role.BornRegion);
+                return API.Text.GetRegionName(API.Role.BornRegion);
             }
             else
             {//创建 
-                return Text.GetUIString("AncientCountry_" + Role.AncientID);
+                return API.Text.GetUIString("AncientCountry_" + API.Role.AncientID);
             }
         }
 
@@ -266,9 +266,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickCreatSure()
         {
-            if (Role.MainCityAncient == 5 && Role.NomadicFlag)
+            if (API.Role.MainCityAncient == 5 && API.Role.NomadicFlag)
             {//另一血族流浪者
-                API.CommonUI.ShowMsgBox(Text.GetUIString("UIJoinLeague27"), MessageBoxType.OK_CANCEL, OnSureCreatAlliance, null);
+                API.CommonUI.ShowMsgBox(API.Text.GetUIString("UIJoinLeague27"), MessageBoxType.OK_CANCEL, OnSureCreatAlliance, null);
             }else
             {
                 OnSureCreatAlliance(null);
@@ -293,17 +293,17 @@ namespace Civilization.GameLogic.UI
 
             if (ts.Hours > 0)
             {
-                strTemp = Text.GetUIString("TimeType6", ts.Hours, ts.Minutes);
+                strTemp = API.Text.GetUIString("TimeType6", ts.Hours, ts.Minutes);
             }
             if (ts.Hours == 0 && ts.Minutes > 0)
             {
-                strTemp = Text.GetUIString("TimeType7", ts.Minutes);
+                strTemp = API.Text.GetUIString("TimeType7", ts.Minutes);
             }
             if (ts.Hours == 0 && ts.Minutes == 0)
             {
-                strTemp = Text.GetUIString("TimeType7", 1);
+                strTemp = API.Text.GetUIString("TimeType7", 1);
             }
-            mJoinCDText.text = Text.GetUIString("UIJoinLeague26", strTemp);
+            mJoinCDText.text = API.Text.GetUIString("UIJoinLeague26", strTemp);
         }
 
         /// <summary>
@@ -321,14 +321,14 @@ namespace Civilization.GameLogic.UI
 
                 if (string.IsNullOrEmpty(name) || API.mFilterManager.IsContainFilterWords(name))
                 {
-                    API.CommonUI.ShowMsgBox(Text.GetUIString("AlliancePanel1"), MessageBoxType.OK, null, null);
+                    API.CommonUI.ShowMsgBox(API.Text.GetUIString("AlliancePanel1"), MessageBoxType.OK, null, null);
                     mInputCreatName.text = string.Empty;
                     return;
                 }
             
                 if (string.IsNullOrEmpty(nameAbb) || API.mFilterManager.IsContainFilterWords(nameAbb))
                 {
-                    API.CommonUI.ShowMsgBox(Text.GetUIString("AlliancePanel9"), MessageBoxType.OK, null, null);
+                    API.CommonUI.ShowMsgBox(API.Text.GetUIString("AlliancePanel9"), MessageBoxType.OK, null, null);
                     mInputCreatAbb.text = string.Empty;
                     return;
                 }
@@ -347,7 +347,7 @@ namespace Civilization.GameLogic.UI
             if (clickCreate)
             {
                 clickCreate = false;
-                API.CommonUI.ShowMsgBox(Text.GetUIString("AlliancePanel2"), MessageBoxType.OK, null, null);
+                API.CommonUI.ShowMsgBox(API.Text.GetUIString("AlliancePanel2"), MessageBoxType.OK, null, null);
             }
         }
 
@@ -371,7 +371,7 @@ namespace Civilization.GameLogic.UI
             mobjCreatPanel.SetActive(true);
 
             GameConfigSerializer global = API.Serial.GetSerializer<GameConfigSerializer>();
-            CapitalService cs = DataService.Get<CapitalService>();
+            CapitalService cs = API.DataService.Get<CapitalService>();
 
             if (global != null && cs != null)
             {
@@ -382,11 +382,11 @@ namespace Civilization.GameLogic.UI
                     if (cs.Copprer > createCostTem)
                     {
                         mBtnCreatSure.enabled = true;
-                        mCreateCostText.text = Text.GetUIString("AllianceNation197", createCost);
+                        mCreateCostText.text = API.Text.GetUIString("AllianceNation197", createCost);
                     }else
                     {
                         mBtnCreatSure.enabled = false;
-                        mCreateCostText.text = Text.GetUIString("AllianceNation198", createCost);
+                        mCreateCostText.text = API.Text.GetUIString("AllianceNation198", createCost);
                     }
                 }
             }
@@ -447,8 +447,8 @@ namespace Civilization.GameLogic.UI
                 mBtnCreatSure = null;
             }
             table.m_callbacks = null;
-            Recived.UnRegistVirtualTableCallback("Game.GuildRecNew", table);
-            Recived.RemoveTable("Game.GuildRecNew");
+            API.Recived.UnRegistVirtualTableCallback("Game.GuildRecNew", table);
+            API.Recived.RemoveTable("Game.GuildRecNew");
             if (mBtnSearch != null)
             {
                 mBtnSearch.onClick.RemoveListener(OnClickSearch);
@@ -484,7 +484,7 @@ namespace Civilization.GameLogic.UI
         /// <summary>按钮 申请联盟</summary>
         private void OnClickApply()
         {
-            CommonUI.ShowMsgBox("This Function does not open!", MessageBoxType.OK, null, null);
+            API.CommonUI.ShowMsgBox("This Function does not open!", MessageBoxType.OK, null, null);
         }
         #endregion
         /// <summary>按钮 搜索联盟</summary>
@@ -552,7 +552,7 @@ namespace Civilization.GameLogic.UI
             }
             mAllianceList.Sort(SortAllianceList);
             mGridAlliance.SetObjectsToFill(new ArrayList(mAllianceList));
-            Recived.AddTable("Game.GuildRecNew", mAllianceList.Count);
+            API.Recived.AddTable("Game.GuildRecNew", mAllianceList.Count);
             mGridAlliance.RefreshCells();
 
         }
@@ -605,12 +605,12 @@ namespace Civilization.GameLogic.UI
           
         public void ShowApplySucceed()
         {
-            API.CommonUI.ShowMsgBox(Text.GetUIString("AlliancePanel4"), MessageBoxType.OK, null, null);
+            API.CommonUI.ShowMsgBox(API.Text.GetUIString("AlliancePanel4"), MessageBoxType.OK, null, null);
         }
 
         public void ShowApplyFailure()
         {//申请联盟超时 不能申请
-            API.CommonUI.ShowMsgBox(Text.GetUIString("AlliancePanel5"), MessageBoxType.OK, null, null);
+            API.CommonUI.ShowMsgBox(API.Text.GetUIString("AlliancePanel5"), MessageBoxType.OK, null, null);
         }
         #endregion
     }

@@ -208,7 +208,7 @@ namespace Civilization.GameLogic.UI
                     HeadBGRectTrans.gameObject.SetActive(itemdata.Self);
 
                     if (itemdata.Self)
-                        UITools.SetPortrait(HeadIcon, itemdata.HeadId);
+                        API.UITools.SetPortrait(HeadIcon, itemdata.HeadId);
                 }
 
                 if (NameTxt != null)

@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.UI
             // login.
             if (this.UIIndex == (this.subUIArr.Count - 1))
             {
-                Setting.BackToLogin();
+                API.Setting.BackToLogin();
             }
             Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(99001, null);
             base.DispatchEvent(bEvent);
@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.UI
             {
                 Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(99001, null);
                 base.DispatchEvent(bEvent);
-                Setting.BackToLogin();
+                API.Setting.BackToLogin();
             }
         }
 

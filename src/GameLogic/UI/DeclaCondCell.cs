@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.UI
                 }
                 if (this.successTxt != null)
                 {
-                    this.successTxt.text = this.mData.cond ? Text.GetUIString("AllianceNation007") : Text.GetUIString("AllianceNation008");
+                    this.successTxt.text = this.mData.cond ? API.Text.GetUIString("AllianceNation007") : API.Text.GetUIString("AllianceNation008");
                 }
             }
         }

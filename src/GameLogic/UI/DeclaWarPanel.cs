@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickStratagem()
         {
-            UIService.Open<StratagemPanelService>(null);
+            API.UIService.Open<StratagemPanelService>(null);
         }
 
         public override void OnDestroy()
@@ -151,7 +151,7 @@ namespace Civilization.GameLogic.UI
         public void SetStratagem(int stratagemID)
         {
             string str = string.Empty;
-            DStratagemWarSer xmlSerializer = Serial.GetXmlSerializer<DStratagemWarSer>(string.Empty);
+            DStratagemWarSer xmlSerializer = API.Serial.GetXmlSerializer<DStratagemWarSer>(string.Empty);
             if (xmlSerializer != null)
             {
                 // An unknown ID leaves mStratageminfo null, so it is sent as random while the

@@ -46,12 +46,12 @@ namespace Civilization.GameLogic.UI
             if (mTextPic != null)
             {
                 mTextPic.hyperlinkColor = "#00FF00";
-                mTextPic.text = Text.GetUIString("UI_Welfare_53");
+                mTextPic.text = API.Text.GetUIString("UI_Welfare_53");
                 // Hyperlink ids in the text are plot ids handled by OnHrefClick.
                 mTextPic.onHrefClick.AddListener(OnHrefClick);
             }
 
-            Recived.RegistCustomCallback(238, OnCustom);
+            API.Recived.RegistCustomCallback(238, OnCustom);
         }
 
         void OnHrefClick(string ChunkID)
@@ -62,15 +62,15 @@ namespace Civilization.GameLogic.UI
                 // at the origin.
                 int chunk = ChunkID.IntParse(0);
                 Vector3 posToGo = Vector3.zero;
-                if (DataService.StateRunning<TaskDataService>())
+                if (API.DataService.StateRunning<TaskDataService>())
                 {
-                    TaskDataService TasksTeamService = DataService.Get<TaskDataService>();
+                    TaskDataService TasksTeamService = API.DataService.Get<TaskDataService>();
                     if (TasksTeamService != null)
                     {
                         posToGo = TasksTeamService.GetInnerCityChunckPosition(chunk);
                     }
                 }
-                if (Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
+                if (API.Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
                 {
                     UnityEngine.Camera mCamera = API.Camera.MainCityCamera;
                     if (mCamera != null)
@@ -93,11 +93,11 @@ namespace Civilization.GameLogic.UI
                 {
                     // Outside the main city, the scene change is given the target position
                     // instead.
-                    CommonUI.GotoCityScene(Role.MainCityUID, true, posToGo);
+                    API.CommonUI.GotoCityScene(API.Role.MainCityUID, true, posToGo);
                 }
             }
             // The welfare window closes after any link click, even with an empty id.
-            UIService.Close<WelfarePanelService>();
+            API.UIService.Close<WelfarePanelService>();
         }
 
         public void OnCustom(VarStore args)
@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.UI
 
                     if (mDesTxt != null)
                     {
-                        mDesTxt.text = Text.GetUIString("UI_Welfare_50", outPutResID);
+                        mDesTxt.text = API.Text.GetUIString("UI_Welfare_50", outPutResID);
                     }
                     // A remaining count of zero or less disables buying.
                     if (curCD <= 0)
@@ -126,14 +126,14 @@ namespace Civilization.GameLogic.UI
                         }
                         if (mDayTxt != null)
                         {
-                            mDayTxt.text = Text.GetUIString("UI_Welfare_52", outPutResID);
+                            mDayTxt.text = API.Text.GetUIString("UI_Welfare_52", outPutResID);
                         }
                     }
                     else
                     {
                         // Below main city level 10 the button stays disabled and the rest is
                         // skipped.
-                        if (Role.MainCityLevel < 10)
+                        if (API.Role.MainCityLevel < 10)
                         {
                             //等級達到主城10級時即可進行一鍵升級加速
                             if (mBtnGet != null)
@@ -142,7 +142,7 @@ namespace Civilization.GameLogic.UI
                             }
                             if (mDayTxt != null)
                             {
-                                mDayTxt.text = Text.GetUIString("UI_Welfare_55");
+                                mDayTxt.text = API.Text.GetUIString("UI_Welfare_55");
                             }
                             return;
                         }
@@ -153,7 +153,7 @@ namespace Civilization.GameLogic.UI
                         }
                         if (mDayTxt != null)
                         {
-                            mDayTxt.text = Text.GetUIString("UI_Welfare_51", buyResult, outPutResID, curCD);
+                            mDayTxt.text = API.Text.GetUIString("UI_Welfare_51", buyResult, outPutResID, curCD);
                         }
                     }
                     break;
@@ -162,7 +162,7 @@ namespace Civilization.GameLogic.UI
                     if (updateResult == 1)
                     {
                         // Shows a notice only when the update result is 1.
-                        CommonUI.ShowSystemText("UI_Welfare_54", SystemType.Text);
+                        API.CommonUI.ShowSystemText("UI_Welfare_54", SystemType.Text);
                     }
                     break;
             }
@@ -208,7 +208,7 @@ namespace Civilization.GameLogic.UI
                 mTextPic = null;
             }
 
-            Recived.UnRegistCustomCallback(238, OnCustom);
+            API.Recived.UnRegistCustomCallback(238, OnCustom);
 
             base.OnDestroy();
         }

@@ -74,9 +74,9 @@ namespace Civilization.GameLogic.UI
                     mSelect.SetActive(Selected);
                 }
                 mFormationInfo = value as DFormationInfo;
-                nameTxt.text = Text.GetUIString(mFormationInfo.Name);
+                nameTxt.text = API.Text.GetUIString(mFormationInfo.Name);
 
-                DFormationUpSer formationUpSer = Serial.GetXmlSerializer<DFormationUpSer>();
+                DFormationUpSer formationUpSer = API.Serial.GetXmlSerializer<DFormationUpSer>();
                 if (formationUpSer == null) return;
 
                 // Left unchanged when the serializer is missing, so a reused cell can still carry
@@ -105,14 +105,14 @@ namespace Civilization.GameLogic.UI
             mLevelCondTxt = GetChild<CText>("HeroLevelCond");
             materialTxt = GetChild<CText>("Material");
             mSilverTxt = GetChild<CText>("Cost/Amount");
-            formationScroll = UITools.GetChild<LoopVerticalScrollRect>("FormationScroll", mGo);
+            formationScroll = API.UITools.GetChild<LoopVerticalScrollRect>("FormationScroll", mGo);
             formationScroll.SetCellClass<FormationCellClass>();
             formationScroll.AddEventListener(FormationCellClass.SEL_FORMATION, OnClickFormation);
-            mCloseBtn = UITools.GetChild<Button>("BtnClose", mGo);
+            mCloseBtn = API.UITools.GetChild<Button>("BtnClose", mGo);
             mCloseBtn.onClick.AddListener(OnClickClose);
-            mUpgradeBtn = UITools.GetChild<CButton>("UpgradeBtn", mGo);
+            mUpgradeBtn = API.UITools.GetChild<CButton>("UpgradeBtn", mGo);
             mUpgradeBtn.onClick.AddListener(OnClickUpgrade);
-            mResetBtn = UITools.GetChild<CButton>("ResetBtn", mGo);
+            mResetBtn = API.UITools.GetChild<CButton>("ResetBtn", mGo);
             mResetBtn.onClick.AddListener(OnClickReset);
         }
 
@@ -147,7 +147,7 @@ namespace Civilization.GameLogic.UI
             DispatchEvent(new UIEvent(FormationCellClass.SEL_FORMATION, store));
             bool cond = true;
             if (formationInfo == null) return;
-            DFormationUpSer formationUpSer = Serial.GetXmlSerializer<DFormationUpSer>();
+            DFormationUpSer formationUpSer = API.Serial.GetXmlSerializer<DFormationUpSer>();
             if (formationUpSer == null) return;
 
             // The hero's current formation gets neither upgrade nor reset, so both buttons and
@@ -195,10 +195,10 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private string GetHeroLvCondStr(int heroLv, int needHeroLv, ref bool cond)
         {
-            string str = Text.GetUIString("HeroSoldierReachLevel", needHeroLv); ;
+            string str = API.Text.GetUIString("HeroSoldierReachLevel", needHeroLv); ;
             if (heroLv < needHeroLv)
             {
-                str = Text.GetUIString("StaticsFontColorRed", str);
+                str = API.Text.GetUIString("StaticsFontColorRed", str);
                 cond = false;
             }
             return str;
@@ -215,16 +215,16 @@ namespace Civilization.GameLogic.UI
             string materialStr = string.Empty;
             foreach (SI_ItemInfo item in consumeItem)
             {
-                int num = DataService.Get<MaterialInfoService>().GetMaterialCardCount(item.ItemName);
-                var tStr = Text.GetUIString("UIFacility3", Tools.CurrencyToString(item.ItemVaule), Tools.CurrencyToString(num));
+                int num = API.DataService.Get<MaterialInfoService>().GetMaterialCardCount(item.ItemName);
+                var tStr = API.Text.GetUIString("UIFacility3", API.Tools.CurrencyToString(item.ItemVaule), API.Tools.CurrencyToString(num));
                 if (num < item.ItemVaule)
                 {
                     cond = false;
-                    tStr = Text.GetUIString("StaticsFontColorRed", tStr);
+                    tStr = API.Text.GetUIString("StaticsFontColorRed", tStr);
                 }
                 else
-                    tStr = Text.GetUIString("StaticsFontColorGreen", tStr);
-                materialStr = StringHelper.StringBuilder(materialStr, Text.GetNameString(item.ItemName), tStr, " ");
+                    tStr = API.Text.GetUIString("StaticsFontColorGreen", tStr);
+                materialStr = API.StringHelper.StringBuilder(materialStr, API.Text.GetNameString(item.ItemName), tStr, " ");
             }
 
             return materialStr;
@@ -237,20 +237,20 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private string GetSilverString(int consume, ref bool cond)
         {
-            if (DataService.StateRunning<CapitalService>())
+            if (API.DataService.StateRunning<CapitalService>())
             {
-                var capitalService = DataService.Get<CapitalService>();
+                var capitalService = API.DataService.Get<CapitalService>();
                 if (capitalService != null)
                 {
-                    var str = Text.GetUIString("UIFacility3", Tools.CurrencyToString(consume), Tools.CurrencyToString(capitalService.Copprer));
+                    var str = API.Text.GetUIString("UIFacility3", API.Tools.CurrencyToString(consume), API.Tools.CurrencyToString(capitalService.Copprer));
                     if (capitalService.Copprer < consume)
                     {
-                        str = Text.GetUIString("StaticsFontColorRed", str);
+                        str = API.Text.GetUIString("StaticsFontColorRed", str);
                         cond = false;
                         return str;
                     }
                     else
-                        str = Text.GetUIString("StaticsFontColorGreen", str);
+                        str = API.Text.GetUIString("StaticsFontColorGreen", str);
                     return str;
                 }
             }
@@ -329,7 +329,7 @@ namespace Civilization.GameLogic.UI
             // with nothing in it leaves the previous state in place.
             mGeneralCurrentFormationId = store.GetInt(0);
             mGeneral = store.GetObject(1) as General;
-            DFormationSer formationSer = Serial.GetXmlSerializer<DFormationSer>();
+            DFormationSer formationSer = API.Serial.GetXmlSerializer<DFormationSer>();
             if (formationSer != null)
             {
                 var formationlist = formationSer.GetShowFormation(mGeneralCurrentFormationId);

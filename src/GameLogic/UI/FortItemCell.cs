@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.UI
             // not load, the previous texture stays.
             if (tCity.nFortType == 0)
             {
-                string asset = StringHelper.StringBuilder("TileMap/TileMapNGUI/Perfabs/", "res_T12");
+                string asset = API.StringHelper.StringBuilder("TileMap/TileMapNGUI/Perfabs/", "res_T12");
 
                 UIAtlas atlas = Helper.Asset.LoadAsset<UIAtlas>(asset);
                 if (atlas != null)
@@ -82,7 +82,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                string asset = StringHelper.StringBuilder("TileMap/TileMapNGUI/Perfabs/", "res_T1");
+                string asset = API.StringHelper.StringBuilder("TileMap/TileMapNGUI/Perfabs/", "res_T1");
 
                 UIAtlas atlas = Helper.Asset.LoadAsset<UIAtlas>(asset);
                 if (atlas != null)
@@ -102,7 +102,7 @@ namespace Civilization.GameLogic.UI
                 {
                     fortBuildLevel = 1;
                 }
-                else if (buildInfo.AllianceName == Role.GuildName && !string.IsNullOrEmpty(Role.GuildName))
+                else if (buildInfo.AllianceName == API.Role.GuildName && !string.IsNullOrEmpty(API.Role.GuildName))
                 {
                     fortBuildLevel = 1;
                 }
@@ -116,7 +116,7 @@ namespace Civilization.GameLogic.UI
                     {
                         fortBuildLevel = 1;
                     }
-                    else if (tileInfo.AllianceName == Role.GuildName && !string.IsNullOrEmpty(Role.GuildName))
+                    else if (tileInfo.AllianceName == API.Role.GuildName && !string.IsNullOrEmpty(API.Role.GuildName))
                     {
                         fortBuildLevel = 1;
                     }
@@ -131,7 +131,7 @@ namespace Civilization.GameLogic.UI
 
             // The limit is read by fort type and falls back to 0 when the value does not parse, so
             // any positive distance then counts as too far.
-            int fortOfferMaxDistance = Tools.IntParse(GameConfigData.GetGameConfigById(tCity.nFortType == 0 ? "GuildWarFortDistance" : "AllianceWarFortDistance"), 0);
+            int fortOfferMaxDistance = API.Tools.IntParse(GameConfigData.GetGameConfigById(tCity.nFortType == 0 ? "GuildWarFortDistance" : "AllianceWarFortDistance"), 0);
 
             mCityNameTxt.text = tCity.mCityName;
 
@@ -139,11 +139,11 @@ namespace Civilization.GameLogic.UI
             // Zero usable troops are drawn in red.
             if (tCity.mUseableTroopsCount == 0)
             {
-                troopsStr = Text.GetUIString("StaticsFontColorRed2", StringHelper.StringBuilder(tCity.mUseableTroopsCount.ToString(), "/", tCity.mTroopsCountLimit.ToString()));
+                troopsStr = API.Text.GetUIString("StaticsFontColorRed2", API.StringHelper.StringBuilder(tCity.mUseableTroopsCount.ToString(), "/", tCity.mTroopsCountLimit.ToString()));
             }
             else
             {
-                troopsStr = StringHelper.StringBuilder(tCity.mUseableTroopsCount.ToString(), "/", tCity.mTroopsCountLimit.ToString());
+                troopsStr = API.StringHelper.StringBuilder(tCity.mUseableTroopsCount.ToString(), "/", tCity.mTroopsCountLimit.ToString());
             }
 
             mTroopsCountTxt.text = troopsStr;
@@ -160,7 +160,7 @@ namespace Civilization.GameLogic.UI
 
             // Stamina is shown out of a fixed 100, so a value of 75 gives "75/100" and a slider at
             // 0.75.
-            mPhyTxt.text = StringHelper.StringBuilder(tCity.mTroopsPhy, "/", 100);
+            mPhyTxt.text = API.StringHelper.StringBuilder(tCity.mTroopsPhy, "/", 100);
             mPhySlider.value = tCity.mTroopsPhy / 100F;
 
             IntVector2 fortPose = new IntVector2(tCity.FortPos.x, tCity.FortPos.y);
@@ -173,7 +173,7 @@ namespace Civilization.GameLogic.UI
             // data.
             if (distance > fortOfferMaxDistance)
             {
-                mMovTimeTxt.text = Text.GetUIString("ChooseArmyPanel_CantReach");
+                mMovTimeTxt.text = API.Text.GetUIString("ChooseArmyPanel_CantReach");
                 return;
             }
 
@@ -181,7 +181,7 @@ namespace Civilization.GameLogic.UI
             // march time, skipping the path calculation.
             if (index >= 3)
             {
-                mMovTimeTxt.text = Text.GetUIString("UI_QuestionMask");
+                mMovTimeTxt.text = API.Text.GetUIString("UI_QuestionMask");
                 return;
             }
 
@@ -211,7 +211,7 @@ namespace Civilization.GameLogic.UI
 
             if (tCity.nBuildLevel < fortBuildLevel)
             {
-                listState.Add(new FortItemStateCellData(Text.GetUIString("UI_WarSelPanel11", fortBuildLevel)));
+                listState.Add(new FortItemStateCellData(API.Text.GetUIString("UI_WarSelPanel11", fortBuildLevel)));
             }
 
             string arrive = string.Empty;
@@ -223,13 +223,13 @@ namespace Civilization.GameLogic.UI
                 // around, since the day part is not shown.
                 System.DateTime dyt = new System.DateTime();
                 dyt = dyt.AddSeconds(moveTimestamp);
-                string TimeString = StringHelper.StringBuilder(dyt.Hour.ToString("00"), ":", dyt.Minute.ToString("00"), ":", dyt.Second.ToString("00"));
+                string TimeString = API.StringHelper.StringBuilder(dyt.Hour.ToString("00"), ":", dyt.Minute.ToString("00"), ":", dyt.Second.ToString("00"));
 
                 arrive = TimeString;
             }
             else if (canReach == -1)
             {
-                arrive = Text.GetUIString("ChooseArmyPanel_CantReach");
+                arrive = API.Text.GetUIString("ChooseArmyPanel_CantReach");
             }
             else if (canReach == 0)
             {
@@ -237,11 +237,11 @@ namespace Civilization.GameLogic.UI
                 // already returned above, so this branch always shows the cannot-reach text.
                 if (distance > fortOfferMaxDistance)
                 {
-                    arrive = Text.GetUIString("ChooseArmyPanel_PathDistance", distance);
+                    arrive = API.Text.GetUIString("ChooseArmyPanel_PathDistance", distance);
                 }
                 else
                 {
-                    arrive = Text.GetUIString("ChooseArmyPanel_CantReach");
+                    arrive = API.Text.GetUIString("ChooseArmyPanel_CantReach");
                 }
 
             }
@@ -349,7 +349,7 @@ namespace Civilization.GameLogic.UI
         {
             get
             {
-                return ChatDataTool.ProcessBuildName(_cityName);//要转义一下
+                return API.ChatDataTool.ProcessBuildName(_cityName);//要转义一下
             }
             private set
             {

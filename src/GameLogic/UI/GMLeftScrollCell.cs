@@ -14,7 +14,6 @@ using Civilization.GameLogic.RedPoint;
 using Civilization.Core.NetML;
 using NetProto;
 using Civilization.Lanuch.Serializer;
-using SceneLoader = Civilization.GameLogic.Lifecycle.SceneLoader;
 using Civilization.Launch;
 
 namespace Civilization.GameLogic.UI

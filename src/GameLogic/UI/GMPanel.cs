@@ -339,8 +339,8 @@ namespace Civilization.GameLogic.UI
                     {
                         int result = API.StringHelper.IntParse(param[1]);
                         // Only a value of 1 turns it on; any other number turns it off.
-                        Setting.GM_CanSelect = (result == 1);
-                        if (Setting.GM_CanSelect)
+                        API.Setting.GM_CanSelect = (result == 1);
+                        if (API.Setting.GM_CanSelect)
                         {
                             API.CommonUI.ShowSystemText("开启GM命令自选道具", Civilization.Lanuch.SystemText.SystemType.Text, false);
                         }
@@ -511,12 +511,12 @@ namespace Civilization.GameLogic.UI
                 }
                 else if(value.StartsWith("SuperBattleDebugMode"))
                 {
-                    Setting.SuperBattleDebugMode = true;
+                    API.Setting.SuperBattleDebugMode = true;
                     return true;
                 }
                 else if(value.StartsWith("QuickAttack"))
                 {
-                    Setting.QuickAttack = true;
+                    API.Setting.QuickAttack = true;
                     return true;
                 }else if(value.StartsWith("ChangeMain") || value.StartsWith("changemain"))
                 {
@@ -526,7 +526,7 @@ namespace Civilization.GameLogic.UI
                         int mainPanelState = API.Tools.IntParse(gParam[1]);
                         // 1 forces phone layout, any other value turns it off; the main panel is
                         // asked to relayout right away.
-                        Setting.ForceMainPanelToPhoneMode = (mainPanelState == 1);
+                        API.Setting.ForceMainPanelToPhoneMode = (mainPanelState == 1);
                         Civilization.GameLogic.Service.MainPanelService mainService = API.UIService.Get<Civilization.GameLogic.Service.MainPanelService>();
                         if(mainService != null)
                         {
@@ -537,12 +537,12 @@ namespace Civilization.GameLogic.UI
                 }
                 else if(value.StartsWith("ShowObjIndex") || value.StartsWith("showobjindex"))
                 {
-                    Setting.ShowObjIndex = true;
+                    API.Setting.ShowObjIndex = true;
                     return true;
                 }
                 else if(value.StartsWith("OpenAutoSaoDang"))
                 {
-                    Setting.OpenAutoSaoDang = true;
+                    API.Setting.OpenAutoSaoDang = true;
                     return true;
                 }
                 else if(value.StartsWith("SetBoatStyle"))
@@ -550,7 +550,7 @@ namespace Civilization.GameLogic.UI
                     string[] gParam = value.Split(' ');
                     if (gParam.Length >= 2)
                     {
-                        Setting.BoatType = API.Tools.IntParse(gParam[1]);
+                        API.Setting.BoatType = API.Tools.IntParse(gParam[1]);
                     }
                     return true;
                 }else if(value.StartsWith("TestCoverFog"))
@@ -809,7 +809,7 @@ namespace Civilization.GameLogic.UI
                 // Travel time is distance divided by speed, truncated: distance 100 at speed 3
                 // gives 33; a speed of 0 gives an unbounded value.
                 long time = (long)(distance / speed);
-                marchInfo.times = new List<long>() { GameTime.GetServerTimestamp, (GameTime.GetServerTimestamp + time) };
+                marchInfo.times = new List<long>() { API.GameTime.GetServerTimestamp, (API.GameTime.GetServerTimestamp + time) };
 
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(marchInfo);

@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.UI
             mDesImage = GetChild<CRawImage>("FrameBg/DesImage");
             if(mBgRawImage != null)
             {
-                UITools.SetRawImage(mBgRawImage, ResourceDefine.BackgroundPath, "SevenBg", "default");
+                API.UITools.SetRawImage(mBgRawImage, ResourceDefine.BackgroundPath, "SevenBg", "default");
             }
             
             mHeroBtn = GetChild<CButton>("FrameBg/CPhotoImage");
@@ -220,8 +220,8 @@ namespace Civilization.GameLogic.UI
             string guildName = string.Empty;
             if (standbyName.Length == 2)
             {
-                guildName = StringHelper.StringBuilder(standbyName[0], Role.OuterCityStyle);
-                enemyName = StringHelper.StringBuilder(standbyName[1], Role.OuterCityStyle);
+                guildName = API.StringHelper.StringBuilder(standbyName[0], API.Role.OuterCityStyle);
+                enemyName = API.StringHelper.StringBuilder(standbyName[1], API.Role.OuterCityStyle);
             }
             battleReport.mstrBrrColRoleName = API.Text.GetTaskString(guildName);
             battleReport.mstrBrrColEnemyName = API.Text.GetTaskString(enemyName);
@@ -252,7 +252,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         void OnHeroPhotoImageBtnClick()
         {
-            HeroSerializer hSer = Serial.GetSerializer<HeroSerializer>();
+            HeroSerializer hSer = API.Serial.GetSerializer<HeroSerializer>();
             HeroInfo hInfo = hSer.GetHeroInfoByHeroId(mHeroID);
             if(hInfo != null)
             {
@@ -339,7 +339,7 @@ namespace Civilization.GameLogic.UI
                             Helper.shopHelper.GetPaymentConfigData(mWelfareParams.GrouthReward[i].shopItemID);
                         if (config != null)
                         {
-                            StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref config.Name);
+                            API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref config.Name);
                             string name = config.Name;
                             // The display name is cut at the first full-width or ASCII opening
                             // parenthesis, e.g. "Growth Pack (Hero)" becomes "Growth Pack ". A
@@ -402,7 +402,7 @@ namespace Civilization.GameLogic.UI
 
             if (mRewardData != null)
             {
-                var heroSerialier = Serial.GetSerializer<HeroSerializer>();
+                var heroSerialier = API.Serial.GetSerializer<HeroSerializer>();
                 if (heroSerialier != null)
                 {
                     DRewardInfo drewardInfo = DSerMgr.Ins.GetAwardConfigInfo(mRewardData.rewardID.ToString());
@@ -438,7 +438,7 @@ namespace Civilization.GameLogic.UI
                         mScroll.RefreshCells();
 
 
-                        HeroSerializer _data = Serial.GetSerializer<HeroSerializer>();
+                        HeroSerializer _data = API.Serial.GetSerializer<HeroSerializer>();
                         // The hero name label shows the suit name key and the suit label shows the
                         // hero name key, so the two text fields are filled crosswise.
                         HeroInfo hero = _data.GetHeroInfoByHeroId(mHeroID);
@@ -447,7 +447,7 @@ namespace Civilization.GameLogic.UI
                             General general = new General(hero, true, 1, 0);
                             if(mHeroName != null)
                             {
-                                mHeroName.text = API.Text.GetNameString(StringHelper.StringBuilder("HeroSuit_", general.nCharacterSuitID));
+                                mHeroName.text = API.Text.GetNameString(API.StringHelper.StringBuilder("HeroSuit_", general.nCharacterSuitID));
                             }
                             if(mSuitNameTxt != null)
                             {
@@ -458,25 +458,25 @@ namespace Civilization.GameLogic.UI
                         {
                             // The description texts and images are looked up by hero ID plus a
                             // fixed suffix, e.g. "<id>Desc2", "<id>_2048", "<id>Des".
-                            mDes2.text = API.Text.GetUIString(StringHelper.StringBuilder(mHeroID, "Desc2"));
+                            mDes2.text = API.Text.GetUIString(API.StringHelper.StringBuilder(mHeroID, "Desc2"));
                         }
                         if(mDes3 != null)
                         {
-                            mDes3.text = API.Text.GetUIString(StringHelper.StringBuilder(mHeroID, "Desc3"));
+                            mDes3.text = API.Text.GetUIString(API.StringHelper.StringBuilder(mHeroID, "Desc3"));
                         }
                         if(mDes4 != null)
                         {
-                            mDes4.text = API.Text.GetUIString(StringHelper.StringBuilder(mHeroID, "Desc4"));
+                            mDes4.text = API.Text.GetUIString(API.StringHelper.StringBuilder(mHeroID, "Desc4"));
                         }
                         if(mHeroRawImg != null)
                         {
-                            string imgpath = StringHelper.StringBuilder(mHeroID, "_2048");
-                            UITools.SetRawImage(mHeroRawImg, ResourceDefine.Hero2048PhotoPath, imgpath, "default");
+                            string imgpath = API.StringHelper.StringBuilder(mHeroID, "_2048");
+                            API.UITools.SetRawImage(mHeroRawImg, ResourceDefine.Hero2048PhotoPath, imgpath, "default");
                         }
                         if(mDesImage != null)
                         {
-                            UITools.SetRawImage(mDesImage, ResourceDefine.BackgroundPath, 
-                                StringHelper.StringBuilder(mHeroID, "Des"),"default");
+                            API.UITools.SetRawImage(mDesImage, ResourceDefine.BackgroundPath, 
+                                API.StringHelper.StringBuilder(mHeroID, "Des"),"default");
                         }
                         if(mBtnGet != null)
                         {
@@ -491,7 +491,7 @@ namespace Civilization.GameLogic.UI
                             // Price value shown for status 0: (index + 2) * 10, so index 0 gives
                             // 20 and index 1 gives 30.
                             int onceRmb = (mRewardData.index + 2) * 10;
-                            StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref order.Name);
+                            API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref order.Name);
                             if (mTitleTxt != null)
                             {
                                 mTitleTxt.text = order.Name;

@@ -22,7 +22,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Text = Civilization.GameLogic.API.Text;
 
 namespace Civilization.GameLogic.UI
 {
@@ -156,13 +155,13 @@ namespace Civilization.GameLogic.UI
             mBgTex = this.GetChild<RawImage>("Bg");
             if (mBgTex != null)
             {
-                UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
+                API.UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
             }
 
             mMask = this.GetChild<RawImage>("Mask");
             if (null != mMask)
             {
-                UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
+                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
             }
 
             mUpgradeRedpoint = GetChild("btnAdvanced/redpoint");
@@ -211,7 +210,7 @@ namespace Civilization.GameLogic.UI
             mRawImageTalent = this.GetChild<CRawImage>("KBG/talentbg/TalentBtn");
             if (mRawImageTalent != null)
             {
-                UITools.SetRawImage(mRawImageTalent, ResourceDefine.HeroTalentTreeTypeIconPath, "TalentTreeType1");
+                API.UITools.SetRawImage(mRawImageTalent, ResourceDefine.HeroTalentTreeTypeIconPath, "TalentTreeType1");
             }
             mEquipBtn = this.GetChild<CButton>("KBG/Equip");
             if (mEquipBtn != null)
@@ -282,12 +281,12 @@ namespace Civilization.GameLogic.UI
             mSoldierLearnBtn2.onClick.AddListener(OnLearnSoldierClick);
             mSoldierLearnIcon1 = this.GetChild<CRawImage>("soilderType/LearnSoldier/baseIcon");
             mSoldierLearnBg1 = this.GetChild<CRawImage>("soilderType/LearnSoldier/Image");
-            UITools.SetRawImage(mSoldierLearnIcon1, ResourceDefine.SoldierTexturePath, "SoldierPlus");
-            UITools.SetRawImage(mSoldierLearnBg1, ResourceDefine.SoldierTexturePath, "SoldierPlusBg");
+            API.UITools.SetRawImage(mSoldierLearnIcon1, ResourceDefine.SoldierTexturePath, "SoldierPlus");
+            API.UITools.SetRawImage(mSoldierLearnBg1, ResourceDefine.SoldierTexturePath, "SoldierPlusBg");
             mSoldierLearnIcon2 = this.GetChild<CRawImage>("soilderType/LearnSoldier2/baseIcon");
             mSoldierLearnBg2 = this.GetChild<CRawImage>("soilderType/LearnSoldier2/Image");
-            UITools.SetRawImage(mSoldierLearnIcon2, ResourceDefine.SoldierTexturePath, "SoldierPlus");
-            UITools.SetRawImage(mSoldierLearnBg2, ResourceDefine.SoldierTexturePath, "SoldierPlusBg");
+            API.UITools.SetRawImage(mSoldierLearnIcon2, ResourceDefine.SoldierTexturePath, "SoldierPlus");
+            API.UITools.SetRawImage(mSoldierLearnBg2, ResourceDefine.SoldierTexturePath, "SoldierPlusBg");
 
             mScrollRect = this.GetChild<LoopVerticalScrollRect>("formation/ScrollRect");
             mScrollRect.SetCellClass<HeroCardInfoCell>();
@@ -306,7 +305,7 @@ namespace Civilization.GameLogic.UI
             mBtnRight.onClick.AddListener(new UnityAction(OnClickBtnRight));
             mImageRight = this.GetChild<Image>("card/BtnRight/imgArrow");
             generals = new List<General>();
-            mSerializer = Serial.GetSerializer<SoldierSubTypeLvSerializer>();
+            mSerializer = API.Serial.GetSerializer<SoldierSubTypeLvSerializer>();
 
             effectAsset = Helper.Asset.LoadAsset(string.Concat(ResourceDefine.EffectsUIPath, "UI_xingxing_0827"), null) as GameObject;
 
@@ -321,7 +320,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnFaceBookBtnClick()
         {
-            UITools.ScreenShot(ShareFaceBook);
+            API.UITools.ScreenShot(ShareFaceBook);
         }
 
         private void ShareFaceBook(string url, object[] args)
@@ -333,7 +332,7 @@ namespace Civilization.GameLogic.UI
         {
             // ButtonCool limits switching to once every 1.0 s. The bounds check below also stops
             // at either end of the list.
-            if (ButtonCool.Click(mBtnRight.gameObject, 1.0f) && generals != null && generals.Count > 1)
+            if (API.ButtonCool.Click(mBtnRight.gameObject, 1.0f) && generals != null && generals.Count > 1)
             {
                 if (nCurGeneralIndex + 1 > generals.Count - 1 ||
                     nCurGeneralIndex + 1 < 0)
@@ -348,7 +347,7 @@ namespace Civilization.GameLogic.UI
                     return;
                 }
 
-                GeneralInfoService serivce = DataService.Get<GeneralInfoService>();
+                GeneralInfoService serivce = API.DataService.Get<GeneralInfoService>();
                 if (serivce == null)
                 {
                     return;
@@ -376,7 +375,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnLeft()
         {
-            if (ButtonCool.Click(mBtnLeft.gameObject, 1.0f) && generals != null && generals.Count > 1)
+            if (API.ButtonCool.Click(mBtnLeft.gameObject, 1.0f) && generals != null && generals.Count > 1)
             {
                 if (nCurGeneralIndex - 1 > generals.Count - 1 ||
                     nCurGeneralIndex - 1 < 0)
@@ -391,7 +390,7 @@ namespace Civilization.GameLogic.UI
                     return;
                 }
 
-                GeneralInfoService serivce = DataService.Get<GeneralInfoService>();
+                GeneralInfoService serivce = API.DataService.Get<GeneralInfoService>();
                 if (serivce == null)
                 {
                     return;
@@ -468,7 +467,7 @@ namespace Civilization.GameLogic.UI
             // which is read only for owned and handbook views. The general is refreshed by UID
             // when the service knows it.
             General general = varStore.GetObject(0) as General;
-            GeneralInfoService serivce = DataService.Get<GeneralInfoService>();
+            GeneralInfoService serivce = API.DataService.Get<GeneralInfoService>();
             if (general != null && serivce != null)
             {
                 General newGeneral = serivce.GetGeneralByUID(general.strUID);
@@ -520,7 +519,7 @@ namespace Civilization.GameLogic.UI
 
         private void ResetHeroInfo(ref General general)
         {
-            HeroLevelSerializer serializer = Serial.GetSerializer<HeroLevelSerializer>();
+            HeroLevelSerializer serializer = API.Serial.GetSerializer<HeroLevelSerializer>();
             if (serializer != null)
             {
                 general.nLevel = 1;
@@ -538,7 +537,7 @@ namespace Civilization.GameLogic.UI
 
         public void UpdateRedpoint(bool showRedPointByFreeTalent = false)
         {
-            if(!DataService.StateRunning<GeneralInfoService>())
+            if(!API.DataService.StateRunning<GeneralInfoService>())
 			{
                 mTalentRed.SetActive(false);
                 mUpgradeRedpoint.SetActive(false);
@@ -547,7 +546,7 @@ namespace Civilization.GameLogic.UI
                 return;
 			}
 
-            GeneralInfoService service = DataService.Get<GeneralInfoService>();
+            GeneralInfoService service = API.DataService.Get<GeneralInfoService>();
             // Either usable normal points or the caller's free-talent flag lights the talent dot.
             mTalentRed.SetActive(service.NormalTalentPointCanUse(mGeneral) || showRedPointByFreeTalent);
             UpdateUpStageRedPoint();
@@ -592,7 +591,7 @@ namespace Civilization.GameLogic.UI
             {
                 LevelUpEffect.ResetEffect();
                 LevelUpEffect.gameObject.SetActive(true);
-                Sound.PlayUIAudio("UI_HeroLvlUp");
+                API.Sound.PlayUIAudio("UI_HeroLvlUp");
             }
         }
 
@@ -607,7 +606,7 @@ namespace Civilization.GameLogic.UI
                 }
                 HeroUpgradeEffect.ResetEffect();
                 HeroUpgradeEffect.gameObject.SetActive(true);
-                Sound.PlayUIAudio("UI_Hero_Upgrade");
+                API.Sound.PlayUIAudio("UI_Hero_Upgrade");
             }
         }
 
@@ -873,7 +872,7 @@ namespace Civilization.GameLogic.UI
 
         private void LoadHeroCardPhoto()
         {
-            Helper.Asset.LoadAssetAsync(StringHelper.StringBuilder(ResourceDefine.HeroItemPath, "HeroCardPhoto"), OnLoadHeroCardPhotoComplete);
+            Helper.Asset.LoadAssetAsync(API.StringHelper.StringBuilder(ResourceDefine.HeroItemPath, "HeroCardPhoto"), OnLoadHeroCardPhotoComplete);
         }
 
         private void OnLoadHeroCardPhotoComplete(UnityEngine.Object oAsset, string strFileName, VarStore varStore)
@@ -937,17 +936,17 @@ namespace Civilization.GameLogic.UI
                         max = value;
                     }
                 }
-                text = StringHelper.StringBuilder("TalentTreeType", index);
+                text = API.StringHelper.StringBuilder("TalentTreeType", index);
             }
 
 			if(mtxtTalent != null)
 			{
-				mtxtTalent.text = Text.GetUIString(text);
+				mtxtTalent.text = API.Text.GetUIString(text);
 			}
 
             if (mRawImageTalent != null)
             {
-                UITools.SetRawImage(mRawImageTalent, ResourceDefine.HeroTalentTreeTypeIconPath, text);
+                API.UITools.SetRawImage(mRawImageTalent, ResourceDefine.HeroTalentTreeTypeIconPath, text);
             }
             return index;
         }
@@ -964,7 +963,7 @@ namespace Civilization.GameLogic.UI
                     {
                         if (string.IsNullOrEmpty(dSuperItemInfo.ImgAvatarSprite))
                         {
-                            UITools.SetRawImage(mEquipIcon, ResourceDefine.ItemIcon, dSuperItemInfo.ImgBg);
+                            API.UITools.SetRawImage(mEquipIcon, ResourceDefine.ItemIcon, dSuperItemInfo.ImgBg);
                             mEquipIcon.gameObject.SetActive(true);
                             mEquipPhoto.gameObject.SetActive(false);
                         }
@@ -977,7 +976,7 @@ namespace Civilization.GameLogic.UI
                     }
                     if (mEquipNameTxt != null)
                     {
-                        mEquipNameTxt.text = Text.GetNameString(dSuperItemInfo.Name);
+                        mEquipNameTxt.text = API.Text.GetNameString(dSuperItemInfo.Name);
                     }
                 }
             }
@@ -996,7 +995,7 @@ namespace Civilization.GameLogic.UI
 				{
                     // With no equipment, heroes of level 31 and above get a different label from
                     // lower-level heroes.
-                    mEquipNameTxt.text = Text.GetUIString(mGeneral.nLevel >= 31 ? "UI_Equip09" : "UI_Unequiped");
+                    mEquipNameTxt.text = API.Text.GetUIString(mGeneral.nLevel >= 31 ? "UI_Equip09" : "UI_Unequiped");
 				}
 			}
         }
@@ -1010,7 +1009,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            HeroEquipDataService service = DataService.Get<HeroEquipDataService>();
+            HeroEquipDataService service = API.DataService.Get<HeroEquipDataService>();
             if (service == null)
             {
                 return;
@@ -1034,7 +1033,7 @@ namespace Civilization.GameLogic.UI
         {
             if (generel.nChangeType == null)
             {
-                HeroSerializer serializer = Serial.GetSerializer<HeroSerializer>();
+                HeroSerializer serializer = API.Serial.GetSerializer<HeroSerializer>();
                 if (serializer != null)
                 {
                     // The configured change types are deep-copied before they are stored on the
@@ -1138,7 +1137,7 @@ namespace Civilization.GameLogic.UI
             if (mRotateHelper != null && !mRotateHelper.Rotating)
             {
                 mRotateHelper.PlayForward();
-                Sound.PlayUIAudio("ButtonClick");
+                API.Sound.PlayUIAudio("ButtonClick");
             }
         }
 
@@ -1200,19 +1199,19 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                CommonUI.ShowSystemText(Text.GetUIString("HeroCardInfoPanel_SkillInfoNull"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroCardInfoPanel_SkillInfoNull"), SystemType.Text);
             }
         }
 		private void OnClickEquipHandler()
         {
-            HeroSerializer heroSerial = Serial.GetSerializer<HeroSerializer>();
-            DEquipmentEffectSer equipSer = Serial.GetXmlSerializer<DEquipmentEffectSer>();
+            HeroSerializer heroSerial = API.Serial.GetSerializer<HeroSerializer>();
+            DEquipmentEffectSer equipSer = API.Serial.GetXmlSerializer<DEquipmentEffectSer>();
             if (mGeneral == null || equipSer == null || heroSerial == null)
             {
                 return;
             }
 
-            HeroEquipDataService service = DataService.Get<HeroEquipDataService>();
+            HeroEquipDataService service = API.DataService.Get<HeroEquipDataService>();
             if (service != null)
             {
                 // An equipped item opens its use panel. Otherwise the level and inventory checks
@@ -1243,14 +1242,14 @@ namespace Civilization.GameLogic.UI
 
             if (mGeneral.nLevel < equipSer.minWearLv)
             {
-                CommonUI.ShowSystemText(Text.GetUIString("UI_Equip10", equipSer.minWearLv.ToString()), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_Equip10", equipSer.minWearLv.ToString()), SystemType.Text);
                 return;
             }
 
-            List<MaterialCard> oEquipList = DataService.Get<MaterialInfoService>().GetMaterialCardsByFilterType(8);
+            List<MaterialCard> oEquipList = API.DataService.Get<MaterialInfoService>().GetMaterialCardsByFilterType(8);
             if (oEquipList == null || oEquipList.Count < 1)
             {
-                CommonUI.ShowSystemText(Text.GetUIString("UI_Equip16"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_Equip16"), SystemType.Text);
                 return;
             }
 
@@ -1309,12 +1308,12 @@ namespace Civilization.GameLogic.UI
             // request.
             if (mSelectSoldierColor <= 3 && mSelectSoldierLv >= 3)
             {
-                CommonUI.ShowMsgBox(Text.GetUIString("UI_SoldierEvoTips_10"), MessageBoxType.OK, null);
+                API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_SoldierEvoTips_10"), MessageBoxType.OK, null);
                 return;
             }
             else if (mSelectSoldierLv == 7)
             {
-                DSoldierEvoSer soldierEvoSer = Serial.GetXmlSerializer<DSoldierEvoSer>();
+                DSoldierEvoSer soldierEvoSer = API.Serial.GetXmlSerializer<DSoldierEvoSer>();
                 if (soldierEvoSer != null && soldierEvoSer.GetBySoldierLvType(mSelectSoldierType) != null)
                 {
                     varStore.AddObject(mGeneral);
@@ -1349,7 +1348,7 @@ namespace Civilization.GameLogic.UI
         {
             if (mGeneral != null)
             {
-                GeneralInfoService serivce = DataService.Get<GeneralInfoService>();
+                GeneralInfoService serivce = API.DataService.Get<GeneralInfoService>();
                 if (serivce != null)
                 {
                     DHeroEvoInfo info = DSerMgr.Ins.GetEvoInfoByNewHeroID(mGeneral.strID);
@@ -1393,7 +1392,7 @@ namespace Civilization.GameLogic.UI
                     mPolicyBtnShow.gameObject.SetActive(false);
                 }
 
-                var propPackSeri = Serial.GetSerializer<HeroPropPackSerializer>();
+                var propPackSeri = API.Serial.GetSerializer<HeroPropPackSerializer>();
                 if (propPackSeri != null)
                 {
                     HeroPropPackInfo info = propPackSeri.GetProppackInfoById(general.nGrowthAddID);
@@ -1408,7 +1407,7 @@ namespace Civilization.GameLogic.UI
                         {
                             // Totals are rounded up with CeilToInt and shown as base plus bonus.
                             // For example, attack 105.2 with a 10 bonus shows "96+10".
-                            mattackValue.text = StringHelper.StringBuilder(Mathf.CeilToInt(general.Attack - attackAdd).ToString(), "+", attackAdd);
+                            mattackValue.text = API.StringHelper.StringBuilder(Mathf.CeilToInt(general.Attack - attackAdd).ToString(), "+", attackAdd);
                         }
                         else
                         {
@@ -1416,7 +1415,7 @@ namespace Civilization.GameLogic.UI
                         }
                         if (defendAdd > 0)
                         {
-                            mdefendValue.text = StringHelper.StringBuilder(Mathf.CeilToInt(general.Defense - defendAdd).ToString(), "+", defendAdd);
+                            mdefendValue.text = API.StringHelper.StringBuilder(Mathf.CeilToInt(general.Defense - defendAdd).ToString(), "+", defendAdd);
                         }
                         else
                         {
@@ -1424,7 +1423,7 @@ namespace Civilization.GameLogic.UI
                         }
                         if (developAdd > 0)
                         {
-                            mdevelopValue.text = StringHelper.StringBuilder(Mathf.CeilToInt(general.Develop - developAdd).ToString(), "+", developAdd);
+                            mdevelopValue.text = API.StringHelper.StringBuilder(Mathf.CeilToInt(general.Develop - developAdd).ToString(), "+", developAdd);
                         }
                         else
                         {
@@ -1432,17 +1431,17 @@ namespace Civilization.GameLogic.UI
                         }
                         if (policyAdd > 0)
                         {
-                            mpoliticsValue.text = StringHelper.StringBuilder(Mathf.CeilToInt(general.Policy - policyAdd).ToString(), "+", policyAdd);
+                            mpoliticsValue.text = API.StringHelper.StringBuilder(Mathf.CeilToInt(general.Policy - policyAdd).ToString(), "+", policyAdd);
                         }
                         else
                         {
                             mpoliticsValue.text = Mathf.CeilToInt(general.Policy).ToString();
                         }
 
-                        mattackplus.text = Text.GetUIString("UIHeroBoardPanel10", info.AtkAdd);
-                        mdefendplus.text = Text.GetUIString("UIHeroBoardPanel10", info.DefAdd);
-                        mdevelopplus.text = Text.GetUIString("UIHeroBoardPanel10", info.DevelopAdd);
-                        mpoliticsplus.text = Text.GetUIString("UIHeroBoardPanel10", info.PolicyAdd);
+                        mattackplus.text = API.Text.GetUIString("UIHeroBoardPanel10", info.AtkAdd);
+                        mdefendplus.text = API.Text.GetUIString("UIHeroBoardPanel10", info.DefAdd);
+                        mdevelopplus.text = API.Text.GetUIString("UIHeroBoardPanel10", info.DevelopAdd);
+                        mpoliticsplus.text = API.Text.GetUIString("UIHeroBoardPanel10", info.PolicyAdd);
                     }
                     else
                     {
@@ -1454,12 +1453,12 @@ namespace Civilization.GameLogic.UI
                     LogHelper.LogError("HeroCardInfoPanel.cs InitHeroCardInfo() failured. propPackSeri is nil or cant get GeneralInfoService");
                 }
 
-                var skillSeri = Serial.GetSerializer<SkillInfoSerializer>();
+                var skillSeri = API.Serial.GetSerializer<SkillInfoSerializer>();
                 if (skillSeri != null)
                 {
                     if (general.InHandBook)
                     {
-                        HeroSerializer heroSeri = Serial.GetSerializer<HeroSerializer>();
+                        HeroSerializer heroSeri = API.Serial.GetSerializer<HeroSerializer>();
                         if (heroSeri != null)
                         {
                             HeroInfo heroInfo = heroSeri.GetHeroInfoByHeroId(general.strID);
@@ -1468,11 +1467,11 @@ namespace Civilization.GameLogic.UI
                                 string skill = heroInfo.Skill;
                                 // Handbook heroes take their skill from the config "id:level"
                                 // string, because they have no server data.
-                                string[] skillParts = StringHelper.Split(skill, ':', System.StringSplitOptions.RemoveEmptyEntries);
+                                string[] skillParts = API.StringHelper.Split(skill, ':', System.StringSplitOptions.RemoveEmptyEntries);
                                 if (skillParts != null && skillParts.Length >= 2)
                                 {
                                     general.strSkill = skillParts[0];
-                                    general.skillLevel = StringHelper.IntParse(skillParts[1]);
+                                    general.skillLevel = API.StringHelper.IntParse(skillParts[1]);
                                 }
                             }
                         }
@@ -1483,24 +1482,24 @@ namespace Civilization.GameLogic.UI
                     // only the ID is used for the lookup.
                     if (general.strSkill != null && general.strSkill.Contains(":"))
                     {
-                        string[] skillParts = StringHelper.Split(general.strSkill, ':', System.StringSplitOptions.RemoveEmptyEntries);
+                        string[] skillParts = API.StringHelper.Split(general.strSkill, ':', System.StringSplitOptions.RemoveEmptyEntries);
                         if (skillParts != null && skillParts.Length >= 2)
                         {
                             general.strSkill = skillParts[0];
-                            general.skillLevel = StringHelper.IntParse(skillParts[1]);
+                            general.skillLevel = API.StringHelper.IntParse(skillParts[1]);
                         }
                     }
 
                     skillInfo = skillSeri.GetSkillInfoById(general.strSkill);
                     if (skillInfo != null)
                     {
-                        mskillName.text = Text.GetUIString("HeroCardInfoPanel_SkillName", skillInfo.Name);
-                        mskillLv.text = Text.GetUIString("HeroCardInfoPanel_SkillLevel", general.skillLevel);
-                        UITools.SetSkillImage(mskillIcon, skillInfo.TextureName);
+                        mskillName.text = API.Text.GetUIString("HeroCardInfoPanel_SkillName", skillInfo.Name);
+                        mskillLv.text = API.Text.GetUIString("HeroCardInfoPanel_SkillLevel", general.skillLevel);
+                        API.UITools.SetSkillImage(mskillIcon, skillInfo.TextureName);
                     }
                 }
 
-                mLevel.text = Text.GetUIString("HeroCardInfoPanel_Level", general.nLevel);
+                mLevel.text = API.Text.GetUIString("HeroCardInfoPanel_Level", general.nLevel);
 
                 SetHeroLockState(general.ProtectState);
 
@@ -1530,24 +1529,24 @@ namespace Civilization.GameLogic.UI
                 if (general.nMaxSoldiers >= 0)
                 {
                     msoilderValue.value = (float)general.nCurSoldiers / (float)general.nMaxSoldiers;
-                    msoilderValueText.text = Text.GetUIString("HeroCardInfoPanel_Scale", general.nCurSoldiers, general.nMaxSoldiers);
+                    msoilderValueText.text = API.Text.GetUIString("HeroCardInfoPanel_Scale", general.nCurSoldiers, general.nMaxSoldiers);
                 }
 
                 if (general.nMaxStamina >= 0)
                 {
                     mSliderStrength.value = general.nStamina / general.nMaxStamina;
-                    mSliderStrengthText.text = Text.GetUIString("HeroCardInfoPanel_Scale", (int)(general.nStamina), general.nMaxStamina);
+                    mSliderStrengthText.text = API.Text.GetUIString("HeroCardInfoPanel_Scale", (int)(general.nStamina), general.nMaxStamina);
                 }
 
                 if (general.lMaxExp >= 0)
                 {
                     mSliderLevel.value = (float)general.lExp / (float)general.lMaxExp;
                     mSliderLevelText.fontSize = 18;
-                    mSliderLevelText.text = Text.GetUIString("HeroCardInfoPanel_Scale", general.lExp, general.lMaxExp);
+                    mSliderLevelText.text = API.Text.GetUIString("HeroCardInfoPanel_Scale", general.lExp, general.lMaxExp);
                 }
 
-                WorldTrendDataService worldTrendDataService = DataService.Get<WorldTrendDataService>();
-                HeroLevelBreachSerializer heroLevelBreachSeri = Serial.GetXmlSerializer<HeroLevelBreachSerializer>();
+                WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
+                HeroLevelBreachSerializer heroLevelBreachSeri = API.Serial.GetXmlSerializer<HeroLevelBreachSerializer>();
                 if(general.mShowCardType == General.ShowCardsType.Normal || general.mShowCardType == General.ShowCardsType.None)
                 {
                     // When the level reaches the breach level and the world cap allows more, the
@@ -1557,13 +1556,13 @@ namespace Civilization.GameLogic.UI
                          && mGeneral.BreachLevel < worldTrendDataService.MaxPlayerLevelLimit)
                     {
                         mSliderLevelText.fontSize = 16;
-                        mSliderLevelText.text = Text.GetUIString("UI_BreakthroughLv", heroLevelBreachSeri.GetNewBreakLevel(mGeneral.BreachLevel));
+                        mSliderLevelText.text = API.Text.GetUIString("UI_BreakthroughLv", heroLevelBreachSeri.GetNewBreakLevel(mGeneral.BreachLevel));
                     }
                 }
                 
                 if (mScrollRect != null)
                 {
-                    DFormationSer formationSer = Serial.GetXmlSerializer<DFormationSer>();
+                    DFormationSer formationSer = API.Serial.GetXmlSerializer<DFormationSer>();
                     string formationDatas = general.strFormationID;
                     int[] formations = API.Tools.ParseIntArray(formationDatas, ',');
                     mScrollRect.SetObjectsToFill(FormatArray(ref formationSer, formations));
@@ -1580,7 +1579,7 @@ namespace Civilization.GameLogic.UI
         {
             if (mScrollRect != null)
             {
-                DFormationSer formationSer = Serial.GetXmlSerializer<DFormationSer>();
+                DFormationSer formationSer = API.Serial.GetXmlSerializer<DFormationSer>();
                 string formationDatas = mGeneral.strFormationID;
                 int[] formations = API.Tools.ParseIntArray(formationDatas, ',');
                 mScrollRect.SetObjectsToFill(FormatArray(ref formationSer, formations, beforeFormationID, afterFormationID));
@@ -1595,7 +1594,7 @@ namespace Civilization.GameLogic.UI
         private HeroCardBackSubUI mHeroCardBackSubUI;
         private void InitHeroBackInfo(General general)
         {
-            mHeroNameBack.text = Text.GetNameString(StringHelper.StringBuilder("HeroSuit_", general.nCharacterSuitID));
+            mHeroNameBack.text = API.Text.GetNameString(API.StringHelper.StringBuilder("HeroSuit_", general.nCharacterSuitID));
             VarStore varData = VarStore.CreateVarStore();
             varData.AddObject(general);
 
@@ -1694,7 +1693,7 @@ namespace Civilization.GameLogic.UI
                 // The preview target is cleared on every update, so the preview button hides
                 // unless the handbook lookup below finds an evolution.
                 mEvoHeroStrID = string.Empty;
-                if(mFromType == HeroCardPhoto.Type.ILLUSTRATED && Role.IsNewWorld)
+                if(mFromType == HeroCardPhoto.Type.ILLUSTRATED && API.Role.IsNewWorld)
                 {
                     DHeroEvoInfo evoInfo = DSerMgr.Ins.GetEvoInfoByHeroID(general.strID);
                     if(evoInfo != null)
@@ -1708,7 +1707,7 @@ namespace Civilization.GameLogic.UI
 
 		public void UpdateUpStageRedPoint()
 		{
-			GeneralInfoService geneService = DataService.Get<GeneralInfoService>();
+			GeneralInfoService geneService = API.DataService.Get<GeneralInfoService>();
             if(mGeneral != null && geneService != null && mUpgradeRedpoint != null)
 			{
 				mUpgradeRedpoint.SetActive(geneService.HeroCanPromote(mGeneral));
@@ -1730,11 +1729,11 @@ namespace Civilization.GameLogic.UI
         {
             if (state == 0)
             {
-                mLockText.text = Text.GetUIString("HeroCardInfoPanel_Lock");
+                mLockText.text = API.Text.GetUIString("HeroCardInfoPanel_Lock");
             }
             else
             {
-                mLockText.text = Text.GetUIString("HeroCardInfoPanel_UnLock");
+                mLockText.text = API.Text.GetUIString("HeroCardInfoPanel_UnLock");
             }
         }
 
@@ -1843,15 +1842,15 @@ namespace Civilization.GameLogic.UI
         /// <param name="soldier">信息</param>
         private void SetSoldierObj(GameObject gameObject, Soldier soldier, int index, int generalSoldierType)
         {
-            CText lv = UITools.GetChild<CText>("lv", gameObject);
-            CImage Bgimage = UITools.GetChild<CImage>("baseIcon", gameObject);
-            CImage image = UITools.GetChild<CImage>("Image", gameObject);
-            CImage lockimage = UITools.GetChild<CImage>("Lock", gameObject);
+            CText lv = API.UITools.GetChild<CText>("lv", gameObject);
+            CImage Bgimage = API.UITools.GetChild<CImage>("baseIcon", gameObject);
+            CImage image = API.UITools.GetChild<CImage>("Image", gameObject);
+            CImage lockimage = API.UITools.GetChild<CImage>("Lock", gameObject);
 
             if (soldier.level > 0)
             {
                 lv.gameObject.SetActive(true);
-                lv.text = Text.GetUIString(StringHelper.StringBuilder("SoldierLv", soldier.level));
+                lv.text = API.Text.GetUIString(API.StringHelper.StringBuilder("SoldierLv", soldier.level));
             }
             else
             {
@@ -1871,7 +1870,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (soldier.state == Soldier.State.Lock)
                 {
-                    GameObject effectObj = UITools.GetChild("effect", gameObject);
+                    GameObject effectObj = API.UITools.GetChild("effect", gameObject);
                     GameObject go = Helper.Asset.Instantiate(effectAsset, Vector3.zero, Quaternion.identity) as GameObject;
                     go.transform.SetParent(effectObj.transform);
                     go.transform.localPosition = Vector3.zero;
@@ -1879,7 +1878,7 @@ namespace Civilization.GameLogic.UI
                     // The frame count is part of the timer name, so a redraw on a later frame
                     // makes a new timer instead of replacing one still running. All of these
                     // timers share the prefix that OnDestroy clears.
-                    string strTimeName = StringHelper.StringBuilder(lockEffectNamePrefix, index, Time.frameCount);
+                    string strTimeName = API.StringHelper.StringBuilder(lockEffectNamePrefix, index, Time.frameCount);
                     VarStore varData = VarStore.CreateVarStore();
                     varData.AddObject(go);
                     varData.AddString(strTimeName);
@@ -1978,10 +1977,10 @@ namespace Civilization.GameLogic.UI
                     float soldierAttack = soldierInfo.SubAttack + mGeneral.SubAttackAdd;
                     float soldierDef = soldierInfo.SubDef + mGeneral.SubDefAdd;
 
-                    msoldierCost.text = Text.GetUIString("HeroCardInfoPanel_SoldierCost", soldierInfo.SubCost);
+                    msoldierCost.text = API.Text.GetUIString("HeroCardInfoPanel_SoldierCost", soldierInfo.SubCost);
                     msoldierAttackValue.text = Mathf.CeilToInt(soldierAttack).ToString();
                     msoldierDefendValue.text = Mathf.CeilToInt(soldierDef).ToString();
-                    msoldierName.text = Text.GetNameString(StringHelper.StringBuilder("SoldierUpgrade", soldierInfo.SubType));
+                    msoldierName.text = API.Text.GetNameString(API.StringHelper.StringBuilder("SoldierUpgrade", soldierInfo.SubType));
 
                     if (soldier.state == Soldier.State.None)
                     {
@@ -1991,7 +1990,7 @@ namespace Civilization.GameLogic.UI
                         if (soldierTypeId != string.Empty)
                         {
                             soldierTypeId = soldierTypeId.Remove(soldierTypeId.Length - 2, 2);
-                            minfomation.text = Text.GetUIString("SoldierSubType_Unlock", Text.GetNameString(StringHelper.StringBuilder("SoldierUpgrade", soldierTypeId)));
+                            minfomation.text = API.Text.GetUIString("SoldierSubType_Unlock", API.Text.GetNameString(API.StringHelper.StringBuilder("SoldierUpgrade", soldierTypeId)));
                         }
                     }
                 }
@@ -2007,7 +2006,7 @@ namespace Civilization.GameLogic.UI
             {
                 for (int i = 0; i < mSoldierObj.Length; i++)
                 {
-                    CImage image = UITools.GetChild<CImage>("Select", mSoldierObj[i]);
+                    CImage image = API.UITools.GetChild<CImage>("Select", mSoldierObj[i]);
                     if (image != null)
                     {
                         image.gameObject.SetActive(index == i);
@@ -2103,7 +2102,7 @@ namespace Civilization.GameLogic.UI
 
         private void RefreshPropDetails()
         {
-            PointPropSerializer pointPropSer = Serial.GetSerializer<PointPropSerializer>();
+            PointPropSerializer pointPropSer = API.Serial.GetSerializer<PointPropSerializer>();
             if (mTalentPointDic == null || pointPropSer == null)
             {
                 return;
@@ -2163,7 +2162,7 @@ namespace Civilization.GameLogic.UI
             {
                 mTalentProps = CollectProps(effectAndMultiDic);
             }
-            HeroAssistDataService service = DataService.Get<HeroAssistDataService>();
+            HeroAssistDataService service = API.DataService.Get<HeroAssistDataService>();
             if (service != null)
             {
                 service.SetTalentProps(mGeneral.strID, mTalentProps);
@@ -2171,16 +2170,16 @@ namespace Civilization.GameLogic.UI
 
             SetCurSoldierInfo(mSetCurSoldierInfoiIndex, mGeneral.nSoldierLvType);
 
-            if (UIService.StateRunning<HeroPropDetailService>())
+            if (API.UIService.StateRunning<HeroPropDetailService>())
             {
-                UIService.Get<HeroPropDetailService>().UpdateUI(mTalentProps);
+                API.UIService.Get<HeroPropDetailService>().UpdateUI(mTalentProps);
             }
         }
 
         private Dictionary<string, float> CollectProps(Dictionary<int, int> effectAndMultiDic)
         {
             Dictionary<string, float> result = new Dictionary<string, float>();
-            HeroPropPackSerializer heroPropPackSeri = Serial.GetSerializer<HeroPropPackSerializer>();
+            HeroPropPackSerializer heroPropPackSeri = API.Serial.GetSerializer<HeroPropPackSerializer>();
             foreach (int key in effectAndMultiDic.Keys)
             {
                 HeroPropPackInfo propPackInfo = heroPropPackSeri.GetProppackInfoById(key);

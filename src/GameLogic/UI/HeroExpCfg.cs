@@ -11,16 +11,16 @@ namespace Civilization.GameLogic.UI
         {
             if (!string.IsNullOrEmpty(cfg))
             {
-                string[] cfgs = StringHelper.Split(cfg, ':', StringSplitOptions.RemoveEmptyEntries);
+                string[] cfgs = API.StringHelper.Split(cfg, ':', StringSplitOptions.RemoveEmptyEntries);
                 // Empty parts are dropped before the count is checked. Any entry that does not
                 // split into exactly five parts leaves every property at 0 or false.
                 if (cfgs != null && cfgs.Length == 5)
                 {
-                    Key = StringHelper.IntParse(cfgs[0], 0);
-                    Min = StringHelper.IntParse(cfgs[1], 0);
-                    Max = StringHelper.IntParse(cfgs[2], 0);
-                    IsEnd = StringHelper.BoolParse(cfgs[3]);
-                    Reduce = StringHelper.IntParse(cfgs[4], 0);
+                    Key = API.StringHelper.IntParse(cfgs[0], 0);
+                    Min = API.StringHelper.IntParse(cfgs[1], 0);
+                    Max = API.StringHelper.IntParse(cfgs[2], 0);
+                    IsEnd = API.StringHelper.BoolParse(cfgs[3]);
+                    Reduce = API.StringHelper.IntParse(cfgs[4], 0);
                 }
             }
         }

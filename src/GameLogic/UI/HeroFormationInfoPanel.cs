@@ -107,11 +107,11 @@ namespace Civilization.GameLogic.UI
 
         private void ShowFormationInfo(DFormationInfo formationInfo)
         {
-            mTitle.text = Text.GetUIString(formationInfo.Name);
-            mDesc.text = Text.GetUIString(formationInfo.Desc);
-            mEffectDesc.text = Text.GetUIString(formationInfo.Effect);
-            mRequireDesc.text = Text.GetUIString(formationInfo.Require);
-            UITools.SetRawImage(mPhoto, ResourceDefine.FormationPath, formationInfo.TextureName, "default", false, null);
+            mTitle.text = API.Text.GetUIString(formationInfo.Name);
+            mDesc.text = API.Text.GetUIString(formationInfo.Desc);
+            mEffectDesc.text = API.Text.GetUIString(formationInfo.Effect);
+            mRequireDesc.text = API.Text.GetUIString(formationInfo.Require);
+            API.UITools.SetRawImage(mPhoto, ResourceDefine.FormationPath, formationInfo.TextureName, "default", false, null);
 
             // The upgrade button needs both a switchable formation and a hero at level 61 or
             // higher. mGeneral must not be null here.
@@ -140,14 +140,14 @@ namespace Civilization.GameLogic.UI
 
         void SetPairInfo(GameObject parent, DFormationInfo.NodeInfo point, string soldierType)
         {
-            CText text = UITools.GetChild<CText>("Text", parent);
-            text.text = Text.GetUIString(point.StationName);
+            CText text = API.UITools.GetChild<CText>("Text", parent);
+            text.text = API.Text.GetUIString(point.StationName);
 
-            CImage icon = UITools.GetChild<CImage>("Icon", parent);
+            CImage icon = API.UITools.GetChild<CImage>("Icon", parent);
             // An empty soldier type keeps whatever icon sprite the slot already had.
             if (soldierType != string.Empty)
             {
-                icon.ChangeSprite(StringHelper.StringBuilder("SoldierType_", soldierType));
+                icon.ChangeSprite(API.StringHelper.StringBuilder("SoldierType_", soldierType));
                 icon.SetNativeSize();
             }
 

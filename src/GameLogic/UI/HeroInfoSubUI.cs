@@ -422,7 +422,7 @@ namespace Civilization.GameLogic.UI
 
             if (general.nChangeType == null)
             {
-                HeroSerializer heroSerializer = Serial.GetSerializer<HeroSerializer>();
+                HeroSerializer heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
                 if (heroSerializer != null)
                 {
                     // The table's ChangeType is deep-copied before it is stored on the general.
@@ -473,7 +473,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            DSoldierEvoSer dSoldierEvoSerializer = Serial.GetXmlSerializer<DSoldierEvoSer>();
+            DSoldierEvoSer dSoldierEvoSerializer = API.Serial.GetXmlSerializer<DSoldierEvoSer>();
             if (dSoldierEvoSerializer == null)
             {
                 return;
@@ -619,10 +619,10 @@ namespace Civilization.GameLogic.UI
                     mLearnedImg.gameObject.SetActive(false);
                 }
 
-                SoldierSubTypeLvSerializer soldierSubTypeLvSerializer = Serial.GetSerializer<SoldierSubTypeLvSerializer>();
-                DSoldierEvoSer dSoldierEvoSerializer = Serial.GetXmlSerializer<DSoldierEvoSer>();
+                SoldierSubTypeLvSerializer soldierSubTypeLvSerializer = API.Serial.GetSerializer<SoldierSubTypeLvSerializer>();
+                DSoldierEvoSer dSoldierEvoSerializer = API.Serial.GetXmlSerializer<DSoldierEvoSer>();
 
-                GeneralInfoService generalInfoService = DataService.Get<GeneralInfoService>();
+                GeneralInfoService generalInfoService = API.DataService.Get<GeneralInfoService>();
                 General general = generalInfoService.GetCard(mData.mGeneral.strID);
 
                 bool showLearnEvo = false;//显示兵种学习标志
@@ -853,7 +853,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
             int curChangeType = mGeneral.nColSoldierType;
-            GeneralInfoService genService = DataService.Get<GeneralInfoService>();
+            GeneralInfoService genService = API.DataService.Get<GeneralInfoService>();
             if (genService != null)
             {
                 General curgen = genService.GetCard(mGeneral.strID);
@@ -895,7 +895,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            DSoldierEvoSer dSoldierEvoSerializer = Serial.GetXmlSerializer<DSoldierEvoSer>();
+            DSoldierEvoSer dSoldierEvoSerializer = API.Serial.GetXmlSerializer<DSoldierEvoSer>();
             if (dSoldierEvoSerializer != null && soldier != null && dSoldierEvoSerializer.GetUpgradeByTargetSoldierLvType(soldier.type) != null)
             {
                 if (mEvoSoldierEffect != null)
@@ -1028,7 +1028,7 @@ namespace Civilization.GameLogic.UI
             if (general != null)
             {
                 mGeneral = general;
-                HeroPropPackSerializer propPackSeri = Serial.GetSerializer<HeroPropPackSerializer>();
+                HeroPropPackSerializer propPackSeri = API.Serial.GetSerializer<HeroPropPackSerializer>();
                 if (propPackSeri != null)
                 {
                     HeroPropPackInfo propPackInfo = propPackSeri.GetProppackInfoById(general.nGrowthAddID);
@@ -1123,13 +1123,13 @@ namespace Civilization.GameLogic.UI
                     LogHelper.LogError("HeroCardInfoPanel.cs InitHeroCardInfo() failured. propPackSeri is nil or cant get GeneralInfoService");
                 }
 
-                SkillInfoSerializer skillSerlizer = Serial.GetSerializer<SkillInfoSerializer>();
+                SkillInfoSerializer skillSerlizer = API.Serial.GetSerializer<SkillInfoSerializer>();
                 if (skillSerlizer != null)
                 {
                     if (general.InHandBook)
                     {
                         #region 获取technics技能配置数据表id与等级
-                        HeroSerializer heroSerializer = Serial.GetSerializer<HeroSerializer>();
+                        HeroSerializer heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
                         if(heroSerializer != null)
                         {
                             HeroInfo hInfo = heroSerializer.GetHeroInfoByHeroId(general.strID);
@@ -1221,8 +1221,8 @@ namespace Civilization.GameLogic.UI
                     }
                 }
 
-                WorldTrendDataService worldTrendDataService = DataService.Get<WorldTrendDataService>();
-                HeroLevelBreachSerializer breachSerializer = Serial.GetXmlSerializer<HeroLevelBreachSerializer>();
+                WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
+                HeroLevelBreachSerializer breachSerializer = API.Serial.GetXmlSerializer<HeroLevelBreachSerializer>();
                 if (mFromType == HeroCardPhoto.Type.CARD)
                 {
                     if (general.mShowCardType == General.ShowCardsType.BUTTON || general.mShowCardType == General.ShowCardsType.None)
@@ -1263,7 +1263,7 @@ namespace Civilization.GameLogic.UI
             // When the talent service is missing, tree type 1 is used. It matches the default icon
             // set in OnStart.
             int talenType = 1;
-            HeroTalentDataService htDataService = DataService.Get<HeroTalentDataService>();
+            HeroTalentDataService htDataService = API.DataService.Get<HeroTalentDataService>();
             if (htDataService != null)
             {
                 talenType = htDataService.GetTalentTreeIDByMaxNodeCount(general.objIndex);//获取天赋树类型
@@ -1344,7 +1344,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            HeroEquipDataService herEquipService = DataService.Get<HeroEquipDataService>();
+            HeroEquipDataService herEquipService = API.DataService.Get<HeroEquipDataService>();
             if (herEquipService == null)
             {
                 return;
@@ -1364,7 +1364,7 @@ namespace Civilization.GameLogic.UI
 
         private void RefreshGeneralSkill(General general)
         {
-            SkillInfoSerializer skillSerlizer = Serial.GetSerializer<SkillInfoSerializer>();
+            SkillInfoSerializer skillSerlizer = API.Serial.GetSerializer<SkillInfoSerializer>();
             if (skillSerlizer != null)
             {
                 // This repeats the skill parsing in SetHeroPropInfo, and general must not be null
@@ -1372,7 +1372,7 @@ namespace Civilization.GameLogic.UI
                 if (general.InHandBook)
                 {
                     #region 获取technics技能配置数据表id与等级
-                    HeroSerializer heroSerializer = Serial.GetSerializer<HeroSerializer>();
+                    HeroSerializer heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
                     if (heroSerializer != null)
                     {
                         HeroInfo hInfo = heroSerializer.GetHeroInfoByHeroId(general.strID);
@@ -1411,8 +1411,8 @@ namespace Civilization.GameLogic.UI
         }
         private void UpdateHeroRedPoint()
         {
-            HeroTalentDataService talentDataService = DataService.Get<HeroTalentDataService>();
-            GeneralInfoService generalInfoService = DataService.Get<GeneralInfoService>();
+            HeroTalentDataService talentDataService = API.DataService.Get<HeroTalentDataService>();
+            GeneralInfoService generalInfoService = API.DataService.Get<GeneralInfoService>();
 
             // Hints are shown only for owned cards. Handbook and preview views always hide them.
             if (talentDataService == null || generalInfoService == null || mFromType != HeroCardPhoto.Type.CARD)
@@ -1438,7 +1438,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            GeneralInfoService generalInfoService = DataService.Get<GeneralInfoService>();
+            GeneralInfoService generalInfoService = API.DataService.Get<GeneralInfoService>();
             // The soldier hint depends on the selected soldier, so it is refreshed each time a
             // soldier is selected.
             if (generalInfoService == null || mSelSoldier == null || mFromType != HeroCardPhoto.Type.CARD)
@@ -1569,7 +1569,7 @@ namespace Civilization.GameLogic.UI
             if (mSelSoldierSubInfo.Color <= 3 && mSelSoldier.level >= 3)
             {
                 //进阶材料不足
-                CommonUI.ShowMsgBox(API.Text.GetUIString("UI_SoldierEvoTips_10"));
+                API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_SoldierEvoTips_10"));
                 return;
             }
 
@@ -1577,7 +1577,7 @@ namespace Civilization.GameLogic.UI
             // level-up (1005).
             if (mSelSoldier.level == 7)
             {
-                DSoldierEvoSer dSoldierEvoSerializer = Serial.GetXmlSerializer<DSoldierEvoSer>();
+                DSoldierEvoSer dSoldierEvoSerializer = API.Serial.GetXmlSerializer<DSoldierEvoSer>();
                 if (dSoldierEvoSerializer != null && dSoldierEvoSerializer.GetBySoldierLvType(mSelSoldier.type) != null)
                 {
                     vArgs.AddObject(mGeneral);
@@ -1636,7 +1636,7 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore vArgs = VarStore.CreateVarStore();
                 vArgs.AddObject(mGeneral);
-                HeroTalentDataService htDataService = DataService.Get<HeroTalentDataService>();
+                HeroTalentDataService htDataService = API.DataService.Get<HeroTalentDataService>();
                 if (htDataService != null)
                 {
                     vArgs.AddInt(htDataService.GetTalentTreeIDByMaxNodeCount(mGeneral.objIndex));
@@ -1667,7 +1667,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                CommonUI.ShowSystemText(API.Text.GetUIString("HeroCardInfoPanel_SkillInfoNull"),SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroCardInfoPanel_SkillInfoNull"),SystemType.Text);
             }
         }
 
@@ -1676,13 +1676,13 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickEquipHandler()
         {
-            HeroSerializer heroSer = Serial.GetSerializer<HeroSerializer>();
-            DEquipmentEffectSer dEquipmentSerializer = Serial.GetXmlSerializer<DEquipmentEffectSer>();
+            HeroSerializer heroSer = API.Serial.GetSerializer<HeroSerializer>();
+            DEquipmentEffectSer dEquipmentSerializer = API.Serial.GetXmlSerializer<DEquipmentEffectSer>();
             if (mGeneral == null || dEquipmentSerializer == null || heroSer == null)
             {
                 return;
             }
-            HeroEquipDataService equipService = DataService.Get<HeroEquipDataService>();
+            HeroEquipDataService equipService = API.DataService.Get<HeroEquipDataService>();
             if (equipService != null)
             {
                 HeroEquipRecord record = equipService.GetEquipRecord(mGeneral.objIndex);
@@ -1708,13 +1708,13 @@ namespace Civilization.GameLogic.UI
 
             if (mGeneral.nLevel < dEquipmentSerializer.minWearLv)
             {
-                CommonUI.ShowSystemText(API.Text.GetUIString("UI_Equip10", dEquipmentSerializer.minWearLv.ToString()), SystemType.Text); return;
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_Equip10", dEquipmentSerializer.minWearLv.ToString()), SystemType.Text); return;
             }
 
-            List<MaterialCard> gearCards = DataService.Get<MaterialInfoService>().GetMaterialCardsByFilterType((int)MaterialInfo.Attribute.EQUIP);
+            List<MaterialCard> gearCards = API.DataService.Get<MaterialInfoService>().GetMaterialCardsByFilterType((int)MaterialInfo.Attribute.EQUIP);
             if (gearCards == null || gearCards.Count < 1)
             {
-                CommonUI.ShowSystemText(API.Text.GetUIString("UI_Equip16"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_Equip16"), SystemType.Text);
                 return;
             }
 

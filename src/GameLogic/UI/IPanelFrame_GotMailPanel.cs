@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.UI
             }
             base.OnShow();
             // Flight starts 10 frames later, giving the new item time to lay out first.
-            NextFrame.Add(10, NextFly, null);
+            API.NextFrame.Add(10, NextFly, null);
         }
         public override void OnHide()
         {
@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.UI
         private void NextFly(VarStore varStore)
         {
             // Runs once per showing even if it was booked more than once.
-            NextFrame.Remove(NextFly);
+            API.NextFrame.Remove(NextFly);
             for (int i = 0; i < mList.Count; i++)
             {
                 mList[i].Fly();
@@ -149,8 +149,8 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void Init()
         {
-            numText = UITools.GetChild<NumText>("NumText", mItem);
-            mEffect = UITools.GetChild("Effect_UI_GetRes", mItem);
+            numText = API.UITools.GetChild<NumText>("NumText", mItem);
+            mEffect = API.UITools.GetChild("Effect_UI_GetRes", mItem);
             Show();
         }
         private Vector3 GetTargetPos()
@@ -159,7 +159,7 @@ namespace Civilization.GameLogic.UI
             // Target comes from the game config; if it will not parse, the item's current position
             // is used.
             string key = API.StringHelper.StringBuilder(new object[] { "FlyTarget_Mail" });
-            var content = Text.GetGameConfigString(key);
+            var content = API.Text.GetGameConfigString(key);
             API.StringHelper.TryParseVector3(content, out vec);
             return vec;
         }

@@ -15,7 +15,6 @@ using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Delegate;
 using Civilization.Core.UI;
 using Civilization.Launch.Event;
-using Text = API.Text;
 
 namespace Civilization.GameLogic.UI {
     public partial class ImpressResPanel : FFBasePanel {
@@ -86,14 +85,14 @@ namespace Civilization.GameLogic.UI {
 
             // Missing or unparsable config values default to 0. With 0 free uses, every use counts
             // as paid.
-            mMaxFreeGetTime = API.StringHelper.IntParse(Text.GetGameConfigString("ForceCollectFree"), 0);
-            mMaxGetTime = API.StringHelper.IntParse(Text.GetGameConfigString("ForceCollectAll"), 0);
-            mRatio = API.StringHelper.FloatParse(Text.GetGameConfigString("ForceCollectRatio"), 0);
-            mNeedDiamondSum = API.StringHelper.IntParse(Text.GetGameConfigString("ForceCollectCost"), 0);
+            mMaxFreeGetTime = API.StringHelper.IntParse(API.Text.GetGameConfigString("ForceCollectFree"), 0);
+            mMaxGetTime = API.StringHelper.IntParse(API.Text.GetGameConfigString("ForceCollectAll"), 0);
+            mRatio = API.StringHelper.FloatParse(API.Text.GetGameConfigString("ForceCollectRatio"), 0);
+            mNeedDiamondSum = API.StringHelper.IntParse(API.Text.GetGameConfigString("ForceCollectCost"), 0);
             // A comma-separated list of paid-use prices, one per paid use in order. Empty entries
             // are dropped, and entries that fail to parse become 0. If the list is null or empty,
             // the previous contents stay.
-            var strList = API.StringHelper.Split(Text.GetGameConfigString("ForceCollectImportCost"), ',', StringSplitOptions.RemoveEmptyEntries);
+            var strList = API.StringHelper.Split(API.Text.GetGameConfigString("ForceCollectImportCost"), ',', StringSplitOptions.RemoveEmptyEntries);
             if (strList != null && strList.Length > 0) {
                 ImportCostList.Clear();
                 foreach (var item in strList) {
@@ -146,7 +145,7 @@ namespace Civilization.GameLogic.UI {
         }
 
         private void OnClickBtnCloseHandler() {
-            UIService.Close<ImpressResPanelService>();
+            API.UIService.Close<ImpressResPanelService>();
         }
 
         private void init_chooseres() {
@@ -218,7 +217,7 @@ namespace Civilization.GameLogic.UI {
                     }
                 }
             } else {
-                CommonUI.ShowSystemText(Text.GetUIString("ui_res_cannotGet"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("ui_res_cannotGet"), SystemType.Text);
             }
         }
 
@@ -234,20 +233,20 @@ namespace Civilization.GameLogic.UI {
         /// </summary>
         private void GetSameFunc() {
             long nowdiaond = 0;//当前拥有的金币
-            if (DataService.StateRunning<CapitalService>()) {
-                nowdiaond = DataService.Get<CapitalService>().Silver;
+            if (API.DataService.StateRunning<CapitalService>()) {
+                nowdiaond = API.DataService.Get<CapitalService>().Silver;
             }
             // Stop only when the cooldown is still running and the silver on hand is below the
             // fixed cost. The shop opens only when config "OpenPayPanel" is exactly "1"; otherwise
             // the click does nothing.
-            if ((Role.GetNextForceCollectTime - GameTime.GetServerTimestamp) >= 0 && mNeedDiamondSum > nowdiaond) {
-                string openSwitch = Text.GetGameConfigString("OpenPayPanel");  //SDK是否开启支付，1是开启，其他数字为关闭
+            if ((API.Role.GetNextForceCollectTime - API.GameTime.GetServerTimestamp) >= 0 && mNeedDiamondSum > nowdiaond) {
+                string openSwitch = API.Text.GetGameConfigString("OpenPayPanel");  //SDK是否开启支付，1是开启，其他数字为关闭
                 if (openSwitch == "1") {
-                    UIService.Open<ShopPanelService>();
+                    API.UIService.Open<ShopPanelService>();
                 }
                 return;
             }
-            var nowHasTimes = mMaxGetTime - Role.ForceCollectSum;
+            var nowHasTimes = mMaxGetTime - API.Role.ForceCollectSum;
             //计算花费的金币
             var importCostValue = 0;
             // This index counts paid uses already made: uses so far minus the free uses. Example:
@@ -260,9 +259,9 @@ namespace Civilization.GameLogic.UI {
             if (index > -1 && index < ImportCostList.Count) {
                 importCostValue = ImportCostList[index];
                 if (importCostValue > nowdiaond) {
-                    string openSwitch = Text.GetGameConfigString("OpenPayPanel");  //SDK是否开启支付，1是开启，其他数字为关闭
+                    string openSwitch = API.Text.GetGameConfigString("OpenPayPanel");  //SDK是否开启支付，1是开启，其他数字为关闭
                     if (openSwitch == "1") {
-                        UIService.Open<ShopPanelService>();
+                        API.UIService.Open<ShopPanelService>();
                     }
                     return;
                 }
@@ -279,7 +278,7 @@ namespace Civilization.GameLogic.UI {
             // The order matters here. A paid import always asks first. A cooldown use asks at the
             // fixed cost. Only a free use that is off cooldown is sent straight away.
             if (importCostValue > 0) {
-                CommonUI.ShowMsgBox(Text.GetUIString("UI_CostMoney_GetRes", importCostValue),
+                API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_CostMoney_GetRes", importCostValue),
                             MessageBoxType.OK_CANCEL,
                             OnSureCost,
                             var: dataStore
@@ -288,8 +287,8 @@ namespace Civilization.GameLogic.UI {
                 // This runs when no import cost applies but the cooldown is still running. The
                 // fixed cost needs the player's OK before sending. The check at 231 has already
                 // left if silver was short.
-                if ((Role.GetNextForceCollectTime - GameTime.GetServerTimestamp) >= 0 && mNeedDiamondSum <= nowdiaond) {
-                       CommonUI.ShowMsgBox(Text.GetUIString("UI_CostMoney_GetRes", mNeedDiamondSum),
+                if ((API.Role.GetNextForceCollectTime - API.GameTime.GetServerTimestamp) >= 0 && mNeedDiamondSum <= nowdiaond) {
+                       API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_CostMoney_GetRes", mNeedDiamondSum),
                             MessageBoxType.OK_CANCEL,
                             OnSureCost,
                             var: dataStore
@@ -347,7 +346,7 @@ namespace Civilization.GameLogic.UI {
                 numText.Num = ResAdd;
             }
             if (rawImage != null) {
-                UITools.SetRawImage(rawImage, GetRawImagePath(ResType));
+                API.UITools.SetRawImage(rawImage, GetRawImagePath(ResType));
             }
             // The icon starts at the chosen tab's button. If no tab matches, it starts at the
             // world origin.
@@ -360,7 +359,7 @@ namespace Civilization.GameLogic.UI {
             // starts before the last one finishes adds it again.
             flyEffect.AddEventListener(10001, OnFlyFinish);
             flyEffect.CopyItem(mEffect.gameObject, TergetPosition(ResType), 0.5f);
-            Sound.PlayUIAudio("UI_Produce");
+            API.Sound.PlayUIAudio("UI_Produce");
         }
 
         /// <summary>
@@ -372,16 +371,16 @@ namespace Civilization.GameLogic.UI {
             string mResIconPath = string.Empty;
             switch (mResType) {
                 case (int)ResType.RESOURCE_TYPE_CROP:
-                    mResIconPath = StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "liangshi");
+                    mResIconPath = API.StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "liangshi");
                     break;
                 case (int)ResType.RESOURCE_TYPE_WOOD:
-                    mResIconPath = StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "mu");
+                    mResIconPath = API.StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "mu");
                     break;
                 case (int)ResType.RESOURCE_TYPE_METAL:
-                    mResIconPath = StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "tiekuang");
+                    mResIconPath = API.StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "tiekuang");
                     break;
                 case (int)ResType.RESOURCE_TYPE_STONE:
-                    mResIconPath = StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "shitou");
+                    mResIconPath = API.StringHelper.StringBuilder(Define.ResourceDefine.ItemIcon, "shitou");
                     break;
             }
             return mResIconPath;
@@ -423,10 +422,10 @@ namespace Civilization.GameLogic.UI {
             Vector3 tergetPos = Vector3.zero;
             // The target comes from config keys FlyTarget_1 to FlyTarget_4. An unknown type uses
             // FlyTarget_0, and a parse that fails leaves the target at zero.
-            string key = StringHelper.StringBuilder("FlyTarget_", targetMode);
-            string value1 = Text.GetGameConfigString(key);
+            string key = API.StringHelper.StringBuilder("FlyTarget_", targetMode);
+            string value1 = API.Text.GetGameConfigString(key);
 
-            StringHelper.TryParseVector3(value1, out tergetPos);
+            API.StringHelper.TryParseVector3(value1, out tergetPos);
             return tergetPos;
         }
 
@@ -439,8 +438,8 @@ namespace Civilization.GameLogic.UI {
         /// Read the role counters once, so the count label and the buttons use the same snapshot.
         /// </summary>
         private void InitShow(int buildType) {
-            mHadTimes = Role.ForceCollectSum;
-            mCdTime = Role.GetNextForceCollectTime;
+            mHadTimes = API.Role.ForceCollectSum;
+            mCdTime = API.Role.GetNextForceCollectTime;
             ClickChooseItem(GetFirstShowType(buildType));
             ShowGetTimes(mHadTimes);
             ShowBtnInfo(mHadTimes, mCdTime);
@@ -494,8 +493,8 @@ namespace Civilization.GameLogic.UI {
             // a buff of 2500 on a base of 1000 gives 1000 * 1.25 = 1250. The result is rounded up.
             long baseResYieldFinal = Mathf.CeilToInt(result * (1 + BuffFactor * buffValue));
 
-            if (DataService.StateRunning<ResourceInfoService>()) {
-                ResourceInfoService tempRes = DataService.Get<ResourceInfoService>();
+            if (API.DataService.StateRunning<ResourceInfoService>()) {
+                ResourceInfoService tempRes = API.DataService.Get<ResourceInfoService>();
                 if (tempRes != null) {
                     // The land increment is added after the building buff, so the buff does not
                     // scale it.
@@ -592,7 +591,7 @@ namespace Civilization.GameLogic.UI {
             // the paid state takes over the button.
             int leftTimes = mMaxFreeGetTime - fHadTimes;
             if (leftTimes <= 0) {
-                mlbForceTimes.text = Text.GetUIString("UI_ImpressRes_5", mMaxFreeGetTime, mMaxFreeGetTime);
+                mlbForceTimes.text = API.Text.GetUIString("UI_ImpressRes_5", mMaxFreeGetTime, mMaxFreeGetTime);
                 int nowcount = mMaxGetTime - fHadTimes;
                 if (nowcount <= 0) {
                     ShowRightBtn(4);
@@ -601,7 +600,7 @@ namespace Civilization.GameLogic.UI {
                     ShowImport(nowcount);//计算本次导入费用
                 }
             } else {
-                mlbForceTimes.text = Text.GetUIString("UI_ImpressRes_5", fHadTimes, mMaxFreeGetTime);
+                mlbForceTimes.text = API.Text.GetUIString("UI_ImpressRes_5", fHadTimes, mMaxFreeGetTime);
             }
         }
 
@@ -630,7 +629,7 @@ namespace Civilization.GameLogic.UI {
             } else {
                 int leftTimes = mMaxFreeGetTime - fhadTimes;
                 if (leftTimes > 0) {
-                    long leftTime = fCDTime - GameTime.GetServerTimestamp;
+                    long leftTime = fCDTime - API.GameTime.GetServerTimestamp;
                     if (leftTime <= 0) {
                         ShowRightBtn(1);
                     } else {
@@ -659,7 +658,7 @@ namespace Civilization.GameLogic.UI {
                 DateTime dt;
                 dt = new DateTime();
                 var t2 = dt.AddSeconds(fS);
-                mlbCDTime.text = StringHelper.StringBuilder(t2.Hour.ToString("00"), ":", t2.Minute.ToString("00"), ":", t2.Second.ToString("00"));
+                mlbCDTime.text = API.StringHelper.StringBuilder(t2.Hour.ToString("00"), ":", t2.Minute.ToString("00"), ":", t2.Second.ToString("00"));
             }
         }
 
@@ -734,7 +733,7 @@ namespace Civilization.GameLogic.UI {
 
             public void SetNums(long fSum) {
                 mSum = fSum;
-                mlbNums.text = StringHelper.StringBuilder(mSum);
+                mlbNums.text = API.StringHelper.StringBuilder(mSum);
             }
 
             public void Destroy() {

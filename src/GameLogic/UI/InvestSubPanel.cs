@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.UI
                         mInvestBtnText1.text = cfg.GetSteamShowPrice();
                     }
                     else {
-                        mInvestBtnText1.text = Text.GetUIString("UI_Shop_02", cfg.ShowPrice);
+                        mInvestBtnText1.text = API.Text.GetUIString("UI_Shop_02", cfg.ShowPrice);
                     }
                 }
             }
@@ -98,7 +98,7 @@ namespace Civilization.GameLogic.UI
                         mInvestBtnText2.text = cfg2.GetSteamShowPrice();
                     }
                     else {
-                        mInvestBtnText2.text = Text.GetUIString("UI_Shop_02", cfg2.ShowPrice);
+                        mInvestBtnText2.text = API.Text.GetUIString("UI_Shop_02", cfg2.ShowPrice);
                     }
                 }
             }
@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.UI
             mBg = GetChild<CRawImage>("TitleBg");
             if (mBg != null)
             {
-               UITools.SetRawImage(mBg, ResourceDefine.ChinaActivityTexPath,"WelfareTitle");
+               API.UITools.SetRawImage(mBg, ResourceDefine.ChinaActivityTexPath,"WelfareTitle");
             }
             mSuitNameTxt = GetChild<CRawImage>("imgDesc");
 
@@ -261,7 +261,7 @@ namespace Civilization.GameLogic.UI
             }
             if (index == 0)
             {
-                if (Text.GetGameConfigString("OpenPayPanel")=="1")
+                if (API.Text.GetGameConfigString("OpenPayPanel")=="1")
                 {
                     if (mInvestBtn1 != null)
                     {
@@ -290,7 +290,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                if (Text.GetGameConfigString("OpenPayPanel") == "1")
+                if (API.Text.GetGameConfigString("OpenPayPanel") == "1")
                 {
                     if (mInvestBtn1 != null)
                     {

@@ -131,7 +131,7 @@ namespace Civilization.GameLogic.UI
                 {
                     // ItemID is read as repeated triples "id,count,bind"; e.g.
                     // "a,2,true,b,1,false" gives two items.
-                    string[] itemStrs = StringHelper.Split(data.ItemID, ',', StringSplitOptions.RemoveEmptyEntries);
+                    string[] itemStrs = API.StringHelper.Split(data.ItemID, ',', StringSplitOptions.RemoveEmptyEntries);
                     List<LimitItem> itemIds = new List<LimitItem>();
                     int i = 0;
                     // Each pass consumes three entries, so a length not divisible by three indexes
@@ -140,8 +140,8 @@ namespace Civilization.GameLogic.UI
                     {
                         LimitItem itemId = new LimitItem();
                         itemId.itemID = itemStrs[i++];
-                        itemId.num = StringHelper.IntParse(itemStrs[i++], 0);
-                        itemId.bBind = StringHelper.BoolParse(itemStrs[i++], false);
+                        itemId.num = API.StringHelper.IntParse(itemStrs[i++], 0);
+                        itemId.bBind = API.StringHelper.BoolParse(itemStrs[i++], false);
                         itemIds.Add(itemId);
                     }
                     List<AwardItemData> ItemList = new List<AwardItemData>();

@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The background texture is optional; the logo below is loaded the same way and
                 // then sized to its native pixels.
-                UITools.SetRawImage(mBgTex, "Local/Textures/" + "LoginBackground");
+                API.UITools.SetRawImage(mBgTex, "Local/Textures/" + "LoginBackground");
             }
             mLogo = GetChild<CRawImage>("logo");
             if(mLogo != null)

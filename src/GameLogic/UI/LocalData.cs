@@ -75,7 +75,7 @@ namespace Civilization.GameLogic.UI
                 LogHelper.LogError("playerUID is NULL at SaveFriendFile");
                 return null;
             }
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mLocalRootPath, playerUID);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mLocalRootPath, playerUID);
 
             if (!File.Exists(filePath)) { return null; }
             FriendChatData retData = null;
@@ -114,7 +114,7 @@ namespace Civilization.GameLogic.UI
                             // A record counts as our own when the sender name equals Role.Name. If
                             // the local player renames, older own messages will read as the
                             // friend's.
-                            data = new ChatData(name, context, timer, name.Equals(Role.Name), stringExt);
+                            data = new ChatData(name, context, timer, name.Equals(API.Role.Name), stringExt);
                             retData.mChatRecordList.Add(data);
                             // 设置对方昵称
                             if (!data.Self)
@@ -144,7 +144,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void DelFriendFile(string playerUID)
         {
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mLocalRootPath, playerUID);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mLocalRootPath, playerUID);
             if (File.Exists(filePath))
             {
                 File.Delete(filePath);
@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.UI
             {
                 Directory.CreateDirectory(LocalPathDefine.mLocalRootPath);
             }
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mLocalRootPath, data.PlayerUID);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mLocalRootPath, data.PlayerUID);
 
             // The first save writes the header plus records. Later saves use Append and add
             // records only. The caller must therefore pass only messages not yet saved, or they
@@ -263,7 +263,7 @@ namespace Civilization.GameLogic.UI
                 // The order of the thirteen fields is the only schema for this string. A comma
                 // inside GuildName or another text field would shift every later field for any
                 // code that splits it.
-                return StringHelper.StringBuilder(chat.UID, ",", chat.Level, ",", chat.MainCityLevel, ",", chat.MainCityPosX, ",", chat.MainCityPosY, ",", chat.GuildName, ",", chat.GuildShort, ",", chat.GuildPosition, ",", chat.HeadIcon, ",", chat.Nobility, ",", chat.GuildState, ",", chat.ServerID, ",", chat.HeadFrame);
+                return API.StringHelper.StringBuilder(chat.UID, ",", chat.Level, ",", chat.MainCityLevel, ",", chat.MainCityPosX, ",", chat.MainCityPosY, ",", chat.GuildName, ",", chat.GuildShort, ",", chat.GuildPosition, ",", chat.HeadIcon, ",", chat.Nobility, ",", chat.GuildState, ",", chat.ServerID, ",", chat.HeadFrame);
             }
             else
             {
@@ -296,7 +296,7 @@ namespace Civilization.GameLogic.UI
                 Directory.CreateDirectory(LocalPathDefine.mNewLocalRegionVersionPath);
             }
 
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionVersionPath, "Style_", Role.ServerID);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionVersionPath, "Style_", API.Role.ServerID);
             using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
             {
                 try
@@ -334,7 +334,7 @@ namespace Civilization.GameLogic.UI
         {
             Dictionary<string, int> playerInCityStyleDic = new Dictionary<string, int>();
 
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionVersionPath, "Style_", Role.ServerID);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionVersionPath, "Style_", API.Role.ServerID);
 
             // A missing or empty file gives an empty dictionary, never null, unlike the region
             // loaders.
@@ -447,7 +447,7 @@ namespace Civilization.GameLogic.UI
 
             // The file is fixed to the name "RRR" with no server or role in it. Every save
             // replaces it completely, because FileMode.Create truncates it.
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionDataPath, "RRR");
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionDataPath, "RRR");
             using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
             {
                 try
@@ -525,7 +525,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public Dictionary<int, List<RegionState>> NewLoadRegionDataFile(ref Dictionary<int, long> versionDic)
         {
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionDataPath, "RRR");
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mNewLocalRegionDataPath, "RRR");
 
             if (!File.Exists(filePath)) { return null; }
 
@@ -611,7 +611,7 @@ namespace Civilization.GameLogic.UI
         public Dictionary<int, long> LoadRegionVersionFile()
         {
             // This file is keyed by Role.UniqueId, while the new region files are not.
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mLocalRegionVersionPath, Role.UniqueId);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mLocalRegionVersionPath, API.Role.UniqueId);
 
             if (!File.Exists(filePath)) { return null; }
 
@@ -665,7 +665,7 @@ namespace Civilization.GameLogic.UI
                 Directory.CreateDirectory(LocalPathDefine.mLocalRegionVersionPath);
             }
 
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mLocalRegionVersionPath, Role.UniqueId);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mLocalRegionVersionPath, API.Role.UniqueId);
             using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
             {
                 try
@@ -757,7 +757,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public Dictionary<int, List<LocalRegion>> LoadRegionDataFile()
         {
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mLocalRegionDataPath);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mLocalRegionDataPath);
             if (!File.Exists(filePath)) { return null; }
 
             Dictionary<int, List<LocalRegion>> tempData = new Dictionary<int, List<LocalRegion>>();
@@ -819,18 +819,18 @@ namespace Civilization.GameLogic.UI
             // The guide folder comes from the configured path for Role.AncientID. If that is
             // unavailable or empty, it falls back to the name of the inner-city BuildStyle enum
             // value.
-            DJoinCountrySer _DJoinCountry = Serial.GetXmlSerializer<DJoinCountrySer>(string.Empty);
+            DJoinCountrySer _DJoinCountry = API.Serial.GetXmlSerializer<DJoinCountrySer>(string.Empty);
             if (_DJoinCountry != null)
             {
-                mPath = StringHelper.StringBuilder(_DJoinCountry.GetBattleGuidePathByID(Role.AncientID.ToString()));
+                mPath = API.StringHelper.StringBuilder(_DJoinCountry.GetBattleGuidePathByID(API.Role.AncientID.ToString()));
             }
 
             if (string.IsNullOrEmpty(mPath))
             {
-                mPath = ((BuildStyle)Role.InnerCityStyle).ToString();
+                mPath = ((BuildStyle)API.Role.InnerCityStyle).ToString();
             }
 
-            string path = StringHelper.StringBuilder(ResourceDefine.FightGuidePath, mPath, "/", index);
+            string path = API.StringHelper.StringBuilder(ResourceDefine.FightGuidePath, mPath, "/", index);
             TextAsset asset = Helper.Asset.LoadAsset(path, null) as TextAsset;
             if (asset != null)
             {
@@ -876,7 +876,7 @@ namespace Civilization.GameLogic.UI
             VarStore retValue = VarStore.CreateVarStore();
             // Unlike LoadGuideDataFile, there is no style subfolder here. The name is joined
             // straight onto FightGuidePath.
-            string path = StringHelper.StringBuilder(ResourceDefine.FightGuidePath, name);
+            string path = API.StringHelper.StringBuilder(ResourceDefine.FightGuidePath, name);
             TextAsset asset = Helper.Asset.LoadAsset(path, null) as TextAsset;
             if (asset != null)
             {
@@ -921,7 +921,7 @@ namespace Civilization.GameLogic.UI
                 Directory.CreateDirectory(LocalPathDefine.mlocalGuideDataPath);
             }
 
-            string filePath = StringHelper.StringBuilder(LocalPathDefine.mlocalGuideDataPath, index);
+            string filePath = API.StringHelper.StringBuilder(LocalPathDefine.mlocalGuideDataPath, index);
             using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
             {
                 try

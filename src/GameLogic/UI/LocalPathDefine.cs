@@ -21,7 +21,7 @@ namespace Civilization.GameLogic.UI
             get
             {
                 if (string.IsNullOrEmpty(_localPubPath))
-                    _localPubPath = StringHelper.StringBuilder(UnityEngine.Application.dataPath, "/../TempPubInter/PubInterMsg/", Role.UniqueId, "/");
+                    _localPubPath = API.StringHelper.StringBuilder(UnityEngine.Application.dataPath, "/../TempPubInter/PubInterMsg/", API.Role.UniqueId, "/");
                 return _localPubPath;
             }
         }
@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.UI
             get
             {
                 if (string.IsNullOrEmpty(_localPubPathRoot))
-                    _localPubPathRoot = StringHelper.StringBuilder(UnityEngine.Application.dataPath, "/../TempPubInter/PubInterMsg");
+                    _localPubPathRoot = API.StringHelper.StringBuilder(UnityEngine.Application.dataPath, "/../TempPubInter/PubInterMsg");
                 return _localPubPathRoot;
             }
         }
@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.UI
             get
             {
                 if (string.IsNullOrEmpty(_localRootPath))
-                    _localRootPath = UnityEngine.Application.dataPath + "/../TempChat/SecretMsg/" + Role.UniqueId + "/";
+                    _localRootPath = UnityEngine.Application.dataPath + "/../TempChat/SecretMsg/" + API.Role.UniqueId + "/";
                 return _localRootPath;
             }
         }
@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.UI
             get
             {
                 if (string.IsNullOrEmpty(_NewlocalRegionDataPath))
-                    _NewlocalRegionDataPath = UnityEngine.Application.dataPath + "/../TempRegion/NewRegionVersion/" + Role.ServerID + "_" + Role.UniqueId + "/";
+                    _NewlocalRegionDataPath = UnityEngine.Application.dataPath + "/../TempRegion/NewRegionVersion/" + API.Role.ServerID + "_" + API.Role.UniqueId + "/";
                 return _NewlocalRegionDataPath;
             }
         }
@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.UI
             get
             {
                 if (string.IsNullOrEmpty(_localRegionDataPath))
-                    _localRegionDataPath = UnityEngine.Application.dataPath + "/../TempRegion/RegionVersion/" + Role.UniqueId + "_2";
+                    _localRegionDataPath = UnityEngine.Application.dataPath + "/../TempRegion/RegionVersion/" + API.Role.UniqueId + "_2";
                 return _localRegionDataPath;
             }
         }

@@ -40,19 +40,19 @@ namespace Civilization.GameLogic.UI
             {
                 // Background, title and hero art are loaded by name from the activity texture path
                 // with "default" as fallback.
-                UITools.SetRawImage(mBgTex, ResourceDefine.ChinaActivityTexPath, "ActivityBackground",
+                API.UITools.SetRawImage(mBgTex, ResourceDefine.ChinaActivityTexPath, "ActivityBackground",
                     "default");
             }
             mTitle = GetChild<RawImage>("UIFrame/Mask/TitleRawImage");
             if (mTitle != null)
             {
-                UITools.SetRawImage(mTitle, ResourceDefine.ChinaActivityTexPath, "ActivityTitle2",
+                API.UITools.SetRawImage(mTitle, ResourceDefine.ChinaActivityTexPath, "ActivityTitle2",
                     "default");
             }
             mShowHero = GetChild<RawImage>("UIFrame/RawImage");
             if (mShowHero != null)
             {
-                UITools.SetRawImage(mShowHero, ResourceDefine.ChinaActivityTexPath, "LoginnActivity1",
+                API.UITools.SetRawImage(mShowHero, ResourceDefine.ChinaActivityTexPath, "LoginnActivity1",
                     "default");
             }
             mCloseBtn = GetChild<Button>("UIFrame/Close");

@@ -82,7 +82,7 @@ namespace Civilization.GameLogic.UI
             mBeginFrameNum = mMaxFrame - Time.frameCount;
             if (mBeginFrameNum != 0)
             {
-                NextFrame.Add(mBeginFrameNum, FrameCall, varStore);
+                API.NextFrame.Add(mBeginFrameNum, FrameCall, varStore);
             }
             else
             {
@@ -119,7 +119,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddInt(number); varStore.AddInt(nowDragFrame);
                 // Same one-call-per-frame booking as AddBeginFrame, so loads finish in the order
                 // they were registered.
-                NextFrame.Add(mMaxFrame - Time.frameCount, NextFrameCall, varStore);
+                API.NextFrame.Add(mMaxFrame - Time.frameCount, NextFrameCall, varStore);
                 if (!mFramNumDic.ContainsKey(number)) mFramNumDic.Add(number, mMaxFrame);
                 else mFramNumDic[number] = mMaxFrame;
             }
@@ -151,7 +151,7 @@ namespace Civilization.GameLogic.UI
             {
                 mMaxFrame += 1;
             }
-            NextFrame.Add(mMaxFrame - Time.frameCount, NextShowCall, varStore);
+            API.NextFrame.Add(mMaxFrame - Time.frameCount, NextShowCall, varStore);
             if (!mFramNumDic.ContainsKey(frameRefreshRemoveID)) mFramNumDic.Add(frameRefreshRemoveID, mMaxFrame);
             else mFramNumDic[frameRefreshRemoveID] = mMaxFrame;
         }

@@ -151,7 +151,7 @@ namespace Civilization.GameLogic.UI
             mBackGroud = GetChild<CRawImage>("RightTop/RightTopArea/Icon");
             if(mBackGroud != null)
             {
-                UITools.SetRawImage(mBackGroud, ResourceDefine.ChinaActivityTexPath, "WelfareTitle");
+                API.UITools.SetRawImage(mBackGroud, ResourceDefine.ChinaActivityTexPath, "WelfareTitle");
             }
 
             mRightTopAreaObj = GetChild("RightTop/RightTopArea");
@@ -162,13 +162,13 @@ namespace Civilization.GameLogic.UI
             CRawImage bg = GetChild<CRawImage>("Bg");
             if (bg != null)
             {
-                UITools.SetRawImage(bg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(bg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             bg = GetChild<CRawImage>("Mask");
             if (bg != null)
             {
-                UITools.SetRawImage(bg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(bg, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             InitSubUI();
@@ -371,22 +371,22 @@ namespace Civilization.GameLogic.UI
             CRawImage ItemsTemp1 = GetChild<CRawImage>("DoubleActivityPart/LoopVerticalScrollRect/Content/Items1/rawTex");
             if (ItemsTemp1 != null)
             {
-                UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_13530");
+                API.UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_13530");
             }
             ItemsTemp1 = GetChild<CRawImage>("DoubleActivityPart/LoopVerticalScrollRect/Content/Items2/rawTex");
             if (ItemsTemp1 != null)
             {
-                UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_14020");
+                API.UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_14020");
             }
             ItemsTemp1 = GetChild<CRawImage>("DoubleActivityPart/LoopVerticalScrollRect/Content/Items3/rawTex");
             if (ItemsTemp1 != null)
             {
-                UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_13920");
+                API.UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_13920");
             }
             ItemsTemp1 = GetChild<CRawImage>("DoubleActivityPart/LoopVerticalScrollRect/Content/Items4/rawTex");
             if (ItemsTemp1 != null)
             {
-                UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_13730");
+                API.UITools.SetRawImage(ItemsTemp1, ResourceDefine.WorldResNPCPath, "res_13730");
             }
 
         }
@@ -452,7 +452,7 @@ namespace Civilization.GameLogic.UI
 
             API.Event.Remove(EventDefine.Reserved_Message_Define_9, OnScreenChanged);
 
-            UpdateFrame.Remove(this);
+            API.UpdateFrame.Remove(this);
 
             mRightTopAreaObj = null;
             mRightScrollObj = null;
@@ -624,7 +624,7 @@ namespace Civilization.GameLogic.UI
 
                 // Waits one frame after refilling the menu before choosing the initial entry, so
                 // the loop scroll has its cells built before SelectActivity reads or refills them.
-                NextFrame.Add(1, (var) =>
+                API.NextFrame.Add(1, (var) =>
                 {
                     //此方法是为了循环滚动场景焦点在第一个item上
                     if (temp != null && temp.Count > 0)

@@ -42,21 +42,21 @@ namespace Civilization.GameLogic.UI
             }
            
             // The level-up sound plays once, in OnStart, not on each later OnShow.
-            Sound.PlayUIAudio("UI_PlayerLvlUp");
+            API.Sound.PlayUIAudio("UI_PlayerLvlUp");
         }
 
         public override void OnShow(VarStore varStore = null)
         {
             base.OnShow();
             SetHeadIcon();
-            if (UIService.StateRunning<PlayerLvlUpPanelService>())
+            if (API.UIService.StateRunning<PlayerLvlUpPanelService>())
             {
-                var playerLvlService = UIService.Get<PlayerLvlUpPanelService>();
+                var playerLvlService = API.UIService.Get<PlayerLvlUpPanelService>();
                 // Before and after packs are read for the previous and current level, so
                 // Role.Level must already hold the new level when the panel is shown.
-                Dictionary<string, float> beforeProp = playerLvlService.GetPropPack(Role.Level - 1);
-                Dictionary<string, float> afterProp = playerLvlService.GetPropPack(Role.Level);
-                ShowProp(Role.Level, beforeProp, afterProp);
+                Dictionary<string, float> beforeProp = playerLvlService.GetPropPack(API.Role.Level - 1);
+                Dictionary<string, float> afterProp = playerLvlService.GetPropPack(API.Role.Level);
+                ShowProp(API.Role.Level, beforeProp, afterProp);
             }
         }
 
@@ -91,8 +91,8 @@ namespace Civilization.GameLogic.UI
         //可能会动态改变
         public void SetHeadIcon()
         {
-            UITools.SetPortrait(mHeadIcon, Role.RoleIconID);
-            UITools.SetHeadFrame(mHeadFrame, Role.HeadFrame, 170f);
+            API.UITools.SetPortrait(mHeadIcon, API.Role.RoleIconID);
+            API.UITools.SetHeadFrame(mHeadFrame, API.Role.HeadFrame, 170f);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.UI
 
         public void ShowProp(int level, Dictionary<string, float> beforeProp, Dictionary<string, float> afterProp)
         {
-           mUpgradeText.text = Text.GetUIString("UILevelUp", level.ToString());
+           mUpgradeText.text = API.Text.GetUIString("UILevelUp", level.ToString());
             // The title is set before these checks, so it still updates when prop data or text
             // slots are missing.
             if (beforeProp == null || afterProp == null) { return; }
@@ -131,21 +131,21 @@ namespace Civilization.GameLogic.UI
                 {
                     case "GridMaxAmount":
                     case "GridMaxAmountAdd":
-                        mPropAfterText[0].text = StringHelper.StringBuilder("+", val.ToString());
+                        mPropAfterText[0].text = API.StringHelper.StringBuilder("+", val.ToString());
                         addGridAmount = val;
                         break;
                     case "CreateArmyMaxCounts":
-                        mPropAfterText[1].text = StringHelper.StringBuilder("+", val.ToString());
+                        mPropAfterText[1].text = API.StringHelper.StringBuilder("+", val.ToString());
                         addCreateArmyCount = val;
                         break;
                     case "PartCityMaxCounts":
                     case "PartCityMaxCountsAdd":
-                        mPropAfterText[2].text = StringHelper.StringBuilder("+", val.ToString());
+                        mPropAfterText[2].text = API.StringHelper.StringBuilder("+", val.ToString());
                         addPartCityCount = val;
                         break;
                     case "ExtraCityMaxCounts":
                     case "ExtraCityMaxCountsAdd":
-                        mPropAfterText[3].text = StringHelper.StringBuilder("+", val.ToString());
+                        mPropAfterText[3].text = API.StringHelper.StringBuilder("+", val.ToString());
                         addExtraCityCount = val;
                         break;
                     default:
@@ -156,10 +156,10 @@ namespace Civilization.GameLogic.UI
             // The before value is the current total minus the gain. For example, GridMaxAmount 30
             // with a gain of 5 shows 25 before and +5 after. Stats missing from the pack subtract
             // 0.
-            mPropBeforeText[0].text = (Role.GridMaxAmount - addGridAmount).ToString();
-            mPropBeforeText[1].text = (Role.CreateArmyMaxCount - addCreateArmyCount).ToString();
-            mPropBeforeText[2].text = (Role.PartCityMaxCount - addPartCityCount).ToString();
-            mPropBeforeText[3].text = (Role.ExtraCityMaxCount - addExtraCityCount).ToString();
+            mPropBeforeText[0].text = (API.Role.GridMaxAmount - addGridAmount).ToString();
+            mPropBeforeText[1].text = (API.Role.CreateArmyMaxCount - addCreateArmyCount).ToString();
+            mPropBeforeText[2].text = (API.Role.PartCityMaxCount - addPartCityCount).ToString();
+            mPropBeforeText[3].text = (API.Role.ExtraCityMaxCount - addExtraCityCount).ToString();
         }
     }
 }

@@ -6,7 +6,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Helpers;
-using Text = Civilization.GameLogic.API.Text;
 
 namespace Civilization.GameLogic.UI
 {
@@ -162,7 +161,7 @@ namespace Civilization.GameLogic.UI
             // An empty field is refilled with the current value, so the box is never left blank.
             if (!string.IsNullOrEmpty(vaule))
             {
-                var Input = StringHelper.IntParse(vaule, 0);
+                var Input = API.StringHelper.IntParse(vaule, 0);
                 // Unparseable text yields 0, and any number is clamped to 0..max allowed.
                 mCurrentVaule = Mathf.Clamp(Input, 0, mMaxCanRedifCount);
                 mInputField.text = mCurrentVaule.ToString();
@@ -193,8 +192,8 @@ namespace Civilization.GameLogic.UI
             // even if the count is zero.
             if (mRedifCount + mCurrentVaule > mMaxCount)
             {
-                CommonUI.ShowSystemText(Text.GetUIString("UIRecruitArmy10"), Lanuch.SystemText.SystemType.Text, false);
-                Sound.PlayUIAudio("ui_fx_button_faild");
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UIRecruitArmy10"), Lanuch.SystemText.SystemType.Text, false);
+                API.Sound.PlayUIAudio("ui_fx_button_faild");
                 return;
             }
 
@@ -204,7 +203,7 @@ namespace Civilization.GameLogic.UI
                 var param = VarStore.CreateVarStore();
                 param.AddInt(mCurrentVaule);
                 DispatchEvent(new BubbleEvent(RECRUIT_REDIF, param));
-                Sound.PlayUIAudio("UI_Recruit");
+                API.Sound.PlayUIAudio("UI_Recruit");
             }
         }
 
@@ -241,7 +240,7 @@ namespace Civilization.GameLogic.UI
 
                 mSlider.maxValue = mSingleMax;
                 mSlider.minValue = 0;
-                txtNowNum.text = Text.GetUIString("UIRecruitArmy8", mRedifCount);
+                txtNowNum.text = API.Text.GetUIString("UIRecruitArmy8", mRedifCount);
 
                 if (RedifData != null)
                 {
@@ -261,7 +260,7 @@ namespace Civilization.GameLogic.UI
                     mCurrentVaule = mMaxCanRedifCount;
                 }
 
-                mTilelab.text = Text.GetUIString(StringHelper.StringBuilder("UIRecruitRedif", mCropType));
+                mTilelab.text = API.Text.GetUIString(API.StringHelper.StringBuilder("UIRecruitRedif", mCropType));
                 if (ResData != null)
                 {
                     mCropImage.ChangeSprite(ResData.GetResSpriteName(1));
@@ -285,11 +284,11 @@ namespace Civilization.GameLogic.UI
                 // "_0" suffix.
                 if (mRedifCount + mCurrentVaule < mMaxCount)
                 {
-                    mMaxCountlab.text = Text.GetUIString(StringHelper.StringBuilder("UIRecruitRedifProcess", mCropType), mRedifCount, mCurrentVaule, mMaxCount);
+                    mMaxCountlab.text = API.Text.GetUIString(API.StringHelper.StringBuilder("UIRecruitRedifProcess", mCropType), mRedifCount, mCurrentVaule, mMaxCount);
                 }
                 else
                 {
-                    mMaxCountlab.text = Text.GetUIString(StringHelper.StringBuilder("UIRecruitRedifProcess", mCropType,"_0"), mRedifCount, mCurrentVaule, mMaxCount);
+                    mMaxCountlab.text = API.Text.GetUIString(API.StringHelper.StringBuilder("UIRecruitRedifProcess", mCropType,"_0"), mRedifCount, mCurrentVaule, mMaxCount);
                 }
             }
 
@@ -319,10 +318,10 @@ namespace Civilization.GameLogic.UI
 
             if (RecruitPerMin > 0)
             {
-                var timer = Text.GetUIString("UIRecruitArmy2");
+                var timer = API.Text.GetUIString("UIRecruitArmy2");
                 // Seconds = count × (60 / rate per minute) / (1 + speed bonus), rounded up; e.g.
                 // 30 units at 10 per minute with a 0.5 bonus give 180 / 1.5 = 120 s.
-                mCostTimer.text = StringHelper.StringBuilder(timer, ClientNet.Tools.ConvertSecondToDate((int)Mathf.Ceil(((float)mCurrentVaule * (60f / RecruitPerMin)) / (1 + speedAdd))));
+                mCostTimer.text = API.StringHelper.StringBuilder(timer, ClientNet.Tools.ConvertSecondToDate((int)Mathf.Ceil(((float)mCurrentVaule * (60f / RecruitPerMin)) / (1 + speedAdd))));
             }
             else
             {
@@ -352,7 +351,7 @@ namespace Civilization.GameLogic.UI
         private void SetText(CText mText, long NeedCost, long HasRes)
         {
             if (mText == null) return;
-            mText.text = StringHelper.StringBuilder(NeedCost.CurrencyToString(), "/", HasRes.CurrencyToString());
+            mText.text = API.StringHelper.StringBuilder(NeedCost.CurrencyToString(), "/", HasRes.CurrencyToString());
             // Red when the cost exceeds the stock, white otherwise.
             if (NeedCost > HasRes)
             {

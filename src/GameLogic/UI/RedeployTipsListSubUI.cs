@@ -533,7 +533,7 @@ namespace Civilization.GameLogic.UI
 				// The 3 is passed as-is to the role info panel ahead of the player name.
 				varStore.AddInt(3);
 				varStore.AddString (mPlayerName);
-				UIService.Open<RoleInfoPanelService>(varStore);
+				API.UIService.Open<RoleInfoPanelService>(varStore);
 			}
 			#endregion
 			/// <summary>

@@ -17,11 +17,11 @@ namespace Civilization.GameLogic.UI
 			if (parentGo != null) {
 				// The left panel sits inside the right panel's layout, so the right panel must
 				// exist for the left one to be opened.
-				GameObject tipsRoot = UITools.GetChild ("RedeployTipsListSubUIR/Layout/RedeployTipsListSubUIL", parentGo);
+				GameObject tipsRoot = API.UITools.GetChild ("RedeployTipsListSubUIR/Layout/RedeployTipsListSubUIL", parentGo);
 				if (tipsRoot != null) {
 					mRedeployTipsListSubUI_L = new RedeployTipsListSubUI (tipsRoot);
 				}
-				GameObject tipsRoot_r = UITools.GetChild ("RedeployTipsListSubUIR", parentGo);
+				GameObject tipsRoot_r = API.UITools.GetChild ("RedeployTipsListSubUIR", parentGo);
 				if (tipsRoot_r != null) {
 					mRedeployTipsListSubUI_R = new RedeployTipsListSubUI (tipsRoot_r);
 				}

@@ -2,7 +2,6 @@ using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Text = Civilization.GameLogic.API.Text;
 
 namespace Civilization.GameLogic.UI
 {
@@ -39,9 +38,9 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            mLockBtn = UITools.GetChild<Button>("CImage", mRoot.gameObject);
+            mLockBtn = API.UITools.GetChild<Button>("CImage", mRoot.gameObject);
             mLockBtn.onClick.AddListener(OnClickRegion);
-            mUnLockLevel = UITools.GetChild<CText>("CText", mRoot.gameObject);
+            mUnLockLevel = API.UITools.GetChild<CText>("CText", mRoot.gameObject);
         }
 
         void OnClickRegion()
@@ -70,7 +69,7 @@ namespace Civilization.GameLogic.UI
                 var name = varstore.GetString(0);
                 var Level = varstore.GetInt(1);
                 RegionID = varstore.GetInt(2);
-                mUnLockLevel.text = Text.GetUIString(StringHelper.StringBuilder("UI", name), Level);
+                mUnLockLevel.text = API.Text.GetUIString(API.StringHelper.StringBuilder("UI", name), Level);
             }
         }
 

@@ -49,7 +49,7 @@ namespace Civilization.GameLogic.UI
         {
             // Length comes from UITools.GetStrLength, not string.Length, so the cap of 10 is in
             // that helper's units and may differ from the character count.
-            int length = UITools.GetStrLength(mInputChangeName.text);
+            int length = API.UITools.GetStrLength(mInputChangeName.text);
             if ( length > 10 ) 
             {
                 // Only the last character is removed per change; setting text fires onValueChanged
@@ -67,14 +67,14 @@ namespace Civilization.GameLogic.UI
             // An empty or null name shows the UIRedeploy38 message and sends nothing.
             if (string.IsNullOrEmpty( mInputChangeName.text))
             {
-                API.CommonUI.ShowSystemText(Text.GetUIString("UIRedeploy38"),SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UIRedeploy38"),SystemType.Text);
                 return;
             }
             // A name the filter rates Illegality is cleared from the input, so the player must
             // retype rather than edit it.
             if(API.mFilterManager.GetFilterType(mInputChangeName.text) == FilterManager.NameFilterType.Illegality)
             {
-                API.CommonUI.ShowSystemText(Text.GetSysString("ErrorCode21109"),SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetSysString("ErrorCode21109"),SystemType.Text);
                 mInputChangeName.text = string.Empty;
                 return;
             }

@@ -84,8 +84,8 @@ namespace Civilization.GameLogic.UI
             get
             {
                 bool statusPunded = Convert.ToBoolean((_Status >> 0) & 1);
-                bool statusTired = Convert.ToBoolean((_Status >> 1) & 1) && (_nArmyTiredToTime > GameTime.GetServerTimestamp);
-                bool statusHurt = Convert.ToBoolean((_Status >> 2) & 1) && (_nArmyHurtTime > GameTime.GetServerTimestamp);
+                bool statusTired = Convert.ToBoolean((_Status >> 1) & 1) && (_nArmyTiredToTime > API.GameTime.GetServerTimestamp);
+                bool statusHurt = Convert.ToBoolean((_Status >> 2) & 1) && (_nArmyHurtTime > API.GameTime.GetServerTimestamp);
                 if (statusTired && statusHurt)
                 {
                     // When both apply, the one that ends later wins. If both end at the same time,

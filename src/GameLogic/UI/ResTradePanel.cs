@@ -11,7 +11,6 @@ using UnityEngine;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Helpers;
-using Text = API.Text;
 
 namespace Civilization.GameLogic.UI
 {
@@ -171,8 +170,8 @@ namespace Civilization.GameLogic.UI
             mBarSlider = this.GetChild<Slider>("FF/DownArea/Slider");
             mBarSlider.onValueChanged.AddListener(OnBarValueChanged);
             // Both values are needed to turn Role.MarketRatio back into a market level.
-            mInitRatioValue = StringHelper.IntParse(Text.GetGameConfigString("ResTradeInitRatioValue"), 0);
-            mRatioStep = StringHelper.IntParse(Text.GetGameConfigString("ResTradeStepValue"), 0);
+            mInitRatioValue = API.StringHelper.IntParse(API.Text.GetGameConfigString("ResTradeInitRatioValue"), 0);
+            mRatioStep = API.StringHelper.IntParse(API.Text.GetGameConfigString("ResTradeStepValue"), 0);
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -216,7 +215,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnInputChanged(string fInput)
         {
-            long tInputValue = StringHelper.LongParse(fInput, 0);
+            long tInputValue = API.StringHelper.LongParse(fInput, 0);
             // Input above the held stock is capped to it. Unparsable text becomes 0.
             if (tInputValue > mChooseCurNums)
             {
@@ -236,9 +235,9 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            UIService.Stop<ResTradePanelService>();
-            UIService.Close<ResTradePanelService>();
-            UIService.Destroy<ResTradePanelService>();
+            API.UIService.Stop<ResTradePanelService>();
+            API.UIService.Close<ResTradePanelService>();
+            API.UIService.Destroy<ResTradePanelService>();
         }
 
         private void OnClickBtnSure()
@@ -247,17 +246,17 @@ namespace Civilization.GameLogic.UI
             // then the stock must cover the amount given.
             if (mLeftBottomResNums <= 0)
             {
-                CommonUI.ShowSystemText(Text.GetUIString("ui_resTrade_cannotZero"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("ui_resTrade_cannotZero"), SystemType.Text);
                 return;
             }
             if (!IsRightSmallMaxLimit(mRightChooseType)) //目标资源仓库容量无法存储
             {
-                CommonUI.ShowSystemText(Text.GetUIString("ui_resTrade_desMaxUpLimit"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("ui_resTrade_desMaxUpLimit"), SystemType.Text);
                 return;
             }
             if (!IsLeftSmallLimit(mLeftChooseType)) //原料资源不足够消耗
             {
-                CommonUI.ShowSystemText(Text.GetUIString("ui_resTrade_sourceNoEnough"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("ui_resTrade_sourceNoEnough"), SystemType.Text);
                 return;
             }
             // Argument order is given type, given amount, received type, and the logic-layer
@@ -383,7 +382,7 @@ namespace Civilization.GameLogic.UI
             mMaxMarketLevel = maxLevel;
             ChooseLeftBtn(ResType.None, 0);
             ChooseRightBtn(ResType.None);
-            ShowRatio(Role.MarketRatio);
+            ShowRatio(API.Role.MarketRatio);
             ShowMarketLevel();
         }
         public void SetResMax(long fFood, long fWood, long fStone, long fMetal)
@@ -426,19 +425,19 @@ namespace Civilization.GameLogic.UI
         {
             if (None)
             {
-                mlbTopLeftResName.text = Text.GetUIString("UI_ResTrade_10");
+                mlbTopLeftResName.text = API.Text.GetUIString("UI_ResTrade_10");
             }
             else
-                mlbTopLeftResName.text = Text.GetUIString("UI_ResTrade_8", ResourceInfo.GetShortResNameByType(mLeftChooseType));
+                mlbTopLeftResName.text = API.Text.GetUIString("UI_ResTrade_8", ResourceInfo.GetShortResNameByType(mLeftChooseType));
         }
         private void ShowRightTopName(bool None = false)
         {
             if (None)
             {
-                mlbTopRightResName.text = Text.GetUIString("UI_ResTrade_11");
+                mlbTopRightResName.text = API.Text.GetUIString("UI_ResTrade_11");
             }
             else
-                mlbTopRightResName.text = Text.GetUIString("UI_ResTrade_8", ResourceInfo.GetShortResNameByType(mRightChooseType));
+                mlbTopRightResName.text = API.Text.GetUIString("UI_ResTrade_8", ResourceInfo.GetShortResNameByType(mRightChooseType));
         }
 
         /// <summary> 传入L资源数量 显示交易信息 </summary>
@@ -449,7 +448,7 @@ namespace Civilization.GameLogic.UI
             mLeftBottomResNums = (int)fPercent;
             ShowInputText(mLeftBottomResNums);
             mRightBottomResNums = (int)(mLeftBottomResNums * mRatio);
-            mlbRightChooseNums.text = StringHelper.StringBuilder(mRightBottomResNums);
+            mlbRightChooseNums.text = API.StringHelper.StringBuilder(mRightBottomResNums);
         }
 
         /// <summary> 显示oriTarget下方图标和文字 </summary>
@@ -477,16 +476,16 @@ namespace Civilization.GameLogic.UI
         {
             // The label shows the rate as 100 to fLeft, and fLeft / 100f is the same ratio as a
             // multiplier.
-            mlbRatio.text = Text.GetUIString("UI_ResTrade_6", 100, fLeft);
+            mlbRatio.text = API.Text.GetUIString("UI_ResTrade_6", 100, fLeft);
             mRatio = fLeft / 100f;
         }
         public void ShowMarketLevel()
         {
-            int tCurGrade = Role.MarketRatio;
+            int tCurGrade = API.Role.MarketRatio;
             // Integer division. With an initial value of 50, a step of 5 and a rate of 70, the
             // level is (70-50)/5 = 4, and a partial step rounds toward zero.
             int curLv = (tCurGrade - mInitRatioValue) / mRatioStep;
-            mlbMarketLv.text = Text.GetUIString("UI_ResTrade_7", curLv, mMaxMarketLevel);
+            mlbMarketLv.text = API.Text.GetUIString("UI_ResTrade_7", curLv, mMaxMarketLevel);
         }
 
         /// <summary> 左右栏位表示的资源(二选一):只能有一方为空,比较fLeft和fRight是否相同 </summary>
@@ -500,7 +499,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                CommonUI.ShowSystemText(Text.GetUIString("ui_resTrade_cannotSame"), SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("ui_resTrade_cannotSame"), SystemType.Text);
                 return false;
             }
         }

@@ -91,27 +91,27 @@ namespace Civilization.GameLogic.UI
         {
             base.OnStart(fFatherNodeTrans, canvas);
             bFlag = false;
-            mbtnOpenWorldMap = UITools.GetChild<Button>("worldnode/MinMap/Buttons/btnOpenWorldMap", fFatherNodeTrans.gameObject);
-            mBtnGotoCity = UITools.GetChild<Button>("worldnode/GotoCityButton", fFatherNodeTrans.gameObject);
+            mbtnOpenWorldMap = API.UITools.GetChild<Button>("worldnode/MinMap/Buttons/btnOpenWorldMap", fFatherNodeTrans.gameObject);
+            mBtnGotoCity = API.UITools.GetChild<Button>("worldnode/GotoCityButton", fFatherNodeTrans.gameObject);
             mBtnGotoCity.onClick.AddListener(OnClickGotoCity);
 
-            mbtnCollect = UITools.GetChild<Button>("worldnode/CollectButton", fFatherNodeTrans.gameObject);
+            mbtnCollect = API.UITools.GetChild<Button>("worldnode/CollectButton", fFatherNodeTrans.gameObject);
             mbtnCollect.onClick.AddListener(OnClickCollect);
-            mMiniMap = UITools.GetChild("worldnode/MinMap/Map", fFatherNodeTrans.gameObject);
-            mTextPoint = UITools.GetChild<CText>("worldnode/MinMap/Text", fFatherNodeTrans.gameObject);
-            mBtnMiniMap = UITools.GetChild<Button>("worldnode/MinMap/Map", fFatherNodeTrans.gameObject);
+            mMiniMap = API.UITools.GetChild("worldnode/MinMap/Map", fFatherNodeTrans.gameObject);
+            mTextPoint = API.UITools.GetChild<CText>("worldnode/MinMap/Text", fFatherNodeTrans.gameObject);
+            mBtnMiniMap = API.UITools.GetChild<Button>("worldnode/MinMap/Map", fFatherNodeTrans.gameObject);
             mbtnOpenWorldMap.onClick.AddListener(OnClickMiniMapHandler);
-            mBtnShowCityList = UITools.GetChild<Button>("worldnode/MinMap/Buttons/Image", fFatherNodeTrans.gameObject);
+            mBtnShowCityList = API.UITools.GetChild<Button>("worldnode/MinMap/Buttons/Image", fFatherNodeTrans.gameObject);
             mBtnShowCityList.onClick.AddListener(OnClickShowCityList);
-            mlbAreaText = UITools.GetChild<CText>("worldnode/Bg/province", fFatherNodeTrans.gameObject);
-            mbtnShowMipMap = UITools.GetChild<CButton>("worldnode/MinMap/Buttons/btnSwitchDisplay", fFatherNodeTrans.gameObject);
+            mlbAreaText = API.UITools.GetChild<CText>("worldnode/Bg/province", fFatherNodeTrans.gameObject);
+            mbtnShowMipMap = API.UITools.GetChild<CButton>("worldnode/MinMap/Buttons/btnSwitchDisplay", fFatherNodeTrans.gameObject);
             mbtnShowMipMap.onClick.AddListener(OnClickMipMap);
-            mSearchBtn = UITools.GetChild<CButton>("worldnode/MinMap/Buttons/btnSearch", fFatherNodeTrans.gameObject);
+            mSearchBtn = API.UITools.GetChild<CButton>("worldnode/MinMap/Buttons/btnSearch", fFatherNodeTrans.gameObject);
             mSearchBtn.onClick.AddListener(OnSearchBtnClick);
 
-            mResourcesRectTrans = UITools.GetChild<RectTransform>("Resources", fFatherNodeTrans.gameObject);
+            mResourcesRectTrans = API.UITools.GetChild<RectTransform>("Resources", fFatherNodeTrans.gameObject);
 
-            mCityListScrollRect = UITools.GetChild<LoopVerticalScrollRect>("worldnode/MinMap/Fav/CityList", fFatherNodeTrans.gameObject);
+            mCityListScrollRect = API.UITools.GetChild<LoopVerticalScrollRect>("worldnode/MinMap/Fav/CityList", fFatherNodeTrans.gameObject);
             mCityListScrollRect.SetCellClass<CityScrollCell>();
             mCityListScrollRect.AddEventListener(BubbleEventType.SELECTEDCITY, new OnBubbleEventHandler(OnSelectedCityHandler));
 
@@ -123,8 +123,8 @@ namespace Civilization.GameLogic.UI
                 mShopBtn.onClick.AddListener(OnShopClickHanlder);
             }
 
-            mCopprerTex = UITools.GetChild<CText>("Resources/Gold/Text", fFatherNodeTrans.gameObject);//铜币
-            mSilverTex = UITools.GetChild<CText>("Resources/Damon/Text", fFatherNodeTrans.gameObject);
+            mCopprerTex = API.UITools.GetChild<CText>("Resources/Gold/Text", fFatherNodeTrans.gameObject);//铜币
+            mSilverTex = API.UITools.GetChild<CText>("Resources/Damon/Text", fFatherNodeTrans.gameObject);
 
             mTextResourceList = new List<CText>();
             mTextResourceIncrement = new List<CText>();
@@ -132,31 +132,31 @@ namespace Civilization.GameLogic.UI
             // index here is the array slot, so sType 1 maps to "Resources/0".
             for (int i = 0; i < 4; ++i)
             {
-                mTextResourceList.Add(UITools.GetChild<CText>("Resources/" + i + "/asset", fFatherNodeTrans.gameObject));
-                mTextResourceIncrement.Add(UITools.GetChild<CText>("Resources/" + i + "/output", fFatherNodeTrans.gameObject));
+                mTextResourceList.Add(API.UITools.GetChild<CText>("Resources/" + i + "/asset", fFatherNodeTrans.gameObject));
+                mTextResourceIncrement.Add(API.UITools.GetChild<CText>("Resources/" + i + "/output", fFatherNodeTrans.gameObject));
             }
-            mRightTopCorner = UITools.GetChild<RectTransform>("RightTopCorner", fFatherNodeTrans.gameObject);
-            mlbWorldTrend = UITools.GetChild<CText>("RightTopCorner/WorldTrend/Text", fFatherNodeTrans.gameObject);
-            mWorldTrendButton = UITools.GetChild<Button>("RightTopCorner/WorldTrend/BtnWorldTrend", fFatherNodeTrans.gameObject);
+            mRightTopCorner = API.UITools.GetChild<RectTransform>("RightTopCorner", fFatherNodeTrans.gameObject);
+            mlbWorldTrend = API.UITools.GetChild<CText>("RightTopCorner/WorldTrend/Text", fFatherNodeTrans.gameObject);
+            mWorldTrendButton = API.UITools.GetChild<Button>("RightTopCorner/WorldTrend/BtnWorldTrend", fFatherNodeTrans.gameObject);
             mWorldTrendButton.onClick.AddListener(OnClickTrend);
 
-            mEraRedPoint = UITools.GetChild("RightTopCorner/WorldTrend/RedPoint", fFatherNodeTrans.gameObject);
+            mEraRedPoint = API.UITools.GetChild("RightTopCorner/WorldTrend/RedPoint", fFatherNodeTrans.gameObject);
             mEraRedPoint.SetActive(false);
-            mNewEraEffect = UITools.GetChild("RightTopCorner/WorldTrend/Effect", fFatherNodeTrans.gameObject);
+            mNewEraEffect = API.UITools.GetChild("RightTopCorner/WorldTrend/Effect", fFatherNodeTrans.gameObject);
             mNewEraEffect.SetActive(false);
 
-            mbtnResInfo = UITools.GetChild<CButton>("ResourcesBtn", fFatherNodeTrans.gameObject);
+            mbtnResInfo = API.UITools.GetChild<CButton>("ResourcesBtn", fFatherNodeTrans.gameObject);
             mbtnResInfo.onClick.AddListener(ClickShowResInfoPanel);
 
-            mNetQuality = UITools.GetChild<CImage>("RightTopCorner/imgWiFi", fFatherNodeTrans.gameObject);
-            mNetTip = UITools.GetChild("RightTopCorner/NetTips", fFatherNodeTrans.gameObject);
-            mBattery = UITools.GetChild<CImage>("RightTopCorner/Battery/Fill/Fill", fFatherNodeTrans.gameObject);
-            mBatteryStatus = UITools.GetChild<CImage>("RightTopCorner/Battery/Fill/Charing", fFatherNodeTrans.gameObject);
-            mTime = UITools.GetChild<CText>("RightTopCorner/txtTime", fFatherNodeTrans.gameObject);
+            mNetQuality = API.UITools.GetChild<CImage>("RightTopCorner/imgWiFi", fFatherNodeTrans.gameObject);
+            mNetTip = API.UITools.GetChild("RightTopCorner/NetTips", fFatherNodeTrans.gameObject);
+            mBattery = API.UITools.GetChild<CImage>("RightTopCorner/Battery/Fill/Fill", fFatherNodeTrans.gameObject);
+            mBatteryStatus = API.UITools.GetChild<CImage>("RightTopCorner/Battery/Fill/Charing", fFatherNodeTrans.gameObject);
+            mTime = API.UITools.GetChild<CText>("RightTopCorner/txtTime", fFatherNodeTrans.gameObject);
 
             // Battery and signal icons are hidden on Windows builds. They are only shown when the
             // child node exists.
-            var battery = UITools.GetChild("RightTopCorner/Battery", fFatherNodeTrans.gameObject);
+            var battery = API.UITools.GetChild("RightTopCorner/Battery", fFatherNodeTrans.gameObject);
             if(battery != null)
             {
                 if (LaunchInfo.bWin)
@@ -169,7 +169,7 @@ namespace Civilization.GameLogic.UI
                 }
             }
 
-            var wifi = UITools.GetChild("RightTopCorner/imgWiFi", fFatherNodeTrans.gameObject);
+            var wifi = API.UITools.GetChild("RightTopCorner/imgWiFi", fFatherNodeTrans.gameObject);
             if (wifi != null)
             {
                 if (LaunchInfo.bWin)
@@ -188,7 +188,7 @@ namespace Civilization.GameLogic.UI
             API.Event.Add(EventDefine.OnRedPointChange, OnRedPointChange);
             InitRedPoint();
             API.Event.Add(EventDefine.OnWorldTrendChange, OnWorldTrendChange);
-            Role.BindProp("IslandSurviveState", OnIslandSurviveChange);
+            API.Role.BindProp("IslandSurviveState", OnIslandSurviveChange);
             // Screens wider than 2:1 push the corner group further in from the right edge. This
             // condition checks mRightTopCorner for null, but the else branch does not, so a
             // missing RightTopCorner node throws there.
@@ -347,7 +347,7 @@ namespace Civilization.GameLogic.UI
                 mSearchBtn.onClick.RemoveListener(OnSearchBtnClick);
                 mSearchBtn = null;
             }
-            Role.UnBindProp("IslandSurviveState", OnIslandSurviveChange);
+            API.Role.UnBindProp("IslandSurviveState", OnIslandSurviveChange);
 
             base.OnDestroy();
         }
@@ -368,15 +368,15 @@ namespace Civilization.GameLogic.UI
         private void OnClickGotoCity()
         {
             //对自己的城池飞行
-            if (!UIService.StateRunning<LocalPostionPanelService>())
+            if (!API.UIService.StateRunning<LocalPostionPanelService>())
             {
-                UIService.Open<LocalPostionPanelService>(null);
+                API.UIService.Open<LocalPostionPanelService>(null);
             }
         }
 
         private void OnClickCollect()
         {
-            UIService.Open<CollectPosPanelService>(null);
+            API.UIService.Open<CollectPosPanelService>(null);
         }
 
         private void OnClickMiniMapHandler()
@@ -387,9 +387,9 @@ namespace Civilization.GameLogic.UI
 
         private void InitResource()
         {
-            if (DataService.StateRunning<ResourceInfoService>())
+            if (API.DataService.StateRunning<ResourceInfoService>())
             {
-                ResourceInfoService resourceService = DataService.Get<ResourceInfoService>();
+                ResourceInfoService resourceService = API.DataService.Get<ResourceInfoService>();
                 if (resourceService != null)
                 {
                     List<ResourceInfo> list = resourceService.ResourceList;
@@ -451,18 +451,18 @@ namespace Civilization.GameLogic.UI
                 // the plain format.
                 if (hasVal > maxVal)
                 {
-                    mTextResourceList[arrayIndex].text = StringHelper.StringBuilder("<color=#ff0000ff>", Tools.CurrencyToString(hasVal, false), "</color>/", Tools.CurrencyToString(maxVal, false));
+                    mTextResourceList[arrayIndex].text = API.StringHelper.StringBuilder("<color=#ff0000ff>", API.Tools.CurrencyToString(hasVal, false), "</color>/", API.Tools.CurrencyToString(maxVal, false));
                 }
                 else
                 {
-                    mTextResourceList[arrayIndex].text = StringHelper.StringBuilder(Tools.CurrencyToString(hasVal, false), "/", Tools.CurrencyToString(maxVal, false));
+                    mTextResourceList[arrayIndex].text = API.StringHelper.StringBuilder(API.Tools.CurrencyToString(hasVal, false), "/", API.Tools.CurrencyToString(maxVal, false));
                 }
                 // The cost label gets the negated value, so it always receives a non-negative
                 // amount. Zero counts as income.
                 if (addVal < 0)
-                    mTextResourceIncrement[arrayIndex].text = UITools.ResCost(-addVal);
+                    mTextResourceIncrement[arrayIndex].text = API.UITools.ResCost(-addVal);
                 else
-                    mTextResourceIncrement[arrayIndex].text = UITools.ResInc(addVal);
+                    mTextResourceIncrement[arrayIndex].text = API.UITools.ResInc(addVal);
             }
         }
 
@@ -470,12 +470,12 @@ namespace Civilization.GameLogic.UI
         {
             if (mCopprerTex == null || mSilverTex == null)
                 return;
-            if (DataService.StateRunning<CapitalService>())
+            if (API.DataService.StateRunning<CapitalService>())
             {
-                CapitalService capital = DataService.Get<CapitalService>();
+                CapitalService capital = API.DataService.Get<CapitalService>();
                 if (capital != null)
                 {
-                    mCopprerTex.text = Tools.CurrencyToString(capital.Copprer, false);
+                    mCopprerTex.text = API.Tools.CurrencyToString(capital.Copprer, false);
                     mSilverTex.text = capital.Silver.ToString();
                 }
             }
@@ -490,7 +490,7 @@ namespace Civilization.GameLogic.UI
                     case CapitalType.CAPITAL_COPPRE:
                         if (mCopprerTex != null)
                         {
-                            mCopprerTex.text = Tools.CurrencyToString(data.CapitalValue, false);
+                            mCopprerTex.text = API.Tools.CurrencyToString(data.CapitalValue, false);
                         }
                         break;
                     case CapitalType.CAPITAL_SILVER:
@@ -511,7 +511,7 @@ namespace Civilization.GameLogic.UI
             {
                 // This runs before mMiniMapUI exists, so only the region label is set by this
                 // call.
-                UpdateMiniMap(Role.MainCityPos.x, Role.MainCityPos.y);
+                UpdateMiniMap(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
                 if (mMiniMap != null)
                 {
                     mMiniMapUI = new MiniMapUI(mMiniMap);
@@ -540,10 +540,10 @@ namespace Civilization.GameLogic.UI
         {
             // The minimap is hidden while the island-survive state is ENTER or DROP.
             if (mMiniMap != null)
-                mMiniMap.gameObject.SetActive(Role.IslandSurviveState != Define.ServerMsgDefine.ISLAND_MSG.IsLandSurvivePlayerState.ISP_ENTER && Role.IslandSurviveState != Define.ServerMsgDefine.ISLAND_MSG.IsLandSurvivePlayerState.ISP_DROP);
+                mMiniMap.gameObject.SetActive(API.Role.IslandSurviveState != Define.ServerMsgDefine.ISLAND_MSG.IsLandSurvivePlayerState.ISP_ENTER && API.Role.IslandSurviveState != Define.ServerMsgDefine.ISLAND_MSG.IsLandSurvivePlayerState.ISP_DROP);
             // On ENTER the view jumps to the main city, either in place in the main scene or by
             // loading the world scene.
-            if (Role.IslandSurviveState == Define.ServerMsgDefine.ISLAND_MSG.IsLandSurvivePlayerState.ISP_ENTER)
+            if (API.Role.IslandSurviveState == Define.ServerMsgDefine.ISLAND_MSG.IsLandSurvivePlayerState.ISP_ENTER)
             {
                 if (API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
                 {
@@ -551,7 +551,7 @@ namespace Civilization.GameLogic.UI
                 }
                 else
                 {
-                    API.CommonUI.GotoWorldScene(API.Role.MainCityPos.x, Role.MainCityPos.y);
+                    API.CommonUI.GotoWorldScene(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
                 }
             }
         }
@@ -652,9 +652,9 @@ namespace Civilization.GameLogic.UI
             // An empty list is used when the city service is not running, so the scroll view is
             // cleared rather than left stale.
             List<City> tempCityList = new List<City>();
-            if (DataService.StateRunning<CityInfoService>())
+            if (API.DataService.StateRunning<CityInfoService>())
             {
-                tempCityList = DataService.Get<CityInfoService>().CityList;
+                tempCityList = API.DataService.Get<CityInfoService>().CityList;
             }
             mCityListScrollRect.SetObjectsToFill(new System.Collections.ArrayList(tempCityList));
             mCityListScrollRect.RefreshCells();
@@ -679,9 +679,9 @@ namespace Civilization.GameLogic.UI
 
         private void ShowCurTrendName()
         {
-            if (DataService.StateRunning<WorldTrendDataService>())
+            if (API.DataService.StateRunning<WorldTrendDataService>())
             {
-                WorldTrendDataService worldTrend = DataService.Get<WorldTrendDataService>();
+                WorldTrendDataService worldTrend = API.DataService.Get<WorldTrendDataService>();
                 if (worldTrend != null)
                 {
                     mlbWorldTrend.text = worldTrend.GetTrendName();
@@ -890,7 +890,7 @@ namespace Civilization.GameLogic.UI
 
         private void UpdateShowTime(VarStore var)
         {
-            DateTime datetime = GameTime.GetLocalDataTime;
+            DateTime datetime = API.GameTime.GetLocalDataTime;
             mTime.text = datetime.ToString("HH:mm:ss");
         }
 

@@ -169,8 +169,8 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private int OnComparePrize(PaymentConfigData x, PaymentConfigData y)
         {
-            int xMoneyCost = StringHelper.IntParse(x.MoneyCost, 0);
-            int yMoneyCost = StringHelper.IntParse(y.MoneyCost, 0);
+            int xMoneyCost = API.StringHelper.IntParse(x.MoneyCost, 0);
+            int yMoneyCost = API.StringHelper.IntParse(y.MoneyCost, 0);
             if (x.PayType == y.PayType)
             {
                 if (xMoneyCost > yMoneyCost)

@@ -52,11 +52,11 @@ namespace Civilization.GameLogic.UI
                     // success, whereas NextBtnClick parses it as an int.
                     if (str2 == "1")
                     {
-                        CommonUI.ShowSystemText(Text.GetUIString("DeactivateAccountPanel035"), SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel035"), SystemText.SystemType.Text, false);
                     }
                     else if (str2 == "13125")
                     {
-                        CommonUI.ShowSystemText(Text.GetUIString("DeactivateAccountPanel036"), SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel036"), SystemText.SystemType.Text, false);
                         VarStore store = VarStore.CreateVarStore();
                         store.AddString(string.Empty);
                         store.AddString(string.Empty);
@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else
                     {
-                        CommonUI.ShowSystemText(str, SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(str, SystemText.SystemType.Text, false);
                     }
                 }
             });
@@ -78,11 +78,11 @@ namespace Civilization.GameLogic.UI
             {
                 if (string.IsNullOrEmpty(this.mNameInput.text))
                 {
-                    CommonUI.ShowSystemText(Text.GetUIString("DeactivateAccountPanel028"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel028"), SystemText.SystemType.Text, false);
                 }
                 else if (string.IsNullOrEmpty(this.mNumInput.text))
                 {
-                    CommonUI.ShowSystemText(Text.GetUIString("DeactivateAccountPanel027"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel027"), SystemText.SystemType.Text, false);
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace Civilization.GameLogic.UI
                             string str2 = info["msgcode"].ToString();
                             // A non-numeric msgcode parses to 0 and is treated as failure, so the
                             // server message is shown.
-                            if (StringHelper.IntParse(str2, 0) == 1)
+                            if (API.StringHelper.IntParse(str2, 0) == 1)
                             {
                                 // Slot 0 is read as the panel's name and slot 1 as its num;
                                 // StepUI5 later passes them to DestructionRole.
@@ -107,7 +107,7 @@ namespace Civilization.GameLogic.UI
                             }
                             else
                             {
-                                CommonUI.ShowSystemText(str, SystemText.SystemType.Text, false);
+                                API.CommonUI.ShowSystemText(str, SystemText.SystemType.Text, false);
                             }
                         }
                     });
@@ -121,7 +121,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (string.IsNullOrEmpty(this.mCodeInput.text))
                 {
-                    CommonUI.ShowSystemText(Text.GetUIString("DeactivateAccountPanel037"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel037"), SystemText.SystemType.Text, false);
                 }
                 else
                 {

@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.UI
         {
             // Unregister before teardown so a late reply on channel 500 cannot reach a destroyed
             // step.
-            Recived.UnRegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
+            API.Recived.UnRegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
             if (this.mNextBtn != null)
             {
                 this.mNextBtn.onClick.RemoveListener(new UnityAction(this.NextBtnClick));
@@ -96,14 +96,14 @@ namespace Civilization.GameLogic.UI
                                 // The callback indexes info without a null check.
                                 string message = info["message"].ToString();
                                 string s = info["msgcode"].ToString();
-                                if (StringHelper.IntParse(s, 0) == 1)
+                                if (API.StringHelper.IntParse(s, 0) == 1)
                                 {
                                     Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e21, null);
                                     base.DispatchEvent(bEvent);
                                 }
                                 else
                                 {
-                                    CommonUI.ShowSystemText(message, SystemText.SystemType.Text, false);
+                                    API.CommonUI.ShowSystemText(message, SystemText.SystemType.Text, false);
                                 }
                             });
                         }
@@ -112,14 +112,14 @@ namespace Civilization.GameLogic.UI
                             Helper.Sdk.Aided.DestructionRoleAccount(str2, Config.gameId, Config.serverId, "1", API.Role.Name, "1", panel.name, delegate (JsonData info) {
                                 string message = info["message"].ToString();
                                 string s = info["msgcode"].ToString();
-                                if (StringHelper.IntParse(s, 0) == 1)
+                                if (API.StringHelper.IntParse(s, 0) == 1)
                                 {
                                     Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e21, null);
                                     base.DispatchEvent(bEvent);
                                 }
                                 else
                                 {
-                                    CommonUI.ShowSystemText(message, SystemText.SystemType.Text, false);
+                                    API.CommonUI.ShowSystemText(message, SystemText.SystemType.Text, false);
                                 }
                             });
                         }
@@ -127,7 +127,7 @@ namespace Civilization.GameLogic.UI
                 }
                 else
                 {
-                    CommonUI.ShowSystemText(Text.GetUIString("DeactivateAccountPanel031"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel031"), SystemText.SystemType.Text, false);
                 }
             }
         }
@@ -163,7 +163,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else
                     {
-                        CommonUI.ShowSystemText(Text.GetUIString("DeactivateAccountPanel030"), SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel030"), SystemText.SystemType.Text, false);
                     }
                 });
             }
@@ -184,10 +184,10 @@ namespace Civilization.GameLogic.UI
             this.mContent = base.GetChild<TextPic>("Content");
             if (this.mContent != null)
             {
-                this.mContent.text = Text.GetUIString("DeactivateAccountPanel010");
+                this.mContent.text = API.Text.GetUIString("DeactivateAccountPanel010");
                 this.mContent.onHrefClick.AddListener(new UnityAction<string>(this.OnHrefClick));
             }
-            Recived.RegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
+            API.Recived.RegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
         }
     }
 }

@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.UI
             // Mask and frame background load the same image set with the "default" entry.
             if (mMask != null)
             {
-                UITools.SetRawImage(mMask,
+                API.UITools.SetRawImage(mMask,
                 ResourceDefine.BackgroundPath,
                 ViewData.Background_Path,
                 "default");
@@ -121,7 +121,7 @@ namespace Civilization.GameLogic.UI
 
             if (mBg != null)
             {
-                UITools.SetRawImage(mBg,
+                API.UITools.SetRawImage(mBg,
                 ResourceDefine.BackgroundPath,
                 ViewData.Background_Path,
                 "default");

@@ -5,7 +5,6 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Text = Civilization.GameLogic.API.Text;
 
 
 namespace Civilization.GameLogic.UI
@@ -54,18 +53,18 @@ namespace Civilization.GameLogic.UI
 
         public void OnStart()
         {
-            mDesc = UITools.GetChild<CText>("desc", mRoot);
-            mGetTile = UITools.GetChild<CText>("Get/CText", mRoot);
-            mGetLess = UITools.GetChild<CText>("Get/LessCText", mRoot);
-            cImageGray = UITools.GetChild<CImage>("CButton", mRoot);
-            mTaxationBtn = UITools.GetChild<Button>("CButton", mRoot);
+            mDesc = API.UITools.GetChild<CText>("desc", mRoot);
+            mGetTile = API.UITools.GetChild<CText>("Get/CText", mRoot);
+            mGetLess = API.UITools.GetChild<CText>("Get/LessCText", mRoot);
+            cImageGray = API.UITools.GetChild<CImage>("CButton", mRoot);
+            mTaxationBtn = API.UITools.GetChild<Button>("CButton", mRoot);
             mTaxationBtn.onClick.AddListener(OnClickTaxationHandler);
 
-            HasPub = UITools.GetChild<CText>("Text", mRoot);
+            HasPub = API.UITools.GetChild<CText>("Text", mRoot);
             NonePub = mTaxationBtn.gameObject;
-            mCost = UITools.GetChild<CText>("CButton/Cost/CText", mRoot);
-            mTexTile = UITools.GetChild<CText>("Title/txtTitle", mRoot);
-            mMoneyIcon = UITools.GetChild<CImage>("CImage", mRoot);
+            mCost = API.UITools.GetChild<CText>("CButton/Cost/CText", mRoot);
+            mTexTile = API.UITools.GetChild<CText>("Title/txtTitle", mRoot);
+            mMoneyIcon = API.UITools.GetChild<CImage>("CImage", mRoot);
         }
 
         public Vector3 MoneyItemPosition()
@@ -81,7 +80,7 @@ namespace Civilization.GameLogic.UI
         private bool CheckMoney()
         {
             // When the capital service is not running the check passes.
-            if (DataService.StateRunning<CapitalService>() && DataService.Get<CapitalService>().Silver < mCostMoney)
+            if (API.DataService.StateRunning<CapitalService>() && API.DataService.Get<CapitalService>().Silver < mCostMoney)
             {
                 DispatchEvent(new BubbleEvent(LessMenoy));
                 return false;
@@ -94,7 +93,7 @@ namespace Civilization.GameLogic.UI
             // An option already collected only shows a message.
             if (State)
             {
-                CommonUI.ShowMsgBox(Text.GetUIString("UITaxation019"), MessageBoxType.OK);
+                API.CommonUI.ShowMsgBox(API.Text.GetUIString("UITaxation019"), MessageBoxType.OK);
                 return;
             }
             if (!CheckMoney())
@@ -102,7 +101,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            CommonUI.ShowMsgBox(Text.GetUIString("UITaxation018", mCostMoney), MessageBoxType.OK_CANCEL, OnSure);
+            API.CommonUI.ShowMsgBox(API.Text.GetUIString("UITaxation018", mCostMoney), MessageBoxType.OK_CANCEL, OnSure);
         }
         /// <summary>
         /// Runs only when the confirm dialog returns OK; the payload is the option index.
@@ -119,23 +118,23 @@ namespace Civilization.GameLogic.UI
             if (ConfigInfo != null)
             {
                 mCostMoney = ConfigInfo.Cost;
-                mDesc.text = Text.GetUIString(ConfigInfo.Desc);
-                mTexTile.text = Text.GetUIString(ConfigInfo.TaxTile);
+                mDesc.text = API.Text.GetUIString(ConfigInfo.Desc);
+                mTexTile.text = API.Text.GetUIString(ConfigInfo.TaxTile);
                 State = ConfigInfo.State;
                 // A collected option shows the amount received and hides the button; otherwise it
                 // shows the expected yield and the cost.
                 if (ConfigInfo.State)
                 {
-                    mGetTile.text = Text.GetUIString("UITaxHasGet");
+                    mGetTile.text = API.Text.GetUIString("UITaxHasGet");
                     mGetLess.text = ConfigInfo.Money.ToString();
                     HasPub.gameObject.SetActive(true);
-                    HasPub.text = Text.GetUIString("UITaxation011");
+                    HasPub.text = API.Text.GetUIString("UITaxation011");
                     NonePub.SetActive(false);
                     cImageGray.SetGray(true);
                 }
                 else
                 {
-                    mGetTile.text = Text.GetUIString("UITaxLessGet");
+                    mGetTile.text = API.Text.GetUIString("UITaxLessGet");
                     // Expected yield = ratio × base minimum, truncated; e.g. 1.5 × 1000 = 1500.
                     mGetLess.text = ((int)(ConfigInfo.CPolicyRatio * BaseMinVaule)).ToString();
                     HasPub.gameObject.SetActive(false);

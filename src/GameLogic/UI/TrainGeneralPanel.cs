@@ -87,10 +87,10 @@ namespace Civilization.GameLogic.UI
 
             mBgTex = GetChild<CRawImage>("UI/BG");
             if (mBgTex != null)
-                UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             mBgMask = GetChild<CRawImage>("Mask");
             if (mBgMask != null)
-                UITools.SetRawImage(mBgMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mBgMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
 
             cHorizontalCardLayoutGroup = GetChild<CHorizontalCardLayoutGroup>("GeneralScrollView/ViewPort/Content");
             if (cHorizontalCardLayoutGroup != null)
@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.UI
                 mGeneralObj = GetChild("CreatPanel/General/dragImage/Item");
                 if (mGeneralObj != null)
                 {
-                    mHeroItem = CommonUI.PopHeroItem(mGeneralObj.transform);
+                    mHeroItem = API.CommonUI.PopHeroItem(mGeneralObj.transform);
                     mHeroItem.Init(OnClickGeneralInfo);
                 }
             }
@@ -171,9 +171,9 @@ namespace Civilization.GameLogic.UI
 
         private void UpdateCapital()
         {
-            if (DataService.StateRunning<CapitalService>())
+            if (API.DataService.StateRunning<CapitalService>())
             {
-                var capitalSave = DataService.Get<CapitalService>();
+                var capitalSave = API.DataService.Get<CapitalService>();
                 if (capitalSave != null)
                 {
                     mCopperAmount.text = API.Tools.CurrencyToString(capitalSave.Copprer);
@@ -190,7 +190,7 @@ namespace Civilization.GameLogic.UI
             FreshGeneralUIData(null);
             // The show event and the list refresh wait one frame after opening, so the panel is
             // shown before the list is filled.
-            NextFrame.Add(1, OnNextOnShow);
+            API.NextFrame.Add(1, OnNextOnShow);
         }
 
         private void OnNextOnShow(VarStore varStore)
@@ -212,7 +212,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The hero item goes back to CommonUI's pool here and is set to null, so the later
                 // Destroy check does not run for it.
-                CommonUI.PushHeroItem(mHeroItem);
+                API.CommonUI.PushHeroItem(mHeroItem);
                 mHeroItem = null;
             }
 
@@ -300,7 +300,7 @@ namespace Civilization.GameLogic.UI
         {
             // The button stays locked for one second after a click. CanTrain is handed over so the
             // cooldown can check it when deciding whether to unlock.
-            ButtonCool.SetCoolDownTime(mSingleBtn, 1, CanTrain);
+            API.ButtonCool.SetCoolDownTime(mSingleBtn, 1, CanTrain);
             // With no hero selected the event still fires, carrying an empty id, and the listener
             // has to handle that.
             var guid = string.Empty;
@@ -342,7 +342,7 @@ namespace Civilization.GameLogic.UI
 
             var env = VarStore.CreateVarStore();
             env.AddObject(mHeroItem.mGeneral);
-            UIService.Open<NewHeroCardInfoPanelSvr>(env);
+            API.UIService.Open<NewHeroCardInfoPanelSvr>(env);
         }
 
 
@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.UI
                 // The full shown list goes with the hero, so the info panel can move between
                 // heroes.
                 va.AddObject(mListGeneral);
-                UIService.Open<NewHeroCardInfoPanelSvr>(va);
+                API.UIService.Open<NewHeroCardInfoPanelSvr>(va);
             }
         }
 
@@ -434,7 +434,7 @@ namespace Civilization.GameLogic.UI
         {
             // The shop opens only when the game config flag is "1".
             if (API.Text.GetGameConfigString("OpenPayPanel") == "1")
-                UIService.Open<ShopPanelService>();
+                API.UIService.Open<ShopPanelService>();
         }
         #endregion
 
@@ -597,10 +597,10 @@ namespace Civilization.GameLogic.UI
                 }
             }
             //距离将领等级限制还剩15级显示训练消耗
-            var worldTrend = DataService.Get<WorldTrendDataService>();
+            var worldTrend = API.DataService.Get<WorldTrendDataService>();
             // The cap comes from the world-trend config for the current age. If that config, the
             // trend service or the hero is missing, the silver-train case stays off.
-            var trendCfg= Serial.GetXmlSerializer<WorldTrendSer>(string.Empty);
+            var trendCfg= API.Serial.GetXmlSerializer<WorldTrendSer>(string.Empty);
             var isShowSilverTrain = false;
             if (trendCfg != null&&worldTrend!=null&&general!=null)
             {
@@ -618,26 +618,26 @@ namespace Civilization.GameLogic.UI
             // 15 levels under the current level cap, both the tip and the cost are hidden.
             // Example: at count 10 with no silver-train case, the tip is hidden and the cost is
             // shown.
-            mTrainCountTip.gameObject.SetActive(!isShowSilverTrain&&(Role.HeroLvTrainCount < 8 || Role.HeroLvTrainCount >= (8 + 8)));
-            mDiamondTxt.transform.parent.gameObject.SetActive(!isShowSilverTrain&&(Role.HeroLvTrainCount >= 8 && Role.HeroLvTrainCount < (8 + 8)));
+            mTrainCountTip.gameObject.SetActive(!isShowSilverTrain&&(API.Role.HeroLvTrainCount < 8 || API.Role.HeroLvTrainCount >= (8 + 8)));
+            mDiamondTxt.transform.parent.gameObject.SetActive(!isShowSilverTrain&&(API.Role.HeroLvTrainCount >= 8 && API.Role.HeroLvTrainCount < (8 + 8)));
             // These text branches run even when the tip or cost object was just hidden, so their
             // texts are always current when the visibility flips.
-            if (Role.HeroLvTrainCount < 8)
+            if (API.Role.HeroLvTrainCount < 8)
             {
                 // Remaining count is 8 minus the trainings done. Example: after 3 trainings this
                 // reads 5 of 8.
-                mTrainCountTip.text = API.Text.GetUIString("UI_TrainGeneral_08", 8 - Role.HeroLvTrainCount, 8);
+                mTrainCountTip.text = API.Text.GetUIString("UI_TrainGeneral_08", 8 - API.Role.HeroLvTrainCount, 8);
             }
-            else if (Role.HeroLvTrainCount >= (8 + 8))
+            else if (API.Role.HeroLvTrainCount >= (8 + 8))
             {
                 mTrainCountTip.text = API.Text.GetUIString("UI_TrainGeneral_10");
             }
             else
             {
                 
-                var capitalData = DataService.Get<CapitalService>();
+                var capitalData = API.DataService.Get<CapitalService>();
 
-                var trainingCfg = Serial.GetXmlSerializer<DHeroTrainingConfigSer>(string.Empty);
+                var trainingCfg = API.Serial.GetXmlSerializer<DHeroTrainingConfigSer>(string.Empty);
                 if (capitalData != null && trainingCfg != null)
                 {
                     // Despite its name, this holds the silver balance, and the cost colour
@@ -645,7 +645,7 @@ namespace Civilization.GameLogic.UI
                     var myCopper = capitalData.Silver;
                     // The config is looked up by the number of the next training, so the count is
                     // offset by one. Example: count 8 reads the entry for training 9.
-                    var cfg = trainingCfg.GetByTimes(Role.HeroLvTrainCount+1);
+                    var cfg = trainingCfg.GetByTimes(API.Role.HeroLvTrainCount+1);
                     if (null != cfg)
                     {
                         var s = API.Tools.CurrencyToString((long)cfg.CostSilver);
@@ -657,7 +657,7 @@ namespace Civilization.GameLogic.UI
             // The button needs both the training rules to pass and no running click cooldown.
             // Refreshing the hero therefore cannot re-enable it during the one-second lock set in
             // OnSingleBtnClick.
-            mSingleBtn.interactable = CanTrain() && !ButtonCool.ISInCoolDownState(mSingleBtn);
+            mSingleBtn.interactable = CanTrain() && !API.ButtonCool.ISInCoolDownState(mSingleBtn);
             UpdateCapital();
         }
 
@@ -676,7 +676,7 @@ namespace Civilization.GameLogic.UI
                     return false;
             }
             // 16 trainings (8 free plus 8 paid with silver) is the hard limit.
-            return Role.HeroLvTrainCount < (8 + 8);
+            return API.Role.HeroLvTrainCount < (8 + 8);
         }
 			
 
@@ -689,7 +689,7 @@ namespace Civilization.GameLogic.UI
             if (null == env)
                 return;
 
-            var dataService = DataService.Get<GeneralInfoService>();
+            var dataService = API.DataService.Get<GeneralInfoService>();
             var data = env.data.GetObject(0) as GeneralInfoService.HeroFilterClass;
             if (dataService != null && data != null)
             {
@@ -708,13 +708,13 @@ namespace Civilization.GameLogic.UI
         {
             // The list is built only while the hero service runs; otherwise the current cells
             // stay.
-            if (!DataService.StateRunning<GeneralInfoService>())
+            if (!API.DataService.StateRunning<GeneralInfoService>())
             {
                 LogHelper.LogError("GeneralInfoService is Stop at FormationPanel.SetGeneralList()");
                 return;
             }
 
-            var infoServiceData = DataService.Get<GeneralInfoService>();
+            var infoServiceData = API.DataService.Get<GeneralInfoService>();
             if (mHavingGeneralHeroFilterSubPanel != null)
             {
                 var list = infoServiceData.GetHerosByFilter(mHavingGeneralHeroFilterSubPanel.GetFilter());

@@ -39,7 +39,7 @@ namespace Civilization.GameLogic.UI
 			mBgTex = GetChild<CRawImage>("UIFrame/Bg");
 			if (mBgTex != null)
 			{
-				UITools.SetRawImage(mBgTex, Civilization.GameLogic.Define.ResourceDefine.BackgroundPath, ViewData.Background_Path);
+				API.UITools.SetRawImage(mBgTex, Civilization.GameLogic.Define.ResourceDefine.BackgroundPath, ViewData.Background_Path);
 			}
 			mRect = GetChild<LoopVerticalScrollRect>("CondScroll");
 			mRect.SetCellClass<StratagemCell>();
@@ -68,7 +68,7 @@ namespace Civilization.GameLogic.UI
 					mposY = varStore.GetInt(3);
 				}
 			}
-			XmlSer.DStratagemWarSer star = Serial.GetXmlSerializer<XmlSer.DStratagemWarSer>();
+			XmlSer.DStratagemWarSer star = API.Serial.GetXmlSerializer<XmlSer.DStratagemWarSer>();
             if (star != null)
 			{
 				// The list is refilled on each show so that switching between attack and defence
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.UI
 			uievent.data.AddBool(mIsAttack);
 			// This uses the player's own guild name, while the random button sends the alliance
 			// name passed in on show.
-			uievent.data.AddString(Role.GuildName);
+			uievent.data.AddString(API.Role.GuildName);
             uievent.data.AddInt(mposX);
             uievent.data.AddInt(mposY);
             DispatchEvent(uievent);
@@ -171,14 +171,14 @@ namespace Civilization.GameLogic.UI
 			mStratagemWarInfo = value as XmlSer.DStratagemWarInfo;
 			if (mStratagemWarInfo != null)
 			{
-				mNameTxt.text = Text.GetUIString(mStratagemWarInfo.Name);
-				mContentTxt.text = Text.GetUIString(mStratagemWarInfo.Desc);
+				mNameTxt.text = API.Text.GetUIString(mStratagemWarInfo.Name);
+				mContentTxt.text = API.Text.GetUIString(mStratagemWarInfo.Desc);
 				// An entry with RandType 1 cannot be picked directly; only its random marker is
 				// shown.
 				mOkBtn.gameObject.SetActive(mStratagemWarInfo.RandType != 1);
 				mRandRectTrans.gameObject.SetActive(mStratagemWarInfo.RandType == 1);
 				// The hours value is placed into the localized "TimeType4" template.
-				mTimeTxt.text = Text.GetUIString("TimeType4", mStratagemWarInfo.Hours.ToString());
+				mTimeTxt.text = API.Text.GetUIString("TimeType4", mStratagemWarInfo.Hours.ToString());
 			}
 		}
 

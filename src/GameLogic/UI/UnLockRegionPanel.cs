@@ -17,7 +17,6 @@ using Civilization.Launch.Sound;
 using Index;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Delegate;
-using Text;
 using Civilization.Core.Helpers;
 using ClientNet;
 using Civilization.Launch.Event;
@@ -175,9 +174,9 @@ namespace Civilization.GameLogic.UI
         {
             if (ArmyInfo != null && npc_Army_Conf != null)
             {
-                mNpcDesc.text = Text.GetUIString(ArmyInfo.UIdesc);
+                mNpcDesc.text = API.Text.GetUIString(ArmyInfo.UIdesc);
                 mCreepIcon.ChangeSprite(ArmyInfo.ArmyIcon);
-                mCreepName.text = Text.GetNameString(ArmyInfo.ArmyName);
+                mCreepName.text = API.Text.GetNameString(ArmyInfo.ArmyName);
                 // 战力
                 int power = 0;
 
@@ -189,7 +188,7 @@ namespace Civilization.GameLogic.UI
                     power = npc_Army_Conf.Soliders;
                     mLevel = npc_Army_Conf.Level;
                 }
-                mCreepLevel.text = Text.GetUIString("UIUnLockRegion001", mLevel);
+                mCreepLevel.text = API.Text.GetUIString("UIUnLockRegion001", mLevel);
 
                 mCreepPower.Num = power;
                 // Cache the shown power so OnAttack sends exactly what the player saw.
@@ -277,10 +276,10 @@ namespace Civilization.GameLogic.UI
             AwardItemCellData mAwardItem = value as AwardItemCellData;
             if (mAwardItem != null)
             {
-                UITools.SetRawImage(cRawImage, mAwardItem.ItemResPath);
+                API.UITools.SetRawImage(cRawImage, mAwardItem.ItemResPath);
 
                 numText.text = mAwardItem.ItemCount.ToString();
-                nameText.text = Text.GetStringPlus(mAwardItem.ItemName);
+                nameText.text = API.Text.GetStringPlus(mAwardItem.ItemName);
             }
         }
 

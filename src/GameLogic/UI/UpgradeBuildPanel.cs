@@ -18,7 +18,6 @@ using Civilization.Launch.Sound;
 using Index;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Delegate;
-using Text;
 using Civilization.Core.Helpers;
 using ClientNet;
 using Civilization.Launch.Event;
@@ -225,7 +224,7 @@ namespace Civilization.GameLogic.UI
                             InnerCityBuildInfo cityBuildInfo = mMainCityDataService.GetBuildInfo(mBuildType);
                             // This assumes the type has build info; GetBuildInfo returning null
                             // here would throw.
-                            CommonUI.ShowSystemText(Text.GetUIString("UpgradeBeforeBuild", cityBuildInfo.BuildName), SystemText.SystemType.Text, false);
+                            API.CommonUI.ShowSystemText(API.Text.GetUIString("UpgradeBeforeBuild", cityBuildInfo.BuildName), SystemText.SystemType.Text, false);
                         }
                     }
                 }
@@ -290,14 +289,14 @@ namespace Civilization.GameLogic.UI
 
                     if (mBuildUpGrade == BuildUpGrade.Upgrade)
                     {
-                        mTile.text = Text.GetUIString("UIUnLockRegion015");
-                        mCButtonText.text = Text.GetUIString("UIUnLockRegion015");
+                        mTile.text = API.Text.GetUIString("UIUnLockRegion015");
+                        mCButtonText.text = API.Text.GetUIString("UIUnLockRegion015");
                         SetUpGradeData(mMainCityDataService, mBuildType, mBuildID, mList);
                     }
                     else if (mBuildUpGrade == BuildUpGrade.Build)
                     {
-                        mTile.text = Text.GetUIString("UIUnLockRegion008");
-                        mCButtonText.text = Text.GetUIString("UIUnLockRegion008");
+                        mTile.text = API.Text.GetUIString("UIUnLockRegion008");
+                        mCButtonText.text = API.Text.GetUIString("UIUnLockRegion008");
                         SetBuildData(mMainCityDataService, mBuildType, mBuildID, mList);
                     }
                 }
@@ -405,9 +404,9 @@ namespace Civilization.GameLogic.UI
             InnercityLevelupInfo cityLevelUpInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, 1);
             if (cityBuildInfo != null && cityLevelUpInfo != null)
             {
-                mNameLevel.text = API.StringHelper.StringBuilder(Text.GetUIString(cityBuildInfo.BuildName), "     ", Text.GetUIString("UIBuildUpGrade0", 1));
-                mNextLevel.text = Text.GetUIString("UIBuildUpGrade1", 1);
-                mDes.text = Text.GetUIString(cityBuildInfo.BuildDescribe);
+                mNameLevel.text = API.StringHelper.StringBuilder(API.Text.GetUIString(cityBuildInfo.BuildName), "     ", API.Text.GetUIString("UIBuildUpGrade0", 1));
+                mNextLevel.text = API.Text.GetUIString("UIBuildUpGrade1", 1);
+                mDes.text = API.Text.GetUIString(cityBuildInfo.BuildDescribe);
             }
 
             InnercityLevelupInfo cityLevelInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, 1);
@@ -448,9 +447,9 @@ namespace Civilization.GameLogic.UI
                 InnercityLevelupInfo cityLevelUpInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, buildInfo.mBuildLevel);
                 if (cityBuildInfo != null && cityLevelUpInfo != null)
                 {
-                    mNameLevel.text = API.StringHelper.StringBuilder(Text.GetUIString(cityBuildInfo.BuildName), "     ", Text.GetUIString("UIBuildUpGrade0", cityLevelUpInfo.Level));
-                    mNextLevel.text = Text.GetUIString("UIBuildUpGrade1", cityLevelUpInfo.Level + 1);
-                    mDes.text = Text.GetUIString(cityBuildInfo.BuildDescribe);
+                    mNameLevel.text = API.StringHelper.StringBuilder(API.Text.GetUIString(cityBuildInfo.BuildName), "     ", API.Text.GetUIString("UIBuildUpGrade0", cityLevelUpInfo.Level));
+                    mNextLevel.text = API.Text.GetUIString("UIBuildUpGrade1", cityLevelUpInfo.Level + 1);
+                    mDes.text = API.Text.GetUIString(cityBuildInfo.BuildDescribe);
                 }
 
                 // No entry for the next level means the building is at max level: the max-level

@@ -15,7 +15,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.GameLogic.Xml.Serializer;
     using System.Collections.Generic;
     using System.Collections;
-    using Text = API.Text;
 
     /// <summary>
     /// List cell for one city-upgrade requirement: the castle level or one resource amount, marked
@@ -72,7 +71,7 @@ namespace Civilization.GameLogic.UI
                     if (mCRawImage != null)
                     {
                         mCRawImage.gameObject.SetActive(true);
-                        UITools.SetRawImage(mCRawImage,StringHelper.StringBuilder(ResourceDefine.BuildPath,"Building/"),Item.IconStr);
+                        API.UITools.SetRawImage(mCRawImage,API.StringHelper.StringBuilder(ResourceDefine.BuildPath,"Building/"),Item.IconStr);
                     }
                     if(mResIcon!=null)
                     {
@@ -202,7 +201,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void BtnClick(BubbleEventBase bEvent)
         {
-            CommonUI.GotoCityScene(Role.MainCityUID, true, new Vector3(-3.3f, 6.1f, -0.1f));
+            API.CommonUI.GotoCityScene(API.Role.MainCityUID, true, new Vector3(-3.3f, 6.1f, -0.1f));
         }
         public override void OnShow(VarStore varStore)
         {
@@ -265,7 +264,7 @@ namespace Civilization.GameLogic.UI
             if (mNextTitle != null)
             {
                 // The title shows the level after data.level, e.g. level 4 gives 5.
-                mNextTitle.text = Text.GetUIString("UIBuildUpGrade1", data.level + 1);
+                mNextTitle.text = API.Text.GetUIString("UIBuildUpGrade1", data.level + 1);
             }
             if (mNextObj != null && mMaxObj !=null)
             {
@@ -286,12 +285,12 @@ namespace Civilization.GameLogic.UI
             Active = true;
             if(mCurrentLevel != null)
             {
-                mCurrentLevel.text = Text.GetUIString("UpgradeCityPanel002", data.mUpgradeCityLevelData.ID);
+                mCurrentLevel.text = API.Text.GetUIString("UpgradeCityPanel002", data.mUpgradeCityLevelData.ID);
             }
-            var styleSer = Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
+            var styleSer = API.Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
             if(styleSer!=null)
             {
-                var StyleInfo = styleSer.GetDataByID(Role.OuterCityStyle, STYLE_TYPE.STYLE_TYPE_OUTER);
+                var StyleInfo = styleSer.GetDataByID(API.Role.OuterCityStyle, STYLE_TYPE.STYLE_TYPE_OUTER);
                 if(StyleInfo !=null)
                 {
                     if(mCityIcon!= null)
@@ -303,7 +302,7 @@ namespace Civilization.GameLogic.UI
                         if(imgs !=null && imgs.Length>0)
                         {
                             var iconStr = imgs[imgs.Length-1];
-                            path = StringHelper.StringBuilder("TileMap/TileMapNGUI/Perfabs/", iconStr);
+                            path = API.StringHelper.StringBuilder("TileMap/TileMapNGUI/Perfabs/", iconStr);
                             var atlasResInfo = Helper.Asset.LoadAsset<UIAtlas>(path);
                             if(atlasResInfo!=null)
                             {
@@ -315,11 +314,11 @@ namespace Civilization.GameLogic.UI
             }
             if(mCurrentLevelDes != null)
             {
-                mCurrentLevelDes.text = Text.GetUIString(data.mUpgradeCityLevelData.CurrentDes);
+                mCurrentLevelDes.text = API.Text.GetUIString(data.mUpgradeCityLevelData.CurrentDes);
             }
             if(mNextLevelDes!=null)
             {
-                mNextLevelDes.text = Text.GetUIString(data.mUpgradeCityLevelData.NextDes);
+                mNextLevelDes.text = API.Text.GetUIString(data.mUpgradeCityLevelData.NextDes);
             }
             
 
@@ -328,7 +327,7 @@ namespace Civilization.GameLogic.UI
             int nextCastleLevel = data.mUpgradeCityLevelData.NextCastleLevel;
             // The building table path depends on the inner city style, so the castle icon follows
             // the current style.
-            var caSe = Serial.GetSerializer<InnerCityBuildSerializer>(StringHelper.StringBuilder(ResourceDefine.XMLPath, ((BuildStyle)Role.InnerCityStyle).ToString(), "/", "InnerCityBuild"));
+            var caSe = API.Serial.GetSerializer<InnerCityBuildSerializer>(API.StringHelper.StringBuilder(ResourceDefine.XMLPath, ((BuildStyle)API.Role.InnerCityStyle).ToString(), "/", "InnerCityBuild"));
             if (caSe != null)
             {
                 var resInfo = caSe.GetBuildInfo((int)InnerCityBuild.MainCity);
@@ -341,12 +340,12 @@ namespace Civilization.GameLogic.UI
                     // short, e.g. need 10 with 8 gives "10/8" in red.
                     if (nextCastleLevel > curCastleLevel)
                     {
-                        item.Value = StringHelper.StringBuilder(Text.GetUIString("UpgradeCityPanel003"),"     ", nextCastleLevel,"/", "<color=#FF0000>", curCastleLevel, "</color>");
+                        item.Value = API.StringHelper.StringBuilder(API.Text.GetUIString("UpgradeCityPanel003"),"     ", nextCastleLevel,"/", "<color=#FF0000>", curCastleLevel, "</color>");
                         item.bAttain = false;
                     }
                     else
                     {
-                        item.Value = StringHelper.StringBuilder(Text.GetUIString("UpgradeCityPanel003"), "     ", nextCastleLevel,"/", curCastleLevel);
+                        item.Value = API.StringHelper.StringBuilder(API.Text.GetUIString("UpgradeCityPanel003"), "     ", nextCastleLevel,"/", curCastleLevel);
                         item.bAttain = true;
                     }
                     listData.Add(item);
@@ -354,14 +353,14 @@ namespace Civilization.GameLogic.UI
             }
             // Resource rows are added only for costs above zero, in the fixed order food, wood,
             // metal, stone, and only while the resource service runs.
-            if (DataService.StateRunning<ResourceInfoService>())
+            if (API.DataService.StateRunning<ResourceInfoService>())
             {
-                var resSe = DataService.Get<ResourceInfoService>();
+                var resSe = API.DataService.Get<ResourceInfoService>();
                 if (resSe != null)
                 {
                     if (data.mUpgradeCityLevelData.Res.Crop > 0)
                     {
-                        string strIcon = Text.GetUIString(StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_FOOD)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_FOOD)));
                         long nummy = data.mUpgradeCityLevelData.Res.Crop;
                         long realNum = resSe.Crop;
                         var item = getUpgradeCityConditionItem(UpgradeCityConditionItemType.Res, strIcon, nummy, realNum);
@@ -369,7 +368,7 @@ namespace Civilization.GameLogic.UI
                     }
                     if (data.mUpgradeCityLevelData.Res.Wood > 0)
                     {
-                        string strIcon = Text.GetUIString(StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_WOOD)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_WOOD)));
                         long nummy = data.mUpgradeCityLevelData.Res.Wood;
                         long realNum = resSe.Wood;
 
@@ -378,7 +377,7 @@ namespace Civilization.GameLogic.UI
                     }
                     if (data.mUpgradeCityLevelData.Res.Metal > 0)
                     {
-                        string strIcon = Text.GetUIString(StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_IRON)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_IRON)));
                         long nummy = data.mUpgradeCityLevelData.Res.Metal;
                         long realNum = resSe.Metal;
                         var item = getUpgradeCityConditionItem(UpgradeCityConditionItemType.Res, strIcon, nummy, realNum);
@@ -386,7 +385,7 @@ namespace Civilization.GameLogic.UI
                     }
                     if (data.mUpgradeCityLevelData.Res.Stone > 0)
                     {
-                        string strIcon = Text.GetUIString(StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_STONE)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_STONE)));
                         long nummy = data.mUpgradeCityLevelData.Res.Stone;
                         long realNum = resSe.Stone;
                         var item = getUpgradeCityConditionItem(UpgradeCityConditionItemType.Res, strIcon, nummy, realNum);
@@ -415,24 +414,24 @@ namespace Civilization.GameLogic.UI
                 // label with no timer.
                 if(data.UpgradeTime == -1)
                 {
-                    mUpgradeText.text = Text.GetUIString("UIFacility2");
+                    mUpgradeText.text = API.Text.GetUIString("UIFacility2");
                     mUpgradeTime.text = string.Empty;
                 }
                 else
                 {
-                    mUpgradeText.text = Text.GetUIString("BuildDetail004");
-                    long curTime = GameTime.ServerUtcTime;
+                    mUpgradeText.text = API.Text.GetUIString("BuildDetail004");
+                    long curTime = API.GameTime.ServerUtcTime;
                     // Seconds left until the upgrade finishes, e.g. an end stamp of 1000 with
                     // server time 940 gives 60.
-                    long count = data.UpgradeTime - GameTime.GetServerTimestamp;
-                    mUpgradeTime.text = Tools.ConvertSecondToDate(count);
+                    long count = data.UpgradeTime - API.GameTime.GetServerTimestamp;
+                    mUpgradeTime.text = API.Tools.ConvertSecondToDate(count);
                     Helper.Timer.CreateCountTimer("UpgradeCityPanel", count, (count1, varstore1) =>
                     {
                         // At zero or below, the timer text is cleared instead of showing a zero
                         // time.
                         if (count1 > 0)
                         {
-                            mUpgradeTime.text = Tools.ConvertSecondToDate(count1);
+                            mUpgradeTime.text = API.Tools.ConvertSecondToDate(count1);
                         }
                         else
                         {
@@ -455,12 +454,12 @@ namespace Civilization.GameLogic.UI
             item.IconStr = IconStr;
             if( total >= current)
             {
-                item.Value = StringHelper.StringBuilder(Tools.CurrencyToString(current), "/", Tools.CurrencyToString(total));
+                item.Value = API.StringHelper.StringBuilder(API.Tools.CurrencyToString(current), "/", API.Tools.CurrencyToString(total));
                 item.bAttain = true;
             }
             else
             {
-                item.Value = StringHelper.StringBuilder(Tools.CurrencyToString(current), "/", "<color=#FF0000>", Tools.CurrencyToString(total) , "</color>");
+                item.Value = API.StringHelper.StringBuilder(API.Tools.CurrencyToString(current), "/", "<color=#FF0000>", API.Tools.CurrencyToString(total) , "</color>");
                 item.bAttain = false;
             }
             return item;

@@ -13,7 +13,6 @@ namespace  Civilization.GameLogic.UI
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.GameLogic.Define;
     using Civilization.Logic.InnerCity;
-    using Text = API.Text;
     
 
     /// <summary>
@@ -69,7 +68,7 @@ namespace  Civilization.GameLogic.UI
             {
                 if(upgradeData.IsBuild)
                 {
-                    UITools.SetRawImage(mBuildIcon, StringHelper.StringBuilder(ResourceDefine.BuildPath, "Building/"), upgradeData.strIconName);
+                    API.UITools.SetRawImage(mBuildIcon, API.StringHelper.StringBuilder(ResourceDefine.BuildPath, "Building/"), upgradeData.strIconName);
 
                 }
                 else
@@ -91,16 +90,16 @@ namespace  Civilization.GameLogic.UI
             {
                 case UPGRADEITEM_STATE.SPEED_UP:
                     mButton.gameObject.SetActive(true);
-                    mButtonText.text = Text.GetUIString("UISpeedUp");
+                    mButtonText.text = API.Text.GetUIString("UISpeedUp");
                     break;
                 case UPGRADEITEM_STATE.GET_MORE:
                     // GET_MORE sets a label but keeps the button hidden.
                     mButton.gameObject.SetActive(false);
-                    mButtonText.text = Text.GetUIString("UIGetMore");
+                    mButtonText.text = API.Text.GetUIString("UIGetMore");
                     break;
                 case UPGRADEITEM_STATE.PRE_BUILD:
                     mButton.gameObject.SetActive(true);
-                    mButtonText.text = Text.GetUIString("UIGoto");
+                    mButtonText.text = API.Text.GetUIString("UIGoto");
                     break;
                 default:
                     mButton.gameObject.SetActive(false);

@@ -38,9 +38,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void SetBuildingCellData(int buildType, int buildLevel)
         {
-            if(DataService.StateRunning<MainCityDataService>())
+            if(API.DataService.StateRunning<MainCityDataService>())
             {
-                var mainCityService = DataService.Get<MainCityDataService>();
+                var mainCityService = API.DataService.Get<MainCityDataService>();
                 if(mainCityService != null)
                 {
                     var buildInfo = mainCityService.GetBuildInfo(buildType);
@@ -61,12 +61,12 @@ namespace Civilization.GameLogic.UI
                         BuildID = mInnerBuildInfo.mChunkID;
                         if (mInnerBuildInfo.mBuildLevel >= buildLevel)
                         {
-                            mCondition = StringHelper.StringBuilder(Text.GetUIString(buildInfo.BuildName), "     ", buildLevel, "/", mInnerBuildInfo.mBuildLevel);
+                            mCondition = API.StringHelper.StringBuilder(API.Text.GetUIString(buildInfo.BuildName), "     ", buildLevel, "/", mInnerBuildInfo.mBuildLevel);
                            
                         }
                         else
                         {
-                            mCondition = StringHelper.StringBuilder(Text.GetUIString(buildInfo.BuildName), "     ", buildLevel, "/", "<color=#FF0000>", mInnerBuildInfo.mBuildLevel, "</color>");
+                            mCondition = API.StringHelper.StringBuilder(API.Text.GetUIString(buildInfo.BuildName), "     ", buildLevel, "/", "<color=#FF0000>", mInnerBuildInfo.mBuildLevel, "</color>");
                         }
 
                         // A building already at the level is met; one below it but with a running
@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.UI
                         // No building of this type exists, so the row reads "0/level" and can only
                         // lead to building it.
                         BuildID = 0;
-                        mCondition = StringHelper.StringBuilder(Text.GetUIString(buildInfo.BuildName), "     ", 0, "/", buildLevel);
+                        mCondition = API.StringHelper.StringBuilder(API.Text.GetUIString(buildInfo.BuildName), "     ", 0, "/", buildLevel);
                         State = UPGRADEITEM_STATE.PRE_BUILD;
 
                     }
@@ -106,21 +106,21 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void SetResCellData( int mResType, long mNum, long mHasCount)
         {
-            strIconName = Text.GetUIString(StringHelper.StringBuilder("UIResTypeIcon", mResType));
+            strIconName = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", mResType));
             BuildID = 0;
             BuildType = 0;
             IsBuild = false;
-            strName = Text.GetUIString(StringHelper.StringBuilder("UIResType", mResType));
+            strName = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResType", mResType));
             if (mHasCount >= mNum)
             {
                 State = UPGRADEITEM_STATE.SATISFY;
                 // Needed amount first, then the held amount, shown red when short.
-                mCondition = StringHelper.StringBuilder(Tools.CurrencyToString(mNum), "/", Tools.CurrencyToString(mHasCount));
+                mCondition = API.StringHelper.StringBuilder(API.Tools.CurrencyToString(mNum), "/", API.Tools.CurrencyToString(mHasCount));
             }
             else
             {
                 State = UPGRADEITEM_STATE.GET_MORE;
-                mCondition = StringHelper.StringBuilder(Tools.CurrencyToString(mNum), "/", "<color=#FF0000>", Tools.CurrencyToString(mHasCount), "</color>");
+                mCondition = API.StringHelper.StringBuilder(API.Tools.CurrencyToString(mNum), "/", "<color=#FF0000>", API.Tools.CurrencyToString(mHasCount), "</color>");
             }
             FromSouce = eFromSouce.Resource;
         }
@@ -131,9 +131,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void SetQueueCellData(int mBlankID, int index)
         {
-            if (DataService.StateRunning<MainCityDataService>())
+            if (API.DataService.StateRunning<MainCityDataService>())
             {
-                var mainCityService = DataService.Get<MainCityDataService>();
+                var mainCityService = API.DataService.Get<MainCityDataService>();
                 if (mainCityService !=null)
                 {
                     var daBuildingInfo = mainCityService.GetSBuildingInfo(mBlankID);
@@ -148,7 +148,7 @@ namespace Civilization.GameLogic.UI
                         BuildType = buildInfo.BuildType;
                         strName = buildInfo.BuildName;
                         IsBuild = true;
-                        mCondition = Text.GetUIString("UIQueueUsed", Text.GetUIString(buildInfo.BuildName), ClientNet.Tools.ConvertSecondToDate(daBuildingInfo.Timer));
+                        mCondition = API.Text.GetUIString("UIQueueUsed", API.Text.GetUIString(buildInfo.BuildName), ClientNet.Tools.ConvertSecondToDate(daBuildingInfo.Timer));
                         State = UPGRADEITEM_STATE.SPEED_UP;
                         FromSouce = eFromSouce.BuildQueue;
                     }

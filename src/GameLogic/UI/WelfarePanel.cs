@@ -238,13 +238,13 @@ namespace Civilization.GameLogic.UI
             mBgTex = GetChild<CRawImage>("Bg");
             if (mBgTex != null)
             {
-                UITools.SetRawImage(mBgTex, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
+                API.UITools.SetRawImage(mBgTex, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
             }
 
             mBgMask = GetChild<CRawImage>("Mask");
             if (mBgMask != null)
             {
-                UITools.SetRawImage(mBgMask, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
+                API.UITools.SetRawImage(mBgMask, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
             }
 
             mRemindBtn = GetChild<CToggle>("CToggle");
@@ -342,7 +342,7 @@ namespace Civilization.GameLogic.UI
         public override void OnShow(VarStore varStore = null)
         {
             // Showing the panel waits one frame before it raises OnWelfarePanelNextFrameShow.
-            NextFrame.Add(1, OnNextFrameShow);
+            API.NextFrame.Add(1, OnNextFrameShow);
         }
 
         

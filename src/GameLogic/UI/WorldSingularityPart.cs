@@ -109,7 +109,7 @@ namespace Civilization.GameLogic.UI
                         UIAtlas atlas = WorldMapManager.Instance.TileMap.GetCustomResAtlas(pair.PrefabPath);
                         if(atlas != null && atlas.spriteMaterial != null)
                         {
-                            SingulairtySeedScrollItemData data = new SingulairtySeedScrollItemData(API.Text.GetUIString(StringHelper.StringBuilder("qiyidian_",one.ToString())), atlas.spriteMaterial.mainTexture);
+                            SingulairtySeedScrollItemData data = new SingulairtySeedScrollItemData(API.Text.GetUIString(API.StringHelper.StringBuilder("qiyidian_",one.ToString())), atlas.spriteMaterial.mainTexture);
                             mAllAwardInfo.Add(data);
                         }
                     }
@@ -179,22 +179,22 @@ namespace Civilization.GameLogic.UI
             {
                 //按区域（显示对应区域名称比如：东欧区域）
                 int areaProid = WorldMapManager.Instance.GetRegionProvinceId(area.index);
-                string areaName = Text.GetRegionName(areaProid);
+                string areaName = API.Text.GetRegionName(areaProid);
 
                 //按地形（显示对应地形名称比如：沼泽地形）
-                string terrainName = Text.GetUIString(area.layer.ToString());
+                string terrainName = API.Text.GetUIString(area.layer.ToString());
 
                
                 //按气候区域（显示对应气候区域名称比如：温带雨林气候）
                 string climateName = string.Empty;
                
-                var cimatchSer = Serial.GetSerializer<ClimateBuffSerializer>();
+                var cimatchSer = API.Serial.GetSerializer<ClimateBuffSerializer>();
                 if(cimatchSer != null)
                 {
                     ClimateBuffInfo info = cimatchSer.GetClimateBuff((int)area.climate);
                     if (info != null)
                     {
-                        climateName = Text.GetUIString(info.BuffName);
+                        climateName = API.Text.GetUIString(info.BuffName);
                     }
                 }
 
@@ -225,25 +225,25 @@ namespace Civilization.GameLogic.UI
                         // the guard's name instead of the place name.
                         if (string.IsNullOrEmpty(npcName))
                         {
-                            resultStr = Text.GetUIString("UI_ExploringSingularityViews1", new object[] { param});
+                            resultStr = API.Text.GetUIString("UI_ExploringSingularityViews1", new object[] { param});
                         }
                         else
                         {
-                            resultStr = Text.GetUIString("UI_ExploringSingularityViews3", new object[] { npcName });
+                            resultStr = API.Text.GetUIString("UI_ExploringSingularityViews3", new object[] { npcName });
                         }
                         break;
                     case SINGULARITY_SEED_RESULT.SINGULARITY_RESULT_OTHER:
                         if (string.IsNullOrEmpty(npcName))
                         {
-                            resultStr = Text.GetUIString("UI_ExploringSingularityViews1", new object[] { param });
+                            resultStr = API.Text.GetUIString("UI_ExploringSingularityViews1", new object[] { param });
                         }
                         else
                         {
-                            resultStr = Text.GetUIString("UI_ExploringSingularityViews3", new object[] { npcName });
+                            resultStr = API.Text.GetUIString("UI_ExploringSingularityViews3", new object[] { npcName });
                         }
                         break;
                     case SINGULARITY_SEED_RESULT.SINGULARITY_RESULT_SUCC_SMAILL:
-                        resultStr = Text.GetUIString("UI_ExploringSingularityViews1", new object[] { param });
+                        resultStr = API.Text.GetUIString("UI_ExploringSingularityViews1", new object[] { param });
                         break;
                 }
 

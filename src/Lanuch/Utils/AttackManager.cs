@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 
 namespace Civilization.Lanuch.Utils
@@ -75,7 +76,7 @@ namespace Civilization.Lanuch.Utils
                         dead.attackMeActorId.Add(attackActorId);
                     }
 
-                    deads.Add(dead, GameTime.Time);
+                    deads.Add(dead, API.GameTime.Time);
                     return true;
                 }
                 else
@@ -196,7 +197,7 @@ namespace Civilization.Lanuch.Utils
             {
                 // Timeout fallback: a defeated actor dies 1.5 s of game time after being queued,
                 // even if no projectile finish arrives.
-                if (GameTime.Time - iter.Value >= 1.5f)
+                if (API.GameTime.Time - iter.Value >= 1.5f)
                 {
                     iter.Key.Dead();
                     removes.Add(iter.Key);

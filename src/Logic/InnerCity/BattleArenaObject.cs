@@ -8,6 +8,7 @@ using Civilization.Launch.Fixedpoint.Calculation;
 using Civilization.Launch.Net.Protocol;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {
@@ -46,9 +47,9 @@ namespace Civilization.Logic.InnerCity
         {
             // Base setup runs first so the head info attaches to the loaded model.
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     hips.InitBattleArenaObjectHeadInfo(this);

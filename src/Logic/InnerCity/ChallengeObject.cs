@@ -10,6 +10,7 @@ using Civilization.Launch.Net.Protocol;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {
@@ -77,9 +78,9 @@ namespace Civilization.Logic.InnerCity
         protected override void OnModelLoad()
         {
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     // Head info reads the challenge fields, so they must be filled before

@@ -4,6 +4,7 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Define;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {
@@ -42,9 +43,9 @@ namespace Civilization.Logic.InnerCity
 
         protected override void OnModelLoad()
         {            
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     hips.InitFormationObjectHeadInfo(this);
@@ -58,18 +59,18 @@ namespace Civilization.Logic.InnerCity
         {
             base.OnClick();
             // Skipped while the panel is already open, so repeated clicks do not open it twice.
-            if (UIService.StateRunning<FormationService>() == false)
+            if (API.UIService.StateRunning<FormationService>() == false)
             {
-                if (DataService.StateRunning < MainCityDataService>())
+                if (API.DataService.StateRunning < MainCityDataService>())
                 {
-                    MainCityDataService mcds = DataService.Get<MainCityDataService>();
+                    MainCityDataService mcds = API.DataService.Get<MainCityDataService>();
                     if (mcds != null)
                     {
                         VarStore varStore = VarStore.CreateVarStore();
                         // Panel expects city UID first, then army UID.
                         varStore.AddString(mcds.strCityUID);
                         varStore.AddString(ArmyUID);
-                        UIService.Open<FormationService>(varStore);
+                        API.UIService.Open<FormationService>(varStore);
                     }
                 }                
             }
@@ -77,9 +78,9 @@ namespace Civilization.Logic.InnerCity
 
         public override void OnRemove()
         {
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     // Removed with the character type and NPC ID so only this object's label goes.
@@ -93,9 +94,9 @@ namespace Civilization.Logic.InnerCity
         {
             // Head info is rebuilt after the base refresh so it reflects updated data.
             base.ForceUpdate();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     hips.InitFormationObjectHeadInfo(this);

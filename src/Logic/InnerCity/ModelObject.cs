@@ -15,7 +15,6 @@ namespace Civilization.Logic.InnerCity
     using Core.Pools;
     using Launch.Define;
     using Launch.Utils.Character.Data;
-    using GameLogic.General;
     using Cfg.Collection;
     using Core.Var;
     using Lanuch.Model.Collection;
@@ -88,10 +87,10 @@ namespace Civilization.Logic.InnerCity
 				float scale = 1f;
 				// Models whose pooled path contains the soldier model folder, or whose name
 				// contains "Asia", are drawn at half size (0.5); all others keep 1.
-				if (npcInfo != null && !string.IsNullOrEmpty(npcInfo.Model) && GlobalPool.StaticPoolRelationPathDic != null
-                    && GlobalPool.StaticPoolRelationPathDic.ContainsKey(npcInfo.Model))
+				if (npcInfo != null && !string.IsNullOrEmpty(npcInfo.Model) && API.GlobalPool.StaticPoolRelationPathDic != null
+                    && API.GlobalPool.StaticPoolRelationPathDic.ContainsKey(npcInfo.Model))
 				{
-					string model = GlobalPool.StaticPoolRelationPathDic[npcInfo.Model];
+					string model = API.GlobalPool.StaticPoolRelationPathDic[npcInfo.Model];
 					if (!string.IsNullOrEmpty(model) && model.Contains(ResourceDefine.SoldierModel) || npcInfo.Model.Contains("Asia"))
 					{
 						scale = 0.5f;
@@ -290,7 +289,7 @@ namespace Civilization.Logic.InnerCity
 			{
 				// Returns the model to the pool keyed by the NPC's model name; if no pool is found
 				// the model is left as is.
-				PrefabPools pool = GlobalPool.PopPool(npcInfo.Model);
+				PrefabPools pool = API.GlobalPool.PopPool(npcInfo.Model);
 				if (pool != null)
 				{
 					pool.PushItem(mModel);

@@ -16,7 +16,6 @@ namespace Civilization.Logic.InnerCity
 	using Core.Pools;
 	using Launch.Define;
 	using Launch.Utils.Character.Data;
-	using GameLogic.General;
 	using Cfg.Collection;
 	using Core.Var;
 	using Lanuch.Model.Collection;
@@ -526,7 +525,7 @@ namespace Civilization.Logic.InnerCity
 		/// <param name="strClip"></param>
 		public virtual void PlayAudio(string strClip)
 		{
-			Sound.PlayObjectAudio(strClip, gameObject);
+			API.Sound.PlayObjectAudio(strClip, gameObject);
 		}
 	}
 

@@ -40,9 +40,9 @@ namespace Civilization.Logic.InnerCity
         protected override void OnModelLoad()
         {
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService headInfo = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService headInfo = API.UIService.Get<HeadInfoPanelService>();
                 if (headInfo != null)
                 {
                     headInfo.InitRuinsBattleObjectHeadInfo(this);

@@ -37,7 +37,7 @@ namespace Civilization.Logic.InnerCity
                 {
                     // Loaded lazily for the city style current at first access; switching style
                     // later keeps the cached serializer.
-                    m_npcSerializer = Serial.GetSerializer<NpcSerializer>(StringHelper.StringBuilder( ResourceDefine.XMLPath ,  ((BuildStyle)Role.InnerCityStyle).ToString(),"/", "Npc"));
+                    m_npcSerializer = API.Serial.GetSerializer<NpcSerializer>(API.StringHelper.StringBuilder( ResourceDefine.XMLPath ,  ((BuildStyle)API.Role.InnerCityStyle).ToString(),"/", "Npc"));
                 }
                 return m_npcSerializer;
             }
@@ -49,7 +49,7 @@ namespace Civilization.Logic.InnerCity
             {
                 if (m_affairsSerializer == null)
                 {
-                    m_affairsSerializer =  Serial.GetSerializer<DailyAffairsSerializer>(StringHelper.StringBuilder(ResourceDefine.XMLPath, ((BuildStyle)Role.InnerCityStyle).ToString(), "/", "DailyAffairs"));
+                    m_affairsSerializer =  API.Serial.GetSerializer<DailyAffairsSerializer>(API.StringHelper.StringBuilder(ResourceDefine.XMLPath, ((BuildStyle)API.Role.InnerCityStyle).ToString(), "/", "DailyAffairs"));
                 }
                 return m_affairsSerializer;
             }
@@ -61,7 +61,7 @@ namespace Civilization.Logic.InnerCity
             {
                 if (m_areaLineSerializer == null)
                 {
-                    m_areaLineSerializer =  Serial.GetSerializer<InnerArmyLineSerializer>(StringHelper.StringBuilder(ResourceDefine.XMLPath ,  ((BuildStyle)Role.InnerCityStyle).ToString(),"/",  "InnerArmyLine"));
+                    m_areaLineSerializer =  API.Serial.GetSerializer<InnerArmyLineSerializer>(API.StringHelper.StringBuilder(ResourceDefine.XMLPath ,  ((BuildStyle)API.Role.InnerCityStyle).ToString(),"/",  "InnerArmyLine"));
                 }
                 return m_areaLineSerializer;
             }
@@ -116,7 +116,7 @@ namespace Civilization.Logic.InnerCity
             bMaincity = ismain;
             mCameraRect = rect;
             ResetMainCityData();
-            scenePointArray =  Helper.Asset.LoadAsset<ScenePointList>(StringHelper.StringBuilder( ResourceDefine.Serializer_Path,   "ScenePoint" ));
+            scenePointArray =  Helper.Asset.LoadAsset<ScenePointList>(API.StringHelper.StringBuilder( ResourceDefine.Serializer_Path,   "ScenePoint" ));
             bInit = true;
             mNpcRoot = new GameObject("Npc");
             StartCreat();
@@ -126,9 +126,9 @@ namespace Civilization.Logic.InnerCity
 
         public void ResetMainCityData()
         {
-            if (DataService.StateRunning<MainCityDataService>())
+            if (API.DataService.StateRunning<MainCityDataService>())
             {
-                MainCityDataService mainCityDsv = DataService.Get<MainCityDataService>();
+                MainCityDataService mainCityDsv = API.DataService.Get<MainCityDataService>();
                 if (mainCityDsv != null)
                 {
                     cityObject = mainCityDsv.GetVirtualCityObject();
@@ -207,7 +207,7 @@ namespace Civilization.Logic.InnerCity
                 }
                 WaitLoding.Clear();
             }
-            NextFrame.Add(1, NextExecute);
+            API.NextFrame.Add(1, NextExecute);
         }
         private void NextExecute(VarStore varStore)
         { 
@@ -378,9 +378,9 @@ namespace Civilization.Logic.InnerCity
         /// </summary>
         private void HookTask()
         {
-            if (DataService.StateRunning<TaskDataService>())
+            if (API.DataService.StateRunning<TaskDataService>())
             {
-                TaskDataService taskData = DataService.Get<TaskDataService>();
+                TaskDataService taskData = API.DataService.Get<TaskDataService>();
                 if (taskData != null)
                 {
                     List<DailyAffairsData> records = taskData.DailyAffairsList;
@@ -660,7 +660,7 @@ namespace Civilization.Logic.InnerCity
         GameObject CreateModel(string ModelPath)
         {
             GameObject Model = null;
-            PrefabPools pool =  GlobalPool.PopPool(ModelPath);
+            PrefabPools pool =  API.GlobalPool.PopPool(ModelPath);
             if (pool != null)
             {
                 Model = pool.PopItem();
@@ -687,7 +687,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 TaskObject m_Object = obj.AddComponent<TaskObject>();
-                obj.name =  StringHelper.StringBuilder("TaskNpc_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("TaskNpc_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -711,7 +711,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 UnLockObject m_Object = obj.AddComponent<UnLockObject>();
-                obj.name =  StringHelper.StringBuilder("UnLockNpc_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("UnLockNpc_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -740,7 +740,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 ChallengeObject m_Object = obj.AddComponent<ChallengeObject>();
-                obj.name =  StringHelper.StringBuilder("Challenge_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("Challenge_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -772,7 +772,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 BattleArenaObject m_Object = obj.AddComponent<BattleArenaObject>();
-                obj.name =  StringHelper.StringBuilder("BattleArena_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("BattleArena_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -797,7 +797,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 TrainGeneralObject m_Object = obj.AddComponent<TrainGeneralObject>();
-                obj.name =  StringHelper.StringBuilder("TrainGeneral_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("TrainGeneral_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -822,7 +822,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 RuinsBattleObject m_Object = obj.AddComponent<RuinsBattleObject>();
-                obj.name =  StringHelper.StringBuilder("RuinsBattle_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("RuinsBattle_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -847,7 +847,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 BuildObject m_Object = obj.AddComponent<BuildObject>();
-                obj.name =  StringHelper.StringBuilder("BuildNpc_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("BuildNpc_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -872,7 +872,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 CommonObject m_Object = obj.AddComponent<CommonObject>();
-                obj.name =  StringHelper.StringBuilder("CommonNpc_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("CommonNpc_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -897,7 +897,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 TransferObject m_Object = obj.AddComponent<TransferObject>();
-                obj.name =  StringHelper.StringBuilder("TransferNpc_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("TransferNpc_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -927,7 +927,7 @@ namespace Civilization.Logic.InnerCity
                 ScenePointData pointData = scenePointArray.GetPointData(npcInfo.BronAreaID, npcInfo.BronPointID);
                 AreaPointList list = scenePointArray.GetAreaList(npcInfo.BronAreaID);
                 FormationObject m_Object = obj.AddComponent<FormationObject>();
-                obj.name =  StringHelper.StringBuilder("Formation_", npcInfo.NpcID);
+                obj.name =  API.StringHelper.StringBuilder("Formation_", npcInfo.NpcID);
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(pointData);
                 varStore.AddObject(list);
@@ -1016,9 +1016,9 @@ namespace Civilization.Logic.InnerCity
         #region 内城军队相关方法
         void CheckExistArmy()
         {
-            if (DataService.StateRunning<MainCityDataService>())
+            if (API.DataService.StateRunning<MainCityDataService>())
             {
-                MainCityDataService mainCityDsv = DataService.Get<MainCityDataService>();
+                MainCityDataService mainCityDsv = API.DataService.Get<MainCityDataService>();
                 if (mainCityDsv != null)
                 {
                     VirtualCityObject virtualObject = mainCityDsv.GetVirtualCityObject();
@@ -1028,7 +1028,7 @@ namespace Civilization.Logic.InnerCity
                         for (int i = 0; i < virtualObject.GetUnlockLineRecord.Data.Count; i++)
                         {
                             line = virtualObject.GetUnlockLineRecord.Data[i];
-                            if (line.DueTime > GameTime.GetServerTimestamp)
+                            if (line.DueTime > API.GameTime.GetServerTimestamp)
                             {
                                 CreatInnerCityArmy(line);
                             }
@@ -1109,7 +1109,7 @@ namespace Civilization.Logic.InnerCity
                         InnerArmyObject army = InnerCityMoveArmy[lineData.LineID];
                         if (army != null)
                         {
-                            long timestamp = GameTime.GetServerTimestamp;
+                            long timestamp = API.GameTime.GetServerTimestamp;
                             List<Vector3> Paths;
                             List<long> Times;
                             GetPathsAndTimes(areaLineInfo, lineData, out Paths, out Times);                   //生成行进时间表
@@ -1231,9 +1231,9 @@ namespace Civilization.Logic.InnerCity
 
         UnlockLineData GetLineData(int LineID)
         {
-            if (DataService.StateRunning<MainCityDataService>())
+            if (API.DataService.StateRunning<MainCityDataService>())
             {
-                MainCityDataService mainCityDsv = DataService.Get<MainCityDataService>();
+                MainCityDataService mainCityDsv = API.DataService.Get<MainCityDataService>();
                 if (mainCityDsv != null)
                 {
                     VirtualCityObject virtualObject = mainCityDsv.GetVirtualCityObject();
@@ -1408,9 +1408,9 @@ namespace Civilization.Logic.InnerCity
 
                                     // A march that has already ended gets no new animation, yet
                                     // the method still returns true and keeps the line registered.
-                                    if (EndTime > GameTime.GetServerTimestamp)
+                                    if (EndTime > API.GameTime.GetServerTimestamp)
                                     {
-                                        long timestamp = GameTime.GetServerTimestamp;
+                                        long timestamp = API.GameTime.GetServerTimestamp;
                                         List<Vector3> Paths;
                                         List<long> Times;
                                         GetPathsAndTimes(areaLineInfo, challengeData, StartTime, out Paths, out Times);                   //生成行进时间表
@@ -1421,7 +1421,7 @@ namespace Civilization.Logic.InnerCity
                                         }
                                         else
                                         {
-                                            army.path =  CreateMovePathsByArray(Paths.ToArray(), StringHelper.StringBuilder( ResourceDefine.TexturesPaths, "GreenArrow"), mNpcRoot.transform);
+                                            army.path =  CreateMovePathsByArray(Paths.ToArray(), API.StringHelper.StringBuilder( ResourceDefine.TexturesPaths, "GreenArrow"), mNpcRoot.transform);
                                         }
                                         // Rebuilds the army model when the old one is gone but the
                                         // tracking entry remains.
@@ -1592,7 +1592,7 @@ namespace Civilization.Logic.InnerCity
                             // Converts milliseconds to seconds before comparing with the server
                             // timestamp, which is in seconds.
                             EndTime = EndTime / 1000;
-                            if (EndTime > GameTime.GetServerTimestamp)
+                            if (EndTime > API.GameTime.GetServerTimestamp)
                             {
                                 // The army is registered before its path and model are built, so a
                                 // repeated call for the same line is turned away by the
@@ -1609,14 +1609,14 @@ namespace Civilization.Logic.InnerCity
                                     return;
                                 }
                               
-                                long timestamp = GameTime.GetServerTimestamp;
+                                long timestamp = API.GameTime.GetServerTimestamp;
                                 List<Vector3> Paths;
                                 List<long> Times;
                                 GetPathsAndTimes(areaLineInfo, challengeData, StartTime, out Paths, out Times);                   //生成行进时间表
                                                                  
                                 // The path line has to exist before the tween starts, because
                                 // TweenMarchPaths.Begin receives m_Object.path.
-                                m_Object.path =  CreateMovePathsByArray(Paths.ToArray(), StringHelper.StringBuilder( ResourceDefine.TexturesPaths, "GreenArrow"), mNpcRoot.transform);
+                                m_Object.path =  CreateMovePathsByArray(Paths.ToArray(), API.StringHelper.StringBuilder( ResourceDefine.TexturesPaths, "GreenArrow"), mNpcRoot.transform);
                                 m_Object.Create(challengeData.PlayerArmyUID, mNpcRoot.transform,  GetArmySoldier(challengeData.PlayerArmyUID));
         
                                 if (timestamp < EndTime)       //计算是否中途登入的
@@ -1786,9 +1786,9 @@ namespace Civilization.Logic.InnerCity
         SoldierType[] GetArmySoldier(string strArmyUID)
         {
             SoldierType[] Type = new SoldierType[3];
-            if (DataService.StateRunning<GeneralInfoService>())
+            if (API.DataService.StateRunning<GeneralInfoService>())
             {
-                GeneralInfoService generalService = DataService.Get<GeneralInfoService>();
+                GeneralInfoService generalService = API.DataService.Get<GeneralInfoService>();
                 if (generalService != null)
                 {
                     List<int> generals = generalService.GetSoldierTypeByArmyUID(strArmyUID);
@@ -2327,7 +2327,7 @@ namespace Civilization.Logic.InnerCity
             }
             // Cancels a pending NextExecute, which would otherwise add tasks to NPCs that no
             // longer exist.
-            NextFrame.Remove(NextExecute);
+            API.NextFrame.Remove(NextExecute);
             UnityEngine.Object.Destroy(mNpcRoot);
             mNpcRoot = null;
             bInit = false;

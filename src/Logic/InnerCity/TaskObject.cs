@@ -52,9 +52,9 @@ namespace Civilization.Logic.InnerCity
                 TaskID = mTaskID;
                 Row = row;
                 HaskTask = true;
-                if (UIService.StateRunning<HeadInfoPanelService>())
+                if (API.UIService.StateRunning<HeadInfoPanelService>())
                 {
-                    HeadInfoPanelService headInfo = UIService.Get<HeadInfoPanelService>();
+                    HeadInfoPanelService headInfo = API.UIService.Get<HeadInfoPanelService>();
                     if (headInfo != null)
                     {
                         headInfo.InitTaskObjectHeadInfo(this);
@@ -73,9 +73,9 @@ namespace Civilization.Logic.InnerCity
                 TaskID = -1;
                 Row = -1;
                 HaskTask = false;
-                if (UIService.StateRunning<HeadInfoPanelService>())
+                if (API.UIService.StateRunning<HeadInfoPanelService>())
                 {
-                    HeadInfoPanelService headInfo = UIService.Get<HeadInfoPanelService>();
+                    HeadInfoPanelService headInfo = API.UIService.Get<HeadInfoPanelService>();
                     if (headInfo != null)
                     {
                         headInfo.InitTaskObjectHeadInfo(this);
@@ -87,9 +87,9 @@ namespace Civilization.Logic.InnerCity
         protected override void OnModelLoad()
         {
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService headInfo = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService headInfo = API.UIService.Get<HeadInfoPanelService>();
                 if (headInfo != null)
                 {
                     headInfo.InitTaskObjectHeadInfo(this);

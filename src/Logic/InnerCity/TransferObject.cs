@@ -3,6 +3,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Define;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {
@@ -40,9 +41,9 @@ namespace Civilization.Logic.InnerCity
 
         protected override void OnModelLoad()
         {
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     hips.InitTransferObjectHeadInfo(this);
@@ -59,9 +60,9 @@ namespace Civilization.Logic.InnerCity
 
         public override void OnRemove()
         {
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     hips.RemoveHeadInfo(BuildUintType.Character, GetNpcID());
@@ -73,9 +74,9 @@ namespace Civilization.Logic.InnerCity
         public override void ForceUpdate()
         {
             base.ForceUpdate();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     hips.InitTransferObjectHeadInfo(this);

@@ -46,9 +46,9 @@ namespace Civilization.Logic.InnerCity
         private void SetInfo()
         {
             base.OnModelLoad();
-            if (DataService.StateRunning<MainCityDataService>())
+            if (API.DataService.StateRunning<MainCityDataService>())
             {
-                MainCityDataService mainCityDataService = DataService.Get<MainCityDataService>();
+                MainCityDataService mainCityDataService = API.DataService.Get<MainCityDataService>();
                 if (mainCityDataService != null)
                 {
                     AreaUnlockArmyInfo localAreaUnlockInfo = mainCityDataService.GetArmyInfo(GetNpcID());
@@ -67,9 +67,9 @@ namespace Civilization.Logic.InnerCity
         /// </summary>
         public override void OnRemove()
         {
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService headInfo = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService headInfo = API.UIService.Get<HeadInfoPanelService>();
                 if (headInfo != null)
                 {
                     headInfo.RemoveHeadInfo(BuildUintType.Character, GetNpcID());
@@ -80,9 +80,9 @@ namespace Civilization.Logic.InnerCity
         protected override void OnModelLoad()
         {
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService headInfo = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService headInfo = API.UIService.Get<HeadInfoPanelService>();
                 if (headInfo != null)
                 {
                     headInfo.InitUnLockObjectHeadInfo(this);

@@ -18,7 +18,7 @@ namespace Civilization.GameLogic.Scene.Fight
 		}
 
 		public void TriggerT(int i, float f, string s){
-			Debug.Log(StringHelper.StringBuilder(i.ToString(),f.ToString(),s));
+			Debug.Log(API.StringHelper.StringBuilder(i.ToString(),f.ToString(),s));
 		}
 
 		public void TriggerAniKey(string strSplitVar)

@@ -227,12 +227,12 @@ namespace Civilization.GameLogic.Scene.Fight
                     continue;
                 }
 
-                stateString = StringHelper.StringBuilder(stateArray[0], ": ");
+                stateString = API.StringHelper.StringBuilder(stateArray[0], ": ");
                 // Pads the label toward a column, adding four spaces per two characters below 20.
                 // A 4-char key gets 8 pads, so 32 spaces.
                 for (int j = stateArray[0].Length; j < 20; j += 2)
                 {
-                    stateString = StringHelper.StringBuilder(stateString, "    ");
+                    stateString = API.StringHelper.StringBuilder(stateString, "    ");
                 }
                 if (actorData.initActorProp.ContainsKey(stateArray[0]))
                 {
@@ -240,19 +240,19 @@ namespace Civilization.GameLogic.Scene.Fight
                     {
                         // Changed value: shows "label initial → current", with the current value
                         // in yellow.
-                        correctContent.Add(StringHelper.StringBuilder("<color=#85C4F2>", stateString, "</color>", actorData.initActorProp[stateArray[0]],
-                            "\t\t→\t\t", Text.GetUIString("StaticsFontColorYellow", stateArray[1])));
+                        correctContent.Add(API.StringHelper.StringBuilder("<color=#85C4F2>", stateString, "</color>", actorData.initActorProp[stateArray[0]],
+                            "\t\t→\t\t", API.Text.GetUIString("StaticsFontColorYellow", stateArray[1])));
                     }
                     else
                     {
-                        actorData.actorPropContentList.Add(StringHelper.StringBuilder("<color=#85C4F2>", stateString, "</color>", stateArray[1]));
+                        actorData.actorPropContentList.Add(API.StringHelper.StringBuilder("<color=#85C4F2>", stateString, "</color>", stateArray[1]));
                     }
                 }
                 else
                 {
                     // An unknown key adds the whole state string in red, not just this part, so
                     // two unknown keys add the full string twice.
-                    errorContent.Add(Text.GetUIString("StaticsFontColorRed", state));
+                    errorContent.Add(API.Text.GetUIString("StaticsFontColorRed", state));
                 }
             }
 
@@ -336,7 +336,7 @@ namespace Civilization.GameLogic.Scene.Fight
                 }
                 else
                 {
-                    errorContent.Add(Text.GetUIString("StaticsFontColorRed", teamState[i]));
+                    errorContent.Add(API.Text.GetUIString("StaticsFontColorRed", teamState[i]));
                 }
             }
 

@@ -191,7 +191,7 @@ namespace Civilization.GameLogic.Scene.Fight
         public void Load()
         {
             //加载军旗
-            StyleConfSerializer serial = Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
+            StyleConfSerializer serial = API.Serial.GetXmlSerializer<StyleConfSerializer>(string.Empty);
             if (serial == null || mArmyDataPlus == null)
             {
                 return;
@@ -232,7 +232,7 @@ namespace Civilization.GameLogic.Scene.Fight
                     {
                         if (info.BlueImgArray[i] != "0")
                         {
-                            strModelName = StringHelper.StringBuilder(ResourceDefine.FlagModel, info.BlueImgArray[i]);
+                            strModelName = API.StringHelper.StringBuilder(ResourceDefine.FlagModel, info.BlueImgArray[i]);
                             break;
                         }
                     }
@@ -274,7 +274,7 @@ namespace Civilization.GameLogic.Scene.Fight
                     {
                         if (info.RedImgArray[i] != "0")
                         {
-                            strModelName = StringHelper.StringBuilder(ResourceDefine.FlagModel, info.RedImgArray[i]);
+                            strModelName = API.StringHelper.StringBuilder(ResourceDefine.FlagModel, info.RedImgArray[i]);
                             break;
                         }
                     }
@@ -415,7 +415,7 @@ namespace Civilization.GameLogic.Scene.Fight
                 //播放技能音效
                 if (!string.IsNullOrEmpty(skill.Sound))
                 {
-                    Sound.PlayObjectAudio(skill.Sound, gameObject);
+                    API.Sound.PlayObjectAudio(skill.Sound, gameObject);
                 }
 
                 //播放技能摄像机效果
@@ -459,11 +459,11 @@ namespace Civilization.GameLogic.Scene.Fight
                 if (TeamState == State.TS_TYPE_MARCH || TeamState == State.TS_TYPE_MARCH_TARGET)
                 {
                     // Sound feedback only plays for march, strike-target and free-move states.
-                    Sound.PlayObjectAudio("system_button_all_3", gameObject);
+                    API.Sound.PlayObjectAudio("system_button_all_3", gameObject);
                 }
                 else if (TeamState == State.TS_TYPE_FREE_MOVE)
                 {
-                    Sound.PlayObjectAudio("system_button_all_1", gameObject);
+                    API.Sound.PlayObjectAudio("system_button_all_1", gameObject);
                 }
             }
         }

@@ -23,7 +23,7 @@ namespace Civilization.GameLogic.Scene.World
                 // config that loads late is picked up.
                 if(_AllianceBuildSer == null || _AllianceBuildSer.DataIsEmpty())
                 {
-                    _AllianceBuildSer = Serial.GetXmlSerializer<DAllianceBuildSer>(string.Empty);
+                    _AllianceBuildSer = API.Serial.GetXmlSerializer<DAllianceBuildSer>(string.Empty);
                 }
                 return _AllianceBuildSer;
             }
@@ -50,8 +50,8 @@ namespace Civilization.GameLogic.Scene.World
                 // shows all of them.
                 for (int i = 0; i < 8; ++i)
                 {
-                    string strNode = StringHelper.StringBuilder("T", i + 1);
-                    GameObject posChild = UITools.GetChild(strNode, mEffect);
+                    string strNode = API.StringHelper.StringBuilder("T", i + 1);
+                    GameObject posChild = API.UITools.GetChild(strNode, mEffect);
                     if (posChild != null)
                     {
                         if (i < nArmyCount)
@@ -85,7 +85,7 @@ namespace Civilization.GameLogic.Scene.World
                 // directly. Disabled later pushes that copy into the pool under the same key.
                 if (mEffect == null)
                 {
-                    var pObj = Helper.Asset.LoadAsset(StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, strKey), null) as GameObject;
+                    var pObj = Helper.Asset.LoadAsset(API.StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, strKey), null) as GameObject;
                     if (pObj != null)
                     {
                         mEffect = Object.Instantiate(pObj);

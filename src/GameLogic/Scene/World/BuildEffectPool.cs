@@ -12,7 +12,7 @@ namespace Civilization.GameLogic.Scene.World
         /// Field initializers run before the base constructor, so the path is already set even if
         /// Load is called while the base is being built.
         /// </summary>
-        private readonly string PrefabPath = StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_AllianceBuild");
+        private readonly string PrefabPath = API.StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_AllianceBuild");
         public BuildEffectPool()
         {
         }

@@ -5,7 +5,7 @@ namespace Civilization.GameLogic.Scene.World
 {
     public class BuildOnFirePool : AutoPrefabPools
     {
-        private readonly string PrefabPath = StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_Build_OnFire");
+        private readonly string PrefabPath = API.StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, "Effect_Build_OnFire");
         public BuildOnFirePool()
         {
         }

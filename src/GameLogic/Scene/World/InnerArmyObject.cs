@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.Scene.World
 
             // Runs after CreateFormation so the soldier objects created below the root get the
             // layer as well.
-            Tools.SetLayer(gameObject, "MainCity");
+            API.Tools.SetLayer(gameObject, "MainCity");
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Civilization.GameLogic.Scene.World
                 InnerCityArmyController controller = new InnerCityArmyController(true, GameDefine.SoldierType.SOLDIER_TYPE_RIDER);
                 // The name is the numeric soldier type plus the row index, so two columns of the
                 // same type get the same child names.
-                controller.gameObject.name = StringHelper.StringBuilder(type, '_', index);
+                controller.gameObject.name = API.StringHelper.StringBuilder(type, '_', index);
                 controller.gameObject.transform.SetParent(formation.transform, false);
                 controller.gameObject.transform.rotation = Quaternion.identity;
                 controller.gameObject.transform.localPosition = new Vector3(_x, _y, 0);
@@ -186,7 +186,7 @@ namespace Civilization.GameLogic.Scene.World
             for (int index = 0; index < 3; index++)
             {
                 InnerCityArmyController controller = new InnerCityArmyController(true, GameDefine.SoldierType.SOLDIER_TYPE_FOOTMAN);
-                controller.gameObject.name = StringHelper.StringBuilder(type, '_', index);
+                controller.gameObject.name = API.StringHelper.StringBuilder(type, '_', index);
                 controller.gameObject.transform.SetParent(formation.transform, false);
                 controller.gameObject.transform.rotation = Quaternion.identity;
                 controller.gameObject.transform.localPosition = new Vector3(_x, _y, 0);
@@ -215,7 +215,7 @@ namespace Civilization.GameLogic.Scene.World
             for (int index = 0; index < 3; index++)
             {
                 InnerCityArmyController controller = new InnerCityArmyController(true, GameDefine.SoldierType.SOLDIER_TYPE_ARCHER);
-                controller.gameObject.name = StringHelper.StringBuilder(type, '_', index);
+                controller.gameObject.name = API.StringHelper.StringBuilder(type, '_', index);
                 controller.gameObject.transform.SetParent(formation.transform, false);
                 controller.gameObject.transform.rotation = Quaternion.identity;
                 controller.gameObject.transform.localPosition = new Vector3(_x, _y, 0);

@@ -128,7 +128,7 @@ namespace Civilization.GameLogic.Scene.World
             CreateFormation(gameObject, soldierTypes);
 
             // Comes last so every soldier made by CreateFormation also gets the layer.
-            Tools.SetLayer(gameObject, "MainCity");
+            API.Tools.SetLayer(gameObject, "MainCity");
         }
 
         private void CreateFormation(GameObject formation, GameDefine.SoldierType[] soldierTypes)
@@ -161,7 +161,7 @@ namespace Civilization.GameLogic.Scene.World
                         }
                          
                         InnerCityArmyController controller = new InnerCityArmyController(true, soldierTypes[i]);
-                        controller.gameObject.name = StringHelper.StringBuilder(i, '_', j);
+                        controller.gameObject.name = API.StringHelper.StringBuilder(i, '_', j);
                         controller.gameObject.transform.SetParent(formation.transform, false);
                         controller.gameObject.transform.rotation = Quaternion.identity;
                         controller.gameObject.transform.localPosition = new Vector3(_x, _y, 0);

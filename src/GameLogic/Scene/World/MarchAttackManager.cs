@@ -26,7 +26,7 @@ namespace Civilization.GameLogic.Scene.World
             m_dicTilePoints = new Dictionary<Vector3, TilePoints>();
             m_dicCityPoints = new Dictionary<Vector3, TilePoints>();
             // The melee and ranged offset tables are loaded once and shared by every cached entry.
-            m_worldArmyPos = Helper.Asset.LoadAsset<WorldArmyPos>(StringHelper.StringBuilder(ResourceDefine.Serializer_Path, "WorldArmyPos"));
+            m_worldArmyPos = Helper.Asset.LoadAsset<WorldArmyPos>(API.StringHelper.StringBuilder(ResourceDefine.Serializer_Path, "WorldArmyPos"));
         }
 
         //检查世界陆地资源点是否有远程攻击点

@@ -10,7 +10,7 @@ namespace Civilization.GameLogic.Scene.World
     /// </summary>
     public class MyMarchFlagPool:AutoPrefabPools
     {
-        private readonly string PrefabPath = StringHelper.StringBuilder(ResourceDefine.FlagModel, "marchFlag_Self");
+        private readonly string PrefabPath = API.StringHelper.StringBuilder(ResourceDefine.FlagModel, "marchFlag_Self");
         public MyMarchFlagPool()
 		{
         }
@@ -23,7 +23,7 @@ namespace Civilization.GameLogic.Scene.World
 
     public class AllianceMarchFlagPool : AutoPrefabPools
     {
-        private readonly string PrefabPath = StringHelper.StringBuilder(ResourceDefine.FlagModel, "marchFlag_Blue");
+        private readonly string PrefabPath = API.StringHelper.StringBuilder(ResourceDefine.FlagModel, "marchFlag_Blue");
         public AllianceMarchFlagPool()
         {
         }
@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Scene.World
 
     public class EnemyMarchFlagPool:AutoPrefabPools
     {
-        private readonly string PrefabPath = StringHelper.StringBuilder(ResourceDefine.FlagModel, "marchFlag_Red");
+        private readonly string PrefabPath = API.StringHelper.StringBuilder(ResourceDefine.FlagModel, "marchFlag_Red");
         public EnemyMarchFlagPool()
 		{
         }

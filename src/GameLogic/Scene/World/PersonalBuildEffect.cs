@@ -23,7 +23,7 @@ namespace Civilization.GameLogic.Scene.World
                 // data, and is cleared only in Destroy.
                 if(_PersonalBuildInfoSer == null)
                 {
-                    _PersonalBuildInfoSer = Serial.GetXmlSerializer<DPersonalBuildInfoSer>(string.Empty);
+                    _PersonalBuildInfoSer = API.Serial.GetXmlSerializer<DPersonalBuildInfoSer>(string.Empty);
                 }
                 return _PersonalBuildInfoSer;
             }
@@ -50,8 +50,8 @@ namespace Civilization.GameLogic.Scene.World
                 // count of 0 or less hides all of them.
                 for (int i = 0; i < 8; ++i)
                 {
-                    string strNode = StringHelper.StringBuilder("T", i + 1);
-                    GameObject posChild = UITools.GetChild(strNode, mEffect);
+                    string strNode = API.StringHelper.StringBuilder("T", i + 1);
+                    GameObject posChild = API.UITools.GetChild(strNode, mEffect);
                     if (posChild != null)
                     {
                         if (i < nArmyCount)
@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.Scene.World
                 // later pushes that copy into the pool under strKey.
                 if (mEffect == null)
                 {
-                    var pObj = Helper.Asset.LoadAsset(StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, strKey), null) as GameObject;
+                    var pObj = Helper.Asset.LoadAsset(API.StringHelper.StringBuilder(ResourceDefine.EffectsUIPath, strKey), null) as GameObject;
                     if (pObj != null)
                     {
                         mEffect = Object.Instantiate(pObj);

@@ -41,10 +41,10 @@ namespace Civilization.GameLogic.Scene.World
         }
         void InitPools()
         {
-            this.coludSinglePools = GlobalPool.PopPool("CloudSingle") as CloudPools;
-            this.coludMulitPools = GlobalPool.PopPool("CloudMutli") as CloudPools;
-            this.whiteBirdPools = GlobalPool.PopPool("WhiteBird") as BirdsPools;
-            this.blackBirdPools = GlobalPool.PopPool("BlackBird") as BirdsPools;
+            this.coludSinglePools = API.GlobalPool.PopPool("CloudSingle") as CloudPools;
+            this.coludMulitPools = API.GlobalPool.PopPool("CloudMutli") as CloudPools;
+            this.whiteBirdPools = API.GlobalPool.PopPool("WhiteBird") as BirdsPools;
+            this.blackBirdPools = API.GlobalPool.PopPool("BlackBird") as BirdsPools;
 			this.Start();
 		}
 
@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.Scene.World
                 // multi cloud's range.
                 if(Check<BaseCloud>(pos))
                 {
-                    var coluds = new SingleCloud(StringHelper.StringBuilder("SingleCloud", curMapEffects.Count), coludSinglePools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Lower", "UI",false);
+                    var coluds = new SingleCloud(API.StringHelper.StringBuilder("SingleCloud", curMapEffects.Count), coludSinglePools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Lower", "UI",false);
                     coluds.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
                     curMapEffects.Add(coluds);
                     coluds.SetLocalPosition(pos);
@@ -174,7 +174,7 @@ namespace Civilization.GameLogic.Scene.World
             {
                 if (Check<BaseCloud>(pos))
                 {
-                    var coluds = new MultiCloud(StringHelper.StringBuilder("MultiCloud", curMapEffects.Count), coludMulitPools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Lower", "UI",false);
+                    var coluds = new MultiCloud(API.StringHelper.StringBuilder("MultiCloud", curMapEffects.Count), coludMulitPools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Lower", "UI",false);
                     coluds.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
                     curMapEffects.Add(coluds);
                     coluds.SetLocalPosition(pos);
@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.Scene.World
                     // birds.
                     if (Check<WhiteBirds>(pos))
                     {
-                        var coluds = new WhiteBirds(StringHelper.StringBuilder("WhiteBird", curMapEffects.Count), whiteBirdPools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Low", "UI",false);
+                        var coluds = new WhiteBirds(API.StringHelper.StringBuilder("WhiteBird", curMapEffects.Count), whiteBirdPools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Low", "UI",false);
                         coluds.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
                         curMapEffects.Add(coluds);
                         coluds.SetLocalPosition(pos);
@@ -207,7 +207,7 @@ namespace Civilization.GameLogic.Scene.World
                 {
                     if (Check<BlackBirds>(pos))
                     {
-                        var coluds = new BlackBirds(StringHelper.StringBuilder("BlackBirds", curMapEffects.Count), blackBirdPools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Low", "UI",false);
+                        var coluds = new BlackBirds(API.StringHelper.StringBuilder("BlackBirds", curMapEffects.Count), blackBirdPools, effectRoot, new Vector3(360, 720, 360), new Vector3(0, 0, 45), "Low", "UI",false);
                         coluds.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
                         curMapEffects.Add(coluds);
                         coluds.SetLocalPosition(pos);

@@ -39,11 +39,11 @@ namespace Civilization.GameLogic.Scene.World
         /// <summary>
         /// 节点内容地址
         /// </summary>
-        private readonly string SnowPath = StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "Snow");
+        private readonly string SnowPath = API.StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "Snow");
 
-        private readonly string RainPath = StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "Rain");
+        private readonly string RainPath = API.StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "Rain");
 
-        private readonly string SunnyPath = StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "Sunny");
+        private readonly string SunnyPath = API.StringHelper.StringBuilder(ResourceDefine.WorldMap_Effect_Path, "Sunny");
 
         #endregion
 

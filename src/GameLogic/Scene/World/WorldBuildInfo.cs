@@ -199,20 +199,20 @@ namespace Civilization.GameLogic.Scene.World
             PlayerUID = playerUID;
 
             // Default display name; the branches below may replace both Name and NativeName.
-            Name = ChatDataTool.ProcessBuildName(nativeBuildName);
+            Name = API.ChatDataTool.ProcessBuildName(nativeBuildName);
             if (type == CityType.CONF_CITY_TYPE_BARRACKS)
             {
-                Name = ChatDataTool.ProcessBuildName(nativeBuildName);
+                Name = API.ChatDataTool.ProcessBuildName(nativeBuildName);
             }
             else if (CityType == CityType.CONF_CITY_TYPE_BRIDGE)
             {
                 NativeName = "BRIDGE_NAME";
-                Name = Text.GetUIString(NativeName);
+                Name = API.Text.GetUIString(NativeName);
             }
             else if (CityType == CityType.CONF_CITY_TYPE_PORT)
             {
                 NativeName = "PORT_NAME";
-                Name = Text.GetUIString(NativeName);
+                Name = API.Text.GetUIString(NativeName);
             }
             else if (CityType == CityType.CONF_CITY_TYPE_A || CityType == CityType.CONF_CITY_TYPE_B || CityType == CityType.CONF_CITY_TYPE_C_4)
             {
@@ -221,7 +221,7 @@ namespace Civilization.GameLogic.Scene.World
                 if (string.IsNullOrEmpty(NativeName) || API.Text.GetStringPlus(NativeName) == API.Text.GetUIString("UIRedeploy8"))
                 {
                     NativeName = "GuildBuilding_5";
-                    Name = Text.GetUIString(NativeName);
+                    Name = API.Text.GetUIString(NativeName);
                 }
             }
             else if (CityType >= CityType.CONF_CITY_TYPE_MAINCITY && CityType <= CityType.CONF_CITY_TYPE_FUSHU || CityType == CityType.CONF_CITY_TYPE_ISLAND)
@@ -231,24 +231,24 @@ namespace Civilization.GameLogic.Scene.World
                 if (string.IsNullOrEmpty(playerUID))
                 {
                     NativeName = "UIRedeploy17";
-                    Name = Text.GetUIString(NativeName);
+                    Name = API.Text.GetUIString(NativeName);
                 }
                 else
                 {
                     NativeName = nativeBuildName;
-                    Name = ChatDataTool.ProcessBuildName(NativeName);
+                    Name = API.ChatDataTool.ProcessBuildName(NativeName);
                 }
             }
             else if (type >= CityType.CONF_CITY_TYPE_ALLIANCE_CAPITAL && type <= CityType.CONF_CITY_TYPE_PERSONAL_BUFFLEVELUP
                 || type >= CityType.CONF_CITY_TYPE_PERSONAL_GENERIC && type <= CityType.CONF_CITY_TYPE_PERSONAL_BUFFLEVELUP)
             {
-                Name = ChatDataTool.ProcessBuildName(nativeBuildName);
+                Name = API.ChatDataTool.ProcessBuildName(nativeBuildName);
             }
             else if (string.IsNullOrEmpty(playerUID)
                 || type == CityType.CONF_CITY_TYPE_S || type == CityType.CONF_CITY_TYPE_WONDER_1 || type == CityType.CONF_CITY_TYPE_WONDER_2
                 || type == CityType.CONF_CITY_TYPE_WONDER_3 || type == CityType.CONF_CITY_TYPE_WONDER_4)
             {
-                Name = ChatDataTool.ProcessBuildName(nativeBuildName);
+                Name = API.ChatDataTool.ProcessBuildName(nativeBuildName);
             }
         }
 

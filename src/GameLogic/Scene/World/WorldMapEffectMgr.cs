@@ -77,13 +77,13 @@ namespace Civilization.GameLogic.Scene.World
             // fired and false is returned.
             if (stoneprefab == null)
             {
-                stoneprefab = Helper.Asset.LoadAsset(StringHelper.StringBuilder(ResourceDefine.EffectSkillPathNew,"Effect_Skill_Catapult01")) as GameObject;
+                stoneprefab = Helper.Asset.LoadAsset(API.StringHelper.StringBuilder(ResourceDefine.EffectSkillPathNew,"Effect_Skill_Catapult01")) as GameObject;
 
             }
 
             if (explosionStonePrefab == null)
             {
-                explosionStonePrefab = Helper.Asset.LoadAsset(StringHelper.StringBuilder(ResourceDefine.EffectSkillPathNew,"Effect_Skill_Catapult02")) as GameObject;
+                explosionStonePrefab = Helper.Asset.LoadAsset(API.StringHelper.StringBuilder(ResourceDefine.EffectSkillPathNew,"Effect_Skill_Catapult02")) as GameObject;
             }
 
             if (stoneprefab != null && explosionStonePrefab != null)

@@ -39,10 +39,10 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public void Load(XMLNode table)
         {
-            mRegionID = StringHelper.IntParse(table.GetValue("@RegionID"));
-            int ancientID = StringHelper.IntParse(table.GetValue("@AncientID"));
-            int type = StringHelper.IntParse(table.GetValue("@Type"));
-            int newLand = StringHelper.IntParse(table.GetValue("@NewLand"));
+            mRegionID = API.StringHelper.IntParse(table.GetValue("@RegionID"));
+            int ancientID = API.StringHelper.IntParse(table.GetValue("@AncientID"));
+            int type = API.StringHelper.IntParse(table.GetValue("@Type"));
+            int newLand = API.StringHelper.IntParse(table.GetValue("@NewLand"));
             
             // Lists are created lazily so repeated Load calls append instead of resetting.
             if (mAncientID == null)

@@ -27,7 +27,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 this.mDic = new Dictionary<int, AncientCountryInfo>();
             }
             // A missing or unparsable RegionID becomes 0, so all such rows merge into region 0.
-            int key = StringHelper.IntParse(table.GetValue("@RegionID"), 0);
+            int key = API.StringHelper.IntParse(table.GetValue("@RegionID"), 0);
             if (this.mDic.ContainsKey(key))
             {
                 // A repeated region passes the row to Load on the existing entry instead of
@@ -111,15 +111,15 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             landType = new List<Civilization.GameLogic.Scene.World.LandType>();
             AncientCountryInfo infoByRegion = this.GetInfoByRegion(supRegionId);
-            List<int> list = Role.NoviceRegion;
-            if (GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWPLAYERPROTECT))
+            List<int> list = API.Role.NoviceRegion;
+            if (API.GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWPLAYERPROTECT))
             {
                 if (infoByRegion != null)
                 {
                     // A NewLand value of 1 decides the type before any AncientID is checked.
                     if (infoByRegion.NewLand.Contains(1))
                     {
-                        if (GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
+                        if (API.GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
                         {
                             landType.Add(Civilization.GameLogic.Scene.World.LandType.NewLand);
                             return infoByRegion;
@@ -153,7 +153,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 }
                 return infoByRegion;
             }
-            if (GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_ANCIENT))
+            if (API.GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_ANCIENT))
             {
                 if (infoByRegion != null)
                 {
@@ -163,7 +163,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                     {
                         if (infoByRegion.NewLand.Contains(1))
                         {
-                            if (GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
+                            if (API.GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
                             {
                                 landType.Add(Civilization.GameLogic.Scene.World.LandType.NewLand);
                                 return infoByRegion;
@@ -187,7 +187,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 }
                 return infoByRegion;
             }
-            if (GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_CIVILIZATION))
+            if (API.GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_CIVILIZATION))
             {
                 // Without the novice list, this branch adds nothing.
                 if ((infoByRegion != null) && (list != null))
@@ -218,7 +218,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                     {
                         if (infoByRegion.NewLand.Contains(1))
                         {
-                            if (GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
+                            if (API.GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
                             {
                                 landType.Add(Civilization.GameLogic.Scene.World.LandType.NewLand);
                             }
@@ -241,7 +241,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 if (infoByRegion.NewLand.Contains(1))
                 {
-                    if (GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
+                    if (API.GameFunc.GetUpdateModuleGameFuncSate(GameFuncSwitch.SWITCH_UPDATA_MODULE.SWITCH_UPDATA_MODULE_ID_NEWLAND))
                     {
                         landType.Add(Civilization.GameLogic.Scene.World.LandType.NewLand);
                     }

@@ -32,12 +32,12 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             // Every numeric column goes through StringHelper.IntParse; RewardId stays the raw
             // attribute string.
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
             // RewardId is kept as text, unlike the other columns, and is exposed unchanged.
             mRewardId = table.GetValue("@RewardId");
-            mMaxCount = StringHelper.IntParse(table.GetValue("@MaxCount"));
-            mCSType = StringHelper.IntParse(table.GetValue("@CSType"));
-            mNeedAmount = StringHelper.IntParse(table.GetValue("@NeedAmount"));
+            mMaxCount = API.StringHelper.IntParse(table.GetValue("@MaxCount"));
+            mCSType = API.StringHelper.IntParse(table.GetValue("@CSType"));
+            mNeedAmount = API.StringHelper.IntParse(table.GetValue("@NeedAmount"));
         }
 
         public int ID { get { return mID; } }

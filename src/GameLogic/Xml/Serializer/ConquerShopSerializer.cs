@@ -16,7 +16,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                return Role.WorldIndex("ConquerShop");
+                return API.Role.WorldIndex("ConquerShop");
             }
         }
 

@@ -10,15 +10,15 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public DAJEventInfo(XMLNode table)
         {
-            ID = Tools.IntParse(table.GetValue("@ID"));
-            EventType = Tools.IntParse(table.GetValue("@EventType"));
-            NeedTime = Tools.IntParse(table.GetValue("@NeedTime"));
-            NeedStamina = Tools.IntParse(table.GetValue("@NeedStamina"));
+            ID = API.Tools.IntParse(table.GetValue("@ID"));
+            EventType = API.Tools.IntParse(table.GetValue("@EventType"));
+            NeedTime = API.Tools.IntParse(table.GetValue("@NeedTime"));
+            NeedStamina = API.Tools.IntParse(table.GetValue("@NeedStamina"));
             // NeedCapital is a comma-separated list parsed into SI_ItemInfo entries by the
             // base-class helper.
             NeedCapital = ParseListII<SI_ItemInfo>(table.GetValue("@NeedCapital"),',');
-            NeedStable = Tools.IntParse(table.GetValue("@NeedStable"));
-            NeedBoom = Tools.IntParse(table.GetValue("@NeedBoom"));
+            NeedStable = API.Tools.IntParse(table.GetValue("@NeedStable"));
+            NeedBoom = API.Tools.IntParse(table.GetValue("@NeedBoom"));
             // ChinaBG and ErupoeBG are separate background attributes; the attribute names must
             // match the XML spelling exactly, including ErupoeBG.
             ChinaBG = table.GetValue("@ChinaBG");
@@ -26,7 +26,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             Desc = table.GetValue("@Desc");
             FirstChat = table.GetValue("@FirstChat");
             // CanSend is kept as an int as read from the row, not converted to a bool.
-            CanSend = Tools.IntParse(table.GetValue("@CanSend"));
+            CanSend = API.Tools.IntParse(table.GetValue("@CanSend"));
         }
 
         public int ID { get; private set; }

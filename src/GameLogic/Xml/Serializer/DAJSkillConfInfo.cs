@@ -23,7 +23,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 {
                     MaxLevelDic.Add(jobTp, lvlLst[lvl++]);
                 }
-                MaxSkillCount = Tools.IntParse(table.GetValue("@MaxSkillCount"));
+                MaxSkillCount = API.Tools.IntParse(table.GetValue("@MaxSkillCount"));
             }
         }
 

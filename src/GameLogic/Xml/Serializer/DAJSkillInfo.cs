@@ -11,7 +11,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             // ID is a string here, unlike the integer IDs of the event table.
             ID = table.GetValue("@ID");
             // The numeric AssistJob column is cast straight to the enum without a range check.
-            AssistJob = (HeroAssistDef.AssistJobType)Tools.IntParse(table.GetValue("@AssistJob"));
+            AssistJob = (HeroAssistDef.AssistJobType)API.Tools.IntParse(table.GetValue("@AssistJob"));
             Name = table.GetValue("@SkillName");
             Desc = table.GetValue("@SkillDesc");
             Icon = table.GetValue("@Icon");

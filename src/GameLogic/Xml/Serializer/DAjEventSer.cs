@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                return Role.WorldIndex("AJEvent");
+                return API.Role.WorldIndex("AJEvent");
             }
         }
 

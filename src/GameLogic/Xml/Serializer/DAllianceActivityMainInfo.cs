@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             mContentDesc = table.GetValue("@ContentDesc");
             mUIType = table.GetValue("@UIType");
             // Type is the only numeric column and is parsed with StringHelper.IntParse.
-            mType = StringHelper.IntParse(table.GetValue("@Type"));
+            mType = API.StringHelper.IntParse(table.GetValue("@Type"));
             mSmallImage = table.GetValue("@SmallImage");
             mBigImage = table.GetValue("@BigImage");
         }

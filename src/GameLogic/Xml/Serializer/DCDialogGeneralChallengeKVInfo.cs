@@ -28,14 +28,14 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCDialogGeneralChallengeKVInfo(XMLNode table)
         {
-			mRoundID = StringHelper.IntParse(table.GetValue("@RoundID"), 0);
-			mBeginDialogID = StringHelper.IntParse(table.GetValue("@BeginDialogID"), 0);
-			mWinDialogID = StringHelper.IntParse(table.GetValue("@WinDialogID"), 0);
-			mFailureDialogID = StringHelper.IntParse(table.GetValue("@FailureDialogID"), 0);
-			mDrawDialogID = StringHelper.IntParse(table.GetValue("@DrawDialogID"), 0);
+			mRoundID = API.StringHelper.IntParse(table.GetValue("@RoundID"), 0);
+			mBeginDialogID = API.StringHelper.IntParse(table.GetValue("@BeginDialogID"), 0);
+			mWinDialogID = API.StringHelper.IntParse(table.GetValue("@WinDialogID"), 0);
+			mFailureDialogID = API.StringHelper.IntParse(table.GetValue("@FailureDialogID"), 0);
+			mDrawDialogID = API.StringHelper.IntParse(table.GetValue("@DrawDialogID"), 0);
 			// The attribute name is spelled AllFailureDailogID in the table, so the key must stay
 			// exactly as written.
-			mAllFailureDailogID = StringHelper.IntParse(table.GetValue("@AllFailureDailogID"), 0);
+			mAllFailureDailogID = API.StringHelper.IntParse(table.GetValue("@AllFailureDailogID"), 0);
         }
 
     }

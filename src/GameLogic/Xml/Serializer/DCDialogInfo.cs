@@ -305,14 +305,14 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCDialogInfo(XMLNode table)
         {
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			nodeType = (CDialogNode.NodeType)StringHelper.IntParse(table.GetValue("@NodeType"), 0);
-			ExecuteContinusly = StringHelper.IntParse(table.GetValue("@ExecuteContinusly"), 0);
-			ShowReward = StringHelper.IntParse(table.GetValue("@ShowReward"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			nodeType = (CDialogNode.NodeType)API.StringHelper.IntParse(table.GetValue("@NodeType"), 0);
+			ExecuteContinusly = API.StringHelper.IntParse(table.GetValue("@ExecuteContinusly"), 0);
+			ShowReward = API.StringHelper.IntParse(table.GetValue("@ShowReward"), 0);
 			mBG = table.GetValue("@BG");
-			mBGColor = StringHelper.ColorParse(table.GetValue("@BGColor"));
-			mSubPanelBGColor = StringHelper.ColorParse(table.GetValue("@SubPanelBGColor"));
-			SpecialContent = (SpecialContentType)StringHelper.IntParse(table.GetValue("@SpecialContent"), 0);
+			mBGColor = API.StringHelper.ColorParse(table.GetValue("@BGColor"));
+			mSubPanelBGColor = API.StringHelper.ColorParse(table.GetValue("@SubPanelBGColor"));
+			SpecialContent = (SpecialContentType)API.StringHelper.IntParse(table.GetValue("@SpecialContent"), 0);
 			mContent = ParseStringList( table.GetValue("@Content"),';');
             string contentAli_anchor = table.GetValue("@ContentAli");
             // An empty or missing ContentAli means MiddleLeft. An explicit 0 maps to TextAnchor
@@ -320,17 +320,17 @@ namespace Civilization.GameLogic.Xml.Serializer
             if (string.IsNullOrEmpty(contentAli_anchor))
                 ContentAli = TextAnchor.MiddleLeft;
             else
-                ContentAli = (TextAnchor)StringHelper.IntParse(contentAli_anchor, 0);
+                ContentAli = (TextAnchor)API.StringHelper.IntParse(contentAli_anchor, 0);
 			mNPCName = table.GetValue("@NPCName");
 			mNPCImg = table.GetValue("@NPCImg");
 			mOptions = ParseListII<SI_ItemInfo>( table.GetValue("@Options"),';');
 			mOpenPanel = table.GetValue("@OpenPanel");
 			mHidePanel = ParseStringList( table.GetValue("@HidePanel"),',');
 			mPanelBtnID = ParseListII<SI_ItemInfo>( table.GetValue("@PanelBtnID"),';');
-			mSelfDialog = StringHelper.IntParse(table.GetValue("@SelfDialog"), 0);
-			NPCPos = StringHelper.ParseVector2(table.GetValue("@NPCPos"));
-			NPCPivot = StringHelper.ParseVector2(table.GetValue("@NPCPivot"));
-			NPCModelRotation = StringHelper.ParseVector3(table.GetValue("@NPCModelRotation"));
+			mSelfDialog = API.StringHelper.IntParse(table.GetValue("@SelfDialog"), 0);
+			NPCPos = API.StringHelper.ParseVector2(table.GetValue("@NPCPos"));
+			NPCPivot = API.StringHelper.ParseVector2(table.GetValue("@NPCPivot"));
+			NPCModelRotation = API.StringHelper.ParseVector3(table.GetValue("@NPCModelRotation"));
 			// OverrideParams is split on commas, while Options and PanelBtnID are split on
 			// semicolons.
 			OverrideParams = ParseListII<SS_ItemInfo>( table.GetValue("@OverrideParams"),',');

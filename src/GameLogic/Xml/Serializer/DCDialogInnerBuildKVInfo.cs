@@ -36,12 +36,12 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCDialogInnerBuildKVInfo(XMLNode table)
         {
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			mInnerBuildType = StringHelper.IntParse(table.GetValue("@InnerBuildType"), 0);
-			mDialogID = StringHelper.IntParse(table.GetValue("@DialogID"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mInnerBuildType = API.StringHelper.IntParse(table.GetValue("@InnerBuildType"), 0);
+			mDialogID = API.StringHelper.IntParse(table.GetValue("@DialogID"), 0);
 			mTitle = table.GetValue("@Title");
 			// A missing FunType parses as 0, which is SpeedUp.
-			mFunType = (EnumFunType)StringHelper.IntParse(table.GetValue("@FunType"), 0);
+			mFunType = (EnumFunType)API.StringHelper.IntParse(table.GetValue("@FunType"), 0);
         }
 
     }

@@ -26,12 +26,12 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCDialogInnerBuildLvUpRewardKVInfo(XMLNode table)
         {
-			mInnerBuildType = StringHelper.IntParse(table.GetValue("@InnerBuildType"), 0);
-			LvBegin = StringHelper.IntParse(table.GetValue("@LvBegin"), 0);
-			LvEnd = StringHelper.IntParse(table.GetValue("@LvEnd"), 0);
+			mInnerBuildType = API.StringHelper.IntParse(table.GetValue("@InnerBuildType"), 0);
+			LvBegin = API.StringHelper.IntParse(table.GetValue("@LvBegin"), 0);
+			LvEnd = API.StringHelper.IntParse(table.GetValue("@LvEnd"), 0);
 			// Integers outside EnumFunType are cast without any check. 0 maps to SpeedUp.
-			mFunType = (DCDialogInnerBuildKVInfo.EnumFunType)StringHelper.IntParse(table.GetValue("@FunType"), 0);
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mFunType = (DCDialogInnerBuildKVInfo.EnumFunType)API.StringHelper.IntParse(table.GetValue("@FunType"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
 			mTitle = table.GetValue("@Title");
         }
 

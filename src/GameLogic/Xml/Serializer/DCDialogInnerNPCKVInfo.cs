@@ -21,8 +21,8 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCDialogInnerNPCKVInfo(XMLNode table)
         {
-			mInnerNPCType = StringHelper.IntParse(table.GetValue("@InnerNPCType"), 0);
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mInnerNPCType = API.StringHelper.IntParse(table.GetValue("@InnerNPCType"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
 			mTitle = table.GetValue("@Title");
         }
 

@@ -27,9 +27,9 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DCapacityRewardInfo(XMLNode table)
         {
 			// RewardID is kept as a string, unlike the integer reward ids used in other tables.
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
 			mName = table.GetValue("@Name");
-			mCapacity = StringHelper.IntParse(table.GetValue("@Capacity"), 0);
+			mCapacity = API.StringHelper.IntParse(table.GetValue("@Capacity"), 0);
 			mRewardID = table.GetValue("@RewardID");
 			mDesc = table.GetValue("@Desc");
         }

@@ -10,12 +10,12 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DCardPackInfo(XMLNode table)
         {
-			ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			CardPackID = StringHelper.IntParse(table.GetValue("@CardPackID"), 0);
+			ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			CardPackID = API.StringHelper.IntParse(table.GetValue("@CardPackID"), 0);
 			ConfigID = table.GetValue("@ConfigID");
-			IllustrateLimit = StringHelper.IntParse(table.GetValue("@IllustrateLimit"), 0);
+			IllustrateLimit = API.StringHelper.IntParse(table.GetValue("@IllustrateLimit"), 0);
 			// Weight falls back to 0 when absent, so such a row carries zero weight.
-			Weight = StringHelper.FloatParse(table.GetValue("@Weight"), 0);
+			Weight = API.StringHelper.FloatParse(table.GetValue("@Weight"), 0);
         }
 
 

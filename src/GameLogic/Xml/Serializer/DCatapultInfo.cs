@@ -9,8 +9,8 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DCatapultInfo(XMLNode table)
         {
-			ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			Harm = StringHelper.IntParse(table.GetValue("@Harm"), 0);
+			ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			Harm = API.StringHelper.IntParse(table.GetValue("@Harm"), 0);
         }
 
         public int ID { get; private set; }

@@ -44,22 +44,22 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DChallengeConfInfo(XMLNode table)
         {
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			mChallengeType = StringHelper.IntParse(table.GetValue("@ChallengeType"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mChallengeType = API.StringHelper.IntParse(table.GetValue("@ChallengeType"), 0);
 			// A missing or unparsable RealArmy reads as false.
-			mRealArmy = StringHelper.BoolParse(table.GetValue("@RealArmy"), false);
-			mCityType = StringHelper.IntParse(table.GetValue("@CityType"), 0);
-			mDailyCount = StringHelper.IntParse(table.GetValue("@DailyCount"), 0);
-			mNpcID = StringHelper.IntParse(table.GetValue("@NpcID"), 0);
-			mLineID = StringHelper.IntParse(table.GetValue("@LineID"), 0);
+			mRealArmy = API.StringHelper.BoolParse(table.GetValue("@RealArmy"), false);
+			mCityType = API.StringHelper.IntParse(table.GetValue("@CityType"), 0);
+			mDailyCount = API.StringHelper.IntParse(table.GetValue("@DailyCount"), 0);
+			mNpcID = API.StringHelper.IntParse(table.GetValue("@NpcID"), 0);
+			mLineID = API.StringHelper.IntParse(table.GetValue("@LineID"), 0);
 			mUIChallengeName = table.GetValue("@UIChallengeName");
 			mCastleNotice = table.GetValue("@CastleNotice");
 			mTips = table.GetValue("@Tips");
 			// The integer is cast to EraIndex without a range check; a missing value becomes era
 			// 0.
-			mOpenEra = (WorldTrendHelper.EraIndex)StringHelper.IntParse(table.GetValue("@OpenEra"), 0);
+			mOpenEra = (WorldTrendHelper.EraIndex)API.StringHelper.IntParse(table.GetValue("@OpenEra"), 0);
 			mEraNotice = table.GetValue("@EraNotice");
-			mOpenCastleLv = StringHelper.IntParse(table.GetValue("@OpenCastleLv"), 0);
+			mOpenCastleLv = API.StringHelper.IntParse(table.GetValue("@OpenCastleLv"), 0);
 			mOpenDateNotice = table.GetValue("@OpenDateNotice");
         }
 

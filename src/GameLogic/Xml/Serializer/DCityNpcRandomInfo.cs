@@ -15,11 +15,11 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCityNpcRandomInfo(XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            Type = StringHelper.IntParse(table.GetValue("@Type"), 0);
-            Level = StringHelper.IntParse(table.GetValue("@Level"), 0);
-            SoldierLevel = StringHelper.IntParse(table.GetValue("@SoldierLevel"), 0);
-            Count = StringHelper.IntParse(table.GetValue("@Count"), 0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            Type = API.StringHelper.IntParse(table.GetValue("@Type"), 0);
+            Level = API.StringHelper.IntParse(table.GetValue("@Level"), 0);
+            SoldierLevel = API.StringHelper.IntParse(table.GetValue("@SoldierLevel"), 0);
+            Count = API.StringHelper.IntParse(table.GetValue("@Count"), 0);
         }
 
         public DCityNpcRandomInfo(city_npc_randomInfo launchData)
@@ -92,8 +92,8 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             public CityNpcPropertyInfo(XMLNode table)
             {
-                Config = StringHelper.IntParse(table.GetValue("@Config"), 0);
-                Weight = StringHelper.IntParse(table.GetValue("@Weight"), 0);
+                Config = API.StringHelper.IntParse(table.GetValue("@Config"), 0);
+                Weight = API.StringHelper.IntParse(table.GetValue("@Weight"), 0);
             }
 
             public CityNpcPropertyInfo(int c, int w)

@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCityPropPackInfo(XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
 
             // In a constructor PropList is always null here, so this only creates the list.
             if (PropList != null)

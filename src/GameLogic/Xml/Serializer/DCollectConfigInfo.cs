@@ -38,15 +38,15 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCollectConfigInfo(XMLNode table)
         {
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			mType = StringHelper.IntParse(table.GetValue("@Type"), 0);
-			mMaxCount = StringHelper.IntParse(table.GetValue("@MaxCount"), 0);
-			mTimeCost = StringHelper.IntParse(table.GetValue("@TimeCost"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mType = API.StringHelper.IntParse(table.GetValue("@Type"), 0);
+			mMaxCount = API.StringHelper.IntParse(table.GetValue("@MaxCount"), 0);
+			mTimeCost = API.StringHelper.IntParse(table.GetValue("@TimeCost"), 0);
 			mExpBase = ParseInt32List( table.GetValue("@ExpBase"),',');
-			mExpAdd = StringHelper.IntParse(table.GetValue("@ExpAdd"), 0);
-			mResMul = StringHelper.FloatParse(table.GetValue("@ResMul"), 0);
-			mResSoldierFactor = StringHelper.IntParse(table.GetValue("@ResSoldierFactor"), 0);
-			mRewardID = StringHelper.IntParse(table.GetValue("@RewardID"), 0);
+			mExpAdd = API.StringHelper.IntParse(table.GetValue("@ExpAdd"), 0);
+			mResMul = API.StringHelper.FloatParse(table.GetValue("@ResMul"), 0);
+			mResSoldierFactor = API.StringHelper.IntParse(table.GetValue("@ResSoldierFactor"), 0);
+			mRewardID = API.StringHelper.IntParse(table.GetValue("@RewardID"), 0);
 			mMainID = table.GetValue("@MainID");
         }
 

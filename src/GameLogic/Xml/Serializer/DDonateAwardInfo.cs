@@ -33,11 +33,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DDonateAwardInfo(XMLNode table)
         {
 			mConfigID = table.GetValue("@ConfigID");
-			mContribution = StringHelper.IntParse(table.GetValue("@Contribution"), 0);
-			mGuildExp = StringHelper.IntParse(table.GetValue("@GuildExp"), 0);
-			mkeepNum = StringHelper.IntParse(table.GetValue("@keepNum"), 0);
-			mCapital = StringHelper.IntParse(table.GetValue("@Capital"), 0);
-			mDropID = StringHelper.IntParse(table.GetValue("@DropID"), 0);
+			mContribution = API.StringHelper.IntParse(table.GetValue("@Contribution"), 0);
+			mGuildExp = API.StringHelper.IntParse(table.GetValue("@GuildExp"), 0);
+			mkeepNum = API.StringHelper.IntParse(table.GetValue("@keepNum"), 0);
+			mCapital = API.StringHelper.IntParse(table.GetValue("@Capital"), 0);
+			mDropID = API.StringHelper.IntParse(table.GetValue("@DropID"), 0);
 			mDesc = table.GetValue("@Desc");
         }
 

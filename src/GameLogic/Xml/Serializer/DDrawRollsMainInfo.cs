@@ -36,14 +36,14 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DDrawRollsMainInfo(XMLNode table)
         {
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			mLotteryType = StringHelper.IntParse(table.GetValue("@LotteryType"), 0);
-			mIndex = StringHelper.IntParse(table.GetValue("@Index"), 0);
-			mRewardType = StringHelper.IntParse(table.GetValue("@RewardType"), 0);
-			mAngle = StringHelper.IntParse(table.GetValue("@Angle"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mLotteryType = API.StringHelper.IntParse(table.GetValue("@LotteryType"), 0);
+			mIndex = API.StringHelper.IntParse(table.GetValue("@Index"), 0);
+			mRewardType = API.StringHelper.IntParse(table.GetValue("@RewardType"), 0);
+			mAngle = API.StringHelper.IntParse(table.GetValue("@Angle"), 0);
 			mHero = table.GetValue("@Hero");
 			mName = table.GetValue("@Name");
-			mNum = StringHelper.IntParse(table.GetValue("@Num"), 0);
+			mNum = API.StringHelper.IntParse(table.GetValue("@Num"), 0);
 			mItems = table.GetValue("@Items");
 			mIcon = table.GetValue("@Icon");
         }

@@ -14,8 +14,8 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DDropGroupInfo(XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            DropGroupID = StringHelper.IntParse(table.GetValue("@DropGroupID"), 0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            DropGroupID = API.StringHelper.IntParse(table.GetValue("@DropGroupID"), 0);
             ItemGroupList = ParseListII<II_ItemInfo>(table.GetValue("@ItemGroupList"), ';');
         }
 

@@ -26,11 +26,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DEquipmentEffectInfo(XMLNode table)
         {
 			mID = table.GetValue("@ID");
-			mSpecSoldierType = StringHelper.IntParse(table.GetValue("@SpecSoldierType"), 0);
-			mWearLevel = StringHelper.IntParse(table.GetValue("@WearLevel"), 0);
-			mWearPoint = StringHelper.IntParse(table.GetValue("@WearPoint"), 0);
-			mEquipmentType = StringHelper.IntParse(table.GetValue("@EquipmentType"), 0);
-			mPackages = StringHelper.IntParse(table.GetValue("@Packages"), 0);
+			mSpecSoldierType = API.StringHelper.IntParse(table.GetValue("@SpecSoldierType"), 0);
+			mWearLevel = API.StringHelper.IntParse(table.GetValue("@WearLevel"), 0);
+			mWearPoint = API.StringHelper.IntParse(table.GetValue("@WearPoint"), 0);
+			mEquipmentType = API.StringHelper.IntParse(table.GetValue("@EquipmentType"), 0);
+			mPackages = API.StringHelper.IntParse(table.GetValue("@Packages"), 0);
 			mDes = table.GetValue("@Des");
         }
 
@@ -42,7 +42,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                string des = Text.GetUIString(Des);
+                string des = API.Text.GetUIString(Des);
                 if (!string.IsNullOrEmpty(des))
                 {
                     string[] splitStr = des.Split('\n');

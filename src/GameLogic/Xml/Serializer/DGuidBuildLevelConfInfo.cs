@@ -30,27 +30,27 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             // Each integer column falls back to 0 when it is missing or will not parse, so an
             // absent column cannot be told apart from a real 0.
-            this.mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            this.mCityType = StringHelper.IntParse(table.GetValue("@CityType"), 0);
-            this.mLevel = StringHelper.IntParse(table.GetValue("@Level"), 0);
-            this.mGuildLevelLimit = StringHelper.IntParse(table.GetValue("@GuildLevelLimit"), 0);
+            this.mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            this.mCityType = API.StringHelper.IntParse(table.GetValue("@CityType"), 0);
+            this.mLevel = API.StringHelper.IntParse(table.GetValue("@Level"), 0);
+            this.mGuildLevelLimit = API.StringHelper.IntParse(table.GetValue("@GuildLevelLimit"), 0);
             // ConsTab and EraLimit are split on commas, while the three Upgrade and Item columns
             // below are split on semicolons. Keep each separator in step with the data for its
             // column.
             this.mConsTab = this.ParseListII<II_ItemInfo>(table.GetValue("@ConsTab"), ',');
-            this.mLevelUpTime = StringHelper.IntParse(table.GetValue("@LevelUpTime"), 0);
-            this.mBuffID = StringHelper.IntParse(table.GetValue("@BuffID"), 0);
-            this.mArmyCapa = StringHelper.IntParse(table.GetValue("@ArmyCapa"), 0);
-            this.mMaxDur = StringHelper.IntParse(table.GetValue("@MaxDur"), 0);
+            this.mLevelUpTime = API.StringHelper.IntParse(table.GetValue("@LevelUpTime"), 0);
+            this.mBuffID = API.StringHelper.IntParse(table.GetValue("@BuffID"), 0);
+            this.mArmyCapa = API.StringHelper.IntParse(table.GetValue("@ArmyCapa"), 0);
+            this.mMaxDur = API.StringHelper.IntParse(table.GetValue("@MaxDur"), 0);
             // EraLimit is parsed as IS_ItemInfo entries, not II_ItemInfo, so its entries have a
             // different shape from ConsTab.
             this.mEraLimit = this.ParseListII<IS_ItemInfo>(table.GetValue("@EraLimit"), ',');
-            this.mBattleBuff = StringHelper.IntParse(table.GetValue("@BattleBuff"), 0);
-            this.mBattleBuffRange = StringHelper.IntParse(table.GetValue("@BattleBuffRange"), 0);
-            this.mBattleBuffTerrain = StringHelper.IntParse(table.GetValue("@BattleBuffTerrain"), 0);
-            this.mAreaBuffID = StringHelper.IntParse(table.GetValue("@AreaBuffID"), 0);
-            this.mBuildConsOrder = StringHelper.IntParse(table.GetValue("@BuildConsOrder"), 0);
-            this.mLevelUpConsOrder = StringHelper.IntParse(table.GetValue("@LevelUpConsOrder"), 0);
+            this.mBattleBuff = API.StringHelper.IntParse(table.GetValue("@BattleBuff"), 0);
+            this.mBattleBuffRange = API.StringHelper.IntParse(table.GetValue("@BattleBuffRange"), 0);
+            this.mBattleBuffTerrain = API.StringHelper.IntParse(table.GetValue("@BattleBuffTerrain"), 0);
+            this.mAreaBuffID = API.StringHelper.IntParse(table.GetValue("@AreaBuffID"), 0);
+            this.mBuildConsOrder = API.StringHelper.IntParse(table.GetValue("@BuildConsOrder"), 0);
+            this.mLevelUpConsOrder = API.StringHelper.IntParse(table.GetValue("@LevelUpConsOrder"), 0);
 
             // These lists are never null. An empty or missing column gives an empty list, because
             // ParseListII always returns a new list and skips empty pieces.

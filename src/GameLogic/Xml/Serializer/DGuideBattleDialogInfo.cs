@@ -23,11 +23,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DGuideBattleDialogInfo(XMLNode table)
         {
             this.mID = table.GetValue("@ID");
-            this.mStyle = StringHelper.IntParse(table.GetValue("@Style"), 0);
+            this.mStyle = API.StringHelper.IntParse(table.GetValue("@Style"), 0);
             this.mHeroDialog = this.ParseListII<SS_ItemInfo>(table.GetValue("@HeroDialog"), ';');
             // The value is parsed as an integer and then stored in a float property, so fractional
             // seconds in the data are lost.
-            this.ShowSeconds = StringHelper.IntParse(table.GetValue("@ShowSeconds"), 0);
+            this.ShowSeconds = API.StringHelper.IntParse(table.GetValue("@ShowSeconds"), 0);
         }
         public string ID
         {

@@ -17,13 +17,13 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DHeadFrameInfo(XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"),0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"),0);
             Name = table.GetValue("@Name");
             Desc = table.GetValue("@Desc");
             Img = table.GetValue("@Img");
-            MoneyType = StringHelper.IntParse(table.GetValue("@MoneyType"),0);
-            Price = StringHelper.IntParse(table.GetValue("@Price"), 0);
-            ObtainType = (HeadFrameObainType)StringHelper.IntParse(table.GetValue("@ObtainType"), 0);
+            MoneyType = API.StringHelper.IntParse(table.GetValue("@MoneyType"),0);
+            Price = API.StringHelper.IntParse(table.GetValue("@Price"), 0);
+            ObtainType = (HeadFrameObainType)API.StringHelper.IntParse(table.GetValue("@ObtainType"), 0);
             // string.Split never returns null or an empty array. A blank column gives one empty
             // string, so Buff then holds a single empty entry rather than none.
             string[] buffs = table.GetValue("@Buff").Split(',');

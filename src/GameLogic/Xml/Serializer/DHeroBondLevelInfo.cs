@@ -20,12 +20,12 @@ namespace Civilization.GameLogic.Xml.Serializer
         private List<SI_ItemInfo> mHeroInfo;
         public DHeroBondLevelInfo(XMLNode table)
         {
-            this.mID = StringHelper.IntParse(table.GetValue("@ID"),0);
+            this.mID = API.StringHelper.IntParse(table.GetValue("@ID"),0);
             // BondID is read from the "@BindID" column, not "@BondID". Renaming either side breaks
             // the link between them.
-            this.mBondID = StringHelper.IntParse(table.GetValue("@BindID"),0);
-            this.mLevel = StringHelper.IntParse(table.GetValue("@Level"), 0);
-            this.mPackID = StringHelper.IntParse(table.GetValue("@PackID"), 0);
+            this.mBondID = API.StringHelper.IntParse(table.GetValue("@BindID"),0);
+            this.mLevel = API.StringHelper.IntParse(table.GetValue("@Level"), 0);
+            this.mPackID = API.StringHelper.IntParse(table.GetValue("@PackID"), 0);
             // The list of heroes is comma separated. It is empty, never null, when the column is
             // blank.
             this.mHeroInfo = this.ParseListII<SI_ItemInfo>(table.GetValue("@HeroInfo"),',');

@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             public ItemInfo(XMLNode table)
             {
                 mID = table.GetValue("@ID");
-                mWeight = StringHelper.IntParse(table.GetValue("@Weight"), 0);
+                mWeight = API.StringHelper.IntParse(table.GetValue("@Weight"), 0);
             }
             public string ID { get { return mID; } }
             public int Weight { get { return mWeight; } }
@@ -69,7 +69,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DHeroCardFragmentInfo(XMLNode table)
         {
             mFragmentID = table.GetValue("@FragmentID");
-            mCount = StringHelper.IntParse(table.GetValue("@Count"), 0);
+            mCount = API.StringHelper.IntParse(table.GetValue("@Count"), 0);
             mSkillCardID = table.GetValue("@SkillCardID");
         }
 

@@ -21,8 +21,8 @@ namespace Civilization.GameLogic.Xml.Serializer
             this.HeroID = table.GetValue("@HeroID");
             this.NewHeroID = table.GetValue("@NewHeroID");
             this.ConsumeCardID = table.GetValue("@ConsumeCardID");
-            this.MoneyType = StringHelper.IntParse(table.GetValue("@MoneyType"), 0);
-            this.MoneyNum = StringHelper.IntParse(table.GetValue("@MoneyNum"), 0);
+            this.MoneyType = API.StringHelper.IntParse(table.GetValue("@MoneyType"), 0);
+            this.MoneyNum = API.StringHelper.IntParse(table.GetValue("@MoneyNum"), 0);
             // The evolution tier is supplied by the caller.
             this.EvoType = evoType;
 

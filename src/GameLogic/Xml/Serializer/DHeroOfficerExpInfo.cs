@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             public MaxExpInfo(XMLNode table)
             {
-                this.MaxExp = StringHelper.IntParse(table.GetValue("@MaxExp"), 0);
+                this.MaxExp = API.StringHelper.IntParse(table.GetValue("@MaxExp"), 0);
             }
             public int MaxExp { get; private set; }
         }
@@ -26,9 +26,9 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             public AssistJobCondition(XMLNode table)
             {
-                AssistJob = StringHelper.IntParse(table.GetValue("@AssistJob"),0);
-                OfficerID = StringHelper.IntParse(table.GetValue("@OfficerID"), 0);
-                NeedCityLevel = StringHelper.IntParse(table.GetValue("@NeedCityLevel"), 0);
+                AssistJob = API.StringHelper.IntParse(table.GetValue("@AssistJob"),0);
+                OfficerID = API.StringHelper.IntParse(table.GetValue("@OfficerID"), 0);
+                NeedCityLevel = API.StringHelper.IntParse(table.GetValue("@NeedCityLevel"), 0);
                 FirstChat = table.GetValue("@FirstChat"); 
             }
             public int AssistJob { get; private set; }
@@ -41,9 +41,9 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             public AssistPolicyCondition(XMLNode table)
             {
-                AssistJob = StringHelper.IntParse(table.GetValue("@AssistJob"),0);
-                NeedCoppre = StringHelper.IntParse(table.GetValue("@NeedCoppre"),0);
-                NeedPolicy = StringHelper.IntParse(table.GetValue("@NeedPolicy"), 0);
+                AssistJob = API.StringHelper.IntParse(table.GetValue("@AssistJob"),0);
+                NeedCoppre = API.StringHelper.IntParse(table.GetValue("@NeedCoppre"),0);
+                NeedPolicy = API.StringHelper.IntParse(table.GetValue("@NeedPolicy"), 0);
             }
             public int AssistJob { get; private set; }
             public int NeedCoppre { get; private set; }
@@ -54,8 +54,8 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             public AssistPLevelToOLevel(XMLNode table)
             {
-                PlayerLevel = StringHelper.IntParse(table.GetValue("@PlayerLevel"),0);
-                OfficerLevel = StringHelper.IntParse(table.GetValue("@OfficerLevel"),0);
+                PlayerLevel = API.StringHelper.IntParse(table.GetValue("@PlayerLevel"),0);
+                OfficerLevel = API.StringHelper.IntParse(table.GetValue("@OfficerLevel"),0);
             }
             public int PlayerLevel { get; private set; }
             public int OfficerLevel { get; private set; }

@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 for (int i = 0; i < values.Length; i++)
                 {
                     if (!string.IsNullOrEmpty(values[i]))
-                    { temp.Add(Tools.IntParse(values[i])); }
+                    { temp.Add(API.Tools.IntParse(values[i])); }
                 }
             }
             return temp;
@@ -85,7 +85,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.LongParse(values[i]));
+                    temp.Add(API.Tools.LongParse(values[i]));
                 }
             }
             return temp;
@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.FloatParse(values[i]));
+                    temp.Add(API.Tools.FloatParse(values[i]));
                 }
             }
             return temp;
@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.DoubleParse(values[i]));
+                    temp.Add(API.Tools.DoubleParse(values[i]));
                 }
             }
             return temp;
@@ -127,7 +127,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.BoolParse(values[i]));
+                    temp.Add(API.Tools.BoolParse(values[i]));
                 }
             }
             return temp;
@@ -141,7 +141,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.ByteParse(values[i]));
+                    temp.Add(API.Tools.ByteParse(values[i]));
                 }
             }
             return temp;
@@ -163,12 +163,12 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public List<Vector2> ParseVector2List(string strl, char split = ',')
         {
-            return new List<Vector2>(Tools.ParseVector2Array(strl, split));
+            return new List<Vector2>(API.Tools.ParseVector2Array(strl, split));
         }
 
         public List<Vector3> ParseVector3List(string strl, char split = ',')
         {
-            return new List<Vector3>(Tools.ParseVector3Array(strl, split));
+            return new List<Vector3>(API.Tools.ParseVector3Array(strl, split));
         }
     }
 }

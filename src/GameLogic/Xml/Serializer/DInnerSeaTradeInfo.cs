@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         private string mDes;
         public DInnerSeaTradeInfo(XMLNode table)
         {
-            this.mLevel = StringHelper.IntParse(table.GetValue("@Level"),0);
+            this.mLevel = API.StringHelper.IntParse(table.GetValue("@Level"),0);
             this.mDes = table.GetValue("@Des");
         }
         public int Level

@@ -34,8 +34,8 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DItemGroupInfo(Lanuch.XML.XMLNode table)
 		{
-			ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-			ItemGroupID = StringHelper.IntParse(table.GetValue("@ItemGroupID"), 0);
+			ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+			ItemGroupID = API.StringHelper.IntParse(table.GetValue("@ItemGroupID"), 0);
 			PrimaryItems = table.GetValue("@PrimaryItems");
 			AffilateItems = table.GetValue("@AffilateItems");
 			RandomItems = table.GetValue("@RandomItem");
@@ -87,14 +87,14 @@ namespace Civilization.GameLogic.Xml.Serializer
                 if (thisItemStr.Length >= 3)
                 {
                     SubItem thisItem = new SubItem();
-                    thisItem.itemType       = (GameLogic.Service.DropItemDataService.DROP_ITEM)StringHelper.IntParse(thisItemStr[0], 0);
+                    thisItem.itemType       = (GameLogic.Service.DropItemDataService.DROP_ITEM)API.StringHelper.IntParse(thisItemStr[0], 0);
                     thisItem.itemSubTypeStr = thisItemStr[1];
                     thisItem.itemSubType    = UI.AwardItemCellData.GetItemType(thisItemStr[1]);
-                    thisItem.rewardAmount   = StringHelper.IntParse(thisItemStr[2], 0);
+                    thisItem.rewardAmount   = API.StringHelper.IntParse(thisItemStr[2], 0);
                     // A percent of -1 marks that no fourth field was given, so callers can tell it
                     // apart from a parsed 0.
                     if (thisItemStr.Length >= 4)
-                        thisItem.rewardAmountPercent = StringHelper.FloatParse(thisItemStr[3], 0.0f);
+                        thisItem.rewardAmountPercent = API.StringHelper.FloatParse(thisItemStr[3], 0.0f);
                     else
                         thisItem.rewardAmountPercent = -1;
                     list.Add(thisItem);

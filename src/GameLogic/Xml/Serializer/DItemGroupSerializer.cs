@@ -14,7 +14,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public string FileName
         {
             // This file name goes through Role.WorldIndex rather than GetXMLName.
-            get { return Role.WorldIndex("ItemGroupConf"); }
+            get { return API.Role.WorldIndex("ItemGroupConf"); }
         }
 
         public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)

@@ -26,8 +26,8 @@ namespace Civilization.GameLogic.Xml.Serializer
             this.ID = table.GetValue("@ID");
             this.Desc = table.GetValue("@Desc");
 			// A missing or unparsable number becomes 0, as with every IntParse in these tables.
-			this.UsingType = StringHelper.IntParse(table.GetValue("@UsingType"), 0);
-            this.ObtainType = StringHelper.IntParse(table.GetValue("@ObtainType"), 0);
+			this.UsingType = API.StringHelper.IntParse(table.GetValue("@UsingType"), 0);
+            this.ObtainType = API.StringHelper.IntParse(table.GetValue("@ObtainType"), 0);
         }
 
     }

@@ -19,10 +19,10 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DLoginRewardInfo(Lanuch.XML.XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
             Type = table.GetValue("@Type");
             Name = table.GetValue("@Name");
-            Day = StringHelper.IntParse(table.GetValue("@Day"), 0);
+            Day = API.StringHelper.IntParse(table.GetValue("@Day"), 0);
             RewardID = table.GetValue("@RewardID");
             Desc = table.GetValue("@Desc");
         }

@@ -45,11 +45,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DLotteryItemRuleInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mRewardType = StringHelper.IntParse(table.GetValue("@RewardType"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mRewardType = API.StringHelper.IntParse(table.GetValue("@RewardType"), 0);
             mItem = table.GetValue("@Item");
-            mCount = StringHelper.IntParse(table.GetValue("@Count"), 0);
-            mWeight = StringHelper.FloatParse(table.GetValue("@Weight"), 0f);
+            mCount = API.StringHelper.IntParse(table.GetValue("@Count"), 0);
+            mWeight = API.StringHelper.FloatParse(table.GetValue("@Weight"), 0f);
         }
     }
 }

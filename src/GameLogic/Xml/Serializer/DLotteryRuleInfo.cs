@@ -52,13 +52,13 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DLotteryRuleInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mLotteryType = StringHelper.IntParse(table.GetValue("@LotteryType"), 0);
-            mRewardType = StringHelper.IntParse(table.GetValue("@RewardType"), 0);
-            mCount = StringHelper.IntParse(table.GetValue("@Count"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mLotteryType = API.StringHelper.IntParse(table.GetValue("@LotteryType"), 0);
+            mRewardType = API.StringHelper.IntParse(table.GetValue("@RewardType"), 0);
+            mCount = API.StringHelper.IntParse(table.GetValue("@Count"), 0);
             // Weight is parsed as a float, so fractional weights such as 0.25 are kept.
-            mWeight = StringHelper.FloatParse(table.GetValue("@Weight"), 0f);
-            mBroadcast = StringHelper.IntParse(table.GetValue("@Broadcast"), 0);
+            mWeight = API.StringHelper.FloatParse(table.GetValue("@Weight"), 0f);
+            mBroadcast = API.StringHelper.IntParse(table.GetValue("@Broadcast"), 0);
         }
     }
 }

@@ -41,28 +41,28 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DLvelConfigNWInfo(Lanuch.XML.XMLNode table)
         {
-            this.ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            this.Level = StringHelper.IntParse(table.GetValue("@Level"), 0);
+            this.ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            this.Level = API.StringHelper.IntParse(table.GetValue("@Level"), 0);
             // Exp is parsed as a long, so it can go beyond the int range.
-            this.Exp = StringHelper.LongParse(table.GetValue("@Exp"), 0);
+            this.Exp = API.StringHelper.LongParse(table.GetValue("@Exp"), 0);
             this.PackId = table.GetValue("@PackId");
-            this.FortMaxCount = StringHelper.IntParse(table.GetValue("@FortMaxCount"), 0);
+            this.FortMaxCount = API.StringHelper.IntParse(table.GetValue("@FortMaxCount"), 0);
             this.AvailablePos = table.GetValue("@AvailablePos");
-            this.CustomPosMax = StringHelper.IntParse(table.GetValue("@CustomPosMax"), 0);     
-            this.MemberNum = StringHelper.IntParse(table.GetValue("@MemberNum"), 0);
+            this.CustomPosMax = API.StringHelper.IntParse(table.GetValue("@CustomPosMax"), 0);     
+            this.MemberNum = API.StringHelper.IntParse(table.GetValue("@MemberNum"), 0);
             this.buildCount = new Dictionary<int, int>();
             // Scans attributes "@GuildBuilding_N" for each N from CONF_CITY_TYPE_MIN up to 146;
             // absent or empty columns get no key.
             for (CityType index = CityType.CONF_CITY_TYPE_MIN; (int)index < 147; index++)
             {
 
-                string value = table.GetValue(StringHelper.StringBuilder("@GuildBuilding_", (int)index));
+                string value = table.GetValue(API.StringHelper.StringBuilder("@GuildBuilding_", (int)index));
 
                 if (!string.IsNullOrEmpty(value))
                 {
                     // This uses Tools.IntParse instead of StringHelper, but with the same fallback
                     // of 0.
-                    int vap = Tools.IntParse(value, 0);
+                    int vap = API.Tools.IntParse(value, 0);
                     // A repeated index overwrites the earlier value instead of throwing on a
                     // duplicate key.
                     if (buildCount.ContainsKey((int)index))

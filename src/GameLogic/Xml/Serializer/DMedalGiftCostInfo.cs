@@ -39,9 +39,9 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DMedalGiftCostInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mColor = StringHelper.IntParse(table.GetValue("@Color"), 0);
-            mGiftCostTYPE = StringHelper.IntParse(table.GetValue("@GiftCostTYPE"), 0);
-            mGiftCost = StringHelper.LongParse(table.GetValue("@GiftCost"), 0);
+            mColor = API.StringHelper.IntParse(table.GetValue("@Color"), 0);
+            mGiftCostTYPE = API.StringHelper.IntParse(table.GetValue("@GiftCostTYPE"), 0);
+            mGiftCost = API.StringHelper.LongParse(table.GetValue("@GiftCost"), 0);
             mDesc = table.GetValue("@Desc");
         }
     }

@@ -61,9 +61,9 @@ namespace Civilization.GameLogic.Xml.Serializer
             mConfigID = table.GetValue("@ConfigID");
             mbuffID = table.GetValue("@buffID");
             // Missing increments and a missing era limit all become 0.
-            mStableInc = StringHelper.IntParse(table.GetValue("@StableInc"), 0);
-            mBoomInc = StringHelper.IntParse(table.GetValue("@BoomInc"), 0);
-            mGiftEraLimit = StringHelper.IntParse(table.GetValue("@GiftEraLimit"), 0);
+            mStableInc = API.StringHelper.IntParse(table.GetValue("@StableInc"), 0);
+            mBoomInc = API.StringHelper.IntParse(table.GetValue("@BoomInc"), 0);
+            mGiftEraLimit = API.StringHelper.IntParse(table.GetValue("@GiftEraLimit"), 0);
             mDesc = table.GetValue("@Desc");
             mDesc1 = table.GetValue("@Desc1");
         }

@@ -29,16 +29,16 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DMiracleUpgradeInfo(Lanuch.XML.XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            TypeLvl = StringHelper.IntParse(table.GetValue("@TypeLvl"), 0);
-            Index = StringHelper.IntParse(table.GetValue("@Index"), 0);
-            Era = StringHelper.IntParse(table.GetValue("@Era"), 0);
-            CurrentLvl = StringHelper.IntParse(table.GetValue("@CurrentLvl"), 0);
-            UpgradeLvl = StringHelper.IntParse(table.GetValue("@UpgradeLvl"), 0);
-            CurrentDuration = StringHelper.IntParse(table.GetValue("@CurrentDuration"), 0);
-            UpgradeTime = StringHelper.IntParse(table.GetValue("@UpgradeTime"), 0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            TypeLvl = API.StringHelper.IntParse(table.GetValue("@TypeLvl"), 0);
+            Index = API.StringHelper.IntParse(table.GetValue("@Index"), 0);
+            Era = API.StringHelper.IntParse(table.GetValue("@Era"), 0);
+            CurrentLvl = API.StringHelper.IntParse(table.GetValue("@CurrentLvl"), 0);
+            UpgradeLvl = API.StringHelper.IntParse(table.GetValue("@UpgradeLvl"), 0);
+            CurrentDuration = API.StringHelper.IntParse(table.GetValue("@CurrentDuration"), 0);
+            UpgradeTime = API.StringHelper.IntParse(table.GetValue("@UpgradeTime"), 0);
             AddBuff = table.GetValue("@AddBuff");
-            EnemyID = StringHelper.IntParse(table.GetValue("@EnemyID"), 0);
+            EnemyID = API.StringHelper.IntParse(table.GetValue("@EnemyID"), 0);
             // The cost is parsed with ',' between items, while DPerBuildCountInfo uses ';' for its
             // list.
             UpgradeCost = ParseListII<II_ItemInfo>(table.GetValue("@UpgradeCost"), ',');

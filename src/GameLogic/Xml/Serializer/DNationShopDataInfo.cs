@@ -70,16 +70,16 @@ namespace Civilization.GameLogic.Xml.Serializer
             : base()
         {
             // A missing ID becomes 0, the same as every other field in this row.
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mAwardId = StringHelper.IntParse(table.GetValue("@AwardId"), 0);
-            mGoodsType = StringHelper.IntParse(table.GetValue("@GoodsType"), 0);
-            mRate = StringHelper.IntParse(table.GetValue("@Rate"), 0);
-            mJoinLimit = StringHelper.IntParse(table.GetValue("@JoinLimit"), 0);
-            mExploitNum = StringHelper.IntParse(table.GetValue("@ExploitNum"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mAwardId = API.StringHelper.IntParse(table.GetValue("@AwardId"), 0);
+            mGoodsType = API.StringHelper.IntParse(table.GetValue("@GoodsType"), 0);
+            mRate = API.StringHelper.IntParse(table.GetValue("@Rate"), 0);
+            mJoinLimit = API.StringHelper.IntParse(table.GetValue("@JoinLimit"), 0);
+            mExploitNum = API.StringHelper.IntParse(table.GetValue("@ExploitNum"), 0);
             // MoneyType and MoneyNum belong together as a currency kind and an amount.
-            mMoneyType = StringHelper.IntParse(table.GetValue("@MoneyType"), 0);
-            mMoneyNum = StringHelper.IntParse(table.GetValue("@MoneyNum"), 0);
-            mAtkCityNum = StringHelper.IntParse(table.GetValue("@AtkCityNum"), 0);
+            mMoneyType = API.StringHelper.IntParse(table.GetValue("@MoneyType"), 0);
+            mMoneyNum = API.StringHelper.IntParse(table.GetValue("@MoneyNum"), 0);
+            mAtkCityNum = API.StringHelper.IntParse(table.GetValue("@AtkCityNum"), 0);
         }
     }
 }

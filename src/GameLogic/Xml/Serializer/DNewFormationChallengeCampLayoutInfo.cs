@@ -24,8 +24,8 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DNewFormationChallengeCampLayoutInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mCampPos = StringHelper.Vector2Parse(table.GetValue("@CampPos"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mCampPos = API.StringHelper.Vector2Parse(table.GetValue("@CampPos"));
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DOldDialogueInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
         }
 
         /// <summary>
@@ -62,20 +62,20 @@ namespace Civilization.GameLogic.Xml.Serializer
 
             public DiaNodeInfo(Lanuch.XML.XMLNode table)
             {
-                id = StringHelper.IntParse(table.GetValue("@Id"), 0);
+                id = API.StringHelper.IntParse(table.GetValue("@Id"), 0);
                 npcName = table.GetValue("@NPCName");
-                showNPCName = StringHelper.IntParse(table.GetValue("@ShowNPCName"), 0);
+                showNPCName = API.StringHelper.IntParse(table.GetValue("@ShowNPCName"), 0);
                 npcModel = table.GetValue("@NPCModel");
-                npcModelRotation = StringHelper.ParseVector3(table.GetValue("@NPCModelRotation"));
-                dialogPos = StringHelper.ParseVector2(table.GetValue("@DialogPos"));
-                npcPivot = StringHelper.ParseVector2(table.GetValue("@NPCPivot"));
+                npcModelRotation = API.StringHelper.ParseVector3(table.GetValue("@NPCModelRotation"));
+                dialogPos = API.StringHelper.ParseVector2(table.GetValue("@DialogPos"));
+                npcPivot = API.StringHelper.ParseVector2(table.GetValue("@NPCPivot"));
                 // Anything BoolParse cannot read gives false, so the NPC is not mirrored.
-                npcMirror = StringHelper.BoolParse(table.GetValue("@NPCMirror"), false);
+                npcMirror = API.StringHelper.BoolParse(table.GetValue("@NPCMirror"), false);
                 // The scale ratio is not read from the row and is always (1, 1).
                 npcImageScaleRatio = Vector2.one;
                 content = table.GetValue("@Content");
-                contentAli = StringHelper.IntParse(table.GetValue("@ContentAli"), 0);
-                blackMaskAlpha = StringHelper.FloatParse(table.GetValue("@BlackMaskAlpha"), 0f);
+                contentAli = API.StringHelper.IntParse(table.GetValue("@ContentAli"), 0);
+                blackMaskAlpha = API.StringHelper.FloatParse(table.GetValue("@BlackMaskAlpha"), 0f);
                 bg = table.GetValue("@BG");
                 effect = table.GetValue("@Effect");
             }

@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 		public DOutColorNode(XMLNode table) 
 		{
             mID = table.GetValue("@ID");
-            mWeight = StringHelper.FloatParse(table.GetValue("@Weight"));
+            mWeight = API.StringHelper.FloatParse(table.GetValue("@Weight"));
 		}
 
         public string ID
@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             public DOutBookInfo(XMLNode table)
             {
                 mID = table.GetValue("@ID");
-                mWeight = StringHelper.FloatParse(table.GetValue("@Weight"));
+                mWeight = API.StringHelper.FloatParse(table.GetValue("@Weight"));
             }
 
             public string ID

@@ -39,10 +39,10 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DPerBuildCountInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            BuildingType = StringHelper.IntParse(table.GetValue("@BuildingType"), 0);
-            BaseCount = StringHelper.IntParse(table.GetValue("@BaseCount"), 0);
-            AdvLevel = StringHelper.FloatParse(table.GetValue("@AdvLevel"), 0);
-            AdvNobility = StringHelper.FloatParse(table.GetValue("@AdvNobility"), 0);
+            BuildingType = API.StringHelper.IntParse(table.GetValue("@BuildingType"), 0);
+            BaseCount = API.StringHelper.IntParse(table.GetValue("@BaseCount"), 0);
+            AdvLevel = API.StringHelper.FloatParse(table.GetValue("@AdvLevel"), 0);
+            AdvNobility = API.StringHelper.FloatParse(table.GetValue("@AdvNobility"), 0);
             // The entries are separated by ';'; each pairs a world type name with an amount.
             NewWorldAddList = ParseListII<II_ItemInfo>(table.GetValue("@NewWorldAdd"), ';');
             CondDesc = table.GetValue("@CondDesc");
@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                     return 0;
                 for (int i = 0; i < NewWorldAddList.Count; i++)
                 {
-                    if (Role.WorldType == NewWorldAddList[i].ItemName)
+                    if (API.Role.WorldType == NewWorldAddList[i].ItemName)
                         return NewWorldAddList[i].ItemVaule;
                 }
                 return 0;

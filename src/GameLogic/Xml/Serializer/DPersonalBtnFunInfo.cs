@@ -32,7 +32,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public DPersonalBtnFunInfo(Lanuch.XML.XMLNode table)
         {
-            CityType = StringHelper.IntParse(table.GetValue("@CityType"), 0);
+            CityType = API.StringHelper.IntParse(table.GetValue("@CityType"), 0);
             FSelfBtnFun = Parse(table.GetValue("@FinshedSelfBtnFun"));
             FGuildBtnFun = Parse(table.GetValue("@FinshedGuildBtnFun"));
             USelfBtnFun = Parse(table.GetValue("@UnfinshedSelfBtnFun"));
@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             string[] spVal = val.Split(';');
             for (int i = 0; i < spVal.Length; i++)
             {
-                funlist.Add(StringHelper.IntParse(spVal[i], 0));
+                funlist.Add(API.StringHelper.IntParse(spVal[i], 0));
             }
             return funlist;
         }

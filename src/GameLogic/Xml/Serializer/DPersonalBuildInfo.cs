@@ -18,26 +18,26 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             public LvInfo(XMLNode table)
             {
-                Level = StringHelper.IntParse(table.GetValue("@Level"));
-                MaxDur = StringHelper.IntParse(table.GetValue("@MaxDur"));
+                Level = API.StringHelper.IntParse(table.GetValue("@Level"));
+                MaxDur = API.StringHelper.IntParse(table.GetValue("@MaxDur"));
                 // Resource and capital costs are parsed into separate lists so each can be checked
                 // or shown on its own.
                 UpgradeResourceConsume = ParseListII<II_ItemInfo>(table.GetValue("@UpgradeResourceConsume"));
                 UpgradeCapitalConsume = ParseListII<II_ItemInfo>(table.GetValue("@UpgradeCapitalConsume"));
                 ItemConsume = ParseListII<SI_ItemInfo>(table.GetValue("@ItemConsume"));
-                UpgradeTime = StringHelper.IntParse(table.GetValue("@UpgradeTime"));
-                MaxDur = StringHelper.IntParse(table.GetValue("@MaxDur"));
-                EffectBuff = StringHelper.IntParse(table.GetValue("@EffectBuff"));
+                UpgradeTime = API.StringHelper.IntParse(table.GetValue("@UpgradeTime"));
+                MaxDur = API.StringHelper.IntParse(table.GetValue("@MaxDur"));
+                EffectBuff = API.StringHelper.IntParse(table.GetValue("@EffectBuff"));
                 LevelDesc = table.GetValue("@LevelDesc");
                 Model = table.GetValue("@Model");
                 UITexture = table.GetValue("@UITexture");
                 BuildingEffectPrefab = table.GetValue("@BuildingEffectPrefab");
                 // Castle level the player needs before this level can be built or upgraded.
-                NeedCastleLevel = StringHelper.IntParse(table.GetValue("@NeedCastleLevel"));
-                NeedCastleLevelConfusion = StringHelper.IntParse(table.GetValue("@NeedCastleLevelConfusion"));
-                ResType = StringHelper.IntParse(table.GetValue("@ResType"));
-                ResInc = StringHelper.IntParse(table.GetValue("@ResInc"));
-                RewardID = StringHelper.IntParse(table.GetValue("@RewardID"));
+                NeedCastleLevel = API.StringHelper.IntParse(table.GetValue("@NeedCastleLevel"));
+                NeedCastleLevelConfusion = API.StringHelper.IntParse(table.GetValue("@NeedCastleLevelConfusion"));
+                ResType = API.StringHelper.IntParse(table.GetValue("@ResType"));
+                ResInc = API.StringHelper.IntParse(table.GetValue("@ResInc"));
+                RewardID = API.StringHelper.IntParse(table.GetValue("@RewardID"));
             }
             public int Level { get; private set; }
             public int MaxDur { get; private set; }
@@ -242,12 +242,12 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DPersonalBuildInfo(XMLNode table)
         {
-            CityType = StringHelper.IntParse(table.GetValue("@CityType"));
+            CityType = API.StringHelper.IntParse(table.GetValue("@CityType"));
             Name = table.GetValue("@Name");
-            CanLevelUp = StringHelper.IntParse(table.GetValue("@CanLevelUp"));
+            CanLevelUp = API.StringHelper.IntParse(table.GetValue("@CanLevelUp"));
             // The raw int is cast directly, so values with no matching member are kept as plain
             // numbers rather than rejected.
-            BuildingType = (PersonalBuildingType)StringHelper.IntParse(table.GetValue("@BuildingType"));
+            BuildingType = (PersonalBuildingType)API.StringHelper.IntParse(table.GetValue("@BuildingType"));
             // BuildGridLevel stays null when the column is empty; otherwise it keeps one entry per
             // comma-separated value, in order. For example, "1,3,5" becomes [1, 3, 5].
             string tempBuildGridLevel = table.GetValue("@BuildGridLevel");
@@ -259,21 +259,21 @@ namespace Civilization.GameLogic.Xml.Serializer
                     BuildGridLevel = new List<int>();
                     for (int i = 0; i < value.Length; ++i)
                     {
-                        BuildGridLevel.Add(StringHelper.IntParse(value[i]));
+                        BuildGridLevel.Add(API.StringHelper.IntParse(value[i]));
                     }
                 }
             }
-            BuildGridType = StringHelper.IntParse(table.GetValue("@BuildGridType"));
-            CanTans = StringHelper.IntParse(table.GetValue("@CanTans"));
-            MaxBuildArmy = StringHelper.IntParse(table.GetValue("@MaxBuildArmy"));
-            UnlockLevel = StringHelper.IntParse(table.GetValue("@UnlockLevel"));
-            NewLandLvLimitPlus = StringHelper.IntParse(table.GetValue("@NewLandLvLimitPlus"));
-            CivLandLvLimitPlus = StringHelper.IntParse(table.GetValue("@CivLandLvLimitPlus"));
+            BuildGridType = API.StringHelper.IntParse(table.GetValue("@BuildGridType"));
+            CanTans = API.StringHelper.IntParse(table.GetValue("@CanTans"));
+            MaxBuildArmy = API.StringHelper.IntParse(table.GetValue("@MaxBuildArmy"));
+            UnlockLevel = API.StringHelper.IntParse(table.GetValue("@UnlockLevel"));
+            NewLandLvLimitPlus = API.StringHelper.IntParse(table.GetValue("@NewLandLvLimitPlus"));
+            CivLandLvLimitPlus = API.StringHelper.IntParse(table.GetValue("@CivLandLvLimitPlus"));
             BuildingDesc = table.GetValue("@BuildingDesc");
-            CanChangeName = StringHelper.IntParse(table.GetValue("@CanChangeName"));
-            DontShowInTheList = StringHelper.IntParse(table.GetValue("@DontShowInTheList"));
-            ToggleType = StringHelper.IntParse(table.GetValue("@ToggleType"));
-            ShowRegionName = StringHelper.IntParse(table.GetValue("@ShowRegionName"));
+            CanChangeName = API.StringHelper.IntParse(table.GetValue("@CanChangeName"));
+            DontShowInTheList = API.StringHelper.IntParse(table.GetValue("@DontShowInTheList"));
+            ToggleType = API.StringHelper.IntParse(table.GetValue("@ToggleType"));
+            ShowRegionName = API.StringHelper.IntParse(table.GetValue("@ShowRegionName"));
             GridInfo = ParseInt32List(table.GetValue("@GridInfo"));
         }
 

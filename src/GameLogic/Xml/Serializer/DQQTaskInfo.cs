@@ -19,12 +19,12 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DQQTaskInfo(XMLNode table) 
 		{
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
-            mShowCondition = StringHelper.IntParse(table.GetValue("@ShowCondition"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
+            mShowCondition = API.StringHelper.IntParse(table.GetValue("@ShowCondition"));
             mValue = table.GetValue("@Value");
             mTaskName = table.GetValue("@TaskName");
             mTaskDes = table.GetValue("@TaskDes");
-            mLocal = StringHelper.IntParse(table.GetValue("@Local"));
+            mLocal = API.StringHelper.IntParse(table.GetValue("@Local"));
             mTargetPos = table.GetValue("@TargetPos");
 		}
 

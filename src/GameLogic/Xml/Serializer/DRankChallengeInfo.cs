@@ -20,10 +20,10 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DRankChallengeInfo(XMLNode table) 
 		{
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
-            mRoundID = StringHelper.IntParse(table.GetValue("@RoundID"));
-            mNpcGroupID = StringHelper.IntParse(table.GetValue("@NpcGroupID"));
-            mTerrian = StringHelper.IntParse(table.GetValue("@Terrian"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
+            mRoundID = API.StringHelper.IntParse(table.GetValue("@RoundID"));
+            mNpcGroupID = API.StringHelper.IntParse(table.GetValue("@NpcGroupID"));
+            mTerrian = API.StringHelper.IntParse(table.GetValue("@Terrian"));
             mFormationNo = ParseInt32List(table.GetValue("@FormationNo"));
             // Each number in the list is cast to SoldierSubClassEnum without any check. Order is
             // kept, so the SoldierNo column must line up with FormationNo.

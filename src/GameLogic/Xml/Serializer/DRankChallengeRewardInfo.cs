@@ -16,10 +16,10 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DRankChallengeRewardInfo(XMLNode table) 
 		{
-            mDifficultID = StringHelper.IntParse(table.GetValue("@DifficultID"));
-            mConditionNum = StringHelper.IntParse(table.GetValue("@ConditionNum"));
-            mRewardType = StringHelper.IntParse(table.GetValue("@RewardType"));
-            mRewardID = StringHelper.IntParse(table.GetValue("@RewardID"));
+            mDifficultID = API.StringHelper.IntParse(table.GetValue("@DifficultID"));
+            mConditionNum = API.StringHelper.IntParse(table.GetValue("@ConditionNum"));
+            mRewardType = API.StringHelper.IntParse(table.GetValue("@RewardType"));
+            mRewardID = API.StringHelper.IntParse(table.GetValue("@RewardID"));
 		}
 
         public int DifficultID

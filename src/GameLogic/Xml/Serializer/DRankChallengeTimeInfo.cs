@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DRankChallengeTimeInfo(XMLNode table) 
 		{
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
             mStartTime = table.GetValue("@StartTime");
             mEndTime = table.GetValue("@EndTime");
 		}

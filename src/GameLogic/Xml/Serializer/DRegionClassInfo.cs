@@ -17,9 +17,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DRegionClassInfo(XMLNode table) 
 		{
-            mType = StringHelper.IntParse(table.GetValue("@Type"));
-            mParent = StringHelper.IntParse(table.GetValue("@Parent"));
-            mRegionID = StringHelper.IntParse(table.GetValue("@RegionID"));
+            mType = API.StringHelper.IntParse(table.GetValue("@Type"));
+            mParent = API.StringHelper.IntParse(table.GetValue("@Parent"));
+            mRegionID = API.StringHelper.IntParse(table.GetValue("@RegionID"));
             mName = table.GetValue("@Name");
 		}
 

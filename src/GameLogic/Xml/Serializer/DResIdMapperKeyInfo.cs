@@ -11,10 +11,10 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DResIdMapperKeyInfo(XMLNode table)
         {
-            Type = StringHelper.IntParse(table.GetValue("@Type"));
-            Level = StringHelper.IntParse(table.GetValue("@Level"));
-            Climate = StringHelper.IntParse(table.GetValue("@Climate"));
-            StyleID = StringHelper.IntParse(table.GetValue("@StyleID"));
+            Type = API.StringHelper.IntParse(table.GetValue("@Type"));
+            Level = API.StringHelper.IntParse(table.GetValue("@Level"));
+            Climate = API.StringHelper.IntParse(table.GetValue("@Climate"));
+            StyleID = API.StringHelper.IntParse(table.GetValue("@StyleID"));
 
             // For example, "3;7" gives MapIDList [3, 7]. MapValueInfoList starts empty and is
             // filled only through SetMapValueInfoList.
@@ -25,7 +25,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 MapValueInfoList = new List<DResIdMapperValueInfo>();
                 for (int i = 0; i < arrMapID.Length; i++)
                 {
-                    MapIDList.Add(Tools.IntParse(arrMapID[i]));
+                    MapIDList.Add(API.Tools.IntParse(arrMapID[i]));
                 }
             }
         }
@@ -55,9 +55,9 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DResIdMapperValueInfo(XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"));
-            OffsetPos = StringHelper.ParseVector2(table.GetValue("@OffsetPos"));
-            Size = StringHelper.ParseVector2(table.GetValue("@Size"));
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"));
+            OffsetPos = API.StringHelper.ParseVector2(table.GetValue("@OffsetPos"));
+            Size = API.StringHelper.ParseVector2(table.GetValue("@Size"));
             PrefabPath = table.GetValue("@PrefabPath");
         }
 

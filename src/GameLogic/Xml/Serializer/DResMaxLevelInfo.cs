@@ -16,10 +16,10 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DResMaxLevelInfo(XMLNode table) 
 		{
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
-            mResType = StringHelper.IntParse(table.GetValue("@ResType"));
-            mResLevel = StringHelper.IntParse(table.GetValue("@ResLevel"));
-            mMaxLevel = StringHelper.IntParse(table.GetValue("@MaxLevel"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
+            mResType = API.StringHelper.IntParse(table.GetValue("@ResType"));
+            mResLevel = API.StringHelper.IntParse(table.GetValue("@ResLevel"));
+            mMaxLevel = API.StringHelper.IntParse(table.GetValue("@MaxLevel"));
             mRemarks2 = table.GetValue("@Remarks2");
 		}
 

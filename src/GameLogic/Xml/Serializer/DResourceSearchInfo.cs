@@ -17,9 +17,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DResourceSearchInfo(XMLNode table) 
 		{
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
-            mShowType = StringHelper.IntParse(table.GetValue("@ShowType"));
-            mResType = StringHelper.IntParse(table.GetValue("@ResType"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
+            mShowType = API.StringHelper.IntParse(table.GetValue("@ShowType"));
+            mResType = API.StringHelper.IntParse(table.GetValue("@ResType"));
             mIcon = table.GetValue("@Icon");
             mLevelRange = ParseInt32List(table.GetValue("@LevelRange"));
 		}

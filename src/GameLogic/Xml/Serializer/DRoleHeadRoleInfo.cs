@@ -15,10 +15,10 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DRoleHeadRoleInfo(XMLNode table) 
 		{
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
             mRoleConfig = table.GetValue("@RoleConfig");
-            mAreaNameType = StringHelper.IntParse(table.GetValue("@AreaNameType"));
-            ChinaAreaNameType = StringHelper.IntParse(table.GetValue("@ChinaAreaNameType"));
+            mAreaNameType = API.StringHelper.IntParse(table.GetValue("@AreaNameType"));
+            ChinaAreaNameType = API.StringHelper.IntParse(table.GetValue("@ChinaAreaNameType"));
 		}
 
         public int ID

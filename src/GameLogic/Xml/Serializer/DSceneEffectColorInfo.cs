@@ -17,9 +17,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DSceneEffectColorInfo(XMLNode table) 
 		{
-            mType = (SceneManager.SceneType)StringHelper.IntParse(table.GetValue("@SceneType"));
+            mType = (SceneManager.SceneType)API.StringHelper.IntParse(table.GetValue("@SceneType"));
             mName = table.GetValue("@Name");
-            mcolor = StringHelper.ColorParse(table.GetValue("@color"));
+            mcolor = API.StringHelper.ColorParse(table.GetValue("@color"));
 		}
 
         public SceneManager.SceneType Type

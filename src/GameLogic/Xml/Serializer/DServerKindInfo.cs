@@ -18,7 +18,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             mID = table.GetValue("@ID");
             mName = table.GetValue("@Name");
             mTag = table.GetValue("@Tag");
-            mChannel = StringHelper.IntParse(table.GetValue("@Channel"));
+            mChannel = API.StringHelper.IntParse(table.GetValue("@Channel"));
 		}
 
         public string ID

@@ -13,13 +13,13 @@ namespace Civilization.GameLogic.Xml.Serializer
 	{
 		public DShopArenaInfo(XMLNode table) 
 		{
-            ID = StringHelper.IntParse(table.GetValue("@ID"));
-            Index = StringHelper.IntParse(table.GetValue("@Index"));
-            GradeLevel = StringHelper.IntParse(table.GetValue("@GradeLevel"));
-			Weight = StringHelper.IntParse(table.GetValue("@Weight"));
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"));
+            Index = API.StringHelper.IntParse(table.GetValue("@Index"));
+            GradeLevel = API.StringHelper.IntParse(table.GetValue("@GradeLevel"));
+			Weight = API.StringHelper.IntParse(table.GetValue("@Weight"));
             CostRes = new MarketItem(table.GetValue("@CostRes"));
             GetRes = new MarketItem(table.GetValue("@GetRes"));
-            Discount = StringHelper.IntParse(table.GetValue("@Discount"));
+            Discount = API.StringHelper.IntParse(table.GetValue("@Discount"));
             PurchaseDes = table.GetValue("@PurchaseDes");
 		}
 

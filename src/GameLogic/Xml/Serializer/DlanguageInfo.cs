@@ -54,12 +54,12 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             // Reading the nation id first has no effect on the other fields; each is read on its
             // own.
-            mnationid = StringHelper.IntParse(table.GetValue("@nationid"), 0);
+            mnationid = API.StringHelper.IntParse(table.GetValue("@nationid"), 0);
             mprefixion1 = table.GetValue("@prefixion1");
             mnationname = table.GetValue("@nationname");
             mprefixion2 = table.GetValue("@prefixion2");
             mfilenamelist = table.GetValue("@filenamelist");
-            mRewardType = StringHelper.IntParse(table.GetValue("@RewardType"), 0);
+            mRewardType = API.StringHelper.IntParse(table.GetValue("@RewardType"), 0);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public Dpb2gridInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mBuildingType = StringHelper.IntParse(table.GetValue("@BuildingType"), 0);
+            mBuildingType = API.StringHelper.IntParse(table.GetValue("@BuildingType"), 0);
             mGridInfo = ParseInt32List(table.GetValue("@GridInfo"),',');
            
 

@@ -36,10 +36,10 @@ namespace Civilization.GameLogic.Xml.Serializer
             mItems = table.GetValue("@Items");
             // CanBuy, Price and BuyTimes come only from this row. BuyTimes is the maximum number
             // of purchases.
-            mCanBuy = StringHelper.BoolParse(table.GetValue("@CanBuy"));
-            mPrice = StringHelper.IntParse(table.GetValue("@Price"));
-            mBuyTimes = StringHelper.IntParse(table.GetValue("@BuyTimes"));
-            mLotteryType = StringHelper.IntParse(table.GetValue("@LotteryType"));
+            mCanBuy = API.StringHelper.BoolParse(table.GetValue("@CanBuy"));
+            mPrice = API.StringHelper.IntParse(table.GetValue("@Price"));
+            mBuyTimes = API.StringHelper.IntParse(table.GetValue("@BuyTimes"));
+            mLotteryType = API.StringHelper.IntParse(table.GetValue("@LotteryType"));
         }
 
         public string ID

@@ -29,9 +29,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public HeroLevelBreachInfo(XMLNode table)
         {
-            this.mHeroLevelLimit = StringHelper.IntParse(table.GetValue("@HeroLevelLimit"), 0);
-            this.mHeroLevelLimitBreach1 = StringHelper.IntParse(table.GetValue("@HeroLevelLimitBreach1"), 0);
-            this.mHeroLevelLimitBreach2 = StringHelper.IntParse(table.GetValue("@HeroLevelLimitBreach2"), 0);
+            this.mHeroLevelLimit = API.StringHelper.IntParse(table.GetValue("@HeroLevelLimit"), 0);
+            this.mHeroLevelLimitBreach1 = API.StringHelper.IntParse(table.GetValue("@HeroLevelLimitBreach1"), 0);
+            this.mHeroLevelLimitBreach2 = API.StringHelper.IntParse(table.GetValue("@HeroLevelLimitBreach2"), 0);
             // Kept as raw strings. The serializer splits them on ':' into an item ID and an
             // amount, e.g. "1001:5".
             this.mBreachConsumeItem1 = table.GetValue("@BreachConsumeItem1");

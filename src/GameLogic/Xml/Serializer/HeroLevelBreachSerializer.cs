@@ -90,21 +90,21 @@ namespace Civilization.GameLogic.Xml.Serializer
                     {
                         if (info.HeroLevelLimit == val)
                         {
-                            string[] temp = StringHelper.Split(info.BreachConsumeItem1,
+                            string[] temp = API.StringHelper.Split(info.BreachConsumeItem1,
                                 ':', StringSplitOptions.RemoveEmptyEntries);
                             if (null != temp && temp.Length == 2)
                             {
-                                amount = StringHelper.IntParse(
+                                amount = API.StringHelper.IntParse(
                                     temp[1], 0);
                             }
                         }
                         else if (info.HeroLevelLimitBreach1 == val)
                         {
-                            string[] temp = StringHelper.Split(info.BreachConsumeItem2,
+                            string[] temp = API.StringHelper.Split(info.BreachConsumeItem2,
                                 ':', StringSplitOptions.RemoveEmptyEntries);
                             if (null != temp && temp.Length == 2)
                             {
-                                amount = StringHelper.IntParse(
+                                amount = API.StringHelper.IntParse(
                                     temp[1], 0);
                             }
                         }
@@ -130,7 +130,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                     {
                         if (info.HeroLevelLimit == val)
                         {
-                            string[] temp = StringHelper.Split(info.BreachConsumeItem1,
+                            string[] temp = API.StringHelper.Split(info.BreachConsumeItem1,
                                 ':', StringSplitOptions.RemoveEmptyEntries);
                             if (null != temp && temp.Length == 2)
                             {
@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                         }
                         else if (info.HeroLevelLimitBreach1 == val)
                         {
-                            string[] temp = StringHelper.Split(info.BreachConsumeItem2,
+                            string[] temp = API.StringHelper.Split(info.BreachConsumeItem2,
                                 ':', StringSplitOptions.RemoveEmptyEntries);
                             if (null != temp && temp.Length == 2)
                             {

@@ -45,14 +45,14 @@ namespace Civilization.GameLogic.Xml.Serializer
                 var fileNameTemp = fileName;
                 var nIndex = fileNameTemp.IndexOf("NewWorld");
                 fileNameTemp = fileNameTemp.Substring(0, nIndex + "NewWorld".Length);
-                for (var i = Role.WorldType; i >= 2; i--)
+                for (var i = API.Role.WorldType; i >= 2; i--)
                 {
-                    var strtemp = StringHelper.StringBuilder(fileNameTemp, i.ToString());
+                    var strtemp = API.StringHelper.StringBuilder(fileNameTemp, i.ToString());
                     // Once filePath has been set on the first pass, every later variant uses that
                     // same folder.
                     if (string.IsNullOrEmpty(filePath)) 
                         filePath = ResourceDefine.XMLEX_Path;
-                    asset = Helper.Asset.LoadAsset(StringHelper.StringBuilder(filePath, strtemp)) as TextAsset;
+                    asset = Helper.Asset.LoadAsset(API.StringHelper.StringBuilder(filePath, strtemp)) as TextAsset;
                     if (asset != null)
                         return SerializeAsset<T>(asset);
                 }
@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             
             // The fallback always loads from XMLEX_Path under the unchanged fileName, whatever
             // filePath was passed in.
-            asset = Helper.Asset.LoadAsset(StringHelper.StringBuilder(ResourceDefine.XMLEX_Path, fileName)) as TextAsset;
+            asset = Helper.Asset.LoadAsset(API.StringHelper.StringBuilder(ResourceDefine.XMLEX_Path, fileName)) as TextAsset;
             if (asset != null)
             {
                 // Empty text is only logged. It is still passed on to be parsed.
@@ -121,7 +121,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             // The callback travels inside varStore and is popped back out in OnXmlLoadCallBack.
             varStore.AddDelegate(callback);
 
-            Helper.Asset.LoadAssetAsync(StringHelper.StringBuilder(ResourceDefine.XMLEX_Path, fileName), OnXmlLoadCallBack<T>, varStore);
+            Helper.Asset.LoadAssetAsync(API.StringHelper.StringBuilder(ResourceDefine.XMLEX_Path, fileName), OnXmlLoadCallBack<T>, varStore);
         }
 
         private void OnXmlLoadCallBack<T>(UnityEngine.Object oAsset, string strFileName, VarStore varStore) where T : XmlSerializer

@@ -34,16 +34,16 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public StyleConfInfo(XMLNode table)
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"),0);
-            mType = StringHelper.IntParse(table.GetValue("@Type"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"),0);
+            mType = API.StringHelper.IntParse(table.GetValue("@Type"), 0);
             mName = table.GetValue("@Desc");
             mImg = table.GetValue("@Img");
             mPrice = table.GetValue("@Price");
-            mIsInit = StringHelper.IntParse(table.GetValue("@ObtainMode"), 0);
+            mIsInit = API.StringHelper.IntParse(table.GetValue("@ObtainMode"), 0);
             mBuff = table.GetValue("@Buff");
-            mEpoch = StringHelper.IntParse(table.GetValue("@Epoch"), 0);
-            mLevel = StringHelper.IntParse(table.GetValue("@Level"), 0);
-            mPos = StringHelper.Vector3Parse(table.GetValue("@Pos"));
+            mEpoch = API.StringHelper.IntParse(table.GetValue("@Epoch"), 0);
+            mLevel = API.StringHelper.IntParse(table.GetValue("@Level"), 0);
+            mPos = API.StringHelper.Vector3Parse(table.GetValue("@Pos"));
 
 
 
@@ -70,14 +70,14 @@ namespace Civilization.GameLogic.Xml.Serializer
             this.RedOffsetArr = ParseVectorArr(table, "@RedOffset");
             this.BlueScaleArr = ParseFloatArr(table, "@BlueScale");
             this.RedScaleArr = ParseFloatArr(table, "@RedScale");
-            this.BeUpgrade = StringHelper.BoolParse(table.GetValue("@BeUpgrade"));
-            this.ImageScale = StringHelper.FloatParse(table.GetValue("@ImageScale"));
-            this.LandShowOffset = StringHelper.ParseVector3(table.GetValue("@LandShowOffset"));
-            this.GridOffset = StringHelper.ParseVector2(table.GetValue("@GridOffset"));
-            this.OrderInLayer = StringHelper.IntParse(table.GetValue("@Layer"), 0);
-            this.ContinentStyle = StringHelper.IntParse(table.GetValue("@ContinentStyle"), 0);
-            this.MoveSpeed = StringHelper.FloatParse(table.GetValue("@MoveSpeed"));
-            this.IdleSpeed = StringHelper.FloatParse(table.GetValue("@IdleSpeed"));
+            this.BeUpgrade = API.StringHelper.BoolParse(table.GetValue("@BeUpgrade"));
+            this.ImageScale = API.StringHelper.FloatParse(table.GetValue("@ImageScale"));
+            this.LandShowOffset = API.StringHelper.ParseVector3(table.GetValue("@LandShowOffset"));
+            this.GridOffset = API.StringHelper.ParseVector2(table.GetValue("@GridOffset"));
+            this.OrderInLayer = API.StringHelper.IntParse(table.GetValue("@Layer"), 0);
+            this.ContinentStyle = API.StringHelper.IntParse(table.GetValue("@ContinentStyle"), 0);
+            this.MoveSpeed = API.StringHelper.FloatParse(table.GetValue("@MoveSpeed"));
+            this.IdleSpeed = API.StringHelper.FloatParse(table.GetValue("@IdleSpeed"));
         }
 
         public int ID
@@ -107,11 +107,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                string[] strs = StringHelper.Split(Price, ',', StringSplitOptions.RemoveEmptyEntries);
+                string[] strs = API.StringHelper.Split(Price, ',', StringSplitOptions.RemoveEmptyEntries);
                 int[] ints = new int[strs.Length];
                 for (int i = 0; i < strs.Length; i++)
                 {
-                    ints[i] = Tools.IntParse(strs[i]);
+                    ints[i] = API.Tools.IntParse(strs[i]);
                 }
                 return ints;
             }
@@ -184,7 +184,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 result = new Vector2[arr.Length];
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    result[i] = StringHelper.Vector2Parse(arr[i]);
+                    result[i] = API.StringHelper.Vector2Parse(arr[i]);
                 }
             }
             return result;
@@ -203,7 +203,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 result = new float[arr.Length];
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    result[i] = StringHelper.FloatParse(arr[i]);
+                    result[i] = API.StringHelper.FloatParse(arr[i]);
                 }
             }
             return result;
@@ -221,7 +221,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 int level = 4;
                 if (mImg != null)
                 {
-                    var levelArray = StringHelper.Split(mImg, ',', StringSplitOptions.RemoveEmptyEntries);
+                    var levelArray = API.StringHelper.Split(mImg, ',', StringSplitOptions.RemoveEmptyEntries);
                     if (levelArray != null)
                     {
                         level = levelArray.Length;
@@ -242,7 +242,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 int level = 1;
                 level = Level;
-                ChangeSkinPanelService changeSkinpanelService = UIService.Get<ChangeSkinPanelService>();
+                ChangeSkinPanelService changeSkinpanelService = API.UIService.Get<ChangeSkinPanelService>();
                 if (changeSkinpanelService != null)
                 {
                     ServerData.OuterStyle outer = changeSkinpanelService.GetOuterStyle(ID);

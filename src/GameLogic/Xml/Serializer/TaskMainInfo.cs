@@ -40,22 +40,22 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public TaskMainInfo(XMLNode table)
         {
-            taskID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            type = StringHelper.IntParse(table.GetValue("@Type"), 0);
-            criteriaType = StringHelper.IntParse(table.GetValue("@CriteriaType"), 0);
+            taskID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            type = API.StringHelper.IntParse(table.GetValue("@Type"), 0);
+            criteriaType = API.StringHelper.IntParse(table.GetValue("@CriteriaType"), 0);
             criteriaInfo = table.GetValue("@CriteriaInfo");
-            totalCount = StringHelper.IntParse(table.GetValue("@TotalCount"), 0);
+            totalCount = API.StringHelper.IntParse(table.GetValue("@TotalCount"), 0);
             awardID = table.GetValue("@AwardID");
-            autoSubmit = StringHelper.BoolParse(table.GetValue("@AutoSubmit"), false);
-            needLoc = StringHelper.BoolParse(table.GetValue("@NeedLoc"), false);
-            position = StringHelper.IntParse(table.GetValue("@Position"), 0);
-            show = StringHelper.BoolParse(table.GetValue("@Show"), false);
+            autoSubmit = API.StringHelper.BoolParse(table.GetValue("@AutoSubmit"), false);
+            needLoc = API.StringHelper.BoolParse(table.GetValue("@NeedLoc"), false);
+            position = API.StringHelper.IntParse(table.GetValue("@Position"), 0);
+            show = API.StringHelper.BoolParse(table.GetValue("@Show"), false);
             panelName = table.GetValue("@PanelName");
-            clientGuideID = StringHelper.IntParse(table.GetValue("@ClientGuideID"), 0);
+            clientGuideID = API.StringHelper.IntParse(table.GetValue("@ClientGuideID"), 0);
             // GoToID and WorldType have no serialized backing field, so they are set only by this
             // constructor.
-            this.goToID = StringHelper.IntParse(table.GetValue("@GoToID"), 0);
-            this.worldType = StringHelper.IntParse(table.GetValue("@WorldType"), 0);
+            this.goToID = API.StringHelper.IntParse(table.GetValue("@GoToID"), 0);
+            this.worldType = API.StringHelper.IntParse(table.GetValue("@WorldType"), 0);
         }
 
         public int TaskID { get { return taskID; } }

@@ -29,9 +29,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public UpgradeCityInfo(XMLNode table) 
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mNextCastleLevel = StringHelper.IntParse(table.GetValue("@NextCastleLevel"), 0);
-            mNeedTime = StringHelper.IntParse(table.GetValue("@NeedTime"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mNextCastleLevel = API.StringHelper.IntParse(table.GetValue("@NextCastleLevel"), 0);
+            mNeedTime = API.StringHelper.IntParse(table.GetValue("@NeedTime"), 0);
             mResStr = table.GetValue("@ResStr");
             // Res is parsed once from ResStr at load. Later reads of ResStr do not re-parse it.
             Res = new ConfigResource();

@@ -41,13 +41,13 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public UpgradeCityInfo(XMLNode table)
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mLevel = StringHelper.IntParse(table.GetValue("@Level"), 0);
-            mCitySkillCountsMax = StringHelper.IntParse(table.GetValue("@CitySkillCountsMax"), 0);
-            mPhasesPlayerInfoCount = StringHelper.IntParse(table.GetValue("@PhasesPlayerInfoCount"), 0);
-            mMaxHeroLevel = StringHelper.IntParse(table.GetValue("@MaxHeroLevel"), 0);
-            mMaxHeroCounts = StringHelper.IntParse(table.GetValue("@MaxHeroCounts"), 0);
-            mMacHeroStarLevel = StringHelper.IntParse(table.GetValue("@MacHeroStarLevel"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mLevel = API.StringHelper.IntParse(table.GetValue("@Level"), 0);
+            mCitySkillCountsMax = API.StringHelper.IntParse(table.GetValue("@CitySkillCountsMax"), 0);
+            mPhasesPlayerInfoCount = API.StringHelper.IntParse(table.GetValue("@PhasesPlayerInfoCount"), 0);
+            mMaxHeroLevel = API.StringHelper.IntParse(table.GetValue("@MaxHeroLevel"), 0);
+            mMaxHeroCounts = API.StringHelper.IntParse(table.GetValue("@MaxHeroCounts"), 0);
+            mMacHeroStarLevel = API.StringHelper.IntParse(table.GetValue("@MacHeroStarLevel"), 0);
         }
 
 

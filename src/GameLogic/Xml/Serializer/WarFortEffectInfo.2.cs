@@ -10,14 +10,14 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public WarFortEffectInfo(XMLNode table)
         {
-            EffectID=Tools.IntParse(table.GetValue("@EffectID"));
+            EffectID=API.Tools.IntParse(table.GetValue("@EffectID"));
             Name=table.GetValue("@Name");
             Desc=table.GetValue("@Desc");
-            LimitLevel=Tools.IntParse(table.GetValue("@LimitLevel"));
+            LimitLevel=API.Tools.IntParse(table.GetValue("@LimitLevel"));
             EffectTime =table.GetValue("@EffectTime");
             CDTime=table.GetValue("@CDTime");
-            Consume=Tools.IntParse(table.GetValue("@Consume"));
-            Params=Tools.IntParse(table.GetValue("@Params"));
+            Consume=API.Tools.IntParse(table.GetValue("@Consume"));
+            Params=API.Tools.IntParse(table.GetValue("@Params"));
 
         }
 

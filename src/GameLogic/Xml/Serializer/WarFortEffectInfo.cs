@@ -19,7 +19,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             /// </summary>
             public WarFortEffectInfo(XMLNode table)
             {
-                mEffectID = StringHelper.IntParse(table.GetValue("@EffectID"), 0);
+                mEffectID = API.StringHelper.IntParse(table.GetValue("@EffectID"), 0);
             }
 
             [SerializeField]

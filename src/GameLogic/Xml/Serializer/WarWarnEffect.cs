@@ -18,7 +18,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public WarWarnEffect(XMLNode table)
         {
-            mEffectID = StringHelper.IntParse(table.GetValue("@EffectID"), 0);
+            mEffectID = API.StringHelper.IntParse(table.GetValue("@EffectID"), 0);
         }
 
         [SerializeField]

@@ -40,23 +40,23 @@ namespace Civilization.GameLogic.Xml.Serializer
         string mAllianceActivity;
         public WorldTrendInfoExt(XMLNode table)
         {
-            eraIndex = StringHelper.IntParse(table.GetValue("@EraIndex"), 0);
-            param1 = StringHelper.IntParse(table.GetValue("@Param1"), 0);
+            eraIndex = API.StringHelper.IntParse(table.GetValue("@EraIndex"), 0);
+            param1 = API.StringHelper.IntParse(table.GetValue("@Param1"), 0);
             ageName = table.GetValue("@AgeName");
             agIcon = table.GetValue("@AgIcon");
             conditionTime = table.GetValue("@ConditionTime");
             conditionNums = table.GetValue("@ConditionNums");
             result = table.GetValue("@Result");
-            param2 = StringHelper.IntParse(table.GetValue("@Param2"), 0);
+            param2 = API.StringHelper.IntParse(table.GetValue("@Param2"), 0);
             // Times are read as long. A missing value gives 0L.
-            minTime = StringHelper.LongParse(table.GetValue("@MinTime"), 0L);
-            maxTime = StringHelper.LongParse(table.GetValue("@MaxTime"), 0L);
+            minTime = API.StringHelper.LongParse(table.GetValue("@MinTime"), 0L);
+            maxTime = API.StringHelper.LongParse(table.GetValue("@MaxTime"), 0L);
             conditionTitle = table.GetValue("@ConditionTitle");
             resultTitle = table.GetValue("@ResultTitle");
-            guildLevel = StringHelper.IntParse(table.GetValue("@GuildLevel"), 0);
+            guildLevel = API.StringHelper.IntParse(table.GetValue("@GuildLevel"), 0);
             mAllianceActivity = table.GetValue("@AllianceActivity");
             // PlayerLevelLimitAdd is set only here and has no serialized field.
-            this.PlayerLevelLimitAdd = StringHelper.IntParse(table.GetValue("@PlayerLevelLimitAdd"), 0);
+            this.PlayerLevelLimitAdd = API.StringHelper.IntParse(table.GetValue("@PlayerLevelLimitAdd"), 0);
         }
 
         //时代

@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             DWorldRelationSer worldRelationSer = API.Serial.GetXmlSerializer<DWorldRelationSer>(string.Empty);
             if (worldRelationSer != null)
             {
-                return worldRelationSer.GetXmlName(rawName, Role.WorldType);
+                return worldRelationSer.GetXmlName(rawName, API.Role.WorldType);
             }
             return rawName;
         }
@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             int nationRewardType = 0;
             if (DSerMgr.Ins.LanguageSer != null)
             {
-                DlanguageInfo item = DSerMgr.Ins.LanguageSer.GetBynationid(Role.LanguageType);
+                DlanguageInfo item = DSerMgr.Ins.LanguageSer.GetBynationid(API.Role.LanguageType);
                 if (item != null)
                 {
                     nationRewardType = item.RewardType;
@@ -80,7 +80,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 return rawName;
             }
 
-            return StringHelper.StringBuilder(rawName, "_", nationRewardType.ToString());
+            return API.StringHelper.StringBuilder(rawName, "_", nationRewardType.ToString());
         }
     }
 }

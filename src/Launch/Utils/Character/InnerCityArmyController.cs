@@ -5,6 +5,7 @@ using Civilization.Launch.Utils.Character.Data;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using Civilization.Core.Module;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Launch.Utils.Character
 {
@@ -33,8 +34,8 @@ namespace Civilization.Launch.Utils.Character
         /// </summary>
         public InnerCityArmyController(bool self, GameDefine.SoldierType type)
         {
-            bool Style = Role.InnerCityStyle == 0;
-            prefabPools = GlobalPool.PopSoldierPool(self, type, Style);
+            bool Style = API.Role.InnerCityStyle == 0;
+            prefabPools = API.GlobalPool.PopSoldierPool(self, type, Style);
             if (prefabPools != null)
             {
                 gameObject = prefabPools.PopItem();
@@ -54,12 +55,12 @@ namespace Civilization.Launch.Utils.Character
                 // Default scale 0.5 when the config key is empty; an unparsable value falls back
                 // to 0.
                 float a = 0.5f;
-                string Scale = Text.GetGameConfigString("InnerCitySoldierScale");
+                string Scale = API.Text.GetGameConfigString("InnerCitySoldierScale");
                 if (!string.IsNullOrEmpty(Scale))
                 {
                     a = Civilization.GameLogic.API.Tools.FloatParse(Scale, 0f);
                 }
-                bool Style = Role.InnerCityStyle == 0;
+                bool Style = API.Role.InnerCityStyle == 0;
                 // Both style branches give the same scale.
                 gameObject.transform.localScale = Vector3.one * (Style ? a : a);
             }

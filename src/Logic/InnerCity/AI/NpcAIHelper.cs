@@ -1,6 +1,7 @@
 using Civilization.Core.Interface;
 using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity.AI
 {
@@ -33,7 +34,7 @@ namespace Civilization.Logic.InnerCity.AI
                 {
                     // Serializers are fetched lazily on first use and cached; lookups return null
                     // if none is available.
-                    _AIconfSerializer = Serial.GetSerializer<NpcAIConfSerializer>();
+                    _AIconfSerializer = API.Serial.GetSerializer<NpcAIConfSerializer>();
                 }
                 return _AIconfSerializer;
             }
@@ -44,7 +45,7 @@ namespace Civilization.Logic.InnerCity.AI
             {
                 if(_conditionSerializer == null)
                 {
-                    _conditionSerializer = Serial.GetSerializer<NpcConditionSerializer>();
+                    _conditionSerializer = API.Serial.GetSerializer<NpcConditionSerializer>();
                 }
                 return _conditionSerializer;
             }
@@ -55,7 +56,7 @@ namespace Civilization.Logic.InnerCity.AI
             {
                 if(_actionSerializer == null)
                 {
-                    _actionSerializer = Serial.GetSerializer<NpcActionSerializer>();
+                    _actionSerializer = API.Serial.GetSerializer<NpcActionSerializer>();
                 }
                 return _actionSerializer;
             }

@@ -3,6 +3,7 @@ using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
 using System;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity.AI
 {
@@ -32,7 +33,7 @@ namespace Civilization.Logic.InnerCity.AI
                 pathing = varStore.GetObject(1) as PathingObject;
                 if(npcConditionInfo != null && pathing != null)
                 {
-                    Event.Add(EventDefine.BuildOnClick, OnClickPathObject);
+                    API.Event.Add(EventDefine.BuildOnClick, OnClickPathObject);
                 }
             }
             return true;
@@ -76,7 +77,7 @@ namespace Civilization.Logic.InnerCity.AI
 
         public override void Destroy()
         {
-            Event.Remove(EventDefine.BuildOnClick, OnClickPathObject);
+            API.Event.Remove(EventDefine.BuildOnClick, OnClickPathObject);
             base.Destroy();
         }
     }

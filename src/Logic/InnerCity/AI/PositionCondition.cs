@@ -5,6 +5,7 @@ using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity.AI
 {
@@ -34,7 +35,7 @@ namespace Civilization.Logic.InnerCity.AI
                 if(npcConditionInfo != null && pathing != null)
                 {
                     // Params holds the target point as text for StringHelper.Vector3Parse.
-                    mPosition = StringHelper.Vector3Parse(npcConditionInfo.Params);
+                    mPosition = API.StringHelper.Vector3Parse(npcConditionInfo.Params);
                     // Checked once immediately so an NPC already on the spot triggers without
                     // waiting a frame.
                     if(Vector3.Distance(pathing.transform.position, mPosition) < 0.1f)
@@ -45,7 +46,7 @@ namespace Civilization.Logic.InnerCity.AI
                         DispatchEvent(new BubbleEvent(TriggerCondition, varStore1));
                     }
                     // Polls every frame from here on until Destroy removes it.
-                    UpdateFrame.Add(this, OnUpdate);
+                    API.UpdateFrame.Add(this, OnUpdate);
 
                 }
             }
@@ -82,7 +83,7 @@ namespace Civilization.Logic.InnerCity.AI
         }
         public override void Destroy()
         {
-            UpdateFrame.Remove(this);
+            API.UpdateFrame.Remove(this);
             isTrigger = false;
             // Reset to the max-vector sentinel so no real position can match after destroy.
             mPosition = GameDefine.VECOTR3_MAX;

@@ -4,6 +4,7 @@ using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity.AI
 {
@@ -29,7 +30,7 @@ namespace Civilization.Logic.InnerCity.AI
                 NpcConditionInfo npcConditionInfo = varStore.GetObject(0) as NpcConditionInfo;
                 if(npcConditionInfo != null)
                 {
-                    mSpaceTime = Tools.FloatParse(npcConditionInfo.Params);
+                    mSpaceTime = API.Tools.FloatParse(npcConditionInfo.Params);
                     // A zero or negative interval creates no timer, so the condition never fires.
                     if(mSpaceTime > 0)
                     {
