@@ -1,5 +1,3 @@
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Table;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
@@ -8,6 +6,7 @@ using Civilization.Lanuch.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 
 public class AndroidShopDataMgr : ShopDataManager
 {
@@ -95,7 +94,7 @@ public class AndroidShopDataMgr : ShopDataManager
 
 		string aa1 = param1.ToString();
 		string bb1 = param2.ToString();
-		LogHelper.Log("TTT RequestAndroidAppData:  " + StringHelper.StringBuilder(aa1, bb1));
+		LogHelper.Log("TTT RequestAndroidAppData:  " + API.StringHelper.StringBuilder(aa1, bb1));
 		
 		// Only the android_galvorio channel gets prices back through ChangePaymentConfigList. Every
 		// other channel asks the Java side for SKU details, and the prices return later through

@@ -3,8 +3,8 @@ using System.Xml.Serialization;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
+using API = Civilization.GameLogic.API;
 
 public class PriorityBornRegionSer : XmlSerializer
 {
@@ -18,7 +18,7 @@ public class PriorityBornRegionSer : XmlSerializer
     {
         get
         {
-            return Role.WorldIndex("PriorityBornRegion");
+            return API.Role.WorldIndex("PriorityBornRegion");
         }
     }
 

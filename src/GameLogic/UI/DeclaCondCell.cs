@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.UI
 {
-    using API;
     using Civilization.GameLogic.Define;
     using UnityEngine;
     using UnityEngine.UI.Extends;
@@ -54,7 +53,7 @@ namespace Civilization.GameLogic.UI
                 }
                 if (this.successTxt != null)
                 {
-                    this.successTxt.text = this.mData.cond ? Text.GetUIString("AllianceNation007") : Text.GetUIString("AllianceNation008");
+                    this.successTxt.text = this.mData.cond ? API.Text.GetUIString("AllianceNation007") : API.Text.GetUIString("AllianceNation008");
                 }
             }
         }

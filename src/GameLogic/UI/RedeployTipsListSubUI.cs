@@ -7,7 +7,6 @@ using UnityEngine.Events;
 using Civilization.Core;
 using Civilization.Core.Event;
 using Civilization.Core.Delegate;
-using API;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Launch;
@@ -534,7 +533,7 @@ namespace Civilization.GameLogic.UI
 				// The 3 is passed as-is to the role info panel ahead of the player name.
 				varStore.AddInt(3);
 				varStore.AddString (mPlayerName);
-				UIService.Open<RoleInfoPanelService>(varStore);
+				API.UIService.Open<RoleInfoPanelService>(varStore);
 			}
 			#endregion
 			/// <summary>

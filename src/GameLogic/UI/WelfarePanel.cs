@@ -12,16 +12,13 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
-using API;
 using Civilization.Core.Config;
 using Msg;
-using Civilization.GameLogic.Helper;
 using RequestList = Msg_Request.RequestList;
 using RequestCode = Msg_Request.RequestCode;
 using Event = Civilization.GameLogic.Event.Event;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Model;
-using Civilization.GameLogic.Command;
 using Civilization.Launch.GameLogic.Event.EventDefine;
 using Civilization.Core.Net;
 using Civilization.Core.KeyValue;
@@ -241,13 +238,13 @@ namespace Civilization.GameLogic.UI
             mBgTex = GetChild<CRawImage>("Bg");
             if (mBgTex != null)
             {
-                UITools.SetRawImage(mBgTex, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
+                API.UITools.SetRawImage(mBgTex, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
             }
 
             mBgMask = GetChild<CRawImage>("Mask");
             if (mBgMask != null)
             {
-                UITools.SetRawImage(mBgMask, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
+                API.UITools.SetRawImage(mBgMask, Define.ResourceDefine.BackgroundPath, ViewData.Background_Path, "default");
             }
 
             mRemindBtn = GetChild<CToggle>("CToggle");
@@ -345,7 +342,7 @@ namespace Civilization.GameLogic.UI
         public override void OnShow(VarStore varStore = null)
         {
             // Showing the panel waits one frame before it raises OnWelfarePanelNextFrameShow.
-            NextFrame.Add(1, OnNextFrameShow);
+            API.NextFrame.Add(1, OnNextFrameShow);
         }
 
         

@@ -1,6 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
@@ -8,9 +6,9 @@ using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Fixedpoint.Calculation;
 using Civilization.Launch.Net.Protocol;
-using Civilization.UI.Code.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {
@@ -49,9 +47,9 @@ namespace Civilization.Logic.InnerCity
         {
             // Base setup runs first so the head info attaches to the loaded model.
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     hips.InitBattleArenaObjectHeadInfo(this);

@@ -3,7 +3,6 @@ namespace Civilization.Logic.InnerCity
     using UnityEngine;
     using Core.Var;
     using Lanuch.Serializer;
-    using GameLogic.API;
     using GameLogic.Service;
     using Launch.Define;
     using GameLogic;
@@ -40,9 +39,9 @@ namespace Civilization.Logic.InnerCity
         protected override void OnModelLoad()
         {
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService headInfo = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService headInfo = API.UIService.Get<HeadInfoPanelService>();
                 if (headInfo != null)
                 {
                     headInfo.InitTrainGeneralObjectHeadInfo(this);

@@ -1,4 +1,3 @@
-using API;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.XML;
 using System.Collections.Generic;
@@ -24,7 +23,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 {
                     MaxLevelDic.Add(jobTp, lvlLst[lvl++]);
                 }
-                MaxSkillCount = Tools.IntParse(table.GetValue("@MaxSkillCount"));
+                MaxSkillCount = API.Tools.IntParse(table.GetValue("@MaxSkillCount"));
             }
         }
 

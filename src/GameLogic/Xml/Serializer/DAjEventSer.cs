@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
-    using API;
     using Civilization.Lanuch.XML;
     using UnityEngine;
 
@@ -16,7 +15,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                return Role.WorldIndex("AJEvent");
+                return API.Role.WorldIndex("AJEvent");
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
-using API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -18,7 +17,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCityPropPackInfo(XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
 
             // In a constructor PropList is always null here, so this only creates the list.
             if (PropList != null)
