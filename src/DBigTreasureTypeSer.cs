@@ -1,5 +1,5 @@
 using System;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Lanuch.XML;
 using Civilization.GameLogic.Xml.Serializer;
-using API;
+using static Civilization.GameLogic.API;
 
 /// <summary>
 /// 登陆奖励数据解析

@@ -2,7 +2,7 @@ using Civilization.Lanuch.XML;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

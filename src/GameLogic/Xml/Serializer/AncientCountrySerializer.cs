@@ -1,6 +1,6 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
-    using API;
+    using static Civilization.GameLogic.API;
     using Civilization.GameLogic;
     using Civilization.GameLogic.Scene.World;
     using Civilization.Lanuch.XML;

@@ -1,6 +1,6 @@
 using Civilization.Lanuch.XML;
 using System;
-using API;
+using static Civilization.GameLogic.API;
 using UnityEngine;
 namespace Civilization.GameLogic.Xml.Serializer
 {

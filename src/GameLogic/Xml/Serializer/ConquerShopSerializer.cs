@@ -1,6 +1,6 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
-    using API;
+    using static Civilization.GameLogic.API;
     using Civilization.Lanuch.XML;
     using System.Collections.Generic;
     using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 namespace Civilization.GameLogic.Xml.Serializer
 {

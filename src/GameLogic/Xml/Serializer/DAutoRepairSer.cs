@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 using UnityEngine;

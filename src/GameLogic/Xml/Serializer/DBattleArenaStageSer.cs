@@ -1,4 +1,4 @@
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 

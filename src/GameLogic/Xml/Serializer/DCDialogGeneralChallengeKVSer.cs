@@ -1,5 +1,5 @@
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.Logic;
 
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Civilization.Lanuch.XML;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,5 +1,5 @@
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer

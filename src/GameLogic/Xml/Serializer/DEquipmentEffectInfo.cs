@@ -1,6 +1,6 @@
 using System;
 using Civilization.Lanuch.XML;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -3,7 +3,7 @@ using Civilization.Lanuch.XML;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Utils;
 namespace Civilization.GameLogic.Xml.Serializer
 {

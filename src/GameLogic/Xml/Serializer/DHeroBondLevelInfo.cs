@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.Serializer;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

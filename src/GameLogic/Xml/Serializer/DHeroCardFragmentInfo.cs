@@ -2,7 +2,7 @@ using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,6 +1,6 @@
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,7 +1,7 @@
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Utils;
 using Client;
 

@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
 using System.Collections.Generic;

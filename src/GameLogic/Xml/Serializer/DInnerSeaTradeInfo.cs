@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Framework.XML;
 using System.Xml;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,6 +1,6 @@
 using Framework.XML;
 using System.Xml;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

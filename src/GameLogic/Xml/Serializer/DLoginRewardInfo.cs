@@ -1,7 +1,7 @@
 using System;
 using Framework.XML;
 using System.Xml;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer

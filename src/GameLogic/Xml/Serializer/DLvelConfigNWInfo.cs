@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Framework.XML;
 using System.Xml;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.Xml.Serializer

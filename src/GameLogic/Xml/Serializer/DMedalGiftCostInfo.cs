@@ -1,7 +1,7 @@
 using Framework.XML;
 using System.Xml;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

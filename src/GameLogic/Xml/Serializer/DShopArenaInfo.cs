@@ -1,5 +1,5 @@
 using System;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 using Civilization.Lanuch.Serializer;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;
 using UnityEngine;

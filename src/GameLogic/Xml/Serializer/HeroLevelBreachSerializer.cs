@@ -4,7 +4,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using LibLoader;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -7,7 +7,7 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch.XML;
 using Civilization.Launch.Helpers;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Core.Res;
 using Civilization.GameLogic.Define;
 

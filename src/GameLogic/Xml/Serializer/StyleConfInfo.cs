@@ -1,7 +1,7 @@
 using System;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.XML;
-using API;
+using static Civilization.GameLogic.API;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
 using UnityEngine;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,0 +1,11 @@
+using Civilization.Lanuch.XML;
+
+namespace Civilization.GameLogic.Xml.Serializer
+{
+    public class DSoldierEvoInfo : DInfoBase
+    {
+        public DSoldierEvoInfo(XMLNode table)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    public class AreaInfoRecSerializer : Serializer
+    {
+        public const string FileName = "AreaInfoRec";
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    public class NpcAIConfSerializer : Serializer
+    {
+        public const string FileName = "NpcAIConf";
+    }
+}

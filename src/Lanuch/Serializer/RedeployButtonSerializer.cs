@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    public class RedeployButtonSerializer : Serializer
+    {
+        public const string FileName = "RedeployButton";
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    public class SoldierHeroLvSerializer : Serializer
+    {
+        public const string FileName = "SoldierHeroLv";
+    }
+}

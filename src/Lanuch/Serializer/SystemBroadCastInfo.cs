@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    [System.Serializable]
+    public class SystemBroadCastInfo
+    {
+    }
+}
