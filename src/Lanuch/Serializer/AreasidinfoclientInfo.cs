@@ -5,5 +5,9 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class AreasidinfoclientInfo
     {
+        [SerializeField]
+        private string mUIString;
+
+        public string UIString { get { return mUIString; } }
     }
 }

@@ -5,5 +5,36 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class BuildSpeedUpInfo
     {
+        [SerializeField]
+        private string mOptionTitle;
+        [SerializeField]
+        private string mOptionDesc;
+        [SerializeField]
+        private int mCount;
+        [SerializeField]
+        private int mType;
+        [SerializeField]
+        private int mPicID;
+        [SerializeField]
+        private int mCost;
+        [SerializeField]
+        private string mBackIGround;
+        [SerializeField]
+        private long mTime;
+        [SerializeField]
+        private int mID;
+        [SerializeField]
+        private int mConfigID;
+
+        public string OptionTitle { get { return mOptionTitle; } }
+        public string OptionDesc { get { return mOptionDesc; } }
+        public int Count { get { return mCount; } }
+        public int Type { get { return mType; } }
+        public int PicID { get { return mPicID; } }
+        public int Cost { get { return mCost; } }
+        public string BackIGround { get { return mBackIGround; } }
+        public long Time { get { return mTime; } }
+        public int ID { get { return mID; } }
+        public int ConfigID { get { return mConfigID; } }
     }
 }

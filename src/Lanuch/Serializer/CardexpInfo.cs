@@ -5,5 +5,18 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class CardexpInfo
     {
+        [SerializeField]
+        private int mExp;
+        [SerializeField]
+        private string mExpCard;
+        [SerializeField]
+        private int mCapitalType;
+        [SerializeField]
+        private int mCapitalNum;
+
+        public int Exp { get { return mExp; } }
+        public string ExpCard { get { return mExpCard; } }
+        public int CapitalType { get { return mCapitalType; } }
+        public int CapitalNum { get { return mCapitalNum; } }
     }
 }

@@ -5,5 +5,12 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class CustomPropHeroInfo
     {
+        [SerializeField]
+        private int mSoldierLvType;
+        [SerializeField]
+        private int mStage;
+
+        public int SoldierLvType { get { return mSoldierLvType; } }
+        public int Stage { get { return mStage; } }
     }
 }

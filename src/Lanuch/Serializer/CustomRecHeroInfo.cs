@@ -5,5 +5,9 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class CustomRecHeroInfo
     {
+        [SerializeField]
+        private string mSkill_rec;
+
+        public string Skill_rec { get { return mSkill_rec; } }
     }
 }

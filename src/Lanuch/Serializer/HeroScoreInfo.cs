@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Civilization.Lanuch.Serializer
@@ -5,5 +6,21 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class HeroScoreInfo
     {
+        [SerializeField]
+        private string mDes;
+        [SerializeField]
+        private string mPromoWay;
+        [SerializeField]
+        private string mRedun;
+        [SerializeField]
+        private int mID;
+        [SerializeField]
+        private List<int> mCoefficient;
+
+        public string Des { get { return mDes; } }
+        public string PromoWay { get { return mPromoWay; } }
+        public string Redun { get { return mRedun; } }
+        public int ID { get { return mID; } }
+        public List<int> Coefficient { get { return mCoefficient; } }
     }
 }

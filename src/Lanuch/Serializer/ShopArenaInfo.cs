@@ -5,5 +5,30 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class ShopArenaInfo
     {
+        [SerializeField]
+        private int mID;
+        [SerializeField]
+        private int mIndex;
+        [SerializeField]
+        private int mGradeLevel;
+        [SerializeField]
+        private int mWeight;
+        [SerializeField]
+        private string mCostRes;
+        [SerializeField]
+        private string mGetRes;
+        [SerializeField]
+        private int mDiscount;
+        [SerializeField]
+        private string mPurchaseDes;
+
+        public int ID { get { return mID; } }
+        public int Index { get { return mIndex; } }
+        public int GradeLevel { get { return mGradeLevel; } }
+        public int Weight { get { return mWeight; } }
+        public string CostRes { get { return mCostRes; } }
+        public string GetRes { get { return mGetRes; } }
+        public int Discount { get { return mDiscount; } }
+        public string PurchaseDes { get { return mPurchaseDes; } }
     }
 }

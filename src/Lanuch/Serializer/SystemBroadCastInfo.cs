@@ -5,5 +5,15 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class SystemBroadCastInfo
     {
+        [SerializeField]
+        private int mPriority;
+        [SerializeField]
+        private int mCount;
+        [SerializeField]
+        private string mTimer;
+
+        public int Priority { get { return mPriority; } }
+        public int Count { get { return mCount; } }
+        public string Timer { get { return mTimer; } }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Civilization.Lanuch.Serializer
@@ -5,5 +6,15 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class TalentTreeInfo
     {
+        [SerializeField]
+        private List<int> mConditonPointID;
+        [SerializeField]
+        private int mEither;
+        [SerializeField]
+        private int mPointID;
+
+        public List<int> ConditonPointID { get { return mConditonPointID; } }
+        public int Either { get { return mEither; } }
+        public int PointID { get { return mPointID; } }
     }
 }

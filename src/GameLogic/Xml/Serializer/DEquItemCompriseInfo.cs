@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +8,19 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DEquItemCompriseInfo(XMLNode table)
         {
+            GetItem = table.GetValue("@GetItem");
+            MatDic = ParseInt32List(table.GetValue("@MatDic"));
+            Copper = StringHelper.IntParse(table.GetValue("@Copper"), 0);
+            Silver = StringHelper.IntParse(table.GetValue("@Silver"), 0);
+            Era = StringHelper.IntParse(table.GetValue("@Era"), 0);
+            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
         }
+
+        public string GetItem { get; private set; }
+        public List<int> MatDic { get; private set; }
+        public int Copper { get; private set; }
+        public int Silver { get; private set; }
+        public int Era { get; private set; }
+        public int ID { get; private set; }
     }
 }

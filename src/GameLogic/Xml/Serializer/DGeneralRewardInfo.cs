@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,13 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DGeneralRewardInfo(XMLNode table)
         {
+            RewardID = StringHelper.IntParse(table.GetValue("@RewardID"), 0);
+            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+            RoundLimit = StringHelper.IntParse(table.GetValue("@RoundLimit"), 0);
         }
+
+        public int RewardID { get; private set; }
+        public int ID { get; private set; }
+        public int RoundLimit { get; private set; }
     }
 }

@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,39 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DSubSoldierTypeInfo(XMLNode table)
         {
+            SoldierType2 = table.GetValue("@SoldierType2");
+            SoldierType1 = StringHelper.IntParse(table.GetValue("@SoldierType1"), 0);
+            UISoldierScale = StringHelper.FloatParse(table.GetValue("@UISoldierScale"), 0);
+            ActorNumsMul = StringHelper.FloatParse(table.GetValue("@ActorNumsMul"), 0);
+            ActorUIOffset = table.GetValue("@ActorUIOffset");
+            BattleModel = table.GetValue("@BattleModel");
+            ActorInterval = table.GetValue("@ActorInterval");
+            SoldierInfoPanelUIOffset = table.GetValue("@SoldierInfoPanelUIOffset");
+            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+            SoldierSubType = StringHelper.IntParse(table.GetValue("@SoldierSubType"), 0);
+            Icon = table.GetValue("@Icon");
+            EuroBattleModel = table.GetValue("@EuroBattleModel");
+            AsiaBattleModel = table.GetValue("@AsiaBattleModel");
+            TransformBattleModel = table.GetValue("@TransformBattleModel");
+            SoldierSubClass = default(SoldierSubClassEnum) /*table.GetValue("@SoldierSubClass")*/;
+            ActorType = StringHelper.IntParse(table.GetValue("@ActorType"), 0);
         }
+
+        public string SoldierType2 { get; private set; }
+        public int SoldierType1 { get; private set; }
+        public float UISoldierScale { get; private set; }
+        public float ActorNumsMul { get; private set; }
+        public string ActorUIOffset { get; private set; }
+        public string BattleModel { get; private set; }
+        public string ActorInterval { get; private set; }
+        public string SoldierInfoPanelUIOffset { get; private set; }
+        public int ID { get; private set; }
+        public int SoldierSubType { get; private set; }
+        public string Icon { get; private set; }
+        public string EuroBattleModel { get; private set; }
+        public string AsiaBattleModel { get; private set; }
+        public string TransformBattleModel { get; private set; }
+        public SoldierSubClassEnum SoldierSubClass { get; private set; }
+        public int ActorType { get; private set; }
     }
 }

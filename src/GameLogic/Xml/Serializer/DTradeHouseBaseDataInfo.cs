@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,33 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DTradeHouseBaseDataInfo(XMLNode table)
         {
+            TradeID = StringHelper.IntParse(table.GetValue("@TradeID"), 0);
+            PosX = StringHelper.IntParse(table.GetValue("@PosX"), 0);
+            PosZ = StringHelper.IntParse(table.GetValue("@PosZ"), 0);
+            BG = table.GetValue("@BG");
+            NPC = table.GetValue("@NPC");
+            DropID = table.GetValue("@DropID");
+            ItemID = table.GetValue("@ItemID");
+            TradeName = table.GetValue("@TradeName");
+            NickNameID = table.GetValue("@NickNameID");
+            CityType = StringHelper.IntParse(table.GetValue("@CityType"), 0);
+            Count = StringHelper.IntParse(table.GetValue("@Count"), 0);
+            BasePrice = StringHelper.IntParse(table.GetValue("@BasePrice"), 0);
+            BuyTaskItemPrice = table.GetValue("@BuyTaskItemPrice");
         }
+
+        public int TradeID { get; private set; }
+        public int PosX { get; private set; }
+        public int PosZ { get; private set; }
+        public string BG { get; private set; }
+        public string NPC { get; private set; }
+        public string DropID { get; private set; }
+        public string ItemID { get; private set; }
+        public string TradeName { get; private set; }
+        public string NickNameID { get; private set; }
+        public int CityType { get; private set; }
+        public int Count { get; private set; }
+        public int BasePrice { get; private set; }
+        public string BuyTaskItemPrice { get; private set; }
     }
 }

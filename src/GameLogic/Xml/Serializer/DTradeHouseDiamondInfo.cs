@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,11 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DTradeHouseDiamondInfo(XMLNode table)
         {
+            cost = StringHelper.IntParse(table.GetValue("@cost"), 0);
+            uid = StringHelper.IntParse(table.GetValue("@uid"), 0);
         }
+
+        public int cost { get; private set; }
+        public int uid { get; private set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,11 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DWorldRelationInfo(XMLNode table)
         {
+            Name = table.GetValue("@Name");
+            Relation = ParseInt32List(table.GetValue("@Relation"));
         }
+
+        public string Name { get; private set; }
+        public List<int> Relation { get; private set; }
     }
 }

@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,11 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public PropLimitByLevelInfo(XMLNode table)
         {
+            PropLimit = StringHelper.IntParse(table.GetValue("@PropLimit"), 0);
+            Level = StringHelper.IntParse(table.GetValue("@Level"), 0);
         }
+
+        public int PropLimit { get; private set; }
+        public int Level { get; private set; }
     }
 }

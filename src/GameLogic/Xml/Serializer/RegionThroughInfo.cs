@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,11 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public RegionThroughInfo(XMLNode table)
         {
+            RegionID = StringHelper.IntParse(table.GetValue("@RegionID"), 0);
+            NPCPassEra = StringHelper.IntParse(table.GetValue("@NPCPassEra"), 0);
         }
+
+        public int RegionID { get; private set; }
+        public int NPCPassEra { get; private set; }
     }
 }
