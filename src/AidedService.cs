@@ -7,6 +7,7 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Utils;
+using static Civilization.GameLogic.API;
 using LitJson;
 using API = Civilization.GameLogic.API;
 

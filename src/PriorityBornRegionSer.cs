@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using API = Civilization.GameLogic.API;
 

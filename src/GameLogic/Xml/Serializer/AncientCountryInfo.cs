@@ -2,6 +2,7 @@ using Civilization.Lanuch.XML;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

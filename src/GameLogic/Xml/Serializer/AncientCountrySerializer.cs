@@ -1,5 +1,6 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
+    using static Civilization.GameLogic.API;
     using Civilization.GameLogic;
     using Civilization.GameLogic.Scene.World;
     using Civilization.Lanuch.XML;

@@ -1,5 +1,6 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
+    using static Civilization.GameLogic.API;
     using Civilization.Lanuch.XML;
     using UnityEngine;
 

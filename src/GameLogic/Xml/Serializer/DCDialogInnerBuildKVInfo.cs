@@ -1,4 +1,5 @@
 using Civilization.Lanuch.Utils;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;

@@ -1,5 +1,6 @@
 using System;
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 

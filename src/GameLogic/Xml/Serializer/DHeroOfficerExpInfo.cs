@@ -1,6 +1,7 @@
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Utils;
 using Client;
 

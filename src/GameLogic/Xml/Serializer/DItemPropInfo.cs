@@ -1,5 +1,6 @@
 using Framework.XML;
 using System.Xml;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,6 +1,7 @@
 using Framework.XML;
 using System.Xml;
 using UnityEngine;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,4 +1,5 @@
 using System;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 using System.Collections.Generic;

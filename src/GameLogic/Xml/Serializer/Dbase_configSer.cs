@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;
 using UnityEngine;

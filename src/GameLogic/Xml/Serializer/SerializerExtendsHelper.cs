@@ -7,6 +7,7 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch.XML;
 using Civilization.Launch.Helpers;
 using UnityEngine;
+using static Civilization.GameLogic.API;
 using Civilization.Core.Res;
 using Civilization.GameLogic.Define;
 

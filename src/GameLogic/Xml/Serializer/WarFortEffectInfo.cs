@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
 using UnityEngine;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

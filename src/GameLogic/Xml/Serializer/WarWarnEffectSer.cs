@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer
