@@ -9,7 +9,7 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.Core.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Event;

@@ -7,7 +7,7 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Utils;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using LitJson;
 
 public class AidedService : IPlatformService

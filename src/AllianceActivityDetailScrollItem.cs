@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 

@@ -7,9 +7,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-
-/// <summary>
 /// 联盟活动滚动条目
 /// </summary>
 public class AllianceActivityScrollItem : ScrollCellBase

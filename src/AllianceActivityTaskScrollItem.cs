@@ -8,9 +8,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.API;
-
-/// <summary>
 /// 联盟活动任务滚动条目
 /// </summary>
 public class AllianceActivityTaskScrollItem : ScrollCellBase

@@ -1,7 +1,6 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Table;
+using API = Civilization.GameLogic.API;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Language;

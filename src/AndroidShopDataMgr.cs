@@ -1,5 +1,3 @@
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Table;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;

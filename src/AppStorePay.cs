@@ -1,7 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Table;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using Civilization;
-using Civilization.GameLogic.API;
-
-/// <summary>
 /// Shop item prices for buying and selling, each with its own currency type.
 /// </summary>
 public class ShopItemPublicData

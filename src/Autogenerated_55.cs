@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Civilization;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.ServerData;
 
 /// <summary>

@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 
 

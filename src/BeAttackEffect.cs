@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Civilization.GameLogic.API;
 using Civilization.Launch.Utils;
 using Civilization.Launch.ResSystem;
 using UnityEngine.UI.Extends;

@@ -2,7 +2,7 @@ using UnityEventItem = System.Action<int>;
 using UnityEngine;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
 
 /// <summary>

@@ -4,11 +4,7 @@ using Civilization.Lanuch.Utils;
 using Civilization.Core.Pools;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene.Fight;
-using Civilization.GameLogic.Scene.Fight.Actor;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.API;
-
-/// <summary>
 /// Siege engine actor that plays attack animations from the native state and fires pooled
 /// projectiles described by an animation key string.
 /// </summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Chat;
 

@@ -5,10 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.API;
-
-
-/// <summary>
 /// 活动中心页签中的活动项
 /// </summary>
 public class ClientActivityLoopScrollItem : ScrollCellBase

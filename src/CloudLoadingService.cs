@@ -1,9 +1,6 @@
 using UnityEngine;
-using Civilization.GameLogic.Definition;
-using Civilization.GameLogic.Util;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Net.Data;
 using Civilization.Core.Definition;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

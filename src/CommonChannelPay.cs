@@ -1,7 +1,6 @@
 using UnityEngine;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.Launch;
 using Civilization.Launch.Utils;
 using Civilization.GameLogic.Net;

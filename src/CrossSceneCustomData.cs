@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;

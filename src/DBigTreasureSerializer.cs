@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.UI.Polaris;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Scene;

@@ -1,5 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using UnityEngine;

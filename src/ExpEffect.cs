@@ -1,6 +1,5 @@
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Helper;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;

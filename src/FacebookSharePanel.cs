@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using UnityEngine.Events;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
 using UnityEngine.EventSystems;

@@ -1,5 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch;

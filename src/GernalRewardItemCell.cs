@@ -6,7 +6,7 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// One row in a scrolling list of progress rewards: it shows the level needed, the reward icon and

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.Core.Timer;
-using Civilization.Resource;
 using Civilization.Core.Var;
 using Civilization.Core.Pools;
-using Civilization.Logic.Building.Data;
 using Civilization.Launch.Define;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.GameLogic.Scene.World;

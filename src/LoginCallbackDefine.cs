@@ -1,9 +1,8 @@
 using System;
 
 using Civilization.Core.Net;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Platform;
 using Civilization.GameLogic.UI;
 using Civilization.Launch;
 using Civilization.Launch.Event;

@@ -8,7 +8,6 @@ using Civilization.Launch;
 using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
 

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Context;
-using Civilization.GameLogic.Module.World;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;

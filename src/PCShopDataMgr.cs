@@ -1,7 +1,6 @@
 using System;
 using Civilization.Core;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Launch;
 using Civilization.GameLogic;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;

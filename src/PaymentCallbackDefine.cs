@@ -3,14 +3,9 @@ using Civilization.Launch.Game;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Core.Log;
-using Civilization.Rx.Transactions;
-using Civilization.Utils.Json;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.API;
-
-/// <summary>
 /// Payment callback names that the native billing SDKs send back to Unity; each value must match
 /// the native side exactly.
 /// </summary>

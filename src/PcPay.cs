@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 
 public class PriorityBornRegionSer : XmlSerializer

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.Launch.Manager;
 using Civilization.Launch.Tools;
 using UnityEngine;

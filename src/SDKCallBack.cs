@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Civilization.GameLogic.API;
 using Civilization.Core.Helpers;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;

@@ -3,11 +3,9 @@ using Civilization.Core.Helpers;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.UI.SHOP;
 using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
-using Civilization.GameLogic.API;
 using System;
 
 public class ShopHelper : BaseHelper

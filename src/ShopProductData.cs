@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Helpers;

@@ -1,20 +1,15 @@
 using UnityEngine;
 using Civilization.Launch.Utils.Character;
-using Civilization.GameLogic.API;
 using Civilization.Launch.Define;
 using Civilization.Core.Pools;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.Scene.Fight.Actor;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
 using Civilization.Launch.Manager;
 using Civilization.Launch.Annotation;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
-using Civilization.GameLogic.Scene.Fight.Battle;
-
-/// <summary>
 /// Flying unit that, on landing, sinks its flying model and shadow, then loads a foot soldier that
 /// drops from FootmanJumpHeight to the ground. While isTransformed is true, state-driven animation
 /// is skipped so the landing and flying sequences are not overridden.

@@ -3,9 +3,6 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
 using Civilization.Core.StateSaverLoader;
-using Civilization.GameData.Table;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Table;
 using Civilization.Lanuch.HotPatch;
 
 public class SnailAnySDKIOSUtil {

@@ -4,7 +4,6 @@ using Civilization.Core.Helpers;
 using Civilization.Launch;
 using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
 

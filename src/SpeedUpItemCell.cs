@@ -1,5 +1,5 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Civilization.GameLogic.API;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Core.Var;

@@ -10,7 +10,7 @@ using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.Core.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;

@@ -1,7 +1,3 @@
-using Civilization.GameLogic.API;
-
-
-/// <summary>
 /// A lazily created singleton. Every timing method here is empty, so calls to it record and show
 /// nothing.
 /// </summary>

@@ -1,6 +1,5 @@
 using Civilization.Core.Var;
 using UnityEngine;
-using Civilization.GameLogic.API;
 using LitJson;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Utils;

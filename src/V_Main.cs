@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using UnityEngine;
 using System;
 

@@ -1,5 +1,5 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;

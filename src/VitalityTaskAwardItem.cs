@@ -5,7 +5,7 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 

@@ -1,6 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Civilization.GameLogic.API;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;

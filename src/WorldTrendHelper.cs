@@ -14,11 +14,6 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Utils;
 using UnityEngine;
-using Civilization.Frame.PacketDefine;
-using Civilization.GameLogic.Services;
-using Civilization.GameLogic.Utility;
-
-/// <summary>
 /// Enums for the world trend messages and era states, and the per-row data used by WorldTrendCell.
 /// </summary>
 public class WorldTrendHelper

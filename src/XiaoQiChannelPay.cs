@@ -1,6 +1,6 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch;

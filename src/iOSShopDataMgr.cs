@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Civilization.Core;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Helpers;
 using UnityEngine;

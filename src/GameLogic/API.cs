@@ -15,7 +15,6 @@ using Civilization.GameLogic.GameFuncSwitch;
 using Civilization.GameLogic.Rank;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Base;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Utils;
 using Civilization.Launch.Helpers;

@@ -2,7 +2,6 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Defines;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Civilization.GameLogic.Data;
-using Civilization.GameLogic.Logic;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Event;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Civilization.Core.Net;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Notify;
 using Civilization.Launch.Helpers;
 using Civilization.Launch;
 using Civilization.Lanuch.Serializer;
@@ -10,7 +9,6 @@ using Civilization.Core.SimpleTimer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Widget;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.Model

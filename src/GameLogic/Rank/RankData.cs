@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
-using Civilization.InnerCity.Com;
 using ClientNet.VirtualObejct;
 using Civilization.GameLogic.Event;
-using Civilization.TaskSystem;
-
 namespace Civilization.GameLogic.Rank
 {
     /// <summary>

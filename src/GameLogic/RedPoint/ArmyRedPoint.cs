@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.UI;
-using Civilization.InnerCity.Com;
 using Civilization.GameLogic.Net;
 using Civilization.Logic.InnerCity;
 using Civilization.GameLogic.Service;

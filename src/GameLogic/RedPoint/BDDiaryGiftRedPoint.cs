@@ -2,8 +2,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
-using Civilization.OutCity.UI.HeroAwaken;
-
 namespace Civilization.GameLogic.RedPoint
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.UI;
-using Civilization.InnerCity.Com;
 using Civilization.GameLogic.Net;
 using Civilization.Logic.InnerCity;
 using Civilization.GameLogic.Service;

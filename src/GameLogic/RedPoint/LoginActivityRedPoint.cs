@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Civilization.GameLogic.Activity;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;

@@ -3,8 +3,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using API;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Data;
-using Civilization.GameLogic.Service.BuildingService;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.ServerData

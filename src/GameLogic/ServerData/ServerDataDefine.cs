@@ -7,8 +7,6 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Xml.Model;
-
 namespace Civilization.GameLogic.ServerData
 {
     #region ArmyInfo

@@ -1,6 +1,5 @@
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data;
 using ClientNet;
 
 namespace Civilization.GameLogic.ServerData

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;

@@ -10,7 +10,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Event;
-using Civilization.View;
 using LibLoader.Lib;
 using System.Collections.Generic;
 using UnityEngine;

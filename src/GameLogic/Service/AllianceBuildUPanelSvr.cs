@@ -6,7 +6,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.Launch.Unity;
-using Civilization.View;
 using LibLoader.Lib;
 using UnityEngine;
 

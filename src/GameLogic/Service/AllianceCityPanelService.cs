@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
-using Civilization.View;
 using System.Collections;
 using System.Collections.Generic;
 using LibLoader.Lib;

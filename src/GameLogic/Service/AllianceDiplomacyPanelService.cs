@@ -5,12 +5,9 @@ using System.IO;
 using System.Collections.Generic;
 
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Protocol;
 using Civilization.Launch.Delegate;
 
 using Civilization.Core.Var;

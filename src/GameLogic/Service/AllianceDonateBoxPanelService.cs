@@ -4,12 +4,9 @@ using UnityEngine.UI;
 using System.IO;
 
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Protocol;
 using Civilization.Launch.Delegate;
 
 using Civilization.Core.Var;

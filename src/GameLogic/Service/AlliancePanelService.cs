@@ -11,8 +11,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Fight;
-
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

@@ -8,14 +8,12 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.ICMD;
 using Civilization.GameLogic.Net;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using System.Text;
-using Civilization.GameLogic.Confidential;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 

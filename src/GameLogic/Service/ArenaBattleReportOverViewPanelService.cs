@@ -1,4 +1,3 @@
-using Civilization.GameLogic.Confidential;
 using System.Text;
 using Civilization.Launch.Event;
 
@@ -9,7 +8,6 @@ using Civilization.Launch.Event;
 using System.Collections.Generic;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.HttpHandler;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Net;

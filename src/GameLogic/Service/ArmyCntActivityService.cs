@@ -9,8 +9,6 @@ using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Common;
-
 namespace Civilization.GameLogic.Service
 {
     public class ArmyCntActivityService : BaseService

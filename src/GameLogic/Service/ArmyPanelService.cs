@@ -6,7 +6,6 @@ namespace Civilization.GameLogic.Service
 	using Civilization.GameLogic;
 	using Civilization.GameLogic.Delegate;
 	using Civilization.GameLogic.Event;
-	using Civilization.GameLogic.Global;
 	using Civilization.GameLogic.Net;
 	using Civilization.GameLogic.ServerData;
 	using Civilization.GameLogic.UI;

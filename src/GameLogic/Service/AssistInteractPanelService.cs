@@ -6,7 +6,6 @@ namespace Civilization.GameLogic.Service
 	using Civilization.GameLogic;
 	using Civilization.GameLogic.Delegate;
 	using Civilization.GameLogic.Define;
-	using Civilization.GameLogic.DLC.D_02.UI.Skill;
 	using Civilization.GameLogic.Event;
 	using Civilization.GameLogic.ServerData;
 	using Civilization.GameLogic.UI;

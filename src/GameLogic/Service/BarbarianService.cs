@@ -1,16 +1,12 @@
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Delegate;
-using Civilization.GameLogic.DesignData;
 using Civilization.GameLogic.Scene.World;
 using System.Collections.Generic;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Event;
 using UnityEngine;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.Helpers;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -3,13 +3,10 @@ namespace Civilization.GameLogic.Service
     using Civilization.Core.Helpers;
     using Civilization.Core.Timer;
     using Civilization.Core.Var;
-    using Civilization.GameLogic.Battle.Data;
     using Civilization.GameLogic.Delegate;
     using Civilization.GameLogic.Event;
-    using Civilization.GameLogic.Game;
     using Civilization.GameLogic.Manager;
     using Civilization.GameLogic.Model;
-    using Civilization.GameLogic.Module;
     using Civilization.GameLogic.Net;
     using Civilization.GameLogic.Scene.World;
     using Civilization.GameLogic.ServerData;

@@ -3,7 +3,6 @@ using System.Text;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.UI;
-using Civilization.Utility;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;

@@ -9,7 +9,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Model.Protobuf;
 using Civilization.Lanuch.SystemText;
 
 namespace Civilization.GameLogic.Service

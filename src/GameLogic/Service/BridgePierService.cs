@@ -3,8 +3,6 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.Action; 
-using Civilization.GameLogic.Timer; 
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Define;

@@ -8,12 +8,9 @@ namespace Civilization.GameLogic.Service
     using Civilization.Core.Net;
     using Civilization.Core.Var;
     using Civilization.GameLogic.Chat;
-    using Civilization.GameLogic.Data;
     using Civilization.GameLogic.Delegate;
     using Civilization.GameLogic.Event;
-    using Civilization.GameLogic.Interactive;
     using Civilization.GameLogic.Manager;
-    using Civilization.GameLogic.Render;
     using Civilization.GameLogic.Scene.World;
     using Civilization.GameLogic.ServerData;
     using Civilization.GameLogic.UI;

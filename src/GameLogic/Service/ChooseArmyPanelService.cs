@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Civilization.Launch;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Language;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;

@@ -1,11 +1,8 @@
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Net.Message;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Tool;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.FloatingTextService;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

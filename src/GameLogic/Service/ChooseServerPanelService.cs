@@ -3,13 +3,10 @@ using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Scene.Loading;
 using Civilization.Core;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.Scene.CityScene;
-
 namespace Civilization.GameLogic.Service
 {
 	/// <summary>

@@ -1,5 +1,4 @@
 using Civilization.Core.Event;
-using Civilization.GameLogic.Net.Data;
 using Civilization.GameLogic.UI;
 using System;
 using Civilization.Core.Definition;

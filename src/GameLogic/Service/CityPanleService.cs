@@ -1,11 +1,8 @@
 using Civilization.Core.Definition;
 using Civilization.GameLogic.Delegate;
-using Civilization.GameLogic.Definition;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Net.Data;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Util;
 using Civilization.GameLogic.Scene.World;
 using System;
 using System.Collections.Generic;

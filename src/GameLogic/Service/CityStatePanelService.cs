@@ -1,12 +1,10 @@
 using Civilization.Core.Definition;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.Definition;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Net.Data;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;

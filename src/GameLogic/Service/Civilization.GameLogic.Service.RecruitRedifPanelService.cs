@@ -20,8 +20,6 @@ using Civilization.Launch.Event;
 
 using Text = Civilization.Lanuch.Serializer.Text;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Input;
-
 namespace Civilization.GameLogic.Service
 {
     public class RecruitRedifPanelService : BaseService

@@ -8,7 +8,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Net;
 using Civilization.GameLogic.Manager;
 using Civilization.Launch.Event;
-using Civilization.Game.Config.Schema;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Delegate;
 using static Civilization.GameLogic.Manager.SceneManager;

@@ -26,7 +26,6 @@ using Civilization.Lanuch.Dialog;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using ICSharpCode.SharpZipLib.GZip;
 using Civilization.Core.Common;
-using Civilization.Support.Serializer;
 using Civilization.Launch.FrameSync.Brog;
 using Civilization.Launch.Language;
 using Civilization.GameLogic.Xml.Serializer;

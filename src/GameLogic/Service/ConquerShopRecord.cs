@@ -1,6 +1,5 @@
 using Civilization.Core.Var;
 using Civilization.Core.Net;
-using Civilization.GameLogic.Provider;
 using System;
 
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Component;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;

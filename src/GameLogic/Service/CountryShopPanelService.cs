@@ -22,7 +22,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Const;
 using Civilization.GameLogic.Model;
 
 using Civilization.Core.Lua;

@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Global;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.Lib;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -15,7 +15,6 @@ using UnityEngine;
 using Config = Civilization.Launch.Utils.Config;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Scene.City;
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Util;
 using Civilization.Core.Var;
-using Civilization.GameData;
-using Civilization.GameLogic.Scene.Civilization;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Launch;

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.Launch;
 
 namespace Civilization.GameLogic.Service

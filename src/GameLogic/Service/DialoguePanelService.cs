@@ -3,7 +3,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.Cells;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 

@@ -8,13 +8,10 @@ using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.Cells;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Msg;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

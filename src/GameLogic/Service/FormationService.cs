@@ -8,7 +8,6 @@ namespace Civilization.GameLogic.Service
     using Civilization.GameLogic.Delegate;
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Event;
-    using Civilization.GameLogic.Helpers;
     using Civilization.GameLogic.Net;
     using Civilization.GameLogic.ServerData;
     using Civilization.GameLogic.UI;

@@ -1,5 +1,3 @@
-using Civilization.BuildLogic.ServerData;
-using Civilization.BuildLogic.UI;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.Timer;
 using Civilization.Launch;
-using Civilization.GameLogic.Data;
 using Civilization.Core.Var;
 using Civilization.Core.Net;
 using Civilization.Core.Log;

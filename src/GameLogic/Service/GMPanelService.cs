@@ -1,7 +1,6 @@
 using System;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Asset;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.GameLogic.UI;
 using UnityEngine;

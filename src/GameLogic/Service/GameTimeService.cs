@@ -3,8 +3,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.GameTime;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using Civilization.GameLogic;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Asset;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;

@@ -7,7 +7,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Path;
 using Civilization.Core.Res;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Sound;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Config;
 using Civilization.Launch.Delegate;

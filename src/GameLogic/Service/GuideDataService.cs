@@ -15,7 +15,6 @@ using CameraEx;
 using Civilization.GameLogic.UI;
 using UnityEngine.UI.Extends;
 using GameFramework;
-using Civilization.Launh;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Utils;
@@ -24,16 +23,9 @@ using Action = System.Action;
 using DGData;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Battle;
-using Civilization.Logic.FightScene;
 using ICSharpCode.SharpZipLib.Zip;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Message;
-using Civilization.GameLogic.Audio;
-using Civilization.Logic.FightScene.Data;
 using Civilization.Lanuch.Define;
-using Civilization.GameLogic.Utilitys;
-using Civilization.GameLogic.LocalCode;
 using System.Text;
 using System.Linq;
 using Civilization.Launch.Helpers;
@@ -41,8 +33,6 @@ using Civilization.Core.Net;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Define;
-using Civilization.GameLogic.Xml.DataInfo;
-
 namespace Civilization.GameLogic.Service
 {
     public class GuideDataService : BaseService

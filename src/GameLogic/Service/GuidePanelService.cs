@@ -18,9 +18,6 @@ using Civilization.Launch.HTTP;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Mgr;
 using Civilization.Launch.Sound;
-using Civilization.GameLogic.Sound;
-using Civilization.GameLogic.Common;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -15,8 +15,6 @@ using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
-using Civilization.GameLogic.Scene.War;
-
 namespace Civilization.GameLogic.Service
 {
     public class HeroCardsPanelService : BaseService

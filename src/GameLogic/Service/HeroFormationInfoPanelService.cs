@@ -8,25 +8,10 @@ using Civilization.Launch.Event;
 using Civilization.Core;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Village;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Guild;
 using Civilization.Launch.Delegate.Param;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Scene.War;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Garden;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Dungeon;
-using Civilization.GameLogic.Scene.World.GeneratedMap.EliteDungeon;
-using Civilization.GameLogic.Scene.World.GeneratedMap.ActivityBOSS;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Legion;
-using Civilization.GameLogic.Scene.World.GeneratedMap.GemMine;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Exploit;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Tex;
-using Civilization.GameLogic.Scene.World.GeneratedMap.Monster;
-using Civilization.GameLogic.Scene.World.GeneratedMap.WorldBoss;
-using Civilization.GameLogic.UI.Components;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -5,7 +5,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.Control;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 

@@ -5,7 +5,6 @@ using Civilization.Core.Var;
 using Civilization.Launch.Service.CmdParser;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Data;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
@@ -15,7 +14,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Timer;
 using Civilization.GameLogic.Net;
-using Civilization.UI;
 using Civilization.Core.Helpers;
 
 

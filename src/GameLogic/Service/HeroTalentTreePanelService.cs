@@ -3,7 +3,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Common;
 using Civilization.Core.Helpers;
 using Civilization.Core.ObjectPool;
 using Civilization.Core.Object;

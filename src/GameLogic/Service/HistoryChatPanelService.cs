@@ -5,7 +5,6 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;
@@ -15,8 +14,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Collections.Generic;
 using LibLoader;
-using Civilization.Common;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

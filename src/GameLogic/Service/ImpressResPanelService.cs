@@ -4,8 +4,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Scene.City;
-using Civilization.GameLogic.Scene.Nation;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.SystemText;
@@ -16,7 +14,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using ClientNet.VirtualObejct;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Net.Serialize;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.Service

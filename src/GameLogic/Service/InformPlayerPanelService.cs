@@ -4,7 +4,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Scene.City;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.SystemText;

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Adapter;
 using Civilization.Core;
 
 namespace Civilization.GameLogic.Service

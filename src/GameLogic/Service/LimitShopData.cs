@@ -9,7 +9,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.AttrDefine;
 using Civilization.GameLogic.ServerData;
 
 using Civilization.Core.Helpers;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Sound.Helpers;
 using Civilization.Launch.Utils;
 namespace Civilization.GameLogic.Service
 {

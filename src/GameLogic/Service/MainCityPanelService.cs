@@ -18,7 +18,6 @@ using Civilization.Launch.Event;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.UI.Common;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.Common;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Event;

@@ -20,7 +20,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
 using Civilization.Logic.InnerCity.AI;
 using UnityEngine;
-using Civilization.GameLogic.Sound.Helpers;
 using Helper = Civilization.Core.Helpers.Helper;
 
 

@@ -12,14 +12,11 @@ using Civilization.GameLogic.Service;
 using System;
 using Civilization.Core.Var;
 using Civilization.Core.Net;
-using Civilization.GameLogic.Net.API;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Manager;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Gather;
 using Civilization.Launch.Utils;
-using Civilization.GameLogic.Net.Base;
 using LogHelper = Civilization.Launch.Helpers.LogHelper;
 namespace Civilization.GameLogic.Service
 {

@@ -9,14 +9,9 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 
 
-using Civilization.Debuger;
-using Civilization.Game;
-using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Scene.Kingdom;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.Framework.Resource;
 using Civilization.Launch;
 
 namespace Civilization.GameLogic.Service

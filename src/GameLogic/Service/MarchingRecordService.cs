@@ -11,43 +11,17 @@ using Civilization.Core.Pocket;
 using Civilization.Core.Util;
 using Civilization.Core.Var;
 
-using Civilization.Debuger;
-
-using Civilization.Game;
-using Civilization.GameLogic.Config;
-using Civilization.GameLogic.HUD;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Scene.Army;
-using Civilization.GameLogic.Scene.City;
-using Civilization.GameLogic.Scene.Time;
-using Civilization.GameLogic.Scene.Warehouse;
-using Civilization.GameLogic.Scene.Web;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Toast;
-using Civilization.GameLogic.Tool;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Framework.Time;
-using Civilization.GameLogic.Protocal;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Scene.Kingdom;
-using Civilization.GameLogic.Entity.WorldBuilding;
-using Civilization.GameLogic.Scene.Direction;
-using Civilization.GameLogic.Tool.MapLoader;
 using Date = Civilization.Framework.Time.DateTimeExtensions;
-using Civilization.BaseLogic.An;
-using Civilization.GameLogic.Scene.Intelligence;
-using Civilization.GameLogic.Notification;
-using Civilization.Hotfix.HTTP.CDNResUpdateImp;
-using Civilization.GameLogic.Data;
 using System.IO;
-using Civilization.BaseLogic.Msg;
 using ProtoBuf;
-using Civilization.Version;
-using Civilization.GameLogic.Scene.Battle.Spine;
 namespace Civilization.GameLogic.Service
 {
 	/// <summary>

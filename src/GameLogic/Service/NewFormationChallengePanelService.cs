@@ -2,7 +2,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Global;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;

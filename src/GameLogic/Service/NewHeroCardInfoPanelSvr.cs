@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Core.Delegate;
 using Civilization.Core.Event;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.Router;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Delegate;
@@ -13,8 +12,6 @@ using Civilization.Lanuch.View.UI;
 using Civilization.Launch.Route;
 using System;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.ServerData.Convert;
-
 namespace Civilization.GameLogic.Service
 {
 	public class NewHeroCardInfoPanelSvr : BaseService

@@ -21,8 +21,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Effect.Property;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

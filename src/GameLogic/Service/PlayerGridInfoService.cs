@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 

@@ -14,9 +14,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Framework.Data;
-using Civilization.GameLogic.Framework.Config;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -2,7 +2,6 @@
 {
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;
-    using Civilization.GameData;
     using Civilization.GameLogic.UI;
     using Civilization.Launch;
     using Civilization.Launch.Event;

@@ -6,8 +6,6 @@ using Civilization.Core.Net;
 using ClientNet.VirtualObejct;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Req;
-
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
 

@@ -13,8 +13,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Framework.Data;
-using Civilization.GameLogic.Framework.Config;
 using Civilization.Lanuch.SystemText;
 
 namespace Civilization.GameLogic.Service

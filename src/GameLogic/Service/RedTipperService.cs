@@ -1,7 +1,6 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Service;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Delegate;

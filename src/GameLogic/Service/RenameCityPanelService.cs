@@ -3,7 +3,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Service;
 using Civilization.Core.UI.Panel;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;

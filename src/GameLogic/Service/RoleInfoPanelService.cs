@@ -9,8 +9,6 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Types;
-using Civilization.GameLogic.Types.Data;
 using Civilization.GameLogic.Scene.World;
 namespace Civilization.GameLogic.Service
 {

@@ -8,10 +8,7 @@ using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Types;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Types.Data;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

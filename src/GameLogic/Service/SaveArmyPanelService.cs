@@ -7,8 +7,6 @@ using Civilization.Core.Manager;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Types;
-using Civilization.GameLogic.Types.Data;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.Service

@@ -8,8 +8,6 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Types;
-using Civilization.GameLogic.Types.Data;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.Service

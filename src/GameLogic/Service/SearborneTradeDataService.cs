@@ -1,7 +1,6 @@
 using Civilization.Core.Common;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data.Table;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Manager;

@@ -1,5 +1,4 @@
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Stage.StageSetting;
 using System.Collections.Generic;
 /// <summary>
 /// 货店服务

@@ -12,7 +12,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using System.Collections.Generic;
 using UnityEngine;
 using Civilization.GameLogic.Model;
-using Civilization.GameLogic.UI.Controls.RewardNew;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Event;
 

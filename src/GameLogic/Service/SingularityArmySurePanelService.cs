@@ -12,7 +12,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.InnerBuild;
 using BaseLogic.ServerData;
 using Civilization.Core.Setting;
 using Civilization.Launch.Helpers;

@@ -4,7 +4,6 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Utility;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;

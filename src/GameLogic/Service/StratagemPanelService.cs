@@ -8,7 +8,6 @@ namespace Civilization.GameLogic.Service
 	using Civilization.Core.Helpers;
 	using Civilization.GameLogic.UI;
 	using Civilization.Core.Net;
-	using Civilization.GameLogic.Attribute;
 	using Civilization.GameLogic.Delegate;	
 
     /// <summary>

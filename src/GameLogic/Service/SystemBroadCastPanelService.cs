@@ -6,7 +6,6 @@ using Civilization.GameLogic.Utils;
 using Civilization.Launch.Utils;
 using System.Collections.Generic;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Const;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Event;
 using Civilization.Core.UI;

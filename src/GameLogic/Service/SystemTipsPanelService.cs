@@ -2,7 +2,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Const;
 using Civilization.GameLogic.UI;
 using Civilization.Launch;
 using Civilization.Launch.Event;

@@ -9,7 +9,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Core.Helpers;
 using System.Collections.Generic;
-using Civilization.GameLogic.UI.Talent;
 using Civilization.Lanuch.Serializer.Data;
 
 

@@ -6,7 +6,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Core.Helpers;
 using System.Collections.Generic;
-using Civilization.GameLogic.UI.Talent;
 using Civilization.Lanuch.Serializer.Data;
 using Civilization.Core.Net;
 

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.DataType;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;

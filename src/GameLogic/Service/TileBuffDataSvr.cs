@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Civilization.GameLogic.DataType;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;

@@ -9,12 +9,10 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Effect;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Task;
 using Civilization.Lanuch.Scene;
 using Civilization.GameLogic.Scene;
-using Civilization.GameLogic.World;
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

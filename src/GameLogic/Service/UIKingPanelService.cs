@@ -3,16 +3,13 @@ namespace Civilization.GameLogic.Service
     using Civilization.Core.Event;
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;
-    using Civilization.GameLogic.Net.MessageProto.KING;
     using Civilization.GameLogic.UI;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.Launch.Delegate;
     using Civilization.Launch.Event;
     using Civilization.Launch.Helpers;
-    using Civilization.Launh.Serializer;
     using Civilization.Lanuch.Serializer;
     using Civilization.Lanuch.Utils;
-    using Civilization.Launh.Utils;
     using Civilization.Launch.Serializer;
     using System.Collections.Generic;
 

@@ -12,7 +12,6 @@ using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launh.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Serializer;
 using System.Collections.Generic;

@@ -4,9 +4,6 @@ using LibPST;
 using Message;
 using ExcelRead.Activity;
 using Network;
-
-using Civilization.GameLogic.UI.WelfarePanel;
-
 using SubPanel = Civilization.GameLogic.UI.WelfarePanel.SubPanel;
 
 using XLabs.Serialization.JSON;
@@ -17,16 +14,6 @@ using LibResourceManagment;
 using ResourcesCollect;
 using Civilization.GameLogic.UI;
 using ExcelRead;
-using Civilization.GameLogic.UI.MainCity;
-using Civilization.GameLogic.UI.PopSetting;
-using Civilization.GameLogic.UI.BuildingInfos;
-using Civilization.GameLogic.UI.Battle;
-using Civilization.GameLogic.UI.CombatPower;
-using Civilization.GameLogic.UI.Chat;
-using Civilization.GameLogic.UI.Arena;
-using Civilization.GameLogic.UI.Alliance;
-using Civilization.GameLogic.UI.WorldMap;
-using Civilization.GameLogic.UI.Email;
 using NewResourceSolution;
 
 namespace Civilization.GameLogic.Service

@@ -7,7 +7,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.Item;
 using Civilization.GameLogic.Net;
 
 namespace Civilization.GameLogic.Service

@@ -4,25 +4,19 @@ using Civilization.GameLogic.ServerData;
 using MiscUtil.Collections;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Component.Behaviour;
 using Civilization.Logic;
 using Civilization.Logic.InnerCity;
 using Civilization.GameLogic.Delegate;
 using System.Collections.Generic;
-using Civilization.Logic.GameModule.CopyMap;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Component.Path.Algorithm;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Logic.MainCity;
-using Civilization.Logic.GameModule.Scene.WorldMap;
-
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

@@ -7,15 +7,11 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Component.Path.Algorithm;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Logic.MainCity;
-using Civilization.Logic.GameModule.Scene.WorldMap;
-
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

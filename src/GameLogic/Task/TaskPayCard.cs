@@ -1,4 +1,3 @@
-using Civilization.Desert.Data.Instance;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;

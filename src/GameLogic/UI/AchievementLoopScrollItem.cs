@@ -19,10 +19,8 @@ using Civilization.Lanuch.Service;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Entity;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.SceneState;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using UnityEngine.Events;
-using Civilization.GameLogic.SceneState;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
 using Civilization.Core.Handler;
@@ -20,9 +19,6 @@ using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.GameState;
-using Civilization.GameLogic.Timer;
-using Civilization.GameLogic.Entity;
-
 namespace Civilization.GameLogic.UI
 {
     public class AchievementPanel : IPanel

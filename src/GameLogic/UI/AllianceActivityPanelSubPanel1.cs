@@ -1,10 +1,7 @@
 using Civilization.Core.Loader;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Table;
-using Civilization.GameLogic.Device;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI.Extends;

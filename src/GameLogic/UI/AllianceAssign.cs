@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Interface;
-using Civilization.GameLogic.Resource;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.ServerData;

@@ -8,7 +8,6 @@ using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.ViewData.Alliance;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

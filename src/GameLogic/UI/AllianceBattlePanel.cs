@@ -6,7 +6,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Util;
 using Civilization.Launch.Event;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

@@ -1,14 +1,10 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Welmerel;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Service.WS;
-using Civilization.GameLogic.Service.WS.Request;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Widget;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Data;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

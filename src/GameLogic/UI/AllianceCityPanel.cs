@@ -5,7 +5,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Const;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;

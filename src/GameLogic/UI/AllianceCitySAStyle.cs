@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.API;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Data;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;

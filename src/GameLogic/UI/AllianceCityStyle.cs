@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Helper;
 using Civilization.API;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Helpers;

@@ -3,11 +3,8 @@ using UnityEngine.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Var;
 using Civilization.API;
-using Civilization.GameLogic.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Data;
-
 namespace Civilization.GameLogic.UI
 {
     public class AllianceConstructionStyle : TileNoneStyle

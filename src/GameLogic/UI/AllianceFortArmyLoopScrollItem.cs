@@ -13,7 +13,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 
 using SystemText = Civilization.Lanuch.SystemText.SystemText;
-using Civilization.GameLogic.Register;
 using Civilization.GameLogic.Define;
 using Civilization.Core.MVS;
 

@@ -11,13 +11,10 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Math;
-using Civilization.Main.Scene.Load;
 using Civilization.Launch.Utils;
 using SystemText = Civilization.Lanuch.SystemText.SystemText;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Register;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Service;
 
 namespace Civilization.GameLogic.UI

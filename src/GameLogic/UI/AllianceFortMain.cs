@@ -19,17 +19,10 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Utils;
-using Civilization.Main.Scene.Music;
-using Civilization.Main.UI.Aduio;
-using Civilization.Main.UI.Extends;
-
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Register;
-using Civilization.GameLogic.Common;
 using Civilization.GameLogic.Define;
 
 using Civilization.Lanuch.Serializer;

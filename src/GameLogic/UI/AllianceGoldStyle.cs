@@ -3,16 +3,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Var;
 using Civilization.API;
-using Civilization.API.Communication;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Data;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Helper;
-
 namespace Civilization.GameLogic.UI
 {
     public class AllianceGoldStyle : RedeployStyle

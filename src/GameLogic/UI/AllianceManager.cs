@@ -4,7 +4,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using UnityEngine.UI;
-using Civilization.GameLogic.Interface;
 using Civilization.GameLogic.Service;
 using UnityEngine.Events;
 using Civilization.GameLogic.Manager;

@@ -15,8 +15,6 @@ using Civilization.Core.Interface;
 
 using Civilization.Core.Helpers;
 
-using Civilization.GameLogic.Forms;
-
 using Civilization.Core.Var;
 
 

@@ -5,7 +5,6 @@ using Civilization.Core.Name;
 using Civilization.Core.Ccc;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Forms;
 using Civilization.Launch.Interface;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;

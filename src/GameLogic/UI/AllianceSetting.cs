@@ -3,7 +3,6 @@ using Civilization.Core.Debug4Unity;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.DataTemp;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;

@@ -7,13 +7,10 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Push;
 using Civilization.Launch.Resource;
-using Civilization.GameLogic.Container;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Support;
-using Civilization.Resource;
 using DortaRix.Internet.Base;
 using System;
 using System.Collections.Generic;
@@ -23,7 +20,6 @@ using DataContainer.Define.StringStore;
 using DataContainer.Define.Item;
 using DataContainer.Define.Player;
 using Civilization.Core.Support;
-using Civilization.Resource.Image;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Scene.World;
 using UnityEngine.UI.Extends;
@@ -32,9 +28,6 @@ using System.Text;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Util;
-using Civilization.GameLogic.Setting;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Extends.UIScroll;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;

@@ -8,7 +8,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
 using Civilization.Core.Delegate;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.Item;
 using UnityEngine.UI;
 using Civilization.Core.SDK;
 using Civilization.GameLogic;

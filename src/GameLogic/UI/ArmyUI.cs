@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
-using Civilization.Clear;
 using Civilization.Launch.Event;
 using Civilization.Core;
 using Civilization.Core.Other;
@@ -10,7 +9,6 @@ using Civilization.Launch;
 
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Voice;
 using Object = UnityEngine.Object;
 
 namespace Civilization.GameLogic.UI

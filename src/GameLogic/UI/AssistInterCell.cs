@@ -13,7 +13,6 @@ using Civilization.Lanuch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;

@@ -10,10 +10,7 @@ using Civilization.GameLogic.View.Item;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.DataCenter;
-using Civilization.GameLogic.XmlData;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Define.HeroAssistDef;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.View;
 

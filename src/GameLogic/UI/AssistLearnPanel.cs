@@ -11,7 +11,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;

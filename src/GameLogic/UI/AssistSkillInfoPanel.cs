@@ -9,10 +9,7 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Core;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.Manager.AudioManager;
-using Civilization.GameLogic.XmlData;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Task;
@@ -20,9 +17,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.View;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.DataCenter;
-using Civilization.GameLogic.Define.HeroAssistDef;
-
 namespace Civilization.GameLogic.UI
 { 
 /// <summary>

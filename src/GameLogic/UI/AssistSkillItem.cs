@@ -7,7 +7,6 @@ using Civilization.GameLogic.View.Item;
 using Civilization.GameLogic.View;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.DataCenter;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 

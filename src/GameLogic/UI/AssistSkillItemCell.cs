@@ -7,8 +7,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.UI;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.Hero.Talent;
-using Civilization.GameLogic.XmlData;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.View;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Civilization.GameLogic.View.Item;
-using Civilization.GameLogic.Define.HeroAssistDef;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

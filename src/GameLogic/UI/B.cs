@@ -13,17 +13,12 @@ using LibNet.Http;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.Serializer;
-using Civilization.RuntimeData;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Schedule;
 using Civilization.Launch.Event;
 using Net.HttpRequest;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Effect.UIEffect;
 using Civilization.Core.Interface;
 using Civilization.Launch.Animation;
-using Civilization.GameLogic.Analyse;
-using Civilization.GameLogic.Analyse.Annotations;
 using Civilization.Launch.Delegate;
 
 /// <summary>

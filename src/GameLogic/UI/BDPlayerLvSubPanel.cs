@@ -2,7 +2,6 @@ using API;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Easing;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;

@@ -3,7 +3,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.RedPoint.Inter;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Utils;

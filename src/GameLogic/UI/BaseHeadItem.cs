@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
-using Civilization.Utils;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI

@@ -8,7 +8,6 @@ using Civilization.Core.Const.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
 using Civilization;

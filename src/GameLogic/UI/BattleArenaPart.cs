@@ -6,7 +6,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Utility;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -17,17 +17,9 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.Launch.SystemText;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.XML;
-using Civilization.GameLogic.Xml.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Builder;
-using Civilization.GameLogic.Alliance;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Protocol;
 using Civilization.GameLogic.Chat;
-using Civilization.GameLogic.Camera;
-using Civilization.GameLogic.Player;
-using Civilization.GameLogic.Effect;
 using Civilization.Launch.Audio;
 using Civilization.Launch.Net;
 

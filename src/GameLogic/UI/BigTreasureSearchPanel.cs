@@ -3,10 +3,8 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
-using Civilization.Scene;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 

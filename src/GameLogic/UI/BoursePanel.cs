@@ -21,8 +21,6 @@ using Civilization.GameLogic.Event;
 
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.UI.DataBind;
-
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Manager;
 

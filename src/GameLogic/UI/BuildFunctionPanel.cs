@@ -5,7 +5,6 @@ using Button = UnityEngine.UI.Button;
 using System.Collections.Generic;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.API;
 using static Civilization.GameLogic.UI.BuildFunctionPanel;
 using UnityEngine.UI;
 using Civilization.GameLogic.Delegate;

@@ -17,7 +17,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Common;
 using Civilization.GameLogic.Utils;
 
 namespace Civilization.GameLogic.UI

@@ -16,7 +16,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Core.Pools;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.ServerData;
 
 namespace Civilization.GameLogic.UI

@@ -17,12 +17,9 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Core.Pools;
 using Civilization.Launch.Flags;
-using Civilization.GameLogic.Tips;
-using Civilization.GameLogic.Schedule.Nexts;
 using Civilization.GameLogic.Xml.Serializer;
 using AldaRix.DB;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.Service.CM0101;
 using Civilization.Core.Helpers;
 using Civilization.Core.Singleton;
 using Civilization.Core.Manager;
@@ -30,10 +27,7 @@ using Civilization.GameLogic.UI;
 using Civilization.Core.Timer;
 using Civilization.Core.Enums;
 using System.Xml.Serialization;
-using Civilization.GameLogic.Service.NEW;
 using Civilization.Core.Info;
-using Civilization.GameLogic.Service.Bill;
-
 namespace Civilization.GameLogic.UI
 {
     public class ChooseArmySurePanel : IPanel

@@ -1,12 +1,10 @@
 using System;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Timer;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.MessageDispath;
 using Civilization.GameLogic.Service;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,14 +1,11 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.GlobalSetting;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.MessageDispath;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.System.NodeSystem;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

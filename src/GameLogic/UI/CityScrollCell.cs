@@ -1,15 +1,9 @@
 using System.Security.AccessControl;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.LogicData;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.MainMenu;
-using Civilization.GameLogic.UI.PropTip;
-using Civilization.GameLogic.UI.PropTip.Items;
-using Civilization.GameLogic.World;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Event;
 using Google.ProtocolBuffers.Collections;

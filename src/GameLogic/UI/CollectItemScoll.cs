@@ -2,8 +2,6 @@ using ClientData;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Schedule;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Model;

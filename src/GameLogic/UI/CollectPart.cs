@@ -1,6 +1,5 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic.Model;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;

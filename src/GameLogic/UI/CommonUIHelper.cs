@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Config;
-using Civilization.GameLogic.UIWidget;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Resource;
 using Action = Civilization.GameLogic.Delegate.Action;
 using Task = Civilization.GameLogic.Task.Task;
 using Civilization.GameLogic.Scene.World;
@@ -24,8 +21,6 @@ using Civilization.GameLogic.Define;
 
 using LibTask;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Battle;
-
 namespace Civilization.GameLogic.UI
 {
     public class CommonUIHelper

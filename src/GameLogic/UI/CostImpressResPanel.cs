@@ -3,9 +3,7 @@ namespace Civilization.GameLogic.UI
     using Civilization.Core.Helpers;
     using Civilization.Core.Timer;
     using Civilization.Core.Var;
-    using Civilization.GameLogic.Common.Helper;
     using Civilization.GameLogic.Define;
-    using Civilization.GameLogic.Message;
     using Civilization.GameLogic.ServerData;
     using Civilization.GameLogic.Service;
     using Civilization.Lanuch.SystemText;

@@ -13,7 +13,6 @@ using Civilization.GameLogic.Delegate;
 
 using System;
 using Civilization.Launch.Language;
-using Civilization.GameLogic.Xml.Serializer.Guide;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Launch.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 using Civilization.Core.Helpers;
 using UnityEngine.Events;

@@ -10,7 +10,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 

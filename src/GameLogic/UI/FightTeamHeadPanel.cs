@@ -9,7 +9,6 @@ using Civilization.Launch.Config.Data;
 using Civilization.Launch.Native;
 using Civilization.Core.Helpers;
 using UnityEngine;
-using Civilization.GameLogic.Network.Config;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Define;
 

@@ -1,6 +1,5 @@
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Protocols;
 using Civilization.Lanuch.SystemText;
 using UnityEngine;
 using UnityEngine.Events;

@@ -8,9 +8,7 @@ using Object = UnityEngine.Object;
 using Civilization.Core;
 using Civilization.Launch;
 using Civilization.Core.Other;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Helper;
 using Civilization.GameLogic.Manager;
 
 namespace Civilization.GameLogic.UI

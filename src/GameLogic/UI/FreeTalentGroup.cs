@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Core.Helpers;

@@ -9,7 +9,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
-using Civilization.CommandProtocol;
 using Civilization.Lanuch.Serializer;
 
 // 好友系统类

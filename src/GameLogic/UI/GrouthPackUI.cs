@@ -20,9 +20,6 @@ using Civilization;
 using Civilization.Lanuch.Special;
 using Civilization.Lanuch.Language;
 using Civilization.GameLogic.ServerData;
-using Civilization.Resource;
-using Civilization.GameLogic.Battle;
-
 namespace Civilization.GameLogic.UI
 {
     public class GrouthPackUI : ISubUI

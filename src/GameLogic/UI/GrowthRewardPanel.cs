@@ -1,4 +1,3 @@
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;

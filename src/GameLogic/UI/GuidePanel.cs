@@ -9,7 +9,6 @@ using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.Fight;
-using Civilization.GameLogic.Scene.Fight.ACS;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.View;
 using Civilization.Launch;

@@ -7,10 +7,8 @@ using Civilization.Core.Helpers;
 using Civilization.Launch.View;
 using Civilization.Core.Entry;
 using Civilization.Core.Interface;
-using Civilization.Logic.Model;
 using Civilization.Logic.InnerCity;
 using Civilization.Core.Var;
-using Civilization.Logic.Example;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.View;
@@ -19,9 +17,7 @@ using Civilization.Launch.Event;
 
 using Civilization.Launch.Registry;
 using Civilization.Launch.Services;
-using Civilization.Logic.Net.Http;
 using Civilization.Launch.Helpers;
-using Civilization.Logic.Net.Network;
 using Civilization.Launch.Delegate;
 using UnityEngine.UI.Extends;
 

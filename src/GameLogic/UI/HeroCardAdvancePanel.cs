@@ -12,8 +12,6 @@ using Civilization.GameLogic.Define;
 using Civilization.Core.Const;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch;
-using Civilization.GameLogic.Web.Action;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

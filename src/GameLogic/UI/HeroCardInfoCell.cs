@@ -7,11 +7,9 @@ using Civilization.Core.Const.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.UI.HeroBoard;
 using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI

@@ -4,12 +4,8 @@ using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.EventDefine;
-using Civilization.GameLogic.UI.Item;
-using Civilization.GameLogic.UI.Item.Damage;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 

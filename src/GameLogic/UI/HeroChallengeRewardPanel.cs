@@ -8,7 +8,6 @@ using Civilization.Core.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Initialization;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;

@@ -10,17 +10,10 @@ using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 
-using Civilization.GameLogic.API;
-
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Events.Gameplay;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;
 
-using Civilization.GameLogic.Net.Bus;
-
-using Civilization.GameLogic.Events.Gameplay.Server;
-using Civilization.GameLogic.Events.Gameplay.Client;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.UI

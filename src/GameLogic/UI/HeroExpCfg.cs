@@ -1,6 +1,4 @@
 using System;
-using Civilization.GameLogic.API;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

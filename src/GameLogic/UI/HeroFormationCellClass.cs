@@ -7,10 +7,8 @@ using Civilization.Core.Const.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
-using Civilization.GameLogic.UI.HeroBoard;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 

@@ -19,8 +19,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Serializer;
-
 using Civilization.Lanuch.Serializer;
 
 using Civilization.Core.Helpers;

@@ -6,7 +6,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 
-using Civilization.GameLogic.Com;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 

@@ -10,7 +10,6 @@ using Civilization.Core.Interface;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;

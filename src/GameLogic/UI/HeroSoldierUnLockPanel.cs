@@ -9,7 +9,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Core;
 using Civilization.Launch.Helpers;
-using Civilization.Common;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.View;
 using Civilization.Core.Interaction.Recv;
@@ -18,7 +17,6 @@ using Civilization.GameLogic.Manager;
 using Civilization.Core.Interaction.Send;
 using Civilization.Core.SaveLoad;
 using Material;
-using Civilization.GameLogic.Config;
 using Civilization.Core.Var;
 
 namespace Civilization.GameLogic.UI

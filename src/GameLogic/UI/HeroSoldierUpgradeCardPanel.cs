@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Helpers;
-using Civilization.Common;
 using Civilization.GameLogic.Xml.Serializer;
 using Language.Lang;
 using Civilization.GameLogic.Service;

@@ -8,7 +8,6 @@ using Civilization.GameLogic.Service;
 using UnityEngine.UI.Extends;
 using System;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Message;
 using System.Linq;
 
 namespace Civilization.GameLogic.UI

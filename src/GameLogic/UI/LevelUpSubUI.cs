@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Proto;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI;
 using Civilization.Lanuch.SystemText;

@@ -22,7 +22,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.Core;
     using Civilization.GameLogic.Tools;
     using API.Event;
-    using Civilization.GameLogic.Ta;
     public class LocalSecretMsg
     {
         public LocalSecretMsg()

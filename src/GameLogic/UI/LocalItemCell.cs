@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Event;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.GlobalSetting;
 using Civilization.GameLogic.ServerData;
 
 namespace Civilization.GameLogic.UI

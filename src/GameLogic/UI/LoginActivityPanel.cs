@@ -1,7 +1,6 @@
 using System.Collections;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;

@@ -22,17 +22,8 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Logic;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.View.Core;
 using Civilization.GameLogic.View;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Extensions;
-using Civilization.Subsystems;
-using Civilization.GameLogic.Module;
-using Civilization.GameLogic.UI.Common;
-using Civilization.Adapter.LuaFramework;
-using Civilization.Adapter.SDK;
-using Civilization.Lua;
-
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.Tools.MapTools;
 using Civilization.Launch.Helpers;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Helper;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

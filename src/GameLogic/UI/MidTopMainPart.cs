@@ -6,7 +6,6 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Template;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Tools;

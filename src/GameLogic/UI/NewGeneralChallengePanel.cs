@@ -13,7 +13,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Mgr;
 using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI

@@ -18,8 +18,6 @@ using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Serializer;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Command;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

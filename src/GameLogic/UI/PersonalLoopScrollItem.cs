@@ -5,7 +5,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Sound;
 namespace Civilization.GameLogic.UI
 {
     public class PersonalLoopScrollItem : ScrollCellBase

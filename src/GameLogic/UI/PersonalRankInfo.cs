@@ -1,6 +1,5 @@
 using System;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Item;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.UI

@@ -6,8 +6,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using System;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Data;
-using Civilization.GameLogic.Data.LandTab;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Scene.World;

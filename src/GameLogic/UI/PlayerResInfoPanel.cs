@@ -16,7 +16,6 @@ using Civilization.Launch.Tools;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Scene.Logic;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Service;
 

@@ -1,17 +1,13 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Log;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Const;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
-using Civilization.GameLogic.RichText;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Util;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Logic;
-using Civilization.Main.Logic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -19,8 +19,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using static Civilization.GameLogic.Service.PubInterActPanelService;
 using static Civilization.GameLogic.Service.PubRecruitPanelService;
-using Civilization.Common;
-
 namespace Civilization.GameLogic.UI
 {
     public class PubInterActPanel : IPanel

@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Sound;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Item;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI {

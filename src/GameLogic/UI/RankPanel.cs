@@ -11,7 +11,6 @@ using Civilization.Core.Pattern;
 using Civilization.Core.Event;
 using System.Text;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Interface;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Interface;
 using Civilization.Core.Localization;

@@ -1,7 +1,6 @@
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Res;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
@@ -18,10 +17,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using LibCSharp;
-using Civilization.GameLogic.Dialog;
-using Civilization.Bubble.Common;
-using Civilization.GameLogic.Image;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

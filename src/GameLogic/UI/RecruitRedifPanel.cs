@@ -4,7 +4,6 @@ using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Helpers;
 using Text = Civilization.GameLogic.API.Text;

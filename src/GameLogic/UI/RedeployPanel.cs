@@ -10,7 +10,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.GameLogic.Scene.World;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.ServerData;
-    using Civilization.GameLogic.SystemText;
     using Civilization.GameLogic.Utils;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.Launch;

@@ -1,17 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-
-using Civilization.GameLogic.View.World;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Network;
-using Civilization.GameLogic.Draw;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Network.Protos;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

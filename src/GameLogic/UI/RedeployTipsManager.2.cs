@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Unit;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.UI

@@ -1,5 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

@@ -1,7 +1,5 @@
 using System;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Timer;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 

@@ -8,7 +8,6 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
-using Civilization.Res;
 using Civilization.Core.Var;
 using Civilization.Core;
 using Civilization.Core.Helpers;

@@ -7,7 +7,6 @@ using Civilization.Core;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.GameLogic.Resource;
 using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI

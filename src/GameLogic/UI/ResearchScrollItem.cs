@@ -2,8 +2,6 @@ using Assets.Scripts.Civilization.Civilization.API;
 using Civilization.Core.Var;
 using Civilization.Core.Xml;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Enum;
-using Civilization.GameLogic.Enum.EnumEx;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml;

@@ -1,6 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.Enum;
-using Civilization.GameLogic.Enum.EnumEx;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;

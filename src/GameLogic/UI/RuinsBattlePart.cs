@@ -19,8 +19,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.Launch.Event.Entitys;
 using Civilization.GameLogic.Event;
-using Civilization.GameObjects.UI;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -1,14 +1,12 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.View.UGUI.Extends;
-using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Xml.Loader;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Define.EventDefine;
 using Civilization.Launch.Event;
@@ -24,7 +22,6 @@ using Helper = Civilization.Core.Helpers.Helper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Civilization.GameLogic.Instance.UI;
 using Civilization.Launch.Define;
 namespace Civilization.GameLogic.UI
 {

@@ -1,9 +1,7 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Module;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Xml.Data;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +12,6 @@ using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.State;
 using static Civilization.GameLogic.Service.SearborneTradeDataService.InnerTradeData;
 
 namespace Civilization.GameLogic.UI

@@ -7,8 +7,6 @@ using UnityEngine.Events;
 
 using Civilization.GameLogic.Task;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Task.Condition;
-using Civilization.GameLogic.Task.Action;
 using Civilization.Lanuch.Locate;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;

@@ -8,8 +8,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
-using Civilization.Logic.Panel;
-
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

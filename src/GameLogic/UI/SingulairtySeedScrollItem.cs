@@ -1,4 +1,3 @@
-using Civilization.GameObjects.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

@@ -15,7 +15,6 @@ using UnityEngine;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Helper;
 using System.Text;
 using System;
 

@@ -2,8 +2,6 @@ using Civilization.Core.CMDATA;
 using Civilization.Core.Event;
 using Civilization.Core.UI.Service;
 using Civilization.Core.Var;
-using Civilization.GameLogic.DataProxy;
-using Civilization.GameLogic.DataStruct;
 using Civilization.GameLogic.Service;
 using ClientNet;
 using UnityEngine;

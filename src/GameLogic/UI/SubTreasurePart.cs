@@ -18,7 +18,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.XmlModules;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Helpers;

@@ -7,7 +7,6 @@ using Civilization.Core.AgentSystem;
 using Civilization.Core.Var;
 using Civilization.Launch.Data;
 using Civilization.Launch.Event;
-using Civilization.Log;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

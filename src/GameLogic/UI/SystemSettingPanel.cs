@@ -6,12 +6,9 @@ namespace Civilization.GameLogic.UI
     using Civilization.Core.Interface;
     using Civilization.Core.Var;
     using Civilization.Core.Var.Sub;
-    using Civilization.GameLogic.Config.DataStruct;
     using Civilization.GameLogic.Define;
-    using Civilization.GameLogic.Helpers.Global;
     using Civilization.GameLogic.Manager;
     using Civilization.GameLogic.SystemSetting;
-    using Civilization.GameLogic.UI.ItemClass;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.Launch;
     using Civilization.Launch.Delegate;

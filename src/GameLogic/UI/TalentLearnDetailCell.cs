@@ -3,7 +3,6 @@ using Civilization.Core.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Logic.Panel;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;

@@ -3,7 +3,6 @@ using Civilization.Core.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Logic.Panel;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

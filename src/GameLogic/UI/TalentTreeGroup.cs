@@ -2,7 +2,6 @@ using Civilization.Launch;
 using Civilization.Launch.Binders;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.LauchSys;
 using Civilization.Lanuch.Serializer; 
 using Civilization.GameLogic.Service;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using Civilization.Lanuch;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.UI;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;

@@ -6,8 +6,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.API;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

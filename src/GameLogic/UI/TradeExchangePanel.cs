@@ -12,10 +12,7 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.ServerData;
 using System.Collections.Generic;
 using System.Collections;
-using Civilization.GameLogic.Xml.Extend;
 using Civilization.Core.Log;
-using Civilization.GameLogic.Module;
-using Civilization.GameLogic.Xml.Data;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.UI

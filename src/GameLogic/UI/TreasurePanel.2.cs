@@ -8,7 +8,6 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Collections.Generic;
 using UnityEngine;

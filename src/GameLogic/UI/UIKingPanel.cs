@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Audio;
 using Civilization.GameLogic.Xml;
 using Civilization.Launch.Event;
 using LoaderData;

@@ -9,7 +9,6 @@ using Civilization.Core.Sprite;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Xml.Serializer;

@@ -18,7 +18,6 @@ using Civilization.Logic.InnerCity;
 using Civilization.Launch.Sound;
 using Index;
 using Civilization.Lanuch;
-using Civilization.GameLogic.Lib;
 using Civilization.Lanuch.Delegate;
 using Text;
 using Civilization.Core.Helpers;
@@ -26,15 +25,11 @@ using ClientNet;
 using Civilization.Launch.Event;
 using Civilization.Launch.GameBase;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.ViewData;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.GameLogic.Service;
 using Logic;
-using Civilization.GameLogic.Xml.SubSerializer;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.VoNet.Game;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

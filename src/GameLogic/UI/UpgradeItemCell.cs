@@ -11,7 +11,6 @@ namespace  Civilization.GameLogic.UI
     using Civilization.Core.Var;
     using API;
     using Civilization.GameLogic.Service;
-    using Civilization.GameLogic.Serializer;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.GameLogic.Define;
     using Civilization.Logic.InnerCity;

@@ -4,7 +4,6 @@ namespace Civilization.GameLogic.UI
     using API;
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Service;
-    using Civilization.GameLogic.Serializer;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.GameLogic.ServerData;
     using Civilization.Lanuch.Serializer;

@@ -7,7 +7,6 @@ using Civilization.GameLogic.RedPoint;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
 
 using System.Collections.Generic;

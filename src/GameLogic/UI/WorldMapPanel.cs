@@ -24,7 +24,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Rank;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Define.ServerMsgDefine;
 namespace Civilization.GameLogic.UI
 {
 	public class WorldMapPanel : IPanel

@@ -4,8 +4,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using API;
-using Civilization.GameLogic.Tools.MapTools;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

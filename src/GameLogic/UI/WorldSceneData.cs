@@ -1,6 +1,4 @@
 using UnityEngine;
-using Civilization.GameLogic.Tools.MapTools;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

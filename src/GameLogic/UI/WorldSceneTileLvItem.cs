@@ -6,7 +6,6 @@ using Civilization.API;
 using Civilization.Launch.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Action.IAction;
 using Civilization.GameLogic.Manager;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Service;

@@ -1,21 +1,14 @@
 using System.Collections.Generic;
 using Civilization;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Battle.Core;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.ParaCurve;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameModel;
-using Civilization.GameModel.ResPath;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Bean;
 using Civilization.Lanuch.Serializer;
-using Civilization.Net.SocketAction;
-using Civilization.WorldGridMapData;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 

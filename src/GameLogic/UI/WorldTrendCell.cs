@@ -12,8 +12,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Services;
-using Civilization.GameLogic.UI.Sys;
 using Civilization.GameLogic.Utils;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;

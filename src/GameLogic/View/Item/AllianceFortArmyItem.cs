@@ -1,22 +1,17 @@
 using Civilization.GameLogic.View;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.View.Item;
-using Civilization.GameLogic.DataCenter;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.File;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Define.HeroAssistDef;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using System;
-using Civilization.GameLogic.DrawChart;
 using Civilization.GameLogic.Event;
-using Civilization.Proto;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Hero.AJModule;
 using Civilization.Core.Event;
 using Civilization.GameLogic.ServerData;
 

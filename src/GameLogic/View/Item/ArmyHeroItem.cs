@@ -12,18 +12,10 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.DataCenter;
-using Civilization.Proto;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
-using Civilization.GameLogic.Manager.ServerManager;
-using Civilization.GameLogic.UI.Panel.Hud;
-using Civilization.GameLogic.Core;
-using Civilization.GameLogic.Time;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.Hero.AJModule;
-
 namespace Civilization.GameLogic.View.Item
 {
    /// <summary>
