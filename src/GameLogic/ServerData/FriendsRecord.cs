@@ -1,0 +1,37 @@
+using Civilization.Core.Net;
+using Civilization.Core.Var;
+
+namespace Civilization.GameLogic.ServerData
+{
+    /// <summary>
+    /// One row of "friend_rec": the friend's uid, name, portrait and alliance name.
+    /// </summary>
+    public class FriendsData
+    {
+        public string uID { get; private set; }
+        public string playerName { get; private set; }
+        public int headID { get; private set; }
+        public string allianName { get; private set; }
+
+        public void SetData(VarStore varStore)
+        {
+            varStore.Position = 0;
+            uID = varStore.GetString();
+            playerName = varStore.GetWideStr();
+            headID = varStore.GetInt();
+            allianName = varStore.GetWideStr();
+        }
+    }
+
+    public class FriendsRecord : Record<FriendsData>
+    {
+        public FriendsRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_FRIENDS)
+        {
+        }
+
+        protected override void ReadItemData(int row, FriendsData item, VarStore varStore)
+        {
+            item.SetData(varStore);
+        }
+    }
+}
