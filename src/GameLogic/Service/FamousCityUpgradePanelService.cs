@@ -1,0 +1,6 @@
+namespace Civilization.GameLogic.Service
+{
+    public class FamousCityUpgradePanelService : BaseService
+    {
+    }
+}

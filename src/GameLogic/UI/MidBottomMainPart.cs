@@ -1,0 +1,6 @@
+namespace Civilization.GameLogic.UI
+{
+    public class MidBottomMainPart : BaseMainPart
+    {
+    }
+}
