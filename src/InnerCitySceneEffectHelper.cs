@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using API = Civilization.GameLogic.API;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.Core.Timer;

@@ -1,6 +1,7 @@
 using System;
 
 using Civilization.Core.Net;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.Launch;

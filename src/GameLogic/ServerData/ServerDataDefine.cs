@@ -7,7 +7,6 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
-
 namespace Civilization.GameLogic.ServerData
 {
     #region ArmyInfo

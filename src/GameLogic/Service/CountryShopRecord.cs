@@ -6,7 +6,6 @@ using UnityEngine;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -12,7 +12,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

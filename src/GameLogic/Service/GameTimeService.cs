@@ -3,7 +3,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.GameLogic.Net;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -33,7 +33,6 @@ using Civilization.Core.Net;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Define;
-
 namespace Civilization.GameLogic.Service
 {
     public class GuideDataService : BaseService

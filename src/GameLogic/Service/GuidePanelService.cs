@@ -18,7 +18,6 @@ using Civilization.Launch.HTTP;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Mgr;
 using Civilization.Launch.Sound;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -15,7 +15,6 @@ using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
-
 namespace Civilization.GameLogic.Service
 {
     public class HeroCardsPanelService : BaseService

@@ -12,7 +12,6 @@ using Civilization.Launch.Delegate.Param;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

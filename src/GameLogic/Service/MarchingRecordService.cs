@@ -11,7 +11,6 @@ using Civilization.Core.Pocket;
 using Civilization.Core.Util;
 using Civilization.Core.Var;
 
-
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;

@@ -12,7 +12,6 @@ using Civilization.Lanuch.View.UI;
 using Civilization.Launch.Route;
 using System;
 using Civilization.GameLogic.Net;
-
 namespace Civilization.GameLogic.Service
 {
 	public class NewHeroCardInfoPanelSvr : BaseService

@@ -20,7 +20,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.RedPoint;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

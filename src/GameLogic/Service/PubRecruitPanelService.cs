@@ -14,7 +14,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -4,8 +4,6 @@ using LibPST;
 using Message;
 using ExcelRead.Activity;
 using Network;
-
-
 using SubPanel = Civilization.GameLogic.UI.WelfarePanel.SubPanel;
 
 using XLabs.Serialization.JSON;

@@ -17,7 +17,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Debug;
-
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

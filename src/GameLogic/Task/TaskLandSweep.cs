@@ -16,7 +16,6 @@ using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

@@ -19,7 +19,6 @@ using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.GameState;
-
 namespace Civilization.GameLogic.UI
 {
     public class AchievementPanel : IPanel

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

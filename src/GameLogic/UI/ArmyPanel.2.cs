@@ -28,7 +28,6 @@ using System.Text;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Civilization.GameLogic.RedPoint;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

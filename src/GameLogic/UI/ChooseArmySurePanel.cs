@@ -28,7 +28,6 @@ using Civilization.Core.Timer;
 using Civilization.Core.Enums;
 using System.Xml.Serialization;
 using Civilization.Core.Info;
-
 namespace Civilization.GameLogic.UI
 {
     public class ChooseArmySurePanel : IPanel

@@ -21,7 +21,6 @@ using Civilization.GameLogic.Define;
 
 using LibTask;
 using Civilization.GameLogic.Xml.Serializer;
-
 namespace Civilization.GameLogic.UI
 {
     public class CommonUIHelper

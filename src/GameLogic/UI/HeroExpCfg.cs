@@ -1,5 +1,4 @@
 using System;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

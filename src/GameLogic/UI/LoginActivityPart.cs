@@ -24,7 +24,6 @@ using Civilization.Launch.Logic;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.View;
 using Civilization.GameLogic.Net;
-
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

@@ -17,7 +17,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using LibCSharp;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

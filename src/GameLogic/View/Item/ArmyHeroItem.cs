@@ -16,7 +16,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-
 namespace Civilization.GameLogic.View.Item
 {
    /// <summary>
