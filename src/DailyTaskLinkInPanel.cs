@@ -1,5 +1,4 @@
 using API;
-using DG.Tweening;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Serial.XmlSerializer;

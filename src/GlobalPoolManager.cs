@@ -21,8 +21,6 @@ using Civilization.Launch.Define;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using GAMEAPI;
-using GameStruct;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -10,7 +10,7 @@ using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
 using LitJson;
 using UnityEngine;
-using WebSocketSharp.Net;
+using System.Web;
 
 /// <summary>
 /// PC web checkout. It creates an order through a signed HTTP call, registers it with the game

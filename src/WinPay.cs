@@ -8,7 +8,7 @@ using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.Launch.LoginEx;
 using LitJson;
-using WebSocketSharp.Net;
+using System.Web;
 /// <summary>
 /// Win平台的支付
 /// </summary>

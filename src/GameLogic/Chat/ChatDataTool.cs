@@ -9,7 +9,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Core.Serializer;
 using Civilization.Core.UI;
 using Civilization.Launch.UIData;
-using LibManager;
 using UnityEngine.SceneManagement;
 using Civilization.Launch;
 using System.Collections.Generic;

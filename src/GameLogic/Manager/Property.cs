@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using FunctionHelper;
 using ClientNet;
-using ProtoMsg;
 
 namespace Civilization.GameLogic.Manager  
 {

@@ -2,8 +2,6 @@ using System;
 using Civilization.GameLogic.Logic;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Hero.Data;
-using Equip;
-using Faction;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Model

@@ -12,8 +12,6 @@ using Civilization.Launch.Helper;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
-using Protocol.GProto190.FieldCodec.TableDev;
-using Logocenter;
 using Civilization.Launch.Helpers;
 
 namespace Civilization.GameLogic.Net

@@ -2,7 +2,6 @@ using UnityEngine;
 using Civilization.Core.Net;
 using System;
 using System.Collections.Generic;
-using PRIVEVAN.Server.Tools;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;

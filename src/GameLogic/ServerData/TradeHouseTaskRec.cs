@@ -2,7 +2,6 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
-using ClientDLL;
 using ClientNet;
 using System.Collections.Generic;
 

@@ -8,7 +8,6 @@ using Civilization.Launch.Event;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using GarleNia.HexCellMap;
 
 namespace Civilization.GameLogic.Service
 {

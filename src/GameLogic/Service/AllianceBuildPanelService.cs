@@ -11,7 +11,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Event;
 using Civilization.View;
-using LibLoader.Lib;
 using System.Collections.Generic;
 using UnityEngine;
 using static Civilization.GameLogic.Manager.RolePropertyManager;

@@ -7,7 +7,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.Launch.Unity;
 using Civilization.View;
-using LibLoader.Lib;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Service

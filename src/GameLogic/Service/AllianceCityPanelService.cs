@@ -4,7 +4,6 @@ using Civilization.Launch.Event;
 using Civilization.View;
 using System.Collections;
 using System.Collections.Generic;
-using LibLoader.Lib;
 using Civilization.GameLogic.UI;
 using UnityEngine;
 using Civilization.Core.Unity.UI;

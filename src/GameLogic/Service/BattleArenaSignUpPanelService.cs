@@ -7,7 +7,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
-using DigitalNumericalSystem;
 using System.Collections;
 
 namespace Civilization.GameLogic.Service

@@ -8,7 +8,6 @@ using Civilization.GameLogic.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch;
-using DigitalNumericalSystem;
 
 namespace Civilization.GameLogic.Service
 {

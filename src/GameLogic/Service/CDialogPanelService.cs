@@ -1,7 +1,6 @@
 using Civilization.GameLogic.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 using Civilization.Launch.Network;
 using Civilization.Launch.Bundle;

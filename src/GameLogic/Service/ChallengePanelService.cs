@@ -21,7 +21,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
-using LuaInterface;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

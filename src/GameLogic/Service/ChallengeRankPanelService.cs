@@ -17,8 +17,6 @@ using Civilization.Launch.Error;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
-using ICSharpCode.SharpZipLib.Zip;
-using LuaInterface;
 using System.Collections.Generic;
 using UnityEngine;
 #endregion

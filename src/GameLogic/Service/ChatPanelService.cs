@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.Service
 {
-    using Game;
     using Civilization.Core.Converters;
     using Civilization.Core.Data;
     using Civilization.Core.Encrypt;

@@ -11,10 +11,8 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
 using Civilization.Lanuch.SystemText;
-using ClientDataModule;
 using System.Collections.Generic;
 using UnityEngine;
-using GameConfig;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.Service

@@ -23,8 +23,6 @@ using Civilization.Launch.HotUpdate;
 using Civilization.Core.Tools;
 using UnityEngine.Networking;
 using Civilization.Lanuch.Dialog;
-using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
-using ICSharpCode.SharpZipLib.GZip;
 using Civilization.Core.Common;
 using Civilization.Support.Serializer;
 using Civilization.Launch.FrameSync.Brog;

@@ -1,7 +1,5 @@
 using System.IO;
 using System.Text;
-using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Tar;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Path;

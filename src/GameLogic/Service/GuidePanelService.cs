@@ -1,4 +1,3 @@
-using frame8.Logic.Misc.Other.Extensions;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.HotUpdate;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ProtoBuf;
 
 using Civilization.Core;
 using Civilization.Core.Data;

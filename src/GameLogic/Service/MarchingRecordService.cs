@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Icon.Bfsm;
 
 
 using Civilization.Core;
@@ -45,7 +44,6 @@ using Civilization.Hotfix.HTTP.CDNResUpdateImp;
 using Civilization.GameLogic.Data;
 using System.IO;
 using Civilization.BaseLogic.Msg;
-using ProtoBuf;
 using Civilization.Version;
 using Civilization.GameLogic.Scene.Battle.Spine;
 namespace Civilization.GameLogic.Service

@@ -23,7 +23,6 @@ using Civilization.Launch.Interfaces;
 using Civilization.Launch.Logic;
 using Civilization.Launch.Net;
 using Civilization.Lanuch.Serializer;
-using Proto;
 using UnityEngine;
 using UIEvent = Civilization.Core.Event.UIEvent;
 

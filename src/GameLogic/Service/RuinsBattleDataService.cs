@@ -15,7 +15,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Net;
 using UnityEngine;
-using VectorPath;
 
 namespace Civilization.GameLogic.Service {
   #region // class RuinsBattleDataService

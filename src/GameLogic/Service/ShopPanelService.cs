@@ -9,7 +9,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using ClientData;
 using System;
 using System.Collections.Generic;
 

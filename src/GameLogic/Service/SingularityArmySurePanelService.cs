@@ -1,7 +1,6 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using ClientData;
 using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Delegate;
@@ -16,7 +15,6 @@ using Civilization.GameLogic.InnerBuild;
 using BaseLogic.ServerData;
 using Civilization.Core.Setting;
 using Civilization.Launch.Helpers;
-using DataContract;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 

@@ -1,7 +1,6 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using ClientData;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;

@@ -1,22 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LibPST;
-using Message;
-using ExcelRead.Activity;
-using Network;
 
 using Civilization.GameLogic.UI.WelfarePanel;
 
 using SubPanel = Civilization.GameLogic.UI.WelfarePanel.SubPanel;
 
-using XLabs.Serialization.JSON;
-using XLabs.WebClient;
 
-using XLabs.WebClient.HTTP;
-using LibResourceManagment;
-using ResourcesCollect;
 using Civilization.GameLogic.UI;
-using ExcelRead;
 using Civilization.GameLogic.UI.MainCity;
 using Civilization.GameLogic.UI.PopSetting;
 using Civilization.GameLogic.UI.BuildingInfos;
@@ -27,7 +17,6 @@ using Civilization.GameLogic.UI.Arena;
 using Civilization.GameLogic.UI.Alliance;
 using Civilization.GameLogic.UI.WorldMap;
 using Civilization.GameLogic.UI.Email;
-using NewResourceSolution;
 
 namespace Civilization.GameLogic.Service
 {

@@ -26,8 +26,6 @@ using Civilization.Launch.Geography;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
 using Civilization.Lanuch.Serializer;
-using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Tar;
 using System;
 using System.Collections.Generic;
 using System.IO;

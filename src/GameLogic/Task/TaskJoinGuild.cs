@@ -1,7 +1,6 @@
 using Civilization.Core.Exoticisms;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
-using MiscUtil.Collections;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Component.Behaviour;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
-using MiscUtil.Collections;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Component.Behaviour;

@@ -5,8 +5,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerCMD;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Define.ServerMsgDefine;
-using Internal;
-using MSG;
 
 namespace Civilization.GameLogic.Tools
 {

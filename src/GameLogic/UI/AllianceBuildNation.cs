@@ -22,7 +22,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
-using Aladdin.Hummer;
 
 namespace Civilization.GameLogic.UI
 {

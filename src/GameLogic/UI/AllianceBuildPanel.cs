@@ -1,4 +1,3 @@
-using Aladdin.Hummer;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -5,7 +5,6 @@ using Civilization.GameLogic.Service;
 using Civilization.Core.Event;
 using UnityEngine;
 using Civilization.Launch.Define;
-using ServerProto;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;

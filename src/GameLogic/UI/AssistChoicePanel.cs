@@ -6,7 +6,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using ServerProto;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.ServerData;

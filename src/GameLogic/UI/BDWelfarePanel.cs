@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using WebSocketSharp.Net;
+using System.Web;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Delegate;
 

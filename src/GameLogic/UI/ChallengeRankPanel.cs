@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using UnityEngine.UI.Extends;
-using Net.Msg;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Rank;

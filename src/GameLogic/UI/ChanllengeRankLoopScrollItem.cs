@@ -4,8 +4,6 @@ using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI;
-using Net.Msg;
-using Tables;
 using Civilization.Core.Policy.Sport;
 using Civilization.Core.Task;
 using UnityEngine.UI.Extends;

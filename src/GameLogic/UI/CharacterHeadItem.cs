@@ -1,4 +1,3 @@
-using gprotocol;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using UnityEngine.Events;

@@ -20,7 +20,6 @@ using Civilization.Launch.Flags;
 using Civilization.GameLogic.Tips;
 using Civilization.GameLogic.Schedule.Nexts;
 using Civilization.GameLogic.Xml.Serializer;
-using AldaRix.DB;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Service.CM0101;
 using Civilization.Core.Helpers;

@@ -15,7 +15,6 @@ using UnityEngine.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Push.Handler;
-using DataContainer.Define.Player;
 using UnityEngine.Events;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;

@@ -8,13 +8,11 @@ namespace Civilization.GameLogic.UI
 	using Core.Var;
 	using Core.Event;
 	using Scene.World;
-	using Calc;
 	using Core.Net;
 	using Core.Extend;
 	using Service;
 	using Launch.Event;
 	using Civilization.GameLogic.Define;
-	using LuaExtend;
 	using Define;
 	using StringHelper = Core.Extend.StringHelper;
 	/// <summary>

@@ -12,7 +12,6 @@ using Civilization.GameLogic.UI.PropTip.Items;
 using Civilization.GameLogic.World;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Event;
-using Google.ProtocolBuffers.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

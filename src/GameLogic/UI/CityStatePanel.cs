@@ -4,7 +4,6 @@ using Civilization.Core.Interface;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 using Civilization.Core.Var;
-using LORD;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Buff;

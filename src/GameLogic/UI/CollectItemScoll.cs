@@ -1,4 +1,3 @@
-using ClientData;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;

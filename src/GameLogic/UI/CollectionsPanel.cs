@@ -1,4 +1,3 @@
-using Civ.UI;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;

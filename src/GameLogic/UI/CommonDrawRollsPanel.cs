@@ -25,7 +25,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.UI.Extends;
 using UnityEngine.EventSystems;
-using NetProto;
 
 /// <summary>
 /// CommonDrawRollsPanel组件

@@ -22,7 +22,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.GameLogic.Define;
 
-using LibTask;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Battle;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FFClient;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.GameLogic.Define;
@@ -14,7 +13,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Helpers;
 using UnityEngine.UI.Extends;
-using ZENLEVIA;
 
 namespace Civilization.GameLogic.UI
 {

@@ -8,7 +8,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Sphere10.Framework;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Manager;

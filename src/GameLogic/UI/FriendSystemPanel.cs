@@ -1,8 +1,6 @@
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using UnityEngine.UI;
-using Sphere10.Framework;
-using Sphere10.Framework.Communications.CommandProtocol;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI.Extends;

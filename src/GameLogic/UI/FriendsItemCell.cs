@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using ILRuntime.CLR.Utils;
 using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
 using Civilization.Resource;
@@ -23,7 +22,6 @@ using Civilization.Core.NetML;
 using Civilization.GameLogic.City;
 using Civilization.GameLogic.Battle;
 using Civilization.GameLogic.UnitGrowth;
-using NetProto;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.UI

@@ -26,7 +26,6 @@ using Civilization.Core.NetML;
 using Civilization.GameLogic.City;
 using Civilization.GameLogic.Battle;
 using Civilization.GameLogic.UnitGrowth;
-using NetProto;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.UI

@@ -11,7 +11,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Utils;
-using GCGame.Table;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Census;
 using Civilization.Core;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;

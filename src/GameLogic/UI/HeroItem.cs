@@ -12,8 +12,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Helpers;
 using System.Collections.Generic;
 using System;
-using UnityProfilerMT;
-using Singleton.Service;
 
 namespace Civilization.GameLogic.UI
 {

@@ -17,7 +17,6 @@ using Civilization.Core.Interface;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Interaction.Send;
 using Civilization.Core.SaveLoad;
-using Material;
 using Civilization.GameLogic.Config;
 using Civilization.Core.Var;
 

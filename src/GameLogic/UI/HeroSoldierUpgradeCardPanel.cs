@@ -11,7 +11,6 @@ using Civilization.Common;
 using Civilization.GameLogic.Xml.Serializer;
 using Language.Lang;
 using Civilization.GameLogic.Service;
-using BelvoTec.Data;
 using Civilization.GameLogic.View;
 using Civilization.Launch.Define;
 using Civilization.Core.Var;

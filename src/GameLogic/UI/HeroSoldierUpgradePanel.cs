@@ -11,7 +11,6 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using XLibGame;
 using Object = UnityEngine.Object;
 
 namespace Civilization.GameLogic.UI

@@ -1,4 +1,3 @@
-using LinqTools;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -21,7 +21,6 @@ using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Network;
 
-using ICSharpCode.SharpZipLib.Zip;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -24,7 +24,6 @@ using Civilization.GameLogic.Service;
 using System;
 using Civilization.Core.Protocol;
 using Civilization.Launch.Helpers;
-using GameClient;
 using Civilization.Launch.Protocol;
 
 namespace Civilization.GameLogic.UI

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Daltetia.Common;
 using Civilization.Core;
 using Civilization.Core.Pool;
 using Civilization.Core.Var;

@@ -10,8 +10,6 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
 using API;
-using Net.Msg;
-using Tables;
 using Civilization.Core.Task;
 using Civilization.Core.Event;
 using UnityEngine.UI.Extends;

@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using LibCSharp;
 using Civilization.GameLogic.Dialog;
 using Civilization.Bubble.Common;
 using Civilization.GameLogic.Image;

@@ -8,14 +8,12 @@ namespace Civilization.GameLogic.UI
 	using Core.Var;
 	using Core.Event;
 	using Scene.World;
-	using Calc;
 	using System;
 	using Core.Net;
 	using Core.Extend;
 	using Service;
 	using Launch.Event;
 	using Civilization.GameLogic.Define;
-	using LuaExtend;
 	using Define;
 	using Launch.Delegate;
 	using StringHelper = Core.Extend.StringHelper;

@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Xml.Serializer;
-using QNet;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 

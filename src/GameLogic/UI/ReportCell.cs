@@ -15,7 +15,6 @@ using Civilization.Core.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Daltetia.Common;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Delegate;
 

@@ -10,7 +10,6 @@ using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using ICSharpCode.SharpZipLib.GZip;
 using UI.Component;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,14 +7,12 @@ namespace Civilization.GameLogic.UI
 	using Core.Var;
 	using Core.Event;
 	using Scene.World;
-	using Calc;
 	using Core.Net;
 	using Core.Extend;
 	using Service;
 	using ServerData;
 	using Launch.Event;
 	using Civilization.GameLogic.Define;
-	using LuaExtend;
 	using Define;
 	using System.Text;
 	using Lanuch.Serializer;

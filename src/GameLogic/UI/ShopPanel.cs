@@ -5,7 +5,7 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using WebSocketSharp.Net;
+using System.Web;
 
 using API;
 

@@ -7,7 +7,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Utils;
 using Civilization.LibCache.Define;
-using LibUI;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 

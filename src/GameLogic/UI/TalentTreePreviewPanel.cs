@@ -19,7 +19,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.RuntimeData;
-using Net.HttpRequest;
 using Civilization.GameLogic.Battle;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.EquipForge.Xml.Serializer;
@@ -28,7 +27,6 @@ using Civilization.Logic.Service.CarbonCopy;
 using Civilization.Logic.Data.CarbonCopy;
 using Civilization.GameLogic.Analyse;
 using Civilization.GameLogic.Analyse.Annotations;
-using LibNet.Http;
 
 namespace Civilization.GameLogic.UI
 { 

@@ -6,7 +6,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Audio;
 using Civilization.GameLogic.Xml;
 using Civilization.Launch.Event;
-using LoaderData;
 using UnityEngine.UI.Extends;
 
 

@@ -13,7 +13,6 @@ using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Xml.Serializer;
-using DataCollectModule.Data.Pipeline;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using System.Collections.Generic;

@@ -14,7 +14,6 @@ using UnityEngine.UI;
 using Civilization.Core.Helpers;
 using API;
 using Civilization.Core.Config;
-using Msg;
 using Civilization.GameLogic.Helper;
 using RequestList = Msg_Request.RequestList;
 using RequestCode = Msg_Request.RequestCode;

@@ -10,7 +10,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
-using civilization.MapProtocol;
 using UnityEngine.UI.Extensions;
 using Civilization.Lanuch.Serializer;
 using LibLoader;

@@ -6,7 +6,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 
 using Civilization.Launch.Event;
-using LibLoader.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

@@ -20,8 +20,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
-using Olive;
-using Sprites;
 
 namespace Civilization.GameLogic.UI
 {

@@ -3,7 +3,6 @@ using Civilization.Lanuch.XML;
 using UnityEngine;
 using UnityEngine.Networking;
 using Civilization.Launch.Delegate;
-using LuaInterface;
 
 namespace Civilization.GameLogic.Utils
 {

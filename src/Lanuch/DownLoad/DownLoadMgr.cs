@@ -1,6 +1,5 @@
 using Civilization.Launch.Net;
 using Civilization.Launch.Utils;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Resource;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
-using LuaInterface;
 
 
 namespace Civilization.Launch.Binders

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using UnityEngine.Rendering;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine.Profiling;
 using Civilization.Launch.Geometry;
 using Civilization.Launch.Event;

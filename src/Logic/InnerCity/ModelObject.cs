@@ -16,7 +16,6 @@ namespace Civilization.Logic.InnerCity
     using Launch.Define;
     using Launch.Utils.Character.Data;
     using GameLogic.General;
-    using Cfg.Collection;
     using Core.Var;
     using Lanuch.Model.Collection;
     using GameLogic.Model.Collection;

@@ -1,7 +1,6 @@
 using API;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
-using Com.Game.Module;
 using Civilization.Core.Http;
 using Civilization.Core.Var;
 using Civilization.Lanuch;

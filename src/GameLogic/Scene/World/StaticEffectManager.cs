@@ -7,7 +7,6 @@ using Civilization.GameLogic.ServiceLocator;
 using Civilization.Module;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Loader;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

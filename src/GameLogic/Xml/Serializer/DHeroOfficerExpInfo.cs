@@ -3,7 +3,6 @@ using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
 using API;
 using Civilization.Lanuch.Utils;
-using Client;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

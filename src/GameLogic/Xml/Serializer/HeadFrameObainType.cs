@@ -3,7 +3,6 @@ using System.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.XML;
 using Civilization.GameLogic.Tools;
-using LuaInterface;
 namespace Civilization.GameLogic.Xml.Serializer
 {
     /// <summary>
