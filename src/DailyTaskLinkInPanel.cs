@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Serial.XmlSerializer;

@@ -16,8 +16,6 @@ using Civilization.Launch.Define;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using GAMEAPI;
-using GameStruct;
 using UnityEngine;
 using UnityEngine.UI;
 using API = Civilization.GameLogic.API;

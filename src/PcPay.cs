@@ -9,8 +9,8 @@ using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
 using LitJson;
 using UnityEngine;
-using WebSocketSharp.Net;
 using API = Civilization.GameLogic.API;
+using System.Web;
 
 /// <summary>
 /// PC web checkout. It creates an order through a signed HTTP call, registers it with the game

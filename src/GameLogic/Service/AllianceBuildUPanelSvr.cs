@@ -6,7 +6,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.Launch.Unity;
-using LibLoader.Lib;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Service

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Icon.Bfsm;
 
 
 using Civilization.Core;
@@ -20,7 +19,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.UI;
 using System.IO;
-using ProtoBuf;
 namespace Civilization.GameLogic.Service
 {
 	/// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using ILRuntime.CLR.Utils;
 using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
@@ -12,7 +11,6 @@ using Civilization.GameLogic;
 using Civilization.Core.Event;
 using Civilization.GameLogic.RedPoint;
 using Civilization.Core.NetML;
-using NetProto;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 

@@ -16,7 +16,6 @@ using Civilization.Core.Interface;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Interaction.Send;
 using Civilization.Core.SaveLoad;
-using Material;
 using Civilization.Core.Var;
 
 namespace Civilization.GameLogic.UI

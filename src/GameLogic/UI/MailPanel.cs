@@ -22,7 +22,6 @@ using Civilization.GameLogic.Service;
 using System;
 using Civilization.Core.Protocol;
 using Civilization.Launch.Helpers;
-using GameClient;
 using Civilization.Launch.Protocol;
 
 namespace Civilization.GameLogic.UI

@@ -13,7 +13,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
 using Civilization.Core.Config;
-using Msg;
 using RequestList = Msg_Request.RequestList;
 using RequestCode = Msg_Request.RequestCode;
 using Event = Civilization.GameLogic.Event.Event;
