@@ -10,7 +10,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.API;
-using Civilization.Core.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Event;
 using Civilization.Core;

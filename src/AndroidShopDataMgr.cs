@@ -3,7 +3,6 @@ using Civilization.GameLogic.Table;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
-using Civilization.Lanuch.Table;
 using Civilization.Lanuch.Utils;
 using System;
 using System.Collections.Generic;

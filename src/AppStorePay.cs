@@ -6,7 +6,6 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Lanuch.SystemText;
-using Civilization.Lanuch.Table;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.GameLogic.API;
 using Civilization.Launch.Utils;
-using Civilization.Launch.ResSystem;
 using UnityEngine.UI.Extends;
 
 /// <summary>

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Civilization.Core.Extensions;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Pools;
-using Civilization.Core.Serializers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.API;
 using Civilization.GameLogic.Challenge;
@@ -15,7 +13,6 @@ using Civilization.GameLogic.Sound;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Window.Resource;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Core;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;

@@ -1,8 +1,6 @@
 using Civilization.Launch;
-using Civilization.Launch.Game;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
-using Civilization.Core.Log;
 using Civilization.Rx.Transactions;
 using Civilization.Utils.Json;
 using Civilization.Core.Var;

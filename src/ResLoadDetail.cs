@@ -1,5 +1,4 @@
 using Civilization.GameLogic.API;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Tools;
 using UnityEngine;
 using System.Collections.Generic;

@@ -8,8 +8,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.Fight.Actor;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
-using Civilization.Launch.Manager;
-using Civilization.Launch.Annotation;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
 using Civilization.GameLogic.Scene.Fight.Battle;

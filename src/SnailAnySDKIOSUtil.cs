@@ -2,11 +2,9 @@ using System.Runtime.InteropServices;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
-using Civilization.Core.StateSaverLoader;
 using Civilization.GameData.Table;
 using Civilization.GameLogic.API;
 using Civilization.GameLogic.Table;
-using Civilization.Lanuch.HotPatch;
 
 public class SnailAnySDKIOSUtil {
 #if UNITY_IPHONE

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Launch.Language;
-using Civilization.Lanuch.Log;
 
 public class SnailMobileInterface : MonoBehaviour {
 #if UNITY_IPHONE

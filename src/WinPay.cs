@@ -6,7 +6,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
-using Civilization.Launch.LoginEx;
 using LitJson;
 using WebSocketSharp.Net;
 /// <summary>

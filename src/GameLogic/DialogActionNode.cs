@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Civilization.Core.Data;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic;
@@ -16,9 +15,7 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using Civilization.Core.Helpers;
-using Civilization.Core.Defines;
 using Civilization.Launch.Language;
-using Civilization.Core.NGUI;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic

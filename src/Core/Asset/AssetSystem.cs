@@ -1,12 +1,11 @@
 using UnityEngine;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.Core.Interface;
 using Civilization.Launch.Helpers;
 using System.Collections.Generic;
-using Civilization.Launch.Core;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Var;
 

@@ -5,9 +5,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Delegate;
-using Civilization.Core.Variant;
 using Civilization.Launch.Helpers;
-using Civilization.Core.Log;
 using Civilization.GameLogic.LoadUtils;
 
 namespace Civilization.Core.Helpers

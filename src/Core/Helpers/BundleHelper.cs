@@ -1,5 +1,5 @@
 using Civilization.Core.Asset;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.XML;

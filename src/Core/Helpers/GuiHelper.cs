@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.UI;
 using Civilization.Launch.Helpers;
-using CL_Game.Logic.MVC.GUI.Info;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Pools;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.Core.Helpers
 {

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.Interface;
 using Civilization.Launch;
-using Civilization.Launch.Log;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
 
 namespace Civilization.Core.Helpers

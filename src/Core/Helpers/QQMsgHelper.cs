@@ -1,4 +1,3 @@
-using Civilization.Core.QQGameMsg;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Interface;
 

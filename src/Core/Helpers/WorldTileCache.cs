@@ -1,8 +1,7 @@
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
-using Civilization.Core.Configer;
 using Civilization.Core.Network;
 using System.Collections.Generic;
 using System.Text;

@@ -1,5 +1,5 @@
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.Core.EventSys;
 using Civilization.Core.Interface;
 using Civilization.GameLogic;
 using Civilization.Launch.Helpers;

@@ -9,7 +9,7 @@ using Civilization.GameLogic.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Event;
 

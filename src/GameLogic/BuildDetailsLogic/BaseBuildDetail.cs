@@ -4,7 +4,6 @@ using Civilization.Logic.InnerCity;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Text;
 using Civilization.GameLogic.Service;
 
 

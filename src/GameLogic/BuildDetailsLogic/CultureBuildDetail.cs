@@ -1,12 +1,9 @@
-using Civilization.Core.Serialize;
-using Civilization.Launch.Config;
 using UnityEngine;
 using Civilization.Logic.InnerCity;
 using Civilization.Lanuch.Serializer;
 using System;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Components;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;

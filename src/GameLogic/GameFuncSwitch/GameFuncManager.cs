@@ -1,5 +1,4 @@
 using Civilization.Core.Interface;
-using Civilization.Core.Log;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Service;

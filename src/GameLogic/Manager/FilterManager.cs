@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Civilization.Core.Singleton;
 using Civilization.Launch.Language;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Define;

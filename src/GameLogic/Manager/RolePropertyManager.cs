@@ -1,5 +1,3 @@
-using Civilization.Core.Managers;
-using Civilization.Core.Proto;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Define.ServerMsgDefine;
@@ -8,7 +6,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.BytesEncode.OctreesEncode;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

@@ -9,7 +9,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;
-using Civilization.Launch.Manager;
 
 namespace Civilization.GameLogic.Manager
 {

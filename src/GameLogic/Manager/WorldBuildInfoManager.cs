@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Gauss.LitJson;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Serial.ProData;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Gauss.LitJson;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Serial.ProData;
@@ -194,7 +192,7 @@ namespace Civilization.GameLogic.Manager
 
             ushort x = 0;
             ushort y = 0;
-            MathTools.SplitShort(coord, ref x, ref y);
+            MathTools.SplitShort(coord, out x, out y);
 
             return null;
         }

@@ -6,7 +6,6 @@ using Civilization.GameLogic.Notify;
 using Civilization.Launch.Helpers;
 using Civilization.Launch;
 using Civilization.Lanuch.Serializer;
-using Civilization.Core.SimpleTimer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.UI;

@@ -1,5 +1,4 @@
 using System;
-using Civilization.Core.DataTable.UI;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;

@@ -5,7 +5,6 @@ using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.RedPoint;
-using Civilization.Lanuch.Helpers;
 
 namespace Civilization.GameLogic.RedPoint
 {

@@ -3,7 +3,6 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.Helpers;
 
 namespace Civilization.GameLogic.RedPoint
 {

@@ -7,7 +7,6 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.GameLogic.Task;
-using Civilization.Core.Misc;
 using UnityEngine.SceneManagement;
 namespace Civilization.GameLogic.RedPoint
 {

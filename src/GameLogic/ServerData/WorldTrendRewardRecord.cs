@@ -2,8 +2,6 @@ using System.Runtime.CompilerServices;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.Core.Network;
-using Civilization.Core.Res;
-using Civilization.Core.Pool;
 
 
 

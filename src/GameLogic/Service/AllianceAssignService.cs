@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Core.Define;
 using System.Collections;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using System.Collections.Generic;
 using Civilization.Core.Var;
-using Civilization.Core.Scene;
 using Civilization.Launch;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;

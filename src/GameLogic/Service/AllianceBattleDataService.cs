@@ -3,7 +3,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Net;
 using UnityEngine.UI;
 using Civilization.GameLogic.ServerData;
-using Civilization.Core.Log;
 
 namespace Civilization.GameLogic.Service
 {

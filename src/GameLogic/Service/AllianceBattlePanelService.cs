@@ -1,7 +1,5 @@
 using Civilization.Core.Event;
-using Civilization.Core.Define;
 using Civilization.Core.Helpers;
-using Civilization.Core.Scene;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;

@@ -1,6 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Unity.UI;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;

@@ -1,11 +1,9 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Unity.UI;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
-using Civilization.Launch.Unity;
 using Civilization.View;
 using LibLoader.Lib;
 using UnityEngine;

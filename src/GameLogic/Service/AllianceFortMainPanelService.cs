@@ -7,15 +7,11 @@ using Civilization.Lanuch.Utils;
 using Civilization.GameLogic.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
-using Civilization.Core.DataDefined;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.SystemText;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Generated;
-using Civilization.Launch.Text;
 
 
 namespace Civilization.GameLogic.Service

@@ -1,16 +1,12 @@
 using Civilization.Core.Timer;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Launch.Audio;
 using Civilization.Launch.Event;
-using Civilization.Launch.UI;
 using Civilization.Core.Interface;
 using Civilization.GameLogic.Event;
 using Civilization.Core.Var;
-using Civilization.Launch.Data;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.UI;
-using Civilization.Core.Coroutine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Civilization.GameLogic.Delegate;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Serialization;
-using Civilization.Core.Units;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
@@ -14,7 +12,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.Serializer;
-using Civilization.Launch.Config;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

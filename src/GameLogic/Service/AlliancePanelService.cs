@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Civilization.Core.Event;
-using Civilization.Core.Socket;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 

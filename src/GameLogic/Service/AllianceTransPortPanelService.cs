@@ -1,7 +1,6 @@
 using ClientNet;
 using ClientNet.VirtualObejct;
 using System.Collections.Generic;
-using Civilization.Core.Extension;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;

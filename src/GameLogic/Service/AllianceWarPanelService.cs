@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
-using Civilization.Core.Extension;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Event;

@@ -19,7 +19,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch;
-using Civilization.Core.Extension;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene;

@@ -13,7 +13,6 @@ namespace Civilization.GameLogic.Service
 	using Civilization.Launch;
 	using Civilization.Launch.Delegate;
 	using Civilization.Launch.Event;
-	using Civilization.Launch.GUI.AsyncRes;
 	using Civilization.Lanuch.SystemText;
 	using System;
 	using System.Collections.Generic;

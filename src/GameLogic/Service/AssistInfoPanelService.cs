@@ -8,7 +8,6 @@ namespace Civilization.GameLogic.Service
 	using Civilization.GameLogic.UI;
 	using Civilization.Launch.Delegate;
 	using Civilization.Launch.Event;
-	using Civilization.Launch.GUI.AsyncRes;
 	using UnityEngine;
 
 	/// <summary>

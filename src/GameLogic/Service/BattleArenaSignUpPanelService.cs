@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;
-using Civilization.Launch.API;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Event;

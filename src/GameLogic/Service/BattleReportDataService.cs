@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using List = System.Collections.Generic.List<object>;
 using Dictionary = System.Collections.Generic.Dictionary<object, object>;
 using Civilization.Core.Net;
-using Civilization.Core.Sn;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Lang;

@@ -1,5 +1,4 @@
 using Civilization.Core.Interface;
-using Civilization.Core.FSM;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.UI;

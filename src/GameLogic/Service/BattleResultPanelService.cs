@@ -1,6 +1,5 @@
 using System.Text;
 using Civilization.Core.Interface;
-using Civilization.Core.FSM;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.UI;

@@ -5,7 +5,6 @@ using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
-using Civilization.Launch.Event.EventArgs;
 
 namespace Civilization.GameLogic.Service
 {

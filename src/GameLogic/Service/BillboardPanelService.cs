@@ -7,7 +7,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Event.EventArgs;
 using Civilization.Launch.Utils;
 
 namespace Civilization.GameLogic.Service

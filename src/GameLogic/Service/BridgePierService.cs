@@ -7,7 +7,6 @@ using Civilization.GameLogic.Action;
 using Civilization.GameLogic.Timer; 
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
-using Civilization.Core.Define;
 using Civilization.GameLogic.ServerData;
 
 namespace Civilization.GameLogic.Service

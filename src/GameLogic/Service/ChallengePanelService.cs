@@ -16,7 +16,6 @@ using Civilization.GameLogic.UIData;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Error;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch;

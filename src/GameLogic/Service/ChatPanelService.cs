@@ -1,9 +1,6 @@
 namespace Civilization.GameLogic.Service
 {
     using Game;
-    using Civilization.Core.Converters;
-    using Civilization.Core.Data;
-    using Civilization.Core.Encrypt;
     using Civilization.Core.Helpers;
     using Civilization.Core.Net;
     using Civilization.Core.Var;
@@ -23,7 +20,6 @@ namespace Civilization.GameLogic.Service
     using Civilization.Launch.Helpers;
     using Civilization.Lanuch.Serializer;
     using Civilization.Lanuch.SystemText;
-    using Civilization.Lanuch.ThirdParty;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -16,7 +16,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Event;
-using Civilization.Launch.Proto.MSG;
 using Civilization.GameLogic.Manager;
 
 namespace Civilization.GameLogic.Service

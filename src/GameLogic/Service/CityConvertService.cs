@@ -2,7 +2,6 @@ using Civilization.Core.Event;
 using Civilization.GameLogic.Net.Data;
 using Civilization.GameLogic.UI;
 using System;
-using Civilization.Core.Definition;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Net;
 using Civilization.Core.Var;

@@ -1,4 +1,3 @@
-using Civilization.Core.Definition;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Definition;
 using Civilization.GameLogic.Manager;
@@ -12,7 +11,6 @@ using System.Collections.Generic;
 using Civilization.Core.Net;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.Core.Code;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;

@@ -1,4 +1,3 @@
-using Civilization.Core.Definition;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Definition;

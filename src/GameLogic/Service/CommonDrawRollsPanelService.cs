@@ -11,7 +11,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Effect;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.SystemText;
 using System.Collections.Generic;
@@ -19,15 +18,10 @@ using System.IO;
 using System.Text;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
-using Civilization.Launch.HotUpdate;
-using Civilization.Core.Tools;
 using UnityEngine.Networking;
-using Civilization.Lanuch.Dialog;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using ICSharpCode.SharpZipLib.GZip;
-using Civilization.Core.Common;
 using Civilization.Support.Serializer;
-using Civilization.Launch.FrameSync.Brog;
 using Civilization.Launch.Language;
 using Civilization.GameLogic.Xml.Serializer;
 

@@ -1,22 +1,12 @@
 using System.Collections.Generic;
 
 using Civilization.Launch.Event;
-using Civilization.Launch.Core;
-using Civilization.Launch.Util;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Module;
 
-using Civilization.Core.Utils;
 using Civilization.Core.Var;
-using Civilization.Core.Audio;
-using Civilization.Core.Log;
-using Civilization.Core.Args;
-using Civilization.Core.Var.Type;
 using Civilization.Core.Net;
-using Civilization.Core.Collection;
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
-using Civilization.Core.Const;
 using Civilization.GameLogic.Net;
 
 using Civilization.GameLogic;
@@ -25,7 +15,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Const;
 using Civilization.GameLogic.Model;
 
-using Civilization.Core.Lua;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.Service{

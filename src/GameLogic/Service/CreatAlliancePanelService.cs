@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Launch.Event;
-using Civilization.Launch.Module;
-using Civilization.Launch.Core;
-using Civilization.Launch.Util;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;

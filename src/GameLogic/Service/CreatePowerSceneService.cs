@@ -1,5 +1,4 @@
 using Civilization.Core.Helpers;
-using Civilization.Core.Util;
 using Civilization.Core.Var;
 using Civilization.GameData;
 using Civilization.GameLogic.Scene.Civilization;

@@ -1,4 +1,3 @@
-using Civilization.Core.Base;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;

@@ -1,5 +1,3 @@
-using Civilization.Core.CodeTimer;
-using Civilization.Core.DebugTools;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;

@@ -12,18 +12,14 @@ namespace Civilization.GameLogic.Service
     using Civilization.GameLogic.Net;
     using Civilization.GameLogic.ServerData;
     using Civilization.GameLogic.UI;
-    using Civilization.Launch.Data;
     using Civilization.Launch.Delegate;
     using Civilization.Launch.Event;
-    using Civilization.Lanuch.Delegate;
     using Civilization.Lanuch.Serializer;
-    using Civilization.Core.Extensions;
     using Civilization.Launch.Helpers;
     using Civilization.Lanuch.Utils;
     using System;
     using System.Collections.Generic;
     using UnityEngine;
-    using Civilization.Lanuch.Services;
 
     public class FormationService : BaseService
     {

@@ -6,7 +6,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
-using Civilization.Core.Scene;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.ServerData;
 

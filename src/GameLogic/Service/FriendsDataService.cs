@@ -5,7 +5,6 @@ using Civilization.Launch;
 using Civilization.GameLogic.Data;
 using Civilization.Core.Var;
 using Civilization.Core.Net;
-using Civilization.Core.Log;
 using Civilization.GameLogic;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;

@@ -3,8 +3,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
-using Civilization.Core.Resource;
-using Civilization.Core.Model;
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Net;

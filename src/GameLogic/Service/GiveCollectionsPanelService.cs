@@ -2,8 +2,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
-using Civilization.Core.Resource;
-using Civilization.Core.Model;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Event;
 using Civilization.Core.Event;

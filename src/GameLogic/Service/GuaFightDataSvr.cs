@@ -5,7 +5,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Collections.Generic;
 using Civilization.GameLogic.Delegate;
-using Civilization.Core.Singleton;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.Core.Net;

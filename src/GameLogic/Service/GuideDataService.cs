@@ -19,7 +19,6 @@ using Civilization.Launh;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Utils;
-using Civilization.Launch.Util;
 using Action = System.Action;
 using DGData;
 using Civilization.Launch.Event;
@@ -31,7 +30,6 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Audio;
 using Civilization.Logic.FightScene.Data;
-using Civilization.Lanuch.Define;
 using Civilization.GameLogic.Utilitys;
 using Civilization.GameLogic.LocalCode;
 using System.Text;
@@ -40,7 +38,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Core.Net;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Lanuch.Define;
 using Civilization.GameLogic.Xml.DataInfo;
 
 namespace Civilization.GameLogic.Service

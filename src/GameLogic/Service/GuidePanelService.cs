@@ -1,23 +1,13 @@
 using frame8.Logic.Misc.Other.Extensions;
 using Civilization.Core;
 using Civilization.Core.Helpers;
-using Civilization.Core.HotUpdate;
-using Civilization.Core.Res;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Global;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.RC;
-using Civilization.Launch.Config;
-using Civilization.Launch.Loader;
-using Civilization.Launch.UI;
 using Civilization.Lanuch.Serializer;
-using Civilization.Launch.HTTP;
 using Civilization.GameLogic.ServerData;
-using Civilization.Launch.Mgr;
-using Civilization.Launch.Sound;
 using Civilization.GameLogic.Sound;
 using Civilization.GameLogic.Common;
 

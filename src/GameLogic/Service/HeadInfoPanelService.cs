@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
-using Civilization.Core.Model;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Helpers.Model;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.Lanuch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Delegate;

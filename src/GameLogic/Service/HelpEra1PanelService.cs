@@ -1,12 +1,10 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Log;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Data.Model;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Utils;
-using Civilization.Launch.UI;
 using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.Service

@@ -1,6 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Log;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.UI;

@@ -6,7 +6,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using System.Collections.Generic;
 using Civilization.GameLogic.Delegate;
-using Civilization.Core.OpenEnvironment;
 using Civilization.GameLogic.Config;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;

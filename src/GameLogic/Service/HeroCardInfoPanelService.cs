@@ -14,9 +14,7 @@ using Civilization.Model;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Launch.Event;
-using Civilization.Core.Res;
 using Civilization.Launch;
-using Civilization.Core.Data;
 
 namespace Civilization.GameLogic.Service
 {

@@ -9,7 +9,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Delegate;
-using Civilization.Core.Config.Client;
 
 namespace Civilization.GameLogic.Service
 {

@@ -15,7 +15,6 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.War;
 using Civilization.GameLogic.UI.Components;
-using Civilization.Launch.Delegate.Param;
 
 namespace Civilization.GameLogic.Service
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Civilization.Core.Var;
-using Civilization.Launch.Service.CmdParser;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;

@@ -3,7 +3,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 
 using Civilization.GameLogic.UI;
-using Civilization.Core.Service;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Event;

@@ -15,7 +15,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Scene.World.GeneratedMap.Village;
 using Civilization.GameLogic.Scene.World.GeneratedMap.Guild;
-using Civilization.Launch.Delegate.Param;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;

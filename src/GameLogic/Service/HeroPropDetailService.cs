@@ -4,7 +4,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 
 using Civilization.GameLogic.UI;
-using Civilization.Core.Service;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;

@@ -2,7 +2,6 @@ using UnityEngine;
 using Civilization.GameLogic.UI;
 using System.Collections.Generic;
 using Civilization.Core.Var;
-using Civilization.Launch.Service.CmdParser;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Data;

@@ -5,7 +5,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Helpers;
 using Civilization.Lanuch.Serializer;
-using Civilization.LanuchCommon.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 
 using UnityEngine;

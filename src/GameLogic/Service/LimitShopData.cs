@@ -13,9 +13,6 @@ using Civilization.GameLogic.AttrDefine;
 using Civilization.GameLogic.ServerData;
 
 using Civilization.Core.Helpers;
-using Civilization.Core.Language;
-using Civilization.Core.Lang;
-using Civilization.Core.Define;
 
 namespace Civilization.GameLogic.Service
 {

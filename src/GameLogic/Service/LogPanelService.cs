@@ -3,7 +3,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 
 using Civilization.GameLogic.UI;
-using Civilization.Core.Service;
 using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.Service

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Civilization.Core;
-using Civilization.Core.Debug;
 using Civilization.Core.Event;
-using Civilization.Core.Base;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 
@@ -12,11 +10,9 @@ using Civilization.Logic.InnerCity;
 
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
-using Civilization.Launch.Camera;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.SystemText;
-using Civilization.Launch.UI.Common;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.UI.Common;
 using Civilization.GameLogic.ServerData;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Civilization.Logic.InnerCity;
 using Civilization.GameLogic.Event;
 using System.Collections.Generic;
-using Civilization.Lanuch.ClientData;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Helpers;

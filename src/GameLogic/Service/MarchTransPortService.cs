@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ProtoBuf;
 
 using Civilization.Core;
-using Civilization.Core.Data;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Core.Var;

@@ -7,8 +7,6 @@ using Icon.Bfsm;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
-using Civilization.Core.Pocket;
-using Civilization.Core.Util;
 using Civilization.Core.Var;
 
 using Civilization.Debuger;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Civilization.Core.Var;
-using Civilization.Core.Record;
 using Civilization.GameLogic.Delegate;
 using Civilization.Core.Net;
 using Civilization.GameLogic.ServerData;

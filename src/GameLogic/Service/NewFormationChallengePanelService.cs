@@ -11,8 +11,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Skill.Object;
-using Civilization.Lanuch.Skill.War;
 using Civilization.Lanuch.SystemText;
 using System;
 using System.Collections.Generic;

@@ -6,16 +6,11 @@ using UnityEngine;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Serializer;
-using Civilization.Launch.Main;
 using Civilization.Core.Var;
-using Civilization.Core.Guid;
 using Civilization.Core.Timer;
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
-using Civilization.Core.Http;
 using Civilization.Core.Net;
-using Civilization.Core.Log;
 
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Net;
@@ -30,8 +25,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
 
-using Civilization.Lanuch.UI;
-using Civilization.Lanuch.Util;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Civilization.Core.Delegate;
 using Civilization.Core.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.UI.Router;
@@ -9,8 +8,6 @@ using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.View.UI;
-using Civilization.Launch.Route;
 using System;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData.Convert;

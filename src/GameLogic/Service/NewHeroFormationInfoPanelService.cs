@@ -10,10 +10,8 @@ using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Net;
-using Civilization.Launch.UI;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Audio;
 
 using Civilization.Core.Helpers;
 

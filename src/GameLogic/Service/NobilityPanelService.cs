@@ -8,7 +8,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.Core.Language;
 using Civilization.Core.Var;
 
 namespace Civilization.GameLogic.Service

@@ -7,7 +7,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Event.EventArgs;
 using Civilization.Lanuch.SystemText;
 
 using Civilization.GameLogic.Scene.World;

@@ -1,4 +1,3 @@
-using Civilization.Core.Record;
 using Civilization.Core.Var;
 using System.Collections.Generic;
 using Civilization.GameLogic.Net;
@@ -125,7 +124,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The stored coordinate packs x and y into one value that SplitShort separates
                 // into two 16-bit halves.
-                MathTools.SplitShort((uint)perBuildRecord.Data[i].Coord, ref xx, ref yy);
+                MathTools.SplitShort((uint)perBuildRecord.Data[i].Coord, out xx, out yy);
                 if (xx == x && yy == y)
                 {
                     return perBuildRecord.Data[i];

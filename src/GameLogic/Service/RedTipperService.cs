@@ -1,5 +1,4 @@
 using Civilization.Core.Helpers;
-using Civilization.Core.Service;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;

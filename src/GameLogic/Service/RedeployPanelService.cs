@@ -14,8 +14,6 @@ using Civilization.GameLogic.UI.MessagePanel;
 using Civilization.GameLogic.UI.New;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
-using Civilization.Launch.Cached;
-using Civilization.Launch.Data;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

@@ -1,7 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Service;
-using Civilization.Core.UI.Panel;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Civilization.Core.Service;
-using Civilization.Core.UI.Panel;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Net;
-using Civilization.Core.Debug;
 using Civilization.GameLogic.Manager;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.Core.Version;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;

@@ -13,7 +13,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI.City.Battle;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Launch.Net;
 using UnityEngine;
 using VectorPath;
 

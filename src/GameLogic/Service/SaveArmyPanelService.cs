@@ -3,7 +3,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Event;
-using Civilization.Core.Manager;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;

@@ -1,4 +1,3 @@
-using Civilization.Core.Common;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Data.Table;

@@ -2,7 +2,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.Core.Views;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;

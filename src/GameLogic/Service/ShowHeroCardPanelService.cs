@@ -1,4 +1,3 @@
-using Civilization.Core.GoldBrother;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;

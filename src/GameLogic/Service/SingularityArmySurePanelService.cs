@@ -14,7 +14,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.InnerBuild;
 using BaseLogic.ServerData;
-using Civilization.Core.Setting;
 using Civilization.Launch.Helpers;
 using DataContract;
 using Civilization.GameLogic.Xml.Serializer;

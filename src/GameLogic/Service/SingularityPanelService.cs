@@ -12,7 +12,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.InnerBuild;
 using BaseLogic.ServerData;
-using Civilization.Core.Setting;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Xml.Serializer;
 namespace Civilization.GameLogic.Service

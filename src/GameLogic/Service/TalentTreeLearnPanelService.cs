@@ -10,7 +10,6 @@ using Civilization.Launch.Event;
 using Civilization.Core.Helpers;
 using System.Collections.Generic;
 using Civilization.GameLogic.UI.Talent;
-using Civilization.Lanuch.Serializer.Data;
 
 
 namespace Civilization.GameLogic.Service

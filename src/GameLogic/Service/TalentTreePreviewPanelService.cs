@@ -7,7 +7,6 @@ using Civilization.Launch.Event;
 using Civilization.Core.Helpers;
 using System.Collections.Generic;
 using Civilization.GameLogic.UI.Talent;
-using Civilization.Lanuch.Serializer.Data;
 using Civilization.Core.Net;
 
 

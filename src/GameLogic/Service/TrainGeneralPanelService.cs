@@ -14,8 +14,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Effect;
 using Civilization.Core.Helpers;
-using Civilization.Launch.Task;
-using Civilization.Lanuch.Scene;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.World;
 namespace Civilization.GameLogic.Service

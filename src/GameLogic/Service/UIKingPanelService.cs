@@ -13,7 +13,6 @@ namespace Civilization.GameLogic.Service
     using Civilization.Lanuch.Serializer;
     using Civilization.Lanuch.Utils;
     using Civilization.Launh.Utils;
-    using Civilization.Launch.Serializer;
     using System.Collections.Generic;
 
     /// <summary>

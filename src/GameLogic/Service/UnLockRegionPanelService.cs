@@ -14,7 +14,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launh.Serializer;
 using Civilization.Lanuch.Serializer;
-using Civilization.Launch.Serializer;
 using System.Collections.Generic;
 
 namespace Civilization.GameLogic.Service

@@ -7,7 +7,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
-using Civilization.Launch.Ware;
 using System.Collections.Generic;
 
 namespace Civilization.GameLogic.Service

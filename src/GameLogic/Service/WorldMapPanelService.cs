@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Civilization.Core.Config;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
@@ -9,7 +8,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.UI;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Manager;

@@ -1,12 +1,10 @@
 using System;
-using Civilization.Core.Config;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Manager;
 

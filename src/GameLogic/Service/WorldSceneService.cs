@@ -1,12 +1,7 @@
-using Civilization.Core.Backup;
-using Civilization.Core.Configure;
-using Civilization.Core.Global;
 using Civilization.Core.Helpers;
-using Civilization.Core.Image;
 using Civilization.Core.Net;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.Core.Version;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.LoadUtils;
@@ -22,7 +17,6 @@ using Civilization.GameLogic.View;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Event;
-using Civilization.Launch.Geography;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
 using Civilization.Lanuch.Serializer;
@@ -1222,7 +1216,7 @@ namespace Civilization.GameLogic.Service
                 uint coord = (uint)args.GetInt(p++);
                 int flag = args.GetInt(p++);
                 //添加地块数据
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 normalTileCoordList.Add(coord);
 
                 // Chained assignment runs right to left and leaves all four names empty, so a flag
@@ -1283,7 +1277,7 @@ namespace Civilization.GameLogic.Service
                 short godTowerType = (short)args.GetInt(p++);
                 short godTowerLevel = (short)args.GetInt(p++);
                 //添加地块数据				
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 TileInfo tileInfo = new TileInfo(coord, 1.0f, godTowerType, godTowerLevel, 0, CityType.CONF_CITY_TYPE_BLOCK, string.Empty, string.Empty, string.Empty, string.Empty, TileAds.GRID_BELONG_NULL);
                 tileInfo.lUpdateTimeStamp = curTimeStamp;
                 List<uint> crossCoordList = WorldMapManager.Instance.WorldTile.AddTileInfo(tileInfo);
@@ -1345,7 +1339,7 @@ namespace Civilization.GameLogic.Service
                     }
                 }
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 createdTreasureList.Add(coord);
 
                 TileInfo tileInfo = new TileInfo(coord, durationRate, 0, 0, 0, CityType.CONF_CITY_TYPE_BIG_TREASURE, string.Empty, string.Empty, string.Empty, string.Empty, TileAds.GRID_BELONG_NULL);
@@ -1400,7 +1394,7 @@ namespace Civilization.GameLogic.Service
                 long avoidTime = args.GetInt64(p++);
                 long abandonTimeStamp = args.GetInt64(p++);
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 // Added to both lists with no duplicate check. Contains only tests membership, so
                 // duplicates only make the lists longer.
                 normalTileCoordList.Add(coord);
@@ -1478,7 +1472,7 @@ namespace Civilization.GameLogic.Service
                 int level = args.GetInt(p++);
                 float durationRate = args.GetInt(p++) / 100.0f;
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 normalTileCoordList.Add(coord);
                 createdTreasureList.Add(coord);
 
@@ -1573,7 +1567,7 @@ namespace Civilization.GameLogic.Service
                 long DurationTime = args.GetInt64(p++);
                 int curArmyCount = args.GetInt(p++);
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 normalTileCoordList.Add(coord);
                 createdTreasureList.Add(coord);
 
@@ -1638,7 +1632,7 @@ namespace Civilization.GameLogic.Service
                 CityType cityType = CityType.CONF_CITY_TYPE_PERSONAL_SINGULARITY;
                 uint coord = (uint)args.GetInt(p++);
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
 
                 normalTileCoordList.Add(coord);
                 createdTreasureList.Add(coord);

@@ -1,4 +1,3 @@
-using Civilization.Core.Base;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;

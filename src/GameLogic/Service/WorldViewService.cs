@@ -1,4 +1,3 @@
-using Civilization.Core.Base;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;

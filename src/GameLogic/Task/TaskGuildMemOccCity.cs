@@ -1,4 +1,3 @@
-using Civilization.Core.Exoticisms;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
 using MiscUtil.Collections;
@@ -21,7 +20,6 @@ using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.MainCity;
 using Civilization.Logic.GameModule.Scene.WorldMap;
-using Civilization.Core.Debug;
 using Civilization.Logic.GameModule.Wands;
 
 namespace Civilization.GameLogic.Task

@@ -1,4 +1,3 @@
-using Civilization.Core.Exoticisms;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
 using MiscUtil.Collections;

@@ -1,4 +1,3 @@
-using Civilization.Core.Exoticisms;
 using System;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
@@ -22,7 +21,6 @@ using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.MainCity;
 using Civilization.Logic.GameModule.Scene.WorldMap;
-using Civilization.Core.Debug;
 
 namespace Civilization.GameLogic.Task
 {

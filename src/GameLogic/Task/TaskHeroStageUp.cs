@@ -1,4 +1,3 @@
-using Civilization.Core.Exoticisms;
 using System;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;

@@ -1,4 +1,3 @@
-using Civilization.Core.Log;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;

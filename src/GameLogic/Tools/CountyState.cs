@@ -4,7 +4,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
-using Civilization.Launch.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

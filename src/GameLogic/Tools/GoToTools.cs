@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Civilization.Core.ConstDefine;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Service;
 using Civilization.Core.Var;

@@ -1,5 +1,4 @@
 using Civilization.Core.Helpers;
-using Civilization.Core.Log;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;

@@ -7,7 +7,6 @@ using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.Core.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Config;
 using Civilization.GameLogic.Resource;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;

@@ -1,4 +1,3 @@
-using Civilization.Launch.XML;
 using UnityEngine;
 
 namespace Civilization.GameLogic.UI

@@ -1,10 +1,9 @@
 using API;
-using Civilization.Core.Audio;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Audio;
 using Civilization.Launch.Define;
-using Civilization.Launch.Utils.Config;
+using static Civilization.Launch.Utils.Config;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 

@@ -1,4 +1,3 @@
-using Civilization.Core.Loader;
 using Civilization.GameLogic.API;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;

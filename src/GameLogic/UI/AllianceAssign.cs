@@ -12,7 +12,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Core.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Config;
 using Civilization.Core.Var;
 using static Civilization.GameLogic.Service.AllianceAssignService;
 

@@ -11,7 +11,6 @@ using Civilization.GameLogic.Extend;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Toggle;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.Xml.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Scene.World;
 using Define = Civilization.GameLogic.Define.ItemDefine;

@@ -13,7 +13,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Utils;
 using System;
 using System.Collections;

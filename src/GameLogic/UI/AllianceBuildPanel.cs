@@ -17,7 +17,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Language;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Utils;
 using System;
 using System.Collections;

@@ -9,7 +9,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
-using Civilization.Core.SceneHandler;
 
 namespace Civilization.GameLogic.UI
 {

@@ -1,6 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Interface.Panel;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;

@@ -2,20 +2,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
-using Civilization.Core.Enum;
-using Civilization.Core.Mgr;
 using Civilization.Launch.Helpers;
 using System;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Helpers;
-using Civilization.Core.Config;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 
 using SystemText = Civilization.Lanuch.SystemText.SystemText;
 using Civilization.GameLogic.Register;
 using Civilization.GameLogic.Define;
-using Civilization.Core.MVS;
 
 namespace Civilization.GameLogic.UI
 {

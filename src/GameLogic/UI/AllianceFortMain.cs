@@ -5,14 +5,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Civilization.Core.Config;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.Core.Enum;
-using Civilization.Core.Math;
 
-using Civilization.Launch.Config;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
@@ -33,7 +29,6 @@ using Civilization.GameLogic.Common;
 using Civilization.GameLogic.Define;
 
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Serial;
 using Civilization.Core.Helpers;
 
 namespace Civilization.GameLogic.UI

@@ -1,7 +1,6 @@
 using Civilization.Core;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.Core.Other;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;

@@ -6,7 +6,6 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine.UI;
 using Net.Msg;
 using Tables;
-using Civilization.Core.Task;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI

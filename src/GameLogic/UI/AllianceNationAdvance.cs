@@ -9,7 +9,6 @@ using Civilization.Core;
 
 using Civilization.GameLogic.Service;
 
-using Civilization.Core.Instance;
 
 using Civilization.Core.Interface;
 
@@ -20,9 +19,7 @@ using Civilization.GameLogic.Forms;
 using Civilization.Core.Var;
 
 
-using Civilization.Core.Name;
 
-using Civilization.Core.Ccc;
 
 using Civilization.Launch.Interface;
 

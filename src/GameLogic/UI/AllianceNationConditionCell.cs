@@ -1,8 +1,5 @@
 using Civilization.Core;
 using Civilization.GameLogic.Service;
-using Civilization.Core.Instance;
-using Civilization.Core.Name;
-using Civilization.Core.Ccc;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Forms;

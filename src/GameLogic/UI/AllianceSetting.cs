@@ -1,5 +1,4 @@
 using API;
-using Civilization.Core.Debug4Unity;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;

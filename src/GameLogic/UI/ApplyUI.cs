@@ -8,15 +8,12 @@ using Civilization.Core;
 
 using Civilization.GameLogic.Service;
 
-using Civilization.Core.Ccc;
 
 using UnityEngine;
 
 using UnityEngine.UI;
 
-using Civilization.Core.Instance;
 
-using Civilization.Core.Name;
 
 using UnityEngine.UI.Extends;
 

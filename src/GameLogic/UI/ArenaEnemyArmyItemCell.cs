@@ -1,6 +1,4 @@
 using System;
-using Civilization.Core.DataStruct;
-using Civilization.Core.TableData;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;

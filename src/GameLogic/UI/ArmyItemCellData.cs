@@ -1,6 +1,5 @@
 using UnityEngine;
 using Civilization.Core.Event;
-using Civilization.Core.Support;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Civilization.Core.Debug4Unity;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.DataTemp;

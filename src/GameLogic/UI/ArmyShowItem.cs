@@ -6,11 +6,9 @@ using Civilization.Core.Event;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
-using Civilization.Core.Delegate;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Item;
 using UnityEngine.UI;
-using Civilization.Core.SDK;
 using Civilization.GameLogic;
 using Civilization.Core.Helpers;
 

@@ -5,7 +5,6 @@ using Civilization.Core.Var;
 using Civilization.Clear;
 using Civilization.Launch.Event;
 using Civilization.Core;
-using Civilization.Core.Other;
 using Civilization.Launch;
 
 using Civilization.GameLogic.Manager;

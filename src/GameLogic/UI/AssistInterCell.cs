@@ -8,7 +8,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;
-using Civilization.Core.Xml.Serializer;
 using Civilization.Lanuch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;

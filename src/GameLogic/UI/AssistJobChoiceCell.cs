@@ -1,7 +1,5 @@
 using UnityEngine;
-using Civilization.Core.File;
 using UnityEngine.UI;
-using Civilization.Core.Router;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Civilization.Core.File;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;

@@ -5,7 +5,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Launch.Event;
 using Civilization.Core.Event;
-using Civilization.Core.Log;
 using LibLoader;
 using System.Text;
 using Civilization.GameLogic.Service;

@@ -4,7 +4,6 @@ using Civilization.GameLogic.ServerData;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Core.Const.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;
@@ -12,7 +11,6 @@ using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
 using Civilization;
-using Civilization.Core.AssetLoader;
 using Civilization.GameLogic.Model;
 
 namespace Civilization.GameLogic.UI

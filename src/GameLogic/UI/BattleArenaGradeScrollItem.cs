@@ -1,4 +1,3 @@
-using Civilization.Core.TableData;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;

@@ -5,7 +5,6 @@ using Civilization;
 using Civilization.GameLogic;
 using Civilization.Tools;
 using Civilization.GameLogic.Logic;
-using Civilization.Core.Language;
 using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Civilization;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Logic;
-using Civilization.Core.Language;
 using Civilization.Core.Interface;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Define;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Civilization;
 using Civilization.GameLogic.Logic;
-using Civilization.Core.Language;
 using Civilization.Core.Interface;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Define;

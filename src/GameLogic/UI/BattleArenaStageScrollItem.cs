@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI.Extends;
-using Core.ObjectPool;
 using Civilization.GameLogic.Model;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;

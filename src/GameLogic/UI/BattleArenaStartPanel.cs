@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI.Extends;
-using Core.TimerManager;
 using System.Collections;
-using Core.Extend;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;

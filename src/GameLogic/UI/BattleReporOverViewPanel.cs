@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Delegate;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Config;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
@@ -15,7 +14,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.Launch.SystemText;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.XML;
 using Civilization.GameLogic.Xml.Define;
@@ -28,8 +26,6 @@ using Civilization.GameLogic.Chat;
 using Civilization.GameLogic.Camera;
 using Civilization.GameLogic.Player;
 using Civilization.GameLogic.Effect;
-using Civilization.Launch.Audio;
-using Civilization.Launch.Net;
 
 
 namespace Civilization.GameLogic.UI

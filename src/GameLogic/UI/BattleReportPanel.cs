@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Civilization.Launch.View;
 using Civilization.Tools;
 using Civilization.GameLogic.Define.CSWBattleManager;
 using Civilization.GameLogic.Service;

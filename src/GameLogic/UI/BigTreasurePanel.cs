@@ -5,7 +5,6 @@ using System.Text;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Res;
 using Civilization.Core.Var;
 using Civilization.GameLogic.API;
 using Civilization.GameLogic.Battle.Quick;

@@ -4,7 +4,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Utils.Config;
+using static Civilization.Launch.Utils.Config;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using UnityEngine;

@@ -10,11 +10,8 @@ using Civilization.Core.Event;
 
 using Civilization.Launch;
 
-using Civilization.Launch.Data;
-using Civilization.Launch.Res;
 using Civilization.Launch.Event;
 
-using Civilization.Lanuch.LocalNetwork;
 
 using Civilization.GameLogic;
 using Civilization.GameLogic.Event;

@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
-using Civilization.Core.Manager;
 using Civilization.Core.Helpers;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;

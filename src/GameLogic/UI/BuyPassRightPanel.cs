@@ -4,8 +4,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.Core.Log;
-using Civilization.Core.Control;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Event;
 using Civilization.Core.Timer;

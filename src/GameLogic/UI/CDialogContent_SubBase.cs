@@ -10,7 +10,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Module;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;

@@ -8,7 +8,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Event;
-using Civilization.Launch.Module;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;

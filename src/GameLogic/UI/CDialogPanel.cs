@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
-using Civilization.Launch.Loader;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;

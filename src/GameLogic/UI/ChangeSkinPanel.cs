@@ -14,7 +14,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.UIEvent;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.Launch.Helpers;

@@ -6,8 +6,6 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine.UI;
 using Net.Msg;
 using Tables;
-using Civilization.Core.Policy.Sport;
-using Civilization.Core.Task;
 using UnityEngine.UI.Extends;
 
 

@@ -10,7 +10,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
-using Civilization.Launch.NewManager;
 using Civilization.GameLogic.Delegate;
 
 namespace Civilization.GameLogic.UI

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using Civilization.GameLogic.Scene.World;
 using API;
 using UnityEngine;
-using Civilization.Core.Services;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;

@@ -9,7 +9,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
-using Civilization.Core.Res;
 using Civilization.Core.Helpers;
 using System;
 

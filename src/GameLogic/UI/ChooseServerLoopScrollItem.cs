@@ -1,12 +1,10 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
 using Civilization.Core.Net;
-using Civilization.Core.Stream;
 using Civilization.Core.Var;
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Core.Notification.Contants;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

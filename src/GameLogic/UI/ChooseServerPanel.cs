@@ -336,7 +336,7 @@ namespace Civilization.GameLogic.UI
                 ServerInfo info = pair.Value;
                 // Outside the two Chinese language versions only channel 0 kinds are used; in
                 // those versions every kind is used.
-                if ((Language.LanguageVersion != Language.LanguageType.ChinaZho) && (Language.LanguageVersion != Language.LanguageType.ChinaZh_Hant))
+                if ((Language.LanguageVersion != Language.LanguageType.ChinaZh_Hans) && (Language.LanguageVersion != Language.LanguageType.ChinaZh_Hant))
                 {
                     DServerKindSer xmlSerializer = API.Serial.GetXmlSerializer<DServerKindSer>(string.Empty);
                     if (xmlSerializer != null)

@@ -10,7 +10,6 @@ namespace Civilization.GameLogic.UI
 	using Scene.World;
 	using Calc;
 	using Core.Net;
-	using Core.Extend;
 	using Service;
 	using Launch.Event;
 	using Civilization.GameLogic.Define;

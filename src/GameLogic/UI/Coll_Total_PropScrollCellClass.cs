@@ -4,7 +4,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using LibLoader;
-using Civilization.Launch.Res;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 

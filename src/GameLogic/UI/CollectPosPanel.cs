@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Civilization.Core.Event;
-using Civilization.Core.Extentions;
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
 using Civilization.Core.Var;

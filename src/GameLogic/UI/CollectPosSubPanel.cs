@@ -1,15 +1,10 @@
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Civilization.Core.Data;
 using Civilization.Core.Interface;
-using Civilization.Core.Manager;
 using UnityEngine.EventSystems;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
-using Civilization.Core.Loader;
-using Civilization.Core.Obj;
-using Civilization.Core.Scene;
 using Civilization.Lanuch;
 using Civilization.Protocol.gc2c;
 using Civilization.Protocol.gc2gs;

@@ -5,7 +5,6 @@ using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
-using Civilization.Core.Resource;
 using Civilization.Core.Timer;
 using Civilization.Core.UI;
 using Civilization.Core.Var;

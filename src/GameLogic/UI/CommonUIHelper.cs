@@ -17,7 +17,6 @@ using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
-using Civilization.Core.Coroutine;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.GameLogic.Define;

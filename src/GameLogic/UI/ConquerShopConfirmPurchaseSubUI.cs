@@ -1,5 +1,4 @@
 using Civilization.Core.Interface;
-using Civilization.Core.Logic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;

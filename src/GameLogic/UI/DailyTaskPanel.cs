@@ -7,7 +7,6 @@ using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Language;
-using Civilization.Launch.CsWrapper;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;

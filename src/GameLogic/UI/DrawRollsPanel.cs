@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using API;
-using Civilization.Core.APIExtends;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
@@ -12,7 +11,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.Launch.Scene;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

@@ -12,7 +12,6 @@ using Civilization.Lanuch.SystemText;
 using civilization;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Core.DBase;
 using Signalling;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using Civilization.GameLogic.Scene.Fight;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.Core.Interface;
-using Civilization.Launch.Config.Data;
 using Civilization.Launch.Native;
 using Civilization.Core.Helpers;
 using UnityEngine;

@@ -12,8 +12,6 @@ using Civilization.GameLogic.Model;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Utilities;
-using Civilization.Lanuch.Config;
-using Civilization.Lanuch.LocalSecret;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Event;

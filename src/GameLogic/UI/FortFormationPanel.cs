@@ -1,7 +1,6 @@
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
-using Civilization.Lanuch.Event;
 using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Utils;
 using UnityEngine;

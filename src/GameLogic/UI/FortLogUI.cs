@@ -7,7 +7,6 @@ using Civilization.Launch.Event;
 using Object = UnityEngine.Object;
 using Civilization.Core;
 using Civilization.Launch;
-using Civilization.Core.Other;
 using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Helper;

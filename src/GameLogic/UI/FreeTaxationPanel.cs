@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using Civilization.Core.Helpers.Helper;
+using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Event;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using ILRuntime.CLR.Utils;
-using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
 using Civilization.Resource;
 using Civilization.Launch.Event;

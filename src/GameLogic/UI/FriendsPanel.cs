@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
 using Civilization.Resource;
 using Civilization.Launch.Event;

@@ -11,8 +11,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Launch.Res;
-using Civilization.Launch.Xml.Serializer;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 

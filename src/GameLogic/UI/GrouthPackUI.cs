@@ -17,8 +17,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Language;
 using API;
 using Civilization;
-using Civilization.Lanuch.Special;
-using Civilization.Lanuch.Language;
 using Civilization.GameLogic.ServerData;
 using Civilization.Resource;
 using Civilization.GameLogic.Battle;

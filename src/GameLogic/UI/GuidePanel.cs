@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Civilization.Core;
-using Civilization.Core.Data;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
@@ -13,10 +12,8 @@ using Civilization.GameLogic.Scene.Fight.ACS;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.View;
 using Civilization.Launch;
-using Civilization.Launch.API;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Lanuch.Peculiar;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
 using UnityEngine;

@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
 
-using Civilization.Launch.View;
-using Civilization.Core.Entry;
 using Civilization.Core.Interface;
 using Civilization.Logic.Model;
 using Civilization.Logic.InnerCity;
@@ -13,12 +11,9 @@ using Civilization.Core.Var;
 using Civilization.Logic.Example;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.View;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Event;
 
-using Civilization.Launch.Registry;
-using Civilization.Launch.Services;
 using Civilization.Logic.Net.Http;
 using Civilization.Launch.Helpers;
 using Civilization.Logic.Net.Network;

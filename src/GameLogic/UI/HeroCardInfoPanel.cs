@@ -3,7 +3,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.Core.Web;
 using Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;

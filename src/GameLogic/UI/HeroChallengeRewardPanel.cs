@@ -16,7 +16,6 @@ using Civilization.GameLogic.Model;
 using Civilization.GameLogic.RedPoint;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.Controller;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Interface;
 

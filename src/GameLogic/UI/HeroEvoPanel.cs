@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Service;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;

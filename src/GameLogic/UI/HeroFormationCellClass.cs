@@ -3,7 +3,6 @@ using Civilization.GameLogic.ServerData;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Core.Const.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;

@@ -1,12 +1,10 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.Core.Res;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Container;
 using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,7 +9,6 @@ using Civilization.Core.Event;
 using Civilization.Core.UI;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.SystemText;
 using Civilization.Launch.Helpers;
 
 using API;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
-using Civilization.Core.Events;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Lanuch.Serializer;

@@ -5,7 +5,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Helpers;
 using Language.Lang;
 using Civilization.Launch.Define;
-using Civilization.Core.SaveLoad;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
 using Civilization.Core.Var;

@@ -7,7 +7,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
-using Civilization.Launch.Module;
 
 namespace Civilization.GameLogic.UI
 {

@@ -1,6 +1,5 @@
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.Event;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization;

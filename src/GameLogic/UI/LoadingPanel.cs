@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Helpers;
-using Civilization.Core.Audio;
 using API;
 using Civilization.Launch.Define;
 using UnityEngine.UI.Extends;

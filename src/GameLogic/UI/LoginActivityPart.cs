@@ -10,17 +10,11 @@ using UnityEngine.UI.Extends;
 
 using Civilization.Core.Net;
 using Civilization.Core.Helpers;
-using Civilization.Core.Miscs;
 using Civilization.Core.Var;
-using Civilization.Core.Log;
-using Civilization.Core.Tween;
-using Civilization.Core.SEC;
 using Civilization.Core.Asset;
-using Civilization.Core.Clock;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Logic;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.View.Core;
 using Civilization.GameLogic.View;

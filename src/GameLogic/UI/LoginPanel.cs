@@ -3,7 +3,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Timer;
-using Civilization.Core.UI.Attribute;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
@@ -16,7 +15,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
-using Civilization.Lanuch.Define;
 using Civilization.Lanuch.SystemText;
 using System;
 using System.Linq;
@@ -395,7 +393,7 @@ namespace Civilization.GameLogic.UI
             moldPrompt = this.GetChild<CButton>("UI/Btns/16+");
             if (moldPrompt != null)
             {
-                if (Civilization.Launch.Language.Language.LanguageVersion != LanguageType.Chinese )
+                if (Civilization.Launch.Language.Language.LanguageVersion != Civilization.Launch.Language.Language.LanguageType.ChinaZh_Hans )
                 {
                     moldPrompt.gameObject.SetActive(false);
                 }

@@ -13,13 +13,11 @@ using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.Message;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Language;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Network;
 
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -230,7 +228,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (LaunchInfo.bUWP)
                 {
-                    if (Language.LanguageVersion == Language.LanguageType.Simple || Language.LanguageVersion == Language.LanguageType.ChinaZh_Hant||
+                    if (Language.LanguageVersion == Language.LanguageType.ChinaZh_Hans || Language.LanguageVersion == Language.LanguageType.ChinaZh_Hant||
                         Language.LanguageVersion == Language.LanguageType.Japan)
                         mUwpInput.gameObject.SetActive(true);
                     else

@@ -13,7 +13,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch;
 using Civilization.Lanuch.Serializer;
-using Civilization.Core.Extends;
 using Civilization.GameLogic.Xml.Data;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Delegate;
@@ -22,10 +21,8 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Service;
 using System;
-using Civilization.Core.Protocol;
 using Civilization.Launch.Helpers;
 using GameClient;
-using Civilization.Launch.Protocol;
 
 namespace Civilization.GameLogic.UI
 {

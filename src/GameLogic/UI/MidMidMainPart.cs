@@ -1,4 +1,4 @@
-using Civilization.Core.Helpers.Helper;
+using static Civilization.Core.Helpers.Helper;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Manager;
 using System.Collections.Generic;

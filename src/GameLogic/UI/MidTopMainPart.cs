@@ -10,13 +10,9 @@ using Civilization.GameLogic.Template;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Tools;
-using Civilization.Launch.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Net;
-using Civilization.Core.Object;
-using Civilization.Core.Res;
-using Civilization.Core.Time;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Utils;
 
@@ -581,7 +577,7 @@ namespace Civilization.GameLogic.UI
             // The UID holds the map position rather than a player id: SplitShort cuts the 32-bit
             // value into two 16-bit halves used as X and Y. Clicks outside the world scene do
             // nothing.
-            MathTools.SplitShort((uint) myUID, ref newWorldPosX, ref newWorldPosY);
+            MathTools.SplitShort((uint) myUID, out newWorldPosX, out newWorldPosY);
 
             if (API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
             {
@@ -595,7 +591,7 @@ namespace Civilization.GameLogic.UI
             ushort newWorldPosX = 0;
             ushort newWorldPosY = 0;
             // Same split as OnClickMyScore, for the other side's UID.
-            MathTools.SplitShort((uint) otherUID, ref newWorldPosX, ref newWorldPosY);
+            MathTools.SplitShort((uint) otherUID, out newWorldPosX, out newWorldPosY);
 
             if (API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
             {

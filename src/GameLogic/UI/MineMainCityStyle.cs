@@ -1,8 +1,5 @@
-using Civilization.Core.Common;
 using Civilization.Core.Helpers;
-using Civilization.Core.Manager;
 using Civilization.Core.Var;
-using Civilization.Core.Xml;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.EventModule;
@@ -18,7 +15,6 @@ using Civilization.GameLogic.Step;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Util;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Lanuch.Config;
 using Civilization.Lanuch.Serializer;
 using Civilization.common.util;
 using CocosUnitPackage.TexasPlatfrom;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Civilization.Launch.Event;
-using Civilization.Core.Debug;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Define;

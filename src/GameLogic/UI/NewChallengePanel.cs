@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Civilization.Core.Constants;
 using Civilization.Core.Event;
 using Civilization.Core.Net;
 using Civilization.Core.Pools;

@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
-using Civilization.Launch.Resource;
 using Civilization.Launch.Delegate;
-using Civilization.Lanuch.Resource;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
@@ -18,8 +16,6 @@ using Civilization.GameLogic.Misc;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Event;
-using Civilization.Core.Data;
-using Civilization.Lanuch.Language;
 using Civilization.GameLogic.Xml.Serializer;
 namespace Civilization.GameLogic.UI
 {

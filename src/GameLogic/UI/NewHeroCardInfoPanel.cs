@@ -21,12 +21,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Service;
-using Civilization.Core.Sound;
 using Civilization.Launch;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.LocalModules.WWW;
 using Civilization.Launch.Delegate;
 using System;
 

@@ -2,10 +2,8 @@ using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Resource;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
-using Civilization.Lanuch.Resource;
 using UnityEngine.UI.Extends.Tweens;
 
 

@@ -12,7 +12,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Event;
-using Civilization.Lanuch.UIWraps;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Helpers;
 using System.Collections;

@@ -2,7 +2,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
-using Civilization.Lanuch.Enum;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

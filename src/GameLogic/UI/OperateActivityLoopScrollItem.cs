@@ -4,7 +4,6 @@ using UnityEngine.UI.Extends;
 
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.Core.Log;
 using Civilization.GameLogic.Extensions;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;

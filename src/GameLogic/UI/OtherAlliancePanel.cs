@@ -1,6 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.Core.Type;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;

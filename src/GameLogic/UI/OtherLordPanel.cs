@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using Civilization.Lanuch.Config;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;

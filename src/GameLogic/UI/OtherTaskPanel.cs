@@ -2,9 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.Interface;
-using Civilization.Core.Manage;
 using Civilization.Core.Net;
-using Civilization.Launch.Manage;
 using Civilization.Core.Var;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Service;
@@ -16,7 +14,6 @@ using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Event;
-using Civilization.Launch.Serializer;
 using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic.Command;
 

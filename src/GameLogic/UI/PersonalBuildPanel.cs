@@ -5,12 +5,10 @@ using UnityEngine.UI;
 using Civilization.Core;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
-using Civilization.Core.Enum;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Core.Manager;
 
 using API = Civilization.GameLogic.API;
 using UnityEngine.UI.Extends;

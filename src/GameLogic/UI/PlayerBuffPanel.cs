@@ -7,7 +7,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Config;
 using Civilization.Launch.Helpers;
 
 

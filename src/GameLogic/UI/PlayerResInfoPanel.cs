@@ -4,12 +4,8 @@ using UnityEngine.UI.Extends;
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Interface;
-using Civilization.Core.Delegate;
-using Civilization.Core.Service;
 using Civilization.Core.Var;
 using Civilization.Launch;
-using Civilization.Launch.View.UIComponent;
-using Civilization.Launch.Extension;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
@@ -1344,7 +1340,7 @@ namespace Civilization.GameLogic.UI
                         ushort xpos = 0;
                         ushort ypos = 0;
                         // The record packs x and y into one value; SplitShort separates them.
-                        MathTools.SplitShort((uint)recordData.Coord, ref xpos, ref ypos);
+                        MathTools.SplitShort((uint)recordData.Coord, out xpos, out ypos);
                         string regionName = WorldMapManager.Instance.GetRegionCityName(xpos, ypos);
                         if (config.BuildingType == DPersonalBuildInfo.PersonalBuildingType.PBT_RES)
                         {

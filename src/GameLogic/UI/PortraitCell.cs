@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Daltetia.Common;
 using Civilization.Core;
-using Civilization.Core.Pool;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;

@@ -5,7 +5,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Helpers;
-using Civilization.Core.Model;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;

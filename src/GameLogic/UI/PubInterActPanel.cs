@@ -1,7 +1,6 @@
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
-using Civilization.Core.View;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;

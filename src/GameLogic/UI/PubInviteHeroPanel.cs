@@ -8,7 +8,6 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Event;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.Core.Sound;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Delegate;

@@ -1,7 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Log;
-using Civilization.Core.Scene;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Etc;

@@ -1,6 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Log;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Event;

@@ -1,8 +1,4 @@
-using Civilization.Core.Dispatch;
 using Civilization.Core.Net;
-using Civilization.Core.Resource;
-using Civilization.Core.Singleton;
-using Civilization.Core.Time;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;

@@ -1,4 +1,3 @@
-using Civilization.Core.Log;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;

@@ -1,6 +1,4 @@
-using Civilization.Core.Dispatch;
 using Civilization.Core.Event;
-using Civilization.Core.Singleton;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;

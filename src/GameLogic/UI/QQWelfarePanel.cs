@@ -12,10 +12,8 @@ using UnityEngine.UI;
 using API;
 using Net.Msg;
 using Tables;
-using Civilization.Core.Task;
 using Civilization.Core.Event;
 using UnityEngine.UI.Extends;
-using Civilization.Core.Sound;
 
 namespace Civilization.GameLogic.UI
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
-using Civilization.Core.Sound;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Item;
 using UnityEngine.UI.Extends;

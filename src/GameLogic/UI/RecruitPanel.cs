@@ -7,8 +7,6 @@ using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Var;
-using Civilization.Lanuch.Res;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Core;

@@ -11,7 +11,6 @@ namespace Civilization.GameLogic.UI
 	using Calc;
 	using System;
 	using Core.Net;
-	using Core.Extend;
 	using Service;
 	using Launch.Event;
 	using Civilization.GameLogic.Define;

@@ -17,7 +17,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.Launch.Define;
     using Civilization.Launch.Event;
     using Civilization.Launch.Helpers;
-    using Civilization.Launch.queenBee.api;
     using Civilization.Lanuch.Serializer;
     using Civilization.Lanuch.SystemText;
     using Civilization.Lanuch.Utils;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Civilization.Core.Pool;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.GameLogic;

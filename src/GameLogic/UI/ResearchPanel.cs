@@ -8,7 +8,6 @@ using Civilization.GameLogic.ServiceEvent;
 using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
-using Civilization.Launch.Debug;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Civilization.Civilization.API;
 using Civilization.Core.Var;
-using Civilization.Core.Xml;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Enum;
 using Civilization.GameLogic.Enum.EnumEx;

@@ -13,12 +13,10 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Serializer.I18N;
 using Civilization.Pal.Win;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Launch.UITools;
 
 namespace Civilization.GameLogic.UI
 {

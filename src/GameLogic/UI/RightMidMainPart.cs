@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core;
-using Civilization.Core.Info;
-using Civilization.Core.Datastruct;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
@@ -21,9 +19,7 @@ using Civilization.GameLogic.Manager;
 using Civilization.Launch;
 using Civilization.GameLogic.Notice;
 using Civilization.GameLogic.RedPoint;
-using Civilization.Launch.RedPoint;
 using Civilization.GameLogic.Scene.World;
-using Civilization.Launch.OnlinePayment;
 
 namespace Civilization.GameLogic.UI
 {

@@ -13,12 +13,10 @@ using Civilization.Launch;
 using API;
 using UnityEngine.UI.Extends.Grid;
 using Civilization.Launch.Event;
-using Civilization.Launch.Face;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.StaticData;
-using Civilization.Launch.SenceObject;
 using Civilization.GameLogic.Undead.MainScence;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
@@ -27,7 +25,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic.Net;
-using Civilization.Core.Maths;
 
 namespace Civilization.GameLogic.UI
 {

@@ -9,7 +9,6 @@ namespace Civilization.GameLogic.UI
 	using Scene.World;
 	using Calc;
 	using Core.Net;
-	using Core.Extend;
 	using Service;
 	using ServerData;
 	using Launch.Event;

@@ -17,7 +17,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Delegate;
-using Civilization.Launch.Event.Entitys;
 using Civilization.GameLogic.Event;
 using Civilization.GameObjects.UI;
 

@@ -1,7 +1,6 @@
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using UnityEngine;
-using Civilization.Core.Service;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Event;

@@ -1,6 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.Core.View.UGUI.Extends;
 using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
@@ -10,11 +9,9 @@ using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Loader;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Define.EventDefine;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;          
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Service;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using UnityEngine;

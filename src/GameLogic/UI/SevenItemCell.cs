@@ -9,7 +9,6 @@ using Civilization.GameLogic.Task;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Task.Condition;
 using Civilization.GameLogic.Task.Action;
-using Civilization.Lanuch.Locate;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Xml.Serializer;

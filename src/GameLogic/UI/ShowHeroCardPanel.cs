@@ -1,8 +1,6 @@
-using Civilization.Core.Base;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Task;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;

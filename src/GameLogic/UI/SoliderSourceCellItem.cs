@@ -1,6 +1,4 @@
-using Civilization.Core.CMDATA;
 using Civilization.Core.Event;
-using Civilization.Core.UI.Service;
 using Civilization.Core.Var;
 using Civilization.GameLogic.DataProxy;
 using Civilization.GameLogic.DataStruct;

@@ -1,4 +1,3 @@
-using Civilization.Core.Logic;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

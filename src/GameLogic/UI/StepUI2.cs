@@ -1,5 +1,4 @@
 using Civilization.Core.Helpers;
-using Civilization.Core.Logic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;

@@ -1,5 +1,4 @@
 using Civilization.Core.Helpers;
-using Civilization.Core.Logic;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.Launch.Utils;

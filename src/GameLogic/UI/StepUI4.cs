@@ -1,7 +1,6 @@
 namespace Civilization.GameLogic.UI
 {
     using API;
-    using Civilization.Core.Extension;
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;
     using Civilization.Lanuch.SystemText;

@@ -1,11 +1,9 @@
 namespace Civilization.GameLogic.UI
 {
-    using Civilization.Core.Constant;
     using Civilization.Core.Event;
     using Civilization.Core.Helpers;
     using Civilization.Core.Interface;
     using Civilization.Core.Var;
-    using Civilization.Core.Var.Sub;
     using Civilization.GameLogic.Config.DataStruct;
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Helpers.Global;

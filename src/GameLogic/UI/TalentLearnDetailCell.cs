@@ -1,4 +1,3 @@
-using Civilization.Core.Base;
 using Civilization.Core.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;

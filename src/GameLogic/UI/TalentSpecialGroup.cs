@@ -1,4 +1,3 @@
-using Civilization.Core.Base;
 using Civilization.Core.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

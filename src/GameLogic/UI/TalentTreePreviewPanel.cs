@@ -10,7 +10,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;

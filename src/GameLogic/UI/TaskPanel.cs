@@ -9,8 +9,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Task;
 using Civilization.GameLogic.Service;
 using Civilization.Core.Event;
-using Civilization.Lanuch.Locate;
-using Civilization.Launch.Core;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;

@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Serial;
 using Civilization.Lanuch.Serializer;
 using LibLoader;
 using static LayerSetting;

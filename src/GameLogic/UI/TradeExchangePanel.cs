@@ -13,7 +13,6 @@ using Civilization.GameLogic.ServerData;
 using System.Collections.Generic;
 using System.Collections;
 using Civilization.GameLogic.Xml.Extend;
-using Civilization.Core.Log;
 using Civilization.GameLogic.Module;
 using Civilization.GameLogic.Xml.Data;
 using Civilization.GameLogic.Scene.World;

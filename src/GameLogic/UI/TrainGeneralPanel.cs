@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Core.Data;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Helpers;
@@ -21,7 +20,6 @@ using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Scene;
 using EventDefine = Civilization.Launch.Event.EventDefine;
 
 namespace Civilization.GameLogic.UI

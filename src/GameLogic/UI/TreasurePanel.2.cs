@@ -1,8 +1,6 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Manager;
-using Civilization.Core.Res;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;

@@ -1,11 +1,7 @@
-using Core.ExtendEvent;
-using Civilization.Core.Element;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Manager;
 using Civilization.Core.Net;
-using Civilization.Core.Sprite;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;

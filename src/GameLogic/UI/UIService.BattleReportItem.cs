@@ -2,18 +2,12 @@ using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Chat;
 using Civilization.Lanuch.SystemText;
-using Civilization.Lanuch.ImageEffect;
-using Civilization.Lanuch.GeneralList;
-using Civilization.Lanuch.CharacterCard;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
-using Civilization.Launch.UIData;
-using Civilization.Core.Task;
 using Civilization.Core;
 using Civilization.Core.UI;
-using Civilization.Lanuch.Delegate;
 
 namespace Civilization.GameLogic.UI
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Core.EventSystem;
 using UnityEngine.UI;
 
 using Civilization.Core.Var;
@@ -14,16 +13,13 @@ using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using Civilization.Launch.Sound;
 using Index;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Lib;
-using Civilization.Lanuch.Delegate;
 using Text;
 using Civilization.Core.Helpers;
 using ClientNet;
 using Civilization.Launch.Event;
-using Civilization.Launch.GameBase;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ViewData;
 using Civilization.Launch.Utils.Character;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine.UI;
-using Core.EventSystem;
 using Civilization.Core.Interface;
 
 using Civilization.Core.Var;
@@ -15,16 +14,13 @@ using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using Civilization.Launch.Sound;
 using Index;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Lib;
-using Civilization.Lanuch.Delegate;
 using Text;
 using Civilization.Core.Helpers;
 using ClientNet;
 using Civilization.Launch.Event;
-using Civilization.Launch.GameBase;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ViewData;
 using Civilization.Launch.Utils.Character;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Civilization.Launch.Event;
-using Civilization.Core.Debug;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Define;
@@ -16,7 +15,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Core.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Net;
-using Civilization.Core.Font;
 
 namespace Civilization.GameLogic.UI
 {

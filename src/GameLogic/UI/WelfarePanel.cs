@@ -13,7 +13,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
 using API;
-using Civilization.Core.Config;
 using Msg;
 using Civilization.GameLogic.Helper;
 using RequestList = Msg_Request.RequestList;
@@ -22,9 +21,7 @@ using Event = Civilization.GameLogic.Event.Event;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Command;
-using Civilization.Launch.GameLogic.Event.EventDefine;
 using Civilization.Core.Net;
-using Civilization.Core.KeyValue;
 using Civilization.GameLogic.RedPoint;
 using System.Collections.Generic;
 

@@ -22,7 +22,6 @@ using Civilization.GameLogic.ServerData;
 using General = Civilization.GameLogic.ServerData.General;
 using Civilization.Launch.Helpers;
 using System.Text;
-using Civilization.Launch.Net;
 using Civilization.Lanuch.SystemText;
 
 namespace Civilization.GameLogic.UI

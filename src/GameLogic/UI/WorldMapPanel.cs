@@ -15,7 +15,6 @@ using UnityEngine.UI.Extensions;
 using Civilization.Lanuch.Serializer;
 using LibLoader;
 using Civilization.Core.Helpers;
-using Civilization.Core.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Service;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Interface;
 using Civilization.API;
-using Civilization.Launch.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Action.IAction;

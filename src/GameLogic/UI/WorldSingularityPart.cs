@@ -12,7 +12,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameModel;
 using Civilization.GameModel.ResPath;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.Bean;
 using Civilization.Lanuch.Serializer;
 using Civilization.Net.SocketAction;
 using Civilization.WorldGridMapData;

@@ -16,7 +16,6 @@ using Civilization.Core.UI;
 using Civilization.Core.Interface;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.Lanuch.Helpers;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Define;

@@ -18,7 +18,6 @@ using Civilization.GameLogic.Utils;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Manager;
-using Civilization.Lanuch.Helpers;
 
 namespace Civilization.GameLogic.UI
 {

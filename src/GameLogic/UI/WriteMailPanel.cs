@@ -145,7 +145,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The UWP input button appears only on UWP builds in the Chinese, Traditional
                 // Chinese or Japanese language versions.
-                if (LaunchInfo.bUWP && (Language.LanguageVersion == Language.LanguageType.China
+                if (LaunchInfo.bUWP && (Language.LanguageVersion == Language.LanguageType.ChinaZh_Hans
                     || Language.LanguageVersion == Language.LanguageType.ChinaZh_Hant || Language.LanguageVersion == Language.LanguageType.Japan))
                 {
                     this.mUwpInput.gameObject.SetActive(true);

@@ -1,4 +1,3 @@
-using Civilization.Lanuch.Resource;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,4 +1,3 @@
-using Civilization.Launch.Net;
 using Civilization.Launch.Utils;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Net.NetworkInformation;

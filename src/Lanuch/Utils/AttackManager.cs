@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.Lanuch.Utils

@@ -1,6 +1,4 @@
-using Civilization.Launch.Reflect;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Resource;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using LuaInterface;

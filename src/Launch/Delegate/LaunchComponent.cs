@@ -1,14 +1,12 @@
 using System;
 using Civilization.Core.Var;
 using System.Security.Cryptography;
-using Civilization.Lanuch.Resource;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using UnityEngine.Rendering;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine.Profiling;
-using Civilization.Launch.Geometry;
 using Civilization.Launch.Event;
 
 namespace Civilization.Launch.Delegate

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Civilization.Lanuch.Resource;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,3 @@
-using Civilization.Launch.Appliaction;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils.Character.Data;

@@ -6,8 +6,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Fixedpoint.Calculation;
-using Civilization.Launch.Net.Protocol;
 using Civilization.UI.Code.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -7,8 +7,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Define;
-using Civilization.Launch.Fixedpoint.Calculation;
-using Civilization.Launch.Net.Protocol;
 using Civilization.UI.Code.Common;
 using System.Text;
 using UnityEngine;

@@ -3,11 +3,9 @@ namespace Civilization.Logic.InnerCity
 {
     using UnityEngine;
     using Help;
-    using Lanuch.Const;
     using Launch.Utils.Character;
     using Launch.Helpers;
     using GameLogic.Define;
-    using Lanuch.Manager;
     using Lanuch.Serializer;
     using GameLogic.Service;
     using GameLogic;
@@ -18,7 +16,6 @@ namespace Civilization.Logic.InnerCity
     using GameLogic.General;
     using Cfg.Collection;
     using Core.Var;
-    using Lanuch.Model.Collection;
     using GameLogic.Model.Collection;
     using GameLogic.API;
 

@@ -4,11 +4,9 @@ namespace Civilization.Logic.InnerCity
 	using System.Collections.Generic;
 	using UnityEngine;
 	using Help;
-	using Lanuch.Const;
 	using Launch.Utils.Character;
 	using Launch.Helpers;
 	using GameLogic.Define;
-	using Lanuch.Manager;
 	using Lanuch.Serializer;
 	using GameLogic.Service;
 	using GameLogic;
@@ -19,7 +17,6 @@ namespace Civilization.Logic.InnerCity
 	using GameLogic.General;
 	using Cfg.Collection;
 	using Core.Var;
-	using Lanuch.Model.Collection;
 	using GameLogic.Model.Collection;
 	using GameLogic.API;
 

@@ -3,7 +3,6 @@ namespace Civilization.GameLogic.Scene.Fight
     using Civilization.Core.Pools;
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Service;
-    using Civilization.Launch.Common;
     using Civilization.Launch.Define;
     using Civilization.Launch.Delegate;
     using Civilization.Launch.Event;

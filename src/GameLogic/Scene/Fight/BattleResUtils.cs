@@ -9,7 +9,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Xml;
 using System.Collections.Generic;
 using UnityEngine;
 

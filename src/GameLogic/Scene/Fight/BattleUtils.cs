@@ -1,9 +1,5 @@
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;
-using Civilization.Launch.Xml;
-using Civilization.Lanuch.Config;
-using Civilization.Lanuch.Enum;
-using Civilization.Lanuch.Manager;
 using System;
 using UnityEngine;
 

@@ -6,8 +6,6 @@ using System.Runtime.InteropServices;
 using Civilization.Launch.Scene.Fight;
 using Civilization.Launch;
 using Civilization.Launch.Native;
-using Civilization.Launch.Data;
-using Civilization.Launch.ZipTool;
 using Civilization.Launch.Helpers;
 
 namespace Civilization.GameLogic.Scene.Fight

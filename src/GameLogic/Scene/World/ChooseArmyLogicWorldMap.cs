@@ -7,7 +7,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Define;
-using Civilization.Launch.Define.Proto;
 
 namespace Civilization.GameLogic.Scene.World
 {

@@ -11,7 +11,6 @@ namespace Civilization.GameLogic.Scene.World
     using Civilization.GameLogic.Define;
     using Civilization.Launch.Define;
     using Civilization.Launch.Tools;
-    using Civilization.Launch.Enum;
     using Civilization.Launch.Event;
     using Civilization.Launch.Utils.Character;
     using Civilization.Launch.Helpers;

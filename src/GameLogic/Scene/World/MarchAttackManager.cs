@@ -2,19 +2,14 @@ using API;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Com.Game.Module;
-using Civilization.Core.Http;
 using Civilization.Core.Var;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Utils;
 using Civilization.Launch.Define;
-using Civilization.Launch.Loader;
-using Civilization.Launch.Net;
-using Civilization.Launch.Pool;
 using Civilization.Launch.Tools;
 using Civilization.Launch.Utils.Character;
 using UnityEngine;
-using Civilization.Launch.Utils.City;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Scene.World

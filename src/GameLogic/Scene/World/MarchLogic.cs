@@ -480,7 +480,7 @@ namespace Civilization.GameLogic.Scene.World
         {
             UInt16 x = 0;
             UInt16 y = 0;
-            MathTools.SplitShort(Coord, ref  x, ref  y);
+            MathTools.SplitShort(Coord, out  x, out  y);
             if (nCoolCount > 0)
             {
                 ArmyFightDrawWaittingEffect effect = WorldMapManager.Instance.GetEffect<ArmyFightDrawWaittingEffect>(Coord.ToString());

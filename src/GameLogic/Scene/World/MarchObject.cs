@@ -13,7 +13,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
 using Civilization.Launch.Utils.Character;
-using Civilization.Launch.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;

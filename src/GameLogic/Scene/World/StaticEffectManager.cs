@@ -1,7 +1,6 @@
 using API;
 using Civilization.Core.Pools;
 using Civilization.Core.Timer;
-using Civilization.Core.Utillly;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServiceLocator;
 using Civilization.Module;

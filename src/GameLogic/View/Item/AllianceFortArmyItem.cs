@@ -5,7 +5,6 @@ using Civilization.GameLogic.DataCenter;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Core.File;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define.HeroAssistDef;
 using Civilization.GameLogic.Service;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
-using Civilization.Core.File;
 using Civilization.GameLogic.View;
 using Civilization.GameLogic.View.Item;
 using Civilization.GameLogic.UI;

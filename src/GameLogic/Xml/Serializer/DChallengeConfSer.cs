@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Civilization.Lanuch.Libs;
 using Civilization.Lanuch.XML;
 
 /// <summary>

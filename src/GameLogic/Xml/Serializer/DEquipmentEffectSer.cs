@@ -1,5 +1,4 @@
 using UnityEngine;
-using Civilization.Lanuch.Libs;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer

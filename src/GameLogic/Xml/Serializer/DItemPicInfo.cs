@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using API;
 
@@ -7,7 +6,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// <summary>
     /// Picture names for one item; every value stays a raw string from the row.
     /// </summary>
-    public class DItemPicInfo : Framework.XML.DInfoBase
+    public class DItemPicInfo : DInfoBase
     {
         // ID
         public string ID { get; private set; }

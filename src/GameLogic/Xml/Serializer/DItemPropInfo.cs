@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using API;
 

@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -8,7 +7,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// <summary>
     /// One weighted item entry in a lottery; Weight is kept as a float and is not normalized here.
     /// </summary>
-    public class DLotteryItemRuleInfo : Framework.XML.DInfoBase
+    public class DLotteryItemRuleInfo : DInfoBase
     {
         private int mID;
         public int ID

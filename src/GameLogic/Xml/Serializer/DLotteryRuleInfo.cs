@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -8,7 +7,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// <summary>
     /// One lottery rule row: type, reward, count, weight and a broadcast flag stored as an int.
     /// </summary>
-    public class DLotteryRuleInfo : Framework.XML.DInfoBase
+    public class DLotteryRuleInfo : DInfoBase
     {
         private int mID;
         public int ID

@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -8,7 +7,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// <summary>
     /// Gift cost for one medal color; GiftCost is a long, so it can go past the int range.
     /// </summary>
-    public class DMedalGiftCostInfo : Framework.XML.DInfoBase
+    public class DMedalGiftCostInfo : DInfoBase
     {
         private int mColor;
         public int Color

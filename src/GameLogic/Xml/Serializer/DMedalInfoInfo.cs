@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -9,7 +8,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// One medal row: config and buff ids as strings, stable and boom increments, and the era limit
     /// for gifts.
     /// </summary>
-    public class DMedalInfoInfo : Framework.XML.DInfoBase
+    public class DMedalInfoInfo : DInfoBase
     {
         private string mConfigID;
         public string ConfigID

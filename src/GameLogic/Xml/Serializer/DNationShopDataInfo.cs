@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -9,7 +8,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// One nation shop goods row: award, type, rate, join limit and costs in exploit, money and
     /// attacked cities.
     /// </summary>
-    public class DNationShopDataInfo : Framework.XML.DInfoBase
+    public class DNationShopDataInfo : DInfoBase
     {
         private int mID;
         public int ID

@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -8,7 +7,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// <summary>
     /// Position of one camp in a formation challenge layout.
     /// </summary>
-    public class DNewFormationChallengeCampLayoutInfo : Framework.XML.DInfoBase
+    public class DNewFormationChallengeCampLayoutInfo : DInfoBase
     {
         private int mID;
         public int ID

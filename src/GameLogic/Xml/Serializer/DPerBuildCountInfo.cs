@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Framework.XML;
 using System.Xml;
 using API;
 using Civilization.Lanuch.Serializer;

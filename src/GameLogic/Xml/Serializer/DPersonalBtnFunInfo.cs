@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Framework.XML;
 using System.Xml;
 using API;
 

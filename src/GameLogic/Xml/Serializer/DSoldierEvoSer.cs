@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization;
 using Civilization.GameLogic;
 using Civilization.Lanuch.XML;
-using Civilization.Lanuch.XXML;
 using Civilization.Launch.Helpers;
 using LibLoader;
 using UnityEngine;

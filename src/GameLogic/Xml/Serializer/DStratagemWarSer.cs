@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
-using Civilization.Lanuch.XXML;
 using Civilization.GameLogic;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
-using Civilization.Lanuch.XXML;
 using Civilization.GameLogic;
 using Civilization;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization;
 using Civilization.GameLogic;
 using Civilization.Lanuch.XML;
-using Civilization.Lanuch.XXML;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
 

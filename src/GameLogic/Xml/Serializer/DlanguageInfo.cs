@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -9,7 +8,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// One row of the language table. Only nationid and RewardType are parsed as numbers; the rest
     /// stay text.
     /// </summary>
-    public class DlanguageInfo : Framework.XML.DInfoBase
+    public class DlanguageInfo : DInfoBase
     {
         // nationid
         private int mnationid;

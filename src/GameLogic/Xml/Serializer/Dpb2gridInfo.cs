@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using API;
@@ -10,7 +9,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// Building type mapped to the list of grid cells it covers, parsed from a comma-separated
     /// list.
     /// </summary>
-    public class Dpb2gridInfo : Framework.XML.DInfoBase
+    public class Dpb2gridInfo : DInfoBase
     {
         private int mBuildingType;
         public int BuildingType

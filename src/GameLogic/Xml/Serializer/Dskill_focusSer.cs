@@ -1,6 +1,5 @@
 using UnityEngine;
 using Civilization.Lanuch.XML;
-using Civilization.Lanuch.XXML;
 using Civilization.GameLogic;
 using Civilization;
 

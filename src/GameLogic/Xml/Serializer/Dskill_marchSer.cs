@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Civilization.Lanuch.XML;
-using Civilization.Lanuch.XXML;
 using Civilization.GameLogic;
 using Civilization;
 

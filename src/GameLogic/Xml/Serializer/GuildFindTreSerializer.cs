@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization;
 using Civilization.GameLogic;
 using Civilization.Lanuch.XML;
-using Civilization.Lanuch.XXML;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,7 +1,6 @@
 using Civilization.GameLogic.Utils;
 using System.Xml;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.XML;
 using Civilization.GameLogic.Tools;
 using LuaInterface;
 namespace Civilization.GameLogic.Xml.Serializer

@@ -8,7 +8,6 @@ using Civilization.Lanuch.XML;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using API;
-using Civilization.Core.Res;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.Xml.Serializer

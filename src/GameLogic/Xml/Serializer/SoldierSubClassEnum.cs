@@ -1,8 +1,6 @@
-using Civilization.Launch.XML;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.Net.MainSvr.CS;
-using Civilization.Launch.Net;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,11 +1,10 @@
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.Core.Pools;
 using Civilization.Launch.Define;
 using Civilization.Launch.Tools;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.Launch.Helpers;
 using UnityEngine;
-using Civilization.Core.Module;
 
 namespace Civilization.Launch.Utils.Character
 {

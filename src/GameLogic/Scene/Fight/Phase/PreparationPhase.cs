@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Civilization.Launch.Event;
-using Civilization.Launch.Event.Args;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 
