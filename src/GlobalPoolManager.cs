@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Civilization.Core.Extensions;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Pools;
-using Civilization.Core.Serializers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Core;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;

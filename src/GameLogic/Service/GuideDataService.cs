@@ -16,19 +16,16 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Utils;
-using Civilization.Launch.Util;
 using Action = System.Action;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Define;
-using Civilization.Lanuch.Define;
 using System.Text;
 using System.Linq;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Net;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Lanuch.Define;
 namespace Civilization.GameLogic.Service
 {
     public class GuideDataService : BaseService

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Civilization.Core.Delegate;
 using Civilization.Core.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
@@ -8,8 +7,6 @@ using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.View.UI;
-using Civilization.Launch.Route;
 using System;
 using Civilization.GameLogic.Net;
 namespace Civilization.GameLogic.Service

@@ -9,8 +9,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
-using Civilization.Launch.Cached;
-using Civilization.Launch.Data;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

@@ -10,7 +10,6 @@ namespace Civilization.GameLogic.Service
     using Civilization.Launch.Helpers;
     using Civilization.Lanuch.Serializer;
     using Civilization.Lanuch.Utils;
-    using Civilization.Launch.Serializer;
     using System.Collections.Generic;
 
     /// <summary>

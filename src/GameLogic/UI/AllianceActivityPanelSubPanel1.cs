@@ -1,4 +1,3 @@
-using Civilization.Core.Loader;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;

@@ -9,7 +9,6 @@ using Civilization.Core.Timer;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.Xml.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Scene.World;
 using Define = Civilization.GameLogic.Define.ItemDefine;

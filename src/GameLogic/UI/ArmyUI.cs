@@ -4,7 +4,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.Core;
-using Civilization.Core.Other;
 using Civilization.Launch;
 
 using Civilization.GameLogic.Manager;

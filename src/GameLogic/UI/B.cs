@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using Civilization.GameLogic.Model;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using Civilization.Launch.UI;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.Serializer;
@@ -16,7 +15,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Interface;
-using Civilization.Launch.Animation;
 using Civilization.Launch.Delegate;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization;
 using Civilization.GameLogic;
-using Civilization.Core.Language;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;

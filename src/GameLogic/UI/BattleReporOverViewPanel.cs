@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Delegate;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Config;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
@@ -15,13 +14,10 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.Launch.SystemText;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Chat;
-using Civilization.Launch.Audio;
-using Civilization.Launch.Net;
 
 
 namespace Civilization.GameLogic.UI

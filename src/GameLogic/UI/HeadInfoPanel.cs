@@ -4,19 +4,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
 
-using Civilization.Launch.View;
-using Civilization.Core.Entry;
 using Civilization.Core.Interface;
 using Civilization.Logic.InnerCity;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.View;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Event;
 
-using Civilization.Launch.Registry;
-using Civilization.Launch.Services;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Delegate;
 using UnityEngine.UI.Extends;

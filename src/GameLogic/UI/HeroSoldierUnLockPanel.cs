@@ -7,15 +7,11 @@ using Civilization.Lanuch.Serializer;
 using Language.Lang;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
-using Civilization.Launch.Core;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.View;
-using Civilization.Core.Interaction.Recv;
 using Civilization.Core.Interface;
 using Civilization.GameLogic.Manager;
-using Civilization.Core.Interaction.Send;
-using Civilization.Core.SaveLoad;
 using Civilization.Core.Var;
 
 namespace Civilization.GameLogic.UI

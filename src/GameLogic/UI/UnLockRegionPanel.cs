@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Core.EventSystem;
 using UnityEngine.UI;
 
 using Civilization.Core.Var;
@@ -13,14 +12,11 @@ using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using Civilization.Launch.Sound;
 using Index;
 using Civilization.Lanuch;
-using Civilization.Lanuch.Delegate;
 using Civilization.Core.Helpers;
 using ClientNet;
 using Civilization.Launch.Event;
-using Civilization.Launch.GameBase;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Interface;
-using Civilization.Launch.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;

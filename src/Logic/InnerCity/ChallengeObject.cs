@@ -5,8 +5,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Define;
-using Civilization.Launch.Fixedpoint.Calculation;
-using Civilization.Launch.Net.Protocol;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -4,11 +4,9 @@ namespace Civilization.Logic.InnerCity
 	using System.Collections.Generic;
 	using UnityEngine;
 	using Help;
-	using Lanuch.Const;
 	using Launch.Utils.Character;
 	using Launch.Helpers;
 	using GameLogic.Define;
-	using Lanuch.Manager;
 	using Lanuch.Serializer;
 	using GameLogic.Service;
 	using GameLogic;
@@ -17,7 +15,6 @@ namespace Civilization.Logic.InnerCity
 	using Launch.Define;
 	using Launch.Utils.Character.Data;
 	using Core.Var;
-	using Lanuch.Model.Collection;
 	using GameLogic.Model.Collection;
 
 	/// <summary>

@@ -4,7 +4,6 @@ using Civilization.GameLogic.View.Item;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Core.File;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
