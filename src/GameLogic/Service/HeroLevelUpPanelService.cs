@@ -153,7 +153,7 @@ namespace Civilization.GameLogic.Service
                 int mode = oEvent.data.GetInt(0);
                 General general = oEvent.data.GetObject(1) as General;
                 // Only updates for this same hero are handled; other heroes' changes are ignored.
-                if (mode == (int)ViewMode.MODE_UPDATE && general.strUID.Equals(mGeneral.strUID))
+                if (mode == (int)ViewMode.UPDATEVIEWOBJ && general.strUID.Equals(mGeneral.strUID))
                 {
                     bool isUpdate = false;
                     if (general.lExp != mGeneral.lExp)

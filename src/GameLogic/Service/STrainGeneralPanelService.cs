@@ -141,7 +141,7 @@ namespace Civilization.GameLogic.Service {
                         mSTrainGeneralPanel.UpdateGeneralItem(model);
                     }
                 }
-                else if (viewmode == Core.Net.ViewMode.CREATEVIEWOBJ || viewmode == Core.Net.ViewMode.REMOVEOBJ)
+                else if (viewmode == Core.Net.ViewMode.ADDVIEWOBJ || viewmode == Core.Net.ViewMode.REMOVEOBJ)
                 {
                     // Unlike the update branch above, this call does not check that the panel
                     // exists.

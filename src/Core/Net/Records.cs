@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using ClientNet;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.Launch.Helpers;
+
+namespace Civilization.Core.Net
+{
+    /// <summary>
+    /// One table of the player as a list of items, one per row in row order, read by
+    /// ReadItemData; it follows the table's changes and tells each of them to its callbacks.
+    /// It watches the table from its making until Destory.
+    /// </summary>
+    public abstract class Record<T> : IRecordObserver
+    {
+        protected List<T> m_data = new List<T>();
+
+        private readonly List<DelegateFunction<T>> mCallbacks = new List<DelegateFunction<T>>();
+
+        public string RecordName { get; private set; }
+
+        public List<T> Data { get { return m_data; } }
+
+        int IRecordObserver.ViewIdent { get { return -1; } }
+
+        int IRecordObserver.ItemIdent { get { return -1; } }
+
+        public Record(string strRecordName)
+        {
+            RecordName = strRecordName;
+            if (Helper.Net != null && Helper.Net.Record != null)
+            {
+                Helper.Net.Record.Add(this);
+            }
+        }
+
+        protected abstract void ReadItemData(int row, T item, VarStore varStore);
+
+        public void RegistCallback(DelegateFunction<T> callback)
+        {
+            if (callback != null && !mCallbacks.Contains(callback))
+                mCallbacks.Add(callback);
+        }
+
+        public void UnRegistCallback(DelegateFunction<T> callback)
+        {
+            mCallbacks.Remove(callback);
+        }
+
+        protected void SendCallFunc(RecordMode mode, Record<T> record, T item, int row)
+        {
+            DelegateFunction<T>[] callbacks = mCallbacks.ToArray();
+            for (int i = 0; i < callbacks.Length; i++)
+            {
+                try
+                {
+                    callbacks[i](mode, record, item, row);
+                }
+                catch (Exception e)
+                {
+                    LogHelper.LogError("Record ", RecordName, " callback: ", e.ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the whole table as it stands now and tells INIT.
+        /// </summary>
+        public void QueryData()
+        {
+            m_data.Clear();
+            IGameSceneObj player = Helper.Net.GetCurrentPlayer();
+            IGameRecord record = player != null ? player.GetRecord(RecordName) : null;
+            if (record != null)
+            {
+                int count = record.GetRowCount();
+                for (int row = 0; row < count; row++)
+                {
+                    m_data.Add(ReadRow(record, row));
+                }
+            }
+            SendCallFunc(RecordMode.INIT, this, default(T), -1);
+        }
+
+        private T ReadRow(IGameRecord record, int row)
+        {
+            T item = Activator.CreateInstance<T>();
+            VarStore varStore = record.GetRow(row);
+            if (varStore != null)
+            {
+                varStore.Position = 0;
+                ReadItemData(row, item, varStore);
+            }
+            return item;
+        }
+
+        /// <summary>
+        /// Items for the new rows go in at their rows, each told as ADD.
+        /// </summary>
+        public virtual void on_record_add_row(string strRecordName, IGameRecord record, int nRow, int nRows)
+        {
+            if (RecordName != strRecordName || record == null)
+                return;
+            for (int i = 0; i < nRows; i++)
+            {
+                int row = nRow + i;
+                if (row >= record.GetRowCount())
+                    break;
+                T item = ReadRow(record, row);
+                m_data.Insert(Math.Min(row, m_data.Count), item);
+                SendCallFunc(RecordMode.ADD, this, item, row);
+            }
+        }
+
+        void IRecordObserver.OnRecordEvent(int op, IGameRecord record, int row, int rows)
+        {
+            switch (op)
+            {
+                case 0:
+                    on_record_add_row(RecordName, record, row, rows);
+                    break;
+                case 1:
+                    m_data.Clear();
+                    SendCallFunc(RecordMode.CLEAR, this, default(T), -1);
+                    break;
+                case 3:
+                    if (row >= 0 && row < m_data.Count)
+                    {
+                        T item = m_data[row];
+                        m_data.RemoveAt(row);
+                        SendCallFunc(RecordMode.REMOVE, this, item, row);
+                    }
+                    break;
+                default:
+                    if (row >= 0 && row < m_data.Count && record.GetRow(row) != null)
+                    {
+                        T item = m_data[row];
+                        VarStore varStore = record.GetRow(row);
+                        varStore.Position = 0;
+                        ReadItemData(row, item, varStore);
+                        SendCallFunc(RecordMode.UPDATE, this, item, row);
+                    }
+                    break;
+            }
+        }
+
+        public virtual void Clear()
+        {
+            m_data.Clear();
+        }
+
+        /// <summary>
+        /// Stops watching the table and drops the items and callbacks.
+        /// </summary>
+        public virtual void Destory()
+        {
+            if (Helper.Net != null && Helper.Net.Record != null)
+            {
+                Helper.Net.Record.Remove(this);
+            }
+            mCallbacks.Clear();
+            m_data.Clear();
+        }
+    }
+
+    /// <summary>
+    /// One table of an object in a view (the object's item ident in the view is mstrItemIndex)
+    /// as a list of items, one per row, kept as Record keeps the player's tables.
+    /// </summary>
+    public abstract class ViewObjRecord<T> : IRecordObserver
+    {
+        protected List<T> m_data = new List<T>();
+
+        private readonly List<ViewObjRecordDelegateFunction<T>> mCallbacks = new List<ViewObjRecordDelegateFunction<T>>();
+
+        private readonly int mViewIdent;
+
+        public int mstrItemIndex;
+
+        public string RecordName { get; private set; }
+
+        public List<T> Data { get { return m_data; } }
+
+        int IRecordObserver.ViewIdent { get { return mViewIdent; } }
+
+        int IRecordObserver.ItemIdent { get { return mstrItemIndex; } }
+
+        public ViewObjRecord(int viewIdent, int itemIndex, string strRecordName)
+        {
+            mViewIdent = viewIdent;
+            mstrItemIndex = itemIndex;
+            RecordName = strRecordName;
+            if (Helper.Net != null && Helper.Net.Record != null)
+            {
+                Helper.Net.Record.Add(this);
+            }
+        }
+
+        protected abstract void ReadItemData(int row, T item, VarStore varStore);
+
+        public void RegistCallback(ViewObjRecordDelegateFunction<T> callback)
+        {
+            if (callback != null && !mCallbacks.Contains(callback))
+                mCallbacks.Add(callback);
+        }
+
+        public void UnRegistCallback(ViewObjRecordDelegateFunction<T> callback)
+        {
+            mCallbacks.Remove(callback);
+        }
+
+        private void SendCallFunc(RecordMode mode, T item, int row)
+        {
+            ViewObjRecordDelegateFunction<T>[] callbacks = mCallbacks.ToArray();
+            for (int i = 0; i < callbacks.Length; i++)
+            {
+                try
+                {
+                    callbacks[i](mode, this, item, row);
+                }
+                catch (Exception e)
+                {
+                    LogHelper.LogError("ViewObjRecord ", RecordName, " callback: ", e.ToString());
+                }
+            }
+        }
+
+        private T ReadRow(IGameRecord record, int row)
+        {
+            T item = Activator.CreateInstance<T>();
+            VarStore varStore = record.GetRow(row);
+            if (varStore != null)
+            {
+                varStore.Position = 0;
+                ReadItemData(row, item, varStore);
+            }
+            return item;
+        }
+
+        /// <summary>
+        /// Reads the whole table as it stands now and tells INIT.
+        /// </summary>
+        public void QueryData()
+        {
+            m_data.Clear();
+            IGameViewObj obj = Helper.Net.GetViewObj(mViewIdent, mstrItemIndex);
+            IGameRecord record = obj != null ? obj.GetRecord(RecordName) : null;
+            if (record != null)
+            {
+                int count = record.GetRowCount();
+                for (int row = 0; row < count; row++)
+                {
+                    m_data.Add(ReadRow(record, row));
+                }
+            }
+            SendCallFunc(RecordMode.INIT, default(T), -1);
+        }
+
+        void IRecordObserver.OnRecordEvent(int op, IGameRecord record, int row, int rows)
+        {
+            switch (op)
+            {
+                case 0:
+                    for (int i = 0; i < rows && row + i < record.GetRowCount(); i++)
+                    {
+                        T item = ReadRow(record, row + i);
+                        m_data.Insert(Math.Min(row + i, m_data.Count), item);
+                        SendCallFunc(RecordMode.ADD, item, row + i);
+                    }
+                    break;
+                case 1:
+                    m_data.Clear();
+                    SendCallFunc(RecordMode.CLEAR, default(T), -1);
+                    break;
+                case 3:
+                    if (row >= 0 && row < m_data.Count)
+                    {
+                        T item = m_data[row];
+                        m_data.RemoveAt(row);
+                        SendCallFunc(RecordMode.REMOVE, item, row);
+                    }
+                    break;
+                default:
+                    if (row >= 0 && row < m_data.Count && record.GetRow(row) != null)
+                    {
+                        T item = m_data[row];
+                        VarStore varStore = record.GetRow(row);
+                        varStore.Position = 0;
+                        ReadItemData(row, item, varStore);
+                        SendCallFunc(RecordMode.UPDATE, item, row);
+                    }
+                    break;
+            }
+        }
+
+        public virtual void Clear()
+        {
+            m_data.Clear();
+        }
+
+        public virtual void Destory()
+        {
+            if (Helper.Net != null && Helper.Net.Record != null)
+            {
+                Helper.Net.Record.Remove(this);
+            }
+            mCallbacks.Clear();
+            m_data.Clear();
+        }
+    }
+}
