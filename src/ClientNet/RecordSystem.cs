@@ -1,31 +1,45 @@
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
+using Civilization.Core.Interface;
 using Civilization.Core.Var;
 
 namespace ClientNet
 {
     /// <summary>
-    /// Hands the table events of the server (NetEventCode.on_record_*, on_view_record_*,
-    /// on_viewobj_record_*) to the records that watch those tables, once GameReceiver has applied
-    /// them, and tells when the player's tables have all come (on_record_table).
+    /// Hands the table events of the server (NetEventCode.on_record_* for the player's tables,
+    /// on_viewobj_record_* for the tables of objects in views), once GameReceiver has applied
+    /// them, to every record registered here, each of which picks its own table; and tells when
+    /// the player's tables have all come (on_record_table).
     /// </summary>
     public class RecordSystem
     {
-        private readonly List<IRecordObserver> mObservers = new List<IRecordObserver>();
+        private readonly List<IRecord> mRecords = new List<IRecord>();
+        private readonly List<IViewObjRecord> mViewObjRecords = new List<IViewObjRecord>();
         private Action mOnFinished;
 
         public bool Finished { get; private set; }
 
-        public void Add(IRecordObserver observer)
+        public void Add(IRecord record)
         {
-            if (observer != null && !mObservers.Contains(observer))
-                mObservers.Add(observer);
+            if (record != null && !mRecords.Contains(record))
+                mRecords.Add(record);
         }
 
-        public void Remove(IRecordObserver observer)
+        public void Remove(IRecord record)
         {
-            mObservers.Remove(observer);
+            mRecords.Remove(record);
+        }
+
+        public void Add(IViewObjRecord record)
+        {
+            if (record != null && !mViewObjRecords.Contains(record))
+                mViewObjRecords.Add(record);
+        }
+
+        public void Remove(IViewObjRecord record)
+        {
+            mViewObjRecords.Remove(record);
         }
 
         public void SetCreateRecordFinished(Action callback)
@@ -39,7 +53,6 @@ namespace ClientNet
             {
                 int code = op;
                 net.RegistRecvCallBack(NetEventCode.on_record_add_row + op, args => OnRecord(code, args));
-                net.RegistRecvCallBack(NetEventCode.on_view_record_add_row + op, args => OnViewRecord(code, args));
                 net.RegistRecvCallBack(NetEventCode.on_viewobj_record_add_row + op, args => OnViewObjRecord(code, args));
             }
             net.RegistRecvCallBack(NetEventCode.on_record_table, OnRecordTable);
@@ -50,7 +63,6 @@ namespace ClientNet
             for (int op = 0; op < 5; op++)
             {
                 net.UnRegistRecvCallBack(NetEventCode.on_record_add_row + op);
-                net.UnRegistRecvCallBack(NetEventCode.on_view_record_add_row + op);
                 net.UnRegistRecvCallBack(NetEventCode.on_viewobj_record_add_row + op);
             }
             net.UnRegistRecvCallBack(NetEventCode.on_record_table);
@@ -74,21 +86,27 @@ namespace ClientNet
                 mOnFinished();
         }
 
+        // op: the offset of the event code from on_record_add_row (add, clear, grid, remove,
+        // single grid), the same for the on_viewobj_record_* codes.
         private void OnRecord(int op, VarStore args)
         {
             if (!Helper.Net.IsPlayer(args.GetUniqueID(0)))
                 return;
             IGameSceneObj player = Helper.Net.GetCurrentPlayer();
             string name = args.GetString(1);
-            Dispatch(op, -1, -1, name, player != null ? player.GetRecord(name) : null, args, 2);
-        }
-
-        private void OnViewRecord(int op, VarStore args)
-        {
-            int view = args.GetInt(0);
-            string name = args.GetString(1);
-            IGameView gameView = Helper.Net.GetView(view);
-            Dispatch(op, view, -1, name, gameView != null ? gameView.GetRecord(name) : null, args, 2);
+            IGameRecord record = player != null ? player.GetRecord(name) : null;
+            IRecord[] records = mRecords.ToArray();
+            for (int i = 0; i < records.Length; i++)
+            {
+                switch (op)
+                {
+                    case 0: records[i].on_record_add_row(name, record, args.GetInt(2), args.GetInt(3)); break;
+                    case 1: records[i].on_record_clear(name); break;
+                    case 2: records[i].on_record_grid(name, record, args.GetInt(2)); break;
+                    case 3: records[i].on_record_remove_row(name, record, args.GetInt(2)); break;
+                    case 4: records[i].on_record_single_grid(name, record, args.GetInt(2), args.GetInt(3)); break;
+                }
+            }
         }
 
         private void OnViewObjRecord(int op, VarStore args)
@@ -97,52 +115,17 @@ namespace ClientNet
             int item = args.GetInt(1);
             string name = args.GetString(2);
             IGameViewObj obj = Helper.Net.GetViewObj(view, item);
-            Dispatch(op, view, item, name, obj != null ? obj.GetRecord(name) : null, args, 3);
-        }
-
-        private void Dispatch(int op, int view, int item, string name, IGameRecord record, VarStore args, int index)
-        {
-            if (record == null)
-                return;
-            switch (op)
+            IGameRecord record = obj != null ? obj.GetRecord(name) : null;
+            IViewObjRecord[] records = mViewObjRecords.ToArray();
+            for (int i = 0; i < records.Length; i++)
             {
-                case 0:
-                    Notify(op, view, item, name, record, args.GetInt(index), args.GetInt(index + 1));
-                    break;
-                case 1:
-                    Notify(op, view, item, name, record, -1, 0);
-                    break;
-                case 2:
-                    {
-                        List<int> rows = new List<int>();
-                        int count = args.GetInt(index++);
-                        for (int i = 0; i < count; i++, index += 3)
-                        {
-                            int row = args.GetInt(index);
-                            if (!rows.Contains(row))
-                                rows.Add(row);
-                        }
-                        for (int i = 0; i < rows.Count; i++)
-                        {
-                            Notify(op, view, item, name, record, rows[i], 1);
-                        }
-                    }
-                    break;
-                default:
-                    Notify(op, view, item, name, record, args.GetInt(index), 1);
-                    break;
-            }
-        }
-
-        private void Notify(int op, int view, int item, string name, IGameRecord record, int row, int rows)
-        {
-            IRecordObserver[] observers = mObservers.ToArray();
-            for (int i = 0; i < observers.Length; i++)
-            {
-                IRecordObserver observer = observers[i];
-                if (observer.RecordName == name && observer.ViewIdent == view && observer.ItemIdent == item)
+                switch (op)
                 {
-                    observer.OnRecordEvent(op, record, row, rows);
+                    case 0: records[i].on_record_add_row(view, item, name, record, args.GetInt(3), args.GetInt(4)); break;
+                    case 1: records[i].on_record_clear(view, item, name); break;
+                    case 2: records[i].on_record_grid(view, item, name, record, args.GetInt(3)); break;
+                    case 3: records[i].on_record_remove_row(view, item, name, record, args.GetInt(3)); break;
+                    case 4: records[i].on_record_single_grid(view, item, name, record, args.GetInt(3), args.GetInt(4)); break;
                 }
             }
         }

@@ -1,31 +1,32 @@
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
-using Civilization.Core.Net;
+using Civilization.Core.Interface;
 using Civilization.Core.Var;
 
 namespace ClientNet
 {
     /// <summary>
-    /// Hands the view events of the server, once GameReceiver has applied them, to the data views
-    /// that watch those views, and tells when the views have all come (on_view_change).
+    /// Hands the view events of the server, once GameReceiver has applied them, to every data
+    /// view registered here, each of which picks its own view; and tells when the views have all
+    /// come (on_view_change).
     /// </summary>
     public class ViewSystem
     {
-        private readonly List<IViewObserver> mObservers = new List<IViewObserver>();
+        private readonly List<IDataView> mViews = new List<IDataView>();
         private Action mOnFinished;
 
         public bool Finished { get; private set; }
 
-        public void Add(IViewObserver observer)
+        public void Add(IDataView view)
         {
-            if (observer != null && !mObservers.Contains(observer))
-                mObservers.Add(observer);
+            if (view != null && !mViews.Contains(view))
+                mViews.Add(view);
         }
 
-        public void Remove(IViewObserver observer)
+        public void Remove(IDataView view)
         {
-            mObservers.Remove(observer);
+            mViews.Remove(view);
         }
 
         public void SetCreateViewFinished(Action callback)
@@ -35,13 +36,13 @@ namespace ClientNet
 
         public void RegistCallback(NetHelper net)
         {
-            net.RegistRecvCallBack(NetEventCode.on_create_view, args => Notify(ViewMode.CREATE, args.GetInt(0), -1));
-            net.RegistRecvCallBack(NetEventCode.on_delete_view, args => Notify(ViewMode.DELETAVIEW, args.GetInt(0), -1));
-            net.RegistRecvCallBack(NetEventCode.on_view_property, args => Notify(ViewMode.PROPUPDATE, args.GetInt(0), -1));
-            net.RegistRecvCallBack(NetEventCode.on_view_add, args => Notify(ViewMode.ADDVIEWOBJ, args.GetInt(0), args.GetInt(1)));
-            net.RegistRecvCallBack(NetEventCode.on_view_remove, args => Notify(ViewMode.REMOVEOBJ, args.GetInt(0), args.GetInt(1)));
-            net.RegistRecvCallBack(NetEventCode.on_view_object_property, args => Notify(ViewMode.UPDATEVIEWOBJ, args.GetInt(0), args.GetInt(1)));
-            net.RegistRecvCallBack(NetEventCode.on_view_object_property_change, args => Notify(ViewMode.UPDATEVIEWOBJ, args.GetInt(0), args.GetInt(1)));
+            net.RegistRecvCallBack(NetEventCode.on_create_view, args => Each(v => v.on_create_view(args.GetInt(0), args.GetInt(1))));
+            net.RegistRecvCallBack(NetEventCode.on_delete_view, args => Each(v => v.on_delete_view(args.GetInt(0))));
+            net.RegistRecvCallBack(NetEventCode.on_view_property, args => Each(v => v.on_view_property(args.GetInt(0), args.GetInt(1))));
+            net.RegistRecvCallBack(NetEventCode.on_view_add, args => Each(v => v.on_view_add(args.GetInt(0), args.GetInt(1))));
+            net.RegistRecvCallBack(NetEventCode.on_view_remove, args => Each(v => v.on_view_remove(args.GetInt(0), args.GetInt(1))));
+            net.RegistRecvCallBack(NetEventCode.on_view_object_property, args => Each(v => v.on_view_object_property(args.GetInt(0), args.GetInt(1), args.GetInt(2))));
+            net.RegistRecvCallBack(NetEventCode.on_view_object_property_change, args => Each(v => v.on_view_object_property_change(args.GetInt(0), args.GetInt(1), args.GetString(2))));
             net.RegistRecvCallBack(NetEventCode.on_view_change, OnViewsFinished);
         }
 
@@ -73,15 +74,12 @@ namespace ClientNet
                 mOnFinished();
         }
 
-        private void Notify(ViewMode mode, int view, int item)
+        private void Each(Action<IDataView> call)
         {
-            IViewObserver[] observers = mObservers.ToArray();
-            for (int i = 0; i < observers.Length; i++)
+            IDataView[] views = mViews.ToArray();
+            for (int i = 0; i < views.Length; i++)
             {
-                if (observers[i].ViewIdent == view)
-                {
-                    observers[i].OnViewEvent(mode, item);
-                }
+                call(views[i]);
             }
         }
     }

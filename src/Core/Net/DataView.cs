@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ClientNet;
 using Civilization.Core.Helpers;
+using Civilization.Core.Interface;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Utils;
 
@@ -12,15 +13,13 @@ namespace Civilization.Core.Net
     /// by ReadItemData; it follows the view's changes and tells each of them to its callbacks. It
     /// watches the view from its making until Destory.
     /// </summary>
-    public abstract class DataView<T> : IViewObserver
+    public abstract class DataView<T> : IDataView
     {
         private readonly int mViewIdent;
 
         private readonly List<ViewFunction<T>> mCallbacks = new List<ViewFunction<T>>();
 
         public DictionaryEx<int, T> Data { get; private set; }
-
-        int IViewObserver.ViewIdent { get { return mViewIdent; } }
 
         public DataView(int viewIdent)
         {
@@ -88,47 +87,65 @@ namespace Civilization.Core.Net
             }
         }
 
-        void IViewObserver.OnViewEvent(ViewMode mode, int objIndex)
+        public void on_create_view(int view_id, int capacity)
+        {
+            if (view_id != mViewIdent)
+                return;
+            ReadAll();
+            SendCallFunc(ViewMode.CREATE, default(T), -1);
+        }
+
+        public void on_delete_view(int view_id)
+        {
+            if (view_id != mViewIdent)
+                return;
+            Data.Clear();
+            SendCallFunc(ViewMode.DELETAVIEW, default(T), -1);
+        }
+
+        public void on_view_property(int view_id, int count)
+        {
+            if (view_id == mViewIdent)
+                SendCallFunc(ViewMode.PROPUPDATE, default(T), -1);
+        }
+
+        public void on_view_add(int view_id, int obj_index)
+        {
+            if (view_id != mViewIdent)
+                return;
+            T item = Activator.CreateInstance<T>();
+            ReadItemData(item, Helper.Net.GetViewObj(mViewIdent, obj_index), obj_index);
+            Data.Remove(obj_index);
+            Data.Add(obj_index, item);
+            SendCallFunc(ViewMode.ADDVIEWOBJ, item, obj_index);
+        }
+
+        public void on_view_remove(int view_id, int obj_index)
         {
             T item;
-            switch (mode)
-            {
-                case ViewMode.CREATE:
-                    ReadAll();
-                    SendCallFunc(mode, default(T), -1);
-                    break;
-                case ViewMode.DELETAVIEW:
-                    Data.Clear();
-                    SendCallFunc(mode, default(T), -1);
-                    break;
-                case ViewMode.ADDVIEWOBJ:
-                    {
-                        IGameViewObj viewObj = Helper.Net.GetViewObj(mViewIdent, objIndex);
-                        item = Activator.CreateInstance<T>();
-                        ReadItemData(item, viewObj, objIndex);
-                        Data.Remove(objIndex);
-                        Data.Add(objIndex, item);
-                        SendCallFunc(mode, item, objIndex);
-                    }
-                    break;
-                case ViewMode.REMOVEOBJ:
-                    if (Data.TryGetValue(objIndex, out item))
-                    {
-                        Data.Remove(objIndex);
-                        SendCallFunc(mode, item, objIndex);
-                    }
-                    break;
-                case ViewMode.UPDATEVIEWOBJ:
-                    if (Data.TryGetValue(objIndex, out item))
-                    {
-                        ReadItemData(item, Helper.Net.GetViewObj(mViewIdent, objIndex), objIndex);
-                        SendCallFunc(mode, item, objIndex);
-                    }
-                    break;
-                default:
-                    SendCallFunc(mode, default(T), objIndex);
-                    break;
-            }
+            if (view_id != mViewIdent || !Data.TryGetValue(obj_index, out item))
+                return;
+            Data.Remove(obj_index);
+            SendCallFunc(ViewMode.REMOVEOBJ, item, obj_index);
+        }
+
+        public void on_view_object_property(int view_id, int obj_index, int count)
+        {
+            UpdateItem(view_id, obj_index);
+        }
+
+        public void on_view_object_property_change(int view_id, int obj_index, string name)
+        {
+            UpdateItem(view_id, obj_index);
+        }
+
+        private void UpdateItem(int view_id, int obj_index)
+        {
+            T item;
+            if (view_id != mViewIdent || !Data.TryGetValue(obj_index, out item))
+                return;
+            ReadItemData(item, Helper.Net.GetViewObj(mViewIdent, obj_index), obj_index);
+            SendCallFunc(ViewMode.UPDATEVIEWOBJ, item, obj_index);
         }
 
         public virtual void Clear()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ClientNet;
 using Civilization.Core.Helpers;
+using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Helpers;
 
@@ -12,7 +13,7 @@ namespace Civilization.Core.Net
     /// ReadItemData; it follows the table's changes and tells each of them to its callbacks.
     /// It watches the table from its making until Destory.
     /// </summary>
-    public abstract class Record<T> : IRecordObserver
+    public abstract class Record<T> : IRecord
     {
         protected List<T> m_data = new List<T>();
 
@@ -21,10 +22,6 @@ namespace Civilization.Core.Net
         public string RecordName { get; private set; }
 
         public List<T> Data { get { return m_data; } }
-
-        int IRecordObserver.ViewIdent { get { return -1; } }
-
-        int IRecordObserver.ItemIdent { get { return -1; } }
 
         public Record(string strRecordName)
         {
@@ -113,36 +110,51 @@ namespace Civilization.Core.Net
             }
         }
 
-        void IRecordObserver.OnRecordEvent(int op, IGameRecord record, int row, int rows)
+        public void on_record_remove_row(string strRecordName, IGameRecord record, int nRow)
         {
-            switch (op)
+            if (RecordName != strRecordName || nRow < 0 || nRow >= m_data.Count)
+                return;
+            T item = m_data[nRow];
+            m_data.RemoveAt(nRow);
+            SendCallFunc(RecordMode.REMOVE, this, item, nRow);
+        }
+
+        /// <summary>
+        /// nCount cells changed somewhere in the table: every row is read again and told as UPDATE.
+        /// </summary>
+        public void on_record_grid(string strRecordName, IGameRecord record, int nCount)
+        {
+            if (RecordName != strRecordName || record == null)
+                return;
+            for (int row = 0; row < m_data.Count && row < record.GetRowCount(); row++)
             {
-                case 0:
-                    on_record_add_row(RecordName, record, row, rows);
-                    break;
-                case 1:
-                    m_data.Clear();
-                    SendCallFunc(RecordMode.CLEAR, this, default(T), -1);
-                    break;
-                case 3:
-                    if (row >= 0 && row < m_data.Count)
-                    {
-                        T item = m_data[row];
-                        m_data.RemoveAt(row);
-                        SendCallFunc(RecordMode.REMOVE, this, item, row);
-                    }
-                    break;
-                default:
-                    if (row >= 0 && row < m_data.Count && record.GetRow(row) != null)
-                    {
-                        T item = m_data[row];
-                        VarStore varStore = record.GetRow(row);
-                        varStore.Position = 0;
-                        ReadItemData(row, item, varStore);
-                        SendCallFunc(RecordMode.UPDATE, this, item, row);
-                    }
-                    break;
+                Update(record, row);
             }
+        }
+
+        public void on_record_single_grid(string strRecordName, IGameRecord record, int nRow, int nCol)
+        {
+            if (RecordName != strRecordName || record == null)
+                return;
+            if (nRow >= 0 && nRow < m_data.Count && nRow < record.GetRowCount())
+                Update(record, nRow);
+        }
+
+        public void on_record_clear(string strRecordName)
+        {
+            if (RecordName != strRecordName)
+                return;
+            m_data.Clear();
+            SendCallFunc(RecordMode.CLEAR, this, default(T), -1);
+        }
+
+        private void Update(IGameRecord record, int row)
+        {
+            T item = m_data[row];
+            VarStore varStore = record.GetRow(row);
+            varStore.Position = 0;
+            ReadItemData(row, item, varStore);
+            SendCallFunc(RecordMode.UPDATE, this, item, row);
         }
 
         public virtual void Clear()
@@ -168,7 +180,7 @@ namespace Civilization.Core.Net
     /// One table of an object in a view (the object's item ident in the view is mstrItemIndex)
     /// as a list of items, one per row, kept as Record keeps the player's tables.
     /// </summary>
-    public abstract class ViewObjRecord<T> : IRecordObserver
+    public abstract class ViewObjRecord<T> : IViewObjRecord
     {
         protected List<T> m_data = new List<T>();
 
@@ -181,10 +193,6 @@ namespace Civilization.Core.Net
         public string RecordName { get; private set; }
 
         public List<T> Data { get { return m_data; } }
-
-        int IRecordObserver.ViewIdent { get { return mViewIdent; } }
-
-        int IRecordObserver.ItemIdent { get { return mstrItemIndex; } }
 
         public ViewObjRecord(int viewIdent, int itemIndex, string strRecordName)
         {
@@ -257,41 +265,65 @@ namespace Civilization.Core.Net
             SendCallFunc(RecordMode.INIT, default(T), -1);
         }
 
-        void IRecordObserver.OnRecordEvent(int op, IGameRecord record, int row, int rows)
+        private bool Mine(int iViewID, int iViewObjIndex, string strRecordName)
         {
-            switch (op)
+            return iViewID == mViewIdent && iViewObjIndex == mstrItemIndex && strRecordName == RecordName;
+        }
+
+        public void on_record_add_row(int iViewID, int iViewObjIndex, string strRecordName, IGameRecord record, int nRow, int nRows)
+        {
+            if (!Mine(iViewID, iViewObjIndex, strRecordName) || record == null)
+                return;
+            for (int i = 0; i < nRows && nRow + i < record.GetRowCount(); i++)
             {
-                case 0:
-                    for (int i = 0; i < rows && row + i < record.GetRowCount(); i++)
-                    {
-                        T item = ReadRow(record, row + i);
-                        m_data.Insert(Math.Min(row + i, m_data.Count), item);
-                        SendCallFunc(RecordMode.ADD, item, row + i);
-                    }
-                    break;
-                case 1:
-                    m_data.Clear();
-                    SendCallFunc(RecordMode.CLEAR, default(T), -1);
-                    break;
-                case 3:
-                    if (row >= 0 && row < m_data.Count)
-                    {
-                        T item = m_data[row];
-                        m_data.RemoveAt(row);
-                        SendCallFunc(RecordMode.REMOVE, item, row);
-                    }
-                    break;
-                default:
-                    if (row >= 0 && row < m_data.Count && record.GetRow(row) != null)
-                    {
-                        T item = m_data[row];
-                        VarStore varStore = record.GetRow(row);
-                        varStore.Position = 0;
-                        ReadItemData(row, item, varStore);
-                        SendCallFunc(RecordMode.UPDATE, item, row);
-                    }
-                    break;
+                T item = ReadRow(record, nRow + i);
+                m_data.Insert(Math.Min(nRow + i, m_data.Count), item);
+                SendCallFunc(RecordMode.ADD, item, nRow + i);
             }
+        }
+
+        public void on_record_remove_row(int iViewID, int iViewObjIndex, string strRecordName, IGameRecord record, int nRow)
+        {
+            if (!Mine(iViewID, iViewObjIndex, strRecordName) || nRow < 0 || nRow >= m_data.Count)
+                return;
+            T item = m_data[nRow];
+            m_data.RemoveAt(nRow);
+            SendCallFunc(RecordMode.REMOVE, item, nRow);
+        }
+
+        public void on_record_grid(int iViewID, int iViewObjIndex, string strRecordName, IGameRecord record, int nCount)
+        {
+            if (!Mine(iViewID, iViewObjIndex, strRecordName) || record == null)
+                return;
+            for (int row = 0; row < m_data.Count && row < record.GetRowCount(); row++)
+            {
+                Update(record, row);
+            }
+        }
+
+        public void on_record_single_grid(int iViewID, int iViewObjIndex, string strRecordName, IGameRecord record, int nRow, int nCol)
+        {
+            if (!Mine(iViewID, iViewObjIndex, strRecordName) || record == null)
+                return;
+            if (nRow >= 0 && nRow < m_data.Count && nRow < record.GetRowCount())
+                Update(record, nRow);
+        }
+
+        public void on_record_clear(int iViewID, int iViewObjIndex, string strRecordName)
+        {
+            if (!Mine(iViewID, iViewObjIndex, strRecordName))
+                return;
+            m_data.Clear();
+            SendCallFunc(RecordMode.CLEAR, default(T), -1);
+        }
+
+        private void Update(IGameRecord record, int row)
+        {
+            T item = m_data[row];
+            VarStore varStore = record.GetRow(row);
+            varStore.Position = 0;
+            ReadItemData(row, item, varStore);
+            SendCallFunc(RecordMode.UPDATE, item, row);
         }
 
         public virtual void Clear()
