@@ -1,20 +1,16 @@
 using UnityEngine;
 using Civilization.Launch.Utils.Character;
-using Civilization.GameLogic.API;
 using Civilization.Launch.Define;
 using Civilization.Core.Pools;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.Scene.Fight.Actor;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
 using Civilization.Launch.Manager;
 using Civilization.Launch.Annotation;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
-using Civilization.GameLogic.Scene.Fight.Battle;
-
-/// <summary>
+using API = Civilization.GameLogic.API;
 /// Flying unit that, on landing, sinks its flying model and shadow, then loads a foot soldier that
 /// drops from FootmanJumpHeight to the ground. While isTransformed is true, state-driven animation
 /// is skipped so the landing and flying sequences are not overridden.
@@ -157,7 +153,7 @@ public class SkyActor2D : ActorBase2D
         // Only a flying unit sinks on death; a ground unit keeps its position.
         if (mActorLayer == ActorLayer.Sky)
         {
-            this.ballonLandSecond = GameTime.Time;
+            this.ballonLandSecond = API.GameTime.Time;
         }
     }
 
@@ -198,11 +194,11 @@ public class SkyActor2D : ActorBase2D
             return;
         }
 
-        if (GameTime.Time >= footmanJumpSecond)
+        if (API.GameTime.Time >= footmanJumpSecond)
         {
             FootmanJumpHandler(deltaTime);
         }
-        if (GameTime.Time >= ballonLandSecond)
+        if (API.GameTime.Time >= ballonLandSecond)
         {
             BallonLandHandler(deltaTime);
         }
@@ -240,12 +236,12 @@ public class SkyActor2D : ActorBase2D
         {
             // keyParam is "prefabName;offset". Empty entries are dropped, so fewer than two parts
             // fires nothing.
-            string[] param = StringHelper.Split(keyParam, ';', System.StringSplitOptions.RemoveEmptyEntries);
+            string[] param = API.StringHelper.Split(keyParam, ';', System.StringSplitOptions.RemoveEmptyEntries);
             if (param.Length >= 2)
             {
                 string prefabName = param[0];
                 //选取中心发射点
-                Vector3 initPos = StringHelper.ParseVector3(param[1]);
+                Vector3 initPos = API.StringHelper.ParseVector3(param[1]);
                 Pools pools = null;
                 PrefabPools prefabPools = null;
                 if (Helper.Pool.TryGetPools(prefabName, out pools))
@@ -366,7 +362,7 @@ public class SkyActor2D : ActorBase2D
                     // A dead unit keeps its death pose while it still sinks.
                     if(actorController.AnimationName != "Death")
                         actorController.Play("Land");
-                    ballonLandSecond = GameTime.Time;
+                    ballonLandSecond = API.GameTime.Time;
                     SetEffectsLayerHandler();
                     break;
                 }
@@ -473,7 +469,7 @@ public class SkyActor2D : ActorBase2D
             if (mFlyModel.transform.localPosition.y <= BallonLandScale && isTransformed)
             {
                 LoadFootMan();
-                footmanJumpSecond = GameTime.Time;
+                footmanJumpSecond = API.GameTime.Time;
             }
         }
 
@@ -520,9 +516,9 @@ public class SkyActor2D : ActorBase2D
             // Only Left_Blue and Right_Red load a soldier; other directions load none but still
             // finish the transformation.
             if(showDirection == Civilization.GameLogic.Scene.Fight.Direction.Left_Blue){                
-                LoadSoldier(StringHelper.StringBuilder(prefabPath, "_Blue"), FootmanJumpHeight);
+                LoadSoldier(API.StringHelper.StringBuilder(prefabPath, "_Blue"), FootmanJumpHeight);
             }else if(showDirection == Civilization.GameLogic.Scene.Fight.Direction.Right_Red){
-                LoadSoldier(StringHelper.StringBuilder(prefabPath, "_Red"), FootmanJumpHeight);
+                LoadSoldier(API.StringHelper.StringBuilder(prefabPath, "_Red"), FootmanJumpHeight);
             }
         }else{
             LogHelper.LogError("Loaded model " + mSubSoliderType.ToString() + " failure!");

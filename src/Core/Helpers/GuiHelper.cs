@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.UI;
 using Civilization.Launch.Helpers;
-using CL_Game.Logic.MVC.GUI.Info;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Pools;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Core.Helpers
 {
@@ -314,7 +313,7 @@ namespace Civilization.Core.Helpers
         {
             string strPanel = typeof(T).ToString();
             // Logs before the call, so the hide is recorded even if there is no GUI system.
-            LogHelper.Log(StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
+            LogHelper.Log(API.StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
 
             if (mGuiSystem != null)
             {
@@ -331,7 +330,7 @@ namespace Civilization.Core.Helpers
         public void DestroyPanel(string strPanel)
         {
             // The log text reads HidePanel even though this destroys the panel.
-            LogHelper.Log(StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
+            LogHelper.Log(API.StringHelper.StringBuilder("GUIHelper.HidePanel	", strPanel));
             if (mGuiSystem != null)
             {
                 mGuiSystem.DestroyPanel(strPanel);

@@ -2,13 +2,10 @@ using UnityEngine;
 using Civilization.Core.Net;
 using System;
 using System.Collections.Generic;
-using PRIVEVAN.Server.Tools;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Xml.Model;
-
 namespace Civilization.GameLogic.ServerData
 {
     #region ArmyInfo

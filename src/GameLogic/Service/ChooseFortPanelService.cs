@@ -1,20 +1,15 @@
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Net.Message;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Tool;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.FloatingTextService;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
 using Civilization.Lanuch.SystemText;
-using ClientDataModule;
 using System.Collections.Generic;
 using UnityEngine;
-using GameConfig;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.Service

@@ -1,13 +1,10 @@
 using System.IO;
 using System.Text;
-using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Tar;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Path;
 using Civilization.Core.Res;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Sound;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Config;
 using Civilization.Launch.Delegate;

@@ -1,14 +1,10 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Welmerel;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Service.WS;
-using Civilization.GameLogic.Service.WS.Request;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Widget;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;
@@ -22,7 +18,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
-using Aladdin.Hummer;
 
 namespace Civilization.GameLogic.UI
 {

@@ -2,12 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Var;
-using Civilization.API;
-using Civilization.GameLogic.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Data;
-
 namespace Civilization.GameLogic.UI
 {
     public class AllianceConstructionStyle : TileNoneStyle
@@ -32,7 +28,7 @@ namespace Civilization.GameLogic.UI
             // other tile always gets one.
             if (mLayerType == 0 && mTileInfo != null && mTileInfo.Adscription == 0)
             {
-                var gameConfigSer = Serial.GetSerializer<GameConfigSerializer>();
+                var gameConfigSer = API.Serial.GetSerializer<GameConfigSerializer>();
                 //海面判断
                 if (!bChancelPoint && gameConfigSer != null && gameConfigSer.GetGameConfigById("ShowSeaDefend") == "1")
                 {

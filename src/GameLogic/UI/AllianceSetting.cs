@@ -1,9 +1,7 @@
-using API;
 using Civilization.Core.Debug4Unity;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.DataTemp;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
@@ -168,7 +166,7 @@ namespace Civilization.GameLogic.UI
                     var info = xmlSer.GetEraRegionInfoByEra(curId);
                     if (info != null)
                     {
-                        return Tools.IntParse(info.Level);
+                        return API.Tools.IntParse(info.Level);
                     }
                 }
                 // Used when the era table, the service or the current era's entry is missing.

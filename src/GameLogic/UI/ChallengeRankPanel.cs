@@ -1,13 +1,11 @@
 using UnityEngine;
 using Civilization.Core.Interface;
 using UnityEngine.UI;
-using API;
 using System.Collections;
 using System.Collections.Generic;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using UnityEngine.UI.Extends;
-using Net.Msg;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Rank;
@@ -68,13 +66,13 @@ namespace Civilization.GameLogic.UI
 			mBgTex = GetChild<CRawImage>("UI/Image");
 			if (mBgTex != null)
 			{
-				UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath,
+				API.UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath,
 					ViewData.Background_Path, "default");
 			}
 			mMask = GetChild<CRawImage>("Mask");
 			if (mMask != null)
 			{
-				UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, 
+				API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, 
 					ViewData.Background_Path, "default");
 			}
 
@@ -188,12 +186,12 @@ namespace Civilization.GameLogic.UI
 			else
 			{
 				// Without stored details the player's own current data is shown instead.
-				info = new ChallengeRankInfo(Role.Nobility_Rank,
-					Role.Level,
-					Role.PlayerCityCounts,
-					Role.GuildName,
-					Role.GridAmount,
-					Role.Name);
+				info = new ChallengeRankInfo(API.Role.Nobility_Rank,
+					API.Role.Level,
+					API.Role.PlayerCityCounts,
+					API.Role.GuildName,
+					API.Role.GridAmount,
+					API.Role.Name);
 			}
 			ShowPersonalInfo(info);
 		}
@@ -266,8 +264,8 @@ namespace Civilization.GameLogic.UI
 			// The rank data is reset before the two own-rank queries are sent, each time the panel
 			// is shown.
 			mChallengeRankData.Init();
-			API.Rank.GetGlobalRank(mChallengeRankData.RECORDNAME, Role.UniqueId);
-			API.Rank.GetGlobalScore(mChallengeRankData.RECORDNAME, Role.UniqueId);
+			API.Rank.GetGlobalRank(mChallengeRankData.RECORDNAME, API.Role.UniqueId);
+			API.Rank.GetGlobalScore(mChallengeRankData.RECORDNAME, API.Role.UniqueId);
 		}
 		public override void OnHide()
 		{

@@ -6,7 +6,6 @@ using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 
 using Civilization.GameLogic.Scene.World;
-using API;
 using UnityEngine;
 using Civilization.Core.Services;
 using Civilization.GameLogic.Service;
@@ -97,7 +96,7 @@ namespace Civilization.GameLogic.UI
             {
                 DateTime date = new DateTime().AddSeconds(Timer);
 
-                string str = StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
+                string str = API.StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
                 StrTimer = str;
             }
             else if (CanReach == -1)     //不能到达
@@ -138,7 +137,7 @@ namespace Civilization.GameLogic.UI
             {
                 DateTime date = new DateTime().AddSeconds(Timer);
 
-                string str = StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
+                string str = API.StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
                 StrTimer = str;
             }
             else if (CanReach == -1)     //不能到达

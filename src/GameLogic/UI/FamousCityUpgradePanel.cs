@@ -2,22 +2,18 @@ using System.Collections.Generic;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Launch.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
-using civilization;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Core.DBase;
-using Signalling;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using UnityEngine.UI.Extends.Scroll;
 using UnityEngine.EventSystems;
 using Callback = Civilization.Launch.Layer.Callback;
 using Page = Civilization.Launch.Page;
@@ -25,8 +21,6 @@ using PageMode = Civilization.Launch.PageMode;
 using SceneObserver = Civilization.Launch.SceneObserver;
 using SignalsFunc00 = SignalsFunc0.SignalsFunc00;
 using CText = UnityEngine.UI.Extends.CText;
-using EventTriggerListener = UnityEngine.UI.Extends.EventTriggerListener;
-using Invoke = UnityEngine.UI.Extends.Invoke;
 
 namespace Civilization.GameLogic.UI
 {

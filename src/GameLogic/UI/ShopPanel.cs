@@ -5,9 +5,8 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using WebSocketSharp.Net;
+using System.Web;
 
-using API;
 
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
@@ -170,8 +169,8 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private int OnComparePrize(PaymentConfigData x, PaymentConfigData y)
         {
-            int xMoneyCost = StringHelper.IntParse(x.MoneyCost, 0);
-            int yMoneyCost = StringHelper.IntParse(y.MoneyCost, 0);
+            int xMoneyCost = API.StringHelper.IntParse(x.MoneyCost, 0);
+            int yMoneyCost = API.StringHelper.IntParse(y.MoneyCost, 0);
             if (x.PayType == y.PayType)
             {
                 if (xMoneyCost > yMoneyCost)

@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
@@ -16,7 +16,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         private string mDes;
         public DInnerSeaTradeInfo(XMLNode table)
         {
-            this.mLevel = StringHelper.IntParse(table.GetValue("@Level"),0);
+            this.mLevel = API.StringHelper.IntParse(table.GetValue("@Level"),0);
             this.mDes = table.GetValue("@Des");
         }
         public int Level

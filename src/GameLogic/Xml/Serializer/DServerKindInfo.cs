@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 
@@ -19,7 +19,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             mID = table.GetValue("@ID");
             mName = table.GetValue("@Name");
             mTag = table.GetValue("@Tag");
-            mChannel = StringHelper.IntParse(table.GetValue("@Channel"));
+            mChannel = API.StringHelper.IntParse(table.GetValue("@Channel"));
 		}
 
         public string ID

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    [System.Serializable]
+    public class AreasidinfoclientInfo
+    {
+        [SerializeField]
+        private string mUIString;
+
+        public string UIString { get { return mUIString; } }
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    [System.Serializable]
+    public class CustomRecHeroInfo
+    {
+        [SerializeField]
+        private string mSkill_rec;
+
+        public string Skill_rec { get { return mSkill_rec; } }
+    }
+}
