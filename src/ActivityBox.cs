@@ -9,7 +9,7 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.Core.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Event;
@@ -149,7 +149,7 @@ public class ActivityBox : ISubUI
                 }
                 // Reaching the threshold exactly counts as claimable, which is the same rule the
                 // panel's get button uses.
-                if (Role.ActivityVaule >= NodeInfo.VitalityCount)
+                if (API.Role.ActivityVaule >= NodeInfo.VitalityCount)
                 {
                     mEffect.SetActive(true);
                     stage = ActivityBox.BoxStage.CanGet;

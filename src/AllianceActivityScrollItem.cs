@@ -7,9 +7,7 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-
-/// <summary>
+using API = Civilization.GameLogic.API;
 /// 联盟活动滚动条目
 /// </summary>
 public class AllianceActivityScrollItem : ScrollCellBase
@@ -58,8 +56,8 @@ public class AllianceActivityScrollItem : ScrollCellBase
         {
             if (mTypeLabel != null)
             {
-                string uiKey = StringHelper.StringBuilder("AllianceActivityScrollItem", mAllianceActivityMain.MainID);
-                mTypeLabel.text = Text.GetUIString(uiKey);
+                string uiKey = API.StringHelper.StringBuilder("AllianceActivityScrollItem", mAllianceActivityMain.MainID);
+                mTypeLabel.text = API.Text.GetUIString(uiKey);
             }
             if (mRedPoint != null)
             {
@@ -68,7 +66,7 @@ public class AllianceActivityScrollItem : ScrollCellBase
                 AllianceActivityPanel panel = Helper.GUI.GetPanel<AllianceActivityPanel>();
                 if (panel != null && panel.mAllianceActivityRecord != null)
                 {
-                    mRedPoint.SetActive(panel.mAllianceActivityRecord.IsRedPoint(StringHelper.IntParse(mAllianceActivityMain.MainID)));
+                    mRedPoint.SetActive(panel.mAllianceActivityRecord.IsRedPoint(API.StringHelper.IntParse(mAllianceActivityMain.MainID)));
                 }
             }
 

@@ -1,4 +1,3 @@
-using frame8.Logic.Misc.Other.Extensions;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.HotUpdate;
@@ -18,9 +17,6 @@ using Civilization.Launch.HTTP;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Mgr;
 using Civilization.Launch.Sound;
-using Civilization.GameLogic.Sound;
-using Civilization.GameLogic.Common;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using ClientData;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
@@ -10,7 +9,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.InnerBuild;
 using BaseLogic.ServerData;
 using Civilization.Core.Setting;
 using Civilization.Launch.Helpers;

@@ -1,4 +1,3 @@
-using API;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 namespace Civilization.GameLogic.Task {
@@ -18,7 +17,7 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo != null)
             {
                 // Only progress is shown, current before total.
-                return Text.GetTaskString(this.Format, taskData.CurrentProgress, taskData.TotalProgress);
+                return API.Text.GetTaskString(this.Format, taskData.CurrentProgress, taskData.TotalProgress);
             }
             return string.Empty;
         }

@@ -1,11 +1,9 @@
-using Civilization.GameLogic.Camera;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.MainCity;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
@@ -18,11 +16,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Core.Helpers;
 using Civilization.Core.Language;
 using Civilization.Core.Var;
-using DragonU3DSDK.Asset;
-using DragonU3DSDK.Network.API.Define;
-using DragonU3DSDK.Network.API.ILRuntime.Http;
-using DragonU3DSDK.Network.API.Protocol;
-using LightJson;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,14 +25,11 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 
 using UnityEngine.UI.Extends;
-using Utf8Json;
 using UnityEngine.UI;
 using System.Security;
 using Civilization.Launch.Debug;
 
 using Object = UnityEngine.Object;
-using Civilization.GameLogic.UI.Store;
-using Civilization.GameLogic.Unity.Image.Tex;
 
 namespace Civilization.GameLogic.Tools
 {

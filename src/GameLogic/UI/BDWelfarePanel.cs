@@ -3,7 +3,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.RedPoint.Inter;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Utils;
@@ -12,7 +11,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using WebSocketSharp.Net;
+using System.Web;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Delegate;
 

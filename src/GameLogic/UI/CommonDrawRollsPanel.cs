@@ -13,9 +13,7 @@ using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Models;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Model;
@@ -25,7 +23,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.UI.Extends;
 using UnityEngine.EventSystems;
-using NetProto;
 
 /// <summary>
 /// CommonDrawRollsPanel组件

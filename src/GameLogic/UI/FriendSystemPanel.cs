@@ -1,15 +1,12 @@
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using UnityEngine.UI;
-using Sphere10.Framework;
-using Sphere10.Framework.Communications.CommandProtocol;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
-using Civilization.CommandProtocol;
 using Civilization.Lanuch.Serializer;
 
 // 好友系统类

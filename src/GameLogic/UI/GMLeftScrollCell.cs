@@ -1,31 +1,17 @@
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using ILRuntime.CLR.Utils;
 using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
-using Civilization.Resource;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.WorldBuild;
 using Civilization.GameLogic;
-using Civilization.GameLogic.Map;
 using Civilization.Core.Event;
-using Civilization.GameLogic.Building;
-using Civilization.GameLogic.Lifecycle;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.NetProto;
-using Civilization.GameLogic.Gameplay;
-using Civilization.Network;
 using Civilization.Core.NetML;
-using Civilization.GameLogic.City;
-using Civilization.GameLogic.Battle;
-using Civilization.GameLogic.UnitGrowth;
-using NetProto;
 using Civilization.Lanuch.Serializer;
-using SceneLoader = Civilization.GameLogic.Lifecycle.SceneLoader;
 using Civilization.Launch;
 
 namespace Civilization.GameLogic.UI

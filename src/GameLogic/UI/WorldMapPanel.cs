@@ -10,7 +10,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
-using civilization.MapProtocol;
 using UnityEngine.UI.Extensions;
 using Civilization.Lanuch.Serializer;
 using LibLoader;
@@ -24,7 +23,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Rank;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Define.ServerMsgDefine;
 namespace Civilization.GameLogic.UI
 {
 	public class WorldMapPanel : IPanel

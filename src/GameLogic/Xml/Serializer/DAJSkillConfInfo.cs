@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.XML;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 {
                     MaxLevelDic.Add(jobTp, lvlLst[lvl++]);
                 }
-                MaxSkillCount = Tools.IntParse(table.GetValue("@MaxSkillCount"));
+                MaxSkillCount = API.Tools.IntParse(table.GetValue("@MaxSkillCount"));
             }
         }
 

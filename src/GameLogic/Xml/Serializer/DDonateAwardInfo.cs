@@ -1,5 +1,5 @@
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;
@@ -34,11 +34,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DDonateAwardInfo(XMLNode table)
         {
 			mConfigID = table.GetValue("@ConfigID");
-			mContribution = StringHelper.IntParse(table.GetValue("@Contribution"), 0);
-			mGuildExp = StringHelper.IntParse(table.GetValue("@GuildExp"), 0);
-			mkeepNum = StringHelper.IntParse(table.GetValue("@keepNum"), 0);
-			mCapital = StringHelper.IntParse(table.GetValue("@Capital"), 0);
-			mDropID = StringHelper.IntParse(table.GetValue("@DropID"), 0);
+			mContribution = API.StringHelper.IntParse(table.GetValue("@Contribution"), 0);
+			mGuildExp = API.StringHelper.IntParse(table.GetValue("@GuildExp"), 0);
+			mkeepNum = API.StringHelper.IntParse(table.GetValue("@keepNum"), 0);
+			mCapital = API.StringHelper.IntParse(table.GetValue("@Capital"), 0);
+			mDropID = API.StringHelper.IntParse(table.GetValue("@DropID"), 0);
 			mDesc = table.GetValue("@Desc");
         }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch;
 
@@ -15,8 +15,8 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DDropGroupInfo(XMLNode table)
         {
-            ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            DropGroupID = StringHelper.IntParse(table.GetValue("@DropGroupID"), 0);
+            ID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            DropGroupID = API.StringHelper.IntParse(table.GetValue("@DropGroupID"), 0);
             ItemGroupList = ParseListII<II_ItemInfo>(table.GetValue("@ItemGroupList"), ';');
         }
 

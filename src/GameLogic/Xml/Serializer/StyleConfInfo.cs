@@ -1,7 +1,7 @@
 using System;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.XML;
-using API;
+using static Civilization.GameLogic.API;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -35,16 +35,16 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public StyleConfInfo(XMLNode table)
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"),0);
-            mType = StringHelper.IntParse(table.GetValue("@Type"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"),0);
+            mType = API.StringHelper.IntParse(table.GetValue("@Type"), 0);
             mName = table.GetValue("@Desc");
             mImg = table.GetValue("@Img");
             mPrice = table.GetValue("@Price");
-            mIsInit = StringHelper.IntParse(table.GetValue("@ObtainMode"), 0);
+            mIsInit = API.StringHelper.IntParse(table.GetValue("@ObtainMode"), 0);
             mBuff = table.GetValue("@Buff");
-            mEpoch = StringHelper.IntParse(table.GetValue("@Epoch"), 0);
-            mLevel = StringHelper.IntParse(table.GetValue("@Level"), 0);
-            mPos = StringHelper.Vector3Parse(table.GetValue("@Pos"));
+            mEpoch = API.StringHelper.IntParse(table.GetValue("@Epoch"), 0);
+            mLevel = API.StringHelper.IntParse(table.GetValue("@Level"), 0);
+            mPos = API.StringHelper.Vector3Parse(table.GetValue("@Pos"));
 
 
 
@@ -71,14 +71,14 @@ namespace Civilization.GameLogic.Xml.Serializer
             this.RedOffsetArr = ParseVectorArr(table, "@RedOffset");
             this.BlueScaleArr = ParseFloatArr(table, "@BlueScale");
             this.RedScaleArr = ParseFloatArr(table, "@RedScale");
-            this.BeUpgrade = StringHelper.BoolParse(table.GetValue("@BeUpgrade"));
-            this.ImageScale = StringHelper.FloatParse(table.GetValue("@ImageScale"));
-            this.LandShowOffset = StringHelper.ParseVector3(table.GetValue("@LandShowOffset"));
-            this.GridOffset = StringHelper.ParseVector2(table.GetValue("@GridOffset"));
-            this.OrderInLayer = StringHelper.IntParse(table.GetValue("@Layer"), 0);
-            this.ContinentStyle = StringHelper.IntParse(table.GetValue("@ContinentStyle"), 0);
-            this.MoveSpeed = StringHelper.FloatParse(table.GetValue("@MoveSpeed"));
-            this.IdleSpeed = StringHelper.FloatParse(table.GetValue("@IdleSpeed"));
+            this.BeUpgrade = API.StringHelper.BoolParse(table.GetValue("@BeUpgrade"));
+            this.ImageScale = API.StringHelper.FloatParse(table.GetValue("@ImageScale"));
+            this.LandShowOffset = API.StringHelper.ParseVector3(table.GetValue("@LandShowOffset"));
+            this.GridOffset = API.StringHelper.ParseVector2(table.GetValue("@GridOffset"));
+            this.OrderInLayer = API.StringHelper.IntParse(table.GetValue("@Layer"), 0);
+            this.ContinentStyle = API.StringHelper.IntParse(table.GetValue("@ContinentStyle"), 0);
+            this.MoveSpeed = API.StringHelper.FloatParse(table.GetValue("@MoveSpeed"));
+            this.IdleSpeed = API.StringHelper.FloatParse(table.GetValue("@IdleSpeed"));
         }
 
         public int ID
@@ -108,11 +108,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                string[] strs = StringHelper.Split(Price, ',', StringSplitOptions.RemoveEmptyEntries);
+                string[] strs = API.StringHelper.Split(Price, ',', StringSplitOptions.RemoveEmptyEntries);
                 int[] ints = new int[strs.Length];
                 for (int i = 0; i < strs.Length; i++)
                 {
-                    ints[i] = Tools.IntParse(strs[i]);
+                    ints[i] = API.Tools.IntParse(strs[i]);
                 }
                 return ints;
             }
@@ -185,7 +185,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 result = new Vector2[arr.Length];
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    result[i] = StringHelper.Vector2Parse(arr[i]);
+                    result[i] = API.StringHelper.Vector2Parse(arr[i]);
                 }
             }
             return result;
@@ -204,7 +204,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 result = new float[arr.Length];
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    result[i] = StringHelper.FloatParse(arr[i]);
+                    result[i] = API.StringHelper.FloatParse(arr[i]);
                 }
             }
             return result;
@@ -222,7 +222,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 int level = 4;
                 if (mImg != null)
                 {
-                    var levelArray = StringHelper.Split(mImg, ',', StringSplitOptions.RemoveEmptyEntries);
+                    var levelArray = API.StringHelper.Split(mImg, ',', StringSplitOptions.RemoveEmptyEntries);
                     if (levelArray != null)
                     {
                         level = levelArray.Length;
@@ -243,7 +243,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 int level = 1;
                 level = Level;
-                ChangeSkinPanelService changeSkinpanelService = UIService.Get<ChangeSkinPanelService>();
+                ChangeSkinPanelService changeSkinpanelService = API.UIService.Get<ChangeSkinPanelService>();
                 if (changeSkinpanelService != null)
                 {
                     ServerData.OuterStyle outer = changeSkinpanelService.GetOuterStyle(ID);

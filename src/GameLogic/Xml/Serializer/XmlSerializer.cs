@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using Civilization.Launch.Helpers;
 using UnityEngine;
@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             DWorldRelationSer worldRelationSer = API.Serial.GetXmlSerializer<DWorldRelationSer>(string.Empty);
             if (worldRelationSer != null)
             {
-                return worldRelationSer.GetXmlName(rawName, Role.WorldType);
+                return worldRelationSer.GetXmlName(rawName, API.Role.WorldType);
             }
             return rawName;
         }
@@ -68,7 +68,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             int nationRewardType = 0;
             if (DSerMgr.Ins.LanguageSer != null)
             {
-                DlanguageInfo item = DSerMgr.Ins.LanguageSer.GetBynationid(Role.LanguageType);
+                DlanguageInfo item = DSerMgr.Ins.LanguageSer.GetBynationid(API.Role.LanguageType);
                 if (item != null)
                 {
                     nationRewardType = item.RewardType;
@@ -81,7 +81,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 return rawName;
             }
 
-            return StringHelper.StringBuilder(rawName, "_", nationRewardType.ToString());
+            return API.StringHelper.StringBuilder(rawName, "_", nationRewardType.ToString());
         }
     }
 }
