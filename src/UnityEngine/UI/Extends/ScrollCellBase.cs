@@ -3,7 +3,7 @@ using Civilization.Launch.Event;
 namespace UnityEngine.UI.Extends
 {
     /// <summary>
-    /// One row of a loop list. The list adds the cell class it was given to each row it makes,
+    /// One row of a loop list (or a LogicScrollRect). The list adds the cell class it was given to each row it makes,
     /// calls Init once, then SetData with the row's object each time the row is filled (index is
     /// set before). ClearData runs when the row goes back to the pool, Destroy when it is
     /// destroyed. Events the cell dispatches go to the list's listeners.
@@ -12,7 +12,7 @@ namespace UnityEngine.UI.Extends
     {
         protected object m_data;
 
-        private LoopScrollRect mOwner;
+        private IEventDispatcher mDispatcher;
         private bool mInited;
 
         public int index { get; private set; }
@@ -22,27 +22,32 @@ namespace UnityEngine.UI.Extends
         /// </summary>
         public bool Selected
         {
-            get { return mOwner != null && mOwner.SelectedIndex == index; }
+            get
+            {
+                LoopScrollRect owner = mDispatcher as LoopScrollRect;
+                return owner != null && owner.SelectedIndex == index;
+            }
             set
             {
-                if (mOwner == null)
+                LoopScrollRect owner = mDispatcher as LoopScrollRect;
+                if (owner == null)
                 {
                     return;
                 }
                 if (value)
                 {
-                    mOwner.SelectedIndex = index;
+                    owner.SelectedIndex = index;
                 }
-                else if (mOwner.SelectedIndex == index)
+                else if (owner.SelectedIndex == index)
                 {
-                    mOwner.SelectedIndex = -1;
+                    owner.SelectedIndex = -1;
                 }
             }
         }
 
-        internal void Fill(LoopScrollRect owner, int cellIndex, object value)
+        internal void Fill(IEventDispatcher dispatcher, int cellIndex, object value)
         {
-            mOwner = owner;
+            mDispatcher = dispatcher;
             index = cellIndex;
             if (!mInited)
             {
@@ -74,12 +79,12 @@ namespace UnityEngine.UI.Extends
         public virtual void Destroy()
         {
             m_data = null;
-            mOwner = null;
+            mDispatcher = null;
         }
 
         public bool DispatchEvent(BubbleEventBase eve)
         {
-            return mOwner != null && mOwner.DispatchEvent(eve);
+            return mDispatcher != null && mDispatcher.DispatchEvent(eve);
         }
 
         public GameObject GetChild(string strName)
