@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.XML;
 using Civilization.Logic;

@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
 using API = Civilization.GameLogic.API;

@@ -1,3 +1,4 @@
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;

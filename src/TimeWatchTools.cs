@@ -1,7 +1,4 @@
 using API = Civilization.GameLogic.API;
-
-
-/// <summary>
 /// A lazily created singleton. Every timing method here is empty, so calls to it record and show
 /// nothing.
 /// </summary>

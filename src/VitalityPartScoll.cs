@@ -1,4 +1,5 @@
 using Civilization.Core.Var;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;

@@ -5,6 +5,7 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
+using API = Civilization.GameLogic.API;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using API = Civilization.GameLogic.API;

@@ -1,7 +1,5 @@
 using System;
 using Civilization.GameLogic.Xml.Serializer;
-using Equip;
-using Faction;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Model

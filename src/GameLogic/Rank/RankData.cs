@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using ClientNet.VirtualObejct;
 using Civilization.GameLogic.Event;
-
 namespace Civilization.GameLogic.Rank
 {
     /// <summary>

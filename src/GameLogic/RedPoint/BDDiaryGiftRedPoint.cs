@@ -2,7 +2,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
-
 namespace Civilization.GameLogic.RedPoint
 {
     /// <summary>

@@ -3,7 +3,6 @@ using Civilization.Core.Event;
 using Civilization.Launch.Event;
 using System.Collections;
 using System.Collections.Generic;
-using LibLoader.Lib;
 using Civilization.GameLogic.UI;
 using UnityEngine;
 using Civilization.Core.Unity.UI;

@@ -9,7 +9,6 @@ using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Event;
-
 namespace Civilization.GameLogic.Service
 {
     public class ArmyCntActivityService : BaseService

@@ -7,7 +7,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Event;
 using UnityEngine;
 using Civilization.Core.Helpers;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

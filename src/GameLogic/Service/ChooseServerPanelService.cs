@@ -7,7 +7,6 @@ using Civilization.Core;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-
 namespace Civilization.GameLogic.Service
 {
 	/// <summary>

@@ -20,7 +20,6 @@ using Civilization.Launch.Event;
 
 using Text = Civilization.Lanuch.Serializer.Text;
 using Civilization.Launch.Delegate;
-
 namespace Civilization.GameLogic.Service
 {
     public class RecruitRedifPanelService : BaseService

@@ -11,19 +11,15 @@ using Civilization.GameLogic.Scene.World;
 using UnityEngine.UI;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Define;
-using CameraEx;
 using Civilization.GameLogic.UI;
 using UnityEngine.UI.Extends;
-using GameFramework;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Util;
 using Action = System.Action;
-using DGData;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using ICSharpCode.SharpZipLib.Zip;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.Define;
 using System.Text;
@@ -33,7 +29,6 @@ using Civilization.Core.Net;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Define;
-
 namespace Civilization.GameLogic.Service
 {
     public class GuideDataService : BaseService

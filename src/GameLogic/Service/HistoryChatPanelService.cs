@@ -14,7 +14,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Collections.Generic;
 using LibLoader;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

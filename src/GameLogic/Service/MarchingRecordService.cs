@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Icon.Bfsm;
 
 
 using Civilization.Core;
@@ -10,7 +9,6 @@ using Civilization.Core.Net;
 using Civilization.Core.Pocket;
 using Civilization.Core.Util;
 using Civilization.Core.Var;
-
 
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
@@ -21,7 +19,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.UI;
 using System.IO;
-using ProtoBuf;
 namespace Civilization.GameLogic.Service
 {
 	/// <summary>

@@ -9,7 +9,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Scene.World;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
-using MiscUtil.Collections;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.Logic;
@@ -15,7 +14,6 @@ using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using Civilization.Core.Exoticisms;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
-using MiscUtil.Collections;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.Logic;
@@ -16,7 +15,6 @@ using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

@@ -2,7 +2,6 @@ using Civilization.Core.Exoticisms;
 using System;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
-using MiscUtil.Collections;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.Logic;
@@ -17,7 +16,6 @@ using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Scene.World;
-using Internal;
-using MSG;
 
 namespace Civilization.GameLogic.Tools
 {

@@ -4,7 +4,6 @@ using Civilization.GameLogic.UI;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Scene.World;
-
 namespace Civilization.GameLogic.UI
 {
     public class AllianceConstructionStyle : TileNoneStyle

@@ -19,7 +19,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Utils;
-
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;

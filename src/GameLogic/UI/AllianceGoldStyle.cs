@@ -8,7 +8,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
-
 namespace Civilization.GameLogic.UI
 {
     public class AllianceGoldStyle : RedeployStyle

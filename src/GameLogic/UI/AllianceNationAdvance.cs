@@ -14,7 +14,6 @@ using Civilization.Core.Interface;
 
 using Civilization.Core.Helpers;
 
-
 using Civilization.Core.Var;
 
 

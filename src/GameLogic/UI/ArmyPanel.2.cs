@@ -11,14 +11,9 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using DortaRix.Internet.Base;
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using LibLoader.XLua;
-using DataContainer.Define.StringStore;
-using DataContainer.Define.Item;
-using DataContainer.Define.Player;
 using Civilization.Core.Support;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Scene.World;
@@ -28,7 +23,6 @@ using System.Text;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Civilization.GameLogic.RedPoint;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -17,7 +17,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.View;
 using Civilization.Launch.Event;
-
 namespace Civilization.GameLogic.UI
 { 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Civilization.GameLogic.View.Item;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -18,7 +18,6 @@ using Civilization.Launch.Event;
 using Civilization.Core.Pools;
 using Civilization.Launch.Flags;
 using Civilization.GameLogic.Xml.Serializer;
-using AldaRix.DB;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
 using Civilization.Core.Singleton;
@@ -28,7 +27,6 @@ using Civilization.Core.Timer;
 using Civilization.Core.Enums;
 using System.Xml.Serialization;
 using Civilization.Core.Info;
-
 namespace Civilization.GameLogic.UI
 {
     public class ChooseArmySurePanel : IPanel

@@ -13,7 +13,6 @@ using Civilization.GameLogic;
 using UnityEngine.UI;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Helpers;
-using DataContainer.Define.Player;
 using UnityEngine.Events;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;

@@ -19,9 +19,7 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.GameLogic.Define;
 
-using LibTask;
 using Civilization.GameLogic.Xml.Serializer;
-
 namespace Civilization.GameLogic.UI
 {
     public class CommonUIHelper

@@ -19,7 +19,6 @@ using Civilization;
 using Civilization.Lanuch.Special;
 using Civilization.Lanuch.Language;
 using Civilization.GameLogic.ServerData;
-
 namespace Civilization.GameLogic.UI
 {
     public class GrouthPackUI : ISubUI

@@ -10,11 +10,9 @@ using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 
-
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;
-
 
 using Civilization.GameLogic.Xml.Serializer;
 

@@ -18,7 +18,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-
 using Civilization.Lanuch.Serializer;
 
 using Civilization.Core.Helpers;

@@ -19,7 +19,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using static Civilization.GameLogic.Service.PubInterActPanelService;
 using static Civilization.GameLogic.Service.PubRecruitPanelService;
-
 namespace Civilization.GameLogic.UI
 {
     public class PubInterActPanel : IPanel

@@ -9,8 +9,6 @@ using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
-using Net.Msg;
-using Tables;
 using Civilization.Core.Task;
 using Civilization.Core.Event;
 using UnityEngine.UI.Extends;

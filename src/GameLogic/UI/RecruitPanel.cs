@@ -16,8 +16,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using LibCSharp;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -10,7 +10,6 @@ using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch;
-using UnityEngine.UI.Extends.Grid;
 using Civilization.Launch.Event;
 using Civilization.Launch.Face;
 using Civilization.Launch.Delegate;

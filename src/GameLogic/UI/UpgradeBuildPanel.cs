@@ -28,7 +28,6 @@ using Civilization.Launch.Utils.Character.Data;
 using Civilization.GameLogic.Service;
 using Logic;
 using Civilization.GameLogic.ServerData;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

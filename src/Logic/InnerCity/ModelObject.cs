@@ -15,7 +15,6 @@ namespace Civilization.Logic.InnerCity
     using Core.Pools;
     using Launch.Define;
     using Launch.Utils.Character.Data;
-    using Cfg.Collection;
     using Core.Var;
     using Lanuch.Model.Collection;
     using GameLogic.Model.Collection;

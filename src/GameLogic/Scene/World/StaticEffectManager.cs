@@ -4,7 +4,6 @@ using Civilization.Core.Utillly;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Loader;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 namespace Civilization.GameLogic.Xml.Serializer
 {

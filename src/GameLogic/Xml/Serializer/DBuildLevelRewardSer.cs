@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 

@@ -1,4 +1,5 @@
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 using Civilization.Logic;
 
 

@@ -1,4 +1,5 @@
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -2,6 +2,7 @@ using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
 using Civilization.Lanuch.Utils;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,5 +1,6 @@
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Utils;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,8 +1,8 @@
 using Civilization.Logic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Utils;
-using Client;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,6 +1,7 @@
 using System;
 using Framework.XML;
 using System.Xml;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Framework.XML;
 using System.Xml;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

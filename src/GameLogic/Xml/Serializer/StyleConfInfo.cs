@@ -1,6 +1,7 @@
 using System;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer
