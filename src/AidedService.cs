@@ -10,7 +10,6 @@ using Civilization.Launch.Utils;
 using static Civilization.GameLogic.API;
 using API = Civilization.GameLogic.API;
 using LitJson;
-using API = Civilization.GameLogic.API;
 
 public class AidedService : IPlatformService
 {

@@ -4,7 +4,6 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
 using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
-using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// One function button in the function menu; it reports its function id through the callback given

@@ -14,7 +14,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
-using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Popup that appears where experience was gained, grows, then flies to a configured target. It is

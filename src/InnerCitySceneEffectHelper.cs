@@ -9,7 +9,6 @@ using Civilization.Core.Pools;
 using Civilization.Launch.Define;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.GameLogic.Scene.World;
-using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Keeps the inner-city ambient effects alive: a repeating timer spawns clouds and birds, and a

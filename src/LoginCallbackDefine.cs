@@ -12,7 +12,6 @@ using Civilization.Launch.Utils;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using UnityEngine;
-using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Callback names that the native SDKs send back to Unity. RegisterHandler routes each name to a

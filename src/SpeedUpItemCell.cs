@@ -7,7 +7,6 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// List cell for a speed-up option; the look depends on the type: free, gem cost, or an item.

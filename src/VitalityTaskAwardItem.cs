@@ -8,7 +8,6 @@ using Civilization.GameLogic.UI;
 using API = Civilization.GameLogic.API;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
-using API = Civilization.GameLogic.API;
 
 /// <summary>
 /// Scroll cell showing one award entry: a prop icon, a localized description, and a hero or unit
