@@ -1,7 +1,6 @@
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
-using Civilization.Lanuch.Table;
 using Civilization.Lanuch.Utils;
 using System;
 using System.Collections.Generic;

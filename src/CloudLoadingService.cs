@@ -1,12 +1,10 @@
 using UnityEngine;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
-using Civilization.Core.Definition;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Event;
-using Civilization.Core.Code;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Delegate;

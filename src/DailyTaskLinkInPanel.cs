@@ -1,6 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Serial.XmlSerializer;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
@@ -8,8 +7,6 @@ using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Launch.Scene;
-using Civilization.Launch.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

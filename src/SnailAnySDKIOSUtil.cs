@@ -2,8 +2,6 @@ using System.Runtime.InteropServices;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
-using Civilization.Core.StateSaverLoader;
-using Civilization.Lanuch.HotPatch;
 
 public class SnailAnySDKIOSUtil {
 #if UNITY_IPHONE

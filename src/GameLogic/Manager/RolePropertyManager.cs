@@ -1,12 +1,9 @@
-using Civilization.Core.Managers;
-using Civilization.Core.Proto;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.BytesEncode.OctreesEncode;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

@@ -4,7 +4,6 @@ using Civilization.Core.Timer;
 using Civilization.Launch;
 using Civilization.Core.Var;
 using Civilization.Core.Net;
-using Civilization.Core.Log;
 using Civilization.GameLogic;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;

@@ -10,11 +10,8 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;
-using Civilization.Launch.Utils.Map;
-using Civilization.Launch.UI;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Helpers;
-using Civilization.Core.Language;
 using Civilization.Core.Var;
 using System;
 using System.Collections;
@@ -27,7 +24,6 @@ using UnityEngine;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 using System.Security;
-using Civilization.Launch.Debug;
 
 using Object = UnityEngine.Object;
 

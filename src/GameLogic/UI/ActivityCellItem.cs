@@ -1,8 +1,7 @@
-using Civilization.Core.Audio;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Launch.Define;
-using Civilization.Launch.Utils.Config;
+using static Civilization.Launch.Utils.Config;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 

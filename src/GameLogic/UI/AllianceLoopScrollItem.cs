@@ -4,7 +4,6 @@ using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI;
-using Civilization.Core.Task;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI

@@ -1,4 +1,3 @@
-using Civilization.Core.Debug4Unity;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;

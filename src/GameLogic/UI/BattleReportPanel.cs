@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Civilization.Launch.View;
 using Civilization.GameLogic.Service;
 using UnityEngine;
 using UnityEngine.UI;

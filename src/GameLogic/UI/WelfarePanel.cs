@@ -12,15 +12,12 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
-using Civilization.Core.Config;
 using RequestList = Msg_Request.RequestList;
 using RequestCode = Msg_Request.RequestCode;
 using Event = Civilization.GameLogic.Event.Event;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Model;
-using Civilization.Launch.GameLogic.Event.EventDefine;
 using Civilization.Core.Net;
-using Civilization.Core.KeyValue;
 using Civilization.GameLogic.RedPoint;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Civilization.Launch.Net;
 using Civilization.Launch.Utils;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;

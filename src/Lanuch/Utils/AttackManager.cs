@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
 using API = Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.Lanuch.Utils
