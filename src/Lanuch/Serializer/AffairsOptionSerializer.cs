@@ -5,5 +5,15 @@ namespace Civilization.Lanuch.Serializer
     public class AffairsOptionSerializer : Serializer
     {
         public const string FileName = "AffairsOption";
+
+        [SerializeField]
+        private AffairsOptionInfo[] mArrays = null;
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

@@ -7,6 +7,8 @@ namespace Civilization.Lanuch.Serializer
     public class AreaInfoRecInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private bool mNeedUnlock;
         [SerializeField]
         private int mArmyID;
@@ -43,5 +45,6 @@ namespace Civilization.Lanuch.Serializer
         public string CloudEffectPath { get { return mCloudEffectPath; } }
         public float Width { get { return mWidth; } }
         public float Height { get { return mHeight; } }
+        public int ID { get { return mID; } }
     }
 }

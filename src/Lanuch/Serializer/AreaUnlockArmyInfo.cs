@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class AreaUnlockArmyInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private int mArmyID;
         [SerializeField]
         private string mAwardID;
@@ -24,5 +26,6 @@ namespace Civilization.Lanuch.Serializer
         public string ArmyIcon { get { return mArmyIcon; } }
         public string ArmyName { get { return mArmyName; } }
         public int ArmyLevel { get { return mArmyLevel; } }
+        public int ID { get { return mID; } }
     }
 }

@@ -5,5 +5,15 @@ namespace Civilization.Lanuch.Serializer
     public class AreasIDInfoClientSerializer : Serializer
     {
         public const string FileName = "AreasIDInfoClient";
+
+        [SerializeField]
+        private AreasidinfoclientInfo[] mArrays = null;
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class BufferInfo
     {
         [SerializeField]
+        private string mID;
+        [SerializeField]
         private int mBuffType;
         [SerializeField]
         private string mBuffDes;
@@ -27,5 +29,6 @@ namespace Civilization.Lanuch.Serializer
         public string BuffIcon { get { return mBuffIcon; } }
         public string BuffSourceTypeName { get { return mBuffSourceTypeName; } }
         public int BuffID { get { return mBuffID; } }
+        public string ID { get { return mID; } }
     }
 }

@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class CCostTaxationConfigInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private int mIndex;
         [SerializeField]
         private int mMoney;
@@ -27,5 +29,6 @@ namespace Civilization.Lanuch.Serializer
         public string TaxTile { get { return mTaxTile; } }
         public bool State { get { return mState; } }
         public float CPolicyRatio { get { return mCPolicyRatio; } }
+        public int ID { get { return mID; } }
     }
 }

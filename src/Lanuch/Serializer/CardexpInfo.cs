@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class CardexpInfo
     {
         [SerializeField]
+        private string mID;
+        [SerializeField]
         private int mExp;
         [SerializeField]
         private string mExpCard;
@@ -18,5 +20,6 @@ namespace Civilization.Lanuch.Serializer
         public string ExpCard { get { return mExpCard; } }
         public int CapitalType { get { return mCapitalType; } }
         public int CapitalNum { get { return mCapitalNum; } }
+        public string ID { get { return mID; } }
     }
 }

@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class ClimateBuffInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private string mBuffName;
         [SerializeField]
         private string mBuffID;
@@ -18,5 +20,6 @@ namespace Civilization.Lanuch.Serializer
         public string BuffID { get { return mBuffID; } }
         public string BuffIcon { get { return mBuffIcon; } }
         public string BuffDes { get { return mBuffDes; } }
+        public int ID { get { return mID; } }
     }
 }

@@ -6,11 +6,14 @@ namespace Civilization.Lanuch.Serializer
     public class CorpsCostInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private string mCostRes;
         [SerializeField]
         private int mSoldierType;
 
         public string CostRes { get { return mCostRes; } }
         public int SoldierType { get { return mSoldierType; } }
+        public int ID { get { return mID; } }
     }
 }

@@ -6,11 +6,14 @@ namespace Civilization.Lanuch.Serializer
     public class CustomPropHeroInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private int mSoldierLvType;
         [SerializeField]
         private int mStage;
 
         public int SoldierLvType { get { return mSoldierLvType; } }
         public int Stage { get { return mStage; } }
+        public int ID { get { return mID; } }
     }
 }

@@ -5,5 +5,15 @@ namespace Civilization.Lanuch.Serializer
     public class NationColorSerializer : Serializer
     {
         public const string FileName = "NationColor";
+
+        [SerializeField]
+        private NationColorInfo[] mArrays = null;
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

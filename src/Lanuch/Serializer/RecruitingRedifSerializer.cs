@@ -5,5 +5,15 @@ namespace Civilization.Lanuch.Serializer
     public class RecruitingRedifSerializer : Serializer
     {
         public const string FileName = "RecruitingRedif";
+
+        [SerializeField]
+        private RecruitingredifInfo[] mArrays = null;
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class SystemBroadCastInfo
     {
         [SerializeField]
+        private string mID;
+        [SerializeField]
         private int mPriority;
         [SerializeField]
         private int mCount;
@@ -15,5 +17,6 @@ namespace Civilization.Lanuch.Serializer
         public int Priority { get { return mPriority; } }
         public int Count { get { return mCount; } }
         public string Timer { get { return mTimer; } }
+        public string ID { get { return mID; } }
     }
 }

@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class TerrainBuffInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private string mBuffDes;
         [SerializeField]
         private string mBuffID;
@@ -18,5 +20,6 @@ namespace Civilization.Lanuch.Serializer
         public string BuffID { get { return mBuffID; } }
         public string BuffIcon { get { return mBuffIcon; } }
         public string BuffName { get { return mBuffName; } }
+        public int ID { get { return mID; } }
     }
 }

@@ -5,5 +5,15 @@ namespace Civilization.Lanuch.Serializer
     public class VitalityRewardSerializer : Serializer
     {
         public const string FileName = "VitalityReward";
+
+        [SerializeField]
+        private VitalityRewardInfo[] mArrays = null;
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 
@@ -5,12 +6,45 @@ namespace Civilization.GameLogic.Xml.Serializer
 {
     public class DEraRegionSer : XmlSerializer
     {
+        [SerializeField]
+        private DEraRegionInfo[] mArrays;
+
         public string FileName
         {
             get
             {
                 return GetXMLName("EraRegion");
             }
+        }
+
+        public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)
+        {
+            if (mArrays == null)
+            {
+                mArrays = new DEraRegionInfo[iMaxRows];
+            }
+            mArrays[iRow] = new DEraRegionInfo(table);
+        }
+
+        public override bool DataIsEmpty()
+        {
+            return mArrays == null;
+        }
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
+        public List<DEraRegionInfo> GetEraRegionInfo()
+        {
+            List<DEraRegionInfo> list = new List<DEraRegionInfo>();
+            if (mArrays != null)
+            {
+                list.AddRange(mArrays);
+            }
+            return list;
         }
     }
 }

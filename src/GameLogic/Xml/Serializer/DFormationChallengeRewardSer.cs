@@ -5,6 +5,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 {
     public class DFormationChallengeRewardSer : XmlSerializer
     {
+        [SerializeField]
+        private DFormationChallengeRewardInfo[] mArrays;
+
         public string FileName
         {
             get
@@ -12,5 +15,26 @@ namespace Civilization.GameLogic.Xml.Serializer
                 return GetXMLName("FormationChallengeReward");
             }
         }
+
+        public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)
+        {
+            if (mArrays == null)
+            {
+                mArrays = new DFormationChallengeRewardInfo[iMaxRows];
+            }
+            mArrays[iRow] = new DFormationChallengeRewardInfo(table);
+        }
+
+        public override bool DataIsEmpty()
+        {
+            return mArrays == null;
+        }
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

@@ -5,6 +5,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 {
     public class DShopArenaSerializer : XmlSerializer
     {
+        [SerializeField]
+        private DShopArenaInfo[] mArrays;
+
         public string FileName
         {
             get
@@ -12,5 +15,26 @@ namespace Civilization.GameLogic.Xml.Serializer
                 return GetXMLName("ShopArena");
             }
         }
+
+        public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)
+        {
+            if (mArrays == null)
+            {
+                mArrays = new DShopArenaInfo[iMaxRows];
+            }
+            mArrays[iRow] = new DShopArenaInfo(table);
+        }
+
+        public override bool DataIsEmpty()
+        {
+            return mArrays == null;
+        }
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

@@ -5,6 +5,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 {
     public class DShopWaresUnlockSer : XmlSerializer
     {
+        [SerializeField]
+        private DShopWaresUnlockInfo[] mArrays;
+
         public string FileName
         {
             get
@@ -12,5 +15,26 @@ namespace Civilization.GameLogic.Xml.Serializer
                 return GetXMLName("ShopWaresUnlock");
             }
         }
+
+        public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)
+        {
+            if (mArrays == null)
+            {
+                mArrays = new DShopWaresUnlockInfo[iMaxRows];
+            }
+            mArrays[iRow] = new DShopWaresUnlockInfo(table);
+        }
+
+        public override bool DataIsEmpty()
+        {
+            return mArrays == null;
+        }
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }

@@ -5,6 +5,9 @@ namespace Civilization.GameLogic.Xml.Serializer
 {
     public class DShowHeroCfgSer : XmlSerializer
     {
+        [SerializeField]
+        private DShowHeroCfgInfo[] mArrays;
+
         public string FileName
         {
             get
@@ -12,5 +15,26 @@ namespace Civilization.GameLogic.Xml.Serializer
                 return GetXMLName("ShowHeroCfg");
             }
         }
+
+        public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)
+        {
+            if (mArrays == null)
+            {
+                mArrays = new DShowHeroCfgInfo[iMaxRows];
+            }
+            mArrays[iRow] = new DShowHeroCfgInfo(table);
+        }
+
+        public override bool DataIsEmpty()
+        {
+            return mArrays == null;
+        }
+
+        public override void Destroy()
+        {
+            mArrays = null;
+            base.Destroy();
+        }
+
     }
 }
