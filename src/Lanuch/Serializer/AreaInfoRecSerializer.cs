@@ -1,3 +1,4 @@
+using Civilization.Lanuch.Utils;
 using UnityEngine;
 
 namespace Civilization.Lanuch.Serializer
@@ -29,6 +30,27 @@ namespace Civilization.Lanuch.Serializer
                 }
             }
             return null;
+        }
+
+        private DictionaryEx<int, AreaInfoRecInfo> mDic = null;
+
+        /// <summary>
+        /// The rows by ID, built on first use.
+        /// </summary>
+        public DictionaryEx<int, AreaInfoRecInfo> GetDic()
+        {
+            if (mDic == null && mArrays != null)
+            {
+                mDic = new DictionaryEx<int, AreaInfoRecInfo>();
+                for (int i = 0; i < mArrays.Length; i++)
+                {
+                    if (mArrays[i] != null && !mDic.ContainsKey(mArrays[i].ID))
+                    {
+                        mDic.Add(mArrays[i].ID, mArrays[i]);
+                    }
+                }
+            }
+            return mDic;
         }
     }
 }

@@ -15,5 +15,21 @@ namespace Civilization.Lanuch.Serializer
             base.Destroy();
         }
 
+
+        public AreasidinfoclientInfo GetAreasClientInfo(int id)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].ID == id)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
     }
 }

@@ -6,8 +6,11 @@ namespace Civilization.Lanuch.Serializer
     public class AreasidinfoclientInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private string mUIString;
 
         public string UIString { get { return mUIString; } }
+        public int ID { get { return mID; } }
     }
 }

@@ -24,7 +24,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mID;
         [SerializeField]
-        private int mConfigID;
+        private string mConfigID;
 
         public string OptionTitle { get { return mOptionTitle; } }
         public string OptionDesc { get { return mOptionDesc; } }
@@ -35,6 +35,6 @@ namespace Civilization.Lanuch.Serializer
         public string BackIGround { get { return mBackIGround; } }
         public long Time { get { return mTime; } }
         public int ID { get { return mID; } }
-        public int ConfigID { get { return mConfigID; } }
+        public string ConfigID { get { return mConfigID; } }
     }
 }

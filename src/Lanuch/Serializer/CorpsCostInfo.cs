@@ -6,6 +6,8 @@ namespace Civilization.Lanuch.Serializer
     public class CorpsCostInfo
     {
         [SerializeField]
+        private int mCostTime;
+        [SerializeField]
         private int mID;
         [SerializeField]
         private string mCostRes;
@@ -15,5 +17,6 @@ namespace Civilization.Lanuch.Serializer
         public string CostRes { get { return mCostRes; } }
         public int SoldierType { get { return mSoldierType; } }
         public int ID { get { return mID; } }
+        public int CostTime { get { return mCostTime; } }
     }
 }

@@ -15,5 +15,28 @@ namespace Civilization.Lanuch.Serializer
             base.Destroy();
         }
 
+
+        public NationColorInfo GetClr(int id)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].ID == id)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Nothing to prepare: the rows are read as loaded.
+        /// </summary>
+        public void Init()
+        {
+        }
     }
 }

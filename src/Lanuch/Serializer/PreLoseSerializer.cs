@@ -15,5 +15,21 @@ namespace Civilization.Lanuch.Serializer
             base.Destroy();
         }
 
+
+        public PreLoseInfo GetPreLoseInfoById(int terrain)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].Terrain == terrain)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
     }
 }

@@ -15,7 +15,9 @@ namespace Civilization.Lanuch.Serializer
             base.Destroy();
         }
 
-        public ResourcesblockInfo GetRscByCard(string key)
+
+
+        public ResourcesblockInfo GetRessourceInfo(int resType, int resLevel)
         {
             if (mArrays == null)
             {
@@ -23,7 +25,7 @@ namespace Civilization.Lanuch.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i] != null && mArrays[i].ID == key)
+                if (mArrays[i] != null && mArrays[i].ResType == resType && mArrays[i].ResLevel == resLevel)
                 {
                     return mArrays[i];
                 }
@@ -31,7 +33,16 @@ namespace Civilization.Lanuch.Serializer
             return null;
         }
 
-        public ResourcesblockInfo GetResourcesblockInfo(int key)
+        /// <summary>
+        /// The text key of the block, its Remark; empty for an unknown block.
+        /// </summary>
+        public string GetBlockName(int resType, int resLevel)
+        {
+            ResourcesblockInfo info = GetRessourceInfo(resType, resLevel);
+            return info == null ? string.Empty : info.Remark;
+        }
+
+        public ResourcesblockInfo GetResourcesblockInfo(int id)
         {
             if (mArrays == null)
             {
@@ -39,7 +50,26 @@ namespace Civilization.Lanuch.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i] != null && mArrays[i].ID == key)
+                if (mArrays[i] != null && mArrays[i].ID == id)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The block whose occupation card is the card.
+        /// </summary>
+        public ResourcesblockInfo GetRscByCard(string card)
+        {
+            if (mArrays == null || string.IsNullOrEmpty(card))
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].OccupyCard == card)
                 {
                     return mArrays[i];
                 }

@@ -30,5 +30,13 @@ namespace Civilization.Lanuch.Serializer
             }
             return null;
         }
+
+        /// <summary>
+        /// The GM broadcast row with the ID; the message is shown in its place by the caller.
+        /// </summary>
+        public SystemBroadCastInfo GetGMCCBroadCastInfo(string id, string message)
+        {
+            return GetSystemBroadCastInfo(id);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Civilization.Lanuch.Serializer
@@ -6,6 +7,8 @@ namespace Civilization.Lanuch.Serializer
     [System.Serializable]
     public class TalentTreeInfo
     {
+        [SerializeField]
+        private int mTreeID;
         [SerializeField]
         private List<int> mConditonPointID;
         [SerializeField]
@@ -16,5 +19,6 @@ namespace Civilization.Lanuch.Serializer
         public List<int> ConditonPointID { get { return mConditonPointID; } }
         public int Either { get { return mEither; } }
         public int PointID { get { return mPointID; } }
+        public int TreeID { get { return mTreeID; } }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Civilization.Lanuch.Serializer
@@ -15,5 +16,25 @@ namespace Civilization.Lanuch.Serializer
             base.Destroy();
         }
 
+
+        /// <summary>
+        /// The rewards of the era by index.
+        /// </summary>
+        public Dictionary<int, VitalityRewardInfo> GetData(int era)
+        {
+            Dictionary<int, VitalityRewardInfo> dic = new Dictionary<int, VitalityRewardInfo>();
+            if (mArrays == null)
+            {
+                return dic;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].Era == era && !dic.ContainsKey(mArrays[i].Index))
+                {
+                    dic.Add(mArrays[i].Index, mArrays[i]);
+                }
+            }
+            return dic;
+        }
     }
 }

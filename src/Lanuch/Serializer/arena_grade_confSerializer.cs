@@ -15,6 +15,23 @@ namespace Civilization.Lanuch.Serializer
             base.Destroy();
         }
 
+
+        public arena_grade_confInfo GetArenaGradeConfInfo(int grade)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].Grade == grade)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
+
         public arena_grade_confInfo[] GetArenaGradeConfInfos()
         {
             return mArrays;

@@ -15,5 +15,21 @@ namespace Civilization.Lanuch.Serializer
             base.Destroy();
         }
 
+
+        public grid_npc_randomInfo GetInfo(int type, int level)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].Type == type && mArrays[i].Level == level)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
@@ -9,7 +10,13 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DEquItemCompriseInfo(XMLNode table)
         {
             GetItem = table.GetValue("@GetItem");
-            MatDic = ParseInt32List(table.GetValue("@MatDic"));
+            // The materials column is "itemID:count,itemID:count".
+            MatDic = new Dictionary<string, int>();
+            List<SI_ItemInfo> mats = ParseListII<SI_ItemInfo>(table.GetValue("@MatDic"), ',');
+            for (int i = 0; i < mats.Count; i++)
+            {
+                MatDic[mats[i].ItemName] = mats[i].ItemVaule;
+            }
             Copper = StringHelper.IntParse(table.GetValue("@Copper"), 0);
             Silver = StringHelper.IntParse(table.GetValue("@Silver"), 0);
             Era = StringHelper.IntParse(table.GetValue("@Era"), 0);
@@ -17,7 +24,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         }
 
         public string GetItem { get; private set; }
-        public List<int> MatDic { get; private set; }
+        public Dictionary<string, int> MatDic { get; private set; }
         public int Copper { get; private set; }
         public int Silver { get; private set; }
         public int Era { get; private set; }

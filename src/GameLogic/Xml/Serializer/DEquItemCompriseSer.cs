@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i] != null && mArrays[i].ID == key)
+                if (mArrays[i] != null && mArrays[i].GetItem == key)
                 {
                     list.Add(mArrays[i]);
                 }

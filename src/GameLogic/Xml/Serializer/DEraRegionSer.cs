@@ -46,5 +46,21 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             return list;
         }
+
+        public DEraRegionInfo GetEraRegionInfoByEra(int era)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].Era == era)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Lanuch.Serializer;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -36,5 +36,21 @@ namespace Civilization.GameLogic.Xml.Serializer
             base.Destroy();
         }
 
+
+        public DFormationChallengeConfInfo GetByDifficultID(int difficultID)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].DifficultID == difficultID)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.Generic;
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 

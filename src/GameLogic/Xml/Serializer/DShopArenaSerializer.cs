@@ -36,5 +36,21 @@ namespace Civilization.GameLogic.Xml.Serializer
             base.Destroy();
         }
 
+
+        public DShopArenaInfo GetShopExploitInfo(int index)
+        {
+            if (mArrays == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].Index == index)
+                {
+                    return mArrays[i];
+                }
+            }
+            return null;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -6,6 +7,9 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DShopWaresUnlockInfo(XMLNode table)
         {
+            WorldType = StringHelper.IntParse(table.GetValue("@WorldType"), 0);
         }
+
+        public int WorldType { get; private set; }
     }
 }

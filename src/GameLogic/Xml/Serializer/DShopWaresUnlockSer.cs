@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 
@@ -36,5 +37,25 @@ namespace Civilization.GameLogic.Xml.Serializer
             base.Destroy();
         }
 
+
+        /// <summary>
+        /// The rows of the world type.
+        /// </summary>
+        public List<DShopWaresUnlockInfo> GetShopWaresUnlockInfoList(int worldType)
+        {
+            List<DShopWaresUnlockInfo> list = new List<DShopWaresUnlockInfo>();
+            if (mArrays == null)
+            {
+                return list;
+            }
+            for (int i = 0; i < mArrays.Length; i++)
+            {
+                if (mArrays[i] != null && mArrays[i].WorldType == worldType)
+                {
+                    list.Add(mArrays[i]);
+                }
+            }
+            return list;
+        }
     }
 }

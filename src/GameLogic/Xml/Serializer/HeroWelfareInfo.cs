@@ -1,3 +1,4 @@
+using Civilization.GameLogic.ServerData;
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
