@@ -17,8 +17,6 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private string mModelPath;
         [SerializeField]
-        private int mRegionState;
-        [SerializeField]
         private int mAreaID;
         [SerializeField]
         private int mCityType;
@@ -37,7 +35,7 @@ namespace Civilization.Lanuch.Serializer
         public int ArmyID { get { return mArmyID; } }
         public List<int> ChunkList { get { return mChunkList; } }
         public string ModelPath { get { return mModelPath; } }
-        public int RegionState { get { return mRegionState; } }
+        public int RegionState { get; set; }
         public int AreaID { get { return mAreaID; } }
         public int CityType { get { return mCityType; } }
         public string Layer { get { return mLayer; } }

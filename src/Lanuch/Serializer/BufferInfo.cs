@@ -20,7 +20,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private string mBuffSourceTypeName;
         [SerializeField]
-        private int mBuffID;
+        private string mBuffID;
 
         public int BuffType { get { return mBuffType; } }
         public string BuffDes { get { return mBuffDes; } }
@@ -28,7 +28,7 @@ namespace Civilization.Lanuch.Serializer
         public string Name { get { return mName; } }
         public string BuffIcon { get { return mBuffIcon; } }
         public string BuffSourceTypeName { get { return mBuffSourceTypeName; } }
-        public int BuffID { get { return mBuffID; } }
+        public string BuffID { get { return mBuffID; } }
         public string ID { get { return mID; } }
     }
 }

@@ -7,11 +7,11 @@ namespace Civilization.Lanuch.Serializer
     public class BuildDetailTileInfo
     {
         [SerializeField]
-        private List<int> mArrays;
+        private BuildtileInfo[] mArrays;
         [SerializeField]
         private int mID;
 
-        public List<int> Arrays { get { return mArrays; } }
+        public BuildtileInfo[] Arrays { get { return mArrays; } }
         public int ID { get { return mID; } }
     }
 }

@@ -8,18 +8,18 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private string mTileName;
         [SerializeField]
-        private string mWidth;
+        private float mWidth;
         [SerializeField]
-        private string mPosition;
+        private Vector3 mPosition;
         [SerializeField]
-        private string mStyle;
+        private int mStyle;
         [SerializeField]
         private string mIcon;
 
         public string TileName { get { return mTileName; } }
-        public string Width { get { return mWidth; } }
-        public string Position { get { return mPosition; } }
-        public string Style { get { return mStyle; } }
+        public float Width { get { return mWidth; } }
+        public Vector3 Position { get { return mPosition; } }
+        public int Style { get { return mStyle; } }
         public string Icon { get { return mIcon; } }
     }
 }

@@ -9,7 +9,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private string mDes;
         [SerializeField]
-        private string mPromoWay;
+        private List<IS_ItemInfo> mPromoWay;
         [SerializeField]
         private string mRedun;
         [SerializeField]
@@ -18,7 +18,7 @@ namespace Civilization.Lanuch.Serializer
         private List<int> mCoefficient;
 
         public string Des { get { return mDes; } }
-        public string PromoWay { get { return mPromoWay; } }
+        public List<IS_ItemInfo> PromoWay { get { return mPromoWay; } }
         public string Redun { get { return mRedun; } }
         public int ID { get { return mID; } }
         public List<int> Coefficient { get { return mCoefficient; } }

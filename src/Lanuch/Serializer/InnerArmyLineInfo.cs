@@ -9,15 +9,15 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mID;
         [SerializeField]
-        private List<int> mPaths;
+        private List<Vector3> mPaths;
         [SerializeField]
-        private int mForwardTime;
+        private long mForwardTime;
         [SerializeField]
         private string mBackTime;
 
         public int ID { get { return mID; } }
-        public List<int> Paths { get { return mPaths; } }
-        public int ForwardTime { get { return mForwardTime; } }
+        public List<Vector3> Paths { get { return mPaths; } }
+        public long ForwardTime { get { return mForwardTime; } }
         public string BackTime { get { return mBackTime; } }
     }
 }

@@ -11,19 +11,17 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mTime;
         [SerializeField]
-        private List<int> mPreBuild;
+        private List<II_ItemInfo> mPreBuild;
         [SerializeField]
         private string mCostProperty;
-        [SerializeField]
-        private int mmChunkID;
         [SerializeField]
         private int mBuildType;
 
         public int Level { get { return mLevel; } }
         public int Time { get { return mTime; } }
-        public List<int> PreBuild { get { return mPreBuild; } }
+        public List<II_ItemInfo> PreBuild { get { return mPreBuild; } }
         public string CostProperty { get { return mCostProperty; } }
-        public int mChunkID { get { return mmChunkID; } }
+        public int mChunkID { get; set; }
         public int BuildType { get { return mBuildType; } }
     }
 }

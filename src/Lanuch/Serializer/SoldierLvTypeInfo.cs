@@ -63,7 +63,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private string mSubCritDamageInit;
         [SerializeField]
-        private II_ItemInfo mTypeSkill;
+        private SI_ItemInfo mTypeSkill;
         [SerializeField]
         private int mConsumeValue;
 
@@ -95,7 +95,7 @@ namespace Civilization.Lanuch.Serializer
         public int SubAmmoAmount { get { return mSubAmmoAmount; } }
         public string SubCritDefInit { get { return mSubCritDefInit; } }
         public string SubCritDamageInit { get { return mSubCritDamageInit; } }
-        public II_ItemInfo TypeSkill { get { return mTypeSkill; } }
+        public SI_ItemInfo TypeSkill { get { return mTypeSkill; } }
         public int ConsumeValue { get { return mConsumeValue; } }
     }
 }

@@ -11,20 +11,20 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             Local = table.GetValue("@Local");
             TargetPos = table.GetValue("@TargetPos");
-            OpenPanel = ParseInt32List(table.GetValue("@OpenPanel"));
+            OpenPanel = ParseStringList(table.GetValue("@OpenPanel"));
             ShowMsgBox = table.GetValue("@ShowMsgBox");
             ShowSystemText = table.GetValue("@ShowSystemText");
-            ClosePanel = ParseInt32List(table.GetValue("@ClosePanel"));
+            ClosePanel = ParseStringList(table.GetValue("@ClosePanel"));
             CDialogInnerBuildKVID = StringHelper.IntParse(table.GetValue("@CDialogInnerBuildKVID"), 0);
             ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
         }
 
         public string Local { get; private set; }
         public string TargetPos { get; private set; }
-        public List<int> OpenPanel { get; private set; }
+        public List<string> OpenPanel { get; private set; }
         public string ShowMsgBox { get; private set; }
         public string ShowSystemText { get; private set; }
-        public List<int> ClosePanel { get; private set; }
+        public List<string> ClosePanel { get; private set; }
         public int CDialogInnerBuildKVID { get; private set; }
         public int ID { get; private set; }
     }

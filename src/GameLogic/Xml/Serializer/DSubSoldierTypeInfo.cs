@@ -7,7 +7,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DSubSoldierTypeInfo(XMLNode table)
         {
-            SoldierType2 = table.GetValue("@SoldierType2");
+            SoldierType2 = StringHelper.IntParse(table.GetValue("@SoldierType2"), 0);
             SoldierType1 = StringHelper.IntParse(table.GetValue("@SoldierType1"), 0);
             UISoldierScale = StringHelper.FloatParse(table.GetValue("@UISoldierScale"), 0);
             ActorNumsMul = StringHelper.FloatParse(table.GetValue("@ActorNumsMul"), 0);
@@ -25,7 +25,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             ActorType = StringHelper.IntParse(table.GetValue("@ActorType"), 0);
         }
 
-        public string SoldierType2 { get; private set; }
+        public int SoldierType2 { get; private set; }
         public int SoldierType1 { get; private set; }
         public float UISoldierScale { get; private set; }
         public float ActorNumsMul { get; private set; }
