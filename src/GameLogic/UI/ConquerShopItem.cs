@@ -1,6 +1,0 @@
-namespace Civilization.GameLogic.UI
-{
-    public class ConquerShopItem
-    {
-    }
-}
