@@ -1,5 +1,3 @@
-using API;
-using DG.Tweening;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Serial.XmlSerializer;

@@ -3,7 +3,9 @@ using System.Xml.Serialization;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Xml.Serializer;
+using API = Civilization.GameLogic.API;
 
 public class PriorityBornRegionSer : XmlSerializer
 {
@@ -17,7 +19,7 @@ public class PriorityBornRegionSer : XmlSerializer
     {
         get
         {
-            return Role.WorldIndex("PriorityBornRegion");
+            return API.Role.WorldIndex("PriorityBornRegion");
         }
     }
 

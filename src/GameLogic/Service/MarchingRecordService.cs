@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Icon.Bfsm;
 
 
 using Civilization.Core;
@@ -19,9 +18,7 @@ using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.UI;
-using Date = Civilization.Framework.Time.DateTimeExtensions;
 using System.IO;
-using ProtoBuf;
 namespace Civilization.GameLogic.Service
 {
 	/// <summary>

@@ -1,20 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LibPST;
-using Message;
-using ExcelRead.Activity;
-using Network;
 using SubPanel = Civilization.GameLogic.UI.WelfarePanel.SubPanel;
 
-using XLabs.Serialization.JSON;
-using XLabs.WebClient;
 
-using XLabs.WebClient.HTTP;
-using LibResourceManagment;
-using ResourcesCollect;
 using Civilization.GameLogic.UI;
-using ExcelRead;
-using NewResourceSolution;
 
 namespace Civilization.GameLogic.Service
 {

@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Audio;
 using Civilization.Core.Event;
 using Civilization.Core.Var;

@@ -18,7 +18,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
-using Aladdin.Hummer;
 
 namespace Civilization.GameLogic.UI
 {

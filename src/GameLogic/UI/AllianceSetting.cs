@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Debug4Unity;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
@@ -167,7 +166,7 @@ namespace Civilization.GameLogic.UI
                     var info = xmlSer.GetEraRegionInfoByEra(curId);
                     if (info != null)
                     {
-                        return Tools.IntParse(info.Level);
+                        return API.Tools.IntParse(info.Level);
                     }
                 }
                 // Used when the era table, the service or the current era's entry is missing.

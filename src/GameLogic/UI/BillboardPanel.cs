@@ -12,7 +12,6 @@ using UnityEngine.UI;
 using Civilization.Launch.Define;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Event;
-using API;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
@@ -53,7 +52,7 @@ namespace Civilization.GameLogic.UI
             mBgTex = GetChild<CRawImage>("UIFrame/Bg");
             if (mBgTex != null)
             {
-                UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false);
+                API.UITools.SetRawImage(mBgTex, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false);
             }
         }
         void OnClickUrl(string url, ImageText arg1)

@@ -18,7 +18,6 @@ using Civilization.Launch.Event;
 using Civilization.Core.Pools;
 using Civilization.Launch.Flags;
 using Civilization.GameLogic.Xml.Serializer;
-using AldaRix.DB;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
 using Civilization.Core.Singleton;

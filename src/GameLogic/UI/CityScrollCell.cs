@@ -6,7 +6,6 @@ using Civilization.GameLogic.Task;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Event;
-using Google.ProtocolBuffers.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

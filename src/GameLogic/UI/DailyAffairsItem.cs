@@ -4,7 +4,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
-using API;
 
 /// <summary>
 /// Immutable row model for one speech bubble; every value is fixed at construction and SetData
@@ -209,7 +208,7 @@ namespace Civilization.GameLogic.UI
                     HeadBGRectTrans.gameObject.SetActive(itemdata.Self);
 
                     if (itemdata.Self)
-                        UITools.SetPortrait(HeadIcon, itemdata.HeadId);
+                        API.UITools.SetPortrait(HeadIcon, itemdata.HeadId);
                 }
 
                 if (NameTxt != null)

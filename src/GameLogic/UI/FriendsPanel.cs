@@ -15,7 +15,6 @@ using Civilization.Core.Event;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.RedPoint;
 using Civilization.Core.NetML;
-using NetProto;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.UI

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.API;
 using Civilization.Core;
 using Civilization.Core.Var;
 using Civilization.Core.Event;

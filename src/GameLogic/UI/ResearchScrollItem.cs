@@ -1,4 +1,3 @@
-using Assets.Scripts.Civilization.Civilization.API;
 using Civilization.Core.Var;
 using Civilization.Core.Xml;
 using Civilization.GameLogic.Define;
@@ -8,7 +7,6 @@ using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using ICSharpCode.SharpZipLib.GZip;
 using UI.Component;
 using UnityEngine;
 using UnityEngine.UI;

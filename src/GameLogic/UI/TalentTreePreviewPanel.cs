@@ -18,9 +18,7 @@ using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
-using Net.HttpRequest;
 using Civilization.GameLogic.Xml;
-using LibNet.Http;
 
 namespace Civilization.GameLogic.UI
 { 

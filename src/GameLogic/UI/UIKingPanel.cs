@@ -5,7 +5,6 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Xml;
 using Civilization.Launch.Event;
-using LoaderData;
 using UnityEngine.UI.Extends;
 
 

@@ -12,7 +12,6 @@ using LitJson;
 
 using System.Collections;
 using System.Collections.Generic;
-using API;
 using Civilization;
 using UnityEngine;
 using UnityEngine.UI;

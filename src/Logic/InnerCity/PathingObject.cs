@@ -16,12 +16,9 @@ namespace Civilization.Logic.InnerCity
 	using Core.Pools;
 	using Launch.Define;
 	using Launch.Utils.Character.Data;
-	using GameLogic.General;
-	using Cfg.Collection;
 	using Core.Var;
 	using Lanuch.Model.Collection;
 	using GameLogic.Model.Collection;
-	using GameLogic.API;
 
 	/// <summary>
 	/// 路径中点数据
@@ -527,7 +524,7 @@ namespace Civilization.Logic.InnerCity
 		/// <param name="strClip"></param>
 		public virtual void PlayAudio(string strClip)
 		{
-			Sound.PlayObjectAudio(strClip, gameObject);
+			API.Sound.PlayObjectAudio(strClip, gameObject);
 		}
 	}
 

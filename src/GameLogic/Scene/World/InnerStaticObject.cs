@@ -1,7 +1,5 @@
-using API;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
-using Com.Game.Module;
 using Civilization.Core.Http;
 using Civilization.Core.Var;
 using Civilization.Lanuch;
@@ -129,7 +127,7 @@ namespace Civilization.GameLogic.Scene.World
             CreateFormation(gameObject, soldierTypes);
 
             // Comes last so every soldier made by CreateFormation also gets the layer.
-            Tools.SetLayer(gameObject, "MainCity");
+            API.Tools.SetLayer(gameObject, "MainCity");
         }
 
         private void CreateFormation(GameObject formation, GameDefine.SoldierType[] soldierTypes)
@@ -162,7 +160,7 @@ namespace Civilization.GameLogic.Scene.World
                         }
                          
                         InnerCityArmyController controller = new InnerCityArmyController(true, soldierTypes[i]);
-                        controller.gameObject.name = StringHelper.StringBuilder(i, '_', j);
+                        controller.gameObject.name = API.StringHelper.StringBuilder(i, '_', j);
                         controller.gameObject.transform.SetParent(formation.transform, false);
                         controller.gameObject.transform.rotation = Quaternion.identity;
                         controller.gameObject.transform.localPosition = new Vector3(_x, _y, 0);

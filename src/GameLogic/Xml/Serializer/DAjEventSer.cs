@@ -1,6 +1,6 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
-    using API;
+    using static Civilization.GameLogic.API;
     using Civilization.Lanuch.XML;
     using UnityEngine;
 
@@ -16,7 +16,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                return Role.WorldIndex("AJEvent");
+                return API.Role.WorldIndex("AJEvent");
             }
         }
 

@@ -1,5 +1,5 @@
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;
@@ -28,9 +28,9 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DCapacityRewardInfo(XMLNode table)
         {
 			// RewardID is kept as a string, unlike the integer reward ids used in other tables.
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
 			mName = table.GetValue("@Name");
-			mCapacity = StringHelper.IntParse(table.GetValue("@Capacity"), 0);
+			mCapacity = API.StringHelper.IntParse(table.GetValue("@Capacity"), 0);
 			mRewardID = table.GetValue("@RewardID");
 			mDesc = table.GetValue("@Desc");
         }

@@ -1,7 +1,7 @@
 using Framework.XML;
 using System.Xml;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -25,8 +25,8 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DNewFormationChallengeCampLayoutInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mCampPos = StringHelper.Vector2Parse(table.GetValue("@CampPos"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mCampPos = API.StringHelper.Vector2Parse(table.GetValue("@CampPos"));
         }
 
         /// <summary>

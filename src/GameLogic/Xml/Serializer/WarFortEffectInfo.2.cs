@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -11,14 +11,14 @@ namespace Civilization.GameLogic.Xml.Serializer
         /// </summary>
         public WarFortEffectInfo(XMLNode table)
         {
-            EffectID=Tools.IntParse(table.GetValue("@EffectID"));
+            EffectID=API.Tools.IntParse(table.GetValue("@EffectID"));
             Name=table.GetValue("@Name");
             Desc=table.GetValue("@Desc");
-            LimitLevel=Tools.IntParse(table.GetValue("@LimitLevel"));
+            LimitLevel=API.Tools.IntParse(table.GetValue("@LimitLevel"));
             EffectTime =table.GetValue("@EffectTime");
             CDTime=table.GetValue("@CDTime");
-            Consume=Tools.IntParse(table.GetValue("@Consume"));
-            Params=Tools.IntParse(table.GetValue("@Params"));
+            Consume=API.Tools.IntParse(table.GetValue("@Consume"));
+            Params=API.Tools.IntParse(table.GetValue("@Params"));
 
         }
 

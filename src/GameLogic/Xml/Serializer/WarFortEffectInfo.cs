@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
 using UnityEngine;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -20,7 +20,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             /// </summary>
             public WarFortEffectInfo(XMLNode table)
             {
-                mEffectID = StringHelper.IntParse(table.GetValue("@EffectID"), 0);
+                mEffectID = API.StringHelper.IntParse(table.GetValue("@EffectID"), 0);
             }
 
             [SerializeField]

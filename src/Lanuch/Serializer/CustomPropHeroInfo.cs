@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    [System.Serializable]
+    public class CustomPropHeroInfo
+    {
+        [SerializeField]
+        private int mSoldierLvType;
+        [SerializeField]
+        private int mStage;
+
+        public int SoldierLvType { get { return mSoldierLvType; } }
+        public int Stage { get { return mStage; } }
+    }
+}
