@@ -1,7 +1,6 @@
 using Civilization.Launch.Define;
 using Civilization.Launch.Utils;
 using UnityEngine;
-using LibLoader;
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using Civilization.Launch.Define;
 using Civilization.Launch.Utils;
 using UnityEngine;
-using LibLoader;
 
 
 public class SplatsMap

@@ -5,7 +5,6 @@ using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.Logic.InnerCity;
 using ClientNet.VirtualObejct;
-using LibLoader;
 
 namespace Civilization.GameLogic.RedPoint
 {

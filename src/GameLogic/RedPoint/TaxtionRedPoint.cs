@@ -6,7 +6,6 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using ClientNet.VirtualObejct;
-using LibLoader;
 
 namespace Civilization.GameLogic.RedPoint
 {

@@ -1,7 +1,6 @@
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using ClientNet.VirtualObejct;
-using LibLoader;
 
 namespace Civilization.GameLogic.RedPoint
 {

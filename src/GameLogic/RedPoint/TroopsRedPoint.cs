@@ -1,7 +1,6 @@
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Net;
-using LibLoader;
 
 namespace Civilization.GameLogic.RedPoint
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using UnityEngine;
 
 namespace Civilization.GameLogic.RedPoint

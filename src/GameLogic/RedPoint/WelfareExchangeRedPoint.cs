@@ -4,7 +4,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using LibLoader;
 using System.Collections.Generic;
 
 namespace Civilization.GameLogic.RedPoint

@@ -2,7 +2,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Net;
 using Civilization.Launch.Event;
-using LibLoader;
 
 namespace Civilization.GameLogic.RedPoint
 {

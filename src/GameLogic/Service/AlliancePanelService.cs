@@ -16,7 +16,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 
 namespace Civilization.GameLogic.Service
 {

@@ -12,7 +12,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Delegate;
 
-using LibLoader;
 
 namespace Civilization.GameLogic.Service
 {

@@ -13,7 +13,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Collections.Generic;
-using LibLoader;
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

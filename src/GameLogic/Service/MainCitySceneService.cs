@@ -15,7 +15,6 @@ using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using LibLoader;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
 using Civilization.Logic.InnerCity.AI;

@@ -11,7 +11,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Event;
-using LibLoader;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using Civilization.Core.Interface;
 using Civilization.Launch.Event;
 using Civilization.Core.Event;
 using Civilization.Core.Log;
-using LibLoader;
 using System.Text;
 using Civilization.GameLogic.Service;
 

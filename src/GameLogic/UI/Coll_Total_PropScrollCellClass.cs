@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using LibLoader;
 using Civilization.Launch.Res;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;

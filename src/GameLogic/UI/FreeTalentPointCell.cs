@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LibLoader;
 using System;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;

@@ -4,7 +4,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using LibLoader;
 using System.Text;
 using System.Collections;
 using Civilization.GameLogic.ServerData;

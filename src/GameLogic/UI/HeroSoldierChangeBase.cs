@@ -1,4 +1,3 @@
-using LibLoader;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

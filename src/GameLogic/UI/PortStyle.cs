@@ -13,7 +13,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Config;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using System.IO;
 using System.Net.Sockets;
 using System.Xml.Serialization;

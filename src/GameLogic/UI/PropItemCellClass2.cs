@@ -1,5 +1,4 @@
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 

@@ -14,7 +14,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
-using LibLoader;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

@@ -21,7 +21,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.Lanuch.SystemText;
     using Civilization.Lanuch.Utils;
     using ClientNet;
-    using LibLoader;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;

@@ -2,7 +2,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 
 namespace Civilization.GameLogic.UI
 {

@@ -3,7 +3,6 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Serial;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using static LayerSetting;
 
 namespace Civilization.GameLogic.UI

@@ -1,6 +1,5 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
-using LibLoader;
 using static LayerSetting;
 
 namespace Civilization.GameLogic.UI

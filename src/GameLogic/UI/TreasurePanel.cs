@@ -5,7 +5,6 @@ using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -12,7 +12,6 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using UnityEngine.UI.Extensions;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using Civilization.Core.Helpers;
 using Civilization.Core.Define;
 using Civilization.Launch.Delegate;

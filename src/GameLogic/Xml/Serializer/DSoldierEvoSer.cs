@@ -4,7 +4,6 @@ using Civilization.GameLogic;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.XXML;
 using Civilization.Launch.Helpers;
-using LibLoader;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
 using static Civilization.GameLogic.API;
-using LibLoader;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

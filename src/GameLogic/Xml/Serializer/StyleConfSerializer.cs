@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
 using static Civilization.GameLogic.API;
-using LibLoader;
 using Civilization.GameLogic.UI;
 
 namespace Civilization.GameLogic.Xml.Serializer

@@ -1,4 +1,3 @@
-using LibLoader;
 using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using LibLoader;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
