@@ -73,13 +73,13 @@ public class PcPay : BasePay
                 if (result)
                 {
                     var jsonObj = JsonMapper.ToObject(value);
-                    if ((jsonObj != null) && jsonObj.Has("code"))
+                    if ((jsonObj != null) && jsonObj.ContainsKey("code"))
                     {
                         var str = jsonObj["code"].ToString();
-                        if (str.Equals("success") && jsonObj.Has("data"))
+                        if (str.Equals("success") && jsonObj.ContainsKey("data"))
                         {
                             var obj2 = jsonObj["data"];
-                            if (obj2.Has("orderno"))
+                            if (obj2.ContainsKey("orderno"))
                             {
                                 // The whole data object is passed on as param2 and sent to the
                                 // server along with the order.

@@ -28,7 +28,7 @@ public class WinPay : BasePay
         base.Pay_OrderBack(var, index);
         string res = var.GetString(index++);
         JsonData reuslt = JsonMapper.ToObject(res);
-        if (reuslt.Has("ret"))
+        if (reuslt.ContainsKey("ret"))
         {
             //获取成功，跳转至支付页。
             string status = reuslt["ret"].ToString();

@@ -410,14 +410,14 @@ namespace Civilization.GameLogic.Chat
                     DItemPicInfo[] mItemPics = mSer.GetData();
                     for (int i = 0; i < mItemPics.Length; i++)
                     {
-                        if (mAttach.Has(mItemPics[i].ID))
+                        if (mAttach.ContainsKey(mItemPics[i].ID))
                         {
                             // An unparsable amount becomes 0, and the item is still added.
                             AwardItemCellData mData = new AwardItemCellData(mItemPics[i].ID, API.StringHelper.IntParse(mAttach[mItemPics[i].ID].ToString(), 0));
                             mDataResult.Add(mData);
                         }
                     }
-                    if (mAttach.Has("ItemList"))
+                    if (mAttach.ContainsKey("ItemList"))
                     {
                         JsonData mItemList = JsonMapper.ToObject(mAttach["ItemList"].ToJson());
                         if (mItemList.Count > 0)

@@ -1587,7 +1587,7 @@ namespace Civilization.GameLogic.Service
             mTeamResult.teamSkillCountSum = API.StringHelper.IntParse(json["teamSkillCountSum"].ToString(), 0);
             mTeamResult.restoreSoliderCountSum = API.StringHelper.IntParse(json["restoreSoldierCountSum"].ToString(), 0);
             mTeamResult.loseSoliderCountSum = API.StringHelper.IntParse(json["loseSoldierCountSum"].ToString(), 0);
-            if (json.Has("attackTimeSum"))
+            if (json.ContainsKey("attackTimeSum"))
             {
                 int mtempAttrTime = API.StringHelper.IntParse(json["attackTimeSum"].ToString(), 0);
                 // attackTimeSum arrives in milliseconds and is kept in seconds with one decimal.

@@ -1764,7 +1764,7 @@ namespace Civilization.GameLogic.UI
             result.teamSkillCountSum = API.StringHelper.IntParse(json["teamSkillCountSum"].ToString());
             result.restoreSoliderCountSum = API.StringHelper.IntParse(json["restoreSoldierCountSum"].ToString());
             result.loseSoliderCountSum = API.StringHelper.IntParse(json["loseSoldierCountSum"].ToString());
-            if (json.Has("attackTimeSum"))
+            if (json.ContainsKey("attackTimeSum"))
             {
                 int time = API.StringHelper.IntParse(json["attackTimeSum"].ToString());
                 // The JSON time is in milliseconds and is shown in seconds with one decimal place.

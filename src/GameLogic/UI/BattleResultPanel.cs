@@ -427,7 +427,7 @@ namespace Civilization.GameLogic.UI
             teamResult.restoreSoliderCountSum = API.StringHelper.IntParse(json["restoreSoldierCountSum"].ToString());
             teamResult.loseSoliderCountSum = API.StringHelper.IntParse(json["loseSoldierCountSum"].ToString());
 
-            if (json.Has("attackTimeSum"))
+            if (json.ContainsKey("attackTimeSum"))
             {
                 int fightTime = API.StringHelper.IntParse(json["attackTimeSum"].ToString());
                 // The attack time arrives in milliseconds and is stored as seconds with one

@@ -146,7 +146,7 @@ namespace Civilization.GameLogic.UI
             if (Config.bAppleID)
             {
                 Helper.Sdk.Aided.SignAppleLoginComplete(delegate (JsonData val) {
-                    if (val.Has("appleToken"))
+                    if (val.ContainsKey("appleToken"))
                     {
                         VarStore store = VarStore.CreateVarStore();
                         // Request layout: 30, account ID, account, wide-string name, login string,
