@@ -9,7 +9,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using System;
 using System.Collections.Generic;
 using System.IO;
