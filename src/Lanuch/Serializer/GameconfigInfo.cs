@@ -6,7 +6,7 @@ namespace Civilization.Lanuch.Serializer
     /// Key-value config row. Both key and value are strings, and parsing is left to callers.
     /// </summary>
     [System.Serializable]
-    public class GameconfigInfo
+    public class GameConfigInfo
     {
         [SerializeField]
         private string mID;
