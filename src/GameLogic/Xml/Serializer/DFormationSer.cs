@@ -100,14 +100,5 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             return string.Empty;
         }
-            for (int i = 0; i < mArrays.Length; i++)
-            {
-                if (mArrays[i] != null && mArrays[i].ID == key)
-                {
-                    list.Add(mArrays[i]);
-                }
-            }
-            return list;
-        }
     }
 }
