@@ -2,7 +2,7 @@ using UnityEventItem = System.Action<int>;
 using UnityEngine;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
 
 /// <summary>
@@ -40,10 +40,10 @@ public class BuildFunction
     {
         if (mRoot == null)
             return;
-        mFuncBtn = UITools.GetChild<CButton>("Bg", mRoot);
+        mFuncBtn = API.UITools.GetChild<CButton>("Bg", mRoot);
         mFuncBtn.onClick.AddListener(OnClickFunc);
-        mFuncIcon = UITools.GetChild<CImage>("Icon", mRoot);
-        mImgText = UITools.GetChild<CText>("imgTxt",mRoot);
+        mFuncIcon = API.UITools.GetChild<CImage>("Icon", mRoot);
+        mImgText = API.UITools.GetChild<CText>("imgTxt",mRoot);
         binit = true;
 
         OnShow();
@@ -57,7 +57,7 @@ public class BuildFunction
             mFuncIcon.ChangeSprite(mInfo.FuncIcon);
             // Fits the icon rect within 37 after the sprite change, so icons of different sizes
             // show at one size.
-            UITools.AdjustRectEnclosure(mFuncIcon, 37);
+            API.UITools.AdjustRectEnclosure(mFuncIcon, 37);
             mImgText.text = Civilization.GameLogic.API.Text.GetUIString(mInfo.FuncName);
         }
     }

@@ -1,9 +1,8 @@
 using System;
 
 using Civilization.Core.Net;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Platform;
 using Civilization.GameLogic.UI;
 using Civilization.Launch;
 using Civilization.Launch.Event;
@@ -174,7 +173,7 @@ public class LoginService : IPlatformService
         {
             // Opens a modal wait panel with a very long duration; the panel is not closed here, so
             // the login result path has to close it.
-            CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_MODAL);
+            API.CommonUI.OpenWaitPanel(99999999, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_MODAL);
             LoginServerUWP.UWPRequestToLogin();
         }
     }

@@ -1,7 +1,4 @@
-using Civilization.GameLogic.API;
-
-
-/// <summary>
+using API = Civilization.GameLogic.API;
 /// A lazily created singleton. Every timing method here is empty, so calls to it record and show
 /// nothing.
 /// </summary>
@@ -14,7 +11,7 @@ public class TimeWatchTools
         public int invokeCount;
         public override string ToString()
         {
-            return StringHelper.StringBuilder(" key =", key, " count = ", invokeCount, " totalTime = ", totalTime);
+            return API.StringHelper.StringBuilder(" key =", key, " count = ", invokeCount, " totalTime = ", totalTime);
         }
 
         /// <summary>

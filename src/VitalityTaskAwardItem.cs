@@ -5,7 +5,7 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.API;
+using API = Civilization.GameLogic.API;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 
@@ -30,7 +30,7 @@ public class VitalityTaskAwardItem : ScrollCellBase
         {
             if(_heroSerializer==null)
             {
-                _heroSerializer = Serial.GetSerializer<HeroSerializer>();
+                _heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
             }
             return _heroSerializer;
         }

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Gauss.LitJson;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Serial.ProData;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.Manager

@@ -2,18 +2,14 @@ using System;
 using SysUtils;
 using Civilization.Launch;
 using Civilization.Launch.Utils;
-using Civilization.Launch.VarBase;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Language;
 using ClientNet;
 using ClientNet.ClientDataHandle;
-using Civilization.Launch.Helper;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
-using Protocol.GProto190.FieldCodec.TableDev;
-using Logocenter;
 using Civilization.Launch.Helpers;
 
 namespace Civilization.GameLogic.Net

@@ -2,7 +2,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using ClientNet.VirtualObejct;
-using API;
 
 namespace Civilization.GameLogic.ServerData
 {
@@ -47,7 +46,7 @@ namespace Civilization.GameLogic.ServerData
                 // less means no countdown and returns 0.
                 if (RecruitEndTime>0)
                 {
-                    long serverTime =GameTime.GetServerTimestamp;
+                    long serverTime =API.GameTime.GetServerTimestamp;
                     int tiem = (int)(RecruitEndTime - serverTime);
                     return tiem;
                 }

@@ -1,14 +1,11 @@
 using Civilization.Core.Event;
-using Civilization.Core.Define;
 using Civilization.Core.Helpers;
-using Civilization.Core.Scene;
 using Civilization.Core.Var;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using GarleNia.HexCellMap;
 
 namespace Civilization.GameLogic.Service
 {

@@ -6,14 +6,12 @@ namespace Civilization.GameLogic.Service
 	using Civilization.GameLogic;
 	using Civilization.GameLogic.Delegate;
 	using Civilization.GameLogic.Event;
-	using Civilization.GameLogic.Global;
 	using Civilization.GameLogic.Net;
 	using Civilization.GameLogic.ServerData;
 	using Civilization.GameLogic.UI;
 	using Civilization.Launch;
 	using Civilization.Launch.Delegate;
 	using Civilization.Launch.Event;
-	using Civilization.Launch.GUI.AsyncRes;
 	using Civilization.Lanuch.SystemText;
 	using System;
 	using System.Collections.Generic;

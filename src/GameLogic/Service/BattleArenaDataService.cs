@@ -3,13 +3,10 @@ namespace Civilization.GameLogic.Service
     using Civilization.Core.Helpers;
     using Civilization.Core.Timer;
     using Civilization.Core.Var;
-    using Civilization.GameLogic.Battle.Data;
     using Civilization.GameLogic.Delegate;
     using Civilization.GameLogic.Event;
-    using Civilization.GameLogic.Game;
     using Civilization.GameLogic.Manager;
     using Civilization.GameLogic.Model;
-    using Civilization.GameLogic.Module;
     using Civilization.GameLogic.Net;
     using Civilization.GameLogic.Scene.World;
     using Civilization.GameLogic.ServerData;
@@ -1590,7 +1587,7 @@ namespace Civilization.GameLogic.Service
             mTeamResult.teamSkillCountSum = API.StringHelper.IntParse(json["teamSkillCountSum"].ToString(), 0);
             mTeamResult.restoreSoliderCountSum = API.StringHelper.IntParse(json["restoreSoldierCountSum"].ToString(), 0);
             mTeamResult.loseSoliderCountSum = API.StringHelper.IntParse(json["loseSoldierCountSum"].ToString(), 0);
-            if (json.Has("attackTimeSum"))
+            if (json.ContainsKey("attackTimeSum"))
             {
                 int mtempAttrTime = API.StringHelper.IntParse(json["attackTimeSum"].ToString(), 0);
                 // attackTimeSum arrives in milliseconds and is kept in seconds with one decimal.

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;
-using Civilization.Launch.API;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
-using DigitalNumericalSystem;
 using System.Collections;
 
 namespace Civilization.GameLogic.Service

@@ -1,17 +1,11 @@
 using Civilization.GameLogic.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
-using Civilization.Launch.Network;
 using System;
-using Civilization.Launch.Bundle;
-using Civilization.Launch.Resource;
-using Civilization.Launch.File;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
-using Civilization.Launch.Thread;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Helpers;

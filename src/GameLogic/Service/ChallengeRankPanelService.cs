@@ -7,18 +7,13 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Table;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UIData;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Error;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
-using ICSharpCode.SharpZipLib.Zip;
-using LuaInterface;
 using System.Collections.Generic;
 using UnityEngine;
 #endregion

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Civilization.Launch;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Language;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;
@@ -16,7 +15,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Event;
-using Civilization.Launch.Proto.MSG;
 using Civilization.GameLogic.Manager;
 
 namespace Civilization.GameLogic.Service

@@ -1,5 +1,3 @@
-using Civilization.Core.CodeTimer;
-using Civilization.Core.DebugTools;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
@@ -10,9 +8,7 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.Fight;
-using Civilization.GameLogic.Service.Net;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UIControl;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;

@@ -1,5 +1,3 @@
-using Civilization.BuildLogic.ServerData;
-using Civilization.BuildLogic.UI;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
@@ -14,10 +12,8 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Serializer;
 using Civilization.Launch.Utils;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.UI;
 using Civilization.Lanuch.Utils;
 using System.Collections.Generic;
 using UnityEngine;

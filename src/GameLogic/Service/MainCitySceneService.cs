@@ -15,12 +15,10 @@ using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using LibLoader;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
 using Civilization.Logic.InnerCity.AI;
 using UnityEngine;
-using Civilization.GameLogic.Sound.Helpers;
 using Helper = Civilization.Core.Helpers.Helper;
 
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using Civilization.Logic.InnerCity;
 using Civilization.GameLogic.Event;
 using System.Collections.Generic;
-using Civilization.Lanuch.ClientData;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Helpers;
@@ -12,14 +11,11 @@ using Civilization.GameLogic.Service;
 using System;
 using Civilization.Core.Var;
 using Civilization.Core.Net;
-using Civilization.GameLogic.Net.API;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Manager;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Gather;
 using Civilization.Launch.Utils;
-using Civilization.GameLogic.Net.Base;
 using LogHelper = Civilization.Launch.Helpers.LogHelper;
 namespace Civilization.GameLogic.Service
 {

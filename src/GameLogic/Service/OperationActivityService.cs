@@ -3,26 +3,16 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
-using Civilization.Core.Render;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
-using Civilization.Core.Model;
-using Civilization.Core.Res;
 using System.IO;
-using Civilization.Launch.Loader;
 using Civilization.Core.Helpers;
-using API.LintCode;
-using Civilization.Core.Log;
-using Civilization.Core.Tpl;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Core.Loader;
 using Civilization.Core.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Effect.Property;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

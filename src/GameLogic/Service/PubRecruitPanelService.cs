@@ -5,18 +5,12 @@ using Civilization.Launch.Event;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.SceneMgr;
 using Civilization.GameLogic.Net;
 using Civilization.Core.Var;
-using Civilization.Launch.SceneMgr.Manager;
-using Civilization.Lanuch.NetInterface;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Framework.Data;
-using Civilization.GameLogic.Framework.Config;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

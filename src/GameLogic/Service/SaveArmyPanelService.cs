@@ -3,12 +3,9 @@ using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Event;
 using Civilization.Launch.Event;
-using Civilization.Core.Manager;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Types;
-using Civilization.GameLogic.Types.Data;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.Service

@@ -2,14 +2,12 @@ using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.Core.Views;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using ClientData;
 using System;
 using System.Collections.Generic;
 

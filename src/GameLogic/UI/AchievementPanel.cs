@@ -4,25 +4,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using UnityEngine.Events;
-using Civilization.GameLogic.SceneState;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
-using Civilization.Core.Handler;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
-using Civilization.Core.Config;
 using Civilization.Core.Helpers;
-using Civilization.Core.Manger;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.Service;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Delegate;
-using Civilization.Lanuch.GameState;
-using Civilization.GameLogic.Timer;
-using Civilization.GameLogic.Entity;
-
 namespace Civilization.GameLogic.UI
 {
     public class AchievementPanel : IPanel

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Interface;
-using Civilization.GameLogic.Resource;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.ServerData;
@@ -12,7 +11,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Core.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Config;
 using Civilization.Core.Var;
 using static Civilization.GameLogic.Service.AllianceAssignService;
 

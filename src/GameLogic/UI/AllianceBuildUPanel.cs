@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -15,10 +14,8 @@ using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Socket;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene.World;

@@ -1,4 +1,3 @@
-using API;
 
 using System.Collections;
 
@@ -8,15 +7,12 @@ using Civilization.Core;
 
 using Civilization.GameLogic.Service;
 
-using Civilization.Core.Ccc;
 
 using UnityEngine;
 
 using UnityEngine.UI;
 
-using Civilization.Core.Instance;
 
-using Civilization.Core.Name;
 
 using UnityEngine.UI.Extends;
 
@@ -89,7 +85,7 @@ namespace Civilization.GameLogic.UI
             // Start from an empty list so a restarted panel carries no stale applier flags.
             list.Clear();
 
-            mRect = UITools.GetChild<LoopScrollRect>("Scroll",mGo);
+            mRect = API.UITools.GetChild<LoopScrollRect>("Scroll",mGo);
 
 
 
@@ -107,13 +103,13 @@ namespace Civilization.GameLogic.UI
 
 
 
-            mAgreeAll = UITools.GetChild<CButton>("BtnAllAgree", mGo);
+            mAgreeAll = API.UITools.GetChild<CButton>("BtnAllAgree", mGo);
 
             mAgreeAll.onClick.AddListener(OnAgreeAllHandler);
 
 
 
-            mRefuseAll = UITools.GetChild<CButton>("BtnAllRefuse", mGo);
+            mRefuseAll = API.UITools.GetChild<CButton>("BtnAllRefuse", mGo);
 
             mRefuseAll.onClick.AddListener(RefuseAllHandler);
 
@@ -552,7 +548,7 @@ namespace Civilization.GameLogic.UI
                 {
 
                     // For example, MainPosX 120 and MainPosY 45 display as "(120,45)".
-                    mMainPos.text = StringHelper.StringBuilder("(",mApplier.MainPosX,",",mApplier.MainPosY,")");
+                    mMainPos.text = API.StringHelper.StringBuilder("(",mApplier.MainPosX,",",mApplier.MainPosY,")");
 
                 }
 

@@ -4,10 +4,8 @@ using System.Security.Policy;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Timer;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine;
@@ -56,7 +54,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (_formationSerializer == null)
                 {
-                    _formationSerializer = Serial.GetXmlSerializer<DFormationSer>(string.Empty);
+                    _formationSerializer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
                 }
                 return _formationSerializer;
             }
@@ -135,7 +133,7 @@ namespace Civilization.GameLogic.UI
 
             txtPosition.text = API.Text.GetUIString(stationName);
 
-            mRawImageGeneral.SetTexture(UITools.GetHeroPath(general.strID));
+            mRawImageGeneral.SetTexture(API.UITools.GetHeroPath(general.strID));
         }
 
         /// <summary>

@@ -2,15 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
-using Civilization.Clear;
 using Civilization.Launch.Event;
 using Civilization.Core;
-using Civilization.Core.Other;
 using Civilization.Launch;
 
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Voice;
 using Object = UnityEngine.Object;
 
 namespace Civilization.GameLogic.UI

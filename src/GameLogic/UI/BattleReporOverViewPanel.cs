@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Delegate;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Config;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
@@ -15,21 +14,10 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.Launch.SystemText;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.XML;
-using Civilization.GameLogic.Xml.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Builder;
-using Civilization.GameLogic.Alliance;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Protocol;
 using Civilization.GameLogic.Chat;
-using Civilization.GameLogic.Camera;
-using Civilization.GameLogic.Player;
-using Civilization.GameLogic.Effect;
-using Civilization.Launch.Audio;
-using Civilization.Launch.Net;
 
 
 namespace Civilization.GameLogic.UI
@@ -1772,7 +1760,7 @@ namespace Civilization.GameLogic.UI
             result.teamSkillCountSum = API.StringHelper.IntParse(json["teamSkillCountSum"].ToString());
             result.restoreSoliderCountSum = API.StringHelper.IntParse(json["restoreSoldierCountSum"].ToString());
             result.loseSoliderCountSum = API.StringHelper.IntParse(json["loseSoldierCountSum"].ToString());
-            if (json.Has("attackTimeSum"))
+            if (json.ContainsKey("attackTimeSum"))
             {
                 int time = API.StringHelper.IntParse(json["attackTimeSum"].ToString());
                 // The JSON time is in milliseconds and is shown in seconds with one decimal place.

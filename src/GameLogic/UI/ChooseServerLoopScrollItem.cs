@@ -1,19 +1,16 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
 using Civilization.Core.Net;
-using Civilization.Core.Stream;
 using Civilization.Core.Var;
 using Civilization.Launch.Define;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Core.Notification.Contants;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using LibLoader.Net.Domain;
 using LibLoader.Net.Api;
-using API;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
@@ -134,10 +131,10 @@ namespace Civilization.GameLogic.UI
 
                     // The badge textures come from the language texture path, so they follow the
                     // current language.
-                    UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_xin", "default", true);
+                    API.UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_xin", "default", true);
                     break;
                 case ServerStyle.Recommend:
-                    UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_jian", "default", true);
+                    API.UITools.SetRawImage(mImageNew, ResourceDefine.LanguageTexPath, "UI_login_jian", "default", true);
                     break;
                 default:
                     LogHelper.LogWarning("SetServerStyle type is error!:" + currentStatus);

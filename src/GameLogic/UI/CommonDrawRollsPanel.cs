@@ -5,7 +5,6 @@ using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
-using Civilization.Core.Resource;
 using Civilization.Core.Timer;
 using Civilization.Core.UI;
 using Civilization.Core.Var;
@@ -13,9 +12,7 @@ using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Models;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Model;
@@ -25,7 +22,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.UI.Extends;
 using UnityEngine.EventSystems;
-using NetProto;
 
 /// <summary>
 /// CommonDrawRollsPanel组件

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
-using Civilization.Resource;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
@@ -11,22 +9,11 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.ServerData;
 using UnityEngine;
 using Civilization.Core.Interface;
-using Civilization.GameLogic.WorldBuild;
 using Civilization.GameLogic;
-using Civilization.GameLogic.Map;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Building;
-using Civilization.GameLogic.Lifecycle;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.NetProto;
-using Civilization.GameLogic.Gameplay;
-using Civilization.Network;
 using Civilization.Core.NetML;
-using Civilization.GameLogic.City;
-using Civilization.GameLogic.Battle;
-using Civilization.GameLogic.UnitGrowth;
-using NetProto;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.UI

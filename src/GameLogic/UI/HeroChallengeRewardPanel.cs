@@ -8,7 +8,6 @@ using Civilization.Core.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Initialization;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
@@ -16,7 +15,6 @@ using Civilization.GameLogic.Model;
 using Civilization.GameLogic.RedPoint;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.Controller;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Interface;
 

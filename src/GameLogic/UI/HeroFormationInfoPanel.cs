@@ -1,12 +1,10 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.Core.Res;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Launch.Container;
 using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,7 +12,6 @@ using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI
 {
-    using API;
     /// <summary>
     /// Shows one formation's name, description, effect, requirement, picture and up to five troop
     /// slots, and hosts FormationUpgradeSubPanel for switching or resetting it.
@@ -108,11 +105,11 @@ namespace Civilization.GameLogic.UI
 
         private void ShowFormationInfo(DFormationInfo formationInfo)
         {
-            mTitle.text = Text.GetUIString(formationInfo.Name);
-            mDesc.text = Text.GetUIString(formationInfo.Desc);
-            mEffectDesc.text = Text.GetUIString(formationInfo.Effect);
-            mRequireDesc.text = Text.GetUIString(formationInfo.Require);
-            UITools.SetRawImage(mPhoto, ResourceDefine.FormationPath, formationInfo.TextureName, "default", false, null);
+            mTitle.text = API.Text.GetUIString(formationInfo.Name);
+            mDesc.text = API.Text.GetUIString(formationInfo.Desc);
+            mEffectDesc.text = API.Text.GetUIString(formationInfo.Effect);
+            mRequireDesc.text = API.Text.GetUIString(formationInfo.Require);
+            API.UITools.SetRawImage(mPhoto, ResourceDefine.FormationPath, formationInfo.TextureName, "default", false, null);
 
             // The upgrade button needs both a switchable formation and a hero at level 61 or
             // higher. mGeneral must not be null here.
@@ -141,14 +138,14 @@ namespace Civilization.GameLogic.UI
 
         void SetPairInfo(GameObject parent, DFormationInfo.NodeInfo point, string soldierType)
         {
-            CText text = UITools.GetChild<CText>("Text", parent);
-            text.text = Text.GetUIString(point.StationName);
+            CText text = API.UITools.GetChild<CText>("Text", parent);
+            text.text = API.Text.GetUIString(point.StationName);
 
-            CImage icon = UITools.GetChild<CImage>("Icon", parent);
+            CImage icon = API.UITools.GetChild<CImage>("Icon", parent);
             // An empty soldier type keeps whatever icon sprite the slot already had.
             if (soldierType != string.Empty)
             {
-                icon.ChangeSprite(StringHelper.StringBuilder("SoldierType_", soldierType));
+                icon.ChangeSprite(API.StringHelper.StringBuilder("SoldierType_", soldierType));
                 icon.SetNativeSize();
             }
 

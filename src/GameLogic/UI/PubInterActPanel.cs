@@ -1,7 +1,6 @@
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
-using Civilization.Core.View;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
@@ -19,8 +18,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using static Civilization.GameLogic.Service.PubInterActPanelService;
 using static Civilization.GameLogic.Service.PubRecruitPanelService;
-using Civilization.Common;
-
 namespace Civilization.GameLogic.UI
 {
     public class PubInterActPanel : IPanel

@@ -1,16 +1,12 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Log;
-using Civilization.Core.Scene;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Etc;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Util;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;

@@ -9,13 +9,8 @@ using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
-using API;
-using Net.Msg;
-using Tables;
-using Civilization.Core.Task;
 using Civilization.Core.Event;
 using UnityEngine.UI.Extends;
-using Civilization.Core.Sound;
 
 namespace Civilization.GameLogic.UI
 {

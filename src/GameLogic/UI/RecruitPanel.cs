@@ -1,14 +1,11 @@
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Res;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Var;
-using Civilization.Lanuch.Res;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Core;
@@ -17,11 +14,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using LibCSharp;
-using Civilization.GameLogic.Dialog;
-using Civilization.Bubble.Common;
-using Civilization.GameLogic.Image;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

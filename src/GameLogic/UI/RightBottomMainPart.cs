@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.GameFunc;
 using Civilization.GameLogic.GameFuncSwitch;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.RedPoint;
@@ -13,12 +12,9 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Serializer.I18N;
-using Civilization.Pal.Win;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Launch.UITools;
 
 namespace Civilization.GameLogic.UI
 {

@@ -1,9 +1,7 @@
-using Civilization.Core.Base;
 using Civilization.Core.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Logic.Panel;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,9 +1,7 @@
-using Civilization.Lanuch.Resource;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 using UnityEngine.Networking;
 using Civilization.Launch.Delegate;
-using LuaInterface;
 
 namespace Civilization.GameLogic.Utils
 {

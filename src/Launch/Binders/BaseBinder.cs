@@ -1,9 +1,6 @@
-using Civilization.Launch.Reflect;
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Resource;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
-using LuaInterface;
 
 
 namespace Civilization.Launch.Binders

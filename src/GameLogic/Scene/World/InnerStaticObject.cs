@@ -1,19 +1,12 @@
-using API;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
-using Com.Game.Module;
-using Civilization.Core.Http;
 using Civilization.Core.Var;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Define;
-using Civilization.Launch.Loader;
-using Civilization.Launch.Net;
-using Civilization.Launch.Pool;
 using Civilization.Launch.Tools;
 using Civilization.Launch.Utils.Character;
 using UnityEngine;
-using Civilization.Launch.Utils.City;
 
 namespace Civilization.GameLogic.Scene.World
 {
@@ -129,7 +122,7 @@ namespace Civilization.GameLogic.Scene.World
             CreateFormation(gameObject, soldierTypes);
 
             // Comes last so every soldier made by CreateFormation also gets the layer.
-            Tools.SetLayer(gameObject, "MainCity");
+            API.Tools.SetLayer(gameObject, "MainCity");
         }
 
         private void CreateFormation(GameObject formation, GameDefine.SoldierType[] soldierTypes)
@@ -162,7 +155,7 @@ namespace Civilization.GameLogic.Scene.World
                         }
                          
                         InnerCityArmyController controller = new InnerCityArmyController(true, soldierTypes[i]);
-                        controller.gameObject.name = StringHelper.StringBuilder(i, '_', j);
+                        controller.gameObject.name = API.StringHelper.StringBuilder(i, '_', j);
                         controller.gameObject.transform.SetParent(formation.transform, false);
                         controller.gameObject.transform.rotation = Quaternion.identity;
                         controller.gameObject.transform.localPosition = new Vector3(_x, _y, 0);

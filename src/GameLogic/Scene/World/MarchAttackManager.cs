@@ -1,20 +1,13 @@
-using API;
 using System.Collections.Generic;
 using Civilization.Core.Helpers;
-using Com.Game.Module;
-using Civilization.Core.Http;
 using Civilization.Core.Var;
 using Civilization.Lanuch;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Utils;
 using Civilization.Launch.Define;
-using Civilization.Launch.Loader;
-using Civilization.Launch.Net;
-using Civilization.Launch.Pool;
 using Civilization.Launch.Tools;
 using Civilization.Launch.Utils.Character;
 using UnityEngine;
-using Civilization.Launch.Utils.City;
 using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Scene.World
@@ -27,7 +20,7 @@ namespace Civilization.GameLogic.Scene.World
             m_dicTilePoints = new Dictionary<Vector3, TilePoints>();
             m_dicCityPoints = new Dictionary<Vector3, TilePoints>();
             // The melee and ranged offset tables are loaded once and shared by every cached entry.
-            m_worldArmyPos = Helper.Asset.LoadAsset<WorldArmyPos>(StringHelper.StringBuilder(ResourceDefine.Serializer_Path, "WorldArmyPos"));
+            m_worldArmyPos = Helper.Asset.LoadAsset<WorldArmyPos>(API.StringHelper.StringBuilder(ResourceDefine.Serializer_Path, "WorldArmyPos"));
         }
 
         //检查世界陆地资源点是否有远程攻击点

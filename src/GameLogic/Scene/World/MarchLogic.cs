@@ -3,11 +3,8 @@ namespace Civilization.GameLogic.Scene.World
     using Civilization.Core;
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;
-    using Civilization.Game.WorldMap.Tools;
     using Civilization.GameLogic.Event;
     using Civilization.GameLogic.Manager;
-    using Civilization.GameLogic.Prefs;
-    using Civilization.GameLogic.Prefs.PlayerInfo;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.ServerData;
     using Civilization.Launch;
@@ -480,7 +477,7 @@ namespace Civilization.GameLogic.Scene.World
         {
             UInt16 x = 0;
             UInt16 y = 0;
-            MathTools.SplitShort(Coord, ref  x, ref  y);
+            MathTools.SplitShort(Coord, out  x, out  y);
             if (nCoolCount > 0)
             {
                 ArmyFightDrawWaittingEffect effect = WorldMapManager.Instance.GetEffect<ArmyFightDrawWaittingEffect>(Coord.ToString());

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using API;
 using Civilization;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
@@ -13,7 +12,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
 using Civilization.Launch.Utils.Character;
-using Civilization.Launch.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;

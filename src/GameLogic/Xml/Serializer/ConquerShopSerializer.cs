@@ -1,6 +1,6 @@
 namespace Civilization.GameLogic.Xml.Serializer
 {
-    using API;
+    using static Civilization.GameLogic.API;
     using Civilization.Lanuch.XML;
     using System.Collections.Generic;
     using UnityEngine;
@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                return Role.WorldIndex("ConquerShop");
+                return API.Role.WorldIndex("ConquerShop");
             }
         }
 

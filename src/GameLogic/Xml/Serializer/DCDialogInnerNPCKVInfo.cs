@@ -1,5 +1,5 @@
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.XML;
 using UnityEngine;
@@ -22,8 +22,8 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCDialogInnerNPCKVInfo(XMLNode table)
         {
-			mInnerNPCType = StringHelper.IntParse(table.GetValue("@InnerNPCType"), 0);
-			mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
+			mInnerNPCType = API.StringHelper.IntParse(table.GetValue("@InnerNPCType"), 0);
+			mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
 			mTitle = table.GetValue("@Title");
         }
 

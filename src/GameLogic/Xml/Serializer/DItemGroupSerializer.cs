@@ -1,6 +1,6 @@
 using UnityEngine;
 using Civilization.Lanuch.XML;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public string FileName
         {
             // This file name goes through Role.WorldIndex rather than GetXMLName.
-            get { return Role.WorldIndex("ItemGroupConf"); }
+            get { return API.Role.WorldIndex("ItemGroupConf"); }
         }
 
         public override void OnLogicExportXml(int iMaxRows, int iRow, XMLNode table)

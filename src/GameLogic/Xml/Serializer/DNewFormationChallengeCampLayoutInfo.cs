@@ -1,14 +1,13 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
     /// <summary>
     /// Position of one camp in a formation challenge layout.
     /// </summary>
-    public class DNewFormationChallengeCampLayoutInfo : Framework.XML.DInfoBase
+    public class DNewFormationChallengeCampLayoutInfo : DInfoBase
     {
         private int mID;
         public int ID
@@ -25,8 +24,8 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DNewFormationChallengeCampLayoutInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mCampPos = StringHelper.Vector2Parse(table.GetValue("@CampPos"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mCampPos = API.StringHelper.Vector2Parse(table.GetValue("@CampPos"));
         }
 
         /// <summary>
