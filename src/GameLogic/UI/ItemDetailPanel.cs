@@ -9,7 +9,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using System.Collections.Generic;
 using System.Collections;
-using UnityEngine.Extends;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Text;
 using UnityEngine;

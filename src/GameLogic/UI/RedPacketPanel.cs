@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.UI
 {
-	using UnityEngine.Extends;
 	using UnityEngine.UI.Extends;
 	using System.Collections.Generic;
 	using UnityEngine.UI;

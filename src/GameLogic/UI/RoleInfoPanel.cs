@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.UI
 {
-	using UnityEngine.Extends;
 	using UnityEngine.UI.Extends;
 	using UnityEngine.UI;
 	using Core.Interface;
