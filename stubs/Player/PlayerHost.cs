@@ -13,11 +13,10 @@ public sealed class PlayerHost
 
     public PlayerHost(TextWriter output) { m_Out = output; }
 
-    /// <summary>Set by quit or by the game's Application.Quit.</summary>
-    public bool Stopped { get { return m_Quit || Application.s_QuitRequested; } }
+    /// <summary>Set by quit or by the game's Application.Quit, once the game has not cancelled it.</summary>
+    public bool Stopped { get { return Application.s_QuitRequested; } }
     /// <summary>Frames a frames command still waits for before the next command is read.</summary>
     public int FramesToRun { get; private set; }
-    bool m_Quit;
 
     /// <summary>The first scene: the UI camera, the event system and the game's start script.</summary>
     public void CreateFirstScene()
@@ -61,11 +60,17 @@ public sealed class PlayerHost
                     if (!int.TryParse(line, out var n) || n < 0) { m_Out.WriteLine("frames N: N is a count of frames"); break; }
                     FramesToRun = n;
                     break;
-                case "quit": m_Quit = true; break;
+                case "quit": Quit(); break;
                 default: m_Out.WriteLine("commands: tree [path] | click PATH | type PATH TEXT | toggle PATH | frames N | quit"); break;
             }
         }
         catch (Exception e) { m_Out.WriteLine("error: " + e.Message); }
+    }
+
+    /// <summary>Closes the player as a window close does: the game's OnApplicationQuit may cancel it.</summary>
+    public void Quit()
+    {
+        if (!Engine.Quit()) m_Out.WriteLine("the game cancelled the quit");
     }
 
     static string TakeWord(ref string line)

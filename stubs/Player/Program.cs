@@ -50,7 +50,7 @@ public static class PlayerProgram
             if (host.FramesToRun == 0)
             {
                 if (lines.TryTake(out var line)) host.Execute(line);
-                else if (lines.IsCompleted) break;
+                else if (lines.IsCompleted) { host.Quit(); break; }
                 if (host.Stopped) break;
             }
             host.Frame(1f / fps);

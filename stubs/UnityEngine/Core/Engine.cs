@@ -52,6 +52,19 @@ namespace UnityEngine
 
             foreach (var kv in s_DestroyQueue.ToArray())
                 if (kv.Value <= Time.time) { s_DestroyQueue.Remove(kv); if (!kv.Key.m_Destroyed) DestroyNow(kv.Key); }
+            if (Application.s_QuitPending) { Application.s_QuitPending = false; Quit(); }
+        }
+
+        /// <summary>Sends OnApplicationQuit to every behaviour; unless one calls Application.CancelQuit the player stops.</summary>
+        internal static bool Quit()
+        {
+            Application.s_QuitCancelled = false;
+            foreach (var mb in s_Behaviours.ToArray())
+                if (Live(mb)) CallMessage(mb, "OnApplicationQuit", null);
+            if (Application.s_QuitCancelled) return false;
+            Application.RaiseQuitting();
+            Application.s_QuitRequested = true;
+            return true;
         }
 
         static bool Live(MonoBehaviour mb) { return !mb.m_Destroyed && mb.m_GameObject != null && !mb.m_GameObject.m_Destroyed; }

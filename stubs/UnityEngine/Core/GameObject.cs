@@ -55,7 +55,9 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
-        public bool activeInHierarchy { get { return m_ActiveSelf && !m_IsAsset && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return !m_IsAsset && activeInTree; } }
+        /// <summary>Active here and in every parent; for a prefab asset too, which searches go by.</summary>
+        internal bool activeInTree { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInTree); } }
         [Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
@@ -152,14 +154,14 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            var found = Search(type, includeInactive);
+            var found = includeInactive || activeInTree ? Search(type, includeInactive) : null;
             if (found == null && m_Placeholder && !type.IsAbstract && !type.IsInterface) found = AddComponent(type);
             return found;
         }
 
         Component Search(Type type, bool includeInactive)
         {
-            if (!includeInactive && !m_ActiveSelf && !m_IsAsset) return null;
+            if (!includeInactive && !m_ActiveSelf) return null;
             var c = FindComponent(type);
             if (c != null) return c;
             foreach (var child in m_Transform.m_Children)
@@ -188,17 +190,17 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
         public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); Collect(includeInactive, results); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); if (includeInactive || activeInTree) Collect(includeInactive, results); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var l = new List<Component>();
-            Collect(includeInactive, l);
+            if (includeInactive || activeInTree) Collect(includeInactive, l);
             return l.FindAll(type.IsInstanceOfType).ToArray();
         }
 
         void Collect<T>(bool includeInactive, List<T> results)
         {
-            if (!includeInactive && !m_ActiveSelf && !m_IsAsset) return;
+            if (!includeInactive && !m_ActiveSelf) return;
             foreach (var c in m_Components) if (!c.m_Destroyed && c is T t) results.Add(t);
             foreach (var child in m_Transform.m_Children) child.gameObject.Collect(includeInactive, results);
         }

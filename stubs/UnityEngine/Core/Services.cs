@@ -180,9 +180,14 @@ namespace UnityEngine
             logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
         }
 
+        internal static bool s_QuitPending, s_QuitCancelled;
+
+        /// <summary>The player quits at the end of the frame, after OnApplicationQuit (which may cancel it).</summary>
         public static void Quit() { Quit(0); }
-        public static void Quit(int exitCode) { s_QuitRequested = true; quitting?.Invoke(); }
-        [Obsolete] public static void CancelQuit() { s_QuitRequested = false; }
+        public static void Quit(int exitCode) { s_QuitPending = true; }
+        [Obsolete] public static void CancelQuit() { s_QuitCancelled = true; }
+
+        internal static void RaiseQuitting() { quitting?.Invoke(); }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
     }
 

@@ -251,9 +251,17 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { var a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { var a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { if (m_AnchorMin == value) return; var a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; DimensionsChanged(); } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { if (m_AnchorMax == value) return; var a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; DimensionsChanged(); } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { if (m_SizeDelta == value) return; m_SizeDelta = value; DimensionsChanged(); } }
+
+        /// <summary>Tells the behaviours on this object and below that the rect's size may have changed.</summary>
+        void DimensionsChanged()
+        {
+            if (Engine.s_Suspend > 0 || !gameObject.activeInHierarchy) return;
+            foreach (var mb in gameObject.GetComponentsInChildren<MonoBehaviour>())
+                if (mb.isActiveAndEnabled) Engine.CallMessage(mb, "OnRectTransformDimensionsChange", null);
+        }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         Rect ParentRect()
@@ -302,7 +310,7 @@ namespace UnityEngine
             set
             {
                 var d = value - offsetMin;
-                m_SizeDelta -= d;
+                sizeDelta -= d;
                 anchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot);
             }
         }
@@ -313,7 +321,7 @@ namespace UnityEngine
             set
             {
                 var d = value - offsetMax;
-                m_SizeDelta += d;
+                sizeDelta += d;
                 anchoredPosition += Vector2.Scale(d, m_Pivot);
             }
         }
@@ -324,7 +332,7 @@ namespace UnityEngine
             int i = (int)axis;
             var s = m_SizeDelta;
             s[i] = size - (i == 0 ? pr.width : pr.height) * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = s;
+            sizeDelta = s;
         }
 
         public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
@@ -334,7 +342,7 @@ namespace UnityEngine
             float anchor = end ? 1 : 0;
             var amin = m_AnchorMin; amin[axis] = anchor; m_AnchorMin = amin;
             var amax = m_AnchorMax; amax[axis] = anchor; m_AnchorMax = amax;
-            var sd = m_SizeDelta; sd[axis] = size; m_SizeDelta = sd;
+            var sd = m_SizeDelta; sd[axis] = size; sizeDelta = sd;
             var ap = anchoredPosition;
             ap[axis] = end ? -inset - size * (1 - m_Pivot[axis]) : inset + size * m_Pivot[axis];
             anchoredPosition = ap;
