@@ -1,16 +1,21 @@
 #!/usr/bin/env bash
 # Rewrites src/OutOfBuild.props: starts from every src/ file in the build, then removes each file
-# that reports an error, pass by pass, until the rest builds.
+# that reports an error, pass by pass, until the rest builds. Then does the same for the test files
+# whose code is not in the build yet (tests/Civilization.Tests/OutOfBuild.props).
+set -u
 cd "$(git rev-parse --show-toplevel)"
-props=src/OutOfBuild.props
-write() { { echo '<Project>'; echo '  <ItemGroup>'; sort -u "$1" | sed 's#.*#    <Compile Remove="&" />#'; echo '  </ItemGroup>'; echo '</Project>'; } > $props; }
-out=$(mktemp); : > "$out"
-write "$out"
-for i in $(seq 1 40); do
-  errs=$(dotnet build src/Civilization.csproj -v q -nologo -clp:NoSummary 2>&1 | grep -E ': error [A-Z]+[0-9]+')
-  files=$(echo "$errs" | grep -oP '^\S*?/src/\K[^(]+\.cs(?=\()' | sort -u)
-  [ -z "$errs" ] && { echo "builds, $(wc -l < "$out") files out"; break; }
-  [ -z "$files" ] && { echo "$errs" | head; exit 1; }
-  echo "pass $i: $(echo "$files" | wc -l) more out"
-  echo "$files" >> "$out"; write "$out"
-done
+stage() { # project props dir-prefix
+  local proj=$1 props=$2 pre=$3 out; out=$(mktemp); : > "$out"
+  write() { { echo '<Project>'; echo '  <ItemGroup>'; sort -u "$out" | sed 's#.*#    <Compile Remove="&" />#'; echo '  </ItemGroup>'; echo '</Project>'; } > "$props"; }
+  write
+  for i in $(seq 1 40); do
+    errs=$(dotnet build "$proj" -v q -nologo -clp:NoSummary 2>&1 | grep -E ': error [A-Z]+[0-9]+')
+    [ -z "$errs" ] && { echo "$proj builds, $(wc -l < "$out") files out"; return 0; }
+    files=$(echo "$errs" | grep -oP "^\S*?/$pre/\K[^(]+\.cs(?=\()" | sort -u)
+    [ -z "$files" ] && { echo "$errs" | head; return 1; }
+    echo "pass $i: $(echo "$files" | wc -l) more out"
+    echo "$files" >> "$out"; write
+  done
+}
+stage src/Civilization.csproj src/OutOfBuild.props src &&
+stage tests/Civilization.Tests/Civilization.Tests.csproj tests/Civilization.Tests/OutOfBuild.props tests/Civilization.Tests
