@@ -42,31 +42,31 @@ public class SnailAnySDKIOSUtil {
 	public static extern void callAnysdkCreateOrderNoFunction(string serverId, string account, string extra);
 
 	public void InitCallBack(string str) {
-        Civilization.Lanuch.Log.LogManager.Log("--------InitCallBack---------");
-		Civilization.Lanuch.Log.LogManager.Log(str);
+        Civilization.Launch.Helpers.LogHelper.Log("--------InitCallBack---------");
+		Civilization.Launch.Helpers.LogHelper.Log(str);
 	}
 	public void LoginCallBack(string str) {
-        Civilization.Lanuch.Log.LogManager.Log("--------LoginCallBack---------");
-		Civilization.Lanuch.Log.LogManager.Log(str);
+        Civilization.Launch.Helpers.LogHelper.Log("--------LoginCallBack---------");
+		Civilization.Launch.Helpers.LogHelper.Log(str);
 	}
 	public void LoginOutCallBack(string str) {
-        Civilization.Lanuch.Log.LogManager.Log("--------LoginOutCallBack---------");
-		Civilization.Lanuch.Log.LogManager.Log(str);
+        Civilization.Launch.Helpers.LogHelper.Log("--------LoginOutCallBack---------");
+		Civilization.Launch.Helpers.LogHelper.Log(str);
 	}
 	public void LoginCancelCallBacK(string str) {
-        Civilization.Lanuch.Log.LogManager.Log("--------LoginCancelCallBacK---------");
+        Civilization.Launch.Helpers.LogHelper.Log("--------LoginCancelCallBacK---------");
 	}
 	public void CreateOrderCallBack(string str) {
-        Civilization.Lanuch.Log.LogManager.Log("--------CreateOrderCallBack---------");
-		Civilization.Lanuch.Log.LogManager.Log(str);
+        Civilization.Launch.Helpers.LogHelper.Log("--------CreateOrderCallBack---------");
+		Civilization.Launch.Helpers.LogHelper.Log(str);
 	}
 	public void IAPProductInfoCallBack(string str) {
-        Civilization.Lanuch.Log.LogManager.Log("--------IAPProductInfoCallBack---------");
-		Civilization.Lanuch.Log.LogManager.Log(str);
+        Civilization.Launch.Helpers.LogHelper.Log("--------IAPProductInfoCallBack---------");
+		Civilization.Launch.Helpers.LogHelper.Log(str);
 	}
 	public void DoPayCallBack(string str) {
-        Civilization.Lanuch.Log.LogManager.Log("--------DoPayCallBack---------");
-		Civilization.Lanuch.Log.LogManager.Log(str);
+        Civilization.Launch.Helpers.LogHelper.Log("--------DoPayCallBack---------");
+		Civilization.Launch.Helpers.LogHelper.Log(str);
 	}
 	#endregion
 	#region 平台SDK相关

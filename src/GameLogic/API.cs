@@ -7,7 +7,6 @@ using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Chat;
 using Civilization.Core.Helpers;
-using Const = Civilization.Core.Helpers.Const;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.SystemSetting;

@@ -5,6 +5,7 @@ using static Civilization.GameLogic.API;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.Core.Interface;
 using Civilization.Launch.Helpers;
+using Civilization.Launch.Core;
 using System.Collections.Generic;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Var;

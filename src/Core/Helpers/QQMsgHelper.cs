@@ -1,3 +1,4 @@
+using Civilization.Core.QQGameMsg;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Interface;
 

@@ -2,7 +2,6 @@ using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
-using Civilization.Core.Network;
 using System.Collections.Generic;
 using System.Text;
 using Civilization.Core.Var;
@@ -293,10 +292,10 @@ namespace Civilization.Core.Helpers
 
             VarStore varDetail = VarStore.CreateVarStore();
             // Payload order is request type, then x, then y.
-            varDetail.AddInt((int)WorldTileRequestType.WorldTileRequestType_CastleDetail);
+            varDetail.AddInt(WorldSceneService.CS_SUB_MSG_QUERY_GRID);
             varDetail.AddInt(posX);
             varDetail.AddInt(posY);
-            Helper.Net.SendCustom((int)NetGlobal.WorldSceneCustomMessageID.WCMI_TileRequestInfo, varDetail);
+            Helper.Net.SendCustom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varDetail);
         }
 
         /// <summary>

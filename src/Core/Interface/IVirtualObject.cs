@@ -1,6 +1,5 @@
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Rank;
-using Civilization.GameLogic.Statics;
 using ClientNet;
 using SysUtils;
 using Civilization.Core.Net;

@@ -2,7 +2,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using UnityEngine.UI.Extends;
-using Civilization.SoundEngine;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.Launch.Utils;
 using Civilization.Launch.Delegate;
@@ -120,22 +119,22 @@ namespace Civilization.Core.UI
             // repeated Awake from replacing them.
             if (eventKey == null)
             {
-                eventKey = new BubbleEvent((int)EventKey.eventKey, null);
+                eventKey = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_KEY, null);
             }
 
             if (pauseEvent == null)
             {
-                pauseEvent = new BubbleEvent((int)EventKey.pauseEvent, null);
+                pauseEvent = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_PAUSE, null);
             }
 
             if (soundEvent == null)
             {
-                soundEvent = new BubbleEvent((int)EventKey.soundEvent, null);
+                soundEvent = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_SOUND, null);
             }
 
             if (finishedEvent == null)
             {
-                finishedEvent = new BubbleEvent((int)EventKey.finishedEvent, null);
+                finishedEvent = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_FINISHED, null);
             }
         }
 

@@ -1,3 +1,4 @@
+using Civilization.Lanuch.SystemText;
 using Civilization.Core.Event;
 
 using System;

@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {                
-                BattleArenaDataService dataService = Civilization.Launch.API.DataService.Get< BattleArenaDataService>();
+                BattleArenaDataService dataService = Civilization.GameLogic.API.DataService.Get< BattleArenaDataService>();
                 return dataService;
             }
         }
@@ -69,11 +69,11 @@ namespace Civilization.GameLogic.Service
             // second call when the first one fails.
             if (base.Start(null) == false)              return base.Start(varStore);
             
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, this.OnArenaRankDataBackEventHandler);
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleGetRewardBack, this.ArenaBattleGetRewardBack);
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleTodayStatus, this.ArenaBattleTodayStatus);
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleTommorrowStatus, this.ArenaBattleTommorrowStatus);
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleTimeState, this.ArenaBattleTimeState);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, this.OnArenaRankDataBackEventHandler);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleGetRewardBack, this.ArenaBattleGetRewardBack);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleTodayStatus, this.ArenaBattleTodayStatus);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleTommorrowStatus, this.ArenaBattleTommorrowStatus);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleTimeState, this.ArenaBattleTimeState);
             
             // Status events can arrive before the panel exists; until then
             // UpdateBattleArenaPanelState does nothing, and the Show event reloads the state from
@@ -105,11 +105,11 @@ namespace Civilization.GameLogic.Service
             // Server events are removed before the panel is destroyed, so no late reply can reach
             // a panel that is being torn down.
             if (base.Stop() == false) return base.Stop();
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, this.OnArenaRankDataBackEventHandler);
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleGetRewardBack, this.ArenaBattleGetRewardBack);
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleTodayStatus, this.ArenaBattleTodayStatus);
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleTommorrowStatus, this.ArenaBattleTommorrowStatus);
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleTimeState, this.ArenaBattleTimeState);           
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, this.OnArenaRankDataBackEventHandler);
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleGetRewardBack, this.ArenaBattleGetRewardBack);
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleTodayStatus, this.ArenaBattleTodayStatus);
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleTommorrowStatus, this.ArenaBattleTommorrowStatus);
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleTimeState, this.ArenaBattleTimeState);           
             if (mBattleArenaPanel != null)
             {
                 mBattleArenaPanel.RemoveEventListener((int)Eve.eve_signup, SignUpBtnClick);
@@ -182,7 +182,7 @@ namespace Civilization.GameLogic.Service
             string playerID = data.data.GetString(0);
             int headID = data.data.GetInt(1);
             string headurl = string.Empty;
-            Civilization.Lanuch.Serializer.RoleHeadInfoSerializer roleheadSerializer = Civilization.Launch.API.Serial.GetSerializer<Civilization.Lanuch.Serializer.RoleHeadInfoSerializer>();
+            Civilization.Lanuch.Serializer.RoleHeadInfoSerializer roleheadSerializer = Civilization.GameLogic.API.Serial.GetSerializer<Civilization.Lanuch.Serializer.RoleHeadInfoSerializer>();
 
             if (roleheadSerializer != null)
             {
@@ -195,7 +195,7 @@ namespace Civilization.GameLogic.Service
                 panelvarStore.AddInt(4);
                 panelvarStore.AddString(playerID);
                 panelvarStore.AddString(headurl);
-                Civilization.Launch.API.UIService.Open<RoleInfoPanelService>(panelvarStore);
+                Civilization.GameLogic.API.UIService.Open<RoleInfoPanelService>(panelvarStore);
             }            
         }
 
@@ -205,33 +205,33 @@ namespace Civilization.GameLogic.Service
             // two delegate and object pairs. Changing the count or order misaligns what it reads.
             Civilization.Core.Var.VarStore varStore = Civilization.Core.Var.VarStore.CreateVarStore();
             varStore.AddString("BattleArenaPanel016");
-            varStore.AddString(Civilization.Launch.API.Text.GetUIString("BattleArenaPanel017"));
+            varStore.AddString(Civilization.GameLogic.API.Text.GetUIString("BattleArenaPanel017"));
             varStore.AddInt(0);
             varStore.AddDelegate(null);
             varStore.AddObject(null);
             varStore.AddDelegate(null);
             varStore.AddObject(null);
-            Civilization.Launch.API.UIService.Open<Civilization.Main.UI.CommonTpsPanelService>(varStore);
+            Civilization.GameLogic.API.UIService.Open<Civilization.Main.UI.CommonTpsPanelService>(varStore);
         }
 
         private void OnCreditShopBtnClick(BubbleEventBase bEvent)
         {
             Civilization.Core.Var.VarStore varStore = Civilization.Core.Var.VarStore.CreateVarStore();
             varStore.AddObject(new Civilization.Main.UI.CDialogDataFromOuter(20001, "UI_ShopAthletics_Title", null, null));
-            Civilization.Launch.API.UIService.Open<Civilization.Main.UI.CDialogPanelService>(varStore);
+            Civilization.GameLogic.API.UIService.Open<Civilization.Main.UI.CDialogPanelService>(varStore);
         }
 
         private void OnDescBtnOnClick(BubbleEventBase bEvent)
         {
             // A grade below 1 means no rank yet, so the tier screen opens on the first tier.
-            int myRank = Civilization.Launch.API.Role.ArenaGrade;
+            int myRank = Civilization.GameLogic.API.Role.ArenaGrade;
             if (myRank < 1)
             {
                 myRank = 1;
             }
             Civilization.Core.Var.VarStore varStore = Civilization.Core.Var.VarStore.CreateVarStore();
             varStore.AddInt(myRank);
-            Civilization.Launch.API.UIService.Open<Civilization.GameLogic.Service.BattleArenaStagePanelService>(varStore);
+            Civilization.GameLogic.API.UIService.Open<Civilization.GameLogic.Service.BattleArenaStagePanelService>(varStore);
         }
 
         private void ArenaBattleTodayStatus(ObjectEvent bEvent)
@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.Service
                     // The award panel shows only the reward ID kept from the last self-mode rank
                     // data; a claim made before that data arrives shows reward 0.
                     reward.Add(mRewardID.ToString());
-                    Civilization.Launch.API.CommonUI.ShowAwardPanel(reward);
+                    Civilization.GameLogic.API.CommonUI.ShowAwardPanel(reward);
                 }
             }
         }
@@ -336,20 +336,20 @@ namespace Civilization.GameLogic.Service
 
         private void SignUpBtnClick(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Open<BattleArenaSignUpPanelService>();            
+            Civilization.GameLogic.API.UIService.Open<BattleArenaSignUpPanelService>();            
         }
 
         private void CloseBtnClick(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Close<BattleArenaPanelService>();
+            Civilization.GameLogic.API.UIService.Close<BattleArenaPanelService>();
         }
 
         private void BattleArenaPanelShow(BubbleEventBase bEvent)
         {
             // The role's cached states are shown right away, before the server reply; the rank
             // reply then replaces them.
-            mTodayBattleState = (Civilization.GameLogic.Model.BattleState)Civilization.Launch.API.Role.ArenaTodayState;
-            mTommorrowBattleState = (Civilization.GameLogic.Model.BattleState)Civilization.Launch.API.Role.ArenaTomorrowState;
+            mTodayBattleState = (Civilization.GameLogic.Model.BattleState)Civilization.GameLogic.API.Role.ArenaTodayState;
+            mTommorrowBattleState = (Civilization.GameLogic.Model.BattleState)Civilization.GameLogic.API.Role.ArenaTomorrowState;
             if (mBattleArenaDataService != null)
             {
                 mBattleTimeState = mBattleArenaDataService.GetCurrArenaBattleTimeState(ref mLeftStateTime, ref mTommorwStateLeftTime);
@@ -365,7 +365,7 @@ namespace Civilization.GameLogic.Service
 
         private void BeginBattleClick(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Open<BattleArenaStartPanelService>();            
+            Civilization.GameLogic.API.UIService.Open<BattleArenaStartPanelService>();            
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {                
-                BattleArenaDataService dataService = Civilization.Launch.API.DataService.Get<BattleArenaDataService>();
+                BattleArenaDataService dataService = Civilization.GameLogic.API.DataService.Get<BattleArenaDataService>();
                 return dataService;
             }
         }
@@ -91,7 +91,7 @@ namespace Civilization.GameLogic.Service
                 }        
             }         
             
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
             return true;
         }
 
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.Service
             // The panel is hidden before being destroyed, and the hide runs even when this service
             // holds no panel.
             Civilization.Core.Helpers.Helper.GUI.HidePanel<Civilization.GameLogic.UI.BattleArenaSignUpPanel>();
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
              if (mBattleArenaSignUpPanel != null)
              {
                  mBattleArenaSignUpPanel.RemoveEventListener((int)Eve.eve_signup_confirm, ConfirmSignUp);
@@ -188,7 +188,7 @@ namespace Civilization.GameLogic.Service
         /// <param name="bEvent"></param>
         private void BtnAdjustOnClick(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Open<ArmyPanelService>();
+            Civilization.GameLogic.API.UIService.Open<ArmyPanelService>();
         }
 
         /// <summary>
@@ -243,8 +243,8 @@ namespace Civilization.GameLogic.Service
                 }
                 else 
                 {
-                    string message = Civilization.Launch.API.Text.GetUIString("BattleArenaPanel018");
-                    Civilization.Launch.API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text);
+                    string message = Civilization.GameLogic.API.Text.GetUIString("BattleArenaPanel018");
+                    Civilization.GameLogic.API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text);
                 }
             }            
         }
@@ -255,7 +255,7 @@ namespace Civilization.GameLogic.Service
         /// <param name="bEvent"></param>
         private void ClickCloseBtn(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Close<BattleArenaSignUpPanelService>();
+            Civilization.GameLogic.API.UIService.Close<BattleArenaSignUpPanelService>();
         }
 
         private void ArenaBattleSignUpResultBack(ObjectEvent bEvent)
@@ -267,7 +267,7 @@ namespace Civilization.GameLogic.Service
                 // player can change the picks.
                 if (result != null && result.Error == Civilization.GameLogic.Model.New_ARENA_ERROR.NEW_ARENA_SUCCESS)
                 {
-                    Civilization.Launch.API.UIService.Close<BattleArenaSignUpPanelService>();
+                    Civilization.GameLogic.API.UIService.Close<BattleArenaSignUpPanelService>();
                 }
             }
         }

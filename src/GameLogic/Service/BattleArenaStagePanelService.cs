@@ -39,7 +39,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {                
-                BattleArenaDataService dataService = Civilization.Launch.API.DataService.Get<BattleArenaDataService>();
+                BattleArenaDataService dataService = Civilization.GameLogic.API.DataService.Get<BattleArenaDataService>();
                 return dataService;
             }
         }
@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.Service
 
             // Listens to the same rank event as the main screen but takes every mode, so replies
             // sent for the main screen also reach this screen's list.
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, ArenaRankDataBack);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, ArenaRankDataBack);
 
             List<Civilization.GameLogic.Model.ArenaGrade> grades = BattleArenaDataService.GetBattleArenaStages();
             if (null != grades)
@@ -93,7 +93,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop() == false) return base.Stop();
 
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, ArenaRankDataBack);
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, ArenaRankDataBack);
 
             if (mBattleArenaStagePanel != null)
             {
@@ -144,7 +144,7 @@ namespace Civilization.GameLogic.Service
                 Civilization.Core.Var.VarStore panelvarStore = Civilization.Core.Var.VarStore.CreateVarStore();
                 panelvarStore.AddInt(3);
                 panelvarStore.AddString(playerID);
-                Civilization.Launch.API.UIService.Open<RoleInfoPanelService>(panelvarStore);
+                Civilization.GameLogic.API.UIService.Open<RoleInfoPanelService>(panelvarStore);
             }
         }
 
@@ -229,7 +229,7 @@ namespace Civilization.GameLogic.Service
 
         private void OnCloseBtnClick(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Close<BattleArenaStagePanelService>();
+            Civilization.GameLogic.API.UIService.Close<BattleArenaStagePanelService>();
         }
         #endregion
     }

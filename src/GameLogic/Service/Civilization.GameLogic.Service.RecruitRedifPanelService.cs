@@ -18,7 +18,6 @@ using Helper = Civilization.Core.Helpers.Helper;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 
-using Text = Civilization.Lanuch.Serializer.Text;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Input;
 

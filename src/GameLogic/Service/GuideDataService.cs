@@ -1,3 +1,4 @@
+using Civilization.Launch.Define;
 using UnityEngine;
 using System.Collections.Generic;
 using Civilization.Core.Timer;

@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
             return true;
         }
 
-        private void OnSingularityMsgHandler(Core.VarStore args)
+        private void OnSingularityMsgHandler(VarStore args)
         {
             WorldSceneService scene = API.SceneService.Get<WorldSceneService>();
             // Slots 0 and 1 of the message are not read here. The sub-message type is at slot 2,

@@ -9,7 +9,6 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 
-using SystemText = Civilization.Lanuch.SystemText.SystemText;
 using Civilization.GameLogic.Register;
 using Civilization.GameLogic.Define;
 

@@ -10,7 +10,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
 using Civilization.Main.Scene.Load;
 using Civilization.Launch.Utils;
-using SystemText = Civilization.Lanuch.SystemText.SystemText;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Register;
 using Civilization.GameLogic.Define;

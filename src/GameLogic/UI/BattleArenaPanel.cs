@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using static Civilization.Launch.UISystem.UIManager;
 
 /// <summary>
 /// 竞技点领取

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Protocols;
-using EventDelegate = Civilization.Core.Delegate.EventDelegate;
 using System.Collections.Generic;
 using Civilization.GameLogic.Model;
 using Civilization.Lanuch.SystemText;

@@ -34,11 +34,11 @@ namespace Civilization.GameLogic.UI
             CityUID = cityuid;
             if (ismainCity)
             {
-                CityName = Civilization.Launch.Helpers.API.Text.GetUIString("UIFomationPanel0112", Civilization.Launch.Helpers.API.Text.GetUIString("UIRedeploy4"));    // 首都
+                CityName = Civilization.GameLogic.API.Text.GetUIString("UIFomationPanel0112", Civilization.GameLogic.API.Text.GetUIString("UIRedeploy4"));    // 首都
             }
             else
             {
-                CityName = Civilization.Launch.Helpers.API.Text.GetUIString("UIFomationPanel0112", cityname);
+                CityName = Civilization.GameLogic.API.Text.GetUIString("UIFomationPanel0112", cityname);
             }
             // Both names go through the same format string before trimming. The capital gets a
             // localized label in place of its own name.
@@ -60,11 +60,11 @@ namespace Civilization.GameLogic.UI
             // remain. Both formats take the current and max counts.
             if (LeftArmyCount > 0)
             {
-                DropDownInfo = Civilization.Launch.Helpers.API.Text.GetUIString("UICityArmy001", CurCnt, MaxCnt);
+                DropDownInfo = Civilization.GameLogic.API.Text.GetUIString("UICityArmy001", CurCnt, MaxCnt);
             }
             else
             {
-                DropDownInfo = Civilization.Launch.Helpers.API.Text.GetUIString("UICityArmy002", CurCnt, MaxCnt);
+                DropDownInfo = Civilization.GameLogic.API.Text.GetUIString("UICityArmy002", CurCnt, MaxCnt);
             }
         }
 
@@ -90,18 +90,18 @@ namespace Civilization.GameLogic.UI
                     string strTemp = CityName;
                     for (int nIndex = addLength / 2; nIndex > 0; nIndex--)
                     {
-                        strTemp = Civilization.Launch.Helpers.API.StringHelper.StringBuilder(strTemp, "\u3000");
+                        strTemp = Civilization.GameLogic.API.StringHelper.StringBuilder(strTemp, "\u3000");
                     }
 
                     if (addLength % 2 != 0)
                     {
-                        strTemp = Civilization.Launch.Helpers.API.StringHelper.StringBuilder(strTemp, "\u00A0\u00A0");
+                        strTemp = Civilization.GameLogic.API.StringHelper.StringBuilder(strTemp, "\u00A0\u00A0");
                     }
                     return strTemp;
                 }
                 else
                 {
-                    return Civilization.Launch.Helpers.API.StringHelper.StringBuilder(CityName);
+                    return Civilization.GameLogic.API.StringHelper.StringBuilder(CityName);
                 }
             }
             return CityName;

@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.UI
 	using Civilization.GameLogic.Define;
 	using LuaExtend;
 	using Define;
-	using StringHelper = Core.Extend.StringHelper;
+	using static Civilization.GameLogic.API;
 	/// <summary>
 	/// One row in the owned city list with a jump button and a set-main-city button.
 	/// </summary>

@@ -15,8 +15,6 @@ using Logger;
 using ProtoBuf;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using LDef = Civilization.Core.Data.CLang.LangDef;
-using SDef = Civilization.Core.Data.CLang.SystemDef;
 using Civilization.GameLogic.PlayFrame;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;

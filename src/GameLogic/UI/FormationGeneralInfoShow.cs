@@ -200,7 +200,7 @@ namespace Civilization.GameLogic.UI
             }
             if(mTextTroops!=null)
             {
-                mTextTroops.text = Civilization.Launch.Helpers.API.Text.GetUIString("UIFacility3", nCurSoldiers, nMaxSoldiers);
+                mTextTroops.text = Civilization.GameLogic.API.Text.GetUIString("UIFacility3", nCurSoldiers, nMaxSoldiers);
             }
         }
 

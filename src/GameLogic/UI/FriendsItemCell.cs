@@ -18,7 +18,6 @@ using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic.NetProto;
 using Civilization.GameLogic.Gameplay;
 using Civilization.Network;
-using Civilization.Core.NetML;
 using Civilization.GameLogic.City;
 using Civilization.GameLogic.Battle;
 using Civilization.GameLogic.UnitGrowth;

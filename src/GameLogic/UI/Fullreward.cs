@@ -137,7 +137,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnCloseHandler()
         {
-            this.DispatchEvent(new UIEvent((int)PanelEvent.CLOSEPANEL));
+            this.DispatchEvent(new UIEvent((int)UIEvent.EventType.ClosePanel));
         }
 
         /// <summary>

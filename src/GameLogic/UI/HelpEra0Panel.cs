@@ -112,7 +112,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            this.DispatchEvent(new Civilization.Launch.Event.BubbleEvent((int)PanelEvent.CLOSEPANEL));
+            this.DispatchEvent(new Civilization.Launch.Event.BubbleEvent((int)UIEvent.EventType.ClosePanel));
         }
     }
 }

@@ -106,7 +106,7 @@ namespace Civilization.GameLogic.UI
 
         private void CloseBtnClick()
         {
-            this.DispatchEvent(new BubbleEvent((int)PanelEvent.CLOSEPANEL));
+            this.DispatchEvent(new BubbleEvent((int)UIEvent.EventType.ClosePanel));
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Civilization.Lanuch.SystemText;
 using System;
 using System.Collections.Generic;
 

@@ -32,7 +32,7 @@ namespace Civilization.GameLogic.UI
 
         void ClosePanel()
         {
-            this.DispatchEvent(new Core.Event.UIEvent(Core.Event.UIEventID.Close_View, null));
+            this.DispatchEvent(new Core.Event.UIEvent((int)Core.Event.UIEvent.EventType.ClosePanel, null));
         }
 
         public override void OnShow(VarStore varStore = null)

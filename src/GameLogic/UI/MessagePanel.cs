@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.UI
             if (!mAwaysShow)
             {
                 ReverseControls();
-                this.DispatchEvent(new Core.Event.UIEvent(Core.Event.UIEventID.Close_View, null));
+                this.DispatchEvent(new Core.Event.UIEvent((int)Core.Event.UIEvent.EventType.ClosePanel, null));
             }
         }
 

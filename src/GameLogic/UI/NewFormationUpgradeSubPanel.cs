@@ -1,3 +1,4 @@
+using Civilization.Launch.Language;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;

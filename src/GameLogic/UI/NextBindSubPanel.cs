@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Protocols;
-using EventDelegate = Civilization.Core.Delegate.EventDelegate;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Timer;
 

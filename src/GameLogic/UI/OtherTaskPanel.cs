@@ -1,3 +1,4 @@
+using Civilization.Lanuch.Serializer;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

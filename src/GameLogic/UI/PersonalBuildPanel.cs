@@ -13,7 +13,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using API = Civilization.GameLogic.API;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Scene.World;
-using EventTool = Civilization.Launch.Event.EventManager;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.GameFuncSwitch;
 

@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnCloseHandler()
         {
-            DispatchEvent(new Core.Event.UIEvent(Core.Event.UIEventID.Close_View, null));
+            DispatchEvent(new Core.Event.UIEvent((int)Core.Event.UIEvent.EventType.ClosePanel, null));
         }
 
         public override void OnShow(VarStore varStore = null)

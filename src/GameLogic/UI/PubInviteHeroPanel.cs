@@ -15,7 +15,6 @@ using Civilization.Launch.Define;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
-using STDebug = Civilization.Launch.Components.STDebug;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.UI

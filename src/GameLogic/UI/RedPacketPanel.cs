@@ -17,7 +17,6 @@ namespace Civilization.GameLogic.UI
 	using LuaExtend;
 	using Define;
 	using Launch.Delegate;
-	using StringHelper = Core.Extend.StringHelper;
 	using GameLogic;
 
 	/// <summary>

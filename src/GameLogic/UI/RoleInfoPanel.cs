@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.UI
 	using Define;
 	using System.Text;
 	using Lanuch.Serializer;
-	using StringHelper = Core.Extend.StringHelper;
+	using static Civilization.GameLogic.API;
 	using GameLogic;
 
 	/// <summary>

@@ -17,7 +17,6 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
-using Constants = Civilization.Launch.Constants;
 using Civilization.Launch.Utils;
 using Civilization.Launch;
 

@@ -1,3 +1,4 @@
+using Civilization.Launch.Delegate;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Chat;

@@ -1,3 +1,4 @@
+using Civilization.Launch.Delegate;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@
  * @version  v1.0
  */
 
+using Civilization.Launch.Helpers;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Civilization.GameLogic.Function;
 using Civilization.Launch.Scene.Fight;
 using UnityEngine;
 

@@ -11,6 +11,11 @@ namespace Civilization.Launch.Event
             m_data = data;
         }
 
+        public BubbleEvent(EventDefine type, VarStore data = null)
+            : this((int)type, data)
+        {
+        }
+
         public VarStore data
         {
             get

@@ -50,6 +50,11 @@ namespace Civilization.Launch.Event
             }
         }
 
+        public void AddEventListener(EventDefine type, OnBubbleEventHandler function)
+        {
+            AddEventListener((int)type, function);
+        }
+
         public bool DispatchEvent(BubbleEventBase evet)
         {
             bool result = false;
@@ -99,6 +104,12 @@ namespace Civilization.Launch.Event
                 }
             }
         }
+
+        public void RemoveEventListener(EventDefine type, OnBubbleEventHandler function)
+        {
+            RemoveEventListener((int)type, function);
+        }
+
         public void RemoveEventListeners()
         {
             try
