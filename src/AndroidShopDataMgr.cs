@@ -1,3 +1,4 @@
+using Civilization.Core.Helpers;
 using Civilization.GameLogic.API;
 using Civilization.GameLogic.Table;
 using Civilization.Launch;

@@ -1,4 +1,5 @@
 #region namespace Usings
+using Civilization.Launch.Event;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;

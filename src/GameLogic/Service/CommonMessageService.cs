@@ -1,3 +1,4 @@
+using Civilization.Core.Helpers;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using Civilization.Lanuch.Serializer;

@@ -1,3 +1,4 @@
+using Civilization.Core.Var;
 using Civilization.Core;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;

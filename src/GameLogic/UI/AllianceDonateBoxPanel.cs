@@ -1,3 +1,4 @@
+using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;

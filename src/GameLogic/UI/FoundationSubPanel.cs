@@ -1,3 +1,4 @@
+using Civilization.Core.Var;
 using System;
 using System.Collections;
 using UnityEngine.UI.Extends;

@@ -1,3 +1,4 @@
+using Civilization.Core.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

@@ -112,7 +112,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            this.DispatchEvent(new Civilization.Launch.Event.BubbleEvent((int)UIEvent.EventType.ClosePanel));
+            this.DispatchEvent(new Civilization.Launch.Event.BubbleEvent((int)Civilization.Core.Event.UIEvent.EventType.ClosePanel));
         }
     }
 }

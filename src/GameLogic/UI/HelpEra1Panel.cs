@@ -106,7 +106,7 @@ namespace Civilization.GameLogic.UI
 
         private void CloseBtnClick()
         {
-            this.DispatchEvent(new BubbleEvent((int)UIEvent.EventType.ClosePanel));
+            this.DispatchEvent(new BubbleEvent((int)Civilization.Core.Event.UIEvent.EventType.ClosePanel));
         }
 
         /// <summary>

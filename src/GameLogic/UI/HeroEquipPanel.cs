@@ -1,3 +1,4 @@
+using Civilization.Launch.Event;
 using System.Collections;
 using System.Collections.Generic;
 using Civilization.Core.Event;

@@ -1,3 +1,4 @@
+using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

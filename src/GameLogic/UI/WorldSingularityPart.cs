@@ -1,3 +1,4 @@
+using Civilization.Core.Var;
 using System.Collections.Generic;
 using Civilization;
 using Civilization.GameLogic.API;
