@@ -1,9 +1,6 @@
 using UnityEngine;
-using Civilization.GameLogic.Definition;
-using Civilization.GameLogic.Util;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Net.Data;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Manager;

@@ -1,5 +1,3 @@
-using API;
-using DG.Tweening;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Timer;
@@ -7,7 +5,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.UI.Polaris;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using UnityEngine;

@@ -2,9 +2,6 @@ using System.Runtime.InteropServices;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
-using Civilization.GameData.Table;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Table;
 
 public class SnailAnySDKIOSUtil {
 #if UNITY_IPHONE

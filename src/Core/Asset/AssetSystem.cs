@@ -233,7 +233,7 @@ namespace Civilization.Core.Asset
             {
                 return;
             }
-            string strRelativePath = StringHelper.StringBuilder("Assets/Resources/", strFileName);
+            string strRelativePath = API.StringHelper.StringBuilder("Assets/Resources/", strFileName);
             if (BundleHelper.IsContainAsset(strFileName))
             {
                 LoadingInfo info;
@@ -267,7 +267,7 @@ namespace Civilization.Core.Asset
             {
                 return;
             }
-            string strRelativePath = StringHelper.StringBuilder("Assets/Resources/", strFileName);
+            string strRelativePath = API.StringHelper.StringBuilder("Assets/Resources/", strFileName);
             if (BundleHelper.IsContainAsset(strFileName))
             {
                 LoadingInfo info;

@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using Civilization.Launch.Language;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Loader;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Timer;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Serial.ProData;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.Manager

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Serial.ProData;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Scene.Map;
 
 namespace Civilization.GameLogic.Manager
 {

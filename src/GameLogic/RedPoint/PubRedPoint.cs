@@ -1,4 +1,3 @@
-using API;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.RedPoint;
@@ -15,7 +14,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override bool Init()
         {
-            Recived.RegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
+            API.Recived.RegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
             return true;
         }
 
@@ -33,7 +32,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override void Destroy()
         {
-            Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
+            API.Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnPubMsgHandler);
             // The count is reset so that nothing reading RedNum after teardown sees the old
             // number.
             this.RedNum = 0;

@@ -4,8 +4,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Event;
-using Civilization.View;
-using LibLoader.Lib;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Service

@@ -1,10 +1,8 @@
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
-using Civilization.View;
 using System.Collections;
 using System.Collections.Generic;
-using LibLoader.Lib;
 using Civilization.GameLogic.UI;
 using UnityEngine;
 using Civilization.Core.Helpers;

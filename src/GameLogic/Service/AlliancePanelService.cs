@@ -10,14 +10,11 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Fight;
-
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 
 namespace Civilization.GameLogic.Service
 {

@@ -1,10 +1,7 @@
 using Civilization.GameLogic.Delegate;
-using Civilization.GameLogic.Definition;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Net.Data;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Util;
 using Civilization.GameLogic.Scene.World;
 using System;
 using System.Collections.Generic;

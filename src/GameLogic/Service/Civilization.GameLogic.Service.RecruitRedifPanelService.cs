@@ -19,8 +19,6 @@ using Civilization.Launch;
 using Civilization.Launch.Event;
 
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Input;
-
 namespace Civilization.GameLogic.Service
 {
     public class RecruitRedifPanelService : BaseService

@@ -19,9 +19,6 @@ using System.Text;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using UnityEngine.Networking;
-using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
-using ICSharpCode.SharpZipLib.GZip;
-using Civilization.Support.Serializer;
 using Civilization.Launch.Language;
 using Civilization.GameLogic.Xml.Serializer;
 

@@ -18,9 +18,6 @@ using System.IO;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using UnityEngine.Networking;
-using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
-using ICSharpCode.SharpZipLib.GZip;
-using Civilization.Support.Serializer;
 using Civilization.Launch.Language;
 
 namespace Civilization.GameLogic.Service

@@ -12,7 +12,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Const;
 using Civilization.GameLogic.Model;
 
 using Civilization.GameLogic.Xml.Serializer;

@@ -1,7 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameData;
-using Civilization.GameLogic.Scene.Civilization;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.Launch;

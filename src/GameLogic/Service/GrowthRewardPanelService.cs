@@ -1,11 +1,8 @@
 using System.IO;
 using System.Text;
-using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Tar;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Sound;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

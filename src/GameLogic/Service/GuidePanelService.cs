@@ -1,4 +1,3 @@
-using frame8.Logic.Misc.Other.Extensions;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
@@ -8,9 +7,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Sound;
-using Civilization.GameLogic.Common;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Helpers;
-using Civilization.GameLogic.Helpers.Model;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.Serializer;

@@ -14,7 +14,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.SystemText;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.Common;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Event;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ProtoBuf;
 
 using Civilization.Core;
 using Civilization.Core.Helpers;
@@ -8,14 +7,9 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 
 
-using Civilization.Debuger;
-using Civilization.Game;
-using Civilization.GameLogic.Config;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Scene.Kingdom;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
-using Civilization.Framework.Resource;
 using Civilization.Launch;
 
 namespace Civilization.GameLogic.Service

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Core.Event;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UI.Router;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Delegate;
@@ -10,8 +9,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using System;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.ServerData.Convert;
-
 namespace Civilization.GameLogic.Service
 {
 	public class NewHeroCardInfoPanelSvr : BaseService

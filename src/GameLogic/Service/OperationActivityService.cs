@@ -7,15 +7,12 @@ using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using System.IO;
 using Civilization.Core.Helpers;
-using API.LintCode;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Core.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Effect.Property;
-
 namespace Civilization.GameLogic.Service
 {
     /// <summary>

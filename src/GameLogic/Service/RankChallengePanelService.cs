@@ -1,20 +1,15 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameData;
-using Civilization.GameData.View;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Tasklet;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.UnitLogic;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
-using Proto;
 using UnityEngine;
 using UIEvent = Civilization.Core.Event.UIEvent;
 

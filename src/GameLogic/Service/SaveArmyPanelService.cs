@@ -6,8 +6,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Delegate;
-using Civilization.GameLogic.Types;
-using Civilization.GameLogic.Types.Data;
 using Civilization.GameLogic.Xml.Serializer;
 
 namespace Civilization.GameLogic.Service

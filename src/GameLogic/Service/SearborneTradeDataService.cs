@@ -1,6 +1,5 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data.Table;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Manager;
@@ -11,7 +10,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Event;
-using LibLoader;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,10 +8,8 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Effect;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene;
-using Civilization.GameLogic.World;
 namespace Civilization.GameLogic.Service
 {
 	/// <summary>

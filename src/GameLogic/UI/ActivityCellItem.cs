@@ -1,7 +1,5 @@
-using API;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Audio;
 using Civilization.Launch.Define;
 using static Civilization.Launch.Utils.Config;
 using UnityEngine;

@@ -1,17 +1,13 @@
-using Aladdin.Hummer;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Welmerel;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Service.WS;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Widget;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

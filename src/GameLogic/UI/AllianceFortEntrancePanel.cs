@@ -8,12 +8,9 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
-using Civilization.Main.Scene.Load;
 using Civilization.Launch.Utils;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Register;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Service;
 
 namespace Civilization.GameLogic.UI

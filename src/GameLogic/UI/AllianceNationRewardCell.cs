@@ -2,7 +2,6 @@ using Civilization.Core;
 using Civilization.GameLogic.Service;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Forms;
 using Civilization.Launch.Interface;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;

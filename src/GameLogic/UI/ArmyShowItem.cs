@@ -7,7 +7,6 @@ using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.Item;
 using UnityEngine.UI;
 using Civilization.GameLogic;
 using Civilization.Core.Helpers;

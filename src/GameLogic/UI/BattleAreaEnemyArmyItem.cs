@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
 using Civilization;

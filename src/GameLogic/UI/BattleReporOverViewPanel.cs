@@ -16,17 +16,9 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.XML;
-using Civilization.GameLogic.Xml.Define;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Builder;
-using Civilization.GameLogic.Alliance;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Protocol;
 using Civilization.GameLogic.Chat;
-using Civilization.GameLogic.Camera;
-using Civilization.GameLogic.Player;
-using Civilization.GameLogic.Effect;
 
 
 namespace Civilization.GameLogic.UI
@@ -1769,7 +1761,7 @@ namespace Civilization.GameLogic.UI
             result.teamSkillCountSum = API.StringHelper.IntParse(json["teamSkillCountSum"].ToString());
             result.restoreSoliderCountSum = API.StringHelper.IntParse(json["restoreSoldierCountSum"].ToString());
             result.loseSoliderCountSum = API.StringHelper.IntParse(json["loseSoldierCountSum"].ToString());
-            if (json.Has("attackTimeSum"))
+            if (json.ContainsKey("attackTimeSum"))
             {
                 int time = API.StringHelper.IntParse(json["attackTimeSum"].ToString());
                 // The JSON time is in milliseconds and is shown in seconds with one decimal place.

@@ -6,7 +6,6 @@ using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 
 using Civilization.GameLogic.Scene.World;
-using API;
 using UnityEngine;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
@@ -96,7 +95,7 @@ namespace Civilization.GameLogic.UI
             {
                 DateTime date = new DateTime().AddSeconds(Timer);
 
-                string str = StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
+                string str = API.StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
                 StrTimer = str;
             }
             else if (CanReach == -1)     //不能到达
@@ -137,7 +136,7 @@ namespace Civilization.GameLogic.UI
             {
                 DateTime date = new DateTime().AddSeconds(Timer);
 
-                string str = StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
+                string str = API.StringHelper.StringBuilder(date.Hour.ToString("00"), ":" , date.Minute.ToString("00") , ":" , date.Second.ToString("00"));
                 StrTimer = str;
             }
             else if (CanReach == -1)     //不能到达

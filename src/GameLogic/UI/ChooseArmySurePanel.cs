@@ -15,19 +15,12 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Core.Pools;
-using Civilization.GameLogic.Tips;
-using Civilization.GameLogic.Schedule.Nexts;
 using Civilization.GameLogic.Xml.Serializer;
-using AldaRix.DB;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.Service.CM0101;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Timer;
 using System.Xml.Serialization;
-using Civilization.GameLogic.Service.NEW;
-using Civilization.GameLogic.Service.Bill;
-
 namespace Civilization.GameLogic.UI
 {
     public class ChooseArmySurePanel : IPanel

@@ -8,12 +8,10 @@ namespace Civilization.GameLogic.UI
 	using Core.Var;
 	using Core.Event;
 	using Scene.World;
-	using Calc;
 	using Core.Net;
 	using Service;
 	using Launch.Event;
 	using Civilization.GameLogic.Define;
-	using LuaExtend;
 	using Define;
 	using static Civilization.GameLogic.API;
 	/// <summary>

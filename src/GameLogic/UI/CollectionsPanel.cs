@@ -1,10 +1,8 @@
-using Civ.UI;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;

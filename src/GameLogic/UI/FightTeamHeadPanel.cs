@@ -8,7 +8,6 @@ using Civilization.Core.Interface;
 using Civilization.Launch.Native;
 using Civilization.Core.Helpers;
 using UnityEngine;
-using Civilization.GameLogic.Network.Config;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Define;
 

@@ -10,8 +10,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch;
-using Civilization.GameLogic.Web.Action;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

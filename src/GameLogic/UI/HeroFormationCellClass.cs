@@ -6,10 +6,8 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
-using Civilization.GameLogic.UI.HeroBoard;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 

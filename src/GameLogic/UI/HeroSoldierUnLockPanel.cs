@@ -8,13 +8,10 @@ using Language.Lang;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Helpers;
-using Civilization.Common;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.View;
 using Civilization.Core.Interface;
 using Civilization.GameLogic.Manager;
-using Material;
-using Civilization.GameLogic.Config;
 using Civilization.Core.Var;
 
 namespace Civilization.GameLogic.UI

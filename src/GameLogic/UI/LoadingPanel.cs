@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Helpers;
-using API;
 using Civilization.Launch.Define;
 using UnityEngine.UI.Extends;
 
@@ -34,7 +33,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The background texture is optional; the logo below is loaded the same way and
                 // then sized to its native pixels.
-                UITools.SetRawImage(mBgTex, "Local/Textures/" + "LoginBackground");
+                API.UITools.SetRawImage(mBgTex, "Local/Textures/" + "LoginBackground");
             }
             mLogo = GetChild<CRawImage>("logo");
             if(mLogo != null)

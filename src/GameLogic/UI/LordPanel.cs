@@ -19,7 +19,6 @@ using Civilization.Launch.Language;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 
-using ICSharpCode.SharpZipLib.Zip;
 
 using UnityEngine;
 using UnityEngine.UI;

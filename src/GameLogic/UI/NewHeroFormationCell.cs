@@ -4,7 +4,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
-using UnityEngine.UI.Extends.Tweens;
 
 
 namespace Civilization.GameLogic.UI

@@ -5,7 +5,6 @@ using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.GameLogic.Protocols;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Timer;
 

@@ -16,8 +16,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Command;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -3,7 +3,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Item;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI {

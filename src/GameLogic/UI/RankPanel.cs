@@ -8,7 +8,6 @@ using Civilization.Core.Var;
 using Civilization.Core.Event;
 using System.Text;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Interface;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Interface;
 using Civilization.GameLogic.Rank;

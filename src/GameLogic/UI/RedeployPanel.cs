@@ -10,7 +10,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.GameLogic.Scene.World;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.ServerData;
-    using Civilization.GameLogic.SystemText;
     using Civilization.GameLogic.Utils;
     using Civilization.GameLogic.Xml.Serializer;
     using Civilization.Launch;
@@ -21,7 +20,6 @@ namespace Civilization.GameLogic.UI
     using Civilization.Lanuch.SystemText;
     using Civilization.Lanuch.Utils;
     using ClientNet;
-    using LibLoader;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;

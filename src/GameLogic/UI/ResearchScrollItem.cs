@@ -1,15 +1,11 @@
-using Assets.Scripts.Civilization.Civilization.API;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Enum;
-using Civilization.GameLogic.Enum.EnumEx;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using ICSharpCode.SharpZipLib.GZip;
 using UI.Component;
 using UnityEngine;
 using UnityEngine.UI;

@@ -14,10 +14,8 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.DataConfig;
 using Civilization.GameLogic.Manager;
 using Civilization.Launch;
-using Civilization.GameLogic.Notice;
 using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic.Scene.World;
 

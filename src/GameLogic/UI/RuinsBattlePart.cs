@@ -18,8 +18,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
-using Civilization.GameObjects.UI;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -1,7 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using Civilization.GameLogic.DataProxy;
-using Civilization.GameLogic.DataStruct;
 using Civilization.GameLogic.Service;
 using ClientNet;
 using UnityEngine;

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
-using Civilization.Log;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

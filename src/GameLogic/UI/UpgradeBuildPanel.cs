@@ -9,7 +9,6 @@ using Civilization.Core.Interface;
 
 using Civilization.Core.Var;
 using Civilization.Core.Event;
-using API;
 using Civilization.GameLogic.Xml.Serializer;
 
 using UnityEngine.UI.Extends;
@@ -17,21 +16,15 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
 using Index;
 using Civilization.Lanuch;
-using Civilization.GameLogic.Lib;
-using Text;
 using Civilization.Core.Helpers;
 using ClientNet;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.ViewData;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.GameLogic.Service;
 using Logic;
-using Civilization.GameLogic.Xml.SubSerializer;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.VoNet.Game;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -227,7 +220,7 @@ namespace Civilization.GameLogic.UI
                             InnerCityBuildInfo cityBuildInfo = mMainCityDataService.GetBuildInfo(mBuildType);
                             // This assumes the type has build info; GetBuildInfo returning null
                             // here would throw.
-                            CommonUI.ShowSystemText(Text.GetUIString("UpgradeBeforeBuild", cityBuildInfo.BuildName), SystemText.SystemType.Text, false);
+                            API.CommonUI.ShowSystemText(API.Text.GetUIString("UpgradeBeforeBuild", cityBuildInfo.BuildName), SystemText.SystemType.Text, false);
                         }
                     }
                 }
@@ -292,14 +285,14 @@ namespace Civilization.GameLogic.UI
 
                     if (mBuildUpGrade == BuildUpGrade.Upgrade)
                     {
-                        mTile.text = Text.GetUIString("UIUnLockRegion015");
-                        mCButtonText.text = Text.GetUIString("UIUnLockRegion015");
+                        mTile.text = API.Text.GetUIString("UIUnLockRegion015");
+                        mCButtonText.text = API.Text.GetUIString("UIUnLockRegion015");
                         SetUpGradeData(mMainCityDataService, mBuildType, mBuildID, mList);
                     }
                     else if (mBuildUpGrade == BuildUpGrade.Build)
                     {
-                        mTile.text = Text.GetUIString("UIUnLockRegion008");
-                        mCButtonText.text = Text.GetUIString("UIUnLockRegion008");
+                        mTile.text = API.Text.GetUIString("UIUnLockRegion008");
+                        mCButtonText.text = API.Text.GetUIString("UIUnLockRegion008");
                         SetBuildData(mMainCityDataService, mBuildType, mBuildID, mList);
                     }
                 }
@@ -407,9 +400,9 @@ namespace Civilization.GameLogic.UI
             InnercityLevelupInfo cityLevelUpInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, 1);
             if (cityBuildInfo != null && cityLevelUpInfo != null)
             {
-                mNameLevel.text = API.StringHelper.StringBuilder(Text.GetUIString(cityBuildInfo.BuildName), "     ", Text.GetUIString("UIBuildUpGrade0", 1));
-                mNextLevel.text = Text.GetUIString("UIBuildUpGrade1", 1);
-                mDes.text = Text.GetUIString(cityBuildInfo.BuildDescribe);
+                mNameLevel.text = API.StringHelper.StringBuilder(API.Text.GetUIString(cityBuildInfo.BuildName), "     ", API.Text.GetUIString("UIBuildUpGrade0", 1));
+                mNextLevel.text = API.Text.GetUIString("UIBuildUpGrade1", 1);
+                mDes.text = API.Text.GetUIString(cityBuildInfo.BuildDescribe);
             }
 
             InnercityLevelupInfo cityLevelInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, 1);
@@ -450,9 +443,9 @@ namespace Civilization.GameLogic.UI
                 InnercityLevelupInfo cityLevelUpInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, buildInfo.mBuildLevel);
                 if (cityBuildInfo != null && cityLevelUpInfo != null)
                 {
-                    mNameLevel.text = API.StringHelper.StringBuilder(Text.GetUIString(cityBuildInfo.BuildName), "     ", Text.GetUIString("UIBuildUpGrade0", cityLevelUpInfo.Level));
-                    mNextLevel.text = Text.GetUIString("UIBuildUpGrade1", cityLevelUpInfo.Level + 1);
-                    mDes.text = Text.GetUIString(cityBuildInfo.BuildDescribe);
+                    mNameLevel.text = API.StringHelper.StringBuilder(API.Text.GetUIString(cityBuildInfo.BuildName), "     ", API.Text.GetUIString("UIBuildUpGrade0", cityLevelUpInfo.Level));
+                    mNextLevel.text = API.Text.GetUIString("UIBuildUpGrade1", cityLevelUpInfo.Level + 1);
+                    mDes.text = API.Text.GetUIString(cityBuildInfo.BuildDescribe);
                 }
 
                 // No entry for the next level means the building is at max level: the max-level

@@ -10,10 +10,8 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
-using civilization.MapProtocol;
 using UnityEngine.UI.Extensions;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
@@ -23,7 +21,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Rank;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Define.ServerMsgDefine;
 namespace Civilization.GameLogic.UI
 {
 	public class WorldMapPanel : IPanel

@@ -1,5 +1,4 @@
 using Civilization.Launch.Utils;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
-using LuaInterface;
 
 
 namespace Civilization.Launch.Binders

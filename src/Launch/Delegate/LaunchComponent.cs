@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using UnityEngine.Rendering;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine.Profiling;
 using Civilization.Launch.Event;
 

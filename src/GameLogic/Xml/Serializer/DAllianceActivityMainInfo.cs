@@ -1,6 +1,6 @@
 using Civilization.Lanuch.XML;
 using System;
-using API;
+using static Civilization.GameLogic.API;
 using UnityEngine;
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             mContentDesc = table.GetValue("@ContentDesc");
             mUIType = table.GetValue("@UIType");
             // Type is the only numeric column and is parsed with StringHelper.IntParse.
-            mType = StringHelper.IntParse(table.GetValue("@Type"));
+            mType = API.StringHelper.IntParse(table.GetValue("@Type"));
             mSmallImage = table.GetValue("@SmallImage");
             mBigImage = table.GetValue("@BigImage");
         }

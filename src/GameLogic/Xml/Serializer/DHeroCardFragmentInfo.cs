@@ -2,7 +2,7 @@ using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
 using Civilization.Lanuch.Utils;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             public ItemInfo(XMLNode table)
             {
                 mID = table.GetValue("@ID");
-                mWeight = StringHelper.IntParse(table.GetValue("@Weight"), 0);
+                mWeight = API.StringHelper.IntParse(table.GetValue("@Weight"), 0);
             }
             public string ID { get { return mID; } }
             public int Weight { get { return mWeight; } }
@@ -70,7 +70,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DHeroCardFragmentInfo(XMLNode table)
         {
             mFragmentID = table.GetValue("@FragmentID");
-            mCount = StringHelper.IntParse(table.GetValue("@Count"), 0);
+            mCount = API.StringHelper.IntParse(table.GetValue("@Count"), 0);
             mSkillCardID = table.GetValue("@SkillCardID");
         }
 

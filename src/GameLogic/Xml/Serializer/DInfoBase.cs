@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
 using System.Collections.Generic;
@@ -68,7 +68,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 for (int i = 0; i < values.Length; i++)
                 {
                     if (!string.IsNullOrEmpty(values[i]))
-                    { temp.Add(Tools.IntParse(values[i])); }
+                    { temp.Add(API.Tools.IntParse(values[i])); }
                 }
             }
             return temp;
@@ -86,7 +86,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.LongParse(values[i]));
+                    temp.Add(API.Tools.LongParse(values[i]));
                 }
             }
             return temp;
@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.FloatParse(values[i]));
+                    temp.Add(API.Tools.FloatParse(values[i]));
                 }
             }
             return temp;
@@ -114,7 +114,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.DoubleParse(values[i]));
+                    temp.Add(API.Tools.DoubleParse(values[i]));
                 }
             }
             return temp;
@@ -128,7 +128,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.BoolParse(values[i]));
+                    temp.Add(API.Tools.BoolParse(values[i]));
                 }
             }
             return temp;
@@ -142,7 +142,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    temp.Add(Tools.ByteParse(values[i]));
+                    temp.Add(API.Tools.ByteParse(values[i]));
                 }
             }
             return temp;
@@ -164,12 +164,12 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public List<Vector2> ParseVector2List(string strl, char split = ',')
         {
-            return new List<Vector2>(Tools.ParseVector2Array(strl, split));
+            return new List<Vector2>(API.Tools.ParseVector2Array(strl, split));
         }
 
         public List<Vector3> ParseVector3List(string strl, char split = ',')
         {
-            return new List<Vector3>(Tools.ParseVector3Array(strl, split));
+            return new List<Vector3>(API.Tools.ParseVector3Array(strl, split));
         }
     }
 }

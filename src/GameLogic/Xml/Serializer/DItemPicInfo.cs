@@ -1,5 +1,5 @@
 using System.Xml;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

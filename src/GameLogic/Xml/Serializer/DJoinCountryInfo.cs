@@ -1,6 +1,6 @@
 using System.Xml;
 using UnityEngine;
-using API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 
@@ -18,7 +18,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 		public DOutColorNode(XMLNode table) 
 		{
             mID = table.GetValue("@ID");
-            mWeight = StringHelper.FloatParse(table.GetValue("@Weight"));
+            mWeight = API.StringHelper.FloatParse(table.GetValue("@Weight"));
 		}
 
         public string ID
@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             public DOutBookInfo(XMLNode table)
             {
                 mID = table.GetValue("@ID");
-                mWeight = StringHelper.FloatParse(table.GetValue("@Weight"));
+                mWeight = API.StringHelper.FloatParse(table.GetValue("@Weight"));
             }
 
             public string ID

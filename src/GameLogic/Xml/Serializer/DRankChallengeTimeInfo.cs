@@ -1,4 +1,4 @@
-using API;
+using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 using UnityEngine;
 
@@ -16,7 +16,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
 		public DRankChallengeTimeInfo(XMLNode table) 
 		{
-            mID = StringHelper.IntParse(table.GetValue("@ID"));
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"));
             mStartTime = table.GetValue("@StartTime");
             mEndTime = table.GetValue("@EndTime");
 		}

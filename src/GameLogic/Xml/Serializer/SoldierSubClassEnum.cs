@@ -1,6 +1,5 @@
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Tools;
-using Civilization.GameLogic.Net.MainSvr.CS;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {

@@ -1,11 +1,10 @@
-using LibLoader;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
 using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.XML;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 
 
 namespace Civilization.GameLogic.Xml.Serializer

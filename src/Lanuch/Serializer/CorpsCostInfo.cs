@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace Civilization.Lanuch.Serializer
+{
+    [System.Serializable]
+    public class CorpsCostInfo
+    {
+        [SerializeField]
+        private int mCostTime;
+        [SerializeField]
+        private int mID;
+        [SerializeField]
+        private string mCostRes;
+        [SerializeField]
+        private int mSoldierType;
+
+        public string CostRes { get { return mCostRes; } }
+        public int SoldierType { get { return mSoldierType; } }
+        public int ID { get { return mID; } }
+        public int CostTime { get { return mCostTime; } }
+    }
+}
