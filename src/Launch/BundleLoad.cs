@@ -37,16 +37,24 @@ namespace Civilization.Launch
         /// </summary>
         public void LoadAB(string abName, OnBundleCallBack onBundle, params object[] args)
         {
-            AssetBundle ab = null;
-            string path = LaunchInfo.GetAssetbundletPath(abName);
-            if (File.Exists(path))
-            {
-                ab = AssetBundle.LoadFromFile(path);
-            }
+            AssetBundle ab = LoadAB(abName);
             if (onBundle != null)
             {
                 onBundle(ab, args);
             }
+        }
+
+        /// <summary>
+        /// The content pack of the name; null when it is not there.
+        /// </summary>
+        public AssetBundle LoadAB(string abName)
+        {
+            string path = LaunchInfo.GetAssetbundletPath(abName);
+            if (File.Exists(path))
+            {
+                return AssetBundle.LoadFromFile(path);
+            }
+            return null;
         }
     }
 }
