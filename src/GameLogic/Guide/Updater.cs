@@ -10,6 +10,7 @@ using Civilization.Lanuch.Utils;
 using Civilization.Lanuch.DownLoad;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Guide;
+using Civilization.GameLogic.DataCenter;
 
 namespace Civilization.GameLogic.Guide
 {

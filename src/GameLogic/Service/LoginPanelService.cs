@@ -327,7 +327,7 @@ namespace Civilization.GameLogic.Service
             string filename = string.Empty;
             string targetPath = string.Empty;
           
-            if (CheckUpdateUtils.CheckUpdate(ref size, ref filename, ref targetPath))
+            if (CheckUpdateUtils.CheckUpdate(out size, out filename, out targetPath))
             {
                 // Bytes are converted to MB, rounded to two places. For example, 5,767,168 bytes
                 // gives 5.5.

@@ -77,6 +77,7 @@ namespace Civilization.Launch.Utils
         public static string passportUrl = string.Empty;
         public static string uscloudUrl = string.Empty;
         public static string strShowAppAdUrl = string.Empty;
+        public static string NoticeUrl = string.Empty;
         public static string pushServiceIP = string.Empty;
         public static string pushServicePOST = string.Empty;
         public static string errorLogUrl = string.Empty;
@@ -128,6 +129,47 @@ namespace Civilization.Launch.Utils
         public static void SetShopList(string shopData)
         {
             mstrShopData = shopData ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Takes the notice board: an XML text whose Announcement and Activity elements carry Index,
+        /// Name, Text, Icon and New. A text that cannot be read leaves the board as it was.
+        /// </summary>
+        public static void SetServerNotice(string data)
+        {
+            Civilization.Lanuch.XML.XMLNode root;
+            try
+            {
+                root = new Civilization.Lanuch.XML.XMLParser().Parse(data);
+            }
+            catch (System.Xml.XmlException e)
+            {
+                Civilization.Launch.Helpers.LogHelper.LogWarning("Config::SetServerNotice ", e.Message);
+                return;
+            }
+            AnnouncementDic = ReadNotices(root.GetNodeList("Notices>0>Announcement"), 1);
+            ActivityDic = ReadNotices(root.GetNodeList("Notices>0>Activity"), 0);
+        }
+
+        private static Dictionary<int, ActivityInfo> ReadNotices(Civilization.Lanuch.XML.XMLNodeList nodes, int type)
+        {
+            Dictionary<int, ActivityInfo> dic = new Dictionary<int, ActivityInfo>();
+            if (nodes == null)
+            {
+                return dic;
+            }
+            foreach (Civilization.Lanuch.XML.XMLNode node in nodes)
+            {
+                ActivityInfo info = new ActivityInfo();
+                info.Type = type;
+                int.TryParse(node.GetValue("@Index"), out info.Index);
+                info.Name = node.GetValue("@Name") ?? string.Empty;
+                info.Text = node.GetValue("@Text") ?? string.Empty;
+                info.Icon = node.GetValue("@Icon") ?? string.Empty;
+                info.IsNew = node.GetValue("@New") == "1";
+                dic[info.Index] = info;
+            }
+            return dic;
         }
 
         /// <summary>
