@@ -1,3 +1,4 @@
+using Civilization.Core.Helpers;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;

@@ -12,7 +12,7 @@ namespace Civilization.GameLogic.UI
 	using Launch.Event;
 	using Civilization.GameLogic.Define;
 	using Define;
-	using StringHelper = Core.Extend.StringHelper;
+	using static Civilization.GameLogic.API;
 	/// <summary>
 	/// One row in the owned city list with a jump button and a set-main-city button.
 	/// </summary>

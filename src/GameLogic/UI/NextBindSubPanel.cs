@@ -5,7 +5,6 @@ using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using EventDelegate = Civilization.Core.Delegate.EventDelegate;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Timer;
 
