@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Launch.Utils;
-using Civilization.Launch.ResSystem;
 using UnityEngine.UI.Extends;
 using API = Civilization.GameLogic.API;
 

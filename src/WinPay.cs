@@ -5,7 +5,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
-using Civilization.Launch.LoginEx;
 using LitJson;
 using API = Civilization.GameLogic.API;
 using System.Web;
@@ -28,7 +27,7 @@ public class WinPay : BasePay
         base.Pay_OrderBack(var, index);
         string res = var.GetString(index++);
         JsonData reuslt = JsonMapper.ToObject(res);
-        if (reuslt.Has("ret"))
+        if (reuslt.ContainsKey("ret"))
         {
             //获取成功，跳转至支付页。
             string status = reuslt["ret"].ToString();

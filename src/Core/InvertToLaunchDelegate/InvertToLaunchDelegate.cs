@@ -1,4 +1,5 @@
 using Civilization.Core.Helpers;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;

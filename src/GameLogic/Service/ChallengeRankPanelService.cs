@@ -11,7 +11,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Error;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;

@@ -12,9 +12,7 @@ using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Launch.Event;
-using Civilization.Core.Res;
 using Civilization.Launch;
-using Civilization.Core.Data;
 
 namespace Civilization.GameLogic.Service
 {

@@ -13,7 +13,6 @@ using Civilization.Core;
 
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Delegate.Param;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
@@ -138,7 +137,7 @@ namespace Civilization.GameLogic.Service
                 int mode = oEvent.data.GetInt(0);
                 General general = oEvent.data.GetObject(1) as General;
                 // Only updates for this same hero are handled; other heroes' changes are ignored.
-                if (mode == (int)ViewMode.MODE_UPDATE && general.strUID.Equals(mGeneral.strUID))
+                if (mode == (int)ViewMode.UPDATEVIEWOBJ && general.strUID.Equals(mGeneral.strUID))
                 {
                     bool isUpdate = false;
                     if (general.lExp != mGeneral.lExp)

@@ -12,9 +12,6 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 
 using Civilization.Core.Helpers;
-using Civilization.Core.Language;
-using Civilization.Core.Lang;
-using Civilization.Core.Define;
 
 namespace Civilization.GameLogic.Service
 {

@@ -12,7 +12,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using BaseLogic.ServerData;
-using Civilization.Core.Setting;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;

@@ -13,8 +13,6 @@ using Civilization.Logic.InnerCity;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Helpers;
-using Civilization.Launch.Task;
-using Civilization.Lanuch.Scene;
 using Civilization.GameLogic.Scene;
 namespace Civilization.GameLogic.Service
 {

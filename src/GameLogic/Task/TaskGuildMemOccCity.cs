@@ -1,4 +1,3 @@
-using Civilization.Core.Exoticisms;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
@@ -15,7 +14,6 @@ using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Core.Debug;
 namespace Civilization.GameLogic.Task
 {
     /// <summary>

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 
 using Civilization.GameLogic.Scene.World;
 using UnityEngine;
-using Civilization.Core.Services;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;

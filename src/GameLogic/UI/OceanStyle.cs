@@ -1,8 +1,5 @@
-using Civilization.Core.Common;
 using Civilization.Core.Helpers;
-using Civilization.Core.Manager;
 using Civilization.Core.Var;
-using Civilization.Core.Xml;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Manager;
@@ -11,9 +8,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.Lanuch.Config;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using System.IO;
 using System.Net.Sockets;
 using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Civilization.Core;
-using Civilization.Core.Pool;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Civilization.Core.Var;
-using Civilization.Core.Xml;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Civilization.Core.Interface;
-using Civilization.Core.AgentSystem;
 using Civilization.Core.Var;
-using Civilization.Launch.Data;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Define;
 

@@ -6,11 +6,17 @@ namespace Civilization.Lanuch.Serializer
     public class CorpsCostInfo
     {
         [SerializeField]
+        private int mCostTime;
+        [SerializeField]
+        private int mID;
+        [SerializeField]
         private string mCostRes;
         [SerializeField]
         private int mSoldierType;
 
         public string CostRes { get { return mCostRes; } }
         public int SoldierType { get { return mSoldierType; } }
+        public int ID { get { return mID; } }
+        public int CostTime { get { return mCostTime; } }
     }
 }
