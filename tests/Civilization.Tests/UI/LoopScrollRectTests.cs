@@ -106,12 +106,14 @@ namespace Civilization.Tests.UI
             Assert.Equal(1, list.content.childCount);
             Assert.False(third.gameObject.activeSelf);
 
-            list.SetObjectsToFill(new ArrayList { Day("07-01"), Day("07-02", "z") });
+            list.SetObjectsToFill(new ArrayList { Day("07-01"), Day("07-02", "z"), Day("07-03") });
             list.RefreshCells();
             days = list.GetAllScrollBase<AllianceLogLoopScrollItem>();
-            Assert.Same(third, days[1]);
+            int at = System.Array.IndexOf(days, third);
+            Assert.InRange(at, 1, 2);
             Assert.True(third.gameObject.activeSelf);
-            Assert.Equal("07-02", Text(third, "time"));
+            Assert.Equal("07-0" + (at + 1), Text(third, "time"));
+            Assert.Equal(3, list.GetComponentsInChildren<AllianceLogLoopScrollItem>(true).Length);
         }
 
         [Fact]

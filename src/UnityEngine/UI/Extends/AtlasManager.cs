@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Utils;
 
@@ -8,15 +9,11 @@ namespace UnityEngine.UI.Extends
     /// <summary>
     /// Loads the UI's atlases by name and keeps them until cleared: image atlases (the UI's
     /// sprites), texture atlases (hero photos and other large pictures) and fonts. Each is a
-    /// prefab with the atlas component on its root, in the folder that the resource head path of
-    /// its kind names (1 UI atlases, 2 fonts, 3 hero photos).
+    /// prefab with the atlas component on its root, in the folder of its kind (the UI atlas, font
+    /// atlas and hero photo paths of ResourceDefine).
     /// </summary>
     public class AtlasManager
     {
-        private const int UI_ATLAS_HEAD = 1;
-        private const int FONT_ATLAS_HEAD = 2;
-        private const int TEXTURE_ATLAS_HEAD = 3;
-
         private static AtlasManager mInstance;
 
         public static AtlasManager Instance
@@ -37,17 +34,17 @@ namespace UnityEngine.UI.Extends
 
         public ImageAtlas GetAtlas(string atlasName)
         {
-            return GetLoaded(mImageAtlasDic, UI_ATLAS_HEAD, atlasName);
+            return GetLoaded(mImageAtlasDic, ResourceDefine.UI_ATLAS_PATH, atlasName);
         }
 
         public TextureAtlas GetTextureAtlas(string textureName)
         {
-            return GetLoaded(mTextureAtlasDic, TEXTURE_ATLAS_HEAD, textureName);
+            return GetLoaded(mTextureAtlasDic, ResourceDefine.HeroPhotoPath, textureName);
         }
 
         public FontAtlas GetFont(string fontName)
         {
-            return GetLoaded(mFontAtlasDic, FONT_ATLAS_HEAD, fontName);
+            return GetLoaded(mFontAtlasDic, ResourceDefine.FONT_ATLAS_PATH, fontName);
         }
 
         /// <summary>
@@ -69,7 +66,7 @@ namespace UnityEngine.UI.Extends
             store.AddString(textureName);
             store.AddDelegate(callBack);
             store.AddObject(varStore);
-            DelegateProxy.Instance.OnAsyncLoadAsset(GetPath(TEXTURE_ATLAS_HEAD, textureName), OnTextureAtlasLoaded, store);
+            DelegateProxy.Instance.OnAsyncLoadAsset(ResourceDefine.HeroPhotoPath + textureName, OnTextureAtlasLoaded, store);
         }
 
         private void OnTextureAtlasLoaded(Object oAsset, string strFileName, VarStore store)
@@ -118,7 +115,7 @@ namespace UnityEngine.UI.Extends
             mFontAtlasDic.Clear();
         }
 
-        private T GetLoaded<T>(Dictionary<string, T> dic, int headType, string name) where T : Component
+        private T GetLoaded<T>(Dictionary<string, T> dic, string folder, string name) where T : Component
         {
             if (string.IsNullOrEmpty(name))
             {
@@ -129,18 +126,13 @@ namespace UnityEngine.UI.Extends
             {
                 return atlas;
             }
-            GameObject go = DelegateProxy.Instance.OnLoadAsset(GetPath(headType, name)) as GameObject;
+            GameObject go = DelegateProxy.Instance.OnLoadAsset(folder + name) as GameObject;
             atlas = go != null ? go.GetComponent<T>() : null;
             if (atlas != null)
             {
                 dic[name] = atlas;
             }
             return atlas;
-        }
-
-        private string GetPath(int headType, string name)
-        {
-            return DelegateProxy.Instance.GetResourceHeadPath(headType) + name;
         }
     }
 }
