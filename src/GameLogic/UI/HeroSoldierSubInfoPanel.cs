@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;

@@ -8,6 +8,7 @@ using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using System.Collections.Generic;
+using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI
