@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using UnityEngine;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Event;
@@ -31,7 +30,7 @@ namespace Civilization.GameLogic.Tools
     {
         private List<ThreadJob> mWaiting = new List<ThreadJob>();
         private ThreadJob mRunning;
-        private Task mTask;
+        private System.Threading.Tasks.Task mTask;
 
         public void Push(ThreadJob job)
         {
@@ -75,7 +74,7 @@ namespace Civilization.GameLogic.Tools
                 mRunning = mWaiting[0];
                 mWaiting.RemoveAt(0);
                 ThreadJob running = mRunning;
-                mTask = Task.Run(delegate { running.Execute(); });
+                mTask = System.Threading.Tasks.Task.Run(delegate { running.Execute(); });
             }
         }
 
