@@ -31,7 +31,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                Recived.CreateVirtualObject(Role.MainCityUID, OnCityObjCreate);
+                API.Recived.CreateVirtualObject(API.Role.MainCityUID, OnCityObjCreate);
                 mResRecord = new ResourceRecord();
                 return true;
             }
@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Undoes what OnShowPanel registered. This pairing assumes OnShowPanel ran once
                 // before Stop.
-                Recived.UnRegistCustomCallback(218, OnMarketReg);//注销交易结果返回监听回调
+                API.Recived.UnRegistCustomCallback(218, OnMarketReg);//注销交易结果返回监听回调
                 mResRecord.UnRegistCallback(OnResRescordChange);
                 mResRecord.Clear();
                 mResTradePanel.RemoveEventListener(1, SureTrade);
@@ -162,7 +162,7 @@ namespace Civilization.GameLogic.Service
             // MarketExchange changes refresh both the exchange ratio and the level at which
             // trading opens.
             API.Role.BindProp("MarketExchange", OnMarketExchaneChange);
-            Recived.RegistCustomCallback(218, OnMarketReg);//监听交易成功返回
+            API.Recived.RegistCustomCallback(218, OnMarketReg);//监听交易成功返回
         }
 
         void OnMarketExchaneChange()

@@ -13,7 +13,7 @@ namespace Civilization.GameLogic.UI
 	using Launch.Event;
 	using Civilization.GameLogic.Define;
 	using Define;
-	using StringHelper = Core.Extend.StringHelper;
+
 	/// <summary>
 	/// One row in the owned city list with a jump button and a set-main-city button.
 	/// </summary>
@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.UI
 				mCityName.text = data.CityName;
 				mCityType.text = data.CityType;
 				// Coordinates shown as "(x,y)", e.g. x 120, y 45 gives "(120,45)".
-				mCityPos.text = StringHelper.StringBuilder("(", data.CityPosX, ",", data.CityPosY, ")");
+				mCityPos.text = API.StringHelper.StringBuilder("(", data.CityPosX, ",", data.CityPosY, ")");
 			}
 		}
 

@@ -382,7 +382,7 @@ namespace Civilization.GameLogic.UI
                 logoBtn.onClick.AddListener(OnLogoClick);
             }
 
-            UITools.SetRawImage(backTex, StringHelper.StringBuilder("Local/Textures/", "LoginBackground"), null);
+            API.UITools.SetRawImage(backTex, API.StringHelper.StringBuilder("Local/Textures/", "LoginBackground"), null);
             mLogo = GetChild<CRawImage>("UI/logo");
             if (mLogo != null)
             {
@@ -422,7 +422,7 @@ namespace Civilization.GameLogic.UI
 
                     // The validate string keeps a fixed comma-separated layout: tag and token,
                     // Steam ID, "-1", then two empty fields.
-                    string validateString = StringHelper.StringBuilder("#streamnew_gmid", SteamToken, ","
+                    string validateString = API.StringHelper.StringBuilder("#streamnew_gmid", SteamToken, ","
                    , username, ","
                    , "-1", ","
                    , ",");                   
@@ -441,7 +441,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                CommonUI.ShowSystemText("SteamErrorCode002".GetUIString(), SystemType.Text);
+                API.CommonUI.ShowSystemText("SteamErrorCode002".GetUIString(), SystemType.Text);
                 return;
             }
 
@@ -459,7 +459,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickUserContract()
         {
-            UIService.Open<UserContractPanelService>();
+            API.UIService.Open<UserContractPanelService>();
         }
 
         private void OnClickIntraduction()
@@ -520,7 +520,7 @@ namespace Civilization.GameLogic.UI
                     mlblServerNum.text = sName[0];
                     if (LoginDataManager.Instance.svrState == Core.Net.ServerState.weihu)
                     {
-                        mlblServerInfo.text = StringHelper.StringBuilder(sName[1], "[", "uilogin_weihu".GetUIString(), "]");
+                        mlblServerInfo.text = API.StringHelper.StringBuilder(sName[1], "[", "uilogin_weihu".GetUIString(), "]");
                         mlblServerInfo.color = Color.gray;
                         mlblServerNum.color = Color.gray;
                     }
@@ -537,7 +537,7 @@ namespace Civilization.GameLogic.UI
                     mlblServerNum.text = string.Empty;
                     if (LoginDataManager.Instance.svrState == Core.Net.ServerState.weihu)
                     {
-                        mlblServerInfo.text = StringHelper.StringBuilder(sName[0], "[", "uilogin_weihu".GetUIString(), "]");
+                        mlblServerInfo.text = API.StringHelper.StringBuilder(sName[0], "[", "uilogin_weihu".GetUIString(), "]");
                         mlblServerInfo.color = Color.gray;
                     }
                     else
@@ -662,7 +662,7 @@ namespace Civilization.GameLogic.UI
 
             if (!LoginDataManager.Instance.IsAgreeUserContract)
             {
-                CommonUI.ShowMsgBox("UI_Privacy03".GetUIString(), MessageBoxType.OK);
+                API.CommonUI.ShowMsgBox("UI_Privacy03".GetUIString(), MessageBoxType.OK);
                 return;
             }
 
@@ -739,49 +739,49 @@ namespace Civilization.GameLogic.UI
                 // tag, e.g. prefix+"1.2"+".1"+".3"+".0"+".45"+".DEV"; empty parts become "0".
                 string strVerText = "UI340017".GetUIString();
 
-                strVerText = StringHelper.StringBuilder(strVerText, Config.InstallationVersion);  //1
+                strVerText = API.StringHelper.StringBuilder(strVerText, Config.InstallationVersion);  //1
 
-                strVerText = StringHelper.StringBuilder(strVerText, ".", ((int)LaunchInfo.useLibState).ToString());   //2
+                strVerText = API.StringHelper.StringBuilder(strVerText, ".", ((int)LaunchInfo.useLibState).ToString());   //2
 
                 if (!string.IsNullOrEmpty(LaunchInfo.LaunchLibVersion))   //3
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", LaunchInfo.LaunchLibVersion);
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", LaunchInfo.LaunchLibVersion);
                 }
                 else
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", "0");
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", "0");
                 }
                 if (!string.IsNullOrEmpty(LaunchInfo.GameLogicLibVersion))   //4
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", LaunchInfo.GameLogicLibVersion);
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", LaunchInfo.GameLogicLibVersion);
                 }
                 else
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", "0");
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", "0");
                 }
                 // A bundle version of "0" counts as absent, so the local asset version is shown in
                 // its place.
                 if (!string.IsNullOrEmpty(BundleHelper.Version) && BundleHelper.Version != "0")  //5
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", BundleHelper.Version);
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", BundleHelper.Version);
                 }
                 else
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", LaunchInfo.LocalAssetVersion);
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", LaunchInfo.LocalAssetVersion);
                 }
                 // Dev and Qa address IDs take precedence over the inner-pack tag; at most one tag
                 // is appended.
                 if (Config.AddressId.StartsWith("Dev"))     //6
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", "DEV");
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", "DEV");
                 }
                 else if(Config.AddressId.StartsWith("Qa"))
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", "QA");
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", "QA");
                 }
                 else if(LaunchInfo.bInnerPack)
                 {
-                    strVerText = StringHelper.StringBuilder(strVerText, ".", "INNER");
+                    strVerText = API.StringHelper.StringBuilder(strVerText, ".", "INNER");
                 }
 
                 mVersion.text = strVerText;
@@ -800,7 +800,7 @@ namespace Civilization.GameLogic.UI
         public override void OnHide()
         {
             base.OnHide();
-            CommonUI.CloseWaitPanel();
+            API.CommonUI.CloseWaitPanel();
 
             // Both timers are stopped on hide so they don't fire while the panel is not visible.
             Core.Helpers.Helper.Timer.DestroyTimer("LoginServerStateData");
@@ -832,18 +832,18 @@ namespace Civilization.GameLogic.UI
             {
                 // The enter button is put on a 5-second cooldown before the SDK login string is
                 // resolved.
-                ButtonCool.Click(mbtnEnterGame.gameObject, 5);
+                API.ButtonCool.Click(mbtnEnterGame.gameObject, 5);
                 // From this point on, SDK logout and account-switch events are routed to
                 // Scene.AnySdkLogOut.
-                Helper.Sdk.Login.setChannelLogoutCallback(Scene.AnySdkLogOut);
-                Helper.Sdk.Login.setChannelSwitchAccountCallback(Scene.AnySdkLogOut);
+                Helper.Sdk.Login.setChannelLogoutCallback(API.Scene.AnySdkLogOut);
+                Helper.Sdk.Login.setChannelSwitchAccountCallback(API.Scene.AnySdkLogOut);
                 // 成功
                 OnResolveLoginStr(uin, sessionid, loginString);
             }
             else if ("1".Equals(result))
             {
                 // 该渠道无账号体系
-                CommonUI.ShowMsgBox("ErrorCode21122".GetSysString(), MessageBoxType.OK);
+                API.CommonUI.ShowMsgBox("ErrorCode21122".GetSysString(), MessageBoxType.OK);
             }
             else
             {
@@ -915,12 +915,12 @@ namespace Civilization.GameLogic.UI
 
             // The validate login connects with an empty password; the string itself is stored for
             // the handshake that follows.
-            if (Connect.Gateway.ConnectToGateway(LoginDataManager.Instance.strCurrentSvrIP, LoginDataManager.Instance.SvrPort,
+            if (API.Connect.Gateway.ConnectToGateway(LoginDataManager.Instance.strCurrentSvrIP, LoginDataManager.Instance.SvrPort,
                 LoginDataManager.Instance.strCurrentUserName, string.Empty))
             {
                 LogHelper.LogWarning("ConnectStage.ConnectTo");
                 // The wait panel is opened with 10 as its first argument.
-                CommonUI.OpenWaitPanel(10, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_CONNECT, string.Empty);
+                API.CommonUI.OpenWaitPanel(10, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_CONNECT, string.Empty);
                 GameNetData.ValidateString = validateString;
 
                 return true;
@@ -947,7 +947,7 @@ namespace Civilization.GameLogic.UI
             // Without contract consent nothing below runs, not even the SDK login.
             if (!LoginDataManager.Instance.IsAgreeUserContract)
             {
-                CommonUI.ShowMsgBox("UI_Privacy03".GetUIString(), MessageBoxType.OK);
+                API.CommonUI.ShowMsgBox("UI_Privacy03".GetUIString(), MessageBoxType.OK);
                 return;
             }
 
@@ -974,7 +974,7 @@ namespace Civilization.GameLogic.UI
                 if (LoginDataManager.Instance.svrState == Core.Net.ServerState.weihu && !LaunchInfo.bGM && showweihuPrompt)
                 {
                     string strText = "UI_LOGIN_WEIHU_ERROR".GetUIString();
-                    CommonUI.ShowMsgBox(strText, MessageBoxType.OK, null, null);
+                    API.CommonUI.ShowMsgBox(strText, MessageBoxType.OK, null, null);
                     return;
                 }
 
@@ -987,7 +987,7 @@ namespace Civilization.GameLogic.UI
                     // comma of the validate string.
                     ls_extendJason["pf"] = "qqgame";
 
-                    string validateString = StringHelper.StringBuilder("#qqdating_gmid", Helper.mQQMsgHelper.openKey, ","
+                    string validateString = API.StringHelper.StringBuilder("#qqdating_gmid", Helper.mQQMsgHelper.openKey, ","
                    , Helper.mQQMsgHelper.openID, ","
                    , "-1", ","
                    , ","
@@ -1014,11 +1014,11 @@ namespace Civilization.GameLogic.UI
                         Steamworks.SteamUser.GetAuthSessionTicket(pTicket, 1024, out pcbTicket);
                         // Only the first pcbTicket bytes of the 1024-byte buffer hold the ticket,
                         // so the hex string is cut to that length.
-                        SteamToken = Tools.byteToHexStr(pTicket, pcbTicket);
+                        SteamToken = API.Tools.byteToHexStr(pTicket, pcbTicket);
                     }
                     else
                     {
-                        CommonUI.ShowSystemText("SteamErrorCode001".GetUIString(), SystemType.Text);
+                        API.CommonUI.ShowSystemText("SteamErrorCode001".GetUIString(), SystemType.Text);
                     }
                     
                     return;
@@ -1050,9 +1050,9 @@ namespace Civilization.GameLogic.UI
         private void OnClickEnterGame()
         {
             // ButtonCool.Click returning false means the 3-second cooldown is still running.
-            if (!ButtonCool.Click(mbtnEnterGame.gameObject, 3))
+            if (!API.ButtonCool.Click(mbtnEnterGame.gameObject, 3))
             {
-                CommonUI.ShowSystemText("LoginPanel_notlogin".GetUIString(), SystemType.Text);
+                API.CommonUI.ShowSystemText("LoginPanel_notlogin".GetUIString(), SystemType.Text);
                 return;
             }
 
@@ -1062,7 +1062,7 @@ namespace Civilization.GameLogic.UI
                 // event is still dispatched.
                 if (!mUserContractToggle.isOn)  //如果没同意用户协议
                 {
-                    ButtonCool.Remove(mbtnEnterGame.gameObject);  //取消点击进入游戏按钮的cd
+                    API.ButtonCool.Remove(mbtnEnterGame.gameObject);  //取消点击进入游戏按钮的cd
                 }
             }
 
@@ -1073,7 +1073,7 @@ namespace Civilization.GameLogic.UI
         {
             if (!LoginDataManager.Instance.IsAgreeUserContract)
             {
-                CommonUI.ShowMsgBox("UI_Privacy03".GetUIString(), MessageBoxType.OK);
+                API.CommonUI.ShowMsgBox("UI_Privacy03".GetUIString(), MessageBoxType.OK);
                 return;
             }
 
@@ -1107,7 +1107,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                CommonUI.ShowSystemText("sys_account_password_is_empty".GetSysString(), SystemType.Text);
+                API.CommonUI.ShowSystemText("sys_account_password_is_empty".GetSysString(), SystemType.Text);
             }
         }
 
@@ -1123,7 +1123,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnOldPrompt()
         {
-            CommonUI.ShowMsgBox("uilogin_AgeReminder".GetUIString(), MessageBoxType.OK,
+            API.CommonUI.ShowMsgBox("uilogin_AgeReminder".GetUIString(), MessageBoxType.OK,
                                     null, null, null, null, string.Empty, string.Empty, "uilogin_AgeReminderTitle");
         }
 
@@ -1140,16 +1140,16 @@ namespace Civilization.GameLogic.UI
             // empty password.
             if (LoginDataManager.Instance.strCurrentUserName == string.Empty || LoginDataManager.Instance.strCurrentPassword == string.Empty)
             {
-                CommonUI.ShowMsgBox("ErrorCode51002".GetSysString(), MessageBoxType.OK);
+                API.CommonUI.ShowMsgBox("ErrorCode51002".GetSysString(), MessageBoxType.OK);
                 return;
             }
 
             try
             {
-                if (Connect.Gateway.ConnectToGateway(LoginDataManager.Instance.strCurrentSvrIP, LoginDataManager.Instance.SvrPort,
+                if (API.Connect.Gateway.ConnectToGateway(LoginDataManager.Instance.strCurrentSvrIP, LoginDataManager.Instance.SvrPort,
                 LoginDataManager.Instance.strCurrentUserName, LoginDataManager.Instance.strCurrentPassword))
                 {
-                    CommonUI.OpenWaitPanel(10, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_CONNECT, string.Empty);
+                    API.CommonUI.OpenWaitPanel(10, SystemWaitPanel.PANEL_TYPE.TYPE_TIPS_CONNECT, string.Empty);
                 }
             }
             catch (Exception err)

@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.UI
 			// The same "State/No" object serves both as the can-claim badge and as the image
 			// showing the localized packet texture.
 			mRedPacket = this.GetChild<CRawImage>("State/No");
-			UITools.SetRawImage(mRedPacket, ResourceDefine.LanguageTexPath, "hongbao");
+			API.UITools.SetRawImage(mRedPacket, ResourceDefine.LanguageTexPath, "hongbao");
 	}
 
 		/// <summary>
@@ -80,10 +80,10 @@ namespace Civilization.GameLogic.UI
 			RedPacketItemData data = value as RedPacketItemData;
 			if (data != null)
 			{
-				mSender.text = Text.GetUIString("UI_RedPacket_01", data.mSender);
+				mSender.text = API.Text.GetUIString("UI_RedPacket_01", data.mSender);
 				// mSendTimer is seconds, converted to server time before formatting.
-				mSendTimer.text = GameTime.ConvertSecsToServerDataTime(data.mSendTimer).ToString("yyyy-MM-dd  HH:mm:ss");
-				mRedPackNum.text = Text.GetUIString("UI_RedPacket_02", data.HasGetCount,data.TotalCount);
+				mSendTimer.text = API.GameTime.ConvertSecsToServerDataTime(data.mSendTimer).ToString("yyyy-MM-dd  HH:mm:ss");
+				mRedPackNum.text = API.Text.GetUIString("UI_RedPacket_02", data.HasGetCount,data.TotalCount);
 
 				if (data.State == RedPacketState.HasGet)
 				{

@@ -119,15 +119,15 @@ namespace Civilization.GameLogic.UI
 
 		void OnClickSend()
 		{
-			CommonUI.ShowMsgBox(Text.GetUIString("UI_RedPacket_12"), MessageBoxType.OK, OnGoTo, null, null, null, Text.GetUIString("UI_RedPacket_13"), string.Empty, string.Empty, false, false);
+			API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_RedPacket_12"), MessageBoxType.OK, OnGoTo, null, null, null, API.Text.GetUIString("UI_RedPacket_13"), string.Empty, string.Empty, false, false);
 		}
 
 		void OnGoTo(VarStore var)
 		{
 			// Opens the shop only if it is not already running and the game config flag is "1".
-			if (UIService.StateRunning<Service.ShopPanelService>() == false && Text.GetGameConfigString("OpenPayPanel") == "1")
+			if (API.UIService.StateRunning<Service.ShopPanelService>() == false && API.Text.GetGameConfigString("OpenPayPanel") == "1")
 			{
-				UIService.Open<ShopPanelService>(null);
+				API.UIService.Open<ShopPanelService>(null);
 			}
 
 		}

@@ -97,134 +97,134 @@ namespace Civilization.GameLogic.UI
         public override void OnStart(Transform fFatherNodeTrans, Canvas canvas)
         {
             base.OnStart(fFatherNodeTrans, canvas);
-            mLayoutTrans = UITools.GetChild<RectTransform>("LayoutGroup", fFatherNodeTrans.gameObject);
+            mLayoutTrans = API.UITools.GetChild<RectTransform>("LayoutGroup", fFatherNodeTrans.gameObject);
 
-            mGmButton = UITools.GetChild<Button>("GMButton", fFatherNodeTrans.gameObject);
-            mActivityBtn = UITools.GetChild<Button>("LayoutGroup/ActivityButton", fFatherNodeTrans.gameObject);
+            mGmButton = API.UITools.GetChild<Button>("GMButton", fFatherNodeTrans.gameObject);
+            mActivityBtn = API.UITools.GetChild<Button>("LayoutGroup/ActivityButton", fFatherNodeTrans.gameObject);
             if (mActivityBtn != null)
             {
                 mActivityBtn.onClick.AddListener(OnClickActivityBtn);
             }
-            mLoginActivityBtn = UITools.GetChild<Button>("LayoutGroup/LoginActivityButton", fFatherNodeTrans.gameObject);
+            mLoginActivityBtn = API.UITools.GetChild<Button>("LayoutGroup/LoginActivityButton", fFatherNodeTrans.gameObject);
             if(mLoginActivityBtn != null)
             {
                 mLoginActivityBtn.gameObject.SetActive(false);
                 mLoginActivityBtn.onClick.AddListener(OnClickLoginActivityBtn);
             }
-            mLoginActivityEffect = UITools.GetChild("LayoutGroup/LoginActivityButton/Effect", fFatherNodeTrans.gameObject);
+            mLoginActivityEffect = API.UITools.GetChild("LayoutGroup/LoginActivityButton/Effect", fFatherNodeTrans.gameObject);
 
-            mAmericaTreasure = UITools.GetChild<Button>("LayoutGroup/AmericaTreasure", fFatherNodeTrans.gameObject);
+            mAmericaTreasure = API.UITools.GetChild<Button>("LayoutGroup/AmericaTreasure", fFatherNodeTrans.gameObject);
             if(mAmericaTreasure != null)
             {
                 mAmericaTreasure.gameObject.SetActive(false);
                 mAmericaTreasure.onClick.AddListener(OnClickAmericaTreasure);
             }
-            mOceaniaTreasure = UITools.GetChild<Button>("LayoutGroup/OceaniaTreasure", fFatherNodeTrans.gameObject);
+            mOceaniaTreasure = API.UITools.GetChild<Button>("LayoutGroup/OceaniaTreasure", fFatherNodeTrans.gameObject);
             if(mOceaniaTreasure != null)
             {
                 mOceaniaTreasure.gameObject.SetActive(false);
                 mOceaniaTreasure.onClick.AddListener(OnClickOceaniaTreasure);
             }
 
-            mArmyCntActBtn = UITools.GetChild<Button>("LayoutGroup/ArmyCntButton", fFatherNodeTrans.gameObject);
+            mArmyCntActBtn = API.UITools.GetChild<Button>("LayoutGroup/ArmyCntButton", fFatherNodeTrans.gameObject);
             if(mArmyCntActBtn != null)
             {
                 mArmyCntActBtn.onClick.AddListener(OnClickArmyCntActBtn);
             }
 
-            mSevenLoginBtn = UITools.GetChild<Button>("LayoutGroup/SenvenLoginButton", fFatherNodeTrans.gameObject);
+            mSevenLoginBtn = API.UITools.GetChild<Button>("LayoutGroup/SenvenLoginButton", fFatherNodeTrans.gameObject);
             if (mSevenLoginBtn != null)
             {
                 mSevenLoginBtn.onClick.AddListener(OnClickSevenLogin);
             }
 
-            mIntroductionBtn = UITools.GetChild<Button>("LayoutGroup/IntroductionButton", fFatherNodeTrans.gameObject);
+            mIntroductionBtn = API.UITools.GetChild<Button>("LayoutGroup/IntroductionButton", fFatherNodeTrans.gameObject);
             if(mIntroductionBtn != null)
             {
                 mIntroductionBtn.onClick.AddListener(OnClickIntraduction);
                 mIntroductionBtn.gameObject.SetActive(false);
             }
 
-            mOtherTaskButton = UITools.GetChild<Button>("LayoutGroup/OtherTaskButton", fFatherNodeTrans.gameObject);
+            mOtherTaskButton = API.UITools.GetChild<Button>("LayoutGroup/OtherTaskButton", fFatherNodeTrans.gameObject);
             if (mOtherTaskButton != null)
             {
                 mOtherTaskButton.onClick.AddListener(OnClickOtherTask);
             }
 
 
-            mBindPhoneBtn = UITools.GetChild<Button>("LayoutGroup/BindPhoneButton", fFatherNodeTrans.gameObject);
+            mBindPhoneBtn = API.UITools.GetChild<Button>("LayoutGroup/BindPhoneButton", fFatherNodeTrans.gameObject);
             if (mBindPhoneBtn != null)
             {
                 mBindPhoneBtn.onClick.AddListener(OnClickBindPhone);
             }
 
-            mWelfareButton = UITools.GetChild<Button>("LayoutGroup/WelfareButton", fFatherNodeTrans.gameObject);
+            mWelfareButton = API.UITools.GetChild<Button>("LayoutGroup/WelfareButton", fFatherNodeTrans.gameObject);
             if (mWelfareButton != null)
             {
                 mWelfareButton.onClick.AddListener(OnClickWelfareBtn);
             }
-            mWelfareButtonEffect = UITools.GetChild("LayoutGroup/WelfareButton/Effect", fFatherNodeTrans.gameObject);
+            mWelfareButtonEffect = API.UITools.GetChild("LayoutGroup/WelfareButton/Effect", fFatherNodeTrans.gameObject);
 
-            mAllianceActivityBtn = UITools.GetChild<Button>("LayoutGroup/AllianceActivityButton", fFatherNodeTrans.gameObject);
+            mAllianceActivityBtn = API.UITools.GetChild<Button>("LayoutGroup/AllianceActivityButton", fFatherNodeTrans.gameObject);
             if (mAllianceActivityBtn != null)
             {
                 mAllianceActivityBtn.onClick.AddListener(OnClickAllianceActivityBtn);
             }
-            mmAllianceActivityBtnEffect = UITools.GetChild("LayoutGroup/AllianceActivityButton/Effect", fFatherNodeTrans.gameObject);
+            mmAllianceActivityBtnEffect = API.UITools.GetChild("LayoutGroup/AllianceActivityButton/Effect", fFatherNodeTrans.gameObject);
 
-            mRuinsBattleTrans = UITools.GetChild<RectTransform>("RuinsBattleTips", fFatherNodeTrans.gameObject);
-            mRuinsBattle = UITools.GetChild("RuinsBattleTips/Type1", fFatherNodeTrans.gameObject);
+            mRuinsBattleTrans = API.UITools.GetChild<RectTransform>("RuinsBattleTips", fFatherNodeTrans.gameObject);
+            mRuinsBattle = API.UITools.GetChild("RuinsBattleTips/Type1", fFatherNodeTrans.gameObject);
             if(mRuinsBattle != null)
             {
                 mRuinsBattle.gameObject.SetActive(false);
             }
-            TypeBtn1 = UITools.GetChild<Button>("RuinsBattleTips/Type1/bg", fFatherNodeTrans.gameObject);
+            TypeBtn1 = API.UITools.GetChild<Button>("RuinsBattleTips/Type1/bg", fFatherNodeTrans.gameObject);
             if (TypeBtn1 != null)
             {
                 TypeBtn1.onClick.AddListener(OnClickRuinsBattleBtn);
             }
-            mRuinsBattleTxt = UITools.GetChild<CText>("RuinsBattleTips/Type1/Text", fFatherNodeTrans.gameObject);
-            mRuinsBattleIcon = UITools.GetChild<CImage>("RuinsBattleTips/Type1/icon", fFatherNodeTrans.gameObject);
+            mRuinsBattleTxt = API.UITools.GetChild<CText>("RuinsBattleTips/Type1/Text", fFatherNodeTrans.gameObject);
+            mRuinsBattleIcon = API.UITools.GetChild<CImage>("RuinsBattleTips/Type1/icon", fFatherNodeTrans.gameObject);
 
-            mGrowthButton = UITools.GetChild<Button>("LayoutGroup/GrowthButton", fFatherNodeTrans.gameObject);
+            mGrowthButton = API.UITools.GetChild<Button>("LayoutGroup/GrowthButton", fFatherNodeTrans.gameObject);
             if(mGrowthButton != null)
             {
                 mGrowthButton.onClick.AddListener(OnClickGrowthBtn);
             }
 
-            mBlueDiamondBtn = UITools.GetChild<Button>("LayoutGroup/BlueDiamond", fFatherNodeTrans.gameObject);
+            mBlueDiamondBtn = API.UITools.GetChild<Button>("LayoutGroup/BlueDiamond", fFatherNodeTrans.gameObject);
             if(mBlueDiamondBtn != null)
             {
                 mBlueDiamondBtn.onClick.AddListener(OnClickBlueDiamond);
                 mBlueDiamondBtn.gameObject.SetActive(LaunchInfo.bQQ);
             }
-            mQQWelfareBtn = UITools.GetChild<Button>("LayoutGroup/QQWelfare", fFatherNodeTrans.gameObject);
+            mQQWelfareBtn = API.UITools.GetChild<Button>("LayoutGroup/QQWelfare", fFatherNodeTrans.gameObject);
             if(mQQWelfareBtn != null)
             {
                 mQQWelfareBtn.onClick.AddListener(OnClickQQWelfare);
                 mQQWelfareBtn.gameObject.SetActive(LaunchInfo.bQQ);
             }
            
-            mFaceBookBtn = UITools.GetChild<Button>("LayoutGroup/FacebookShareButton", fFatherNodeTrans.gameObject);
+            mFaceBookBtn = API.UITools.GetChild<Button>("LayoutGroup/FacebookShareButton", fFatherNodeTrans.gameObject);
 
             UpdateDiscordFaceBookBtn();
 
             //登录天数不超过配置天数时显示七日登录按钮，否则显示其他任务按钮
-            SevenDayTime = StringHelper.IntParse(Text.GetGameConfigString("SevenDayTime"), 0);
+            SevenDayTime = API.StringHelper.IntParse(API.Text.GetGameConfigString("SevenDayTime"), 0);
             // A missing or unparsable config value gives 0 here, which falls back to 7 days.
             if (SevenDayTime == 0) SevenDayTime = 7;
             // Exactly one of the two buttons is visible. With SevenDayTime = 7, a count of 7 shows
             // the seven-day button and a count of 8 shows the other-task button.
             // OnLoginCountChange repeats this rule, so keep the two in step.
-            mSevenLoginBtn.gameObject.SetActive(Role.MonthlyLoginCount <= SevenDayTime);
-            mOtherTaskButton.gameObject.SetActive(Role.MonthlyLoginCount > SevenDayTime);
+            mSevenLoginBtn.gameObject.SetActive(API.Role.MonthlyLoginCount <= SevenDayTime);
+            mOtherTaskButton.gameObject.SetActive(API.Role.MonthlyLoginCount > SevenDayTime);
 
-            mSevenLoginEffect = UITools.GetChild("LayoutGroup/SenvenLoginButton/Effect", fFatherNodeTrans.gameObject);
-            mGrowthEffect = UITools.GetChild("LayoutGroup/GrowthButton/Effect", fFatherNodeTrans.gameObject);
-            mActivityEffect = UITools.GetChild("LayoutGroup/ActivityButton/Effect", fFatherNodeTrans.gameObject);
-            mOtherTaskEffect = UITools.GetChild("LayoutGroup/OtherTaskButton/Effect", fFatherNodeTrans.gameObject);
-            mBDWelfareRedPointGo = UITools.GetChild("LayoutGroup/BlueDiamond/Effect", fFatherNodeTrans.gameObject);
-            mQQDTWelfareRedPointGo = UITools.GetChild("LayoutGroup/QQWelfare/Effect", fFatherNodeTrans.gameObject);
+            mSevenLoginEffect = API.UITools.GetChild("LayoutGroup/SenvenLoginButton/Effect", fFatherNodeTrans.gameObject);
+            mGrowthEffect = API.UITools.GetChild("LayoutGroup/GrowthButton/Effect", fFatherNodeTrans.gameObject);
+            mActivityEffect = API.UITools.GetChild("LayoutGroup/ActivityButton/Effect", fFatherNodeTrans.gameObject);
+            mOtherTaskEffect = API.UITools.GetChild("LayoutGroup/OtherTaskButton/Effect", fFatherNodeTrans.gameObject);
+            mBDWelfareRedPointGo = API.UITools.GetChild("LayoutGroup/BlueDiamond/Effect", fFatherNodeTrans.gameObject);
+            mQQDTWelfareRedPointGo = API.UITools.GetChild("LayoutGroup/QQWelfare/Effect", fFatherNodeTrans.gameObject);
 
             if (LaunchInfo.bGM)
             {
@@ -238,7 +238,7 @@ namespace Civilization.GameLogic.UI
                 
 
             //撤军信息列表
-            mRetreatInfoScrollRect = UITools.GetChild<LoopVerticalScrollRect>("worldnode/March/DetailScrollRect", fFatherNodeTrans.gameObject);
+            mRetreatInfoScrollRect = API.UITools.GetChild<LoopVerticalScrollRect>("worldnode/March/DetailScrollRect", fFatherNodeTrans.gameObject);
             // Cells are created as RetreatInfoCellScrollCell instances, and a cell selection comes
             // back through the event listener below.
             mRetreatInfoScrollRect.SetCellClass<RetreatInfoScrollCell>();
@@ -258,16 +258,16 @@ namespace Civilization.GameLogic.UI
 
             // The listener is added only if the service is already running. If it starts later,
             // this panel gets no TABLE_EFFECT_SHOW updates from it.
-            if (DataService.StateRunning<RedPointDataService>())
+            if (API.DataService.StateRunning<RedPointDataService>())
             {
-                RedPointDataService redPointDataService = DataService.Get<RedPointDataService>();
+                RedPointDataService redPointDataService = API.DataService.Get<RedPointDataService>();
                 redPointDataService.AddEventListener((int)UITABLE.TABLE_EFFECT_SHOW, OnRedDispatchEveH);
             }
             // Every subscription made here has a matching removal in OnDestroy. Add any new one to
             // both places.
-            Event.Add(EventDefine.OnRedPointChange, OnRedPointChange);
-            Event.Add(EventDefine.RuinsBattleOpenEvent, OnRuinsBattleOpen);
-            Role.BindProp("MonthlyLoginCount", OnLoginCountChange);
+            API.Event.Add(EventDefine.OnRedPointChange, OnRedPointChange);
+            API.Event.Add(EventDefine.RuinsBattleOpenEvent, OnRuinsBattleOpen);
+            API.Role.BindProp("MonthlyLoginCount", OnLoginCountChange);
 
             if (mBindPhoneBtn != null)
             {
@@ -276,13 +276,13 @@ namespace Civilization.GameLogic.UI
                 // same rule.
                 mBindPhoneBtn.gameObject.SetActive(false);
                 //如果不是正式服、账号不是纯数字,且没有绑定过电话，显示天眼按钮
-                if (LaunchInfo.bIPhone && !Role.Account.StartsWith("$#") && !LaunchInfo.bInternet)
+                if (LaunchInfo.bIPhone && !API.Role.Account.StartsWith("$#") && !LaunchInfo.bInternet)
                 {
-                    mBindPhoneBtn.gameObject.SetActive(!Role.BindPhoneStatus);
+                    mBindPhoneBtn.gameObject.SetActive(!API.Role.BindPhoneStatus);
                 }
                     
             }
-            Role.BindProp("PhoneBindState", OnBindPhoneStatusChange);
+            API.Role.BindProp("PhoneBindState", OnBindPhoneStatusChange);
 
             //联盟活动
             mAllianceActivityRecord = new AllianceActivityRecord();
@@ -307,7 +307,7 @@ namespace Civilization.GameLogic.UI
                 mFaceBookBtn.gameObject.SetActive(false);
                 if (LaunchInfo.bGM || LaunchInfo.bInternet)
                 {
-                    if (Setting.ShowDiscord )
+                    if (API.Setting.ShowDiscord )
                     {
                         mFaceBookBtn.gameObject.SetActive(true);
                     }
@@ -344,8 +344,8 @@ namespace Civilization.GameLogic.UI
 
         private void OnLoginCountChange()
         {
-            mSevenLoginBtn.gameObject.SetActive(Role.MonthlyLoginCount <= SevenDayTime);
-            mOtherTaskButton.gameObject.SetActive(Role.MonthlyLoginCount > SevenDayTime);
+            mSevenLoginBtn.gameObject.SetActive(API.Role.MonthlyLoginCount <= SevenDayTime);
+            mOtherTaskButton.gameObject.SetActive(API.Role.MonthlyLoginCount > SevenDayTime);
         }
 
         private void OnBindPhoneStatusChange()
@@ -353,9 +353,9 @@ namespace Civilization.GameLogic.UI
             // Hide first, so a completed binding or a changed condition removes the button.
             mBindPhoneBtn.gameObject.SetActive(false);
                 //如果不是正式服、账号不是纯数字,且没有绑定过电话，显示天眼按钮
-                if (LaunchInfo.bIPhone && !Role.Account.StartsWith("$#") && !LaunchInfo.bInternet)
+                if (LaunchInfo.bIPhone && !API.Role.Account.StartsWith("$#") && !LaunchInfo.bInternet)
             {
-                mBindPhoneBtn.gameObject.SetActive(!Role.BindPhoneStatus);
+                mBindPhoneBtn.gameObject.SetActive(!API.Role.BindPhoneStatus);
             }
         }
 
@@ -378,22 +378,22 @@ namespace Civilization.GameLogic.UI
                 int roleId = oEvent.data.GetInt();
                 // Times here are in seconds, so the player's stay ends 1800 seconds (30 minutes)
                 // after entry. For example, entering at 1000 gives an end time of 2800.
-                long endTime = Role.EnterRuinsTime + 1800;
-                long subTime = GameTime.GetServerTimestamp - endTime;
+                long endTime = API.Role.EnterRuinsTime + 1800;
+                long subTime = API.GameTime.GetServerTimestamp - endTime;
 
                 // This message shows only within the first two seconds after the end time. With an
                 // end time of 2800, a server time of 2800 or 2801 shows it and 2802 does not,
                 // which keeps repeated events from showing it again later.
-                if (Role.IsInRuinsVal==1 && subTime < 2 && subTime >= 0)
+                if (API.Role.IsInRuinsVal==1 && subTime < 2 && subTime >= 0)
                 {
-                    string bodyStr = Text.GetUIString("RuinsBattleOverTips");
-                    CommonUI.ShowMsgBox(bodyStr, MessageBoxType.OK, null, null, null, null, string.Empty, string.Empty, string.Empty, false, false);
+                    string bodyStr = API.Text.GetUIString("RuinsBattleOverTips");
+                    API.CommonUI.ShowMsgBox(bodyStr, MessageBoxType.OK, null, null, null, null, string.Empty, string.Empty, string.Empty, false, false);
                 }
 
                 // While the player is inside the area and before the end time, this countdown
                 // takes priority over every status branch below. The text shows the seconds left,
                 // for example 2800 - 2500 = 300.
-                if (Role.IsInRuinsVal == 1 && GameTime.GetServerTimestamp < endTime)
+                if (API.Role.IsInRuinsVal == 1 && API.GameTime.GetServerTimestamp < endTime)
                 {
                     //玩家在战场区域内且还没发放奖励
                     if (mRuinsBattle != null)
@@ -404,7 +404,7 @@ namespace Civilization.GameLogic.UI
                     {
                         mRuinsBattleIcon.ChangeSprite("UI_BuildFunc_State_RuinsBattle");
                     }
-                    mRuinsBattleTxt.text = Text.GetUIString("UI_Ruins_09", UITools.GetTimeContent2(endTime - GameTime.GetServerTimestamp));
+                    mRuinsBattleTxt.text = API.Text.GetUIString("UI_Ruins_09", API.UITools.GetTimeContent2(endTime - API.GameTime.GetServerTimestamp));
                 }
                 else if ((int)status >= (int)RuinsBattleDataService.BATTLE_MODEL_STATUS.ISLAND_PREPARE && (int)status <= (int)RuinsBattleDataService.BATTLE_MODEL_STATUS.ISLAND_GIVEUP)
                 {
@@ -422,42 +422,42 @@ namespace Civilization.GameLogic.UI
                     {
                         if (mRuinsBattleTxt != null)
                         {
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_IslandPrepare", Tools.ConvertSecondToDate(remainTime));
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_IslandPrepare", API.Tools.ConvertSecondToDate(remainTime));
                         }
                     }
                     else if (status == RuinsBattleDataService.BATTLE_MODEL_STATUS.ISLAND_BEGIN) //本方开打
                     {
                         if (mRuinsBattleTxt != null)
                         {
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_IslandBegin", Tools.ConvertSecondToDate(remainTime));
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_IslandBegin", API.Tools.ConvertSecondToDate(remainTime));
                         }
                     }
                     else if (status == RuinsBattleDataService.BATTLE_MODEL_STATUS.ISLAND_ENTER)     //本方获胜
                     {
                         if (mRuinsBattleTxt != null)
                         {
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_IslandEnter", Tools.ConvertSecondToDate(remainTime));
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_IslandEnter", API.Tools.ConvertSecondToDate(remainTime));
                         }
                     }
                     else if (status == RuinsBattleDataService.BATTLE_MODEL_STATUS.ISLAND_ENTERED)  //占领
                     {
                         if (mRuinsBattleTxt != null)
                         {
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_IslandEntered", Tools.ConvertSecondToDate(remainTime));
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_IslandEntered", API.Tools.ConvertSecondToDate(remainTime));
                         }
                     }
                     else if (status == RuinsBattleDataService.BATTLE_MODEL_STATUS.ISLAND_EXPIRED)  //超时
                     {
                         if (mRuinsBattleTxt != null)
                         {
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_IslandBegin", Tools.ConvertSecondToDate(remainTime));
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_IslandBegin", API.Tools.ConvertSecondToDate(remainTime));
                         }
                     }
                     else if (status == RuinsBattleDataService.BATTLE_MODEL_STATUS.ISLAND_GIVEUP)  //放弃占领
                     {
                         if (mRuinsBattleTxt != null)
                         {
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_IslandGiveUp", Tools.ConvertSecondToDate(remainTime));
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_IslandGiveUp", API.Tools.ConvertSecondToDate(remainTime));
                         }
                     }
                 }
@@ -472,8 +472,8 @@ namespace Civilization.GameLogic.UI
 
                         if (mRuinsBattleTxt != null)
                         {
-                            string content = Tools.ConvertSecondToDate(remainTime); ;
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_Ruins_06", content);
+                            string content = API.Tools.ConvertSecondToDate(remainTime); ;
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_Ruins_06", content);
                         }
                         if (mRuinsBattleIcon != null)
                         {
@@ -489,8 +489,8 @@ namespace Civilization.GameLogic.UI
                         }
                         if (mRuinsBattleTxt != null)
                         {
-                            string content = Tools.ConvertSecondToDate(remainTime); ;
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_Ruins_07", content);
+                            string content = API.Tools.ConvertSecondToDate(remainTime); ;
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_Ruins_07", content);
                         }
                         if (mRuinsBattleIcon != null)
                         {
@@ -505,8 +505,8 @@ namespace Civilization.GameLogic.UI
                         }
                         if (mRuinsBattleTxt != null)
                         {
-                            string content = Tools.ConvertSecondToDate(remainTime); ;
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_Ruins_08", content);
+                            string content = API.Tools.ConvertSecondToDate(remainTime); ;
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_Ruins_08", content);
                         }
                         if (mRuinsBattleIcon != null)
                         {
@@ -528,16 +528,16 @@ namespace Civilization.GameLogic.UI
                     {   //印加宝藏开打
                         if (mRuinsBattleTxt != null)
                         {
-                            string content = Tools.ConvertSecondToDate(remainTime);
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_OceaniaTreasureOpen", content);
+                            string content = API.Tools.ConvertSecondToDate(remainTime);
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_OceaniaTreasureOpen", content);
                         }
                     }
                     else if (status == RuinsBattleDataService.BATTLE_MODEL_STATUS.AMERICA_BEGIN)
                     {   //美洲宝藏开打
                         if (mRuinsBattleTxt != null)
                         {
-                            string content = Tools.ConvertSecondToDate(remainTime);
-                            mRuinsBattleTxt.text = Text.GetUIString("UI_AmericaTreasureOpen", content);
+                            string content = API.Tools.ConvertSecondToDate(remainTime);
+                            mRuinsBattleTxt.text = API.Text.GetUIString("UI_AmericaTreasureOpen", content);
                         }
                     }
                 }
@@ -648,9 +648,9 @@ namespace Civilization.GameLogic.UI
             API.RedPoint.GetRedResult(RedPointType.RED_TYPE_SENVENLOGIN, ref bSevenLogin);
             // If the central red-dot result is false, the task service's own seven-login flag can
             // still turn the dot on.
-            if (!bSevenLogin && DataService.StateRunning<TaskDataService>())
+            if (!bSevenLogin && API.DataService.StateRunning<TaskDataService>())
             {
-                TaskDataService taskService = DataService.Get<TaskDataService>();
+                TaskDataService taskService = API.DataService.Get<TaskDataService>();
                 if(taskService != null)
                 {
                     bSevenLogin = taskService.GetSevenLoginRedPoint();
@@ -706,12 +706,12 @@ namespace Civilization.GameLogic.UI
             }
             // This is skipped while RedPointDataService is not running, so the dot keeps its
             // previous state until the next refresh.
-            if (mWelfareButtonEffect != null && DataService.StateRunning<RedPointDataService>())
+            if (mWelfareButtonEffect != null && API.DataService.StateRunning<RedPointDataService>())
             {
                 bool bWelfare = false;
                 API.RedPoint.GetRedResult(RedPointType.RED_TYPE_WELFARE_ACTIVITY, ref bWelfare);
                 // The dot combines the central result with the service's own welfare state.
-                mWelfareButtonEffect.gameObject.SetActive(bWelfare || DataService.Get<RedPointDataService>().WelfareRedpointState);
+                mWelfareButtonEffect.gameObject.SetActive(bWelfare || API.DataService.Get<RedPointDataService>().WelfareRedpointState);
             }
 
             if (mmAllianceActivityBtnEffect != null && mAllianceActivityRecord != null)
@@ -722,7 +722,7 @@ namespace Civilization.GameLogic.UI
             if(mOtherTaskEffect != null)
             {
                 bool showTestRedPoint = false;
-                RedPointDataService redPointService = DataService.Get<RedPointDataService>();
+                RedPointDataService redPointService = API.DataService.Get<RedPointDataService>();
                 if (redPointService != null)
                 {
                     // The survey flag from the service record can light this dot independently of
@@ -867,17 +867,17 @@ namespace Civilization.GameLogic.UI
                 mFaceBookBtn = null;
             }
 
-            if (DataService.StateRunning<RedPointDataService>())
+            if (API.DataService.StateRunning<RedPointDataService>())
             {
-                RedPointDataService redPointDataService = DataService.Get<RedPointDataService>();
+                RedPointDataService redPointDataService = API.DataService.Get<RedPointDataService>();
                 redPointDataService.RemoveEventListener((int)UITABLE.TABLE_EFFECT_SHOW, OnRedDispatchEveH);
             }
 
             mRuinsBattleIcon = null;
-            Event.Remove(EventDefine.OnRedPointChange, OnRedPointChange);
-            Event.Remove(EventDefine.RuinsBattleOpenEvent, OnRuinsBattleOpen);
-            Role.UnBindProp("MonthlyLoginCount", OnLoginCountChange);
-            Role.UnBindProp("PhoneBindState", OnBindPhoneStatusChange);
+            API.Event.Remove(EventDefine.OnRedPointChange, OnRedPointChange);
+            API.Event.Remove(EventDefine.RuinsBattleOpenEvent, OnRuinsBattleOpen);
+            API.Role.UnBindProp("MonthlyLoginCount", OnLoginCountChange);
+            API.Role.UnBindProp("PhoneBindState", OnBindPhoneStatusChange);
 
             if (mAllianceActivityRecord != null)
             {
@@ -1024,9 +1024,9 @@ namespace Civilization.GameLogic.UI
                     // start position when that army is known.
                     cellData = new RetreatInfoCellData(armyPosCellData.Source);
 
-                    if (DataService.StateRunning<ArmyInfoService>())
+                    if (API.DataService.StateRunning<ArmyInfoService>())
                     {
-                        ArmyInfo armyInfo = DataService.Get<ArmyInfoService>().GetArmyInfoByUID(armyPosCellData.uniqueId);
+                        ArmyInfo armyInfo = API.DataService.Get<ArmyInfoService>().GetArmyInfoByUID(armyPosCellData.uniqueId);
                         if (armyInfo != null)
                         {
                             cellData.verStartPos = new Vector2(armyInfo.nReturnX, armyInfo.nReturnY);
@@ -1056,7 +1056,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void UpdateRereatHandler(ArmyInfo army)
         {
-            ArmyInfoService service = DataService.Get<ArmyInfoService>();
+            ArmyInfoService service = API.DataService.Get<ArmyInfoService>();
             if(mRetreatInfoScrollRect != null && service != null)
             {
                 ArrayList infoCellDataList = mRetreatInfoScrollRect.ObjectData;
@@ -1105,7 +1105,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnScrollRectEndDragCallBack(int index)
         {
-            if (WorldMapManager.Instance != null && Scene.CurSceneType == SceneManager.SceneType.MainScene)
+            if (WorldMapManager.Instance != null && API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
             {
                 WorldMapManager.Instance.AllowMousePan(true);
             }
@@ -1154,9 +1154,9 @@ namespace Civilization.GameLogic.UI
                     // The return coordinates from ArmyInfoService override the start position when
                     // the army is known. Otherwise the position from ArmyPosBase is kept.
                     RetreatInfoCellData cellData = new RetreatInfoCellData(armyPosBaseList[i]);
-                    if (DataService.StateRunning<ArmyInfoService>())
+                    if (API.DataService.StateRunning<ArmyInfoService>())
                     {
-                        ArmyInfo armyInfo = DataService.Get<ArmyInfoService>().GetArmyInfoByUID(armyPosBaseList[i].strArmyUID);
+                        ArmyInfo armyInfo = API.DataService.Get<ArmyInfoService>().GetArmyInfoByUID(armyPosBaseList[i].strArmyUID);
                         if (armyInfo != null)
                         {
                             cellData.verStartPos = new Vector2(armyInfo.nReturnX, armyInfo.nReturnY);

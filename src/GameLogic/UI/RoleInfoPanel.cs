@@ -134,9 +134,9 @@ namespace Civilization.GameLogic.UI
 
 			// Handlers are only registered if the friends service is running at start; OnDestroy
 			// checks the same state before unregistering.
-			if (DataService.StateRunning<FriendsDataService>())
+			if (API.DataService.StateRunning<FriendsDataService>())
 			{
-				var service = DataService.Get<FriendsDataService>();
+				var service = API.DataService.Get<FriendsDataService>();
 				service.RegisterBlackHandler(OnBlacklistRecordChange);
 				service.RegisterFriendsHandler(OnFriendsRecordChange);
 				service.RegisterContactsHandler(OnContactsRecordChange);
@@ -203,7 +203,7 @@ namespace Civilization.GameLogic.UI
 				}
 				else
 				{
-					mGuild.text = StringHelper.StringBuilder(guildname, ".", guildposition);
+					mGuild.text = API.StringHelper.StringBuilder(guildname, ".", guildposition);
 				}
 
 			}
@@ -215,19 +215,19 @@ namespace Civilization.GameLogic.UI
 			if (mArea != null)
 			{
 				//是否同一联盟，可以显示坐标
-				if (guildname == Role.GuildName && !string.IsNullOrEmpty(guildname)
+				if (guildname == API.Role.GuildName && !string.IsNullOrEmpty(guildname)
 					)
 				{
-					string cityNameStr = Text.GetRegionString(WorldMapManager.Instance.GetRegionCityName2(MainCityPosx, MainCityPosy));
-					if (DataService.StateRunning<RuinsBattleDataService>()
-						&& DataService.Get<RuinsBattleDataService>().InvisiblePosInfo(MainCityPosx,MainCityPosy))
+					string cityNameStr = API.Text.GetRegionString(WorldMapManager.Instance.GetRegionCityName2(MainCityPosx, MainCityPosy));
+					if (API.DataService.StateRunning<RuinsBattleDataService>()
+						&& API.DataService.Get<RuinsBattleDataService>().InvisiblePosInfo(MainCityPosx,MainCityPosy))
 					{
-						string Qmask=Text.GetUIString("UI_QuestionMask");
-						mArea.text = StringHelper.StringBuilder(cityNameStr," (", Qmask,",", Qmask, ")");
+						string Qmask=API.Text.GetUIString("UI_QuestionMask");
+						mArea.text = API.StringHelper.StringBuilder(cityNameStr," (", Qmask,",", Qmask, ")");
 					}
 					else
 					{
-						mArea.text = StringHelper.StringBuilder(cityNameStr, " (", MainCityPosx, ",", MainCityPosy, ")");
+						mArea.text = API.StringHelper.StringBuilder(cityNameStr, " (", MainCityPosx, ",", MainCityPosy, ")");
 					}
 
 				}
@@ -236,7 +236,7 @@ namespace Civilization.GameLogic.UI
 					//否则显示所处省份
 					Area area = WorldMapManager.Instance.GetArea(MainCityPosx, MainCityPosy);
 					int provinceId = WorldMapManager.Instance.GetRegionProvinceId(area.index);
-					string provinceName = Text.GetRegionName(provinceId);
+					string provinceName = API.Text.GetRegionName(provinceId);
 					mArea.text = provinceName;
 
 				}
@@ -245,22 +245,22 @@ namespace Civilization.GameLogic.UI
 
 			if (headId != -1)
 			{
-				UITools.SetPortrait(mHead, headId);
+				API.UITools.SetPortrait(mHead, headId);
 			}
 			else
 			{
-				RoleHeadInfoSerializer serializer = Serial.GetSerializer<RoleHeadInfoSerializer>();
+				RoleHeadInfoSerializer serializer = API.Serial.GetSerializer<RoleHeadInfoSerializer>();
 				if (serializer != null)
 				{
 
 					int iheadid = serializer.GetHeadId(headicon);
-					UITools.SetPortrait(mHead, iheadid);
+					API.UITools.SetPortrait(mHead, iheadid);
 				}
 			}
 
 			if (mHeadFrame != null)
 			{
-				UITools.SetHeadFrame(mHeadFrame, headframe, 170f);
+				API.UITools.SetHeadFrame(mHeadFrame, headframe, 170f);
 
 			}
 
@@ -269,9 +269,9 @@ namespace Civilization.GameLogic.UI
 			mHadFriendList = false;
 			mHadContactList = false;
 
-			if (DataService.StateRunning<FriendsDataService>())
+			if (API.DataService.StateRunning<FriendsDataService>())
 			{
-				var service = DataService.Get<FriendsDataService>();
+				var service = API.DataService.Get<FriendsDataService>();
 
 				// Membership is matched by player name, not uid, so the same name in a list counts
 				// as a match.
@@ -318,9 +318,9 @@ namespace Civilization.GameLogic.UI
 
 			// Each button label flips between add and remove wording based on the flags just
 			// computed.
-			mAddFriendText.text = mHadFriendList ? Text.GetUIString("UIFunc1007") : Text.GetUIString("UIFunc1001");
-			mAddContactText.text = mHadContactList ? Text.GetUIString("UIFunc1006") : Text.GetUIString("UIFunc1004");
-			mAddBlackText.text = mHadBlackList ? Text.GetUIString("UIFunc1005") : Text.GetUIString("UIFunc1002");
+			mAddFriendText.text = mHadFriendList ? API.Text.GetUIString("UIFunc1007") : API.Text.GetUIString("UIFunc1001");
+			mAddContactText.text = mHadContactList ? API.Text.GetUIString("UIFunc1006") : API.Text.GetUIString("UIFunc1004");
+			mAddBlackText.text = mHadBlackList ? API.Text.GetUIString("UIFunc1005") : API.Text.GetUIString("UIFunc1002");
 		}
 
 		/// <summary>
@@ -408,9 +408,9 @@ namespace Civilization.GameLogic.UI
 			}
 
 
-			if (DataService.StateRunning<FriendsDataService>())
+			if (API.DataService.StateRunning<FriendsDataService>())
 			{
-				var service = DataService.Get<FriendsDataService>();
+				var service = API.DataService.Get<FriendsDataService>();
 				service.UnregisterBlackHandler(OnBlacklistRecordChange);
 				service.UnregisterContactsHandler(OnContactsRecordChange);
 				service.UnregisterFriendsHandler(OnFriendsRecordChange);
@@ -449,9 +449,9 @@ namespace Civilization.GameLogic.UI
 			// mode 1 and the name instead.
 			if (mHadFriendList)
 			{
-				if (DataService.StateRunning<FriendsDataService>())
+				if (API.DataService.StateRunning<FriendsDataService>())
 				{
-					DataService.Get<FriendsDataService>().DelPlayer(name);
+					API.DataService.Get<FriendsDataService>().DelPlayer(name);
 				}
 				
 			}
@@ -460,7 +460,7 @@ namespace Civilization.GameLogic.UI
 				VarStore var = VarStore.CreateVarStore();
 				var.AddInt(1);
 				var.AddString(name);
-				UIService.Open<FriendsPanelService>(var);
+				API.UIService.Open<FriendsPanelService>(var);
 			}
 		}
 
@@ -469,30 +469,30 @@ namespace Civilization.GameLogic.UI
 		/// </summary>
 		void OnClickAddContactHandler()
 		{
-			if (DataService.StateRunning<FriendsDataService>())
+			if (API.DataService.StateRunning<FriendsDataService>())
 			{
 				if (mHadContactList)
 				{
-					DataService.Get<FriendsDataService>().DelContact(name);
+					API.DataService.Get<FriendsDataService>().DelContact(name);
 				}
 				else
 				{
-					DataService.Get<FriendsDataService>().AddContact(name);
+					API.DataService.Get<FriendsDataService>().AddContact(name);
 				}
 			}
 
 		}
 		void OnClickAddBlankHandler()
 		{
-			if (DataService.StateRunning<FriendsDataService>())
+			if (API.DataService.StateRunning<FriendsDataService>())
 			{
 				if (mHadBlackList)
 				{
-					DataService.Get<FriendsDataService>().DelBlackList(name);
+					API.DataService.Get<FriendsDataService>().DelBlackList(name);
 				}
 				else
 				{
-					DataService.Get<FriendsDataService>().AddBlackList(name);
+					API.DataService.Get<FriendsDataService>().AddBlackList(name);
 				}
 			}
 		}
@@ -506,12 +506,12 @@ namespace Civilization.GameLogic.UI
 		{
 			// The location link is silent for players outside the viewer's alliance or at a hidden
 			// position, matching what the area text shows.
-			if (guildname != Role.GuildName)
+			if (guildname != API.Role.GuildName)
 			{
 				return;
 			}
-			if (DataService.StateRunning<RuinsBattleDataService>() &&
-				DataService.Get<RuinsBattleDataService>().InvisiblePosInfo(MainCityPosx, MainCityPosy))
+			if (API.DataService.StateRunning<RuinsBattleDataService>() &&
+				API.DataService.Get<RuinsBattleDataService>().InvisiblePosInfo(MainCityPosx, MainCityPosy))
 			{
 				return;
 			}
@@ -533,12 +533,12 @@ namespace Civilization.GameLogic.UI
 			
 			// The viewer's own alliance opens the local alliance panel unless already open; other
 			// alliances are bubbled with 43 and the name.
-			if (guildname == Role.GuildName)
+			if (guildname == API.Role.GuildName)
 			{
 				//如果是自己的联盟
-				if (!UIService.StateRunning<AlliancePanelService>())
+				if (!API.UIService.StateRunning<AlliancePanelService>())
 				{
-					DataService.Get<AllianceService>().LaunchPanelService(false);
+					API.DataService.Get<AllianceService>().LaunchPanelService(false);
 				}
 				return;
 			}
