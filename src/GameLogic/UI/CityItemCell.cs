@@ -14,6 +14,7 @@ namespace Civilization.GameLogic.UI
 	using Civilization.GameLogic.Define;
 	using Define;
 
+	using static Civilization.GameLogic.API;
 	/// <summary>
 	/// One row in the owned city list with a jump button and a set-main-city button.
 	/// </summary>

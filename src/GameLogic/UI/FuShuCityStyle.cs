@@ -9,7 +9,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;

@@ -9,7 +9,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic;
 using Civilization.Core.Event;
 using Civilization.GameLogic.RedPoint;
-using Civilization.Core.NetML;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 

@@ -15,7 +15,6 @@ namespace Civilization.GameLogic.UI
 	using Civilization.GameLogic.Define;
 	using Define;
 	using Launch.Delegate;
-	using StringHelper = Core.Extend.StringHelper;
 	using GameLogic;
 
 	/// <summary>

@@ -2,7 +2,6 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 using static LayerSetting;
 
 namespace Civilization.GameLogic.UI

@@ -3,7 +3,6 @@ using Civilization;
 using Civilization.GameLogic;
 using Civilization.Lanuch.XML;
 using Civilization.Launch.Helpers;
-using LibLoader;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer
