@@ -36,5 +36,13 @@ namespace Civilization.Lanuch.Serializer
         public long Time { get { return mTime; } }
         public int ID { get { return mID; } }
         public string ConfigID { get { return mConfigID; } }
+
+        /// <summary>
+        /// The number of the speed-up item that the player holds, set when it changes.
+        /// </summary>
+        public void UpdateCount(int count)
+        {
+            mCount = count;
+        }
     }
 }

@@ -30,5 +30,14 @@ namespace Civilization.Lanuch.Serializer
         public bool State { get { return mState; } }
         public float CPolicyRatio { get { return mCPolicyRatio; } }
         public int ID { get { return mID; } }
+
+        /// <summary>
+        /// Takes the state and the money of the option from the server.
+        /// </summary>
+        public void SyncDataByServer(bool state, int money)
+        {
+            mState = state;
+            mMoney = money;
+        }
     }
 }

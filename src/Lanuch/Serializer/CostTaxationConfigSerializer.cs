@@ -30,5 +30,10 @@ namespace Civilization.Lanuch.Serializer
             }
             return null;
         }
+
+        public CCostTaxationConfigInfo[] Data
+        {
+            get { return mArrays; }
+        }
     }
 }

@@ -31,5 +31,10 @@ namespace Civilization.Lanuch.Serializer
             }
             return null;
         }
+
+        public int Count
+        {
+            get { return mArrays == null ? 0 : mArrays.Length; }
+        }
     }
 }

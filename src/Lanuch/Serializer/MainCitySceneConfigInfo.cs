@@ -7,6 +7,10 @@ namespace Civilization.Lanuch.Serializer
     public class MainCitySceneConfigInfo
     {
         [SerializeField]
+        private bool mMainCity;
+        [SerializeField]
+        private CityconfigInfo[] mArrays;
+        [SerializeField]
         private List<int> mBoundMaxX;
         [SerializeField]
         private List<int> mBoundMinX;
@@ -19,5 +23,7 @@ namespace Civilization.Lanuch.Serializer
         public List<int> BoundMinX { get { return mBoundMinX; } }
         public List<int> BoundMaxY { get { return mBoundMaxY; } }
         public List<int> BoundMinY { get { return mBoundMinY; } }
+        public bool MainCity { get { return mMainCity; } }
+        public CityconfigInfo[] Arrays { get { return mArrays; } }
     }
 }

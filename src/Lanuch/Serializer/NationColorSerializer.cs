@@ -16,20 +16,21 @@ namespace Civilization.Lanuch.Serializer
         }
 
 
+        /// <summary>
+        /// Colour ids are the row indices; null out of range.
+        /// </summary>
         public NationColorInfo GetClr(int id)
         {
-            if (mArrays == null)
+            if (mArrays == null || id < 0 || id >= mArrays.Length)
             {
                 return null;
             }
-            for (int i = 0; i < mArrays.Length; i++)
-            {
-                if (mArrays[i] != null && mArrays[i].ID == id)
-                {
-                    return mArrays[i];
-                }
-            }
-            return null;
+            return mArrays[id];
+        }
+
+        public int Count
+        {
+            get { return mArrays == null ? 0 : mArrays.Length; }
         }
 
         /// <summary>

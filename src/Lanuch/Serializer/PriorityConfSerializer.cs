@@ -35,5 +35,10 @@ namespace Civilization.Lanuch.Serializer
             }
             return names;
         }
+
+        public PriorityConfInfo[] Prioritis
+        {
+            get { return mArrays; }
+        }
     }
 }

@@ -36,5 +36,10 @@ namespace Civilization.Lanuch.Serializer
             }
             return dic;
         }
+
+        public VitalityRewardInfo[] GetData()
+        {
+            return mArrays;
+        }
     }
 }
