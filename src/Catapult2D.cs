@@ -4,11 +4,8 @@ using Civilization.Lanuch.Utils;
 using Civilization.Core.Pools;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene.Fight;
-using Civilization.GameLogic.Scene.Fight.Actor;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.API;
-
-/// <summary>
+using API = Civilization.GameLogic.API;
 /// Siege engine actor that plays attack animations from the native state and fires pooled
 /// projectiles described by an animation key string.
 /// </summary>
@@ -160,7 +157,7 @@ public class Catapult2D : ActorBase2D
             return;
         }
 
-        string[] keys = StringHelper.Split(keyParam, ';', StringSplitOptions.RemoveEmptyEntries);
+        string[] keys = API.StringHelper.Split(keyParam, ';', StringSplitOptions.RemoveEmptyEntries);
         if (keys.Length >= 2)
         {
             // Refreshes TargetPos before any projectile copies it.
@@ -182,7 +179,7 @@ public class Catapult2D : ActorBase2D
 
             for (int i = 1; i < keys.Length; i++)
             {
-                Vector3 bePos = StringHelper.ParseVector3(keys[i]);
+                Vector3 bePos = API.StringHelper.ParseVector3(keys[i]);
                 
                 // A missing pool or an empty pop skips that projectile silently; the rest still
                 // fire.

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Civilization.Core.Data;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic;
 using UnityEngine;
 using Civilization.Core.Var;
-using S_MSG = Civilization.GameLogic.TableMsgHelper.SSendMsg;
-using C_MSG = Civilization.GameLogic.TableMsgHelper.CNetMsg;
 using MSG_TRADE_HOUSE = Civilization.GameLogic.Service.SearborneTradeDataService.SC_TRADE_HOUSE_SUB_MSG_GET_NEW_TASK_IDState;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Net;
@@ -16,9 +13,7 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using Civilization.Core.Helpers;
-using Civilization.Core.Defines;
 using Civilization.Launch.Language;
-using Civilization.Core.NGUI;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic

@@ -1,12 +1,11 @@
 using UnityEngine;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
-using Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.LoadUtils;
 using Civilization.Core.Interface;
 using Civilization.Launch.Helpers;
 using System.Collections.Generic;
-using Civilization.Launch.Core;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Var;
 
@@ -233,7 +232,7 @@ namespace Civilization.Core.Asset
             {
                 return;
             }
-            string strRelativePath = StringHelper.StringBuilder("Assets/Resources/", strFileName);
+            string strRelativePath = API.StringHelper.StringBuilder("Assets/Resources/", strFileName);
             if (BundleHelper.IsContainAsset(strFileName))
             {
                 LoadingInfo info;
@@ -267,7 +266,7 @@ namespace Civilization.Core.Asset
             {
                 return;
             }
-            string strRelativePath = StringHelper.StringBuilder("Assets/Resources/", strFileName);
+            string strRelativePath = API.StringHelper.StringBuilder("Assets/Resources/", strFileName);
             if (BundleHelper.IsContainAsset(strFileName))
             {
                 LoadingInfo info;

@@ -1,10 +1,8 @@
 using System;
 using System.Text.RegularExpressions;
-using Civilization.Core.Singleton;
 using Civilization.Launch.Language;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Loader;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Timer;
 

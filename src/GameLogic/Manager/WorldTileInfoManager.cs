@@ -1,14 +1,10 @@
 using System.Collections.Generic;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Gauss.LitJson;
 using Civilization.Launch.Tools;
 using Civilization.GameLogic.Xml.Serializer;
-using Civilization.GameLogic.Serial.ProData;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Scene.Map;
 
 namespace Civilization.GameLogic.Manager
 {
@@ -194,7 +190,7 @@ namespace Civilization.GameLogic.Manager
 
             ushort x = 0;
             ushort y = 0;
-            MathTools.SplitShort(coord, ref x, ref y);
+            MathTools.SplitShort(coord, out x, out y);
 
             return null;
         }

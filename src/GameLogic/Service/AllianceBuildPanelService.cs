@@ -1,6 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
-using Civilization.Core.Unity.UI;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
@@ -10,8 +9,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Utils;
 using Civilization.Launch.Event;
-using Civilization.View;
-using LibLoader.Lib;
 using System.Collections.Generic;
 using UnityEngine;
 using static Civilization.GameLogic.Manager.RolePropertyManager;

@@ -1,16 +1,12 @@
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Launch.Event;
-using Civilization.View;
 using System.Collections;
 using System.Collections.Generic;
-using LibLoader.Lib;
 using Civilization.GameLogic.UI;
 using UnityEngine;
-using Civilization.Core.Unity.UI;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Unity;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;

@@ -6,14 +6,12 @@ namespace Civilization.GameLogic.Service
 	using Civilization.GameLogic;
 	using Civilization.GameLogic.Delegate;
 	using Civilization.GameLogic.Define;
-	using Civilization.GameLogic.DLC.D_02.UI.Skill;
 	using Civilization.GameLogic.Event;
 	using Civilization.GameLogic.ServerData;
 	using Civilization.GameLogic.UI;
 	using Civilization.Launch;
 	using Civilization.Launch.Delegate;
 	using Civilization.Launch.Event;
-	using Civilization.Launch.GUI.AsyncRes;
 	using UnityEngine;
 
 	/// <summary>

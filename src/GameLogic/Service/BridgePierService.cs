@@ -3,11 +3,8 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene;
 using Civilization.Launch.Event;
-using Civilization.GameLogic.Action; 
-using Civilization.GameLogic.Timer; 
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
-using Civilization.Core.Define;
 using Civilization.GameLogic.ServerData;
 
 namespace Civilization.GameLogic.Service

@@ -1,19 +1,12 @@
 namespace Civilization.GameLogic.Service
 {
-    using Game;
-    using Civilization.Core.Converters;
-    using Civilization.Core.Data;
-    using Civilization.Core.Encrypt;
     using Civilization.Core.Helpers;
     using Civilization.Core.Net;
     using Civilization.Core.Var;
     using Civilization.GameLogic.Chat;
-    using Civilization.GameLogic.Data;
     using Civilization.GameLogic.Delegate;
     using Civilization.GameLogic.Event;
-    using Civilization.GameLogic.Interactive;
     using Civilization.GameLogic.Manager;
-    using Civilization.GameLogic.Render;
     using Civilization.GameLogic.Scene.World;
     using Civilization.GameLogic.ServerData;
     using Civilization.GameLogic.UI;
@@ -23,7 +16,6 @@ namespace Civilization.GameLogic.Service
     using Civilization.Launch.Helpers;
     using Civilization.Lanuch.Serializer;
     using Civilization.Lanuch.SystemText;
-    using Civilization.Lanuch.ThirdParty;
     using System;
     using System.Collections.Generic;
     using System.IO;

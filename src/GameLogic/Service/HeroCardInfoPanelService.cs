@@ -3,20 +3,16 @@ using Civilization.Core.Event;
 using Civilization.Core.Timer;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.Machine;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
-using Civilization.Model;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Launch.Event;
-using Civilization.Core.Res;
 using Civilization.Launch;
-using Civilization.Core.Data;
 
 namespace Civilization.GameLogic.Service
 {

@@ -1,17 +1,13 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Civilization.Core.Var;
-using Civilization.Launch.Service.CmdParser;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Global;
 using Civilization.Lanuch;
 using Civilization.Core.Net;
-using Civilization.GameLogic.Data;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Delegate;
-using Civilization.GameLogic.Data.CfgData;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Net;

@@ -9,13 +9,9 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.AttrDefine;
 using Civilization.GameLogic.ServerData;
 
 using Civilization.Core.Helpers;
-using Civilization.Core.Language;
-using Civilization.Core.Lang;
-using Civilization.Core.Define;
 
 namespace Civilization.GameLogic.Service
 {

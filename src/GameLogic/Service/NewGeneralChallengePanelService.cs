@@ -6,32 +6,21 @@ using UnityEngine;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Serializer;
-using Civilization.Launch.Main;
 using Civilization.Core.Var;
-using Civilization.Core.Guid;
 using Civilization.Core.Timer;
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
-using Civilization.Core.Http;
 using Civilization.Core.Net;
-using Civilization.Core.Log;
 
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.ErrorHandling;
 using Civilization.GameLogic.Scene;
-using Civilization.GameLogic.Scene.Common;
-using Civilization.GameLogic.Scene.City;
-using Civilization.GameLogic.Scene.Battle;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
 
-using Civilization.Lanuch.UI;
-using Civilization.Lanuch.Util;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 

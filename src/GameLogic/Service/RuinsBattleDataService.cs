@@ -4,18 +4,12 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Define.ServerMsgDefine;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.Service.GuildBattle;
-using Civilization.GameLogic.World.Unit.MoveAnimation;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.UI.City.Battle;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Launch.Net;
 using UnityEngine;
-using VectorPath;
 
 namespace Civilization.GameLogic.Service {
   #region // class RuinsBattleDataService

@@ -1,7 +1,6 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
-using ClientData;
 using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Delegate;
@@ -12,11 +11,8 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.InnerBuild;
 using BaseLogic.ServerData;
-using Civilization.Core.Setting;
 using Civilization.Launch.Helpers;
-using DataContract;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 

@@ -1,4 +1,3 @@
-using API;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 namespace Civilization.GameLogic.Task {
@@ -19,7 +18,7 @@ namespace Civilization.GameLogic.Task {
             if (taskData != null && mainInfo != null)
             {
                 // CriteriaInfo is not read; the format receives total then current.
-                return Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
+                return API.Text.GetTaskString(this.Fromat, taskData.TotalProgress, taskData.CurrentProgress);
             }
             return string.Empty;
         }

@@ -1,4 +1,3 @@
-using Civilization.Core.Log;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
@@ -10,7 +9,6 @@ using System.Linq;
 using UnityEngine;
 using Civilization.Core.Var;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.Logic;
 
 namespace Civilization.GameLogic.Tools
 {

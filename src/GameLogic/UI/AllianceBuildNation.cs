@@ -1,19 +1,14 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Welmerel;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Service.WS;
-using Civilization.GameLogic.Service.WS.Request;
 using Civilization.GameLogic.UI;
-using Civilization.GameLogic.Widget;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Manager;
 using Civilization.Launch.Utils;
 using System;
 using System.Collections;
@@ -22,7 +17,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI.Extends;
-using Aladdin.Hummer;
 
 namespace Civilization.GameLogic.UI
 {

@@ -5,35 +5,23 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Civilization.Core.Config;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using Civilization.Core.Enum;
-using Civilization.Core.Math;
 
-using Civilization.Launch.Config;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Utils;
-using Civilization.Main.Scene.Music;
-using Civilization.Main.UI.Aduio;
-using Civilization.Main.UI.Extends;
-
-using Civilization.GameLogic.Helpers;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Register;
-using Civilization.GameLogic.Common;
 using Civilization.GameLogic.Define;
 
 using Civilization.Lanuch.Serializer;
-using Civilization.Lanuch.Serial;
 using Civilization.Core.Helpers;
 
 namespace Civilization.GameLogic.UI

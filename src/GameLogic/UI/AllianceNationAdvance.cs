@@ -3,26 +3,20 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using API;
 
 using Civilization.Core;
 
 using Civilization.GameLogic.Service;
 
-using Civilization.Core.Instance;
 
 using Civilization.Core.Interface;
 
 using Civilization.Core.Helpers;
 
-using Civilization.GameLogic.Forms;
-
 using Civilization.Core.Var;
 
 
-using Civilization.Core.Name;
 
-using Civilization.Core.Ccc;
 
 using Civilization.Launch.Interface;
 

@@ -1,13 +1,9 @@
 using System.Collections.Generic;
-using Civilization.Core.Debug4Unity;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
-using Civilization.DataTemp;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Interface;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.Scene.World.FlowChart;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;

@@ -8,12 +8,10 @@ using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;
-using Civilization.Core.Xml.Serializer;
 using Civilization.Lanuch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;

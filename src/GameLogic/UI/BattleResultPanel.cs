@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
-using Civilization.GameLogic.Scene.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
-using Civilization.GameLogic.Scene.Data;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Helpers;
 using UnityEngine;
@@ -429,7 +427,7 @@ namespace Civilization.GameLogic.UI
             teamResult.restoreSoliderCountSum = API.StringHelper.IntParse(json["restoreSoldierCountSum"].ToString());
             teamResult.loseSoliderCountSum = API.StringHelper.IntParse(json["loseSoldierCountSum"].ToString());
 
-            if (json.Has("attackTimeSum"))
+            if (json.ContainsKey("attackTimeSum"))
             {
                 int fightTime = API.StringHelper.IntParse(json["attackTimeSum"].ToString());
                 // The attack time arrives in milliseconds and is stored as seconds with one

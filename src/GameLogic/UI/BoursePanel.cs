@@ -10,19 +10,14 @@ using Civilization.Core.Event;
 
 using Civilization.Launch;
 
-using Civilization.Launch.Data;
-using Civilization.Launch.Res;
 using Civilization.Launch.Event;
 
-using Civilization.Lanuch.LocalNetwork;
 
 using Civilization.GameLogic;
 using Civilization.GameLogic.Event;
 
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Scene.World;
-using Civilization.GameLogic.UI.DataBind;
-
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Manager;
 

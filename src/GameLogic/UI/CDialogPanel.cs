@@ -7,7 +7,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.Core.Event;
-using Civilization.Launch.Loader;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
@@ -17,7 +16,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.Common;
 using Civilization.GameLogic.Utils;
 
 namespace Civilization.GameLogic.UI

@@ -1,4 +1,3 @@
-using gprotocol;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using UnityEngine.Events;
@@ -10,7 +9,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
-using Civilization.Launch.NewManager;
 using Civilization.GameLogic.Delegate;
 
 namespace Civilization.GameLogic.UI

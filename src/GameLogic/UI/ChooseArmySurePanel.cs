@@ -8,7 +8,6 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.UI;
-using Civilization.Core.Language;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
@@ -16,24 +15,12 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Core.Pools;
-using Civilization.Launch.Flags;
-using Civilization.GameLogic.Tips;
-using Civilization.GameLogic.Schedule.Nexts;
 using Civilization.GameLogic.Xml.Serializer;
-using AldaRix.DB;
 using Civilization.Launch.Helpers;
-using Civilization.GameLogic.Service.CM0101;
 using Civilization.Core.Helpers;
-using Civilization.Core.Singleton;
-using Civilization.Core.Manager;
 using Civilization.GameLogic.UI;
 using Civilization.Core.Timer;
-using Civilization.Core.Enums;
 using System.Xml.Serialization;
-using Civilization.GameLogic.Service.NEW;
-using Civilization.Core.Info;
-using Civilization.GameLogic.Service.Bill;
-
 namespace Civilization.GameLogic.UI
 {
     public class ChooseArmySurePanel : IPanel

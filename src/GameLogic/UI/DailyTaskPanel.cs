@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FFClient;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.GameLogic.Define;
@@ -7,14 +6,12 @@ using Civilization.GameLogic.Event;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Language;
-using Civilization.Launch.CsWrapper;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Helpers;
 using UnityEngine.UI.Extends;
-using ZENLEVIA;
 
 namespace Civilization.GameLogic.UI
 {

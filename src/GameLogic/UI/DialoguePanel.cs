@@ -1,4 +1,3 @@
-using DG.Tweening;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -13,7 +12,6 @@ using Civilization.GameLogic.Delegate;
 
 using System;
 using Civilization.Launch.Language;
-using Civilization.GameLogic.Xml.Serializer.Guide;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;

@@ -5,11 +5,9 @@ using Civilization.GameLogic.Scene.Fight;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
 using Civilization.Core.Interface;
-using Civilization.Launch.Config.Data;
 using Civilization.Launch.Native;
 using Civilization.Core.Helpers;
 using UnityEngine;
-using Civilization.GameLogic.Network.Config;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Define;
 

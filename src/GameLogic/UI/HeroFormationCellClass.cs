@@ -3,14 +3,11 @@ using Civilization.GameLogic.ServerData;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Core.Const.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.EventSystems;
 using Civilization.GameLogic.Xml;
-using Civilization.GameLogic.Message;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
-using Civilization.GameLogic.UI.HeroBoard;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 

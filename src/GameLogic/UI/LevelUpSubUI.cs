@@ -1,11 +1,9 @@
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.Event;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using Civilization;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Proto;
 using Civilization.Lanuch.Serializer;
 using UnityEngine.UI;
 using Civilization.Lanuch.SystemText;

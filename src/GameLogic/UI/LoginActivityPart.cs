@@ -10,29 +10,14 @@ using UnityEngine.UI.Extends;
 
 using Civilization.Core.Net;
 using Civilization.Core.Helpers;
-using Civilization.Core.Miscs;
 using Civilization.Core.Var;
-using Civilization.Core.Log;
-using Civilization.Core.Tween;
-using Civilization.Core.SEC;
 using Civilization.Core.Asset;
-using Civilization.Core.Clock;
 using Civilization.GameLogic.Model;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using Civilization.Launch.Logic;
 using Civilization.GameLogic.Event;
-using Civilization.GameLogic.View.Core;
 using Civilization.GameLogic.View;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Extensions;
-using Civilization.Subsystems;
-using Civilization.GameLogic.Module;
-using Civilization.GameLogic.UI.Common;
-using Civilization.Adapter.LuaFramework;
-using Civilization.Adapter.SDK;
-using Civilization.Lua;
-
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

@@ -1,13 +1,9 @@
 using System.Collections.Generic;
-using Civilization.Core.Constants;
 using Civilization.Core.Event;
 using Civilization.Core.Net;
 using Civilization.Core.Pools;
 using Civilization.Core.Var;
-using Civilization.GameLogic.Constant;
-using Civilization.GameLogic.Core;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.GameObjStruct;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;

@@ -1,6 +1,5 @@
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
-using Civilization.Core.Type;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Event;
@@ -10,9 +9,6 @@ using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch;
-using Google.Protobuf;
-using Google.Protobuf.Collections;
-using Packet.CSMsg;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,15 +6,12 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Civilization.Core;
 using Civilization.Core.Event;
-using Civilization.Core.Delegate;
-using API;
 using Civilization.Core.Helpers;
 using Civilization.Core.Timer;
 using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Civilization.Launch.Timer;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Var;
 using UnityEngine.UI.Extends;
@@ -534,7 +531,7 @@ namespace Civilization.GameLogic.UI
 				// The 3 is passed as-is to the role info panel ahead of the player name.
 				varStore.AddInt(3);
 				varStore.AddString (mPlayerName);
-				UIService.Open<RoleInfoPanelService>(varStore);
+				API.UIService.Open<RoleInfoPanelService>(varStore);
 			}
 			#endregion
 			/// <summary>

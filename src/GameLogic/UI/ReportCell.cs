@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Civilization.Core.Pool;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Event;
 using Civilization.GameLogic;
@@ -8,14 +7,12 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Scene.World;
-using Civilization.Res;
 using Civilization.Core.Var;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Daltetia.Common;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Delegate;
 

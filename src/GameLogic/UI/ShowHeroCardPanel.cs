@@ -1,15 +1,11 @@
-using Civilization.Core.Base;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Task;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
-using Civilization.Logic.Panel;
-
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Civilization.Core.Interface;
-using Civilization.Core.AgentSystem;
 using Civilization.Core.Var;
-using Civilization.Launch.Data;
 using Civilization.Launch.Event;
-using Civilization.Log;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI

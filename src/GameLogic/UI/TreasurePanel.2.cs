@@ -1,14 +1,11 @@
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
-using Civilization.Core.Manager;
-using Civilization.Core.Res;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Net;
-using Civilization.GameLogic.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,38 +2,27 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Core.EventSystem;
 using UnityEngine.UI;
 
 using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
-using API;
 using Civilization.GameLogic.Xml.Serializer;
 
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using Civilization.Launch.Sound;
 using Index;
 using Civilization.Lanuch;
-using Civilization.GameLogic.Lib;
-using Civilization.Lanuch.Delegate;
-using Text;
 using Civilization.Core.Helpers;
 using ClientNet;
 using Civilization.Launch.Event;
-using Civilization.Launch.GameBase;
 using Civilization.GameLogic.Define;
-using Civilization.GameLogic.ViewData;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.GameLogic.Service;
 using Logic;
-using Civilization.GameLogic.Xml.SubSerializer;
 using Civilization.GameLogic.ServerData;
-using Civilization.GameLogic.VoNet.Game;
-
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -180,9 +169,9 @@ namespace Civilization.GameLogic.UI
         {
             if (ArmyInfo != null && npc_Army_Conf != null)
             {
-                mNpcDesc.text = Text.GetUIString(ArmyInfo.UIdesc);
+                mNpcDesc.text = API.Text.GetUIString(ArmyInfo.UIdesc);
                 mCreepIcon.ChangeSprite(ArmyInfo.ArmyIcon);
-                mCreepName.text = Text.GetNameString(ArmyInfo.ArmyName);
+                mCreepName.text = API.Text.GetNameString(ArmyInfo.ArmyName);
                 // 战力
                 int power = 0;
 
@@ -194,7 +183,7 @@ namespace Civilization.GameLogic.UI
                     power = npc_Army_Conf.Soliders;
                     mLevel = npc_Army_Conf.Level;
                 }
-                mCreepLevel.text = Text.GetUIString("UIUnLockRegion001", mLevel);
+                mCreepLevel.text = API.Text.GetUIString("UIUnLockRegion001", mLevel);
 
                 mCreepPower.Num = power;
                 // Cache the shown power so OnAttack sends exactly what the player saw.
@@ -282,10 +271,10 @@ namespace Civilization.GameLogic.UI
             AwardItemCellData mAwardItem = value as AwardItemCellData;
             if (mAwardItem != null)
             {
-                UITools.SetRawImage(cRawImage, mAwardItem.ItemResPath);
+                API.UITools.SetRawImage(cRawImage, mAwardItem.ItemResPath);
 
                 numText.text = mAwardItem.ItemCount.ToString();
-                nameText.text = Text.GetStringPlus(mAwardItem.ItemName);
+                nameText.text = API.Text.GetStringPlus(mAwardItem.ItemName);
             }
         }
 

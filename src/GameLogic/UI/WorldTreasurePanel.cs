@@ -6,11 +6,9 @@ using System.Text;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Service;
-using Civilization.GameLogic.Face;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using System.Collections;
-using Civilization.GameLogic.Sound;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Tools;
 using Civilization.Core.Helpers;
@@ -20,8 +18,6 @@ using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
-using Olive;
-using Sprites;
 
 namespace Civilization.GameLogic.UI
 {

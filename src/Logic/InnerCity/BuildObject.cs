@@ -1,15 +1,10 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Define;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Fixedpoint.Calculation;
-using Civilization.Launch.Net.Protocol;
-using Civilization.UI.Code.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,18 +1,14 @@
 using Civilization.Core.Var;
-using Civilization.GameLogic.API;
-using Civilization.GameLogic.Data;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Define;
-using Civilization.Launch.Fixedpoint.Calculation;
-using Civilization.Launch.Net.Protocol;
-using Civilization.UI.Code.Common;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using API = Civilization.GameLogic.API;
 
 namespace Civilization.Logic.InnerCity
 {
@@ -80,9 +76,9 @@ namespace Civilization.Logic.InnerCity
         protected override void OnModelLoad()
         {
             base.OnModelLoad();
-            if (UIService.StateRunning<HeadInfoPanelService>())
+            if (API.UIService.StateRunning<HeadInfoPanelService>())
             {
-                HeadInfoPanelService hips = UIService.Get<HeadInfoPanelService>();
+                HeadInfoPanelService hips = API.UIService.Get<HeadInfoPanelService>();
                 if (hips != null)
                 {
                     // Head info reads the challenge fields, so they must be filled before

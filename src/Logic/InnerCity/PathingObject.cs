@@ -4,11 +4,9 @@ namespace Civilization.Logic.InnerCity
 	using System.Collections.Generic;
 	using UnityEngine;
 	using Help;
-	using Lanuch.Const;
 	using Launch.Utils.Character;
 	using Launch.Helpers;
 	using GameLogic.Define;
-	using Lanuch.Manager;
 	using Lanuch.Serializer;
 	using GameLogic.Service;
 	using GameLogic;
@@ -16,12 +14,8 @@ namespace Civilization.Logic.InnerCity
 	using Core.Pools;
 	using Launch.Define;
 	using Launch.Utils.Character.Data;
-	using GameLogic.General;
-	using Cfg.Collection;
 	using Core.Var;
-	using Lanuch.Model.Collection;
 	using GameLogic.Model.Collection;
-	using GameLogic.API;
 
 	/// <summary>
 	/// 路径中点数据
@@ -527,7 +521,7 @@ namespace Civilization.Logic.InnerCity
 		/// <param name="strClip"></param>
 		public virtual void PlayAudio(string strClip)
 		{
-			Sound.PlayObjectAudio(strClip, gameObject);
+			API.Sound.PlayObjectAudio(strClip, gameObject);
 		}
 	}
 

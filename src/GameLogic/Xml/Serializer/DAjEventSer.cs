@@ -16,7 +16,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                return Role.WorldIndex("AJEvent");
+                return API.Role.WorldIndex("AJEvent");
             }
         }
 

@@ -1,4 +1,3 @@
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using static Civilization.GameLogic.API;
@@ -8,7 +7,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// <summary>
     /// One weighted item entry in a lottery; Weight is kept as a float and is not normalized here.
     /// </summary>
-    public class DLotteryItemRuleInfo : Framework.XML.DInfoBase
+    public class DLotteryItemRuleInfo : DInfoBase
     {
         private int mID;
         public int ID
@@ -46,11 +45,11 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DLotteryItemRuleInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mID = StringHelper.IntParse(table.GetValue("@ID"), 0);
-            mRewardType = StringHelper.IntParse(table.GetValue("@RewardType"), 0);
+            mID = API.StringHelper.IntParse(table.GetValue("@ID"), 0);
+            mRewardType = API.StringHelper.IntParse(table.GetValue("@RewardType"), 0);
             mItem = table.GetValue("@Item");
-            mCount = StringHelper.IntParse(table.GetValue("@Count"), 0);
-            mWeight = StringHelper.FloatParse(table.GetValue("@Weight"), 0f);
+            mCount = API.StringHelper.IntParse(table.GetValue("@Count"), 0);
+            mWeight = API.StringHelper.FloatParse(table.GetValue("@Weight"), 0f);
         }
     }
 }

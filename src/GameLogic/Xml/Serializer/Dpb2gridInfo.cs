@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Framework.XML;
 using System.Xml;
 using UnityEngine;
 using static Civilization.GameLogic.API;
@@ -10,7 +9,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// Building type mapped to the list of grid cells it covers, parsed from a comma-separated
     /// list.
     /// </summary>
-    public class Dpb2gridInfo : Framework.XML.DInfoBase
+    public class Dpb2gridInfo : DInfoBase
     {
         private int mBuildingType;
         public int BuildingType
@@ -30,7 +29,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public Dpb2gridInfo(Lanuch.XML.XMLNode table)
             : base()
         {
-            mBuildingType = StringHelper.IntParse(table.GetValue("@BuildingType"), 0);
+            mBuildingType = API.StringHelper.IntParse(table.GetValue("@BuildingType"), 0);
             mGridInfo = ParseInt32List(table.GetValue("@GridInfo"),',');
            
 
