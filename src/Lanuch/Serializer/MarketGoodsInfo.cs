@@ -1,29 +1,31 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Civilization.Lanuch.Serializer
 {
+    /// <summary>
+    /// One black-market offer: its weight, what is received and paid, the discount and its text.
+    /// </summary>
     [System.Serializable]
     public class MarketGoodsInfo
     {
         [SerializeField]
         private int mID;
         [SerializeField]
-        private string mWeight;
+        private int mWeight;
         [SerializeField]
-        private List<int> mGetRes;
+        private MarketItem mGetRes;
         [SerializeField]
-        private string mCostRes;
+        private MarketItem mCostRes;
         [SerializeField]
-        private string mDiscount;
+        private int mDiscount;
         [SerializeField]
         private string mPurchaseDes;
 
         public int ID { get { return mID; } }
-        public string Weight { get { return mWeight; } }
-        public List<int> GetRes { get { return mGetRes; } }
-        public string CostRes { get { return mCostRes; } }
-        public string Discount { get { return mDiscount; } }
+        public int Weight { get { return mWeight; } }
+        public MarketItem GetRes { get { return mGetRes; } }
+        public MarketItem CostRes { get { return mCostRes; } }
+        public int Discount { get { return mDiscount; } }
         public string PurchaseDes { get { return mPurchaseDes; } }
     }
 }

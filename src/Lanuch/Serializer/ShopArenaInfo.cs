@@ -14,9 +14,9 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mWeight;
         [SerializeField]
-        private string mCostRes;
+        private MarketItem mCostRes;
         [SerializeField]
-        private string mGetRes;
+        private MarketItem mGetRes;
         [SerializeField]
         private int mDiscount;
         [SerializeField]
@@ -26,8 +26,8 @@ namespace Civilization.Lanuch.Serializer
         public int Index { get { return mIndex; } }
         public int GradeLevel { get { return mGradeLevel; } }
         public int Weight { get { return mWeight; } }
-        public string CostRes { get { return mCostRes; } }
-        public string GetRes { get { return mGetRes; } }
+        public MarketItem CostRes { get { return mCostRes; } }
+        public MarketItem GetRes { get { return mGetRes; } }
         public int Discount { get { return mDiscount; } }
         public string PurchaseDes { get { return mPurchaseDes; } }
     }

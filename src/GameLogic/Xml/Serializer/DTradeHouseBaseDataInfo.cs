@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 

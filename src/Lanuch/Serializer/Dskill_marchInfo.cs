@@ -1,9 +1,0 @@
-using UnityEngine;
-
-namespace Civilization.Lanuch.Serializer
-{
-    [System.Serializable]
-    public class Dskill_marchInfo
-    {
-    }
-}
