@@ -10,11 +10,11 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mID;
         [SerializeField]
-        private string mCostRes;
+        private ConfigResource mCostRes;
         [SerializeField]
         private int mSoldierType;
 
-        public string CostRes { get { return mCostRes; } }
+        public ConfigResource CostRes { get { return mCostRes; } }
         public int SoldierType { get { return mSoldierType; } }
         public int ID { get { return mID; } }
         public int CostTime { get { return mCostTime; } }

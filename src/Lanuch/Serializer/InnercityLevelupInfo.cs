@@ -13,14 +13,14 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private List<II_ItemInfo> mPreBuild;
         [SerializeField]
-        private string mCostProperty;
+        private ConfigResource mCostProperty;
         [SerializeField]
         private int mBuildType;
 
         public int Level { get { return mLevel; } }
         public int Time { get { return mTime; } }
         public List<II_ItemInfo> PreBuild { get { return mPreBuild; } }
-        public string CostProperty { get { return mCostProperty; } }
+        public ConfigResource CostProperty { get { return mCostProperty; } }
         public int mChunkID { get; set; }
         public int BuildType { get { return mBuildType; } }
     }
