@@ -15,12 +15,12 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mID;
         [SerializeField]
-        private List<int> mCoefficient;
+        private List<II_ItemInfo> mCoefficient;
 
         public string Des { get { return mDes; } }
         public List<IS_ItemInfo> PromoWay { get { return mPromoWay; } }
         public string Redun { get { return mRedun; } }
         public int ID { get { return mID; } }
-        public List<int> Coefficient { get { return mCoefficient; } }
+        public List<II_ItemInfo> Coefficient { get { return mCoefficient; } }
     }
 }

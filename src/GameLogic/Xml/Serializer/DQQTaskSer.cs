@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
             // The login window comes from the SevenDayTime game config. A value that parses as 0
             // falls back to 7.
-            int time = Civilization.API.StringHelper.IntParse(API.Text.GetGameConfigString("SevenDayTime"), 0);
+            int time = API.StringHelper.IntParse(API.Text.GetGameConfigString("SevenDayTime"), 0);
             if (time == 0)
                 time = 7;
 

@@ -1,3 +1,4 @@
+using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
 using Civilization.Lanuch.XML;
 
@@ -8,10 +9,10 @@ namespace Civilization.GameLogic.Xml.Serializer
         public DWorldRelationInfo(XMLNode table)
         {
             Name = table.GetValue("@Name");
-            Relation = ParseInt32List(table.GetValue("@Relation"));
+            Relation = ParseListII<IS_ItemInfo>(table.GetValue("@Relation"), ',');
         }
 
         public string Name { get; private set; }
-        public List<int> Relation { get; private set; }
+        public List<IS_ItemInfo> Relation { get; private set; }
     }
 }
