@@ -28,6 +28,11 @@ namespace Civilization.Lanuch.Serializer
         public Vector3 Position { get { return mPosition; } }
 
         /// <summary>
+        /// How many armies stand on the point.
+        /// </summary>
+        public int useCount { get { return mStanders.Count; } }
+
+        /// <summary>
         /// A new point at the offset from the tile position, with nobody on it.
         /// </summary>
         public ArmyPoint Clone(Vector3 tilePos)

@@ -30,6 +30,13 @@ namespace Civilization.Lanuch.Serializer
 		public List<int> AdditionVal;//	属性附加增益值
 		[SerializeField]
 		private int mIdentityDemand;//	头衔需求
+		/// <summary>
+		/// The rights that the post can not change: locked ones stay off, chaos ones stay on.
+		/// </summary>
+		[SerializeField]
+		public List<int> PlivLocked;
+		[SerializeField]
+		public List<int> PlivChaos;
 		[SerializeField]
 		private string mDesc;//	描叙
 		[SerializeField]

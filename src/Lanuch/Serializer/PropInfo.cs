@@ -26,5 +26,10 @@ namespace Civilization.Lanuch.Serializer
         public string PropName { get { return mPropName; } }
         public int CalType { get { return mCalType; } }
         public float PropVaule { get { return mPropVaule; } }
+
+        /// <summary>
+        /// The text key part of CalType: "Add" or "Ratio".
+        /// </summary>
+        public string PropType { get { return mCalType == 1 ? "Ratio" : "Add"; } }
     }
 }

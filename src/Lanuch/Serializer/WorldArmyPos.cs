@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Civilization.Lanuch.Serializer
 {
     /// <summary>
-    /// The offsets around a world tile where melee and remote attackers line up.
+    /// The offsets around a world tile (and around a city) where melee and remote attackers line up.
     /// </summary>
     public class WorldArmyPos : Serializer
     {
@@ -15,5 +15,11 @@ namespace Civilization.Lanuch.Serializer
 
         [SerializeField]
         public List<ArmyPoint> AttackTilePos_Remote = null;
+
+        [SerializeField]
+        public List<ArmyPoint> AttackCityPos_Melee = null;
+
+        [SerializeField]
+        public List<ArmyPoint> AttackCityPos_Remote = null;
     }
 }
