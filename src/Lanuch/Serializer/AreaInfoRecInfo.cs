@@ -21,7 +21,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mCityType;
         [SerializeField]
-        private string mLayer;
+        private int mLayer;
         [SerializeField]
         private Vector3 mPosition;
         [SerializeField]
@@ -38,7 +38,7 @@ namespace Civilization.Lanuch.Serializer
         public int RegionState { get; set; }
         public int AreaID { get { return mAreaID; } }
         public int CityType { get { return mCityType; } }
-        public string Layer { get { return mLayer; } }
+        public int Layer { get { return mLayer; } }
         public Vector3 Position { get { return mPosition; } }
         public string CloudEffectPath { get { return mCloudEffectPath; } }
         public float Width { get { return mWidth; } }

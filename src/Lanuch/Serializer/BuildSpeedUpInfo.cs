@@ -14,7 +14,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mType;
         [SerializeField]
-        private int mPicID;
+        private string mPicID;
         [SerializeField]
         private int mCost;
         [SerializeField]
@@ -30,7 +30,7 @@ namespace Civilization.Lanuch.Serializer
         public string OptionDesc { get { return mOptionDesc; } }
         public int Count { get { return mCount; } }
         public int Type { get { return mType; } }
-        public int PicID { get { return mPicID; } }
+        public string PicID { get { return mPicID; } }
         public int Cost { get { return mCost; } }
         public string BackIGround { get { return mBackIGround; } }
         public long Time { get { return mTime; } }

@@ -13,11 +13,11 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private long mForwardTime;
         [SerializeField]
-        private string mBackTime;
+        private long mBackTime;
 
         public int ID { get { return mID; } }
         public List<Vector3> Paths { get { return mPaths; } }
         public long ForwardTime { get { return mForwardTime; } }
-        public string BackTime { get { return mBackTime; } }
+        public long BackTime { get { return mBackTime; } }
     }
 }

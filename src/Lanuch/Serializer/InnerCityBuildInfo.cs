@@ -23,15 +23,15 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private string mModelPath;
         [SerializeField]
-        private string mViewPosition;
+        private Vector3 mViewPosition;
         [SerializeField]
-        private string mViewScale;
+        private Vector3 mViewScale;
         [SerializeField]
         private int mLevelUpEffectID;
         [SerializeField]
         private int mMaxNum;
         [SerializeField]
-        private string mLayer;
+        private int mLayer;
         [SerializeField]
         private float mWidth;
         [SerializeField]
@@ -49,11 +49,11 @@ namespace Civilization.Lanuch.Serializer
         public string BuildDescribe { get { return mBuildDescribe; } }
         public Vector3 BuildHeadOffset { get { return mBuildHeadOffset; } }
         public string ModelPath { get { return mModelPath; } }
-        public string ViewPosition { get { return mViewPosition; } }
-        public string ViewScale { get { return mViewScale; } }
+        public Vector3 ViewPosition { get { return mViewPosition; } }
+        public Vector3 ViewScale { get { return mViewScale; } }
         public int LevelUpEffectID { get { return mLevelUpEffectID; } }
         public int MaxNum { get { return mMaxNum; } }
-        public string Layer { get { return mLayer; } }
+        public int Layer { get { return mLayer; } }
         public float Width { get { return mWidth; } }
         public float Height { get { return mHeight; } }
         public int UpgradeEffectID { get { return mUpgradeEffectID; } }

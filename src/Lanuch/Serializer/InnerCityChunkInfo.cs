@@ -23,7 +23,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mAreaID;
         [SerializeField]
-        private string mLayer;
+        private int mLayer;
         [SerializeField]
         private Vector3 mPosition;
         [SerializeField]
@@ -39,7 +39,7 @@ namespace Civilization.Lanuch.Serializer
         public float Width { get { return mWidth; } }
         public int CityType { get { return mCityType; } }
         public int AreaID { get { return mAreaID; } }
-        public string Layer { get { return mLayer; } }
+        public int Layer { get { return mLayer; } }
         public Vector3 Position { get { return mPosition; } }
         public string ModelPath { get { return mModelPath; } }
         public List<int> NpcID { get { return mNpcID; } }

@@ -11,7 +11,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             Region = table.GetValue("@Region");
             CenterX = StringHelper.IntParse(table.GetValue("@CenterX"), 0);
             CenterY = StringHelper.IntParse(table.GetValue("@CenterY"), 0);
-            Level = StringHelper.IntParse(table.GetValue("@Level"), 0);
+            Level = table.GetValue("@Level");
             Name = table.GetValue("@Name");
             Icon = table.GetValue("@Icon");
         }
@@ -20,7 +20,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         public string Region { get; private set; }
         public int CenterX { get; private set; }
         public int CenterY { get; private set; }
-        public int Level { get; private set; }
+        public string Level { get; private set; }
         public string Name { get; private set; }
         public string Icon { get; private set; }
     }

@@ -1,3 +1,4 @@
+using UnityEngine;
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
@@ -11,10 +12,10 @@ namespace Civilization.GameLogic.Xml.Serializer
             SoldierType1 = StringHelper.IntParse(table.GetValue("@SoldierType1"), 0);
             UISoldierScale = StringHelper.FloatParse(table.GetValue("@UISoldierScale"), 0);
             ActorNumsMul = StringHelper.FloatParse(table.GetValue("@ActorNumsMul"), 0);
-            ActorUIOffset = table.GetValue("@ActorUIOffset");
+            ActorUIOffset = StringHelper.ParseVector2(table.GetValue("@ActorUIOffset"));
             BattleModel = table.GetValue("@BattleModel");
-            ActorInterval = table.GetValue("@ActorInterval");
-            SoldierInfoPanelUIOffset = table.GetValue("@SoldierInfoPanelUIOffset");
+            ActorInterval = StringHelper.ParseVector2(table.GetValue("@ActorInterval"));
+            SoldierInfoPanelUIOffset = StringHelper.ParseVector3(table.GetValue("@SoldierInfoPanelUIOffset"));
             ID = StringHelper.IntParse(table.GetValue("@ID"), 0);
             SoldierSubType = StringHelper.IntParse(table.GetValue("@SoldierSubType"), 0);
             Icon = table.GetValue("@Icon");
@@ -29,10 +30,10 @@ namespace Civilization.GameLogic.Xml.Serializer
         public int SoldierType1 { get; private set; }
         public float UISoldierScale { get; private set; }
         public float ActorNumsMul { get; private set; }
-        public string ActorUIOffset { get; private set; }
+        public Vector2 ActorUIOffset { get; private set; }
         public string BattleModel { get; private set; }
-        public string ActorInterval { get; private set; }
-        public string SoldierInfoPanelUIOffset { get; private set; }
+        public Vector2 ActorInterval { get; private set; }
+        public Vector3 SoldierInfoPanelUIOffset { get; private set; }
         public int ID { get; private set; }
         public int SoldierSubType { get; private set; }
         public string Icon { get; private set; }
