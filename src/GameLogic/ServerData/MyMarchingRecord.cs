@@ -4,6 +4,7 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Define;
+using Civilization.Launch.Tools;
 using UnityEngine;
 
 namespace Civilization.GameLogic.ServerData
