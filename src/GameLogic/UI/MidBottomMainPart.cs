@@ -1,5 +1,9 @@
 namespace Civilization.GameLogic.UI
 {
+    /// <summary>
+    /// The main screen's bottom-middle part. MainPanel starts, shows and hides it with the others;
+    /// it shows its world or city node for the current scene.
+    /// </summary>
     public class MidBottomMainPart : BaseMainPart
     {
     }
