@@ -1,4 +1,3 @@
-using Civilization.Launch.Manager;
 using Civilization.Launch.Tools;
 using UnityEngine;
 using System.Collections.Generic;

@@ -6,8 +6,6 @@ using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
-using Civilization.Launch.Manager;
-using Civilization.Launch.Annotation;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
 using API = Civilization.GameLogic.API;

@@ -1,4 +1,5 @@
 using Civilization.Core.Asset;
+using static Civilization.GameLogic.API;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.XML;

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Core.Interface;
 using Civilization.Launch;
-using Civilization.Launch.Log;
 using Civilization.Launch.Helpers;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.UI;
 using API = Civilization.GameLogic.API;
 

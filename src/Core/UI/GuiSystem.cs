@@ -9,6 +9,7 @@ using Civilization.GameLogic.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
+using static Civilization.GameLogic.API;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Event;
 using API = Civilization.GameLogic.API;

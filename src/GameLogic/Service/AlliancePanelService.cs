@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Civilization.Core.Event;
-using Civilization.Core.Socket;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 
@@ -16,7 +15,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
-using LibLoader;
 
 namespace Civilization.GameLogic.Service
 {

@@ -5,7 +5,6 @@ using Civilization.GameLogic.Scene;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
-using Civilization.Core.Define;
 using Civilization.GameLogic.ServerData;
 
 namespace Civilization.GameLogic.Service

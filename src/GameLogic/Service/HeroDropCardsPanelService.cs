@@ -13,7 +13,6 @@ using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Model;
-using Civilization.Launch.Delegate.Param;
 
 namespace Civilization.GameLogic.Service
 {

@@ -8,7 +8,6 @@ using Civilization.Launch.Event;
 using Civilization.Core;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Delegate.Param;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;

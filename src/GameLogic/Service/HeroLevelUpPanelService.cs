@@ -13,7 +13,6 @@ using Civilization.Core;
 
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
-using Civilization.Launch.Delegate.Param;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Manager;

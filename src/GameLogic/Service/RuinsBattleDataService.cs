@@ -9,7 +9,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Launch.Net;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Service {

@@ -1,4 +1,3 @@
-using Civilization.Core.Common;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Delegate;
@@ -11,7 +10,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Event;
-using LibLoader;
 using System;
 using System.Collections.Generic;
 using System.Linq;

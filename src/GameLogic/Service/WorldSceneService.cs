@@ -1,12 +1,7 @@
-using Civilization.Core.Backup;
-using Civilization.Core.Configure;
-using Civilization.Core.Global;
 using Civilization.Core.Helpers;
-using Civilization.Core.Image;
 using Civilization.Core.Net;
 using Civilization.Core.Timer;
 using Civilization.Core.Var;
-using Civilization.Core.Version;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.LoadUtils;
@@ -20,7 +15,6 @@ using Civilization.GameLogic.View;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Event;
-using Civilization.Launch.Geography;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Tools;
 using Civilization.Lanuch.Serializer;
@@ -1218,7 +1212,7 @@ namespace Civilization.GameLogic.Service
                 uint coord = (uint)args.GetInt(p++);
                 int flag = args.GetInt(p++);
                 //添加地块数据
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 normalTileCoordList.Add(coord);
 
                 // Chained assignment runs right to left and leaves all four names empty, so a flag
@@ -1279,7 +1273,7 @@ namespace Civilization.GameLogic.Service
                 short godTowerType = (short)args.GetInt(p++);
                 short godTowerLevel = (short)args.GetInt(p++);
                 //添加地块数据				
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 TileInfo tileInfo = new TileInfo(coord, 1.0f, godTowerType, godTowerLevel, 0, CityType.CONF_CITY_TYPE_BLOCK, string.Empty, string.Empty, string.Empty, string.Empty, TileAds.GRID_BELONG_NULL);
                 tileInfo.lUpdateTimeStamp = curTimeStamp;
                 List<uint> crossCoordList = WorldMapManager.Instance.WorldTile.AddTileInfo(tileInfo);
@@ -1341,7 +1335,7 @@ namespace Civilization.GameLogic.Service
                     }
                 }
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 createdTreasureList.Add(coord);
 
                 TileInfo tileInfo = new TileInfo(coord, durationRate, 0, 0, 0, CityType.CONF_CITY_TYPE_BIG_TREASURE, string.Empty, string.Empty, string.Empty, string.Empty, TileAds.GRID_BELONG_NULL);
@@ -1396,7 +1390,7 @@ namespace Civilization.GameLogic.Service
                 long avoidTime = args.GetInt64(p++);
                 long abandonTimeStamp = args.GetInt64(p++);
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 // Added to both lists with no duplicate check. Contains only tests membership, so
                 // duplicates only make the lists longer.
                 normalTileCoordList.Add(coord);
@@ -1474,7 +1468,7 @@ namespace Civilization.GameLogic.Service
                 int level = args.GetInt(p++);
                 float durationRate = args.GetInt(p++) / 100.0f;
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 normalTileCoordList.Add(coord);
                 createdTreasureList.Add(coord);
 
@@ -1569,7 +1563,7 @@ namespace Civilization.GameLogic.Service
                 long DurationTime = args.GetInt64(p++);
                 int curArmyCount = args.GetInt(p++);
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
                 normalTileCoordList.Add(coord);
                 createdTreasureList.Add(coord);
 
@@ -1634,7 +1628,7 @@ namespace Civilization.GameLogic.Service
                 CityType cityType = CityType.CONF_CITY_TYPE_PERSONAL_SINGULARITY;
                 uint coord = (uint)args.GetInt(p++);
 
-                MathTools.SplitShort(coord, ref x, ref y);
+                MathTools.SplitShort(coord, out x, out y);
 
                 normalTileCoordList.Add(coord);
                 createdTreasureList.Add(coord);

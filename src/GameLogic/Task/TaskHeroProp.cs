@@ -1,4 +1,3 @@
-using Civilization.Core.Exoticisms;
 using System;
 using UnityEngine;
 using Civilization.GameLogic.ServerData;
@@ -16,7 +15,6 @@ using Civilization.Core.Timer;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Event;
 using Civilization.Lanuch.Serializer;
-using Civilization.Core.Debug;
 
 namespace Civilization.GameLogic.Task
 {

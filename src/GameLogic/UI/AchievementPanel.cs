@@ -6,19 +6,14 @@ using UnityEngine.UI.Extends;
 using UnityEngine.Events;
 using Civilization.GameLogic.ServerData;
 using Civilization.Core.Var;
-using Civilization.Core.Handler;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
-using Civilization.Core.Config;
 using Civilization.Core.Helpers;
-using Civilization.Core.Manger;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.Service;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Delegate;
-using Civilization.Lanuch.GameState;
 namespace Civilization.GameLogic.UI
 {
     public class AchievementPanel : IPanel

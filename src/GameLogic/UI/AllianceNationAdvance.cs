@@ -8,7 +8,6 @@ using Civilization.Core;
 
 using Civilization.GameLogic.Service;
 
-using Civilization.Core.Instance;
 
 using Civilization.Core.Interface;
 
@@ -17,9 +16,7 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 
 
-using Civilization.Core.Name;
 
-using Civilization.Core.Ccc;
 
 using Civilization.Launch.Interface;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI.Extends;
 using System.Collections;
 using System.Collections.Generic;
 using Civilization;
-using Civilization.Core.Language;
 using Civilization.Core.Interface;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Define;

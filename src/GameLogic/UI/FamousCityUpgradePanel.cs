@@ -10,7 +10,6 @@ using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
-using Core.DBase;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

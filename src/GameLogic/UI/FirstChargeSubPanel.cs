@@ -9,8 +9,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.Config;
-using Civilization.Lanuch.LocalSecret;
 using Civilization.Lanuch.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Event;

@@ -4,15 +4,12 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
-using LibLoader;
 using System.Text;
 using System.Collections;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Launch.Res;
-using Civilization.Launch.Xml.Serializer;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 

@@ -16,8 +16,6 @@ using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Launch.Language;
 using Civilization;
-using Civilization.Lanuch.Special;
-using Civilization.Lanuch.Language;
 using Civilization.GameLogic.ServerData;
 namespace Civilization.GameLogic.UI
 {

@@ -4,12 +4,10 @@ using UnityEngine.UI;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using UnityEngine.UI.Extends;
-using Civilization.Core.Init;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
-using Civilization.Core.Const;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch;
 namespace Civilization.GameLogic.UI

@@ -1,6 +1,5 @@
 namespace Civilization.GameLogic.UI
 {
-    using Civilization.Core.Extension;
     using Civilization.Core.Helpers;
     using Civilization.Core.Var;
     using Civilization.GameLogic.Net;
@@ -146,7 +145,7 @@ namespace Civilization.GameLogic.UI
             if (Config.bAppleID)
             {
                 Helper.Sdk.Aided.SignAppleLoginComplete(delegate (JsonData val) {
-                    if (val.Has("appleToken"))
+                    if (val.ContainsKey("appleToken"))
                     {
                         VarStore store = VarStore.CreateVarStore();
                         // Request layout: 30, account ID, account, wide-string name, login string,

@@ -12,7 +12,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.ServerData;
 using System.Collections.Generic;
 using System.Collections;
-using Civilization.Core.Log;
 using Civilization.GameLogic.Scene.World;
 
 namespace Civilization.GameLogic.UI

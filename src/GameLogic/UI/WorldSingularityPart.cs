@@ -7,7 +7,6 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
-using Civilization.Lanuch.Bean;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI.Extends;

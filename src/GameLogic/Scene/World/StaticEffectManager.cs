@@ -1,6 +1,5 @@
 using Civilization.Core.Pools;
 using Civilization.Core.Timer;
-using Civilization.Core.Utillly;
 using Civilization.GameLogic.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;

@@ -1,7 +1,5 @@
-using Civilization.Launch.XML;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Tools;
-using Civilization.Launch.Net;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
