@@ -18,6 +18,17 @@ public class TileMap : MonoBehaviour
     public delegate void Refresh(int x, int y);
     public delegate void RefreshViewFun();
 
+    /// <summary>
+    /// Events WorldMapManager raises to the world scene for this map.
+    /// </summary>
+    public enum WorldMapEvent
+    {
+        WORLD_MAP_INIT_FINISHED = 1001, // 地图初始化完成
+        WORLD_MAP_QUERY_TILE = 1002,    // 查询单格地块
+        WORLD_MAP_QUERY_RANGE = 1003,   // 查询范围格子
+        INIT_VIEW_FINISHED = 1004,      // 首次视野刷新完成
+    }
+
     public const int TILEMAPSIZE = 8192;
 
     public static string ResPath = "TileMap/TileMapRes/";
