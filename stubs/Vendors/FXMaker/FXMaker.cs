@@ -1,8 +1,9 @@
-// Stand-in for the FXMaker effect scripts (NcCurveAnimation, NcUvAnimation, NcUICurveAnimation) that the
-// effect prefabs carry. With no renderer they only keep the time their animation started.
+// Stand-in for the FXMaker effect scripts (NcEffectAniBehaviour, NcCurveAnimation, NcUvAnimation,
+// NcUICurveAnimation) that the effect prefabs carry. With no renderer they only keep the time their
+// animation started.
 using UnityEngine;
 
-public class NcEffectBehaviour : MonoBehaviour
+public class NcEffectAniBehaviour : MonoBehaviour
 {
     protected float m_fStartTime;
 
@@ -20,15 +21,15 @@ public class NcEffectBehaviour : MonoBehaviour
     }
 }
 
-public class NcCurveAnimation : NcEffectBehaviour
+public class NcCurveAnimation : NcEffectAniBehaviour
 {
 }
 
-public class NcUvAnimation : NcEffectBehaviour
+public class NcUvAnimation : NcEffectAniBehaviour
 {
 }
 
-public class NcUICurveAnimation : NcEffectBehaviour
+public class NcUICurveAnimation : NcEffectAniBehaviour
 {
     /// <summary>
     /// Seconds to wait after a start before the curves run.

@@ -67,6 +67,11 @@ public class UIAtlas : MonoBehaviour
     public Material spriteMaterial;
     public List<UISpriteData> spriteList = new List<UISpriteData>();
 
+    public Texture texture
+    {
+        get { return spriteMaterial != null ? spriteMaterial.mainTexture : null; }
+    }
+
     public UISpriteData GetSprite(string name)
     {
         if (string.IsNullOrEmpty(name)) return null;
@@ -82,6 +87,11 @@ public class UISprite : UIWidget
 {
     public UIAtlas atlas;
     public string spriteName;
+
+    public Texture mainTexture
+    {
+        get { return atlas != null ? atlas.texture : null; }
+    }
 
     /// <summary>
     /// Takes the size of the sprite's rectangle in the atlas.
