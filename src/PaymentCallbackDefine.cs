@@ -1,8 +1,6 @@
 using Civilization.Launch;
-using Civilization.Launch.Game;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
-using Civilization.Core.Log;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;

@@ -7,6 +7,7 @@ using Civilization.Core.Var;
 using Civilization.Core.Interface;
 using Civilization.Core.Pools;
 using API = Civilization.GameLogic.API;
+using static Civilization.GameLogic.API;
 
 namespace Civilization.Core.Helpers
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Civilization.Core;
-using Civilization.Core.Data;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
 using Civilization.Core.Var;

@@ -6,8 +6,6 @@ using UnityEngine;
 using Civilization.Core;
 using Civilization.Core.Helpers;
 using Civilization.Core.Net;
-using Civilization.Core.Pocket;
-using Civilization.Core.Util;
 using Civilization.Core.Var;
 
 using Civilization.GameLogic.Manager;

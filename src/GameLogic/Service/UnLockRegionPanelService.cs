@@ -13,7 +13,6 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
-using Civilization.Launch.Serializer;
 using System.Collections.Generic;
 
 namespace Civilization.GameLogic.Service

@@ -9,7 +9,6 @@ namespace Civilization.GameLogic.UI
 	using Core.Event;
 	using Scene.World;
 	using Core.Net;
-	using Core.Extend;
 	using Service;
 	using Launch.Event;
 	using Civilization.GameLogic.Define;

@@ -1,7 +1,6 @@
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using Civilization.Core.CUI;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;

@@ -11,18 +11,15 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch;
 using Civilization.Launch.Event;
-using Civilization.Launch.Face;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
-using Civilization.Launch.SenceObject;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic.Net;
-using Civilization.Core.Maths;
 
 namespace Civilization.GameLogic.UI
 {

@@ -8,7 +8,6 @@ namespace Civilization.GameLogic.UI
 	using Core.Event;
 	using Scene.World;
 	using Core.Net;
-	using Core.Extend;
 	using Service;
 	using ServerData;
 	using Launch.Event;

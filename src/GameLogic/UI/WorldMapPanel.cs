@@ -13,7 +13,6 @@ using Civilization.GameLogic.Scene.World;
 using UnityEngine.UI.Extensions;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Helpers;
-using Civilization.Core.Define;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Service;

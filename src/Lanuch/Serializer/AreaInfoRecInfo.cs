@@ -7,6 +7,8 @@ namespace Civilization.Lanuch.Serializer
     public class AreaInfoRecInfo
     {
         [SerializeField]
+        private int mID;
+        [SerializeField]
         private bool mNeedUnlock;
         [SerializeField]
         private int mArmyID;
@@ -14,8 +16,6 @@ namespace Civilization.Lanuch.Serializer
         private List<int> mChunkList;
         [SerializeField]
         private string mModelPath;
-        [SerializeField]
-        private int mRegionState;
         [SerializeField]
         private int mAreaID;
         [SerializeField]
@@ -35,7 +35,7 @@ namespace Civilization.Lanuch.Serializer
         public int ArmyID { get { return mArmyID; } }
         public List<int> ChunkList { get { return mChunkList; } }
         public string ModelPath { get { return mModelPath; } }
-        public int RegionState { get { return mRegionState; } }
+        public int RegionState { get; set; }
         public int AreaID { get { return mAreaID; } }
         public int CityType { get { return mCityType; } }
         public string Layer { get { return mLayer; } }
@@ -43,5 +43,6 @@ namespace Civilization.Lanuch.Serializer
         public string CloudEffectPath { get { return mCloudEffectPath; } }
         public float Width { get { return mWidth; } }
         public float Height { get { return mHeight; } }
+        public int ID { get { return mID; } }
     }
 }

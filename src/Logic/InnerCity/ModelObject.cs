@@ -3,11 +3,9 @@ namespace Civilization.Logic.InnerCity
 {
     using UnityEngine;
     using Help;
-    using Lanuch.Const;
     using Launch.Utils.Character;
     using Launch.Helpers;
     using GameLogic.Define;
-    using Lanuch.Manager;
     using Lanuch.Serializer;
     using GameLogic.Service;
     using GameLogic;
@@ -16,7 +14,6 @@ namespace Civilization.Logic.InnerCity
     using Launch.Define;
     using Launch.Utils.Character.Data;
     using Core.Var;
-    using Lanuch.Model.Collection;
     using GameLogic.Model.Collection;
 
     /// <summary>
