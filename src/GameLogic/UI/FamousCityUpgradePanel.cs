@@ -18,7 +18,6 @@ using Callback = Civilization.Launch.Layer.Callback;
 using Page = Civilization.Launch.Page;
 using PageMode = Civilization.Launch.PageMode;
 using SceneObserver = Civilization.Launch.SceneObserver;
-using SignalsFunc00 = SignalsFunc0.SignalsFunc00;
 using CText = UnityEngine.UI.Extends.CText;
 
 namespace Civilization.GameLogic.UI

@@ -12,8 +12,6 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
-using RequestList = Msg_Request.RequestList;
-using RequestCode = Msg_Request.RequestCode;
 using Event = Civilization.GameLogic.Event.Event;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Model;
