@@ -111,12 +111,12 @@ public class AidedService : IPlatformService
             if (handler != null)
             {
                 mCheckNewVersionHandler = handler;
-                AndroidJavaBridge.CallStaticRegister("checkNewVersion", "com.renveno.mobilesdk.platform.MobileSDKUtil", updateUrl);
+                SnailSDKUtil.CallStaticRegister("checkNewVersion", "com.renveno.mobilesdk.platform.MobileSDKUtil", updateUrl);
             }
 
             if (handler == null)
             {
-                AndroidJavaBridge.CallStaticRegister("checkNewVersionNoCallback", "com.renveno.mobilesdk.platform.MobileSDKUtil", updateUrl);
+                SnailSDKUtil.CallStaticRegister("checkNewVersionNoCallback", "com.renveno.mobilesdk.platform.MobileSDKUtil", updateUrl);
             }
         }
 
@@ -260,7 +260,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("setNotification", "com.renveno.mobilesdk.platform.MobileSDKUtil", title, content);
+            SnailSDKUtil.CallStaticRegister("setNotification", "com.renveno.mobilesdk.platform.MobileSDKUtil", title, content);
 
         }
 
@@ -274,7 +274,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("notifyAt", "com.renveno.mobilesdk.platform.MobileSDKUtil", hour, minutes);
+            SnailSDKUtil.CallStaticRegister("notifyAt", "com.renveno.mobilesdk.platform.MobileSDKUtil", hour, minutes);
         }
 
         if (LaunchInfo.bIPhone)
@@ -287,7 +287,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("notifyEverydayAt", "com.renveno.mobilesdk.platform.MobileSDKUtil", hour, minutes);
+            SnailSDKUtil.CallStaticRegister("notifyEverydayAt", "com.renveno.mobilesdk.platform.MobileSDKUtil", hour, minutes);
         }
 
         if (LaunchInfo.bIPhone)
@@ -300,7 +300,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("notifyWeeklyAt", "com.renveno.mobilesdk.platform.MobileSDKUtil", week, hour, minutes);
+            SnailSDKUtil.CallStaticRegister("notifyWeeklyAt", "com.renveno.mobilesdk.platform.MobileSDKUtil", week, hour, minutes);
         }
 
         if (LaunchInfo.bIPhone)
@@ -313,7 +313,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("notifyAfterMinutes", "com.renveno.mobilesdk.platform.MobileSDKUtil", minutes);
+            SnailSDKUtil.CallStaticRegister("notifyAfterMinutes", "com.renveno.mobilesdk.platform.MobileSDKUtil", minutes);
         }
 
         if (LaunchInfo.bIPhone)
@@ -334,7 +334,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("cancelAllNotifications", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("cancelAllNotifications", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -346,7 +346,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("startPushService", "com.renveno.mobilesdk.platform.MobileSDKUtil", apiKey, host, port);
+            SnailSDKUtil.CallStaticRegister("startPushService", "com.renveno.mobilesdk.platform.MobileSDKUtil", apiKey, host, port);
         }
     }
 
@@ -354,7 +354,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("stopPushService", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("stopPushService", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
     }
 
@@ -363,7 +363,7 @@ public class AidedService : IPlatformService
         string appPackageVersion = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            appPackageVersion = AndroidJavaBridge.CallStaticResult<string>("getAppVersion", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            appPackageVersion = SnailSDKUtil.CallStaticResult<string>("getAppVersion", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -401,7 +401,7 @@ public class AidedService : IPlatformService
         string lifecycleId = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            lifecycleId = AndroidJavaBridge.CallStaticResult<string>("getLifeCycleId", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            lifecycleId = SnailSDKUtil.CallStaticResult<string>("getLifeCycleId", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -416,7 +416,7 @@ public class AidedService : IPlatformService
         string finger = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            finger = AndroidJavaBridge.CallStaticResult<string>("getMD5FingerPrint", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            finger = SnailSDKUtil.CallStaticResult<string>("getMD5FingerPrint", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return finger;
@@ -427,7 +427,7 @@ public class AidedService : IPlatformService
         string finger = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            finger = AndroidJavaBridge.CallStaticResult<string>("getSHA1FingerPrint", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            finger = SnailSDKUtil.CallStaticResult<string>("getSHA1FingerPrint", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return finger;
@@ -438,7 +438,7 @@ public class AidedService : IPlatformService
         string ip = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            ip = AndroidJavaBridge.CallStaticResult<string>("getIPAddress", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            ip = SnailSDKUtil.CallStaticResult<string>("getIPAddress", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -453,7 +453,7 @@ public class AidedService : IPlatformService
         string serial = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            serial = AndroidJavaBridge.CallStaticResult<string>("getSerial", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            serial = SnailSDKUtil.CallStaticResult<string>("getSerial", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return serial;
@@ -468,7 +468,7 @@ public class AidedService : IPlatformService
         string deviceId = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            deviceId = AndroidJavaBridge.CallStaticResult<string>("getDeviceID", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            deviceId = SnailSDKUtil.CallStaticResult<string>("getDeviceID", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -530,7 +530,7 @@ public class AidedService : IPlatformService
         string operatorName = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            operatorName = AndroidJavaBridge.CallStaticResult<string>("getProviderName", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            operatorName = SnailSDKUtil.CallStaticResult<string>("getProviderName", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -587,7 +587,7 @@ public class AidedService : IPlatformService
         int availableMemorySize = int.MaxValue;
         if (LaunchInfo.bAndroid)
         {
-            availableMemorySize = AndroidJavaBridge.CallStaticResult<int>("getAvailableMemorySize", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            availableMemorySize = SnailSDKUtil.CallStaticResult<int>("getAvailableMemorySize", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -602,7 +602,7 @@ public class AidedService : IPlatformService
         int totalMemorySize = 0;
         if (LaunchInfo.bAndroid)
         {
-            totalMemorySize = AndroidJavaBridge.CallStaticResult<int>("getTotalMemorySize", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            totalMemorySize = SnailSDKUtil.CallStaticResult<int>("getTotalMemorySize", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         else if (LaunchInfo.bIPhone)
         {
@@ -624,7 +624,7 @@ public class AidedService : IPlatformService
         float batteryTemp = float.MinValue;
         if (LaunchInfo.bAndroid)
         {
-            batteryTemp = AndroidJavaBridge.CallStaticResult<float>("getBatteryTemp", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            batteryTemp = SnailSDKUtil.CallStaticResult<float>("getBatteryTemp", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return batteryTemp;
@@ -649,7 +649,7 @@ public class AidedService : IPlatformService
         int restSdCardSpace = 1024*1024;
         if (LaunchInfo.bAndroid)
         {
-            restSdCardSpace = AndroidJavaBridge.CallStaticResult<int>("getRestSDCardSpace", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            restSdCardSpace = SnailSDKUtil.CallStaticResult<int>("getRestSDCardSpace", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -668,7 +668,7 @@ public class AidedService : IPlatformService
         int totalSdCardSpace = int.MaxValue;
         if (LaunchInfo.bAndroid)
         {
-            totalSdCardSpace = AndroidJavaBridge.CallStaticResult<int>("getTotalSDCardSpace", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            totalSdCardSpace = SnailSDKUtil.CallStaticResult<int>("getTotalSDCardSpace", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -683,7 +683,7 @@ public class AidedService : IPlatformService
         int screenWitdh = 0;
         if (LaunchInfo.bAndroid)
         {
-            screenWitdh = AndroidJavaBridge.CallStaticResult<int>("getScreenWidth", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            screenWitdh = SnailSDKUtil.CallStaticResult<int>("getScreenWidth", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return screenWitdh;
@@ -694,7 +694,7 @@ public class AidedService : IPlatformService
         int screenHeight = 0;
         if (LaunchInfo.bAndroid)
         {
-            screenHeight = AndroidJavaBridge.CallStaticResult<int>("getScreenHeight", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            screenHeight = SnailSDKUtil.CallStaticResult<int>("getScreenHeight", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return screenHeight;
@@ -705,7 +705,7 @@ public class AidedService : IPlatformService
         string[] allApps = null;
         if (LaunchInfo.bAndroid)
         {
-            allApps = AndroidJavaBridge.CallStaticResult<string[]>("getAllApps", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            allApps = SnailSDKUtil.CallStaticResult<string[]>("getAllApps", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return allApps;
@@ -716,7 +716,7 @@ public class AidedService : IPlatformService
         bool isRoot = false;
         if (LaunchInfo.bAndroid)
         {
-            isRoot =  AndroidJavaBridge.CallStaticResult<bool>("isRoot", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            isRoot =  SnailSDKUtil.CallStaticResult<bool>("isRoot", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -736,7 +736,7 @@ public class AidedService : IPlatformService
         int netWorkType = 0;
         if (LaunchInfo.bAndroid)
         {
-            netWorkType = int.Parse(AndroidJavaBridge.CallStaticResult<string>("getNetworkType", "com.renveno.mobilesdk.platform.MobileSDKUtil"));
+            netWorkType = int.Parse(SnailSDKUtil.CallStaticResult<string>("getNetworkType", "com.renveno.mobilesdk.platform.MobileSDKUtil"));
             return netWorkType;
         }
         else if (LaunchInfo.bIPhone)
@@ -763,7 +763,7 @@ public class AidedService : IPlatformService
         string osName = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            osName = AndroidJavaBridge.CallStaticResult<string>("getOSName", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            osName = SnailSDKUtil.CallStaticResult<string>("getOSName", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -778,7 +778,7 @@ public class AidedService : IPlatformService
         string osVersion = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            osVersion = AndroidJavaBridge.CallStaticResult<string>("getOSVersion", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            osVersion = SnailSDKUtil.CallStaticResult<string>("getOSVersion", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -792,7 +792,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            return AndroidJavaBridge.CallStaticResult<string>("getDeviceName", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            return SnailSDKUtil.CallStaticResult<string>("getDeviceName", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {
@@ -809,7 +809,7 @@ public class AidedService : IPlatformService
         bool isMounted = true ;
         if (LaunchInfo.bAndroid)
         {
-            isMounted = AndroidJavaBridge.CallStaticResult<bool>("isMountedSDCard", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            isMounted = SnailSDKUtil.CallStaticResult<bool>("isMountedSDCard", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return isMounted;
@@ -823,7 +823,7 @@ public class AidedService : IPlatformService
         bool netAvaible = true;
         if (LaunchInfo.bAndroid)
         {
-            netAvaible = AndroidJavaBridge.CallStaticResult<bool>("isNetworkAvailable", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            netAvaible = SnailSDKUtil.CallStaticResult<bool>("isNetworkAvailable", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return netAvaible;
@@ -834,7 +834,7 @@ public class AidedService : IPlatformService
         bool isInstallfFirst = false;
         if (LaunchInfo.bAndroid)
         {
-            isInstallfFirst = AndroidJavaBridge.CallStaticResult<bool>("isInstalledFirst", "com.renveno.mobilesdk.platform.MobileSDKUtil", appPackage);
+            isInstallfFirst = SnailSDKUtil.CallStaticResult<bool>("isInstalledFirst", "com.renveno.mobilesdk.platform.MobileSDKUtil", appPackage);
         }
 
         return isInstallfFirst;
@@ -845,7 +845,7 @@ public class AidedService : IPlatformService
         bool isInstallfSecond = false;
         if (LaunchInfo.bAndroid)
         {
-            isInstallfSecond = AndroidJavaBridge.CallStaticResult<bool>("isInstalledSecond", "com.renveno.mobilesdk.platform.MobileSDKUtil", appPackage, version);
+            isInstallfSecond = SnailSDKUtil.CallStaticResult<bool>("isInstalledSecond", "com.renveno.mobilesdk.platform.MobileSDKUtil", appPackage, version);
         }
 
         return isInstallfSecond;
@@ -856,7 +856,7 @@ public class AidedService : IPlatformService
         bool isObox = false;
         if (LaunchInfo.bAndroid)
         {
-            isObox = AndroidJavaBridge.CallStaticResult<bool>("isObox", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            isObox = SnailSDKUtil.CallStaticResult<bool>("isObox", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return isObox;
@@ -867,7 +867,7 @@ public class AidedService : IPlatformService
         bool isMuchPhone = false;
         if (LaunchInfo.bAndroid)
         {
-            isMuchPhone = AndroidJavaBridge.CallStaticResult<bool>("isMuchPhone", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            isMuchPhone = SnailSDKUtil.CallStaticResult<bool>("isMuchPhone", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return isMuchPhone;
@@ -878,7 +878,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("openBrowser", "com.renveno.mobilesdk.platform.MobileSDKUtil", url);
+            SnailSDKUtil.CallStaticRegister("openBrowser", "com.renveno.mobilesdk.platform.MobileSDKUtil", url);
         }
         if (LaunchInfo.bIPhone)
         {
@@ -915,7 +915,7 @@ public class AidedService : IPlatformService
         int resourceId = 0;
         if (LaunchInfo.bAndroid)
         {
-            resourceId =  AndroidJavaBridge.CallStaticResult<int>("getResourceId", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            resourceId =  SnailSDKUtil.CallStaticResult<int>("getResourceId", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return resourceId;
@@ -930,7 +930,7 @@ public class AidedService : IPlatformService
         mClearBackgroundProcessHandler = handler;
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("clearBackgroundProcess", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("clearBackgroundProcess", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
     }
 
@@ -943,7 +943,7 @@ public class AidedService : IPlatformService
         mRequestPermissionHandler = handler;
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("requestPermission", "com.renveno.mobilesdk.platform.MobileSDKUtil", permisson);
+            SnailSDKUtil.CallStaticRegister("requestPermission", "com.renveno.mobilesdk.platform.MobileSDKUtil", permisson);
         }
     }
 
@@ -952,7 +952,7 @@ public class AidedService : IPlatformService
         mRequestPermissionHandler = handler;
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("requestPermissionNew", "com.renveno.mobilesdk.platform.MobileSDKUtil", permission);
+            SnailSDKUtil.CallStaticRegister("requestPermissionNew", "com.renveno.mobilesdk.platform.MobileSDKUtil", permission);
         }
 
     }
@@ -961,7 +961,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("startIllegalAppWatcher", "com.renveno.mobilesdk.platform.MobileSDKUtil", illegalInstallApp, illegalRunningApp);
+            SnailSDKUtil.CallStaticRegister("startIllegalAppWatcher", "com.renveno.mobilesdk.platform.MobileSDKUtil", illegalInstallApp, illegalRunningApp);
         }
     }
 
@@ -969,7 +969,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("stopIllegalAppWatcher", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("stopIllegalAppWatcher", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
     }
 
@@ -978,7 +978,7 @@ public class AidedService : IPlatformService
         bool isUpgradeInstall = false;
         if (LaunchInfo.bAndroid)
         {
-            isUpgradeInstall = AndroidJavaBridge.CallStaticResult<bool>("isUpgradeInstall", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            isUpgradeInstall = SnailSDKUtil.CallStaticResult<bool>("isUpgradeInstall", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return isUpgradeInstall;
@@ -988,7 +988,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("checkNewPatch", "com.renveno.mobilesdk.platform.MobileSDKUtil", url);
+            SnailSDKUtil.CallStaticRegister("checkNewPatch", "com.renveno.mobilesdk.platform.MobileSDKUtil", url);
         }
     }
 
@@ -1001,7 +1001,7 @@ public class AidedService : IPlatformService
         int cpuCounts = 2;
         if (LaunchInfo.bAndroid)
         {
-            cpuCounts = AndroidJavaBridge.CallStaticResult<int>("getCpuCores", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            cpuCounts = SnailSDKUtil.CallStaticResult<int>("getCpuCores", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return cpuCounts;
@@ -1011,7 +1011,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("installApp", "com.renveno.mobilesdk.platform.MobileSDKUtil", apkName);
+            SnailSDKUtil.CallStaticRegister("installApp", "com.renveno.mobilesdk.platform.MobileSDKUtil", apkName);
         }
     }
 
@@ -1020,7 +1020,7 @@ public class AidedService : IPlatformService
         string macAddress = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            macAddress = AndroidJavaBridge.CallStaticResult<string>("getMacAddress", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            macAddress = SnailSDKUtil.CallStaticResult<string>("getMacAddress", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return macAddress;
@@ -1030,7 +1030,7 @@ public class AidedService : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("putPastPadString", "com.renveno.mobilesdk.platform.MobileSDKUtil", text);
+            SnailSDKUtil.CallStaticRegister("putPastPadString", "com.renveno.mobilesdk.platform.MobileSDKUtil", text);
         }
     }
 
@@ -1039,7 +1039,7 @@ public class AidedService : IPlatformService
         string copyString = string.Empty;
         if (LaunchInfo.bAndroid)
         {
-            copyString = AndroidJavaBridge.CallStaticResult<string>("pullPastPadString", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            copyString = SnailSDKUtil.CallStaticResult<string>("pullPastPadString", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return copyString;
@@ -1050,7 +1050,7 @@ public class AidedService : IPlatformService
         string cpuModel = String.Empty;
         if (LaunchInfo.bAndroid)
         {
-            cpuModel = AndroidJavaBridge.CallStaticResult<string>("getCpuModel", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            cpuModel = SnailSDKUtil.CallStaticResult<string>("getCpuModel", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         return cpuModel;
@@ -1064,7 +1064,7 @@ public class AidedService : IPlatformService
         string cpuModel = "armv7";
         if (LaunchInfo.bAndroid)
         {
-            cpuModel = AndroidJavaBridge.CallStaticResult<string>("getCpuFramework", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            cpuModel = SnailSDKUtil.CallStaticResult<string>("getCpuFramework", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (LaunchInfo.bIPhone)
         {

@@ -105,7 +105,7 @@ public class AndroidShopDataMgr : ShopDataManager
 		}
 		else
 		{
-			AndroidJavaBridge.CallStaticRegister("getSkuDetails", "com.renveno.sdk.CPlatformSupport", aa1);
+			SnailSDKUtil.CallStaticRegister("getSkuDetails", "com.renveno.sdk.CPlatformSupport", aa1);
 		}
 	}
 

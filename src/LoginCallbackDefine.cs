@@ -157,11 +157,11 @@ public class LoginService : IPlatformService
             // name is configured, and it must come before the login call.
             if (serInfo != null && string.IsNullOrEmpty(Config.strChannelUniqueName))
             {
-                AndroidJavaBridge.CallStaticRegister("setOverseasMigrationHome", "com.renveno.sdk.CPlatformSupport", (int)serInfo.mSpecialType);
+                SnailSDKUtil.CallStaticRegister("setOverseasMigrationHome", "com.renveno.sdk.CPlatformSupport", (int)serInfo.mSpecialType);
 
             }
             
-            AndroidJavaBridge.CallStaticRegister("login");
+            SnailSDKUtil.CallStaticRegister("login");
         }
 
         if (LaunchInfo.bIPhone)
@@ -188,7 +188,7 @@ public class LoginService : IPlatformService
 				LogHelper.LogWarning("ChannelDoLogout" + (handler != null) + "  flag=" + flag);
 			}
 			
-			AndroidJavaBridge.CallStaticRegister("logout");
+			SnailSDKUtil.CallStaticRegister("logout");
 		}
 		
 		if (LaunchInfo.bIPhone)
@@ -211,7 +211,7 @@ public class LoginService : IPlatformService
 
         if (serInfo != null && string.IsNullOrEmpty(Config.strChannelUniqueName))
         {
-            AndroidJavaBridge.CallStaticRegister("setOverseasMigrationHome", "com.renveno.sdk.CPlatformSupport", (int)serInfo.mSpecialType);
+            SnailSDKUtil.CallStaticRegister("setOverseasMigrationHome", "com.renveno.sdk.CPlatformSupport", (int)serInfo.mSpecialType);
 
         }
         onSwitchAccountHandler = handler;
@@ -222,7 +222,7 @@ public class LoginService : IPlatformService
 				LogHelper.LogWarning("ChannelDoLogout" + (handler != null) + "  serverid=" + serverid);
 			}
 			
-			AndroidJavaBridge.CallStaticRegister("switchAccount");
+			SnailSDKUtil.CallStaticRegister("switchAccount");
 		}
 		
 		if (LaunchInfo.bIPhone)

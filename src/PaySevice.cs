@@ -138,7 +138,7 @@ public class PaySevice : IPlatformService
 
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("createOrderOverseaOffical", null, serverId, accountID, accountUid, productId, price, name, extra);
+            SnailSDKUtil.CallStaticRegister("createOrderOverseaOffical", null, serverId, accountID, accountUid, productId, price, name, extra);
         }
     }
 
@@ -164,7 +164,7 @@ public class PaySevice : IPlatformService
 
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("createOrderOffical", null, serverId, accountID, price, name, extra);
+            SnailSDKUtil.CallStaticRegister("createOrderOffical", null, serverId, accountID, price, name, extra);
         }
     }
 
@@ -188,7 +188,7 @@ public class PaySevice : IPlatformService
 
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("createOrderNew", null, serverId, accountID, price, extra);
+            SnailSDKUtil.CallStaticRegister("createOrderNew", null, serverId, accountID, price, extra);
         }
     }
 
@@ -211,7 +211,7 @@ public class PaySevice : IPlatformService
 
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("createOrder", null, serverId, accountID, extra);
+            SnailSDKUtil.CallStaticRegister("createOrder", null, serverId, accountID, extra);
         }
     }
 
@@ -237,7 +237,7 @@ public class PaySevice : IPlatformService
     {
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("doPay", null, serial, productId, amout, price, 
+            SnailSDKUtil.CallStaticRegister("doPay", null, serial, productId, amout, price, 
                 productName, desc, userId, fontUrl, backUrl, token, channelOrder, signature, extra, jsonStr);
         }
     }
@@ -292,7 +292,7 @@ public class PaySevice : IPlatformService
         // different native doPay signature.
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("doPay", null, serial, productId, amout, price, 
+            SnailSDKUtil.CallStaticRegister("doPay", null, serial, productId, amout, price, 
                 productName, desc, userId, fontUrl, backUrl, token, channelOrder, signature, extra);
         }
     }
@@ -329,7 +329,7 @@ public class PaySevice : IPlatformService
         {
             // Sends a purchase token back to the channel to finish a consumption that is still
             // pending.
-            AndroidJavaBridge.CallStaticRegister("ConsumeGalvoRioPoint", null, purchaseToken);
+            SnailSDKUtil.CallStaticRegister("ConsumeGalvoRioPoint", null, purchaseToken);
         }
     }
 
@@ -347,7 +347,7 @@ public class PaySevice : IPlatformService
 
         if (LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("GetProductPrice", null, pids, types);
+            SnailSDKUtil.CallStaticRegister("GetProductPrice", null, pids, types);
         }
     }
 

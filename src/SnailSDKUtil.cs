@@ -25,7 +25,7 @@ public class SnailSDKUtil {
     }
 
     //调用静态无返回值的方法
-    public static void CallStaticRegister(string method, string className,params object[] objects){
+    public static void CallStaticRegister(string method, string className = null, params object[] objects){
 
     }
 

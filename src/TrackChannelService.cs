@@ -17,7 +17,7 @@ public class TrackChannelService : IPlatformService
         // Only Android reports this login; on iOS the call does nothing.
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("callectSubmitLogin", null, level, rolename, roleid, viplevel, serverid, servername, accountid, extra);
+            SnailSDKUtil.CallStaticRegister("callectSubmitLogin", null, level, rolename, roleid, viplevel, serverid, servername, accountid, extra);
         }
     }
 
@@ -33,7 +33,7 @@ public class TrackChannelService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("callCreateRoleFunction", null, rolename, roleid, serverid, servername, extra);
+            SnailSDKUtil.CallStaticRegister("callCreateRoleFunction", null, rolename, roleid, serverid, servername, extra);
         }
 
         // iOS receives only serverid and roleid, split over two calls; the role name, server name
@@ -59,7 +59,7 @@ public class TrackChannelService : IPlatformService
 
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("callRoleLevelUpFunction", null, level, rolename, roleid, serverid, servername, extra);
+            SnailSDKUtil.CallStaticRegister("callRoleLevelUpFunction", null, level, rolename, roleid, serverid, servername, extra);
         }
         // iOS gets only the level; the role and server details go to Android alone.
         if (Civilization.Launch.LaunchInfo.bIPhone)
@@ -75,7 +75,7 @@ public class TrackChannelService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("enterUserCenterFunction", null);
+            SnailSDKUtil.CallStaticRegister("enterUserCenterFunction", null);
         }
     }
 
@@ -90,7 +90,7 @@ public class TrackChannelService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("roleSubmitTaskFunction", null, taskID, taskName, serverID, serverName);
+            SnailSDKUtil.CallStaticRegister("roleSubmitTaskFunction", null, taskID, taskName, serverID, serverName);
         }
     }
 
@@ -102,7 +102,7 @@ public class TrackChannelService : IPlatformService
      */
     public void ChannelTrackRoleCost(int cost, string serverID, string serverName)
     {
-        AndroidJavaBridge.CallStaticRegister("roleCostFunction", null, cost, serverID, serverName);
+        SnailSDKUtil.CallStaticRegister("roleCostFunction", null, cost, serverID, serverName);
     }
 
     /**
@@ -115,7 +115,7 @@ public class TrackChannelService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("roleRankFunction", null, rank, serverID, serverName);
+            SnailSDKUtil.CallStaticRegister("roleRankFunction", null, rank, serverID, serverName);
         }
     }
 
@@ -130,7 +130,7 @@ public class TrackChannelService : IPlatformService
 
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("friendNumFunction", null, friends, serverID, serverName);
+            SnailSDKUtil.CallStaticRegister("friendNumFunction", null, friends, serverID, serverName);
         }
     }
 

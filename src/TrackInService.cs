@@ -50,7 +50,7 @@ public class TrackInService : IPlatformService
 
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            result = AndroidJavaBridge.CallStaticResult<string>("getMediaID", null);
+            result = SnailSDKUtil.CallStaticResult<string>("getMediaID", null);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -73,7 +73,7 @@ public class TrackInService : IPlatformService
             // int.Parse throws FormatException for a non-numeric gameid and ArgumentNullException
             // for null; web games pass "0", which becomes 0. The same applies wherever gameid is
             // parsed below.
-            AndroidJavaBridge.CallStaticRegister("adsOnStart", "com.renveno.mobilesdk.platform.MobileSDKUtil", mediaID, account, int.Parse(gameid));
+            SnailSDKUtil.CallStaticRegister("adsOnStart", "com.renveno.mobilesdk.platform.MobileSDKUtil", mediaID, account, int.Parse(gameid));
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -91,7 +91,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("adsOnStop", "com.renveno.mobilesdk.platform.MobileSDKUtil", mediaID, account, int.Parse(gameid));
+            SnailSDKUtil.CallStaticRegister("adsOnStop", "com.renveno.mobilesdk.platform.MobileSDKUtil", mediaID, account, int.Parse(gameid));
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -110,7 +110,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("adsEvent", "com.renveno.mobilesdk.platform.MobileSDKUtil", eventid, mediaID, account, int.Parse(gameid));
+            SnailSDKUtil.CallStaticRegister("adsEvent", "com.renveno.mobilesdk.platform.MobileSDKUtil", eventid, mediaID, account, int.Parse(gameid));
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -130,8 +130,8 @@ public class TrackInService : IPlatformService
         {
             // Android splits init into two calls: game and channel ids first, then the statistics
             // address and the overseas flag.
-            AndroidJavaBridge.CallStaticRegister("actionInit", "com.renveno.mobilesdk.platform.MobileSDKUtil", int.Parse(gameid), channelid);
-            AndroidJavaBridge.CallStaticRegister("dataCollectInit", "com.renveno.mobilesdk.platform.MobileSDKUtil", address, abroad);
+            SnailSDKUtil.CallStaticRegister("actionInit", "com.renveno.mobilesdk.platform.MobileSDKUtil", int.Parse(gameid), channelid);
+            SnailSDKUtil.CallStaticRegister("dataCollectInit", "com.renveno.mobilesdk.platform.MobileSDKUtil", address, abroad);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -146,7 +146,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("actionOnStart", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("actionOnStart", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -161,7 +161,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("actionOnStop", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("actionOnStop", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -177,7 +177,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("engineStart", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("engineStart", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -190,7 +190,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("initChannelSDK", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("initChannelSDK", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -203,7 +203,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("actionActivate", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("actionActivate", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         if (Civilization.Launch.LaunchInfo.bIPhone)
@@ -217,7 +217,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("actionLaunch", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("actionLaunch", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         if (Civilization.Launch.LaunchInfo.bIPhone)
@@ -230,7 +230,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("updateResSuccess", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("updateResSuccess", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         if (Civilization.Launch.LaunchInfo.bIPhone)
@@ -247,7 +247,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("actionLoadResource", "com.renveno.mobilesdk.platform.MobileSDKUtil", isSuccess, actTime);
+            SnailSDKUtil.CallStaticRegister("actionLoadResource", "com.renveno.mobilesdk.platform.MobileSDKUtil", isSuccess, actTime);
         }
 
         if (Civilization.Launch.LaunchInfo.bIPhone)
@@ -267,7 +267,7 @@ public class TrackInService : IPlatformService
         {
             // Android receives actTime before isSuccess, unlike the parameter list and the iOS
             // call; swapping them changes what the native method gets.
-            AndroidJavaBridge.CallStaticRegister("actionCreateRole", "com.renveno.mobilesdk.platform.MobileSDKUtil", rolename, actTime, isSuccess);
+            SnailSDKUtil.CallStaticRegister("actionCreateRole", "com.renveno.mobilesdk.platform.MobileSDKUtil", rolename, actTime, isSuccess);
         }
 
         if (Civilization.Launch.LaunchInfo.bIPhone)
@@ -294,7 +294,7 @@ public class TrackInService : IPlatformService
             {
                 Debug.LogWarning("account" + account + "RoleName" + roleName + "ServerID" + serverId + "ServerIPD" + serverIp + "isSuccess" + isSuccess + "actTime" + actTime);
             }
-            AndroidJavaBridge.CallStaticRegister("actionLogin", "com.renveno.mobilesdk.platform.MobileSDKUtil", account, roleName, serverId, serverIp, isSuccess, actTime);
+            SnailSDKUtil.CallStaticRegister("actionLogin", "com.renveno.mobilesdk.platform.MobileSDKUtil", account, roleName, serverId, serverIp, isSuccess, actTime);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -308,7 +308,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("enterGame", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("enterGame", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
 
         if (Civilization.Launch.LaunchInfo.bIPhone)
@@ -326,7 +326,7 @@ public class TrackInService : IPlatformService
         // MobileTrackActionOffLine reaches iOS only.
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("actionExit", "com.renveno.mobilesdk.platform.MobileSDKUtil", actTime);
+            SnailSDKUtil.CallStaticRegister("actionExit", "com.renveno.mobilesdk.platform.MobileSDKUtil", actTime);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -353,7 +353,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("sendDeviceFrame", "com.renveno.mobilesdk.platform.MobileSDKUtil", frame);
+            SnailSDKUtil.CallStaticRegister("sendDeviceFrame", "com.renveno.mobilesdk.platform.MobileSDKUtil", frame);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -386,7 +386,7 @@ public class TrackInService : IPlatformService
         {
             mOnTrackTrimMemoryHandler = handler;
 
-            AndroidJavaBridge.CallStaticRegister("unityTrimMemoryListener", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("unityTrimMemoryListener", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
     }
 
@@ -411,7 +411,7 @@ public class TrackInService : IPlatformService
             // Android receives only gameid, channelName, channelid, the phone flag and
             // gameFilePath; the three URLs, role name and account reach iOS only. gameid is passed
             // on as a string here, not parsed.
-            AndroidJavaBridge.CallStaticRegister("crashInitExceptionCatcher", "com.renveno.mobilesdk.platform.MobileSDKUtil", gameid, channelName, channelid, enbaleSubmitPhoneNumber, gameFilePath);
+            SnailSDKUtil.CallStaticRegister("crashInitExceptionCatcher", "com.renveno.mobilesdk.platform.MobileSDKUtil", gameid, channelName, channelid, enbaleSubmitPhoneNumber, gameFilePath);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -427,7 +427,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("crashSetAccount", "com.renveno.mobilesdk.platform.MobileSDKUtil", account);
+            SnailSDKUtil.CallStaticRegister("crashSetAccount", "com.renveno.mobilesdk.platform.MobileSDKUtil", account);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -443,7 +443,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("crashSetRoleName", "com.renveno.mobilesdk.platform.MobileSDKUtil", rolename);
+            SnailSDKUtil.CallStaticRegister("crashSetRoleName", "com.renveno.mobilesdk.platform.MobileSDKUtil", rolename);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -459,7 +459,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("crashSetSceneId", "com.renveno.mobilesdk.platform.MobileSDKUtil", sceneId);
+            SnailSDKUtil.CallStaticRegister("crashSetSceneId", "com.renveno.mobilesdk.platform.MobileSDKUtil", sceneId);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -474,7 +474,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("crashTestNative", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("crashTestNative", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -489,7 +489,7 @@ public class TrackInService : IPlatformService
     {
         if (Civilization.Launch.LaunchInfo.bAndroid)
         {
-            AndroidJavaBridge.CallStaticRegister("crashTestJava", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            SnailSDKUtil.CallStaticRegister("crashTestJava", "com.renveno.mobilesdk.platform.MobileSDKUtil");
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -509,7 +509,7 @@ public class TrackInService : IPlatformService
             mOnTrackCommonTwoParamsHandler = handler;
 
             // Android gets only filePath; uploadUrl is used on iOS alone.
-            AndroidJavaBridge.CallStaticRegister("sendUpdateInfo", "com.renveno.mobilesdk.platform.MobileSDKUtil", filePath);
+            SnailSDKUtil.CallStaticRegister("sendUpdateInfo", "com.renveno.mobilesdk.platform.MobileSDKUtil", filePath);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -531,7 +531,7 @@ public class TrackInService : IPlatformService
             // field.
             mOnTrackCommonTwoParamsHandler = handler;
 
-            AndroidJavaBridge.CallStaticRegister("sendkartunToServer", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filePath);
+            SnailSDKUtil.CallStaticRegister("sendkartunToServer", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filePath);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -555,7 +555,7 @@ public class TrackInService : IPlatformService
             // upload still in flight goes to this handler.
             mOnTrackCommonThreeParamsHandler = handler;
 
-            AndroidJavaBridge.CallStaticRegister("uploadLogFile", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filename, fileid, type);
+            SnailSDKUtil.CallStaticRegister("uploadLogFile", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filename, fileid, type);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -579,7 +579,7 @@ public class TrackInService : IPlatformService
             // Replaces any handler left by the other two upload methods.
             mOnTrackCommonThreeParamsHandler = handler;
 
-            AndroidJavaBridge.CallStaticRegister("uploadLogFileByZip", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filename, fileid, zipsize, type);
+            SnailSDKUtil.CallStaticRegister("uploadLogFileByZip", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filename, fileid, zipsize, type);
         }
         if (Civilization.Launch.LaunchInfo.bIPhone)
         {
@@ -604,7 +604,7 @@ public class TrackInService : IPlatformService
         {
             mOnTrackCommonThreeParamsHandler = handler;
 
-            AndroidJavaBridge.CallStaticRegister("syncUploadLogFileByZip", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filename, fileid, zipsize, type);
+            SnailSDKUtil.CallStaticRegister("syncUploadLogFileByZip", "com.renveno.mobilesdk.platform.MobileSDKUtil", uploadUrl, filename, fileid, zipsize, type);
         }
     }
 

@@ -17,11 +17,8 @@ namespace FMOD.Studio
 {
     public enum PLAYBACK_STATE
     {
-        PLAYING,
-        SUSTAINING,
-        STOPPED,
-        STARTING,
-        STOPPING,
+        PLAYING = 0,
+        STOPPED = 2,
     }
 
     public enum STOP_MODE
