@@ -41,8 +41,6 @@ public abstract class UITweener : MonoBehaviour
     public Style style = Style.Once;
     public float delay = 0f;
     public float duration = 1f;
-    public bool ignoreTimeScale = true;
-    public bool useFixedUpdate = false;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     private bool mStarted = false;
@@ -51,7 +49,7 @@ public abstract class UITweener : MonoBehaviour
     private float mAmountPerDelta = 1000f;
     private float mFactor = 0f;
 
-    public float amountPerDelta
+    private float amountPerDelta
     {
         get
         {
@@ -77,12 +75,7 @@ public abstract class UITweener : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (!useFixedUpdate) DoUpdate();
-    }
-
-    protected virtual void FixedUpdate()
-    {
-        if (useFixedUpdate) DoUpdate();
+        DoUpdate();
     }
 
     protected virtual void OnDisable()
@@ -92,8 +85,9 @@ public abstract class UITweener : MonoBehaviour
 
     private void DoUpdate()
     {
-        float delta = ignoreTimeScale && !useFixedUpdate ? RealTime.deltaTime : Time.deltaTime;
-        float time = ignoreTimeScale && !useFixedUpdate ? RealTime.time : Time.time;
+        // Tweens run on real time, whatever the time scale.
+        float delta = RealTime.deltaTime;
+        float time = RealTime.time;
 
         if (!mStarted)
         {

@@ -123,7 +123,7 @@ public class UILabel : UIWidget
 public class UISpriteAnimation : MonoBehaviour
 {
     public int framesPerSecond = 30;
-    public bool loop = true;
+    private bool loop = true;
 
     private UISprite mSprite;
     private float mDelta = 0f;
