@@ -6,7 +6,7 @@ namespace SevenZip.Compression.RangeCoder
 {
     public class Decoder
     {
-        public const uint kTopValue = (1 << 24);
+        internal const uint kTopValue = (1 << 24);
         public uint Range;
         public uint Code;
         public Stream Stream;
@@ -25,8 +25,8 @@ namespace SevenZip.Compression.RangeCoder
 
     public struct BitDecoder
     {
-        public const int kNumBitModelTotalBits = 11;
-        public const uint kBitModelTotal = (1 << kNumBitModelTotalBits);
+        private const int kNumBitModelTotalBits = 11;
+        private const uint kBitModelTotal = (1 << kNumBitModelTotalBits);
         private const int kNumMoveBits = 5;
 
         private uint Prob;

@@ -41,7 +41,7 @@ public abstract class UITweener : MonoBehaviour
     public Style style = Style.Once;
     public float delay = 0f;
     public float duration = 1f;
-    public List<EventDelegate> onFinished = new List<EventDelegate>();
+    private List<EventDelegate> onFinished = new List<EventDelegate>();
 
     private bool mStarted = false;
     private float mStartTime = 0f;
