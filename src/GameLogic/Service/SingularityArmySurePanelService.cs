@@ -11,7 +11,6 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Scene.World;
-using BaseLogic.ServerData;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;

@@ -2,7 +2,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
-using GameLogic.ServerLessTools;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Helpers;
-using Language.Lang;
 using Civilization.Launch.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Define;
 using Civilization.Lanuch.Serializer;
-using Language.Lang;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Helpers;

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Xml.Serializer;
-using Language.Lang;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.View;
 using Civilization.Launch.Define;
