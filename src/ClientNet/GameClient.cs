@@ -1,6 +1,5 @@
 using System;
 using SysUtils;
-using Gmaf = SysUtils.ExternMethods;
 using intptr = System.IntPtr;
 
 namespace ClientNet

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SysUtils;
-using Gmaf = SysUtils.ExternMethods;
 using intptr = System.IntPtr;
 
 namespace ClientNet

@@ -1,7 +1,5 @@
 using System;
 using SysUtils;
-using SockConst = SysUtils.Const;
-using Gmaf = SysUtils.ExternMethods;
 using intptr = System.IntPtr;
 using OnNetSystemEvent = Civilization.Launch.Delegate.OnNetSystemEvent;
 

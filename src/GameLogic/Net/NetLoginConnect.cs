@@ -6,7 +6,6 @@ using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Language;
 using ClientNet;
-using ClientNet.ClientDataHandle;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
