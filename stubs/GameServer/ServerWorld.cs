@@ -1,0 +1,383 @@
+// Stand-in for the game's server: its in-memory world of accounts and roles (see Program.cs).
+using System;
+using System.Collections.Generic;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Net;
+using ClientNet;
+using SysUtils;
+
+namespace GameServerStandIn
+{
+    public class ServerAccount
+    {
+        public string Name;
+        public string Password;
+        public int AccountId;
+        public string ValidateString;
+        public List<ServerRole> Roles = new List<ServerRole>();
+    }
+
+    public class ServerTable
+    {
+        public int Cols;
+        public List<VarStore> Rows = new List<VarStore>();
+    }
+
+    public class ServerRole
+    {
+        public int Index;
+        public string Name;
+        public UniqueID Ident;
+        public ServerAccount Account;
+        public readonly List<string> PropOrder = new List<string>();
+        public readonly Dictionary<string, IVar> Props = new Dictionary<string, IVar>();
+        public readonly Dictionary<string, ServerTable> Tables = new Dictionary<string, ServerTable>();
+
+        public void SetProp(string name, VAR_TYPE type, object value)
+        {
+            if (!Props.ContainsKey(name))
+                PropOrder.Add(name);
+            Props[name] = new VarValue(type, value);
+        }
+    }
+
+    /// <summary>
+    /// Accounts are made at their first login, with the password given then; an account holds at
+    /// most one role. Everything lives as long as the process.
+    /// </summary>
+    public class ServerWorld
+    {
+        public const int SERVER_ID = 1;
+        public const int HEARTBEAT_SECONDS = 30;
+
+        // Error codes this server answers with (NetEventCode.on_error_code).
+        public const int ERROR_NOT_LOGGED_IN = 1002;
+        public const int ERROR_ROLE_NAME_EMPTY = 1003;
+        public const int ERROR_ROLE_NAME_USED = 1004;
+        public const int ERROR_ROLE_LIMIT = 1005;
+        public const int ERROR_ROLE_NOT_FOUND = 1006;
+
+        private const int CUSTOM_HEARTBEAT = 17;
+        private const int CUSTOM_PUSH = 349;
+
+        private static readonly UniqueID SceneIdent = new UniqueID(1, 1);
+
+        private readonly object mLock = new object();
+        private readonly Dictionary<string, ServerAccount> mAccounts = new Dictionary<string, ServerAccount>();
+        private readonly Dictionary<int, Action<GameSession, VarStore>> mCustoms = new Dictionary<int, Action<GameSession, VarStore>>();
+        private readonly List<GameSession> mSessions = new List<GameSession>();
+        private int mNextAccountId = 1;
+        private uint mNextIdent = 100;
+
+        public ServerWorld()
+        {
+            mCustoms[CUSTOM_HEARTBEAT] = (session, args) => { };
+            mCustoms[CUSTOM_PUSH] = OnPush;
+        }
+
+        /// <summary>
+        /// 1 while more than 100 game sockets are open.
+        /// </summary>
+        public int Busy
+        {
+            get { lock (mLock) { return mSessions.Count > 100 ? 1 : 0; } }
+        }
+
+        public ServerAccount FindAccount(string name)
+        {
+            lock (mLock)
+            {
+                ServerAccount account;
+                mAccounts.TryGetValue(name, out account);
+                return account;
+            }
+        }
+
+        public void Connected(GameSession session)
+        {
+            lock (mLock)
+            {
+                mSessions.Add(session);
+            }
+            VarStore args = VarStore.CreateVarStore();
+            args.AddString(string.Empty);
+            args.AddString("127.0.0.1");
+            args.AddInt(0);
+            args.AddInt(HEARTBEAT_SECONDS);
+            session.Send(NetEventCode.on_server_msg_version, args);
+        }
+
+        public void Disconnected(GameSession session)
+        {
+            lock (mLock)
+            {
+                mSessions.Remove(session);
+            }
+        }
+
+        public void Handle(GameSession session, GameSender.Request request, VarStore args)
+        {
+            lock (mLock)
+            {
+                switch (request)
+                {
+                    case GameSender.Request.Login:
+                        Login(session, args.GetString(0), args.GetString(1), null);
+                        break;
+                    case GameSender.Request.LoginByString:
+                        Login(session, args.GetString(0), null, args.GetString(1));
+                        break;
+                    case GameSender.Request.LoginReconnect:
+                        if (Login(session, args.GetString(0), args.GetString(1), args.GetString(2)) && !string.IsNullOrEmpty(args.GetString(5)))
+                            ChooseRole(session, args.GetString(5));
+                        break;
+                    case GameSender.Request.CreateRole:
+                        CreateRole(session, args.GetWideStr(1), args.GetInt(2));
+                        break;
+                    case GameSender.Request.ChooseRole:
+                        ChooseRole(session, args.GetString(0));
+                        break;
+                    case GameSender.Request.Custom:
+                        Custom(session, args);
+                        break;
+                    case GameSender.Request.ClientReady:
+                        break;
+                    default:
+                        Console.WriteLine("GameServer: request " + request + " not served");
+                        break;
+                }
+            }
+        }
+
+        private static void SendError(GameSession session, int code)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(code);
+            session.Send(NetEventCode.on_error_code, args);
+        }
+
+        /// <summary>
+        /// A password login makes the account if it is new, else the password must match; a login
+        /// by string must bring the validate string this server last gave the account. A good login
+        /// gets a new validate string (on_charge_validstring) and the role list.
+        /// </summary>
+        private bool Login(GameSession session, string name, string password, string validate)
+        {
+            ServerAccount account;
+            if (string.IsNullOrEmpty(name))
+            {
+                SendError(session, (int)EnumErrorCode.GS_LOGIN_PASSWORD_ERROR);
+                return false;
+            }
+            if (!mAccounts.TryGetValue(name, out account))
+            {
+                if (validate != null && password == null)
+                {
+                    SendError(session, (int)EnumErrorCode.GS_LOGIN_PASSWORD_ERROR);
+                    return false;
+                }
+                account = new ServerAccount { Name = name, Password = password ?? string.Empty, AccountId = mNextAccountId++ };
+                mAccounts.Add(name, account);
+            }
+            else
+            {
+                bool byString = !string.IsNullOrEmpty(validate) && validate == account.ValidateString;
+                bool byPassword = password != null && password == account.Password;
+                if (!byString && !byPassword)
+                {
+                    SendError(session, (int)EnumErrorCode.GS_LOGIN_PASSWORD_ERROR);
+                    return false;
+                }
+            }
+
+            session.Account = account;
+            account.ValidateString = account.Name + ":" + Guid.NewGuid().ToString("N");
+            VarStore vstr = VarStore.CreateVarStore();
+            vstr.AddString(account.ValidateString);
+            session.Send(NetEventCode.on_charge_validstring, vstr);
+            SendRoles(session);
+            return true;
+        }
+
+        private void SendRoles(GameSession session)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            List<ServerRole> roles = session.Account.Roles;
+            args.AddInt(roles.Count);
+            foreach (ServerRole role in roles)
+            {
+                args.AddInt(role.Index);
+                args.AddWideStr(role.Name);
+                args.AddWideStr(string.Empty);
+                args.AddInt(0);
+                args.AddInt(0);
+            }
+            args.AddInt(0);
+            session.Send(NetEventCode.on_login_succeed, args);
+        }
+
+        private void CreateRole(GameSession session, string name, int portrait)
+        {
+            if (session.Account == null)
+            {
+                SendError(session, ERROR_NOT_LOGGED_IN);
+                return;
+            }
+            name = name == null ? string.Empty : name.Trim();
+            if (name.Length == 0)
+            {
+                SendError(session, ERROR_ROLE_NAME_EMPTY);
+                return;
+            }
+            if (session.Account.Roles.Count > 0)
+            {
+                SendError(session, ERROR_ROLE_LIMIT);
+                return;
+            }
+            foreach (ServerAccount other in mAccounts.Values)
+            {
+                foreach (ServerRole r in other.Roles)
+                {
+                    if (r.Name == name)
+                    {
+                        SendError(session, ERROR_ROLE_NAME_USED);
+                        return;
+                    }
+                }
+            }
+
+            ServerAccount account = session.Account;
+            ServerRole role = new ServerRole { Index = account.Roles.Count, Name = name, Account = account, Ident = new UniqueID(mNextIdent++, 1) };
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            role.SetProp("Name", VAR_TYPE.VAR_TYPE_WIDESTR, name);
+            role.SetProp("Uid", VAR_TYPE.VAR_TYPE_STRING, role.Ident.ToString());
+            role.SetProp("Account", VAR_TYPE.VAR_TYPE_STRING, account.Name);
+            role.SetProp("AccountUID", VAR_TYPE.VAR_TYPE_STRING, account.Name);
+            role.SetProp("AccountID", VAR_TYPE.VAR_TYPE_INT, account.AccountId);
+            role.SetProp("ServerID", VAR_TYPE.VAR_TYPE_INT, SERVER_ID);
+            role.SetProp("Level", VAR_TYPE.VAR_TYPE_INT, 1);
+            role.SetProp("PhotoID", VAR_TYPE.VAR_TYPE_INT, portrait);
+            role.SetProp("FirstLoginFlag", VAR_TYPE.VAR_TYPE_INT, 1);
+            role.SetProp("RoleCreateTime", VAR_TYPE.VAR_TYPE_INT64, now);
+            account.Roles.Add(role);
+            SendRoles(session);
+        }
+
+        /// <summary>
+        /// Puts the role in the scene: on_entry_scene, the views (hero, army, material), the
+        /// player object, then on_record_table and on_view_change to say all has come.
+        /// </summary>
+        private void ChooseRole(GameSession session, string name)
+        {
+            ServerRole role = null;
+            if (session.Account != null)
+            {
+                role = session.Account.Roles.Find(r => r.Name == name);
+            }
+            if (role == null)
+            {
+                SendError(session, session.Account == null ? ERROR_NOT_LOGGED_IN : ERROR_ROLE_NOT_FOUND);
+                return;
+            }
+            session.Role = role;
+            role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+
+            VarStore entry = VarStore.CreateVarStore();
+            entry.AddUniqueID(role.Ident);
+            entry.AddUniqueID(SceneIdent);
+            session.Send(NetEventCode.on_entry_scene, entry);
+
+            int[] views = { DataViewNameDefine.VIEWPORT_HERO, DataViewNameDefine.VIEWPORT_ARMY, DataViewNameDefine.VIEWPORT_MATERIAL };
+            foreach (int view in views)
+            {
+                VarStore create = VarStore.CreateVarStore();
+                create.AddInt(view);
+                create.AddInt(0);
+                create.AddInt(0);
+                create.AddInt(0);
+                session.Send(NetEventCode.on_create_view, create);
+            }
+
+            VarStore obj = VarStore.CreateVarStore();
+            obj.AddUniqueID(role.Ident);
+            WriteContent(obj, role);
+            session.Send(NetEventCode.on_add_object, obj);
+
+            VarStore tables = VarStore.CreateVarStore();
+            tables.AddUniqueID(role.Ident);
+            session.Send(NetEventCode.on_record_table, tables);
+
+            VarStore viewsDone = VarStore.CreateVarStore();
+            viewsDone.AddInt(views.Length);
+            session.Send(NetEventCode.on_view_change, viewsDone);
+        }
+
+        private static void WriteContent(VarStore args, ServerRole role)
+        {
+            args.AddInt(role.PropOrder.Count);
+            foreach (string name in role.PropOrder)
+            {
+                args.AddString(name);
+                args.AddVar(role.Props[name]);
+            }
+            args.AddInt(role.Tables.Count);
+            foreach (KeyValuePair<string, ServerTable> pair in role.Tables)
+            {
+                args.AddString(pair.Key);
+                args.AddInt(pair.Value.Cols);
+                args.AddInt(pair.Value.Rows.Count);
+                foreach (VarStore row in pair.Value.Rows)
+                {
+                    args.Append(row);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Changes a property of the session's role and tells the client
+        /// (on_object_property_change: ident, name, value).
+        /// </summary>
+        private static void ChangeProp(GameSession session, string name, VAR_TYPE type, object value)
+        {
+            session.Role.SetProp(name, type, value);
+            VarStore args = VarStore.CreateVarStore();
+            args.AddUniqueID(session.Role.Ident);
+            args.AddString(name);
+            args.AddVar(session.Role.Props[name]);
+            session.Send(NetEventCode.on_object_property_change, args);
+        }
+
+        /// <summary>
+        /// A custom message is its id, then its values; one this server does not serve is noted
+        /// and left unanswered.
+        /// </summary>
+        private void Custom(GameSession session, VarStore args)
+        {
+            int id = args.GetInt(0);
+            Action<GameSession, VarStore> handler;
+            if (!mCustoms.TryGetValue(id, out handler))
+            {
+                Console.WriteLine("GameServer: custom message " + id + " not served");
+                return;
+            }
+            if (session.Role == null && id != CUSTOM_HEARTBEAT)
+            {
+                SendError(session, ERROR_NOT_LOGGED_IN);
+                return;
+            }
+            VarStore payload = VarStore.CreateVarStore();
+            payload.Append(args, 1, args.GetCount());
+            handler(session, payload);
+        }
+
+        /// <summary>
+        /// 349: 0, the client's language, three 0s, the push token. The language becomes the
+        /// role's language_type.
+        /// </summary>
+        private void OnPush(GameSession session, VarStore args)
+        {
+            ChangeProp(session, "language_type", VAR_TYPE.VAR_TYPE_INT, args.GetInt(1));
+        }
+    }
+}
