@@ -2,7 +2,6 @@ using Civilization.Core.Var;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ClientNet.Service;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Event;
 using Civilization.Logic.InnerCity;

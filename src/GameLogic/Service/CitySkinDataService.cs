@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.Service
         /// <summary>
         /// 注册系统皮肤更改回调函数
         /// </summary>
-        public void RegisterInnerSkinHandler(DelegateFunction<InnerSkinData> callback)
+        public void RegisterInnerSkinHandler(Civilization.Core.Net.DelegateFunction<InnerSkinData> callback)
         {
             // Does nothing before Create or after Destroy.
             if (innerSkinRecord != null)
@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.Service
         /// <summary>
         /// 取消注册系统皮肤更改回调函数
         /// </summary>
-        public void UnregisterInnerSkinHandler(DelegateFunction<InnerSkinData> callback)
+        public void UnregisterInnerSkinHandler(Civilization.Core.Net.DelegateFunction<InnerSkinData> callback)
         {
             if (innerSkinRecord != null)
             {

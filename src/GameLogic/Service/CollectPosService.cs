@@ -128,7 +128,7 @@ namespace Civilization.GameLogic.Service
 
 
 
-        public void RegistCallback(DelegateFunction<CollectPos> callback)
+        public void RegistCallback(Civilization.Core.Net.DelegateFunction<CollectPos> callback)
         {
             if (mCollectPosRecord == null)
             {
@@ -137,7 +137,7 @@ namespace Civilization.GameLogic.Service
             mCollectPosRecord.RegistCallback(callback);
         }
 
-        public void UnRegistCallback(DelegateFunction<CollectPos> callback)
+        public void UnRegistCallback(Civilization.Core.Net.DelegateFunction<CollectPos> callback)
         {
             if (mCollectPosRecord == null)
             {

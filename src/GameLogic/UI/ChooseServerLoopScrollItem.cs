@@ -9,8 +9,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using LibLoader.Net.Domain;
-using LibLoader.Net.Api;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
