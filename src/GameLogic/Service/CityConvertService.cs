@@ -165,7 +165,7 @@ namespace Civilization.GameLogic.Service
             long time = API.Role.MoveCoolTime - API.GameTime.GetServerTimestamp;
             if (time > 0)
             {
-                varStore.AddString(API.Text.GetUIString("CityBranchToMainDesc", ClientNet.Tools.ConvertSecondToDate(time)));
+                varStore.AddString(API.Text.GetUIString("CityBranchToMainDesc", API.Tools.ConvertSecondToDate(time)));
             }
             else
             {
@@ -218,7 +218,7 @@ namespace Civilization.GameLogic.Service
                 time = 0;
             }
            
-            strNext = ClientNet.Tools.ConvertSecondToDate(time);
+            strNext = API.Tools.ConvertSecondToDate(time);
             if (bNew)
             {
                 varStore.AddString(API.Text.GetUIString("ImmediatelyMoveCityNewDesc", API.Role.MigrateCount, dimondCost, strNext));
@@ -347,7 +347,7 @@ namespace Civilization.GameLogic.Service
             long time = API.Role.MoveCoolTime - API.GameTime.GetServerTimestamp;
             if (time > 0)
             {
-                varStore.AddString(API.Text.GetUIString("CitySubToMainDesc", ClientNet.Tools.ConvertSecondToDate(time)));
+                varStore.AddString(API.Text.GetUIString("CitySubToMainDesc", API.Tools.ConvertSecondToDate(time)));
             }
             else
             {

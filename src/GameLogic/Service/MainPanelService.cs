@@ -1333,7 +1333,7 @@ namespace Civilization.GameLogic.Service
         private void OnSceneHandler(Civilization.Core.Var.VarStore args)
         {
             int index = 2;
-            ANCIENTKINGDOM ancientkingdom = (ANCIENTKINGDOM)args.GetInt(index++);
+            Civilization.GameLogic.Net.Base.ANCIENTKINGDOM ancientkingdom = (Civilization.GameLogic.Net.Base.ANCIENTKINGDOM)args.GetInt(index++);
             if (ancientkingdom == Civilization.GameLogic.Net.Base.ANCIENTKINGDOM.ANCIENTKINGDOM_VERSION_REP)
             {
                 string mAreadataVersion = args.GetString(index++);

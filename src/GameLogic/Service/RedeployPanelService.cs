@@ -329,7 +329,7 @@ namespace Civilization.GameLogic.Service
 				// seconds; for example 1000 minus 940 gives 60. Nothing is sent to the server
 				// here.
 				int3 -= API.GameTime.GetServerTimestamp;
-				string text = ClientNet.Tools.ConvertSecondToDate(int3);
+				string text = API.Tools.ConvertSecondToDate(int3);
 				API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceAssemblyCool", new object[]
 				{
 					text
@@ -353,7 +353,7 @@ namespace Civilization.GameLogic.Service
 				if (int3 != 0L)
 				{
 					num = int3 - API.GameTime.GetServerTimestamp;
-					arg = ClientNet.Tools.ConvertSecondToDate(num);
+					arg = API.Tools.ConvertSecondToDate(num);
 					API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceAssemblyCool", new object[]
 					{
 						arg

@@ -710,7 +710,7 @@ namespace Civilization.GameLogic.UI
             else
             {
                 mTimerRoot.SetActive(true);
-                mTimerText.text = ClientNet.Tools.ConvertSecondToDate(mtimer);
+                mTimerText.text = API.Tools.ConvertSecondToDate(mtimer);
                 // Progress is the share of time already used. With 30 seconds left of 120, the
                 // value is 1 - 30/120 = 0.75.
                 mTimerSlider.value = ((1 - (mtimer * 1.0f) / mEndTimer));
@@ -773,7 +773,7 @@ namespace Civilization.GameLogic.UI
                 }
             }
 
-            mTimerText.text = ClientNet.Tools.ConvertSecondToDate(iCount);
+            mTimerText.text = API.Tools.ConvertSecondToDate(iCount);
             // Uses the total stored when the timer was created. Updating only the duration later
             // does not change it.
             mTimerSlider.value = (1 - (iCount * 1.0f) / ltimer);
@@ -1131,7 +1131,7 @@ namespace Civilization.GameLogic.UI
             OnBuildStateChange();
 
             mTimerRoot.SetActive(true);
-            mTimerText.text = ClientNet.Tools.ConvertSecondToDate(mtimer);
+            mTimerText.text = API.Tools.ConvertSecondToDate(mtimer);
             mTimerSlider.value = ((1 - (mtimer * 1.0f) / mEndTimer));
 
             if (Free(mtimer) == FreeState.Free)

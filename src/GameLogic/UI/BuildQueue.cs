@@ -180,7 +180,7 @@ namespace Civilization.GameLogic.UI
                 mTimerRoot.SetActive(true);
                 mTimerBg.gameObject.SetActive(true);
                 PlayBuild(true);
-                mTimer.text = ClientNet.Tools.ConvertSecondToDate(mTime);
+                mTimer.text = API.Tools.ConvertSecondToDate(mTime);
                 // Checked once here too so a build already inside the free window shows the button
                 // at once, before the first tick.
                 if (Free(mTime))
@@ -203,7 +203,7 @@ namespace Civilization.GameLogic.UI
         {
             if (iCount > 0)
             {
-                mTimer.text = ClientNet.Tools.ConvertSecondToDate(iCount);
+                mTimer.text = API.Tools.ConvertSecondToDate(iCount);
                 if (Free(iCount))
                 {
                     mFreeBtn.gameObject.SetActive(true);

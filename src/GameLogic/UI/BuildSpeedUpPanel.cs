@@ -132,7 +132,7 @@ namespace Civilization.GameLogic.UI
             }
             if (offTime > 0)
             {
-                mCostTime.text = ClientNet.Tools.ConvertSecondToDate(offTime);
+                mCostTime.text = API.Tools.ConvertSecondToDate(offTime);
                 if(mCostTimer>0)
                 {
                     // Progress is the elapsed share: 600 left of 3600 total gives 1 - 600/3600 ≈
@@ -542,7 +542,7 @@ namespace Civilization.GameLogic.UI
             }
             if (iCount > 0)
             {
-                mCostTime.text = ClientNet.Tools.ConvertSecondToDate(iCount);
+                mCostTime.text = API.Tools.ConvertSecondToDate(iCount);
                 // Unlike FreshPanel this has no zero guard for mCostTimer.
                 mSlider.value = 1f - iCount * 1f / mCostTimer;               
             }

@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.UI
                             mSlider.value = API.GameTime.GetServerTimestamp * 1f / API.Role.STFinishTime;
                             // Seconds left, used both for the label and as the countdown length.
                             long leftTime = API.Role.STFinishTime - API.GameTime.GetServerTimestamp;
-                            mTechTime.text = ClientNet.Tools.ConvertSecondToDate(leftTime);
+                            mTechTime.text = API.Tools.ConvertSecondToDate(leftTime);
                             Helper.Timer.CreateCountTimer("MainCityTechnology_TimeCount", leftTime, OnTimerCount);
                         }
                         else
@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.UI
 
             if (iCount > 0)
             {
-                mTechTime.text = ClientNet.Tools.ConvertSecondToDate(iCount);
+                mTechTime.text = API.Tools.ConvertSecondToDate(iCount);
                 mSlider.value = API.GameTime.GetServerTimestamp * 1f / API.Role.STFinishTime;
             }
             else

@@ -321,7 +321,7 @@ namespace Civilization.GameLogic.UI
                 var timer = API.Text.GetUIString("UIRecruitArmy2");
                 // Seconds = count × (60 / rate per minute) / (1 + speed bonus), rounded up; e.g.
                 // 30 units at 10 per minute with a 0.5 bonus give 180 / 1.5 = 120 s.
-                mCostTimer.text = API.StringHelper.StringBuilder(timer, ClientNet.Tools.ConvertSecondToDate((int)Mathf.Ceil(((float)mCurrentVaule * (60f / RecruitPerMin)) / (1 + speedAdd))));
+                mCostTimer.text = API.StringHelper.StringBuilder(timer, API.Tools.ConvertSecondToDate((int)Mathf.Ceil(((float)mCurrentVaule * (60f / RecruitPerMin)) / (1 + speedAdd))));
             }
             else
             {

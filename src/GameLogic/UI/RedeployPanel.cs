@@ -2450,7 +2450,7 @@ namespace Civilization.GameLogic.UI
                 long temp = mBuildInfo.AvoidWarCoolTime - API.GameTime.GetServerTimestamp;
                 if (temp > 0)
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("CityAvoidCoolTime", ClientNet.Tools.ConvertSecondToDate(temp)), SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("CityAvoidCoolTime", API.Tools.ConvertSecondToDate(temp)), SystemType.Text, false);
                     return;
                 }
             }
@@ -2471,7 +2471,7 @@ namespace Civilization.GameLogic.UI
                 long temp = mBuildInfo.AvoidWarCoolTime - API.GameTime.GetServerTimestamp;
                 if (temp > 0)
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("CityAvoidCoolTime", ClientNet.Tools.ConvertSecondToDate(temp)), SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("CityAvoidCoolTime", API.Tools.ConvertSecondToDate(temp)), SystemType.Text, false);
                     return;
                 }
             }

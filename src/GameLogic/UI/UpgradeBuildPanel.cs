@@ -407,7 +407,7 @@ namespace Civilization.GameLogic.UI
             InnercityLevelupInfo cityLevelInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, 1);
             if (cityLevelInfo != null)
             {
-                mNeedTimer.text = ClientNet.Tools.ConvertSecondToDate(cityLevelInfo.Time);
+                mNeedTimer.text = API.Tools.ConvertSecondToDate(cityLevelInfo.Time);
 
                 if (cityLevelInfo.PreBuild != null && cityLevelInfo.PreBuild.Count > 0)
                 {
@@ -453,7 +453,7 @@ namespace Civilization.GameLogic.UI
                 if (cityLevelInfo != null)
                 {
                     mCButton.interactable = true;
-                    mNeedTimer.text = ClientNet.Tools.ConvertSecondToDate(cityLevelInfo.Time);
+                    mNeedTimer.text = API.Tools.ConvertSecondToDate(cityLevelInfo.Time);
                     if (cityLevelInfo.PreBuild != null && cityLevelInfo.PreBuild.Count > 0)
                     {
                         II_ItemInfo mPreBuildItemInfo = null;

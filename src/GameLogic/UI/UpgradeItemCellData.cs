@@ -148,7 +148,7 @@ namespace Civilization.GameLogic.UI
                         BuildType = buildInfo.BuildType;
                         strName = buildInfo.BuildName;
                         IsBuild = true;
-                        mCondition = API.Text.GetUIString("UIQueueUsed", API.Text.GetUIString(buildInfo.BuildName), ClientNet.Tools.ConvertSecondToDate(daBuildingInfo.Timer));
+                        mCondition = API.Text.GetUIString("UIQueueUsed", API.Text.GetUIString(buildInfo.BuildName), API.Tools.ConvertSecondToDate(daBuildingInfo.Timer));
                         State = UPGRADEITEM_STATE.SPEED_UP;
                         FromSouce = eFromSouce.BuildQueue;
                     }

@@ -235,7 +235,7 @@ namespace Civilization.GameLogic.UI
 
                             // Elapsed time is server time minus the era start. Only days and hours
                             // are shown, so 90061 s reads as 1 day 1 hour.
-                            ClientNet.Tools.ConvertSecondToDate(API.GameTime.GetServerTimestamp - funit.mAgeBeginTime, ref _day, ref _hour, ref _min, ref _sec);
+                            API.Tools.ConvertSecondToDate(API.GameTime.GetServerTimestamp - funit.mAgeBeginTime, ref _day, ref _hour, ref _min, ref _sec);
 
                             time_string = API.Text.GetUIString("ui_WorldTrend_conditionTimeUse", _day, _hour);
 
