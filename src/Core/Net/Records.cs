@@ -32,7 +32,12 @@ namespace Civilization.Core.Net
             }
         }
 
-        protected abstract void ReadItemData(int row, T item, VarStore varStore);
+        /// <summary>
+        /// Fills item from its row; a record that reads its rows itself leaves this as it is.
+        /// </summary>
+        protected virtual void ReadItemData(int row, T item, VarStore varStore)
+        {
+        }
 
         public void RegistCallback(DelegateFunction<T> callback)
         {

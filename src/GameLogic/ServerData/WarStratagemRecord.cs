@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.Core.Network;
 
 
 

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using Civilization.Core.Net;
 using Civilization.Core.Var;
-using Civilization.Core.Network;
 
 
 
