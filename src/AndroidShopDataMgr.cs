@@ -1,3 +1,4 @@
+using Civilization.Core.Helpers;
 using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
@@ -105,7 +106,7 @@ public class AndroidShopDataMgr : ShopDataManager
 		}
 		else
 		{
-			AndroidJavaBridge.CallStaticRegister("getSkuDetails", "com.renveno.sdk.CPlatformSupport", aa1);
+			SnailSDKUtil.CallStaticRegister("getSkuDetails", "com.renveno.sdk.CPlatformSupport", aa1);
 		}
 	}
 
