@@ -18,7 +18,8 @@ public sealed class PlayerHost
     /// <summary>Frames a frames command still waits for before the next command is read.</summary>
     public int FramesToRun { get; private set; }
 
-    /// <summary>The first scene: the UI camera, the event system and the game's start script.</summary>
+    /// <summary>The first scene: the UI camera, the event system and the game's start script.
+    /// The camera and the event system are the player's screen and input, so they stay when the game loads other scenes.</summary>
     public void CreateFirstScene()
     {
         var cam = new GameObject("UICamera");
@@ -28,12 +29,17 @@ public sealed class PlayerHost
         c.orthographic = true;
         c.clearFlags = CameraClearFlags.Depth;
         c.cullingMask = LayerMask.GetMask("UI");
+        UnityEngine.Object.DontDestroyOnLoad(cam);
 
         var events = new GameObject("EventSystem");
         events.AddComponent<EventSystem>();
         events.AddComponent<StandaloneInputModule>();
+        UnityEngine.Object.DontDestroyOnLoad(events);
 
-        new GameObject("GameStartInit").AddComponent<GameStartInit>();
+        // The scene names its start script as a scene file does, by class; the game's assembly supplies it.
+        var start = Type.GetType("GameStartInit, Civilization");
+        if (start != null) new GameObject("GameStartInit").AddComponent(start);
+        else m_Out.WriteLine("the game's assembly has no GameStartInit");
     }
 
     public void Frame(float dt)
@@ -54,7 +60,7 @@ public sealed class PlayerHost
             {
                 case "tree": Tree(line.Length == 0 ? null : TakeWord(ref line)); break;
                 case "click": Click(TakeWord(ref line)); break;
-                case "type": Type(TakeWord(ref line), line); break;
+                case "type": TypeInto(TakeWord(ref line), line); break;
                 case "toggle": Toggle(TakeWord(ref line)); break;
                 case "frames":
                     if (!int.TryParse(line, out var n) || n < 0) { m_Out.WriteLine("frames N: N is a count of frames"); break; }
@@ -174,7 +180,7 @@ public sealed class PlayerHost
         m_Out.WriteLine(handled ? "clicked " + PathOf(clicked.transform) : "nothing takes a click at " + path);
     }
 
-    void Type(string path, string text)
+    void TypeInto(string path, string text)
     {
         var go = Find(path);
         var field = Lookup<InputField>(go);

@@ -48,12 +48,13 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) { return s_Active; }
         public static Scene GetSceneByName(string name) { return s_Active.name == name ? s_Active : default; }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(SceneUtility.GetScenePathByBuildIndex(sceneBuildIndex), LoadSceneMode.Single, sceneBuildIndex); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadScene(sceneName, mode, -1); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(SceneUtility.GetScenePathByBuildIndex(sceneBuildIndex), mode, sceneBuildIndex); }
+        /// <summary>As in the engine, the scene is swapped at the start of the next frame.</summary>
+        public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+        public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadSceneAsync(sceneBuildIndex, mode); }
 
-        static void LoadScene(string sceneName, LoadSceneMode mode, int index)
+        static void Swap(string sceneName, LoadSceneMode mode, int index)
         {
             var name = System.IO.Path.GetFileNameWithoutExtension(sceneName ?? "");
             var old = s_Active;
@@ -73,7 +74,7 @@ namespace UnityEngine.SceneManagement
         sealed class SceneLoad : AsyncOperation
         {
             internal string m_Name; internal int m_Index; internal LoadSceneMode m_Mode;
-            internal override void OnFinish() { LoadScene(m_Name, m_Mode, m_Index); }
+            internal override void OnFinish() { Swap(m_Name, m_Mode, m_Index); }
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
