@@ -144,7 +144,9 @@ public sealed class PlayerHost
                 case Scrollbar x when x.isActiveAndEnabled: sb.Append(" [scrollbar ").Append(x.value.ToString("0.##")).Append(']'); break;
                 case ScrollRect x when x.isActiveAndEnabled: sb.Append(" [scroll]"); break;
                 case Image x when x.isActiveAndEnabled && x.sprite != null && !string.IsNullOrEmpty(x.sprite.name): sb.Append(" <").Append(x.sprite.name).Append('>'); break;
-                case IPointerClickHandler _ when c is Behaviour b && b.isActiveAndEnabled && !(c is Selectable): sb.Append(" [clickable]"); break;
+                case IPointerClickHandler _ when c is Behaviour b && b.isActiveAndEnabled:
+                    sb.Append(c is Selectable s && !s.IsInteractable() ? " [clickable disabled]" : " [clickable]");
+                    break;
             }
         }
         m_Out.WriteLine(sb.ToString());

@@ -8,7 +8,7 @@ namespace Civilization.Tests.Player
 {
     /// <summary>
     /// The Player's typed commands on a friend row (FriendsItemBase): a click on the row's label
-    /// reaches the row's own click handler, a disabled row takes no click, and tree shows the label.
+    /// reaches the row's own click handler, a disabled row takes no click, and tree shows the label and the row's state.
     /// </summary>
     public class PlayerCommandTests
     {
@@ -45,6 +45,7 @@ namespace Civilization.Tests.Player
             Assert.Equal(1, clicks);
 
             host.Execute("tree FriendsCanvas");
+            Assert.Contains("Item [clickable disabled]", output.ToString());
             Assert.Contains("Name \"Friend 1\"", output.ToString());
             host.Execute("quit");
             Assert.True(host.Stopped);
