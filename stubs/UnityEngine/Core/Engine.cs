@@ -28,6 +28,7 @@ namespace UnityEngine
         {
             frameCount++;
             Time.Advance(dt);
+            Canvas.DriveRoots();
             foreach (var op in s_Async.ToArray()) if (op.m_ReadyFrame <= frameCount) { s_Async.Remove(op); op.Finish(); }
 
             foreach (var mb in s_Behaviours.ToArray())

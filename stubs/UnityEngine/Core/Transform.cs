@@ -294,7 +294,8 @@ namespace UnityEngine
             get
             {
                 Vector2 size;
-                if (!(m_Parent is RectTransform) && gameObject.FindComponent(typeof(Canvas)) != null) size = new Vector2(Screen.width, Screen.height);
+                if (!(m_Parent is RectTransform) && gameObject.FindComponent(typeof(Canvas)) is Canvas c && c.renderMode != RenderMode.WorldSpace)
+                    size = new Vector2(Screen.width, Screen.height) / c.scaleFactor;
                 else
                 {
                     var pr = ParentRect();

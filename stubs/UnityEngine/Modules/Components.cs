@@ -84,6 +84,33 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
+        static readonly List<Canvas> s_All = new List<Canvas>();
+
+        public Canvas() { s_All.Add(this); }
+
+        /// <summary>Places each active root canvas as the engine drives it: over the screen, or in front of its camera.</summary>
+        internal static void DriveRoots()
+        {
+            s_All.RemoveAll(c => c.m_Destroyed);
+            foreach (var c in s_All)
+            {
+                if (!c.isActiveAndEnabled || !c.isRootCanvas || c.renderMode == RenderMode.WorldSpace) continue;
+                var t = c.transform;
+                var cam = c.renderMode == RenderMode.ScreenSpaceCamera ? c.worldCamera : null;
+                if (cam == null)
+                {
+                    t.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0);
+                    t.rotation = Quaternion.identity;
+                    t.localScale = Vector3.one * c.scaleFactor;
+                    continue;
+                }
+                float h = cam.orthographic ? cam.orthographicSize * 2 : 2 * c.planeDistance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
+                t.position = cam.transform.position + cam.transform.forward * c.planeDistance;
+                t.rotation = cam.transform.rotation;
+                t.localScale = Vector3.one * (h / Screen.height * c.scaleFactor);
+            }
+        }
+
         [field: SerializeField] public RenderMode renderMode { get; set; }
         [field: SerializeField] public Camera worldCamera { get; set; }
         [field: SerializeField] public int sortingOrder { get; set; }
