@@ -502,7 +502,7 @@ namespace Civilization.GameLogic.UI
                 cancelVar.AddInt(PlayerInfoHelper.CLICK_Goback_Server);
                 cancelVar.AddInt(landResInfo.mCoordX);
                 cancelVar.AddInt(landResInfo.mCoordY);
-                Helper.Net.SendCustom((int)Civilization.Lanuch.Network.CustomPacketMsg.PacketServiceOpCode.WORLD_CLAIM_SUBCITY, cancelVar);
+                Helper.Net.SendCustom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, cancelVar);
                 return;
             }
             VarStore clickVar = VarStore.CreateVarStore();
