@@ -39,7 +39,7 @@ namespace Civilization.GameLogic.Service
 
         public CostImpressResPanelService() : base() { }
 
-        private void OnPercentBuildSerializerLoad(string strSerializerName, Serializer.Serializer serializer, VarStore varStore = null)
+        private void OnPercentBuildSerializerLoad(string strSerializerName, Civilization.Lanuch.Serializer.Serializer serializer, VarStore varStore = null)
         {
             if (serializer == null)
                 return;
@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
             }
         }
 
-        private void InnerCityBaseResAddtypeLoad(string strSerializerName, Serializer.Serializer serializer, VarStore var = null)
+        private void InnerCityBaseResAddtypeLoad(string strSerializerName, Civilization.Lanuch.Serializer.Serializer serializer, VarStore var = null)
         {
             if (serializer == null)
                 return;

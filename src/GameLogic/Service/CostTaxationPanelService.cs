@@ -141,7 +141,7 @@ namespace Civilization.GameLogic.Service
             return false;
         }
 
-        private void OnTaxationSerializerLoad(string strSerializerName, Serializer.Serializer serializer, VarStore varStore)
+        private void OnTaxationSerializerLoad(string strSerializerName, Civilization.Lanuch.Serializer.Serializer serializer, VarStore varStore)
         {
             if (serializer != null)
             {
@@ -150,7 +150,7 @@ namespace Civilization.GameLogic.Service
             OpenPanel();
         }
 
-        private void OnCostTaxationConfigSerializerLoad(string strSerializerName, Serializer.Serializer serializer, VarStore varStore)
+        private void OnCostTaxationConfigSerializerLoad(string strSerializerName, Civilization.Lanuch.Serializer.Serializer serializer, VarStore varStore)
         {
             if (serializer != null)
             {

@@ -205,7 +205,7 @@ namespace Civilization.GameLogic.Task
         private void OnEffectPlayComplete(ObjectEvent oEvent)
         {
             API.Event.Remove(EventDefine.OnEffectPlayCompleteReverse, OnEffectPlayComplete);
-            Timer timer = Helper.Timer.CreateNormalTimer("TaskLandOccupy", 1.0f, onDelegate);
+            Helper.Timer.CreateNormalTimer("TaskLandOccupy", 1.0f, onDelegate);
         }
 
         void onDelegate(VarStore varStore)

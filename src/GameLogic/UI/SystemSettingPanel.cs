@@ -666,7 +666,7 @@ namespace Civilization.GameLogic.UI
                         // Screen.resolutions lists modes from lowest to highest, so the last entry
                         // is the largest supported mode. The length check avoids indexing an empty
                         // list, in which case full screen is stored but not applied.
-                        Resolution[] resolutions = Screen.resolutions;
+                        UnityEngine.Resolution[] resolutions = Screen.resolutions;
                         if (resolutions != null && resolutions.Length > 0)
                         {
                             Screen.SetResolution(resolutions[resolutions.Length - 1].width, resolutions[resolutions.Length - 1].height,

@@ -1,97 +1,84 @@
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Civilization.Lanuch.Utils
 {
     /// <summary>
-    /// A dictionary that keeps its entries in the order they were added, so that they can also be
+    /// A dictionary that also keeps its entries in the order they were added, so that they can be
     /// reached by position (GetKey, GetValue, GetTryValue); removing an entry moves the later ones
-    /// up by one. Enumeration, Keys and Values follow that order.
+    /// up by one. Enumeration, Keys and Values follow that order. Entries are added and removed
+    /// through this type; seen as a plain Dictionary it is read only.
     /// </summary>
-    public class DictionaryEx<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>
+    public class DictionaryEx<TKey, TValue> : Dictionary<TKey, TValue>
     {
-        private readonly Dictionary<TKey, TValue> mDic = new Dictionary<TKey, TValue>();
-        private readonly List<TKey> mKeys = new List<TKey>();
-
-        public int Count
-        {
-            get { return mKeys.Count; }
-        }
+        /// <summary>
+        /// The keys in the order they were added.
+        /// </summary>
+        public List<TKey> mList = new List<TKey>();
 
         /// <summary>
         /// Setting a key that is not there yet adds it at the end.
         /// </summary>
-        public TValue this[TKey key]
+        public new TValue this[TKey key]
         {
-            get { return mDic[key]; }
+            get { return base[key]; }
             set
             {
-                if (!mDic.ContainsKey(key))
+                if (!ContainsKey(key))
                 {
-                    mKeys.Add(key);
+                    mList.Add(key);
                 }
-                mDic[key] = value;
+                base[key] = value;
             }
         }
 
-        public List<TKey> Keys
+        public new List<TKey> Keys
         {
-            get { return new List<TKey>(mKeys); }
+            get { return new List<TKey>(mList); }
         }
 
-        public List<TValue> Values
+        public new List<TValue> Values
         {
             get
             {
-                List<TValue> values = new List<TValue>(mKeys.Count);
-                for (int i = 0; i < mKeys.Count; i++)
+                List<TValue> values = new List<TValue>(mList.Count);
+                for (int i = 0; i < mList.Count; i++)
                 {
-                    values.Add(mDic[mKeys[i]]);
+                    values.Add(base[mList[i]]);
                 }
                 return values;
             }
         }
 
-        public void Add(TKey key, TValue value)
+        public new void Add(TKey key, TValue value)
         {
-            mDic.Add(key, value);
-            mKeys.Add(key);
+            base.Add(key, value);
+            mList.Add(key);
         }
 
-        public bool ContainsKey(TKey key)
+        public new bool Remove(TKey key)
         {
-            return mDic.ContainsKey(key);
-        }
-
-        public bool TryGetValue(TKey key, out TValue value)
-        {
-            return mDic.TryGetValue(key, out value);
-        }
-
-        public bool Remove(TKey key)
-        {
-            if (mDic.Remove(key))
+            if (base.Remove(key))
             {
-                mKeys.Remove(key);
+                mList.Remove(key);
                 return true;
             }
             return false;
         }
 
-        public void Clear()
+        public new void Clear()
         {
-            mDic.Clear();
-            mKeys.Clear();
+            base.Clear();
+            mList.Clear();
         }
 
         public TKey GetKey(int index)
         {
-            return mKeys[index];
+            return mList[index];
         }
 
         public TValue GetValue(int index)
         {
-            return mDic[mKeys[index]];
+            return base[mList[index]];
         }
 
         /// <summary>
@@ -99,27 +86,22 @@ namespace Civilization.Lanuch.Utils
         /// </summary>
         public bool GetTryValue(int index, out TValue value)
         {
-            if (index >= 0 && index < mKeys.Count)
+            if (index >= 0 && index < mList.Count)
             {
-                value = mDic[mKeys[index]];
+                value = base[mList[index]];
                 return true;
             }
             value = default(TValue);
             return false;
         }
 
-        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
+        public new IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
         {
-            for (int i = 0; i < mKeys.Count; i++)
+            for (int i = 0; i < mList.Count; i++)
             {
-                TKey key = mKeys[i];
-                yield return new KeyValuePair<TKey, TValue>(key, mDic[key]);
+                TKey key = mList[i];
+                yield return new KeyValuePair<TKey, TValue>(key, base[key]);
             }
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }
