@@ -34,7 +34,10 @@ public sealed class PlayerHost
         events.AddComponent<EventSystem>();
         events.AddComponent<StandaloneInputModule>();
 
-        new GameObject("GameStartInit").AddComponent<GameStartInit>();
+        // the game's start script, looked up by name so that the host builds while the game assembly is staged
+        System.Type start = System.Type.GetType("GameStartInit, Civilization");
+        if (start != null) new GameObject("GameStartInit").AddComponent(start);
+        else Debug.LogError("GameStartInit is not in the game assembly");
     }
 
     public void Frame(float dt)
