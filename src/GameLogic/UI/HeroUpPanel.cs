@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.UI
             if (mHeroItemScrollRect != null)
             {
                 mHeroItemScrollRect.SetCellClass<HeroItemScrollItem>();
-                mHeroItemScrollRect.AddEventListener(EventDefine.HeroItemCellSelected, GetBtnClick);
+                mHeroItemScrollRect.AddEventListener(HeroItemScrollItem.GETBUTTONCLICK, GetBtnClick);
             }
             mEffectWatcher = GetChild<UnityEngine.UI.Extends.EffectWatcher>("Effect_UI_HeroLvlUp");
             if (mEffectWatcher != null)
@@ -296,7 +296,7 @@ namespace Civilization.GameLogic.UI
 
             if (mHeroItemScrollRect != null)
             {
-                mHeroItemScrollRect.RemoveEventListener(EventDefine.HeroItemCellSelected, GetBtnClick);
+                mHeroItemScrollRect.RemoveEventListener(HeroItemScrollItem.GETBUTTONCLICK, GetBtnClick);
                 mHeroItemScrollRect = null;
             }
             // The global data-change handlers are removed here because they were added in OnStart,

@@ -403,8 +403,8 @@ namespace Civilization.GameLogic.Scene.World
                     if (m_marchArmyTween != null)
                     {
                         m_marchArmyTween.enabled = true;
-                        m_marchArmyTween.AddEventListener(EventDefine.OnMarchArmyTweenFinished, OnMarchArmyTweenFinished);
-                        m_marchArmyTween.AddEventListener(EventDefine.OnMarchArmyTweenUpdate, OnMarchArmyTweenUpdate);
+                        m_marchArmyTween.AddEventListener(DispatchEventDefine.WorldMarchPathsEvent_Finished, OnMarchArmyTweenFinished);
+                        m_marchArmyTween.AddEventListener(DispatchEventDefine.WorldMarchPathsEvent_Update, OnMarchArmyTweenUpdate);
                     }
                 }
                 else
@@ -442,8 +442,8 @@ namespace Civilization.GameLogic.Scene.World
                     m_marchArmyTween = WorldMarchPaths.Begin(follow, duration, from, to);
                     if (m_marchArmyTween != null)
                     {
-                        m_marchArmyTween.AddEventListener(EventDefine.OnMarchArmyTweenFinished, OnMarchArmyTweenFinished);
-                        m_marchArmyTween.AddEventListener(EventDefine.OnMarchArmyTweenUpdate, OnMarchArmyTweenUpdate);
+                        m_marchArmyTween.AddEventListener(DispatchEventDefine.WorldMarchPathsEvent_Finished, OnMarchArmyTweenFinished);
+                        m_marchArmyTween.AddEventListener(DispatchEventDefine.WorldMarchPathsEvent_Update, OnMarchArmyTweenUpdate);
                     }
                 }
                 else
@@ -801,8 +801,8 @@ namespace Civilization.GameLogic.Scene.World
                     if (m_marchArmyTween != null)
                     {
                         m_marchArmyTween.enabled = true;
-                        m_marchArmyTween.AddEventListener(EventDefine.OnMarchArmyTweenFinished, OnMarchArmyTweenFinished);
-                        m_marchArmyTween.AddEventListener(EventDefine.OnMarchArmyTweenUpdate, OnMarchArmyTweenUpdate);
+                        m_marchArmyTween.AddEventListener(DispatchEventDefine.WorldMarchPathsEvent_Finished, OnMarchArmyTweenFinished);
+                        m_marchArmyTween.AddEventListener(DispatchEventDefine.WorldMarchPathsEvent_Update, OnMarchArmyTweenUpdate);
                     }
                 }
                 else
