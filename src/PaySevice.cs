@@ -712,7 +712,7 @@ public class PaySevice : IPlatformService
         // Runs on any platform, because there is no platform check.
         string strMsg = API.Text.GetSysString("ErrorCode96015");
 
-        API.CommonUI.ShowSystemText(strMsg, SystemText.SystemType.Text, false);
+        API.CommonUI.ShowSystemText(strMsg, Civilization.Lanuch.SystemText.SystemType.Text, false);
     }
 
 

@@ -206,7 +206,7 @@ namespace Civilization.GameLogic.Service
                     string.IsNullOrEmpty(mArenaBattleReportItemDetailData.RightArmyInfo) ||
                     string.IsNullOrEmpty(mArenaBattleReportItemDetailData.ResultInfo))
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("UINoArmy002"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("UINoArmy002"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                     return;
                 }
                 string autoChatStr = API.Chat.ToJson(data);
@@ -214,7 +214,7 @@ namespace Civilization.GameLogic.Service
                 var ruinsSrv = API.DataService.Get<RuinsBattleDataService>();
                 if (ruinsSrv.InvisiblePosInfo(mBattleReportUnit.mBrrColPosX,mBattleReportUnit.mBrrColPosY))
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_IslandForbidden"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_IslandForbidden"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                     return;
                 }
                 VarStore param = VarStore.CreateVarStore();

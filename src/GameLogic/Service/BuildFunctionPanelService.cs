@@ -122,7 +122,7 @@ namespace Civilization.GameLogic.Service
                     }
                     else
                     {
-                        API.CommonUI.ShowSystemText(API.Text.GetSysString("tips_trade_house_error_4"), SystemText.SystemType.Text);
+                        API.CommonUI.ShowSystemText(API.Text.GetSysString("tips_trade_house_error_4"), Civilization.Lanuch.SystemText.SystemType.Text);
                     }
                 }
             }

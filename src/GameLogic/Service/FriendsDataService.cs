@@ -514,7 +514,7 @@ namespace Civilization.GameLogic.Service
             int resultCode = args.GetInt(2);
             if (resultCode == (int)S2CFrienMsg.S2C_MSG_IN_BLACK)
             {
-                API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFunc1008"), SystemText.SystemType.Text, false);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFunc1008"), Civilization.Lanuch.SystemText.SystemType.Text, false);
             }
             else if (resultCode == (int)S2CFrienMsg.S2C_MSG_NOT_IN_BLACK)
             {

@@ -495,7 +495,7 @@ namespace Civilization.GameLogic.UI
                 // A hero with an unclaimed gift still dispatches, but with isClick false and a
                 // prompt to claim the reward first.
                 isClick = false;
-                API.CommonUI.ShowSystemText(API.Text.GetSysString("please_obtain_reward"), SystemText.SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetSysString("please_obtain_reward"), Civilization.Lanuch.SystemText.SystemType.Text);
             }
 
             VarStore varStore = VarStore.CreateVarStore();

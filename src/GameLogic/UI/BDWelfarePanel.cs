@@ -235,10 +235,10 @@ namespace Civilization.GameLogic.UI
                 JsonData jsonData = new JsonData();
                 jsonData["action"] = "openVip";
                 jsonData["appid"] = Config.ChannelAppID;
-                if (Helpers.Helper.mQQMsgHelper != null)
+                if (Civilization.Core.Helpers.Helper.mQQMsgHelper != null)
                 {
-                    jsonData["openid"] = Helpers.Helper.mQQMsgHelper.openID;
-                    jsonData["openkey"] = Helpers.Helper.mQQMsgHelper.openKey;
+                    jsonData["openid"] = Civilization.Core.Helpers.Helper.mQQMsgHelper.openID;
+                    jsonData["openkey"] = Civilization.Core.Helpers.Helper.mQQMsgHelper.openKey;
                 } 
 
                 string requestParam = Config.ChannelOpenApi;
@@ -246,9 +246,9 @@ namespace Civilization.GameLogic.UI
                 // QQ channel with a helper present, so under GM alone this builds the request but
                 // opens nothing.
                 string jsonBy64 = HttpUtility.UrlEncode(jsonData.ToJson());
-                if (LaunchInfo.bQQ && Helpers.Helper.mQQMsgHelper != null)
+                if (LaunchInfo.bQQ && Civilization.Core.Helpers.Helper.mQQMsgHelper != null)
                 {
-                    Helpers.Helper.mQQMsgHelper.OpenBuyVipUrl(jsonBy64);
+                    Civilization.Core.Helpers.Helper.mQQMsgHelper.OpenBuyVipUrl(jsonBy64);
                 }
             }
         }
@@ -259,9 +259,9 @@ namespace Civilization.GameLogic.UI
             // or when no helper is set.
             if (LaunchInfo.bQQ || LaunchInfo.bGM)
             {
-                if (Helpers.Helper.mQQMsgHelper != null)
+                if (Civilization.Core.Helpers.Helper.mQQMsgHelper != null)
                 {
-                    Helpers.Helper.mQQMsgHelper.OpenVip();
+                    Civilization.Core.Helpers.Helper.mQQMsgHelper.OpenVip();
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace Civilization.GameLogic.UI
             // Each claim maps to a fixed custom request id: 721 for first purchase, 722 for diary,
             // 723 for luxury diary, 724 for annual and 725 for level. None of them send data
             // except the level claim.
-            Helpers.Helper.Net.SendCustom(721); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(721); 
         }
 
         private void OnObtainDiaryRewardHandler(BubbleEventBase b)
@@ -284,7 +284,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Helpers.Helper.Net.SendCustom(722); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(722); 
         }
 
         private void OnObtainDiaryLuxuryRewardHandler(BubbleEventBase b)
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Helpers.Helper.Net.SendCustom(723); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(723); 
         }
 
         private void OnObtainAnnualRewardHandler(BubbleEventBase b)
@@ -302,7 +302,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Helpers.Helper.Net.SendCustom(724); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(724); 
         }
 
         private void OnObtainLevelRewardHandler(BubbleEventBase b)
@@ -318,7 +318,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Helpers.Helper.Net.SendCustom(725, e.data);
+            Civilization.Core.Helpers.Helper.Net.SendCustom(725, e.data);
         }
 
         public override void OnShow(VarStore varStore = null)

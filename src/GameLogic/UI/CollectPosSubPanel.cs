@@ -160,7 +160,7 @@ namespace Civilization.GameLogic.UI
 				// FilterWords, which masks with "*".
 				if (API.mFilterManager.GetFilterType(mInputField.text) == FilterManager.NameFilterType.Illegality)
 				{
-					API.CommonUI.ShowSystemText(API.Text.GetSysString("ErrorCode21109"), SystemText.SystemType.Text, false);//用户名中包含非法词汇。
+					API.CommonUI.ShowSystemText(API.Text.GetSysString("ErrorCode21109"), Civilization.Lanuch.SystemText.SystemType.Text, false);//用户名中包含非法词汇。
 					mInputField.text = string.Empty;
 					return;
 				}

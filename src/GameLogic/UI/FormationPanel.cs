@@ -657,7 +657,7 @@ namespace Civilization.GameLogic.UI
 					}
 					else if (armyinfo.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_MARCH)
 					{
-						API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFormationMsg16"), SystemText.SystemType.Text, false);
+						API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFormationMsg16"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 					}
 					else
 					{
@@ -958,7 +958,7 @@ namespace Civilization.GameLogic.UI
 		{
 			if(!bLocalFormationInfo())
 			{
-				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFormation45"), SystemText.SystemType.Text, false);
+				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFormation45"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 				return;
 			}
 			
@@ -982,7 +982,7 @@ namespace Civilization.GameLogic.UI
 			if(API.mFilterManager.GetFilterType(name) == FilterManager.NameFilterType.Illegality)
             {
 				mInputFormationName.text = string.Empty;
-				API.CommonUI.ShowSystemText(API.Text.GetSysString("ErrorCode21109"), SystemText.SystemType.Text, false);
+				API.CommonUI.ShowSystemText(API.Text.GetSysString("ErrorCode21109"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 				return;
             }
 			if(string.IsNullOrEmpty(name))
@@ -1289,7 +1289,7 @@ namespace Civilization.GameLogic.UI
 			
 			if(string.IsNullOrEmpty(mStrArmyID))
 			{
-				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFormationMsg14"), SystemText.SystemType.Text, false);
+				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIFormationMsg14"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 				return;
 			}
 

@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.UI
                 bool bFlag = bSatisfyConditions(ref strNotice);
                 if (!bFlag)
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString(strNotice), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString(strNotice), Civilization.Lanuch.SystemText.SystemType.Text, false);
                     return;
                 }
 
@@ -857,7 +857,7 @@ namespace Civilization.GameLogic.UI
             // button shares this handler.
             if(API.Role.Level < mItem.PlayerApplyLv)
             {
-                API.CommonUI.ShowSystemText(API.Text.GetSysString("ui_form_guild_106", mItem.PlayerApplyLv.ToString()), SystemText.SystemType.Text, false);
+                API.CommonUI.ShowSystemText(API.Text.GetSysString("ui_form_guild_106", mItem.PlayerApplyLv.ToString()), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 return;
             }
             VarStore parm = VarStore.CreateVarStore();

@@ -132,7 +132,7 @@ private Civilization.GameLogic.Xml.Serializer.DMedalGiftCostInfo mGiftCostInfo;
         {
             if (mSelfriendData == null)
             {
-                API.CommonUI.ShowSystemText(API.Text.GetSysString("sys_please_select_one_friend"), SystemText.SystemType.Text);
+                API.CommonUI.ShowSystemText(API.Text.GetSysString("sys_please_select_one_friend"), Civilization.Lanuch.SystemText.SystemType.Text);
                 return;
             }
             if (string.IsNullOrEmpty(sendItemID))return;

@@ -258,7 +258,7 @@ namespace Civilization.GameLogic.UI
 			// Sending a request for zero cards is refused with a hint instead.
 			if (CardAmount == 0)
 			{
-				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp013"), SystemText.SystemType.Text);
+				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp013"), Civilization.Lanuch.SystemText.SystemType.Text);
 				return;
 			}
 			// The cost is re-parsed from the label, which holds "cost/owned"; the comparison
@@ -307,7 +307,7 @@ namespace Civilization.GameLogic.UI
 			// which updates CardAmount.
 			if (num < 0)
 			{
-				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp014"), SystemText.SystemType.Text);
+				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp014"), Civilization.Lanuch.SystemText.SystemType.Text);
 			}
 			else
 			{
@@ -323,7 +323,7 @@ namespace Civilization.GameLogic.UI
 			// the cards needed to reach the cap.
 			if (num > nCurCardAmoutMax)
 			{
-				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp015"), SystemText.SystemType.Text);
+				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp015"), Civilization.Lanuch.SystemText.SystemType.Text);
 			}
 			else
 			{
@@ -709,7 +709,7 @@ namespace Civilization.GameLogic.UI
 				// panel opens.
 				if (breakAmount > num)
 				{
-					API.CommonUI.ShowSystemText(API.Text.GetSysString("personal_building_msg_21"), SystemText.SystemType.Text);
+					API.CommonUI.ShowSystemText(API.Text.GetSysString("personal_building_msg_21"), Civilization.Lanuch.SystemText.SystemType.Text);
 					return;
 				}
 				VarStore varStore = VarStore.CreateVarStore();

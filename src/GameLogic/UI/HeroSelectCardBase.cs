@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.UI
             // bFlag marks a general already placed in a slot, so it cannot be added twice.
             if (general.bFlag == true)
             {
-                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_Exists"), SystemText.SystemType.Text, false);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_Exists"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 return;
             }
             // The first card sets the grade; after that, only cards with the same nColor are
@@ -215,14 +215,14 @@ namespace Civilization.GameLogic.UI
                 }
                 else
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_MatFull"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_MatFull"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 }
                 this.mtextshow.SetActive(mListStageUpObj.Count == 0);
 
             }
             else
             {
-                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_SameLevel"), SystemText.SystemType.Text, false);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_SameLevel"), Civilization.Lanuch.SystemText.SystemType.Text, false);
             }
 
         }

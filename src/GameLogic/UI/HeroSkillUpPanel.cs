@@ -366,7 +366,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_LackMat"), SystemText.SystemType.Text, false);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("HeroSkillUpPanel_LackMat"), Civilization.Lanuch.SystemText.SystemType.Text, false);
             }
         }
 

@@ -134,7 +134,7 @@ namespace Civilization.GameLogic.UI
                 {
                     API.CommonUI.ShowSystemText(
                         API.Text.GetUIString("HeroSoldierReachLevel", nextLv),
-                        SystemText.SystemType.Text);
+                        Civilization.Lanuch.SystemText.SystemType.Text);
                     return;
                 }
                 

@@ -840,7 +840,7 @@ namespace Civilization.GameLogic.UI
 
             if (API.GameTime.GetServerTimestamp - mLastClickFightingTime <= 2)
             {
-                API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge003"), SystemText.SystemType.Text, false);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge003"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 return;
             }
 
@@ -852,7 +852,7 @@ namespace Civilization.GameLogic.UI
                     List<ArmyInfo> fightArmyInfos   = armyInfoService.GetArmyByDynamicState(ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_YANWU);
                     if (fightArmyInfos != null && fightArmyInfos.Count > 0)
                     {
-                        API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge003"), SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge003"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                         return;
                     }
                 }         

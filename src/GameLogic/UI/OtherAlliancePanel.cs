@@ -672,7 +672,7 @@ namespace Civilization.GameLogic.UI
 			// not blocked.
 			if (mAllianceInfo.CloseDiplomacy == 1)
 			{
-				API.CommonUI.ShowSystemText(API.StringHelper.StringBuilder(mAllianceInfo.Name, API.Text.GetUIString("UIAllianceSetting02")), SystemText.SystemType.Text, false);
+				API.CommonUI.ShowSystemText(API.StringHelper.StringBuilder(mAllianceInfo.Name, API.Text.GetUIString("UIAllianceSetting02")), Civilization.Lanuch.SystemText.SystemType.Text, false);
 				return;
 			}
 			if (mConfirmBoardUI != null)
@@ -701,7 +701,7 @@ namespace Civilization.GameLogic.UI
 		{
 			if (mAllianceInfo.CloseDiplomacy == 1)
 			{
-				API.CommonUI.ShowSystemText(API.StringHelper.StringBuilder(mAllianceInfo.Name, API.Text.GetUIString("UIAllianceSetting02")), SystemText.SystemType.Text, false);
+				API.CommonUI.ShowSystemText(API.StringHelper.StringBuilder(mAllianceInfo.Name, API.Text.GetUIString("UIAllianceSetting02")), Civilization.Lanuch.SystemText.SystemType.Text, false);
 				return;
 			}
 			if (mConfirmBoardUI != null)
@@ -907,7 +907,7 @@ namespace Civilization.GameLogic.UI
 				// It does not return, so the request below is still dispatched.
 				if (mRelationType != 2 && mAllianceInfo.CloseDiplomacy == 1)
 				{
-					API.CommonUI.ShowSystemText(API.StringHelper.StringBuilder(mAllianceInfo.Name, API.Text.GetUIString("不接受其他联盟的外交申请")), SystemText.SystemType.Text, false);
+					API.CommonUI.ShowSystemText(API.StringHelper.StringBuilder(mAllianceInfo.Name, API.Text.GetUIString("不接受其他联盟的外交申请")), Civilization.Lanuch.SystemText.SystemType.Text, false);
 				}
 				VarStore var = VarStore.CreateVarStore();
 				//ALLIANCE_CHANGERELATION

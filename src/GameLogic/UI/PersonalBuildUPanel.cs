@@ -228,7 +228,7 @@ namespace Civilization.GameLogic.UI
                 bool bsatisfy = bSatisfyConditions(ref notice);
                 if (bsatisfy == false)
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString(notice), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString(notice), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 }
                 else
                 {
@@ -264,7 +264,7 @@ namespace Civilization.GameLogic.UI
             bool bsatisfy = bSatisfyConditions(ref notice);
             if (bsatisfy == false)
             {
-                API.CommonUI.ShowSystemText(API.Text.GetUIString(notice), SystemText.SystemType.Text, false);
+                API.CommonUI.ShowSystemText(API.Text.GetUIString(notice), Civilization.Lanuch.SystemText.SystemType.Text, false);
             }
             else
             {

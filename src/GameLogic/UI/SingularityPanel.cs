@@ -372,7 +372,7 @@ namespace Civilization.GameLogic.UI
             // system message is shown instead.
             if (ruinsBattleDataService.InvisiblePosInfo((int)mWorldBuildInfo.ServerX, (int)mWorldBuildInfo.ServerY))
             {
-                                    API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_IslandForbidden"), SystemText.SystemType.Text, false);
+                                    API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_IslandForbidden"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 return;
             }
             VarStore varStore = VarStore.CreateVarStore();

@@ -51,11 +51,11 @@ namespace Civilization.GameLogic.UI
                     // success, whereas NextBtnClick parses it as an int.
                     if (str2 == "1")
                     {
-                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel035"), SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel035"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                     }
                     else if (str2 == "13125")
                     {
-                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel036"), SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel036"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                         VarStore store = VarStore.CreateVarStore();
                         store.AddString(string.Empty);
                         store.AddString(string.Empty);
@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else
                     {
-                        API.CommonUI.ShowSystemText(str, SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(str, Civilization.Lanuch.SystemText.SystemType.Text, false);
                     }
                 }
             });
@@ -77,11 +77,11 @@ namespace Civilization.GameLogic.UI
             {
                 if (string.IsNullOrEmpty(this.mNameInput.text))
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel028"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel028"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 }
                 else if (string.IsNullOrEmpty(this.mNumInput.text))
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel027"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel027"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 }
                 else
                 {
@@ -106,7 +106,7 @@ namespace Civilization.GameLogic.UI
                             }
                             else
                             {
-                                API.CommonUI.ShowSystemText(str, SystemText.SystemType.Text, false);
+                                API.CommonUI.ShowSystemText(str, Civilization.Lanuch.SystemText.SystemType.Text, false);
                             }
                         }
                     });
@@ -120,7 +120,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (string.IsNullOrEmpty(this.mCodeInput.text))
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel037"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel037"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 }
                 else
                 {

@@ -102,7 +102,7 @@ namespace Civilization.GameLogic.UI
                                 }
                                 else
                                 {
-                                    API.CommonUI.ShowSystemText(message, SystemText.SystemType.Text, false);
+                                    API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text, false);
                                 }
                             });
                         }
@@ -118,7 +118,7 @@ namespace Civilization.GameLogic.UI
                                 }
                                 else
                                 {
-                                    API.CommonUI.ShowSystemText(message, SystemText.SystemType.Text, false);
+                                    API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text, false);
                                 }
                             });
                         }
@@ -126,7 +126,7 @@ namespace Civilization.GameLogic.UI
                 }
                 else
                 {
-                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel031"), SystemText.SystemType.Text, false);
+                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel031"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                 }
             }
         }
@@ -162,7 +162,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else
                     {
-                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel030"), SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel030"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                     }
                 });
             }

@@ -218,7 +218,7 @@ namespace Civilization.GameLogic.UI
                             InnerCityBuildInfo cityBuildInfo = mMainCityDataService.GetBuildInfo(mBuildType);
                             // This assumes the type has build info; GetBuildInfo returning null
                             // here would throw.
-                            API.CommonUI.ShowSystemText(API.Text.GetUIString("UpgradeBeforeBuild", cityBuildInfo.BuildName), SystemText.SystemType.Text, false);
+                            API.CommonUI.ShowSystemText(API.Text.GetUIString("UpgradeBeforeBuild", cityBuildInfo.BuildName), Civilization.Lanuch.SystemText.SystemType.Text, false);
                         }
                     }
                 }
