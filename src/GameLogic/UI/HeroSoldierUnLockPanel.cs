@@ -140,7 +140,7 @@ namespace Civilization.GameLogic.UI
                     GameDefine.SoldierType soldierType = (GameDefine.SoldierType)DSerMgr.Ins.SubSoldierTypeInfoSer.GetSoldierType(soldierInfo.ID);
                     // Only infantry, rider and archer set attack speed and distance; any other
                     // type keeps the previous texts.
-                    if (soldierType == GameDefine.SoldierType.SOLDIER_TYPE_INFANTRY || soldierType == GameDefine.SoldierType.SOLDIER_TYPE_RIDER)
+                    if (soldierType == GameDefine.SoldierType.SOLDIER_TYPE_FOOTMAN || soldierType == GameDefine.SoldierType.SOLDIER_TYPE_RIDER)
                     {
                         mAttSpeed.text = API.Text.GetUIString("HeroSoldierUnLockPanel_AttSpeed", (soldierInfo.SubMeleeAtkSpeed / 100 / 10.0f));
                         mDistance.text = API.Text.GetUIString("HeroSoldierUnLockPanel_Distance", soldierInfo.SubMeleeAtkDis);
