@@ -60,7 +60,7 @@ namespace Civilization.Tests.Core
                     dic.Remove(dic.GetKey(i));
                 }
             }
-            Assert.Equal(1, dic.Count);
+            Assert.Single(dic);
             Assert.Equal(20, dic.GetKey(0));
             dic[40] = "d";
             string value;
