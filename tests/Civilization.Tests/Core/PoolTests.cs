@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Civilization.Tests.Core
 {
-    [Collection("Engine")]
+    [Collection("Frames")]
     public class PoolTests
     {
         [Fact]

@@ -13,7 +13,7 @@ using Lang = Civilization.Launch.Language.Language;
 
 namespace Civilization.Tests.Core
 {
-    [Collection("Engine")]
+    [Collection("Frames")]
     public class StartTests
     {
         [Fact]
@@ -59,8 +59,23 @@ namespace Civilization.Tests.Core
         [Fact]
         public void ContentIsDownloadedOnlyWhenTheServerHasANewerVersion()
         {
+            string userRoot = Application.userRoot;
+            string assetVersion = LaunchInfo.LocalAssetVersion;
             Application.userRoot = Path.Combine(Path.GetTempPath(), "civ-start-" + Guid.NewGuid().ToString("N"));
             LaunchInfo.LocalAssetVersion = "1";
+            try
+            {
+                CheckAndDownload();
+            }
+            finally
+            {
+                Application.userRoot = userRoot;
+                LaunchInfo.LocalAssetVersion = assetVersion;
+            }
+        }
+
+        private static void CheckAndDownload()
+        {
             string patchbase = "version=1\n";
             using (ContentServer server = new ContentServer(path =>
             {
