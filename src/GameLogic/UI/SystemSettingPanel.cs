@@ -1019,7 +1019,7 @@ namespace Civilization.GameLogic.UI
                 }
             }
             // 如果是国+服，则是要登出改为联系我们
-            if (Utils.Config.bChina)
+            if (Civilization.Launch.Utils.Config.bChina)
             {
                 // Outside the login scene, log out replaces repair. In the login scene, repair is
                 // shown and the repair and account tabs are hidden.

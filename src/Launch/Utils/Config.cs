@@ -34,6 +34,11 @@ namespace Civilization.Launch.Utils
         public static EnumArea Area = EnumArea.Area_China;
         public static bool bInternational;
 
+        /// <summary>
+        /// The domestic server, where the settings panel offers logging out in place of repair.
+        /// </summary>
+        public static bool bChina;
+
         // Channel, game and account-service ids.
         public static string gameId = string.Empty;
         public static string appid = string.Empty;
