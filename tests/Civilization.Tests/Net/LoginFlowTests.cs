@@ -186,5 +186,16 @@ namespace Civilization.Tests.Net
             Assert.False(mEvents.Exists(e => e.Code == NetEventCode.on_login_succeed));
             Assert.False(mSock.Connected());
         }
+
+        [Fact]
+        public void ServerDroppingTheLinkRaisesClose()
+        {
+            ConnectToGame("dave", "pw");
+            bool closed = false;
+            mSock.RegistCallBack(NetEventCode.on_close, args => closed = true);
+            mServer.Stop();
+            Pump(() => closed);
+            Assert.False(mSock.Connected());
+        }
     }
 }
