@@ -59,7 +59,6 @@ namespace GameServerStandIn
         public const int ERROR_ROLE_NOT_FOUND = 1006;
 
         private const int CUSTOM_HEARTBEAT = 17;
-        private const int CUSTOM_PUSH = 349;
 
         private static readonly UniqueID SceneIdent = new UniqueID(1, 1);
 
@@ -73,7 +72,8 @@ namespace GameServerStandIn
         public ServerWorld()
         {
             mCustoms[CUSTOM_HEARTBEAT] = (session, args) => { };
-            mCustoms[CUSTOM_PUSH] = OnPush;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH] = OnPush;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PHONE_BIND] = OnPhoneBind;
         }
 
         /// <summary>
@@ -378,6 +378,15 @@ namespace GameServerStandIn
         private void OnPush(GameSession session, VarStore args)
         {
             ChangeProp(session, "language_type", VAR_TYPE.VAR_TYPE_INT, args.GetInt(1));
+        }
+
+        /// <summary>
+        /// 137: the bind state the client reached with the sign-in service (1 bound), kept as the
+        /// role's PhoneBindState.
+        /// </summary>
+        private void OnPhoneBind(GameSession session, VarStore args)
+        {
+            ChangeProp(session, "PhoneBindState", VAR_TYPE.VAR_TYPE_INT, args.GetInt(0));
         }
     }
 }
