@@ -3,12 +3,12 @@ using System.Collections.Generic;
 namespace UnityEngine.UI.Extends
 {
     /// <summary>
-    /// A mask image with holes cut in it (a circle, or up to two rects): it stops pointer events
+    /// A mask picture with holes cut in it (a circle, or up to two rects): it stops pointer events
     /// except inside a hole, so that only the control under the hole can be used. Hole centres are
     /// local positions in the mask's rect; a hole of size 0 is no hole.
     /// </summary>
     [AddComponentMenu("UI/Extends/HoleImage", 50)]
-    public class HoleImage : Image, ICanvasRaycastFilter
+    public class HoleImage : RawImage, ICanvasRaycastFilter
     {
         private struct Hole
         {
@@ -42,7 +42,7 @@ namespace UnityEngine.UI.Extends
             AddHole(center2, width2, height2, false);
         }
 
-        public new bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
+        public bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
         {
             Vector2 localPoint;
             if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, screenPoint, eventCamera, out localPoint))

@@ -20,7 +20,7 @@ namespace UnityEngine.UI.Extends
         /// <summary>
         /// True when this row is the list's selected one; setting it true selects this row.
         /// </summary>
-        public bool Selected
+        public virtual bool Selected
         {
             get
             {
