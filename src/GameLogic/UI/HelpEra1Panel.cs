@@ -105,7 +105,7 @@ namespace Civilization.GameLogic.UI
 
         private void CloseBtnClick()
         {
-            this.DispatchEvent(new BubbleEvent((int)PanelEvent.CLOSEPANEL));
+            this.DispatchEvent(new BubbleEvent((int)Civilization.Core.Event.UIEvent.EventType.ClosePanel));
         }
 
         /// <summary>
