@@ -44,6 +44,11 @@ namespace UnityEngine.UI
             {
                 if (m_PrefabPool == null)
                 {
+                    Transform pools = transform.Find(ScrollRectPool.POOLS);
+                    m_PrefabPool = pools != null ? pools.GetComponent<ScrollRectPool>() : null;
+                }
+                if (m_PrefabPool == null)
+                {
                     m_PrefabPool = GetComponentInChildren<ScrollRectPool>(true);
                 }
                 return m_PrefabPool;

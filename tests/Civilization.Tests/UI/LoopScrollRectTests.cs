@@ -129,5 +129,19 @@ namespace Civilization.Tests.UI
             Assert.Equal(new[] { "05-01", "05-09" }, new[] { Text(days[0], "time"), Text(days[1], "time") });
             Assert.Equal(2, days[1].transform.Find("DataScroll").GetComponent<LoopVerticalScrollRect>().GetAllScrollBase<AllianceLogDescLoopScrollItem>().Length);
         }
-    }
+            [Fact]
+        public void ListOnAPlaceholderPrefabMakesItsRowsFromThePlaceholderTemplate()
+        {
+            GameObject panel = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/AllianceBuildLogPanel"));
+            LoopVerticalScrollRect list = panel.transform.Find("Log/Scroll").GetComponent<LoopVerticalScrollRect>();
+            list.SetCellClass<AllianceLogLoopScrollItem>();
+            list.SetObjectsToFill(new ArrayList { Day("05-01", "built", "left"), Day("05-02"), Day("05-03", "joined") });
+            list.RefillCells(0);
+
+            AllianceLogLoopScrollItem[] days = list.GetAllScrollBase<AllianceLogLoopScrollItem>();
+            Assert.Equal(new[] { "05-01", "05-02", "05-03" }, System.Array.ConvertAll(days, d => Text(d, "time")));
+            LoopScrollRect inner = days[0].transform.Find("DataScroll").GetComponent<LoopScrollRect>();
+            Assert.Equal(new[] { "built", "left" }, System.Array.ConvertAll(inner.GetAllScrollBase<AllianceLogDescLoopScrollItem>(), e => Text(e, "desc")));
+        }
+}
 }

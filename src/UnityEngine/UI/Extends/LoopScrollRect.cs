@@ -15,9 +15,10 @@ namespace UnityEngine.UI.Extends
     /// object and its index. Rows' events go to the list's listeners, and the list raises its own
     /// drag and scroll as events 90001 (begin drag), 90002 (end drag), 90003 (drag) and 90004
     /// (scroll) carrying the PointerEventData, so that an outer list can take the gesture over.
-    /// itemTypeStart and itemTypeEnd are the first shown row and the one after the last.
+    /// itemTypeStart and itemTypeEnd are the first shown row and the one after the last. It
+    /// scrolls top to bottom unless a subclass sets another direction.
     /// </summary>
-    public abstract class LoopScrollRect : ScrollRect, IEventDispatcher
+    public class LoopScrollRect : ScrollRect, IEventDispatcher
     {
         public const int BEGIN_DRAG_EVENT = 90001;
         public const int END_DRAG_EVENT = 90002;
@@ -57,6 +58,11 @@ namespace UnityEngine.UI.Extends
         {
             get
             {
+                if (m_PrefabPool == null)
+                {
+                    Transform pools = transform.Find(ScrollRectPool.POOLS);
+                    m_PrefabPool = pools != null ? pools.GetComponent<ScrollRectPool>() : null;
+                }
                 if (m_PrefabPool == null)
                 {
                     m_PrefabPool = GetComponentInChildren<ScrollRectPool>(true);
@@ -350,14 +356,24 @@ namespace UnityEngine.UI.Extends
         /// <summary>
         /// The row's size along the scroll axis.
         /// </summary>
-        protected abstract float GetSize(Rect rect);
+        protected virtual float GetSize(Rect rect)
+        {
+            return rect.height;
+        }
 
         /// <summary>
-        /// The part of a vector along the scroll axis, counted in the scroll direction.
+        /// The part of a vector along the scroll axis, counted in the scroll direction (the content
+        /// moves up as the list scrolls down).
         /// </summary>
-        protected abstract float GetDimension(Vector2 vector);
+        protected virtual float GetDimension(Vector2 vector)
+        {
+            return vector.y;
+        }
 
-        protected abstract Vector2 GetVector(float value);
+        protected virtual Vector2 GetVector(float value)
+        {
+            return new Vector2(0f, value);
+        }
 
         protected override void OnDestroy()
         {

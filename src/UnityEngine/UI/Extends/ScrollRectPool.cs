@@ -3,12 +3,16 @@ using System.Collections.Generic;
 namespace UnityEngine.UI.Extends
 {
     /// <summary>
-    /// Makes copies of one prefab (by default the pool's first child, the template the prefab
-    /// keeps under it) for scroll lists, and keeps the copies handed back for reuse.
+    /// Makes copies of one prefab (by default the template the prefab keeps under the pool: its
+    /// first child, or its child named Cell) for scroll lists, and keeps the copies handed back
+    /// for reuse. A list's pool is its child named Pools.
     /// </summary>
     [AddComponentMenu("UI/Extends/ScrollRectPool")]
     public class ScrollRectPool : MonoBehaviour
     {
+        public const string POOLS = "Pools";
+        private const string TEMPLATE = "Cell";
+
         public GameObject poolObjectPrefab;
 
         private Stack<PoolObject> mAvailable = new Stack<PoolObject>();
@@ -25,10 +29,14 @@ namespace UnityEngine.UI.Extends
             }
             if (poolObject == null)
             {
-                if (poolObjectPrefab == null && transform.childCount > 0)
+                if (poolObjectPrefab == null)
                 {
-                    poolObjectPrefab = transform.GetChild(0).gameObject;
-                    poolObjectPrefab.SetActive(false);
+                    Transform template = transform.childCount > 0 ? transform.GetChild(0) : transform.Find(TEMPLATE);
+                    if (template != null)
+                    {
+                        poolObjectPrefab = template.gameObject;
+                        poolObjectPrefab.SetActive(false);
+                    }
                 }
                 if (poolObjectPrefab == null)
                 {
