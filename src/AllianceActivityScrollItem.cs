@@ -8,6 +8,8 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.Core.Var;
 using API = Civilization.GameLogic.API;
+
+/// <summary>
 /// 联盟活动滚动条目
 /// </summary>
 public class AllianceActivityScrollItem : ScrollCellBase

@@ -9,6 +9,8 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using API = Civilization.GameLogic.API;
+
+/// <summary>
 /// 联盟活动任务滚动条目
 /// </summary>
 public class AllianceActivityTaskScrollItem : ScrollCellBase

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Civilization;
+
+/// <summary>
 /// Shop item prices for buying and selling, each with its own currency type.
 /// </summary>
 public class ShopItemPublicData

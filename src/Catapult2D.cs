@@ -6,6 +6,8 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene.Fight;
 using Civilization.Launch.Event;
 using API = Civilization.GameLogic.API;
+
+/// <summary>
 /// Siege engine actor that plays attack animations from the native state and fires pooled
 /// projectiles described by an animation key string.
 /// </summary>

@@ -6,6 +6,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using API = Civilization.GameLogic.API;
+
+/// <summary>
 /// 活动中心页签中的活动项
 /// </summary>
 public class ClientActivityLoopScrollItem : ScrollCellBase

@@ -4,6 +4,8 @@ using Civilization.Launch.Utils;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.UI;
+
+/// <summary>
 /// Payment callback names that the native billing SDKs send back to Unity; each value must match
 /// the native side exactly.
 /// </summary>

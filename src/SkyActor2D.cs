@@ -8,7 +8,10 @@ using Civilization.Launch.Helpers;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
+using Civilization.GameLogic.Scene.Fight;
 using API = Civilization.GameLogic.API;
+
+/// <summary>
 /// Flying unit that, on landing, sinks its flying model and shadow, then loads a foot soldier that
 /// drops from FootmanJumpHeight to the ground. While isTransformed is true, state-driven animation
 /// is skipped so the landing and flying sequences are not overridden.

@@ -1,4 +1,6 @@
 using API = Civilization.GameLogic.API;
+
+/// <summary>
 /// A lazily created singleton. Every timing method here is empty, so calls to it record and show
 /// nothing.
 /// </summary>

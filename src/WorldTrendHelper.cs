@@ -14,6 +14,8 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Utils;
 using UnityEngine;
+
+/// <summary>
 /// Enums for the world trend messages and era states, and the per-row data used by WorldTrendCell.
 /// </summary>
 public class WorldTrendHelper

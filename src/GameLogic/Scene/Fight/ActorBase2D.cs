@@ -83,7 +83,7 @@ namespace Civilization.GameLogic.Scene.Fight
             mTransfrom.SetParent(parent.transform, false);
 
             // 转换系数
-            directionCoefficient = (showAttack == ShowAttack.SHOW_ATTACK_1 ? 1 : -1);
+            directionCoefficient = (showAttack == ShowAttack.Attack ? 1 : -1);
             // 计算方向
             showDirection = BattleUtils.GetBattleDiretion(showAttack, eCamp);
 

@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.Scene.Fight
             base.mTransfrom = this.mParentObj.transform;
             base.mTransfrom.SetParent(parent.transform, false);
             // Left-side display keeps x as is; the other side mirrors it with a coefficient of -1.
-            this.directionCoefficient = showAttack == ShowAttack.Left ? 1 : -1;
+            this.directionCoefficient = showAttack == ShowAttack.Attack ? 1 : -1;
             base.showDirection = BattleUtils.GetBattleDiretion(showAttack, actorCamp);
             int subSoldierType = NativeToolsEx.GetSubSoldierType(this.m_pActor);
             Civilization.GameLogic.Xml.Serializer.DSubSoldierTypeInfoSer xmlSerializer = API.Serial.GetXmlSerializer<Civilization.GameLogic.Xml.Serializer.DSubSoldierTypeInfoSer>(string.Empty);

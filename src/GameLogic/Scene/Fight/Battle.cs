@@ -395,8 +395,8 @@ namespace Civilization.GameLogic.Scene.Fight
 
             // The camps are swapped when the view puts the attacker on the right, so the win and
             // fail animations land on the correct side.
-            BATTLE_CAMP attackCamp = (mAttackState == ShowAttack.LeftAttack) ? BATTLE_CAMP.BC_ATTACKER : BATTLE_CAMP.BC_DEFENDER;
-            BATTLE_CAMP defendCamp = (mAttackState == ShowAttack.LeftAttack) ? BATTLE_CAMP.BC_DEFENDER : BATTLE_CAMP.BC_ATTACKER;
+            BATTLE_CAMP attackCamp = (mAttackState == ShowAttack.Attack) ? BATTLE_CAMP.ATTACK : BATTLE_CAMP.DEFENSE;
+            BATTLE_CAMP defendCamp = (mAttackState == ShowAttack.Attack) ? BATTLE_CAMP.DEFENSE : BATTLE_CAMP.ATTACK;
             switch (mFightResult)
             {
                 case FightResultType.Win:
@@ -1334,7 +1334,7 @@ namespace Civilization.GameLogic.Scene.Fight
                 case ACTOR_TYPE.Shield:
                 case ACTOR_TYPE.Gunman:
                 case ACTOR_TYPE.Swordsman:
-                    if (showAttack == ShowAttack.LeftAttack)
+                    if (showAttack == ShowAttack.Attack)
                     {
                         if (use3Dmodle)
                         {
