@@ -36,15 +36,6 @@ namespace Civilization.GameLogic
     }
 
     /// <summary>
-    /// Where a seven-day entry comes from: the login activity or a task.
-    /// </summary>
-    public enum LoginType
-    {
-        Activty = 0,
-        Task = 1,
-    }
-
-    /// <summary>
     /// The kind of spy search going on for barbarians; none until one starts.
     /// </summary>
     public enum SpyType

@@ -2,7 +2,6 @@ using Civilization.Core.Event;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
-using GameLogic.ServerLessTools;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -15,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.View.Item;
 
 namespace Civilization.GameLogic.UI
 {

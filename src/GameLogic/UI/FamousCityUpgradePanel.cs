@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using UnityEngine.EventSystems;
-using SignalsFunc00 = SignalsFunc0.SignalsFunc00;
 using CText = UnityEngine.UI.Extends.CText;
 
 namespace Civilization.GameLogic.UI

@@ -18,7 +18,6 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.Lanuch.Serializer;
-using static Civilization.GameLogic.Define.SystemDefine;
 using Civilization.GameLogic;
 
 namespace Civilization.GameLogic.UI

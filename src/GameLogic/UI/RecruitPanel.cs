@@ -8,7 +8,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.SystemText;
-using Core;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

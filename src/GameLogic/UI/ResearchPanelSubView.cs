@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using UI.Procedure;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

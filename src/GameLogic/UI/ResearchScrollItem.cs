@@ -6,7 +6,6 @@ using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using UI.Component;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

@@ -5,7 +5,6 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
-using UI.Component;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;

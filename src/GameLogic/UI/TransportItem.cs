@@ -5,7 +5,6 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using GameLogic.ServerLessTools;
 
 namespace Civilization.GameLogic.UI
 {

@@ -13,7 +13,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using Index;
 using Civilization.Lanuch;
 using Civilization.Core.Helpers;
 using ClientNet;
@@ -22,7 +21,6 @@ using Civilization.GameLogic.Define;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.GameLogic.Service;
-using Logic;
 using Civilization.GameLogic.ServerData;
 namespace Civilization.GameLogic.UI
 {

@@ -2,7 +2,6 @@ using System;
 namespace Civilization.Logic.InnerCity
 {
     using UnityEngine;
-    using Help;
     using Launch.Utils.Character;
     using Launch.Helpers;
     using GameLogic.Define;

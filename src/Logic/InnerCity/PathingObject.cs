@@ -3,7 +3,6 @@ namespace Civilization.Logic.InnerCity
 {
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Help;
 	using Launch.Utils.Character;
 	using Launch.Helpers;
 	using GameLogic.Define;

@@ -13,7 +13,6 @@ namespace Civilization.GameLogic.Scene.World
     using Civilization.Launch.Tools;
     using System;
     using System.Collections.Generic;
-    using UI.WorldMap;
     using UnityEngine;
 
     public class MarchLogic
