@@ -6,6 +6,7 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene.Fight;
 using Civilization.Launch.Event;
 using API = Civilization.GameLogic.API;
+using static Civilization.GameLogic.Scene.Fight.Actor;
 
 /// <summary>
 /// Siege engine actor that plays attack animations from the native state and fires pooled

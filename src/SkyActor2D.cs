@@ -10,6 +10,8 @@ using Civilization.Launch.Delegate;
 using Civilization.Lanuch.Utils;
 using Civilization.GameLogic.Scene.Fight;
 using API = Civilization.GameLogic.API;
+using static Civilization.GameLogic.Scene.Fight.Actor;
+using static Civilization.GameLogic.Scene.Fight.Battle;
 
 /// <summary>
 /// Flying unit that, on landing, sinks its flying model and shadow, then loads a foot soldier that

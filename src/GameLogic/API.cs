@@ -2,6 +2,7 @@ using UnityEngine;
 using Civilization.Core.Timer;
 using Civilization.GameLogic.Buff;
 using Civilization.GameLogic.Manager;
+using EffectManager = Civilization.GameLogic.Manager.EffectManager;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Tools;
 using Civilization.GameLogic.UI;

@@ -16,7 +16,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
-using ISLAND_MSG = Civilization.GameLogic.Define.ServerMsgDefine.ISLAND_MSG;
+using static Civilization.GameLogic.Define.ServerMsgDefine;
 namespace Civilization.GameLogic.Manager
 {
     public class RolePropertyManager

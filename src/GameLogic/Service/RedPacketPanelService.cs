@@ -12,6 +12,7 @@ using Civilization.Lanuch.Utils;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Manager;
+using static Civilization.GameLogic.UI.GuidePanel;
 
 namespace Civilization.GameLogic.Service
 {

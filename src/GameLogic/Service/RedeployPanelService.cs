@@ -14,6 +14,7 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
+using static Civilization.GameLogic.UI.MessagePanel;
 
 namespace Civilization.GameLogic.Service
 {

@@ -10,7 +10,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using UnityEngine;
-using ISLAND_MSG = Civilization.GameLogic.Define.ServerMsgDefine.ISLAND_MSG;
+using static Civilization.GameLogic.Define.ServerMsgDefine;
 
 namespace Civilization.GameLogic.Service {
   #region // class RuinsBattleDataService

@@ -4,6 +4,7 @@ using SubPanel = Civilization.GameLogic.UI.WelfarePanel.SubPanel;
 
 
 using Civilization.GameLogic.UI;
+using static Civilization.GameLogic.UI.WelfarePanel;
 
 namespace Civilization.GameLogic.Service
 {

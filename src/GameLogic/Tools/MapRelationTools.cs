@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Scene.World;
+using static Civilization.GameLogic.Define.ServerMsgDefine;
 
 namespace Civilization.GameLogic.Tools
 {

@@ -11,6 +11,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.View;
+using static Civilization.GameLogic.Define.HeroAssistDef;
 
 
 namespace Civilization.GameLogic.UI

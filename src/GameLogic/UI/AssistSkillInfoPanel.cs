@@ -16,6 +16,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.View;
 using Civilization.Launch.Event;
+using static Civilization.GameLogic.Define.HeroAssistDef;
 namespace Civilization.GameLogic.UI
 { 
 /// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Civilization.GameLogic.View.Item;
+using static Civilization.GameLogic.Define.HeroAssistDef;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -23,6 +23,7 @@ using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Helpers;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
+using static Civilization.GameLogic.Define.HeroAssistDef;
 
 #endregion
 

@@ -21,6 +21,7 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Rank;
 using Civilization.GameLogic.Event;
+using static Civilization.GameLogic.Define.ServerMsgDefine;
 namespace Civilization.GameLogic.UI
 {
 	public class WorldMapPanel : IPanel

@@ -3,6 +3,7 @@ using UnityEngine;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Utils;
 using Civilization.Core.Helpers;
+using static Civilization.GameLogic.Scene.Fight.Actor;
 
 namespace Civilization.GameLogic.Scene.Fight
 {

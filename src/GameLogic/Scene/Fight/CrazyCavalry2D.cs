@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Civilization.Launch.Event;
+using static Civilization.GameLogic.Scene.Fight.Actor;
 
 namespace Civilization.GameLogic.Scene.Fight
 {
