@@ -28,7 +28,20 @@ namespace Civilization.GameLogic.Tools
         public System.Action<Coroutine> StopCoroutine;
 
         private List<FrameFunc> mFuncs = new List<FrameFunc>();
-        private BubbleEvent mEvent = new BubbleEvent(0);
+        private BubbleEvent mEvent;
+
+        public EnterFrame()
+            : this(DispatchEventDefine.ENTER_FRAME)
+        {
+        }
+
+        /// <summary>
+        /// The functions are called with an event of this type.
+        /// </summary>
+        protected EnterFrame(int eventType)
+        {
+            mEvent = new BubbleEvent(eventType);
+        }
 
         public void Add(IEventDispatcher owner, OnBubbleEventHandler func)
         {
@@ -97,6 +110,10 @@ namespace Civilization.GameLogic.Tools
     /// </summary>
     public class LateEnterFrame : EnterFrame
     {
+        public LateEnterFrame()
+            : base(DispatchEventDefine.LATE_ENTER_FRAME)
+        {
+        }
     }
 
     /// <summary>
@@ -104,5 +121,9 @@ namespace Civilization.GameLogic.Tools
     /// </summary>
     public class FixedEnterFrame : EnterFrame
     {
+        public FixedEnterFrame()
+            : base(DispatchEventDefine.FIXED_ENTER_FRAME)
+        {
+        }
     }
 }
