@@ -13,7 +13,7 @@ namespace Civilization.Tests.Framework
             EnterFrame frame = new EnterFrame();
             EventDispatcher owner = new EventDispatcher();
             int calls = 0;
-            frame.Add(owner, delegate (BubbleEventBase e) { calls++; });
+            frame.Add(owner, delegate (BubbleEventBase e) { calls++; Assert.Equal(DispatchEventDefine.ENTER_FRAME, e.type); });
 
             frame.Update();
             frame.Update();
@@ -76,10 +76,11 @@ namespace Civilization.Tests.Framework
             LateEnterFrame frame = new LateEnterFrame();
             EventDispatcher owner = new EventDispatcher();
             int calls = 0;
-            frame.Add(owner, delegate { calls++; });
+            frame.Add(owner, delegate (BubbleEventBase e) { calls++; Assert.Equal(DispatchEventDefine.LATE_ENTER_FRAME, e.type); });
+            frame.Update();
             frame.Destroy();
             frame.Update();
-            Assert.Equal(0, calls);
+            Assert.Equal(1, calls);
         }
     }
 }
