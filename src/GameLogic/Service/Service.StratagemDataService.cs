@@ -6,9 +6,7 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Launch = Civilization.Launch;
 using Civilization.Core.Helpers;
-using Miner = Civilization.GameLogic.Service.MinerPanelService;
 using Civilization.GameLogic.Net;
-using ScienceField = Civilization.GameLogic.Service.ScienceFieldPanelService;
 
 namespace Civilization.GameLogic.Service
 {

@@ -11,7 +11,6 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Scene.World;
-using Define = Civilization.GameLogic.Define.ItemDefine;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.Lanuch.Serializer;

@@ -11,7 +11,6 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
 using UnityEngine.UI.Extends;
-using EUIEventType = Civilization.GameLogic.Event.EUIEventType;
 
 namespace Civilization.GameLogic.UI
 {

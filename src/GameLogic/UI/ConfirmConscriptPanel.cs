@@ -6,6 +6,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Delegate;
+using Civilization.GameLogic.Event;
 
 namespace Civilization.GameLogic.UI
 {

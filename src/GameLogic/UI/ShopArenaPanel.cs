@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Event;
+using Civilization.Launch.Delegate;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
