@@ -29,6 +29,11 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mCount;
 
+        /// <summary>
+        /// Unity needs this constructor to deserialize the row.
+        /// </summary>
+        public MarketItem() { }
+
         public MarketItem(string strItem)
         {
             if (string.IsNullOrEmpty(strItem))

@@ -16,6 +16,11 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private float mPropVaule;
 
+        /// <summary>
+        /// Unity needs this constructor to deserialize the row.
+        /// </summary>
+        public PropInfo() { }
+
         public PropInfo(string propName, int calType, float propValue)
         {
             mPropName = propName;

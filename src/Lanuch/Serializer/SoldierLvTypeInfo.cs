@@ -19,9 +19,9 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mColor;
         [SerializeField]
-        private List<int> mConsumeItems;
+        private List<SI_ItemInfo> mConsumeItems;
         [SerializeField]
-        private List<int> mSoldierConsume;
+        private List<II_ItemInfo> mSoldierConsume;
         [SerializeField]
         private string mIcon;
         [SerializeField]
@@ -73,8 +73,8 @@ namespace Civilization.Lanuch.Serializer
         public int Level { get { return mLevel; } }
         public int CarryRes { get { return mCarryRes; } }
         public int Color { get { return mColor; } }
-        public List<int> ConsumeItems { get { return mConsumeItems; } }
-        public List<int> SoldierConsume { get { return mSoldierConsume; } }
+        public List<SI_ItemInfo> ConsumeItems { get { return mConsumeItems; } }
+        public List<II_ItemInfo> SoldierConsume { get { return mSoldierConsume; } }
         public string Icon { get { return mIcon; } }
         public float SubAttack { get { return mSubAttack; } }
         public float SubDef { get { return mSubDef; } }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Civilization.Lanuch.Serializer
@@ -10,13 +9,13 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mTreeID;
         [SerializeField]
-        private List<int> mConditonPointID;
+        private List<II_ItemInfo> mConditonPointID;
         [SerializeField]
         private int mEither;
         [SerializeField]
         private int mPointID;
 
-        public List<int> ConditonPointID { get { return mConditonPointID; } }
+        public List<II_ItemInfo> ConditonPointID { get { return mConditonPointID; } }
         public int Either { get { return mEither; } }
         public int PointID { get { return mPointID; } }
         public int TreeID { get { return mTreeID; } }

@@ -34,7 +34,7 @@ namespace Civilization.Lanuch.Serializer
         }
 
         /// <summary>
-        /// The points that the condition point opens once it holds the value.
+        /// The points with a condition on the point that the value fulfils.
         /// </summary>
         public List<TalentTreeInfo> GetTalentTreeInfosByConditionIDFit(int conditionID, int pointValue)
         {
@@ -46,9 +46,17 @@ namespace Civilization.Lanuch.Serializer
             for (int i = 0; i < mArrays.Length; i++)
             {
                 TalentTreeInfo info = mArrays[i];
-                if (info != null && info.ConditonPointID != null && info.ConditonPointID.Contains(conditionID) && pointValue >= info.Either)
+                if (info == null || info.ConditonPointID == null)
                 {
-                    list.Add(info);
+                    continue;
+                }
+                for (int j = 0; j < info.ConditonPointID.Count; j++)
+                {
+                    if (info.ConditonPointID[j].ItemName == conditionID && pointValue >= info.ConditonPointID[j].ItemVaule)
+                    {
+                        list.Add(info);
+                        break;
+                    }
                 }
             }
             return list;

@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
 
