@@ -9,7 +9,6 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Utils;
-using SystemText = Civilization.Lanuch.SystemText.SystemText;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;

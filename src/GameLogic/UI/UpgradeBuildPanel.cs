@@ -1,3 +1,4 @@
+using Civilization.Launch.Delegate;
 using UnityEngine;
 using System.Collections;
 using System;
@@ -13,7 +14,6 @@ using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.Serializer;
 using Civilization.Logic.InnerCity;
-using Index;
 using Civilization.Lanuch;
 using Civilization.Core.Helpers;
 using ClientNet;
@@ -22,7 +22,6 @@ using Civilization.GameLogic.Define;
 using Civilization.Launch.Utils.Character;
 using Civilization.Launch.Utils.Character.Data;
 using Civilization.GameLogic.Service;
-using Logic;
 using Civilization.GameLogic.ServerData;
 namespace Civilization.GameLogic.UI
 {
@@ -407,7 +406,7 @@ namespace Civilization.GameLogic.UI
             InnercityLevelupInfo cityLevelInfo = MainCityData.GetInnercityLevelupInfo(mBuildType, 1);
             if (cityLevelInfo != null)
             {
-                mNeedTimer.text = ClientNet.Tools.ConvertSecondToDate(cityLevelInfo.Time);
+                mNeedTimer.text = API.Tools.ConvertSecondToDate(cityLevelInfo.Time);
 
                 if (cityLevelInfo.PreBuild != null && cityLevelInfo.PreBuild.Count > 0)
                 {
@@ -453,7 +452,7 @@ namespace Civilization.GameLogic.UI
                 if (cityLevelInfo != null)
                 {
                     mCButton.interactable = true;
-                    mNeedTimer.text = ClientNet.Tools.ConvertSecondToDate(cityLevelInfo.Time);
+                    mNeedTimer.text = API.Tools.ConvertSecondToDate(cityLevelInfo.Time);
                     if (cityLevelInfo.PreBuild != null && cityLevelInfo.PreBuild.Count > 0)
                     {
                         II_ItemInfo mPreBuildItemInfo = null;
