@@ -6,8 +6,6 @@ namespace Civilization.Lanuch.Serializer
     public class BufferInfo
     {
         [SerializeField]
-        private string mID;
-        [SerializeField]
         private int mBuffType;
         [SerializeField]
         private string mBuffDes;
@@ -29,6 +27,5 @@ namespace Civilization.Lanuch.Serializer
         public string BuffIcon { get { return mBuffIcon; } }
         public string BuffSourceTypeName { get { return mBuffSourceTypeName; } }
         public string BuffID { get { return mBuffID; } }
-        public string ID { get { return mID; } }
     }
 }

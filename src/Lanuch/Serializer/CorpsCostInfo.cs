@@ -8,15 +8,12 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mCostTime;
         [SerializeField]
-        private int mID;
-        [SerializeField]
         private ConfigResource mCostRes;
         [SerializeField]
         private int mSoldierType;
 
         public ConfigResource CostRes { get { return mCostRes; } }
         public int SoldierType { get { return mSoldierType; } }
-        public int ID { get { return mID; } }
         public int CostTime { get { return mCostTime; } }
     }
 }

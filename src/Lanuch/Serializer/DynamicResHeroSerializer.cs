@@ -23,7 +23,7 @@ namespace Civilization.Lanuch.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i] != null && mArrays[i].ID == key)
+                if (mArrays[i] != null && mArrays[i].ResType == key)
                 {
                     return mArrays[i];
                 }
