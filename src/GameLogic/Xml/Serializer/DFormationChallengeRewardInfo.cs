@@ -8,13 +8,13 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DFormationChallengeRewardInfo(XMLNode table)
         {
-            ConditionNum = default(byte) /*table.GetValue("@ConditionNum")*/;
+            ConditionNum = StringHelper.IntParse(table.GetValue("@ConditionNum"), 0);
             RewardID = ParseStringList(table.GetValue("@RewardID"));
             DifficultID = StringHelper.IntParse(table.GetValue("@DifficultID"), 0);
             RewardType = StringHelper.IntParse(table.GetValue("@RewardType"), 0);
         }
 
-        public byte ConditionNum { get; private set; }
+        public int ConditionNum { get; private set; }
         public List<string> RewardID { get; private set; }
         public int DifficultID { get; private set; }
         public int RewardType { get; private set; }

@@ -22,7 +22,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             EuroBattleModel = table.GetValue("@EuroBattleModel");
             AsiaBattleModel = table.GetValue("@AsiaBattleModel");
             TransformBattleModel = table.GetValue("@TransformBattleModel");
-            SoldierSubClass = default(SoldierSubClassEnum) /*table.GetValue("@SoldierSubClass")*/;
+            SoldierSubClass = (SoldierSubClassEnum)StringHelper.IntParse(table.GetValue("@SoldierSubClass"), 0);
             ActorType = StringHelper.IntParse(table.GetValue("@ActorType"), 0);
         }
 

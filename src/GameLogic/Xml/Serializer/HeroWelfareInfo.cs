@@ -9,22 +9,23 @@ namespace Civilization.GameLogic.Xml.Serializer
         public HeroWelfareInfo(XMLNode table)
         {
             TaskName = table.GetValue("@TaskName");
-            Process = StringHelper.IntParse(table.GetValue("@Process"), 0);
             MaxCount = StringHelper.IntParse(table.GetValue("@MaxCount"), 0);
             TaskDesc = table.GetValue("@TaskDesc");
             RewardDesc = table.GetValue("@RewardDesc");
-            mHeroWelfareState = default(HeroWelfareState) /*table.GetValue("@mHeroWelfareState")*/;
             TaskID = StringHelper.IntParse(table.GetValue("@TaskID"), 0);
             RewardID2 = table.GetValue("@RewardID2");
             RewardID1 = table.GetValue("@RewardID1");
         }
 
         public string TaskName { get; private set; }
-        public int Process { get; private set; }
+        /// <summary>
+        /// The progress and the state of the task, set from the server.
+        /// </summary>
+        public int Process { get; set; }
         public int MaxCount { get; private set; }
         public string TaskDesc { get; private set; }
         public string RewardDesc { get; private set; }
-        public HeroWelfareState mHeroWelfareState { get; private set; }
+        public HeroWelfareState mHeroWelfareState { get; set; }
         public int TaskID { get; private set; }
         public string RewardID2 { get; private set; }
         public string RewardID1 { get; private set; }
