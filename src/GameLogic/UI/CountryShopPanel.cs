@@ -207,12 +207,9 @@ namespace Civilization.GameLogic.UI
             }
         }
 
-        private void OnLoadedPropItem(GameObject go)
+        private void OnLoadedPropItem(PropItemBase propItem)
         {
-            if (go != null)
-            {
-                mPropItem = go.GetComponent<PropItemBase>();
-            }
+            mPropItem = propItem;
         }
 
         private void GetBtnClick()

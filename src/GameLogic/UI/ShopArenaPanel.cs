@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
+using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
