@@ -308,6 +308,19 @@ namespace Civilization.GameLogic.UI
         public const int ON_CLICK_MAINPOS = 2003;
         public const int ON_CLICK_MANAGER = 2004;
 
+        /// <summary>
+        /// The panel's events as its service listens for them; the member sort is event 2011.
+        /// </summary>
+        public enum Events
+        {
+            Event_ClosePanel = 99001,
+            Event_SendCustomMsgAlliance = ON_QUERY_GROUP_MEMBER,
+            Event_ClickName = ON_CLICK_NAME,
+            Event_ClickMainPos = ON_CLICK_MAINPOS,
+            Event_ClickManager = ON_CLICK_MANAGER,
+            Event_MemberSort = 2011,
+        }
+
         public string GroupName
         {
             get { return mGroupName; }

@@ -521,6 +521,20 @@ namespace Civilization.GameLogic.UI
 
         public const int SEND_CSMSG_ALLIANCE = 1001;
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum EventID
+        {
+            close = 99001,
+            SendCustomMsgAlliance = SEND_CSMSG_ALLIANCE,
+            ClickGroupName = ON_CLICK_GROUP_NAME,
+            ClickName = ON_CLICK_NAME,
+            ClickMainPos = ON_CLICK_MAINPOS,
+            ClickManager = ON_CLICK_MANAGER,
+            ClickSort = ON_CLICK_SORT,
+        }
+
         AllianceInfo mAllianceInfo;
 
         CImage mApplyRedPoint;

@@ -34,6 +34,20 @@ namespace Civilization.GameLogic.UI
         public const int ONSURECHOOSEARMY = 1006;
         public const int CLICK_RECRUIT = 1007;
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum EventArgs
+        {
+            Close = 99001,
+            ShowPanel = AFTER_SHOW,
+            ClickRes = CLICK_RES,
+            ClickBuildInfo = CLICK_BUILDINFO,
+            QueryArmyCount = CLICK_QUERY_ARMY_COUNT,
+            SureChooseArmy = ONSURECHOOSEARMY,
+            ClickRecruit = CLICK_RECRUIT,
+        }
+
         private ArmyItem mArmyInfo;
         private int mnDataX;
         private int mnDataY;

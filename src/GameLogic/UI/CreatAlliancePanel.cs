@@ -30,6 +30,31 @@ namespace Civilization.GameLogic.UI
         public const int CLICK_SEARCH_ALLIANCE = 1103;		//搜索联盟
 
         /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum ButtonType
+        {
+            OnClickBtnClose = 99001,
+            OnClickBtnCreat = CLICK_CREAT,
+            OnAllianceInfoByPage = CLICK_QUERY_ALLIANCEINFO,
+            OnApplyAlliance = CLICK_APPLY_ALLIANCE,
+            OnQuerySeach = CLICK_SEARCH_ALLIANCE,
+        }
+
+        /// <summary>
+        /// The alliance replies the create screen handles, by the server's alliance sub message
+        /// codes (AllianceService.SC_SUB_MSG).
+        /// </summary>
+        public enum Alliance_Msg
+        {
+            MSG_CREATE_BACK = Civilization.GameLogic.Service.AllianceService.SC_SUB_MSG.SC_GUILD_CREATE_RESULT,
+            MSG_QUERY_BACK = Civilization.GameLogic.Service.AllianceService.SC_SUB_MSG.SC_GUILD_SEARCH_RESULT,
+            MSG_APPLY_BACK = Civilization.GameLogic.Service.AllianceService.SC_SUB_MSG.SC_GUILD_APPLY_RESULT,
+            MSG_CANCEL_APPLY_BACK = Civilization.GameLogic.Service.AllianceService.SC_SUB_MSG.SC_GUILD_CANCEL_APPLY,
+            CS_GUILD_RESPONSE_OTHER_GUILD = Civilization.GameLogic.Service.AllianceService.SC_SUB_MSG.SC_GUILD_REQUEST_OTHER_GUILD_INFO,
+        }
+
+        /// <summary>
         /// Key of the join cooldown timer. OnShow and OnDestroy both look it up by this name so
         /// only one countdown exists at a time.
         /// </summary>

@@ -42,6 +42,21 @@ namespace Civilization.GameLogic.UI
 		/// </summary>
 		public const int OnClickCharacterHead = 10004;
 
+		/// <summary>
+		/// The panel's events as its service listens for them: the common close and show ids,
+		/// the free speed-up (1001) and the events above.
+		/// </summary>
+		public enum HeadInfoEvent
+		{
+			Quit = 99001,
+			OnPanelShow = 98004,
+			ClickFreeSpeedUp = 1001,
+			RegionClick = OnRegionItemClick,
+			TaskNpcClick = OnTaskNpcClick,
+			OnClickSpeedUp = HeadInfoPanel.OnClickSpeedUp,
+			OnClickCharacter = OnClickCharacterHead,
+		}
+
 		private GameObject mRoot;
         private GameObject mEffectPoolRoot;
         private NumText mTempText;

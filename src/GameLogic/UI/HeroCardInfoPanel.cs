@@ -59,6 +59,32 @@ namespace Civilization.GameLogic.UI
         public const int CLICK_POLICY = 1015; //政策
         public const int SOLDIER_EVO = 1020; //新兵种进化
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum EventType
+        {
+            CLOSE = 99001,
+            ON_ADVANCE = HERO_ADVANCE,
+            ON_RESET_HERO = HERO_RESET,
+            ON_LOCK_HERO = HERO_LOCK,
+            ON_SKILL_UP = SKILL_UP,
+            ON_SOLDIER_UPGRADE = SOLDIER_UPGRADE,
+            ON_SOLDIER_CHANGE = SOLDIER_CHANGE,
+            ON_SOLDIER_UNLOCK = SOLDIER_UNLOCK,
+            ON_FORMATION_INFO = FORMATION_CLICK,
+            ON_SHOW_SOLDIER_INFO = SOLDIER_SHOWINFO,
+            ON_LEVEL_UP = LEVEL_UP,
+            ON_TALENT_TREE = TALENTTREE,
+            SWITCH_HERO = HeroCardInfoPanel.SWITCH_HERO,
+            ON_PROP_ICON = CLICK_ICON,
+            ON_PREVIEW = CLICK_EVO_PREVIEW,
+            ON_CLICK_POLICY = CLICK_POLICY,
+            ON_SOLDIER_EVO = SOLDIER_EVO,
+            ON_GETTHINGWAY = GET_WAY,
+            ON_QUERY_INFO = ON_QUERY_TREE_INFO,
+        }
+
         private RawImage mBgTex;
         private RawImage mMask;
         private CText mLevel;

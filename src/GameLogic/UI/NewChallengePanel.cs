@@ -24,6 +24,18 @@ namespace Civilization.GameLogic.UI
         public const int ClickHero = 10003;
         public const int ClickReward = 10005;
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum BUTTON_CALLBACK_EVENT
+        {
+            AFTER_SHOW = AFTER_SHOW_PANEL,
+            START_ATTACK = Attack,
+            CLICK_FORMATION = ClickFormation,
+            MORE_HERO = ClickHero,
+            OPEN_REWARD_PANEL = ClickReward,
+        }
+
         private const string NormalStar = "UI_CardInfo_FullStar";
         private const string RedStar = "UI_CardInfo_UpgradeStar";
 

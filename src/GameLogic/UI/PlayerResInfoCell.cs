@@ -21,6 +21,18 @@ namespace Civilization.GameLogic.UI
     /// </summary>
     public class PlayerResInfoCell : ScrollCellBase
     {
+        /// <summary>
+        /// The cell's events as the panel listens for them (the ids of PlayerInfoHelper).
+        /// </summary>
+        public enum EventId
+        {
+            goTo = PlayerInfoHelper.CLICK_Coord_Item,
+            Abndon = PlayerInfoHelper.CLICK_Abandon_Item,
+            GoBack = PlayerInfoHelper.CLICK_Goback_Item,
+            CancelDrop = PlayerInfoHelper.CLICK_GancelDropPersonalBuild_Server,
+            Upgrade = PlayerInfoHelper.CLCIK_Upgrade_Item,
+        }
+
         private CText mlbName;
         private CText mlbLevel;
         private CText mlbTypeName;

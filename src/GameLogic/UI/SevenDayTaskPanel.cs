@@ -68,6 +68,28 @@ namespace Civilization.GameLogic.UI
         public const int ONSHOWHERO = 10003;
         public const int ONSHOWAWARDHERO = 10004;
 
+        /// <summary>
+        /// The panel's events as its service listens for them (by uint).
+        /// </summary>
+        public enum SevenDayTaskPanelEvent : uint
+        {
+            Close = 99001,
+            Submit = ONSUBMIT,
+            Select = ONSELECT,
+            OpenSoldierHeroCard = ONSHOWHERO,
+            OpenHeroCard = ONSHOWAWARDHERO,
+        }
+
+        public void AddEventListener(uint type, Civilization.Launch.Delegate.OnBubbleEventHandler function)
+        {
+            AddEventListener((int)type, function);
+        }
+
+        public void RemoveEventListener(uint type, Civilization.Launch.Delegate.OnBubbleEventHandler function)
+        {
+            RemoveEventListener((int)type, function);
+        }
+
         private int LastIndex = -1;
         private List<string> mSevenHeroStrIDArr = new List<string>();
         private Dictionary<int, List<SenvenDayInfo>> mSevenLoginDataDic = new Dictionary<int, List<SenvenDayInfo>>();
