@@ -23,7 +23,17 @@ namespace Civilization.GameLogic.ServerData
         /// The content as shown: the text of the key for system and backstage mail, the written
         /// text for the rest.
         /// </summary>
-        public string strProcessMailContent { get; private set; }
+        public string strProcessMailContent
+        {
+            get
+            {
+                if (eMailType == SYETEM_MAIL_TYPE.MAIL_TYPE_SYSTEM || eMailType == SYETEM_MAIL_TYPE.MAIL_TYPE_BACKSTAGE)
+                {
+                    return API.Text.GetUIString(strMailContent);
+                }
+                return strMailContent;
+            }
+        }
 
         /// <summary>
         /// Position in the list the mail panel shows; set by the panel.
@@ -46,14 +56,6 @@ namespace Civilization.GameLogic.ServerData
             lPostTime = varStore.GetInt64();
             bReadFlag = varStore.GetInt() == 1;
             bPickFlag = varStore.GetInt() == 1;
-            if (eMailType == SYETEM_MAIL_TYPE.MAIL_TYPE_SYSTEM || eMailType == SYETEM_MAIL_TYPE.MAIL_TYPE_BACKSTAGE)
-            {
-                strProcessMailContent = API.Text.GetUIString(strMailContent);
-            }
-            else
-            {
-                strProcessMailContent = strMailContent;
-            }
         }
     }
 
