@@ -13,6 +13,25 @@ namespace Civilization.GameLogic.Service
     /// </summary>
     public class GetHeroCradPanelService : BaseService
     {
+        /// <summary>
+        /// Where a card to show came from, by the card panel's sources (HeroCardSouce).
+        /// </summary>
+        public enum LayoutType
+        {
+            CardNums = HeroCardSouce.RewardGet,
+            SysActiveRank = HeroCardSouce.RewardGet,
+            SystemMail = HeroCardSouce.MailGet,
+            HeroEvo = HeroCardSouce.HeroEvo,
+        }
+
+        /// <summary>
+        /// A card shown as newly gained.
+        /// </summary>
+        public enum ShowType
+        {
+            NewCard = HeroCardSouce.RewardGet,
+        }
+
         GetHeroCradPanel mPanel;
 
         public GetHeroCradPanelService()

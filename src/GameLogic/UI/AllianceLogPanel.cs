@@ -83,6 +83,15 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public const int SEND_CSMSG_ALLIANCE = 1001;
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum Events
+        {
+            Event_ClosePanel = 99001,
+            Event_SendCustomMsgAlliance = SEND_CSMSG_ALLIANCE,
+        }
+
         public AllianceLogPanel() : base("AllianceLogPanel", true)
         {
         }

@@ -23,6 +23,16 @@ namespace Civilization.GameLogic.UI
         public const int SEND_CSMSG_ALLIANCE = 1001;
         public const int ON_OPEN_ASSIGN = 1002;
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum Events
+        {
+            Event_ClosePanel = 99001,
+            Event_SendCustomMsgAlliance = SEND_CSMSG_ALLIANCE,
+            Event_OpenAssignPos = ON_OPEN_ASSIGN,
+        }
+
         private Button mbtnShade;
         private Button mbtnClose;
         private GameObject mButton;

@@ -20,6 +20,14 @@ namespace Civilization.GameLogic.UI
 	public class ArenaBattleReportOverViewPanel : IPanel
 	{
 		/// <summary>
+		/// The panel's events as its service listens for them.
+		/// </summary>
+		public enum PanelEventId
+		{
+		    Close = OnClickCloseBtnEvent,
+		}
+
+		/// <summary>
 		/// These event ids are dispatched upward to whoever owns the panel. The values 10001 to
 		/// 10003 also appear in ArenaBattleReportPanel, so a listener must know which panel sent
 		/// the event.

@@ -24,6 +24,14 @@ namespace Civilization.GameLogic.UI
 {
     public class BattleReporOverViewPanel : IPanel
     {
+        /// <summary>
+        /// The panel's events as its service listens for them: the battle replay asked for.
+        /// </summary>
+        public enum PanelEventId
+        {
+            ClickMovie = (int)BubbleType.ShowFightTurn,
+        }
+
         #region UI参数定义
         private GameObject mLoadingObj;
 

@@ -53,6 +53,16 @@ namespace Civilization.GameLogic.UI
         public const int CLICK_RECT_ITEM = 1;
         public const int CLICK_ITEM_SUBARROW = 2;
         public const int CLICK_OPEN_OVERVIEW = 3;
+
+        /// <summary>
+        /// The panel's events as its service listens for them: a report to show in full, and the
+        /// panel shown (98004).
+        /// </summary>
+        public enum PanelEventId
+        {
+            OpenOverView = CLICK_OPEN_OVERVIEW,
+            ShowPanel = 98004,
+        }
         /// <summary>
         /// This has the same value as CLICK_OPEN_OVERVIEW, so listeners for one event also receive
         /// the other.

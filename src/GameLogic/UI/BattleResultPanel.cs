@@ -40,6 +40,15 @@ namespace Civilization.GameLogic.UI
 
         public const int ON_TURN_SCENE_EVENT = 1222;
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum PanelEventId
+        {
+            Close = 99001,
+            TurnSceneClose = ON_TURN_SCENE_EVENT,
+        }
+
 
 
         /// <summary>

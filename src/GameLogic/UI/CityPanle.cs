@@ -65,6 +65,17 @@ namespace Civilization.GameLogic.UI
     /// </summary>
     public class CityPanle: Core.Interface.IPanel
     {
+        /// <summary>
+        /// The panel's events as its service listens for them: the city list's jump (10001) and
+        /// set-main-city (10002) taps, and the close request.
+        /// </summary>
+        public enum CustomEventID
+        {
+            COVERT_MAIN_CITY = 99001,
+            JUMP_TO = 10001,
+            COVERT_MAIN_CITY_SET_MAIN = 10002,
+        }
+
         Button mbtnClose;
         LoopVerticalScrollRect mVerticalScrollRect;
         CText mInfo;

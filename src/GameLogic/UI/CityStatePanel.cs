@@ -17,6 +17,14 @@ namespace Civilization.GameLogic.UI
     /// </summary>
     public class CityStatePanel : IPanel
     {
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum CustomEventID
+        {
+            CANCEL = 99001,
+        }
+
         private CButton CloseBtn;
         private GameObject ClimatePart;
         private GameObject CapturePart;

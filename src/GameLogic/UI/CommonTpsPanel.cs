@@ -33,6 +33,16 @@ namespace Civilization.GameLogic.UI
         public const int ONSURE = 10001;
 
         public const int ONCANCEL = 10002;
+
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum EventDefine
+        {
+            SureHandler = ONSURE,
+            CancelHandler = ONCANCEL,
+        }
+
         #endregion
         /// <summary>
         /// 构造函数.

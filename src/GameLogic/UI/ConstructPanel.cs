@@ -17,6 +17,15 @@ namespace Civilization.GameLogic.UI
         /// button dispatches the same id outward with no data.
         /// </summary>
         public const int SureConstruct = 10001;
+
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum EventDefine
+        {
+            SureConstruct = ConstructPanel.SureConstruct,
+        }
+
         private Button mClose;
         private CText mDes;
         private Button mSureButton;

@@ -14,6 +14,15 @@ namespace Civilization.GameLogic.UI
     public class CostTaxationPanel : Civilization.Core.Interface.IPanel
     {
         /// <summary>
+        /// The panel's events as its service listens for them (the tax item cells' events).
+        /// </summary>
+        public enum EventDefine
+        {
+            ClickItem = TaxationItem.OnClickTaxation,
+            LessMoney = TaxationItem.LessMenoy,
+        }
+
+        /// <summary>
         /// Three fixed tax options keyed 1 to 3, plus one reused coin effect that flies to a
         /// configured target.
         /// </summary>

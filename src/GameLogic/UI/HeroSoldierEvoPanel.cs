@@ -20,6 +20,15 @@ namespace Civilization.GameLogic.UI
 
     public class HeroSoldierEvoPanel : IPanel
     {
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum ButtonType
+        {
+            QUERY_INFO = ON_QUERY_TREE_INFO,
+            SOLIDER_EVO = SOLDIER_EVO,
+        }
+
         public const int ON_QUERY_TREE_INFO = 1011;
         /// <summary>
         /// 进阶按钮响应事件

@@ -754,10 +754,16 @@ namespace Civilization.GameLogic.Scene.World
             return regionId;
         }
 
-        public int GetAreaId(int x, int y)
+        public ushort GetAreaId(int x, int y)
         {
             TileMapData mapData = MapData;
-            return mapData != null ? mapData.GetAreaAt(x, y, true) : 0;
+            return mapData != null ? mapData.GetAreaAt(x, y, true) : (ushort)0;
+        }
+
+        public Area GetArea(ushort areaIndex)
+        {
+            TileMapData mapData = MapData;
+            return mapData != null ? mapData.GetAreaByIndex(areaIndex) : null;
         }
 
         public Area GetArea(int x, int y)
