@@ -38,6 +38,14 @@ namespace Civilization.GameLogic.UI
     public class AllianceNationAdvance : IPanel
 
     {
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum EventID
+        {
+            close = 99001,
+        }
+
 
         public AllianceNationAdvance()
 

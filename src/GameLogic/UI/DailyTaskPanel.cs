@@ -30,6 +30,15 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public const int OnSelectOption = 10001;
 
+        /// <summary>
+        /// The option centred in the list and chosen.
+        /// </summary>
+        public enum ScrollCenterEvent
+        {
+            OnItemCenter = OnSelectOption,
+        }
+
+
         UnityEngine.UI.Extends.LoopVerticalScrollRect chatScrollRect;
         RawImage mMask;
         CRawImage stableImg;

@@ -25,6 +25,15 @@ namespace Civilization.GameLogic.UI
     {
         public const int CLICK_LEVEL_UP = 1001;
         public const int GET_WAY = 1002;
+
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum ButtonType
+        {
+            GET_WAY = HeroSkillUpPanel.GET_WAY,
+        }
+
         protected const int MATERIAL_MAX = 10;
         protected CRawImage mskillIcon;
         protected Button mbtnClose;

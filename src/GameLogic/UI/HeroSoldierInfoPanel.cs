@@ -19,6 +19,24 @@ namespace Civilization.GameLogic.UI
 	{
         public const int ON_QUERY_TREE_INFO = 1011;
 
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum ButtonType
+        {
+            QUERY_INFO = ON_QUERY_TREE_INFO,
+        }
+
+        /// <summary>
+        /// How the panel was opened: from the hero card, or jumped to from another panel.
+        /// </summary>
+        public enum OpenType
+        {
+            Normal = 0,
+            Jump = 1,
+        }
+
+
 		private UnityEngine.UI.Extends.CButton mEvoBtn;
         private Button mBtnAcquir;
 		private Button mSwitchBtn;

@@ -28,6 +28,14 @@ namespace Civilization.GameLogic.UI
 {
     public class WildBuildPanel : IPanel
     {
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum WildBuildEvent
+        {
+            CLOSE = 99001,
+        }
+
         public WildBuildPanel()
             :base("WildBuildPanel",true)
         { }

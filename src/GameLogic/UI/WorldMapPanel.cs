@@ -25,6 +25,24 @@ namespace Civilization.GameLogic.UI
 {
 	public class WorldMapPanel : IPanel
 	{
+		/// <summary>
+		/// The panel's events as its service listens for them (by uint): its prefab loaded.
+		/// </summary>
+		public enum WMEvent : uint
+		{
+		    WORLD_MAP_PREFAB_LOADED = 98001,
+		}
+
+		public void AddEventListener(uint type, Civilization.Launch.Delegate.OnBubbleEventHandler function)
+		{
+			AddEventListener((int)type, function);
+		}
+
+		public void RemoveEventListener(uint type, Civilization.Launch.Delegate.OnBubbleEventHandler function)
+		{
+			RemoveEventListener((int)type, function);
+		}
+
         public WorldMapPanel()
             : base("WorldMapPanel", true)
         {

@@ -15,6 +15,14 @@ namespace Civilization.GameLogic.UI
 {
     public class WorldScenePanel : IPanel
     {
+        /// <summary>
+        /// The panel's events as its service listens for them.
+        /// </summary>
+        public enum PCEvent
+        {
+            CLOSE = 99001,
+        }
+
         LoopScrollRect mScrollRect;
         LoopScrollRect mTileLvScrollRect;
 
