@@ -18,6 +18,16 @@ namespace Civilization.GameLogic.Service
     {
         public int Status { get; private set; }//0：使用前状态，1：已停止，2：运行中
 
+        /// <summary>
+        /// The values of Status.
+        /// </summary>
+        public static class PANEL_STATUS
+        {
+            public const int NONE = 0;      //使用前
+            public const int STOP = 1;      //已停止
+            public const int RUNNING = 2;   //运行中
+        }
+
         protected BaseService() : base()
         {
 
