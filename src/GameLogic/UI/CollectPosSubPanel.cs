@@ -8,8 +8,6 @@ using Civilization.Core.Event;
 using Civilization.Lanuch;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using LDef = Civilization.Core.Data.CLang.LangDef;
-using SDef = Civilization.Core.Data.CLang.SystemDef;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;
