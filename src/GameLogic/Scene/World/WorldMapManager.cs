@@ -850,12 +850,20 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         public string GetRegionCityName(int x, int y)
         {
+            return GetProvinceName(GetAreaId(x, y));
+        }
+
+        /// <summary>
+        /// The name key of the province that holds an area.
+        /// </summary>
+        public string GetProvinceName(int areaId)
+        {
             RegionClass regionClass = GetRegionClass();
             if (regionClass == null)
             {
                 return string.Empty;
             }
-            int provinceId = GetRegionProvinceId(GetAreaId(x, y));
+            int provinceId = GetRegionProvinceId(areaId);
             for (int i = 0; i < regionClass.regions.Count; i++)
             {
                 if (regionClass.regions[i].id == provinceId)

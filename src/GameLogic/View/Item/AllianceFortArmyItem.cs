@@ -13,6 +13,7 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Event;
 using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.UI;
 
 namespace Civilization.GameLogic.View.Item
 {
