@@ -754,10 +754,16 @@ namespace Civilization.GameLogic.Scene.World
             return regionId;
         }
 
-        public int GetAreaId(int x, int y)
+        public ushort GetAreaId(int x, int y)
         {
             TileMapData mapData = MapData;
-            return mapData != null ? mapData.GetAreaAt(x, y, true) : 0;
+            return mapData != null ? mapData.GetAreaAt(x, y, true) : (ushort)0;
+        }
+
+        public Area GetArea(ushort areaIndex)
+        {
+            TileMapData mapData = MapData;
+            return mapData != null ? mapData.GetAreaByIndex(areaIndex) : null;
         }
 
         public Area GetArea(int x, int y)
@@ -844,12 +850,20 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         public string GetRegionCityName(int x, int y)
         {
+            return GetProvinceName(GetAreaId(x, y));
+        }
+
+        /// <summary>
+        /// The name key of the province that holds an area.
+        /// </summary>
+        public string GetProvinceName(int areaId)
+        {
             RegionClass regionClass = GetRegionClass();
             if (regionClass == null)
             {
                 return string.Empty;
             }
-            int provinceId = GetRegionProvinceId(GetAreaId(x, y));
+            int provinceId = GetRegionProvinceId(areaId);
             for (int i = 0; i < regionClass.regions.Count; i++)
             {
                 if (regionClass.regions[i].id == provinceId)
