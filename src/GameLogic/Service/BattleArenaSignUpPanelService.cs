@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {                
-                BattleArenaDataService dataService = Civilization.Launch.API.DataService.Get<BattleArenaDataService>();
+                BattleArenaDataService dataService = Civilization.GameLogic.API.DataService.Get<BattleArenaDataService>();
                 return dataService;
             }
         }
@@ -90,7 +90,7 @@ namespace Civilization.GameLogic.Service
                 }        
             }         
             
-            Civilization.Launch.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
+            Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
             return true;
         }
 
@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service
             // The panel is hidden before being destroyed, and the hide runs even when this service
             // holds no panel.
             Civilization.Core.Helpers.Helper.GUI.HidePanel<Civilization.GameLogic.UI.BattleArenaSignUpPanel>();
-            Civilization.Launch.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
+            Civilization.GameLogic.API.Event.Remove(Civilization.Launch.Event.EventDefine.ArenaBattleSignUpResultBack, this.ArenaBattleSignUpResultBack);
              if (mBattleArenaSignUpPanel != null)
              {
                  mBattleArenaSignUpPanel.RemoveEventListener((int)Eve.eve_signup_confirm, ConfirmSignUp);
@@ -187,7 +187,7 @@ namespace Civilization.GameLogic.Service
         /// <param name="bEvent"></param>
         private void BtnAdjustOnClick(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Open<ArmyPanelService>();
+            Civilization.GameLogic.API.UIService.Open<ArmyPanelService>();
         }
 
         /// <summary>
@@ -242,8 +242,8 @@ namespace Civilization.GameLogic.Service
                 }
                 else 
                 {
-                    string message = Civilization.Launch.API.Text.GetUIString("BattleArenaPanel018");
-                    Civilization.Launch.API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text);
+                    string message = Civilization.GameLogic.API.Text.GetUIString("BattleArenaPanel018");
+                    Civilization.GameLogic.API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text);
                 }
             }            
         }
@@ -254,7 +254,7 @@ namespace Civilization.GameLogic.Service
         /// <param name="bEvent"></param>
         private void ClickCloseBtn(BubbleEventBase bEvent)
         {
-            Civilization.Launch.API.UIService.Close<BattleArenaSignUpPanelService>();
+            Civilization.GameLogic.API.UIService.Close<BattleArenaSignUpPanelService>();
         }
 
         private void ArenaBattleSignUpResultBack(ObjectEvent bEvent)
@@ -266,7 +266,7 @@ namespace Civilization.GameLogic.Service
                 // player can change the picks.
                 if (result != null && result.Error == Civilization.GameLogic.Model.New_ARENA_ERROR.NEW_ARENA_SUCCESS)
                 {
-                    Civilization.Launch.API.UIService.Close<BattleArenaSignUpPanelService>();
+                    Civilization.GameLogic.API.UIService.Close<BattleArenaSignUpPanelService>();
                 }
             }
         }

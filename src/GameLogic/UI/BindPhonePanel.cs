@@ -5,7 +5,6 @@ using Civilization.Core.Var;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
-using EventDelegate = Civilization.Core.Delegate.EventDelegate;
 using System.Collections.Generic;
 using Civilization.GameLogic.Model;
 using Civilization.Lanuch.SystemText;
