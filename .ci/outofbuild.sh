@@ -1,12 +1,14 @@
 #!/usr/bin/env bash
-# Rewrites src/OutOfBuild.props: starts from every src/ file in the build, then removes each file
-# that reports an error, pass by pass, until the rest builds. Then does the same for the test files
-# whose code is not in the build yet (tests/Civilization.Tests/OutOfBuild.props).
+# Rewrites the staged list of src/OutOfBuild.props: starts from every src/ file, then removes each
+# file that reports an error, pass by pass, until the rest builds. The props' first ItemGroup (second
+# copies of a class whose other copy is built) is kept as it is and holds in the whole-tree build too.
+# Then does the same for the tests whose code is not in the build yet (tests/Civilization.Tests/OutOfBuild.props).
 set -u
 cd "$(git rev-parse --show-toplevel)"
 stage() { # project props dir-prefix
-  local proj=$1 props=$2 pre=$3 out; out=$(mktemp); : > "$out"
-  write() { { echo '<Project>'; echo '  <ItemGroup>'; sort -u "$out" | sed 's#.*#    <Compile Remove="&" />#'; echo '  </ItemGroup>'; echo '</Project>'; } > "$props"; }
+  local proj=$1 props=$2 pre=$3 keep out; out=$(mktemp); : > "$out"
+  keep=$( [ -f "$props" ] && awk '/<ItemGroup>/{n++} n==1' "$props" | grep -q 'second copies' && awk '/<ItemGroup>/{n++} n==1 {print} /<\/ItemGroup>/{if(n==1) exit}' "$props")
+  write() { { echo '<Project>'; [ -n "$keep" ] && echo "$keep"; echo "  <ItemGroup Condition=\"'\$(WholeTree)' != 'true'\">"; sort -u "$out" | sed 's#.*#    <Compile Remove="&" />#'; echo '  </ItemGroup>'; echo '</Project>'; } > "$props"; }
   write
   for i in $(seq 1 40); do
     errs=$(dotnet build "$proj" -v q -nologo -clp:NoSummary 2>&1 | grep -E ': error [A-Z]+[0-9]+')
