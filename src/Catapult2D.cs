@@ -6,6 +6,9 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.Scene.Fight;
 using Civilization.Launch.Event;
 using API = Civilization.GameLogic.API;
+using static Civilization.GameLogic.Scene.Fight.Actor;
+
+/// <summary>
 /// Siege engine actor that plays attack animations from the native state and fires pooled
 /// projectiles described by an animation key string.
 /// </summary>

@@ -21,6 +21,18 @@ namespace Civilization.GameLogic.UI
     /// </summary>
     public class PlayerResInfoCell : ScrollCellBase
     {
+        /// <summary>
+        /// The cell's events as the panel listens for them (the ids of PlayerInfoHelper).
+        /// </summary>
+        public enum EventId
+        {
+            goTo = PlayerInfoHelper.CLICK_Coord_Item,
+            Abndon = PlayerInfoHelper.CLICK_Abandon_Item,
+            GoBack = PlayerInfoHelper.CLICK_Goback_Item,
+            CancelDrop = PlayerInfoHelper.CLICK_GancelDropPersonalBuild_Server,
+            Upgrade = PlayerInfoHelper.CLCIK_Upgrade_Item,
+        }
+
         private CText mlbName;
         private CText mlbLevel;
         private CText mlbTypeName;
@@ -502,7 +514,7 @@ namespace Civilization.GameLogic.UI
                 cancelVar.AddInt(PlayerInfoHelper.CLICK_Goback_Server);
                 cancelVar.AddInt(landResInfo.mCoordX);
                 cancelVar.AddInt(landResInfo.mCoordY);
-                Helper.Net.SendCustom((int)Civilization.Lanuch.Network.CustomPacketMsg.PacketServiceOpCode.WORLD_CLAIM_SUBCITY, cancelVar);
+                Helper.Net.SendCustom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, cancelVar);
                 return;
             }
             VarStore clickVar = VarStore.CreateVarStore();
