@@ -245,7 +245,6 @@ namespace UnityEngine
         internal Object m_Asset;
         internal Object[] m_All;
         public Object asset { get { return m_Asset; } }
-        public Object[] allAssets { get { return m_All ?? (m_Asset != null ? new[] { m_Asset } : new Object[0]); } }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -268,18 +267,7 @@ namespace UnityEngine
             return b;
         }
 
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-        {
-            var r = new AssetBundleCreateRequest { m_Bundle = LoadFromFile(path) };
-            Engine.AddAsync(r);
-            return r;
-        }
-
         public static AssetBundle LoadFromMemory(byte[] binary) { var b = new AssetBundle { name = "memory" }; s_Loaded.Add(b); return b; }
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return s_Loaded.ToArray(); }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { s_Loaded.Clear(); }
-
-        public bool isStreamedSceneAssetBundle { get { return false; } }
         public bool Contains(string name) { return Resources.FindFile(name) != null; }
 
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
@@ -305,9 +293,6 @@ namespace UnityEngine
         public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
         public T[] LoadAllAssets<T>() where T : Object { return Array.ConvertAll(LoadAllAssets(typeof(T)), o => (T)o); }
         public Object[] LoadAllAssets(Type type) { return new Object[0]; }
-        public AssetBundleRequest LoadAllAssetsAsync() { var r = new AssetBundleRequest { m_All = new Object[0] }; Engine.AddAsync(r); return r; }
-        public string[] GetAllAssetNames() { return new string[0]; }
-        public string[] GetAllScenePaths() { return new string[0]; }
         public void Unload(bool unloadAllLoadedObjects) { s_Loaded.Remove(this); m_Destroyed = true; }
     }
 
@@ -315,7 +300,6 @@ namespace UnityEngine
     {
         public string[] GetAllAssetBundles() { return new string[0]; }
         public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
-        public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
         public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(); }
     }
 

@@ -82,12 +82,5 @@ namespace UnityEngine
             foreach (var o in Engine.AllLive(type)) return o;
             return null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var o in Engine.AllLive(typeof(T))) list.Add((T)o);
-            return list.ToArray();
-        }
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Engine.AllLive(type)).ToArray(); }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine.EventSystems
     {
         readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public GameObject selectedObject { get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; } set { m_EventSystem?.SetSelectedGameObject(value); } }
     }
 
     public struct RaycastResult
@@ -42,8 +41,6 @@ namespace UnityEngine.EventSystems
         public float distance;
         public int depth;
         public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
         public bool isValid { get { return gameObject != null; } }
         public void Clear() { this = default; }
     }
@@ -51,11 +48,8 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed = 0, Released = 1, PressedAndReleased = 2, NotChanged = 3 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public GameObject pointerEnter { get; set; }
         public GameObject lastPress { get; private set; }
         public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
@@ -63,22 +57,16 @@ namespace UnityEngine.EventSystems
         public GameObject pointerPress { get { return m_PointerPress; } set { if (m_PointerPress != value) { lastPress = m_PointerPress; m_PointerPress = value; } } }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
-        public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector2 scrollDelta { get; set; }
-        public float clickTime { get; set; }
         public int clickCount { get; set; }
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public Camera enterEventCamera { get { return pointerCurrentRaycast.gameObject != null ? Camera.main : null; } }
         public Camera pressEventCamera { get { return pointerPressRaycast.gameObject != null ? Camera.main : null; } }
-        public bool IsPointerMoving() { return delta.sqrMagnitude > 0; }
-        public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0; }
     }
 
     public abstract class UIBehaviour : MonoBehaviour
@@ -111,10 +99,6 @@ namespace UnityEngine.EventSystems
             get { return s_Systems.Count > 0 ? s_Systems[s_Systems.Count - 1] : null; }
             set { s_Systems.Remove(value); s_Systems.Add(value); }
         }
-
-        [field: SerializeField] public GameObject firstSelectedGameObject { get; set; }
-        [field: SerializeField] public bool sendNavigationEvents { get; set; } = true;
-        [field: SerializeField] public int pixelDragThreshold { get; set; } = 10;
         public GameObject currentSelectedGameObject { get { return m_Selected; } }
         public bool alreadySelecting { get; private set; }
 
@@ -135,7 +119,6 @@ namespace UnityEngine.EventSystems
         /// <summary>No pointer device: the pointer is over nothing.</summary>
         public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }
-        public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
     }
 
     public abstract class BaseInputModule : UIBehaviour { }
@@ -145,8 +128,6 @@ namespace UnityEngine.EventSystems
     {
         public virtual Camera eventCamera { get { return null; } }
     }
-
-    public class PhysicsRaycaster : BaseRaycaster { }
 
     /// <summary>Sends an event to the handlers on an object (or the first object up the hierarchy that handles it).</summary>
     public static class ExecuteEvents
@@ -164,16 +145,10 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get; } = (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
 
         static List<T> Handlers<T>(GameObject target) where T : IEventSystemHandler
         {

@@ -23,8 +23,6 @@ namespace UnityEngine
             }
         }
         public static Camera current { get { return main; } }
-        public static Camera[] allCameras { get { return s_All.FindAll(c => c && c.isActiveAndEnabled).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         [field: SerializeField] public bool orthographic { get; set; }
         [field: SerializeField] public float orthographicSize { get; set; } = 5f;
@@ -37,16 +35,10 @@ namespace UnityEngine
         [field: SerializeField] public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
         [field: SerializeField] public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         [field: SerializeField] public RenderTexture targetTexture { get; set; }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; }
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); } }
         public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); } }
         public float aspect { get { return pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight; } set { } }
-
-        /// <summary>Nothing is drawn.</summary>
-        public void Render() { }
 
         Vector3 ToViewport(Vector3 local)
         {
@@ -79,8 +71,6 @@ namespace UnityEngine
         }
         public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
     }
-
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
 
     public sealed class Canvas : Behaviour
     {
@@ -116,12 +106,9 @@ namespace UnityEngine
         [field: SerializeField] public int sortingOrder { get; set; }
         [field: SerializeField] public bool overrideSorting { get; set; }
         [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
-        [field: SerializeField] public int sortingLayerID { get; set; }
         [field: SerializeField] public float planeDistance { get; set; } = 100f;
         [field: SerializeField] public bool pixelPerfect { get; set; }
         [field: SerializeField] public float scaleFactor { get; set; } = 1f;
-        [field: SerializeField] public float referencePixelsPerUnit { get; set; } = 100f;
-        [field: SerializeField] public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
         public bool isRootCanvas { get { return rootCanvas == this; } }
         public Canvas rootCanvas
         {
@@ -132,7 +119,6 @@ namespace UnityEngine
                 return top;
             }
         }
-        public int renderOrder { get { return sortingOrder; } }
         public static void ForceUpdateCanvases() { }
     }
 
@@ -147,12 +133,9 @@ namespace UnityEngine
     public sealed class CanvasRenderer : Component
     {
         [SerializeField] Color m_Color = Color.white;
-        public bool cull { get; set; }
-        public int materialCount { get; set; }
         public void SetColor(Color color) { m_Color = color; }
         public Color GetColor() { return m_Color; }
         public void SetAlpha(float alpha) { m_Color.a = alpha; }
-        public float GetAlpha() { return m_Color.a; }
         public void Clear() { }
     }
 
@@ -164,11 +147,8 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         [field: SerializeField] public int sortingOrder { get; set; }
         [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
-        [field: SerializeField] public int sortingLayerID { get; set; }
-        public bool receiveShadows { get; set; }
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
         public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; } }
@@ -206,8 +186,6 @@ namespace UnityEngine
     {
         [field: SerializeField] public Sprite sprite { get; set; }
         [field: SerializeField] public Color color { get; set; } = Color.white;
-        [field: SerializeField] public bool flipX { get; set; }
-        [field: SerializeField] public bool flipY { get; set; }
         [field: SerializeField] public SpriteDrawMode drawMode { get; set; }
         [field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
     }
@@ -217,8 +195,6 @@ namespace UnityEngine
     public sealed class SkinnedMeshRenderer : Renderer
     {
         [field: SerializeField] public Mesh sharedMesh { get; set; }
-        [field: SerializeField] public Transform[] bones { get; set; } = new Transform[0];
-        [field: SerializeField] public Transform rootBone { get; set; }
     }
 
     public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
@@ -229,7 +205,6 @@ namespace UnityEngine
         [field: SerializeField] public LineTextureMode textureMode { get; set; }
         [field: SerializeField] public LineAlignment alignment { get; set; }
         [field: SerializeField] public int numCornerVertices { get; set; }
-        [field: SerializeField] public int numCapVertices { get; set; }
         [field: SerializeField] public Gradient colorGradient { get; set; } = new Gradient();
         [SerializeField] List<Vector3> m_Positions = new List<Vector3>();
         public int positionCount
@@ -237,20 +212,11 @@ namespace UnityEngine
             get { return m_Positions.Count; }
             set { while (m_Positions.Count < value) m_Positions.Add(Vector3.zero); if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value); }
         }
-        [field: SerializeField] public float startWidth { get; set; } = 1f;
-        [field: SerializeField] public float endWidth { get; set; } = 1f;
         [field: SerializeField] public float widthMultiplier { get; set; } = 1f;
-        [field: SerializeField] public Color startColor { get; set; } = Color.white;
-        [field: SerializeField] public Color endColor { get; set; } = Color.white;
-        [field: SerializeField] public bool useWorldSpace { get; set; } = true;
         [field: SerializeField] public bool loop { get; set; }
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
         public Vector3 GetPosition(int index) { return m_Positions[index]; }
         public void SetPositions(Vector3[] positions) { m_Positions = new List<Vector3>(positions); }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Count); m_Positions.CopyTo(0, positions, 0, n); return n; }
-        public void SetVertexCount(int count) { positionCount = count; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }
 
     public sealed class MeshFilter : Component
@@ -270,7 +236,6 @@ namespace UnityEngine
             internal ParticleSystem m_System;
             public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
-            public float simulationSpeed { get { return m_System.m_Speed; } set { m_System.m_Speed = value; } }
             public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
         }
 
@@ -279,14 +244,9 @@ namespace UnityEngine
 
         public MainModule main { get { return new MainModule { m_System = this }; } }
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { return !m_Playing; } }
-        public bool isEmitting { get { return isPlaying; } }
-        public int particleCount { get { return 0; } }
         public float time { get; set; }
         public float duration { get { return m_Duration; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public float playbackSpeed { get { return m_Speed; } set { m_Speed = value; } }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
         public void Play() { Play(true); }
@@ -297,14 +257,7 @@ namespace UnityEngine
         public void Pause(bool withChildren) { foreach (var p in Systems(withChildren)) p.m_Paused = true; }
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { }
-        public void Simulate(float t) { time = t; }
-        public void Simulate(float t, bool withChildren) { time = t; }
-        public void Simulate(float t, bool withChildren, bool restart) { time = t; }
-        public bool IsAlive() { return m_Playing; }
-        public bool IsAlive(bool withChildren) { return m_Playing; }
     }
-
-    public sealed class ParticleSystemRenderer : Renderer { }
 
     public class RuntimeAnimatorController : Object { }
     public class Avatar : Object { }
@@ -313,10 +266,6 @@ namespace UnityEngine
     {
         internal int m_Hash;
         internal float m_NormalizedTime, m_Length;
-        public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
-        public int shortNameHash { get { return m_Hash; } }
-        public int fullPathHash { get { return m_Hash; } }
-        public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public float speed { get { return 1; } }
     }
@@ -331,8 +280,6 @@ namespace UnityEngine
         [field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         [field: SerializeField] public Avatar avatar { get; set; }
         [field: SerializeField] public float speed { get; set; } = 1f;
-        [field: SerializeField] public bool applyRootMotion { get; set; }
-        public bool isInitialized { get { return true; } }
         public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
 
         public static int StringToHash(string name)
@@ -345,10 +292,6 @@ namespace UnityEngine
         public void SetBool(int id, bool value) { m_Params[id] = value; }
         public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
         public bool GetBool(int id) { return Get<bool>(id); }
-        public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { m_Params[id] = value; }
-        public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
-        public int GetInteger(int id) { return Get<int>(id); }
         public void SetFloat(string name, float value) { m_Params[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { m_Params[id] = value; }
         public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
@@ -365,11 +308,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer); }
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTime = 0) { Play(stateHashName, layer, normalizedTime); }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo { m_Hash = m_State, m_NormalizedTime = (Time.time - m_StateStart) * speed, m_Length = 1f };
-        }
         public void Update(float deltaTime) { }
         public void Rebind() { m_Params.Clear(); }
     }
@@ -382,7 +320,6 @@ namespace UnityEngine
         public float length { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; } = true;
-        public float frameRate { get; set; } = 60f;
     }
 
     public sealed class AnimationState
@@ -392,7 +329,6 @@ namespace UnityEngine
         public AnimationClip clip { get; internal set; }
         public float time { get; set; }
         public float speed { get; set; } = 1f;
-        public float normalizedTime { get { return clip == null || clip.length == 0 ? 0 : time / clip.length; } set { time = value * (clip?.length ?? 0); } }
         public float length { get { return clip?.length ?? 0; } }
         public WrapMode wrapMode { get; set; }
         public bool enabled { get; set; }
@@ -407,7 +343,6 @@ namespace UnityEngine
         float m_Started;
 
         [field: SerializeField] public AnimationClip clip { get; set; }
-        [field: SerializeField] public bool playAutomatically { get; set; } = true;
         [field: SerializeField] public WrapMode wrapMode { get; set; }
 
         public AnimationState this[string name] { get { return m_States.TryGetValue(name, out var s) ? s : null; } }
@@ -422,9 +357,6 @@ namespace UnityEngine
         }
 
         public void AddClip(AnimationClip clip, string newName) { m_States[newName] = new AnimationState { m_Owner = this, name = newName, clip = clip, wrapMode = clip.wrapMode }; }
-        public void RemoveClip(string clipName) { m_States.Remove(clipName); }
-        public AnimationClip GetClip(string name) { return this[name]?.clip; }
-        public int GetClipCount() { return m_States.Count; }
         public bool Play() { return clip != null ? Play(clip.name) : m_States.Count > 0 && Play(new List<string>(m_States.Keys)[0]); }
         public bool Play(PlayMode mode) { return Play(); }
         public bool Play(string animation)
@@ -440,7 +372,6 @@ namespace UnityEngine
         public bool Play(string animation, PlayMode mode) { return Play(animation); }
         public void CrossFade(string animation) { Play(animation); }
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public AnimationState PlayQueued(string animation) { Play(animation); return this[animation]; }
         public void Stop() { m_Playing = null; }
         public void Stop(string name) { if (m_Playing == name) m_Playing = null; }
         public void Sample() { }
@@ -480,19 +411,8 @@ namespace UnityEngine
         public bool isPlaying { get { return m_Playing && !m_Paused && (loop || clip == null || clip.length <= 0 || Time.time - m_Started < clip.length); } }
         public void Play() { m_Playing = true; m_Paused = false; m_Started = Time.time; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); m_Started += delay; }
         public void Stop() { m_Playing = false; m_Paused = false; }
         public void Pause() { m_Paused = true; }
-        public void UnPause() { m_Paused = false; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public class Collider : Component
@@ -535,12 +455,10 @@ namespace UnityEngine
     /// <summary>No physics: rays hit nothing.</summary>
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
     }
 
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
@@ -549,7 +467,6 @@ namespace UnityEngine
     {
         [field: SerializeField] public LightType type { get; set; } = LightType.Directional;
         [field: SerializeField] public Color color { get; set; } = Color.white;
-        [field: SerializeField] public float intensity { get; set; } = 1f;
         [field: SerializeField] public float range { get; set; } = 10f;
     }
 
@@ -576,12 +493,6 @@ namespace UnityEngine
             if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out var w)) return false;
             localPoint = rect.InverseTransformPoint(w);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var p) && rect.rect.Contains(p);
         }
 
         public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)

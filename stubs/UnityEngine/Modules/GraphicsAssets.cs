@@ -16,8 +16,6 @@ namespace UnityEngine
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public Vector2 texelSize { get { return new Vector2(m_Width == 0 ? 0 : 1f / m_Width, m_Height == 0 ? 0 : 1f / m_Height); } }
     }
 
     public sealed class Texture2D : Texture
@@ -31,9 +29,6 @@ namespace UnityEngine
             m_Width = width; m_Height = height; format = textureFormat;
             m_Pixels = new Color[Math.Max(0, width * height)];
         }
-
-        public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); for (int i = 0; i < t.m_Pixels.Length; i++) t.m_Pixels[i] = Color.white; return t; } }
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); for (int i = 0; i < t.m_Pixels.Length; i++) t.m_Pixels[i] = Color.black; return t; } }
 
         public Color GetPixel(int x, int y)
         {
@@ -49,7 +44,6 @@ namespace UnityEngine
             for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
             return r;
         }
-        public Color32[] GetPixels32() { return Array.ConvertAll(m_Pixels, c => (Color32)c); }
         public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
         public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors) { SetPixels(x, y, blockWidth, blockHeight, Array.ConvertAll(colors, c => (Color)c)); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
@@ -65,7 +59,6 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
         public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-        public byte[] EncodeToPNG() { return new byte[0]; }
         public byte[] EncodeToJPG() { return new byte[0]; }
         public byte[] EncodeToJPG(int quality) { return new byte[0]; }
     }
@@ -79,7 +72,6 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public bool Create() { return true; }
         public void Release() { }
-        public bool IsCreated() { return true; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) { return new RenderTexture(width, height, depthBuffer); }
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
@@ -124,11 +116,8 @@ namespace UnityEngine
         public static void SetGlobalFloat(string name, float value) { s_Globals[PropertyToID(name)] = value; }
         public static void SetGlobalFloat(int nameID, float value) { s_Globals[nameID] = value; }
         public static void SetGlobalVector(string name, Vector4 value) { s_Globals[PropertyToID(name)] = value; }
-        public static void SetGlobalColor(string name, Color value) { s_Globals[PropertyToID(name)] = value; }
         public static void SetGlobalTexture(string name, Texture value) { s_Globals[PropertyToID(name)] = value; }
         public static void SetGlobalMatrix(string name, Matrix4x4 value) { s_Globals[PropertyToID(name)] = value; }
-        public static float GetGlobalFloat(string name) { return s_Globals.TryGetValue(PropertyToID(name), out var v) && v is float f ? f : 0; }
-        public bool isSupported { get { return true; } }
         public int renderQueue { get { return 2000; } }
     }
 
@@ -152,9 +141,6 @@ namespace UnityEngine
         public int renderQueue { get; set; } = 2000;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        public string[] shaderKeywords { get { return new List<string>(m_Keywords).ToArray(); } set { m_Keywords.Clear(); m_Keywords.UnionWith(value); } }
 
         T Get<T>(int id, T def) { return m_Props.TryGetValue(id, out var v) && v is T t ? t : def; }
 
@@ -171,20 +157,14 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) { m_Props[nameID] = value; }
         public Color GetColor(string name) { return Get(Shader.PropertyToID(name), Color.white); }
         public Color GetColor(int nameID) { return Get(nameID, Color.white); }
-        public void SetVector(string name, Vector4 value) { m_Props[Shader.PropertyToID(name)] = value; }
-        public void SetVector(int nameID, Vector4 value) { m_Props[nameID] = value; }
         public Vector4 GetVector(string name) { return Get(Shader.PropertyToID(name), Vector4.zero); }
         public void SetTexture(string name, Texture value) { m_Props[Shader.PropertyToID(name)] = value; }
         public void SetTexture(int nameID, Texture value) { m_Props[nameID] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(Shader.PropertyToID(name), null); }
         public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
-        public void SetMatrix(string name, Matrix4x4 value) { m_Props[Shader.PropertyToID(name)] = value; }
-        public void SetTextureOffset(string name, Vector2 value) { m_Props[Shader.PropertyToID(name + "_ST_Offset")] = value; }
-        public void SetTextureScale(string name, Vector2 value) { m_Props[Shader.PropertyToID(name + "_ST_Scale")] = value; }
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-        public void CopyPropertiesFromMaterial(Material mat) { foreach (var kv in mat.m_Props) m_Props[kv.Key] = kv.Value; }
     }
 
     public sealed class Mesh : Object
@@ -194,18 +174,8 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public int vertexCount { get { return vertices.Length; } }
         public Bounds bounds { get; set; }
         public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; normals = new Vector3[0]; }
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = new Bounds(); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (var v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
-        public void RecalculateNormals() { }
-        public void MarkDynamic() { }
     }
 
     public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
@@ -217,8 +187,6 @@ namespace UnityEngine
         public Material material { get; set; }
         public int fontSize { get { return 16; } }
         public bool dynamic { get { return true; } }
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return new Font(fontname); }
-        public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
     }
 
     public sealed class AudioClip : Object
@@ -227,8 +195,6 @@ namespace UnityEngine
         public int samples { get; internal set; }
         public int channels { get; internal set; } = 1;
         public int frequency { get; internal set; } = 44100;
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };

@@ -16,15 +16,6 @@ namespace UnityEngine.SceneManagement
         internal int m_BuildIndex;
         public string name { get { return m_Name; } }
         public string path { get { return m_Name == null ? "" : "Assets/Scenes/" + m_Name + ".unity"; } }
-        public int buildIndex { get { return m_BuildIndex; } }
-        public bool isLoaded { get { return m_Handle != 0 && SceneManager.s_Active.m_Handle == m_Handle; } }
-        public bool IsValid() { return m_Handle != 0; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-        public GameObject[] GetRootGameObjects()
-        {
-            var h = m_Handle;
-            return Engine.Roots().FindAll(g => g.m_Scene.m_Handle == h).ToArray();
-        }
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -40,13 +31,7 @@ namespace UnityEngine.SceneManagement
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event Events.UnityAction<Scene> sceneUnloaded;
         public static event Events.UnityAction<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount { get { return 1; } }
-        public static int sceneCountInBuildSettings { get { return 0; } }
         public static Scene GetActiveScene() { return s_Active; }
-        public static bool SetActiveScene(Scene scene) { return scene == s_Active; }
-        public static Scene GetSceneAt(int index) { return s_Active; }
-        public static Scene GetSceneByName(string name) { return s_Active.name == name ? s_Active : default; }
 
         /// <summary>As in the engine, the scene is swapped at the start of the next frame.</summary>
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
@@ -91,14 +76,11 @@ namespace UnityEngine.SceneManagement
             Engine.AddAsync(op);
             return op;
         }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); Engine.AddAsync(op); return op; }
     }
 
     public static class SceneUtility
     {
         public static string GetScenePathByBuildIndex(int buildIndex) { return "Assets/Scenes/Scene" + buildIndex + ".unity"; }
-        public static int GetBuildIndexByScenePath(string scenePath) { return -1; }
     }
 }
 
@@ -162,10 +144,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get { return responseCode >= 400; } }
         public float downloadProgress { get { return m_Done ? 1 : 0; } }
-        public float uploadProgress { get { return m_Done ? 1 : 0; } }
-        public ulong downloadedBytes { get { return (ulong)(downloadHandler?.m_Data?.Length ?? 0); } }
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
         public static UnityWebRequest Post(string uri, string postData)
@@ -182,9 +160,6 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
-        public string GetRequestHeader(string name) { return m_Headers.TryGetValue(name, out var v) ? v : null; }
-        public string GetResponseHeader(string name) { return m_ResponseHeaders.TryGetValue(name, out var v) ? v : null; }
-        public Dictionary<string, string> GetResponseHeaders() { return m_ResponseHeaders; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -277,9 +252,6 @@ namespace UnityEngine
         public float progress { get { return m_Request.downloadProgress; } }
         public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public AssetBundle assetBundle { get { return AssetBundle.LoadFromMemory(bytes); } }
-        public Dictionary<string, string> responseHeaders { get { return m_Request.GetResponseHeaders(); } }
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
         public void Dispose() { m_Request.Dispose(); }
     }
 }
@@ -287,7 +259,6 @@ namespace UnityEngine
 namespace UnityEngine.Video
 {
     public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1, RenderTexture = 2, MaterialOverride = 3, APIOnly = 4 }
-    public enum VideoAudioOutputMode { None = 0, AudioSource = 1, Direct = 2 }
     public enum VideoSource { VideoClip = 0, Url = 1 }
 
     public sealed class VideoClip : Object
@@ -303,7 +274,6 @@ namespace UnityEngine.Video
     public sealed class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
-        public delegate void ErrorEventHandler(VideoPlayer source, string message);
 
         bool m_Prepared, m_Playing, m_Paused;
         float m_Start;
@@ -312,23 +282,13 @@ namespace UnityEngine.Video
         [field: SerializeField] public string url { get; set; }
         [field: SerializeField] public VideoSource source { get; set; }
         [field: SerializeField] public bool playOnAwake { get; set; } = true;
-        [field: SerializeField] public bool isLooping { get; set; }
-        [field: SerializeField] public bool waitForFirstFrame { get; set; } = true;
-        [field: SerializeField] public bool skipOnDrop { get; set; } = true;
         [field: SerializeField] public float playbackSpeed { get; set; } = 1f;
         [field: SerializeField] public VideoRenderMode renderMode { get; set; }
         [field: SerializeField] public RenderTexture targetTexture { get; set; }
-        [field: SerializeField] public Camera targetCamera { get; set; }
-        [field: SerializeField] public VideoAudioOutputMode audioOutputMode { get; set; }
 
         public event EventHandler prepareCompleted;
         public event EventHandler started;
-        public event EventHandler loopPointReached;
-        public event ErrorEventHandler errorReceived;
-
-        public bool isPrepared { get { return m_Prepared; } }
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
-        public bool isPaused { get { return m_Paused; } }
         public ulong frameCount { get { return clip != null ? clip.frameCount : 0; } }
         public double frameRate { get { return clip != null ? clip.frameRate : 0; } }
         public long frame { get { return m_Playing ? (long)((Time.time - m_Start) * frameRate * playbackSpeed) : -1; } set { m_Start = Time.time - (float)(value / Math.Max(1, frameRate)); } }
@@ -350,8 +310,6 @@ namespace UnityEngine.Video
         public void Pause() { m_Paused = true; }
         public void Stop() { m_Playing = false; m_Paused = false; m_Prepared = false; }
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
-        public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
-        public void SetDirectAudioVolume(ushort trackIndex, float volume) { }
     }
 }
 
@@ -362,12 +320,10 @@ namespace UnityEngine.Audio
         readonly Dictionary<string, float> m_Params = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { m_Params[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return m_Params.TryGetValue(name, out value); }
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) { return new AudioMixerGroup[0]; }
     }
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; internal set; }
     }
 }
 
@@ -398,11 +354,9 @@ namespace UnityEngine.AI
     {
         public Vector3 startPosition { get; set; }
         public Vector3 endPosition { get; set; }
-        public float costModifier { get; set; }
         public bool bidirectional { get; set; }
         public float width { get; set; }
         public int area { get; set; }
-        public int agentTypeID { get; set; }
     }
 
     public struct NavMeshDataInstance
@@ -482,8 +436,6 @@ namespace UnityEngine.Profiling
         public static bool enabled { get; set; }
         public static void BeginSample(string name) { }
         public static void EndSample() { }
-        public static long GetTotalAllocatedMemoryLong() { return GC.GetTotalMemory(false); }
-        public static long GetMonoUsedSizeLong() { return GC.GetTotalMemory(false); }
     }
 }
 
@@ -506,11 +458,7 @@ namespace UnityEngine.Assertions
 
     public static class Assert
     {
-        public static void IsTrue(bool condition) { IsTrue(condition, null); }
-        public static void IsTrue(bool condition, string message) { if (!condition) Debug.LogException(new AssertionException("Value was False", message)); }
-        public static void IsFalse(bool condition) { IsTrue(!condition, null); }
         public static void IsNotNull(object value) { if (value == null || value is Object o && o == null) Debug.LogException(new AssertionException("Value was Null", null)); }
         public static void IsNull(object value) { if (!(value == null || value is Object o && o == null)) Debug.LogException(new AssertionException("Value was not Null", null)); }
-        public static void AreEqual<T>(T expected, T actual) { if (!EqualityComparer<T>.Default.Equals(expected, actual)) Debug.LogException(new AssertionException("Values are not equal. Expected: " + expected + " == " + actual, null)); }
     }
 }

@@ -11,10 +11,7 @@ namespace UnityEngine
         internal string className { get; private set; }
         public void Call(string methodName, params object[] args) { }
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default; }
-        public void CallStatic(string methodName, params object[] args) { }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default; }
         public FieldType Get<FieldType>(string fieldName) { return default; }
-        public FieldType GetStatic<FieldType>(string fieldName) { return default; }
         public void Dispose() { }
     }
 

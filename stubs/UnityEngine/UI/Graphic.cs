@@ -43,7 +43,6 @@ namespace UnityEngine.UI
         public Vector4 tangent;
         public Color32 color;
         public Vector4 uv0, uv1, uv2, uv3;
-        public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back, tangent = new Vector4(1, 0, 0, -1) };
     }
 
     public class VertexHelper : IDisposable
@@ -54,29 +53,11 @@ namespace UnityEngine.UI
         public VertexHelper() { }
         public VertexHelper(Mesh m) { }
         public int currentVertCount { get { return m_Verts.Count; } }
-        public int currentIndexCount { get { return m_Indices.Count; } }
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
-        public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0) { AddVert(new UIVertex { position = position, color = color, uv0 = uv0, normal = Vector3.back }); }
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0, Vector2 uv1, Vector3 normal, Vector4 tangent) { AddVert(new UIVertex { position = position, color = color, uv0 = uv0, uv1 = uv1, normal = normal, tangent = tangent }); }
         public void AddVert(UIVertex v) { m_Verts.Add(v); }
         public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int start = m_Verts.Count;
-            for (int i = 0; i < 4; i++) AddVert(verts[i]);
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
-        }
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            int start = m_Verts.Count;
-            m_Verts.AddRange(verts);
-            for (int i = 0; i < verts.Count; i++) m_Indices.Add(start + i);
-        }
-        public void GetUIVertexStream(List<UIVertex> stream) { stream.Clear(); foreach (var i in m_Indices) stream.Add(m_Verts[i]); }
-        public void FillMesh(Mesh mesh) { }
         public void Dispose() { Clear(); }
     }
 
@@ -138,8 +119,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic, IMaskable, IMaterialModifier
     {
-        [SerializeField] bool m_Maskable = true;
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
         public virtual void RecalculateMasking() { }
         public virtual void RecalculateClipping() { }
         public virtual void SetClipRect(Rect clipRect, bool validRect) { }
@@ -149,37 +128,18 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic, ILayoutElement, ICanvasRaycastFilter
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-        public enum OriginHorizontal { Left = 0, Right = 1 }
-        public enum OriginVertical { Bottom = 0, Top = 1 }
-        public enum Origin90 { BottomLeft = 0, TopLeft = 1, TopRight = 2, BottomRight = 3 }
-        public enum Origin180 { Bottom = 0, Left = 1, Top = 2, Right = 3 }
-        public enum Origin360 { Bottom = 0, Right = 1, Top = 2, Left = 3 }
 
         [SerializeField] Sprite m_Sprite;
         [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] Type m_Type;
-        [SerializeField] bool m_PreserveAspect;
-        [SerializeField] bool m_FillCenter = true;
-        [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1f;
-        [SerializeField] bool m_FillClockwise = true;
-        [SerializeField] int m_FillOrigin;
-        [SerializeField] float m_AlphaHitTestMinimumThreshold;
 
         protected Image() { }
 
         public Sprite sprite { get { return m_Sprite; } set { if (m_Sprite != value) { m_Sprite = value; SetAllDirty(); } } }
         public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; SetAllDirty(); } }
         public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
-        public bool fillCenter { get { return m_FillCenter; } set { m_FillCenter = value; } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-        public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; } }
-        public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; } }
-        public float alphaHitTestMinimumThreshold { get { return m_AlphaHitTestMinimumThreshold; } set { m_AlphaHitTestMinimumThreshold = value; } }
-        public bool hasBorder { get { return overrideSprite != null && overrideSprite.border.sqrMagnitude() > 0; } }
         public float pixelsPerUnit { get { return overrideSprite != null ? overrideSprite.pixelsPerUnit / 100f : 1f; } }
         public override Texture mainTexture { get { return overrideSprite != null ? overrideSprite.texture : null; } }
 
@@ -238,12 +198,9 @@ namespace UnityEngine.UI
         [SerializeField] FontStyle m_FontStyle;
         [SerializeField] TextAnchor m_Alignment;
         [SerializeField] bool m_RichText = true;
-        [SerializeField] bool m_BestFit;
-        [SerializeField] int m_MinSize = 10, m_MaxSize = 40;
         [SerializeField] HorizontalWrapMode m_HorizontalOverflow;
         [SerializeField] VerticalWrapMode m_VerticalOverflow;
         [SerializeField] float m_LineSpacing = 1f;
-        [SerializeField] bool m_AlignByGeometry;
 
         protected Text() { }
 
@@ -253,15 +210,10 @@ namespace UnityEngine.UI
         public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
         public bool supportRichText { get { return m_RichText; } set { m_RichText = value; } }
-        public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; } }
-        public int resizeTextMinSize { get { return m_MinSize; } set { m_MinSize = value; } }
-        public int resizeTextMaxSize { get { return m_MaxSize; } set { m_MaxSize = value; } }
         public HorizontalWrapMode horizontalOverflow { get { return m_HorizontalOverflow; } set { m_HorizontalOverflow = value; } }
         public VerticalWrapMode verticalOverflow { get { return m_VerticalOverflow; } set { m_VerticalOverflow = value; } }
         public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
-        public bool alignByGeometry { get { return m_AlignByGeometry; } set { m_AlignByGeometry = value; } }
         public override Texture mainTexture { get { return null; } }
-        public float pixelsPerUnit { get { return 1f; } }
 
         /// <summary>Text is not typeset: lines are estimated from the characters at half the font size each.</summary>
         string Plain { get { return m_RichText ? System.Text.RegularExpressions.Regex.Replace(m_Text, "<[^>]+>", "") : m_Text; } }
@@ -294,18 +246,10 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour, IMaterialModifier
     {
-        [SerializeField] bool m_ShowMaskGraphic = true;
-        public bool showMaskGraphic { get { return m_ShowMaskGraphic; } set { m_ShowMaskGraphic = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Graphic graphic { get { return GetComponent<Graphic>(); } }
         public virtual bool MaskEnabled() { return IsActive() && graphic != null; }
         public virtual Material GetModifiedMaterial(Material baseMaterial) { return baseMaterial; }
-    }
-
-    public class RectMask2D : UIBehaviour
-    {
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public Rect canvasRect { get { return rectTransform.rect; } }
     }
 
     [ExecuteInEditMode]
@@ -318,17 +262,9 @@ namespace UnityEngine.UI
 
     public class Shadow : BaseMeshEffect
     {
-        [SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
-        [SerializeField] Vector2 m_EffectDistance = new Vector2(1f, -1f);
-        [SerializeField] bool m_UseGraphicAlpha = true;
         protected Shadow() { }
-        public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
-        public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
-        public bool useGraphicAlpha { get { return m_UseGraphicAlpha; } set { m_UseGraphicAlpha = value; } }
         public override void ModifyMesh(VertexHelper vh) { }
     }
-
-    public class Outline : Shadow { protected Outline() { } }
 
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
@@ -338,7 +274,6 @@ namespace UnityEngine.UI
         public enum Unit { Centimeters = 0, Millimeters = 1, Inches = 2, Points = 3, Picas = 4 }
 
         [SerializeField] ScaleMode m_UiScaleMode;
-        [SerializeField] float m_ReferencePixelsPerUnit = 100;
         [SerializeField] float m_ScaleFactor = 1;
         [SerializeField] Vector2 m_ReferenceResolution = new Vector2(800, 600);
         [SerializeField] ScreenMatchMode m_ScreenMatchMode;
@@ -347,8 +282,6 @@ namespace UnityEngine.UI
         protected CanvasScaler() { }
 
         public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
-        public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
         public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; } }
         public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
@@ -378,12 +311,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-        [SerializeField] bool m_IgnoreReversedGraphics = true;
-        [SerializeField] BlockingObjects m_BlockingObjects;
         protected GraphicRaycaster() { }
-        public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
-        public BlockingObjects blockingObjects { get { return m_BlockingObjects; } set { m_BlockingObjects = value; } }
         public override Camera eventCamera
         {
             get { var c = GetComponent<Canvas>(); return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera ?? Camera.main; }

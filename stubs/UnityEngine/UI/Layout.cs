@@ -10,7 +10,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler, ICanvasElement
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
-        public enum ScrollbarVisibility { Permanent = 0, AutoHide = 1, AutoHideAndExpandViewport = 2 }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] RectTransform m_Content;
@@ -21,8 +20,7 @@ namespace UnityEngine.UI
         [SerializeField] float m_DecelerationRate = 0.135f;
         [SerializeField] float m_ScrollSensitivity = 1.0f;
         [SerializeField] RectTransform m_Viewport;
-        [SerializeField] Scrollbar m_HorizontalScrollbar, m_VerticalScrollbar;
-        [SerializeField] ScrollbarVisibility m_HorizontalScrollbarVisibility, m_VerticalScrollbarVisibility;
+        [SerializeField] Scrollbar m_VerticalScrollbar;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         Vector2 m_Velocity;
         bool m_Dragging;
@@ -39,10 +37,7 @@ namespace UnityEngine.UI
         public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
         public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
         public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get { return m_HorizontalScrollbarVisibility; } set { m_HorizontalScrollbarVisibility = value; } }
-        public ScrollbarVisibility verticalScrollbarVisibility { get { return m_VerticalScrollbarVisibility; } set { m_VerticalScrollbarVisibility = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         protected RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
@@ -119,7 +114,14 @@ namespace UnityEngine.UI
             var d = data.scrollDelta; d.y *= -1;
             SetContentAnchoredPosition(m_Content.anchoredPosition + d * m_ScrollSensitivity);
         }
-        protected virtual void LateUpdate() { }
+        /// <summary>The vertical scrollbar follows the content: its size is the visible part, its value the scroll position.</summary>
+        protected virtual void LateUpdate()
+        {
+            if (m_Content == null || m_VerticalScrollbar == null) return;
+            Bounds(1, out var cMin, out var cSize, out var vMin, out var vSize);
+            m_VerticalScrollbar.size = cSize > 0 ? Mathf.Clamp01(vSize / cSize) : 1;
+            m_VerticalScrollbar.value = verticalNormalizedPosition;
+        }
         public virtual void Rebuild(CanvasUpdate executing) { }
         public virtual void LayoutComplete() { }
         public virtual void GraphicUpdateComplete() { }
@@ -197,12 +199,6 @@ namespace UnityEngine.UI
             return rt.rect.size[axis];
         }
 
-        protected void SetChildAlongAxis(RectTransform rect, int axis, float pos)
-        {
-            if (rect == null) return;
-            SetChildAlongAxis(rect, axis, pos, rect.sizeDelta[axis]);
-        }
-
         /// <summary>Places a child at pos from the group's top-left along an axis, with the given size.</summary>
         protected void SetChildAlongAxis(RectTransform rect, int axis, float pos, float size)
         {
@@ -223,13 +219,8 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Spacing;
         [SerializeField] protected bool m_ChildForceExpandWidth = true, m_ChildForceExpandHeight = true;
         [SerializeField] protected bool m_ChildControlWidth = true, m_ChildControlHeight = true;
-        [SerializeField] protected bool m_ReverseArrangement;
 
         public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
-        public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
-        public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-        public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
 
         float m_Total;
 
@@ -279,8 +270,6 @@ namespace UnityEngine.UI
         public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
         public enum Axis { Horizontal = 0, Vertical = 1 }
         public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-
-        [SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
         [SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
         [SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
         [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
@@ -288,9 +277,6 @@ namespace UnityEngine.UI
         [SerializeField] protected int m_ConstraintCount = 2;
 
         protected GridLayoutGroup() { }
-
-        public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; } }
-        public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
         public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
         public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
@@ -332,8 +318,6 @@ namespace UnityEngine.UI
         public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
         [SerializeField] protected FitMode m_HorizontalFit, m_VerticalFit;
         protected ContentSizeFitter() { }
-        public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
-        public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
 
         void Fit(int axis, FitMode mode)
         {
@@ -355,14 +339,6 @@ namespace UnityEngine.UI
 
     public class LayoutRebuilder
     {
-        /// <summary>Runs the layout controllers under the rect now: groups place their children, fitters size their objects.</summary>
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null) return;
-            foreach (var c in layoutRoot.GetComponentsInChildren<ILayoutController>()) c.SetLayoutHorizontal();
-            foreach (var c in layoutRoot.GetComponentsInChildren<ILayoutController>()) c.SetLayoutVertical();
-        }
-
         public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 }

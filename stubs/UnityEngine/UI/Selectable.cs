@@ -82,7 +82,6 @@ namespace UnityEngine.UI
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
         public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; OnSetProperty(); } }
         public AnimationTriggers animationTriggers { get { return m_AnimationTriggers; } set { m_AnimationTriggers = value; OnSetProperty(); } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; OnSetProperty(); } }
         public bool interactable
@@ -157,9 +156,6 @@ namespace UnityEngine.UI
                 case Transition.Animation: if (animator != null && animator.isActiveAndEnabled && !string.IsNullOrEmpty(trigger)) animator.SetTrigger(trigger); break;
             }
         }
-
-        protected bool IsHighlighted() { return IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection; }
-        protected bool IsPressed() { return IsActive() && IsInteractable() && isPointerDown; }
 
         public virtual void Select()
         {
@@ -337,14 +333,6 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() { return m_Toggles.Find(x => x.isOn) != null; }
         public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(x => x.isOn); }
         public Toggle GetFirstActiveToggle() { foreach (var t in ActiveToggles()) return t; return null; }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in m_Toggles.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
@@ -352,40 +340,23 @@ namespace UnityEngine.UI
         public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] RectTransform m_FillRect, m_HandleRect;
         [SerializeField] Direction m_Direction;
         [SerializeField] float m_MinValue, m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
         protected Slider() { }
-
-        public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
         public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0 : Mathf.InverseLerp(minValue, maxValue, value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
+        public virtual float value { get { return m_Value; } set { Set(value, true); } }
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
-        float ClampValue(float input)
-        {
-            float v = Mathf.Clamp(input, minValue, maxValue);
-            return m_WholeNumbers ? Mathf.Round(v) : v;
-        }
-
         protected virtual void Set(float input, bool sendCallback = true)
         {
-            float v = ClampValue(input);
+            float v = Mathf.Clamp(input, minValue, maxValue);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) m_OnValueChanged.Invoke(v);
@@ -403,22 +374,17 @@ namespace UnityEngine.UI
         public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
-        [SerializeField] RectTransform m_HandleRect;
         [SerializeField] Direction m_Direction;
         [SerializeField] float m_Value, m_Size = 0.2f;
-        [SerializeField] int m_NumberOfSteps;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         protected Scrollbar() { }
-
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
         public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; } }
         public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public float value
         {
-            get { float v = m_Value; if (m_NumberOfSteps > 1) v = Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1); return v; }
+            get { return m_Value; }
             set { Set(value, true); }
         }
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
@@ -440,71 +406,35 @@ namespace UnityEngine.UI
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler, ICanvasElement
     {
         public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
-        public enum InputType { Standard = 0, AutoCorrect = 1, Password = 2 }
-        public enum CharacterValidation { None = 0, Integer = 1, Decimal = 2, Alphanumeric = 3, Name = 4, EmailAddress = 5 }
-        public enum LineType { SingleLine = 0, MultiLineSubmit = 1, MultiLineNewline = 2 }
-        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] ContentType m_ContentType;
-        [SerializeField] InputType m_InputType;
-        [SerializeField] char m_AsteriskChar = '*';
-        [SerializeField] TouchScreenKeyboardType m_KeyboardType;
-        [SerializeField] LineType m_LineType;
-        [SerializeField] bool m_HideMobileInput;
-        [SerializeField] CharacterValidation m_CharacterValidation;
         [SerializeField] int m_CharacterLimit;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] OnValidateInput m_OnValidateInput;
-        [SerializeField] Color m_CaretColor = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
-        [SerializeField] Color m_SelectionColor = new Color(168f / 255f, 206f / 255f, 255f / 255f, 192f / 255f);
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] bool m_ReadOnly;
         bool m_Focused;
 
         protected InputField() { }
-
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-        public InputType inputType { get { return m_InputType; } set { m_InputType = value; } }
-        public char asteriskChar { get { return m_AsteriskChar; } set { m_AsteriskChar = value; UpdateLabel(); } }
-        public TouchScreenKeyboardType keyboardType { get { return m_KeyboardType; } set { m_KeyboardType = value; } }
-        public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
-        public bool multiLine { get { return m_LineType != LineType.SingleLine; } }
-        public bool shouldHideMobileInput { get { return m_HideMobileInput; } set { m_HideMobileInput = value; } }
-        public CharacterValidation characterValidation { get { return m_CharacterValidation; } set { m_CharacterValidation = value; } }
         public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit) text = m_Text.Substring(0, m_CharacterLimit); } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        [Obsolete("onValueChange has been renamed to onValueChanged")] public OnChangeEvent onValueChange { get { return onValueChanged; } set { onValueChanged = value; } }
-        public OnValidateInput onValidateInput { get { return m_OnValidateInput; } set { m_OnValidateInput = value; } }
-        public Color caretColor { get { return m_CaretColor; } set { m_CaretColor = value; } }
-        public Color selectionColor { get { return m_SelectionColor; } set { m_SelectionColor = value; } }
-        public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
         public bool isFocused { get { return m_Focused; } }
         public bool wasCanceled { get; private set; }
         public int caretPosition { get; set; }
-        public int selectionAnchorPosition { get; set; }
-        public int selectionFocusPosition { get; set; }
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
-
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         void SetText(string value, bool sendCallback)
         {
             if (m_Text == value) return;
-            value = value ?? "";
             var sb = new System.Text.StringBuilder();
-            if (m_ContentType == ContentType.Standard || m_ContentType == ContentType.Autocorrected || m_ContentType == ContentType.Password || m_ContentType == ContentType.Custom && m_CharacterValidation == CharacterValidation.None)
-                sb.Append(value);
-            else
-                foreach (var ch in value) { var c = Validate(sb.ToString(), sb.Length, ch); if (c != 0) sb.Append(c); }
+            foreach (var ch in value ?? "") { var c = Validate(sb.ToString(), sb.Length, ch); if (c != 0) sb.Append(c); }
             var s = sb.ToString();
             if (m_CharacterLimit > 0 && s.Length > m_CharacterLimit) s = s.Substring(0, m_CharacterLimit);
             m_Text = s;
@@ -513,56 +443,39 @@ namespace UnityEngine.UI
             if (sendCallback) m_OnValueChanged.Invoke(m_Text);
         }
 
-        CharacterValidation EffectiveValidation
-        {
-            get
-            {
-                switch (m_ContentType)
-                {
-                    case ContentType.IntegerNumber: return CharacterValidation.Integer;
-                    case ContentType.DecimalNumber: return CharacterValidation.Decimal;
-                    case ContentType.Alphanumeric: return CharacterValidation.Alphanumeric;
-                    case ContentType.Name: return CharacterValidation.Name;
-                    case ContentType.EmailAddress: return CharacterValidation.EmailAddress;
-                    case ContentType.Pin: return CharacterValidation.Integer;
-                    default: return m_CharacterValidation;
-                }
-            }
-        }
-
-        /// <summary>Checks one typed character against the field's validation; 0 means refused.</summary>
+        /// <summary>Checks one typed character against the content type; 0 means refused.</summary>
         protected char Validate(string text, int pos, char ch)
         {
-            switch (EffectiveValidation)
+            switch (m_ContentType)
             {
-                case CharacterValidation.Integer:
+                case ContentType.IntegerNumber:
+                case ContentType.Pin:
                     if (ch >= '0' && ch <= '9') return ch;
                     return ch == '-' && pos == 0 && m_ContentType != ContentType.Pin && text.IndexOf('-') < 0 ? ch : (char)0;
-                case CharacterValidation.Decimal:
+                case ContentType.DecimalNumber:
                     if (ch >= '0' && ch <= '9') return ch;
                     if (ch == '-' && pos == 0 && text.IndexOf('-') < 0) return ch;
                     return (ch == '.' || ch == ',') && text.IndexOf('.') < 0 && text.IndexOf(',') < 0 ? ch : (char)0;
-                case CharacterValidation.Alphanumeric:
+                case ContentType.Alphanumeric:
                     return char.IsLetterOrDigit(ch) && ch < 128 ? ch : (char)0;
-                case CharacterValidation.Name:
+                case ContentType.Name:
                     return char.IsLetter(ch) || ch == ' ' || ch == '\'' ? ch : (char)0;
-                case CharacterValidation.EmailAddress:
+                case ContentType.EmailAddress:
                     return char.IsLetterOrDigit(ch) || "@.!#$%&'*+-/=?^_`{|}~".IndexOf(ch) >= 0 ? ch : (char)0;
-                default: return ch;
+                default: return ch == '\n' ? (char)0 : ch;
             }
         }
 
-        /// <summary>Replaces the text by typing as a keyboard would: each character passes onValidateInput, the validation and the limit.</summary>
+        /// <summary>Replaces the text by typing as a keyboard would: each character passes the validation and the limit.</summary>
         internal void TypeText(string input)
         {
-            if (m_ReadOnly || !IsActive() || !IsInteractable()) return;
+            if (!IsActive() || !IsInteractable()) return;
             ActivateInputField();
             SetText("", true);
             foreach (var ch in input)
             {
-                if (ch == '\n' && !multiLine) break;
                 if (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit) break;
-                char c = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, ch) : Validate(m_Text, m_Text.Length, ch);
+                char c = Validate(m_Text, m_Text.Length, ch);
                 if (c == 0) continue;
                 m_Text += c;
                 caretPosition = m_Text.Length;
@@ -572,12 +485,9 @@ namespace UnityEngine.UI
             DeactivateInputField();
         }
 
-        public void ForceLabelUpdate() { UpdateLabel(); }
-
         protected void UpdateLabel()
         {
-            if (m_TextComponent != null)
-                m_TextComponent.text = m_ContentType == ContentType.Password || m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
+            if (m_TextComponent != null) m_TextComponent.text = m_ContentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text;
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
 
@@ -589,9 +499,6 @@ namespace UnityEngine.UI
             m_Focused = false;
             m_OnEndEdit.Invoke(m_Text);
         }
-
-        public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
-        public void MoveTextStart(bool shift) { caretPosition = 0; }
 
         protected override void OnEnable() { base.OnEnable(); UpdateLabel(); }
         protected override void OnDisable() { m_Focused = false; base.OnDisable(); }
@@ -631,27 +538,17 @@ namespace UnityEngine.UI
 
         [SerializeField] RectTransform m_Template;
         [SerializeField] Text m_CaptionText;
-        [SerializeField] Image m_CaptionImage;
-        [SerializeField] Text m_ItemText;
-        [SerializeField] Image m_ItemImage;
         [SerializeField] int m_Value;
         [SerializeField] OptionDataList m_Options = new OptionDataList();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        bool m_Shown;
 
         protected Dropdown() { }
 
         public RectTransform template { get { return m_Template; } set { m_Template = value; } }
         public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
-        public Text itemText { get { return m_ItemText; } set { m_ItemText = value; } }
-        public Image itemImage { get { return m_ItemImage; } set { m_ItemImage = value; } }
         public List<OptionData> options { get { return m_Options.options; } set { m_Options.options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public int value { get { return m_Value; } set { Set(value, true); } }
-        public bool IsExpanded { get { return m_Shown; } }
-
-        public void SetValueWithoutNotify(int input) { Set(input, false); }
 
         void Set(int v, bool sendCallback)
         {
@@ -666,7 +563,6 @@ namespace UnityEngine.UI
         {
             var data = options.Count > 0 && m_Value >= 0 && m_Value < options.Count ? options[m_Value] : null;
             if (m_CaptionText != null) m_CaptionText.text = data != null && data.text != null ? data.text : "";
-            if (m_CaptionImage != null) { m_CaptionImage.sprite = data?.image; m_CaptionImage.enabled = m_CaptionImage.sprite != null; }
         }
 
         public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
@@ -676,14 +572,10 @@ namespace UnityEngine.UI
 
         protected override void Start() { base.Start(); RefreshShownValue(); }
 
-        public void Show() { if (IsActive() && IsInteractable()) m_Shown = true; }
-        public void Hide() { m_Shown = false; }
+        /// <summary>No list is drawn: opening and closing the option list change nothing.</summary>
+        public void Show() { }
+        public void Hide() { }
         public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
         public virtual void OnSubmit(BaseEventData eventData) { Show(); }
     }
-}
-
-namespace UnityEngine
-{
-    public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7, Social = 9, Search = 10 }
 }
