@@ -169,6 +169,8 @@ public sealed class PlayerHost
     {
         var go = Find(path);
         var data = Pointer(go);
+        Input.mousePosition = data.position;
+        EventSystem.s_PointerOver = go;
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
         var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
         if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
@@ -179,6 +181,7 @@ public sealed class PlayerHost
         var clicked = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
         bool handled = clicked != null && clicked == pressed && ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerClickHandler);
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
+        EventSystem.s_PointerOver = null;
         m_Out.WriteLine(handled ? "clicked " + PathOf(clicked.transform) : "nothing takes a click at " + path);
     }
 

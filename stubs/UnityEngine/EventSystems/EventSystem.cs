@@ -116,9 +116,10 @@ namespace UnityEngine.EventSystems
             alreadySelecting = false;
         }
 
-        /// <summary>No pointer device: the pointer is over nothing.</summary>
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
+        /// <summary>The object the player's pointer is on while it sends a tap; none between taps.</summary>
+        internal static GameObject s_PointerOver;
+        public bool IsPointerOverGameObject() { return s_PointerOver != null; }
+        public bool IsPointerOverGameObject(int pointerId) { return s_PointerOver != null; }
     }
 
     public abstract class BaseInputModule : UIBehaviour { }
