@@ -15,7 +15,7 @@ using Civilization.GameLogic.Net;
 /// </summary>
 public abstract class BasePay
 {
-    public abstract string Currency { get; }
+    public virtual string Currency { get { return string.Empty; } }
     protected BasePay() { }
     //虚方法
     public virtual bool Init() { return true; }

@@ -20,6 +20,7 @@ namespace Civilization.GameLogic.UI
     using Civilization.GameLogic;
     using Civilization.Core;
     using Civilization.GameLogic.Tools;
+    using RegionState = Civilization.GameLogic.Service.RegionState;
     public class LocalSecretMsg
     {
         public LocalSecretMsg()

@@ -29,50 +29,6 @@ using System.Collections.Generic;
 namespace Civilization.Logic.InnerCity
 {
     /// <summary>
-    /// Building categories, cast to int when sent in state events and compared with the server's
-    /// building type and recruit type fields, so the numeric values must stay fixed.
-    /// </summary>
-    public enum BuildType
-    {
-        BUILD_TYPE_NONE = 0,
-        BUILD_TYPE_GOLD = 1,
-        BUILD_TYPE_SUB_GOLD = 2,
-        BUILD_TYPE_FOOD = 3,
-        BUILD_TYPE_SUB_FOOD = 4,
-        BUILD_TYPE_WOOD = 5,
-        BUILD_TYPE_SUB_WOOD = 6,
-        BUILD_TYPE_METAL = 7,
-        BUILD_TYPE_SUB_METAL = 8,
-        BUILD_TYPE_STONE = 9,
-        BUILD_TYPE_SUB_STONE = 10,
-        BUILD_TYPE_LOG = 11,
-        BUILD_TYPE_INNER_CITY = 12,
-        BUILD_TYPE_MAIN_CITY = 13,
-        BUILD_TYPE_SHIP_YARD = 14,
-        BUILD_TYPE_BARRAK = 15,
-        BUILD_TYPE_CAMP = 16,
-        BUILD_TYPE_STALLS = 17,
-        BUILD_TYPE_REDIF_INFANTRY = 18,
-        BUILD_TYPE_REDIF_CAVALRY = 19,
-        BUILD_TYPE_REDIF_ARCHER = 20,
-        BUILD_TYPE_SUB_REDIF_INFANTRY = 21,
-        BUILD_TYPE_SUB_REDIF_CAVALRY = 22,
-        BUILD_TYPE_SUB_REDIF_ARCHER = 23,
-        BUILD_TYPE_CASTLE = 24,
-        BUILD_TYPE_FARMLAND = 25,
-        BUILD_TYPE_SUB_FARMLAND = 26,
-        BUILD_TYPE_MARKET = 27,
-        BUILD_TYPE_TAVERN = 28,
-        BUILD_TYPE_WAREHOUSE = 29,
-        BUILD_TYPE_ACADEMY = 30,
-        BUILD_TYPE_HOSPITAL = 31,
-        BUILD_TYPE_Mill = 32,
-        BUILD_TYPE_SUB_Mill = 33,
-        BUILD_TYPE_LEVEL_UPDATE = 34,
-        BUILD_TYPE_MAX
-    }
-
-    /// <summary>
     /// City building view: tracks upgrade and recruiting state, takes its model from a shared or
     /// per-type pool, and feeds the head-up info panel.
     /// </summary>
