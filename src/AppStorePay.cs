@@ -13,7 +13,7 @@ public class AppStorePay : BasePay
 	public override bool Init()
 	{
 		// Returns false and saves nothing for App Store payment until a role exists.
-		if (Role != null)
+		if (API.Role != null)
 		{
 			string strAccount = API.Role.Account;
 			string strUniqueId = API.Role.UniqueId;

@@ -146,7 +146,7 @@ public class CloudLoadingService : Civilization.GameLogic.Service.BaseService
     public void GotoWorldScene(int PosX, int PosY, OnNextEnterFrameDelegate action = null, VarStore actionVar = null)
     {
         VarStore varStore = VarStore.CreateVarStore();
-        varStore.AddInt((int)SceneManager.SceneType.WorldMapScene);
+        varStore.AddInt((int)SceneManager.SceneType.MainScene);
         varStore.AddInt(PosX);
         varStore.AddInt(PosY);
 

@@ -181,7 +181,7 @@ public class MiniMapUI:ISubUI
 
         var color = API.MapRelationTools.GetMinimapColorByRegionState(info);
         var center = WorldMapManager.Instance.GetAreaCenter(info.AreaID);
-        center = WorldMapManager.Instance.DataCoordToMiniMap(center);
+        center = WorldMapManager.Instance.DataCoordToMiniMap(center.x, center.y);
         // Splits the minimap point into a fragment index and an offset inside it; with a fragment
         // size of 64, x = 130 gives index 2 and offset 2.
         int xNumber = center.x / API.MapTools.FragmentVec.x;

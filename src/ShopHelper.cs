@@ -154,10 +154,10 @@ public class ShopHelper : BaseHelper
                     {
                         // Only diamond, card, plan and fund products are kept. Anything else is
                         // excluded.
-                        if (value.PayType == (int)ShopProductData.Shop_Recharge_Type.SHOP_DIAMOND
-                         || value.PayType == (int)ShopProductData.Shop_Recharge_Type.SHOP_CARD
-                         || value.PayType == (int)ShopProductData.Shop_Recharge_Type.SHOP_PLAN
-                              || value.PayType == (int)ShopProductData.Shop_Recharge_Type.SHOP_FUND)
+                        if (value.PayType == (int)PayType.Diamond
+                         || value.PayType == (int)PayType.Card
+                         || value.PayType == (int)PayType.Plan
+                              || value.PayType == (int)PayType.Fund)
                         {
                             paymentConfigDataList.Add(key, value);
                         }

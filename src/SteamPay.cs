@@ -21,7 +21,7 @@ public class SteamPay : BasePay
     }
     public override bool Init()
     {
-        if (Role != null)
+        if (API.Role != null)
         {
             if (SteamManager.Initialized)
             {

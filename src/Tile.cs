@@ -1269,11 +1269,11 @@ public class Tile
 
 
     /// <summary>
-    /// TileBgColor.none also tints blue. Any other value leaves the colour as it is.
+    /// TileBgColor.None also tints blue. Any other value leaves the colour as it is.
     /// </summary>
     public void Tint(TileBgColor col)
     {
-        if (col == TileBgColor.none)
+        if (col == TileBgColor.None)
         {
             resBg.color = Color.blue;
         }

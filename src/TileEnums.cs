@@ -23,6 +23,7 @@ public enum TileCornerShape
     Round = 0,
     Right = 1,
     NONE = 2,
+    Outer = 3,
 }
 
 public enum TypeOfRegion

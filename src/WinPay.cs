@@ -16,7 +16,7 @@ public class WinPay : BasePay
     protected PaymentConfigData data;
     public override bool Init()
     {
-        if (Role != null)
+        if (API.Role != null)
         {
             return true;
         }

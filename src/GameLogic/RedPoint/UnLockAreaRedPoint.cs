@@ -4,6 +4,7 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Event;
 using Civilization.Logic.InnerCity;
+using RegionState = Civilization.Logic.InnerCity.RegionState;
 using ClientNet.VirtualObejct;
 
 namespace Civilization.GameLogic.RedPoint
