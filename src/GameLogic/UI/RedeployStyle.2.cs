@@ -455,7 +455,7 @@ namespace Civilization.GameLogic.UI
             
             // The explore, search and salvage options apply only to an empty tile with no building
             // that belongs to no alliance.
-            if (buildInfo == null && mTileInfo!= null && mTileInfo.Adscription == AllianceAdscription.ALLIANCE_NONE)
+            if (buildInfo == null && mTileInfo!= null && mTileInfo.Adscription == TileAds.GRID_BELONG_NULL)
             {
                 int nProvinceId = WorldMapManager.Instance.GetRegionProvinceId(mnRegionId);
                 // Salvage depends on the province id: if the id divided by 1000 is 31, salvage is

@@ -536,7 +536,7 @@ namespace Civilization.GameLogic.UI
 											// GroupDefense is shown only from age 3 onward. This
 											// reads worldTrendData, which is null when the trend
 											// service was not running.
-											if (worldTrendData.CurAgeId >= 3)
+											if ((int)worldTrendData.CurAgeId >= 3)
 											{
 												CreateButton((RedeployButtonStyle)itemList[i], mParent.OnGroupDefense);
 											}

@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.UI
             {
                 // An alliance name with no owner state is shown as unoccupied, the same text used
                 // when there is no alliance at all.
-                if (tileInfo.Adscription != TileAds.GRID_BELONG_NONE)
+                if (tileInfo.Adscription != TileAds.GRID_BELONG_NULL)
                 {
                     resDesc = API.StringHelper.StringBuilder("[", tileInfo.AllianceShort, "]", tileInfo.AllianceName);
                     // Masking replaces the alliance tag and name before they are wrapped in the
@@ -284,7 +284,7 @@ namespace Civilization.GameLogic.UI
                 {
                     string ownerName = bCollectInfo ? API.Text.GetUIString("UI_QuestionMask") : tileDetailInfo.strOwnerName;
                     // An owner name on a tile with no owner state is still shown as unoccupied.
-                    if (info.Adscription != TileAds.GRID_BELONG_NONE)
+                    if (info.Adscription != TileAds.GRID_BELONG_NULL)
                     {
                         ownerName = API.Text.GetUIString("Redeploy_Tip_ResourceDesc9", new object[] { ownerName });
                     }

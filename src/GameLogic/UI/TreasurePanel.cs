@@ -73,12 +73,12 @@ namespace Civilization.GameLogic.UI
                     Helper.Timer.CreateNormalTimer("TreasurePanelScrollCell" + index.ToString(), 1f, varstore =>
                     {
                         // Data is read again when the timer fires because the cell may have been
-                        // reused for another row by then; only Declare rows become clickable
-                        // again.
+                        // reused for another row by then; only rows with no blocking state (None)
+                        // become clickable again.
                         TreasurePanelScrollCellData cellData = this.GetData() as TreasurePanelScrollCellData;
                         if (null != cellData)
                         {
-                            if (mFun != null && cellData.mTreasureType == TreasureType.Declare)
+                            if (mFun != null && cellData.mTreasureType == TreasureType.None)
                             {
                                 mFun.interactable = true;
                             }
@@ -138,9 +138,9 @@ namespace Civilization.GameLogic.UI
                         
                     }
 
-                    // Only Declare treasures have a clickable button; every other type shows it
-                    // disabled.
-                    if (data.mTreasureType != TreasureType.Declare)
+                    // Only treasures with no blocking state (None) have a clickable button;
+                    // every other type shows it disabled.
+                    if (data.mTreasureType != TreasureType.None)
                     {
                         mFun.interactable = false;
                     }
