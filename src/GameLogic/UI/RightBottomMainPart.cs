@@ -999,19 +999,19 @@ namespace Civilization.GameLogic.UI
 
         void OnClickMain()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Email, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_MAIL, null);
             DispatchEvent(oEvent);
         }
 
         void OnClickBag()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Bag, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_BAG, null);
             DispatchEvent(oEvent);
         }
 
         void OnClickInnerBag()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.InnerCity_Click_Bag, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_INNER_BAG, null);
             DispatchEvent(oEvent);
         }
 
@@ -1019,7 +1019,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(0);
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Task, store);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_TASK, store);
             DispatchEvent(oEvent);
         }
 
@@ -1027,13 +1027,13 @@ namespace Civilization.GameLogic.UI
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(0);
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Task, store);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_TASK, store);
             DispatchEvent(oEvent);
         }
 
         void OnClickCorrd()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Corrd, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_ALLIANCE, null);
             DispatchEvent(oEvent);
         }
 
@@ -1041,14 +1041,14 @@ namespace Civilization.GameLogic.UI
         {
             if(API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
             {
-                BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_City, null);
+                BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_CITY, null);
                 DispatchEvent(oEvent);
 
                 API.Sound.PlayUIAudio("ui_button_enter_city");
             }
             else if(API.Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
             {
-                BubbleEvent oEvent = new BubbleEvent(EventDefine.InnerCity_Click_World, null);
+                BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_INNER_CITY, null);
                 DispatchEvent(oEvent);
                 API.Sound.PlayUIAudio("ui_button_leave_city");
             }
@@ -1057,7 +1057,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickReport()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Report, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_REPORT, null);
             DispatchEvent(oEvent);
         }
 
@@ -1067,31 +1067,31 @@ namespace Civilization.GameLogic.UI
 
         void OnClickArmy()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Army, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_ARMY, null);
             DispatchEvent(oEvent);
         }
 
         void OnClickArena()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Arena, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_ARENA, null);
             DispatchEvent(oEvent);
         }
 
         void OnClickRank()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.MainUI_Click_Rank, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_RANK, null);
             DispatchEvent(oEvent);
         }
 
         void OnClickCityInnerCity()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.InnerCity_Click_World, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_INNER_CITY, null);
             DispatchEvent(oEvent);
         }
 
         void OnClickGMHandler()
         {
-            BubbleEvent oEvent = new BubbleEvent(EventDefine.OpenCheatPanel, null);
+            BubbleEvent oEvent = new BubbleEvent(MainPanel.CLICK_INNER_GM, null);
             DispatchEvent(oEvent);
         }
 
