@@ -219,7 +219,8 @@ namespace Civilization.Launch.Event
         UWPChatText = 201,
 
         /// <summary>
-        /// Last used value is 311; new events take 312 onward.
+        /// Last used value is 311; new events take 312 onward. The close requests a panel raises
+        /// to its service share the close id, and CLICK_BUTTON is a panel's main button, 1001.
         /// </summary>
         AfterShow = 202,
         ArenaBatteReportListItemClick = 204,
@@ -230,16 +231,16 @@ namespace Civilization.Launch.Event
         BigItem = 209,
         BtnClickClose = 210,
         BtnClickOver = 211,
-        CLICK_BUTTON = 212,
-        CLOSED = 213,
+        CLICK_BUTTON = 1001,
+        CLOSED = DispatchEventDefine.UIEVENT_CLOSE,
         CROSS_CARD_DROP_CASE = 214,
         ChooseArmySure = 215,
         ClickRank = 216,
         ClickSubview = 217,
-        Close = 218,
+        Close = DispatchEventDefine.UIEVENT_CLOSE,
         CloseArmyActivity = 219,
-        ClosePanel = 220,
-        Eventdefine_CloseWindow = 221,
+        ClosePanel = DispatchEventDefine.UIEVENT_CLOSE,
+        Eventdefine_CloseWindow = DispatchEventDefine.UIEVENT_CLOSE,
         FormationClick = 222,
         GENERAL_FILTER_CHAGE_AFFIRM = 223,
         GetArmyActivityAward = 224,
@@ -275,8 +276,8 @@ namespace Civilization.Launch.Event
         SHOW_PANEL = 305,
         SetArmyReward = 306,
         SkipClick = 308,
-        UIEVENT_BASE_CLOSE = 309,
+        UIEVENT_BASE_CLOSE = DispatchEventDefine.UIEVENT_CLOSE,
         UIPanel_BeShown = 310,
-        UI_Button_Close = 311,
+        UI_Button_Close = DispatchEventDefine.UIEVENT_CLOSE,
     }
 }
