@@ -12,7 +12,6 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Core.Helpers;
-using Event = Civilization.GameLogic.Event.Event;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Model;
 using Civilization.Core.Net;
