@@ -244,7 +244,7 @@ namespace Civilization.GameLogic.Service
             UIEvent uiEvent = bEvent as UIEvent;
             if (uiEvent != null)
             {
-                API.Helper.Net.SendCustom((int)NetCommand.CS_SEND_MSG_DEL_MY_COMMONSAVE_POINT, uiEvent.data);
+                Civilization.Core.Helpers.Helper.Net.SendCustom((int)NetCommand.CS_SEND_MSG_DEL_MY_COMMONSAVE_POINT, uiEvent.data);
 
             }
         }

@@ -126,7 +126,7 @@ namespace Civilization.GameLogic.Service
             UIEvent event_ui = bEvent as UIEvent;
             if (event_ui != null)
             {
-                API.Helper.Net.SendCustom((int)NetCommand.CS_SEND_MSG_UED_HAND_COMMONSAVE_POINT, event_ui.data);
+                Civilization.Core.Helpers.Helper.Net.SendCustom((int)NetCommand.CS_SEND_MSG_UED_HAND_COMMONSAVE_POINT, event_ui.data);
                 API.UIService.Close<CollectPosSubPanelService>();
             }
         }

@@ -254,7 +254,7 @@ namespace Civilization.GameLogic.Service
                 varStore.AddInt(0);
                 varStore.AddString(mItemConfigInfo.ID);
 
-                API.Helper.Net.SendCustom((int)NetCommand.CS_SEND_MSG_NEW_CHALLENGE_LOTTERY_GET_LOTTERY, varStore);
+                Civilization.Core.Helpers.Helper.Net.SendCustom((int)NetCommand.CS_SEND_MSG_NEW_CHALLENGE_LOTTERY_GET_LOTTERY, varStore);
             }
         }
 

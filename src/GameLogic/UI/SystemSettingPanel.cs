@@ -203,10 +203,10 @@ namespace Civilization.GameLogic.UI
             // OnDestroy null-checks it.
             if (LaunchInfo.bIPhone ||
                 (LaunchInfo.bAndroid && (
-                Utils.Config.strChannelUniqueName.Equals("android_northAGoogle")
-                || Utils.Config.strChannelUniqueName.Equals("android_official_oversea")
-                || Utils.Config.strChannelUniqueName.Equals("android_official_oversea_myket")
-                || Utils.Config.strChannelUniqueName.Equals("android_official_oversea_cafebazaar"))))
+                Civilization.Launch.Utils.Config.strChannelUniqueName.Equals("android_northAGoogle")
+                || Civilization.Launch.Utils.Config.strChannelUniqueName.Equals("android_official_oversea")
+                || Civilization.Launch.Utils.Config.strChannelUniqueName.Equals("android_official_oversea_myket")
+                || Civilization.Launch.Utils.Config.strChannelUniqueName.Equals("android_official_oversea_cafebazaar"))))
             {
                 m_account.SetActive(true);
                 m_btnShowAccount = this.GetChild<CButton>("AccountSetting/ScrollView/Viewport/Content/AccountInfo/btnShow");
@@ -1290,7 +1290,7 @@ namespace Civilization.GameLogic.UI
             }
 
 
-            if (Utils.Config.LanguageInfo != null && Utils.Config.LanguageInfo.Count > 0)
+            if (Civilization.Launch.Utils.Config.LanguageInfo != null && Civilization.Launch.Utils.Config.LanguageInfo.Count > 0)
             {
                 if (LaunchInfo.bInternet || LaunchInfo.bGM)
                 {
