@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Civilization.Launch.Event;
+using Civilization.Lanuch.Utils;
 using Civilization.GameLogic.Event;
 using Civilization.Logic.InnerCity;
 using Civilization.GameLogic.UI;
