@@ -8,6 +8,7 @@ namespace UnityEngine.UI.Extends
     [AddComponentMenu("UI/Extends/DragHandler")]
     public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
+        [System.NonSerialized]
         public ScrollDragBaseLogic Logic;
 
         public void OnBeginDrag(PointerEventData eventData)

@@ -8,6 +8,7 @@ namespace UnityEngine.UI.Extends
     [AddComponentMenu("UI/Extends/LoopGridItem")]
     public class LoopGridItem : MonoBehaviour, IPointerClickHandler
     {
+        [System.NonSerialized]
         public object oData;
 
         private LoopGrid mGrid;

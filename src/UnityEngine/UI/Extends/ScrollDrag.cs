@@ -10,6 +10,7 @@ namespace UnityEngine.UI.Extends
     public class ScrollDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public CScrollRect scrollRect;
+        [System.NonSerialized]
         public object Logic;
 
         private ScrollDragBaseLogic mDragLogic;
