@@ -6,8 +6,9 @@ using Xunit;
 namespace Civilization.Tests.UI
 {
     /// <summary>
-    /// Tab toggles in a CToggleGroup, as the panels wire them: the group's event hears each
-    /// toggle that changes, and one toggle on switches the others off.
+    /// Tab toggles under a CToggleGroup, as the panels wire them: the toggles join the group they
+    /// sit under, the group's event hears each toggle that changes, and one toggle on switches the
+    /// others off.
     /// </summary>
     public class CToggleGroupTests
     {
@@ -23,7 +24,6 @@ namespace Civilization.Tests.UI
                 go.transform.SetParent(root.transform, false);
                 toggles[i] = go.AddComponent<CToggle>();
                 toggles[i].SetToogleIndex(i * 10);
-                toggles[i].group = group;
             }
             List<string> heard = new List<string>();
             group.OnNotifyToggleOnEvent.AddListener(t => heard.Add(t.ToggleIndex + (t.isOn ? " on" : " off")));

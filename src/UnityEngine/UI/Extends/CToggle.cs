@@ -2,7 +2,7 @@ namespace UnityEngine.UI.Extends
 {
     /// <summary>
     /// A Toggle that carries an index, so that its CToggleGroup can tell which one changed and
-    /// select one by index.
+    /// select one by index. A toggle given no group joins the CToggleGroup it sits under.
     /// </summary>
     [AddComponentMenu("UI/Extends/CToggle", 31)]
     public class CToggle : Toggle
@@ -23,6 +23,10 @@ namespace UnityEngine.UI.Extends
         protected override void Awake()
         {
             base.Awake();
+            if (group == null && transform.parent != null)
+            {
+                group = transform.parent.GetComponentInParent<CToggleGroup>();
+            }
             onValueChanged.AddListener(OnToggleValueChanged);
         }
 
