@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Civilization.GameLogic.UI;
+using Civilization.Launch.Event;
+using Civilization.Launch.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
@@ -142,6 +144,34 @@ namespace Civilization.Tests.UI
             Assert.Equal(new[] { "05-01", "05-02", "05-03" }, System.Array.ConvertAll(days, d => Text(d, "time")));
             LoopScrollRect inner = days[0].transform.Find("DataScroll").GetComponent<LoopScrollRect>();
             Assert.Equal(new[] { "built", "left" }, System.Array.ConvertAll(inner.GetAllScrollBase<AllianceLogDescLoopScrollItem>(), e => Text(e, "desc")));
+        }
+        [Fact]
+        public void ARowsClickReachesTheListsListenersWithTheRowsObject()
+        {
+            GameObject panel = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/OperationActivityPanel"));
+            LoopVerticalScrollRect list = panel.transform.Find("Menu/Scroll").GetComponent<LoopVerticalScrollRect>();
+            list.SetCellClass<ActivityCellItem>();
+            List<object> clicked = new List<object>();
+            list.AddEventListener(ActivityCellItem.ClickActivityItem, e => clicked.Add(((BubbleEvent)e).data.GetObject(0)));
+            ArrayList infos = new ArrayList
+            {
+                new Config.ActivityInfo { Name = "Sign in", Select = true },
+                new Config.ActivityInfo { Name = "Wheel", IsNew = true },
+            };
+            list.SetObjectsToFill(infos);
+            list.RefillCells(0);
+
+            ActivityCellItem[] rows = list.GetAllScrollBase<ActivityCellItem>();
+            Assert.Equal(new[] { "Sign in", "Wheel" }, System.Array.ConvertAll(rows, r => Text(r, "BtnActivity/Text")));
+            Assert.True(rows[1].transform.Find("BtnActivity/New").gameObject.activeSelf);
+            Assert.False(rows[1].transform.Find("BtnActivity/imgSelected").gameObject.activeSelf);
+
+            rows[1].transform.Find("BtnActivity").GetComponent<CButton>().onClick.Invoke();
+            Assert.Same(infos[1], Assert.Single(clicked));
+
+            list.ClearCells(true);
+            rows[0].transform.Find("BtnActivity").GetComponent<CButton>().onClick.Invoke();
+            Assert.Single(clicked);
         }
 }
 }
