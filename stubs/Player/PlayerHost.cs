@@ -13,13 +13,13 @@ public sealed class PlayerHost
 
     public PlayerHost(TextWriter output) { m_Out = output; }
 
-    /// <summary>Set by quit or by the game's Application.Quit.</summary>
-    public bool Stopped { get { return m_Quit || Application.s_QuitRequested; } }
+    /// <summary>Set by quit or by the game's Application.Quit, once the game has not cancelled it.</summary>
+    public bool Stopped { get { return Application.s_QuitRequested; } }
     /// <summary>Frames a frames command still waits for before the next command is read.</summary>
     public int FramesToRun { get; private set; }
-    bool m_Quit;
 
-    /// <summary>The first scene: the UI camera, the event system and the game's start script.</summary>
+    /// <summary>The first scene: the UI camera, the event system and the game's start script.
+    /// The camera and the event system are the player's screen and input, so they stay when the game loads other scenes.</summary>
     public void CreateFirstScene()
     {
         var cam = new GameObject("UICamera");
@@ -29,15 +29,17 @@ public sealed class PlayerHost
         c.orthographic = true;
         c.clearFlags = CameraClearFlags.Depth;
         c.cullingMask = LayerMask.GetMask("UI");
+        UnityEngine.Object.DontDestroyOnLoad(cam);
 
         var events = new GameObject("EventSystem");
         events.AddComponent<EventSystem>();
         events.AddComponent<StandaloneInputModule>();
+        UnityEngine.Object.DontDestroyOnLoad(events);
 
-        // the game's start script, looked up by name so that the host builds while the game assembly is staged
-        System.Type start = System.Type.GetType("GameStartInit, Civilization");
+        // The scene names its start script as a scene file does, by class; the game's assembly supplies it.
+        var start = Type.GetType("GameStartInit, Civilization");
         if (start != null) new GameObject("GameStartInit").AddComponent(start);
-        else Debug.LogError("GameStartInit is not in the game assembly");
+        else m_Out.WriteLine("the game's assembly has no GameStartInit");
     }
 
     public void Frame(float dt)
@@ -58,17 +60,23 @@ public sealed class PlayerHost
             {
                 case "tree": Tree(line.Length == 0 ? null : TakeWord(ref line)); break;
                 case "click": Click(TakeWord(ref line)); break;
-                case "type": Type(TakeWord(ref line), line); break;
+                case "type": TypeInto(TakeWord(ref line), line); break;
                 case "toggle": Toggle(TakeWord(ref line)); break;
                 case "frames":
                     if (!int.TryParse(line, out var n) || n < 0) { m_Out.WriteLine("frames N: N is a count of frames"); break; }
                     FramesToRun = n;
                     break;
-                case "quit": m_Quit = true; break;
+                case "quit": Quit(); break;
                 default: m_Out.WriteLine("commands: tree [path] | click PATH | type PATH TEXT | toggle PATH | frames N | quit"); break;
             }
         }
         catch (Exception e) { m_Out.WriteLine("error: " + e.Message); }
+    }
+
+    /// <summary>Closes the player as a window close does: the game's OnApplicationQuit may cancel it.</summary>
+    public void Quit()
+    {
+        if (!Engine.Quit()) m_Out.WriteLine("the game cancelled the quit");
     }
 
     static string TakeWord(ref string line)
@@ -172,7 +180,7 @@ public sealed class PlayerHost
         m_Out.WriteLine(handled ? "clicked " + PathOf(clicked.transform) : "nothing takes a click at " + path);
     }
 
-    void Type(string path, string text)
+    void TypeInto(string path, string text)
     {
         var go = Find(path);
         var field = Lookup<InputField>(go);
