@@ -14,6 +14,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Event;
 using Civilization.GameLogic.ServerData;
 using static Civilization.GameLogic.Define.HeroAssistDef;
+using Civilization.GameLogic.UI;
 
 namespace Civilization.GameLogic.View.Item
 {
