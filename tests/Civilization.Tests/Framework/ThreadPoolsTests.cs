@@ -55,11 +55,20 @@ namespace Civilization.Tests.Framework
             }
         }
 
-        private static void RunFramesUntil(System.Func<bool> done)
+        // The pool's frame, as the player loop calls it, without running the rest of the scene.
+        private static readonly System.Reflection.MethodInfo sUpdate =
+            typeof(ThreadPools).GetMethod("Update", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+        private static void Frame(ThreadPools pools)
+        {
+            sUpdate.Invoke(pools, null);
+        }
+
+        private static void RunFramesUntil(ThreadPools pools, System.Func<bool> done)
         {
             for (int i = 0; i < 500 && !done(); i++)
             {
-                Engine.Tick(0.02f);
+                Frame(pools);
                 Thread.Sleep(2);
             }
         }
@@ -79,7 +88,7 @@ namespace Civilization.Tests.Framework
             });
 
             pools.Push(job);
-            RunFramesUntil(() => completed != null);
+            RunFramesUntil(pools, () => completed != null);
 
             Assert.Same(job, completed);
             Assert.Equal(1, job.Executed);
@@ -101,15 +110,15 @@ namespace Civilization.Tests.Framework
             OnCompleteAdd(waiting, completed);
 
             pools.Push(running);
-            Engine.Tick(0.02f);
+            Frame(pools);
             pools.Push(waiting);
             pools.Push(new CountJob(2));
             pools.Stop<CountJob>();
             gate.Set();
-            RunFramesUntil(() => completed.Count == 2);
+            RunFramesUntil(pools, () => completed.Count == 2);
             for (int i = 0; i < 10; i++)
             {
-                Engine.Tick(0.02f);
+                Frame(pools);
             }
 
             // Both stopped jobs still finish and report, the duplicate never ran.
