@@ -9,60 +9,6 @@ using UnityEngine;
 
 namespace Civilization.GameLogic.Service
 {
-    public class AliBattleData
-    {
-        public Vector2Int attackStartPos, defenseStartPos;
-        public int attack_back, arriveTime, attack_ses, startTime;
-        public GUID_WAR_CAMP warCamp;
-        /// <summary>
-        /// Reads eight ints from args, starting at p, in this order: start x and y, end x and y,
-        /// attack_back, arriveTime, attack_ses and startTime. p is advanced past them so the caller
-        /// can read the next record.
-        /// </summary>
-        public AliBattleData(ref int p, VarStore args, GUID_WAR_CAMP warCamp)
-        {
-            this.warCamp = warCamp;
-            int startgridx = args.GetInt(p++);
-            int startgridy = args.GetInt(p++);
-            startGridPossition(startgridx, startgridy);
-
-            int endgridx = args.GetInt(p++);
-            int endgridy = args.GetInt(p++);
-            endGridPosition(endgridx, endgridy);
-
-            attack_back = args.GetInt(p++);
-            arriveTime = args.GetInt(p++);
-            attack_ses = args.GetInt(p++);
-            startTime = args.GetInt(p++);
-        }
-        //startgrid为绝对坐标
-        void startGridPossition(int x, int y)
-        {
-            if (warCamp == GUID_WAR_CAMP.GUID_WAR_CAMP_ATTACK)
-            {
-                attackStartPos = new Vector2Int(x, y);
-            }
-            else
-            {
-                defenseStartPos = new Vector2Int(x, y);
-            }
-        }
-        /// <summary>
-        /// The mirror of the method above: the end grid is the defender's grid for an attack record
-        /// and the attacker's grid otherwise.
-        /// </summary>
-        void endGridPosition(int x, int y)
-        {
-            if (warCamp == GUID_WAR_CAMP.GUID_WAR_CAMP_ATTACK)
-            {
-                defenseStartPos = new Vector2Int(x, y);
-            }
-            else
-            {
-                attackStartPos = new Vector2Int(x, y);
-            }
-        }
-    }
     public class AllianceBattlePanelService : BaseService
     {
         const int CS_SUB_MSG_GUILD_WAR_SWITCH = 16;

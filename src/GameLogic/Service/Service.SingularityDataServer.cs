@@ -1,14 +1,13 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Civilization.Core.Var;
+using Var = Civilization.Core.Var;
 using Civilization.Core.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Launch = Civilization.Launch;
 using Civilization.Core.Helpers;
-using Miner = Civilization.GameLogic.Service.MinerPanelService;
 using Civilization.GameLogic.Net;
-using ScienceField = Civilization.GameLogic.Service.ScienceFieldPanelService;
 using Civilization.Launch.Tools;
 using Scene = Civilization.GameLogic.Service.WorldMapPanelService;
 

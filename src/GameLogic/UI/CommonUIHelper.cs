@@ -5,8 +5,6 @@ using UnityEngine.Events;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
-using Action = Civilization.GameLogic.Delegate.Action;
-using Task = Civilization.GameLogic.Task.Task;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Pools;
 using Civilization.GameLogic.ServerData;

@@ -21,7 +21,6 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 
 using Civilization.Core.Helpers;
-using Skill = Civilization.GameLogic.ServerData.Skill;
 using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
