@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Civilization.GameLogic.UI;
 
 [Serializable]
 public class SerializableList

@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.View.Item;
 
 namespace Civilization.GameLogic.UI
 {

@@ -14,7 +14,6 @@ namespace Civilization.Logic.InnerCity
 	using Launch.Define;
 	using Launch.Utils.Character.Data;
 	using Core.Var;
-	using GameLogic.Model.Collection;
 
 	/// <summary>
 	/// 路径中点数据
