@@ -10,7 +10,7 @@ namespace Civilization.Logic.InnerCity
     /// <summary>
     /// 所有集合类的父类
     /// </summary>
-    public class AssembleObject : PathingObject
+    public abstract class AssembleObject : PathingObject
     {
         /// <summary>
         /// Base for grouped-unit objects whose model is an InnerStaticObject.
