@@ -28,6 +28,19 @@ namespace Civilization.GameLogic.Service
     /// </summary>
     public class AllianceDiplomacyPanelService : BaseService
     {
+        /// <summary>
+        /// Relation of another alliance to the player's, as the server numbers it
+        /// (AllianceService.RelationType).
+        /// </summary>
+        public enum AllianceRelationType
+        {
+            NORMAL = 0,
+            ALLIANCE = 1,
+            ENEMY = 2,
+            HATRED = 3,
+            SUBORDINATION = 4,
+        }
+
         private AllianceDiplomacyPanel mPanel;
 
         #region 构造函数

@@ -25,6 +25,11 @@ namespace Civilization.GameLogic.UI
             NPCCARD,
             EQUIP,
             LEARN_SOLDIER,
+            CARD,
+            HASGET,
+            HERO_LIST,
+            ALLMY,
+            NONE = -1,
         }
 
         [SerializeField]

@@ -25,6 +25,7 @@ namespace Civilization.GameLogic.UI
 		{
 			None = -1,
 			CityPos,
+			MyCityPos = CityPos,
 			ScreenPos,
 		}
 
@@ -38,6 +39,20 @@ namespace Civilization.GameLogic.UI
 		public const int ResearchPanelResTypeEvent = 10008;
 		public const int ResultCloseEvent = 10009;
 		public const int ResearchPanelOnShow = 10010;
+		/// <summary>
+		/// The same events under the names the service listens by.
+		/// </summary>
+		public const int researchPanelBtnClick = ResearchPanelCloseBtnClickEvent;
+		public const int subViewtoggleChangeEvent = ResearchPanelTypeChooseEvent;
+		public const int researchPanelCenterPoschange = ResearchPanelCenterPosChangeEvent;
+		public const int researchPanelContainTogglechange = ResearchPanelContainToggleChangeEvent;
+		public const int researchPanelResSearch = ResearchPanelSearchListEvent;
+		public const int researchPanelSearchOne = ResearchPanelSearchOneEvent;
+		public const int researchPanelLevelChange = ResearchPanelLevelEvent;
+		public const int researchPanelResTypeChange = ResearchPanelResTypeEvent;
+		public const int researchPanelResClose = ResultCloseEvent;
+		public const int researchPanelOnShow = ResearchPanelOnShow;
+		public const int scrollViewItemGoBtnClick = ResearchSubViewScrollItem.ResearchSubViewScrollItemGoBtnClickEvent;
 
 		//侧边栏展开
 		public const int ShowSelecteSubPanelEvent = 20000;
