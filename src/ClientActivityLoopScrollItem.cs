@@ -14,6 +14,7 @@ public class ClientActivityLoopScrollItem : ScrollCellBase
     /// Event id carried by the BubbleEvent that a claim click sends up to the parent list.
     /// </summary>
     public const int GETBUTTONCLICK = 0x4e21;
+    public const int ClientActivityLoopScrollItemGetBtnClick = GETBUTTONCLICK;
 
 
     private CText mLoginActivityName;

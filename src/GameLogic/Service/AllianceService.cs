@@ -312,6 +312,33 @@ namespace Civilization.GameLogic.Service
             GUILD_RELATION_MAX = 5,	//最大值
         };
 
+        /// <summary>
+        /// Relation kinds in a relation request's result, numbered as RelationType.
+        /// </summary>
+        public enum RELATION_TYPE
+        {
+            ALLIANCE_RELATION_TYPE_FRIENDLY = RelationType.GUILD_RELATION_FRIEND,
+            ALLIANCE_RELATION_TYPE_ENEMY = RelationType.GUILD_RELATION_ENEMY,
+        }
+
+        /// <summary>
+        /// A member's identity as the leader or the member chosen to take over as leader.
+        /// </summary>
+        public enum VOTE_WAY
+        {
+            GUILD_POS_HEADER = IdentityDefine.IDENTITY_LEADER,
+            GUILD_POS_HEADER_SELECT = IdentityDefine.IDENTITY_LEADER + 1,
+        }
+
+        /// <summary>
+        /// Kind of a member's position ("id;name;type"): guild positions are named by the
+        /// position table.
+        /// </summary>
+        public enum POS_TYPE
+        {
+            POS_GUILD = 0,
+        }
+
         //查询成员选项
         public enum MemberType
         {

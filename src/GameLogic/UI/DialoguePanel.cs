@@ -23,6 +23,13 @@ namespace Civilization.GameLogic.UI{
         private const float MAX_MATCH_WIDTH_RATIO = 2.3f;
 
         public const int ONCLICK_OVER = 1001;
+        /// <summary>
+        /// Events of the panel as its service names them.
+        /// </summary>
+        public enum UIEventID
+        {
+            OverDialogue = ONCLICK_OVER,
+        }
         // 对话文本
         private CText mDialogContent;
         // NPC名字

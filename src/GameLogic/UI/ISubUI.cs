@@ -28,6 +28,7 @@ namespace Civilization.GameLogic.UI
             Running,
             Stoped,
             Destroied,
+            Loaded = Started,
         }
         public StatusEnum Status { get; private set; }
         

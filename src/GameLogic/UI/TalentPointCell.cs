@@ -17,6 +17,17 @@ namespace Civilization.GameLogic.UI
     public class TalentPointCell : ScrollCellBase
     {
         /// <summary>
+        /// The talent group's dispatcher; points sit in a group, not in a scroll list, so their
+        /// events go there.
+        /// </summary>
+        public IEventDispatcher eventDispatcher { get; set; }
+
+        private new bool DispatchEvent(BubbleEventBase eve)
+        {
+            return eventDispatcher != null ? eventDispatcher.DispatchEvent(eve) : base.DispatchEvent(eve);
+        }
+
+        /// <summary>
         /// 天赋节点ID
         /// </summary>
         [SerializeField]
