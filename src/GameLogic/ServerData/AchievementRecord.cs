@@ -4,13 +4,14 @@ using Civilization.Core.Var;
 namespace Civilization.GameLogic.ServerData
 {
     /// <summary>
-    /// One achievement of "AchievementRec": id, stage and state.
+    /// One achievement of "AchievementRec": id, stage, state and progress towards the stage.
     /// </summary>
     public class AchievementData
     {
         public int nID { get; private set; }
         public int nStage { get; private set; }
         public AchievementState eState { get; private set; }
+        public long lProgress { get; private set; }
 
         public void SetData(VarStore varStore)
         {
@@ -18,6 +19,7 @@ namespace Civilization.GameLogic.ServerData
             nID = varStore.GetInt();
             nStage = varStore.GetInt();
             eState = (AchievementState)varStore.GetInt();
+            lProgress = varStore.GetInt64();
         }
     }
 

@@ -26,6 +26,14 @@ namespace Civilization.GameLogic.Service
     public class CollectPosService : BaseService
     {
         /// <summary>
+        /// Operations on bookmarks sent on custom message 102.
+        /// </summary>
+        public enum COLLECT_POSINFO_TYPE
+        {
+            COLLECT_POSINFO_TYPE_DEL = 3,
+        }
+
+        /// <summary>
         /// Holds the positions where gathering is possible, as nPosX and nPosY pairs.
         /// </summary>
         private CollectPosRecord mCollectPosRecord;

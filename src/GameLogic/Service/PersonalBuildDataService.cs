@@ -113,6 +113,16 @@ namespace Civilization.GameLogic.Service
             return buildCount;
         }
 
+        /// <summary>
+        /// The player's own personal buildings; empty before the record exists.
+        /// </summary>
+        public List<PersonalBuildRecordData> GetBuildingsData()
+        {
+            if (perBuildRecord == null || perBuildRecord.Data == null)
+                return new List<PersonalBuildRecordData>();
+            return perBuildRecord.Data;
+        }
+
         // 通过坐标查询个人建筑数据
         public PersonalBuildRecordData GetPersonalData(int x, int y)
         {

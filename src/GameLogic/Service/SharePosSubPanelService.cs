@@ -14,6 +14,14 @@ namespace Civilization.GameLogic.Service
 	/// </summary>
 	public class SharePosSubPanelService : BaseService
 	{
+		/// <summary>
+		/// Events of the share panel.
+		/// </summary>
+		public enum ShareFuncEvent
+		{
+			ClosePanel = 99001,
+		}
+
 		//! 分享类型
 		public enum ShareType :int
 		{
