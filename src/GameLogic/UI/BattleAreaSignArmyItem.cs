@@ -1,6 +1,7 @@
 using System;
 using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
 using UnityEngine;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;

@@ -1,0 +1,20 @@
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Event;
+
+namespace Civilization.GameLogic.UI
+{
+    /// <summary>
+    /// Events of the general challenge panel as its service listens for them.
+    /// </summary>
+    public enum NGeneralChallengePanelEvent
+    {
+        EVENT_CLOSE = (int)UIAction.Back,
+        EVENT_ATTACK = NewGeneralChallengePanel.Attack,
+        EVENT_CLICK_FORMATION = NewGeneralChallengePanel.ClickFormation,
+        EVENT_CLICK_HERO = NewGeneralChallengePanel.ClickHero,
+        EVENT_SKIP = NewGeneralChallengePanel.ClickSkip,
+        EVENT_CLICK_REWARD = NewGeneralChallengePanel.ClickReward,
+        EVENT_CLICK_RANK = NewGeneralChallengePanel.ClickRank,
+        EVENT_AFTER_SHOW_ANIMATION = NewGeneralChallengePanel.AFTER_SHOW_PANEL,
+    }
+}
