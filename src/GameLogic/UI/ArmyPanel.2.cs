@@ -171,7 +171,7 @@ namespace Civilization.GameLogic.UI
             if (toggle != null)
             {
                 // This is stored only as a local setting, and nothing is sent to the server.
-                Civilization.API.Setting.AutoRecruitWhenLoadArmy = toggle.isOn;
+                API.Setting.AutoRecruitWhenLoadArmy = toggle.isOn;
             }
         }
 
@@ -329,7 +329,7 @@ namespace Civilization.GameLogic.UI
                 ShowArmyCount(armyCount, TotalArmyCount);
                 if (mPower != null)
                 {
-                    mPower.text = Civilization.API.Tools.CurrencyToString(nPower);
+                    mPower.text = API.Tools.CurrencyToString(nPower);
                 }                
                 UpdateRedif(mInfRedif, mCavRedif, mArcRedif);
                 UpdateCost(nCropCost, nWoodCost, nMetalCost, nStoneCost);
@@ -357,7 +357,7 @@ namespace Civilization.GameLogic.UI
 
             if (mAutoRecruitWhenLoadArmy != null)
             {
-                mAutoRecruitWhenLoadArmy.isOn = Civilization.API.Setting.AutoRecruitWhenLoadArmy;
+                mAutoRecruitWhenLoadArmy.isOn = API.Setting.AutoRecruitWhenLoadArmy;
             }
         }
 
@@ -421,15 +421,15 @@ namespace Civilization.GameLogic.UI
         {
             if (mInfantry != null)
             {
-                mInfantry.text = Civilization.API.Tools.CurrencyToString(mInfRedif);
+                mInfantry.text = API.Tools.CurrencyToString(mInfRedif);
             }
             if (mCavalry != null)
             {
-                mCavalry.text = Civilization.API.Tools.CurrencyToString(mCavRedif);
+                mCavalry.text = API.Tools.CurrencyToString(mCavRedif);
             }
             if (mArcher != null)
             {
-                mArcher.text = Civilization.API.Tools.CurrencyToString(mArcRedif);
+                mArcher.text = API.Tools.CurrencyToString(mArcRedif);
             }
         }
         //刷新出征消耗

@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.UI
                 {
                     //副本机器人        
                     if (model.Type == ArenaArmyType.NPC)
-                        mPlayerName.text = Civilization.API.Text.GetUIString(model.Name);
+                        mPlayerName.text = API.Text.GetUIString(model.Name);
                     //玩家
                     else
                         mPlayerName.text = model.Name;

@@ -77,7 +77,7 @@ namespace Civilization.GameLogic.UI
                         this.mSliderTroops.value = general.nCurSoldiers / (float)general.nMaxSoldiers;
                     else
                         this.mSliderTroops.value = 0;
-                    this.mNum.text = Civilization.API.StringHelper.StringBuilder(general.nCurSoldiers, "/", general.nMaxSoldiers);
+                    this.mNum.text = API.StringHelper.StringBuilder(general.nCurSoldiers, "/", general.nMaxSoldiers);
 
                     //判断是否是当前选中城市
                     this.ShowCurrent();

@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.UI
             get {
                 if (_dialogSer == null || _dialogSer.DataIsEmpty())
                 {
-                    _dialogSer = Civilization.API.Serial.GetXmlSerializer<DCDialogSer>();
+                    _dialogSer = API.Serial.GetXmlSerializer<DCDialogSer>();
                 }
                 return _dialogSer;
             }
@@ -943,7 +943,7 @@ namespace Civilization.GameLogic.UI
             }
             mDialogTree = new CDialogTree(dataFromOuter);
             mChooseDCDialogIndex = mDialogDataFromOuter.mDialogIndex;
-            GuideDataService guideService = Civilization.API.DataService.Get<GuideDataService>();
+            GuideDataService guideService = API.DataService.Get<GuideDataService>();
             if (guideService != null && mTextOver != null)
             {
                 if (guideService.bNewDrama)

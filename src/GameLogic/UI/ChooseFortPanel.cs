@@ -94,13 +94,13 @@ namespace Civilization.GameLogic.UI
                     case MarchType.PURPOSE_TYPE_FIGHT:
                         if (mTitleTxt != null)
                         {
-                            mTitleTxt.text = Civilization.API.Text.GetUIString("UIRedeploy62");
+                            mTitleTxt.text = API.Text.GetUIString("UIRedeploy62");
                         }
                         break;
                     case MarchType.PURPOSE_TYPE_Defend:
                         if (mTitleTxt != null)
                         {
-                            mTitleTxt.text = Civilization.API.Text.GetUIString("UIRedeploy63");
+                            mTitleTxt.text = API.Text.GetUIString("UIRedeploy63");
                         }
                         break;
                 }

@@ -102,7 +102,7 @@ namespace Civilization.GameLogic.UI
                     // 只有城
                     if (null != buildInfo)
                     {
-                        var fogSvr = Civilization.API.DataService.Get<Service.FogWarService>();
+                        var fogSvr = API.DataService.Get<Service.FogWarService>();
 
                         // Cities of type S are labelled even outside the player's known territory;
                         // other cities need the player's region, and a missing fog service lets
@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.UI
                 // 没有城
                 else
                 {
-                    var fogSvr = Civilization.API.DataService.Get<Service.FogWarService>();
+                    var fogSvr = API.DataService.Get<Service.FogWarService>();
 
                     if (fogSvr != null && fogSvr.bHasMyRegion((int)tileInfo.ServerX, (int)tileInfo.ServerY) == false)
                     {
