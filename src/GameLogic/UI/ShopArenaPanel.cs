@@ -4,6 +4,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
+using Civilization.Launch.Delegate;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
