@@ -862,7 +862,7 @@ namespace Civilization.GameLogic.UI
             }
 
             VarStore vArgs = VarStore.CreateVarStore();
-            vArgs.AddInt((int)DialogBoxPanel.Type.NORMAL);
+            vArgs.AddInt((int)SoldierLearnPanelService.LearnType.Learn);
             vArgs.AddObject(mGeneral);
             vArgs.AddInt(curChangeType);
             API.UIService.Open<SoldierLearnPanelService>(vArgs);//选择某种兵种学习界面
@@ -1597,7 +1597,7 @@ namespace Civilization.GameLogic.UI
             }
 
             VarStore vArgs= VarStore.CreateVarStore();
-            vArgs.AddInt((int)DialogBoxPanel.Type.NORMAL);
+            vArgs.AddInt((int)SoldierLearnPanelService.LearnType.Learn);
             vArgs.AddInt(mSelSoldierSubInfo.SoldierLvType);
             vArgs.AddObject(mGeneral);
             API.UIService.Open<AcquiringWayPanelService>(vArgs);

@@ -17,4 +17,12 @@ namespace Civilization.GameLogic.UI
         EVENT_CLICK_RANK = NewGeneralChallengePanel.ClickRank,
         EVENT_AFTER_SHOW_ANIMATION = NewGeneralChallengePanel.AFTER_SHOW_PANEL,
     }
+
+    /// <summary>
+    /// The reward row of the general challenge panel: claiming the reward of a level.
+    /// </summary>
+    public enum NGeneralPreviewPanelEvent
+    {
+        EVENT_GET_REWARD = NewGeneralChallengePanel.GETREWARD,
+    }
 }
