@@ -1,4 +1,5 @@
 using Civilization.Launch.Event;
+using Civilization.GameLogic.UI;
 
 namespace Civilization.GameLogic.RedPoint
 {

@@ -13,6 +13,14 @@ namespace Civilization.GameLogic.Service
 {
     public class WelfarePanelService : BaseService
     {
+        /// <summary>
+        /// Pages the welfare panel can be opened on, numbered as WelfarePanel.SubPanel.
+        /// </summary>
+        public enum PanelType
+        {
+            PanelType_HeroActivation = WelfarePanel.SubPanel.HeroWelfare,
+        }
+
         WelfarePanel mWelfarePanel;
         WelfarePanelParams mWelfarePanelParams;
         WelfarePanel.SubPanel mChooseToggleIndex = WelfarePanel.SubPanel.None;
