@@ -46,6 +46,7 @@ namespace Civilization.GameLogic.Chat
         /// This group range of 40 to 60 lies above CHATROOMTYPE_MAX (31).
         /// </summary>
         CHATROOMTYPE_NEW_GROUP_BEGIN = 40, //分组的开始
+        CHATROOMTYPE_GROUP_BASE = CHATROOMTYPE_NEW_GROUP_BEGIN,
         CHATROOMTYPE_NEW_GROUP_END = 60, //分组的结束
     }
 }
