@@ -36,6 +36,7 @@ namespace Civilization.GameLogic.Service
             CS_SUB_MSG_ARMY_ADD = 1,
             CS_SUB_MSG_ARMY_REMOVE = 2,
             CS_SUB_MSG_QUERY_RECRUIT = 3,
+            CS_SUB_MSG_ARMY_QUERY_RECRUIT = CS_SUB_MSG_QUERY_RECRUIT,
             CS_SUB_MSG_ARMY_RECRUIT = 4,
             CS_SUB_MSG_ARMY_ARMY_HEROS = 7,
             CS_SUB_MSG_ARMY_CHOOSE_FORMATION = 8,

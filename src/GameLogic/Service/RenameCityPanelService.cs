@@ -33,6 +33,7 @@ namespace Civilization.GameLogic.Service
         {
             SC_NAME_CAN_CHANGE = 0,   //询问结果
             SC_NAME_CHANGE     = 1,   //改名结果
+            CHANGENAME_CAN = SC_NAME_CAN_CHANGE,
         }
 
 		public RenameCityPanelService ()

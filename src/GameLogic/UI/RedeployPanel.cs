@@ -234,6 +234,7 @@ namespace Civilization.GameLogic.UI
             /// 主城-我的
             /// </summary>
             MainCity_Mine = 0,
+            MainCity = MainCity_Mine,
             /// <summary>
             /// 主城-敌方
             /// </summary>
