@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Civilization.Core.Var;
+using Var = Civilization.Core.Var;
 using Civilization.Core.Net;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
