@@ -116,7 +116,7 @@ namespace UnityEngine.Networking
         internal override bool Ready { get { return webRequest.isDone; } }
     }
 
-    /// <summary>A real HTTP request; it is done once the response (or the failure) has come back.</summary>
+    /// <summary>A real HTTP request (a file:// address reads the file); it is done once the response or the failure has come back.</summary>
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST";
@@ -176,6 +176,14 @@ namespace UnityEngine.Networking
         {
             try
             {
+                if (Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.IsFile)
+                {
+                    var fileBytes = await System.IO.File.ReadAllBytesAsync(uri.LocalPath);
+                    responseCode = 200;
+                    if (downloadHandler != null) { downloadHandler.m_Data = fileBytes; downloadHandler.isDone = true; }
+                    m_Done = true;
+                    return;
+                }
                 var req = new HttpRequestMessage(new HttpMethod(method), url);
                 if (uploadHandler != null)
                 {
