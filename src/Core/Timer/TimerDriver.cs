@@ -1,7 +1,6 @@
 namespace Civilization.Core.Timer
 {
     using UnityEngine;
-    using Civilization.Launch.Helpers;
 
     /// <summary>
     /// Unity component that forwards its per-frame Update to one registered delegate. Registering

@@ -1,7 +1,6 @@
 namespace Civilization.Core.Timer
 {
     using UnityEngine;
-    using Civilization.Launch.Helpers;
 
     /// <summary>
     /// Like TimerDriver, but it holds two delegates that both run in Update: the update delegate
