@@ -749,7 +749,7 @@ namespace Civilization.GameLogic.UI
                 }
                 // Removing a bookmark sends the action, the index from the bookmark service, and
                 // the coordinates. The index stays 0 if the service is not running.
-                store.AddInt((int)CollectieonPanel.ACTION.REMOVE);
+                store.AddInt((int)CollectPosService.COLLECT_POSINFO_TYPE.COLLECT_POSINFO_TYPE_DEL);
                 store.AddInt(ind);
                 store.AddInt(mnDatax);
                 store.AddInt(mnDatay);
