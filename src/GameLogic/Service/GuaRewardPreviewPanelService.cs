@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.Service
             {
                 switch (state)
                 {
-                    case (int)PanelStateService.StateType.CLOSED:
+                    case BaseService.PANEL_STATUS.STOP:
 						API.UIService.Close<GuaRewardPreviewPanelService>();
                         break;
 

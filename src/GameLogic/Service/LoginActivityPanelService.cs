@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.Service
             // before its handler exists.
             API.Recived.RegistCustomCallback((ushort)ENetWorkCmd.SC_CLIENT, OnServerCustomLoginReward);
             VarStore msgData = VarStore.CreateVarStore();
-            msgData.AddInt((int)ClientActService.CS_CLIENT_SERVER.CS_LOGIN_REWARD);
+            msgData.AddInt((int)CS_LOGIN_REWARD.CS_LOGIN_REWARD_LIST);
             Helper.Net.SendCustom((ushort)ENetWorkCmd.C2S_CLIENT_ACT, msgData);
             // The request goes out even if base.Start then fails.
             return base.Start(varStore);
