@@ -175,6 +175,10 @@ namespace Civilization.GameLogic.Service
             CS_GUILD_ACCEPT_APPLY = 5,	//管理员批准申请加入
             CS_GUILD_REFUSE_APPLY = 6,	//管理员拒绝申请加入
             CS_GUILD_GUILD_INFO = 7,	//请求公会的信息
+            CS_GUILD_QUERY_GUILDLIST = CS_GUILD_GUILD_LIST,
+            CS_GUILD_QUERY_GUILD = CS_GUILD_SEARCH,
+            CS_GUILD_APPLY_GUILD = CS_GUILD_APPLY_JOIN,
+            CS_GUILD_QUERY_INFO = CS_GUILD_GUILD_INFO,
             CS_GUILD_MEMBER_LIST = 8,	//请求特定公会的成员列表
             CS_GUILD_APPLY_LIST = 9,	//请求加入申请列表
             CS_GUILD_QUIT = 10,	//退出公会

@@ -803,6 +803,7 @@ namespace Civilization.GameLogic.Service
             TH_TASK_STATE_CAN_GET_REWARD,   // 状态:选中奖励并提交确认
             TH_TASK_STATE_GETTED_REWARD,    // 状态:获得了随机奖励
             TH_TASK_STATE_COMPLETE,         // 已经完成
+            TH_TASK_STATE_NONE = TH_TASK_STATE_NULL,
         }
     }
 }
