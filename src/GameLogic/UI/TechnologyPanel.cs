@@ -90,6 +90,11 @@ namespace Civilization.GameLogic.UI
     /// </summary>
     public class TechnologyPanel : IPanel
     {
+        public enum UI_EVENT
+        {
+            CloseTechnologyPanel = 99001,
+        }
+
         /// <summary>
         /// 关闭按钮
         /// </summary>
