@@ -24,6 +24,13 @@ namespace GameServerStandIn
         public List<VarStore> Rows = new List<VarStore>();
     }
 
+    public class ServerOrder
+    {
+        public string ProductId;
+        public string OrderId;
+        public bool Paid;
+    }
+
     public class ServerRole
     {
         public int Index;
@@ -33,6 +40,11 @@ namespace GameServerStandIn
         public readonly List<string> PropOrder = new List<string>();
         public readonly Dictionary<string, IVar> Props = new Dictionary<string, IVar>();
         public readonly Dictionary<string, ServerTable> Tables = new Dictionary<string, ServerTable>();
+        // Orders made on message 600; each stays unpaid, as no billing service ever confirms one.
+        public readonly List<ServerOrder> Orders = new List<ServerOrder>();
+        // Days left on the month and quarter cards (0: none bought).
+        public int MonthCardDays;
+        public int QuarterCardDays;
 
         public void SetProp(string name, VAR_TYPE type, object value)
         {
@@ -74,6 +86,7 @@ namespace GameServerStandIn
             mCustoms[CUSTOM_HEARTBEAT] = (session, args) => { };
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH] = OnPush;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PHONE_BIND] = OnPhoneBind;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PAY] = OnPay;
         }
 
         /// <summary>
@@ -349,6 +362,18 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// A custom message to the client (on_custom): 0, the message id, its values.
+        /// </summary>
+        private static void SendCustom(GameSession session, int id, VarStore payload)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(0);
+            args.AddInt(id);
+            args.Append(payload);
+            session.Send(NetEventCode.on_custom, args);
+        }
+
+        /// <summary>
         /// A custom message is its id, then its values; one this server does not serve is noted
         /// and left unanswered.
         /// </summary>
@@ -387,6 +412,43 @@ namespace GameServerStandIn
         private void OnPhoneBind(GameSession session, VarStore args)
         {
             ChangeProp(session, "PhoneBindState", VAR_TYPE.VAR_TYPE_INT, args.GetInt(0));
+        }
+
+        /// <summary>
+        /// 600: the sub-command, then its values; the answer (500) names the sub-command it
+        /// answers. 1 (product, order id, ...) keeps the order, unpaid, and answers it so; 14
+        /// answers the limited mall's list (none on sale here); 15 the role's month and quarter cards.
+        /// </summary>
+        private void OnPay(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            VarStore answer = VarStore.CreateVarStore();
+            switch (args.GetInt(0))
+            {
+                case 1:
+                    ServerOrder order = new ServerOrder { ProductId = args.GetString(1), OrderId = args.GetString(2) };
+                    role.Orders.Add(order);
+                    answer.AddInt((int)PayShopCallBack.SC_PAY_RESPOND_ORDER);
+                    answer.AddString(order.OrderId);
+                    answer.AddInt(order.Paid ? 1 : 0);
+                    break;
+                case 14:
+                    answer.AddInt((int)PayShopCallBack.REFRESH_ADD_ITEM_MALL);
+                    answer.AddInt(0);
+                    answer.AddWideStr(string.Empty);
+                    break;
+                case 15:
+                    answer.AddInt((int)PayShopCallBack.SC_QUERY_CARD_LEFT_DAY);
+                    answer.AddInt(role.MonthCardDays > 0 ? 1 : 0);
+                    answer.AddInt(role.MonthCardDays);
+                    answer.AddInt(role.QuarterCardDays > 0 ? 1 : 0);
+                    answer.AddInt(role.QuarterCardDays);
+                    break;
+                default:
+                    Console.WriteLine("GameServer: pay sub-command " + args.GetInt(0) + " not served");
+                    return;
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_PAY, answer);
         }
     }
 }
