@@ -1506,7 +1506,7 @@ namespace Civilization.GameLogic.UI
             }
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
-            vArgs.AddInt((int)HeroPropAddDetailSubUI.PropType.ATK);
+            vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Atk);
             DispatchEvent(new UIEvent(1013, vArgs));
             #endregion
         }
@@ -1520,7 +1520,7 @@ namespace Civilization.GameLogic.UI
             }
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
-            vArgs.AddInt((int)HeroPropAddDetailSubUI.PropType.DEF);
+            vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Def);
             DispatchEvent(new UIEvent(1013, vArgs));
             #endregion
         }
@@ -1534,7 +1534,7 @@ namespace Civilization.GameLogic.UI
             }
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
-            vArgs.AddInt((int)HeroPropAddDetailSubUI.PropType.DLP);
+            vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Develop);
             DispatchEvent(new UIEvent(1013, vArgs));
             #endregion
         }
@@ -1548,7 +1548,7 @@ namespace Civilization.GameLogic.UI
             }
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
-            vArgs.AddInt((int)HeroPropAddDetailSubUI.PropType.POL);
+            vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Policy);
             DispatchEvent(new UIEvent(1013, vArgs));
             #endregion
         }
