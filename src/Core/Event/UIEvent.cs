@@ -25,9 +25,9 @@ namespace Civilization.Core.Event
         public enum BASE_EVENT
         {
             /// <summary>
-            /// The panel is being destroyed.
+            /// The panel is done with and asks its service to close it.
             /// </summary>
-            PANEL_DESTROY = 99000,
+            PANEL_DESTROY = DispatchEventDefine.UIEVENT_CLOSE,
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using Civilization.Launch.Event;
+
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -6,6 +8,6 @@ namespace Civilization.GameLogic.UI
     public enum InnerUIEvent
     {
         AFTER_SHOW = ChooseFortPanel.AFTER_SHOW_PANEL,
-        CLOSE = 99001,
+        CLOSE = DispatchEventDefine.UIEVENT_CLOSE,
     }
 }

@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.UI
     {
         public enum UI_EVENT
         {
-            CloseTechnologyPanel = 99001,
+            CloseTechnologyPanel = Civilization.Launch.Event.DispatchEventDefine.UIEVENT_CLOSE,
         }
 
         /// <summary>

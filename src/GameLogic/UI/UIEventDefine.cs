@@ -1,3 +1,5 @@
+using Civilization.Launch.Event;
+
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -25,14 +27,14 @@ namespace Civilization.GameLogic.UI
         /// <summary>
         /// The panel has been shown (IPanel.OnShow).
         /// </summary>
-        public const int ON_SHOW_VIEW_AFTER = 98004;
-        public const int UI_SHOW_FADE_ANIM_FINISH = 98004;
+        public const int ON_SHOW_VIEW_AFTER = DispatchEventDefine.PANELEVENT_SHOW;
+        public const int UI_SHOW_FADE_ANIM_FINISH = DispatchEventDefine.PANELEVENT_SHOW;
         /// <summary>
         /// The panel asks to be closed.
         /// </summary>
-        public const int CLOSE_VIEW = 99001;
-        public const int BUBBLE_OFF_COMMONSAVE01 = 99001;
-        public const int Home_CloseHeroUpPanel = 99001;
-        public const int UIEVENT_ARMYFOMATION_CLOSESAVEARMYPANEL = 99001;
+        public const int CLOSE_VIEW = DispatchEventDefine.UIEVENT_CLOSE;
+        public const int BUBBLE_OFF_COMMONSAVE01 = DispatchEventDefine.UIEVENT_CLOSE;
+        public const int Home_CloseHeroUpPanel = DispatchEventDefine.UIEVENT_CLOSE;
+        public const int UIEVENT_ARMYFOMATION_CLOSESAVEARMYPANEL = DispatchEventDefine.UIEVENT_CLOSE;
     }
 }

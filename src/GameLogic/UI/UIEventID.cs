@@ -1,3 +1,5 @@
+using Civilization.Launch.Event;
+
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -27,10 +29,10 @@ namespace Civilization.GameLogic.UI
         /// <summary>
         /// The panel has been shown (IPanel.OnShow).
         /// </summary>
-        AFTER_SHOW = 98004,
+        AFTER_SHOW = DispatchEventDefine.PANELEVENT_SHOW,
         /// <summary>
         /// The panel asks to be closed.
         /// </summary>
-        CLOSE = 99001,
+        CLOSE = DispatchEventDefine.UIEVENT_CLOSE,
     }
 }

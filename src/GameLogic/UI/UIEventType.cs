@@ -1,3 +1,4 @@
+using Civilization.Launch.Event;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI
@@ -10,12 +11,12 @@ namespace Civilization.GameLogic.UI
         /// <summary>
         /// The panel has been shown (IPanel.OnShow).
         /// </summary>
-        public const int CE_ShowEnd = 98004;
-        public const int UI_CLOSE = 99001;
-        public const int UI_HIDE = 99001;
-        public const int UIEVENT_TYPE_CLOSE = 99001;
-        public const int UserClose = 99001;
-        public const int BIG_TREASURE_CLOSE = 99001;
+        public const int CE_ShowEnd = DispatchEventDefine.PANELEVENT_SHOW;
+        public const int UI_CLOSE = DispatchEventDefine.UIEVENT_CLOSE;
+        public const int UI_HIDE = DispatchEventDefine.UIEVENT_CLOSE;
+        public const int UIEVENT_TYPE_CLOSE = DispatchEventDefine.UIEVENT_CLOSE;
+        public const int UserClose = DispatchEventDefine.UIEVENT_CLOSE;
+        public const int BIG_TREASURE_CLOSE = DispatchEventDefine.UIEVENT_CLOSE;
         /// <summary>
         /// A row of the hero welfare list is clicked (HeroWelfareLoopScrollItem).
         /// </summary>
