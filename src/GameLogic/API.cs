@@ -74,6 +74,9 @@ namespace Civilization.GameLogic
         /// </summary>
         public static SoundManager Sound = new SoundManager();
         public static EffectManager Effect;
+        public static GuiHelper GUI => Helper.GUI;
+        public static TimeHelper Timer => Helper.Timer;
+        public static NetHelper Net => Helper.Net;
         #endregion
 
         public static void Create()

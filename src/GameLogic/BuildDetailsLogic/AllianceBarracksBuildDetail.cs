@@ -68,9 +68,9 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // entries or this index throws.
                                 int index = 1;
                                 TileInfo temp = mTile[index];
-                                // Only NULL or Single style tiles appear in the current list; More
+                                // Only All or Single style tiles appear in the current list; More
                                 // style tiles are listed by GetTileList instead.
-                                if (temp.Style == DetailStyleType.NULL || temp.Style == DetailStyleType.Single)
+                                if (temp.Style == DetailStyleType.All || temp.Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(temp.Icon, temp.TileName, info.ReinforcementsCount.ToString()));
                                 }

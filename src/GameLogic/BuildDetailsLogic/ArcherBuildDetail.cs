@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // least three entries for this block.
                                 int index = 1;
                                 TileInfo temp = mTile[index];
-                                if (temp.Style == DetailStyleType.NULL || temp.Style == DetailStyleType.Single)
+                                if (temp.Style == DetailStyleType.All || temp.Style == DetailStyleType.Single)
                                 {
                                     // MainData returns null when the city service is not running,
                                     // and this call does not guard against it.
@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
 
                                 index = 2;
                                 temp = mTile[index];
-                                if (temp.Style == DetailStyleType.NULL || temp.Style == DetailStyleType.Single)
+                                if (temp.Style == DetailStyleType.All || temp.Style == DetailStyleType.Single)
                                 {
                                     // The same pattern as the time column, using the cost
                                     // reduction bonus.

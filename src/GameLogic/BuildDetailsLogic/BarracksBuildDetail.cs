@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 int index = 1;
                                 //获取显示给玩家的类型ICON    使用新的组队基础显示
                                 TileInfo temp = mTile[index];
-                                if (temp.Style == DetailStyleType.NULL || temp.Style == DetailStyleType.Single)
+                                if (temp.Style == DetailStyleType.All || temp.Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(temp.Icon, temp.TileName, info.HeroLeadership.ToString()));
                                 }
@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 index = 2;
                                 //获取显示给玩家的类型ICON    使用新的出兵基础显示
                                 temp = mTile[index];
-                                if (temp.Style == DetailStyleType.NULL || temp.Style == DetailStyleType.Single)
+                                if (temp.Style == DetailStyleType.All || temp.Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(temp.Icon, temp.TileName, info.Manpower.ToString()));
                                 }

@@ -102,9 +102,9 @@ namespace Civilization.GameLogic.BuildDetailsLogic
             {
                 t = mTile[i];
 
-                // NULL-style tiles go to both lists, Single only to the current list, and More
+                // All-style tiles go to both lists, Single only to the current list, and More
                 // only to this table list.
-                if (t.Style == DetailStyleType.NULL || t.Style == DetailStyleType.More)
+                if (t.Style == DetailStyleType.All || t.Style == DetailStyleType.More)
                 {
                     temp.Add(t);
                 }

@@ -71,7 +71,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // This reads mTile slot 1, so SetTile must have produced at least
                                 // two tiles.
                                 int Index = 1;
-                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                if (mTile[Index].Style == DetailStyleType.All || mTile[Index].Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
                                             mTile[Index].TileName, config.Output));

@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // Tiles 1 to 4 pair with crop, wood, metal and stone in that
                                 // order, so SetTile must supply at least five tiles.
                                 int Index = 1;
-                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                if (mTile[Index].Style == DetailStyleType.All || mTile[Index].Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
                                             mTile[Index].TileName, config.MaxCrop));
@@ -80,19 +80,19 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // Index moves on whether or not the row was added, so each tile
                                 // stays tied to its resource even when one is skipped.
                                 Index++;
-                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                if (mTile[Index].Style == DetailStyleType.All || mTile[Index].Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
                                             mTile[Index].TileName, config.MaxWood));
                                 }
                                 Index++;
-                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                if (mTile[Index].Style == DetailStyleType.All || mTile[Index].Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
                                             mTile[Index].TileName, config.MaxMetal));
                                 }
                                 Index++;
-                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                if (mTile[Index].Style == DetailStyleType.All || mTile[Index].Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
                                             mTile[Index].TileName, config.MaxStone));

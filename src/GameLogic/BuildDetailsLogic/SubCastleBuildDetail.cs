@@ -69,7 +69,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // slot 1 is shown, slot 2 is added too. This needs at least three
                                 // tiles.
                                 int Index = 1;
-                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                if (mTile[Index].Style == DetailStyleType.All || mTile[Index].Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
                                             mTile[Index].TileName, config.EffectDes));

@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                             {
                                 // mTile slot 1 is read, so at least two tiles are required.
                                 int Index = 1;
-                                if (mTile[Index].Style == DetailStyleType.Normal || mTile[Index].Style == DetailStyleType.Single)
+                                if (mTile[Index].Style == DetailStyleType.All || mTile[Index].Style == DetailStyleType.Single)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[Index].Icon,
                                             mTile[Index].TileName, config.Output));

@@ -71,8 +71,8 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 int listLevel = 1;
                                 if (mTile.Count > listLevel)
                                 {
-                                    // Only slots in Single or Double style get a value cell.
-                                    if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                    // Only slots in Single or All style get a value cell.
+                                    if (DetailStyleType.All == mTile[listLevel].Style ||
                                          DetailStyleType.Single == mTile[listLevel].Style)
                                     {
                                         mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.TaxtionRatio));

@@ -64,8 +64,8 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                             {
                                 int listLevel = 1;
                                 // Slot 1 of mTile supplies the cooldown's icon and title. Only
-                                // Single or Double style gets a cell.
-                                if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                // Single or All style gets a cell.
+                                if (DetailStyleType.All == mTile[listLevel].Style ||
                                      DetailStyleType.Single == mTile[listLevel].Style)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.WorldRecruitCD.ToString()));

@@ -68,7 +68,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // mTile slot 1 pairs with the speed-up value and slot 2 with the
                                 // cost reduction, so the slot order must match the value order.
                                 int listLevel = 1;
-                                if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                if (DetailStyleType.All == mTile[listLevel].Style ||
                                      DetailStyleType.Single == mTile[listLevel].Style)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.TechSpeedUp));
@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 // Slot 2 is checked on its own. One value can be shown while the
                                 // other is skipped, depending on each slot's style.
                                 listLevel = 2;
-                                if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                if (DetailStyleType.All == mTile[listLevel].Style ||
                                      DetailStyleType.Single == mTile[listLevel].Style)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.TechCostReduce));

@@ -69,8 +69,8 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 if (mTile.Count > 1)
                                 {
                                     int listLevel = 1;
-                                    // Cells are added only for Single or Double style.
-                                    if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                    // Cells are added only for Single or All style.
+                                    if (DetailStyleType.All == mTile[listLevel].Style ||
                                          DetailStyleType.Single == mTile[listLevel].Style)
                                     {
                                         mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.GroupCount));

@@ -68,8 +68,8 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                                 if (mTile.Count > 1)
                                 {
                                     int listLevel = 1;
-                                    // Only Single or Double style slots take a value.
-                                    if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                    // Only Single or All style slots take a value.
+                                    if (DetailStyleType.All == mTile[listLevel].Style ||
                                          DetailStyleType.Single == mTile[listLevel].Style)
                                     {
                                         mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.TrapDes));

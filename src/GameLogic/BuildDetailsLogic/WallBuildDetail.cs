@@ -65,9 +65,9 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                             if (value.Level == CurrentLevel)
                             {
                                 // Slot 1 of mTile supplies durability's icon and title. Only
-                                // Single or Double style gets a cell.
+                                // Single or All style gets a cell.
                                 int listLevel = 1;
-                                if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                if (DetailStyleType.All == mTile[listLevel].Style ||
                                      DetailStyleType.Single == mTile[listLevel].Style)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.Durability));

@@ -65,9 +65,9 @@ namespace Civilization.GameLogic.BuildDetailsLogic
                             if (value.Level == CurrentLevel)
                             {
                                 // The bonus uses mTile slot 1. A cell is added only for Single or
-                                // Double style.
+                                // All style.
                                 int listLevel = 1;
-                                if (DetailStyleType.Double == mTile[listLevel].Style ||
+                                if (DetailStyleType.All == mTile[listLevel].Style ||
                                      DetailStyleType.Single == mTile[listLevel].Style)
                                 {
                                     mCurrentDetailList.Add(new BuildCurrentDetailsItemCellData(mTile[listLevel].Icon, mTile[listLevel].TileName, value.WoodSpeedAdd));

@@ -537,12 +537,12 @@ namespace Civilization.GameLogic.Service
                     {
                         if (timelist.Contains(v.Key))
                         {
-                            API.Log.LogError("Same Key In Data this Key:", v.Key);
+                            Civilization.Launch.Helpers.LogHelper.LogError("Same Key In Data this Key:", v.Key);
                             continue;
                         }
                         if (service.IsBlack(mlist[v.Key].Name) || API.ChatDataTool.FilterChanelChat(v.Value))
                         {
-                            API.Log.LogWarning("this player in my BlackLis");
+                            Civilization.Launch.Helpers.LogHelper.LogWarning("this player in my BlackLis");
                             continue;
                         }
                         timelist.Add(v.Key);
@@ -585,7 +585,7 @@ namespace Civilization.GameLogic.Service
                             }
                             if (service.IsBlack(chatdata.Name) || API.ChatDataTool.FilterChanelChat(chatdata))
                             {
-                                API.Log.LogWarning("this player in my BlackLis");
+                                Civilization.Launch.Helpers.LogHelper.LogWarning("this player in my BlackLis");
                                 continue;
                             }
                             string record = API.StringHelper.StringBuilder(chatdata.Timer, chatdata.Context);

@@ -118,7 +118,7 @@ namespace Civilization.GameLogic.Service
         {
             // Payload fields start after the fixed network header; the first field is the
             // sub-message type.
-            int index = API.CommonDefine.NET_NDIS_HEAD_LEN;
+            int index = 2;
             var msgtype= (AllianceFortMainPanelService.SC_SUB_MSG_UNION)args.GetInt(index++);
             switch (msgtype)
             {
@@ -153,7 +153,7 @@ namespace Civilization.GameLogic.Service
 
         void OnFortHandler(VarStore args)
         {
-            int index = API.CommonDefine.NET_NDIS_HEAD_LEN;
+            int index = 2;
             var msgtype = (AllianceFortMainPanelService.SC_SUB_MSG)args.GetInt(index++);
             switch (msgtype)
             {

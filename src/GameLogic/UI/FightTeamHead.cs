@@ -185,7 +185,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public override void Destroy()
         {
-            API.Asset.Destroy(this.gameObject);
+            Civilization.Core.Helpers.Helper.Asset.Destroy(this.gameObject);
             API.Timer.DestroyTimer(API.StringHelper.StringBuilder(DestroyTimerKey, mTeam.TeamId));
             mTeam.RemoveEventListener(TEAM_DEAD, OnTeamUseSkillHandler);
             mTeam.RemoveEventListener(1010, OnTeamUseFreeTalentHandler);

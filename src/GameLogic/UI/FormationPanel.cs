@@ -233,7 +233,7 @@ namespace Civilization.GameLogic.UI
 
 			CityloopVerticalScroll = GetChild<LoopVerticalScrollRect>("UI/CreatPanel/CityDropdown/CityList/LoopVerticalScrollRect");
 			CityloopVerticalScroll.SetCellClass<CityArmyInfoCell>();
-			CityloopVerticalScroll.AddEventListener(API.EventTypes.on_Click_City, OnSelectCityHandler);
+			CityloopVerticalScroll.AddEventListener(CityArmyInfoCell.OnSelect, OnSelectCityHandler);
 
 
 			mobjShowPanel = GetChild("UI/ShowPanel");
@@ -2641,7 +2641,7 @@ namespace Civilization.GameLogic.UI
 			if (CityloopVerticalScroll != null)
 			{
 				CityloopVerticalScroll.ClearCells();
-				CityloopVerticalScroll.RemoveEventListener(API.EventTypes.on_Click_City, OnSelectCityHandler);
+				CityloopVerticalScroll.RemoveEventListener(CityArmyInfoCell.OnSelect, OnSelectCityHandler);
 				CityloopVerticalScroll = null;
 			}
 
