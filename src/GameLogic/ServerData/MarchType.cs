@@ -44,6 +44,9 @@ namespace Civilization.GameLogic.ServerData
 
         PURPOSE_TYPE_AUTO_EXPEDITION = 30,  // AI自动远征          
 
-        PURPOSE_TYPE_MAX
+        PURPOSE_TYPE_MAX,
+
+        PURPOSE_TYPE_SUBDUE = 32,
+        PURPOSE_TYPE_KING_GUILD_GUIDER_CITY = 33,
     };
 }

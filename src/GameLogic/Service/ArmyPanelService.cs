@@ -345,7 +345,7 @@ namespace Civilization.GameLogic.Service
 				return;
 			}
 			ARMY_DYNAMIC_STATUS moveStatus = armyInfo.GetMoveStatus();
-			if (moveStatus == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_IDLE)
+			if (moveStatus == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
 			{
 				if (cellData.mGeneral == null)
 				{

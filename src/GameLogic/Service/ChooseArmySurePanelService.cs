@@ -485,7 +485,7 @@ namespace Civilization.GameLogic.Service
 			{
 				// Only a garrison march onto a plain resource block, not a treasure box, asks the
 				// server for warnings.
-				if ((stTileInfo.CityType == CityType.CONF_CITY_TYPE_BLOCK) && (marchTyep == MarchType.ePT_SoldierGoGarrisonCity) && !stTileInfo.bTreasureBox())
+				if ((stTileInfo.CityType == CityType.CONF_CITY_TYPE_BLOCK) && (marchTyep == MarchType.PURPOSE_TYPE_Defend) && !stTileInfo.bTreasureBox())
 				{
 					// 检测发放补给
 					ResourcesblockInfo blockInfo = ResourcesBlockSer.GetRessourceInfo(tile.resId, tile.resLevel);

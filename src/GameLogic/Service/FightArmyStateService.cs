@@ -245,7 +245,7 @@ namespace Civilization.GameLogic.Service
                         worldMarchInfo.Remove(foundInfo);
                     }
                 }
-                else if(info.eventType == Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_GATHER || info.eventType == Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_SWEEP)
+                else if(info.eventType == Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_COLLECT || info.eventType == Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_SWEEP)
                 {
                     MarchInfo foundInfo = null;
                     // Adds a march only once per unique id, so March_Update for a known march does

@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.Service
         private int nDatax;
         private int nDatay;
         private bool RealArmy = false;
-        private MarchType marchTyep = MarchType.MarchTypeGather;
+        private MarchType marchTyep = MarchType.PURPOSE_TYPE_COLLECT;
 
         private List<General> mGeneralList = null;
 
@@ -400,7 +400,7 @@ namespace Civilization.GameLogic.Service
                 {
                     // A gather march on a plain resource block, not a treasure box, queries
                     // alliance gold for gold blocks and the resource limit for all others.
-                    if (marchTyep == MarchType.MarchTypeGather && !tileInfo.bTreasureBox())
+                    if (marchTyep == MarchType.PURPOSE_TYPE_COLLECT && !tileInfo.bTreasureBox())
                     {
                         var blockInfo = ResourcesBlockSer.GetRessourceInfo(t.resId, t.resLevel);
                         if (blockInfo != null && blockInfo.OccupyType == (int)ResWorkType.GoldType)

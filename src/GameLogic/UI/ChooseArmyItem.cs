@@ -141,7 +141,7 @@ namespace Civilization.GameLogic.UI
                     SetHeroIconColor(Color.grey);
                     SetButton(true);
                 }
-                else if (mItem.army.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_IDLE)
+                else if (mItem.army.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     // The text key is built from the enum's integer value, for example
                     // "ArmyDynamicStatus3".
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.UI
                     SetHeroIconColor(Color.grey);
                     SetButton(false);
                 }
-                else if (mItem.army.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NORMAL)
+                else if (mItem.army.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
                 {
                     SetTextGeneralState(API.Text.GetUIString("ArmyStaticStatus" + ((int)mItem.army.Status).ToString()));
                     SetHeroIconColor(Color.grey);
@@ -170,7 +170,7 @@ namespace Civilization.GameLogic.UI
                         }
                     }
                 }
-                else if (mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_SET_TRADE_ROUTE && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_USER_MASS)
+                else if (mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_SINGULARITY_PROBE)
                 {
                     Dictionary<string, HeroManager.AssistJobSkillCond> allHeroAssistJobSkillCost;
                     int costAssistJob;
@@ -201,8 +201,8 @@ namespace Civilization.GameLogic.UI
                     }
 
                 }
-                else if ((mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_INVASION && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_OCCUPATION)
-                        || (mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_BATTLE_MONSTER && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_FROM_FRIENDLYCAMP_TO_FRIENDLYTARGET))
+                else if ((mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_TRADE_HOME_TO_SRC && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_TRADE_DST_TO_SRC)
+                        || (mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_TALKING_SRC_TO_DST_TRADE && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_TALKING_DST_TO_SRC_TRADE))
                 {
                     Dictionary<string, HeroManager.AssistJobSkillCond> allHeroAssistJobSkillCost;
                     bool extra = false;

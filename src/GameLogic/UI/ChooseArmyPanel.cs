@@ -925,7 +925,7 @@ namespace Civilization.GameLogic.UI
                         varStore.AddString(mChooseArmyLogic.strCityUID);
                         DispatchEvent(new UIEvent(CLICK_SHOWARMYGENERAL, varStore));
                     }
-                    else if (mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_Defend || mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_AUTO_DEFEND || mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_ATTACK
+                    else if (mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_Defend || mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_AUTO_DEFEND || mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_FIGHT
                             || mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_SWEEP
                             || mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_AUTO_SAODANG
                             || mChooseArmyLogic.MarchT == MarchType.PURPOSE_TYPE_AUTO_EXPEDITION

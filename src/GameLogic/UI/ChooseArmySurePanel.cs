@@ -1923,7 +1923,7 @@ namespace Civilization.GameLogic.UI
                 // main city scene, or whenever its move status is not waiting.
                 if (mArmyInfo.army.Status != ArmyStatus.ARMY_STATUS_WAITING
                     && API.Scene.CurSceneType != SceneManager.SceneType.MainCityScene
-                    || mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_WAITING)
+                    || mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIArmyInBusy"), Civilization.Lanuch.SystemText.SystemType.Text);
                     return;
@@ -1931,7 +1931,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                if (mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_WAITING)
+                if (mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIArmyInBusy"), Civilization.Lanuch.SystemText.SystemType.Text);
                     return;
@@ -1990,7 +1990,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (mArmyInfo.army.Status != ArmyStatus.ARMY_STATUS_WAITING
                     && API.Scene.CurSceneType != SceneManager.SceneType.MainCityScene
-                    || mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_WAITING)
+                    || mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIArmyInBusy"), Civilization.Lanuch.SystemText.SystemType.Text);
                     return;
@@ -1998,7 +1998,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                if (mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.MarchType.PURPOSE_TYPE_WAITING)
+                if (mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIArmyInBusy"), Civilization.Lanuch.SystemText.SystemType.Text);
                     return;

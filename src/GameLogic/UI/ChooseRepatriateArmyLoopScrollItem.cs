@@ -5,6 +5,7 @@ using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
+using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
@@ -181,7 +182,7 @@ namespace Civilization.GameLogic.UI
                 ARMY_DYNAMIC_STATUS moveStatus = mItem.GetMoveStatus();
                 // Priority: movement status first, then hurt or tired, then a troop shortfall,
                 // then clear.
-                if (moveStatus != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_NONE)
+                if (moveStatus != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyDynamicStatus", (int)moveStatus)));
                     this.SetHeroIconColor(Color.grey);

@@ -650,7 +650,7 @@ namespace Civilization.GameLogic.UI
 				{
 					// Idle armies are dissolved without a prompt. Marching armies are refused. Any
 					// other state asks for confirmation first.
-					if (armyinfo.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_IDLE)
+					if (armyinfo.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
 					{
 						// 空闲军队直接解散不提示
 						ChangeGeneral(1);
@@ -684,7 +684,7 @@ namespace Civilization.GameLogic.UI
 			if (API.DataService.StateRunning<ArmyInfoService>())
 			{
 				ArmyInfoService svr = API.DataService.Get<ArmyInfoService>();
-				if (svr.GetArmyDynamicStatus(mStrArmyID) == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_IDLE)
+				if (svr.GetArmyDynamicStatus(mStrArmyID) == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
 				{
 					VarStore var = VarStore.CreateVarStore();
 					var.AddString(mStrCityID);
@@ -1685,7 +1685,7 @@ namespace Civilization.GameLogic.UI
 						// are skipped rather than dissolved.
 						return ;
 					}
-					if(mArmyInfo.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_IDLE)
+					if(mArmyInfo.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
 						continue;
 					VarStore vars=VarStore.CreateVarStore();
 					vars.AddString(mStrCityID);
@@ -2003,11 +2003,11 @@ namespace Civilization.GameLogic.UI
 				}
 			}
 		// Movement status takes priority over static status. An idle, normal army shows no text.
-		if (info.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_IDLE)
+		if (info.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
 			{
 				mLeftArmyInfo[nI].SetText(API.Text.GetUIString("ArmyDynamicStatus" + (int)info.GetMoveStatus()));
 			}
-			else if (info.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NORMAL)
+			else if (info.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
 			{
 				mLeftArmyInfo[nI].SetText(API.Text.GetUIString("ArmyStaticStatus" + (int)info.Status));
 			}
@@ -2091,11 +2091,11 @@ namespace Civilization.GameLogic.UI
 		{
 			// The same priority applies here, but an idle, normal army shows dynamic status 0
 			// rather than empty text.
-			if (info.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_IDLE)
+			if (info.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
 			{
 				mTextArmyState.text = API.Text.GetUIString("ArmyDynamicStatus" + (int)info.GetMoveStatus());
 			}
-			else if (info.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NORMAL)
+			else if (info.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
 			{
 				mTextArmyState.text = API.Text.GetUIString("ArmyStaticStatus" + (int)info.Status);
 			}

@@ -452,13 +452,13 @@ namespace Civilization.GameLogic.UI
                     CapitalService capitallService = API.DataService.Get<CapitalService>();
                     if (capitallService != null)
                     {
-                        if (heroMoneyInfo.ItemName == (int)CapitalType.Copper)
+                        if (heroMoneyInfo.ItemName == (int)CapitalType.CAPITAL_COPPRE)
 
                         {
                             num = capitallService.Copprer;
 
                         }
-                        else if (heroMoneyInfo.ItemName == (int)CapitalType.Silver)
+                        else if (heroMoneyInfo.ItemName == (int)CapitalType.CAPITAL_SILVER)
                         {
                             num = capitallService.Silver;
 

@@ -1047,13 +1047,13 @@ namespace Civilization.GameLogic.UI
                             string[] subInterActs = subInteractList[k].Split(':');
                             InteractiveTypeInfo subInterInfo = mInteractTypeSerial.GetInterActTypeByType(int.Parse(subInterActs[0]));
                             bool bEnoughMoney = true;
-                            // Silver is tested against the RMB cost and copper against the gold
+                            // Silver is tested against the silver cost and copper against the copper
                             // cost, the same pairing FiltItem uses.
-                            if (subInterInfo.Consume.ItemName == (int)CapitalType.CAPITAL_RMB && subInterInfo.Consume.ItemVaule > mCapitalService.Silver)
+                            if (subInterInfo.Consume.ItemName == (int)CapitalType.CAPITAL_SILVER && subInterInfo.Consume.ItemVaule > mCapitalService.Silver)
                             {
                                 bEnoughMoney = false;
                             }
-                            if (subInterInfo.Consume.ItemName == (int)CapitalType.CAPITAL_GOLD && subInterInfo.Consume.ItemVaule > mCapitalService.Copprer)
+                            if (subInterInfo.Consume.ItemName == (int)CapitalType.CAPITAL_COPPRE && subInterInfo.Consume.ItemVaule > mCapitalService.Copprer)
                             {
                                 bEnoughMoney = false;
                             }
@@ -1389,7 +1389,7 @@ namespace Civilization.GameLogic.UI
 
                     InteractiveTypeInfoAdv interAdv = new InteractiveTypeInfoAdv(info, bInPack, true);
 
-                    if (info.Consume.ItemName == (int)CapitalType.CAPITAL_GOLD) // 铜钱
+                    if (info.Consume.ItemName == (int)CapitalType.CAPITAL_COPPRE) // 铜钱
                     {
                         if (mCapitalService.Copprer < info.Consume.ItemVaule)
                         {
@@ -1397,7 +1397,7 @@ namespace Civilization.GameLogic.UI
                         }
                         InterActList.Add(interAdv);
                     }
-                    else if (info.Consume.ItemName == (int)CapitalType.CAPITAL_RMB) // 银两
+                    else if (info.Consume.ItemName == (int)CapitalType.CAPITAL_SILVER) // 银两
                     {
                         if (mCapitalService.Silver < info.Consume.ItemVaule)
                         {
@@ -1575,9 +1575,9 @@ namespace Civilization.GameLogic.UI
                 int paywayType = ui.data.GetInt(2);
                 // The confirm box appears once per card id while the process lives, because the
                 // list is static and outlives this panel. The id is stored when the box opens, so
-                // cancelling also suppresses later prompts. RMB-paid interactions skip the prompt
+                // cancelling also suppresses later prompts. Silver-paid interactions skip the prompt
                 // here.
-                if (paywayType != (int)CapitalType.CAPITAL_RMB && mGeneral != null && mGeneral.nColor > 4 && GetCount() == 0 && !rareHeroTipList.Contains(mGeneral.strID))
+                if (paywayType != (int)CapitalType.CAPITAL_SILVER && mGeneral != null && mGeneral.nColor > 4 && GetCount() == 0 && !rareHeroTipList.Contains(mGeneral.strID))
                 {
                     API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_RareHeroTip"), MessageBoxType.OK_CANCEL, OnSureInterAct, var);
                     if (!rareHeroTipList.Contains(mGeneral.strID))

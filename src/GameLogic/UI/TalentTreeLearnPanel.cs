@@ -459,16 +459,16 @@ namespace Civilization.GameLogic.UI
                     long couldCount = 0;
                     // Only copper and silver are read. Any other currency type leaves the
                     // available amount at 0, so any positive price fails.
-                    if (bookInfo.CapitalType == (int)ECapitalType.Copper)
+                    if (bookInfo.CapitalType == (int)Civilization.GameLogic.ServerData.CapitalType.CAPITAL_COPPRE)
                     {
                         // This call runs for each talent in the loop, so the cost icon ends up
                         // matching the last talent processed, not the selected one.
-                        mUpgardeStateImg.SetState((int)ECapitalType.Copper, false);
+                        mUpgardeStateImg.SetState((int)Civilization.GameLogic.ServerData.CapitalType.CAPITAL_COPPRE, false);
                         couldCount = service.Copprer;
                     }
-                    else if (bookInfo.CapitalType == (int)ECapitalType.Silver)
+                    else if (bookInfo.CapitalType == (int)Civilization.GameLogic.ServerData.CapitalType.CAPITAL_SILVER)
                     {
-                        mUpgardeStateImg.SetState((int)ECapitalType.Silver, false);
+                        mUpgardeStateImg.SetState((int)Civilization.GameLogic.ServerData.CapitalType.CAPITAL_SILVER, false);
                         couldCount = service.Silver;
                     }
                     // Text is shown as "price/owned", for example "500/1200". It turns red when

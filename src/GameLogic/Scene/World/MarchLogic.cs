@@ -151,13 +151,13 @@ namespace Civilization.GameLogic.Scene.World
             if(this.mMarchFlagEffectDic == null || marchInfo.points == null || marchInfo.points.Length<=0 || (marchInfo.points!=null && marchInfo.times!=null && marchInfo.points.Length == marchInfo.times.Count && marchInfo.endTime < serverTime))
                 return;
             //获取行军类型 
-            if (marchInfo.eventType != MarchType.PURPOSE_TYPE_SKIRMISH
+            if (marchInfo.eventType != MarchType.PURPOSE_TYPE_FIGHT
                 && marchInfo.eventType != MarchType.PURPOSE_TYPE_SWEEP
                 && marchInfo.eventType != MarchType.PURPOSE_TYPE_STORM
                 && marchInfo.eventType != MarchType.PURPOSE_TYPE_AUTO_EXPEDITION
                 && marchInfo.eventType != MarchType.PURPOSE_TYPE_AUTO_EXPEDITION)
             {
-                // Only skirmish, sweep, storm and auto-expedition marches carry a target flag; any
+                // Only fight, sweep, storm and auto-expedition marches carry a target flag; any
                 // other march type clears the flag it may have left at its target.
                 DestroyFlagEffect(marchInfo);
                 return;
@@ -269,7 +269,7 @@ namespace Civilization.GameLogic.Scene.World
                     else
                     {
                         //获取行军类型 
-                        if (kv.Value.data.eventType == MarchType.PURPOSE_TYPE_SKIRMISH
+                        if (kv.Value.data.eventType == MarchType.PURPOSE_TYPE_FIGHT
                             || kv.Value.data.eventType == MarchType.PURPOSE_TYPE_SWEEP
                             || kv.Value.data.eventType == MarchType.PURPOSE_TYPE_STORM
                             || kv.Value.data.eventType == MarchType.PURPOSE_TYPE_AUTO_EXPEDITION

@@ -322,8 +322,8 @@ namespace Civilization.GameLogic.Scene.World
             box.radius = 150;
             follow.layer = UnityEngine.LayerMask.NameToLayer("March");
 
-            // Only occupy and sweep marches play the arrival attack animation.
-            needAttackAnim = data.eventType == MarchType.PURPOSE_TYPE_OCCUPY || data.eventType == MarchType.PURPOSE_TYPE_SWEEP;
+            // Only storm and sweep marches play the arrival attack animation.
+            needAttackAnim = data.eventType == MarchType.PURPOSE_TYPE_STORM || data.eventType == MarchType.PURPOSE_TYPE_SWEEP;
 
             SoldierCount = 0;
             
