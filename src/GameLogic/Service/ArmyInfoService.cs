@@ -487,8 +487,8 @@ namespace Civilization.GameLogic.Service
             bool flag = false;
             TileInfo info = WorldMapManager.Instance.WorldTile.GetTileInfo((ushort) attackPosX, (ushort) attackPosY);
             // The extra siege bonus applies only to tiles that are not our own, our alliance's or
-            // our nation's, and only when the region service reports bGoTchroughS for the target.
-            if ((((info != null) && (info.Adscription != TileAds.GRID_BELONG_ALLIANCE)) && ((info.Adscription != TileAds.GRID_BELONG_SELF) && (info.Adscription != TileAds.GRID_BELONG_SAME_NATION))) && (API.DataService.StateRunning<WorldRegionService>() && API.DataService.Get<WorldRegionService>().bGoTchroughS(attackPosX, attackPosY)))
+            // no one's, and only when the region service reports bGoTchroughS for the target.
+            if ((((info != null) && (info.Adscription != TileAds.GRID_BELONG_ALLIANCE)) && ((info.Adscription != TileAds.GRID_BELONG_SELF) && (info.Adscription != TileAds.GRID_BELONG_NULL))) && (API.DataService.StateRunning<WorldRegionService>() && API.DataService.Get<WorldRegionService>().bGoTchroughS(attackPosX, attackPosY)))
             {
                 flag = true;
             }

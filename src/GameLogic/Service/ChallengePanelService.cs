@@ -249,7 +249,7 @@ namespace Civilization.GameLogic.Service
         {
             // Only the famous-general challenge shows big rewards, so only that kind asks the
             // server for them once the panel is shown.
-            if (mChallengeType == (int)ChallengeType.GeneralChallenge)
+            if (mChallengeType == (int)ChallengeType.CHALLENGE_GENERAL)
             {
                 QueryAwardItem();
             }
@@ -274,7 +274,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         private void OnGeneralAwardChange()
         {
-            if (mChallengeType == (int)ChallengeType.GeneralChallenge && mPanel != null)
+            if (mChallengeType == (int)ChallengeType.CHALLENGE_GENERAL && mPanel != null)
             {
                 mPanel.SetAwardEffect(API.Role.GeneralRewardStatus);
             }
@@ -375,16 +375,16 @@ namespace Civilization.GameLogic.Service
 
 
             // An unknown kind returns an empty store, and the panel receives no fields.
-            if (mChallengeType == (int)ChallengeType.FormationChallenge)
+            if (mChallengeType == (int)ChallengeType.CHALLENGE_FORMATION)
             {
                 InitFormationVarstore(var);
             }
-            else if (mChallengeType == (int)ChallengeType.GeneralChallenge)
+            else if (mChallengeType == (int)ChallengeType.CHALLENGE_GENERAL)
             {
                 InitGeneralVarstore(var);
 
             }
-            else if (mChallengeType == (int)ChallengeType.EliteChallenge)
+            else if (mChallengeType == (int)ChallengeType.CHALLENGE_ELITE)
             {
                 InitElitearstore(var);
             }
@@ -816,7 +816,7 @@ namespace Civilization.GameLogic.Service
                 case RecordMode.ADD:
                     if (item != null)
                     {
-                        if (mPanel != null && mChallengeType == (int)ChallengeType.GeneralChallenge)
+                        if (mPanel != null && mChallengeType == (int)ChallengeType.CHALLENGE_GENERAL)
                         {
                             mPanel.UpdateProcessText(item.mCurIndex);
                         }
@@ -888,7 +888,7 @@ namespace Civilization.GameLogic.Service
 
                         switch (mChallengeType)
                         {
-                            case (int)ChallengeType.GeneralChallenge:
+                            case (int)ChallengeType.CHALLENGE_GENERAL:
                                 // The general kind has no daily limit; it stops only when the
                                 // current round is past the role's final round.
                                 if (ConfRecordData.mCurIndex > API.Role.GeneralFinalRound)
@@ -897,7 +897,7 @@ namespace Civilization.GameLogic.Service
                                     flag = false;
                                 }
                                 break;
-                            case (int)ChallengeType.FormationChallenge:
+                            case (int)ChallengeType.CHALLENGE_FORMATION:
                                 if (ConfRecordData.ChallengeCount >= ConfChallengeConfInfo.DailyCount)
                                 {
                                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge002"), Lanuch.SystemText.SystemType.Text);
@@ -906,7 +906,7 @@ namespace Civilization.GameLogic.Service
 
                                 break;
 
-                            case (int)ChallengeType.EliteChallenge:
+                            case (int)ChallengeType.CHALLENGE_ELITE:
                                 if (ConfRecordData.ChallengeCount >= ConfChallengeConfInfo.DailyCount)
                                 {
                                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge002"), Lanuch.SystemText.SystemType.Text);
@@ -955,7 +955,7 @@ namespace Civilization.GameLogic.Service
                     jvar.AddBool(false);
                     jvar.AddInt(city.nPosX);
                     jvar.AddInt(city.nPosY);
-                    if (mChallengeType == (int)ChallengeType.EliteChallenge)
+                    if (mChallengeType == (int)ChallengeType.CHALLENGE_ELITE)
                     { 
                         jvar.AddInt(-2);
                     }

@@ -185,7 +185,7 @@ namespace Civilization.GameLogic.Service
 			if ((stTileInfo != null)
 				&& (stTileInfo.Adscription != TileAds.GRID_BELONG_ALLIANCE)
 				&& (stTileInfo.Adscription != TileAds.GRID_BELONG_SELF)
-				&& (stTileInfo.Adscription != TileAds.GRID_BELONG_NONE)
+				&& (stTileInfo.Adscription != TileAds.GRID_BELONG_NULL)
 				&& API.DataService.StateRunning<WorldRegionService>()
 				&& API.DataService.Get<WorldRegionService>().bGoTchrough(mnDataX, mnDataY))
 			{

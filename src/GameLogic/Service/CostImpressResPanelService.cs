@@ -14,6 +14,7 @@ using Civilization.Lanuch.SystemText;
 using Civilization.GameLogic.Net;
 using ClientNet.VirtualObejct;
 using UnityEngine;
+using Civilization.Logic.InnerCity;
 
 
 namespace Civilization.GameLogic.Service
@@ -174,29 +175,29 @@ namespace Civilization.GameLogic.Service
 
             switch (mBuildType)
             {
-                case (int)BuildingType.BUILDING_TYPE_FOOD:
-                case (int)BuildingType.BUILDING_TYPE_FOOD_EXT:
+                case (int)BuildType.BUILD_TYPE_FARMLAND:
+                case (int)BuildType.BUILD_TYPE_SUB_FARMLAND:
                     if (IsHasValue(ResType.RESOURCE_TYPE_CROP))
                     {
                         return ResType.RESOURCE_TYPE_CROP;
                     }
                     break;
-                case (int)BuildingType.BUILDING_TYPE_WOOD:
-                case (int)BuildingType.BUILDING_TYPE_WOOD_EXT:
+                case (int)BuildType.BUILD_TYPE_Mill:
+                case (int)BuildType.BUILD_TYPE_SUB_Mill:
                     if (IsHasValue(ResType.RESOURCE_TYPE_WOOD))
                     {
                         return ResType.RESOURCE_TYPE_WOOD;
                     }
                     break;
-                case (int)BuildingType.BUILDING_TYPE_METAL:
-                case (int)BuildingType.BUILDING_TYPE_METAL_EXT:
+                case (int)BuildType.BUILD_TYPE_METAL:
+                case (int)BuildType.BUILD_TYPE_SUB_METAL:
                     if (IsHasValue(ResType.RESOURCE_TYPE_METAL))
                     {
                         return ResType.RESOURCE_TYPE_METAL;
                     }
                     break;
-                case (int)BuildingType.BUILDING_TYPE_STONE:
-                case (int)BuildingType.BUILDING_TYPE_STONE_EXT:
+                case (int)BuildType.BUILD_TYPE_STONE:
+                case (int)BuildType.BUILD_TYPE_SUB_STONE:
                     if (IsHasValue(ResType.RESOURCE_TYPE_STONE))
                     {
                         return ResType.RESOURCE_TYPE_STONE;

@@ -193,7 +193,7 @@ namespace Civilization.GameLogic.Service
             // and only when the region service is running and reports the tile reachable.
             if (targetInfo != null && targetInfo.Adscription != TileAds.GRID_BELONG_ALLIANCE && 
                 targetInfo.Adscription != TileAds.GRID_BELONG_SELF &&
-                targetInfo.Adscription!= TileAds.GRID_BELONG_NOMA &&
+                targetInfo.Adscription!= TileAds.GRID_BELONG_NULL &&
                 API.DataService.StateRunning<WorldRegionService>() &&
                 API.DataService.Get<WorldRegionService>().bGoTchrough(nDatax,nDatay))
                 {

@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.UI
             {
                 this.mMoveCity = null;
             }
-            else if (this.mTileInfo.Adscription == TileAds.GRID_BELONG_NONE)
+            else if (this.mTileInfo.Adscription == TileAds.GRID_BELONG_NULL)
             {
                 this.mMoveCity = CreateButton(RedeployStyle.RedeployButtonStyle.ActivityMoveCity, new UnityEngine.Events.UnityAction(this.mParent.OnClickActivityMoveCity));
             }

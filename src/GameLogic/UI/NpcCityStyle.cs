@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.UI
                 {
                     // Second route, for C_0 or C_1 cities only: the tile is unowned, the region
                     // service says it can be reached, and the land is not NewLand.
-                    if (API.DataService.StateRunning<WorldRegionService>() && this.mTileInfo.Adscription == TileAds.GRID_BELONG_NONE && API.DataService.Get<WorldRegionService>().bGoTchrough(this.mTileInfo.ServerX, this.mTileInfo.ServerY) && !list.Contains(LandType.NewLand))
+                    if (API.DataService.StateRunning<WorldRegionService>() && this.mTileInfo.Adscription == TileAds.GRID_BELONG_NULL && API.DataService.Get<WorldRegionService>().bGoTchrough(this.mTileInfo.ServerX, this.mTileInfo.ServerY) && !list.Contains(LandType.NewLand))
                     {
                         flag = true;
                     }

@@ -44,7 +44,7 @@ namespace Civilization.GameLogic.UI
             // The flag is false only in provinces whose id divided by 1000 is 31. For example,
             // 31005 gives 31, while 30999 gives 30.
             bool flag = regionProvinceId / 1000 != 31;
-            if (this.mLayerType == WorldLayerType.LayerTile && this.mTileInfo != null && this.mTileInfo.Adscription == TileAds.GRID_BELONG_NONE)
+            if (this.mLayerType == WorldLayerType.LayerTile && this.mTileInfo != null && this.mTileInfo.Adscription == TileAds.GRID_BELONG_NULL)
             {
                 GameConfigSerializer gameConfigSerializer = API.Serial.GetSerializer<GameConfigSerializer>();
                 // Sea Defend needs an unowned tile on the tile layer, a province in that range,

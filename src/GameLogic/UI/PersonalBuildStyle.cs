@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.UI
                          tileInfo.Adscription == TileAds.GRID_BELONG_NOT_IN_ALLIANCE ||
                          tileInfo.Adscription == TileAds.GRID_BELONG_EMENY_ALLIANCE ||
                          tileInfo.Adscription == TileAds.GRID_BELONG_OTHER ||
-                         tileInfo.Adscription == TileAds.GRID_BELONG_NONE)
+                         tileInfo.Adscription == TileAds.GRID_BELONG_NULL)
                 {
                     this.CreatePersonalBuildButton(RedeployStyle.ButtonBelong.Enemy);
                 }
