@@ -174,7 +174,7 @@ namespace Civilization.GameLogic.UI
             int y = args.GetInt( index++);
             int treasureType = args.GetInt( index++);
 
-            Scene.World.Area area = Scene.World.WorldMapManager.Instance.GetArea(x, y);
+            Area area = Scene.World.WorldMapManager.Instance.GetArea(x, y);
 
             // A result whose coordinates map to no known area produces no message box.
             if (area != null)

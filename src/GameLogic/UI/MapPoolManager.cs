@@ -1,6 +1,7 @@
 using Civilization.Launch.Helpers;
 using System.Collections.Generic;
 using UnityEngine;
+using MapLevel = Civilization.GameLogic.Tools.MapTools.MapLevel;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
+using MapSearchData = Civilization.GameLogic.Tools.MapTools.MapSearchData;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>

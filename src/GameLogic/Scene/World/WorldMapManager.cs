@@ -783,9 +783,8 @@ namespace Civilization.GameLogic.Scene.World
             TileMapData mapData = MapData;
             if (mapData != null && mapData.areas != null)
             {
-                for (int i = 0; i < mapData.areas.Length; i++)
+                foreach (Area area in mapData.areas.Values)
                 {
-                    Area area = mapData.areas[i];
                     if (area != null && !areas.ContainsKey(area.index))
                     {
                         areas.Add(area.index, area);
