@@ -15,6 +15,24 @@ namespace Civilization.GameLogic.Service
     /// </summary>
     public class BattleArenaPanelService : BaseService
     {
+        /// <summary>
+        /// The arena panel's events; a ranking row's head click (2001) is passed on by the panel.
+        /// </summary>
+        private enum Eve
+        {
+            eve_signup = Civilization.GameLogic.UI.BattleArenaPanel.SignUpBtnClickEvent,
+            eve_close = Civilization.GameLogic.UI.BattleArenaPanel.CloseBtnClickEvent,
+            eve_show = Civilization.GameLogic.UI.BattleArenaPanel.BattleArenaPanelShow,
+            eve_battle = Civilization.GameLogic.UI.BattleArenaPanel.BeginBattleClickEvent,
+            eve_reward = Civilization.GameLogic.UI.BattleArenaPanel.OnGetRewardBtnClickEvent,
+            eve_desc = Civilization.GameLogic.UI.BattleArenaPanel.OnDescBtnOnClickEevent,
+            eve_credit_shop = Civilization.GameLogic.UI.BattleArenaPanel.OnCreditShopBtnClickEvent,
+            eve_recommend = Civilization.GameLogic.UI.BattleArenaPanel.OnRecommendBtnClickEvent,
+            eve_grid_create = Civilization.GameLogic.UI.BattleArenaPanel.RequestNewPageDataEvent,
+            eve_new_page_data_req = Civilization.GameLogic.UI.BattleArenaPanel.RequestNewPageDataEvent,
+            eve_item_head = 2001,
+        }
+
         private Civilization.GameLogic.Model.BattleState mTodayBattleState = null;
         private Civilization.GameLogic.Model.BattleState mTommorrowBattleState = null;
         private Civilization.GameLogic.UI.BattleArenaPanel mBattleArenaPanel = null;

@@ -16,6 +16,17 @@ namespace Civilization.GameLogic.Service
     /// </summary>
     public class BattleArenaSignUpPanelService : BaseService
     {
+        /// <summary>
+        /// The sign-up panel's events; an army row's click (2001) is passed on by the panel.
+        /// </summary>
+        private enum Eve
+        {
+            eve_signup_confirm = Civilization.GameLogic.UI.BattleArenaSignUpPanel.CONFIRM_SIGN_UP,
+            eve_adjust_army = Civilization.GameLogic.UI.BattleArenaSignUpPanel.BtnAdjustOnClickEvent,
+            eve_item_click = 2001,
+            eve_close = Civilization.Launch.Event.DispatchEventDefine.UIEVENT_CLOSE,
+        }
+
         private Civilization.GameLogic.UI.BattleArenaSignUpPanel mBattleArenaSignUpPanel = null;
         private List<Civilization.GameLogic.UI.ArenaArmyItemCellData> mArmyInfo = null;
         

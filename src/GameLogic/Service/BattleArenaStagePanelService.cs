@@ -18,6 +18,18 @@ namespace Civilization.GameLogic.Service
     public class BattleArenaStagePanelService : BaseService
     {
         /// <summary>
+        /// The stage panel's events; a ranking row's portrait click (20003) is passed on by the panel.
+        /// </summary>
+        private enum Eve
+        {
+            eve_item_click = Civilization.GameLogic.UI.BattleArenaStagePanel.ChooseSelectedArenaGradeEvent,
+            eve_close = Civilization.GameLogic.UI.BattleArenaStagePanel.OnClickBtnEvent,
+            eve_show = Civilization.GameLogic.UI.BattleArenaStagePanel.BattleArenaStagePanelOnShow,
+            eve_new_page_data_req = Civilization.GameLogic.UI.BattleArenaStagePanel.RequestNewPageDataEvent,
+            eve_item_portrait = 20003,
+        }
+
+        /// <summary>
         /// Rows per page on this screen, half the main screen's page size.
         /// </summary>
         public const int QUERY_AMOUNT = 10;
