@@ -86,10 +86,10 @@ namespace Civilization.GameLogic.Manager
             int defaultMaxX = 1;
             int defaultMinY = -1;
             int defaultMaxY = 1;
-            if (tileInfo.CityType == CityType.CONF_CITY_TYPE_SPACE ||
+            if (tileInfo.CityType == CityType.CONF_CITY_TYPE_NULL ||
                 tileInfo.CityType == CityType.CONF_CITY_TYPE_BLOCK)
             {
-                // Space and block tiles cover only their own coordinate, so they produce one
+                // Empty-ground and block tiles cover only their own coordinate, so they produce one
                 // entry.
                 defaultMinX = 0;
                 defaultMinY = 0;

@@ -123,7 +123,7 @@ namespace Civilization.GameLogic.Service
         private void OnCloseHandler(BubbleEventBase bEvent)
         {
 
-            Service.API.UIService.Close<AssistLearnPanelService>();
+            API.UIService.Close<AssistLearnPanelService>();
         }
 
         private void OnAfterShowPanel(BubbleEventBase bEvent)

@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.Service
         private void OnCloseHandler(BubbleEventBase bEvent)
         {
 
-            Service.API.UIService.Close<AssistSkillInfoPanelService>();
+            API.UIService.Close<AssistSkillInfoPanelService>();
         }
 
         /// <summary>

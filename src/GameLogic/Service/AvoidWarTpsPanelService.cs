@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.Service
             {
                 CancelCallBack(CancelParams);
             }
-            Service.API.UIService.Close<AvoidWarTpsPanelService>();
+            API.UIService.Close<AvoidWarTpsPanelService>();
         }
 
         private void OnSureHanlder(BubbleEventBase bEvent)
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
             {
                 OkCallBack(OkParams);
             }
-            Service.API.UIService.Close<AvoidWarTpsPanelService>();
+            API.UIService.Close<AvoidWarTpsPanelService>();
         }
 
         private void AllSureHanlder(BubbleEventBase bEvent)
@@ -104,7 +104,7 @@ namespace Civilization.GameLogic.Service
             {
                 AllOkCallBack(AllOkParams);
             }
-            Service.API.UIService.Close<AvoidWarTpsPanelService>();
+            API.UIService.Close<AvoidWarTpsPanelService>();
         }
 
         public override bool Stop()
@@ -167,7 +167,7 @@ namespace Civilization.GameLogic.Service
         #region MyRegion
         private void OnCloseHandler(BubbleEventBase bEvent)
         {
-            Service.API.UIService.Close<AvoidWarTpsPanelService>();
+            API.UIService.Close<AvoidWarTpsPanelService>();
         }
         #endregion
     }

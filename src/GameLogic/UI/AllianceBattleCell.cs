@@ -412,7 +412,7 @@ namespace Civilization.GameLogic.UI
                     return GetCityString(param); //返回按钮显示文本
                 default:
                     // Ruins types return an image-style string as the label and leave icon empty.
-                    if (cityType >= CityType.CONF_CITY_TYPE_RUINS_1 && cityType <= CityType.CONF_CITY_TYPE_RUINS_20)
+                    if (cityType >= CityType.CONF_CITY_TYPE_WONDER_1 && cityType <= CityType.CONF_CITY_TYPE_WONDER_20)
                     {
                         return API.StringHelper.StringBuilder("res_Q",(int) cityType);
                     }

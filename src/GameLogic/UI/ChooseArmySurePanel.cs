@@ -375,8 +375,8 @@ namespace Civilization.GameLogic.UI
                             // City types 1–7, bridges, ports and islands get the attack-city tip.
                             // The capital-class, wonder and camp types that follow overwrite it
                             // with the alliance recommendation.
-                            if ((buildInfo.CityType >= CityType.CONF_CITY_TYPE_1
-                                && buildInfo.CityType <= CityType.CONF_CITY_TYPE_7)
+                            if ((buildInfo.CityType >= CityType.CONF_CITY_TYPE_C_0
+                                && buildInfo.CityType <= CityType.CONF_CITY_TYPE_B)
                                 || (buildInfo.CityType == CityType.CONF_CITY_TYPE_BRIDGE
                                 || buildInfo.CityType == CityType.CONF_CITY_TYPE_PORT
                                 || buildInfo.CityType == CityType.CONF_CITY_TYPE_ISLAND))
@@ -387,8 +387,8 @@ namespace Civilization.GameLogic.UI
 
                             if (buildInfo.CityType == CityType.CONF_CITY_TYPE_S
                                 || buildInfo.CityType == CityType.CONF_CITY_TYPE_WONDER
-                                || (buildInfo.CityType >= CityType.CONF_CITY_TYPE_CAMP_1
-                                && buildInfo.CityType <= CityType.CONF_CITY_TYPE_CAMP_30))
+                                || (buildInfo.CityType >= CityType.CONF_CITY_TYPE_WONDER_1
+                                && buildInfo.CityType <= CityType.CONF_CITY_TYPE_WONDER_30))
                             {
                                 mTipTxt.text = API.Text.GetUIString("UI_RecommendAllianceTogether");
                                 mTipTxt.gameObject.SetActive(true);
@@ -1147,7 +1147,7 @@ namespace Civilization.GameLogic.UI
                 // ruins exemption.
                 int power = API.StringHelper.IntParse(API.Text.GetGameConfigString("ArmyCostPower"), 0);
                 if (API.Role.IsInRuinsVal == 1 && TargetIsInRuinsBattle() && buildInfo != null && !string.IsNullOrEmpty(buildInfo.PlayerName)
-                    && (buildInfo.CityType >= CityType.CONF_CITY_TYPE_1 && buildInfo.CityType <= CityType.CONF_CITY_TYPE_5))
+                    && (buildInfo.CityType >= CityType.CONF_CITY_TYPE_C_0 && buildInfo.CityType <= CityType.CONF_CITY_TYPE_C_4))
                 {
                     power = 0;
                 }

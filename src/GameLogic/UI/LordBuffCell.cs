@@ -48,13 +48,13 @@ namespace Civilization.GameLogic.UI
                     switch (bufftype)
                     {
                         case PlayerInfoHelper.BuffType.Assist:
-                            mbuffTitle.text = UnityEngine.UI.Extends.API.Text.GetUIString("BuffType_Name3");
+                            mbuffTitle.text = API.Text.GetUIString("BuffType_Name3");
                             break;
                         case PlayerInfoHelper.BuffType.Economy:
-                            mbuffTitle.text = UnityEngine.UI.Extends.API.Text.GetUIString("BuffType_Name2");
+                            mbuffTitle.text = API.Text.GetUIString("BuffType_Name2");
                             break;
                         case PlayerInfoHelper.BuffType.Fight:
-                            mbuffTitle.text = UnityEngine.UI.Extends.API.Text.GetUIString("BuffType_Name1");
+                            mbuffTitle.text = API.Text.GetUIString("BuffType_Name1");
                             break;
                     }
 

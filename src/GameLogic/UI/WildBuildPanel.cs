@@ -695,8 +695,8 @@ namespace Civilization.GameLogic.UI
             if(buildInfo != null)
             {
                 // This assumes the wild-building CityType values form one unbroken range from
-                // APHIDE to SHMEIYUAN. A building outside that range closes the panel.
-                if(buildInfo.CityType > CityType.CONF_CITY_TYPE_WILD_BUILDING_SHMEIYUAN || buildInfo.CityType < CityType.CONF_CITY_TYPE_WILD_BUILDING_APHIDE)
+                // WILD_BUILDING_MIN to WILD_BUILDING_MAX. A building outside that range closes the panel.
+                if(buildInfo.CityType > CityType.CONF_CITY_TYPE_WILD_BUILDING_MAX || buildInfo.CityType < CityType.CONF_CITY_TYPE_WILD_BUILDING_MIN)
                 {
                     //不是野外建筑类型
                     API.UIService.Close<WildBuildPanelService>();

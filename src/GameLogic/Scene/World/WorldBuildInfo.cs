@@ -109,17 +109,17 @@ namespace Civilization.GameLogic.Scene.World
             {
                 MapBuildType type = MapBuildType.MapCity;
                 if (
-                    CityType >= CityType.CONF_CITY_TYPE_ALLIANCE_CAPITAL
+                    CityType >= CityType.CONF_CITY_TYPE_MIN
                     &&
-                    CityType <= CityType.CONF_CITY_TYPE_ALLIANCE_ROVER
+                    CityType <= CityType.CONF_CITY_TYPE_ALLIANCE_MAX
                 )
                 {
                     type = (MapBuildType)CityType;
                 }
                 else if (
-                    CityType >= CityType.CONF_CITY_TYPE_PERSONAL_GENERIC
+                    CityType >= CityType.CONF_CITY_TYPE_PERSONAL_MIN
                     &&
-                    CityType <= CityType.CONF_CITY_TYPE_PERSONAL_BUFFLEVELUP
+                    CityType <= CityType.CONF_CITY_TYPE_PERSONAL_Max
                 )
                 {
                     type = (MapBuildType)CityType;
@@ -132,7 +132,7 @@ namespace Civilization.GameLogic.Scene.World
                 {
                     type = MapBuildType.BigTreasure;
                 }
-                else if (CityType > CityType.CONF_CITY_TYPE_MAX)
+                else if (CityType > CityType.CONF_CITY_TYPE_PERSONAL_Max)
                 {
                     type = (MapBuildType)CityType;
                 }
@@ -224,7 +224,7 @@ namespace Civilization.GameLogic.Scene.World
                     Name = API.Text.GetUIString(NativeName);
                 }
             }
-            else if (CityType >= CityType.CONF_CITY_TYPE_MAINCITY && CityType <= CityType.CONF_CITY_TYPE_FUSHU || CityType == CityType.CONF_CITY_TYPE_ISLAND)
+            else if (CityType >= CityType.CONF_CITY_TYPE_C_0 && CityType <= CityType.CONF_CITY_TYPE_S || CityType == CityType.CONF_CITY_TYPE_ISLAND)
             {
                 // A city with no owning player shows the "UIRedeploy17" text instead of its stored
                 // name.
@@ -239,8 +239,8 @@ namespace Civilization.GameLogic.Scene.World
                     Name = API.ChatDataTool.ProcessBuildName(NativeName);
                 }
             }
-            else if (type >= CityType.CONF_CITY_TYPE_ALLIANCE_CAPITAL && type <= CityType.CONF_CITY_TYPE_PERSONAL_BUFFLEVELUP
-                || type >= CityType.CONF_CITY_TYPE_PERSONAL_GENERIC && type <= CityType.CONF_CITY_TYPE_PERSONAL_BUFFLEVELUP)
+            else if (type >= CityType.CONF_CITY_TYPE_MIN && type <= CityType.CONF_CITY_TYPE_PERSONAL_Max
+                || type >= CityType.CONF_CITY_TYPE_PERSONAL_MIN && type <= CityType.CONF_CITY_TYPE_PERSONAL_Max)
             {
                 Name = API.ChatDataTool.ProcessBuildName(nativeBuildName);
             }
@@ -295,7 +295,7 @@ namespace Civilization.GameLogic.Scene.World
         /// <returns></returns>
         public bool isAllianceFort()
         {
-            if (CityType >= CityType.CONF_CITY_TYPE_ALLIANCE_CAPITAL && CityType <= CityType.CONF_CITY_TYPE_ALLIANCE_ROVER)
+            if (CityType >= CityType.CONF_CITY_TYPE_MIN && CityType <= CityType.CONF_CITY_TYPE_ALLIANCE_MAX)
             { 
                 return true;
             }
@@ -304,9 +304,9 @@ namespace Civilization.GameLogic.Scene.World
 
         public bool isPersonalBuild()
         {
-            // The upper bound is exclusive, so BUFFLEVELUP is not counted here, although
+            // The upper bound is exclusive, so PERSONAL_Max is not counted here, although
             // MapBuildType does include it in its personal range.
-            return CityType >= CityType.CONF_CITY_TYPE_PERSONAL_GENERIC && CityType < CityType.CONF_CITY_TYPE_PERSONAL_BUFFLEVELUP;
+            return CityType >= CityType.CONF_CITY_TYPE_PERSONAL_MIN && CityType < CityType.CONF_CITY_TYPE_PERSONAL_Max;
         }
 
         public bool isWonder()

@@ -266,7 +266,7 @@ namespace Civilization.GameLogic.Scene.World
             else
             {
                 // Same exclusive personal range as WorldBuildInfo.isPersonalBuild.
-                if (build.CityType >= CityType.CONF_CITY_TYPE_PERSONAL_GENERIC && build.CityType < CityType.CONF_CITY_TYPE_PERSONAL_BUFFLEVELUP)
+                if (build.CityType >= CityType.CONF_CITY_TYPE_PERSONAL_MIN && build.CityType < CityType.CONF_CITY_TYPE_PERSONAL_Max)
                 {
                     PersonalBuildEffect buildEffect = WorldMapManager.Instance.GetEffect<PersonalBuildEffect>(effectKey);
                     if (buildEffect == null)
