@@ -568,6 +568,10 @@ namespace Civilization.GameLogic.Define
             FightConfigPath = "Battle/Config/";
             FightGuidePath = "Battle/Guide/";
         }
+
+        // Panels are registered under their full class name; this is the namespace part of it.
+        public const string UI_SCPIRT_NAME_FULL = "Civilization.GameLogic.UI.";
+        public const string HEAD_INFO_PANEL = "HeadInfoPanel";
     }
 
     /// <summary>

@@ -201,6 +201,21 @@ namespace Civilization.GameLogic.Tools
         }
 
         /// <summary>
+        /// Splits seconds into days, hours, minutes and seconds; a negative count gives zeros.
+        /// </summary>
+        public void ConvertSecondToDate(long seconds, ref int day, ref int hour, ref int min, ref int sec)
+        {
+            if (seconds < 0)
+            {
+                seconds = 0;
+            }
+            day = (int)(seconds / 86400);
+            hour = (int)(seconds % 86400 / 3600);
+            min = (int)(seconds % 3600 / 60);
+            sec = (int)(seconds % 60);
+        }
+
+        /// <summary>
         /// True when the last time falls on an earlier day than now; both are seconds on the
         /// GameTime.GetServerTimestamp scale. A daily reward claimed at lastTime can be claimed
         /// again exactly then.

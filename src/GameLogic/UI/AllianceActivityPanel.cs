@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.UI
                     // are computed but not shown.
                     if (service.CurAgeId != WorldTrendHelper.EraIndex.ERA_INDEX_HEGEMONY)
                     {
-                        ClientNet.Tools.ConvertSecondToDate(data.MaxLeftTime, ref day, ref hours, ref mins, ref sec);
+                        API.Tools.ConvertSecondToDate(data.MaxLeftTime, ref day, ref hours, ref mins, ref sec);
                         string strTime = API.Text.GetUIString("UI_AllianceActivity_26", day, hours);
                         mTitleTimeTxt.text = API.StringHelper.StringBuilder(strTips, strTime);
                     }

@@ -4,6 +4,7 @@ using UnityEngine.UI.Extends;
 using UnityEngine;
 using UnityEngine.UI;
 using Civilization.Launch;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {

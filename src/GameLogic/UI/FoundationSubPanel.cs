@@ -7,6 +7,7 @@ using Civilization.Core.Helpers;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;
 using Civilization.Launch;
+using Civilization.GameLogic.Define;
 using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;

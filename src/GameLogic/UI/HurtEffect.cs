@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.UI
                 // picks the blue or red digit sprite prefix.
                 string fCNum = varStore.GetString();
                 Direction currdirection = (Direction)varStore.GetInt();
-                if (currdirection == Direction.Blue)
+                if (currdirection == Direction.Left_Blue)
                 {
                   mText.Prefix = "fB_";
                 }

@@ -90,15 +90,15 @@ namespace Civilization.GameLogic.UI
         {
             // The general's nSoldier is one lower than the matching RedifType value, hence the +1
             // here and in OnRedifChang.
-            if ((mGeneral.nSoldier + 1) == (int)RedifType.Infantry)
+            if ((mGeneral.nSoldier + 1) == (int)RedifType.RedifInfantry)
             {
                 Infantry += mCurrentRecruitCtn;
             }
-            else if ((mGeneral.nSoldier + 1) == (int)RedifType.Archer)
+            else if ((mGeneral.nSoldier + 1) == (int)RedifType.RedifArcher)
             {
                 Archer += mCurrentRecruitCtn;
             }
-            else if ((mGeneral.nSoldier + 1) == (int)RedifType.Cavalry)
+            else if ((mGeneral.nSoldier + 1) == (int)RedifType.RedifCavalry)
             {
                 Cavalry += mCurrentRecruitCtn;
             }

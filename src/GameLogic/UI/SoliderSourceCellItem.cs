@@ -366,7 +366,7 @@ namespace Civilization.GameLogic.UI
                             var curLeftTime = redifInfo.Infantry.EndRedifTime - API.GameTime.GetServerTimestamp;
                             var totolTime = redifInfo.Infantry.EndRedifTime - redifInfo.Infantry.StartRedifTime;
                             InfSlider.value = 1f - (float)curLeftTime / (float)totolTime;
-                            InfTimer.text = API.Text.GetUIString("UI_SoliderSource_05", ClientNet.Tools.ConvertSecondToDate(curLeftTime));
+                            InfTimer.text = API.Text.GetUIString("UI_SoliderSource_05", API.Tools.ConvertSecondToDate(curLeftTime));
 
                             // The total duration is passed to the timer in slot 0 so that each
                             // tick can recompute the fraction without keeping the RedifInfo.
@@ -455,7 +455,7 @@ namespace Civilization.GameLogic.UI
                             var curLeftTime = redifInfo.Cavalry.EndRedifTime - API.GameTime.GetServerTimestamp;
                             var totalTime = redifInfo.Cavalry.EndRedifTime - redifInfo.Cavalry.StartRedifTime;
                             CavSlider.value = 1f - (float)curLeftTime / (float)totalTime;
-                            CavTimer.text = API.Text.GetUIString("UI_SoliderSource_05", ClientNet.Tools.ConvertSecondToDate(curLeftTime));
+                            CavTimer.text = API.Text.GetUIString("UI_SoliderSource_05", API.Tools.ConvertSecondToDate(curLeftTime));
 
                             Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                             varStore.AddInt64(totalTime);
@@ -538,7 +538,7 @@ namespace Civilization.GameLogic.UI
                             var curLeftTime = redifInfo.Archer.EndRedifTime - API.GameTime.GetServerTimestamp;
                             var totalTime = redifInfo.Archer.EndRedifTime - redifInfo.Archer.StartRedifTime;
                             ArcSlider.value = 1f - (float)curLeftTime / (float)totalTime;
-                            ArcTimer.text = API.Text.GetUIString("UI_SoliderSource_05", ClientNet.Tools.ConvertSecondToDate(curLeftTime));
+                            ArcTimer.text = API.Text.GetUIString("UI_SoliderSource_05", API.Tools.ConvertSecondToDate(curLeftTime));
 
                             Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                             varStore.AddInt64(totalTime);
@@ -584,7 +584,7 @@ namespace Civilization.GameLogic.UI
                 // For example, 60 left out of 600 gives 1 - 60/600 = 0.9.
                 var totalTime = varStore.GetInt64(0);
                 InfSlider.value = 1f - (float)iCount / (float)totalTime;
-                InfTimer.text = API.Text.GetUIString("UI_SoliderSource_05", ClientNet.Tools.ConvertSecondToDate(iCount));
+                InfTimer.text = API.Text.GetUIString("UI_SoliderSource_05", API.Tools.ConvertSecondToDate(iCount));
             }
         }
 
@@ -603,7 +603,7 @@ namespace Civilization.GameLogic.UI
             {
                 var totalTime = varStore.GetInt64(0);
                 CavSlider.value = 1f - (float)iCount / (float)totalTime;
-                CavTimer.text = API.Text.GetUIString("UI_SoliderSource_05", ClientNet.Tools.ConvertSecondToDate(iCount));
+                CavTimer.text = API.Text.GetUIString("UI_SoliderSource_05", API.Tools.ConvertSecondToDate(iCount));
             }
 
         }
@@ -622,7 +622,7 @@ namespace Civilization.GameLogic.UI
             {
                 var totalTime = varStore.GetInt64(0);
                 ArcSlider.value = 1f - (float)iCount / (float)totalTime;
-                ArcTimer.text = API.Text.GetUIString("UI_SoliderSource_05", ClientNet.Tools.ConvertSecondToDate(iCount));
+                ArcTimer.text = API.Text.GetUIString("UI_SoliderSource_05", API.Tools.ConvertSecondToDate(iCount));
             }
         }
 

@@ -147,7 +147,7 @@ namespace Civilization.GameLogic.Scene.Fight
             {
                 LogHelper.LogError("Loaded model " + mSubSoliderType.ToString() + " failure!");
             }
-            else if(showDirection == Direction.Right_Blue)
+            else if(showDirection == Direction.Left_Blue)
             {
                 // When InnerCityStyle is 1, the red and blue art are swapped for both sides. The
                 // suffix still follows the side shown.

@@ -98,7 +98,7 @@ namespace Civilization.GameLogic.Scene.Fight
             {
                 LogHelper.LogError(new object[] { API.StringHelper.StringBuilder(new object[] { "Loaded model ", base.mSubSoliderType.ToString(), " failure!" }) });
             }
-            else if (base.showDirection == Direction.Left)
+            else if (base.showDirection == Direction.Left_Blue)
             {
                 // The inner city style picks which of the two model names is used, and blue and
                 // red sides take them the opposite way round.

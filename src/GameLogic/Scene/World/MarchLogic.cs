@@ -5,6 +5,7 @@ namespace Civilization.GameLogic.Scene.World
     using Civilization.Core.Var;
     using Civilization.GameLogic.Event;
     using Civilization.GameLogic.Manager;
+    using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.ServerData;
     using Civilization.Launch;
