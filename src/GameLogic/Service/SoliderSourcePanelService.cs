@@ -97,7 +97,7 @@ namespace Civilization.GameLogic.Service
             }
             // Clears the cached virtual object for the city shown in the main city scene before
             // each RedifInfo asks for its city's object again.
-            this.API.Recived.ClearVirtualObject(strMainCityUID);
+            API.Recived.ClearVirtualObject(strMainCityUID);
             HasQuery = false;
             dictionary.Clear();
             // The dictionary is cleared and rebuilt on every Start, so each panel opening begins

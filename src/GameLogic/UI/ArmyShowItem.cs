@@ -214,7 +214,7 @@ namespace Civilization.GameLogic.UI
 
                     isSetButton = true;
 
-                    if (mItem.army.GetMoveStatus() != ArmyMoveStatus.Default )
+                    if (mItem.army.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL )
                     {
                         // The localisation key is the prefix plus the enum's number, so enum
                         // values must stay in step with the string table.

@@ -373,10 +373,10 @@ namespace Civilization.GameLogic.UI
                         bool allItem = false;
                         for (int i = 0; i < mArmyList.Count; i++)
                         {
-                            // Only armies with move status STAY count. Marching armies are ignored
+                            // Only armies with no move status (staying put) count. Marching armies are ignored
                             // even if they would qualify.
                             if (mArmyList[i] != null && mArmyList[i].army != null &&
-                                mArmyList[i].army.GetMoveStatus() == ARMY_MOVE_STATUS.ARMY_MOVE_STATUS_STAY)
+                                mArmyList[i].army.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                             {
                                 exist = HeroManager.Instance.CalculateSearchEtcCond(mArmyList[i].army.strUID, ref allItem);
                                 if (exist == true)
@@ -403,7 +403,7 @@ namespace Civilization.GameLogic.UI
                         for (int i = 0; i < mArmyList.Count; i++)
                         {
                             if (mArmyList[i] != null && mArmyList[i].army != null &&
-                                mArmyList[i].army.GetMoveStatus() == ARMY_MOVE_STATUS.ARMY_MOVE_STATUS_STAY)
+                                mArmyList[i].army.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                             {
                                 tradeExist = HeroManager.Instance.CalculateTradeSkillCond(mArmyList[i].army.strUID, mArmyList[i].MarchT, ref condDic, ref allTradeItem);
                                 if (tradeExist == true)
@@ -423,7 +423,7 @@ namespace Civilization.GameLogic.UI
                         for (int i = 0; i < mArmyList.Count; i++)
                         {
                             if (mArmyList[i] != null && mArmyList[i].army != null &&
-                                mArmyList[i].army.GetMoveStatus() == ARMY_MOVE_STATUS.ARMY_MOVE_STATUS_STAY)
+                                mArmyList[i].army.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                             {
                                 // An army qualifies for study only if its study value per minute
                                 // at the target is above zero. Zero or less counts as unable.
@@ -451,7 +451,7 @@ namespace Civilization.GameLogic.UI
                         for (int i = 0; i < mArmyList.Count; i++)
                         {
                             if (mArmyList[i] != null && mArmyList[i].army != null &&
-                                mArmyList[i].army.GetMoveStatus() == ARMY_MOVE_STATUS.ARMY_MOVE_STATUS_STAY)
+                                mArmyList[i].army.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                             {
                                 huntExist = HeroManager.Instance.CalculateAssistJobSkillCond(mArmyList[i].army.strUID, mArmyList[i].MarchT, ref condDic, ref level, ref useItem, ref existItem);
                                 if (huntExist == true)

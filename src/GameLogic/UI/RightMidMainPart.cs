@@ -1069,7 +1069,7 @@ namespace Civilization.GameLogic.UI
                         if (curInfoCellData != null)
                         {
                             ArmyInfo tempArmyInfo = service.GetArmyInfoByUID(curInfoCellData.strArmyUID);
-                            if (tempArmyInfo != null && tempArmyInfo.GetMoveStatus() != ArmyMoveStatus.MARCH)
+                            if (tempArmyInfo != null && tempArmyInfo.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_MARCH)
                             {
                                 curInfoCellData.UpdateDataByArmyInfo(tempArmyInfo);
                                 listData.Add(curInfoCellData);

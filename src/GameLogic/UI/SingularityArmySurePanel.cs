@@ -684,7 +684,7 @@ namespace Civilization.GameLogic.UI
                 // also be in the city, unless the player is in the main city scene.
                 if ((mArmyInfo.army.Status != ArmyStatus.ARMY_STATUS_CITY
                      && API.Scene.CurSceneType != SceneManager.SceneType.MainCityScene)
-                    || mArmyInfo.army.GetMoveStatus() != ArmyMoveStatus.ARMY_MOVE_STATUS_CITY)
+                    || mArmyInfo.army.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIArmyInBusy"), SystemType.Text, false);
                     return;
@@ -692,7 +692,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                if (mArmyInfo.army.GetMoveStatus() != ArmyMoveStatus.ARMY_MOVE_STATUS_CITY)
+                if (mArmyInfo.army.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     API.CommonUI.ShowSystemText(API.Text.GetUIString("UIArmyInBusy"), SystemType.Text, false);
                     return;

@@ -104,7 +104,7 @@ namespace Civilization.GameLogic.View.Item
 
                 // Movement status wins over static status; either one greys the icon and disables
                 // the button, and only when both are Null is the hero usable.
-                if (mItem.army.GetMoveStatus() != ArmyMoveStatus.Null)
+                if (mItem.army.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
                     // Status text keys are the prefix followed by the enum's integer value.
                     SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyDynamicStatus", ((int)mItem.army.GetMoveStatus()))));
