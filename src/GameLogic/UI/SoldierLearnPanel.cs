@@ -213,7 +213,7 @@ namespace Civilization.GameLogic.UI
 
         private void CancelBtnClick()
         {
-            this.API.UIService.Close<SoldierLearnPanelService>();
+            API.UIService.Close<SoldierLearnPanelService>();
         }
 
         private void OkBtnClick()
@@ -480,7 +480,7 @@ namespace Civilization.GameLogic.UI
             // object slot left null, and 2 is the open type. Keep this order.
             vs.AddObject(null);
             vs.AddInt((int)HeroSoldierInfoPanel.OpenType.Jump);
-            this.API.UIService.Open<HeroSoldierInfoPanelService>(vs);
+            API.UIService.Open<HeroSoldierInfoPanelService>(vs);
         }
 
     }
