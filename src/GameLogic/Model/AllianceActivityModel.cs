@@ -144,7 +144,7 @@ namespace Civilization.GameLogic.Model
                 int activityType = API.StringHelper.IntParse(actType, 0);
                 // Each activity type has its own switch at the base value plus the type number,
                 // and an activity whose switch is off is left out entirely.
-                if (!API.GameFunc.GetGameFuncSate(SWITCH_FUNCTION.SWITCH_ALLIANCEACTIVITY + activityType))
+                if (!API.GameFunc.GetGameFuncSate(SWITCH_FUNCTION.SWITCH_FUNCTION_ALLIANCEACTIVITY1 - 1 + activityType))
                     continue;
                 //AllianceActivitMain.xml
                 if (allianceActivityMainSerializer != null)

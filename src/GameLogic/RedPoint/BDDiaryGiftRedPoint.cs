@@ -41,12 +41,12 @@ namespace Civilization.GameLogic.RedPoint
         {
             // Regular draw: the time check passes, the level is above zero and a type is set.
             bool bj =API.Tools.CompareTime( API.GameTime.GetServerTimestamp, API.Role.BJCurDrawTime) &&
-                API.Role.BJLevel>0&&API.Role.BjType!=BJType.BJ_NULL;
+                API.Role.BJLevel>0&&API.Role.BjType!=BJType.BJ_NONE;
             bool year= API.Tools.CompareTime(API.GameTime.GetServerTimestamp,API.Role.BJAnnualCurDrawTime);
-            bool bjYear = year && API.Role.BJIsYear ==1 && API.Role.BjType != BJType.BJ_NULL;
+            bool bjYear = year && API.Role.BJIsYear ==1 && API.Role.BjType != BJType.BJ_NONE;
               // year is reused for the luxury draw time check.
               year = API.Tools.CompareTime(API.GameTime.GetServerTimestamp, API.Role.BJLuxuryCurDrawTime);
-            bool luxury = year && API.Role.BjType == BJType.BJ_LUXURY && API.Role.BjType != BJType.BJ_NULL;
+            bool luxury = year && API.Role.BjType == BJType.BJ_LUXURY && API.Role.BjType != BJType.BJ_NONE;
             Value = bj || bjYear || luxury;
         }
 

@@ -371,7 +371,7 @@ namespace Civilization.GameLogic.Service
             // On error the reply carries five score ints instead of army data. Listeners of
             // BattleArenaArmyInfoBack tell the two shapes apart by the first int, which is the
             // error code.
-            if (nErrorCode != ARENA_ERROR.ARENA_ERROR_NONE)
+            if (nErrorCode != ARENA_ERROR.ARENA_ERROR_SUCCESS)
             {
                 int curScore = args.GetInt(p++);
                 int curScore1 = args.GetInt(p++);
@@ -409,7 +409,7 @@ namespace Civilization.GameLogic.Service
                     // NONE and PLAYER entries are shown as enemy armies. Every other type is built
                     // as a city entry, where the rank and score slots of the same record carry the
                     // soldier count and the credits needed.
-                    if (type == EnemyType.ENEMY_TYPE_NONE || type == EnemyType.PLAYER)
+                    if (type == EnemyType.NPC || type == EnemyType.PLAYER)
                     {
                         EnemyArmyInfo info = new EnemyArmyInfo();
                         info.Index = index;

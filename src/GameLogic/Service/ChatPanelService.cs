@@ -193,11 +193,11 @@ namespace Civilization.GameLogic.Service
                 API.Event.Send(EventDefine.OnChatChannelChange, evt);
             }
 
-            // The range test depends on the enum order: every value from HEGEMONY_MEMBER_PRIVATE
-            // up to HEGEMONY counts as group-bound. Reordering ChatTypeData changes which channels
+            // The range test depends on the enum order: every value from NEW_GROUP_BEGIN
+            // up to NEW_GROUP_END counts as group-bound. Reordering ChatTypeData changes which channels
             // are affected.
             if (string.IsNullOrEmpty(API.Role.GroupName)
-                && (mCurChatChannel == ChatTypeData.CHATROOMTYPE_GROUP || (mCurChatChannel >= ChatTypeData.CHATROOMTYPE_HEGEMONY_MEMBER_PRIVATE && mCurChatChannel <= ChatTypeData.CHATROOMTYPE_HEGEMONY)))
+                && (mCurChatChannel == ChatTypeData.CHATROOMTYPE_GROUP || (mCurChatChannel >= ChatTypeData.CHATROOMTYPE_NEW_GROUP_BEGIN && mCurChatChannel <= ChatTypeData.CHATROOMTYPE_NEW_GROUP_END)))
             {
                 mCurChatChannel = ChatTypeData.CHATROOMTYPE_WORLD;
                 var evt = VarStore.CreateVarStore();

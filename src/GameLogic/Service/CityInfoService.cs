@@ -589,7 +589,7 @@ namespace Civilization.GameLogic.Service
                     if (API.Role.SubCityCount == 0 && API.Role.ExtraCityCount == 0)
                     {
                         VarStore oVar = VarStore.CreateVarStore();
-                        oVar.AddInt((int)SceneType.WorldMapScene);
+                        oVar.AddInt((int)SceneType.MainScene);
                         oVar.AddInt((int)UIIndex.Atlas);
                         API.Event.Send(EventDefine.Scene_Switch, oVar);
                     }

@@ -573,7 +573,7 @@ namespace Civilization.GameLogic.Service
                             case General_State_Filter.NOARMY:
                                 //没有被装备到军队中,且没有授予官职
                                 //或者武将正在战法书研读或开荒
-                                if (string.IsNullOrEmpty(general.strArmyID) && general.SumState == HeroAssistDef.SumState.SS_IDLE)
+                                if (string.IsNullOrEmpty(general.strArmyID) && general.SumState == HeroAssistDef.SumState.SS_NONE)
                                 {
                                     generalStateOK = true;
                                 }
@@ -703,14 +703,14 @@ namespace Civilization.GameLogic.Service
                         {
                             if (SoldierTypeGroup == (int)HeroManager.Hero_Color_Filter.All)//全部英雄
                             {
-                                if (string.IsNullOrEmpty(item.strArmyID) && item.SumState == HeroAssistDef.SumState.SS_IDLE)
+                                if (string.IsNullOrEmpty(item.strArmyID) && item.SumState == HeroAssistDef.SumState.SS_NONE)
                                 {
                                     generalBySoldierType.Add(item);
                                 }
                             }
                             else
                             {
-                                if (item.nSoldier == SoldierTypeGroup && string.IsNullOrEmpty(item.strArmyID) && item.SumState == HeroAssistDef.SumState.SS_IDLE)
+                                if (item.nSoldier == SoldierTypeGroup && string.IsNullOrEmpty(item.strArmyID) && item.SumState == HeroAssistDef.SumState.SS_NONE)
                                 {
                                     generalBySoldierType.Add(item);
                                 }
@@ -1003,7 +1003,7 @@ namespace Civilization.GameLogic.Service
                         {
                             //兵书和进化券排除
                             //进化后的武将排除
-                            if (heroInfo.ItemType != (int)HeroManager.Card_Type.SoldierCard
+                            if (heroInfo.ItemType != (int)HeroManager.Card_Type.SoldierUp
                                 || soldierEvoSer.GetByUpConsumeItem1(heroInfo.ID) != null)//兵种进化后消耗的招兵权，在卡牌库中不显示
                                 continue;
 
@@ -1061,7 +1061,7 @@ namespace Civilization.GameLogic.Service
                     {
                         //兵书和进化券排除
                         //进化后的武将排除
-                        if (heroInfo.ItemType != (int)HeroManager.Card_Type.SoldierCard
+                        if (heroInfo.ItemType != (int)HeroManager.Card_Type.SoldierUp
                             || soldierEvoSer.GetByUpConsumeItem1(heroInfo.ID) != null)//兵种进化后消耗的招兵权，在卡牌库中不显示
                             continue;
 

@@ -22,6 +22,7 @@ namespace Civilization.GameLogic.Service
             Def = 1,// 防御
             Develop = 2,// 发展
             Policy = 3,// 政策
+            TypeTalent = 4,
 
         }
         private HeroPropDetail mPanel = null;

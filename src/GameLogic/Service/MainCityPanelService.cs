@@ -362,7 +362,7 @@ namespace Civilization.GameLogic.Service
 
                         if (mPathingObject != null)
                         {
-                            if (mPathingObject.GetCharacterType() == CharacterType.Npc)
+                            if (mPathingObject.GetCharacterType() == CharacterType.CommonNpc)
                             {
                                 if (API.GameFunc.GetGameFuncSate(GameFuncSwitch.SWITCH_FUNCTION.SWITCH_FUNCTION_AFFAIRS))
                                 {
@@ -495,7 +495,7 @@ namespace Civilization.GameLogic.Service
 
                     // The unlock screen opens only when the region is still locked and the data
                     // service reports SUCCESS for it. Any other result ignores the tap.
-                    if (mENUM_REGION_UNLOCK_RESULT == ENUM_REGION_UNLOCK_RESULT.SUCCESS && mRegionUnit.GetRegionState() == RegionState.Lock)
+                    if (mENUM_REGION_UNLOCK_RESULT == ENUM_REGION_UNLOCK_RESULT.SUCCESS && mRegionUnit.GetRegionState() == RegionState.NOTUNLOCK)
                     {
                         VarStore mVarStore = VarStore.CreateVarStore();
                         mVarStore.AddInt(mRegionUnit.GetRegionID());

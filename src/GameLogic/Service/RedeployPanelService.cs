@@ -242,7 +242,7 @@ namespace Civilization.GameLogic.Service
 			if (uIEvent != null && uIEvent.data != null)
 			{
 				// Era 0 opens its own help page; every other era opens the era-1 help page.
-				if ((WorldTrendHelper.EraIndex)uIEvent.data.GetInt(0) == WorldTrendHelper.EraIndex.EraIndex0)
+				if ((WorldTrendHelper.EraIndex)uIEvent.data.GetInt(0) == WorldTrendHelper.EraIndex.ERA_INDEX_PEACE)
 				{
 					API.UIService.Open<HelpEra0PanelService>(null);
 				}

@@ -770,7 +770,7 @@ namespace Civilization.GameLogic.Service
         {
             // NotOpen and WaitArmy each show their own hint text; any other result shows nothing.
             CA returnType = API.CommonUI.OpenTrade(tradeX, tradeY);
-            if (returnType == CA.NotOpen)
+            if (returnType == CA.NoneArmy)
             {
                 API.CommonUI.ShowSystemText(API.Text.GetStringPlus("UI_CmpleteTask"), Civilization.Lanuch.SystemText.SystemType.Text, false);
             }

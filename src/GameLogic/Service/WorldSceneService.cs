@@ -322,7 +322,7 @@ namespace Civilization.GameLogic.Service
         private void SendChangeSceneResult(bool bEnterSceneSuccess)
         {
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddInt((int)SceneManager.SceneType.WorldScene);
+            varStore.AddInt((int)SceneManager.SceneType.MainScene);
             varStore.AddBool(bEnterSceneSuccess);
             API.Event.Send(EventDefine.Scene_Switch_Result, varStore);
         }
@@ -1601,13 +1601,13 @@ namespace Civilization.GameLogic.Service
                     buildInfo.lBuildFinishTime = DurationTime;
                     // Stays in Building only while the finish time is in the future; otherwise the
                     // state is BuildingOver.
-                    buildInfo.buildingState = (DurationTime > curTimeStamp) ? WorldBuildInfo.BuildingState.Building : WorldBuildInfo.BuildingState.BuildingOver;
+                    buildInfo.buildingState = (DurationTime > curTimeStamp) ? WorldBuildInfo.BuildingState.Building : WorldBuildInfo.BuildingState.Normal;
                 }
                 else if (buildInfo.Level >= 1)
                 {
                     buildInfo.bShowLowDurationEffect = (durationRate <= 0.2f) ? true : false;
                     buildInfo.UpgradeTime = DurationTime;
-                    buildInfo.buildingState = (DurationTime > curTimeStamp) ? WorldBuildInfo.BuildingState.Upgrade : WorldBuildInfo.BuildingState.BuildingOver;
+                    buildInfo.buildingState = (DurationTime > curTimeStamp) ? WorldBuildInfo.BuildingState.Upgrading : WorldBuildInfo.BuildingState.Normal;
                 }
                 if (mWorldCity != null)
                 {
@@ -2458,7 +2458,7 @@ namespace Civilization.GameLogic.Service
                     info.AvoidWarTime = restTime;
                     info.bShowLowDurationEffect = bShLowDurationEffect;//资源田 收不到广播
                     // newPlayer == 2 means no avoid-war state; any other value means protected.
-                    info.AvoidState = (newPlayer == 2) ? WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL : WorldBuildInfo.AvoidWarState.PROTECT;
+                    info.AvoidState = (newPlayer == 2) ? WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL : WorldBuildInfo.AvoidWarState.AVOID_WAR_GUIDE;
                     if (!newly.ContainsKey(info.Coord))
                     {
                         newly.Add(info.Coord, info);
@@ -2704,7 +2704,7 @@ namespace Civilization.GameLogic.Service
                         string.Empty, rdata.Level, API.Role.UniqueId,
                         string.Empty);
                     info.CitySort = WorldBuildInfo.eCitySort.PersonalBuild;
-                    info.AvoidState = WorldBuildInfo.AvoidWarState.LOST_PROTECT;
+                    info.AvoidState = WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL;
                     info.AvoidWarTime = rdata.lAbandonTime;
                     info.lAbandonTime = rdata.lAbandonTime;
                     info.PlayerName = API.Role.Name;

@@ -143,7 +143,7 @@ namespace Civilization.GameLogic.Service
                 }
             }
 
-            if (API.Setting.ArmyLighting > SystemSettingManager.ArmyLightingEnum.Off)
+            if (API.Setting.ArmyLighting > SystemSettingManager.ArmyLightingEnum.Close)
             {
                 List<MarchObject> obj = API.SceneService.Get<WorldSceneService>().GetMovingMarchObjects();
                 if (obj != null)
@@ -285,7 +285,7 @@ namespace Civilization.GameLogic.Service
         public void UpdateArmyVisiblePos()
         {
             WorldSceneService sceneService = API.SceneService.Get<WorldSceneService>();
-            if (mMarchViewList == null || API.Setting.ArmyLighting == SystemSettingManager.ArmyLightingEnum.Off ||
+            if (mMarchViewList == null || API.Setting.ArmyLighting == SystemSettingManager.ArmyLightingEnum.Close ||
                 sceneService == null)
             {
                 return;

@@ -171,6 +171,7 @@ namespace Civilization.GameLogic.Task
         TASK_TYPE_RUINS_BATTLE,
         TASK_TYPE_ACCESS_RESOURCE,
         TASK_TYPE_CONQUERSHOP,
+        TASK_TYPE_TRADE_HOUSE_TASK1,
         TASK_TYPE_TOTAL,
     };
 }

@@ -83,7 +83,7 @@ namespace Civilization.GameLogic.UI
             var activityItem = value as ActivityIndex;
             if (activityItem != null)
             {
-                if (activityItem.redpointType != RedPointType.RED_TYPE_NIL)
+                if (activityItem.redpointType != RedPointType.NONE)
                 {
                     // RED_TYPE_NIL means the entry has no red-dot source to bind.
                     API.RedPoint.BindRedObj(activityItem.redpointType, mRedPoint);

@@ -316,7 +316,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void TurnSide(GUID_WAR_CAMP side)
         {
-            if (side == GUID_WAR_CAMP.E_WAR_CAMP_ATTACKER)
+            if (side == GUID_WAR_CAMP.GUID_WAR_CAMP_ATTACK)
             {
                 mLeftImage.ChangeSprite("Attack");
                 mRightImage.ChangeSprite("Defend");

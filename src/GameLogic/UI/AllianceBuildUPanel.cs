@@ -117,7 +117,7 @@ namespace Civilization.GameLogic.UI
             {
                 strIconName = iconName;
                 Condition = conditionContent;
-                State = satisfy ? UPGRADEITEM_STATE.SATISFY : UPGRADEITEM_STATE.UNSATISFY;
+                State = satisfy ? UPGRADEITEM_STATE.SATISFY : UPGRADEITEM_STATE.NONE;
                 iconType = icType;
                 BtnShowStr = btnShowStr;
             }

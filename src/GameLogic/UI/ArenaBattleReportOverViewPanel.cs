@@ -270,11 +270,11 @@ namespace Civilization.GameLogic.UI
 			}
 			else
 			{
-				if ( mArenaBattleReportItemDetailData.BattleReportItem.mBrrColSubType == (int)ShowAttack.LEFT )
+				if ( mArenaBattleReportItemDetailData.BattleReportItem.mBrrColSubType == (int)ShowAttack.Attack )
 				{
 					mLeftArmyUI.ShowAmountInfo ( mArenaBattleReportItemDetailData.BattleReportInfo.LeftArmy, mArenaBattleReportItemDetailData.LeftTeamResultList );
 				}		
-				else if ( mArenaBattleReportItemDetailData.BattleReportItem.mBrrColSubType == (int)ShowAttack.RIGHT )
+				else if ( mArenaBattleReportItemDetailData.BattleReportItem.mBrrColSubType == (int)ShowAttack.Defend )
 				{
 					mRightArmyUI.ShowAmountInfo ( mArenaBattleReportItemDetailData.BattleReportInfo.RightArmy, mArenaBattleReportItemDetailData.RightTeamResultList );
 					

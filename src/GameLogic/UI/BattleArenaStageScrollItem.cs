@@ -123,7 +123,7 @@ namespace Civilization.GameLogic.UI
 				{
 					// System entries carry a text key instead of a name, so it is looked up;
 					// player names are shown as given.
-					if(data.DType ==DataType.SYSTEM)
+					if(data.DType ==DataType.NPC)
 					{
 						mPlayerName.text = API.Text.GetUIString(data.PlayerName);
 					}

@@ -1526,7 +1526,7 @@ namespace Civilization.GameLogic.UI
                 }
                 else if (mFightTurnSceneData.mOpenType == FightTurnSceneData.OpenType.OverView)
                 {
-                    if (mFightTurnSceneData.mTurnType == FightTurnSceneData.TurnType.Scene)
+                    if (mFightTurnSceneData.mTurnType == FightTurnSceneData.TurnType.MainScene)
                     {
                         API.UIService.Close<BattleOverViewPanelService>();
                     }

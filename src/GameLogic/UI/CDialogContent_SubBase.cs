@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.UI
             {
                 // Other node types, and nodes with one option or none, show no option list, and
                 // the text then reaches to 50 from the right edge.
-                if (mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.DialogNode || mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.TradeSelectorNode)
+                if (mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.ActiveSelectorNode || mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.TradeSelectorNode)
                 {
                     if (mdCDialogInfo.Options != null && mdCDialogInfo.Options.Count > 1)
                     {

@@ -40,7 +40,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The reward strip's right edge follows the same rule as the text: with more than
                 // one option it stops 400 short to leave room for the option list, otherwise 63.
-                if (mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.DialogNode || mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.TradeSelectorNode)
+                if (mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.ActiveSelectorNode || mDialogTree.mCurrentNode.mNodeType == CDialogNode.NodeType.TradeSelectorNode)
                 {
                     if (mdCDialogInfo.Options !=null && mdCDialogInfo.Options.Count > 1)
                     {

@@ -10,6 +10,7 @@ namespace Civilization.GameLogic.UI
         CST_EXPLOIT = 1,
         CST_COPPRE = 2,
         CST_SILVER = 3,
-        CST_MAX = 4,
+        CST_ARENA = 4,
+        CST_MAX = 5,
     }
 }

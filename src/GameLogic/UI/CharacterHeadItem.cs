@@ -445,7 +445,7 @@ namespace Civilization.GameLogic.UI
                 // never shows two layouts at once.
                 mFormationRoot.SetActive(false);
                 //当前为签到
-                if(characterType == CharacterType.Task)
+                if(characterType == CharacterType.TaskNpc)
                 {
                     mTaskRoot.SetActive(true);
                     TaskID = varstore.GetInt();

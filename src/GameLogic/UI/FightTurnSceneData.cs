@@ -22,6 +22,7 @@ namespace Civilization.GameLogic.UI
             ReportPanel,
             GeneralChallenge,
             FormationChallenge,
+            Chat,
         }
 
         public enum TurnType

@@ -1572,7 +1572,7 @@ namespace Civilization.GameLogic.UI
 
                 WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
                 HeroLevelBreachSerializer heroLevelBreachSeri = API.Serial.GetXmlSerializer<HeroLevelBreachSerializer>();
-                if(general.mShowCardType == General.ShowCardsType.Normal || general.mShowCardType == General.ShowCardsType.None)
+                if(general.mShowCardType == General.ShowCardsType.Hero || general.mShowCardType == General.ShowCardsType.None)
                 {
                     // When the level reaches the breach level and the world cap allows more, the
                     // experience text is replaced by the next breakthrough level in a smaller
@@ -1886,7 +1886,7 @@ namespace Civilization.GameLogic.UI
             {
                 SetCurSoldierInfo(index, generalSoldierType);
             }
-            if (soldier.state == Soldier.State.None)
+            if (soldier.state == Soldier.State.Condition)
             {
                 SetSoldierButtonState(image, lockimage, BtnState.Lock);
 
@@ -1971,7 +1971,7 @@ namespace Civilization.GameLogic.UI
 						}
 
                     }
-                    else if (soldier.state == Soldier.State.None)
+                    else if (soldier.state == Soldier.State.Condition)
                     {
                         mbtnChange.gameObject.SetActive(false);
                         mbtnUpgrade.gameObject.SetActive(false);
@@ -2007,7 +2007,7 @@ namespace Civilization.GameLogic.UI
                     msoldierDefendValue.text = Mathf.CeilToInt(soldierDef).ToString();
                     msoldierName.text = API.Text.GetNameString(API.StringHelper.StringBuilder("SoldierUpgrade", soldierInfo.SubType));
 
-                    if (soldier.state == Soldier.State.None)
+                    if (soldier.state == Soldier.State.Condition)
                     {
                         // The same two-digit suffix is removed here to name the soldier line the
                         // player must unlock.

@@ -204,7 +204,7 @@ namespace Civilization.GameLogic.UI
                         _store.AddObject(_data);
                         this.DispatchEvent(new UIEvent(OPEN_SOLDIER_INFO, _store));
                     }
-                    else if (_data.nCardType == HeroManager.Card_Type.Hero||
+                    else if (_data.nCardType == HeroManager.Card_Type.HeroCard||
                         _data.nCardType==HeroManager.Card_Type.HeroUp||
                         _data.nCardType==HeroManager.Card_Type.SoldierUp)
                     {

@@ -1223,7 +1223,7 @@ namespace Civilization.GameLogic.UI
                 HeroLevelBreachSerializer breachSerializer = API.Serial.GetXmlSerializer<HeroLevelBreachSerializer>();
                 if (mFromType == HeroCardPhoto.Type.CARD)
                 {
-                    if (general.mShowCardType == General.ShowCardsType.BUTTON || general.mShowCardType == General.ShowCardsType.None)
+                    if (general.mShowCardType == General.ShowCardsType.Hero || general.mShowCardType == General.ShowCardsType.None)
                     {
                         //突破证书
                         if (general.nLevel >= general.BreachLevel && breachSerializer != null &&

@@ -176,11 +176,11 @@ namespace Civilization.GameLogic.UI
                 TradeHouseTaskData taskData = tradeDataService.tradeHouseTaskRecord.GetDataByArmyUID(data.uniqueId);
                 if (taskData != null)
                 {
-                    // A trade task between PREPARE_COMPLETE and COMMITTED, or one in NO_MONEY,
+                    // A trade task between CAN_SUBMIT and CAN_GET_REWARD, or one in NO_MONEY,
                     // lights the highlight even if data.highlight was false. This relies on the
                     // numeric order of the TaskState values.
-                    if ((taskData.TaskState >= SearborneTradeDataService.TaskState.TH_TASK_STATE_PREPARE_COMPLETE &&
-                        taskData.TaskState <= SearborneTradeDataService.TaskState.TH_TASK_STATE_COMMITTED) || taskData.TaskState == SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY)
+                    if ((taskData.TaskState >= SearborneTradeDataService.TaskState.TH_TASK_STATE_CAN_SUBMIT &&
+                        taskData.TaskState <= SearborneTradeDataService.TaskState.TH_TASK_STATE_CAN_GET_REWARD) || taskData.TaskState == SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY)
                     {
                         objFight.SetActive(true);
                     }

@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.UI
 
         private Dictionary<ACT_DYNAMIC_TYPE, ISubUI> mSubParts;
         private Dictionary<ACT_DYNAMIC_TYPE, GameObject> mSubPartObjs;
-        private ACT_DYNAMIC_TYPE mFirstSubPanelType = ACT_DYNAMIC_TYPE.NONE;
+        private ACT_DYNAMIC_TYPE mFirstSubPanelType = ACT_DYNAMIC_TYPE.DYNAMIC_ACT_TYPE_NONE;
 
         public OperationActivityPanel() : base("OperationActivityPanel", true)
         {
@@ -636,7 +636,7 @@ namespace Civilization.GameLogic.UI
                         // with BeRed wins. If nothing matches, temp[0] stays selected.
                         for (int i = 0; i < temp.Count; i++)
                         {
-                            if (mFirstSubPanelType != ACT_DYNAMIC_TYPE.NONE)
+                            if (mFirstSubPanelType != ACT_DYNAMIC_TYPE.DYNAMIC_ACT_TYPE_NONE)
                             {
                                 if (temp[i].ActivityType == mFirstSubPanelType)
                                 {

@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.UI
 		void OnGetHanlder()
 		{
 			RedPacketItemData data = GetData() as RedPacketItemData;
-			if (data != null && data.State == RedPacketState.CanGet)
+			if (data != null && data.State == RedPacketState.NoGet)
 			{
 				// The payload holds just the packet id as its first string.
 				VarStore var = VarStore.CreateVarStore();
@@ -90,7 +90,7 @@ namespace Civilization.GameLogic.UI
 					NoGet.SetActive(false);
 					None.SetActive(false);
 				}
-				else if (data.State == RedPacketState.CanGet)
+				else if (data.State == RedPacketState.NoGet)
 				{
 					HasGet.SetActive(false);
 					NoGet.SetActive(true);

@@ -752,7 +752,7 @@ namespace Civilization.GameLogic.UI
                     eGuideRelation relation = worldRegionService.GetRelationByAllianceName(mTileDetailInfo.notFormatAllianceName);
                     // The relation label is filled only for another, non-empty alliance that has a
                     // known relation. The player's own alliance gets no label.
-                    if (!string.IsNullOrEmpty(this.mTileDetailInfo.strAllianceName) && !this.mTileDetailInfo.strAllianceName.Equals(API.Role.GuildName) && relation != eGuideRelation.none)
+                    if (!string.IsNullOrEmpty(this.mTileDetailInfo.strAllianceName) && !this.mTileDetailInfo.strAllianceName.Equals(API.Role.GuildName) && relation != eGuideRelation.GUILD_RELATION_NULL)
                     {
                         this.mTileDetailInfo.strAllianceRelation = API.DataService.Get<AllianceService>().GetGuildRelation(relation);
                     }

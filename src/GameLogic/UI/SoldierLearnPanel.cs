@@ -184,7 +184,7 @@ namespace Civilization.GameLogic.UI
             {
                 // A subclass of none lists nothing and leaves the scroll unchanged.
                 SoldierSubClassEnum  soldierSubClass = DSerMgr.Ins.SubSoldierTypeInfoSer.GetSoldierSubClass(sst.SubType);
-                if (soldierSubClass != SoldierSubClassEnum.none)
+                if (soldierSubClass != SoldierSubClassEnum.None)
                 {
                     List<General> list = pinfoService.GetSoldierCardsBySoldierSubClassEnum(soldierSubClass);
                     if (list != null)

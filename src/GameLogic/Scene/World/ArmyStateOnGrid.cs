@@ -24,10 +24,11 @@ namespace Civilization.GameLogic.Scene.World
 		GRID_STATUS_SINGULARITY_ADDRESSING = 13,//异变之艮 寻回
 		GRID_STATUS_SINGULARITY_PROBE = 14,//异变之艮 探索
 		GRID_STATUS_TRADE_TALK_TASK = 15,//交易任务
+		GRID_STATUS_MARSH_GAS_COLLECT = 16,
 
 		/// <summary>
-		/// MAX is 16, one above the highest state, TRADE_TALK_TASK at 15.
+		/// MAX is 17, one above the highest state, MARSH_GAS_COLLECT at 16.
 		/// </summary>
-		MAX = 16
+		MAX = 17
 	}
 }
