@@ -20,6 +20,10 @@ public class RegionType
     public int id;
     public string name;
     public Texture2D texture;
+    /// <summary>
+    /// The map of the region's sub-regions, each painted in its sub-region's colour.
+    /// </summary>
+    public Texture2D CountryMap;
     public Color color;
     public bool genState;
     [SerializeField]
