@@ -316,7 +316,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void TurnSide(GUID_WAR_CAMP side)
         {
-            if (side == GUID_WAR_CAMP.E_WAR_CAMP_ATTACKER)
+            if (side == GUID_WAR_CAMP.GUID_WAR_CAMP_ATTACK)
             {
                 mLeftImage.ChangeSprite("Attack");
                 mRightImage.ChangeSprite("Defend");
@@ -412,7 +412,7 @@ namespace Civilization.GameLogic.UI
                     return GetCityString(param); //返回按钮显示文本
                 default:
                     // Ruins types return an image-style string as the label and leave icon empty.
-                    if (cityType >= CityType.CONF_CITY_TYPE_RUINS_1 && cityType <= CityType.CONF_CITY_TYPE_RUINS_20)
+                    if (cityType >= CityType.CONF_CITY_TYPE_WONDER_1 && cityType <= CityType.CONF_CITY_TYPE_WONDER_20)
                     {
                         return API.StringHelper.StringBuilder("res_Q",(int) cityType);
                     }
