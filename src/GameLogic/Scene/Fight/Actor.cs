@@ -105,6 +105,16 @@ namespace Civilization.GameLogic.Scene.Fight
         public Direction showDirection;
 
         protected GameObject theObj;
+        /// <summary>
+        /// The actor's root object on the battlefield.
+        /// </summary>
+        public virtual GameObject parentObj
+        {
+            get
+            {
+                return theObj;
+            }
+        }
         protected Transform mTransfrom;
         protected GameObject modelObj;
         protected GameObject flagObject;

@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Scene.Fight
             }
         }
 
-        protected GameObject parentObj
+        public override GameObject parentObj
         {
             get
             {

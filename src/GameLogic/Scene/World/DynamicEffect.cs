@@ -15,6 +15,10 @@ namespace Civilization.GameLogic.Scene.World
     {
         protected float MaxTimeLine;
         protected float BornTime;
+        /// <summary>
+        /// Whether the effect was visible at the last update.
+        /// </summary>
+        private bool _isShow;
 
         public DynamicEffect(string id, float timeline) : base(id)
         {
