@@ -21,6 +21,15 @@ public struct IntVector2 : IEquatable<IntVector2>
     }
 
     /// <summary>
+    /// From a position whose parts are whole numbers held as floats; a fraction is cut off.
+    /// </summary>
+    public IntVector2(float x, float y)
+    {
+        this.x = (int)x;
+        this.y = (int)y;
+    }
+
+    /// <summary>
     /// Straight-line distance, cut to a whole number.
     /// </summary>
     public static int Distance(IntVector2 a, IntVector2 b)

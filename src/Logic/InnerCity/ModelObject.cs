@@ -84,8 +84,8 @@ namespace Civilization.Logic.InnerCity
 				if (npcInfo != null && !string.IsNullOrEmpty(npcInfo.Model) && API.GlobalPool.StaticPoolRelationPathDic != null
                     && API.GlobalPool.StaticPoolRelationPathDic.ContainsKey(npcInfo.Model))
 				{
-					string model = API.GlobalPool.StaticPoolRelationPathDic[npcInfo.Model];
-					if (!string.IsNullOrEmpty(model) && model.Contains(ResourceDefine.SoldierModel) || npcInfo.Model.Contains("Asia"))
+					string modelPath = API.GlobalPool.StaticPoolRelationPathDic[npcInfo.Model];
+					if (!string.IsNullOrEmpty(modelPath) && modelPath.Contains(ResourceDefine.SoldierModel) || npcInfo.Model.Contains("Asia"))
 					{
 						scale = 0.5f;
 					}
