@@ -9,6 +9,17 @@ namespace Civilization.GameLogic.ServerData
 {
     public class TradeHouseTaskData
     {
+        /// <summary>
+        /// Bounds of the task states the trade house dialog tells apart: no task yet, a task under
+        /// way, and the last state before the task is complete (every reward box taken).
+        /// </summary>
+        public static class eTradeTaskState
+        {
+            public const SearborneTradeDataService.TaskState GetBoxTask = SearborneTradeDataService.TaskState.TH_TASK_STATE_NULL;
+            public const SearborneTradeDataService.TaskState OnGoingTradeTask = SearborneTradeDataService.TaskState.TH_TASK_STATE_SRC_TO_DST;
+            public const SearborneTradeDataService.TaskState GetAllBoxTask = SearborneTradeDataService.TaskState.TH_TASK_STATE_GETTED_REWARD;
+        }
+
         public TradeHouseTaskData()
         {
         }

@@ -21,6 +21,23 @@ namespace Civilization.GameLogic.Service
 {
     public class ChooseArmyPanelService : BaseService
     {
+        /// <summary>
+        /// How the chooser is started; the value is the march type the chooser logic reads first.
+        /// An inner-city fight opened with no panel of its own behind it is a plain fight.
+        /// </summary>
+        public enum ChooseType
+        {
+            ChooseNonUI = MarchType.PURPOSE_TYPE_FIGHT,
+        }
+
+        /// <summary>
+        /// What the army is chosen for; the value is the march type the chooser logic reads first.
+        /// </summary>
+        public enum ChooseArmyForType
+        {
+            CAFT_NPC = MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY,
+        }
+
         readonly private long MaxTime = long.MaxValue;
         private int Grid_Len = 304;
         private ChooseArmyPanel mPanel = null;

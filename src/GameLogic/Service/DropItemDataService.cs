@@ -16,6 +16,20 @@ namespace Civilization.GameLogic.Service
 {
     public class DropItemDataService : BaseService
     {
+        /// <summary>
+        /// Item kinds of a used item or its reward that open their own panel, compared with
+        /// HeroInfo.ItemType.
+        /// </summary>
+        public enum ItemType
+        {
+            SUPERITEM_TYPE_FREE_MOVE_SCROLL = HeroManager.Card_Type.Scroll,
+            SUPERITEM_TYPE_EXCLUISIVE_TALENT = HeroManager.Card_Type.TalentBook,
+            /// <summary>
+            /// The free hero card a new player is given.
+            /// </summary>
+            HERO_FREE_CARD = HeroManager.Card_Type.ITEMTYPE_PAYCARD_EXP + 1,
+        }
+
         public enum S2C_DROP_MSG
         {
             DROP_ITEM_SUB_MSG_PULL_INFO = 1,

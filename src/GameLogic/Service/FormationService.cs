@@ -38,6 +38,7 @@ namespace Civilization.GameLogic.Service
             CS_SUB_MSG_QUERY_RECRUIT = 3,
             CS_SUB_MSG_ARMY_QUERY_RECRUIT = CS_SUB_MSG_QUERY_RECRUIT,
             CS_SUB_MSG_ARMY_RECRUIT = 4,
+            CS_SUB_MSG_QUERY_ARMIES_COUNT = 5,
             CS_SUB_MSG_ARMY_ARMY_HEROS = 7,
             CS_SUB_MSG_ARMY_CHOOSE_FORMATION = 8,
             CS_SUB_MSG_QUERY_TRANSFER = 9,

@@ -20,6 +20,16 @@ namespace Civilization.GameLogic.Service
     /// </summary>
     public class PubInterActPanelService : BaseService
     {
+        /// <summary>
+        /// Kinds of hero cards, compared with HeroInfo.ItemType: the hero itself, and its upgrade
+        /// card counted among the owned materials.
+        /// </summary>
+        public enum ItemType
+        {
+            Hero = HeroSerializer.Card_Type.HeroCard,
+            Arms = HeroSerializer.Card_Type.HeroUp,
+        }
+
         public enum InterActResult
         {
             STAY,

@@ -25,6 +25,14 @@ namespace Civilization.GameLogic.UI
     /// </summary>
     public class GetHeroCradPanel : FFBasePanel
     {
+        /// <summary>
+        /// Where a shown card comes from, as the panel reads it into HeroCardSouce.
+        /// </summary>
+        public enum CardSourceType
+        {
+            NewHeroCard = HeroCardSouce.RewardGet,
+        }
+
         CText mTile;
 
         Button mCloseBg;

@@ -4,6 +4,8 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
+using Civilization.Lanuch.Serializer;
+using Civilization.Lanuch.Serializer;
 using Civilization.Launch.Delegate;
 using UnityEngine;
 using UnityEngine.UI;
