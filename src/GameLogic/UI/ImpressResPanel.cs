@@ -15,6 +15,7 @@ using Civilization.Lanuch.SystemText;
 using Civilization.Launch.Delegate;
 using Civilization.Core.UI;
 using Civilization.Launch.Event;
+using Civilization.Logic.InnerCity;
 
 namespace Civilization.GameLogic.UI {
     public partial class ImpressResPanel : FFBasePanel {
