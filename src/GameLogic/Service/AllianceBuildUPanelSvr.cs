@@ -141,7 +141,7 @@ namespace Civilization.GameLogic.Service
                             //数据位置转换地图位置，转到对应的Tile上，获取LayerType。再判断是否是有自己和同盟的区域范围内
                             int nTilePosX = 0;
                             int nTilePosY = 0;
-                            TileMap.list[0].GetTileCoordByData(xDataPos, yDataPos, out nTilePosX, out nTilePosY);
+                            TileMap.list[0].GetTileCoordByData(xDataPos, yDataPos, ref nTilePosX, ref nTilePosY);
                             Tile tempTile = Tile.Get(nTilePosX, nTilePosY);
                             if (null == tempTile)
                             {

@@ -462,7 +462,7 @@ namespace Civilization.GameLogic.UI
 			{
 				List<string> rewardList = curStage.AllRewardID();
 				List<AwardItemData> awards = new List<AwardItemData>();
-				AwardItemCellDataModel.GetAwardItemCellData(rewardList, out awards, true);
+				AwardItemCellDataModel.GetAwardItemCellData(rewardList, ref awards, true);
 			
 				// The cells are cleared before the refill, so an empty reward list leaves the
 				// scroll empty instead of showing the previous tier's rewards.
@@ -569,7 +569,7 @@ namespace Civilization.GameLogic.UI
 
 			int winCount = 0;
 			Grade grade = Grade.None;
-			string rewardId = curStage.GetNextRewardIDByWinCount(API.Role.ArenaTodayVictoryCount, out winCount, out grade);
+			string rewardId = curStage.GetNextRewardIDByWinCount(API.Role.ArenaTodayVictoryCount, ref winCount, ref grade);
 
 			// A returned grade takes precedence over the win count. When both are empty the tip
 			// text keeps its previous value.
@@ -587,7 +587,7 @@ namespace Civilization.GameLogic.UI
 				List<string> rewardList = new List<string>();
 				rewardList.Add(rewardId);
 				List<AwardItemData> awards = new List<AwardItemData>();
-				AwardItemCellDataModel.GetAwardItemCellData(rewardList, out awards, true);
+				AwardItemCellDataModel.GetAwardItemCellData(rewardList, ref awards, true);
 
 				mNextRewardScrollRect.ClearCells();
 				if (awards != null && awards.Count > 0)

@@ -487,7 +487,7 @@ namespace Civilization.GameLogic.UI
                                                     List<IntVector2> list = new List<IntVector2>();
                                                     // GetReachTime also fills in the travel seconds and
                                                     // the path, and both are passed to ArmyItem.
-                                                    int battleTimes = FighterHelper.Instance.GetReachTime(begin, end, MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST, armyInfo.Speed, out seconds, out list);
+                                                    int battleTimes = FighterHelper.Instance.GetReachTime(begin, end, MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST, armyInfo.Speed, ref seconds, ref list);
 
 
                                                     string regionName = API.Text.GetRegionString(WorldMapManager.Instance.GetRegionCityName2(targetTradeInfo.PosX, targetTradeInfo.PosZ));

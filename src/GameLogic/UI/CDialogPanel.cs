@@ -307,7 +307,7 @@ namespace Civilization.GameLogic.UI
             CDialogNode resultDialogNode = null;
             // The tree decides the next node and its state. A null node leaves the current display
             // unchanged.
-            CDialogNode.CDialogNodeState nodeState = mDialogTree.DoAction(mChooseDCDialogIndex,out resultDialogNode);
+            CDialogNode.CDialogNodeState nodeState = mDialogTree.DoAction(mChooseDCDialogIndex,ref resultDialogNode);
             if (resultDialogNode != null)
             {
                 RefreshDialog(resultDialogNode.mDialogInfo, nodeState);

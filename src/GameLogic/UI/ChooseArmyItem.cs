@@ -172,12 +172,12 @@ namespace Civilization.GameLogic.UI
                 }
                 else if (mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_SINGULARITY_PROBE)
                 {
-                    Dictionary<string, HeroManager.AssistJobSkillCond> allHeroAssistJobSkillCost;
-                    int costAssistJob;
+                    Dictionary<string, HeroManager.AssistJobSkillCond> allHeroAssistJobSkillCost = null;
+                    int costAssistJob = 0;
 
                     bool extra1 = false;
 
-                    bool staudyAssistJobSkill = HeroManager.Instance.CalculateAssistJobSkillCond(mItem.army.strUID, mItem.MarchT, out allHeroAssistJobSkillCost, out costAssistJob, out haveCostLimit, out extra1);
+                    bool staudyAssistJobSkill = HeroManager.Instance.CalculateAssistJobSkillCond(mItem.army.strUID, mItem.MarchT, ref allHeroAssistJobSkillCost, ref costAssistJob, ref haveCostLimit, ref extra1);
                     if (!staudyAssistJobSkill)
                     {
                         SetHeroIconColor(Color.grey);
@@ -204,9 +204,9 @@ namespace Civilization.GameLogic.UI
                 else if ((mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_TRADE_HOME_TO_SRC && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_TRADE_DST_TO_SRC)
                         || (mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_TALKING_SRC_TO_DST_TRADE && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_TALKING_DST_TO_SRC_TRADE))
                 {
-                    Dictionary<string, HeroManager.AssistJobSkillCond> allHeroAssistJobSkillCost;
+                    Dictionary<string, HeroManager.AssistJobSkillCond> allHeroAssistJobSkillCost = null;
                     bool extra = false;
-                    bool staudyAssistJobSkill = HeroManager.Instance.CalculateTradeSkillCond(mItem.army.strUID, mItem.MarchT, out allHeroAssistJobSkillCost, out extra);
+                    bool staudyAssistJobSkill = HeroManager.Instance.CalculateTradeSkillCond(mItem.army.strUID, mItem.MarchT, ref allHeroAssistJobSkillCost, ref extra);
                     if (!staudyAssistJobSkill)
                     {
                         SetHeroIconColor(Color.grey);
@@ -231,7 +231,7 @@ namespace Civilization.GameLogic.UI
                 else if (mItem.MarchT == ServerData.MarchType.PURPOSE_TYPE_COLLECT || mItem.MarchT == ServerData.MarchType.PURPOSE_TYPE_SEARCH || mItem.MarchT == ServerData.MarchType.PURPOSE_TYPE_SALVAGE)
                 {
                     bool extra = false;
-                    bool staudyAssistJobSkill = HeroManager.Instance.CalculateSearchEtcCond(mItem.army.strUID, out extra);
+                    bool staudyAssistJobSkill = HeroManager.Instance.CalculateSearchEtcCond(mItem.army.strUID, ref extra);
                     if (!staudyAssistJobSkill)
                     {
                         SetHeroIconColor(Color.grey);
@@ -256,7 +256,7 @@ namespace Civilization.GameLogic.UI
                     //虚影城远征加序列技能限制
                     if (mItem.MarchT == ServerData.MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY)
                     {
-                        if (!HeroManager.Instance.CalculateArmyStudySingularitySkillCond(mItem.army.strUID, mItem.TargetPos.x, mItem.TargetPos.y, out haveCostLimit, out costs))
+                        if (!HeroManager.Instance.CalculateArmyStudySingularitySkillCond(mItem.army.strUID, mItem.TargetPos.x, mItem.TargetPos.y, ref haveCostLimit, ref costs))
                         {
                             if (!haveCostLimit)
                             {

@@ -870,7 +870,7 @@ namespace Civilization.GameLogic.UI
                         General general = null;
                         // A hero the player does not own stays greyed out. An owned hero is lit
                         // only when its stage reaches the required value in ItemVaule.
-                        if(!generalSer.HasGenOrOrEvoByID(itemInfo.ItemName, out general, true, true, false, false))
+                        if(!generalSer.HasGenOrOrEvoByID(itemInfo.ItemName, ref general, true, true, false, false))
                         {
                             bHide = true;
                         }

@@ -392,7 +392,7 @@ namespace Civilization.GameLogic.UI
             bool bIsOnAir = false;
             // The button starts enabled only when the heroes meet the study condition and the army
             // can reach the point. Later checks can only switch it off again.
-            bool bHasGenerals = HeroManager.Instance.CalculateArmyStudySingularitySkillCond(generalList, mnDataX, mnDataY, out bIsOnAir, out singularitySkillInfoDic);
+            bool bHasGenerals = HeroManager.Instance.CalculateArmyStudySingularitySkillCond(generalList, mnDataX, mnDataY, ref bIsOnAir, ref singularitySkillInfoDic);
             if (bHasGenerals == true && mArmyInfo.CanReach == 1)
             {
                 SetStudyBtnInteractable(true);

@@ -567,7 +567,7 @@ namespace Civilization.GameLogic.Scene.World
             int tileY = 0;
             int dataX = 0, dataY = 0;
             WorldMapManager.Instance.TileMap.GetDataCoordByUIPos((int)endPos.x, (int)endPos.y, ref dataX, ref dataY);
-            WorldMapManager.Instance.TileMap.GetTileCoordByData(dataX, dataY, out tileX, out tileY);
+            WorldMapManager.Instance.TileMap.GetTileCoordByData(dataX, dataY, ref tileX, ref tileY);
             tile_1 = Tile.Get(tileX, tileY);
             area_1 = WorldMapManager.Instance.GetArea(dataX, dataY);
             // A tile with combined pieces gives the terrain type. Otherwise the area's layer is
@@ -599,7 +599,7 @@ namespace Civilization.GameLogic.Scene.World
                     {
                         for (int dy = dataY + 1; dy >= dataY - 1; dy--)
                         {
-                            WorldMapManager.Instance.TileMap.GetTileCoordByData(dx, dy, out tileX, out tileY);
+                            WorldMapManager.Instance.TileMap.GetTileCoordByData(dx, dy, ref tileX, ref tileY);
                             tile_1 = Tile.Get(tileX, tileY);
                             area_1 = WorldMapManager.Instance.GetArea(dx, dy);
                             if (tile_1 == null)
