@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.Service
                 CancelParams = varStore.GetObject() as VarStore;
                 // The same varStore is passed to the panel, so the callback slots travel with it;
                 // the panel is cached rather than rebuilt on each open.
-                mPanel = Helper.GUI.ShowPanelHigher<CommonTpsPanel>(varStore, _cache: true);
+                mPanel = Helper.GUI.ShowPanelHigher<CommonTpsPanel>(varStore);
                 // Event 99001 is raised by the panel to close without running either callback.
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 mPanel.AddEventListener((int)CommonTpsPanel.EventDefine.SureHandler, OnSureHanlder);

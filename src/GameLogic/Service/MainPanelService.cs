@@ -1214,7 +1214,7 @@ namespace Civilization.GameLogic.Service
             //本次联盟打开判断放在服务器
             if (API.DataService.StateRunning<AllianceService>())
             {
-                API.DataService.Get<AllianceService>().LaunchPanelService();
+                API.DataService.Get<AllianceService>().LaunchPanelService(false);
             }
         }
 

@@ -342,7 +342,7 @@ namespace Civilization.GameLogic.Service
                     logicStore.AddInt(city.nPosY);
                     logicStore.AddInt(nTroops);
                     logicStore.AddInt(mLevel);
-                    logicStore.AddObject(new ArmyForbidden());
+                    logicStore.AddObject(new ArmyForbidden(null, null));
                     logicStore.AddInt(mChallengeType);
 
                     ChooseArmyLogicChallenge logic = new ChooseArmyLogicChallenge(logicStore);

@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Tools
         /// <summary>
         /// 用于统一管理任意button的点击冷却
         /// </summary>
-        public bool Click(GameObject go, float time)
+        public bool Click(GameObject go, float time = 1f)
         {
             if (go == null)
                 return false;

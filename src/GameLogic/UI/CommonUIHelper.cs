@@ -208,9 +208,9 @@ namespace Civilization.GameLogic.UI
 
         public void ShowMsgBox(string text,
                         MessageBoxType type = MessageBoxType.OK,
-                        MessagePanel.MsgOkCallBack okCall = null,
+                        MessagePanel.MsgOkCallBack okCallBack = null,
                         VarStore okParams = null,
-                        MessagePanel.MsgOkCallBack cancelCall = null,
+                        MessagePanel.MsgOkCallBack cancelCallBack = null,
                         VarStore cancelParams = null,
                         string confrContent = "",
                         string cancelContent = "",
@@ -229,7 +229,7 @@ namespace Civilization.GameLogic.UI
                 }
                 if (MessageBox.Status == BaseService.PANEL_STATUS.RUNNING)
                 {
-                    MessageBox.ShowMsgPanel(text, type, okCall, okParams, cancelCall, cancelParams, confrContent, cancelContent, titleContent, showTipToggle, alwaysShow);
+                    MessageBox.ShowMsgPanel(text, type, okCallBack, okParams, cancelCallBack, cancelParams, confrContent, cancelContent, titleContent, showTipToggle, alwaysShow);
                 }
             }
         }
@@ -775,7 +775,7 @@ namespace Civilization.GameLogic.UI
         /// Progress is reported only while the panel is running. It does not start the panel, so
         /// StartLoading must come first.
         /// </summary>
-        public void LoadProgress(float cur, float total)
+        public void LoadProgress(float cur, float total = 1f)
         {
             if (Loading != null && Loading.Status == BaseService.PANEL_STATUS.RUNNING)
                 Loading.Progress(cur, total);

@@ -1254,7 +1254,7 @@ namespace Civilization.GameLogic.UI
                             if (heroInfo != null)
                             {
                                 VarStore varData = VarStore.CreateVarStore();
-                                varData.AddObject(new MaterialCard(heroInfo));
+                                varData.AddObject(new MaterialCard(heroInfo, 1));
                                 varData.AddObject(mGeneral);
                                 API.UIService.Open<ItemUsePanelService>(varData);
                                 return;

@@ -96,7 +96,7 @@ namespace Civilization.GameLogic.UI
         /// Alpha is forced to 0 first. With fade-in it tweens 0→1 over 0.3 s. Without fade-in it
         /// jumps to 1 and any leftover tween is disabled.
         /// </summary>
-        public virtual void Open(VarStore store)
+        public virtual void Open(VarStore store = null)
         {
             Active = true;
             Status = StatusEnum.Running;

@@ -281,7 +281,7 @@ namespace Civilization.GameLogic.UI {
                 API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_CostMoney_GetRes", importCostValue),
                             MessageBoxType.OK_CANCEL,
                             OnSureCost,
-                            var: dataStore
+                            okParams: dataStore
                             );
             } else {
                 // This runs when no import cost applies but the cooldown is still running. The
@@ -291,7 +291,7 @@ namespace Civilization.GameLogic.UI {
                        API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_CostMoney_GetRes", mNeedDiamondSum),
                             MessageBoxType.OK_CANCEL,
                             OnSureCost,
-                            var: dataStore
+                            okParams: dataStore
                             );
                     return;
                 }

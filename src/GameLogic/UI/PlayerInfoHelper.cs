@@ -75,9 +75,9 @@ namespace Civilization.GameLogic.UI
               int coodX,
               int coodY,
               string regionName,
-              long abandonTime,
-              long delayedTime,
-              long yield,
+              long abandonTime = 0,
+              long delayedTime = 0,
+              long yield = 0,
               long upgradeTime = -1,
               long buildFinishTime = -1,
               bool bCancelDestroyPersonal = false)
