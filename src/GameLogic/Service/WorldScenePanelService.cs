@@ -37,8 +37,8 @@ namespace Civilization.GameLogic.Service
 				// The panel is shown at the lowest layer so other panels draw above the world
 				// overlay.
 				mPanel = Helper.GUI.ShowPanelLowest2<WorldScenePanel>(varStore, true);
-				mPanel.AddEventListener((UInt32)WorldScenePanel.PCEvent.CLOSE, OnCloseHandler);
-				mPanel.AddEventListener((UInt32)EventDefine.UIPanel_BeShown, OnPanelShow);
+				mPanel.AddEventListener((int)WorldScenePanel.PCEvent.CLOSE, OnCloseHandler);
+				mPanel.AddEventListener((int)EventDefine.UIPanel_BeShown, OnPanelShow);
                 // False here appears to mean no immediate call at bind time, so the first refresh
                 // comes from the next guide change.
                 API.Role.BindProp("GuideID", OnGuideIDChange, false);
@@ -66,8 +66,8 @@ namespace Civilization.GameLogic.Service
                 API.Role.UnBindProp("GuideStep", OnGuideIDChange);
                 if (mPanel != null)
 				{
-					mPanel.RemoveEventListener((UInt32)WorldScenePanel.PCEvent.CLOSE, OnCloseHandler);
-					mPanel.RemoveEventListener((UInt32)EventDefine.UIPanel_BeShown, OnPanelShow);
+					mPanel.RemoveEventListener((int)WorldScenePanel.PCEvent.CLOSE, OnCloseHandler);
+					mPanel.RemoveEventListener((int)EventDefine.UIPanel_BeShown, OnPanelShow);
 				}
 				Helper.GUI.HidePanel<WorldScenePanel>();
 				return true;

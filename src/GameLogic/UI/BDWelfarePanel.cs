@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.UI
             }
         }
 
-        public BDWelfarePanel() : base(mResName: "BlueDiamondWelfarePanel")
+        public BDWelfarePanel() : base("BlueDiamondWelfarePanel")
         {
         }
 

@@ -13,7 +13,7 @@ namespace Civilization.GameLogic.UI
     /// </summary>
     public class BuffTestPanel: IPanel
     {
-        public BuffTestPanel() : base(mResName:"BuffTestPanel")
+        public BuffTestPanel() : base("BuffTestPanel")
         {
         }
 

@@ -142,7 +142,7 @@ namespace Civilization.GameLogic.UI
             API.Event.Remove(Launch.Event.EventDefine.Reserved_Message_Define_9, OnScreenChanged);
             base.OnDestroy();
         }
-        public override void Open(VarStore store)
+        public override void Open(VarStore store = null)
         {
             base.Open(store);
             // The binding is made with false and the handler is then called directly, so the list

@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.UI
             }
         }
 
-        public override void Open(VarStore store)
+        public override void Open(VarStore store = null)
         {
             base.Open(store);
             SetLanguageItem();
