@@ -495,7 +495,7 @@ namespace Civilization.GameLogic.Service
 
                     // The unlock screen opens only when the region is still locked and the data
                     // service reports SUCCESS for it. Any other result ignores the tap.
-                    if (mENUM_REGION_UNLOCK_RESULT == ENUM_REGION_UNLOCK_RESULT.SUCCESS && mRegionUnit.GetRegionState() == RegionState.NOTUNLOCK)
+                    if (mENUM_REGION_UNLOCK_RESULT == ENUM_REGION_UNLOCK_RESULT.SUCCESS && mRegionUnit.GetRegionState() == Civilization.Logic.InnerCity.RegionState.NOTUNLOCK)
                     {
                         VarStore mVarStore = VarStore.CreateVarStore();
                         mVarStore.AddInt(mRegionUnit.GetRegionID());

@@ -221,7 +221,7 @@ namespace Civilization.GameLogic.UI
                         this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder(@"ArmyDynamicStatus", (int)mItem.army.GetMoveStatus())));
                         this.SetHeroIconColor(Color.grey);
                     }
-                    else if (mItem.army.Status != ArmyStatus.Default)
+                    else if (mItem.army.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
                     {
                         this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder(@"ArmyStaticStatus", (int)mItem.army.Status)));
                         this.SetHeroIconColor(Color.grey);
@@ -279,14 +279,14 @@ namespace Civilization.GameLogic.UI
                         if (general.lHurtTime - API.GameTime.GetServerTimestamp > 0)
                         {
                             this.SetArmyStateTime(general.lHurtTime - API.GameTime.GetServerTimestamp, Color.red);
-                            this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder(@"ArmyStaticStatus", (int)ArmyStatus.Heal)));
+                            this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder(@"ArmyStaticStatus", (int)ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_HURT)));
                             this.SetHeroIconColor(Color.grey);
                             isSetButton = true;
                         }
                         else if (general.lTiredToTime - API.GameTime.GetServerTimestamp > 0)
                         {
                             this.SetArmyStateTime(general.lTiredToTime - API.GameTime.GetServerTimestamp, Color.red);
-                            this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder(@"ArmyStaticStatus", (int)ArmyStatus.Rest)));
+                            this.SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder(@"ArmyStaticStatus", (int)ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_TIRED)));
                             this.SetHeroIconColor(Color.grey);
                             isSetButton = true;
                         }

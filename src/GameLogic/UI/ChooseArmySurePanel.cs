@@ -1921,7 +1921,7 @@ namespace Civilization.GameLogic.UI
             {
                 // && binds tighter than ||. A real army is busy when it is not waiting outside the
                 // main city scene, or whenever its move status is not waiting.
-                if (mArmyInfo.army.Status != ArmyStatus.ARMY_STATUS_WAITING
+                if (mArmyInfo.army.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL
                     && API.Scene.CurSceneType != SceneManager.SceneType.MainCityScene
                     || mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {
@@ -1988,7 +1988,7 @@ namespace Civilization.GameLogic.UI
 
             if (mbRealArmy)
             {
-                if (mArmyInfo.army.Status != ArmyStatus.ARMY_STATUS_WAITING
+                if (mArmyInfo.army.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL
                     && API.Scene.CurSceneType != SceneManager.SceneType.MainCityScene
                     || mArmyInfo.army.GetMoveStatus() != Civilization.GameLogic.ServerData.ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {

@@ -1806,7 +1806,7 @@ namespace Civilization.GameLogic.UI
             {
                 mLeftArmyInfo[infoIndex].SetText(API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyDynamicStatus", (int)info.GetMoveStatus())));
             }
-            else if (info.Status != ARMY_STATUS.ARMY_STATUS_NULL)
+            else if (info.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
             {
                 mLeftArmyInfo[infoIndex].SetText(API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyStaticStatus", (int)info.Status)));
             }
@@ -1876,7 +1876,7 @@ namespace Civilization.GameLogic.UI
             {
                 mTextArmyState.text = API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyDynamicStatus", (int)info.GetMoveStatus()));
             }
-            else if (info.Status != ARMY_STATUS.ARMY_STATUS_NULL)
+            else if (info.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
             {
                 mTextArmyState.text = API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyStaticStatus", (int)info.Status));
             }

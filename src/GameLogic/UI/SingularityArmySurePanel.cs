@@ -682,7 +682,7 @@ namespace Civilization.GameLogic.UI
             {
                 // A real march needs the army in the city by move status. Its army status must
                 // also be in the city, unless the player is in the main city scene.
-                if ((mArmyInfo.army.Status != ArmyStatus.ARMY_STATUS_CITY
+                if ((mArmyInfo.army.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL
                      && API.Scene.CurSceneType != SceneManager.SceneType.MainCityScene)
                     || mArmyInfo.army.GetMoveStatus() != ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL)
                 {

@@ -111,7 +111,7 @@ namespace Civilization.GameLogic.View.Item
                     SetHeroIconColor(Color.grey);
                     SetButton(false);
                 }
-                else if (mItem.army.Status != ArmyStatus.Null)
+                else if (mItem.army.Status != ARMY_STATIC_STATUS.ARMY_STATIC_STATUS_NULL)
                 {
                     SetTextGeneralState(API.Text.GetUIString(API.StringHelper.StringBuilder("ArmyStaticStatus", ((int)mItem.army.Status))));
                     SetHeroIconColor(Color.grey);
