@@ -6,6 +6,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Network.Protos;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
