@@ -9,6 +9,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using System.Reflection;
+using PropertyInfo = System.Reflection.PropertyInfo;
 using System.Collections.Generic;
 
 

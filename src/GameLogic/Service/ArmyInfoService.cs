@@ -889,7 +889,7 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
             this.mAutoArmyRecord = new Civilization.GameLogic.ServerData.AutoArmyRecord();
-            this.mAutoArmyRecord.RegistCallback(new DelegateFunction<AutoArmyData>(this.OnAutoArmyRecordChange));
+            this.mAutoArmyRecord.RegistCallback(new Civilization.Core.Net.DelegateFunction<AutoArmyData>(this.OnAutoArmyRecordChange));
             this.mArmyDataView = new Civilization.GameLogic.ServerData.ArmyInfoDataView();
             return true;
         }
@@ -905,7 +905,7 @@ namespace Civilization.GameLogic.Service
             if (this.mAutoArmyRecord != null)
             {
                 this.mAutoArmyRecord.Destory();
-                this.mAutoArmyRecord.UnRegistCallback(new DelegateFunction<AutoArmyData>(this.OnAutoArmyRecordChange));
+                this.mAutoArmyRecord.UnRegistCallback(new Civilization.Core.Net.DelegateFunction<AutoArmyData>(this.OnAutoArmyRecordChange));
                 this.mAutoArmyRecord = null;
             }
             // The data view is not null-checked, so Destroy without a successful Create will throw
