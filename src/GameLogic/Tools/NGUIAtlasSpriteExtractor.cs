@@ -12,6 +12,18 @@ namespace Civilization.GameLogic.Tools
         public class SpriteEntry
         {
             public Texture2D tex;
+
+            /// <summary>
+            /// Frees the cut-out texture.
+            /// </summary>
+            public void Release()
+            {
+                if (tex != null)
+                {
+                    UnityEngine.Object.Destroy(tex);
+                    tex = null;
+                }
+            }
         }
 
         public static SpriteEntry ExtractSprite(UIAtlas atlas, int index, bool mipChain = false)
