@@ -184,7 +184,7 @@ namespace Civilization.GameLogic.UI
             {
                 // A subclass of none lists nothing and leaves the scroll unchanged.
                 SoldierSubClassEnum  soldierSubClass = DSerMgr.Ins.SubSoldierTypeInfoSer.GetSoldierSubClass(sst.SubType);
-                if (soldierSubClass != SoldierSubClassEnum.none)
+                if (soldierSubClass != SoldierSubClassEnum.None)
                 {
                     List<General> list = pinfoService.GetSoldierCardsBySoldierSubClassEnum(soldierSubClass);
                     if (list != null)
@@ -213,7 +213,7 @@ namespace Civilization.GameLogic.UI
 
         private void CancelBtnClick()
         {
-            this.API.UIService.Close<SoldierLearnPanelService>();
+            API.UIService.Close<SoldierLearnPanelService>();
         }
 
         private void OkBtnClick()
@@ -480,7 +480,7 @@ namespace Civilization.GameLogic.UI
             // object slot left null, and 2 is the open type. Keep this order.
             vs.AddObject(null);
             vs.AddInt((int)HeroSoldierInfoPanel.OpenType.Jump);
-            this.API.UIService.Open<HeroSoldierInfoPanelService>(vs);
+            API.UIService.Open<HeroSoldierInfoPanelService>(vs);
         }
 
     }
