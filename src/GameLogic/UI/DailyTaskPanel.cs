@@ -104,13 +104,13 @@ namespace Civilization.GameLogic.UI
             {
                 // Style 1 uses a fixed background. Every other style uses the view's configured
                 // path.
-                if (Civilization.Utility.API.Role.InnerCityStyle == 1)
+                if (API.Role.InnerCityStyle == 1)
                 {//华人城
-                    Utility.API.UITools.SetRawImage(mBGImage, ResourceDefine.BackgroundPath, "ChineseBusiness", "default");
+                    API.UITools.SetRawImage(mBGImage, ResourceDefine.BackgroundPath, "ChineseBusiness", "default");
                 }
                 else
                 {
-                    Utility.API.UITools.SetRawImage(mBGImage, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                    API.UITools.SetRawImage(mBGImage, ResourceDefine.BackgroundPath, ViewData.Background_Path);
                 }
 
             }
@@ -118,7 +118,7 @@ namespace Civilization.GameLogic.UI
             mMask = GetChild<RawImage>("Mask");
             if (mMask != null)
             {
-                Utility.API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
+                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path);
             }
 
             mDialogBtn = GetChild<CButton>("FF/DialogArea/Dialog/Bg");
@@ -146,14 +146,14 @@ namespace Civilization.GameLogic.UI
             stableImg = GetChild<CRawImage>("UIFrame/Safe/Icon");
             if (stableImg != null)
             {
-                Utility.API.UITools.SetRawImage(stableImg, ResourceDefine.ItemIcon,
+                API.UITools.SetRawImage(stableImg, ResourceDefine.ItemIcon,
              "Safe", "default");
             }
 
             boomImg = GetChild<CRawImage>("UIFrame/Prosperity/Icon");
             if (boomImg != null)
             {
-                Utility.API.UITools.SetRawImage(boomImg, ResourceDefine.ItemIcon,
+                API.UITools.SetRawImage(boomImg, ResourceDefine.ItemIcon,
              "Prosperity", "default");
             }
 
@@ -193,10 +193,10 @@ namespace Civilization.GameLogic.UI
             #endregion
             // Panel sizes depend on the screen aspect ratio, so the layout is recomputed when this
             // event fires.
-            Utility.API.Event.Add(EventDefine.Reserved_Message_Define_9, OnScreenChanged);
+            API.Event.Add(EventDefine.Reserved_Message_Define_9, OnScreenChanged);
             // Both properties share one handler because it always rewrites both labels.
-            Utility.API.Role.BindProp("CityBoom", OnPropChange);
-            Utility.API.Role.BindProp("CityStable", OnPropChange);
+            API.Role.BindProp("CityBoom", OnPropChange);
+            API.Role.BindProp("CityStable", OnPropChange);
 
         }
 
@@ -402,8 +402,8 @@ namespace Civilization.GameLogic.UI
                     {
                         mNPCNameTrans.gameObject.SetActive(false);
                         mPlayerNameTrans.gameObject.SetActive(true);
-                        mPlayerName.text = Utility.API.Role.Name;
-                        Utility.API.UITools.SetPortrait(mPlayerHeadIcon, Utility.API.Role.RoleIconID);
+                        mPlayerName.text = API.Role.Name;
+                        API.UITools.SetPortrait(mPlayerHeadIcon, API.Role.RoleIconID);
 
                         // The right inset is larger for player choices, leaving room beside the
                         // text for the player head and options.
@@ -414,7 +414,7 @@ namespace Civilization.GameLogic.UI
                     {
                         mNPCNameTrans.gameObject.SetActive(true);
                         mPlayerNameTrans.gameObject.SetActive(false);
-                        mNPCName.text = Utility.API.Text.GetStringPlus(data[mDialogIndex].Name);
+                        mNPCName.text = API.Text.GetStringPlus(data[mDialogIndex].Name);
                         mDialogContentTrans.offsetMax = new Vector2(-100, -10);
                         mDialogContentTrans.offsetMin = new Vector2(100, 10);
                     }
@@ -428,7 +428,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else
                     {
-                        context = Utility.API.Text.GetStringPlus(data[mDialogIndex].Context);
+                        context = API.Text.GetStringPlus(data[mDialogIndex].Context);
                     }
                     mDialogContent.text = context;
 
@@ -460,7 +460,7 @@ namespace Civilization.GameLogic.UI
                 // callback because the portrait size is only known after loading.
                 if (mNPCRawImage != null && !mCurrentAffairsItemData.Self)
                 {
-                    Utility.API.UITools.SetRawImage(mNPCRawImage, 
+                    API.UITools.SetRawImage(mNPCRawImage, 
                         ResourceDefine.CDialoguePanel_Model_Path, mCurrentAffairsItemData.Name, "default", true, OnLoadNPCImageReturn);
                 }
 
@@ -476,7 +476,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else if (mCurrentAffairsItemData != null && !string.IsNullOrEmpty(mCurrentAffairsItemData.BackGround))
                     {
-                        Utility.API.UITools.SetRawImage(mBGImage, ResourceDefine.CDialoguePanel_Model_Path,
+                        API.UITools.SetRawImage(mBGImage, ResourceDefine.CDialoguePanel_Model_Path,
                             mCurrentAffairsItemData.BackGround, "default");
                     }
                     else
@@ -485,7 +485,7 @@ namespace Civilization.GameLogic.UI
                         {
                             if (!string.IsNullOrEmpty(data[i].BackGround))
                             {
-                                Utility.API.UITools.SetRawImage(mBGImage, ResourceDefine.CDialoguePanel_Model_Path,
+                                API.UITools.SetRawImage(mBGImage, ResourceDefine.CDialoguePanel_Model_Path,
                                     data[i].BackGround, "default");
                                 break;
                             }
@@ -511,8 +511,8 @@ namespace Civilization.GameLogic.UI
 
         private void OnPropChange()
         {
-            mBoomAmount.text = Utility.API.Tools.CurrencyToString(Utility.API.Role.CityBoom);
-            mStableAmount.text = Utility.API.Tools.CurrencyToString(Utility.API.Role.CityStable);
+            mBoomAmount.text = API.Tools.CurrencyToString(API.Role.CityBoom);
+            mStableAmount.text = API.Tools.CurrencyToString(API.Role.CityStable);
         }
 
         void OnScreenChanged(ObjectEvent oEvent)
@@ -756,9 +756,9 @@ namespace Civilization.GameLogic.UI
                 mDialogBtn.onClick.RemoveListener(OnClickDialogBtnHandler);
                 mDialogBtn = null;
             }
-            Utility.API.Role.UnBindProp("CityBoom", OnPropChange);
-            Utility.API.Role.UnBindProp("CityStable", OnPropChange);
-            Utility.API.Event.Remove(EventDefine.Reserved_Message_Define_9, OnScreenChanged);
+            API.Role.UnBindProp("CityBoom", OnPropChange);
+            API.Role.UnBindProp("CityStable", OnPropChange);
+            API.Event.Remove(EventDefine.Reserved_Message_Define_9, OnScreenChanged);
 
             base.OnDestroy();
 
@@ -782,11 +782,11 @@ namespace Civilization.GameLogic.UI
 
         public void OnDesBtn()
         {
-            var mPerperityString = Utility.API.Tools.CurrencyToString(Utility.API.Role.CityBoom);
-            var mFStablfString = Utility.API.Tools.CurrencyToString(Utility.API.Role.CityStable);
+            var mPerperityString = API.Tools.CurrencyToString(API.Role.CityBoom);
+            var mFStablfString = API.Tools.CurrencyToString(API.Role.CityStable);
             // The message shows the current prosperity and stability values, formatted the same
             // way as the labels.
-            Utility.API.CommonUI.ShowMsgBox(Utility.API.Text.GetUIString("UI_HeroGPInter19", mPerperityString, mFStablfString),
+            API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_HeroGPInter19", mPerperityString, mFStablfString),
                 MessageBoxType.OK);
         }
     }
