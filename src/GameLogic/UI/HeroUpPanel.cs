@@ -194,18 +194,18 @@ namespace Civilization.GameLogic.UI
             // refers to the sorted order that the scroll rect is filled with.
             mHeroItemData.Sort((x, y) =>
             {
-                if (x.CanUse() == HeroItemLockType.Open && y.CanUse() == HeroItemLockType.Open)
+                if (x.CanUse() == HeroItemData.UseState.CanUse && y.CanUse() == HeroItemData.UseState.CanUse)
                 {
                     return x.index.CompareTo(y.index);
                 }
-                else if (x.CanUse() != HeroItemLockType.Open && y.CanUse() != HeroItemLockType.Open)
+                else if (x.CanUse() != HeroItemData.UseState.CanUse && y.CanUse() != HeroItemData.UseState.CanUse)
                 {
                     return x.index.CompareTo(y.index);
                 }
                 else
                 {
                     // A list that holds both open and non-open items orders by the lock-type value
-                    // itself, so which group comes first follows the HeroItemLockType enum order;
+                    // itself, so which group comes first follows the UseState enum order;
                     // within each group the original index keeps the source order.
                     return x.CanUse().CompareTo(y.CanUse());
                 }
@@ -218,7 +218,7 @@ namespace Civilization.GameLogic.UI
                 {
                     // The default selection is the first open item that is in stock; if none
                     // qualifies, index stays 0 and the first item in sorted order is selected.
-                    if (data.CanUse() == HeroItemLockType.Open && data.ItemCount > 0)
+                    if (data.CanUse() == HeroItemData.UseState.CanUse && data.ItemCount > 0)
                     {
                         index = i;
                         break;
@@ -247,7 +247,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The tip and the shop button are shown whenever an open breakthrough item has run
                 // out; nothing in this method hides them again when stock comes back.
-                if (mHeroItemData[i].CanUse() == HeroItemLockType.Open && mHeroItemData[i].ItemType == ItemType.HeroLevelBreach && mHeroItemData[i].ItemCount <= 0)
+                if (mHeroItemData[i].CanUse() == HeroItemData.UseState.CanUse && mHeroItemData[i].ItemType == ItemType.HeroLevelBreach && mHeroItemData[i].ItemCount <= 0)
                 {
                     mTipTxt.gameObject.SetActive(true);
                     mObtainBtn.gameObject.SetActive(true);

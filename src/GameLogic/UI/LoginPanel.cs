@@ -653,7 +653,7 @@ namespace Civilization.GameLogic.UI
             //清理连接状态
             try
             {
-                Api.Connect.Reset();
+                API.Connect.Reset();
             }
             catch (Exception err)
             {
@@ -937,7 +937,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The connection state is reset before each attempt; a failure here is logged and
                 // entry still proceeds.
-                Api.Connect.Reset();
+                API.Connect.Reset();
             }
             catch (Exception err)
             {
@@ -1263,8 +1263,8 @@ namespace Civilization.GameLogic.UI
         {
             // The listener removes itself after one choice; OnDestroy removes it too in case no
             // server was chosen.
-            Api.Event.Add(Civilization.Launch.Event.EventDefine.Choose_Server, this.ShowServerInfo);
-            Civilization.GameLogic.Service.UIService.Open<Civilization.GameLogic.Service.ChooseServerPanelService>();
+            API.Event.Add(Civilization.Launch.Event.EventDefine.Choose_Server, this.ShowServerInfo);
+            API.UIService.Open<Civilization.GameLogic.Service.ChooseServerPanelService>();
         }
 
         /// <summary>
@@ -1279,7 +1279,7 @@ namespace Civilization.GameLogic.UI
 
             this.FreshServerUI();
 
-            Api.Event.Remove(Civilization.Launch.Event.EventDefine.Choose_Server, this.ShowServerInfo);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.Choose_Server, this.ShowServerInfo);
         }
 
         public override void OnDestroy()
@@ -1377,7 +1377,7 @@ namespace Civilization.GameLogic.UI
             minputAccount = null;
             mbtnSureAccount = null;
 
-            Api.Event.Remove(Civilization.Launch.Event.EventDefine.Choose_Server, this.ShowServerInfo);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.Choose_Server, this.ShowServerInfo);
 
             if (m_GetAuthSessionTicketResponse != null)
             {

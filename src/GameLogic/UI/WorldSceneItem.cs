@@ -497,10 +497,10 @@ namespace Civilization.GameLogic.UI
             /// Rows whose data is not WorldSceneSubData, or whose tile has no TileInfo, return
             /// before any part is shown, so the parts keep whatever was visible before.
             /// </summary>
-            public override void SetData(object value)
+            public override void SetData(object obj)
             {
-                base.SetData(value);
-                mWorldSceneSubData = value as WorldSceneSubData;
+                base.SetData(obj);
+                mWorldSceneSubData = obj as WorldSceneSubData;
                 if (mWorldSceneSubData == null)
                 {
                     return;
