@@ -46,6 +46,13 @@ namespace Civilization.GameLogic.Define
 			/// </summary>
 			SS_MAX = 3
 		};
+		/// <summary>
+		/// Tab the assist learn panel opens on; the panel starts on the officer job.
+		/// </summary>
+		public enum AssistTabType
+		{
+			NormalOffice = AssistJobType.AJT_OFFICER,
+		};
 		public HeroAssistDef()
 		{
 		}

@@ -62,6 +62,16 @@ namespace Civilization.GameLogic.Service
         {
         }
 
+        /// <summary>
+        /// Hero filter values: a colour entry below Color3 means every colour, and All, the same
+        /// number as General.SoldierType.AllSolierType, means every soldier type.
+        /// </summary>
+        public enum Hero_Color_Filter
+        {
+            Color3 = 3,
+            All = 99,
+        }
+
         // 卡牌类型
         public enum Card_Type
         {

@@ -43,6 +43,7 @@ namespace Civilization.GameLogic.Service
             RNT_EXCHANEG_SHOP,
             RNT_STYLE,           //皮肤活动中心
             RNT_RUNIS,           //符文
+            RNT_SURVEY,          //问卷调查
             RNT_MAX,
         }
 

@@ -159,7 +159,7 @@ namespace Civilization.GameLogic.UI
                     string strTreadName = worldTrendSer.GetTrendName((int)WorldDef.AgeIDEnum.Renaissance);
                     mTipText.text = API.Text.GetUIString("UI_Ruins_05", strTreadName);
                 }
-                else if (mGeneral.SumState != General.GeneralSumState.GS_SUM_NORMAL)
+                else if (mGeneral.SumState != HeroAssistDef.SumState.SS_NONE)
                 {
                     bCanHire = false;
                     mLearnBtn.interactable = bCanHire;

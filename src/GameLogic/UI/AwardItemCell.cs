@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.UI
                 {
                     cRawImage.gameObject.SetActive(true);
                     heroImage.gameObject.SetActive(false);
-                    API.UITools.SetRawImage(cRawImage, data.ItemResPath, null);
+                    API.UITools.SetRawImage(cRawImage, data.ItemResPath);
                     numText.text = data.ItemCount.ToString();
                 }
                 nameText.text = API.Text.GetStringPlus(data.ItemName);

@@ -929,21 +929,21 @@ namespace Civilization.GameLogic.UI
         {
             if (mResult != null)
             {
-                switch ((Define.FightResultType)mSelectUnitdata.mBrrColResult)
+                switch ((FightResultType)mSelectUnitdata.mBrrColResult)
                 {
-                    case Define.FightResultType.Draw://平局
+                    case FightResultType.Draw://平局
                         API.UITools.SetRawImage(mResult, ResourceDefine.LanguageTexPath, "idraw", "default", true);
                         break;
-                    case Define.FightResultType.Win:
+                    case FightResultType.Win:
                         API.UITools.SetRawImage(mResult, ResourceDefine.LanguageTexPath, "ivictory", "default", true);
                         break;
-                    case Define.FightResultType.Failure:
+                    case FightResultType.Failure:
                         API.UITools.SetRawImage(mResult, ResourceDefine.LanguageTexPath, "idefeat", "default", true);
                         break;
-                    case Define.FightResultType.ALL_DIE:
+                    case FightResultType.ALL_DIE:
                         API.UITools.SetRawImage(mResult, ResourceDefine.LanguageTexPath, "alldie", "default", true);
                         break;
-                    case Define.FightResultType.NoFight:
+                    case FightResultType.NoFight:
                         API.UITools.SetRawImage(mResult, ResourceDefine.LanguageTexPath, "inowar", "default", true);
                         break;
                     default:
@@ -1017,19 +1017,19 @@ namespace Civilization.GameLogic.UI
             List<BattleDescItem> descList = new List<BattleDescItem>();
             switch (mBattleReport.result)
             {
-                case (int)Define.FightResultType.Draw:
+                case (int)FightResultType.Draw:
                     descList.Add(new BattleDescItem(API.Text.GetUIString("UIBattleReport_Draw")));
                     break;
-                case (int)Define.FightResultType.Win:
+                case (int)FightResultType.Win:
                     descList.Add(new BattleDescItem(API.Text.GetUIString("BattleReportWin")));
                     break;
-                case (int)Define.FightResultType.Failure:
+                case (int)FightResultType.Failure:
                     descList.Add(new BattleDescItem(API.Text.GetUIString("BattleReportLose")));
                     break;
-                case (int)Define.FightResultType.ALL_DIE:
+                case (int)FightResultType.ALL_DIE:
                     descList.Add(new BattleDescItem(API.Text.GetUIString("UIBattleReport_alldie")));
                     break;
-                case (int)Define.FightResultType.NoFight:
+                case (int)FightResultType.NoFight:
                     descList.Add(new BattleDescItem(API.Text.GetUIString("UIBattleReport_NoFight")));
                     break;
                 default:
@@ -1686,7 +1686,7 @@ namespace Civilization.GameLogic.UI
                     }
                 }
             }
-            else if (mSelectUnitdata.mBrrColResult == (int)Define.FightResultType.NoFight)
+            else if (mSelectUnitdata.mBrrColResult == (int)FightResultType.NoFight)
             {
                 if (mSelectUnitdata.mBrrColSubType == 0)// 防守方没有受伤害
                 {
@@ -1823,7 +1823,7 @@ namespace Civilization.GameLogic.UI
                 }
             }
             // A no-fight report shows only the side given by the sub type.
-            if (mSelectUnitdata.mBrrColResult == (int)Define.FightResultType.NoFight)
+            if (mSelectUnitdata.mBrrColResult == (int)FightResultType.NoFight)
             {
                 mBtnReview.gameObject.SetActive(false);
                 mBtnSwitch.gameObject.SetActive(false);

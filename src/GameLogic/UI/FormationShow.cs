@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.UI
 
         private void ShowFormationBG(string formationInfoName)
         {
-            API.UITools.SetRawImage(mRawImageFormation, API.StringHelper.StringBuilder(ResourceDefine.FormationPath, formationInfoName), null);
+            API.UITools.SetRawImage(mRawImageFormation, API.StringHelper.StringBuilder(ResourceDefine.FormationPath, formationInfoName));
         }
 
         /// <summary>

@@ -799,6 +799,13 @@ namespace Civilization.GameLogic.UI {
             S2C_SUB_MSG_MARKET_EXCHANGE = 1,
             S2C_SUB_MSG_MARKET_BUY = 2
         }
+        /// <summary>
+        /// Market requests: refresh the goods, buy a slot. Sub-message 3 is the resource trade.
+        /// </summary>
+        public enum C2SSubMsg {
+            C2S_SUB_MSG_MARKET_FRESH = 1,
+            C2S_SUB_MSG_MARKET_EXCHANGE = 2
+        }
 
         /// <summary>
         /// Sizes mShowArr and bounds every loop over the four resource tabs.

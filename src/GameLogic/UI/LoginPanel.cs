@@ -382,7 +382,7 @@ namespace Civilization.GameLogic.UI
                 logoBtn.onClick.AddListener(OnLogoClick);
             }
 
-            API.UITools.SetRawImage(backTex, API.StringHelper.StringBuilder("Local/Textures/", "LoginBackground"), null);
+            API.UITools.SetRawImage(backTex, API.StringHelper.StringBuilder("Local/Textures/", "LoginBackground"));
             mLogo = GetChild<CRawImage>("UI/logo");
             if (mLogo != null)
             {

@@ -727,7 +727,7 @@ namespace Civilization.GameLogic.UI
                 {
                     // The survey flag from the service record can light this dot independently of
                     // the summed other-task result.
-                    showTestRedPoint = redPointService.mRedPointRecord.GetRedFlag((int)RedPointDataService.RED_POINT_TYPE.SURVEY);
+                    showTestRedPoint = redPointService.mRedPointRecord.GetRedFlag((int)RedPointDataService.RedNoteType.RNT_SURVEY);
                 }
                     
                 bool showSumRedPoint = false;
