@@ -13,7 +13,7 @@ namespace Civilization.GameLogic.ServerData
         public string strName { get; private set; }
         public string strrRemarks { get; private set; }
         public bool bFlag { get; private set; }
-        public string strBelong { get; private set; }
+        public string strBelong { get; set; }
 
         public void SetData(VarStore varStore)
         {

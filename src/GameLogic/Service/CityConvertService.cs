@@ -240,7 +240,7 @@ namespace Civilization.GameLogic.Service
             varStore.AddObject(store);
             varStore.AddDelegate(null);
             varStore.AddObject(null);
-            CommonTpsPanelService commonService = API.UIService.Open<CommonTpsPanelService>(varStore);
+            API.UIService.Open<CommonTpsPanelService>(varStore);
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.UI
             mButton = GetComponent<Button>();
             // Only the name label is bound, so only strPlayerName is shown; the UID travels as
             // cell data.
-            mName = UITools.GetChild<CText>("Hero/Component/PlayerName/btnGoTo/txtCityName", gameObject);
+            mName = API.UITools.GetChild<CText>("Hero/Component/PlayerName/btnGoTo/txtCityName", gameObject);
 
             if (mButton != null)
             {

@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.UI
 
         public string UISvrName;
 
-        public FightTurnSceneData(OpenType openType, ReportFrom reportFrom, string cityUID, Vector3 cameraPos, string uisvrname = "")
+        public FightTurnSceneData(OpenType openType, ReportFrom reportFrom, string cityUID, Vector3 cameraPos = default(Vector3), string uisvrname = "")
         {
             mOpenType = openType;
             mTurnType = TurnType.InnerCity;

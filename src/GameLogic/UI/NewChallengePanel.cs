@@ -205,11 +205,11 @@ namespace Civilization.GameLogic.UI
                     General general = uievent.data.GetObject(0) as General;
                     if (general != null)
                     {
-                        // The event carries the general first and then the base info branch state,
-                        // in the order the receiver reads them.
+                        // The event carries the general first and then the card view kind, in the
+                        // order the receiver reads them, as the other challenge panels send it.
                         VarStore vs = VarStore.CreateVarStore();
                         vs.AddObject(general);
-                        vs.AddInt((int)HeroBranchPanel.BranchState.BASEINFO_STATE);
+                        vs.AddInt((int)HeroCardPhoto.Type.NPCCARD);
                         DispatchEvent(new UIEvent(ClickHero, vs));
                     }
                 }

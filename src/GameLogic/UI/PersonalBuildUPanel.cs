@@ -1047,7 +1047,7 @@ namespace Civilization.GameLogic.UI
                     WorldTrendDataService worldyDataService = API.DataService.Get<WorldTrendDataService>();
                     if (worldyDataService != null)
                     {
-                        if (worldyDataService.CurAgeId >= limtEra)
+                        if ((int)worldyDataService.CurAgeId >= limtEra)
                         {
                             this.State = UPGRADEITEM_STATE.SATISFY;
                             this.Condition = worldyDataService.GetTrendName(limtEra);

@@ -26,6 +26,24 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private string mConfigID;
 
+        /// <summary>
+        /// Unity needs this constructor to deserialize the row.
+        /// </summary>
+        public BuildSpeedUpInfo() { }
+
+        /// <summary>
+        /// An entry made by the panel rather than read from the table, such as the instant finish
+        /// for diamonds.
+        /// </summary>
+        public BuildSpeedUpInfo(int id, int cost, string optionTitle, string optionDesc, int count)
+        {
+            mID = id;
+            mCost = cost;
+            mOptionTitle = optionTitle;
+            mOptionDesc = optionDesc;
+            mCount = count;
+        }
+
         public string OptionTitle { get { return mOptionTitle; } }
         public string OptionDesc { get { return mOptionDesc; } }
         public int Count { get { return mCount; } }

@@ -15,7 +15,7 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mLevel;
         [SerializeField]
-        private int mCarryRes;
+        private float mCarryRes;
         [SerializeField]
         private int mColor;
         [SerializeField]
@@ -71,7 +71,7 @@ namespace Civilization.Lanuch.Serializer
         public int SubType { get { return mSubType; } }
         public int SoldierLvType { get { return mSoldierLvType; } }
         public int Level { get { return mLevel; } }
-        public int CarryRes { get { return mCarryRes; } }
+        public float CarryRes { get { return mCarryRes; } }
         public int Color { get { return mColor; } }
         public List<SI_ItemInfo> ConsumeItems { get { return mConsumeItems; } }
         public List<II_ItemInfo> SoldierConsume { get { return mSoldierConsume; } }
