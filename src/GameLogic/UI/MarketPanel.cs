@@ -316,7 +316,7 @@ namespace Civilization.GameLogic.UI
             mUnOpenPart.SetActive(false);
             mOpenPart.SetActive(true);
             API.Sound.PlayUIAudio("UI_OpenMarket");
-            mTimer.text = API.Text.GetUIString("UIMarketPanel003", Tools.ConvertSecsToHours(seconds));
+            mTimer.text = API.Text.GetUIString("UIMarketPanel003", ClientNet.Tools.ConvertSecsToHours(seconds));
             // When 0 seconds remain (no later restock today) the timer fires at once with a count
             // of 0, which calls SetTime again.
             Civilization.Core.Helpers.Helper.Timer.CreateCountTimer(TimerCountDownForMarket, seconds, OnTimerCount, null, false);
@@ -326,7 +326,7 @@ namespace Civilization.GameLogic.UI
         {
             if (iCount > 0)
             {
-                mTimer.text = API.Text.GetUIString("UIMarketPanel003", Tools.ConvertSecsToHours(iCount));
+                mTimer.text = API.Text.GetUIString("UIMarketPanel003", ClientNet.Tools.ConvertSecsToHours(iCount));
             }
             else if (iCount <= 0)
             {

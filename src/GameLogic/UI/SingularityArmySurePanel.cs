@@ -24,6 +24,7 @@ using Civilization.Launch.Helpers;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 using static Civilization.GameLogic.Define.HeroAssistDef;
+using HeroAssistDef = Civilization.GameLogic.Define.HeroAssistDef;
 
 #endregion
 

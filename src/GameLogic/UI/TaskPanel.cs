@@ -240,7 +240,7 @@ namespace Civilization.GameLogic.UI
             SearborneTradeDataService sbtservice = API.DataService.Get<SearborneTradeDataService>();
             // A task counts as trade either by its type or by being listed in the trade house's
             // new-task records, and trade tasks finish through their own button.
-            bool bTrade = taskMainInfo.Type == (int)TaskType.TDT_TRADE;
+            bool bTrade = taskMainInfo.Type == (int)TaskTypes.TASK_TYPE_TRADE_HOUSE_TASK1;
 
             if (!bTrade && mCurrentTask != null && sbtservice != null && sbtservice.mTradeHouseNewTaskUIDRec != null)
             {
@@ -251,7 +251,7 @@ namespace Civilization.GameLogic.UI
                 }
             }
 
-            bool bExchangeble = taskMainInfo.CriteriaType == (int)TaskCriType.TASK_CLASS_EXCHANGE;
+            bool bExchangeble = taskMainInfo.CriteriaType == (int)TaskCriteriaTypes.TASK_CRITERIA_TYPE_EXCHANGE;
             bool bNeedLoc = taskMainInfo.NeedLoc;
             // Buttons are only changed for task rows; selecting a heading leaves the previous
             // buttons as they are. At most one finish button shows, and go-to and exchange show
