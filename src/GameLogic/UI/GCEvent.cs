@@ -3,7 +3,7 @@ using UnityEngine.UI.Extends;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
-    /// Drag and scroll events of the talent preview list, as the list raises them.
+    /// Pointer events a loop list raises to its panel; the pointer data is the event's object 0.
     /// </summary>
     public enum GCEvent
     {
