@@ -11,7 +11,7 @@ namespace UnityEngine.UI.Extends
         public string Background_Path;
         public Graphic Background_Img;
         public bool Disable_WorldMap;
-        public int Child_Deep = 1;
+        public short Child_Deep = 1;
         public Renderer[] Mesh_Renderer;
         public RectTransform[] mAutoResizeByScreenChangedRectTrans;
         public float mAutoResizeByScreenChangedRectTransLength;
