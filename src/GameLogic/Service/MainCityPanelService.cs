@@ -16,6 +16,7 @@ using Civilization.Lanuch.SystemText;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml;
+using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Service;

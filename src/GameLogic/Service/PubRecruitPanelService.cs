@@ -491,7 +491,7 @@ namespace Civilization.GameLogic.Service
                 // The preview store begins with a -1 exploration result and the show type, and the
                 // caller's data follows them.
                 param.AddInt(-1); // 探索结果
-                param.AddInt((int)ShowType.SHOW_TYPE_PREVIEW);
+                param.AddInt((int)HeroDropCardsPanel.TabType.PREVIEW);
                 param.Append(uiEvent.data);
                 API.UIService.Open<HeroDropCardsPanelService>(param);
             }
