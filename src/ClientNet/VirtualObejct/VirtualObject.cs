@@ -22,6 +22,7 @@ namespace ClientNet.VirtualObejct
         private readonly List<string> mTableNames = new List<string>();
         private readonly Dictionary<string, ITable> mTables = new Dictionary<string, ITable>();
         private readonly Dictionary<string, int> mTableCols = new Dictionary<string, int>();
+        private readonly Dictionary<string, List<Action>> mBinds = new Dictionary<string, List<Action>>();
         private bool mCreated;
 
         public int PropCount { get { return mPropNames.Count; } }
@@ -76,6 +77,9 @@ namespace ClientNet.VirtualObejct
             return 0;
         }
 
+        /// <summary>
+        /// Sets each property in turn and calls what is bound to it.
+        /// </summary>
         public void SetProp(ref int index, int count, VarStore varStore)
         {
             for (int i = 0; i < count; i++)
@@ -84,7 +88,39 @@ namespace ClientNet.VirtualObejct
                 if (!mProps.ContainsKey(name))
                     mPropNames.Add(name);
                 mProps[name] = varStore.GetVar(index++);
+                List<Action> actions;
+                if (mBinds.TryGetValue(name, out actions))
+                {
+                    foreach (Action action in actions.ToArray())
+                    {
+                        if (action != null)
+                            action();
+                    }
+                }
             }
+        }
+
+        /// <summary>
+        /// Calls the action on each change of the property; with isFirstCall, once at once too.
+        /// </summary>
+        public void BindProp(string propertyName, Action callAction, bool isFirstCall = false)
+        {
+            List<Action> actions;
+            if (!mBinds.TryGetValue(propertyName, out actions))
+            {
+                actions = new List<Action>();
+                mBinds.Add(propertyName, actions);
+            }
+            actions.Add(callAction);
+            if (isFirstCall && callAction != null)
+                callAction();
+        }
+
+        public void UnBindProp(string propertyName, Action callAction)
+        {
+            List<Action> actions;
+            if (mBinds.TryGetValue(propertyName, out actions) && actions.Remove(callAction) && actions.Count == 0)
+                mBinds.Remove(propertyName);
         }
 
         /// <summary>

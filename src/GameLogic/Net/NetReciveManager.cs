@@ -5,11 +5,30 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.Net
 {
     public class NetReciveManager
     {
+        /// <summary>
+        /// Client custom message ids under the names some services send them by.
+        /// </summary>
+        public static class CLIENT_MSG
+        {
+            public const int CS_INNER_CITY_BUILD_SPEED_UP = ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING;
+            public const int CS_GUILD_MSG = ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD;
+        }
+
+        /// <summary>
+        /// Server custom message ids under the names some services register for them.
+        /// </summary>
+        public static class SC_MSG
+        {
+            public const int SC_INNER_CITY_BUILD_SPEED_UP = ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING;
+            public const int SC_GUILD_BUY_PASS_MSG = ServerMsgDefine.SERVER_CUSTOMMSG_GUILD;
+        }
+
         private Dictionary<int, List<OnCustom>> mCustoms = new Dictionary<int, List<OnCustom>>();
         private TableSystem mTable;
         private VirtualObjectSystem mVirtualObj;
