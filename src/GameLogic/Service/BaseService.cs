@@ -28,6 +28,11 @@ namespace Civilization.GameLogic.Service
             public const int RUNNING = 2;   //运行中
         }
 
+        /// <summary>
+        /// The event a panel dispatches when its close button is clicked.
+        /// </summary>
+        protected const int CloseButtonClick = GameConst.BUTTON_CLOSE;
+
         protected BaseService() : base()
         {
 
