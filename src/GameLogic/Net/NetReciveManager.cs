@@ -10,6 +10,22 @@ namespace Civilization.GameLogic.Net
 {
     public class NetReciveManager
     {
+        /// <summary>
+        /// Custom message codes the client sends that have no entry in ClientMsgDefine.
+        /// </summary>
+        public static class CLIENT_MSG
+        {
+            public const int CS_INNER_CITY_BUILD_SPEED_UP = 1301;
+        }
+
+        /// <summary>
+        /// Custom message codes the server sends that have no entry in ServerMsgDefine.
+        /// </summary>
+        public static class SC_MSG
+        {
+            public const int SC_INNER_CITY_BUILD_SPEED_UP = 1301;
+        }
+
         private Dictionary<int, List<OnCustom>> mCustoms = new Dictionary<int, List<OnCustom>>();
         private TableSystem mTable;
         private VirtualObjectSystem mVirtualObj;

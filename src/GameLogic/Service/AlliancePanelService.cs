@@ -229,7 +229,7 @@ namespace Civilization.GameLogic.Service
         void OnQueryAlliancePosition(BubbleEventBase bEvent)
         {
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddInt((int)ServerMsgDefine.C2S_GUILD_MSG.QUERY_GUILD_POS_INFO);
+            varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_POS_INFO);
             Helper.Net.SendCustom(301, varStore);
         }
 		void OnCloseHandler(BubbleEventBase bEvent)
@@ -347,7 +347,7 @@ namespace Civilization.GameLogic.Service
         public void OnQueryAllianceInfo()
         {
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddInt((int)ServerMsgDefine.C2S_GUILD_MSG.QUERY_GUILD_INFO);
+            varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_INFO);
             Helper.Net.SendCustom(301, varStore);
         }
 
@@ -355,13 +355,13 @@ namespace Civilization.GameLogic.Service
         void QueryCityInfos()
         {
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddInt((int)ServerMsgDefine.S2C_GUILD_MSG.S2C_GUILD_REQUEST_GUILD_CITY_INFO);
+            varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_GUILD_CITY_INFO);
             Helper.Net.SendCustom(301, varStore);
         }
         void QueryGridInfos()
         {
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddInt((int)ServerMsgDefine.S2C_GUILD_MSG.QUERY_GRID);
+            varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_GUILD_GRID);
             Helper.Net.SendCustom(301, varStore);
         }
 

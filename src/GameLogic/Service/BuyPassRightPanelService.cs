@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                API.Recived.RegistCustomCallback(NetReciveManager.SC_MSG.SC_GUILD_BUY_PASS_MSG, OnBuyPassRightHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnBuyPassRightHandler);
                 // The callback registered just above is removed in Destroy, not Stop, so it stays
                 // active between Stop and the next Start.
                 API.Serial.GetSerializerAsync<WorldAreaSerializer>(OnWorldAreaSerializerConfigLoad);
@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.Service
             VarStore _varstore = VarStore.CreateVarStore();
             _varstore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_BUY_PASS_RIGHT);
             _varstore.AddInt(mProvinceID);
-            Helper.Net.SendCustom(NetReciveManager.CLIENT_MSG.CS_GUILD_MSG, _varstore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, _varstore);
         }
 
         void OnBuyPassRightHandler(VarStore args)
@@ -143,7 +143,7 @@ namespace Civilization.GameLogic.Service
                 VarStore _varstore = VarStore.CreateVarStore();
                 _varstore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_PASS_RIGHT);
                 _varstore.AddInt(mProvinceID);
-                Helper.Net.SendCustom(NetReciveManager.CLIENT_MSG.CS_GUILD_MSG, _varstore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, _varstore);
 
             }
             else
@@ -172,7 +172,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {   
-                API.Recived.UnRegistCustomCallback(NetReciveManager.SC_MSG.SC_GUILD_BUY_PASS_MSG, OnBuyPassRightHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnBuyPassRightHandler);
                 Helper.GUI.DestroyPanel<BuyPassRightPanel>();
                 return true;
             }

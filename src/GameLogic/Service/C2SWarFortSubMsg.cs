@@ -10,5 +10,6 @@ namespace Civilization.GameLogic.Service
 		C2SWF_QUERY_WAR_FORT_INFO = 1,
 		C2SWF_QUERY_ALL_WAR_FORT_INFO = 2,
 		C2SWF_QUERY_GROUP_RECRUIT_INFO = 3,
+		C2S_CONSCRIPT = 4,
 	}
 }

@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.Service
         private void QueryFortInfo(int posX, int posY)
         {
             VarStore sendData = VarStore.CreateVarStore();
-            sendData.AddInt((int)C2SWarFortSubMsg.C2S_QUERY_RECRUIT_INFO);
+            sendData.AddInt((int)C2SWarFortSubMsg.C2SWF_QUERY_GROUP_RECRUIT_INFO);
             sendData.AddInt(posX);
             sendData.AddInt(posY);
             Helper.Net.SendCustom(C2SMapActionMsg.C2S_MAP_WAR_FORT, sendData);

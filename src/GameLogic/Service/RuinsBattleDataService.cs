@@ -586,8 +586,8 @@ namespace Civilization.GameLogic.Service {
     /// 是否需要屏蔽地区信息
     /// </summary>
     public bool InvisibleRegionInfo(int regionID) {
-      // Island hiding applies whenever the player's island state is anything other than ISP_NONE.
-      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_NONE) {
+      // Island hiding applies whenever the player's island state is anything other than ISP_CLOSED.
+      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_CLOSED) {
         return regionID == 5022;
       }
 
@@ -598,7 +598,7 @@ namespace Civilization.GameLogic.Service {
     /// 屏蔽地图上显示的遗迹交易所等
     /// </summary>
     public bool InvisiblePosInfo(int areaID) {
-      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_NONE
+      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_CLOSED
           && TileMap.list != null && TileMap.list.Count > 0 && TileMap.list[0] != null) {
         Area parentArea = TileMap.list[0].mapData.GetAreaByIndex((ushort)areaID);
         if (parentArea != null && parentArea.parent == 5022) {
@@ -610,7 +610,7 @@ namespace Civilization.GameLogic.Service {
     }
 
     public bool InvisiblePosInfo(Area area) {
-      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_NONE
+      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_CLOSED
           && area != null && area.parent == 5022) {
         return true;
       }
@@ -619,7 +619,7 @@ namespace Civilization.GameLogic.Service {
     }
 
     public bool InvisiblePosInfo(int x, int y) {
-      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_NONE) {
+      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_CLOSED) {
         // Hides the named island city and the sea area around it.
         return WorldMapManager.Instance.GetRegionCityName2(x, y) == "City-S5-R22" || InvisibleSeaArea(x, y);
       }
@@ -628,7 +628,7 @@ namespace Civilization.GameLogic.Service {
     }
 
     public bool InvisibleSeaArea(int x, int y) {
-      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_NONE) {
+      if (API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_CLOSED) {
         // Corners must stay in order around the shape (A, B, C, D), or the paired-edge test in
         // IsPointInRectangle no longer describes the area.
         return IsPointInRectangle(new Vector2(x, y), new Vector2(5216, 3842),

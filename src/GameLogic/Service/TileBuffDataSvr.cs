@@ -95,7 +95,7 @@ namespace Civilization.GameLogic.Service
                     break;
                 case CityType.CONF_CITY_TYPE_WAR_FORT:
                     VarStore fortVar = VarStore.CreateVarStore();
-                    fortVar.AddInt((int)C2SWarFortSubMsg.CONSULT); //info type  查询
+                    fortVar.AddInt((int)C2SWarFortSubMsg.C2SWF_QUERY_WAR_FORT_INFO); //info type  查询
                     fortVar.AddInt(x);
                     fortVar.AddInt(y);
                     Helper.Net.SendCustom(WAR_FORT_QUERY_MSG, fortVar);
@@ -120,7 +120,7 @@ namespace Civilization.GameLogic.Service
             //查询 成功/失败
             S2CWarWarnSubMsg infoType = (S2CWarWarnSubMsg)varStore.GetInt(index++);
             // Failed queries leave any earlier cached entry for the tile unchanged.
-            if (infoType == S2CWarWarnSubMsg.ASK_SUCCESS)
+            if (infoType == S2CWarWarnSubMsg.S2CWW_QUERY_WAR_WARN_INFO)
             {
                 int lostType = varStore.GetInt(index++);     //0-没阻断，无消耗，1-阻断，有消耗
                 int effectID = varStore.GetInt(index++);    //buff展示 效果对应指挥部状态id-副本id
@@ -152,7 +152,7 @@ namespace Civilization.GameLogic.Service
             int index = 2;
             //查询 成功/失败   
             S2CWarFortSubMsg infoType = (S2CWarFortSubMsg)varStore.GetInt(index++);
-            if (infoType == S2CWarFortSubMsg.ASK_SUCCESS)
+            if (infoType == S2CWarFortSubMsg.S2CWF_QUERY_WAR_FORT_INFO)
             {
                 int lostType = varStore.GetInt(index++);     //0-没阻断，无消耗，1-阻断，有消耗
                 int isAlive = varStore.GetInt(index++);  //1-存在，2-已摧毁

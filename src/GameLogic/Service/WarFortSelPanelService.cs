@@ -130,7 +130,7 @@ namespace Civilization.GameLogic.Service
             S2CWarFortSubMsg resultSubType = (S2CWarFortSubMsg)varStore.GetInt(position++);
             // Only Deploy replies are handled; other 417 sub-types share this callback and are
             // ignored.
-            if (resultSubType != S2CWarFortSubMsg.Deploy)
+            if (resultSubType != S2CWarFortSubMsg.S2CWF_QUERY_WAR_FORT_INFO)
             {
 
                 return;

@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.Service
             int position = 2;
 
             S2CWarWarnSubMsg resultSubType = (S2CWarWarnSubMsg)varStore.GetInt(position++);
-            if (resultSubType != S2CWarWarnSubMsg.Select)
+            if (resultSubType != S2CWarWarnSubMsg.S2CWW_QUERY_WAR_WARN_INFO)
             {
                 return;
             }

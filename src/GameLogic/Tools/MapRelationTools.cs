@@ -458,9 +458,9 @@ namespace Civilization.GameLogic.Tools
 			RuinsBattleDataService ruinsData = API.DataService.Get<RuinsBattleDataService>();
 			if(ruinsData != null)
             {
-				// This check applies while the island state is anything but ISP_NORMAL, unlike the
-				// position overload, which tests against ISP_CLOSED.
-				if(ruinsData.InvisiblePosInfo(region.AreaID) && API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_NORMAL)
+				// This check applies while the island state is anything but ISP_CLOSED, as in the
+				// position overload.
+				if(ruinsData.InvisiblePosInfo(region.AreaID) && API.Role.IslandSurviveState != ISLAND_MSG.IsLandSurvivePlayerState.ISP_CLOSED)
                 {
 					return RegionRelationLogic.GUILD_RELATION_ENEMY;
 				}

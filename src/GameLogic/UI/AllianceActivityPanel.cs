@@ -38,6 +38,17 @@ namespace Civilization.GameLogic.UI
         public const int OnRankBtnClickEvent2 = 10005;
         private AllianceActivityMain mAllianceActivityMain;
         #endregion
+
+        public void AddEventListener(uint type, OnBubbleEventHandler function)
+        {
+            AddEventListener((int)type, function);
+        }
+
+        public void RemoveEventListener(uint type, OnBubbleEventHandler function)
+        {
+            RemoveEventListener((int)type, function);
+        }
+
         public AllianceActivityRecord mAllianceActivityRecord;
         #region UI
         private GameObject oldPanel;

@@ -526,26 +526,26 @@ namespace Civilization.GameLogic.UI {
                 return mNowChooseType;
             } else {
                 switch (mBuildType) {
-                    case (int)BuildType.BUILD_TYPE_FARM:
-                    case (int)BuildType.BUILD_TYPE_FARM_PART:
+                    case (int)BuildType.BUILD_TYPE_FARMLAND:
+                    case (int)BuildType.BUILD_TYPE_SUB_FARMLAND:
                         if (IsHasValue(ResType.RESOURCE_TYPE_CROP)) {
                             return ResType.RESOURCE_TYPE_CROP;
                         }
                         break;
-                    case (int)BuildType.BUILD_TYPE_LOGGING_MILL:
-                    case (int)BuildType.BUILD_TYPE_LOGGING_MILL_PART:
+                    case (int)BuildType.BUILD_TYPE_Mill:
+                    case (int)BuildType.BUILD_TYPE_SUB_Mill:
                         if (IsHasValue(ResType.RESOURCE_TYPE_WOOD)) {
                             return ResType.RESOURCE_TYPE_WOOD;
                         }
                         break;
-                    case (int)BuildType.BUILD_TYPE_SMELTER:
-                    case (int)BuildType.BUILD_TYPE_SMELTER_PART:
+                    case (int)BuildType.BUILD_TYPE_METAL:
+                    case (int)BuildType.BUILD_TYPE_SUB_METAL:
                         if (IsHasValue(ResType.RESOURCE_TYPE_METAL)) {
                             return ResType.RESOURCE_TYPE_METAL;
                         }
                         break;
-                    case (int)BuildType.BUILD_TYPE_QUARRY:
-                    case (int)BuildType.BUILD_TYPE_QUARRY_PART:
+                    case (int)BuildType.BUILD_TYPE_STONE:
+                    case (int)BuildType.BUILD_TYPE_SUB_STONE:
                         if (IsHasValue(ResType.RESOURCE_TYPE_STONE)) {
                             return ResType.RESOURCE_TYPE_STONE;
                         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
+using Civilization.Lanuch.Serializer;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -24,6 +25,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             TransformBattleModel = table.GetValue("@TransformBattleModel");
             SoldierSubClass = (SoldierSubClassEnum)StringHelper.IntParse(table.GetValue("@SoldierSubClass"), 0);
             ActorType = StringHelper.IntParse(table.GetValue("@ActorType"), 0);
+            DeadEffect = GetItemInfo<SI_ItemInfo>(table.GetValue("@DeadEffect"));
         }
 
         public int SoldierType2 { get; private set; }
@@ -42,5 +44,9 @@ namespace Civilization.GameLogic.Xml.Serializer
         public string TransformBattleModel { get; private set; }
         public SoldierSubClassEnum SoldierSubClass { get; private set; }
         public int ActorType { get; private set; }
+        /// <summary>
+        /// Effect name and the second of the death at which it plays; null for a sub-type with none.
+        /// </summary>
+        public SI_ItemInfo DeadEffect { get; private set; }
     }
 }
