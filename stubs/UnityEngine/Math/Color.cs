@@ -238,7 +238,8 @@ namespace UnityEngine
     public struct LayerMask
     {
         int m_Mask;
-        static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+        /// <summary>The engine's built-in layers, then the user layers the game's code names (MainCity, March).</summary>
+        static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "MainCity", "March" };
 
         public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
