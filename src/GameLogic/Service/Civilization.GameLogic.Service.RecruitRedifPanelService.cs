@@ -250,7 +250,7 @@ namespace Civilization.GameLogic.Service
                         varStore.AddInt64(GetHasExistRedif(CityUID, corpsType));
                         varStore.AddObject(GetCorpsCostInfo(corpsType));
                         mPanel = Helper.GUI.ShowPanel<RecruitRedifPanel>(varStore);
-                        mPanel.AddEventListener((int)eUILogicDefine.UI_CloseUI, OnCloseHandler);
+                        mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                         // Event 1000 is the recruit button. It must be removed in Stop together
                         // with the close listener.
                         mPanel.AddEventListener(1000, OnRecruitRedif);
@@ -555,7 +555,7 @@ namespace Civilization.GameLogic.Service
                 // not call these handlers twice.
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener((int)eUILogicDefine.UI_CloseUI, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener(1000, OnRecruitRedif);
                 }
                 Helper.GUI.HidePanel<RecruitRedifPanel>();

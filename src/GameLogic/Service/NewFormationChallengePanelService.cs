@@ -116,9 +116,9 @@ namespace Civilization.GameLogic.Service
         {
             mPanel = Helper.GUI.ShowPanel<NewFormationChallengePanel>(varStore);
             mPanel.AddEventListener((int)EnumEventDefine.ClosePanel, OnCloseHandler);
-            mPanel.AddEventListener((int)EnumWorldEvent.NewFormationAttack, OnAttackHanlder);
-            mPanel.AddEventListener((int)EnumWorldEvent.NewFormationHeroClick, OnClickHeroHandler);
-            mPanel.AddEventListener((int)EnumWorldEvent.NewFormationReward, OnGetRewardHandler);
+            mPanel.AddEventListener(NewFormationChallengePanel.Attack, OnAttackHanlder);
+            mPanel.AddEventListener(NewFormationChallengePanel.ClickHero, OnClickHeroHandler);
+            mPanel.AddEventListener(NewFormationChallengePanel.ClickReward, OnGetRewardHandler);
             mPanel.AddEventListener((int)EnumEventDefine.AfterShowPanel, OnAfterShow);
             // This listener is added every time the panel opens but removed only in Destroy, not
             // in Stop.
@@ -478,9 +478,9 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener((int)EnumEventDefine.ClosePanel, OnCloseHandler);
-                mPanel.RemoveEventListener((int)EnumWorldEvent.NewFormationAttack, OnAttackHanlder);
-                mPanel.RemoveEventListener((int)EnumWorldEvent.NewFormationHeroClick, OnClickHeroHandler);
-                mPanel.RemoveEventListener((int)EnumWorldEvent.NewFormationReward, OnGetRewardHandler);
+                mPanel.RemoveEventListener(NewFormationChallengePanel.Attack, OnAttackHanlder);
+                mPanel.RemoveEventListener(NewFormationChallengePanel.ClickHero, OnClickHeroHandler);
+                mPanel.RemoveEventListener(NewFormationChallengePanel.ClickReward, OnGetRewardHandler);
                 mPanel.RemoveEventListener((int)EnumEventDefine.AfterShowPanel, OnAfterShow);
                 Helper.GUI.HidePanel<NewFormationChallengePanel>();
                 mPanel = null;

@@ -52,8 +52,8 @@ namespace Civilization.GameLogic.Service
                 // ShowPanelHigh is used here, while the nobility screen uses ShowPanel.
                 mPanel = Helper.GUI.ShowPanelHigh<NewHeroFormationInfoPanel>(varStore, true);
                 mPanel.AddEventListener((int)EnumUIEventID.Close,OnCloseHandler);
-                mPanel.AddEventListener((int)EnumHeroInfoData.SWITCH_FORMATION, OnSwitchFormationHandler);
-                mPanel.AddEventListener((int)EnumHeroInfoData.RESET_FORMATION, OnResetFormationHandler);
+                mPanel.AddEventListener(NewFormationUpgradeSubPanel.OnSwitchFormation, OnSwitchFormationHandler);
+                mPanel.AddEventListener(NewFormationUpgradeSubPanel.OnResetFormation, OnResetFormationHandler);
                 API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
                 // The notice channel is shared with other screens, so the handler reads the
                 // sub-message id itself and ignores the types it does not know.
@@ -68,8 +68,8 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener((int)EnumUIEventID.Close, OnCloseHandler);
-                mPanel.RemoveEventListener((int)EnumHeroInfoData.SWITCH_FORMATION, OnSwitchFormationHandler);
-                mPanel.RemoveEventListener((int)EnumHeroInfoData.RESET_FORMATION, OnResetFormationHandler);
+                mPanel.RemoveEventListener(NewFormationUpgradeSubPanel.OnSwitchFormation, OnSwitchFormationHandler);
+                mPanel.RemoveEventListener(NewFormationUpgradeSubPanel.OnResetFormation, OnResetFormationHandler);
                 API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
                 API.Recived.UnRegistCustomCallback((int)Civilization.GameLogic.Net.NetReciveID.SC_Custom_Notice, OnHeroCardInfoHandler);
 

@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.Service
                 mVarStore = varStore;
                 mPanel = Helper.GUI.ShowPanel<NobilityPanel>(varStore);
                 mPanel.AddEventListener((int)EnumUIEventID.Close, OnCloseHandler);
-                mPanel.AddEventListener((int)EnumNobilityCustomMsgType.CS_MSG_NobilityOperation, OnSendCustomMsgNobility);
+                mPanel.AddEventListener(NobilityPanel.ON_SEND_NOBILITY_MSG, OnSendCustomMsgNobility);
                 
                 // The property name must match the role property exactly, and the unbind in Stop
                 // uses the same string.
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 API.Role.UnBindProp("HonourNobility", OnHonourNobilityChange);
-                mPanel.RemoveEventListener((int)EnumNobilityCustomMsgType.CS_MSG_NobilityOperation, OnSendCustomMsgNobility);
+                mPanel.RemoveEventListener(NobilityPanel.ON_SEND_NOBILITY_MSG, OnSendCustomMsgNobility);
 				API.Recived.UnRegistCustomCallback((int)NetReciveID.SC_Custom_Nobility, OnNobilityMsgHandler);
 				mPanel.RemoveEventListener((int)EnumUIEventID.Close, OnCloseHandler);
                 Helper.GUI.HidePanel<NobilityPanel>();

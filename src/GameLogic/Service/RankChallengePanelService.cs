@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.Service
         {
             mPanel = Helper.GUI.ShowPanel<RankChallengePanel>(varStore);
             mPanel.AddEventListener(EventDefine.UIEVENT_BASE_CLOSE, OnCloseHandler);
-            mPanel.AddEventListener((int)EventTypeEnum.AttackEnemy, OnAttackHanlder);
+            mPanel.AddEventListener(RankChallengePanel.Attack, OnAttackHanlder);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener((int)EventTypeEnum.AttackEnemy, OnAttackHanlder);
+                mPanel.RemoveEventListener(RankChallengePanel.Attack, OnAttackHanlder);
                 mPanel.RemoveEventListener(EventDefine.UIEVENT_BASE_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<RankChallengePanel>();
                 mPanel = null;

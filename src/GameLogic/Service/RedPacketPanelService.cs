@@ -26,6 +26,10 @@ namespace Civilization.GameLogic.Service
         /// reply that arrives after Stop only refreshes the cached Packets.
         /// </summary>
         private RedPacketPanel mPanel;
+
+        private const int CloseButtonClick = DispatchEventDefine.UIEVENT_CLOSE;
+        private const int ShowEndEvent = DispatchEventDefine.PANELEVENT_SHOW;
+        private const int GetGiftButtonClick = RedPacketItem.ONGETGIFT;
        
 
         #region 所有礼包信息

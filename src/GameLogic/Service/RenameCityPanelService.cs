@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.Service
                 }
                 mPanel = Helper.GUI.ShowPanel<RenameCityPanel>(varStore);
                 mPanel.AddEventListener(CloseButtonClick, OnCloseHandler);
-                mPanel.AddEventListener(RenameSureBtn, OnClickSureChangeName);
+                mPanel.AddEventListener(RenameCityPanel.CLICK_SURECHANGENAME, OnClickSureChangeName);
 				return true;
 			}
 			
@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.Service
 			if(base.Stop())
             {
                 mPanel.RemoveEventListener(CloseButtonClick, OnCloseHandler);
-                mPanel.RemoveEventListener(RenameSureBtn, OnClickSureChangeName);
+                mPanel.RemoveEventListener(RenameCityPanel.CLICK_SURECHANGENAME, OnClickSureChangeName);
                 Helper.GUI.HidePanel<RenameCityPanel>();
                 mPanel = null;
                 return true;

@@ -229,6 +229,10 @@ namespace Civilization.GameLogic.UI {
         private void ImmediateGet() {
             GetSameFunc();
         }
+
+        private void OnImportHanlder() {
+            GetSameFunc();
+        }
         /// <summary>
         /// 两个强征按钮的共同方法
         /// </summary>
