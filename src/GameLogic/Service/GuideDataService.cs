@@ -2315,12 +2315,12 @@ namespace Civilization.GameLogic.Service
             mPanel = API.UIService.Get<DialoguePanelService>().mPanel;
             // The advance button is wired only after the dialogue panel reports it is shown, when
             // its child button exists.
-            mPanel.AddEventListener(BubbleEventDefine.Bubble_DialogueShow, OnShowDialoguePanelHandler);
+            mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowDialoguePanelHandler);
         }
 
         private void OnShowDialoguePanelHandler(BubbleEventBase bEvent)
         {
-            mPanel.RemoveEventListener(BubbleEventDefine.Bubble_DialogueShow, OnShowDialoguePanelHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowDialoguePanelHandler);
 
             mPanel = null;
             // nIndex counts clicks on the dialogue button for the current dialogue and is reset

@@ -97,7 +97,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickCloseHandler()
         {
-            this.DispatchEvent(new UIEvent((int)CloseEventIDDefine.CloseInEvent));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         public void Show(string title, string explain, Dictionary<string, string> contentDic)

@@ -411,7 +411,7 @@ namespace Civilization.GameLogic.UI
 
             // One listener is added per flight and removed again in OnFlyFinish. This stops
             // handlers piling up across repeated effects.
-            flyEffect.AddEventListener((int)Event_ID.E_FLY_FINISH, OnFlyFinish);
+            flyEffect.AddEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             flyEffect.CopyItem(mEffect.gameObject, TergetPosition(ResType), 0.5f);
             API.Sound.PlayUIAudio("UI_Produce");
         }        
@@ -499,7 +499,7 @@ namespace Civilization.GameLogic.UI
         {
             // Hiding the template after the flight lets the next PlayEffect reposition and
             // reactivate it.
-            flyEffect.RemoveEventListener((int)Event_ID.E_FLY_FINISH, OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             mEffect.gameObject.SetActive(false);
         }
 

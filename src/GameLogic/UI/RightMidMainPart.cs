@@ -261,7 +261,7 @@ namespace Civilization.GameLogic.UI
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService redPointDataService = API.DataService.Get<RedPointDataService>();
-                redPointDataService.AddEventListener((int)UITABLE.TABLE_EFFECT_SHOW, OnRedDispatchEveH);
+                redPointDataService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
             // Every subscription made here has a matching removal in OnDestroy. Add any new one to
             // both places.
@@ -870,7 +870,7 @@ namespace Civilization.GameLogic.UI
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService redPointDataService = API.DataService.Get<RedPointDataService>();
-                redPointDataService.RemoveEventListener((int)UITABLE.TABLE_EFFECT_SHOW, OnRedDispatchEveH);
+                redPointDataService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
             mRuinsBattleIcon = null;

@@ -177,7 +177,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickBtnCloseHandler()
         {
-            this.DispatchEvent(new UIEvent((int)CloseEventIDDefine.CloseInEvent));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         void OnClickUpgradeHandler()
