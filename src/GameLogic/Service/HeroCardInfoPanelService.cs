@@ -399,7 +399,7 @@ namespace Civilization.GameLogic.Service
             {
                 // A general with no assist job opens the learn panel, and every other job opens
                 // the info panel.
-                if (mGeneral.AssistJob == ENUM_GENERAL_JOB.ENUM_GENERAL_JOB_NONE)
+                if (mGeneral.AssistJob == Define.HeroAssistDef.AssistJobType.AJT_NONE)
                 {
                     API.UIService.Open<AssistLearnPanelService>(item.data);
                 }

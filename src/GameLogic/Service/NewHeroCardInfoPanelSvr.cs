@@ -363,7 +363,7 @@ namespace Civilization.GameLogic.Service
 			{
 				// A hero with no assist job opens the learn screen; any other job opens the info
 				// screen instead.
-				if(mGeneral.AssistJob == Job.NoJob)
+				if(mGeneral.AssistJob == Define.HeroAssistDef.AssistJobType.AJT_NONE)
 				{
 					API.UIService.Open<AssistLearnPanelService>(uiEvent.data);
 				}

@@ -208,15 +208,15 @@ namespace Civilization.GameLogic.Service {
             BuildType buildType = BuildType.BUILD_TYPE_REDIF_INFANTRY;
             if (general != null)
             {
-                if (general.nSoldier == (int)SoldierType.INFANTRY)
+                if (general.nSoldier == (int)Civilization.Launch.Define.GameDefine.SoldierType.SOLDIER_TYPE_FOOTMAN)
                 {
                     buildType = BuildType.BUILD_TYPE_REDIF_INFANTRY;
                 }
-                else if (general.nSoldier == (int)SoldierType.CAVALRY)
+                else if (general.nSoldier == (int)Civilization.Launch.Define.GameDefine.SoldierType.SOLDIER_TYPE_RIDER)
                 {
                     buildType = BuildType.BUILD_TYPE_REDIF_CAVALRY;
                 }
-                else if (general.nSoldier == (int)SoldierType.ARCHER)
+                else if (general.nSoldier == (int)Civilization.Launch.Define.GameDefine.SoldierType.SOLDIER_TYPE_ARCHER)
                 {
                     buildType = BuildType.BUILD_TYPE_REDIF_ARCHER;
                 }

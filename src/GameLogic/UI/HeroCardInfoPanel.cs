@@ -1408,7 +1408,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The policy button appears only for owned heroes with at least 80 policy and no
                 // assist job.
-                if (mFromType == HeroCardPhoto.Type.HASGET && mGeneral.Policy >= 80f && mGeneral.AssistJob == ProjectJob.None)
+                if (mFromType == HeroCardPhoto.Type.HASGET && mGeneral.Policy >= 80f && mGeneral.AssistJob == HeroAssistDef.AssistJobType.AJT_NONE)
                 {
                     mPolicyBtnShow.gameObject.SetActive(true);
                 }

@@ -342,7 +342,7 @@ namespace Civilization.GameLogic.UI
                 }
                 // General rewards the player already owns are swapped for that hero's upgrade
                 // material, so the list offers something useful instead of a duplicate hero.
-                if (item.nCardType == (int)eCardType.General && service.GetGeneralByID(item.strID) != null)
+                if (item.nCardType == HeroManager.Card_Type.HeroCard && service.GetGeneralByID(item.strID) != null)
                 {
                     finalitems[i] = new MaterialCard(heroSer.GetHeroUpMatByHeroId(item.strID), 1, false, 1, 0); ;
                 }
@@ -520,7 +520,7 @@ namespace Civilization.GameLogic.UI
             string desc1 = string.Empty;
             // This description is chosen by mTargetMatCard. UpdateTargetItem sets it to targetCard
             // just before calling this method, so both refer to the same card.
-            if (mTargetMatCard.nCardType == (int)eCardType.General)
+            if (mTargetMatCard.nCardType == HeroManager.Card_Type.HeroCard)
             {
                 string tempName = API.Text.GetNameString(API.StringHelper.StringBuilder("HeroSuit_", mTargetMatCard.nCharacterSuitID));
                 desc1 = API.Text.GetUIString("UI_SelectItem_Hero", tempName);
