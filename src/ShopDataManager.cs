@@ -754,8 +754,8 @@ public class ShopDataManager
         varStore.AddBool(bDomainAddress); 
        
         WWWLoader tLoader = new WWWLoader();
-        tLoader.AddEventListener((int) WWWLoaderEvent.LOADER_COMPLETE, OnLoadedComplete);
-        tLoader.AddEventListener((int)WWWLoaderEvent.LOADER_ERROR, OnLoadedError);
+        tLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoadedComplete);
+        tLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_ERROR, OnLoadedError);
         tLoader.Load(strFileName);
         tLoader.Start();
     }

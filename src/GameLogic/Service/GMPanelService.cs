@@ -42,9 +42,9 @@ namespace Civilization.GameLogic.Service
                 // it.
                 mLoader = new WWWLoader();
                 mLoader.Load("https://config.example/android/android_sh/config_out/GM.xml");
-                mLoader.AddEventListener((int)WWWEvent.ON_PROGRESS_EVENT, OnProgressEvent);
-                mLoader.AddEventListener((int)WWWEvent.ON_COMPLETE_EVENT, OnCompleteEvent);
-                mLoader.AddEventListener((int)WWWEvent.ON_ERROR_EVENT, OnErrorEvent);
+                mLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_PROGRESS, OnProgressEvent);
+                mLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnCompleteEvent);
+                mLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_ERROR, OnErrorEvent);
                 mLoader.Start();
                 API.Event.Add(EventDefine.GM_Command, OnReciveGMCommand);
                 return true;
@@ -57,9 +57,9 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 Helper.GUI.HidePanel<GMPanel>();
-                mLoader.RemoveEventListener((int)WWWEvent.ON_PROGRESS_EVENT, OnProgressEvent);
-                mLoader.RemoveEventListener((int)WWWEvent.ON_COMPLETE_EVENT, OnCompleteEvent);
-                mLoader.RemoveEventListener((int)WWWEvent.ON_ERROR_EVENT, OnErrorEvent);
+                mLoader.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_PROGRESS, OnProgressEvent);
+                mLoader.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnCompleteEvent);
+                mLoader.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_ERROR, OnErrorEvent);
                 mLoader.UnLoad();
                 API.Event.Remove(EventDefine.GM_Command, OnReciveGMCommand);
                 return true;

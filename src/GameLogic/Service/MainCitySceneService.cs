@@ -406,7 +406,7 @@ namespace Civilization.GameLogic.Service
 
             // The listener is added after Start is called, so a batch that completes synchronously
             // inside Start would not be seen by it.
-            mLoaderQueue.AddEventListener(LocalEventHandlerType.LOAD_BATCH_COMPLETED, OnLoadMainCitySceneComplete);
+            mLoaderQueue.AddEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoadMainCitySceneComplete);
         }
 
         private void LoadSceneConfig()
@@ -485,7 +485,7 @@ namespace Civilization.GameLogic.Service
                 return;
             }
             LogHelper.Log(" 流程日志： MainCitySceneService: OnLoadMainCitySceneComplete Load Complete ");
-            mLoaderQueue.RemoveEventListener(LocalEventHandlerType.LOAD_BATCH_COMPLETED, OnLoadMainCitySceneComplete);
+            mLoaderQueue.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoadMainCitySceneComplete);
 
             LoadScene();
 
