@@ -60,20 +60,20 @@ namespace Civilization.GameLogic.UI
             mMask = this.GetChild<RawImage>("UIFrame/Mask");
             if (mMask != null)
             {
-                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path, UIImgSourceType.Default, false);
+                API.UITools.SetRawImage(mMask, ResourceDefine.BackgroundPath, ViewData.Background_Path, "default", false);
             }
             mBgTex = this.GetChild<CRawImage>("UIFrame/Background");
             if (mBgTex != null)
             {
                 // The Luoyang inner-city style gets its own inn background; every other style uses
                 // the Han one.
-                if (API.Role.InnerCityStyle == (int)MapDef.InnerCityStyle.ICS_LUOYANG)
+                if (API.Role.InnerCityStyle == (int)Civilization.Logic.InnerCity.BuildStyle.EuropeStyle)
                 {
-                    API.UITools.SetRawImage(mBgTex, ResourceDefine.CDialoguePanel_Model_Path, "Luo_lvguan", UIImgSourceType.Default, false);
+                    API.UITools.SetRawImage(mBgTex, ResourceDefine.CDialoguePanel_Model_Path, "Luo_lvguan", "default", false);
                 }
                 else
                 {
-                    API.UITools.SetRawImage(mBgTex, ResourceDefine.CDialoguePanel_Model_Path, "Han_lvguan", UIImgSourceType.Default, false);
+                    API.UITools.SetRawImage(mBgTex, ResourceDefine.CDialoguePanel_Model_Path, "Han_lvguan", "default", false);
                 }
             }
             // The sort group, close button and scroll are used without null checks, so the prefab

@@ -305,7 +305,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The background matches the player's inner-city style. Only the LUO style differs
                 // from the default.
-                if (API.Role.InnerCityStyle == CityStyle.LUO)
+                if (API.Role.InnerCityStyle == (int)Civilization.Logic.InnerCity.BuildStyle.EuropeStyle)
                 {
                     API.UITools.SetRawImage(mBg, ResourceDefine.CDialoguePanel_Model_Path, "Luo_lvguan");
                 }
