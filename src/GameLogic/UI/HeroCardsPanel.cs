@@ -647,13 +647,13 @@ namespace Civilization.GameLogic.UI
                     mFrdatas = GetMetrialBooks();
                     break;
                 case 1://"弓兵"):
-                    mFrdatas = GetMetrialBookBySoldier((int)HeroSoldierType.GongJian);
+                    mFrdatas = GetMetrialBookBySoldier((int)Civilization.Launch.Define.GameDefine.SoldierType.SOLDIER_TYPE_ARCHER);
                     break;
                 case 2://"骑兵"):
-                    mFrdatas = GetMetrialBookBySoldier((int)HeroSoldierType.QiBin);
+                    mFrdatas = GetMetrialBookBySoldier((int)Civilization.Launch.Define.GameDefine.SoldierType.SOLDIER_TYPE_RIDER);
                     break;
                 case 3://"步兵"):
-                    mFrdatas = GetMetrialBookBySoldier((int)HeroSoldierType.BuBing);
+                    mFrdatas = GetMetrialBookBySoldier((int)Civilization.Launch.Define.GameDefine.SoldierType.SOLDIER_TYPE_FOOTMAN);
                     break;
             }
             if (mMaterialBookRect != null && mFrdatas != null)
