@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.Service
                     General general = new General(sInfo, true, 1);
                     VarStore vs = VarStore.CreateVarStore();
                     vs.AddObject<General>(general);
-                    vs.AddInt((int)HeroType.HT_Normal);
+                    vs.AddInt((int)HeroCardPhoto.Type.NPCCARD);
                     API.UIService.Open<NewHeroCardInfoPanelSvr>(vs);
                 }
             }

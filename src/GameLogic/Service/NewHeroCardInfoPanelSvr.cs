@@ -790,7 +790,7 @@ namespace Civilization.GameLogic.Service
 			// The result card opens even when mGeneral is null, in which case a null hero is
 			// passed on.
 			var data = Core.Var.VarStore.CreateVarStore ();
-			data.AddInt ((int)HERO_CARD_GET.UPGRADE);
+			data.AddInt ((int)HeroCardSouce.HeroUpgradeStage);
 			data.AddObject (mGeneral);
 			API.UIService.Open<GetHeroCradPanelService>(data);
 		}

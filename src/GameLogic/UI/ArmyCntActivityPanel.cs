@@ -240,7 +240,7 @@ namespace Civilization.GameLogic.UI
                 General general = new General(herodetailsInfo, true);
                 VarStore context = VarStore.CreateVarStore();
                 context.AddObject(general);
-                context.AddInt((int)NewCardInfoShowType.RECHARGE_LIST);
+                context.AddInt((int)HeroCardPhoto.Type.NPCCARD);
                 API.UIService.Open<NewHeroCardInfoPanelSvr>(context);
             }
 

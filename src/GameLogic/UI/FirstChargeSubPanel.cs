@@ -298,7 +298,7 @@ namespace Civilization.GameLogic.UI
                 General general = new General(heroInfo, true, 1);
                 VarStore haveVs = VarStore.CreateVarStore();
                 haveVs.AddObject(general);
-                haveVs.AddInt((int) HeroCardInfoPanelOpenType.ViewHero);
+                haveVs.AddInt((int)HeroCardPhoto.Type.NPCCARD);
                 API.UIService.Open<NewHeroCardInfoPanelSvr>(haveVs);
             }
         }
