@@ -225,7 +225,7 @@ namespace Civilization.GameLogic.Service
 		void OnClickDomain(BubbleEventBase bEvent)
         {
 			VarStore var = VarStore.CreateVarStore();
-			var.AddInt((int)SubPanelType.PlayerDomanType);
+			var.AddInt((int)UI.PlayerResInfoPanel.InitShowType.ShowLandInfo);
 			API.UIService.Open<PlayerResInfoPanelService>(var);
         }
 

@@ -157,7 +157,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (mData == null) return;
                 VarStore store = VarStore.CreateVarStore();
-                store.AddInt((int)PlayerSourceFrom.PlayerSource_Rank);
+                store.AddInt((int)RoleInfoPanelService.SourceType.FromRank);
                 store.AddString(mData.Name);
                 API.UIService.Open<RoleInfoPanelService>(store);
             }
