@@ -31,11 +31,14 @@ namespace GameServerStandIn
 
         public int GamePort { get; private set; }
 
+        public ChatServer Chat { get; private set; }
+
         public GameServer(string serverName, string minVersion)
         {
             mServerName = serverName;
             mMinVersion = minVersion ?? string.Empty;
-            World = new ServerWorld();
+            Chat = new ChatServer();
+            World = new ServerWorld(Chat);
         }
 
         /// <summary>
@@ -49,8 +52,10 @@ namespace GameServerStandIn
             mGame = new TcpListener(IPAddress.Loopback, 0);
             mGame.Start();
             GamePort = ((IPEndPoint)mGame.LocalEndpoint).Port;
-            StartThread("gateway-accept", () => Accept(mGateway, ServeGateway));
-            StartThread("game-accept", () => Accept(mGame, ServeGame));
+            Chat.Start();
+            StartThread("gateway-accept", () => Accept(mGateway.AcceptTcpClient, ServeGateway));
+            StartThread("game-accept", () => Accept(mGame.AcceptTcpClient, ServeGame));
+            StartThread("chat-accept", () => Accept(Chat.Accept, Chat.Serve));
         }
 
         public void Stop()
@@ -58,6 +63,7 @@ namespace GameServerStandIn
             mStopped = true;
             mGateway.Stop();
             mGame.Stop();
+            Chat.Stop();
             lock (mClients)
             {
                 foreach (TcpClient client in mClients)
@@ -76,14 +82,14 @@ namespace GameServerStandIn
             thread.Start();
         }
 
-        private void Accept(TcpListener listener, Action<TcpClient> serve)
+        private void Accept(Func<TcpClient> accept, Action<TcpClient> serve)
         {
             while (!mStopped)
             {
                 TcpClient client;
                 try
                 {
-                    client = listener.AcceptTcpClient();
+                    client = accept();
                 }
                 catch (Exception)
                 {

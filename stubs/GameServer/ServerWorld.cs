@@ -71,6 +71,8 @@ namespace GameServerStandIn
         public const int ERROR_ROLE_NOT_FOUND = 1006;
 
         private const int CUSTOM_HEARTBEAT = 17;
+        // The world channel (ChatTypeData.CHATROOMTYPE_WORLD).
+        private const int CHANNEL_WORLD = 1;
 
         private static readonly UniqueID SceneIdent = new UniqueID(1, 1);
 
@@ -81,12 +83,16 @@ namespace GameServerStandIn
         private int mNextAccountId = 1;
         private uint mNextIdent = 100;
 
-        public ServerWorld()
+        private readonly ChatServer mChat;
+
+        public ServerWorld(ChatServer chat)
         {
+            mChat = chat;
             mCustoms[CUSTOM_HEARTBEAT] = (session, args) => { };
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH] = OnPush;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PHONE_BIND] = OnPhoneBind;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PAY] = OnPay;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM] = OnChatRoom;
         }
 
         /// <summary>
@@ -116,7 +122,7 @@ namespace GameServerStandIn
             VarStore args = VarStore.CreateVarStore();
             args.AddString(string.Empty);
             args.AddString("127.0.0.1");
-            args.AddInt(0);
+            args.AddInt(mChat.Port);
             args.AddInt(HEARTBEAT_SECONDS);
             session.Send(NetEventCode.on_server_msg_version, args);
         }
@@ -412,6 +418,28 @@ namespace GameServerStandIn
         private void OnPhoneBind(GameSession session, VarStore args)
         {
             ChangeProp(session, "PhoneBindState", VAR_TYPE.VAR_TYPE_INT, args.GetInt(0));
+        }
+
+        /// <summary>
+        /// 111, request 0 (the role's chat data): the chat server's login string for the role
+        /// (208, 0), then the key of the world room (208, 1, channel 1).
+        /// </summary>
+        private void OnChatRoom(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != 0)
+            {
+                Console.WriteLine("GameServer: chat request " + args.GetInt(0) + " not served");
+                return;
+            }
+            VarStore login = VarStore.CreateVarStore();
+            login.AddInt(0);
+            login.AddString(mChat.IssueLogin(session.Role));
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM, login);
+            VarStore room = VarStore.CreateVarStore();
+            room.AddInt(1);
+            room.AddInt(CHANNEL_WORLD);
+            room.AddString(mChat.IssueRoom(CHANNEL_WORLD));
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM, room);
         }
 
         /// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.Threading;
 using ClientNet;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Net;
+using Fm_ChatNet;
 using GameServerStandIn;
 using SysUtils;
 using Xunit;
@@ -38,7 +40,7 @@ namespace Civilization.Tests.Net
             mReceiver.SetGameClient(mClient);
             mSender = mSock.GetGameSender();
             int[] codes = { NetEventCode.on_server_msg_version, NetEventCode.on_charge_validstring, NetEventCode.on_login_succeed,
-                NetEventCode.on_error_code, NetEventCode.on_add_object, NetEventCode.on_object_property_change };
+                NetEventCode.on_error_code, NetEventCode.on_add_object, NetEventCode.on_object_property_change, NetEventCode.on_custom };
             foreach (int code in codes)
             {
                 int c = code;
@@ -87,7 +89,7 @@ namespace Civilization.Tests.Net
             return answer;
         }
 
-        private void ConnectToGame(string account, string password)
+        private VarStore ConnectToGame(string account, string password)
         {
             bool connected = false;
             mSock.RegistCallBack(NetEventCode.on_connected, args => connected = true);
@@ -97,6 +99,7 @@ namespace Civilization.Tests.Net
             Assert.Equal("127.0.0.1", version.GetString(1));
             Assert.True(mReceiver.GetBeatInterval() > 0);
             Assert.True(mSender.Login(account, password, "device"));
+            return version;
         }
 
         [Fact]
@@ -185,6 +188,86 @@ namespace Civilization.Tests.Net
             Assert.False(closed);
             Assert.False(mEvents.Exists(e => e.Code == NetEventCode.on_login_succeed));
             Assert.False(mSock.Connected());
+        }
+
+        [Fact]
+        public void ChatLoginFromTheGameServerLetsTheClientIntoItsRoomAndChat()
+        {
+            VarStore version = ConnectToGame("erin", "pw");
+            GameNetData.ChatAddr = version.GetString(1);
+            GameNetData.ChatPort = version.GetInt(2);
+            WaitFor(NetEventCode.on_login_succeed);
+            VarStore create = VarStore.CreateVarStore();
+            create.AddInt(0);
+            create.AddWideStr("Talker");
+            create.AddInt(1);
+            Assert.True(mSender.CreateRole(ref create));
+            WaitFor(NetEventCode.on_login_succeed);
+            Assert.True(mSender.ChooseRole("Talker"));
+            WaitFor(NetEventCode.on_add_object);
+
+            VarStore ask = VarStore.CreateVarStore();
+            ask.AddInt(0);
+            ask.AddUTF8Str("{}");
+            Assert.True(mSender.Custom(111, ask));
+            VarStore login = WaitFor(NetEventCode.on_custom);
+            VarStore room = WaitFor(NetEventCode.on_custom);
+            Assert.Equal(208, login.GetInt(1));
+            Assert.Equal(0, login.GetInt(2));
+            Assert.Equal(1, room.GetInt(2));
+
+            NetChatConnect chat = new NetChatConnect();
+            VarStore entered = null;
+            VarStore message = null;
+            bool loggedIn = false;
+            chat.RegisterLoginChat(args => loggedIn = true);
+            chat.RegistCallback(S2CChatMsgType.S2C_EnterRoom, args => entered = args);
+            chat.RegistCallback(S2CChatMsgType.S2C_SignalMsgChat, args => message = args);
+            try
+            {
+                chat.SetLoginStr("chat:stale");
+                DateTime until = DateTime.UtcNow.AddMilliseconds(300);
+                while (DateTime.UtcNow < until)
+                {
+                    chat.UpdateChatSys();
+                    Thread.Sleep(2);
+                }
+                Assert.False(loggedIn);
+
+                chat.SetLoginStr(login.GetString(3));
+                PumpChat(chat, () => loggedIn);
+                Assert.True(chat.bLoginSuccess);
+
+                VarStore enter = VarStore.CreateVarStore();
+                enter.AddString(room.GetString(4));
+                Assert.True(chat.Send(C2SChatMsgType.C2S_EnterRoom, enter));
+                PumpChat(chat, () => entered != null);
+                Assert.Equal(room.GetInt(3), entered.GetInt(1));
+
+                VarStore say = VarStore.CreateVarStore();
+                say.AddInt64(entered.GetInt64(2));
+                say.AddString("hello");
+                say.AddString(string.Empty);
+                Assert.True(chat.Send(C2SChatMsgType.C2S_SignalRoomChat, say));
+                PumpChat(chat, () => message != null);
+                Assert.Equal("Talker", message.GetString(2));
+                Assert.Equal("hello", message.GetString(4));
+            }
+            finally
+            {
+                chat.UnInitNetWork();
+            }
+        }
+
+        private static void PumpChat(NetChatConnect chat, Func<bool> done)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(10);
+            while (!done())
+            {
+                Assert.True(DateTime.UtcNow < end, "timed out");
+                chat.UpdateChatSys();
+                Thread.Sleep(2);
+            }
         }
 
         [Fact]
