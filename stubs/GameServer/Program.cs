@@ -1,6 +1,6 @@
 // Stand-in for the game's server: a console program on 127.0.0.1 (see README). It answers the
-// gateway's text exchange and the game socket's messages (ClientNet.NetMessage framing) from a
-// small in-memory world.
+// gateway's text exchange, the game socket's messages (ClientNet.NetMessage framing) and the chat
+// server's from a small in-memory world.
 //
 // Usage: GameServer [port] [--list PATH] [--min-version VERSION]
 //   port           the gateway's port; without it, the port of the first server in the server list
@@ -57,7 +57,7 @@ namespace GameServerStandIn
 
             GameServer server = new GameServer(serverName, minVersion);
             server.Start(port);
-            Console.WriteLine("GameServer: gateway 127.0.0.1:" + server.GatewayPort + ", game 127.0.0.1:" + server.GamePort);
+            Console.WriteLine("GameServer: gateway 127.0.0.1:" + server.GatewayPort + ", game 127.0.0.1:" + server.GamePort + ", chat 127.0.0.1:" + server.Chat.Port);
 
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
