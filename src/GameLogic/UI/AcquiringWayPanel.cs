@@ -386,7 +386,7 @@ namespace Civilization.GameLogic.UI
                     }
                    
                     VarStore param3 = VarStore.CreateVarStore();
-                    param3.AddInt((int)ResearchUpdatePanel.ResearchType.ResearchBuild);
+                    param3.AddInt((int)ResearchPanelService.ResType.SoldierUnlock);
                     // Zero means no evolution target was found, so the shown soldier level is used
                     // instead. The value is never reset, so it can carry over from an earlier
                     // soldier show.
