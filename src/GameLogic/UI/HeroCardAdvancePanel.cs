@@ -420,7 +420,7 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore store = VarStore.CreateVarStore();
                 // The payload is a source enum followed by the General object, in that order.
-                store.AddInt((int)ENUM_DETAIL_SOURCE.HeroUpgradeMaterialCard);
+                store.AddInt((int)AcquirType.Hero);
                 store.AddObject(mGeneral);
                 DispatchEvent(new UIEvent(GET_WAY, store));
             }

@@ -363,7 +363,7 @@ namespace Civilization.GameLogic.UI
         void OnClickObtain()
         {
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddObject(new CDialogDataFromOuter((int)MenuTypeDefine.Menu_Class, "UI_ShopMeritorious_Title"));
+            varStore.AddObject(new CDialogDataFromOuter(20101, "UI_ShopMeritorious_Title"));
             API.UIService.Open<CDialogPanelService>(varStore);
             API.UIService.Close<HeroUpPanelService>();
         }
