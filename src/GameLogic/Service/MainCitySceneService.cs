@@ -375,7 +375,7 @@ namespace Civilization.GameLogic.Service
         private void SendChangeSceneResult(bool bEnterSceneSuccess)
         {
             VarStore resultStore = VarStore.CreateVarStore();
-            resultStore.AddInt((int) ViewSceneType.MAINSCENE);
+            resultStore.AddInt((int)SceneManager.SceneType.MainCityScene);
             resultStore.AddBool(bEnterSceneSuccess);
             API.Event.Send(EventDefine.Scene_Switch_Result, resultStore);
         }
