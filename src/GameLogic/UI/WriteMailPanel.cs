@@ -369,7 +369,7 @@ namespace Civilization.GameLogic.UI
                 {
                     // Only Normal emoji are inserted; other modes just close the emoji panel.
                     EmojiCellData cellData = bubbleEvent.data.GetObject(0) as EmojiCellData;
-                    if (cellData != null && cellData.Flag == (int)EmojiMode.Normal)
+                    if (cellData != null && cellData.Flag == EmojiSubPanel.FLAG_NORMAL)
                     {
                         string inputContent = API.UITools.BuildEmoji(cellData.Emoji);
                         // Emoji are appended at the end of the content, not at the caret, and
