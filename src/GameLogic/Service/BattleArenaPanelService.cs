@@ -33,8 +33,8 @@ namespace Civilization.GameLogic.Service
             eve_item_head = 2001,
         }
 
-        private Civilization.GameLogic.Model.BattleState mTodayBattleState = null;
-        private Civilization.GameLogic.Model.BattleState mTommorrowBattleState = null;
+        private Civilization.GameLogic.Model.BattleState mTodayBattleState = Civilization.GameLogic.Model.BattleState.None;
+        private Civilization.GameLogic.Model.BattleState mTommorrowBattleState = Civilization.GameLogic.Model.BattleState.None;
         private Civilization.GameLogic.UI.BattleArenaPanel mBattleArenaPanel = null;
         
         /// <summary>
@@ -228,14 +228,14 @@ namespace Civilization.GameLogic.Service
             varStore.AddObject(null);
             varStore.AddDelegate(null);
             varStore.AddObject(null);
-            Civilization.GameLogic.API.UIService.Open<Civilization.Main.UI.CommonTpsPanelService>(varStore);
+            Civilization.GameLogic.API.UIService.Open<Civilization.GameLogic.Service.CommonTpsPanelService>(varStore);
         }
 
         private void OnCreditShopBtnClick(BubbleEventBase bEvent)
         {
             Civilization.Core.Var.VarStore varStore = Civilization.Core.Var.VarStore.CreateVarStore();
-            varStore.AddObject(new Civilization.Main.UI.CDialogDataFromOuter(20001, "UI_ShopAthletics_Title", null, null));
-            Civilization.GameLogic.API.UIService.Open<Civilization.Main.UI.CDialogPanelService>(varStore);
+            varStore.AddObject(new Civilization.GameLogic.CDialogDataFromOuter(20001, "UI_ShopAthletics_Title", null, null));
+            Civilization.GameLogic.API.UIService.Open<Civilization.GameLogic.Service.CDialogPanelService>(varStore);
         }
 
         private void OnDescBtnOnClick(BubbleEventBase bEvent)
@@ -313,7 +313,7 @@ namespace Civilization.GameLogic.Service
                 Civilization.GameLogic.Model.NetData data = bEvent.data.GetObject(0) as Civilization.GameLogic.Model.NetData;
                 // The flag is only cleared on success, so after a failed claim the panel still
                 // shows the reward as claimable.
-                if (data != null && data.Error_Code == GameLogic.Model.New_ARENA_ERROR.NEW_ARENA_SUCCESS)
+                if (data != null && data.Error_Code == GameLogic.Model.ARENA_ERROR.ARENA_ERROR_SUCCESS)
                 {
                     mReceived = false;
                     System.Collections.Generic.List<string> reward = new System.Collections.Generic.List<string>();

@@ -275,7 +275,7 @@ namespace Civilization.GameLogic.Service
                 Civilization.GameLogic.Model.BattleArenaSignUpResult result = bEvent.data.GetObject(0) as Civilization.GameLogic.Model.BattleArenaSignUpResult;
                 // The screen closes only on success; on a failed sign-up it stays open so the
                 // player can change the picks.
-                if (result != null && result.Error == Civilization.GameLogic.Model.New_ARENA_ERROR.NEW_ARENA_SUCCESS)
+                if (result != null && result.Error == Civilization.GameLogic.Model.ARENA_ERROR.ARENA_ERROR_SUCCESS)
                 {
                     Civilization.GameLogic.API.UIService.Close<BattleArenaSignUpPanelService>();
                 }

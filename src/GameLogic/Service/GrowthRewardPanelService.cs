@@ -123,7 +123,7 @@ namespace Civilization.GameLogic.Service
                     // The hero card receives the General first and then HT_Normal, in that order.
                     General general = new General(sInfo, true, 1);
                     VarStore vs = VarStore.CreateVarStore();
-                    vs.AddObject<General>(general);
+                    vs.AddObject(general);
                     vs.AddInt((int)HeroType.HT_Normal);
                     API.UIService.Open<NewHeroCardInfoPanelSvr>(vs);
                 }

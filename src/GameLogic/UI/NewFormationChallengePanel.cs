@@ -489,7 +489,7 @@ namespace Civilization.GameLogic.UI
             FightTurnSceneData fightParam   = new FightTurnSceneData(FightTurnSceneData.OpenType.FormationChallenge,
                 ReportFrom.FormationChallenge, GetCityUID(), Vector2.zero, string.Empty);
             VarStore varStore               = VarStore.CreateVarStore();
-            varStore.AddObject<FightTurnSceneData>(fightParam);
+            varStore.AddObject(fightParam);
             API.UIService.Open<BattleReportPanelService>(varStore);
         }
 

@@ -2306,7 +2306,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickDeletePersonalSure(VarStore var)
         {
             VarStore commandVar = VarStore.CreateVarStore();
-            commandVar.AddInt((int)ServerMsgDefine.PLAYER_PERSONAL_COMMAND.PLAYER_PERSONAL_COMMAND_DELETE);
+            commandVar.AddInt(PersonalBuildDataService.CS_PSBUILDING_DISTORY);
             commandVar.AddInt(this.mnDatax);
             commandVar.AddInt(this.mnDatay);
             Helper.Net.SendCustom(332, commandVar);
@@ -2316,7 +2316,7 @@ namespace Civilization.GameLogic.UI
         public void OnCancelDestroyPersonal()
         {
             VarStore commandVar = VarStore.CreateVarStore();
-            commandVar.AddInt((int)ServerMsgDefine.PLAYER_PERSONAL_COMMAND.PLAYER_PERSONAL_COMMAND_RESET_DELETE);
+            commandVar.AddInt(PersonalBuildDataService.CS_PSBUILDING_CANCEL_DESTORY);
             commandVar.AddInt(this.mnDatax);
             commandVar.AddInt(this.mnDatay);
             Helper.Net.SendCustom(332, commandVar);

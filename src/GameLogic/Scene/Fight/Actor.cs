@@ -148,6 +148,11 @@ namespace Civilization.GameLogic.Scene.Fight
             get { return mActorId; }
         }
 
+        public int TeamId
+        {
+            get { return mTeamId; }
+        }
+
         public ActorBaseState State
         {
             get { return mCurState; }

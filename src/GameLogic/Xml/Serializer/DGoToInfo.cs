@@ -10,7 +10,7 @@ namespace Civilization.GameLogic.Xml.Serializer
     {
         public DGoToInfo(XMLNode table)
         {
-            Local = table.GetValue("@Local");
+            Local = (Civilization.GameLogic.Tools.LocalTypeEnum)StringHelper.IntParse(table.GetValue("@Local"), 0);
             TargetPos = table.GetValue("@TargetPos");
             OpenPanel = ParseStringList(table.GetValue("@OpenPanel"));
             ShowMsgBox = table.GetValue("@ShowMsgBox");
@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
         }
 
-        public string Local { get; private set; }
+        public Civilization.GameLogic.Tools.LocalTypeEnum Local { get; private set; }
         public string TargetPos { get; private set; }
         public List<string> OpenPanel { get; private set; }
         public string ShowMsgBox { get; private set; }
