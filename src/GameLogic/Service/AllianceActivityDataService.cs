@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.Service
                 API.Role.BindProp("BlackType", OnBlackPropChange);
                 // The overlay state is checked again after the tile map loads and after a scene
                 // switch, because the panel depends on the map being present.
-                Civilization.GameLogic.Scene.World.WorldMapManager.Instance.AddEventListener(Civilization.GameLogic.Event.EventDefine.TileMapInitFinished, TileMapInitFinished);
+                Civilization.GameLogic.Scene.World.WorldMapManager.Instance.AddEventListener((int)TileMap.WorldMapEvent.WORLD_MAP_INIT_FINISHED, TileMapInitFinished);
                 API.Event.Add(EventDefine.Scene_Switch, OnSwitchScene);
 
                 return true;
@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.Service
             {
                 API.Role.UnBindProp("BlackCurTain", OnBlackPropChange);
                 API.Role.UnBindProp("BlackType", OnBlackPropChange);
-                Civilization.GameLogic.Scene.World.WorldMapManager.Instance.RemoveEventListener(Civilization.GameLogic.Event.EventDefine.TileMapInitFinished, TileMapInitFinished);
+                Civilization.GameLogic.Scene.World.WorldMapManager.Instance.RemoveEventListener((int)TileMap.WorldMapEvent.WORLD_MAP_INIT_FINISHED, TileMapInitFinished);
                 API.Event.Remove(EventDefine.Scene_Switch, OnSwitchScene);
                 if (mAllianceActivityRecord != null)
                 {

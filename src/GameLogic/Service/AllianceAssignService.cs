@@ -85,7 +85,7 @@ namespace Civilization.GameLogic.Service
             if(uIEvent != null) {
                 // UI requests go to the server unchanged as guild sub-messages; the panel builds
                 // the payload.
-                Helper.Net.SendCustom((ENMGAME_SUB_MSG)ENMGAME_SUB_MSG.CS_MSG_DEC_GUILD, uIEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, uIEvent.data);
             }
         }
 

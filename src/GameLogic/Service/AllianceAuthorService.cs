@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.Service
         {
             UIEvent uIEvent = bEvent as UIEvent;
             if(uIEvent != null) {
-                Helper.Net.SendCustom((ENMGAME_SUB_MSG)ENMGAME_SUB_MSG.CS_MSG_DEC_GUILD, uIEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, uIEvent.data);
             }
         }
 

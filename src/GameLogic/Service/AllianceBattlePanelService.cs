@@ -217,7 +217,7 @@ namespace Civilization.GameLogic.Service
             data.AddInt(CS_SUB_MSG_GUILD_WAR_SWITCH);
             data.AddInt(open ? 1 : 0);
             data.AddInt(first ? 1 : 0);
-            Helper.Net.SendCustom((ENMGAME_SUB_MSG)ENMGAME_SUB_MSG.CS_MSG_DEC_SCENE, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, data);
         }
 
         private void OnSceneHandler(VarStore args)

@@ -729,10 +729,10 @@ namespace Civilization.GameLogic.Service
             // The action code is read from slot 2, and the fields after it are read in order by
             // the shared index.
             int index = 2;
-            ChallengeAction action = (ChallengeAction)varStore.GetInt(index++);
+            HeroChallengeRewardPanelService.S2C_GERNAL_CHANLLENG action = (HeroChallengeRewardPanelService.S2C_GERNAL_CHANLLENG)varStore.GetInt(index++);
             switch (action)
             {
-                case ChallengeAction.ACTION_WELCOME:
+                case HeroChallengeRewardPanelService.S2C_GERNAL_CHANLLENG.SC_CHALLENGE_MSG_GET_REWARD:
                     HeroChallengeRewardPanelService.GetReWardState state = (HeroChallengeRewardPanelService.GetReWardState)varStore.GetInt(index++);
                     int type = varStore.GetInt(index++);
                     int rewardID = varStore.GetInt(index++);
@@ -743,7 +743,7 @@ namespace Civilization.GameLogic.Service
                         API.CommonUI.ShowAwardPanel(awardItems);
                     }
                     break;
-                case ChallengeAction.ACTION_QUERY_BIG_REWARD:
+                case HeroChallengeRewardPanelService.S2C_GERNAL_CHANLLENG.SC_CHALLENGE_MSG_QUERY_REWARD:
                     // The dictionary is reused and cleared, not replaced, so the panel, which
                     // received it by reference, sees the new contents on refresh.
                     if (mRewardDic != null)
@@ -788,7 +788,7 @@ namespace Civilization.GameLogic.Service
                     int index = customEvent.data.GetInt(0);
                     int level = customEvent.data.GetInt(1);
                     VarStore varStore = VarStore.CreateVarStore();
-                    varStore.AddInt((int)ChallengeAction.ACTION_WELCOME);
+                    varStore.AddInt((int)HeroChallengeRewardPanelService.C2S_GERNAL_CHANLLENG.CS_CHALLENGE_MSG_GET_REWARD);
                     varStore.AddInt(index);
                     varStore.AddInt(level);
                     Helper.Net.SendCustom((int)PacketType.CUSTOM2_SC_CHALLENGE_QUERY_BIG_REWARD, varStore);

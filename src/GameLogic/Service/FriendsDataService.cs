@@ -477,7 +477,7 @@ namespace Civilization.GameLogic.Service
             {
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddBool(record.Data.Count > 0);
-                API.Event.Send(Event.FriendApplyRecord_Change, varStore);
+                API.Event.Send(Civilization.Launch.Event.EventDefine.FriendApplyRecord_Change, varStore);
             }
         }
 

@@ -99,12 +99,12 @@ namespace Civilization.GameLogic.Service
         {
             // Slot 2 holds the sub-message type and its payload starts at slot 3, which is why
             // both handlers are passed 3.
-            switch ((SCHongBao)args.GetInt(2))
+            switch ((AllianceService.SC_SUB_MSG)args.GetInt(2))
             {
-                case SCHongBao.SC_GIFT_LIST:
+                case AllianceService.SC_SUB_MSG.SC_GUILD_LIST_LUCK_GIFT:
                     OnGetGiftList(3, args);
                     break;
-                case SCHongBao.SC_GIFT:
+                case AllianceService.SC_SUB_MSG.SC_GUILD_REQUEST_LUCK_GIFT:
                     OnGetGift(3,args);
                     break;
             }

@@ -103,7 +103,7 @@ namespace Civilization.GameLogic.UI
         private void OnQueryPosAssignInfo()
         {
             VarStore sendVar = VarStore.CreateVarStore();
-            sendVar.AddInt((int)Define.GuildDefine.ENUM_ACTION_TYPE.ACTION_AssignmentPosition);
+            sendVar.AddInt((int)Service.AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_POS_ASSIGN_INFO);
             DispatchEvent(new UIEvent(SEND_CSMSG_ALLIANCE, sendVar));
         }
 
@@ -118,7 +118,7 @@ namespace Civilization.GameLogic.UI
             {
                 int nPosId = uiEvt.data.GetInt(0);
                 VarStore postData = VarStore.CreateVarStore();
-                postData.AddInt((int)Define.GuildDefine.ENUM_ACTION_TYPE.ACTION_SetGuildPosition);
+                postData.AddInt((int)Service.AllianceService.CS_SUB_MSG.CS_GUILD_ASSIGN_POS);
                 postData.AddWideStr(mPlayerName);
                 postData.AddInt(nPosId);
                 string strContent = API.Text.GetUIString("AllianceAssign003", mPlayerName);
@@ -142,7 +142,7 @@ namespace Civilization.GameLogic.UI
                 string curPlayerName = uiEvt.data.GetWideStr(0);
                 int nPosId = uiEvt.data.GetInt(1);
                 VarStore postData = VarStore.CreateVarStore();
-                postData.AddInt((int)Define.GuildDefine.ENUM_ACTION_TYPE.ACTION_ReplacePosition);
+                postData.AddInt((int)Service.AllianceService.CS_SUB_MSG.CS_GUILD_REPLACE_POS);
 
                 postData.AddWideStr(curPlayerName);
                 postData.AddWideStr(mPlayerName);

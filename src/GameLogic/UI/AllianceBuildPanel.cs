@@ -326,7 +326,7 @@ namespace Civilization.GameLogic.UI
                 var.AddInt(mnResType);
                 var.AddInt(mnRegionId);
                 var.AddObject(buildInfo);
-                EventBase ebase = new BubbleEvent(2001, var);
+                BubbleEventBase ebase = new BubbleEvent(2001, var);
                 DispatchEvent(ebase);
             }
         }

@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.UI
             PaymentConfigData paymentConfigData = Helper.shopHelper.GetPaymentConfigData(AssistItem);
             if (paymentConfigData != null)
             {
-                Civilization.GamePay.PayResult result = Helper.Sdk.Gamepay.Pay(paymentConfigData);
+                GamePay.PayResult result = Helper.Sdk.Gamepay.Pay(paymentConfigData);
             }
         }
     }

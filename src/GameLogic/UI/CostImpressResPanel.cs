@@ -346,7 +346,7 @@ namespace Civilization.GameLogic.UI
             if (thisCost > 0)
             {
                 API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_CostImpress_GetRes", thisCost),
-                    UnityEngine.UI.Extends.MessageBoxType.OK_CANCEL,
+                    Civilization.GameLogic.UI.MessageBoxType.OK_CANCEL,
                     OnSureCost,
                     uVarStore);
 
@@ -359,7 +359,7 @@ namespace Civilization.GameLogic.UI
                 if (API.Role.GetNextForceCollectTime - API.GameTime.GetServerTimestamp >= 0 && mNeedDiamondSum <= silverCount)
                 {                    
                     API.CommonUI.ShowMsgBox(API.Text.GetUIString("UI_CostMoney_GetRes", this.mNeedDiamondSum),
-                                            UnityEngine.UI.Extends.MessageBoxType.OK_CANCEL,
+                                            Civilization.GameLogic.UI.MessageBoxType.OK_CANCEL,
                                             OnSureCost,
                                             uVarStore);
                 }

@@ -218,7 +218,7 @@ namespace Civilization.GameLogic.UI
             PaymentConfigData paymentConfigData = Helper.shopHelper.GetPaymentConfigData(FastUpgradeItem);
             if (paymentConfigData!=null)
             {   
-                Civilization.GamePay.PayResult result = Helper.Sdk.Gamepay.Pay(paymentConfigData);
+                GamePay.PayResult result = Helper.Sdk.Gamepay.Pay(paymentConfigData);
             }
         }
 

@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.UI
                             // place.
                             for (int i = 0; i < mWelfareParams.WeekReward.Count; i++)
                             {
-                                RMB_SHOP_ITEM item = mWelfareParams.WeekReward[i];
+                                WeekMonthReward item = mWelfareParams.WeekReward[i];
                                 PaymentConfigData pcd = Helper.shopHelper.GetPaymentConfigData(item.shopItemID);                   
                                 if (pcd == null)
                                 {
@@ -82,7 +82,7 @@ namespace Civilization.GameLogic.UI
                         {
                             for (int i = 0; i < mWelfareParams.MonthReward.Count; i++)
                             {
-                                RMB_SHOP_ITEM item = mWelfareParams.MonthReward[i];
+                                WeekMonthReward item = mWelfareParams.MonthReward[i];
                                 PaymentConfigData pcd = Helper.shopHelper.GetPaymentConfigData(item.shopItemID);
                                 if (pcd == null)
                                 {
