@@ -260,7 +260,7 @@ namespace Civilization.GameLogic
                                 // Remaining free count is MaxTaskFreeCount minus TaskUsedCount.
                                 // For example, 5 minus 2 shows 3. The count only appears while the
                                 // task state lies between DOING and REWARDED.
-                                if (taskRec != null && taskRec.TaskState >= Civilization.GameLogic.Task.TaskStatusTypes.TASK_STATUS_DOING && taskRec.TaskState <= Civilization.GameLogic.Task.TaskStatusTypes.TASK_STATUS_REWARDED)
+                                if (taskRec != null && (int)taskRec.TaskState >= (int)Civilization.GameLogic.Task.TaskStatusTypes.TASK_STATUS_DOING && (int)taskRec.TaskState <= (int)Civilization.GameLogic.Task.TaskStatusTypes.TASK_STATUS_REWARDED)
                                 {
                                     string str = API.Text.GetStringPlus("UI_CDialog_TradeHouse_02", city, (taskRec.MaxTaskFreeCount - taskRec.TaskUsedCount).ToString());
                                     return str;

@@ -194,7 +194,10 @@ namespace Civilization.GameLogic.Service
                         int formationID = args.GetInt(3);
                         // The tab refresh is delayed by 0.2 seconds; the ids travel in a new store
                         // because this args store is not kept.
-                        Delay.Instance.AddDelay(0.2f, DelayShowFormationChangeEffect, VarStore.CreateVarStore().AddInt(lastFormationID).AddInt(formationID));
+                        VarStore ids = VarStore.CreateVarStore();
+                        ids.AddInt(lastFormationID);
+                        ids.AddInt(formationID);
+                        Delay.Instance.AddDelay(0.2f, DelayShowFormationChangeEffect, ids);
                     }
                     break;
             }

@@ -423,7 +423,7 @@ namespace Civilization.GameLogic.UI
 								VarStore  store = VarStore.CreateVarStore();
 								string name = string.Empty;
 								// A system army's name is a text key and is looked up.
-								if(armyItem.Type == DataType.NPC)
+								if(armyItem.Type == EnemyType.NPC)
 								{
 									name = API.Text.GetUIString(armyItem.Name);
 								}

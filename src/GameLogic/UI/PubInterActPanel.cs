@@ -1264,13 +1264,13 @@ namespace Civilization.GameLogic.UI
 
                 if (type != (int)PubRecruitPanelService.INTERACT_OPTYPE.INTERACT_MONEY_FOR_MONEY || mPubInter[i].state != PubRecruitPanelService.INTERACT_STATE.PUB_INTERACT_STATUS_START)
                 {
-                    PubInterChat character = new PubInterChat(strResource, true, mCardInfo.nIndex, mPubInter[i].interId, mPubInter[i].state, false);
-                    character.heroIconPath = API.UITools.GetHeroPath(mGeneral.strID);
+                    PubInterChat heroChat = new PubInterChat(strResource, true, mCardInfo.nIndex, mPubInter[i].interId, mPubInter[i].state, false);
+                    heroChat.heroIconPath = API.UITools.GetHeroPath(mGeneral.strID);
                     // A larger bottom gap goes only on the final line of the history, so the
                     // closing bubble stands apart from the rest.
                     if (i == mPubInter.Count - 1)
-                        character.nBotGap = 1;
-                    arrPubInterChat.Add(character);
+                        heroChat.nBotGap = 1;
+                    arrPubInterChat.Add(heroChat);
                 }
                 else
                 {

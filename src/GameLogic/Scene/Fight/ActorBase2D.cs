@@ -929,7 +929,7 @@ namespace Civilization.GameLogic.Scene.Fight
         {
             // If the type is neither melee nor ranged and the state is not 1, nothing plays and
             // the method returns false.
-            byte eAttackType = NativeToolsEx.GetActorAttackType(m_pActor);
+            byte eAttackType = (byte)NativeToolsEx.GetActorAttackType(m_pActor);
 
             // An attackState of 1 plays ForceAttack whatever the native attack type is.
             if (attackState == 1)
