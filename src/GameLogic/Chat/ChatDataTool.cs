@@ -148,7 +148,7 @@ namespace Civilization.GameLogic.Chat
         /// Joins parts with '∥' and no trailing separator. For example, {"a","b"} gives "a∥b", and
         /// an empty array gives an empty string.
         /// </summary>
-        public string CombinedBuildName(string[] strArgu)
+        public string CombinedBuildName(params string[] strArgu)
         {
             if (strArgu == null)
             {

@@ -8,13 +8,13 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class DrawRollRecordData
     {
-        public int ID { get; private set; }
+        public string ID { get; private set; }
         public int Times { get; private set; }
 
         public void SetData(VarStore varStore)
         {
             varStore.Position = 0;
-            ID = varStore.GetInt();
+            ID = varStore.GetString();
             Times = varStore.GetInt();
         }
     }
@@ -33,7 +33,7 @@ namespace Civilization.GameLogic.ServerData
         /// <summary>
         /// The row of the wheel, or null.
         /// </summary>
-        public DrawRollRecordData GetDrawRollRecordDataByID(int id)
+        public DrawRollRecordData GetDrawRollRecordDataByID(string id)
         {
             for (int i = 0; i < Data.Count; i++)
             {

@@ -2316,7 +2316,7 @@ namespace Civilization.GameLogic.Service
         /// <param name="dropID"></param>
         /// <param name="bNotSetPubPercent"></param>
         /// <returns></returns>
-        public List<MaterialCard> GetDropPercentData(int dropID, bool bNotSetPubPercent)
+        public List<MaterialCard> GetDropPercentData(int dropID, bool bNotSetPubPercent = false)
         {
             List<MaterialCard> ret = new List<MaterialCard>();
 

@@ -382,6 +382,22 @@ namespace Civilization.GameLogic.Tools
         }
 
         /// <summary>
+        /// The first length bytes as hex, two upper-case digits a byte: { 0x1A, 0x02 } gives "1A02".
+        /// </summary>
+        public string byteToHexStr(byte[] bytes, uint length)
+        {
+            StringBuilder text = new StringBuilder();
+            if (bytes != null)
+            {
+                for (int i = 0; i < length && i < bytes.Length; i++)
+                {
+                    text.Append(bytes[i].ToString("X2"));
+                }
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
         /// Signs a request with the access key: HMAC-SHA1, in base64, over the method, the path,
         /// the body and the headers and query values sorted by name, one per line as name:value.
         /// </summary>

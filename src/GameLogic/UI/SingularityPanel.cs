@@ -448,7 +448,7 @@ namespace Civilization.GameLogic.UI
                 // Both values pass through CurrencyToString and fill the two placeholders of the
                 // same current/max format.
                 mStudyProgressText.text = API.Text.GetUIString("HeroTalentTree015",
-                    new object[] { API.Tools.CurrencyToString(singularityInfo.curStudyValue, false), API.Tools.CurrencyToString(singularityInfo.maxStudyValue, false) });
+                    new object[] { API.Tools.CurrencyToString((long)singularityInfo.curStudyValue, false), API.Tools.CurrencyToString((long)singularityInfo.maxStudyValue, false) });
             }
 
             if (null != mPlayerAmountText)

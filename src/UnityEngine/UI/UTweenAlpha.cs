@@ -24,6 +24,7 @@ namespace UnityEngine
         private bool mCached;
         private float mDirection = 1f;
         private float mDelayLeft;
+        private System.Action<Civilization.Core.Var.VarStore> mOnFinished;
 
         /// <summary>
         /// Finds again what the alpha goes to.
@@ -90,13 +91,22 @@ namespace UnityEngine
             Play(1f);
         }
 
+        /// <summary>
+        /// Plays forward and calls onFinished once, when the tween reaches its end.
+        /// </summary>
+        public void PlayForward(System.Action<Civilization.Core.Var.VarStore> onFinished)
+        {
+            Play(1f, onFinished);
+        }
+
         public void PlayReverse()
         {
             Play(-1f);
         }
 
-        private void Play(float direction)
+        private void Play(float direction, System.Action<Civilization.Core.Var.VarStore> onFinished = null)
         {
+            mOnFinished = onFinished;
             mDirection = direction;
             mDelayLeft = delay;
             enabled = true;
@@ -131,6 +141,12 @@ namespace UnityEngine
             if ((mDirection > 0f && tweenFactor >= 1f) || (mDirection < 0f && tweenFactor <= 0f))
             {
                 enabled = false;
+                System.Action<Civilization.Core.Var.VarStore> onFinished = mOnFinished;
+                mOnFinished = null;
+                if (onFinished != null)
+                {
+                    onFinished(null);
+                }
             }
         }
     }
