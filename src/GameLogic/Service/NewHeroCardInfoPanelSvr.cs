@@ -363,7 +363,7 @@ namespace Civilization.GameLogic.Service
 			{
 				// A hero with no assist job opens the learn screen; any other job opens the info
 				// screen instead.
-				if(mGeneral.AssistJob == Job.NoJob)
+				if(mGeneral.AssistJob == Define.HeroAssistDef.AssistJobType.AJT_NONE)
 				{
 					API.UIService.Open<AssistLearnPanelService>(uiEvent.data);
 				}
@@ -790,7 +790,7 @@ namespace Civilization.GameLogic.Service
 			// The result card opens even when mGeneral is null, in which case a null hero is
 			// passed on.
 			var data = Core.Var.VarStore.CreateVarStore ();
-			data.AddInt ((int)HERO_CARD_GET.UPGRADE);
+			data.AddInt ((int)HeroCardSouce.HeroUpgradeStage);
 			data.AddObject (mGeneral);
 			API.UIService.Open<GetHeroCradPanelService>(data);
 		}
