@@ -43,7 +43,7 @@ namespace Civilization.GameLogic
                             mDialogInfo.CanChangeData = true;
                             // Special content replaces all configured lines with one generated
                             // line.
-                            if (mDialogInfo.SpecialContent != Civilization.GameLogic.Xml.Define.eSpecialContent.None)
+                            if (mDialogInfo.SpecialContent != DCDialogInfo.SpecialContentType.None)
                             {
                                 string content = GetSpecialContent(mDialogInfo.SpecialContent);
                                 mDialogInfo.Content.Clear();
