@@ -54,6 +54,12 @@ namespace Civilization.Core.Var
         /// <summary>
         /// Replaces the content with count values of src from index start.
         /// </summary>
+        public void Copy(VarStore src)
+        {
+            Clear();
+            Append(src);
+        }
+
         public void Copy(VarStore src, int start, int count)
         {
             Clear();

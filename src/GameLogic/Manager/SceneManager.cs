@@ -39,6 +39,14 @@ namespace Civilization.GameLogic.Manager
             Reborn = 5
         }
 
+        /// <summary>
+        /// The world map manager once its tile map has loaded, else null.
+        /// </summary>
+        public Civilization.GameLogic.Scene.World.WorldMapManager WorldMapMgr
+        {
+            get { return Civilization.GameLogic.Scene.World.WorldMapManager.Instance.Inited ? Civilization.GameLogic.Scene.World.WorldMapManager.Instance : null; }
+        }
+
         //当前Scene状态
         public SceneType CurSceneType { get; private set; }
 

@@ -228,7 +228,7 @@ namespace UnityEngine
             m_Body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
         }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Convert.ToBase64String(contents)); }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { AddField(fieldName, Convert.ToBase64String(contents)); }
         public byte[] data { get { return Encoding.UTF8.GetBytes(m_Body.ToString()); } }
         public Dictionary<string, string> headers { get { return m_Headers; } }
     }

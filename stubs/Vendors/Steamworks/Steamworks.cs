@@ -39,7 +39,7 @@ namespace Steamworks
         public ulong m_ulOrderID;
     }
 
-    public sealed class Callback<T> where T : struct
+    public sealed class Callback<T> : IDisposable where T : struct
     {
         public delegate void DispatchDelegate(T param);
 
@@ -56,6 +56,14 @@ namespace Steamworks
         public static Callback<T> Create(DispatchDelegate func)
         {
             return new Callback<T>(func);
+        }
+
+        /// <summary>
+        /// Unregisters the callback.
+        /// </summary>
+        public void Dispose()
+        {
+            m_Func = null;
         }
     }
 

@@ -254,11 +254,11 @@ namespace Civilization.GameLogic.Scene.World
 
         #region 镜头
         /// <summary>
-        /// Moves the view to a server tile. With bSelect the tile becomes the clicked one and its
-        /// details are asked for; bSnap moves at once instead of gliding. The tiles around it are
+        /// Moves the view to a server tile. With setGridColor the tile becomes the clicked one and its
+        /// details are asked for; autoScanToCenter moves at once instead of gliding. The tiles around it are
         /// asked for either way.
         /// </summary>
-        public void OnWorldMapGotoPos(int x, int y, bool bSelect = false, bool bSnap = false, int viewOffsetX = 0, int viewOffsetY = 0)
+        public void OnWorldMapGotoPos(int x, int y, bool setGridColor = false, bool autoScanToCenter = false, int viewOffsetX = 0, int offsetZ = 0)
         {
             if (TileMap == null)
             {
@@ -267,16 +267,16 @@ namespace Civilization.GameLogic.Scene.World
             int tileX = 0;
             int tileY = 0;
             TileMap.GetTileCoordByData(x, y, ref tileX, ref tileY);
-            if (bSnap)
+            if (autoScanToCenter)
             {
                 TileMap.MoveAndLookAtTileImmediately(tileX, tileY);
             }
             else
             {
-                TileMap.MoveAndLookAtTile(tileX, tileY, viewOffsetX, viewOffsetY);
+                TileMap.MoveAndLookAtTile(tileX, tileY, viewOffsetX, offsetZ);
             }
             CurDataCoord = new IntVector2(x, y);
-            if (bSelect)
+            if (setGridColor)
             {
                 CurClickCoord = new IntVector2(x, y);
                 QueryTile(x, y);
@@ -455,6 +455,13 @@ namespace Civilization.GameLogic.Scene.World
             int tileY = 0;
             TileMap.GetTileCoordByData(x, y, ref tileX, ref tileY);
             return Tile.Get(tileX, tileY);
+        }
+
+        public Tile GetTileByDataCoord(uint coord)
+        {
+            ushort x, y;
+            Civilization.Launch.Tools.MathTools.SplitShort(coord, out x, out y);
+            return GetTileByDataCoord(x, y);
         }
 
         public GameObject GetTopContainer(int x, int y)
@@ -694,6 +701,31 @@ namespace Civilization.GameLogic.Scene.World
             }
         }
 
+        /// <summary>
+        /// The barbarians on the map, by id.
+        /// </summary>
+        private Dictionary<string, Service.BarbarianInfo> mBarbarians = new Dictionary<string, Service.BarbarianInfo>();
+
+        public void AddMapBarbarian(Service.BarbarianInfo info)
+        {
+            mBarbarians[info.id] = info;
+        }
+
+        public void UpdateMapBarbarian(Service.BarbarianInfo info)
+        {
+            mBarbarians[info.id] = info;
+        }
+
+        public void DeleteMapBarbarian(string id)
+        {
+            mBarbarians.Remove(id);
+        }
+
+        public void ClearAllBarbarian()
+        {
+            mBarbarians.Clear();
+        }
+
         public T GetEffect<T>(string effectId) where T : DynamicEffectBase
         {
             return mEffects != null ? mEffects.GetEffect<T>(effectId) : null;
@@ -760,10 +792,10 @@ namespace Civilization.GameLogic.Scene.World
             return mapData != null ? mapData.GetAreaAt(x, y, true) : (ushort)0;
         }
 
-        public Area GetArea(ushort areaIndex)
+        public Area GetArea(int areaIndex)
         {
             TileMapData mapData = MapData;
-            return mapData != null ? mapData.GetAreaByIndex(areaIndex) : null;
+            return mapData != null ? mapData.GetAreaByIndex((ushort)areaIndex) : null;
         }
 
         public Area GetArea(int x, int y)
