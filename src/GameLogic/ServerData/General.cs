@@ -21,6 +21,13 @@ namespace Civilization.GameLogic.ServerData
             MetriaslBook = 3, //材料图鉴添加的材料
             JiuGuan = 4,      //酒馆默认的材料武将展示
         };
+        /// <summary>
+        /// Soldier colours: up to HC_PURPLE3 a soldier stops at level 3 and does not evolve.
+        /// </summary>
+        public enum HeroColor
+        {
+            HC_PURPLE3 = 3,
+        }
         public enum AJStateEnum
         {
             AJS_NONE,

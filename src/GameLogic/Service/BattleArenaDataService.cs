@@ -1028,6 +1028,14 @@ namespace Civilization.GameLogic.Service
             Helper.Net.SendCustom(131, mVarStore);
         }
 
+        /// <summary>
+        /// Today's rank page (mode 0) from the top, as the arena panel first asks for it.
+        /// </summary>
+        public void RequestBattleArenaPanelData()
+        {
+            RequestBattleArenaPanelData(0, 0, BattleArenaPanelService.QUERY_AMOUNT);
+        }
+
         public void SignUpArenaBattle(int armyCount, List<string> strUIDs)
         {
             VarStore mVarStore = VarStore.CreateVarStore();

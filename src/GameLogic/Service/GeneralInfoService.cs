@@ -1800,7 +1800,7 @@ namespace Civilization.GameLogic.Service
                         }
 
                         VarStore store = VarStore.CreateVarStore();
-                        General hero = new General(evoHeroInfo, isClone: true, amount, getway);
+                        General hero = new General(evoHeroInfo, bHandBook: true, amount, getway);
                         store.AddInt((int)GetHeroCradPanelService.LayoutType.HeroEvo);
                         store.AddObject(hero);
 
@@ -1868,7 +1868,7 @@ namespace Civilization.GameLogic.Service
                         case HeroManager.Card_Type.EvolveCard:
                             VarStore store17 = VarStore.CreateVarStore();
                             store17.AddInt((int)GetHeroCradPanelService.LayoutType.CardNums);
-                            General hero = new General(heroInfo, isClone: true, tag, getway);
+                            General hero = new General(heroInfo, bHandBook: true, tag, getway);
                             hero.nAmount = (amount);
                             store17.AddObject(hero);
                             API.UIService.Open<GetHeroCradPanelService>(store17);

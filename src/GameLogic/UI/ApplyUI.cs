@@ -667,7 +667,7 @@ namespace Civilization.GameLogic.UI
 
                 // The field order below (mode, name, empty string, x, y, level) is what listeners
                 // of EventTypeClickOnNameApply read back, so keep the order.
-                var.AddInt((int)Civilization.GameLogic.Constant.TEAM_MODE.TEAM_MODE_APPLY);
+                var.AddInt((int)RoleInfoPanelService.SourceType.FromAlliance);
 
                 var.AddWideStr(mApplier.Name);
 

@@ -122,7 +122,7 @@ namespace Civilization.GameLogic.UI
             mRawIcon.color = Color.white;
             mIconImg.color = Color.white;
 
-            if (mCellData.type == Civilization.ProtocalDefine.SUPER_ITEM_TYPE.FREE_TALENT_POINT)
+            if (mCellData.type == FreeTalentPointCellData.FreeTalentPointCellDataType.Group)
             {
                 if (mCellData.learnt == false)
                 {
@@ -383,7 +383,7 @@ namespace Civilization.GameLogic.UI
             mRawIcon.color = Color.white;
             mIconImg.color = Color.white;
 
-            if (mCellData.type == Civilization.ProtocalDefine.SUPER_ITEM_TYPE.FREE_TALENT_POINT)
+            if (mCellData.type == FreeTalentPointCellData.FreeTalentPointCellDataType.Group)
             {
                 if (mCellData.learnt == false)
                 {

@@ -291,7 +291,7 @@ namespace Civilization.GameLogic.UI
                 this.name = mFrameData.strID;
                 if (mHeroItem != null)
                 {
-                    mHeroItem.SetData(mFrameData, mIsNew: true);
+                    mHeroItem.SetData(mFrameData, true);
                 }
 
             }
@@ -533,11 +533,11 @@ namespace Civilization.GameLogic.UI
             }
             ArrayList mFrdatas = null;
             List<Card_Type> cardTypeList = new List<Card_Type>();
-            List<int> index = mMaterialToggles.GetSelectedIndex();
+            int index = mMaterialToggles.GetSelectedIndex();
             Material_Filter filter = Material_Filter.ADV_SOLDIER;
-            if (index != null && index.Count > 0)
+            if (index >= 0)
             {
-                filter = (Material_Filter)index[0];
+                filter = (Material_Filter)index;
             }
 
             switch (filter)

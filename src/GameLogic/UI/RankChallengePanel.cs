@@ -514,7 +514,7 @@ namespace Civilization.GameLogic.UI
             {
                 if (recordData != null)
                 {
-                    DRankChallengeRewardInfo rewardInfo = DSerMgr.Ins.DRankChaRewardSer.GetNextData(recordData.Difficult, API.Role.RankChallengeVecNum);
+                    DRankChallengeRewardInfo rewardInfo = DSerMgr.Ins.DRankChaRewardSer.GetNextData(recordData.Difficult, API.Role.RankChallengeVecNum, 2);
                     if (rewardInfo != null)
                     {
                         mRewardTipTxt.text = API.Text.GetUIString("UIChallenge009", rewardInfo.ConditionNum);

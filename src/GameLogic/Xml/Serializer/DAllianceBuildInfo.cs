@@ -11,6 +11,17 @@ namespace Civilization.GameLogic.Xml.Serializer
     /// </summary>
     public class DAllianceBuildInfo : DInfoBase
     {
+        /// <summary>
+        /// Alliance city types whose names come from the world area table (as CityType's A, B
+        /// and S cities).
+        /// </summary>
+        public enum CityTypes
+        {
+            CITY_FORTRESS = 6,
+            CITY_PASSES = 7,
+            CITY_CORE = 8,
+        }
+
         private int mID;
         private int mType;
         private string mName;
