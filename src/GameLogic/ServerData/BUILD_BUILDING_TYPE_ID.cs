@@ -1,0 +1,11 @@
+namespace Civilization.GameLogic.ServerData
+{
+    /// <summary>
+    /// Building classes of a map resource id (class * 10000 + city type); common cities are
+    /// class 1, as the city panels number them (10000 + city type).
+    /// </summary>
+    public enum BUILD_BUILDING_TYPE_ID
+    {
+        BUILD_BUILDING_TYPE_COMMON = 1,
+    }
+}
