@@ -4,8 +4,8 @@ namespace Civilization.GameLogic.ServerData
     /// Building classes of a map resource id (class * 10000 + city type); common cities are
     /// class 1, as the city panels number them (10000 + city type).
     /// </summary>
-    public enum BUILD_BUILDING_TYPE_ID
+    public static class BUILD_BUILDING_TYPE_ID
     {
-        BUILD_BUILDING_TYPE_COMMON = 1,
+        public const int BUILD_BUILDING_TYPE_COMMON = 1;
     }
 }
