@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         public enum SC_ARMY_SUB_MSG
         {
-            SC_MSG_MSG_MARCH_BEGIN = 1301,
+            SC_MSG_MSG_MARCH_BEGIN = ServerMsgDefine.SERVER_CUSTOMMSG_NEW_REGION + 1,
         }
     }
 }
