@@ -706,7 +706,7 @@ namespace Civilization.GameLogic.Service
                     {
                         if ( mTeamHeadPanel != null )
                         {
-                            if ( team.Camp == ActorCamp.Attack )
+                            if ( team.Camp == BATTLE_CAMP.ATTACK )
                             {
                                 mTeamHeadPanel.CreateTeam( team, attackerData.GetTeamData() );
                             }

@@ -361,7 +361,7 @@ namespace Civilization.GameLogic.UI
                 // Defender troop count comes from the NPC army config, chosen by the
                 // ransack-resource city type and the treasure level. If a lookup fails, mnTroops
                 // keeps whatever value it held before.
-                int nRandID = DSerMgr.Ins.GetCityNpcRandConfigId((int) ConfigEnums.enCityType.CT_RansackRes,
+                int nRandID = DSerMgr.Ins.GetCityNpcRandConfigId((int) CityType.CONF_CITY_TYPE_BIG_TREASURE,
                     bigTreasureInfo.Level);
                 npc_army_confSerializer confSer = API.Serial.GetCombineSerializer<npc_army_confSerializer>(nRandID);
                 if (confSer != null)

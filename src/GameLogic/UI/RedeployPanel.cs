@@ -3252,7 +3252,7 @@ namespace Civilization.GameLogic.UI
                             break;
                         }
                         TradeHouseTaskData taskData = searborneSer.tradeHouseTaskRecord.GetDataByArmyUID(armyInfo.strUID);
-                        if (taskData != null && taskData.TaskState != TRADE_HOUSE_TASK_STATE.TRADE_HOUSE_TASK_STATE_ARRIVED)
+                        if (taskData != null && taskData.TaskState != SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY)
                         {
                             canGoHome = false;
                             break;

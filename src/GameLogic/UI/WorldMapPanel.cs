@@ -1721,7 +1721,7 @@ namespace Civilization.GameLogic.UI
         {
             // Only the player's own marches are drawn, and stationed ones are skipped. On the
             // island, a march that starts at a hidden position is not drawn.
-            if (march != null && march.relation == Relation.SELF && march.subMarchState != SubMarchState.PURPOSE_SUB_TYPE_STAY)
+            if (march != null && march.relation == MarchInfo.Relation.REL_TYPE_SELF && march.subMarchState != SubMarchState.PURPOSE_SUB_TYPE_STAY)
             {
                 if (API.Role.IslandSurviveState == ISLAND_MSG.IsLandSurvivePlayerState.ISP_ENTER)
                 {
@@ -1767,7 +1767,7 @@ namespace Civilization.GameLogic.UI
         {
             if (march != null)
             {
-                if (march.relation == Relation.SELF)
+                if (march.relation == MarchInfo.Relation.REL_TYPE_SELF)
                 {
                     int uid = march.pathUniqueId;
                     MarchLine marchLine;

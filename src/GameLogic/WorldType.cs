@@ -1,0 +1,10 @@
+namespace Civilization.GameLogic
+{
+    /// <summary>
+    /// World numbers the role's WorldType is compared with.
+    /// </summary>
+    public enum WorldType
+    {
+        ORDER_ELEVEN = 11,
+    }
+}
