@@ -49,7 +49,7 @@ namespace Civilization.GameLogic.Service
                 // The fort-info reply is routed through a custom callback, so every reply of this
                 // kind reaches OnRecWarFortInfoHandler while the service runs. The sub-message
                 // check inside the handler filters them.
-                API.Recived.RegistCustomCallback(S2CSceneSubMsg.S2C_SCENE_WAR_FORT_INTERFACE, OnRecWarFortInfoHandler);
+                API.Recived.RegistCustomCallback(NetSProtoType.WCS_WAR_FORT, OnRecWarFortInfoHandler);
                 // The query waits for the after-show event so that mPanel exists and can take
                 // UpdateUI when the reply arrives.
                 mPanel.AddEventListener(UI.ConfirmConscriptPanelEvent.CONFIRMCONSCRIPT_AFTER_SHOW, OnAfterShow);
@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.Service
                 // Every listener and callback added in Start is removed here before the panel is
                 // hidden and the reference is dropped.
                 mPanel.RemoveEventListener(UI.ConfirmConscriptPanelEvent.CONFIRMCONSCRIPT_CLOSE, OnCloseHandler);
-                API.Recived.UnRegistCustomCallback(S2CSceneSubMsg.S2C_SCENE_WAR_FORT_INTERFACE, OnRecWarFortInfoHandler);
+                API.Recived.UnRegistCustomCallback(NetSProtoType.WCS_WAR_FORT, OnRecWarFortInfoHandler);
                 mPanel.RemoveEventListener(UI.ConfirmConscriptPanelEvent.CONFIRMCONSCRIPT_CONFIRM, OnConfirmConscript);
                 mPanel.RemoveEventListener(UI.ConfirmConscriptPanelEvent.CONFIRMCONSCRIPT_AFTER_SHOW, OnAfterShow);
                 Helper.GUI.HidePanel<ConfirmConscriptPanel>();

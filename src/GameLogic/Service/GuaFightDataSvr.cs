@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.Service
                 mitemRecord = new BattleFieldGuaItemRecord();
                 // Registered once in Create and removed only in Destroy, so Stop and Start do not
                 // re-register and duplicate the handler.
-                API.Recived.RegistCustomCallback((int)SUB_RESPONSE_CODE.SC_NOTIFY_BATTLE_FIELD_GUA, OnBattleFieldMsgHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_FIELD, OnBattleFieldMsgHandler);
                 return true;
             }
 
@@ -117,7 +117,7 @@ namespace Civilization.GameLogic.Service
                     mitemRecord.Destory();
                     mitemRecord = null;
                 }
-                API.Recived.UnRegistCustomCallback((int)SUB_RESPONSE_CODE.SC_NOTIFY_BATTLE_FIELD_GUA, OnBattleFieldMsgHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_FIELD, OnBattleFieldMsgHandler);
                 return true;
             }
 

@@ -265,7 +265,7 @@ namespace Civilization.GameLogic.Service
         private void QueryCityInfos()
         {
             VarStore msgData = VarStore.CreateVarStore();
-            msgData.AddInt((int)ECustomAllianceType.CS_FindAllianceAirshipData);
+            msgData.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_GUILD_BUILD_INFO);
             Helper.Net.SendCustom((ushort)Net.ENetWorkCmd.C2S_ALLIANCE, msgData);
         }
 

@@ -518,7 +518,7 @@ namespace Civilization.GameLogic.Service
                 {
                     // Common cards open the card info panel; every other card type opens the
                     // material panel.
-                    if ((int)general.nCardType == (int)CARD_TYPE.CARD_TYPE_COMMON) // 普通些
+                    if ((int)general.nCardType == (int)HeroManager.Card_Type.HeroCard) // 普通些
                     {
                         API.UIService.Open<NewHeroCardInfoPanelSvr>(uiEvent.data);
                     }

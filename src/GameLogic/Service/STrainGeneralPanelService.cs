@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service {
             // When the trend data service is missing, the age check is skipped and the panel is
             // allowed to open.
             WorldTrendDataService trendDataService = API.DataService.Get<WorldTrendDataService>();
-            if (trendDataService != null && (int)trendDataService.CurAgeId < (int)AgeTrendType.IMPERIAL)
+            if (trendDataService != null && (int)trendDataService.CurAgeId < (int)WorldTrendHelper.EraIndex.ERA_INDEX_EMPEROR)
             {
                 API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_STrainCondTips"), Lanuch.SystemText.SystemType.Text, false);
                 // Returning false here stops creation, so the panel is never shown below the

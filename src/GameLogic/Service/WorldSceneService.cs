@@ -2148,7 +2148,7 @@ namespace Civilization.GameLogic.Service
             BubbleEvent oEvent = bEvent as BubbleEvent;
             if (oEvent != null && oEvent.data != null)
             {
-                Helper.Net.SendCustom((int)CUSTOM_TAG.TILE_TALK_GRID_QUERY, oEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, oEvent.data);
             }
         }
 
@@ -2799,7 +2799,7 @@ namespace Civilization.GameLogic.Service
             BubbleEvent oEvent = bEvent as BubbleEvent;
             if (oEvent != null)
             {
-                Helper.Net.SendCustom((int)CUSTOM_TAG.TILE_TALK_GRID_QUERY, oEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, oEvent.data);
             }
         }
 
@@ -2910,7 +2910,7 @@ namespace Civilization.GameLogic.Service
             var.AddInt(dataX);
             var.AddInt(dataY);
             var.AddInt(eventType);//跳到服务器上跳转
-            Helper.Net.SendCustom((int)CUSTOM_TAG.TILE_TALK_GRID_QUERY, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, var);
         }
         #endregion
 

@@ -46,8 +46,8 @@ namespace Civilization.GameLogic.Task
 
                         if (string.IsNullOrEmpty(name))
                         {
-                            // In this range the ID packs city and index, e.g. 12005 gives
-                            // "City-S12-R5".
+                            // In this range the ID packs city and index, e.g. 3012 gives
+                            // "City-S3-R12".
                             if (region >= (int)OccMapInfo.NEW_REG_PROVINCE_BEGIN && region < (int)OccMapInfo.MAX_REG_END)
                             {
                                 int city = region / 1000;

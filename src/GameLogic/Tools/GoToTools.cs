@@ -382,7 +382,7 @@ namespace Civilization.GameLogic.Tools
                 if (baseSer != null && searborneService != null && taskService != null)
                 {
                     var tk = taskService.GetTaskMainInfo(otherGoToData.taskID);
-                    if (tk != null && tk.Type == (int)TaskManager.TaskType.TASK_TYPE_TRADE && searborneService.mTradeHouseNewTaskUIDRec != null)
+                    if (tk != null && tk.Type == (int)Task.TaskTypes.TASK_TYPE_TRADE_HOUSE_TASK1 && searborneService.mTradeHouseNewTaskUIDRec != null)
                     {
                         var task = searborneService.mTradeHouseNewTaskUIDRec.GetDataByTaskUID(otherGoToData.taskID);
                         if (task != null && tk != null)

@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.UI
 
         /// <summary>
         /// Event id for a request to forward to the server. The first int in the store is an
-        /// ALLIANCE_OPERATE_TYPE.
+        /// AllianceService.CS_SUB_MSG.
         /// </summary>
         public const int SEND_CSMSG_ALLIANCE = 1001;                    //发CS_MSG
 
@@ -292,7 +292,7 @@ namespace Civilization.GameLogic.UI
         public void OnQueryAllianceList()
         {
             VarStore store = VarStore.CreateVarStore();
-            store.AddInt((int)ALLIANCE_OPERATE_TYPE.GUILD_DIPLOMACY_GET_LIST);
+            store.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_GUILD_RELATION_INFO);
 
             UIEvent theEvent = new UIEvent(SEND_CSMSG_ALLIANCE, store);
             DispatchEvent(theEvent);
@@ -300,7 +300,7 @@ namespace Civilization.GameLogic.UI
         public void OnQueryApplyList()
         {
             VarStore store = VarStore.CreateVarStore();
-            store.AddInt((int)ALLIANCE_OPERATE_TYPE.GUILD_DIPLOMACY_GET_APPLYLIST);
+            store.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_RELATION_APPLY_INFO);
 
             UIEvent theEvent = new UIEvent(SEND_CSMSG_ALLIANCE, store);
             DispatchEvent(theEvent);
@@ -616,7 +616,7 @@ namespace Civilization.GameLogic.UI
                 // The operation type must come before the name, because the receiver reads the int
                 // first.
                 VarStore store = VarStore.CreateVarStore();
-                store.AddInt((int)ALLIANCE_OPERATE_TYPE.GUILD_DIPLOMACY_APPLY);
+                store.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_MAKE_RELAITIONSHIP);
                 store.AddWideStr(mAllianceInfo.Name);
 
                 UIEvent theEvent = new UIEvent(SEND_CSMSG_ALLIANCE, store);
@@ -635,7 +635,7 @@ namespace Civilization.GameLogic.UI
                 }
                 
                 VarStore store = VarStore.CreateVarStore();
-                store.AddInt((int)ALLIANCE_OPERATE_TYPE.GUILD_DIPLOMACY_REFUSE);
+                store.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REFUSE_RELAITIONSHIP);
                 store.AddWideStr(mAllianceInfo.Name);
 
                 UIEvent theEvent = new UIEvent(SEND_CSMSG_ALLIANCE, store);
@@ -653,7 +653,7 @@ namespace Civilization.GameLogic.UI
                 }
 
                 VarStore store = VarStore.CreateVarStore();
-                store.AddInt((int)ALLIANCE_OPERATE_TYPE.GUILD_DIPLOMACY_APPLY_CANCEL);
+                store.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_CANCEL_REQUEST_RELAITIONSHIP);
                 store.AddWideStr(mAllianceInfo.Name);
 
                 UIEvent theEvent = new UIEvent(SEND_CSMSG_ALLIANCE, store);

@@ -128,7 +128,7 @@ namespace Civilization.GameLogic.UI
             if (API.UIService.StateRunning<AlliancePanelService>())
             {
                 var str = VarStore.CreateVarStore();
-                str.AddInt((int)ALLIANCE_OPERATE_TYPE.GUILD_HALL);
+                str.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_INFO);
                 Helper.Net.SendCustom(301, str);
             }
         }

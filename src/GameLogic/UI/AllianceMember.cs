@@ -455,28 +455,28 @@ namespace Civilization.GameLogic.UI
         public void QueryDemiseInfo()
         {            
             VarStore vs = VarStore.CreateVarStore();
-            vs.AddInt((int)GameMessageDef.ID.ID_CS_GET_DEMISE_INFO);
+            vs.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_DEMISE_INFO);
             DispatchEvent(new UIEvent(SEND_CSMSG_ALLIANCE, vs));
         }
 
         public void QueryMemberList()
         {
             VarStore vs = VarStore.CreateVarStore();
-            vs.AddInt((int)GameMessageDef.ID.ID_CS_GET_MEMBER_LIST);
+            vs.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_MEMBER_LIST);
             DispatchEvent(new UIEvent(SEND_CSMSG_ALLIANCE, vs));
         }
 
         public void QueryGroupList()
         {
             VarStore vs = VarStore.CreateVarStore();
-            vs.AddInt((int)GameMessageDef.ID.ID_CS_GET_GROUP_LIST);
+            vs.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_GROUP_NUM);
             DispatchEvent(new UIEvent(SEND_CSMSG_ALLIANCE, vs));
         }
 
         void QueryApplyList()
         {
             VarStore vs = VarStore.CreateVarStore();
-            vs.AddInt((int)GameMessageDef.ID.ID_CS_GET_APPLIER_LIST); 
+            vs.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_APPLY_LIST); 
             DispatchEvent(new UIEvent(SEND_CSMSG_ALLIANCE, vs));
         }
 

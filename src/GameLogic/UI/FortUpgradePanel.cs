@@ -917,7 +917,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickLeader()
         {
             VarStore parm = VarStore.CreateVarStore();
-            parm.AddInt((int)RoleInfoType_E.RoleInfoType_Social);
+            parm.AddInt((int)RoleInfoPanelService.SourceType.FromFriend);
             parm.AddString(mItem.strCaptainName);
             API.UIService.Open<RoleInfoPanelService>(parm);
         }

@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.UI
             // OnHeroWelfareRecordChange.
             openFormStore.AddInt((int) CLIENT_CUSTOMMSG_HERO_WELFARE.CS_CHALLENGE_MSG_HEROW_OPEN_FORM);
 
-            Helper.Net.SendCustom((int)CLIENT_CUSTOM_MSG_TYPE.SC_CHALLENGE_MSG_HERO_WELFARE, openFormStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_WELFARE, openFormStore);
 
             // Registered on every Open but removed only in OnDestroy, so each reopen adds the
             // callback again.
@@ -345,7 +345,7 @@ namespace Civilization.GameLogic.UI
                 getRewardStore.AddInt((int)CLIENT_CUSTOMMSG_HERO_WELFARE.CS_CHALLENGE_MSG_HEROW_GET_REWARD);
                 getRewardStore.AddInt(taskID);
                 
-                Helper.Net.SendCustom((int)CLIENT_CUSTOM_MSG_TYPE.SC_CHALLENGE_MSG_HERO_WELFARE, getRewardStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_WELFARE, getRewardStore);
                 
             }
         }

@@ -652,9 +652,9 @@ namespace Civilization.GameLogic.UI
                 {
                     VarStore sstore = VarStore.CreateVarStore();
                     // The setting id is sent inside the payload, and the message is routed by the
-                    // SetGroupLifeNet id. The request is sent only when the box is confirmed.
-                    sstore.AddInt((int)CommonLiftMsgId.SetDelegateLeader);
-                    Helpers.Helper.Net.SendCustom((int)CommonLiftMsgId.SetGroupLifeNet, sstore);
+                    // guild message id. The request is sent only when the box is confirmed.
+                    sstore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_DO_DEMISE);
+                    Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, sstore);
                 }
                 );
         }

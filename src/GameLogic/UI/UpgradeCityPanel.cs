@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.UI
                 {
                     if (data.mUpgradeCityLevelData.Res.Crop > 0)
                     {
-                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_FOOD)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)ServerData.ResType.RESOURCE_TYPE_CROP)));
                         long nummy = data.mUpgradeCityLevelData.Res.Crop;
                         long realNum = resSe.Crop;
                         var item = getUpgradeCityConditionItem(UpgradeCityConditionItemType.Res, strIcon, nummy, realNum);
@@ -368,7 +368,7 @@ namespace Civilization.GameLogic.UI
                     }
                     if (data.mUpgradeCityLevelData.Res.Wood > 0)
                     {
-                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_WOOD)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)ServerData.ResType.RESOURCE_TYPE_WOOD)));
                         long nummy = data.mUpgradeCityLevelData.Res.Wood;
                         long realNum = resSe.Wood;
 
@@ -377,7 +377,7 @@ namespace Civilization.GameLogic.UI
                     }
                     if (data.mUpgradeCityLevelData.Res.Metal > 0)
                     {
-                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_IRON)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)ServerData.ResType.RESOURCE_TYPE_METAL)));
                         long nummy = data.mUpgradeCityLevelData.Res.Metal;
                         long realNum = resSe.Metal;
                         var item = getUpgradeCityConditionItem(UpgradeCityConditionItemType.Res, strIcon, nummy, realNum);
@@ -385,7 +385,7 @@ namespace Civilization.GameLogic.UI
                     }
                     if (data.mUpgradeCityLevelData.Res.Stone > 0)
                     {
-                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)eCONTAINER_TYPE_XML.CONTAINER_TYPE_STONE)));
+                        string strIcon = API.Text.GetUIString(API.StringHelper.StringBuilder("UIResTypeIcon", ((int)ServerData.ResType.RESOURCE_TYPE_STONE)));
                         long nummy = data.mUpgradeCityLevelData.Res.Stone;
                         long realNum = resSe.Stone;
                         var item = getUpgradeCityConditionItem(UpgradeCityConditionItemType.Res, strIcon, nummy, realNum);

@@ -398,7 +398,7 @@ namespace Civilization.GameLogic.UI
         private void QueryArmyInfo(string strArmyId)
         {
             VarStore vs = VarStore.CreateVarStore();
-            vs.AddInt((int)QueryArmyInfoType.FORMATION_hero);
+            vs.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_ARMY_HEROS);
             vs.AddString(strArmyId);
             Helper.Net.SendCustom((int)NetCustom.CS_WORLD_CUSTOM_MSG.CS_WORLD_CUSTOM_MSG_ARMY_INFO_QUERY, vs);
         }

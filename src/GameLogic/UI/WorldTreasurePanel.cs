@@ -346,10 +346,10 @@ namespace Civilization.GameLogic.UI
                 PropTopLimitInfo PropTopCurAge = PropLimitSer.Get(curAgeId);
                 PropTopLimitInfo PropTopNextAge = null;
                 bool abb = false;
-                // Looks through later ages up to Forbidden for one whose cap is higher than the
+                // Looks through later ages up to the last age for one whose cap is higher than the
                 // current one. The result abb is computed here but not used below. PropTopCurAge
                 // is not null-checked, so a missing current-age row throws on the comparison.
-                for (int i = curAgeId + 1; i < (int)WordTrendAge.Forbidden; ++i)
+                for (int i = curAgeId + 1; i < (int)WorldTrendHelper.EraIndex.ERA_INDEX_MAX; ++i)
                 {
                     PropTopNextAge = PropLimitSer.Get(i);
                     if (PropTopNextAge != null)

@@ -323,7 +323,7 @@ namespace Civilization.GameLogic.Scene.World
                     vsvs.AddString(string.Empty);
                 }// 部队ID
                 vsvs.AddString(strCityUID); // 进驻军城ID
-                Helper.Net.SendCustom((int)WorldMessage.CS_CITY_DOMESTIC_SETUP, vsvs);
+                Helper.Net.SendCustom(NetMsgDefine.CM_CHANGE_CITY, vsvs);
             }
 
             // Starts the main panel even when varStore is null and nothing was sent.
