@@ -8,8 +8,8 @@ namespace Civilization.GameLogic.Task
     /// </summary>
     public enum OccMapInfo
     {
-        MAP_STATIC_SUB_CITY = CityVIs.UISUBCITY,
-        MAP_CHEETAH_CITY = CityVIs.UIEXTRACITY,
+        MAP_STATIC_SUB_CITY = (int)CityVIs.UISUBCITY,
+        MAP_CHEETAH_CITY = (int)CityVIs.UIEXTRACITY,
         NEW_REG_PROVINCE_BEGIN = 1001,
         MAX_REG_END = 10030,
     }
