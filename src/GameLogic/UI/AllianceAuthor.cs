@@ -522,7 +522,7 @@ namespace Civilization.GameLogic.UI
             {
                 mPositionInfo = cellInfo;
                 VarStore varStore = VarStore.CreateVarStore();
-                varStore.AddInt((int)C2SAlliance.CMSG_GET_PRIV_RIGHT);
+                varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_POS_RIGHT);
                 varStore.AddInt(cellInfo.ID);
                 DispatchEvent(new UIEvent(ON_SEND_CUSMSG, varStore));
 
@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.UI
         private void OnRequestPosInfo()
         {
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddInt((int)C2SAlliance.CMSG_LIST_POSITIONS);
+            varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_POS_INFO);
             DispatchEvent(new UIEvent(ON_SEND_CUSMSG, varStore));
         }
 
@@ -569,7 +569,7 @@ namespace Civilization.GameLogic.UI
             if (mPositionInfo != null)
             {
                 VarStore varStore = VarStore.CreateVarStore();
-                varStore.AddInt((int)C2SAlliance.CMSG_DELETE_POSITION);
+                varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_DELETE_POS);
                 varStore.AddInt(mPositionInfo.ID);
                 DispatchEvent(new UIEvent(ON_SEND_CUSMSG, varStore));
             }
@@ -590,7 +590,7 @@ namespace Civilization.GameLogic.UI
                 }
 
                 VarStore varStore = VarStore.CreateVarStore();
-                varStore.AddInt((int)C2SAlliance.CMSG_CREATE_POSITION);
+                varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_CREATE_POS);
                 varStore.AddWideStr(creatName);
                 DispatchEvent(new UIEvent(ON_SEND_CUSMSG, varStore));
             }
@@ -624,7 +624,7 @@ namespace Civilization.GameLogic.UI
             if (mPrivModifyList.Count > 0 && mPositionInfo != null)
             {
                 VarStore varStore = VarStore.CreateVarStore();
-                varStore.AddInt((int)C2SAlliance.CMSG_POSITION_PRIVILEGE);
+                varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_MODIFY_PRIV);
                 varStore.AddInt(mPositionInfo.ID);
                 varStore.AddInt(mPrivModifyList.Count);
                 for (int i = 0; i < mPrivModifyList.Count; i++)
