@@ -516,7 +516,7 @@ namespace Civilization.GameLogic.Net
                 if (string.IsNullOrEmpty(strValidateString) && string.IsNullOrEmpty(userPassword))
                 {
                     // 本地"密码"与"ValidateString"字段均为空，
-                    LogHelper.LogWarning("UserLogin  strValidateString : ", strValidateString, " mstrPsd : ", SysUtil.GetMD5String(userPassword));
+                    LogHelper.LogWarning("UserLogin  strValidateString : ", strValidateString, " mstrPsd : ", Civilization.Lanuch.Utils.LaunchUtils.GetStringMd5(userPassword));
                     return;
                 }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Civilization.Launch.Utils;
 
 namespace Civilization.GameLogic.UI
 {

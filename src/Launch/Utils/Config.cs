@@ -17,6 +17,14 @@ namespace Civilization.Launch.Utils
         }
 
         /// <summary>
+        /// Resource type of a table row; 0 means the row yields no resource.
+        /// </summary>
+        public static class TRes
+        {
+            public const int None = 0;
+        }
+
+        /// <summary>
         /// One entry of the notice board: an announcement (Type 1) or an activity (Type 0).
         /// </summary>
         public class ActivityInfo
