@@ -43,4 +43,28 @@ namespace Civilization.GameLogic
     {
         CHALLENGE_MSG = ClientMsgDefine.CLIENT_CUSTOMMSG_CHALLENGE,
     }
+
+    /// <summary>
+    /// The main city challenge reply, as the challenge panel registers it.
+    /// </summary>
+    public static class VarCustomCallbackDefine
+    {
+        public const int Msg_SC_MajorCityGrandeChallenge = ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE;
+    }
+
+    /// <summary>
+    /// The buff query, as the buff system sends it.
+    /// </summary>
+    public enum ClientCustomType
+    {
+        CCT_QUERYBUFF = ClientMsgDefine.CLIENT_CUSTOMMSG_BUFFER,
+    }
+
+    /// <summary>
+    /// The activity list request (sub-message 7, the list at start) as the main screen sends it.
+    /// </summary>
+    public enum CUSTOM_MSG
+    {
+        C2S_GET_SHOW_ACTIVITY_TYPE = ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY,
+    }
 }
