@@ -72,8 +72,8 @@ namespace Civilization.GameLogic.Service
                 // These server callbacks are registered in Create and removed only in Destroy, so
                 // they stay live while the panel is stopped; handlers check mPanel before touching
                 // it.
-                API.Recived.RegistCustomCallback(CustomDefine.ArmyManager, OnArmyHandler);
-                API.Recived.RegistCustomCallback(CustomDefine.Scene, OnSceneHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 return true;
             }
 
@@ -381,7 +381,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore argsBuilding = VarStore.CreateVarStore();
             argsBuilding.AddInt(56);
-            Helper.Net.SendCustom(CustomDefine.ArmyManager, argsBuilding);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, argsBuilding);
         }
 
         private string GetTarget()
@@ -463,7 +463,7 @@ namespace Civilization.GameLogic.Service
             argsBuilding.AddInt((int)PlayerService.SC_SUB_MSG.SC_SUB_MSG_QUERY_RESLIMIT);
             argsBuilding.AddInt(nDatax);
             argsBuilding.AddInt(nDatay);
-            Helper.Net.SendCustom(CustomDefine.Player, argsBuilding);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, argsBuilding);
         }
 
         private void OnCloseHandler(BubbleEventBase bEvent)
@@ -518,8 +518,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(CustomDefine.ArmyManager, OnArmyHandler);
-                API.Recived.UnRegistCustomCallback(CustomDefine.Scene, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
 
                 Helper.GUI.DestroyPanel<SingularityArmySurePanel>();
                 mPanel = null;

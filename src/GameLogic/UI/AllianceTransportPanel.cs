@@ -252,7 +252,7 @@ namespace Civilization.GameLogic.UI
             // position.
             VarStore vParam = VarStore.CreateVarStore();
             vParam.AddObject(mArmy);
-            vParam.AddInt((int)ChooseArmyType.Alliance_Resource_Transport);
+            vParam.AddInt((int)ServerData.MarchType.PURPOSE_TYPE_ALLIANCETRANSPORT);
             vParam.AddInt(0);
             vParam.AddObject(carryResList);
             logic.OnSendChooseArmy(vParam);

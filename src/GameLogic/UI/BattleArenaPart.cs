@@ -799,7 +799,7 @@ namespace Civilization.GameLogic.UI
 				if (temp != null)
 				{
 					// Rank replies for other query modes share this event and are ignored here.
-					if (temp.Mode == ArenaRankQueryMode.BattlePanel)
+					if (temp.Mode == ARENA_RANK_MODE.PLAY_ARENA_RANK_MODE_SELF)
 					{
 						mTodayBattleState = temp.TodayBattleState;
 						mReceived = temp.Breceived;

@@ -863,7 +863,7 @@ namespace Civilization.GameLogic.UI
             VarStore vsCallBack = VarStore.CreateVarStore();
             // The hero's unique id is sent with a soldier info request on channel 302; the reply
             // arrives through SetSoldierInfo.
-            vsCallBack.AddInt((int)CS_GameMSG_Enum.RequestSoldierInfo);
+            vsCallBack.AddInt((int)Service.HeroCardInfoPanelService.CS_SUB_MSG.CS_SUB_MSG_REQUEST_SOLDIER_TYPE);
             vsCallBack.AddString(general.strUID);
             Helper.Net.SendCustom(302, vsCallBack);
 

@@ -330,7 +330,7 @@ namespace Civilization.GameLogic.UI
             var caSe = API.Serial.GetSerializer<InnerCityBuildSerializer>(API.StringHelper.StringBuilder(ResourceDefine.XMLPath, ((BuildStyle)API.Role.InnerCityStyle).ToString(), "/", "InnerCityBuild"));
             if (caSe != null)
             {
-                var resInfo = caSe.GetBuildInfo((int)InnerCityBuild.MainCity);
+                var resInfo = caSe.GetBuildInfo((int)Civilization.Logic.InnerCity.BuildType.BUILD_TYPE_CASTLE);
                 if (resInfo != null)
                 {
                     UpgradeCityConditionItem item = new UpgradeCityConditionItem();
