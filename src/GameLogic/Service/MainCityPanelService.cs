@@ -492,11 +492,11 @@ namespace Civilization.GameLogic.Service
 
                 if (mMainCityDataService != null)
                 {
-                    ENUM_REGION_UNLOCK_RESULT mENUM_REGION_UNLOCK_RESULT = mMainCityDataService.bUnLockArea(mRegionUnit.GetRegionID());
+                    Civilization.Logic.InnerCity.RegionState mENUM_REGION_UNLOCK_RESULT = mMainCityDataService.bUnLockArea(mRegionUnit.GetRegionID());
 
-                    // The unlock screen opens only when the region is still locked and the data
-                    // service reports SUCCESS for it. Any other result ignores the tap.
-                    if (mENUM_REGION_UNLOCK_RESULT == ENUM_REGION_UNLOCK_RESULT.SUCCESS && mRegionUnit.GetRegionState() == Civilization.Logic.InnerCity.RegionState.NOTUNLOCK)
+                    // The unlock screen opens only when the region is still locked both in the data
+                    // service and in the region unit. Any other state ignores the tap.
+                    if (mENUM_REGION_UNLOCK_RESULT == Civilization.Logic.InnerCity.RegionState.NOTUNLOCK && mRegionUnit.GetRegionState() == Civilization.Logic.InnerCity.RegionState.NOTUNLOCK)
                     {
                         VarStore mVarStore = VarStore.CreateVarStore();
                         mVarStore.AddInt(mRegionUnit.GetRegionID());
