@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.UI
                 if (mPlayerName != null)
                 {
                     //副本机器人        
-                    if (model.Type == ArenaArmyType.NPC)
+                    if (model.Type == EnemyType.NPC)
                         mPlayerName.text = API.Text.GetUIString(model.Name);
                     //玩家
                     else
