@@ -105,4 +105,42 @@ namespace Civilization.GameLogic
     {
         S2C_CHILD_RECRUIT_UPDATE = 3,
     }
+
+    /// <summary>
+    /// The formation army message under the name the fort formation panel saves its formation
+    /// with, as the formation panel sends the same request.
+    /// </summary>
+    public enum ClientCustomAction
+    {
+        ClientCustomAction_ModifyCustom = ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM,
+    }
+
+    /// <summary>
+    /// Control values of the push token registration (message 349): the fifth int, sent as 0 by
+    /// the login token registrations.
+    /// </summary>
+    public enum CtlPushSet
+    {
+        INFO = 0,
+    }
+
+    /// <summary>
+    /// Battlefield reward modes (message 143): idle rewards, the 1 the reward preview sends.
+    /// </summary>
+    public static class NBattlefieldMode
+    {
+        public enum NBATTLEFIELD_REWARD_MODE
+        {
+            NMSG_BATTLEFIELD_REWARD_MODE_GUAJI = 1,
+        }
+    }
+
+    /// <summary>
+    /// Requests no ClientMsgDefine entry numbers: the system tip list of a panel, next after the
+    /// push message.
+    /// </summary>
+    public static class RemoteMessage
+    {
+        public const int CSID_LOCAL_EVENT_SYSTEMTIP_LIST_REQ = ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH + 1;
+    }
 }
