@@ -4,12 +4,12 @@ namespace Civilization.GameLogic
 {
     /// <summary>
     /// Hero card and talent messages under the names the hero card info service uses, as
-    /// ClientMsgDefine and ServerMsgDefine number them. The card view query, which no define
-    /// numbers, takes the first value.
+    /// ClientMsgDefine and ServerMsgDefine number them. The card view query goes out on the talent
+    /// tree message, as the soldier upgrade service sends the same query.
     /// </summary>
     public enum LogicEvent
     {
-        CARDVIEW,
+        CARDVIEW = ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE,
         BASEMESSAGE = ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE,
         LOGICHEROCARDRESPONSE = ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE,
         LOGICFREETALENTSTATEREQUEST = ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE,
