@@ -21,35 +21,21 @@ namespace Civilization.GameLogic.Tools
     public class UtilTools
     {
         private static readonly HttpClient mHttpClient = new HttpClient();
+        private static readonly StringHelper mParser = new StringHelper();
 
         public int IntParse(string str, int defaultValue = 0)
         {
-            int value;
-            if (!string.IsNullOrEmpty(str) && int.TryParse(str.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-            {
-                return value;
-            }
-            return defaultValue;
+            return mParser.IntParse(str, defaultValue);
         }
 
         public long LongParse(string str, long defaultValue = 0)
         {
-            long value;
-            if (!string.IsNullOrEmpty(str) && long.TryParse(str.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-            {
-                return value;
-            }
-            return defaultValue;
+            return mParser.LongParse(str, defaultValue);
         }
 
         public float FloatParse(string str, float defaultValue = 0)
         {
-            float value;
-            if (!string.IsNullOrEmpty(str) && float.TryParse(str.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-            {
-                return value;
-            }
-            return defaultValue;
+            return mParser.FloatParse(str, defaultValue);
         }
 
         public double DoubleParse(string str, double defaultValue = 0)
@@ -77,25 +63,7 @@ namespace Civilization.GameLogic.Tools
         /// </summary>
         public bool BoolParse(string str, bool defaultValue = false)
         {
-            if (string.IsNullOrEmpty(str))
-            {
-                return defaultValue;
-            }
-            str = str.Trim();
-            bool value;
-            if (bool.TryParse(str, out value))
-            {
-                return value;
-            }
-            if (str == "1")
-            {
-                return true;
-            }
-            if (str == "0")
-            {
-                return false;
-            }
-            return defaultValue;
+            return mParser.BoolParse(str, defaultValue);
         }
 
         /// <summary>
