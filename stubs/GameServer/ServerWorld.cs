@@ -58,7 +58,7 @@ namespace GameServerStandIn
     /// Accounts are made at their first login, with the password given then; an account holds at
     /// most one role. Everything lives as long as the process.
     /// </summary>
-    public class ServerWorld
+    public partial class ServerWorld
     {
         public const int SERVER_ID = 1;
         public const int HEARTBEAT_SECONDS = 30;
@@ -93,7 +93,21 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PHONE_BIND] = OnPhoneBind;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PAY] = OnPay;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM] = OnChatRoom;
+            // Each area of the world registers its custom messages in a file of its own.
+            ServeAccount();
+            ServeCity();
+            ServeSocial();
+            ServeShop();
+            ServeTasks();
+            ServeHeroes();
         }
+
+        partial void ServeAccount();
+        partial void ServeCity();
+        partial void ServeSocial();
+        partial void ServeShop();
+        partial void ServeTasks();
+        partial void ServeHeroes();
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.

@@ -1,4 +1,4 @@
-using System.IO;
+using Civilization.Tests.Support;
 using Xunit;
 
 namespace Civilization.Tests.Player
@@ -8,22 +8,21 @@ namespace Civilization.Tests.Player
     /// load and the scene switch into the login scene, which shows the login panel with the server
     /// that the settings name.
     /// </summary>
+    [Collection("Game")]
     public class StartTests
     {
+        private readonly RunningGame mGame;
+
+        public StartTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
         [Fact]
         public void FirstSceneReachesTheLoginPanelWithTheServerFromTheSettings()
         {
-            StringWriter output = new StringWriter();
-            PlayerHost host = new PlayerHost(output);
-            host.CreateFirstScene();
-            host.Execute("frames 90");
-            while (host.FramesToRun > 0)
-            {
-                host.Frame(1f / 30f);
-            }
-            host.Execute("tree UICamera");
-            string tree = output.ToString();
-            Assert.DoesNotContain("no GameStartInit", tree);
+            string tree = mGame.BootTree;
+            Assert.DoesNotContain("no GameStartInit", mGame.Log);
             Assert.Contains("LoginPanel(Clone)", tree);
             Assert.Contains("ServerInfo \"Local\"", tree);
         }
