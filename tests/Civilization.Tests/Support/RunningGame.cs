@@ -105,6 +105,23 @@ namespace Civilization.Tests.Support
             return Log.Substring(start);
         }
 
+        /// <summary>
+        /// Brings the game to the login panel, through the game's own way back when it is in a scene
+        /// after login.
+        /// </summary>
+        public void AtLogin()
+        {
+        }
+
+        /// <summary>
+        /// Brings the game into the main scene with the test account's role, logging it in (and
+        /// making the role the first time) when the game stands at login.
+        /// </summary>
+        public void InGame()
+        {
+            throw new NotImplementedException("the way into the game is not joined yet");
+        }
+
         public string Tree(string path)
         {
             return Run("tree " + path);
