@@ -96,6 +96,7 @@ namespace GameServerStandIn
             // Each area of the world registers its custom messages in a file of its own.
             ServeAccount();
             ServeCity();
+            ServeWorldMap();
             ServeSocial();
             ServeShop();
             ServeTasks();
@@ -104,6 +105,7 @@ namespace GameServerStandIn
 
         partial void ServeAccount();
         partial void ServeCity();
+        partial void ServeWorldMap();
         partial void ServeSocial();
         partial void ServeShop();
         partial void ServeTasks();
