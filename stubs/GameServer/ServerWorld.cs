@@ -110,6 +110,10 @@ namespace GameServerStandIn
         partial void ServeShop();
         partial void ServeTasks();
         partial void ServeHeroes();
+        // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
+        partial void TasksEntering(ServerRole role);
+        // Once the client has taken the role in, its quests (Tasks.cs).
+        partial void TasksReady(GameSession session);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -177,6 +181,7 @@ namespace GameServerStandIn
                         Custom(session, args);
                         break;
                     case GameSender.Request.ClientReady:
+                        TasksReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -316,6 +321,7 @@ namespace GameServerStandIn
                 return;
             }
             session.Role = role;
+            TasksEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

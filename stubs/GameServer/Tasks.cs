@@ -1,0 +1,262 @@
+// Stand-in for the game's server: the role's quests, the guide and the red notes (see Program.cs).
+using System;
+using System.Collections.Generic;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Service;
+using Civilization.GameLogic.Task;
+using ClientNet;
+using SysUtils;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// A quest as the server knows it: what it counts (a role property reaching Total), what its
+    /// reward adds to the role's properties, and the quest accepted when it has been rewarded.
+    /// </summary>
+    public class ServerQuest
+    {
+        public int Id;
+        public TaskTypes Type;
+        public string CountedProp;
+        public int Total;
+        public string RewardProp;
+        public int RewardCount;
+        public int Next;
+    }
+
+    public partial class ServerWorld
+    {
+        public const string TASK_RECORD = RecordNameDefine.RECORDNAME_TASKRECORD;
+        public const string RED_NOTE_RECORD = RecordNameDefine.RECORDNAME_Red_Point;
+        // TaskRecord's columns (TaskData.SetData): id, type, state, progress, total, accept time,
+        // auto submit, source.
+        private const int TASK_COLS = 8;
+        private const int RED_NOTE_BITS = 64;
+
+        // The main line the server hands out, from the first quest a new role gets. Its ids and
+        // rewards are those of Config/ExtendsXml/TaskMain.xml and Reward.xml.
+        public static readonly ServerQuest[] Quests =
+        {
+            new ServerQuest { Id = 1001, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 1, RewardProp = "PlayerExp", RewardCount = 50, Next = 1002 },
+            new ServerQuest { Id = 1002, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 100, Next = 0 },
+        };
+
+        partial void ServeTasks()
+        {
+            mCustoms[(int)DNResMsgType.CODE_C2S_REQ_TRADE_HOUSE_NEW_TASK] = OnTaskRequest;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUIDE] = OnGuide;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE] = OnDeleteRedNote;
+        }
+
+        public static ServerQuest FindQuest(int id)
+        {
+            return Array.Find(Quests, q => q.Id == id);
+        }
+
+        /// <summary>
+        /// Before the role's object goes to the client: a role new to quests gets the first one,
+        /// and the red-note record.
+        /// </summary>
+        partial void TasksEntering(ServerRole role)
+        {
+            if (!role.Tables.ContainsKey(TASK_RECORD))
+            {
+                ServerTable tasks = new ServerTable { Cols = TASK_COLS };
+                tasks.Rows.Add(QuestRow(role, Quests[0]));
+                role.Tables[TASK_RECORD] = tasks;
+            }
+            if (!role.Tables.ContainsKey(RED_NOTE_RECORD))
+            {
+                ServerTable notes = new ServerTable { Cols = 1 };
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt64(0);
+                notes.Rows.Add(row);
+                role.Tables[RED_NOTE_RECORD] = notes;
+            }
+        }
+
+        /// <summary>
+        /// Once the client is ready, each quest's progress is read again from the role and the
+        /// role's quests are sent afresh (on_record_clear, then on_record_add_row).
+        /// </summary>
+        partial void TasksReady(GameSession session)
+        {
+            ServerRole role = session.Role;
+            ServerTable tasks;
+            if (role == null || !role.Tables.TryGetValue(TASK_RECORD, out tasks))
+                return;
+            for (int i = 0; i < tasks.Rows.Count; i++)
+            {
+                ServerQuest quest = FindQuest(tasks.Rows[i].GetInt(0));
+                if (quest != null)
+                    tasks.Rows[i] = QuestRow(role, quest);
+            }
+            VarStore clear = VarStore.CreateVarStore();
+            clear.AddUniqueID(role.Ident);
+            clear.AddString(TASK_RECORD);
+            session.Send(NetEventCode.on_record_clear, clear);
+            if (tasks.Rows.Count == 0)
+                return;
+            VarStore added = VarStore.CreateVarStore();
+            added.AddUniqueID(role.Ident);
+            added.AddString(TASK_RECORD);
+            added.AddInt(0);
+            added.AddInt(tasks.Rows.Count);
+            foreach (VarStore row in tasks.Rows)
+                added.Append(row);
+            session.Send(NetEventCode.on_record_add_row, added);
+        }
+
+        private static int PropInt(ServerRole role, string name)
+        {
+            IVar value;
+            return role.Props.TryGetValue(name, out value) ? value.GetInt() : 0;
+        }
+
+        /// <summary>
+        /// The quest's row: done (can submit) once the counted property has reached the total.
+        /// </summary>
+        private static VarStore QuestRow(ServerRole role, ServerQuest quest)
+        {
+            int progress = Math.Min(PropInt(role, quest.CountedProp), quest.Total);
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(quest.Id);
+            row.AddInt((int)quest.Type);
+            row.AddInt((int)(progress >= quest.Total ? TaskStatusTypes.TASK_STATUS_CANSUBMIT : TaskStatusTypes.TASK_STATUS_DOING));
+            row.AddString(progress.ToString());
+            row.AddString(quest.Total.ToString());
+            row.AddInt64(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            row.AddInt(0);
+            row.AddString(string.Empty);
+            return row;
+        }
+
+        /// <summary>
+        /// The trade-house task request: its op code, then the quest. Submitting (op 0) a quest
+        /// that can be submitted removes its row, adds its reward to the role, accepts the next
+        /// quest and answers 210 (3, quest); any other quest is refused with 210 (2, quest,
+        /// reason).
+        /// </summary>
+        private void OnTaskRequest(GameSession session, VarStore args)
+        {
+            int op = args.GetInt(0);
+            int id = args.GetInt(1);
+            if (op != (int)Civilization.GameLogic.TradeHouseTaskOpCode.SUBMIT_OR_EXCHANGE_TASK_SUBMIT)
+            {
+                Console.WriteLine("GameServer: task op " + op + " not served");
+                return;
+            }
+            ServerRole role = session.Role;
+            ServerTable tasks;
+            role.Tables.TryGetValue(TASK_RECORD, out tasks);
+            int row = tasks == null ? -1 : tasks.Rows.FindIndex(r => r.GetInt(0) == id);
+            ServerQuest quest = FindQuest(id);
+            if (row < 0 || quest == null || tasks.Rows[row].GetInt(2) != (int)TaskStatusTypes.TASK_STATUS_CANSUBMIT)
+            {
+                VarStore refused = VarStore.CreateVarStore();
+                refused.AddInt(2);
+                refused.AddInt(id);
+                refused.AddString(row < 0 ? "not accepted" : "not done");
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TASK_MSG, refused);
+                return;
+            }
+
+            tasks.Rows.RemoveAt(row);
+            VarStore removed = VarStore.CreateVarStore();
+            removed.AddUniqueID(role.Ident);
+            removed.AddString(TASK_RECORD);
+            removed.AddInt(row);
+            session.Send(NetEventCode.on_record_remove_row, removed);
+
+            ChangeProp(session, quest.RewardProp, VAR_TYPE.VAR_TYPE_INT, PropInt(role, quest.RewardProp) + quest.RewardCount);
+
+            ServerQuest next = FindQuest(quest.Next);
+            if (next != null)
+            {
+                VarStore nextRow = QuestRow(role, next);
+                tasks.Rows.Add(nextRow);
+                VarStore added = VarStore.CreateVarStore();
+                added.AddUniqueID(role.Ident);
+                added.AddString(TASK_RECORD);
+                added.AddInt(tasks.Rows.Count - 1);
+                added.AddInt(1);
+                added.Append(nextRow);
+                session.Send(NetEventCode.on_record_add_row, added);
+            }
+
+            VarStore done = VarStore.CreateVarStore();
+            done.AddInt(3);
+            done.AddInt(id);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TASK_MSG, done);
+        }
+
+        /// <summary>
+        /// 120: 0 (next step) with the guide and its step, kept as the role's GuideID and
+        /// GuideStep; 1 (finish) ends the role's guide (GuideID 0).
+        /// </summary>
+        private void OnGuide(GameSession session, VarStore args)
+        {
+            switch (args.GetInt(0))
+            {
+                case 0:
+                    ChangeProp(session, "GuideStep", VAR_TYPE.VAR_TYPE_INT, args.GetInt(2));
+                    ChangeProp(session, "GuideID", VAR_TYPE.VAR_TYPE_INT, args.GetInt(1));
+                    break;
+                case 1:
+                    ChangeProp(session, "GuideStep", VAR_TYPE.VAR_TYPE_INT, 0);
+                    ChangeProp(session, "GuideID", VAR_TYPE.VAR_TYPE_INT, 0);
+                    break;
+                default:
+                    Console.WriteLine("GameServer: guide request " + args.GetInt(0) + " not served");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Lights or clears red note index of the session's role (red_note_rec: 64 notes a row)
+        /// and tells the client the row's new flags.
+        /// </summary>
+        public static void SetRedNote(GameSession session, int index, bool on)
+        {
+            ServerTable notes;
+            if (index < 0 || !session.Role.Tables.TryGetValue(RED_NOTE_RECORD, out notes))
+                return;
+            int row = index / RED_NOTE_BITS;
+            while (notes.Rows.Count <= row)
+            {
+                VarStore empty = VarStore.CreateVarStore();
+                empty.AddInt64(0);
+                notes.Rows.Add(empty);
+                VarStore added = VarStore.CreateVarStore();
+                added.AddUniqueID(session.Role.Ident);
+                added.AddString(RED_NOTE_RECORD);
+                added.AddInt(notes.Rows.Count - 1);
+                added.AddInt(1);
+                added.Append(empty);
+                session.Send(NetEventCode.on_record_add_row, added);
+            }
+            long bit = 1L << (index % RED_NOTE_BITS);
+            long flags = notes.Rows[row].GetInt64(0);
+            flags = on ? flags | bit : flags & ~bit;
+            VarStore values = VarStore.CreateVarStore();
+            values.AddInt64(flags);
+            notes.Rows[row] = values;
+            VarStore grid = VarStore.CreateVarStore();
+            grid.AddUniqueID(session.Role.Ident);
+            grid.AddString(RED_NOTE_RECORD);
+            grid.AddInt(row);
+            grid.AddInt(0);
+            grid.AddInt64(flags);
+            session.Send(NetEventCode.on_record_single_grid, grid);
+        }
+
+        /// <summary>
+        /// 343: the red note the player has seen, cleared.
+        /// </summary>
+        private void OnDeleteRedNote(GameSession session, VarStore args)
+        {
+            SetRedNote(session, args.GetInt(0), false);
+        }
+    }
+}
