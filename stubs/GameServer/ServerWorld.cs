@@ -31,7 +31,7 @@ namespace GameServerStandIn
         public bool Paid;
     }
 
-    public class ServerRole
+    public partial class ServerRole
     {
         public int Index;
         public string Name;
@@ -45,6 +45,10 @@ namespace GameServerStandIn
         // Days left on the month and quarter cards (0: none bought).
         public int MonthCardDays;
         public int QuarterCardDays;
+        // The province of the role's start and its main city's tile (see Born.cs); null until chosen.
+        public ServerProvince Province;
+        public int MainCityX;
+        public int MainCityY;
 
         public void SetProp(string name, VAR_TYPE type, object value)
         {
@@ -93,6 +97,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PHONE_BIND] = OnPhoneBind;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PAY] = OnPay;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM] = OnChatRoom;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE] = OnCreateRoleArea;
             // Each area of the world registers its custom messages in a file of its own.
             ServeAccount();
             ServeCity();
@@ -177,6 +182,7 @@ namespace GameServerStandIn
                         Custom(session, args);
                         break;
                     case GameSender.Request.ClientReady:
+                        ClientReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -295,6 +301,8 @@ namespace GameServerStandIn
             role.SetProp("PhotoID", VAR_TYPE.VAR_TYPE_INT, portrait);
             role.SetProp("FirstLoginFlag", VAR_TYPE.VAR_TYPE_INT, 1);
             role.SetProp("RoleCreateTime", VAR_TYPE.VAR_TYPE_INT64, now);
+            role.SetProp("IsMainCityExist", VAR_TYPE.VAR_TYPE_INT, 0);
+            role.Tables[RecordNameDefine.RECORDNAME_CITY] = new ServerTable { Cols = CITY_COLS };
             account.Roles.Add(role);
             SendRoles(session);
         }
@@ -381,6 +389,23 @@ namespace GameServerStandIn
             args.AddString(name);
             args.AddVar(session.Role.Props[name]);
             session.Send(NetEventCode.on_object_property_change, args);
+        }
+
+        /// <summary>
+        /// Appends a row to a table of the session's role and tells the client
+        /// (on_record_add_row: ident, table, first row, row count, the row's values).
+        /// </summary>
+        private static void AddRow(GameSession session, string table, VarStore row)
+        {
+            ServerTable rows = session.Role.Tables[table];
+            VarStore args = VarStore.CreateVarStore();
+            args.AddUniqueID(session.Role.Ident);
+            args.AddString(table);
+            args.AddInt(rows.Rows.Count);
+            args.AddInt(1);
+            args.Append(row);
+            rows.Rows.Add(row);
+            session.Send(NetEventCode.on_record_add_row, args);
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Manager;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -105,21 +107,85 @@ namespace Civilization.Tests.Support
             return Log.Substring(start);
         }
 
+        /// <summary>The test account the fixture logs in with, and the name of its role.</summary>
+        public const string Account = "fixture";
+        public const string Password = "fixture-pw";
+        public const string RoleName = "Founder";
+
+        private const string Login = "UICamera/LoginPanel(Clone)/UI/";
+        private const string Create = "UICamera/CreatPowerPanel(Clone)/";
+
+        public static SceneManager.SceneType Scene
+        {
+            get { return API.Scene.CurSceneType; }
+        }
+
         /// <summary>
-        /// Brings the game to the login panel, through the game's own way back when it is in a scene
-        /// after login.
+        /// Brings the game to the login panel, through the game's own way back (the settings'
+        /// back to login) when it is in a scene after login.
         /// </summary>
         public void AtLogin()
         {
+            if (Scene != SceneManager.SceneType.LoginScene)
+                API.Setting.BackToLogin();
+            if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Tree(Login + "ChildLoginPanel").Contains("EnterGame"), 300))
+                throw new InvalidOperationException("the login panel did not come up: " + Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// Types an account and password into the login panel and enters the game, closing the
+        /// notice board and accepting the privacy terms first when they ask for it.
+        /// </summary>
+        public void LogIn(string account, string password)
+        {
+            if (Tree("UICamera").Contains("BillboardPanel(Clone)"))
+                Run("click UICamera/BillboardPanel(Clone)/btnClose");
+            if (Tree(Login + "Privacy").Contains("Toggle [toggle off]"))
+                Run("toggle " + Login + "Privacy/Toggle");
+            Run("click " + Login + "ChildLoginPanel/SnailAccount");
+            Run("type " + Login + "ChildAccountPanel/AccountInput " + account);
+            Run("type " + Login + "ChildAccountPanel/PasswordInput " + password);
+            Run("click " + Login + "ChildAccountPanel/SureAccount");
+            Run("click " + Login + "ChildLoginPanel/EnterGame");
         }
 
         /// <summary>
         /// Brings the game into the main scene with the test account's role, logging it in (and
-        /// making the role the first time) when the game stands at login.
+        /// making the role and choosing its start region the first time) when the game stands at
+        /// login. Waits for the client's scene switch, not for the scene's panels.
         /// </summary>
         public void InGame()
         {
-            throw new NotImplementedException("the way into the game is not joined yet");
+            if (Scene == SceneManager.SceneType.MainScene || Scene == SceneManager.SceneType.MainCityScene)
+                return;
+            AtLogin();
+            LogIn(Account, Password);
+            FramesUntil(() => Scene != SceneManager.SceneType.LoginScene, 300);
+            if (Scene == SceneManager.SceneType.CreatScene)
+            {
+                FramesUntil(() => Tree("UICamera").Contains("CreatPowerPanel(Clone)"), 100);
+                if (Tree(Create.TrimEnd('/')).Contains("SureAccount"))
+                {
+                    Run("type " + Create + "NameNode/Creat/name " + RoleName);
+                    Run("click " + Create + "NameNode/Creat/SureAccount");
+                }
+                FramesUntil(() => Tree(Create.TrimEnd('/')).Contains("ButtonSure"), 300);
+                ChooseStartRegion();
+            }
+            if (!FramesUntil(() => Scene == SceneManager.SceneType.MainScene, 300))
+                throw new InvalidOperationException("the game did not enter the main scene: " + Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// On the create panel's province map: a tap on the map, the choose button, and yes to
+        /// the offer of the region's open province.
+        /// </summary>
+        public void ChooseStartRegion()
+        {
+            Run("click " + Create + "MapNode/Image/DragMap");
+            Run("click " + Create + "MapNode/Image/ProvinceInfo/ButtonSure");
+            FramesUntil(() => Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 60);
+            Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
         }
 
         public string Tree(string path)
