@@ -64,5 +64,57 @@ namespace Civilization.Tests.Login
             Assert.DoesNotContain("The current scene = CreatScene", log);
             Assert.Single(mGame.Server.World.FindAccount(RunningGame.Account).Roles[0].Tables[RecordNameDefine.RECORDNAME_CITY].Rows);
         }
+        private const string Account = "UICamera/LoginPanel(Clone)/UI/ChildAccountPanel/";
+        private const string MessageBox = "UICamera/MessagePanel(Clone)";
+
+        [Fact]
+        public void EmptyAccountEndsInTheClientsOwnPromptWithoutAskingTheServer()
+        {
+            mGame.AtLogin();
+            int start = mGame.Log.Length;
+            mGame.Run("click UICamera/LoginPanel(Clone)/UI/ChildLoginPanel/SnailAccount");
+            mGame.Run("type " + Account + "AccountInput");
+            mGame.Run("type " + Account + "PasswordInput secret");
+            mGame.Run("click " + Account + "SureAccount");
+            mGame.Frames(10);
+
+            Assert.Contains("sys_account_password_is_empty", mGame.Tree("UICamera"));
+            Assert.Equal(SceneManager.SceneType.LoginScene, RunningGame.Scene);
+            Assert.DoesNotContain("ConnectTo ::", mGame.Log.Substring(start));
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedWithTheClientsPromptAndLeavesTheGameAtLogin()
+        {
+            mGame.InGame();
+            mGame.AtLogin();
+            mGame.LogIn(RunningGame.Account, "not-" + RunningGame.Password);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(MessageBox).Contains("ErrorCode51002"), 200));
+
+            mGame.Run("click " + MessageBox + "/hideNode/Bg/Close");
+            mGame.Frames(10);
+            Assert.Equal(SceneManager.SceneType.LoginScene, RunningGame.Scene);
+            Assert.Contains("EnterGame", mGame.Tree("UICamera/LoginPanel(Clone)"));
+        }
+
+        [Fact]
+        public void TakenRoleNameIsRefusedAndTheCreatePanelLetsThePlayerTryAgain()
+        {
+            mGame.InGame();
+            mGame.AtLogin();
+            mGame.LogIn("rival", "rival-pw");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/CreatPowerPanel(Clone)/NameNode").Contains("SureAccount"), 300));
+
+            mGame.Run("type UICamera/CreatPowerPanel(Clone)/NameNode/Creat/name " + RunningGame.RoleName);
+            mGame.Run("click UICamera/CreatPowerPanel(Clone)/NameNode/Creat/SureAccount");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(MessageBox).Contains("ErrorCode" + ServerWorld.ERROR_ROLE_NAME_USED), 200));
+            mGame.Run("click " + MessageBox + "/hideNode/Bg/Close");
+            mGame.Frames(5);
+
+            Assert.Equal(SceneManager.SceneType.CreatScene, RunningGame.Scene);
+            Assert.Contains("SureAccount [button]", mGame.Tree("UICamera/CreatPowerPanel(Clone)/NameNode"));
+            Assert.Empty(mGame.Server.World.FindAccount("rival").Roles);
+            mGame.AtLogin();
+        }
     }
 }

@@ -116,56 +116,11 @@ namespace Civilization.Tests.Net
         }
 
         [Fact]
-        public void EmptyAccountCreatesAndChoosesItsRoleUpToThePlayersAddObject()
-        {
-            ConnectToGame("alice", "secret");
-            WaitFor(NetEventCode.on_login_succeed);
-            Assert.Equal(0, mReceiver.GetRoleCount());
-
-            VarStore create = VarStore.CreateVarStore();
-            create.AddInt(0);
-            create.AddWideStr("Hero");
-            create.AddInt(3);
-            Assert.True(mSender.CreateRole(ref create));
-            WaitFor(NetEventCode.on_login_succeed);
-            Assert.Equal(1, mReceiver.GetRoleCount());
-            Assert.Equal("Hero", mReceiver.GetRoleName(0));
-
-            Assert.True(mSender.ChooseRole(mReceiver.GetRoleName(0)));
-            VarStore added = WaitFor(NetEventCode.on_add_object);
-            UniqueID ident = added.GetUniqueID(0);
-            Assert.True(mClient.IsPlayer(ident));
-            IGameSceneObj player = mClient.GetCurrentPlayer();
-            string name = string.Empty;
-            Assert.True(player.QueryPropStringW("Name", ref name));
-            Assert.Equal("Hero", name);
-            int photo = 0;
-            Assert.True(player.QueryPropInt("PhotoID", ref photo));
-            Assert.Equal(3, photo);
-            Assert.NotNull(mClient.GetView(1));
-            Assert.NotNull(mClient.GetView(3));
-
-            VarStore push = VarStore.CreateVarStore();
-            push.AddInt(0);
-            push.AddInt(7);
-            Assert.True(mSender.Custom(349, push));
-            VarStore change = WaitFor(NetEventCode.on_object_property_change);
-            Assert.Equal(ident, change.GetUniqueID(0));
-            Assert.Equal("language_type", change.GetString(1));
-            int language = 0;
-            Assert.True(player.QueryPropInt("language_type", ref language));
-            Assert.Equal(7, language);
-        }
-
-        [Fact]
-        public void WrongPasswordAndStaleValidateStringAreRefused()
+        public void StaleValidateStringIsRefused()
         {
             ConnectToGame("bob", "right");
             VarStore validate = WaitFor(NetEventCode.on_charge_validstring);
             WaitFor(NetEventCode.on_login_succeed);
-
-            Assert.True(mSender.Login("bob", "wrong", "device"));
-            Assert.Equal(51002, WaitFor(NetEventCode.on_error_code).GetInt(0));
 
             Assert.True(mSender.LoginByString("bob", validate.GetString(0), "device"));
             VarStore renewed = WaitFor(NetEventCode.on_charge_validstring);

@@ -26,6 +26,8 @@ namespace Civilization.Tests.Support
     public class RunningGame : IDisposable
     {
         private readonly StringWriter mLog = new StringWriter();
+        // Every write goes through this one (the server's threads write too); it locks itself.
+        private readonly TextWriter mSyncLog;
         private readonly TextWriter mConsole;
 
         public PlayerHost Host { get; private set; }
@@ -46,8 +48,9 @@ namespace Civilization.Tests.Support
             Resources.root = resources;
             Application.userRoot = Path.Combine(folder, "User");
             mConsole = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(mLog));
-            Host = new PlayerHost(mLog);
+            mSyncLog = TextWriter.Synchronized(mLog);
+            Console.SetOut(mSyncLog);
+            Host = new PlayerHost(mSyncLog);
             Host.CreateFirstScene();
             Frames(90);
             BootTree = Tree("UICamera");
@@ -71,7 +74,7 @@ namespace Civilization.Tests.Support
         /// <summary>Everything logged so far.</summary>
         public string Log
         {
-            get { lock (mLog) { return mLog.ToString(); } }
+            get { lock (mSyncLog) { return mLog.ToString(); } }
         }
 
         /// <summary>Runs frames of 1/30 s, giving the sockets a moment between them.</summary>
@@ -128,7 +131,7 @@ namespace Civilization.Tests.Support
         {
             if (Scene != SceneManager.SceneType.LoginScene)
                 API.Setting.BackToLogin();
-            if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Tree(Login + "ChildLoginPanel").Contains("EnterGame"), 300))
+            if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Tree("UICamera").Contains("LoginPanel(Clone)"), 300))
                 throw new InvalidOperationException("the login panel did not come up: " + Tree("UICamera"));
         }
 
@@ -142,7 +145,8 @@ namespace Civilization.Tests.Support
                 Run("click UICamera/BillboardPanel(Clone)/btnClose");
             if (Tree(Login + "Privacy").Contains("Toggle [toggle off]"))
                 Run("toggle " + Login + "Privacy/Toggle");
-            Run("click " + Login + "ChildLoginPanel/SnailAccount");
+            if (!Tree("UICamera/LoginPanel(Clone)").Contains("ChildAccountPanel"))
+                Run("click " + Login + "ChildLoginPanel/SnailAccount");
             Run("type " + Login + "ChildAccountPanel/AccountInput " + account);
             Run("type " + Login + "ChildAccountPanel/PasswordInput " + password);
             Run("click " + Login + "ChildAccountPanel/SureAccount");
