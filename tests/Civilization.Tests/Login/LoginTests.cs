@@ -1,0 +1,120 @@
+using System;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Manager;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Login
+{
+    /// <summary>
+    /// Login and role creation (jobs 1 and 2) as the player goes through them: account and
+    /// password typed into the login panel, EnterGame, the server's role list and the player's
+    /// add_object (NetLoginConnect), the create panel's name and start region for a new account,
+    /// and the switch into the main scene.
+    /// </summary>
+    [Collection("Game")]
+    public class LoginTests
+    {
+        private readonly RunningGame mGame;
+
+        public LoginTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        private static int Prop(ServerRole role, string name)
+        {
+            return role.Props.ContainsKey(name) ? role.Props[name].GetInt() : -1;
+        }
+
+        [Fact]
+        public void NewAccountCreatesItsRoleChoosesItsRegionAndEntersTheMainScene()
+        {
+            mGame.InGame();
+
+            Assert.Equal(SceneManager.SceneType.MainScene, RunningGame.Scene);
+            ServerAccount account = mGame.Server.World.FindAccount(RunningGame.Account);
+            ServerRole role = Assert.Single(account.Roles);
+            Assert.Equal(RunningGame.RoleName, role.Name);
+            Assert.NotNull(role.Province);
+            Assert.Contains(role, role.Province.Cities);
+            Assert.Equal(0, Prop(role, "FirstLoginFlag"));
+            Assert.Equal(1, Prop(role, "IsMainCityExist"));
+            Assert.Single(role.Tables[RecordNameDefine.RECORDNAME_CITY].Rows);
+            Assert.Equal(RunningGame.RoleName, API.Role.Name);
+            Assert.True(API.Role.IsAlreadyChooseProvince());
+            Assert.True(API.Role.IsMainCityExist);
+        }
+
+        [Fact]
+        public void RoleWithItsRegionGoesStraightFromLoginToTheMainScene()
+        {
+            mGame.InGame();
+            mGame.AtLogin();
+            Assert.Contains("EnterGame", mGame.Tree("UICamera/LoginPanel(Clone)"));
+
+            int start = mGame.Log.Length;
+            mGame.LogIn(RunningGame.Account, RunningGame.Password);
+            Assert.True(mGame.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300));
+
+            string log = mGame.Log.Substring(start);
+            Assert.Contains("on_normal_entry_game", log);
+            Assert.DoesNotContain("The current scene = CreatScene", log);
+            Assert.Single(mGame.Server.World.FindAccount(RunningGame.Account).Roles[0].Tables[RecordNameDefine.RECORDNAME_CITY].Rows);
+        }
+        private const string Account = "UICamera/LoginPanel(Clone)/UI/ChildAccountPanel/";
+        private const string MessageBox = "UICamera/MessagePanel(Clone)";
+
+        [Fact]
+        public void EmptyAccountEndsInTheClientsOwnPromptWithoutAskingTheServer()
+        {
+            mGame.AtLogin();
+            int start = mGame.Log.Length;
+            mGame.Run("click UICamera/LoginPanel(Clone)/UI/ChildLoginPanel/SnailAccount");
+            mGame.Run("type " + Account + "AccountInput");
+            mGame.Run("type " + Account + "PasswordInput secret");
+            mGame.Run("click " + Account + "SureAccount");
+            mGame.Frames(10);
+
+            Assert.Contains("sys_account_password_is_empty", mGame.Tree("UICamera"));
+            Assert.Equal(SceneManager.SceneType.LoginScene, RunningGame.Scene);
+            Assert.DoesNotContain("ConnectTo ::", mGame.Log.Substring(start));
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedWithTheClientsPromptAndLeavesTheGameAtLogin()
+        {
+            mGame.InGame();
+            mGame.AtLogin();
+            mGame.LogIn(RunningGame.Account, "not-" + RunningGame.Password);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(MessageBox).Contains("ErrorCode51002"), 200));
+
+            mGame.Run("click " + MessageBox + "/hideNode/Bg/Close");
+            mGame.Frames(10);
+            Assert.Equal(SceneManager.SceneType.LoginScene, RunningGame.Scene);
+            Assert.Contains("EnterGame", mGame.Tree("UICamera/LoginPanel(Clone)"));
+        }
+
+        [Fact]
+        public void TakenRoleNameIsRefusedAndTheCreatePanelLetsThePlayerTryAgain()
+        {
+            mGame.InGame();
+            mGame.AtLogin();
+            mGame.LogIn("rival", "rival-pw");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/CreatPowerPanel(Clone)/NameNode").Contains("SureAccount"), 300));
+
+            mGame.Run("type UICamera/CreatPowerPanel(Clone)/NameNode/Creat/name " + RunningGame.RoleName);
+            mGame.Run("click UICamera/CreatPowerPanel(Clone)/NameNode/Creat/SureAccount");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(MessageBox).Contains("ErrorCode" + ServerWorld.ERROR_ROLE_NAME_USED), 200));
+            mGame.Run("click " + MessageBox + "/hideNode/Bg/Close");
+            mGame.Frames(5);
+
+            Assert.Equal(SceneManager.SceneType.CreatScene, RunningGame.Scene);
+            Assert.Contains("SureAccount [button]", mGame.Tree("UICamera/CreatPowerPanel(Clone)/NameNode"));
+            Assert.Empty(mGame.Server.World.FindAccount("rival").Roles);
+            mGame.AtLogin();
+        }
+    }
+}
