@@ -1,8 +1,10 @@
-// Stand-in for the game's server: the role's quests, the guide and the red notes (see Program.cs).
+// Stand-in for the game's server: the role's quests, seven-day login, the guide and the red notes
+// (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Model;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using ClientNet;
@@ -25,6 +27,14 @@ namespace GameServerStandIn
         public int Next;
     }
 
+    public partial class ServerRole
+    {
+        // The days (yyyyMMdd) the role has come into the game, first to last.
+        public readonly List<int> LoginDays = new List<int>();
+        // The seven-day login rewards the role has claimed, by day.
+        public readonly HashSet<int> SevenDayClaimed = new HashSet<int>();
+    }
+
     public partial class ServerWorld
     {
         public const string TASK_RECORD = RecordNameDefine.RECORDNAME_TASKRECORD;
@@ -42,8 +52,29 @@ namespace GameServerStandIn
             new ServerQuest { Id = 1002, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 100, Next = 0 },
         };
 
+        // 128's seven-day login sub-commands (CS_LOGIN_REWARD): the list, a day's claim.
+        private const int SEVEN_DAY_LIST = 2;
+        private const int SEVEN_DAY_GET = 3;
+        // The reward of day d of the seven-day login is row SEVEN_DAY_REWARD + d of Reward.xml.
+        public const int SEVEN_DAY_REWARD = 1120;
+        public const int SEVEN_DAY_EXP = 20;
+
         partial void ServeTasks()
         {
+            // 128 also carries other areas' login and welfare rewards: the seven-day ones are
+            // served here, the rest go on to whoever registered 128 before.
+            Action<GameSession, VarStore> loginReward;
+            mCustoms.TryGetValue(ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, out loginReward);
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD] = (session, args) =>
+            {
+                int sub = args.GetInt(0);
+                if (sub == SEVEN_DAY_LIST || sub == SEVEN_DAY_GET)
+                    OnSevenDayLogin(session, args);
+                else if (loginReward != null)
+                    loginReward(session, args);
+                else
+                    Console.WriteLine("GameServer: login reward " + sub + " not served");
+            };
             mCustoms[(int)DNResMsgType.CODE_C2S_REQ_TRADE_HOUSE_NEW_TASK] = OnTaskRequest;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUIDE] = OnGuide;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE] = OnDeleteRedNote;
@@ -60,6 +91,9 @@ namespace GameServerStandIn
         /// </summary>
         partial void TasksEntering(ServerRole role)
         {
+            int today = int.Parse(DateTime.UtcNow.ToString("yyyyMMdd"));
+            if (!role.LoginDays.Contains(today))
+                role.LoginDays.Add(today);
             if (!role.Tables.ContainsKey(TASK_RECORD))
             {
                 ServerTable tasks = new ServerTable { Cols = TASK_COLS };
@@ -189,6 +223,57 @@ namespace GameServerStandIn
             done.AddInt(3);
             done.AddInt(id);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TASK_MSG, done);
+        }
+
+        /// <summary>
+        /// A day of the seven-day login: got once claimed, claimable once the role has come in on
+        /// that many days, else not yet.
+        /// </summary>
+        public static GetAwardState SevenDayState(ServerRole role, int day)
+        {
+            if (role.SevenDayClaimed.Contains(day))
+                return GetAwardState.ACT_AWARD_STATE_GOT;
+            return day <= role.LoginDays.Count ? GetAwardState.ACT_AWARD_STATE_CAN : GetAwardState.ACT_AWARD_STATE_CANNOT;
+        }
+
+        /// <summary>
+        /// 128, 2: the seven days (223: 2, 0, 7, then day, reward and state each). 128, 3 with a
+        /// day: a claimable day is claimed and its reward added to the role (223: 3, day, 1, got);
+        /// any other day is refused (223: 3, day, 0, its state).
+        /// </summary>
+        private void OnSevenDayLogin(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            VarStore answer = VarStore.CreateVarStore();
+            if (args.GetInt(0) == SEVEN_DAY_LIST)
+            {
+                answer.AddInt(SEVEN_DAY_LIST);
+                answer.AddInt(0);
+                answer.AddInt(7);
+                for (int day = 1; day <= 7; day++)
+                {
+                    answer.AddInt(day);
+                    answer.AddInt(SEVEN_DAY_REWARD + day);
+                    answer.AddInt((int)SevenDayState(role, day));
+                }
+            }
+            else
+            {
+                int day = args.GetInt(1);
+                GetAwardState state = day >= 1 && day <= 7 ? SevenDayState(role, day) : GetAwardState.ACT_AWARD_STATE_UNKOWN;
+                bool claimed = state == GetAwardState.ACT_AWARD_STATE_CAN;
+                if (claimed)
+                {
+                    role.SevenDayClaimed.Add(day);
+                    ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "PlayerExp") + SEVEN_DAY_EXP * day);
+                    state = GetAwardState.ACT_AWARD_STATE_GOT;
+                }
+                answer.AddInt(SEVEN_DAY_GET);
+                answer.AddInt(day);
+                answer.AddInt(claimed ? 1 : 0);
+                answer.AddInt((int)state);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, answer);
         }
 
         /// <summary>
