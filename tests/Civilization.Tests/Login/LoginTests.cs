@@ -38,6 +38,7 @@ namespace Civilization.Tests.Login
             ServerAccount account = mGame.Server.World.FindAccount(RunningGame.Account);
             ServerRole role = Assert.Single(account.Roles);
             Assert.Equal(RunningGame.RoleName, role.Name);
+            Assert.Equal(1, Prop(role, "PhotoID"));
             Assert.NotNull(role.Province);
             Assert.Contains(role, role.Province.Cities);
             Assert.Equal(0, Prop(role, "FirstLoginFlag"));
