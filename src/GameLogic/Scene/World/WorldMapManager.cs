@@ -104,10 +104,26 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         public void Create()
         {
+            // The map's data is loaded once, the first time the world scene asks for the map.
+            if (MapResInitManager.INSTANCE.GetTileMapData() == null)
+            {
+                MapResInitManager.INSTANCE.RegionClassCall(() => MapResInitManager.INSTANCE.TileMapDataCall(() => MapResInitManager.INSTANCE.MapDataABCall(Create)));
+                return;
+            }
             if (TileMap == null)
             {
+                // The world scene's objects the tile map looks up: the UI root, its camera, and the
+                // rotated UI space that holds the map's panels.
                 mMapRoot = new GameObject("WorldMap");
+                mMapRoot.AddComponent<UIRoot>();
+                GameObject space = new GameObject("UISpaceRotation");
+                space.transform.parent = mMapRoot.transform;
+                GameObject camera = new GameObject("Camera");
+                camera.transform.parent = mMapRoot.transform;
                 TileMap = mMapRoot.AddComponent<TileMap>();
+                TileMap.mCamera = camera.AddComponent<Camera>();
+                camera.AddComponent<RtsCameraMouse>();
+                TileMap.panelRoot = space;
                 TileMap.OnInitFinish = OnTileMapInitFinish;
                 TileMap.OnRefreshView = OnTileMapRefreshView;
                 TileMap.SetOnClickTileHandler = OnClickTile;
