@@ -119,6 +119,7 @@ namespace Civilization.GameLogic.Scene.World
                 GameObject space = new GameObject("UISpaceRotation");
                 space.transform.parent = mMapRoot.transform;
                 GameObject camera = new GameObject("Camera");
+                camera.tag = "MainCamera";
                 camera.transform.parent = mMapRoot.transform;
                 TileMap = mMapRoot.AddComponent<TileMap>();
                 TileMap.mCamera = camera.AddComponent<Camera>();

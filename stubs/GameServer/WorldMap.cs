@@ -1,0 +1,136 @@
+// Stand-in for the game's server: the world map's messages (see Program.cs). The map holds the
+// cities of every role, as their city records (city_rec) list them.
+using System;
+using System.Collections.Generic;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Service;
+using Civilization.Launch.Tools;
+
+namespace GameServerStandIn
+{
+    public partial class ServerWorld
+    {
+        /// <summary>
+        /// A city on the world map: its owner and its row of the owner's city record (uid, name,
+        /// x, y, level, main flag, abandon time).
+        /// </summary>
+        public class WorldCity
+        {
+            public ServerRole Owner;
+            public string Uid;
+            public string Name;
+            public int X;
+            public int Y;
+            public int Level;
+            public bool Main;
+        }
+
+        partial void ServeWorldMap()
+        {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
+        }
+
+        /// <summary>
+        /// Every role's cities, read from their city records.
+        /// </summary>
+        public List<WorldCity> WorldCities()
+        {
+            List<WorldCity> cities = new List<WorldCity>();
+            lock (mLock)
+            {
+                foreach (ServerAccount account in mAccounts.Values)
+                {
+                    foreach (ServerRole role in account.Roles)
+                    {
+                        ServerTable table;
+                        if (!role.Tables.TryGetValue(RecordNameDefine.RECORDNAME_CITY, out table))
+                            continue;
+                        foreach (VarStore row in table.Rows)
+                        {
+                            cities.Add(new WorldCity { Owner = role, Uid = row.GetString(0), Name = row.GetWideStr(1), X = row.GetInt(2), Y = row.GetInt(3), Level = row.GetInt(4), Main = row.GetInt(5) == 1 });
+                        }
+                    }
+                }
+            }
+            return cities;
+        }
+
+        /// <summary>
+        /// 101: the sub-message, then its values. 1 (x, y, w, h, force) asks for the tiles of a w by
+        /// h range centred on x, y.
+        /// </summary>
+        private void OnMap(GameSession session, VarStore args)
+        {
+            switch (args.GetInt(0))
+            {
+                case WorldSceneService.CS_SUB_MSG_QUERY_GRIDS:
+                    SendGrids(session, args.GetInt(1), args.GetInt(2), args.GetInt(3), args.GetInt(4));
+                    break;
+                default:
+                    Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
+        /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
+        /// then the players (alliance index, name, uid) and the cities in the range as buildings
+        /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
+        /// state, peace end, abandon time).
+        /// </summary>
+        private void SendGrids(GameSession session, int x, int y, int w, int h)
+        {
+            int left = Math.Max(0, x - w / 2);
+            int top = Math.Max(0, y - h / 2);
+            int right = x + w / 2;
+            int bottom = y + h / 2;
+            List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
+            List<ServerRole> players = new List<ServerRole>();
+            foreach (WorldCity city in cities)
+            {
+                if (!players.Contains(city.Owner))
+                    players.Add(city.Owner);
+            }
+
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt((int)MathTools.SpellInt((ushort)left, (ushort)top));
+            answer.AddInt((int)MathTools.SpellInt((ushort)right, (ushort)bottom));
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(players.Count);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(cities.Count);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            foreach (ServerRole player in players)
+            {
+                answer.AddInt(0);
+                answer.AddWideStr(player.Name);
+                answer.AddString(player.Ident.ToString());
+            }
+            foreach (WorldCity city in cities)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)city.X, (ushort)city.Y));
+                answer.AddInt(players.IndexOf(city.Owner) + 1);
+                answer.AddInt((int)CityType.CONF_CITY_TYPE_C_0);
+                answer.AddInt(city.Level);
+                answer.AddInt((int)(city.Main ? WorldBuildInfo.eCitySort.MainCity : WorldBuildInfo.eCitySort.SubCity));
+                answer.AddInt(0);
+                answer.AddInt(100);
+                answer.AddWideStr(city.Name);
+                answer.AddInt64(0);
+                answer.AddInt((int)WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL);
+                answer.AddInt64(0);
+                answer.AddInt64(0);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
+        }
+    }
+}
