@@ -200,6 +200,9 @@ namespace Civilization.GameLogic.Scene.World
             mAllArmiesCountDic.Clear();
             mSelectedTile = null;
             Disable();
+            // The map goes with the scene that is loaded next; its pooled tiles and sprites are
+            // let go while they still stand.
+            TileMap.Clear();
         }
 
         /// <summary>
