@@ -6,6 +6,7 @@ using Civilization.Launch.Utils.Character.Data;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using Civilization.GameLogic.LoadUtils;
+using UnityEngine.EventSystems;
 
 namespace Civilization.Logic.InnerCity
 {
@@ -15,7 +16,7 @@ namespace Civilization.Logic.InnerCity
     /// model once loaded.
     /// </summary>
     [RequireComponent(typeof(MeshCollider))]
-    public abstract class BaseBuildUint : MonoBehaviour
+    public abstract class BaseBuildUint : MonoBehaviour, IPointerClickHandler
     {
         protected MeshCollider mCollider;
         protected SpriteRenderer mSprite;
@@ -81,6 +82,19 @@ namespace Civilization.Logic.InnerCity
         public virtual void OnClcik()
         {
 
+        }
+
+        /// <summary>
+        /// A tap on the unit (the city camera's raycaster hands it the click): the unit's own
+        /// response, then BuildOnClick with the unit's kind and the unit.
+        /// </summary>
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            OnClcik();
+            VarStore varStore = VarStore.CreateVarStore();
+            varStore.AddInt((int)GetBuildUintType());
+            varStore.AddObject(this);
+            Civilization.GameLogic.API.Event.Send(EventDefine.BuildOnClick, varStore);
         }
 
 

@@ -148,6 +148,9 @@ namespace UnityEngine
             string name = Path.GetFileName(path.TrimEnd('/'));
             if (file != null)
             {
+                // An untyped load gets the table type its file names under m_Script, as a Unity asset records its script.
+                if (!typeof(ScriptableObject).IsAssignableFrom(type) && type.IsAssignableFrom(typeof(ScriptableObject)) && file.EndsWith(".json"))
+                    type = ScriptType(File.ReadAllText(file)) ?? type;
                 if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
                 {
                     var so = ScriptableObject.CreateInstance(type);
@@ -174,6 +177,18 @@ namespace UnityEngine
                 return GameObject.MakeAsset(name, true).GetComponent(type);
             if (o != null) o.name = name;
             return o;
+        }
+
+        static Type ScriptType(string text)
+        {
+            using var doc = JsonDocument.Parse(text);
+            if (doc.RootElement.ValueKind != JsonValueKind.Object || !doc.RootElement.TryGetProperty("m_Script", out var script)) return null;
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var t = assembly.GetType(script.GetString());
+                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return t;
+            }
+            return null;
         }
 
         /// <summary>Fills a table's serialized fields from its file: a JSON object keyed by field name.</summary>

@@ -82,11 +82,39 @@ namespace UnityEngine
                 foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             if (NeedsRect(componentType) && !(m_Transform is RectTransform)) SwapToRect();
-            var c = (Component)Activator.CreateInstance(componentType, true);
+            var c = NewComponent(componentType);
             c.m_GameObject = this;
+            EmptySerializedLists(c);
             m_Components.Add(c);
             Engine.ComponentAdded(c);
             return c;
+        }
+
+        /// <summary>
+        /// A script with no parameterless constructor is made as the engine makes it: none of its
+        /// own constructors runs, its engine base classes are set up.
+        /// </summary>
+        static Component NewComponent(Type type)
+        {
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return (Component)Activator.CreateInstance(type, true);
+            var c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var t = type.BaseType;
+            while (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) t = t.BaseType;
+            t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(c, null);
+            return c;
+        }
+
+        /// <summary>As Unity's serializer leaves them, a new script's serialized arrays and lists are empty, not null.</summary>
+        static void EmptySerializedLists(Component c)
+        {
+            for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
+                    if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

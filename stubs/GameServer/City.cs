@@ -1,0 +1,447 @@
+// Stand-in for the game's server: each role's main city (its districts, plots, buildings, build
+// queue and resources), sent as the city virtual object (106/205) and changed by the building
+// messages (104/204) and the free speed-up (138).
+using System;
+using System.Collections.Generic;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using ClientNet;
+
+namespace GameServerStandIn
+{
+    public class ServerBuilding
+    {
+        public int Chunk;
+        public int Area;
+        public int Type;
+        public int Level;
+        // Unix second at which the running build or upgrade ends; 0 when none runs.
+        public long TimerEnd;
+    }
+
+    public class ServerCity
+    {
+        public string Uid;
+        public readonly List<ServerBuilding> Buildings = new List<ServerBuilding>();
+        // Plots whose building is being built or upgraded, in the order they were started.
+        public readonly List<int> Queue = new List<int>();
+        // District id -> 1 unlocked (districts not listed are locked).
+        public readonly Dictionary<int, int> Areas = new Dictionary<int, int>();
+        // Resource type (1 crop, 2 wood, 3 metal, 4 stone) -> amount.
+        public readonly Dictionary<int, long> Resources = new Dictionary<int, long>();
+
+        public ServerBuilding Find(int chunk)
+        {
+            return Buildings.Find(b => b.Chunk == chunk);
+        }
+    }
+
+    public partial class ServerWorld
+    {
+        // Error codes of the city messages (NetEventCode.on_error_code).
+        public const int ERROR_CITY_NOT_FOUND = 2001;
+        public const int ERROR_CHUNK_NOT_BUILDABLE = 2002;
+        public const int ERROR_BUILD_QUEUE_FULL = 2003;
+        public const int ERROR_RESOURCE_LACK = 2004;
+        public const int ERROR_BUILD_MAX_LEVEL = 2005;
+        public const int ERROR_BUILD_NOT_RUNNING = 2006;
+        public const int ERROR_BUILD_BUSY = 2007;
+        public const int ERROR_AREA_LOCKED = 2008;
+
+        public const int BUILD_QUEUE_LIMIT = 2;
+        public const int BUILD_MAX_LEVEL = 5;
+        // A running build may be finished for free once no more than this is left (game config FreeTime).
+        public const int FREE_SPEED_UP_SECONDS = 300;
+        // The item the client names for the free speed-up.
+        private const int FREE_SPEED_UP_ITEM = -2;
+
+        // The city's plots: chunk id, district, the type built on it, and the level the city starts
+        // with there (0: an empty plot).
+        private static readonly int[,] CityPlots =
+        {
+            { 1, 1, 1, 1 },   // castle
+            { 2, 1, 12, 1 },  // taxation office
+            { 3, 1, 2, 1 },   // infantry reserve camp
+            { 4, 1, 16, 1 },  // technology centre
+            { 5, 1, 8, 0 },   // farm plot, empty
+            { 6, 2, 9, 0 },   // lumber plot in the locked district
+        };
+
+        private static readonly int[] StartResources = { 1, 1000, 2, 1000, 3, 500, 4, 500 };
+
+        private readonly Dictionary<ServerRole, ServerCity> mCities = new Dictionary<ServerRole, ServerCity>();
+
+        partial void ServeCity()
+        {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN] = OnCitySyn;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
+        }
+
+        /// <summary>
+        /// Seconds to reach a level, and its cost in each of crop and wood (metal and stone half of
+        /// that): the rule the InnerCityLevelup table states for every building type.
+        /// </summary>
+        public static int BuildSeconds(int level)
+        {
+            return 60 * level * level;
+        }
+
+        public static int BuildCost(int level, int resType)
+        {
+            int cost = 100 * (level - 1) + 50;
+            return resType <= 2 ? cost : cost / 2;
+        }
+
+        /// <summary>
+        /// The role's main city, made on first use with the start plots and resources.
+        /// </summary>
+        public ServerCity CityOf(ServerRole role)
+        {
+            lock (mLock)
+            {
+                ServerCity city;
+                if (!mCities.TryGetValue(role, out city))
+                {
+                    city = new ServerCity();
+                    for (int i = 0; i < CityPlots.GetLength(0); i++)
+                    {
+                        city.Areas[CityPlots[i, 1]] = CityPlots[i, 1] == 1 ? 1 : 0;
+                        if (CityPlots[i, 3] > 0)
+                            city.Buildings.Add(new ServerBuilding { Chunk = CityPlots[i, 0], Area = CityPlots[i, 1], Type = CityPlots[i, 2], Level = CityPlots[i, 3] });
+                    }
+                    for (int i = 0; i < StartResources.Length; i += 2)
+                        city.Resources[StartResources[i]] = StartResources[i + 1];
+                    mCities.Add(role, city);
+                }
+                IVar uid;
+                city.Uid = role.Props.TryGetValue("MainCityUID", out uid) ? uid.GetString() : role.Ident + "_city";
+                return city;
+            }
+        }
+
+        private static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        }
+
+        /// <summary>
+        /// 106: 1 (or 2), the city's uid. Answers 205: 1, the uid, the object's kind, its
+        /// properties and its tables.
+        /// </summary>
+        private void OnCitySyn(GameSession session, VarStore args)
+        {
+            ServerCity city = CityOf(session.Role);
+            string uid = args.GetString(1);
+            if (uid != city.Uid)
+            {
+                SendError(session, ERROR_CITY_NOT_FOUND);
+                return;
+            }
+            Settle(session, city, false);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(1);
+            answer.AddString(city.Uid);
+            answer.AddString("CityNpc");
+            answer.AddInt(0);
+            answer.AddInt(10);
+            AddTable(answer, "UnlockAreaRec", 2, AreaRows(city));
+            AddTable(answer, "BuildingIndexRec", 9, BuildingRows(city));
+            AddTable(answer, "BuildingQueueRec", 1, QueueRows(city));
+            AddTable(answer, "BuildingRecruitRec", 5, new List<VarStore>());
+            AddTable(answer, "city_resource_rec", 4, ResourceRows(city));
+            // The city's market, routes, armies and base resources: none here.
+            AddTable(answer, "MarketRec", 1, new List<VarStore>());
+            AddTable(answer, "UnlockLineRec", 1, new List<VarStore>());
+            AddTable(answer, "city_army_rec", 1, new List<VarStore>());
+            AddTable(answer, "transfer_army_rec", 1, new List<VarStore>());
+            AddTable(answer, "city_base_res_rec", 4, new List<VarStore>());
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CITY_SYN, answer);
+        }
+
+        private static void AddTable(VarStore answer, string name, int cols, List<VarStore> rows)
+        {
+            answer.AddString(name);
+            answer.AddInt(cols);
+            answer.AddInt(rows.Count);
+            foreach (VarStore row in rows)
+                answer.Append(row);
+        }
+
+        private static List<VarStore> AreaRows(ServerCity city)
+        {
+            List<VarStore> rows = new List<VarStore>();
+            foreach (KeyValuePair<int, int> area in city.Areas)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(area.Key);
+                row.AddInt(area.Value);
+                rows.Add(row);
+            }
+            return rows;
+        }
+
+        private static VarStore BuildingRow(ServerBuilding b)
+        {
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(b.Chunk);
+            row.AddInt(b.Area);
+            row.AddInt(b.Type);
+            row.AddInt(b.Level);
+            row.AddInt64(b.TimerEnd);
+            row.AddInt(0);
+            row.AddInt(0);
+            row.AddInt(0);
+            row.AddInt(0);
+            return row;
+        }
+
+        private static List<VarStore> BuildingRows(ServerCity city)
+        {
+            return city.Buildings.ConvertAll(BuildingRow);
+        }
+
+        private static List<VarStore> QueueRows(ServerCity city)
+        {
+            return city.Queue.ConvertAll(chunk =>
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(chunk);
+                return row;
+            });
+        }
+
+        private static List<VarStore> ResourceRows(ServerCity city)
+        {
+            List<VarStore> rows = new List<VarStore>();
+            foreach (KeyValuePair<int, long> res in city.Resources)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(res.Key);
+                row.AddInt64(res.Value);
+                row.AddInt64(0);
+                row.AddInt(0);
+                rows.Add(row);
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// A change of a city table (205, 3): the uid, the table, the operation, then its values.
+        /// </summary>
+        private static void SendCityTable(GameSession session, ServerCity city, string table, int op, int row, VarStore values)
+        {
+            VarStore change = VarStore.CreateVarStore();
+            change.AddInt(3);
+            change.AddString(city.Uid);
+            change.AddString(table);
+            change.AddInt(op);
+            if (row >= 0)
+                change.AddInt(row);
+            if (values != null)
+                change.Append(values);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CITY_SYN, change);
+        }
+
+        private const int RECOP_ADD_ROW = 1;
+        private const int RECOP_REMOVE_ROW = 2;
+        private const int RECOP_SET_ROW = 5;
+
+        private static void SendBuilding(GameSession session, ServerCity city, ServerBuilding b)
+        {
+            SendCityTable(session, city, "BuildingIndexRec", RECOP_SET_ROW, city.Buildings.IndexOf(b), BuildingRow(b));
+        }
+
+        private static void SendResources(GameSession session, ServerCity city)
+        {
+            List<VarStore> rows = ResourceRows(city);
+            for (int i = 0; i < rows.Count; i++)
+                SendCityTable(session, city, "city_resource_rec", RECOP_SET_ROW, i, rows[i]);
+        }
+
+        private static void Dequeue(GameSession session, ServerCity city, int chunk)
+        {
+            if (!city.Queue.Remove(chunk))
+                return;
+            if (session == null)
+                return;
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(chunk);
+            SendCityTable(session, city, "BuildingQueueRec", RECOP_REMOVE_ROW, -1, row);
+        }
+
+        /// <summary>
+        /// Finishes the builds whose time is up: the level rises, the timer stops, the plot leaves
+        /// the queue.
+        /// </summary>
+        private static void Settle(GameSession session, ServerCity city, bool tell)
+        {
+            long now = Now();
+            foreach (ServerBuilding b in city.Buildings)
+            {
+                if (b.TimerEnd > 0 && b.TimerEnd <= now)
+                    Finish(tell ? session : null, city, b);
+            }
+        }
+
+        private static void Finish(GameSession session, ServerCity city, ServerBuilding b)
+        {
+            b.Level++;
+            b.TimerEnd = 0;
+            Dequeue(session, city, b.Chunk);
+            if (session != null)
+                SendBuilding(session, city, b);
+        }
+
+        /// <summary>
+        /// 104 and 138: the operation (BuildOperteType), the building type, the plot, then: for 1
+        /// (build or upgrade) and 2 (cancel) the city's uid; for 3 (finish at once) the item (-2 the
+        /// free speed-up) and the uid.
+        /// </summary>
+        private void OnBuilding(GameSession session, VarStore args)
+        {
+            ServerCity city = CityOf(session.Role);
+            int op = args.GetInt(0);
+            int type = args.GetInt(1);
+            int chunk = args.GetInt(2);
+            string uid = op == 3 ? args.GetString(4) : args.GetString(3);
+            if (uid != city.Uid)
+            {
+                SendError(session, ERROR_CITY_NOT_FOUND);
+                return;
+            }
+            Settle(session, city, true);
+            switch (op)
+            {
+                case 1:
+                    Upgrade(session, city, type, chunk);
+                    break;
+                case 2:
+                    Cancel(session, city, chunk);
+                    break;
+                case 3:
+                    SpeedUp(session, city, chunk, args.GetInt(3));
+                    break;
+                default:
+                    Console.WriteLine("GameServer: building operation " + op + " not served");
+                    break;
+            }
+        }
+
+        private static int PlotIndex(int chunk)
+        {
+            for (int i = 0; i < CityPlots.GetLength(0); i++)
+            {
+                if (CityPlots[i, 0] == chunk)
+                    return i;
+            }
+            return -1;
+        }
+
+        private void Upgrade(GameSession session, ServerCity city, int type, int chunk)
+        {
+            int plot = PlotIndex(chunk);
+            if (plot < 0 || CityPlots[plot, 2] != type)
+            {
+                SendError(session, ERROR_CHUNK_NOT_BUILDABLE);
+                return;
+            }
+            int area;
+            if (!city.Areas.TryGetValue(CityPlots[plot, 1], out area) || area != 1)
+            {
+                SendError(session, ERROR_AREA_LOCKED);
+                return;
+            }
+            ServerBuilding b = city.Find(chunk);
+            int level = b == null ? 1 : b.Level + 1;
+            if (b != null && b.TimerEnd > 0)
+            {
+                SendError(session, ERROR_BUILD_BUSY);
+                return;
+            }
+            if (level > BUILD_MAX_LEVEL)
+            {
+                SendError(session, ERROR_BUILD_MAX_LEVEL);
+                return;
+            }
+            if (city.Queue.Count >= BUILD_QUEUE_LIMIT)
+            {
+                SendError(session, ERROR_BUILD_QUEUE_FULL);
+                return;
+            }
+            for (int res = 1; res <= 4; res++)
+            {
+                if (city.Resources[res] < BuildCost(level, res))
+                {
+                    SendError(session, ERROR_RESOURCE_LACK);
+                    return;
+                }
+            }
+            for (int res = 1; res <= 4; res++)
+                city.Resources[res] -= BuildCost(level, res);
+            SendResources(session, city);
+
+            long end = Now() + BuildSeconds(level);
+            if (b == null)
+            {
+                // A new building stands at level 0 until its build ends.
+                b = new ServerBuilding { Chunk = chunk, Area = CityPlots[plot, 1], Type = type, Level = 0, TimerEnd = end };
+                city.Buildings.Add(b);
+                SendCityTable(session, city, "BuildingIndexRec", RECOP_ADD_ROW, city.Buildings.Count - 1, BuildingRow(b));
+                VarStore start = VarStore.CreateVarStore();
+                start.AddInt(1);
+                start.AddInt(chunk);
+                start.AddInt(type);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, start);
+            }
+            else
+            {
+                b.TimerEnd = end;
+            }
+            city.Queue.Add(chunk);
+            VarStore queueRow = VarStore.CreateVarStore();
+            queueRow.AddInt(chunk);
+            SendCityTable(session, city, "BuildingQueueRec", RECOP_ADD_ROW, city.Queue.Count - 1, queueRow);
+            SendBuilding(session, city, b);
+        }
+
+        /// <summary>
+        /// Stops the running build or upgrade and gives back what it cost.
+        /// </summary>
+        private void Cancel(GameSession session, ServerCity city, int chunk)
+        {
+            ServerBuilding b = city.Find(chunk);
+            if (b == null || b.TimerEnd <= 0)
+            {
+                SendError(session, ERROR_BUILD_NOT_RUNNING);
+                return;
+            }
+            for (int res = 1; res <= 4; res++)
+                city.Resources[res] += BuildCost(b.Level + 1, res);
+            SendResources(session, city);
+            b.TimerEnd = 0;
+            Dequeue(session, city, chunk);
+            SendBuilding(session, city, b);
+        }
+
+        /// <summary>
+        /// Finishes a running build at once: free when no more than FREE_SPEED_UP_SECONDS are
+        /// left; no other speed-up item is held by a role here.
+        /// </summary>
+        private void SpeedUp(GameSession session, ServerCity city, int chunk, int item)
+        {
+            ServerBuilding b = city.Find(chunk);
+            if (b == null || b.TimerEnd <= 0)
+            {
+                SendError(session, ERROR_BUILD_NOT_RUNNING);
+                return;
+            }
+            if (item != FREE_SPEED_UP_ITEM || b.TimerEnd - Now() > FREE_SPEED_UP_SECONDS)
+            {
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            Finish(session, city, b);
+        }
+    }
+}
