@@ -15,7 +15,8 @@ namespace GameServerStandIn
         public int Area;
         public int Type;
         public int Level;
-        // Unix second at which the running build or upgrade ends; 0 when none runs.
+        // Second (counted from the year 1, as the game's server time is) at which the running build
+        // or upgrade ends; 0 when none runs.
         public long TimerEnd;
     }
 
@@ -27,8 +28,8 @@ namespace GameServerStandIn
         public readonly List<int> Queue = new List<int>();
         // District id -> 1 unlocked (districts not listed are locked).
         public readonly Dictionary<int, int> Areas = new Dictionary<int, int>();
-        // Resource type (1 crop, 2 wood, 3 metal, 4 stone) -> amount.
-        public readonly Dictionary<int, long> Resources = new Dictionary<int, long>();
+        // Reserve troops by city resource type (101 infantry, 102 cavalry, 103 archers) -> count.
+        public readonly Dictionary<int, long> Reserves = new Dictionary<int, long>();
 
         public ServerBuilding Find(int chunk)
         {
@@ -67,7 +68,10 @@ namespace GameServerStandIn
             { 6, 2, 9, 0 },   // lumber plot in the locked district
         };
 
-        private static readonly int[] StartResources = { 1, 1000, 2, 1000, 3, 500, 4, 500 };
+        // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
+        private static readonly long[] StartResources = { 1000, 1000, 500, 500 };
+        public const string RESOURCE_REC = "resource_rec";
+        private const int RESOURCE_COLS = 11;
 
         private readonly Dictionary<ServerRole, ServerCity> mCities = new Dictionary<ServerRole, ServerCity>();
 
@@ -110,8 +114,8 @@ namespace GameServerStandIn
                         if (CityPlots[i, 3] > 0)
                             city.Buildings.Add(new ServerBuilding { Chunk = CityPlots[i, 0], Area = CityPlots[i, 1], Type = CityPlots[i, 2], Level = CityPlots[i, 3] });
                     }
-                    for (int i = 0; i < StartResources.Length; i += 2)
-                        city.Resources[StartResources[i]] = StartResources[i + 1];
+                    for (int type = 101; type <= 103; type++)
+                        city.Reserves[type] = 0;
                     mCities.Add(role, city);
                 }
                 IVar uid;
@@ -120,9 +124,68 @@ namespace GameServerStandIn
             }
         }
 
-        private static long Now()
+        /// <summary>
+        /// The role's resource table, made with the role: one row per resource, its type, amount,
+        /// limit, then its rates (none here).
+        /// </summary>
+        partial void MakeCity(ServerRole role)
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            ServerTable table = new ServerTable { Cols = RESOURCE_COLS };
+            for (int i = 0; i < StartResources.Length; i++)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddShort((short)(i + 1));
+                row.AddInt64(StartResources[i]);
+                row.AddInt64(100000);
+                for (int c = 3; c < RESOURCE_COLS; c++)
+                    row.AddInt(0);
+                table.Rows.Add(row);
+            }
+            role.Tables[RESOURCE_REC] = table;
+        }
+
+        /// <summary>
+        /// The role's amount of a resource (1 crop, 2 wood, 3 metal, 4 stone).
+        /// </summary>
+        public static long ResourceOf(ServerRole role, int resType)
+        {
+            ServerTable table;
+            if (!role.Tables.TryGetValue(RESOURCE_REC, out table) || resType < 1 || resType > table.Rows.Count)
+                return 0;
+            return table.Rows[resType - 1].GetInt64(1);
+        }
+
+        /// <summary>
+        /// Sets a resource's amount and tells the client (on_record_grid: ident, table, one cell).
+        /// </summary>
+        private static void SetResource(GameSession session, int resType, long value)
+        {
+            VarStore row = session.Role.Tables[RESOURCE_REC].Rows[resType - 1];
+            VarStore values = VarStore.CreateVarStore();
+            for (int c = 0; c < row.GetCount(); c++)
+            {
+                if (c == 1)
+                    values.AddInt64(value);
+                else
+                    values.AddVar(row.GetVar(c));
+            }
+            session.Role.Tables[RESOURCE_REC].Rows[resType - 1] = values;
+            VarStore args = VarStore.CreateVarStore();
+            args.AddUniqueID(session.Role.Ident);
+            args.AddString(RESOURCE_REC);
+            args.AddInt(1);
+            args.AddInt(resType - 1);
+            args.AddInt(1);
+            args.AddInt64(value);
+            session.Send(NetEventCode.on_record_grid, args);
+        }
+
+        /// <summary>
+        /// The server's time: seconds from the year 1 (the client's GameTime counts from there).
+        /// </summary>
+        public static long Now()
+        {
+            return DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
         }
 
         /// <summary>
@@ -214,7 +277,7 @@ namespace GameServerStandIn
         private static List<VarStore> ResourceRows(ServerCity city)
         {
             List<VarStore> rows = new List<VarStore>();
-            foreach (KeyValuePair<int, long> res in city.Resources)
+            foreach (KeyValuePair<int, long> res in city.Reserves)
             {
                 VarStore row = VarStore.CreateVarStore();
                 row.AddInt(res.Key);
@@ -252,11 +315,13 @@ namespace GameServerStandIn
             SendCityTable(session, city, "BuildingIndexRec", RECOP_SET_ROW, city.Buildings.IndexOf(b), BuildingRow(b));
         }
 
-        private static void SendResources(GameSession session, ServerCity city)
+        /// <summary>
+        /// Takes (sign -1) or gives back (sign 1) the cost of reaching a level.
+        /// </summary>
+        private static void Pay(GameSession session, int level, int sign)
         {
-            List<VarStore> rows = ResourceRows(city);
-            for (int i = 0; i < rows.Count; i++)
-                SendCityTable(session, city, "city_resource_rec", RECOP_SET_ROW, i, rows[i]);
+            for (int res = 1; res <= 4; res++)
+                SetResource(session, res, ResourceOf(session.Role, res) + sign * BuildCost(level, res));
         }
 
         private static void Dequeue(GameSession session, ServerCity city, int chunk)
@@ -371,15 +436,13 @@ namespace GameServerStandIn
             }
             for (int res = 1; res <= 4; res++)
             {
-                if (city.Resources[res] < BuildCost(level, res))
+                if (ResourceOf(session.Role, res) < BuildCost(level, res))
                 {
                     SendError(session, ERROR_RESOURCE_LACK);
                     return;
                 }
             }
-            for (int res = 1; res <= 4; res++)
-                city.Resources[res] -= BuildCost(level, res);
-            SendResources(session, city);
+            Pay(session, level, -1);
 
             long end = Now() + BuildSeconds(level);
             if (b == null)
@@ -416,9 +479,7 @@ namespace GameServerStandIn
                 SendError(session, ERROR_BUILD_NOT_RUNNING);
                 return;
             }
-            for (int res = 1; res <= 4; res++)
-                city.Resources[res] += BuildCost(b.Level + 1, res);
-            SendResources(session, city);
+            Pay(session, b.Level + 1, 1);
             b.TimerEnd = 0;
             Dequeue(session, city, chunk);
             SendBuilding(session, city, b);

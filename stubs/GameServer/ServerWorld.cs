@@ -305,7 +305,10 @@ namespace GameServerStandIn
             role.Tables[RecordNameDefine.RECORDNAME_CITY] = new ServerTable { Cols = CITY_COLS };
             account.Roles.Add(role);
             SendRoles(session);
+            MakeCity(role);
         }
+
+        partial void MakeCity(ServerRole role);
 
         /// <summary>
         /// Puts the role in the scene: on_entry_scene, the views (hero, army, material), the
