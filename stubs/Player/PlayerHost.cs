@@ -100,7 +100,8 @@ public sealed class PlayerHost
         return word;
     }
 
-    /// <summary>An active object by its path from a scene root, e.g. UIRoot/LoginPanel/BtnLogin.</summary>
+    /// <summary>An active object by its path from a scene root, e.g. UIRoot/LoginPanel/BtnLogin.
+    /// Name[i] is the i-th (from 0) active child of that name, as tree lists them, e.g. Scroll/Cell(Clone)[1].</summary>
     static GameObject Find(string path)
     {
         if (string.IsNullOrEmpty(path)) throw new ArgumentException("no path given");
@@ -108,10 +109,29 @@ public sealed class PlayerHost
         foreach (var root in Engine.Roots())
         {
             if (root.name != parts[0] || !root.activeInHierarchy) continue;
-            var t = parts.Length == 1 ? root.transform : root.transform.FindExisting(parts[1]);
+            var t = parts.Length == 1 ? root.transform : Walk(root.transform, parts[1]);
             if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
         }
         throw new ArgumentException("no active object at " + path);
+    }
+
+    static Transform Walk(Transform t, string path)
+    {
+        foreach (var part in path.Split('/'))
+        {
+            if (t == null) return null;
+            if (part.Length == 0) continue;
+            var next = t.FindExisting(part);
+            int open = part.LastIndexOf('[');
+            if (next == null && open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out var index))
+            {
+                string name = part.Substring(0, open);
+                foreach (Transform child in t)
+                    if (child.name == name && child.gameObject.activeSelf && index-- == 0) { next = child; break; }
+            }
+            t = next;
+        }
+        return t;
     }
 
     static string PathOf(Transform t)

@@ -1,0 +1,120 @@
+using Civilization.GameLogic.Service;
+using Civilization.Launch.Utils;
+using Civilization.Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Civilization.Tests.Login.Panels
+{
+    /// <summary>
+    /// The panels the login panel opens besides the login itself (job 1): choose server, notice
+    /// board and user contract, reached by the player's clicks on the login panel.
+    /// </summary>
+    [Collection("Game")]
+    public class LoginScenePanelsTests
+    {
+        private const string Login = "UICamera/LoginPanel(Clone)/UI/";
+        private const string ChooseServer = "UICamera/ChooseServerPanel(Clone)/UI/";
+        private const string Board = "UICamera/BillboardPanel(Clone)/";
+
+        private readonly RunningGame mGame;
+
+        public LoginScenePanelsTests(RunningGame game)
+        {
+            mGame = game;
+            mGame.AtLogin();
+            if (mGame.Tree("UICamera").Contains("BillboardPanel(Clone)"))
+                Click(Board + "btnClose");
+        }
+
+        /// <summary>A tap, then a few frames for what it opens or closes.</summary>
+        private void Click(string path)
+        {
+            Assert.Contains("clicked", mGame.Run("click " + path));
+            mGame.Frames(5);
+        }
+
+        private void Toggle(string path)
+        {
+            mGame.Run("toggle " + path);
+            mGame.Frames(2);
+        }
+
+        [Fact]
+        public void ChoosingTheRecommendedServerPutsItOnTheLoginPanel()
+        {
+            Click(Login + "ChildLoginPanel/SelectServer");
+            string menu = mGame.Tree(ChooseServer + "Menu");
+            Assert.Contains("\"uilogin_PastLogin\"", menu);
+            Assert.Contains("\"uilogin_RecommendLogin\"", menu);
+
+            Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
+            Assert.Contains("name \"Local\"", mGame.Tree(ChooseServer + "ServerScrollView"));
+
+            Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
+            string tree = mGame.Tree("UICamera");
+            Assert.DoesNotContain("ChooseServerPanel(Clone)", tree);
+            Assert.Contains("ServerInfo \"Local\"", tree);
+            Assert.Equal("1", LoginDataManager.Instance.strCurrentSvrID);
+            Assert.Equal(mGame.Server.GatewayPort, LoginDataManager.Instance.SvrPort);
+        }
+
+        [Fact]
+        public void TheNoticeBoardShowsTheEntryThePlayerPicks()
+        {
+            Config.ActivityInfo activity = null;
+            foreach (Config.ActivityInfo info in Config.ActivityDic.Values)
+            {
+                activity = info;
+                break;
+            }
+            Assert.NotNull(activity);
+
+            Click(Login + "Btns/btnNotice");
+            Assert.Contains("BillboardPanel(Clone)", mGame.Tree("UICamera"));
+            int announcements = Config.AnnouncementDic.Count;
+            Click(Board + "LeftScroll/Cell(Clone)[" + announcements + "]/BtnActivity");
+            string board = mGame.Tree(Board + "RightPart");
+            Assert.Contains("Title \"" + activity.Name + "\"", board);
+            Assert.Contains("Content \"" + activity.Text + "\"", board);
+
+            Click(Board + "btnClose");
+            Assert.DoesNotContain("BillboardPanel(Clone)", mGame.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void TheUserContractOpensFromTheLoginPanelAndCloses()
+        {
+            Click(Login + "Privacy/ContractBtn");
+            Assert.Contains("UserContractPanel(Clone)", mGame.Tree("UICamera"));
+            mGame.Run("click UICamera/UserContractPanel(Clone)/btnClose");
+            Assert.DoesNotContain("UserContractPanel(Clone)", mGame.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// Entering the game without the contract accepted only shows the contract prompt; the
+        /// toggle keeps the player's answer in PlayerPrefs.
+        /// </summary>
+        [Fact]
+        public void AContractNotAcceptedBlocksTheLoginAndTheAnswerIsKept()
+        {
+            bool before = LoginDataManager.Instance.IsAgreeUserContract;
+            if (before)
+                Toggle(Login + "Privacy/Toggle");
+            Assert.False(LoginDataManager.Instance.IsAgreeUserContract);
+
+            Click(Login + "ChildLoginPanel/EnterGame");
+            string tree = mGame.Tree("UICamera");
+            Assert.Contains("content \"UI_Privacy03\"", tree);
+            Assert.DoesNotContain("SystemWaitPanel(Clone)", tree);
+            mGame.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
+            Assert.DoesNotContain("MessagePanel(Clone)", mGame.Tree("UICamera"));
+
+            Toggle(Login + "Privacy/Toggle");
+            Assert.Equal("1", PlayerPrefs.GetString(LoginDataManager.IsAgreeUserContractStr));
+            Assert.True(LoginDataManager.Instance.IsAgreeUserContract);
+            if (!before)
+                Toggle(Login + "Privacy/Toggle");
+        }
+    }
+}
