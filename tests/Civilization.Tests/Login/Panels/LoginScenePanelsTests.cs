@@ -1,3 +1,4 @@
+using Civilization.Core.Net;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Utils;
 using Civilization.Tests.Support;
@@ -115,6 +116,48 @@ namespace Civilization.Tests.Login.Panels
             Assert.True(LoginDataManager.Instance.IsAgreeUserContract);
             if (!before)
                 Toggle(Login + "Privacy/Toggle");
+        }
+        private void ChooseLocal()
+        {
+            Click(Login + "ChildLoginPanel/SelectServer");
+            Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
+            Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
+        }
+
+        /// <summary>
+        /// A server the list reports under maintenance is marked so on the login panel once
+        /// chosen, and entering it only tells the player so.
+        /// </summary>
+        [Fact]
+        public void AServerUnderMaintenanceIsMarkedAndCannotBeEntered()
+        {
+            ServerInfo local = ServerStateManager.GetInstance().GetServerByServerId("1");
+            ServerState state = local.State;
+            bool agreed = LoginDataManager.Instance.IsAgreeUserContract;
+            try
+            {
+                local.State = ServerState.weihu;
+                ChooseLocal();
+                Assert.Contains("ServerInfo \"Local[uilogin_weihu]\"", mGame.Tree(Login + "ChildLoginPanel"));
+
+                if (!agreed)
+                    Toggle(Login + "Privacy/Toggle");
+                Click(Login + "ChildLoginPanel/EnterGame");
+                string tree = mGame.Tree("UICamera");
+                Assert.Contains("content \"UI_LOGIN_WEIHU_ERROR\"", tree);
+                Assert.DoesNotContain("SystemWaitPanel(Clone)", tree);
+                Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
+            }
+            finally
+            {
+                local.State = state;
+                ChooseLocal();
+                if (LoginDataManager.Instance.IsAgreeUserContract != agreed)
+                    Toggle(Login + "Privacy/Toggle");
+                // The enter button's own three seconds pass before the next test.
+                mGame.Frames(100);
+            }
+            Assert.Contains("ServerInfo \"Local\"", mGame.Tree(Login + "ChildLoginPanel"));
         }
     }
 }
