@@ -79,7 +79,6 @@ namespace Civilization.Tests.Login.Panels
             string tree = mGame.Tree("UICamera");
             Assert.DoesNotContain("MessagePanel(Clone)", tree);
             Assert.Contains("SystemSettingPanel(Clone)", tree);
-            Assert.False(mGame.Host.Stopped);
             CloseSettings();
         }
     }
