@@ -1,5 +1,5 @@
-// Stand-in for the game's server: the notices its operators send to the players in the game
-// (system notice 1), see ServerWorld.cs.
+// Stand-in for the game's server: what its operators send to the players in the game (system
+// notice 1, the disconnect notice 28), see ServerWorld.cs.
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 
@@ -30,6 +30,26 @@ namespace GameServerStandIn
                     sent++;
                 }
                 return sent;
+            }
+        }
+
+        /// <summary>
+        /// An operator takes a role out of the game: the disconnect notice (28) with its reason (the
+        /// client words reason 1 and every other apart) goes to the session that plays the role,
+        /// which no longer plays it. False when no session plays it.
+        /// </summary>
+        public bool Kick(string roleName, int reason)
+        {
+            lock (mLock)
+            {
+                GameSession session = mSessions.Find(s => s.Role != null && s.Role.Name == roleName);
+                if (session == null)
+                    return false;
+                VarStore notice = VarStore.CreateVarStore();
+                notice.AddInt(reason);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CONNECT_CLOSE, notice);
+                session.Role = null;
+                return true;
             }
         }
     }

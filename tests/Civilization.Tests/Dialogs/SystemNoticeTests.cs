@@ -32,5 +32,22 @@ namespace Civilization.Tests.Dialogs
             bool gone = mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("Maintenance at noon"), 450);
             Assert.True(gone, mGame.Tree(BroadCast));
         }
+
+        /// <summary>
+        /// A role the operators take out of the game is told why in a message box, and its OK
+        /// brings the player back to the login panel.
+        /// </summary>
+        [Fact]
+        public void ARoleTakenOutOfTheGameIsToldAndSentBackToLogin()
+        {
+            mGame.InGame();
+            Assert.True(mGame.Server.World.Kick(RunningGame.RoleName, 2));
+            Assert.False(mGame.Server.World.Kick(RunningGame.RoleName, 2));
+
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("content \"ErrorCode55012\""), 60), mGame.Tree("UICamera"));
+            Assert.Contains("clicked", mGame.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Close"));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("LoginPanel(Clone)"), 300), mGame.Tree("UICamera"));
+            Assert.DoesNotContain("MessagePanel(Clone)", mGame.Tree("UICamera"));
+        }
     }
 }
