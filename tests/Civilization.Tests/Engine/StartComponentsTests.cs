@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Civilization.GameLogic;
+using Civilization.Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Civilization.Tests.EngineAttached
+{
+    /// <summary>
+    /// The components the start and the host's scene attach: the updater that GameStartInit adds,
+    /// the log collector it makes, and the native-message receiver of the UWP host's scene.
+    /// </summary>
+    [Collection("Game")]
+    public class StartComponentsTests
+    {
+        private readonly RunningGame mGame;
+
+        public StartComponentsTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        [Fact]
+        public void UpdaterLoadsTheDataSwitchesToLoginAndRemovesItsObject()
+        {
+            Assert.Contains("Updater  OnCompleteGameDataInit", mGame.Log);
+            Assert.Contains("LoginPanel(Clone)", mGame.BootTree);
+            Assert.Null(GameObject.Find("GameStartInit"));
+        }
+
+        [Fact]
+        public void LogCollectorKeepsTheLastErrorBeforeLogin()
+        {
+            GameObject collector = GameObject.Find("LogCollector");
+            Assert.NotNull(collector);
+            string file = Application.dataPath + "/../UnityLog/LogBefore.txt";
+
+            Debug.LogError("collector check " + Guid.NewGuid());
+            string marker = "collector check " + Guid.NewGuid();
+            Debug.LogError(marker);
+            Debug.LogWarning("only a warning");
+
+            string text = File.ReadAllText(file);
+            Assert.Contains(marker, text);
+            Assert.DoesNotContain("only a warning", text);
+            Assert.Single(text.Split(new[] { "logString = " }, StringSplitOptions.None), s => s.Contains("collector check "));
+        }
+
+        [Fact]
+        public void VMainHandsNativeMessagesToTheGameThread()
+        {
+            GameObject host = new GameObject("V_Main");
+            V_Main main = host.AddComponent<V_Main>();
+            string received = null;
+            main.SetMessageDelegate((command, data) => received = command + ":" + data);
+            mGame.Frames(1);
+            Assert.Same(main, V_Main.Instance);
+            var native = (Func<int, string, string>)typeof(InterOp).GetField("mCallback", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+            native((int)InterOpCommand.LoginCallBack, "token");
+            Assert.Null(received);
+            mGame.Frames(1);
+            Assert.Equal(LoginCallbackDefine.UWP_ON_LOGIN_CALLBACK + ":token", received);
+
+            API.CommonUI.OpenWaitPanel();
+            mGame.Frames(5);
+            Assert.Contains("SystemWaitPanel", mGame.Tree("UICamera"));
+            native((int)InterOpCommand.CloseBlockPanel, string.Empty);
+            mGame.Frames(5);
+            Assert.DoesNotContain("SystemWaitPanel", mGame.Tree("UICamera"));
+            UnityEngine.Object.Destroy(host);
+        }
+    }
+}
