@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> s_Async = new List<AsyncOperation>();
+        static readonly List<Animation> s_Animations = new List<Animation>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static int s_Suspend;
         internal static int frameCount;
@@ -46,6 +47,8 @@ namespace UnityEngine
 
             foreach (var co in s_Coroutines.ToArray())
                 if (!co.m_Done && co.m_SteppedFrame != frameCount && !(co.m_Wait is WaitForEndOfFrame) && Ready(co)) Step(co);
+            foreach (var a in s_Animations.ToArray())
+                if (a.m_Destroyed || !a.SendEvents()) s_Animations.Remove(a);
             Broadcast("LateUpdate");
             foreach (var co in s_Coroutines.ToArray())
                 if (!co.m_Done && co.m_Wait is WaitForEndOfFrame) Step(co);
@@ -310,6 +313,8 @@ namespace UnityEngine
         {
             return s_Invokes.Exists(e => e.mb == (object)mb && (name == null || e.name == name));
         }
+
+        internal static void AnimationPlaying(Animation a) { if (!s_Animations.Contains(a)) s_Animations.Add(a); }
 
         // ---- async operations
 

@@ -195,6 +195,29 @@ namespace UnityEngine
             foreach (var child in m_Transform.m_Children) child.gameObject.Collect(includeInactive, results);
         }
 
+        /// <summary>An animation event: its function gets the event's parameter of the type it takes (or the event itself).</summary>
+        internal void SendAnimationEvent(AnimationEvent e)
+        {
+            bool any = false;
+            foreach (var c in m_Components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || c.m_Destroyed) continue;
+                var m = Engine.FindMethod(mb.GetType(), e.functionName, 0) ?? Engine.FindMethod(mb.GetType(), e.functionName, 1);
+                if (m == null) continue;
+                any = true;
+                object arg = null;
+                if (m.GetParameters().Length == 1)
+                {
+                    var t = m.GetParameters()[0].ParameterType;
+                    arg = t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter : t == typeof(int) ? e.intParameter
+                        : t == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+                }
+                try { m.Invoke(mb, arg == null && m.GetParameters().Length == 0 ? null : new[] { arg }); }
+                catch (TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+            }
+            if (!any) Debug.LogError("'" + name + "' AnimationEvent '" + e.functionName + "' has no receiver!");
+        }
+
         public static GameObject Find(string name)
         {
             if (name == null) return null;

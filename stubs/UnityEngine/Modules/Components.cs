@@ -317,9 +317,24 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Object
     {
+        [SerializeField] List<AnimationEvent> m_Events = new List<AnimationEvent>();
         public float length { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; } = true;
+        public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events = new List<AnimationEvent>(value); } }
+        public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
+    }
+
+    /// <summary>A call a clip makes, at its time, to the function of that name on the animated object's scripts.</summary>
+    [Serializable]
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+        public string stringParameter { get; set; }
+        public float floatParameter { get; set; }
+        public int intParameter { get; set; }
+        public Object objectReferenceParameter { get; set; }
     }
 
     public sealed class AnimationState
@@ -335,7 +350,7 @@ namespace UnityEngine
         public float weight { get; set; } = 1f;
     }
 
-    /// <summary>Keeps clips and what is playing; a clip plays for its length in frame time.</summary>
+    /// <summary>Keeps clips and what is playing; a clip plays for its length in frame time and sends its events as their times pass.</summary>
     public sealed class Animation : Behaviour, System.Collections.IEnumerable
     {
         readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
@@ -366,8 +381,31 @@ namespace UnityEngine
                 if (clip == null || clip.name != animation) return false;
                 AddClip(clip, animation);
             }
-            m_Playing = animation; m_Started = Time.time;
+            m_Playing = animation; m_Started = Time.time; m_EventsDone = -1f;
+            Engine.AnimationPlaying(this);
             return true;
+        }
+
+        float m_EventsDone;
+
+        /// <summary>Sends the playing clip's events whose time has come since the last frame; false once the clip is over.</summary>
+        internal bool SendEvents()
+        {
+            var s = m_Playing != null ? this[m_Playing] : null;
+            if (s == null || s.clip == null || !isActiveAndEnabled) return false;
+            float len = Math.Max(1e-6f, s.length), now = (Time.time - m_Started) * Math.Abs(s.speed);
+            var w = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
+            bool loops = w == WrapMode.Loop || w == WrapMode.PingPong;
+            if (!loops) now = Math.Min(now, len);
+            var events = s.clip.events;
+            for (int cycle = (int)Math.Floor(Math.Max(0f, m_EventsDone) / len), last = loops ? (int)Math.Floor(now / len) : 0; cycle <= last; cycle++)
+                foreach (var e in events)
+                {
+                    float at = cycle * len + e.time;
+                    if (at > m_EventsDone && at <= now) gameObject.SendAnimationEvent(e);
+                }
+            m_EventsDone = now;
+            return loops || now < len;
         }
         public bool Play(string animation, PlayMode mode) { return Play(animation); }
         public void CrossFade(string animation) { Play(animation); }
