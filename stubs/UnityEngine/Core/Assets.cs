@@ -140,7 +140,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Makes the asset for a path: files become text, data or filled tables; missing art becomes a blank placeholder.</summary>
+    /// <summary>Makes the asset for a path: files become textures (images), text, data or filled tables; missing art becomes a blank placeholder.</summary>
     internal static class AssetFactory
     {
         internal static Object Make(string path, string file, Type type)
@@ -155,6 +155,13 @@ namespace UnityEngine
                     Fill(so, File.ReadAllText(file));
                     return so;
                 }
+                string ext = Path.GetExtension(file).ToLowerInvariant();
+                if ((ext == ".png" || ext == ".jpg") && type.IsAssignableFrom(typeof(Texture2D)))
+                {
+                    var tex = new Texture2D(2, 2) { name = name };
+                    tex.LoadImage(File.ReadAllBytes(file));
+                    return tex;
+                }
                 if (type.IsAssignableFrom(typeof(TextAsset)))
                     return new TextAsset(File.ReadAllBytes(file)) { name = name };
             }
@@ -168,6 +175,7 @@ namespace UnityEngine
             else if (type == typeof(Sprite)) o = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
             else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(1, 1);
             else if (type == typeof(AudioClip)) o = new AudioClip();
+            else if (type == typeof(Video.VideoClip)) o = new Video.VideoClip();
             else if (type == typeof(Material)) o = new Material((Shader)null);
             else if (type == typeof(Font)) o = new Font();
             else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)

@@ -79,6 +79,7 @@ public class CPhotoImage : Image , IReconstruct , IDiscrete
         }
         else
         {
+            mLoadedCallBack = CallBack;
             if (mLoadedCallBack != null)
             {
                 mLoadedCallBack(true, varStore);
