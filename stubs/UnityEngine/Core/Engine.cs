@@ -24,7 +24,7 @@ namespace UnityEngine
 
         // ---- frames
 
-        /// <summary>Runs one frame of dt seconds: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>Runs one frame of dt seconds: Start, FixedUpdate, Update, Invoke, coroutines, animation events, LateUpdate, OnGUI, end of frame, Destroy.</summary>
         internal static void Tick(float dt)
         {
             frameCount++;
@@ -50,6 +50,8 @@ namespace UnityEngine
             foreach (var a in s_Animations.ToArray())
                 if (a.m_Destroyed || !a.SendEvents()) s_Animations.Remove(a);
             Broadcast("LateUpdate");
+            GUILayout.s_Drawn.Clear();
+            Broadcast("OnGUI");
             foreach (var co in s_Coroutines.ToArray())
                 if (!co.m_Done && co.m_Wait is WaitForEndOfFrame) Step(co);
             s_Coroutines.RemoveAll(c => c.m_Done);

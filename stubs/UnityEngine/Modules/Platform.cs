@@ -1,4 +1,4 @@
-// Stands in for Unity's Android Java bridge and immediate-mode GUI: no Java VM and no screen, calls answer with defaults.
+// Stands in for Unity's Android Java bridge and immediate-mode GUI: no Java VM and no screen, calls answer with defaults; GUI labels are kept for the frame.
 using System;
 
 namespace UnityEngine
@@ -62,12 +62,13 @@ namespace UnityEngine
         internal GUILayoutOption(string type, object value) { }
     }
 
-    /// <summary>No screen: GUI calls lay out nothing.</summary>
+    /// <summary>No screen: GUI calls lay out nothing; the labels of the last OnGUI pass are kept as what the screen shows.</summary>
     public class GUILayout
     {
+        internal static readonly System.Collections.Generic.List<string> s_Drawn = new System.Collections.Generic.List<string>();
         public static void Space(float pixels) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { s_Drawn.Add(text); }
+        public static void Label(string text, params GUILayoutOption[] options) { s_Drawn.Add(text); }
         public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption("minWidth", minWidth); }
         public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption("minHeight", minHeight); }
     }

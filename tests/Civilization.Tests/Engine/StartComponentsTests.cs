@@ -49,6 +49,31 @@ namespace Civilization.Tests.EngineAttached
         }
 
         [Fact]
+        public void ShowFpsDrawsTheFrameRateOnlyWhenTheSettingsAskForIt()
+        {
+            GameObject quiet = new GameObject("ShowFps");
+            quiet.AddComponent<ShowFps>();
+            mGame.Frames(2);
+            Assert.Empty(GUILayout.s_Drawn);
+
+            bool before = Civilization.Launch.Utils.Config.bDisplayFps;
+            Civilization.Launch.Utils.Config.bDisplayFps = true;
+            GameObject shown = new GameObject("ShowFps");
+            try
+            {
+                shown.AddComponent<ShowFps>();
+                mGame.Frames(40);
+                Assert.Equal(new[] { "FPS:" + API.GameTime.GameFPS + "AVG:" + API.GameTime.AverageGameFps }, GUILayout.s_Drawn);
+            }
+            finally
+            {
+                Civilization.Launch.Utils.Config.bDisplayFps = before;
+                UnityEngine.Object.Destroy(quiet);
+                UnityEngine.Object.Destroy(shown);
+            }
+        }
+
+        [Fact]
         public void VMainHandsNativeMessagesToTheGameThread()
         {
             GameObject host = new GameObject("V_Main");
