@@ -1,5 +1,6 @@
 // Stand-in for the game's chat server (see Program.cs): logins by the strings the game server
-// hands out on message 208, rooms per channel, room chat passed to everyone in the room.
+// hands out on message 208, rooms per channel, room chat passed to everyone in the room, and
+// letters from one role to another, handed on at once or kept until the addressee logs in.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -25,11 +26,30 @@ namespace GameServerStandIn
             public ServerRole Role;
         }
 
+        /// <summary>
+        /// A private message: the sender's name and profile string, the addressee's uid, the text,
+        /// when it was sent (ms) and whether it has reached the addressee.
+        /// </summary>
+        public class ChatLetter
+        {
+            public int Channel;
+            public string From;
+            public string FromInfo;
+            public string To;
+            public string Content;
+            public long Time;
+            public bool Delivered;
+        }
+
         private readonly object mLock = new object();
         private readonly Dictionary<string, ServerRole> mLogins = new Dictionary<string, ServerRole>();
         private readonly Dictionary<string, ChatRoom> mRoomKeys = new Dictionary<string, ChatRoom>();
         private readonly Dictionary<long, ChatRoom> mRooms = new Dictionary<long, ChatRoom>();
         private readonly Dictionary<int, ChatRoom> mChannels = new Dictionary<int, ChatRoom>();
+        private readonly List<ChatSession> mSessions = new List<ChatSession>();
+        // The profile string each role's client last gave the game server (ChatContentInfo.ExtraData).
+        private readonly Dictionary<ServerRole, string> mRoleInfo = new Dictionary<ServerRole, string>();
+        private readonly List<ChatLetter> mLetters = new List<ChatLetter>();
         private TcpListener mListener;
         private long mNextRoomId = 1;
 
@@ -68,6 +88,34 @@ namespace GameServerStandIn
                 mLogins[key] = role;
             }
             return key;
+        }
+
+        /// <summary>
+        /// The profile string that goes with the role's chat lines and letters.
+        /// </summary>
+        public void SetRoleInfo(ServerRole role, string info)
+        {
+            lock (mLock)
+            {
+                mRoleInfo[role] = info ?? string.Empty;
+            }
+        }
+
+        private string RoleInfo(ServerRole role)
+        {
+            string info;
+            return mRoleInfo.TryGetValue(role, out info) && !string.IsNullOrEmpty(info) ? info : role.Ident.ToString();
+        }
+
+        /// <summary>
+        /// The letters sent to the role with this uid, oldest first.
+        /// </summary>
+        public List<ChatLetter> LettersTo(string uid)
+        {
+            lock (mLock)
+            {
+                return mLetters.FindAll(l => l.To == uid);
+            }
         }
 
         /// <summary>
@@ -111,10 +159,43 @@ namespace GameServerStandIn
             {
                 lock (mLock)
                 {
+                    mSessions.Remove(session);
                     foreach (ChatRoom room in mRooms.Values)
                         room.Members.Remove(session);
                 }
             }
+        }
+
+        /// <summary>
+        /// channel, sender name, sender profile, content, {"time":ms}.
+        /// </summary>
+        private static VarStore LetterArgs(VarStore args, ChatLetter letter)
+        {
+            args.AddInt(letter.Channel);
+            args.AddString(letter.From);
+            args.AddString(letter.FromInfo);
+            args.AddString(letter.Content);
+            args.AddString("{\"time\":" + letter.Time + "}");
+            return args;
+        }
+
+        /// <summary>
+        /// The letters that came while the role was away, in one message: their count, then each.
+        /// </summary>
+        private void SendKeptLetters(ChatSession session)
+        {
+            string uid = session.Role.Ident.ToString();
+            List<ChatLetter> kept = mLetters.FindAll(l => !l.Delivered && l.To == uid);
+            if (kept.Count == 0)
+                return;
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(kept.Count);
+            foreach (ChatLetter letter in kept)
+            {
+                LetterArgs(args, letter);
+                letter.Delivered = true;
+            }
+            Send(session, S2CChatMsgType.S2C_OffLineSecretChat, args);
         }
 
         private static void Send(ChatSession session, S2CChatMsgType code, VarStore args)
@@ -135,6 +216,12 @@ namespace GameServerStandIn
                 VarStore answer = VarStore.CreateVarStore();
                 answer.AddInt(role != null ? 0 : 1);
                 Send(session, S2CChatMsgType.S2C_Login, answer);
+                if (role != null)
+                {
+                    if (!mSessions.Contains(session))
+                        mSessions.Add(session);
+                    SendKeptLetters(session);
+                }
                 return;
             }
             if (session.Role == null)
@@ -169,11 +256,32 @@ namespace GameServerStandIn
                     chat.AddInt64(room.Id);
                     chat.AddInt(room.Channel);
                     chat.AddString(session.Role.Name);
-                    chat.AddString(session.Role.Ident.ToString());
+                    chat.AddString(RoleInfo(session.Role));
                     chat.AddString(args.GetString(1));
                     chat.AddString("{\"time\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "}");
                     foreach (ChatSession member in room.Members)
                         Send(member, S2CChatMsgType.S2C_SignalMsgChat, chat);
+                    break;
+                case C2SChatMsgType.C2S_SecretChat:
+                    // channel, target server, addressee uid, addressee name, content, profile.
+                    ChatLetter letter = new ChatLetter
+                    {
+                        Channel = args.GetInt(0),
+                        From = session.Role.Name,
+                        FromInfo = RoleInfo(session.Role),
+                        To = args.GetString(2),
+                        Content = args.GetString(4),
+                        Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                    };
+                    mLetters.Add(letter);
+                    foreach (ChatSession member in mSessions)
+                    {
+                        if (member.Role != null && member.Role.Ident.ToString() == letter.To)
+                        {
+                            Send(member, S2CChatMsgType.S2C_OnLineSecretChat, LetterArgs(VarStore.CreateVarStore(), letter));
+                            letter.Delivered = true;
+                        }
+                    }
                     break;
                 default:
                     Console.WriteLine("ChatServer: " + code + " not served");

@@ -110,6 +110,7 @@ namespace GameServerStandIn
         partial void ServeShop();
         partial void ServeTasks();
         partial void ServeHeroes();
+        partial void PrepareSocial(ServerRole role);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -334,6 +335,7 @@ namespace GameServerStandIn
                 session.Send(NetEventCode.on_create_view, create);
             }
 
+            PrepareSocial(role);
             VarStore obj = VarStore.CreateVarStore();
             obj.AddUniqueID(role.Ident);
             WriteContent(obj, role);
