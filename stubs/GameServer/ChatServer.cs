@@ -18,7 +18,12 @@ namespace GameServerStandIn
             public long Id;
             public int Channel;
             public readonly List<ChatSession> Members = new List<ChatSession>();
+            // The room's last lines, each as S2C_SignalMsgChat carries it.
+            public readonly List<VarStore> Lines = new List<VarStore>();
         }
+
+        // Lines a room keeps for those who come in later.
+        private const int ROOM_LINES_KEPT = 50;
 
         private class ChatSession
         {
@@ -105,6 +110,24 @@ namespace GameServerStandIn
         {
             string info;
             return mRoleInfo.TryGetValue(role, out info) && !string.IsNullOrEmpty(info) ? info : role.Ident.ToString();
+        }
+
+        /// <summary>
+        /// What was said in the channel's room, oldest first: sender name, then the line.
+        /// </summary>
+        public List<KeyValuePair<string, string>> RoomLines(int channel)
+        {
+            lock (mLock)
+            {
+                List<KeyValuePair<string, string>> lines = new List<KeyValuePair<string, string>>();
+                ChatRoom room;
+                if (mChannels.TryGetValue(channel, out room))
+                {
+                    foreach (VarStore line in room.Lines)
+                        lines.Add(new KeyValuePair<string, string>(line.GetString(2), line.GetString(4)));
+                }
+                return lines;
+            }
         }
 
         /// <summary>
@@ -239,6 +262,15 @@ namespace GameServerStandIn
                     entered.AddInt(room.Channel);
                     entered.AddInt64(room.Id);
                     Send(session, S2CChatMsgType.S2C_EnterRoom, entered);
+                    if (room.Lines.Count > 0)
+                    {
+                        // What was said before: the count, then each line's six values.
+                        VarStore history = VarStore.CreateVarStore();
+                        history.AddInt(room.Lines.Count);
+                        foreach (VarStore line in room.Lines)
+                            history.Append(line);
+                        Send(session, S2CChatMsgType.S2C_MultiMsgChat, history);
+                    }
                     break;
                 case C2SChatMsgType.C2S_LeaveRoom:
                     if (mRooms.TryGetValue(args.GetInt64(0), out room) && room.Members.Remove(session))
@@ -258,7 +290,10 @@ namespace GameServerStandIn
                     chat.AddString(session.Role.Name);
                     chat.AddString(RoleInfo(session.Role));
                     chat.AddString(args.GetString(1));
-                    chat.AddString("{\"time\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "}");
+                    chat.AddString("{\"time\":" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "}");
+                    room.Lines.Add(chat);
+                    if (room.Lines.Count > ROOM_LINES_KEPT)
+                        room.Lines.RemoveAt(0);
                     foreach (ChatSession member in room.Members)
                         Send(member, S2CChatMsgType.S2C_SignalMsgChat, chat);
                     break;

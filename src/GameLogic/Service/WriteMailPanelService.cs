@@ -110,7 +110,8 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// Recipient name, content and, when known, the recipient uid.
+        /// Recipient name, content and, when known, the recipient uid; without it the uid is asked
+        /// for by name and the letter goes once it comes.
         /// </summary>
         private void OnSendPersonMail(BubbleEventBase bEvent)
         {
@@ -122,7 +123,15 @@ namespace Civilization.GameLogic.Service
             string name = evt.data.GetWideStr(0);
             string content = evt.data.GetWideStr(1);
             string uid = evt.data.GetCount() > 2 ? evt.data.GetString(2) : string.Empty;
-            API.Chat.SendSecretChat(name, uid, content);
+            // A recipient typed by name has no uid yet: the game server names it first.
+            if (string.IsNullOrEmpty(uid))
+            {
+                API.Chat.GetUIDByName(name, (n, u) => API.Chat.SendSecretChat(n, u, content));
+            }
+            else
+            {
+                API.Chat.SendSecretChat(name, uid, content);
+            }
             API.UIService.Close<WriteMailPanelService>();
         }
 
