@@ -487,7 +487,10 @@ namespace UnityEngine.UI
 
         protected void UpdateLabel()
         {
-            if (m_TextComponent != null) m_TextComponent.text = m_ContentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text;
+            string shown = m_ContentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text;
+            if (m_TextComponent != null) m_TextComponent.text = shown;
+            // A blank prefab has no link to its label: the child named "Text" is it, as in the prefab.
+            else if (transform.Find("Text") != null) foreach (var label in transform.Find("Text").GetComponents<Text>()) label.text = shown;
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
 
