@@ -37,7 +37,16 @@ namespace UnityEngine.UI
         public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
         public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
+        /// <summary>A blank prefab's scroll rect gets its scrollbar on first use, as the prefab has one.</summary>
+        public Scrollbar verticalScrollbar
+        {
+            get
+            {
+                if (m_VerticalScrollbar == null && gameObject.m_Placeholder) m_VerticalScrollbar = transform.Find("Scrollbar Vertical").GetComponent<Scrollbar>();
+                return m_VerticalScrollbar;
+            }
+            set { m_VerticalScrollbar = value; }
+        }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         protected RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }

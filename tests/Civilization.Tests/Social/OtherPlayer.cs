@@ -22,6 +22,7 @@ namespace Civilization.Tests.Social
         private readonly NetChatConnect mChat = new NetChatConnect();
         private readonly List<KeyValuePair<int, VarStore>> mEvents = new List<KeyValuePair<int, VarStore>>();
         private bool mChatIn;
+        private long mRoomId;
         // The profile string its lines and letters carry (ChatContentInfo.ExtraData's layout).
         private string mInfo;
 
@@ -54,6 +55,7 @@ namespace Civilization.Tests.Social
             mChat.RegisterLoginChat(args => mChatIn = true);
             mChat.RegistCallback(S2CChatMsgType.S2C_OnLineSecretChat, args => Letters.Add(args.Clone()));
             mChat.RegistCallback(S2CChatMsgType.S2C_SignalMsgChat, args => RoomLines.Add(args.Clone()));
+            mChat.RegistCallback(S2CChatMsgType.S2C_EnterRoom, args => mRoomId = args.GetInt64(2));
 
             bool connected = false;
             mSock.RegistCallBack(NetEventCode.on_connected, args => connected = true);
@@ -86,6 +88,17 @@ namespace Civilization.Tests.Social
             VarStore enter = VarStore.CreateVarStore();
             enter.AddString(roomKey);
             Assert.True(mChat.Send(C2SChatMsgType.C2S_EnterRoom, enter));
+            Until(() => mRoomId != 0);
+        }
+
+        /// <summary>A line in the world room.</summary>
+        public void Say(string content)
+        {
+            VarStore line = VarStore.CreateVarStore();
+            line.AddInt64(mRoomId);
+            line.AddString(content);
+            line.AddString(string.Empty);
+            Assert.True(mChat.Send(C2SChatMsgType.C2S_SignalRoomChat, line));
         }
 
         public void Pump()
