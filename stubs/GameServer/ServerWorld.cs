@@ -110,6 +110,7 @@ namespace GameServerStandIn
         partial void ServeShop();
         partial void ServeTasks();
         partial void ServeHeroes();
+        partial void EnterViews(GameSession session);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -333,6 +334,7 @@ namespace GameServerStandIn
                 create.AddInt(0);
                 session.Send(NetEventCode.on_create_view, create);
             }
+            EnterViews(session);
 
             VarStore obj = VarStore.CreateVarStore();
             obj.AddUniqueID(role.Ident);

@@ -1,0 +1,368 @@
+// Stand-in for the game's server: the role's heroes and bag, kept in the hero and material views
+// (see Program.cs).
+using System;
+using System.Collections.Generic;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using ClientNet;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// An object of a view: its index in the view and its properties, in the order they came.
+    /// </summary>
+    public class ServerViewObj
+    {
+        public int Index;
+        public readonly List<string> PropOrder = new List<string>();
+        public readonly Dictionary<string, IVar> Props = new Dictionary<string, IVar>();
+
+        public void SetProp(string name, VAR_TYPE type, object value)
+        {
+            if (!Props.ContainsKey(name))
+                PropOrder.Add(name);
+            Props[name] = new VarValue(type, value);
+        }
+
+        public int GetInt(string name)
+        {
+            IVar v;
+            return Props.TryGetValue(name, out v) ? v.GetInt() : 0;
+        }
+
+        public long GetInt64(string name)
+        {
+            IVar v;
+            return Props.TryGetValue(name, out v) ? v.GetInt64() : 0;
+        }
+
+        public string GetString(string name)
+        {
+            IVar v;
+            return Props.TryGetValue(name, out v) ? v.GetString() : string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// A role's heroes (the hero view) and items (the material view, one object per item kind with
+    /// its Amount).
+    /// </summary>
+    public class ServerHeroes
+    {
+        public readonly List<ServerViewObj> Heroes = new List<ServerViewObj>();
+        public readonly List<ServerViewObj> Items = new List<ServerViewObj>();
+        public int NextIndex = 1;
+        public int NextHero = 1;
+
+        public ServerViewObj FindHero(string uid)
+        {
+            return Heroes.Find(h => h.GetString("UniqueID") == uid);
+        }
+
+        public ServerViewObj FindItem(string config)
+        {
+            return Items.Find(i => i.GetString("Config") == config);
+        }
+
+        public int Amount(string config)
+        {
+            ServerViewObj item = FindItem(config);
+            return item == null ? 0 : item.GetInt("Amount");
+        }
+    }
+
+    public partial class ServerWorld
+    {
+        public const int ERROR_HERO_NOT_FOUND = 3001;
+        public const int ERROR_ITEM_LACK = 3002;
+        public const int ERROR_ITEM_NOT_USABLE = 3003;
+        public const int ERROR_HERO_LEVEL_MAX = 3004;
+
+        // 558's sub-messages (MaterialInfoService.CS_ITEM) and 302's level up by cards.
+        private const int ITEM_USE = 1;
+        private const int ITEM_DONATE = 3;
+        private const int CULTIVATE_LEVEL_UP = 1;
+
+        // The level a new hero may reach before it breaks through (its BreachLevel).
+        public const int HERO_LEVEL_CAP = 10;
+
+        private class HeroConfig
+        {
+            public int Color;
+            public int Suit;
+            public int SoldierType;
+            public float Atk;
+            public float Def;
+            public float Develop;
+            public float Policy;
+        }
+
+        // The heroes this world knows (Config/Xml/Hero.json holds the same rows for the client).
+        private static readonly Dictionary<string, HeroConfig> HeroConfigs = new Dictionary<string, HeroConfig>
+        {
+            { "Hero1001", new HeroConfig { Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
+            { "Hero1002", new HeroConfig { Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
+        };
+
+        // Experience cards and the experience each gives (Config/Xml/CardExp.json).
+        private static readonly Dictionary<string, int> ExpCards = new Dictionary<string, int>
+        {
+            { "Exp1001", 100 },
+            { "Exp1002", 500 },
+        };
+
+        private readonly Dictionary<ServerRole, ServerHeroes> mHeroes = new Dictionary<ServerRole, ServerHeroes>();
+
+        partial void ServeHeroes()
+        {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER] = OnItemContainer;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE] = OnHeroCultivate;
+        }
+
+        /// <summary>
+        /// Experience a hero needs from a level to the next (Config/Xml/HeroLevel.json).
+        /// </summary>
+        public static long LevelExp(int level)
+        {
+            return 100L * level;
+        }
+
+        /// <summary>
+        /// The role's heroes and items; a role starts with one hero, experience cards and a second
+        /// hero's card in its bag.
+        /// </summary>
+        public ServerHeroes HeroesOf(ServerRole role)
+        {
+            lock (mLock)
+            {
+                ServerHeroes heroes;
+                if (!mHeroes.TryGetValue(role, out heroes))
+                {
+                    heroes = new ServerHeroes();
+                    mHeroes.Add(role, heroes);
+                    NewHero(role, heroes, "Hero1001");
+                    NewItem(heroes, "Exp1001", 20);
+                    NewItem(heroes, "Exp1002", 2);
+                    NewItem(heroes, "Hero1002", 1);
+                }
+                return heroes;
+            }
+        }
+
+        /// <summary>
+        /// Puts the role's heroes and items in the views just made at entry (on_view_add each).
+        /// </summary>
+        partial void EnterViews(GameSession session)
+        {
+            ServerHeroes heroes = HeroesOf(session.Role);
+            foreach (ServerViewObj hero in heroes.Heroes)
+                SendViewAdd(session, DataViewNameDefine.VIEWPORT_HERO, hero);
+            foreach (ServerViewObj item in heroes.Items)
+                SendViewAdd(session, DataViewNameDefine.VIEWPORT_MATERIAL, item);
+        }
+
+        private static ServerViewObj NewHero(ServerRole role, ServerHeroes heroes, string config)
+        {
+            HeroConfig cfg = HeroConfigs[config];
+            ServerViewObj hero = new ServerViewObj { Index = heroes.NextIndex++ };
+            hero.SetProp("UniqueID", VAR_TYPE.VAR_TYPE_STRING, role.Ident + "-" + heroes.NextHero++);
+            hero.SetProp("Config", VAR_TYPE.VAR_TYPE_STRING, config);
+            hero.SetProp("Level", VAR_TYPE.VAR_TYPE_INT, 1);
+            hero.SetProp("Exp", VAR_TYPE.VAR_TYPE_INT64, 0L);
+            hero.SetProp("MaxExp", VAR_TYPE.VAR_TYPE_INT64, LevelExp(1));
+            hero.SetProp("BreachLevel", VAR_TYPE.VAR_TYPE_INT, HERO_LEVEL_CAP);
+            hero.SetProp("Color", VAR_TYPE.VAR_TYPE_INT, cfg.Color);
+            hero.SetProp("Stage", VAR_TYPE.VAR_TYPE_INT, 0);
+            hero.SetProp("CharacterSuitID", VAR_TYPE.VAR_TYPE_INT, cfg.Suit);
+            hero.SetProp("SoldierType", VAR_TYPE.VAR_TYPE_INT, cfg.SoldierType);
+            hero.SetProp("Atk", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Atk);
+            hero.SetProp("Def", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Def);
+            hero.SetProp("Develop", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Develop);
+            hero.SetProp("Policy", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Policy);
+            hero.SetProp("AtkInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Atk);
+            hero.SetProp("DefInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Def);
+            hero.SetProp("DevelopInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Develop);
+            hero.SetProp("PolicyInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Policy);
+            hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
+            hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
+            heroes.Heroes.Add(hero);
+            return hero;
+        }
+
+        private static ServerViewObj NewItem(ServerHeroes heroes, string config, int amount)
+        {
+            ServerViewObj item = new ServerViewObj { Index = heroes.NextIndex++ };
+            item.SetProp("UniqueID", VAR_TYPE.VAR_TYPE_STRING, "item-" + item.Index);
+            item.SetProp("Config", VAR_TYPE.VAR_TYPE_STRING, config);
+            item.SetProp("Amount", VAR_TYPE.VAR_TYPE_INT, amount);
+            heroes.Items.Add(item);
+            return item;
+        }
+
+        /// <summary>
+        /// on_view_add: view, item, the item's properties, no tables.
+        /// </summary>
+        private static void SendViewAdd(GameSession session, int view, ServerViewObj obj)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(view);
+            args.AddInt(obj.Index);
+            args.AddInt(obj.PropOrder.Count);
+            foreach (string name in obj.PropOrder)
+            {
+                args.AddString(name);
+                args.AddVar(obj.Props[name]);
+            }
+            args.AddInt(0);
+            session.Send(NetEventCode.on_view_add, args);
+        }
+
+        /// <summary>
+        /// Changes a property of a view object and tells the client (on_view_object_property_change:
+        /// view, item, name, value).
+        /// </summary>
+        private static void ChangeViewProp(GameSession session, int view, ServerViewObj obj, string name, VAR_TYPE type, object value)
+        {
+            obj.SetProp(name, type, value);
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(view);
+            args.AddInt(obj.Index);
+            args.AddString(name);
+            args.AddVar(obj.Props[name]);
+            session.Send(NetEventCode.on_view_object_property_change, args);
+        }
+
+        /// <summary>
+        /// Takes amount of an item from the bag; an item used up leaves the material view
+        /// (on_view_remove: view, item).
+        /// </summary>
+        private static void SpendItem(GameSession session, ServerHeroes heroes, ServerViewObj item, int amount)
+        {
+            int left = item.GetInt("Amount") - amount;
+            if (left > 0)
+            {
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_MATERIAL, item, "Amount", VAR_TYPE.VAR_TYPE_INT, left);
+                return;
+            }
+            heroes.Items.Remove(item);
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(DataViewNameDefine.VIEWPORT_MATERIAL);
+            args.AddInt(item.Index);
+            session.Send(NetEventCode.on_view_remove, args);
+        }
+
+        /// <summary>
+        /// 558: sub-message, item, amount, then (use) the target. Using a hero's card puts that hero
+        /// in the role's hero view, one a card; using an experience card on a target hero gives it
+        /// the card's experience. Donating gives the items away. Each takes the items used from the bag.
+        /// </summary>
+        private void OnItemContainer(GameSession session, VarStore args)
+        {
+            int sub = args.GetInt(0);
+            string config = args.GetString(1);
+            int amount = args.GetInt(2);
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj item = heroes.FindItem(config);
+            if (amount <= 0 || item == null || item.GetInt("Amount") < amount)
+            {
+                SendError(session, ERROR_ITEM_LACK);
+                return;
+            }
+            switch (sub)
+            {
+                case ITEM_USE:
+                    if (HeroConfigs.ContainsKey(config))
+                    {
+                        SpendItem(session, heroes, item, amount);
+                        for (int i = 0; i < amount; i++)
+                            SendViewAdd(session, DataViewNameDefine.VIEWPORT_HERO, NewHero(session.Role, heroes, config));
+                    }
+                    else if (ExpCards.ContainsKey(config) && args.GetCount() > 3 && heroes.FindHero(args.GetString(3)) != null)
+                    {
+                        ServerViewObj hero = heroes.FindHero(args.GetString(3));
+                        if (!CanGainExp(hero))
+                        {
+                            SendError(session, ERROR_HERO_LEVEL_MAX);
+                            return;
+                        }
+                        SpendItem(session, heroes, item, amount);
+                        GainExp(session, hero, (long)ExpCards[config] * amount);
+                    }
+                    else
+                    {
+                        SendError(session, ERROR_ITEM_NOT_USABLE);
+                    }
+                    break;
+                case ITEM_DONATE:
+                    SpendItem(session, heroes, item, amount);
+                    break;
+                default:
+                    Console.WriteLine("GameServer: item sub-message " + sub + " not served");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 302, sub-message 1 (LevelUpSubUI): hero, capital type, experience card, amount. The
+        /// cards are spent and their experience raises the hero's level, up to its BreachLevel.
+        /// </summary>
+        private void OnHeroCultivate(GameSession session, VarStore args)
+        {
+            int sub = args.GetInt(0);
+            if (sub != CULTIVATE_LEVEL_UP)
+            {
+                Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
+                return;
+            }
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj hero = heroes.FindHero(args.GetString(1));
+            string card = args.GetString(3);
+            int amount = args.GetInt(4);
+            ServerViewObj item = heroes.FindItem(card);
+            if (hero == null)
+            {
+                SendError(session, ERROR_HERO_NOT_FOUND);
+                return;
+            }
+            if (!ExpCards.ContainsKey(card) || amount <= 0 || item == null || item.GetInt("Amount") < amount)
+            {
+                SendError(session, ERROR_ITEM_LACK);
+                return;
+            }
+            if (!CanGainExp(hero))
+            {
+                SendError(session, ERROR_HERO_LEVEL_MAX);
+                return;
+            }
+            SpendItem(session, heroes, item, amount);
+            GainExp(session, hero, (long)ExpCards[card] * amount);
+        }
+
+        private static bool CanGainExp(ServerViewObj hero)
+        {
+            return hero.GetInt("Level") < hero.GetInt("BreachLevel");
+        }
+
+        /// <summary>
+        /// Adds experience: each time it reaches the level's MaxExp the hero goes up a level, until
+        /// its BreachLevel, where what is beyond that level's MaxExp is lost.
+        /// </summary>
+        private static void GainExp(GameSession session, ServerViewObj hero, long exp)
+        {
+            int level = hero.GetInt("Level");
+            int cap = hero.GetInt("BreachLevel");
+            long have = hero.GetInt64("Exp") + exp;
+            while (level < cap && have >= LevelExp(level))
+            {
+                have -= LevelExp(level);
+                level++;
+            }
+            if (level >= cap)
+                have = Math.Min(have, LevelExp(level));
+            int view = DataViewNameDefine.VIEWPORT_HERO;
+            ChangeViewProp(session, view, hero, "Exp", VAR_TYPE.VAR_TYPE_INT64, have);
+            ChangeViewProp(session, view, hero, "MaxExp", VAR_TYPE.VAR_TYPE_INT64, LevelExp(level));
+            ChangeViewProp(session, view, hero, "Level", VAR_TYPE.VAR_TYPE_INT, level);
+        }
+    }
+}
