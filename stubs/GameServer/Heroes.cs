@@ -82,6 +82,8 @@ namespace GameServerStandIn
         private const int ITEM_USE = 1;
         private const int ITEM_DONATE = 3;
         private const int CULTIVATE_LEVEL_UP = 1;
+        // 232's first value when fragments made a hero (GeneralInfoService).
+        private const int FRAGMENT_COMBINED = 0;
 
         // The level a new hero may reach before it breaks through (its BreachLevel).
         public const int HERO_LEVEL_CAP = 10;
@@ -102,6 +104,19 @@ namespace GameServerStandIn
         {
             { "Hero1001", new HeroConfig { Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
             { "Hero1002", new HeroConfig { Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
+        };
+
+        private class Fragment
+        {
+            public string Hero;
+            public int Need;
+        }
+
+        // A hero's fragments: the hero they make and how many make one (its ComNeedCount in
+        // Config/Xml/Hero.json).
+        private static readonly Dictionary<string, Fragment> Fragments = new Dictionary<string, Fragment>
+        {
+            { "Frag1002", new Fragment { Hero = "Hero1002", Need = 10 } },
         };
 
         // Experience cards and the experience each gives (Config/Xml/CardExp.json).
@@ -128,8 +143,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The role's heroes and items; a role starts with one hero, experience cards and a second
-        /// hero's card in its bag.
+        /// The role's heroes and items; a role starts with one hero, and experience cards and a
+        /// second hero's fragments in its bag.
         /// </summary>
         public ServerHeroes HeroesOf(ServerRole role)
         {
@@ -143,7 +158,7 @@ namespace GameServerStandIn
                     NewHero(role, heroes, "Hero1001");
                     NewItem(heroes, "Exp1001", 20);
                     NewItem(heroes, "Exp1002", 2);
-                    NewItem(heroes, "Hero1002", 1);
+                    NewItem(heroes, "Frag1002", 12);
                 }
                 return heroes;
             }
@@ -252,9 +267,10 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 558: sub-message, item, amount, then (use) the target. Using a hero's card puts that hero
-        /// in the role's hero view, one a card; using an experience card on a target hero gives it
-        /// the card's experience. Donating gives the items away. Each takes the items used from the bag.
+        /// 558: sub-message, item, amount (then, to use, a target the fragments here do not need).
+        /// Using a hero's fragments takes them in lots of the number its card needs and puts one
+        /// hero a lot in the hero view, then answers 232 (0, the hero, how many). Donating gives
+        /// the items away.
         /// </summary>
         private void OnItemContainer(GameSession session, VarStore args)
         {
@@ -271,27 +287,26 @@ namespace GameServerStandIn
             switch (sub)
             {
                 case ITEM_USE:
-                    if (HeroConfigs.ContainsKey(config))
-                    {
-                        SpendItem(session, heroes, item, amount);
-                        for (int i = 0; i < amount; i++)
-                            SendViewAdd(session, DataViewNameDefine.VIEWPORT_HERO, NewHero(session.Role, heroes, config));
-                    }
-                    else if (ExpCards.ContainsKey(config) && args.GetCount() > 3 && heroes.FindHero(args.GetString(3)) != null)
-                    {
-                        ServerViewObj hero = heroes.FindHero(args.GetString(3));
-                        if (!CanGainExp(hero))
-                        {
-                            SendError(session, ERROR_HERO_LEVEL_MAX);
-                            return;
-                        }
-                        SpendItem(session, heroes, item, amount);
-                        GainExp(session, hero, (long)ExpCards[config] * amount);
-                    }
-                    else
+                    Fragment fragment;
+                    if (!Fragments.TryGetValue(config, out fragment))
                     {
                         SendError(session, ERROR_ITEM_NOT_USABLE);
+                        return;
                     }
+                    int cards = amount / fragment.Need;
+                    if (cards == 0)
+                    {
+                        SendError(session, ERROR_ITEM_LACK);
+                        return;
+                    }
+                    SpendItem(session, heroes, item, cards * fragment.Need);
+                    for (int i = 0; i < cards; i++)
+                        SendViewAdd(session, DataViewNameDefine.VIEWPORT_HERO, NewHero(session.Role, heroes, fragment.Hero));
+                    VarStore answer = VarStore.CreateVarStore();
+                    answer.AddInt(FRAGMENT_COMBINED);
+                    answer.AddString(fragment.Hero);
+                    answer.AddInt(cards);
+                    SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CARD_FRAGMENT, answer);
                     break;
                 case ITEM_DONATE:
                     SpendItem(session, heroes, item, amount);

@@ -265,7 +265,9 @@ namespace Civilization.GameLogic.Service
                     {
                         foreach (var item in mMaterialDataView.Data)
                         {
-                            materials.Add(item.Value.strID, item.Value);
+                            MaterialCard card = item.Value;
+                            UpdateMatCard(ref card, card.strID);
+                            materials.Add(card.strID, card);
                         }
                     }
                 }
