@@ -120,6 +120,7 @@ namespace GameServerStandIn
         partial void TasksEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
+        partial void EnterViews(GameSession session);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -351,6 +352,7 @@ namespace GameServerStandIn
                 create.AddInt(0);
                 session.Send(NetEventCode.on_create_view, create);
             }
+            EnterViews(session);
 
             PrepareSocial(role);
             VarStore obj = VarStore.CreateVarStore();
