@@ -115,10 +115,12 @@ namespace GameServerStandIn
         partial void ServeShop();
         partial void ServeTasks();
         partial void ServeHeroes();
+        partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
+        partial void EnterViews(GameSession session);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -310,7 +312,10 @@ namespace GameServerStandIn
             role.Tables[RecordNameDefine.RECORDNAME_CITY] = new ServerTable { Cols = CITY_COLS };
             account.Roles.Add(role);
             SendRoles(session);
+            MakeCity(role);
         }
+
+        partial void MakeCity(ServerRole role);
 
         /// <summary>
         /// Puts the role in the scene: on_entry_scene, the views (hero, army, material), the
@@ -347,7 +352,9 @@ namespace GameServerStandIn
                 create.AddInt(0);
                 session.Send(NetEventCode.on_create_view, create);
             }
+            EnterViews(session);
 
+            PrepareSocial(role);
             VarStore obj = VarStore.CreateVarStore();
             obj.AddUniqueID(role.Ident);
             WriteContent(obj, role);
