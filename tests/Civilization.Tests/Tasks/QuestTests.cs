@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -11,8 +10,8 @@ namespace Civilization.Tests.Tasks
 {
     /// <summary>
     /// Quests (job 50) and the task badge (job 57): the role's TaskRecord from the server, the quest
-    /// list the HUD's task button opens (TaskPanelService with no quest chosen), the finish button,
-    /// and the server's reward and next quest.
+    /// list the HUD's task button opens, its finish button, the server's reward and next quest, and
+    /// the badge on the task button.
     /// </summary>
     [Collection("Game")]
     public class QuestTests
@@ -49,12 +48,12 @@ namespace Civilization.Tests.Tasks
             return lit;
         }
 
+        private const string TaskButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/TaskButton";
+
         private void OpenQuests()
         {
-            VarStore store = VarStore.CreateVarStore();
-            store.AddInt(0);
-            API.UIService.Open<TaskPanelService>(store);
-            mGame.Frames(5);
+            mGame.Run("click " + TaskButton);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("TaskName"), 30));
         }
 
         private void CloseQuests()
@@ -67,10 +66,10 @@ namespace Civilization.Tests.Tasks
         public void FinishingADoneQuestRewardsTheRoleAcceptsTheNextAndPutsTheBadgeOut()
         {
             mGame.InGame();
-            mGame.Frames(10);
             Assert.Equal(1, Prop(Role(), "Level"));
             Assert.Equal((int)TaskStatusTypes.TASK_STATUS_CANSUBMIT, QuestRow(1001).GetInt(2));
-            Assert.True(TaskBadge());
+            Assert.True(mGame.FramesUntil(TaskBadge, 60));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(TaskButton).Contains("RedPoint"), 60));
             int exp = Prop(Role(), "PlayerExp");
 
             OpenQuests();
@@ -93,6 +92,7 @@ namespace Civilization.Tests.Tasks
             Assert.DoesNotContain("FinishNormalTaskButton", list);
             Assert.False(TaskBadge());
             CloseQuests();
+            Assert.DoesNotContain("RedPoint", mGame.Tree(TaskButton));
         }
     }
 }

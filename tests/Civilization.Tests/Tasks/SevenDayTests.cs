@@ -1,6 +1,5 @@
 using Civilization.GameLogic;
 using Civilization.GameLogic.Model;
-using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -38,7 +37,7 @@ namespace Civilization.Tests.Tasks
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_CANNOT, ServerWorld.SevenDayState(role, role.LoginDays.Count + 1));
             int exp = API.Role.PlayerExp;
 
-            API.UIService.Open<SevenDayTaskPanelService>(null);
+            mGame.Run("click UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/SenvenLoginButton");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("BtnGo"), 30));
             string day = mGame.Tree(Day);
             Assert.Contains("Text \"UI_Activity_02\"", day);
