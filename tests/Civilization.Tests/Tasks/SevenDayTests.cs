@@ -37,7 +37,9 @@ namespace Civilization.Tests.Tasks
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_CANNOT, ServerWorld.SevenDayState(role, role.LoginDays.Count + 1));
             int exp = API.Role.PlayerExp;
 
-            mGame.Run("click UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/SenvenLoginButton");
+            const string button = "UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/SenvenLoginButton";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(button).Contains("SenvenLoginButton [button]"), 100));
+            mGame.Run("click " + button);
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("BtnGo"), 30));
             string day = mGame.Tree(Day);
             Assert.Contains("Text \"UI_Activity_02\"", day);
