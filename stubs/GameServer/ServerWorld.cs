@@ -391,6 +391,15 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// An int property of the role; 0 when it has none of that name or type.
+        /// </summary>
+        private static int PropInt(ServerRole role, string name)
+        {
+            IVar value;
+            return role.Props.TryGetValue(name, out value) && value.GetVarType() == VAR_TYPE.VAR_TYPE_INT ? value.GetInt() : 0;
+        }
+
+        /// <summary>
         /// Changes a property of the session's role and tells the client
         /// (on_object_property_change: ident, name, value).
         /// </summary>

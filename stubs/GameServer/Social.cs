@@ -134,12 +134,6 @@ namespace GameServerStandIn
             return (value.GetVarType() == VAR_TYPE.VAR_TYPE_WIDESTR ? value.GetWideStr() : value.GetString()) ?? string.Empty;
         }
 
-        private static int PropInt(ServerRole role, string name)
-        {
-            IVar value;
-            return role.Props.TryGetValue(name, out value) && value.GetVarType() == VAR_TYPE.VAR_TYPE_INT ? value.GetInt() : 0;
-        }
-
         /// <summary>
         /// Adds a row to the role's table and tells each of its clients (on_record_add_row).
         /// </summary>

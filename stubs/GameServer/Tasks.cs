@@ -108,12 +108,6 @@ namespace GameServerStandIn
             session.Send(NetEventCode.on_record_add_row, added);
         }
 
-        private static int PropInt(ServerRole role, string name)
-        {
-            IVar value;
-            return role.Props.TryGetValue(name, out value) ? value.GetInt() : 0;
-        }
-
         /// <summary>
         /// The quest's row: done (can submit) once the counted property has reached the total.
         /// </summary>
