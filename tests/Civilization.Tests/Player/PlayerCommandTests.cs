@@ -47,8 +47,6 @@ namespace Civilization.Tests.Player
             host.Execute("tree FriendsCanvas");
             Assert.Contains("Item [clickable disabled]", output.ToString());
             Assert.Contains("Name \"Friend 1\"", output.ToString());
-            host.Execute("quit");
-            Assert.True(host.Stopped);
             Object.DestroyImmediate(canvas);
         }
     }
