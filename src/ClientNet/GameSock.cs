@@ -279,13 +279,14 @@ namespace ClientNet
         }
 
         /// <summary>
-        /// Raises, on the calling (main) thread, everything the connection queued since the last
-        /// call.
+        /// Raises, on the calling (main) thread, everything the connection queued before this call;
+        /// what arrives while these are handled waits for the next call.
         /// </summary>
         public void ProcessMessage()
         {
             SockItem item;
-            while (mQueue.TryDequeue(out item))
+            int count = mQueue.Count;
+            while (count-- > 0 && mQueue.TryDequeue(out item))
             {
                 if (item.Generation != mGeneration)
                     continue;

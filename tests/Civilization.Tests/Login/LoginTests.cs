@@ -117,5 +117,29 @@ namespace Civilization.Tests.Login
             Assert.Empty(mGame.Server.World.FindAccount("rival").Roles);
             mGame.AtLogin();
         }
+        [Fact]
+        public void RoleThatLeftBeforeChoosingItsRegionComesBackToTheProvinceMap()
+        {
+            const string create = "UICamera/CreatPowerPanel(Clone)";
+            mGame.AtLogin();
+            mGame.LogIn("wanderer", "wanderer-pw");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(create).Contains("SureAccount"), 300));
+            mGame.Run("type " + create + "/NameNode/Creat/name Wanderer");
+            mGame.Run("click " + create + "/NameNode/Creat/SureAccount");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(create).Contains("ButtonSure"), 300));
+            mGame.AtLogin();
+
+            mGame.LogIn("wanderer", "wanderer-pw");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(create).Contains("ButtonSure"), 300));
+            Assert.DoesNotContain("SureAccount", mGame.Tree(create));
+            ServerRole role = Assert.Single(mGame.Server.World.FindAccount("wanderer").Roles);
+            Assert.Null(role.Province);
+
+            mGame.ChooseStartRegion();
+            Assert.True(mGame.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300));
+            Assert.NotNull(role.Province);
+            Assert.Equal(0, Prop(role, "FirstLoginFlag"));
+            mGame.AtLogin();
+        }
     }
 }

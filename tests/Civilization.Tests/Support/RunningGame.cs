@@ -160,7 +160,7 @@ namespace Civilization.Tests.Support
         /// </summary>
         public void InGame()
         {
-            if (Scene == SceneManager.SceneType.MainScene || Scene == SceneManager.SceneType.MainCityScene)
+            if ((Scene == SceneManager.SceneType.MainScene || Scene == SceneManager.SceneType.MainCityScene) && API.Role.Name == RoleName)
                 return;
             AtLogin();
             LogIn(Account, Password);
@@ -173,7 +173,6 @@ namespace Civilization.Tests.Support
                     Run("type " + Create + "NameNode/Creat/name " + RoleName);
                     Run("click " + Create + "NameNode/Creat/SureAccount");
                 }
-                FramesUntil(() => Tree(Create.TrimEnd('/')).Contains("ButtonSure"), 300);
                 ChooseStartRegion();
             }
             if (!FramesUntil(() => Scene == SceneManager.SceneType.MainScene, 300))
@@ -181,11 +180,13 @@ namespace Civilization.Tests.Support
         }
 
         /// <summary>
-        /// On the create panel's province map: a tap on the map, the choose button, and yes to
-        /// the offer of the region's open province.
+        /// On the create panel's province map, once the provinces' states have come (the busiest
+        /// region's toggle is on): a tap on the map, the choose button, and yes to the offer of the
+        /// region's open province.
         /// </summary>
         public void ChooseStartRegion()
         {
+            FramesUntil(() => Tree(Create + "MapNode/SelectArea").Contains("[toggle on]"), 300);
             Run("click " + Create + "MapNode/Image/DragMap");
             Run("click " + Create + "MapNode/Image/ProvinceInfo/ButtonSure");
             FramesUntil(() => Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 60);
