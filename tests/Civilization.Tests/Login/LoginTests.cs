@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
@@ -139,6 +140,34 @@ namespace Civilization.Tests.Login
             Assert.True(mGame.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300));
             Assert.NotNull(role.Province);
             Assert.Equal(0, Prop(role, "FirstLoginFlag"));
+            mGame.AtLogin();
+        }
+        [Fact]
+        public void FullProvinceIsRefusedWithTheClientsPromptAndTheRoleStaysOnTheMap()
+        {
+            const string create = "UICamera/CreatPowerPanel(Clone)";
+            mGame.AtLogin();
+            mGame.LogIn("latecomer", "latecomer-pw");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(create).Contains("SureAccount"), 300));
+            mGame.Run("type " + create + "/NameNode/Creat/name Latecomer");
+            mGame.Run("click " + create + "/NameNode/Creat/SureAccount");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(create).Contains("ButtonSure"), 300));
+
+            List<ServerProvince> provinces = mGame.Server.World.Provinces;
+            int[] capacities = provinces.ConvertAll(p => p.Capacity).ToArray();
+            provinces.ForEach(p => p.Capacity = p.Cities.Count);
+            try
+            {
+                mGame.ChooseStartRegion();
+                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("CreateRole_ProvinceIsFull"), 100));
+            }
+            finally
+            {
+                for (int i = 0; i < provinces.Count; i++)
+                    provinces[i].Capacity = capacities[i];
+            }
+            Assert.Equal(SceneManager.SceneType.CreatScene, RunningGame.Scene);
+            Assert.Null(Assert.Single(mGame.Server.World.FindAccount("latecomer").Roles).Province);
             mGame.AtLogin();
         }
     }
