@@ -1,0 +1,53 @@
+using Civilization.Tests.Support;
+using Xunit;
+
+namespace Civilization.Tests.Dialogs
+{
+    /// <summary>
+    /// System notices and common dialogs (job 54): the server's notices reach the player through
+    /// CommonMessageService, and the common message box calls back what the player picks.
+    /// </summary>
+    [Collection("Game")]
+    public class SystemNoticeTests
+    {
+        private const string BroadCast = "UICamera/SystemBroadCastPanel(Clone)";
+
+        private readonly RunningGame mGame;
+
+        public SystemNoticeTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        [Fact]
+        public void AnOperatorsBroadcastScrollsAcrossTheGame()
+        {
+            mGame.InGame();
+            Assert.Equal(1, mGame.Server.World.Broadcast("Maintenance at noon"));
+
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("Text \"Maintenance at noon\""), 60), mGame.Tree("UICamera"));
+            Assert.Contains("BG2", mGame.Tree(BroadCast));
+
+            // The operator's row of the broadcast table runs it once for its ten seconds.
+            bool gone = mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("Maintenance at noon"), 450);
+            Assert.True(gone, mGame.Tree(BroadCast));
+        }
+
+        /// <summary>
+        /// A role the operators take out of the game is told why in a message box, and its OK
+        /// brings the player back to the login panel.
+        /// </summary>
+        [Fact]
+        public void ARoleTakenOutOfTheGameIsToldAndSentBackToLogin()
+        {
+            mGame.InGame();
+            Assert.True(mGame.Server.World.Kick(RunningGame.RoleName, 2));
+            Assert.False(mGame.Server.World.Kick(RunningGame.RoleName, 2));
+
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("content \"ErrorCode55012\""), 60), mGame.Tree("UICamera"));
+            Assert.Contains("clicked", mGame.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Close"));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("LoginPanel(Clone)"), 300), mGame.Tree("UICamera"));
+            Assert.DoesNotContain("MessagePanel(Clone)", mGame.Tree("UICamera"));
+        }
+    }
+}
