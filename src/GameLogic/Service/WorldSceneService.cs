@@ -403,6 +403,8 @@ namespace Civilization.GameLogic.Service
                     Helper.Timer.DestroyTimer(mCheckProgressTimer);
                 }
                 mPrevLoadQueueVal = 0;
+                // A scene left before its load completed does not build its map afterwards.
+                mLoaderQueue.RemoveEventListener(96002, OnLoaderQueueComplete);
 
                 API.Event.Remove(EventDefine.WorldMap_GotoPos, OnWorldMapGotoPosHandler);
                 API.Event.Remove(EventDefine.WorldMap_GotoCityByPos, OnWorldMapGotoMainCityHandler);

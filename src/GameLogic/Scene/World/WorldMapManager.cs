@@ -104,10 +104,17 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         public void Create()
         {
-            // The map's data is loaded once, the first time the world scene asks for the map.
+            // The map's data is loaded once, the first time the world scene asks for the map; the
+            // map is made when it has come, unless the world scene has been left meanwhile.
             if (MapResInitManager.INSTANCE.GetTileMapData() == null)
             {
-                MapResInitManager.INSTANCE.RegionClassCall(() => MapResInitManager.INSTANCE.TileMapDataCall(() => MapResInitManager.INSTANCE.MapDataABCall(Create)));
+                MapResInitManager.INSTANCE.RegionClassCall(() => MapResInitManager.INSTANCE.TileMapDataCall(() => MapResInitManager.INSTANCE.MapDataABCall(() =>
+                {
+                    if (API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
+                    {
+                        Create();
+                    }
+                })));
                 return;
             }
             if (TileMap == null)
