@@ -48,6 +48,7 @@ namespace GameServerStandIn
         public const int ERROR_BUILD_NOT_RUNNING = 2006;
         public const int ERROR_BUILD_BUSY = 2007;
         public const int ERROR_AREA_LOCKED = 2008;
+        public const int ERROR_TAX_COUNT = 2009;
 
         public const int BUILD_QUEUE_LIMIT = 2;
         public const int BUILD_MAX_LEVEL = 5;
@@ -75,8 +76,17 @@ namespace GameServerStandIn
 
         private readonly Dictionary<ServerRole, ServerCity> mCities = new Dictionary<ServerRole, ServerCity>();
 
+        // Taxation: collections a day (game config MaxFreeCount), the wait after each (FreeCostTime)
+        // and the silver per level of the taxation office.
+        public const int TAX_MAX_COUNT = 3;
+        public const int TAX_WAIT_SECONDS = 600;
+        public const int TAX_PER_LEVEL = 100;
+        public const string TAXATION_REC = "TaxationGetRec";
+        private const int TAXATION_TYPE_BUILDING = 12;
+
         partial void ServeCity()
         {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION] = OnTaxation;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN] = OnCitySyn;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
@@ -142,6 +152,7 @@ namespace GameServerStandIn
                 table.Rows.Add(row);
             }
             role.Tables[RESOURCE_REC] = table;
+            role.Tables[TAXATION_REC] = new ServerTable { Cols = 1 };
         }
 
         /// <summary>
@@ -503,6 +514,40 @@ namespace GameServerStandIn
                 return;
             }
             Finish(session, city, b);
+        }
+    
+        /// <summary>
+        /// 109: 1 (collect), then 1 (free) or 2 (at once, for silver). A free collection needs the
+        /// wait after the last one to be over; at most TAX_MAX_COUNT a day. Each adds the silver
+        /// collected as a row of the role's TaxationGetRec and starts the wait (NextTaxationTime).
+        /// </summary>
+        private void OnTaxation(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != 1)
+            {
+                Console.WriteLine("GameServer: taxation request " + args.GetInt(0) + " not served");
+                return;
+            }
+            ServerRole role = session.Role;
+            ServerTable taken = role.Tables[TAXATION_REC];
+            IVar next;
+            long nextTime = role.Props.TryGetValue("NextTaxationTime", out next) ? next.GetInt64() : 0;
+            if (taken.Rows.Count >= TAX_MAX_COUNT)
+            {
+                SendError(session, ERROR_TAX_COUNT);
+                return;
+            }
+            if (args.GetInt(1) != 1 || (taken.Rows.Count > 0 && Now() < nextTime))
+            {
+                // No silver is held by a role here, so only the free collection can be paid for.
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            ServerBuilding office = CityOf(role).Buildings.Find(b => b.Type == TAXATION_TYPE_BUILDING);
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(TAX_PER_LEVEL * (office == null ? 1 : Math.Max(1, office.Level)));
+            AddRow(session, TAXATION_REC, row);
+            ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
         }
     }
 }

@@ -15,6 +15,7 @@ namespace Civilization.Tests.City
     {
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
+        private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
         private const int TaxationChunk = 2;
 
         private readonly RunningGame game;
@@ -86,6 +87,29 @@ namespace Civilization.Tests.City
             Assert.Equal(level + 1, Building(TaxationChunk).Level);
             Assert.DoesNotContain(TaxationChunk, game.Server.World.CityOf(Role).Queue);
             Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void FreeTaxationFromTheTaxationOffice()
+        {
+            EnterCity();
+            ServerTable taken = Role.Tables[ServerWorld.TAXATION_REC];
+            int count = taken.Rows.Count;
+
+            string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 8) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF/Free").Contains("FreeButton"), 30), game.Tree(Taxation.TrimEnd('/')));
+            game.Run("click " + Taxation + "FF/Free/FreeButton");
+            Assert.True(game.FramesUntil(() => taken.Rows.Count == count + 1, 60));
+            int amount = taken.Rows[count].GetInt(0);
+            Assert.Equal(ServerWorld.TAX_PER_LEVEL * Building(TaxationChunk).Level, amount);
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation.TrimEnd('/')).Contains(amount.ToString()), 30), game.Tree(Taxation.TrimEnd('/')));
+            // The next free collection waits: the panel offers the paid one.
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF").Contains("CostButton"), 30));
+            Assert.DoesNotContain("FreeButton", game.Tree(Taxation + "FF"));
+            game.Run("click " + Taxation + "Close");
+            game.Frames(2);
+            Assert.DoesNotContain("FreeTaxationPanel", game.Tree("UICamera"));
         }
 
         /// <summary>The menu entry of a function, as Func_id_index.</summary>
