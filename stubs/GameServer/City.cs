@@ -20,6 +20,15 @@ namespace GameServerStandIn
         public long TimerEnd;
     }
 
+    public class ServerRecruit
+    {
+        // The camp's building type (2 infantry, 3 cavalry, 4 archers).
+        public int Type;
+        public int Count;
+        public long Start;
+        public long End;
+    }
+
     public class ServerCity
     {
         public string Uid;
@@ -30,6 +39,8 @@ namespace GameServerStandIn
         public readonly Dictionary<int, int> Areas = new Dictionary<int, int>();
         // Reserve troops by city resource type (101 infantry, 102 cavalry, 103 archers) -> count.
         public readonly Dictionary<int, long> Reserves = new Dictionary<int, long>();
+        // Reserves being recruited, one a camp.
+        public readonly List<ServerRecruit> Recruits = new List<ServerRecruit>();
 
         public ServerBuilding Find(int chunk)
         {
@@ -84,8 +95,18 @@ namespace GameServerStandIn
         public const string TAXATION_REC = "TaxationGetRec";
         private const int TAXATION_TYPE_BUILDING = 12;
 
+        // Reserves: a batch a camp (RecruitingRedif TrainingNum), the camp's limit (its city
+        // resource row's maximum) by level, and each soldier's time and crop and wood (CorpsCost).
+        public const int RECRUIT_BATCH_PER_LEVEL = 100;
+        public const int RESERVE_LIMIT_PER_LEVEL = 1000;
+        public const int RECRUIT_SECONDS = 1;
+        public const int RECRUIT_COST = 1;
+        public const int ERROR_RECRUIT_BUSY = 2010;
+        public const int ERROR_RECRUIT_COUNT = 2011;
+
         partial void ServeCity()
         {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF] = OnRecruit;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION] = OnTaxation;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN] = OnCitySyn;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
@@ -222,7 +243,7 @@ namespace GameServerStandIn
             AddTable(answer, "UnlockAreaRec", 2, AreaRows(city));
             AddTable(answer, "BuildingIndexRec", 9, BuildingRows(city));
             AddTable(answer, "BuildingQueueRec", 1, QueueRows(city));
-            AddTable(answer, "BuildingRecruitRec", 5, new List<VarStore>());
+            AddTable(answer, "BuildingRecruitRec", 5, city.Recruits.ConvertAll(RecruitRow));
             AddTable(answer, "city_resource_rec", 4, ResourceRows(city));
             // The city's market, routes, armies and base resources: none here.
             AddTable(answer, "MarketRec", 1, new List<VarStore>());
@@ -293,7 +314,7 @@ namespace GameServerStandIn
                 VarStore row = VarStore.CreateVarStore();
                 row.AddInt(res.Key);
                 row.AddInt64(res.Value);
-                row.AddInt64(0);
+                row.AddInt64(ReserveLimit(city, res.Key - 99));
                 row.AddInt(0);
                 rows.Add(row);
             }
@@ -353,6 +374,14 @@ namespace GameServerStandIn
         private static void Settle(GameSession session, ServerCity city, bool tell)
         {
             long now = Now();
+            foreach (ServerRecruit r in city.Recruits.ToArray())
+            {
+                if (r.End <= now)
+                {
+                    city.Reserves[r.Type + 99] += r.Count;
+                    EndRecruit(tell ? session : null, city, r);
+                }
+            }
             foreach (ServerBuilding b in city.Buildings)
             {
                 if (b.TimerEnd > 0 && b.TimerEnd <= now)
@@ -548,6 +577,96 @@ namespace GameServerStandIn
             row.AddInt(TAX_PER_LEVEL * (office == null ? 1 : Math.Max(1, office.Level)));
             AddRow(session, TAXATION_REC, row);
             ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
+        }
+    
+        /// <summary>
+        /// The most reserves a camp type (2, 3, 4) may hold: by the level of its camp.
+        /// </summary>
+        public static long ReserveLimit(ServerCity city, int campType)
+        {
+            ServerBuilding camp = city.Buildings.Find(b => b.Type == campType);
+            return camp == null ? 0 : RESERVE_LIMIT_PER_LEVEL * (long)Math.Max(1, camp.Level);
+        }
+
+        private static VarStore RecruitRow(ServerRecruit r)
+        {
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(r.Type);
+            row.AddInt(r.Count);
+            row.AddInt64(r.Start);
+            row.AddInt64(r.End);
+            row.AddInt64(r.End);
+            return row;
+        }
+
+        private static void EndRecruit(GameSession session, ServerCity city, ServerRecruit r)
+        {
+            VarStore row = RecruitRow(r);
+            city.Recruits.Remove(r);
+            if (session == null)
+                return;
+            SendCityTable(session, city, "BuildingRecruitRec", RECOP_REMOVE_ROW, -1, row);
+            List<VarStore> rows = ResourceRows(city);
+            for (int i = 0; i < rows.Count; i++)
+                SendCityTable(session, city, "city_resource_rec", RECOP_SET_ROW, i, rows[i]);
+        }
+
+        /// <summary>
+        /// 105: 1 (recruit), the camp's type, the city's uid, the count; 2 (cancel), the camp's type,
+        /// the uid. A camp recruits one batch at a time, within its batch size and its limit, for
+        /// RECRUIT_COST crop and wood a soldier; a cancel gives the cost back.
+        /// </summary>
+        private void OnRecruit(GameSession session, VarStore args)
+        {
+            ServerCity city = CityOf(session.Role);
+            int op = args.GetInt(0);
+            int type = args.GetInt(1);
+            if (args.GetString(2) != city.Uid)
+            {
+                SendError(session, ERROR_CITY_NOT_FOUND);
+                return;
+            }
+            Settle(session, city, true);
+            ServerRecruit running = city.Recruits.Find(r => r.Type == type);
+            ServerBuilding camp = city.Buildings.Find(b => b.Type == type);
+            if (op == 2)
+            {
+                if (running == null)
+                {
+                    SendError(session, ERROR_BUILD_NOT_RUNNING);
+                    return;
+                }
+                SetResource(session, 1, ResourceOf(session.Role, 1) + RECRUIT_COST * running.Count);
+                SetResource(session, 2, ResourceOf(session.Role, 2) + RECRUIT_COST * running.Count);
+                EndRecruit(session, city, running);
+                return;
+            }
+            if (op != 1 || camp == null || type < 2 || type > 4)
+            {
+                SendError(session, ERROR_CHUNK_NOT_BUILDABLE);
+                return;
+            }
+            if (running != null)
+            {
+                SendError(session, ERROR_RECRUIT_BUSY);
+                return;
+            }
+            int count = args.GetInt(3);
+            if (count <= 0 || count > RECRUIT_BATCH_PER_LEVEL * Math.Max(1, camp.Level) || city.Reserves[type + 99] + count > ReserveLimit(city, type))
+            {
+                SendError(session, ERROR_RECRUIT_COUNT);
+                return;
+            }
+            if (ResourceOf(session.Role, 1) < RECRUIT_COST * count || ResourceOf(session.Role, 2) < RECRUIT_COST * count)
+            {
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            SetResource(session, 1, ResourceOf(session.Role, 1) - RECRUIT_COST * count);
+            SetResource(session, 2, ResourceOf(session.Role, 2) - RECRUIT_COST * count);
+            ServerRecruit recruit = new ServerRecruit { Type = type, Count = count, Start = Now(), End = Now() + RECRUIT_SECONDS * count };
+            city.Recruits.Add(recruit);
+            SendCityTable(session, city, "BuildingRecruitRec", RECOP_ADD_ROW, city.Recruits.Count - 1, RecruitRow(recruit));
         }
     }
 }

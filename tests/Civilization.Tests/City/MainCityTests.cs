@@ -17,6 +17,9 @@ namespace Civilization.Tests.City
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
         private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
         private const int TaxationChunk = 2;
+        private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
+        private const int InfantryChunk = 3;
+        private const int InfantryCamp = 2;
 
         private readonly RunningGame game;
 
@@ -110,6 +113,38 @@ namespace Civilization.Tests.City
             game.Run("click " + Taxation + "Close");
             game.Frames(2);
             Assert.DoesNotContain("FreeTaxationPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void RecruitReservesAtTheInfantryCamp()
+        {
+            EnterCity();
+            ServerCity city = game.Server.World.CityOf(Role);
+            Assert.DoesNotContain(city.Recruits, r => r.Type == InfantryCamp);
+            long crop = ServerWorld.ResourceOf(Role, 1);
+
+            string menu = TapBuilding("Build_2_1");
+            Assert.DoesNotContain("Func_14_", menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 5) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Recruit + "FF").Contains("SureButton"), 30), game.Tree(Recruit.TrimEnd('/')));
+            int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * Building(InfantryChunk).Level;
+            Assert.Contains("\"" + batch + "\"", game.Tree(Recruit + "FF/InputField"));
+            game.Run("click " + Recruit + "FF/SureButton");
+            Assert.True(game.FramesUntil(() => city.Recruits.Exists(r => r.Type == InfantryCamp), 60));
+            ServerRecruit recruit = city.Recruits.Find(r => r.Type == InfantryCamp);
+            Assert.Equal(batch, recruit.Count);
+            Assert.Equal(ServerWorld.RECRUIT_SECONDS * batch, recruit.End - recruit.Start);
+            Assert.Equal(crop - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 1));
+            if (game.Tree("UICamera").Contains("RecruitRedifPanel"))
+                game.Run("click " + Recruit + "Close");
+
+            // While the camp recruits, its menu offers the cancel in place of the recruit.
+            game.Frames(5);
+            menu = TapBuilding("Build_2_1");
+            Assert.Contains("Func_14_", menu);
+            Assert.DoesNotContain("Func_5_", menu);
+            game.Run("click " + BuildFunc.Replace("Root/", "BG"));
+            Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
         }
 
         /// <summary>The menu entry of a function, as Func_id_index.</summary>
