@@ -104,6 +104,9 @@ namespace GameServerStandIn
         public const int ERROR_RECRUIT_BUSY = 2010;
         public const int ERROR_RECRUIT_COUNT = 2011;
 
+        public const int FIRST_TECH = 1;
+        public const int FIRST_TECH_SECONDS = 3600;
+
         partial void ServeCity()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF] = OnRecruit;
@@ -174,6 +177,11 @@ namespace GameServerStandIn
             }
             role.Tables[RESOURCE_REC] = table;
             role.Tables[TAXATION_REC] = new ServerTable { Cols = 1 };
+            // The research the role starts with (ScieTech row 1) and its speed bonuses.
+            role.SetProp("ScieTechID", VAR_TYPE.VAR_TYPE_INT, FIRST_TECH);
+            role.SetProp("STFinishTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FIRST_TECH_SECONDS);
+            foreach (string bonus in new[] { "STAllSpeedAdd", "STProduceSpeedAdd", "STMilitarySpeedAdd", "STInteriorSpeedAdd" })
+                role.SetProp(bonus, VAR_TYPE.VAR_TYPE_INT, 0);
         }
 
         /// <summary>

@@ -20,6 +20,7 @@ namespace Civilization.Tests.City
         private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
         private const int InfantryChunk = 3;
         private const int InfantryCamp = 2;
+        private const string Technology = "UICamera/TechnologyPanel(Clone)/";
 
         private readonly RunningGame game;
 
@@ -145,6 +146,29 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain("Func_5_", menu);
             game.Run("click " + BuildFunc.Replace("Root/", "BG"));
             Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void ResearchShowsInTheCityAndTheTechnologyCentre()
+        {
+            EnterCity();
+            Assert.Equal(ServerWorld.FIRST_TECH, Role.Props["ScieTechID"].GetInt());
+            long left = Role.Props["STFinishTime"].GetInt64() - ServerWorld.Now();
+            Assert.True(left > 0);
+
+            string strip = game.Tree("UICamera/MainCityPanel(Clone)/Technology");
+            Assert.Contains("TecName \"ScieTechName_1\"", strip);
+            Assert.Matches("TecTime \"[0-9:]+\"", strip);
+
+            string menu = TapBuilding("Build_16_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 12) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Technology.TrimEnd('/')).Contains("InvestScrollRect"), 30), game.Tree("UICamera"));
+            string panel = game.Tree(Technology + "LeftPart/Invest/InvestScrollRect");
+            foreach (string bonus in new[] { "UITechnologyPanel001", "UITechnologyPanel002", "UITechnologyPanel003", "UITechnologyPanel004" })
+                Assert.Contains(bonus, panel);
+            game.Run("click " + Technology + "Close");
+            game.Frames(2);
+            Assert.DoesNotContain("TechnologyPanel", game.Tree("UICamera"));
         }
 
         /// <summary>The menu entry of a function, as Func_id_index.</summary>
