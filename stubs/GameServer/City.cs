@@ -81,7 +81,7 @@ namespace GameServerStandIn
         };
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
-        private static readonly long[] StartResources = { 1000, 1000, 500, 500 };
+        private static readonly long[] StartResources = { 5000, 5000, 2500, 2500 };
         public const string RESOURCE_REC = "resource_rec";
         private const int RESOURCE_COLS = 11;
 

@@ -20,6 +20,7 @@ namespace Civilization.Tests.City
         private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
         private const int InfantryChunk = 3;
         private const int InfantryCamp = 2;
+        private const int TechChunk = 4;
         private const string Technology = "UICamera/TechnologyPanel(Clone)/";
 
         private readonly RunningGame game;
@@ -169,6 +170,55 @@ namespace Civilization.Tests.City
             game.Run("click " + Technology + "Close");
             game.Frames(2);
             Assert.DoesNotContain("TechnologyPanel", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// Upgrades the building from its menu and answers the confirm; the server's building after.
+        /// </summary>
+        private ServerBuilding UpgradeFromMenu(string name, int chunk)
+        {
+            string menu = string.Empty;
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding(name)).Contains("Func_2_"), 30), menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 2) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Upgrade + "FF/CanLevel").Contains("CButton"), 30));
+            game.Run("click " + Upgrade + "FF/CanLevel/CButton");
+            Assert.True(game.FramesUntil(() => Building(chunk).TimerEnd > 0, 60));
+            game.Run("click " + Upgrade + "Close");
+            game.Frames(5);
+            return Building(chunk);
+        }
+
+        [Fact]
+        public void CancelAnUpgradeFromItsMenuGivesTheCostBack()
+        {
+            EnterCity();
+            // A level 2 centre: its next upgrade runs longer than a free finish covers.
+            while (Building(TechChunk).Level < 2)
+            {
+                UpgradeFromMenu("Build_16_1", TechChunk);
+                game.Run("click BuildRoot/Build_16_1");
+                Assert.True(game.FramesUntil(() => Building(TechChunk).TimerEnd == 0, 60));
+            }
+            int level = Building(TechChunk).Level;
+            long wood = ServerWorld.ResourceOf(Role, 2);
+            UpgradeFromMenu("Build_16_1", TechChunk);
+            Assert.Equal(wood - ServerWorld.BuildCost(level + 1, 2), ServerWorld.ResourceOf(Role, 2));
+
+            string menu = TapBuilding("Build_16_1");
+            Assert.Contains("Func_1_", menu);
+            Assert.DoesNotContain("Func_2_", menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 13) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
+            game.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
+            Assert.True(game.FramesUntil(() => Building(TechChunk).TimerEnd == 0, 60));
+            Assert.Equal(level, Building(TechChunk).Level);
+            Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
+            Assert.DoesNotContain(TechChunk, game.Server.World.CityOf(Role).Queue);
+
+            // The menu offers the upgrade again.
+            menu = TapBuilding("Build_16_1");
+            Assert.Contains("Func_2_", menu);
+            game.Run("click " + BuildFunc.Replace("Root/", "BG"));
         }
 
         /// <summary>The menu entry of a function, as Func_id_index.</summary>
