@@ -54,9 +54,11 @@ namespace Civilization.Tests.City
             Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_12_"), 300), game.Tree(""));
         }
 
-        /// <summary>A tap on the building of a plot; its menu, once laid out.</summary>
+        /// <summary>A tap on the building of a plot (an open menu closed first); its menu, once laid out.</summary>
         private string TapBuilding(string name)
         {
+            if (game.Tree("UICamera").Contains("BuildFunctionPanel(Clone)"))
+                game.Run("click " + BuildFunc.Replace("Root/", "BG"));
             game.Run("click BuildRoot/" + name);
             game.Frames(3);
             return game.Tree(BuildFunc.TrimEnd('/'));
@@ -216,8 +218,7 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain(TechChunk, game.Server.World.CityOf(Role).Queue);
 
             // The menu offers the upgrade again.
-            menu = TapBuilding("Build_16_1");
-            Assert.Contains("Func_2_", menu);
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_16_1")).Contains("Func_2_"), 30), menu);
             game.Run("click " + BuildFunc.Replace("Root/", "BG"));
         }
 
