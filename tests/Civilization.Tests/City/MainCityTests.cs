@@ -15,7 +15,13 @@ namespace Civilization.Tests.City
     {
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
+        private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
         private const int TaxationChunk = 2;
+        private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
+        private const int InfantryChunk = 3;
+        private const int InfantryCamp = 2;
+        private const int TechChunk = 4;
+        private const string Technology = "UICamera/TechnologyPanel(Clone)/";
 
         private readonly RunningGame game;
 
@@ -48,9 +54,11 @@ namespace Civilization.Tests.City
             Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_12_"), 300), game.Tree(""));
         }
 
-        /// <summary>A tap on the building of a plot; its menu, once laid out.</summary>
+        /// <summary>A tap on the building of a plot (an open menu closed first); its menu, once laid out.</summary>
         private string TapBuilding(string name)
         {
+            if (game.Tree("UICamera").Contains("BuildFunctionPanel(Clone)"))
+                game.Run("click " + BuildFunc.Replace("Root/", "BG"));
             game.Run("click BuildRoot/" + name);
             game.Frames(3);
             return game.Tree(BuildFunc.TrimEnd('/'));
@@ -86,6 +94,132 @@ namespace Civilization.Tests.City
             Assert.Equal(level + 1, Building(TaxationChunk).Level);
             Assert.DoesNotContain(TaxationChunk, game.Server.World.CityOf(Role).Queue);
             Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void FreeTaxationFromTheTaxationOffice()
+        {
+            EnterCity();
+            ServerTable taken = Role.Tables[ServerWorld.TAXATION_REC];
+            int count = taken.Rows.Count;
+
+            string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 8) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF/Free").Contains("FreeButton"), 30), game.Tree(Taxation.TrimEnd('/')));
+            game.Run("click " + Taxation + "FF/Free/FreeButton");
+            Assert.True(game.FramesUntil(() => taken.Rows.Count == count + 1, 60));
+            int amount = taken.Rows[count].GetInt(0);
+            Assert.Equal(ServerWorld.TAX_PER_LEVEL * Building(TaxationChunk).Level, amount);
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation.TrimEnd('/')).Contains(amount.ToString()), 30), game.Tree(Taxation.TrimEnd('/')));
+            // The next free collection waits: the panel offers the paid one.
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF").Contains("CostButton"), 30));
+            Assert.DoesNotContain("FreeButton", game.Tree(Taxation + "FF"));
+            game.Run("click " + Taxation + "Close");
+            game.Frames(2);
+            Assert.DoesNotContain("FreeTaxationPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void RecruitReservesAtTheInfantryCamp()
+        {
+            EnterCity();
+            ServerCity city = game.Server.World.CityOf(Role);
+            Assert.DoesNotContain(city.Recruits, r => r.Type == InfantryCamp);
+            long crop = ServerWorld.ResourceOf(Role, 1);
+
+            string menu = TapBuilding("Build_2_1");
+            Assert.DoesNotContain("Func_14_", menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 5) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Recruit + "FF").Contains("SureButton"), 30), game.Tree(Recruit.TrimEnd('/')));
+            int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * Building(InfantryChunk).Level;
+            Assert.Contains("\"" + batch + "\"", game.Tree(Recruit + "FF/InputField"));
+            game.Run("click " + Recruit + "FF/SureButton");
+            Assert.True(game.FramesUntil(() => city.Recruits.Exists(r => r.Type == InfantryCamp), 60));
+            ServerRecruit recruit = city.Recruits.Find(r => r.Type == InfantryCamp);
+            Assert.Equal(batch, recruit.Count);
+            Assert.Equal(ServerWorld.RECRUIT_SECONDS * batch, recruit.End - recruit.Start);
+            Assert.Equal(crop - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 1));
+            if (game.Tree("UICamera").Contains("RecruitRedifPanel"))
+                game.Run("click " + Recruit + "Close");
+
+            // While the camp recruits, its menu offers the cancel in place of the recruit.
+            game.Frames(5);
+            menu = TapBuilding("Build_2_1");
+            Assert.Contains("Func_14_", menu);
+            Assert.DoesNotContain("Func_5_", menu);
+            game.Run("click " + BuildFunc.Replace("Root/", "BG"));
+            Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void ResearchShowsInTheCityAndTheTechnologyCentre()
+        {
+            EnterCity();
+            Assert.Equal(ServerWorld.FIRST_TECH, Role.Props["ScieTechID"].GetInt());
+            long left = Role.Props["STFinishTime"].GetInt64() - ServerWorld.Now();
+            Assert.True(left > 0);
+
+            string strip = game.Tree("UICamera/MainCityPanel(Clone)/Technology");
+            Assert.Contains("TecName \"ScieTechName_1\"", strip);
+            Assert.Matches("TecTime \"[0-9:]+\"", strip);
+
+            string menu = TapBuilding("Build_16_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 12) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Technology.TrimEnd('/')).Contains("InvestScrollRect"), 30), game.Tree("UICamera"));
+            string panel = game.Tree(Technology + "LeftPart/Invest/InvestScrollRect");
+            foreach (string bonus in new[] { "UITechnologyPanel001", "UITechnologyPanel002", "UITechnologyPanel003", "UITechnologyPanel004" })
+                Assert.Contains(bonus, panel);
+            game.Run("click " + Technology + "Close");
+            game.Frames(2);
+            Assert.DoesNotContain("TechnologyPanel", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// Upgrades the building from its menu and answers the confirm; the server's building after.
+        /// </summary>
+        private ServerBuilding UpgradeFromMenu(string name, int chunk)
+        {
+            string menu = string.Empty;
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding(name)).Contains("Func_2_"), 30), menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 2) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Upgrade + "FF/CanLevel").Contains("CButton"), 30));
+            game.Run("click " + Upgrade + "FF/CanLevel/CButton");
+            Assert.True(game.FramesUntil(() => Building(chunk).TimerEnd > 0, 60));
+            game.Run("click " + Upgrade + "Close");
+            game.Frames(5);
+            return Building(chunk);
+        }
+
+        [Fact]
+        public void CancelAnUpgradeFromItsMenuGivesTheCostBack()
+        {
+            EnterCity();
+            // A level 2 centre: its next upgrade runs longer than a free finish covers.
+            while (Building(TechChunk).Level < 2)
+            {
+                UpgradeFromMenu("Build_16_1", TechChunk);
+                game.Run("click BuildRoot/Build_16_1");
+                Assert.True(game.FramesUntil(() => Building(TechChunk).TimerEnd == 0, 60));
+            }
+            int level = Building(TechChunk).Level;
+            long wood = ServerWorld.ResourceOf(Role, 2);
+            UpgradeFromMenu("Build_16_1", TechChunk);
+            Assert.Equal(wood - ServerWorld.BuildCost(level + 1, 2), ServerWorld.ResourceOf(Role, 2));
+
+            string menu = TapBuilding("Build_16_1");
+            Assert.Contains("Func_1_", menu);
+            Assert.DoesNotContain("Func_2_", menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 13) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
+            game.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
+            Assert.True(game.FramesUntil(() => Building(TechChunk).TimerEnd == 0, 60));
+            Assert.Equal(level, Building(TechChunk).Level);
+            Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
+            Assert.DoesNotContain(TechChunk, game.Server.World.CityOf(Role).Queue);
+
+            // The menu offers the upgrade again.
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_16_1")).Contains("Func_2_"), 30), menu);
+            game.Run("click " + BuildFunc.Replace("Root/", "BG"));
         }
 
         /// <summary>The menu entry of a function, as Func_id_index.</summary>
