@@ -26,6 +26,8 @@ namespace Civilization.Tests.Support
     public class RunningGame : IDisposable
     {
         private readonly StringWriter mLog = new StringWriter();
+        // Every writer, the server's threads too, goes through this one lock, which Log takes.
+        private readonly TextWriter mOut;
         private readonly TextWriter mConsole;
 
         public PlayerHost Host { get; private set; }
@@ -37,6 +39,7 @@ namespace Civilization.Tests.Support
 
         public RunningGame()
         {
+            mOut = TextWriter.Synchronized(mLog);
             string folder = Path.Combine(Path.GetTempPath(), "civilization-tests-" + Guid.NewGuid().ToString("N"));
             Server = new GameServer("Local", string.Empty);
             Server.Start(0);
@@ -46,8 +49,8 @@ namespace Civilization.Tests.Support
             Resources.root = resources;
             Application.userRoot = Path.Combine(folder, "User");
             mConsole = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(mLog));
-            Host = new PlayerHost(mLog);
+            Console.SetOut(mOut);
+            Host = new PlayerHost(mOut);
             Host.CreateFirstScene();
             Frames(90);
             BootTree = Tree("UICamera");
@@ -71,7 +74,7 @@ namespace Civilization.Tests.Support
         /// <summary>Everything logged so far.</summary>
         public string Log
         {
-            get { lock (mLog) { return mLog.ToString(); } }
+            get { lock (mOut) { return mLog.ToString(); } }
         }
 
         /// <summary>Runs frames of 1/30 s, giving the sockets a moment between them.</summary>
