@@ -159,5 +159,23 @@ namespace Civilization.Tests.Login.Panels
             }
             Assert.Contains("ServerInfo \"Local\"", mGame.Tree(Login + "ChildLoginPanel"));
         }
+
+        /// <summary>
+        /// The server a player entered the game on is the one the choose-server panel opens on,
+        /// under the servers logged into before.
+        /// </summary>
+        [Fact]
+        public void TheServerLastEnteredIsListedUnderPastLogins()
+        {
+            mGame.InGame();
+            mGame.AtLogin();
+            Assert.Equal("1", LoginDataManager.Instance.LastSvrIDList[0]);
+
+            Click(Login + "ChildLoginPanel/SelectServer");
+            Assert.Contains("Checkmark", mGame.Tree(ChooseServer + "Menu/Cell(Clone)"));
+            Assert.Contains("name \"Local\"", mGame.Tree(ChooseServer + "ServerScrollView"));
+            Click(ChooseServer + "CloseBtn");
+            Assert.DoesNotContain("ChooseServerPanel(Clone)", mGame.Tree("UICamera"));
+        }
     }
 }
