@@ -177,5 +177,34 @@ namespace Civilization.Tests.Login.Panels
             Click(ChooseServer + "CloseBtn");
             Assert.DoesNotContain("ChooseServerPanel(Clone)", mGame.Tree("UICamera"));
         }
+
+        /// <summary>
+        /// A new announcement shows its New mark until the player opens it.
+        /// </summary>
+        [Fact]
+        public void ANewEntryLosesItsMarkOnceOpened()
+        {
+            int cell = 0;
+            Config.ActivityInfo fresh = null;
+            foreach (Config.ActivityInfo info in Config.AnnouncementDic.Values)
+            {
+                if (info.IsNew)
+                {
+                    fresh = info;
+                    break;
+                }
+                cell++;
+            }
+            Assert.NotNull(fresh);
+            fresh.IsRead = false;
+
+            Click(Login + "Btns/btnNotice");
+            string entry = Board + "LeftScroll/Cell(Clone)[" + cell + "]/BtnActivity";
+            Assert.Contains("New", mGame.Tree(entry));
+            Click(entry);
+            Assert.DoesNotContain("New", mGame.Tree(entry));
+            Assert.True(fresh.IsRead);
+            Click(Board + "btnClose");
+        }
     }
 }
