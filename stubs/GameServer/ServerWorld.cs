@@ -115,6 +115,12 @@ namespace GameServerStandIn
         partial void ServeShop();
         partial void ServeTasks();
         partial void ServeHeroes();
+        partial void PrepareSocial(ServerRole role);
+        // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
+        partial void TasksEntering(ServerRole role);
+        // Once the client has taken the role in, its quests (Tasks.cs).
+        partial void TasksReady(GameSession session);
+        partial void EnterViews(GameSession session);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -183,6 +189,7 @@ namespace GameServerStandIn
                         break;
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
+                        TasksReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -305,7 +312,10 @@ namespace GameServerStandIn
             role.Tables[RecordNameDefine.RECORDNAME_CITY] = new ServerTable { Cols = CITY_COLS };
             account.Roles.Add(role);
             SendRoles(session);
+            MakeCity(role);
         }
+
+        partial void MakeCity(ServerRole role);
 
         /// <summary>
         /// Puts the role in the scene: on_entry_scene, the views (hero, army, material), the
@@ -324,6 +334,7 @@ namespace GameServerStandIn
                 return;
             }
             session.Role = role;
+            TasksEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
@@ -341,7 +352,9 @@ namespace GameServerStandIn
                 create.AddInt(0);
                 session.Send(NetEventCode.on_create_view, create);
             }
+            EnterViews(session);
 
+            PrepareSocial(role);
             VarStore obj = VarStore.CreateVarStore();
             obj.AddUniqueID(role.Ident);
             WriteContent(obj, role);
@@ -375,6 +388,15 @@ namespace GameServerStandIn
                     args.Append(row);
                 }
             }
+        }
+
+        /// <summary>
+        /// An int property of the role; 0 when it has none of that name or type.
+        /// </summary>
+        private static int PropInt(ServerRole role, string name)
+        {
+            IVar value;
+            return role.Props.TryGetValue(name, out value) && value.GetVarType() == VAR_TYPE.VAR_TYPE_INT ? value.GetInt() : 0;
         }
 
         /// <summary>

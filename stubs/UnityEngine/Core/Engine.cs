@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> s_Async = new List<AsyncOperation>();
+        static readonly List<Animation> s_Animations = new List<Animation>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static int s_Suspend;
         internal static int frameCount;
@@ -23,7 +24,7 @@ namespace UnityEngine
 
         // ---- frames
 
-        /// <summary>Runs one frame of dt seconds: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>Runs one frame of dt seconds: Start, FixedUpdate, Update, Invoke, coroutines, animation events, LateUpdate, OnGUI, end of frame, Destroy.</summary>
         internal static void Tick(float dt)
         {
             frameCount++;
@@ -46,7 +47,11 @@ namespace UnityEngine
 
             foreach (var co in s_Coroutines.ToArray())
                 if (!co.m_Done && co.m_SteppedFrame != frameCount && !(co.m_Wait is WaitForEndOfFrame) && Ready(co)) Step(co);
+            foreach (var a in s_Animations.ToArray())
+                if (a.m_Destroyed || !a.SendEvents()) s_Animations.Remove(a);
             Broadcast("LateUpdate");
+            GUILayout.s_Drawn.Clear();
+            Broadcast("OnGUI");
             foreach (var co in s_Coroutines.ToArray())
                 if (!co.m_Done && co.m_Wait is WaitForEndOfFrame) Step(co);
             s_Coroutines.RemoveAll(c => c.m_Done);
@@ -310,6 +315,8 @@ namespace UnityEngine
         {
             return s_Invokes.Exists(e => e.mb == (object)mb && (name == null || e.name == name));
         }
+
+        internal static void AnimationPlaying(Animation a) { if (!s_Animations.Contains(a)) s_Animations.Add(a); }
 
         // ---- async operations
 

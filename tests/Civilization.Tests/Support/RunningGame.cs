@@ -26,8 +26,8 @@ namespace Civilization.Tests.Support
     public class RunningGame : IDisposable
     {
         private readonly StringWriter mLog = new StringWriter();
-        // Every writer, the server's threads too, goes through this one lock, which Log takes.
-        private readonly TextWriter mOut;
+        // Every write goes through this one (the server's threads write too); it locks itself.
+        private readonly TextWriter mSyncLog;
         private readonly TextWriter mConsole;
 
         public PlayerHost Host { get; private set; }
@@ -39,7 +39,6 @@ namespace Civilization.Tests.Support
 
         public RunningGame()
         {
-            mOut = TextWriter.Synchronized(mLog);
             string folder = Path.Combine(Path.GetTempPath(), "civilization-tests-" + Guid.NewGuid().ToString("N"));
             Server = new GameServer("Local", string.Empty);
             Server.Start(0);
@@ -49,8 +48,9 @@ namespace Civilization.Tests.Support
             Resources.root = resources;
             Application.userRoot = Path.Combine(folder, "User");
             mConsole = Console.Out;
-            Console.SetOut(mOut);
-            Host = new PlayerHost(mOut);
+            mSyncLog = TextWriter.Synchronized(mLog);
+            Console.SetOut(mSyncLog);
+            Host = new PlayerHost(mSyncLog);
             Host.CreateFirstScene();
             Frames(90);
             BootTree = Tree("UICamera");
@@ -74,7 +74,7 @@ namespace Civilization.Tests.Support
         /// <summary>Everything logged so far.</summary>
         public string Log
         {
-            get { lock (mOut) { return mLog.ToString(); } }
+            get { lock (mSyncLog) { return mLog.ToString(); } }
         }
 
         /// <summary>Runs frames of 1/30 s, giving the sockets a moment between them.</summary>
@@ -131,7 +131,7 @@ namespace Civilization.Tests.Support
         {
             if (Scene != SceneManager.SceneType.LoginScene)
                 API.Setting.BackToLogin();
-            if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Tree(Login + "ChildLoginPanel").Contains("EnterGame"), 300))
+            if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Tree("UICamera").Contains("LoginPanel(Clone)"), 300))
                 throw new InvalidOperationException("the login panel did not come up: " + Tree("UICamera"));
         }
 
@@ -145,7 +145,8 @@ namespace Civilization.Tests.Support
                 Run("click UICamera/BillboardPanel(Clone)/btnClose");
             if (Tree(Login + "Privacy").Contains("Toggle [toggle off]"))
                 Run("toggle " + Login + "Privacy/Toggle");
-            Run("click " + Login + "ChildLoginPanel/SnailAccount");
+            if (!Tree("UICamera/LoginPanel(Clone)").Contains("ChildAccountPanel"))
+                Run("click " + Login + "ChildLoginPanel/SnailAccount");
             Run("type " + Login + "ChildAccountPanel/AccountInput " + account);
             Run("type " + Login + "ChildAccountPanel/PasswordInput " + password);
             Run("click " + Login + "ChildAccountPanel/SureAccount");
