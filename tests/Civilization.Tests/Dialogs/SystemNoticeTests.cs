@@ -29,7 +29,9 @@ namespace Civilization.Tests.Dialogs
             Assert.Contains("BG2", mGame.Tree(BroadCast));
 
             // The operator's row of the broadcast table runs it once for its ten seconds.
-            bool gone = mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("Maintenance at noon"), 450);
+            mGame.Frames(270);
+            Assert.Contains("Maintenance at noon", mGame.Tree(BroadCast));
+            bool gone = mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("Maintenance at noon"), 120);
             Assert.True(gone, mGame.Tree(BroadCast));
         }
 
