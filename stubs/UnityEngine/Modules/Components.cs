@@ -1,4 +1,4 @@
-// Stands in for Unity's engine components (camera, canvas, renderers, particles, animation, audio, colliders, lights): they keep state, nothing is drawn or simulated.
+// Stands in for Unity's engine components (camera, canvas, renderers, particles, animation, audio, colliders, lights): they keep state, nothing is drawn or simulated; rays hit box colliders.
 using System;
 using System.Collections.Generic;
 
@@ -459,8 +459,32 @@ namespace UnityEngine
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         [field: SerializeField] public bool isTrigger { get; set; }
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        /// <summary>No physics: rays hit nothing.</summary>
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+        /// <summary>A ray against this collider's shape; no rigid bodies are simulated.</summary>
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!(this is BoxCollider box)) return false;
+            // The box in its own space: the slabs of each axis, entered and left along the ray.
+            var toLocal = transform.worldToLocalMatrix;
+            Vector3 o = toLocal.MultiplyPoint3x4(ray.origin), d = toLocal.MultiplyPoint3x4(ray.origin + ray.direction) - o;
+            Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
+            float near = 0f, far = maxDistance;
+            int axis = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-9f) { if (o[i] < min[i] || o[i] > max[i]) return false; continue; }
+                float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
+                if (t1 > t2) { var t = t1; t1 = t2; t2 = t; }
+                if (t1 > near) { near = t1; axis = i; }
+                if (t2 < far) far = t2;
+                if (near > far) return false;
+            }
+            var n = Vector3.zero;
+            if (axis >= 0) n[axis] = d[axis] > 0 ? -1f : 1f;
+            var toWorld = transform.localToWorldMatrix;
+            hitInfo = new RaycastHit { point = ray.GetPoint(near), distance = near, collider = this, normal = (toWorld.MultiplyPoint3x4(n) - toWorld.MultiplyPoint3x4(Vector3.zero)).normalized };
+            return true;
+        }
     }
 
     public sealed class BoxCollider : Collider
@@ -490,13 +514,24 @@ namespace UnityEngine
         public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
-    /// <summary>No physics: rays hit nothing.</summary>
+    /// <summary>Rays against the scene's active box colliders (the nearest hit); no rigid bodies are simulated.</summary>
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            bool any = false;
+            foreach (Collider c in Engine.AllLive(typeof(Collider)))
+            {
+                if (!c.enabled || ((1 << c.gameObject.layer) & layerMask) == 0) continue;
+                if (c.Raycast(ray, out var hit, maxDistance) && (!any || hit.distance < hitInfo.distance)) { hitInfo = hit; any = true; }
+            }
+            return any;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance); }
     }
 
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
