@@ -86,7 +86,12 @@ namespace GameServerStandIn
         private const int FRAGMENT_COMBINED = 0;
 
         // The level a new hero may reach before it breaks through (its BreachLevel).
-        public const int HERO_LEVEL_CAP = 10;
+        public const int HERO_LEVEL_CAP = 5;
+        // The row of Config/Xml/HeroPropPack.json that says what a level adds to a hero's stats,
+        // and what it adds to attack, defence, development and policy.
+        private const int GROWTH_PACK = 1;
+        private static readonly float[] GrowthAdds = { 2, 2, 1, 1 };
+        private static readonly string[] GrowthStats = { "Atk", "Def", "Develop", "Policy" };
 
         private class HeroConfig
         {
@@ -156,9 +161,9 @@ namespace GameServerStandIn
                     heroes = new ServerHeroes();
                     mHeroes.Add(role, heroes);
                     NewHero(role, heroes, "Hero1001");
-                    NewItem(heroes, "Exp1001", 20);
+                    NewItem(heroes, "Exp1001", 30);
                     NewItem(heroes, "Exp1002", 2);
-                    NewItem(heroes, "Frag1002", 12);
+                    NewItem(heroes, "Frag1002", 25);
                 }
                 return heroes;
             }
@@ -187,6 +192,7 @@ namespace GameServerStandIn
             hero.SetProp("MaxExp", VAR_TYPE.VAR_TYPE_INT64, LevelExp(1));
             hero.SetProp("BreachLevel", VAR_TYPE.VAR_TYPE_INT, HERO_LEVEL_CAP);
             hero.SetProp("Color", VAR_TYPE.VAR_TYPE_INT, cfg.Color);
+            hero.SetProp("GrowthAddID", VAR_TYPE.VAR_TYPE_INT, GROWTH_PACK);
             hero.SetProp("Stage", VAR_TYPE.VAR_TYPE_INT, 0);
             hero.SetProp("CharacterSuitID", VAR_TYPE.VAR_TYPE_INT, cfg.Suit);
             hero.SetProp("SoldierType", VAR_TYPE.VAR_TYPE_INT, cfg.SoldierType);
@@ -360,7 +366,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// Adds experience: each time it reaches the level's MaxExp the hero goes up a level, until
-        /// its BreachLevel, where what is beyond that level's MaxExp is lost.
+        /// its BreachLevel, where it keeps at most that level's MaxExp. Each level adds the growth
+        /// pack to the hero's stats.
         /// </summary>
         private static void GainExp(GameSession session, ServerViewObj hero, long exp)
         {
@@ -377,6 +384,11 @@ namespace GameServerStandIn
             int view = DataViewNameDefine.VIEWPORT_HERO;
             ChangeViewProp(session, view, hero, "Exp", VAR_TYPE.VAR_TYPE_INT64, have);
             ChangeViewProp(session, view, hero, "MaxExp", VAR_TYPE.VAR_TYPE_INT64, LevelExp(level));
+            for (int i = 0; i < GrowthStats.Length; i++)
+            {
+                float init = hero.Props[GrowthStats[i] + "Init"].GetFloat();
+                ChangeViewProp(session, view, hero, GrowthStats[i], VAR_TYPE.VAR_TYPE_FLOAT, init + GrowthAdds[i] * (level - 1));
+            }
             ChangeViewProp(session, view, hero, "Level", VAR_TYPE.VAR_TYPE_INT, level);
         }
     }

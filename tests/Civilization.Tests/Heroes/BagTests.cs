@@ -34,6 +34,19 @@ namespace Civilization.Tests.Heroes
         }
 
         /// <summary>
+        /// In the game, once the client holds the bag's items (the material view is read two
+        /// seconds after entry).
+        /// </summary>
+        internal static ServerHeroes InGame(RunningGame game)
+        {
+            game.InGame();
+            ServerHeroes held = Held(game);
+            MaterialInfoService items = API.DataService.Get<MaterialInfoService>();
+            Assert.True(game.FramesUntil(() => items.GetMaterialCardsByFilterType(100).Count == held.Items.Count, 200));
+            return held;
+        }
+
+        /// <summary>
         /// Opens the bag on a tab the way the HUD's bag button does (MainPanelService.ClickBag: the
         /// city flag, then the tab).
         /// </summary>
@@ -57,7 +70,7 @@ namespace Civilization.Tests.Heroes
         /// </summary>
         internal static string Amount(string tree, string cell)
         {
-            int at = tree.IndexOf(cell + " [button]", StringComparison.Ordinal);
+            int at = tree.IndexOf(cell + " [", StringComparison.Ordinal);
             Assert.True(at >= 0, tree);
             int amount = tree.IndexOf("Amount \"", at, StringComparison.Ordinal) + "Amount \"".Length;
             return tree.Substring(amount, tree.IndexOf('"', amount) - amount);
@@ -66,8 +79,7 @@ namespace Civilization.Tests.Heroes
         [Fact]
         public void BagShowsTheItemsAndTenFragmentsUsedMakeTheirHero()
         {
-            mGame.InGame();
-            ServerHeroes held = Held(mGame);
+            ServerHeroes held = InGame(mGame);
             int fragments = held.Amount("Frag1002");
             int heroes = held.Heroes.Count;
             Assert.True(fragments >= 10);
