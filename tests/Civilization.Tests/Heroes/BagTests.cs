@@ -10,14 +10,15 @@ using Xunit;
 namespace Civilization.Tests.Heroes
 {
     /// <summary>
-    /// Job 14: the bag (HeroCardsPanel) as the HUD opens it, showing the items the server holds in
-    /// the role's material view, and an item used from it (ItemUsePanel, 558) changing what the
-    /// server holds.
+    /// Job 14: the bag (HeroCardsPanel), showing the heroes and items the server holds in the
+    /// role's hero and material views, and an item used from it (ItemUsePanel, 558) changing what
+    /// the server holds.
     /// </summary>
     [Collection("Game")]
     public class BagTests
     {
         internal const string Bag = "UICamera/HeroCardsPanel(Clone)";
+        private const string BagButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/BagButton";
         private const int ItemTab = 4;
 
         private readonly RunningGame mGame;
@@ -47,15 +48,24 @@ namespace Civilization.Tests.Heroes
         }
 
         /// <summary>
-        /// Opens the bag on a tab the way the HUD's bag button does (MainPanelService.ClickBag: the
-        /// city flag, then the tab).
+        /// Opens the bag: on its heroes with the HUD's bag button, on another tab the way the
+        /// power guide does (ForceIncreasePanel: the city flag, then the tab), as the tabs'
+        /// toggles are not in the panel here.
         /// </summary>
         internal static void OpenBag(RunningGame game, int tab, string shows)
         {
-            VarStore args = VarStore.CreateVarStore();
-            args.AddInt(0);
-            args.AddInt(tab);
-            API.UIService.Open<HeroCardsPanelService>(args);
+            if (tab == 0)
+            {
+                Assert.True(game.FramesUntil(() => game.Tree(BagButton).Contains("BagButton"), 300));
+                game.Run("click " + BagButton);
+            }
+            else
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt(0);
+                args.AddInt(tab);
+                API.UIService.Open<HeroCardsPanelService>(args);
+            }
             Assert.True(game.FramesUntil(() => game.Tree(Bag).Contains(shows), 100), game.Tree(Bag));
         }
 
