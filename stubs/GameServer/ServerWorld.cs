@@ -111,6 +111,7 @@ namespace GameServerStandIn
         partial void ServeTasks();
         partial void ServeHeroes();
         partial void PrepareSocial(ServerRole role);
+        partial void RankAddress(ref string address);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -136,8 +137,10 @@ namespace GameServerStandIn
             {
                 mSessions.Add(session);
             }
+            string rank = string.Empty;
+            RankAddress(ref rank);
             VarStore args = VarStore.CreateVarStore();
-            args.AddString(string.Empty);
+            args.AddString(rank);
             args.AddString("127.0.0.1");
             args.AddInt(mChat.Port);
             args.AddInt(HEARTBEAT_SECONDS);
