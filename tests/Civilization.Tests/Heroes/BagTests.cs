@@ -10,14 +10,15 @@ using Xunit;
 namespace Civilization.Tests.Heroes
 {
     /// <summary>
-    /// Job 14: the bag (HeroCardsPanel) as the HUD opens it, showing the items the server holds in
-    /// the role's material view, and an item used from it (ItemUsePanel, 558) changing what the
-    /// server holds.
+    /// Job 14: the bag (HeroCardsPanel), showing the heroes and items the server holds in the
+    /// role's hero and material views, and an item used from it (ItemUsePanel, 558) changing what
+    /// the server holds.
     /// </summary>
     [Collection("Game")]
     public class BagTests
     {
         internal const string Bag = "UICamera/HeroCardsPanel(Clone)";
+        private const string BagButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/BagButton";
         private const int ItemTab = 4;
 
         private readonly RunningGame mGame;
@@ -34,15 +35,37 @@ namespace Civilization.Tests.Heroes
         }
 
         /// <summary>
-        /// Opens the bag on a tab the way the HUD's bag button does (MainPanelService.ClickBag: the
-        /// city flag, then the tab).
+        /// In the game, once the client holds the bag's items (the material view is read two
+        /// seconds after entry).
+        /// </summary>
+        internal static ServerHeroes InGame(RunningGame game)
+        {
+            game.InGame();
+            ServerHeroes held = Held(game);
+            MaterialInfoService items = API.DataService.Get<MaterialInfoService>();
+            Assert.True(game.FramesUntil(() => items.GetMaterialCardsByFilterType(100).Count == held.Items.Count, 200));
+            return held;
+        }
+
+        /// <summary>
+        /// Opens the bag: on its heroes with the HUD's bag button, on another tab the way the
+        /// power guide does (ForceIncreasePanel: the city flag, then the tab), as the tabs'
+        /// toggles are not in the panel here.
         /// </summary>
         internal static void OpenBag(RunningGame game, int tab, string shows)
         {
-            VarStore args = VarStore.CreateVarStore();
-            args.AddInt(0);
-            args.AddInt(tab);
-            API.UIService.Open<HeroCardsPanelService>(args);
+            if (tab == 0)
+            {
+                Assert.True(game.FramesUntil(() => game.Tree(BagButton).Contains("BagButton"), 300));
+                game.Run("click " + BagButton);
+            }
+            else
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt(0);
+                args.AddInt(tab);
+                API.UIService.Open<HeroCardsPanelService>(args);
+            }
             Assert.True(game.FramesUntil(() => game.Tree(Bag).Contains(shows), 100), game.Tree(Bag));
         }
 
@@ -57,7 +80,7 @@ namespace Civilization.Tests.Heroes
         /// </summary>
         internal static string Amount(string tree, string cell)
         {
-            int at = tree.IndexOf(cell + " [button]", StringComparison.Ordinal);
+            int at = tree.IndexOf(cell + " [", StringComparison.Ordinal);
             Assert.True(at >= 0, tree);
             int amount = tree.IndexOf("Amount \"", at, StringComparison.Ordinal) + "Amount \"".Length;
             return tree.Substring(amount, tree.IndexOf('"', amount) - amount);
@@ -66,8 +89,7 @@ namespace Civilization.Tests.Heroes
         [Fact]
         public void BagShowsTheItemsAndTenFragmentsUsedMakeTheirHero()
         {
-            mGame.InGame();
-            ServerHeroes held = Held(mGame);
+            ServerHeroes held = InGame(mGame);
             int fragments = held.Amount("Frag1002");
             int heroes = held.Heroes.Count;
             Assert.True(fragments >= 10);
