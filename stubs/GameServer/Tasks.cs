@@ -1,10 +1,11 @@
-// Stand-in for the game's server: the role's quests, seven-day login, the guide and the red notes
-// (see Program.cs).
+// Stand-in for the game's server: the role's quests, seven-day login, achievements, the guide and
+// the red notes (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
+using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using ClientNet;
@@ -35,6 +36,18 @@ namespace GameServerStandIn
         public readonly HashSet<int> SevenDayClaimed = new HashSet<int>();
     }
 
+    /// <summary>
+    /// An achievement as the server knows it: a role property reaching each stage's total.
+    /// </summary>
+    public class ServerAchievement
+    {
+        public int Id;
+        public string CountedProp;
+        public int[] StageTotals;
+        public string RewardProp;
+        public int RewardCount;
+    }
+
     public partial class ServerWorld
     {
         public const string TASK_RECORD = RecordNameDefine.RECORDNAME_TASKRECORD;
@@ -59,8 +72,20 @@ namespace GameServerStandIn
         public const int SEVEN_DAY_REWARD = 1120;
         public const int SEVEN_DAY_EXP = 20;
 
+        public const string ACHIEVEMENT_RECORD = RecordNameDefine.RECORDNAME_ACHIEVEMENTREC;
+        // AchievementRec's columns (AchievementData.SetData): id, stage, state, progress.
+        private const int ACHIEVEMENT_COLS = 4;
+
+        // The achievements the server keeps, as in Config/Xml/Achievement.json; each stage's
+        // reward adds RewardCount times the stage.
+        public static readonly ServerAchievement[] Achievements =
+        {
+            new ServerAchievement { Id = 1, CountedProp = "Level", StageTotals = new[] { 1, 2 }, RewardProp = "PlayerExp", RewardCount = 30 },
+        };
+
         partial void ServeTasks()
         {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_RECEIVE_AWARD] = OnAchievementAward;
             // 128 also carries other areas' login and welfare rewards: the seven-day ones are
             // served here, the rest go on to whoever registered 128 before.
             Action<GameSession, VarStore> loginReward;
@@ -99,6 +124,13 @@ namespace GameServerStandIn
                 ServerTable tasks = new ServerTable { Cols = TASK_COLS };
                 tasks.Rows.Add(QuestRow(role, Quests[0]));
                 role.Tables[TASK_RECORD] = tasks;
+            }
+            if (!role.Tables.ContainsKey(ACHIEVEMENT_RECORD))
+            {
+                ServerTable achievements = new ServerTable { Cols = ACHIEVEMENT_COLS };
+                foreach (ServerAchievement achievement in Achievements)
+                    achievements.Rows.Add(AchievementRow(role, achievement, 1));
+                role.Tables[ACHIEVEMENT_RECORD] = achievements;
             }
             if (!role.Tables.ContainsKey(RED_NOTE_RECORD))
             {
@@ -217,6 +249,67 @@ namespace GameServerStandIn
             done.AddInt(3);
             done.AddInt(id);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TASK_MSG, done);
+        }
+
+        /// <summary>
+        /// An achievement's row at a stage: done once the counted property has reached the
+        /// stage's total.
+        /// </summary>
+        private static VarStore AchievementRow(ServerRole role, ServerAchievement achievement, int stage)
+        {
+            int total = achievement.StageTotals[stage - 1];
+            int progress = PropInt(role, achievement.CountedProp);
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(achievement.Id);
+            row.AddInt(stage);
+            row.AddInt((int)(progress >= total ? AchievementState.ACHIEVEMENT_STATE_DONE : AchievementState.ACHIEVEMENT_STATE_DOING));
+            row.AddInt64(progress);
+            return row;
+        }
+
+        /// <summary>
+        /// 312 with an achievement: a done stage has its reward added to the role and the row
+        /// moves on to the next stage, or, after the last, to reward received (on_record_grid);
+        /// any other is left as it is.
+        /// </summary>
+        private void OnAchievementAward(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            int id = args.GetInt(0);
+            ServerTable table;
+            ServerAchievement achievement = Array.Find(Achievements, a => a.Id == id);
+            if (achievement == null || !role.Tables.TryGetValue(ACHIEVEMENT_RECORD, out table))
+                return;
+            int row = table.Rows.FindIndex(r => r.GetInt(0) == id);
+            if (row < 0 || table.Rows[row].GetInt(2) != (int)AchievementState.ACHIEVEMENT_STATE_DONE)
+                return;
+            int stage = table.Rows[row].GetInt(1);
+            ChangeProp(session, achievement.RewardProp, VAR_TYPE.VAR_TYPE_INT, PropInt(role, achievement.RewardProp) + achievement.RewardCount * stage);
+            VarStore values;
+            if (stage < achievement.StageTotals.Length)
+            {
+                values = AchievementRow(role, achievement, stage + 1);
+            }
+            else
+            {
+                values = VarStore.CreateVarStore();
+                values.AddInt(id);
+                values.AddInt(stage);
+                values.AddInt((int)AchievementState.ACHIEVEMENT_STATE_AWD_RECIEVE);
+                values.AddInt64(table.Rows[row].GetInt64(3));
+            }
+            table.Rows[row] = values;
+            VarStore grid = VarStore.CreateVarStore();
+            grid.AddUniqueID(role.Ident);
+            grid.AddString(ACHIEVEMENT_RECORD);
+            grid.AddInt(ACHIEVEMENT_COLS - 1);
+            for (int col = 1; col < ACHIEVEMENT_COLS; col++)
+            {
+                grid.AddInt(row);
+                grid.AddInt(col);
+                grid.AddVar(values.GetVar(col));
+            }
+            session.Send(NetEventCode.on_record_grid, grid);
         }
 
         /// <summary>
