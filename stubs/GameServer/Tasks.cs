@@ -119,6 +119,7 @@ namespace GameServerStandIn
             int today = int.Parse(DateTime.UtcNow.ToString("yyyyMMdd"));
             if (!role.LoginDays.Contains(today))
                 role.LoginDays.Add(today);
+            role.SetProp("MonthlyLoginCount", VAR_TYPE.VAR_TYPE_INT, role.LoginDays.FindAll(d => d / 100 == today / 100).Count);
             if (!role.Tables.ContainsKey(TASK_RECORD))
             {
                 ServerTable tasks = new ServerTable { Cols = TASK_COLS };
@@ -143,8 +144,9 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Once the client is ready, each quest's progress is read again from the role and the
-        /// role's quests are sent afresh (on_record_clear, then on_record_add_row).
+        /// Once the client is ready: the seven-day notice, and each quest's progress read again
+        /// from the role and the role's quests sent afresh (on_record_clear, then
+        /// on_record_add_row).
         /// </summary>
         partial void TasksReady(GameSession session)
         {
@@ -152,6 +154,7 @@ namespace GameServerStandIn
             ServerTable tasks;
             if (role == null || !role.Tables.TryGetValue(TASK_RECORD, out tasks))
                 return;
+            SendSevenDayNotice(session);
             for (int i = 0; i < tasks.Rows.Count; i++)
             {
                 ServerQuest quest = FindQuest(tasks.Rows[i].GetInt(0));
@@ -324,9 +327,24 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// 409 (ACTION_NOTICE_TYPE_SEVEN_DAY): 1 while a day of the seven-day login can be
+        /// claimed, else 0.
+        /// </summary>
+        private static void SendSevenDayNotice(GameSession session)
+        {
+            bool waiting = false;
+            for (int day = 1; day <= 7; day++)
+                waiting |= SevenDayState(session.Role, day) == GetAwardState.ACT_AWARD_STATE_CAN;
+            VarStore notice = VarStore.CreateVarStore();
+            notice.AddInt((int)Civilization.GameLogic.RedPoint.ActionNoticeType.ACTION_NOTICE_TYPE_SEVEN_DAY);
+            notice.AddInt(waiting ? 1 : 0);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, notice);
+        }
+
+        /// <summary>
         /// 128, 2: the seven days (223: 2, 0, 7, then day, reward and state each). 128, 3 with a
         /// day: a claimable day is claimed and its reward added to the role (223: 3, day, 1, got);
-        /// any other day is refused (223: 3, day, 0, its state).
+        /// any other day is refused (223: 3, day, 0, its state); the seven-day notice follows.
         /// </summary>
         private void OnSevenDayLogin(GameSession session, VarStore args)
         {
@@ -361,6 +379,8 @@ namespace GameServerStandIn
                 answer.AddInt((int)state);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, answer);
+            if (args.GetInt(0) == SEVEN_DAY_GET)
+                SendSevenDayNotice(session);
         }
 
         /// <summary>

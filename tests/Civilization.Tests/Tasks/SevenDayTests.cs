@@ -1,5 +1,6 @@
 using Civilization.GameLogic;
 using Civilization.GameLogic.Model;
+using Civilization.GameLogic.RedPoint;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -7,8 +8,9 @@ using Xunit;
 namespace Civilization.Tests.Tasks
 {
     /// <summary>
-    /// Seven-day login (job 51): the panel the HUD's seven-day button opens asks the server for the
-    /// days (128, 2), shows the first day's reward, and claims it (128, 3) for the role.
+    /// Seven-day login (job 51) and its badge (job 57): the server's notice (409) lights the HUD's
+    /// seven-day button; the panel it opens asks the server for the days (128, 2), shows the first
+    /// day's reward and claims it (128, 3) for the role, and the badge goes out.
     /// </summary>
     [Collection("Game")]
     public class SevenDayTests
@@ -21,6 +23,15 @@ namespace Civilization.Tests.Tasks
         public SevenDayTests(RunningGame game)
         {
             mGame = game;
+        }
+
+        private const string Button = "UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/SenvenLoginButton";
+
+        private static bool SevenDayBadge()
+        {
+            bool lit = false;
+            API.RedPoint.GetRedResult(RedPointType.RED_TYPE_SENVENLOGIN, ref lit);
+            return lit;
         }
 
         private ServerRole Role()
@@ -37,9 +48,9 @@ namespace Civilization.Tests.Tasks
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_CANNOT, ServerWorld.SevenDayState(role, role.LoginDays.Count + 1));
             int exp = API.Role.PlayerExp;
 
-            const string button = "UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/SenvenLoginButton";
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(button).Contains("SenvenLoginButton [button]"), 100));
-            mGame.Run("click " + button);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Button).Contains("SenvenLoginButton [button]"), 100));
+            Assert.True(mGame.FramesUntil(() => SevenDayBadge() && mGame.Tree(Button).Contains("Effect"), 60));
+            mGame.Run("click " + Button);
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("BtnGo"), 30));
             string day = mGame.Tree(Day);
             Assert.Contains("Text \"UI_Activity_02\"", day);
@@ -54,6 +65,8 @@ namespace Civilization.Tests.Tasks
 
             mGame.Run("click " + Panel + "/UIFrame/Close");
             Assert.DoesNotContain("SevenDayTaskPanel(Clone)", mGame.Tree("UICamera"));
+            Assert.False(SevenDayBadge());
+            Assert.DoesNotContain("Effect", mGame.Tree(Button));
         }
     }
 }
