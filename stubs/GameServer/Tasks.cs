@@ -57,12 +57,14 @@ namespace GameServerStandIn
         private const int TASK_COLS = 8;
         private const int RED_NOTE_BITS = 64;
 
-        // The main line the server hands out, from the first quest a new role gets. Its ids and
-        // rewards are those of Config/ExtendsXml/TaskMain.xml and Reward.xml.
+        // The quest lines the server hands out: a new role gets the first quest of each line (one
+        // no other quest leads to). Their ids and rewards are those of
+        // Config/ExtendsXml/TaskMain.xml and Reward.xml.
         public static readonly ServerQuest[] Quests =
         {
             new ServerQuest { Id = 1001, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 1, RewardProp = "PlayerExp", RewardCount = 50, Next = 1002 },
             new ServerQuest { Id = 1002, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 100, Next = 0 },
+            new ServerQuest { Id = 1101, Type = TaskTypes.TASK_TYPE_BRANCH, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 40, Next = 0 },
         };
 
         // 128's seven-day login sub-commands (CS_LOGIN_REWARD): the list, a day's claim.
@@ -111,8 +113,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Before the role's object goes to the client: a role new to quests gets the first one,
-        /// and the red-note record.
+        /// Before the role's object goes to the client: the day counts among the role's login days;
+        /// a role new to quests and achievements gets their first ones, and the red-note record.
         /// </summary>
         partial void TasksEntering(ServerRole role)
         {
@@ -123,7 +125,11 @@ namespace GameServerStandIn
             if (!role.Tables.ContainsKey(TASK_RECORD))
             {
                 ServerTable tasks = new ServerTable { Cols = TASK_COLS };
-                tasks.Rows.Add(QuestRow(role, Quests[0]));
+                foreach (ServerQuest quest in Quests)
+                {
+                    if (!Array.Exists(Quests, q => q.Next == quest.Id))
+                        tasks.Rows.Add(QuestRow(role, quest));
+                }
                 role.Tables[TASK_RECORD] = tasks;
             }
             if (!role.Tables.ContainsKey(ACHIEVEMENT_RECORD))

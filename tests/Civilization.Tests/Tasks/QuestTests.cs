@@ -94,5 +94,31 @@ namespace Civilization.Tests.Tasks
             CloseQuests();
             Assert.DoesNotContain("RedPoint", mGame.Tree(TaskButton));
         }
+        [Fact]
+        public void TheListShowsMainThenBranchUnderTheirTitlesAndAQuestChosenShowsItsOwnHandIn()
+        {
+            mGame.InGame();
+            VarStore main = Role().Tables[ServerWorld.TASK_RECORD].Rows.Find(r => r.GetInt(1) == (int)TaskTypes.TASK_TYPE_MAIN);
+            Assert.Equal((int)TaskStatusTypes.TASK_STATUS_DOING, QuestRow(1101).GetInt(2));
+
+            OpenQuests();
+            string list = mGame.Tree(Panel + "/LoopVerticalScrollRect");
+            int mainTitle = list.IndexOf("TaskTile1");
+            int mainQuest = list.IndexOf("Task" + main.GetInt(0) + "_Name");
+            int branchTitle = list.IndexOf("TaskTile2");
+            int branchQuest = list.IndexOf("Task1101_Name");
+            Assert.True(0 <= mainTitle && mainTitle < mainQuest && mainQuest < branchTitle && branchTitle < branchQuest, list);
+
+            mGame.Run("click " + Panel + "/LoopVerticalScrollRect/Cell(Clone)[3]/TaskPart/CImage");
+            string chosen = mGame.Tree(Panel + "/Task");
+            Assert.Contains("TaskDes \"Task1101_Des\"", chosen);
+            Assert.DoesNotContain("FinishNormalTaskButton", chosen);
+
+            mGame.Run("click " + Panel + "/LoopVerticalScrollRect/Cell(Clone)[1]/TaskPart/CImage");
+            chosen = mGame.Tree(Panel + "/Task");
+            Assert.Contains("TaskDes \"Task" + main.GetInt(0) + "_Des\"", chosen);
+            Assert.Equal(main.GetInt(2) == (int)TaskStatusTypes.TASK_STATUS_CANSUBMIT, chosen.Contains("FinishNormalTaskButton [button]"));
+            CloseQuests();
+        }
     }
 }
