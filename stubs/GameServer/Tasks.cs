@@ -83,6 +83,7 @@ namespace GameServerStandIn
         public static readonly ServerAchievement[] Achievements =
         {
             new ServerAchievement { Id = 1, CountedProp = "Level", StageTotals = new[] { 1, 2 }, RewardProp = "PlayerExp", RewardCount = 30 },
+            new ServerAchievement { Id = 2, CountedProp = "Level", StageTotals = new[] { 5 }, RewardProp = "PlayerExp", RewardCount = 60 },
         };
 
         partial void ServeTasks()

@@ -17,7 +17,7 @@ namespace Civilization.Tests.Tasks
     {
         private const string Lord = "UICamera/LordPanel(Clone)";
         private const string Panel = "UICamera/AchievementPanel(Clone)";
-        private const string Item = Panel + "/UI/LoopScrollRect/Cell(Clone)";
+        private const string List = Panel + "/UI/LoopScrollRect";
 
         private readonly RunningGame mGame;
 
@@ -26,11 +26,46 @@ namespace Civilization.Tests.Tasks
             mGame = game;
         }
 
-        /// <summary>The server's row of achievement 1.</summary>
-        private VarStore Row()
+        /// <summary>The server's row of an achievement.</summary>
+        private VarStore Row(int id = 1)
         {
             ServerRole role = mGame.Server.World.FindAccount(RunningGame.Account).Roles[0];
-            return role.Tables[ServerWorld.ACHIEVEMENT_RECORD].Rows.Find(r => r.GetInt(0) == 1);
+            return role.Tables[ServerWorld.ACHIEVEMENT_RECORD].Rows.Find(r => r.GetInt(0) == id);
+        }
+
+        /// <summary>The list's cell that shows the text, or null.</summary>
+        private string Cell(string text)
+        {
+            for (int i = 0; mGame.Tree(List).Contains("Cell(Clone)"); i++)
+            {
+                string cell = List + "/Cell(Clone)[" + i + "]";
+                string tree = mGame.Tree(cell);
+                if (tree.StartsWith("error"))
+                    return null;
+                if (tree.Contains(text))
+                    return cell;
+            }
+            return null;
+        }
+
+        private void OpenAchievements()
+        {
+            API.UIService.Open<LordPanelService>(null);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnAchievement"), 30));
+            mGame.Run("click " + Lord + "/Main/BtnAchievement");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("btnGetAward"), 30));
+        }
+
+        private void CloseAll()
+        {
+            foreach (string panel in new[] { "RewardPanel(Clone)/Mask", "AchievementPanel(Clone)/UI/btnClose", "LordPanel(Clone)/UIFrame/btnClose" })
+            {
+                if (mGame.Tree("UICamera").Contains(panel.Substring(0, panel.IndexOf('/'))))
+                    mGame.Run("click UICamera/" + panel);
+            }
+            string tree = mGame.Tree("UICamera");
+            Assert.DoesNotContain("AchievementPanel(Clone)", tree);
+            Assert.DoesNotContain("LordPanel(Clone)", tree);
         }
 
         [Fact]
@@ -41,26 +76,35 @@ namespace Civilization.Tests.Tasks
             Assert.Equal(AchievementState.ACHIEVEMENT_STATE_DONE, (AchievementState)Row().GetInt(2));
             int exp = API.Role.PlayerExp;
 
-            API.UIService.Open<LordPanelService>(null);
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnAchievement"), 30));
-            mGame.Run("click " + Lord + "/Main/BtnAchievement");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("btnGetAward"), 30));
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Item).Contains("ResNum \"30\""), 30));
-            Assert.Contains("txtCondition \"Achievement1_1\"", mGame.Tree(Item));
+            OpenAchievements();
+            Assert.True(mGame.FramesUntil(() => Cell("Achievement1_1") != null && mGame.Tree(Cell("Achievement1_1")).Contains("ResNum \"30\""), 30));
 
-            mGame.Run("click " + Item + "/btnGetAward");
-            Assert.True(mGame.FramesUntil(() => API.Role.PlayerExp == exp + 30 && mGame.Tree(Item).Contains("Achievement1_2"), 100));
+            mGame.Run("click " + Cell("Achievement1_1") + "/btnGetAward");
+            Assert.True(mGame.FramesUntil(() => API.Role.PlayerExp == exp + 30 && Cell("Achievement1_2") != null, 100));
+            Assert.Null(Cell("Achievement1_1"));
             Assert.Equal(2, Row().GetInt(1));
             Assert.Equal(AchievementState.ACHIEVEMENT_STATE_DOING, (AchievementState)Row().GetInt(2));
+            CloseAll();
+        }
 
-            foreach (string panel in new[] { "RewardPanel(Clone)/Mask", "AchievementPanel(Clone)/UI/btnClose", "LordPanel(Clone)/UIFrame/btnClose" })
-            {
-                if (mGame.Tree("UICamera").Contains(panel.Substring(0, panel.IndexOf('/'))))
-                    mGame.Run("click UICamera/" + panel);
-            }
-            string tree = mGame.Tree("UICamera");
-            Assert.DoesNotContain("AchievementPanel(Clone)", tree);
-            Assert.DoesNotContain("LordPanel(Clone)", tree);
+        [Fact]
+        public void AStageNotYetDoneOffersNoClaim()
+        {
+            mGame.InGame();
+            Assert.Equal(AchievementState.ACHIEVEMENT_STATE_DOING, (AchievementState)Row(2).GetInt(2));
+            int exp = API.Role.PlayerExp;
+
+            OpenAchievements();
+            Assert.True(mGame.FramesUntil(() => Cell("Achievement2_1") != null, 30));
+            string cell = Cell("Achievement2_1");
+            string item = mGame.Tree(cell);
+            Assert.Contains("Text \"UI_Achievement_05\"", item);
+            Assert.DoesNotContain("btnGetAward [button]", item);
+            mGame.Run("click " + cell + "/btnGetAward");
+            mGame.Frames(10);
+            Assert.Equal(exp, API.Role.PlayerExp);
+            Assert.Equal(AchievementState.ACHIEVEMENT_STATE_DOING, (AchievementState)Row(2).GetInt(2));
+            CloseAll();
         }
     }
 }
