@@ -21,6 +21,7 @@ namespace Civilization.Tests.City
         private const int InfantryChunk = 3;
         private const int InfantryCamp = 2;
         private const int TechChunk = 4;
+        private const int FarmChunk = 5;
         private const string Technology = "UICamera/TechnologyPanel(Clone)/";
 
         private readonly RunningGame game;
@@ -220,6 +221,32 @@ namespace Civilization.Tests.City
             // The menu offers the upgrade again.
             Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_16_1")).Contains("Func_2_"), 30), menu);
             game.Run("click " + BuildFunc.Replace("Root/", "BG"));
+        }
+
+        [Fact]
+        public void BuildOnAnEmptyPlot()
+        {
+            EnterCity();
+            if (Building(FarmChunk) == null)
+            {
+                long stone = ServerWorld.ResourceOf(Role, 4);
+                game.Run("click BuildRoot/Chunk_" + FarmChunk);
+                Assert.True(game.FramesUntil(() => game.Tree(Upgrade + "FF/CanLevel").Contains("CButton"), 30), game.Tree("UICamera"));
+                Assert.Contains("BuildName_8", game.Tree(Upgrade.TrimEnd('/')));
+                game.Run("click " + Upgrade + "FF/CanLevel/CButton");
+                Assert.True(game.FramesUntil(() => Building(FarmChunk) != null, 60));
+                Assert.Equal(0, Building(FarmChunk).Level);
+                Assert.Equal(stone - ServerWorld.BuildCost(1, 4), ServerWorld.ResourceOf(Role, 4));
+                game.Run("click " + Upgrade + "Close");
+            }
+            // The new building stands on its plot; done or not, a tap on it takes it to level 1.
+            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_8_"), 60), game.Tree("BuildRoot"));
+            if (Building(FarmChunk).Level == 0)
+            {
+                game.Run("click BuildRoot/Build_8_1");
+                Assert.True(game.FramesUntil(() => Building(FarmChunk).Level == 1, 60));
+            }
+            Assert.Equal(0, Building(FarmChunk).TimerEnd);
         }
 
         /// <summary>The menu entry of a function, as Func_id_index.</summary>
