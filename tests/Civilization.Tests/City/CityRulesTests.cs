@@ -1,6 +1,8 @@
+using System;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Manager;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -12,7 +14,7 @@ namespace Civilization.Tests.City
     /// limit, what a role can pay, the free finish's reach, and the reserves' limits.
     /// </summary>
     [Collection("Game")]
-    public class CityRulesTests
+    public class CityRulesTests : IDisposable
     {
         private const int TaxationChunk = 2, TaxationType = 12, CampChunk = 3, CampType = 2, TechChunk = 4, TechType = 16;
 
@@ -21,6 +23,17 @@ namespace Civilization.Tests.City
         public CityRulesTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>
+        /// Back to the world through the HUD's city button, as the other tests expect to find the game.
+        /// </summary>
+        public void Dispose()
+        {
+            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
+                return;
+            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
         }
 
         private ServerRole Role
@@ -36,7 +49,7 @@ namespace Civilization.Tests.City
         private void EnterCity()
         {
             game.InGame();
-            if (RunningGame.Scene != Civilization.GameLogic.Manager.SceneManager.SceneType.MainCityScene)
+            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
             {
                 Assert.True(game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)/RightBottomPart").Contains("CityButton"), 200));
                 game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");

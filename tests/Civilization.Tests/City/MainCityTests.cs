@@ -11,7 +11,7 @@ namespace Civilization.Tests.City
     /// buildings and the panels they open, against the city the server holds.
     /// </summary>
     [Collection("Game")]
-    public class MainCityTests
+    public class MainCityTests : IDisposable
     {
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
@@ -29,6 +29,17 @@ namespace Civilization.Tests.City
         public MainCityTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>
+        /// Back to the world through the HUD's city button, as the other tests expect to find the game.
+        /// </summary>
+        public void Dispose()
+        {
+            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
+                return;
+            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
         }
 
         private ServerRole Role
