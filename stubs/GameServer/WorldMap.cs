@@ -57,9 +57,13 @@ namespace GameServerStandIn
             return cities;
         }
 
+        // The version of the map's data files this world is laid out by (src/Resources/TileMap).
+        public const int MAP_DATA_VERSION = 1;
+
         /// <summary>
         /// 101: the sub-message, then its values. 1 (x, y, w, h, force) asks for the tiles of a w by
-        /// h range centred on x, y.
+        /// h range centred on x, y; 7 for the versions of the map's area, region and page data
+        /// (201: 7, then name and version of each).
         /// </summary>
         private void OnMap(GameSession session, VarStore args)
         {
@@ -67,6 +71,16 @@ namespace GameServerStandIn
             {
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRIDS:
                     SendGrids(session, args.GetInt(1), args.GetInt(2), args.GetInt(3), args.GetInt(4));
+                    break;
+                case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
+                    VarStore versions = VarStore.CreateVarStore();
+                    versions.AddInt(WorldSceneService.SC_SUB_MSG_BYTE_FILE_VERSION);
+                    foreach (string file in new[] { "TileMapData", "RegionClass", "MapData" })
+                    {
+                        versions.AddString(file);
+                        versions.AddInt(MAP_DATA_VERSION);
+                    }
+                    SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, versions);
                     break;
                 default:
                     Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
