@@ -51,5 +51,25 @@ namespace Civilization.Tests.World
             Assert.Equal(WorldBuildInfo.eCitySort.MainCity, build.CitySort);
             Assert.Contains("WorldScenePanel(Clone)", game.Tree("UICamera"));
         }
+    
+
+        /// <summary>
+        /// A world scene left for login while it still loads builds no map and opens no HUD over
+        /// the login panel once its load has come.
+        /// </summary>
+        [Fact]
+        public void LeftWhileLoadingTheWorldOpensNoHudOverTheLogin()
+        {
+            game.AtLogin();
+            game.InGame();
+            Assert.DoesNotContain("MainPanel(Clone)", game.Tree("UICamera"));
+            game.AtLogin();
+
+            game.Frames(150);
+            string tree = game.Tree("UICamera");
+            Assert.Contains("LoginPanel(Clone)", tree);
+            Assert.DoesNotContain("MainPanel(Clone)", tree);
+            Assert.True(WorldMapManager.Instance.TileMap == null);
+        }
     }
 }
