@@ -22,6 +22,7 @@ namespace Civilization.Tests.City
         private const int InfantryCamp = 2;
         private const int TechChunk = 4;
         private const int FarmChunk = 5;
+        private const string SpeedUp = "UICamera/BuildSpeedUpPanel(Clone)/";
         private const string Technology = "UICamera/TechnologyPanel(Clone)/";
 
         private readonly RunningGame game;
@@ -203,7 +204,7 @@ namespace Civilization.Tests.City
         }
 
         [Fact]
-        public void CancelAnUpgradeFromItsMenuGivesTheCostBack()
+        public void ALongUpgradeShowsInTheSpeedUpPanelAndItsCancelGivesTheCostBack()
         {
             EnterCity();
             // A level 2 centre: its next upgrade runs longer than a free finish covers.
@@ -215,12 +216,26 @@ namespace Civilization.Tests.City
             }
             int level = Building(TechChunk).Level;
             long wood = ServerWorld.ResourceOf(Role, 2);
-            UpgradeFromMenu("Build_16_1", TechChunk);
+            long end = UpgradeFromMenu("Build_16_1", TechChunk).TimerEnd;
             Assert.Equal(wood - ServerWorld.BuildCost(level + 1, 2), ServerWorld.ResourceOf(Role, 2));
+            Assert.True(end - ServerWorld.Now() > ServerWorld.FREE_SPEED_UP_SECONDS);
 
-            string menu = TapBuilding("Build_16_1");
-            Assert.Contains("Func_1_", menu);
+            // The speed-up panel shows the upgrade; its free finish is out of reach.
+            string menu = string.Empty;
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_16_1")).Contains("Func_1_"), 30), menu);
             Assert.DoesNotContain("Func_2_", menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 1) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(SpeedUp + "TileInfo").Contains("LeftTime"), 30), game.Tree("UICamera"));
+            string panel = game.Tree(SpeedUp + "TileInfo");
+            Assert.Contains("Name \"BuildName_16   " + level + " ->" + (level + 1) + "\"", panel);
+            Assert.Matches("LeftTime \"[0-9:]+\"", panel);
+            game.Run("click " + SpeedUp + "TileInfo/CImageGray");
+            game.Frames(10);
+            Assert.Equal(end, Building(TechChunk).TimerEnd);
+            if (game.Tree("UICamera").Contains("BuildSpeedUpPanel"))
+                game.Run("click " + SpeedUp + "Close");
+
+            menu = TapBuilding("Build_16_1");
             game.Run("click " + BuildFunc + FuncPath(menu, 13) + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
             game.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
