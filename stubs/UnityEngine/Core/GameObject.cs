@@ -240,7 +240,7 @@ namespace UnityEngine
                     arg = t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter : t == typeof(int) ? e.intParameter
                         : t == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
                 }
-                try { m.Invoke(mb, arg == null && m.GetParameters().Length == 0 ? null : new[] { arg }); }
+                try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg }); }
                 catch (TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
             }
             if (!any) Debug.LogError("'" + name + "' AnimationEvent '" + e.functionName + "' has no receiver!");
