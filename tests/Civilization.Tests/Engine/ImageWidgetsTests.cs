@@ -79,7 +79,7 @@ namespace Civilization.Tests.EngineAttached
         [Fact]
         public void PrefixLinesStartInactiveAndLightWhenTheirConditionIsMet()
         {
-            ImageAtlas atlas = AtlasManager.Instance.GetAtlas("TalentTree");
+            ImageAtlas atlas = AtlasManager.Instance.GetAtlas("TalentLines");
             Sprite off = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
             off.name = "line_off";
             Sprite on = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
@@ -95,7 +95,7 @@ namespace Civilization.Tests.EngineAttached
             {
                 CStateImage line = new GameObject("Line" + i, typeof(RectTransform)).AddComponent<CStateImage>();
                 line.transform.SetParent(cell.transform, false);
-                Serialized(line, typeof(CImage), "m_AtlasName", "TalentTree");
+                Serialized(line, typeof(CImage), "m_AtlasName", "TalentLines");
                 Serialized(line, typeof(CStateImage), "m_StateSprites", new List<string> { "line_off", "line_on" });
                 prefix.lines.Add(line);
             }
