@@ -121,6 +121,7 @@ namespace GameServerStandIn
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
+        partial void RankAddress(ref string address);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
@@ -146,8 +147,10 @@ namespace GameServerStandIn
             {
                 mSessions.Add(session);
             }
+            string rank = string.Empty;
+            RankAddress(ref rank);
             VarStore args = VarStore.CreateVarStore();
-            args.AddString(string.Empty);
+            args.AddString(rank);
             args.AddString("127.0.0.1");
             args.AddInt(mChat.Port);
             args.AddInt(HEARTBEAT_SECONDS);
