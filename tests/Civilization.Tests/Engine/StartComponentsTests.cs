@@ -10,7 +10,8 @@ namespace Civilization.Tests.EngineAttached
 {
     /// <summary>
     /// The components the start and the host's scene attach: the updater that GameStartInit adds,
-    /// the log collector it makes, and the native-message receiver of the UWP host's scene.
+    /// the log collector it makes (kept in its pre-login mode while the settings leave the catcher
+    /// off), the frame-rate readout and the native-message receiver of the UWP host's scene.
     /// </summary>
     [Collection("Game")]
     public class StartComponentsTests
@@ -31,7 +32,7 @@ namespace Civilization.Tests.EngineAttached
         }
 
         [Fact]
-        public void LogCollectorKeepsTheLastErrorBeforeLogin()
+        public void LogCollectorKeepsTheLastError()
         {
             GameObject collector = GameObject.Find("LogCollector");
             Assert.NotNull(collector);
