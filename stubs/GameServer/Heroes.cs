@@ -77,11 +77,13 @@ namespace GameServerStandIn
         public const int ERROR_ITEM_LACK = 3002;
         public const int ERROR_ITEM_NOT_USABLE = 3003;
         public const int ERROR_HERO_LEVEL_MAX = 3004;
+        public const int ERROR_SKILL_NOT_FOUND = 3005;
 
         // 558's sub-messages (MaterialInfoService.CS_ITEM) and 302's level up by cards.
         private const int ITEM_USE = 1;
         private const int ITEM_DONATE = 3;
         private const int CULTIVATE_LEVEL_UP = 1;
+        private const int CULTIVATE_SKILL_UP = 2;
         // 232's first value when fragments made a hero (GeneralInfoService).
         private const int FRAGMENT_COMBINED = 0;
 
@@ -95,6 +97,7 @@ namespace GameServerStandIn
 
         private class HeroConfig
         {
+            public string Skill;
             public int Color;
             public int Suit;
             public int SoldierType;
@@ -107,8 +110,8 @@ namespace GameServerStandIn
         // The heroes this world knows (Config/Xml/Hero.json holds the same rows for the client).
         private static readonly Dictionary<string, HeroConfig> HeroConfigs = new Dictionary<string, HeroConfig>
         {
-            { "Hero1001", new HeroConfig { Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
-            { "Hero1002", new HeroConfig { Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
+            { "Hero1001", new HeroConfig { Skill = "101", Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
+            { "Hero1002", new HeroConfig { Skill = "102", Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
         };
 
         private class Fragment
@@ -123,6 +126,16 @@ namespace GameServerStandIn
         {
             { "Frag1002", new Fragment { Hero = "Hero1002", Need = 10 } },
         };
+
+        // The skill-up card of each hero colour (HeroManager.GetSkillUpMatByColor) and how many a
+        // skill takes from each level to the next (Config/Xml/HeroSkillUpgrade.json, whose rows
+        // also give the top level).
+        private static readonly Dictionary<int, string> SkillCards = new Dictionary<int, string>
+        {
+            { 2, "Skill1002" },
+            { 3, "Skill1003" },
+        };
+        private static readonly int[] SkillUpCards = { 1, 2, 3 };
 
         // Experience cards and the experience each gives (Config/Xml/CardExp.json).
         private static readonly Dictionary<string, int> ExpCards = new Dictionary<string, int>
@@ -164,6 +177,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Exp1001", 30);
                     NewItem(heroes, "Exp1002", 2);
                     NewItem(heroes, "Frag1002", 25);
+                    NewItem(heroes, "Skill1003", 5);
                 }
                 return heroes;
             }
@@ -204,6 +218,7 @@ namespace GameServerStandIn
             hero.SetProp("DefInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Def);
             hero.SetProp("DevelopInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Develop);
             hero.SetProp("PolicyInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Policy);
+            hero.SetProp("Skill", VAR_TYPE.VAR_TYPE_STRING, cfg.Skill + ":1");
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             heroes.Heroes.Add(hero);
@@ -324,27 +339,35 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 302, sub-message 1 (LevelUpSubUI): hero, capital type, experience card, amount. The
-        /// cards are spent and their experience raises the hero's level, up to its BreachLevel.
+        /// 302: the sub-message, then its values. 1 (LevelUpSubUI): hero, capital type, experience
+        /// card, amount; the cards are spent and their experience raises the hero's level, up to
+        /// its BreachLevel. 2 (HeroSkillUpPanel): hero, skill, card, amount; the skill-up cards of
+        /// the hero's colour that its skill's level takes are spent and the skill goes up a level,
+        /// answered by 402 (2, the skill, its level).
         /// </summary>
         private void OnHeroCultivate(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
-            if (sub != CULTIVATE_LEVEL_UP)
+            if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
                 Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
                 return;
             }
             ServerHeroes heroes = HeroesOf(session.Role);
             ServerViewObj hero = heroes.FindHero(args.GetString(1));
-            string card = args.GetString(3);
-            int amount = args.GetInt(4);
-            ServerViewObj item = heroes.FindItem(card);
             if (hero == null)
             {
                 SendError(session, ERROR_HERO_NOT_FOUND);
                 return;
             }
+            if (sub == CULTIVATE_SKILL_UP)
+            {
+                SkillUp(session, heroes, hero, args.GetInt(2), args.GetString(3), args.GetInt(4));
+                return;
+            }
+            string card = args.GetString(3);
+            int amount = args.GetInt(4);
+            ServerViewObj item = heroes.FindItem(card);
             if (!ExpCards.ContainsKey(card) || amount <= 0 || item == null || item.GetInt("Amount") < amount)
             {
                 SendError(session, ERROR_ITEM_LACK);
@@ -357,6 +380,39 @@ namespace GameServerStandIn
             }
             SpendItem(session, heroes, item, amount);
             GainExp(session, hero, (long)ExpCards[card] * amount);
+        }
+
+        private static void SkillUp(GameSession session, ServerHeroes heroes, ServerViewObj hero, int skill, string card, int amount)
+        {
+            string[] held = hero.GetString("Skill").Split(':');
+            if (held.Length < 2 || held[0] != skill.ToString())
+            {
+                SendError(session, ERROR_SKILL_NOT_FOUND);
+                return;
+            }
+            int level = int.Parse(held[1]);
+            if (level >= SkillUpCards.Length)
+            {
+                SendError(session, ERROR_HERO_LEVEL_MAX);
+                return;
+            }
+            string cardOfColour;
+            ServerViewObj item = heroes.FindItem(card);
+            int need = SkillUpCards[level - 1];
+            if (!SkillCards.TryGetValue(hero.GetInt("Color"), out cardOfColour) || card != cardOfColour || amount != need
+                || item == null || item.GetInt("Amount") < need)
+            {
+                SendError(session, ERROR_ITEM_LACK);
+                return;
+            }
+            SpendItem(session, heroes, item, need);
+            level++;
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "Skill", VAR_TYPE.VAR_TYPE_STRING, held[0] + ":" + level);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(CULTIVATE_SKILL_UP);
+            answer.AddInt(skill);
+            answer.AddInt(level);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
         }
 
         private static bool CanGainExp(ServerViewObj hero)

@@ -1,4 +1,6 @@
 using System.Linq;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -34,6 +36,22 @@ namespace Civilization.Tests.Heroes
             return total;
         }
 
+        /// <summary>
+        /// Closes the hero's card, then the bag it was opened from.
+        /// </summary>
+        internal static void CloseCard(RunningGame game)
+        {
+            // The card shows its close button once its level-up part has loaded; until then it is
+            // closed the way that button closes it.
+            if (game.Tree(Card + "/FF/btnClose").StartsWith("btnClose"))
+                game.Run("click " + Card + "/FF/btnClose");
+            else
+                API.UIService.Close<NewHeroCardInfoPanelSvr>();
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("NewHeroCardInfoPanel(Clone)"), 60));
+            BagTests.CloseBag(game);
+            Assert.DoesNotContain("HeroCardsPanel(Clone)", game.Tree("UICamera"));
+        }
+
         [Fact]
         public void ExperienceCardsChosenOnTheHerosCardRaiseItsLevelAndAreSpent()
         {
@@ -61,11 +79,7 @@ namespace Civilization.Tests.Heroes
             Assert.Contains(slider, mGame.Tree(LevelUp + "/LevelUp/LevelSlider"));
 
             mGame.Run("click " + Card + "/FF/RightHeroInfo/NewHeroUpPanel/FF/Right/btnClose");
-            mGame.Run("click " + Card + "/FF/btnClose");
-            mGame.Frames(2);
-            BagTests.CloseBag(mGame);
-            Assert.DoesNotContain("NewHeroCardInfoPanel(Clone)", mGame.Tree("UICamera"));
-            Assert.DoesNotContain("HeroCardsPanel(Clone)", mGame.Tree("UICamera"));
+            CloseCard(mGame);
         }
     }
 }
