@@ -159,5 +159,52 @@ namespace Civilization.Tests.Login.Panels
             }
             Assert.Contains("ServerInfo \"Local\"", mGame.Tree(Login + "ChildLoginPanel"));
         }
+
+        /// <summary>
+        /// The server a player entered the game on is the one the choose-server panel opens on,
+        /// under the servers logged into before.
+        /// </summary>
+        [Fact]
+        public void TheServerLastEnteredIsListedUnderPastLogins()
+        {
+            mGame.InGame();
+            mGame.AtLogin();
+            Assert.Equal("1", LoginDataManager.Instance.LastSvrIDList[0]);
+
+            Click(Login + "ChildLoginPanel/SelectServer");
+            Assert.Contains("Checkmark", mGame.Tree(ChooseServer + "Menu/Cell(Clone)"));
+            Assert.Contains("name \"Local\"", mGame.Tree(ChooseServer + "ServerScrollView"));
+            Click(ChooseServer + "CloseBtn");
+            Assert.DoesNotContain("ChooseServerPanel(Clone)", mGame.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// A new announcement shows its New mark until the player opens it.
+        /// </summary>
+        [Fact]
+        public void ANewEntryLosesItsMarkOnceOpened()
+        {
+            int cell = 0;
+            Config.ActivityInfo fresh = null;
+            foreach (Config.ActivityInfo info in Config.AnnouncementDic.Values)
+            {
+                if (info.IsNew)
+                {
+                    fresh = info;
+                    break;
+                }
+                cell++;
+            }
+            Assert.NotNull(fresh);
+            fresh.IsRead = false;
+
+            Click(Login + "Btns/btnNotice");
+            string entry = Board + "LeftScroll/Cell(Clone)[" + cell + "]/BtnActivity";
+            Assert.Contains("New", mGame.Tree(entry));
+            Click(entry);
+            Assert.DoesNotContain("New", mGame.Tree(entry));
+            Assert.True(fresh.IsRead);
+            Click(Board + "btnClose");
+        }
     }
 }
