@@ -70,10 +70,8 @@ namespace Civilization.Tests.Heroes
             mGame.Run("click " + LevelUp + "/AmountUp/BtnAdd");
             mGame.Run("click " + LevelUp + "/AmountUp/BtnAdd");
             mGame.Run("click " + LevelUp + "/BtnUp");
-            Assert.True(mGame.FramesUntil(() => held.Amount("Exp1001") != cards, 60));
-
+            Assert.True(mGame.FramesUntil(() => TotalExp(hero) == exp + 200, 60));
             Assert.Equal(cards - 2, held.Amount("Exp1001"));
-            Assert.Equal(exp + 200, TotalExp(hero));
             Assert.True(mGame.FramesUntil(() => mGame.Tree(LevelUp + "/CardSelect/ToggleCard0").Contains("Amount \"" + (cards - 2) + "\""), 30));
             string slider = string.Format("[slider {0} of 0..1]", (float)hero.GetInt64("Exp") / hero.GetInt64("MaxExp"));
             Assert.Contains(slider, mGame.Tree(LevelUp + "/LevelUp/LevelSlider"));

@@ -43,6 +43,7 @@ namespace Civilization.Tests.Heroes
             Assert.True(mGame.FramesUntil(() => mGame.Tree(SkillUp + "/desc/Level").Contains("Level \"" + level + "\""), 30));
 
             mGame.Run("click " + SkillUp + "/Consume/BtnEvo");
+            // The level shows once the server's answer (402), sent after the spending, has come.
             Assert.True(mGame.FramesUntil(() => mGame.Tree(SkillUp + "/desc/Level").Contains("Level \"" + (level + 1) + "\""), 60));
             Assert.Equal(level + 1, SkillLevel(hero));
             Assert.Equal(cards - level, held.Amount("Skill1003"));
