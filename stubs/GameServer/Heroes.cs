@@ -174,9 +174,10 @@ namespace GameServerStandIn
                     heroes = new ServerHeroes();
                     mHeroes.Add(role, heroes);
                     NewHero(role, heroes, "Hero1001");
-                    NewItem(heroes, "Exp1001", 30);
+                    NewItem(heroes, "Exp1001", 40);
                     NewItem(heroes, "Exp1002", 2);
-                    NewItem(heroes, "Frag1002", 25);
+                    NewItem(heroes, "Frag1002", 45);
+                    NewItem(heroes, "Skill1002", 6);
                     NewItem(heroes, "Skill1003", 5);
                 }
                 return heroes;

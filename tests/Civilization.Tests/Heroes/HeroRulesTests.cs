@@ -1,0 +1,137 @@
+using System.Linq;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Heroes
+{
+    /// <summary>
+    /// The server's rules under the bag and the hero growth jobs, sent as the client's panels send
+    /// them: fragments make heroes only in whole lots, a level-up stops at the hero's level cap,
+    /// and a skill-up takes the cards of the hero's colour, as many as its level asks, up to the
+    /// top level. What is refused spends nothing.
+    /// </summary>
+    [Collection("Game")]
+    public class HeroRulesTests
+    {
+        private readonly RunningGame mGame;
+
+        public HeroRulesTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        private void UseItem(string item, int amount)
+        {
+            API.DataService.Get<MaterialInfoService>().SendUseItem(item, amount, string.Empty);
+        }
+
+        private static void Cultivate(int sub, string hero, object second, string card, int amount)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            args.AddString(hero);
+            args.AddInt((int)second);
+            args.AddString(card);
+            args.AddInt(amount);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, args);
+        }
+
+        /// <summary>
+        /// Sends what the server refuses, and checks over some frames that nothing changed.
+        /// </summary>
+        private void Refused(System.Func<string> state, System.Action send)
+        {
+            string before = state();
+            send();
+            mGame.Frames(20);
+            Assert.Equal(before, state());
+        }
+
+        /// <summary>
+        /// A new Hero1002 from ten of its fragments.
+        /// </summary>
+        private ServerViewObj NewHero(ServerHeroes held)
+        {
+            int count = held.Heroes.Count;
+            UseItem("Frag1002", 10);
+            Assert.True(mGame.FramesUntil(() => held.Heroes.Count == count + 1, 60));
+            return held.Heroes.Last();
+        }
+
+        [Fact]
+        public void FragmentsMakeHeroesInWholeLotsAndKeepTheRest()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            int fragments = held.Amount("Frag1002");
+            Assert.True(fragments >= 15);
+            System.Func<string> state = () => held.Amount("Frag1002") + "/" + held.Heroes.Count;
+
+            Refused(state, () => UseItem("Frag1002", 9));
+            Refused(state, () => UseItem("Frag1002", fragments + 10));
+            Refused(state, () => UseItem("Exp1001", 1));
+
+            int heroes = held.Heroes.Count;
+            UseItem("Frag1002", 15);
+            Assert.True(mGame.FramesUntil(() => held.Heroes.Count == heroes + 1, 60));
+            Assert.Equal(fragments - 10, held.Amount("Frag1002"));
+            Assert.Equal("Hero1002", held.Heroes.Last().GetString("Config"));
+            Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(held.Heroes.Last().GetString("UniqueID")) != null, 30));
+            Assert.True(mGame.FramesUntil(() => API.DataService.Get<MaterialInfoService>().GetMaterialCard("Frag1002").nAmount == fragments - 10, 30));
+        }
+
+        [Fact]
+        public void LevelUpStopsAtTheCapKeepingOneLevelsExperienceAndGrowsTheStats()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = NewHero(held);
+            string uid = hero.GetString("UniqueID");
+            int cards = held.Amount("Exp1001");
+            Assert.True(cards >= 16);
+            System.Func<string> state = () => held.Amount("Exp1001") + "/" + GrowthTests.TotalExp(hero);
+
+            Refused(state, () => Cultivate(1, uid, 1, "Frag1002", 1));
+            Refused(state, () => Cultivate(1, uid, 1, "Exp1001", cards + 1));
+            Refused(state, () => Cultivate(1, "no such hero", 1, "Exp1001", 1));
+
+            // 1600 experience: 1000 takes it from level 1 to the cap, 5; it keeps 500 of the rest.
+            Cultivate(1, uid, 1, "Exp1001", 16);
+            Assert.True(mGame.FramesUntil(() => hero.GetInt("Level") == ServerWorld.HERO_LEVEL_CAP && held.Amount("Exp1001") == cards - 16, 60));
+            Assert.Equal(ServerWorld.LevelExp(5), hero.GetInt64("Exp"));
+            Assert.Equal(45f + 2 * 4, hero.Props["Atk"].GetFloat());
+            Assert.Equal(40f + 1 * 4, hero.Props["Policy"].GetFloat());
+
+            Refused(state, () => Cultivate(1, uid, 1, "Exp1001", 1));
+            Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).nLevel == ServerWorld.HERO_LEVEL_CAP, 30));
+        }
+
+        [Fact]
+        public void SkillUpTakesTheCardsOfTheHerosColourAsItsLevelAsksUpToTheTop()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = NewHero(held);
+            string uid = hero.GetString("UniqueID");
+            int cards = held.Amount("Skill1002");
+            Assert.True(cards >= 3);
+            System.Func<string> state = () => held.Amount("Skill1002") + "/" + held.Amount("Skill1003") + "/" + hero.GetString("Skill");
+
+            Refused(state, () => Cultivate(2, uid, 102, "Skill1003", 1));
+            Refused(state, () => Cultivate(2, uid, 102, "Skill1002", 2));
+            Refused(state, () => Cultivate(2, uid, 101, "Skill1002", 1));
+
+            Cultivate(2, uid, 102, "Skill1002", 1);
+            Assert.True(mGame.FramesUntil(() => hero.GetString("Skill") == "102:2", 60));
+            Cultivate(2, uid, 102, "Skill1002", 2);
+            Assert.True(mGame.FramesUntil(() => hero.GetString("Skill") == "102:3", 60));
+            Assert.Equal(cards - 3, held.Amount("Skill1002"));
+
+            Refused(state, () => Cultivate(2, uid, 102, "Skill1002", 3));
+            Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).skillLevel == 3, 30));
+        }
+    }
+}
