@@ -1,5 +1,6 @@
 using System.Linq;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Chat;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -46,7 +47,7 @@ namespace Civilization.Tests.Social
                 API.UIService.Open<ChatPanelService>(null);
                 beta.Say("anyone here?");
                 // Someone else's line comes in under the new-message button.
-                Assert.True(game.FramesUntil(() => ChatLine("anyone here?") != null || GameObject.Find("UICamera/ChatPanel(Clone)/NewMsg") != null, 200));
+                Assert.True(game.FramesUntil(() => API.DataService.Get<ChatDataService>().GetChatDataList(ChatTypeData.CHATROOMTYPE_WORLD).Any(l => l.Context == "anyone here?"), 200));
                 if (ChatLine("anyone here?") == null)
                     game.Run("click UICamera/ChatPanel(Clone)/NewMsg");
                 Assert.NotNull(ChatLine("anyone here?"));
