@@ -1,4 +1,5 @@
 using System.Linq;
+using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
@@ -26,6 +27,7 @@ namespace Civilization.Tests.Social
         public void WorldLineTypedInTheChatPanelReachesTheRoomAndComesBack()
         {
             game.InGame();
+            GameChat.Ready(game);
             using (OtherPlayer beta = new OtherPlayer(game.Server, "chat-beta", "ChatBeta"))
             {
                 ServerRole role = game.Server.World.FindRole(API.Role.Name);
@@ -48,6 +50,60 @@ namespace Civilization.Tests.Social
                 Assert.Equal(new System.Collections.Generic.KeyValuePair<string, string>(API.Role.Name, "hello room"), game.Server.Chat.RoomLines(1).Last());
                 game.Run("click UICamera/ChatPanel(Clone)/Close");
                 Assert.False(API.UIService.StateRunning<ChatPanelService>());
+            }
+        }
+    
+
+        private static VarStore Ask(int request)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(request);
+            return args;
+        }
+
+        [Fact]
+        public void WorldLinesPastTheDaysFreeOnesAreRefusedAndNotCounted()
+        {
+            game.InGame();
+            GameChat.Ready(game);
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "talk-beta", "TalkBeta"))
+            {
+                ServerRole role = game.Server.World.FindRole("TalkBeta");
+                for (int i = Prop(role, "WorldChatCount"); i < ServerWorld.WORLD_CHAT_FREE; i++)
+                {
+                    beta.Custom(111, Ask(2));
+                    Assert.Equal(6, beta.TakeCustom(208).GetInt(2));
+                }
+                beta.Custom(111, Ask(2));
+                Assert.Equal(7, beta.TakeCustom(208).GetInt(2));
+                Assert.Equal(ServerWorld.WORLD_CHAT_FREE, Prop(role, "WorldChatCount"));
+            }
+        }
+
+        [Fact]
+        public void LetterToAnAbsentRoleIsKeptUntilItsNextChatLogin()
+        {
+            game.InGame();
+            GameChat.Ready(game);
+            string uid;
+            using (OtherPlayer away = new OtherPlayer(game.Server, "away-gamma", "AwayGamma"))
+            {
+                uid = away.Uid;
+            }
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "letter-beta", "LetterBeta"))
+            {
+                beta.SendLetter(uid, "AwayGamma", "while you were out");
+                Assert.True(game.FramesUntil(() => game.Server.Chat.LettersTo(uid).Any(l => l.Content == "while you were out"), 100));
+                Assert.False(game.Server.Chat.LettersTo(uid).Last().Delivered);
+            }
+            using (OtherPlayer back = new OtherPlayer(game.Server, "away-gamma", "AwayGamma"))
+            {
+                Assert.True(game.FramesUntil(() => { back.Pump(); return back.KeptLetters.Count > 0; }, 200));
+                VarStore kept = back.KeptLetters[0];
+                Assert.Equal(1, kept.GetInt(0));
+                Assert.Equal("LetterBeta", kept.GetString(2));
+                Assert.Equal("while you were out", kept.GetString(4));
+                Assert.True(game.Server.Chat.LettersTo(uid).Last().Delivered);
             }
         }
     }

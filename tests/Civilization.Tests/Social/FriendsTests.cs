@@ -28,6 +28,7 @@ namespace Civilization.Tests.Social
         public void FriendRequestSentFromTheFriendsPanelIsConfirmedAndBothRolesHoldTheFriendship()
         {
             game.InGame();
+            GameChat.Ready(game);
             using (OtherPlayer beta = new OtherPlayer(game.Server, "friend-beta", "FriendBeta"))
             {
                 ServerRole alpha = game.Server.World.FindRole(API.Role.Name);
@@ -54,6 +55,54 @@ namespace Civilization.Tests.Social
                 Assert.False(Holds(other, RecordNameDefine.RECORDNAME_APPLYFRIENDS, API.Role.Name));
                 game.Run("click UICamera/FriendsPanel(Clone)/UIFrame/btnClose");
                 Assert.False(API.UIService.StateRunning<FriendsPanelService>());
+            }
+        }
+    
+
+        private static VarStore Friend(int sub, string name)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            args.AddWideStr(name);
+            return args;
+        }
+
+        [Fact]
+        public void BlockingEndsTheFriendshipOnBothSidesAndRefusesTheBlockedOnesRequests()
+        {
+            game.InGame();
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "block-beta", "BlockBeta"))
+            using (OtherPlayer gamma = new OtherPlayer(game.Server, "block-gamma", "BlockGamma"))
+            {
+                ServerRole b = game.Server.World.FindRole("BlockBeta");
+                ServerRole g = game.Server.World.FindRole("BlockGamma");
+                beta.Custom(313, Friend(2, "BlockGamma"));
+                // A confirm needs a request from that role: BlockBeta confirms nothing of its own.
+                beta.Custom(313, Friend(3, "BlockGamma"));
+                Assert.True(game.FramesUntil(() => Holds(g, RecordNameDefine.RECORDNAME_APPLYFRIENDS, "BlockBeta"), 100));
+                Assert.False(Holds(b, RecordNameDefine.RECORDNAME_FRIENDS, "BlockGamma"));
+                gamma.Custom(313, Friend(3, "BlockBeta"));
+                Assert.True(game.FramesUntil(() => Holds(b, RecordNameDefine.RECORDNAME_FRIENDS, "BlockGamma"), 100));
+                Assert.True(Holds(g, RecordNameDefine.RECORDNAME_FRIENDS, "BlockBeta"));
+
+                gamma.Custom(313, Friend(6, "BlockBeta"));
+                Assert.True(game.FramesUntil(() => Holds(g, RecordNameDefine.RECORDNAME_BLACKLIST, "BlockBeta"), 100));
+                Assert.False(Holds(g, RecordNameDefine.RECORDNAME_FRIENDS, "BlockBeta"));
+                Assert.False(Holds(b, RecordNameDefine.RECORDNAME_FRIENDS, "BlockGamma"));
+
+                VarStore ask = Friend(13, "BlockGamma");
+                ask.AddString(string.Empty);
+                beta.Custom(313, Friend(2, "BlockGamma"));
+                beta.Custom(313, ask);
+                Assert.Equal(0, beta.TakeCustom(413).GetInt(2));
+                gamma.Custom(313, Friend(7, "BlockBeta"));
+                Assert.True(game.FramesUntil(() => !Holds(g, RecordNameDefine.RECORDNAME_BLACKLIST, "BlockBeta"), 100));
+                Assert.False(Holds(g, RecordNameDefine.RECORDNAME_APPLYFRIENDS, "BlockBeta"));
+
+                beta.Custom(313, ask);
+                VarStore open = beta.TakeCustom(413);
+                Assert.Equal(1, open.GetInt(2));
+                Assert.Equal(g.Ident.ToString(), open.GetString(4));
             }
         }
     }

@@ -1,4 +1,7 @@
 using System.Linq;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using UnityEngine;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
@@ -21,6 +24,7 @@ namespace Civilization.Tests.Social
         public void MailWrittenToAnotherRoleArrivesAndItsAnswerShowsInThePlayersBox()
         {
             game.InGame();
+            GameChat.Ready(game);
             using (OtherPlayer beta = new OtherPlayer(game.Server, "mail-beta", "MailBeta", 6))
             {
                 // The HUD's mail button opens the box so.
@@ -43,6 +47,74 @@ namespace Civilization.Tests.Social
                 Assert.True(game.FramesUntil(() => game.Tree("UICamera/MailPanel(Clone)").Contains("\"dawn it is\""), 200));
                 game.Run("click UICamera/MailPanel(Clone)/Frame/BtnClose");
                 Assert.False(API.UIService.StateRunning<MailPanelService>());
+            }
+        }
+    
+
+        private static int Row(ServerRole role, string serial)
+        {
+            return role.Tables[RecordNameDefine.RECORDNAME_MAILRECORD].Rows.FindIndex(r => r.GetString(0) == serial);
+        }
+
+        private static VarStore MailRequest(int sub, string serial)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            if (serial != null)
+                args.AddString(serial);
+            return args;
+        }
+
+        [Fact]
+        public void MailFromTheServerShowsInTheSystemBoxIsReadWhenShownAndDeletedFromThePanel()
+        {
+            game.InGame();
+            GameChat.Ready(game);
+            ServerRole alpha = game.Server.World.FindRole(API.Role.Name);
+            string serial = game.Server.World.PostMail(alpha, 1, "board", "notice-title", "notice-body", string.Empty);
+            API.UIService.Open<MailPanelService>(null);
+            Assert.True(game.FramesUntil(() => GameObject.Find("UICamera/MailPanel(Clone)") != null, 30));
+            game.Run("click UICamera/MailPanel(Clone)/TabGroup/TabButtonSystem");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MailPanel(Clone)/MailScroll").Contains("notice-title"), 100));
+            // The newest mail is shown at once, which reads it.
+            Assert.True(game.FramesUntil(() => alpha.Tables[RecordNameDefine.RECORDNAME_MAILRECORD].Rows[Row(alpha, serial)].GetInt(7) == 1, 100));
+
+            game.Run("click UICamera/MailPanel(Clone)/Content/BtnDelete");
+            Assert.True(game.FramesUntil(() => Row(alpha, serial) < 0, 100));
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera/MailPanel(Clone)/MailScroll").Contains("notice-title"), 100));
+            game.Run("click UICamera/MailPanel(Clone)/Frame/BtnClose");
+        }
+
+        [Fact]
+        public void MailWithItsAttachmentStillThereIsKeptUntilPickedAndDeleteAllSparesUnreadMail()
+        {
+            game.InGame();
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "box-beta", "BoxBeta"))
+            {
+                ServerRole role = game.Server.World.FindRole("BoxBeta");
+                string gift = game.Server.World.PostMail(role, 1, "board", "gift", "take it", "1001,1");
+                string unread = game.Server.World.PostMail(role, 1, "board", "later", "read me", string.Empty);
+
+                beta.Custom(305, MailRequest(1, gift));
+                VarStore refused = beta.TakeCustom(405);
+                Assert.Equal(1, refused.GetInt(2));
+                Assert.Equal(2, refused.GetInt(3));
+                Assert.True(Row(role, gift) >= 0);
+
+                beta.Custom(305, MailRequest(3, gift));
+                Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
+                beta.Custom(305, MailRequest(3, gift));
+                Assert.Equal(0, beta.TakeCustom(405).GetInt(3));
+
+                beta.Custom(305, MailRequest(5, gift));
+                Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
+                beta.Custom(305, MailRequest(2, null));
+                Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
+                Assert.True(Row(role, gift) < 0);
+                Assert.True(Row(role, unread) >= 0);
+
+                beta.Custom(305, MailRequest(1, "no-such-mail"));
+                Assert.Equal(4, beta.TakeCustom(405).GetInt(3));
             }
         }
     }

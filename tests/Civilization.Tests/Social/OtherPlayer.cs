@@ -33,6 +33,9 @@ namespace Civilization.Tests.Social
         /// <summary>Letters that reached this player on the chat server (S2C_OnLineSecretChat).</summary>
         public readonly List<VarStore> Letters = new List<VarStore>();
 
+        /// <summary>Letters kept for this player while it was away (S2C_OffLineSecretChat).</summary>
+        public readonly List<VarStore> KeptLetters = new List<VarStore>();
+
         /// <summary>Room lines this player heard.</summary>
         public readonly List<VarStore> RoomLines = new List<VarStore>();
 
@@ -54,6 +57,7 @@ namespace Civilization.Tests.Social
             }
             mChat.RegisterLoginChat(args => mChatIn = true);
             mChat.RegistCallback(S2CChatMsgType.S2C_OnLineSecretChat, args => Letters.Add(args.Clone()));
+            mChat.RegistCallback(S2CChatMsgType.S2C_OffLineSecretChat, args => KeptLetters.Add(args.Clone()));
             mChat.RegistCallback(S2CChatMsgType.S2C_SignalMsgChat, args => RoomLines.Add(args.Clone()));
             mChat.RegistCallback(S2CChatMsgType.S2C_EnterRoom, args => mRoomId = args.GetInt64(2));
 
@@ -159,6 +163,17 @@ namespace Civilization.Tests.Social
         {
             mChat.UnInitNetWork();
             mSock.Disconnect(true);
+        }
+    }
+
+    /// <summary>
+    /// The running game's own chat: logged in and in the world room, as it is a moment after entry.
+    /// </summary>
+    public static class GameChat
+    {
+        public static void Ready(Civilization.Tests.Support.RunningGame game)
+        {
+            Assert.True(game.FramesUntil(() => Civilization.GameLogic.API.Chat.getRoomId(Civilization.GameLogic.Chat.ChatTypeData.CHATROOMTYPE_WORLD) != 0, 300));
         }
     }
 }

@@ -39,6 +39,7 @@ namespace Civilization.Tests.Social
         public void PlayerSeenInChatIsLookedUpOnTheServerAndReported()
         {
             game.InGame();
+            GameChat.Ready(game);
             using (OtherPlayer beta = new OtherPlayer(game.Server, "look-beta", "LookBeta", 7))
             {
                 ServerRole other = game.Server.World.FindRole("LookBeta");

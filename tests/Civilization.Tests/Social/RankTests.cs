@@ -22,6 +22,7 @@ namespace Civilization.Tests.Social
         public void RankPanelListsTheServersRolesInOrderWithThePlayersOwnPlace()
         {
             game.InGame();
+            GameChat.Ready(game);
             using (new OtherPlayer(game.Server, "rank-beta", "RankBeta"))
             {
             }
