@@ -107,6 +107,21 @@ namespace GameServerStandIn
             return table;
         }
 
+        /// <summary>How many roles the world holds, on all accounts.</summary>
+        public int RoleCount
+        {
+            get
+            {
+                lock (mLock)
+                {
+                    int count = 0;
+                    foreach (ServerAccount account in mAccounts.Values)
+                        count += account.Roles.Count;
+                    return count;
+                }
+            }
+        }
+
         /// <summary>The role of that name, on any account.</summary>
         public ServerRole FindRole(string name)
         {

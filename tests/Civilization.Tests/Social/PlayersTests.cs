@@ -79,5 +79,35 @@ namespace Civilization.Tests.Social
                 Assert.False(API.UIService.StateRunning<RoleInfoPanelService>());
             }
         }
+    
+
+        [Fact]
+        public void UnknownNamesGetNoProfileAndReportsAgainstThemAreNotKept()
+        {
+            game.InGame();
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "ask-beta", "AskBeta", 3))
+            {
+                int reports = game.Server.World.Reports.Count;
+                Civilization.Core.Var.VarStore report = Civilization.Core.Var.VarStore.CreateVarStore();
+                report.AddInt(3);
+                report.AddWideStr("NobodyAtAll");
+                report.AddInt(1);
+                report.AddWideStr("text");
+                report.AddWideStr(string.Empty);
+                beta.Custom(125, report);
+                foreach (string name in new[] { "NobodyAtAll", API.Role.Name })
+                {
+                    Civilization.Core.Var.VarStore ask = Civilization.Core.Var.VarStore.CreateVarStore();
+                    ask.AddInt(2);
+                    ask.AddWideStr(name);
+                    beta.Custom(125, ask);
+                }
+                // Only the known name is answered: the first profile to come is the player's.
+                Civilization.Core.Var.VarStore profile = beta.TakeCustom(220);
+                Assert.Equal(2, profile.GetInt(2));
+                Assert.Equal(API.Role.Name, profile.GetWideStr(4));
+                Assert.Equal(reports, game.Server.World.Reports.Count);
+            }
+        }
     }
 }
