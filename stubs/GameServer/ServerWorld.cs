@@ -106,6 +106,7 @@ namespace GameServerStandIn
             ServeShop();
             ServeTasks();
             ServeHeroes();
+            ServeProfile();
         }
 
         partial void ServeAccount();
@@ -115,6 +116,7 @@ namespace GameServerStandIn
         partial void ServeShop();
         partial void ServeTasks();
         partial void ServeHeroes();
+        partial void ServeProfile();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
