@@ -1,5 +1,6 @@
 using System.Linq;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Chat;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -38,6 +39,7 @@ namespace Civilization.Tests.Social
         public void PlayerSeenInChatIsLookedUpOnTheServerAndReported()
         {
             game.InGame();
+            GameChat.Ready(game);
             using (OtherPlayer beta = new OtherPlayer(game.Server, "look-beta", "LookBeta", 7))
             {
                 ServerRole other = game.Server.World.FindRole("LookBeta");
@@ -46,7 +48,7 @@ namespace Civilization.Tests.Social
                 API.UIService.Open<ChatPanelService>(null);
                 beta.Say("anyone here?");
                 // Someone else's line comes in under the new-message button.
-                Assert.True(game.FramesUntil(() => ChatLine("anyone here?") != null || GameObject.Find("UICamera/ChatPanel(Clone)/NewMsg") != null, 200));
+                Assert.True(game.FramesUntil(() => API.DataService.Get<ChatDataService>().GetChatDataList(ChatTypeData.CHATROOMTYPE_WORLD).Any(l => l.Context == "anyone here?"), 200));
                 if (ChatLine("anyone here?") == null)
                     game.Run("click UICamera/ChatPanel(Clone)/NewMsg");
                 Assert.NotNull(ChatLine("anyone here?"));
@@ -75,6 +77,36 @@ namespace Civilization.Tests.Social
                 game.Run("click UICamera/RoleInfoPanel(Clone)/Close");
                 game.Run("click UICamera/ChatPanel(Clone)/Close");
                 Assert.False(API.UIService.StateRunning<RoleInfoPanelService>());
+            }
+        }
+    
+
+        [Fact]
+        public void UnknownNamesGetNoProfileAndReportsAgainstThemAreNotKept()
+        {
+            game.InGame();
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "ask-beta", "AskBeta", 3))
+            {
+                int reports = game.Server.World.Reports.Count;
+                Civilization.Core.Var.VarStore report = Civilization.Core.Var.VarStore.CreateVarStore();
+                report.AddInt(3);
+                report.AddWideStr("NobodyAtAll");
+                report.AddInt(1);
+                report.AddWideStr("text");
+                report.AddWideStr(string.Empty);
+                beta.Custom(125, report);
+                foreach (string name in new[] { "NobodyAtAll", API.Role.Name })
+                {
+                    Civilization.Core.Var.VarStore ask = Civilization.Core.Var.VarStore.CreateVarStore();
+                    ask.AddInt(2);
+                    ask.AddWideStr(name);
+                    beta.Custom(125, ask);
+                }
+                // Only the known name is answered: the first profile to come is the player's.
+                Civilization.Core.Var.VarStore profile = beta.TakeCustom(220);
+                Assert.Equal(2, profile.GetInt(2));
+                Assert.Equal(API.Role.Name, profile.GetWideStr(4));
+                Assert.Equal(reports, game.Server.World.Reports.Count);
             }
         }
     }
