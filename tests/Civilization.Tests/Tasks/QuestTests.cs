@@ -95,7 +95,7 @@ namespace Civilization.Tests.Tasks
             Assert.DoesNotContain("RedPoint", mGame.Tree(TaskButton));
         }
         [Fact]
-        public void TheListShowsMainThenBranchUnderTheirTitlesAndAQuestChosenShowsItsOwnHandIn()
+        public void TheListShowsMainThenBranchUnderTheirTitlesAndAQuestChosenShowsItsOwnHandInOrGoTo()
         {
             mGame.InGame();
             VarStore main = Role().Tables[ServerWorld.TASK_RECORD].Rows.Find(r => r.GetInt(1) == (int)TaskTypes.TASK_TYPE_MAIN);
@@ -113,6 +113,11 @@ namespace Civilization.Tests.Tasks
             string chosen = mGame.Tree(Panel + "/Task");
             Assert.Contains("TaskDes \"Task1101_Des\"", chosen);
             Assert.DoesNotContain("FinishNormalTaskButton", chosen);
+            Assert.Contains("GotoButton [button]", chosen);
+            mGame.Run("click " + Panel + "/Task/GotoButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("LordPanel(Clone)"), 30));
+            mGame.Run("click UICamera/LordPanel(Clone)/UIFrame/btnClose");
+            Assert.DoesNotContain("LordPanel(Clone)", mGame.Tree("UICamera"));
 
             mGame.Run("click " + Panel + "/LoopVerticalScrollRect/Cell(Clone)[1]/TaskPart/CImage");
             chosen = mGame.Tree(Panel + "/Task");
