@@ -115,7 +115,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// Before the role's object goes to the client: the day counts among the role's login days;
-        /// a role new to quests and achievements gets their first ones, and the red-note record.
+        /// a role new to quests and achievements gets their first ones, achievements their progress,
+        /// and the red-note record.
         /// </summary>
         partial void TasksEntering(ServerRole role)
         {
@@ -133,12 +134,21 @@ namespace GameServerStandIn
                 }
                 role.Tables[TASK_RECORD] = tasks;
             }
-            if (!role.Tables.ContainsKey(ACHIEVEMENT_RECORD))
+            ServerTable achievements;
+            if (!role.Tables.TryGetValue(ACHIEVEMENT_RECORD, out achievements))
             {
-                ServerTable achievements = new ServerTable { Cols = ACHIEVEMENT_COLS };
+                achievements = new ServerTable { Cols = ACHIEVEMENT_COLS };
                 foreach (ServerAchievement achievement in Achievements)
                     achievements.Rows.Add(AchievementRow(role, achievement, 1));
                 role.Tables[ACHIEVEMENT_RECORD] = achievements;
+            }
+            // A stage not yet rewarded has its progress read again from the role.
+            for (int i = 0; i < achievements.Rows.Count; i++)
+            {
+                VarStore row = achievements.Rows[i];
+                ServerAchievement achievement = Array.Find(Achievements, a => a.Id == row.GetInt(0));
+                if (achievement != null && row.GetInt(2) != (int)AchievementState.ACHIEVEMENT_STATE_AWD_RECIEVE)
+                    achievements.Rows[i] = AchievementRow(role, achievement, row.GetInt(1));
             }
             if (!role.Tables.ContainsKey(RED_NOTE_RECORD))
             {
