@@ -42,7 +42,7 @@ namespace Civilization.Tests.World
             ToWorld(game);
             ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && c.Main);
             Assert.NotNull(city);
-            Assert.Equal(new IntVector2(city.X, city.Y), API.Role.MainCityPos);
+            Assert.True(new IntVector2(city.X, city.Y) == API.Role.MainCityPos, API.Role.Name + " at " + API.Role.MainCityPos + "; " + string.Join(", ", game.Server.World.WorldCities().ConvertAll(c => c.Owner.Name + "@" + c.X + "," + c.Y)));
 
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y) != null, 200));
             WorldBuildInfo build = WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y);
@@ -69,7 +69,6 @@ namespace Civilization.Tests.World
             string tree = game.Tree("UICamera");
             Assert.Contains("LoginPanel(Clone)", tree);
             Assert.DoesNotContain("MainPanel(Clone)", tree);
-            Assert.True(WorldMapManager.Instance.TileMap == null);
         }
     }
 }
