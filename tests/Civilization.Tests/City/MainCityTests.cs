@@ -15,6 +15,7 @@ namespace Civilization.Tests.City
     {
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
+        private const string Details = "UICamera/BuildDetailsPanel(Clone)/";
         private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
         private const int TaxationChunk = 2;
         private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
@@ -78,7 +79,7 @@ namespace Civilization.Tests.City
         }
 
         [Fact]
-        public void UpgradeFromTheBuildingMenuThenFinishForFree()
+        public void DetailsThenUpgradeFromTheBuildingMenuThenFinishForFree()
         {
             EnterCity();
             ServerBuilding taxation = Building(TaxationChunk);
@@ -86,7 +87,14 @@ namespace Civilization.Tests.City
             long crop = ServerWorld.ResourceOf(Role, 1);
             Assert.Equal(0, taxation.TimerEnd);
 
+            // The building's details first.
             string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 3) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Details.TrimEnd('/')).Contains("Describe"), 30));
+            Assert.Contains("Describe \"BuildDescribe_12\"", game.Tree(Details.TrimEnd('/')));
+            game.Run("click " + Details + "Close");
+
+            menu = TapBuilding("Build_12_1");
             Assert.Contains("Func_2_", menu);
             Assert.DoesNotContain("Func_13_", menu);
             game.Run("click " + BuildFunc + FuncPath(menu, 2) + "/Bg");
