@@ -116,12 +116,12 @@ namespace GameServerStandIn
         partial void ServeTasks();
         partial void ServeHeroes();
         partial void PrepareSocial(ServerRole role);
-        partial void RankAddress(ref string address);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
+        partial void RankAddress(ref string address);
 
         /// <summary>
         /// 1 while more than 100 game sockets are open.
