@@ -32,8 +32,7 @@ namespace Civilization.Tests.Social
             {
                 ServerRole role = game.Server.World.FindRole(API.Role.Name);
                 int used = Prop(role, "WorldChatCount");
-                // The HUD's chat button opens the panel so.
-                API.UIService.Open<ChatPanelService>(null);
+                Hud.Click(game, Hud.Chat);
                 Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/ChatPanel(Clone)") != null, 30));
                 game.Run("type UICamera/ChatPanel(Clone)/Right/Input/CInputField hello room");
                 game.Run("click UICamera/ChatPanel(Clone)/Right/Input/SendBtn");

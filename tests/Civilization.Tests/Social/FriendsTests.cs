@@ -33,8 +33,10 @@ namespace Civilization.Tests.Social
             {
                 ServerRole alpha = game.Server.World.FindRole(API.Role.Name);
                 ServerRole other = game.Server.World.FindRole("FriendBeta");
-                // The lord panel's friends button opens the panel so.
-                API.UIService.Open<FriendsPanelService>();
+                // The friends button of the lord panel (the HUD's portrait opens that panel).
+                API.UIService.Open<LordPanelService>();
+                Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/LordPanel(Clone)/Main/BtnFriend") != null, 30));
+                game.Run("click UICamera/LordPanel(Clone)/Main/BtnFriend");
                 Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/FriendsPanel(Clone)") != null, 30));
                 // The add form's button shows the form (a blank prefab has it up already).
                 if (UnityEngine.GameObject.Find("UICamera/FriendsPanel(Clone)/Friends/AddPanel") == null)
@@ -55,6 +57,8 @@ namespace Civilization.Tests.Social
                 Assert.False(Holds(other, RecordNameDefine.RECORDNAME_APPLYFRIENDS, API.Role.Name));
                 game.Run("click UICamera/FriendsPanel(Clone)/UIFrame/btnClose");
                 Assert.False(API.UIService.StateRunning<FriendsPanelService>());
+                game.Run("click UICamera/LordPanel(Clone)/UIFrame/btnClose");
+                Assert.False(API.UIService.StateRunning<LordPanelService>());
             }
         }
     

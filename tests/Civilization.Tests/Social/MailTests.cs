@@ -27,8 +27,7 @@ namespace Civilization.Tests.Social
             GameChat.Ready(game);
             using (OtherPlayer beta = new OtherPlayer(game.Server, "mail-beta", "MailBeta", 6))
             {
-                // The HUD's mail button opens the box so.
-                API.UIService.Open<MailPanelService>(null);
+                Hud.Click(game, Hud.Mail);
                 Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/MailPanel(Clone)") != null, 30));
                 game.Run("click UICamera/MailPanel(Clone)/BtnWriteMail");
                 Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/WriteMailPanel(Clone)") != null, 30));
@@ -72,7 +71,7 @@ namespace Civilization.Tests.Social
             GameChat.Ready(game);
             ServerRole alpha = game.Server.World.FindRole(API.Role.Name);
             string serial = game.Server.World.PostMail(alpha, 1, "board", "notice-title", "notice-body", string.Empty);
-            API.UIService.Open<MailPanelService>(null);
+            Hud.Click(game, Hud.Mail);
             Assert.True(game.FramesUntil(() => GameObject.Find("UICamera/MailPanel(Clone)") != null, 30));
             game.Run("click UICamera/MailPanel(Clone)/TabGroup/TabButtonSystem");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera/MailPanel(Clone)/MailScroll").Contains("notice-title"), 100));

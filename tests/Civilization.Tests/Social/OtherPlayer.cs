@@ -176,4 +176,20 @@ namespace Civilization.Tests.Social
             Assert.True(game.FramesUntil(() => Civilization.GameLogic.API.Chat.getRoomId(Civilization.GameLogic.Chat.ChatTypeData.CHATROOMTYPE_WORLD) != 0, 300));
         }
     }
+
+    /// <summary>
+    /// The main HUD's buttons, as the player taps them once the HUD is up.
+    /// </summary>
+    public static class Hud
+    {
+        public const string Chat = "UICamera/MainPanel(Clone)/LeftBottomPart/TalkButton";
+        public const string Mail = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/MailButton";
+        public const string Rank = "UICamera/MainPanel(Clone)/RightBottomPart/RankButton";
+
+        public static void Click(Civilization.Tests.Support.RunningGame game, string button)
+        {
+            Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find(button) != null, 300));
+            game.Run("click " + button);
+        }
+    }
 }

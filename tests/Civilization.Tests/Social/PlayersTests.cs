@@ -45,7 +45,7 @@ namespace Civilization.Tests.Social
                 ServerRole other = game.Server.World.FindRole("LookBeta");
                 other.SetProp("GuildName", Civilization.Core.Var.VAR_TYPE.VAR_TYPE_WIDESTR, "Wolves");
                 int reports = game.Server.World.Reports.Count;
-                API.UIService.Open<ChatPanelService>(null);
+                Hud.Click(game, Hud.Chat);
                 beta.Say("anyone here?");
                 // Someone else's line comes in under the new-message button.
                 Assert.True(game.FramesUntil(() => API.DataService.Get<ChatDataService>().GetChatDataList(ChatTypeData.CHATROOMTYPE_WORLD).Any(l => l.Context == "anyone here?"), 200));

@@ -30,8 +30,7 @@ namespace Civilization.Tests.Social
             game.Server.World.FindRole("RankBeta").SetProp("RankNobility", VAR_TYPE.VAR_TYPE_INT, 90);
             game.Server.World.FindRole(API.Role.Name).SetProp("RankNobility", VAR_TYPE.VAR_TYPE_INT, 80);
 
-            // The HUD's rank button opens the panel so.
-            API.UIService.Open<RankPanelService>(null);
+            Hud.Click(game, Hud.Rank);
             string list = string.Empty;
             Assert.True(game.FramesUntil(() =>
             {
