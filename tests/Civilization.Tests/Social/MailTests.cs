@@ -116,5 +116,42 @@ namespace Civilization.Tests.Social
                 Assert.Equal(4, beta.TakeCustom(405).GetInt(3));
             }
         }
+    
+
+        [Fact]
+        public void AllianceMailReachesTheOtherMembersOnlyAndNeedsAnAlliance()
+        {
+            game.InGame();
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "guild-beta", "GuildBeta"))
+            {
+                ServerRole sender = game.Server.World.FindRole("GuildBeta");
+                ServerRole member = game.Server.World.FindRole(API.Role.Name);
+                VarStore mass = VarStore.CreateVarStore();
+                mass.AddInt(6);
+                mass.AddWideStr("rally at noon");
+                beta.Custom(305, mass);
+                Assert.Equal(0, beta.TakeCustom(405).GetInt(3));
+
+                sender.SetProp("GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, "Herons");
+                member.SetProp("GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, "Herons");
+                try
+                {
+                    int before = sender.Tables[RecordNameDefine.RECORDNAME_MAILRECORD].Rows.Count;
+                    beta.Custom(305, mass);
+                    Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
+                    VarStore mail = member.Tables[RecordNameDefine.RECORDNAME_MAILRECORD].Rows.Last();
+                    Assert.Equal(2, mail.GetInt(1));
+                    Assert.Equal("GuildBeta", mail.GetWideStr(2));
+                    Assert.Equal("rally at noon", mail.GetWideStr(4));
+                    Assert.Equal(before, sender.Tables[RecordNameDefine.RECORDNAME_MAILRECORD].Rows.Count);
+                    // The member's client has it in its box at once.
+                    Assert.True(game.FramesUntil(() => API.DataService.Get<MailDataService>().MailData.Any(m => m.strMailContent == "rally at noon"), 100));
+                }
+                finally
+                {
+                    member.SetProp("GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
+                }
+            }
+        }
     }
 }
