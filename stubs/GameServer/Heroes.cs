@@ -16,6 +16,7 @@ namespace GameServerStandIn
         public int Index;
         public readonly List<string> PropOrder = new List<string>();
         public readonly Dictionary<string, IVar> Props = new Dictionary<string, IVar>();
+        public readonly Dictionary<string, ServerTable> Tables = new Dictionary<string, ServerTable>();
 
         public void SetProp(string name, VAR_TYPE type, object value)
         {
@@ -84,6 +85,11 @@ namespace GameServerStandIn
         private const int ITEM_DONATE = 3;
         private const int CULTIVATE_LEVEL_UP = 1;
         private const int CULTIVATE_SKILL_UP = 2;
+        // 346's sub-messages (HeroEquipDataService.HeroEquipC2S) and the hero's table of what it
+        // wears: a row per piece, its slot, its type and the item.
+        private const int EQUIP_ADD = 0;
+        private const int EQUIP_REMOVE = 1;
+        private const string EQUIPMENT_TABLE = "equipment_rec";
         // 232's first value when fragments made a hero (GeneralInfoService).
         private const int FRAGMENT_COMBINED = 0;
 
@@ -137,6 +143,13 @@ namespace GameServerStandIn
         };
         private static readonly int[] SkillUpCards = { 1, 2, 3 };
 
+        // Pieces of equipment and their type; a hero wears one piece of a type (the row of
+        // Config/ExtendsXml/EquipmentEffect.xml).
+        private static readonly Dictionary<string, int> Equipment = new Dictionary<string, int>
+        {
+            { "Equip1001", 1 },
+        };
+
         // Experience cards and the experience each gives (Config/Xml/CardExp.json).
         private static readonly Dictionary<string, int> ExpCards = new Dictionary<string, int>
         {
@@ -150,6 +163,7 @@ namespace GameServerStandIn
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER] = OnItemContainer;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE] = OnHeroCultivate;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT] = OnHeroEquipment;
         }
 
         /// <summary>
@@ -179,6 +193,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Frag1002", 45);
                     NewItem(heroes, "Skill1002", 6);
                     NewItem(heroes, "Skill1003", 5);
+                    NewItem(heroes, "Equip1001", 1);
                 }
                 return heroes;
             }
@@ -222,6 +237,7 @@ namespace GameServerStandIn
             hero.SetProp("Skill", VAR_TYPE.VAR_TYPE_STRING, cfg.Skill + ":1");
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
+            hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
             heroes.Heroes.Add(hero);
             return hero;
         }
@@ -237,7 +253,7 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// on_view_add: view, item, the item's properties, no tables.
+        /// on_view_add: view, item, the item's properties, then its tables.
         /// </summary>
         private static void SendViewAdd(GameSession session, int view, ServerViewObj obj)
         {
@@ -250,7 +266,15 @@ namespace GameServerStandIn
                 args.AddString(name);
                 args.AddVar(obj.Props[name]);
             }
-            args.AddInt(0);
+            args.AddInt(obj.Tables.Count);
+            foreach (KeyValuePair<string, ServerTable> pair in obj.Tables)
+            {
+                args.AddString(pair.Key);
+                args.AddInt(pair.Value.Cols);
+                args.AddInt(pair.Value.Rows.Count);
+                foreach (VarStore row in pair.Value.Rows)
+                    args.Append(row);
+            }
             session.Send(NetEventCode.on_view_add, args);
         }
 
@@ -414,6 +438,89 @@ namespace GameServerStandIn
             answer.AddInt(skill);
             answer.AddInt(level);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+        }
+
+        /// <summary>
+        /// 346: the sub-message, the hero, the piece. Adding takes the piece from the bag and puts
+        /// it on the hero, in place of (and back to the bag) what it wore of that type; removing
+        /// puts a worn piece back in the bag. The hero's equipment_rec follows
+        /// (on_viewobj_record_add_row / on_viewobj_record_remove_row).
+        /// </summary>
+        private void OnHeroEquipment(GameSession session, VarStore args)
+        {
+            int sub = args.GetInt(0);
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj hero = heroes.FindHero(args.GetString(1));
+            string piece = args.GetString(2);
+            int type;
+            if (hero == null)
+            {
+                SendError(session, ERROR_HERO_NOT_FOUND);
+                return;
+            }
+            if (!Equipment.TryGetValue(piece, out type))
+            {
+                SendError(session, ERROR_ITEM_NOT_USABLE);
+                return;
+            }
+            ServerTable worn = hero.Tables[EQUIPMENT_TABLE];
+            int row = worn.Rows.FindIndex(r => r.GetInt(1) == type);
+            switch (sub)
+            {
+                case EQUIP_ADD:
+                    ServerViewObj item = heroes.FindItem(piece);
+                    if (item == null)
+                    {
+                        SendError(session, ERROR_ITEM_LACK);
+                        return;
+                    }
+                    SpendItem(session, heroes, item, 1);
+                    if (row >= 0)
+                        TakeOff(session, heroes, hero, row);
+                    VarStore added = VarStore.CreateVarStore();
+                    added.AddInt(type);
+                    added.AddInt(type);
+                    added.AddString(piece);
+                    worn.Rows.Add(added);
+                    VarStore add = VarStore.CreateVarStore();
+                    add.AddInt(DataViewNameDefine.VIEWPORT_HERO);
+                    add.AddInt(hero.Index);
+                    add.AddString(EQUIPMENT_TABLE);
+                    add.AddInt(worn.Rows.Count - 1);
+                    add.AddInt(1);
+                    add.Append(added);
+                    session.Send(NetEventCode.on_viewobj_record_add_row, add);
+                    break;
+                case EQUIP_REMOVE:
+                    if (row < 0 || worn.Rows[row].GetString(2) != piece)
+                    {
+                        SendError(session, ERROR_ITEM_LACK);
+                        return;
+                    }
+                    TakeOff(session, heroes, hero, row);
+                    break;
+                default:
+                    Console.WriteLine("GameServer: equipment sub-message " + sub + " not served");
+                    break;
+            }
+        }
+
+        private static void TakeOff(GameSession session, ServerHeroes heroes, ServerViewObj hero, int row)
+        {
+            ServerTable worn = hero.Tables[EQUIPMENT_TABLE];
+            string piece = worn.Rows[row].GetString(2);
+            worn.Rows.RemoveAt(row);
+            VarStore remove = VarStore.CreateVarStore();
+            remove.AddInt(DataViewNameDefine.VIEWPORT_HERO);
+            remove.AddInt(hero.Index);
+            remove.AddString(EQUIPMENT_TABLE);
+            remove.AddInt(row);
+            session.Send(NetEventCode.on_viewobj_record_remove_row, remove);
+            ServerViewObj item = heroes.FindItem(piece);
+            if (item != null)
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_MATERIAL, item, "Amount", VAR_TYPE.VAR_TYPE_INT, item.GetInt("Amount") + 1);
+            else
+                SendViewAdd(session, DataViewNameDefine.VIEWPORT_MATERIAL, NewItem(heroes, piece, 1));
         }
 
         private static bool CanGainExp(ServerViewObj hero)
