@@ -148,6 +148,7 @@ namespace GameServerStandIn
         private static readonly Dictionary<string, int> Equipment = new Dictionary<string, int>
         {
             { "Equip1001", 1 },
+            { "Equip1002", 1 },
         };
 
         // Experience cards and the experience each gives (Config/Xml/CardExp.json).
@@ -190,10 +191,11 @@ namespace GameServerStandIn
                     NewHero(role, heroes, "Hero1001");
                     NewItem(heroes, "Exp1001", 40);
                     NewItem(heroes, "Exp1002", 2);
-                    NewItem(heroes, "Frag1002", 45);
+                    NewItem(heroes, "Frag1002", 60);
                     NewItem(heroes, "Skill1002", 6);
                     NewItem(heroes, "Skill1003", 5);
-                    NewItem(heroes, "Equip1001", 1);
+                    NewItem(heroes, "Equip1001", 2);
+                    NewItem(heroes, "Equip1002", 2);
                 }
                 return heroes;
             }

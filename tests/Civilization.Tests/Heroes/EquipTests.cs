@@ -37,7 +37,8 @@ namespace Civilization.Tests.Heroes
             ServerViewObj hero = held.Heroes.First(h => h.GetString("Config") == "Hero1001");
             ServerTable worn = hero.Tables["equipment_rec"];
             Assert.Empty(worn.Rows);
-            Assert.Equal(1, held.Amount("Equip1001"));
+            string[] pieces = { "Equip1001", "Equip1002" };
+            int[] inBag = pieces.Select(held.Amount).ToArray();
 
             OpenCard("Hero1001");
             Assert.Contains("Name \"UI_Unequiped\"", mGame.Tree(Slot));
@@ -46,13 +47,14 @@ namespace Civilization.Tests.Heroes
             mGame.Run("click " + Equip + "/Detail/btnEquip");
             Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 1, 60));
 
-            Assert.Equal("Equip1001", worn.Rows[0].GetString(2));
-            Assert.Null(held.FindItem("Equip1001"));
+            string piece = worn.Rows[0].GetString(2);
+            int at = System.Array.IndexOf(pieces, piece);
+            Assert.Equal(inBag[at] - 1, held.Amount(piece));
             Assert.DoesNotContain("HeroEquipPanel(Clone)", mGame.Tree("UICamera"));
             GrowthTests.CloseCard(mGame);
 
             OpenCard("Hero1001");
-            Assert.Contains("Name \"Equip1001\"", mGame.Tree(Slot));
+            Assert.Contains("Name \"" + piece + "\"", mGame.Tree(Slot));
             GrowthTests.CloseCard(mGame);
         }
     }

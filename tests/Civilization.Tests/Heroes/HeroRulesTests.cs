@@ -13,8 +13,8 @@ namespace Civilization.Tests.Heroes
     /// <summary>
     /// The server's rules under the bag and the hero growth jobs, sent as the client's panels send
     /// them: fragments make heroes only in whole lots, a level-up stops at the hero's level cap,
-    /// and a skill-up takes the cards of the hero's colour, as many as its level asks, up to the
-    /// top level. What is refused spends nothing.
+    /// a skill-up takes the cards of the hero's colour, as many as its level asks, up to the top
+    /// level, and a hero wears one piece of a type. What is refused spends nothing.
     /// </summary>
     [Collection("Game")]
     public class HeroRulesTests
@@ -108,6 +108,53 @@ namespace Civilization.Tests.Heroes
 
             Refused(state, () => Cultivate(1, uid, 1, "Exp1001", 1));
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).nLevel == ServerWorld.HERO_LEVEL_CAP, 30));
+        }
+
+        private static void Equipment(int sub, string hero, string piece)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            args.AddString(hero);
+            args.AddString(piece);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT, args);
+        }
+
+        [Fact]
+        public void APieceWornReplacesTheOneOfItsTypeAndComesOffBackToTheBag()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = NewHero(held);
+            string uid = hero.GetString("UniqueID");
+            ServerTable worn = hero.Tables["equipment_rec"];
+            int first = held.Amount("Equip1001");
+            int second = held.Amount("Equip1002");
+            Assert.True(first >= 1 && second >= 1);
+            System.Func<string> state = () => held.Amount("Equip1001") + "/" + held.Amount("Equip1002") + "/" + string.Join(",", worn.Rows.Select(r => r.GetString(2)));
+
+            Equipment(0, uid, "Equip1001");
+            Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 1 && held.Amount("Equip1001") == first - 1, 60));
+            Equipment(0, uid, "Equip1002");
+            Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 1 && worn.Rows[0].GetString(2) == "Equip1002" && held.Amount("Equip1001") == first, 60));
+            Assert.Equal(second - 1, held.Amount("Equip1002"));
+            HeroEquipDataService equips = API.DataService.Get<HeroEquipDataService>();
+            Assert.True(mGame.FramesUntil(() =>
+            {
+                equips.QueryHeroEquipRecordData(hero.Index);
+                return equips.GetEquipRecord(hero.Index).Data.Select(e => e.EquipID).SequenceEqual(new[] { "Equip1002" });
+            }, 30));
+
+            Refused(state, () => Equipment(1, uid, "Equip1001"));
+            Refused(state, () => Equipment(0, "no such hero", "Equip1001"));
+            Refused(state, () => Equipment(0, uid, "Exp1001"));
+
+            Equipment(1, uid, "Equip1002");
+            Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 0 && held.Amount("Equip1002") == second, 60));
+            Refused(state, () => Equipment(1, uid, "Equip1002"));
+            Assert.True(mGame.FramesUntil(() =>
+            {
+                equips.QueryHeroEquipRecordData(hero.Index);
+                return equips.GetEquipRecord(hero.Index).Data.Count == 0;
+            }, 30));
         }
 
         [Fact]
