@@ -69,6 +69,18 @@ namespace Civilization.Tests.Heroes
             Assert.True(game.FramesUntil(() => game.Tree(Bag).Contains(shows), 100), game.Tree(Bag));
         }
 
+        /// <summary>
+        /// Closes the card that shows a hero the fragments made; it takes clicks a second after it
+        /// shows.
+        /// </summary>
+        internal static void CloseNewHeroCard(RunningGame game)
+        {
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("GetHeroCradPanel(Clone)"), 60));
+            game.Frames(60);
+            game.Run("click UICamera/GetHeroCradPanel(Clone)/Bg");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("GetHeroCradPanel(Clone)"), 30));
+        }
+
         internal static void CloseBag(RunningGame game)
         {
             game.Run("click " + Bag + "/UIFrame/btnClose");
@@ -107,11 +119,8 @@ namespace Civilization.Tests.Heroes
             Assert.Equal(fragments - 10, held.Amount("Frag1002"));
             Assert.Equal(heroes + 1, held.Heroes.Count);
             Assert.Equal("Hero1002", held.Heroes.Last().GetString("Config"));
-            // The card takes clicks a second after it shows.
-            mGame.Frames(60);
-            mGame.Run("click UICamera/GetHeroCradPanel(Clone)/Bg");
+            CloseNewHeroCard(mGame);
             CloseBag(mGame);
-            Assert.DoesNotContain("GetHeroCradPanel(Clone)", mGame.Tree("UICamera"));
             Assert.DoesNotContain("HeroCardsPanel(Clone)", mGame.Tree("UICamera"));
 
             OpenBag(mGame, ItemTab, "Frag1002");

@@ -61,6 +61,7 @@ namespace Civilization.Tests.Heroes
             int count = held.Heroes.Count;
             UseItem("Frag1002", 10);
             Assert.True(mGame.FramesUntil(() => held.Heroes.Count == count + 1, 60));
+            BagTests.CloseNewHeroCard(mGame);
             return held.Heroes.Last();
         }
 
@@ -83,6 +84,7 @@ namespace Civilization.Tests.Heroes
             Assert.Equal("Hero1002", held.Heroes.Last().GetString("Config"));
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(held.Heroes.Last().GetString("UniqueID")) != null, 30));
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<MaterialInfoService>().GetMaterialCard("Frag1002").nAmount == fragments - 10, 30));
+            BagTests.CloseNewHeroCard(mGame);
         }
 
         [Fact]
