@@ -17,6 +17,92 @@ namespace GameServerStandIn
         {
             // 128's welfare sub-commands (CS_CUSTOM_FUN); the seven-day ones are Tasks.cs's.
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD] = OnWelfare;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY] = OnActivity;
+        }
+
+        // The daily sign-in: one day a calendar day, in order. Ids and rewards are those of
+        // Config/ExtendsXml/LoginReward.xml and Reward.xml (SignNNN: the n-th day gives n of
+        // SIGN_IN_ITEM).
+        public static readonly int[] SignInDays = { 101, 102, 103 };
+        public const string SIGN_IN_ITEM = "Exp1001";
+
+        /// <summary>
+        /// 118, the activity hall's messages (answered on 215). A lone 0 asks for the sign-in
+        /// list, 1 with a day's id claims it; 0 with the hall's cycle asks for the hall's
+        /// activities, of which none runs on this server.
+        /// </summary>
+        private void OnActivity(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            int sub = args.GetInt(0);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(sub);
+            if (sub == 0 && args.GetCount() == 1)
+            {
+                answer.AddInt(role.SignedIn.Count);
+                answer.AddInt(SignInDays.Length);
+                foreach (int day in SignInDays)
+                {
+                    answer.AddInt(day);
+                    answer.AddInt((int)SignInState(role, day));
+                    answer.AddString(string.Empty);
+                }
+            }
+            else if (sub == 0)
+            {
+                answer.AddInt(args.GetInt(1));
+                answer.AddInt(0);
+            }
+            else if (sub == 1)
+            {
+                int day = args.GetInt(1);
+                bool given = SignInState(role, day) == GetAwardState.ACT_AWARD_STATE_CAN;
+                if (given)
+                {
+                    role.SignedIn.Add(day);
+                    role.LastSignIn = DateTime.UtcNow.Date;
+                    GiveItem(session, SIGN_IN_ITEM, Array.IndexOf(SignInDays, day) + 1);
+                }
+                answer.AddInt(day);
+                answer.AddInt(given ? 1 : 0);
+                answer.AddInt((int)SignInState(role, day));
+            }
+            else
+            {
+                Console.WriteLine("GameServer: activity sub-command " + sub + " not served");
+                return;
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_ACTIVITY, answer);
+        }
+
+        /// <summary>
+        /// Puts amount of an item into the role's bag (the material view), adding to a stack the
+        /// bag holds already.
+        /// </summary>
+        private void GiveItem(GameSession session, string config, int amount)
+        {
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj item = heroes.Items.Find(i => i.GetString("Config") == config);
+            if (item != null)
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_MATERIAL, item, "Amount", VAR_TYPE.VAR_TYPE_INT, item.GetInt("Amount") + amount);
+            else
+                SendViewAdd(session, DataViewNameDefine.VIEWPORT_MATERIAL, NewItem(heroes, config, amount));
+        }
+
+        /// <summary>
+        /// Claimed days are got; the first unclaimed day can be claimed unless the role signed in
+        /// today already; the rest cannot.
+        /// </summary>
+        public static GetAwardState SignInState(ServerRole role, int day)
+        {
+            int n = Array.IndexOf(SignInDays, day);
+            if (n < 0)
+                return GetAwardState.ACT_AWARD_STATE_UNKOWN;
+            if (role.SignedIn.Contains(day))
+                return GetAwardState.ACT_AWARD_STATE_GOT;
+            if (n == role.SignedIn.Count && role.LastSignIn != DateTime.UtcNow.Date)
+                return GetAwardState.ACT_AWARD_STATE_CAN;
+            return GetAwardState.ACT_AWARD_STATE_CANNOT;
         }
 
         /// <summary>
@@ -86,5 +172,8 @@ namespace GameServerStandIn
     {
         // The first top-up gift has been claimed.
         public bool FirstChargeClaimed;
+        // The sign-in days claimed, in order, and the date of the last claim.
+        public readonly System.Collections.Generic.List<int> SignedIn = new System.Collections.Generic.List<int>();
+        public DateTime LastSignIn;
     }
 }
