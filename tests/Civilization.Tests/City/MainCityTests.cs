@@ -11,7 +11,7 @@ namespace Civilization.Tests.City
     /// buildings and the panels they open, against the city the server holds.
     /// </summary>
     [Collection("Game")]
-    public class MainCityTests
+    public class MainCityTests : IDisposable
     {
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
@@ -21,6 +21,8 @@ namespace Civilization.Tests.City
         private const int InfantryChunk = 3;
         private const int InfantryCamp = 2;
         private const int TechChunk = 4;
+        private const int FarmChunk = 5;
+        private const string SpeedUp = "UICamera/BuildSpeedUpPanel(Clone)/";
         private const string Technology = "UICamera/TechnologyPanel(Clone)/";
 
         private readonly RunningGame game;
@@ -28,6 +30,17 @@ namespace Civilization.Tests.City
         public MainCityTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>
+        /// Back to the world through the HUD's city button, as the other tests expect to find the game.
+        /// </summary>
+        public void Dispose()
+        {
+            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
+                return;
+            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
         }
 
         private ServerRole Role
@@ -191,7 +204,7 @@ namespace Civilization.Tests.City
         }
 
         [Fact]
-        public void CancelAnUpgradeFromItsMenuGivesTheCostBack()
+        public void ALongUpgradeShowsInTheSpeedUpPanelAndItsCancelGivesTheCostBack()
         {
             EnterCity();
             // A level 2 centre: its next upgrade runs longer than a free finish covers.
@@ -203,12 +216,26 @@ namespace Civilization.Tests.City
             }
             int level = Building(TechChunk).Level;
             long wood = ServerWorld.ResourceOf(Role, 2);
-            UpgradeFromMenu("Build_16_1", TechChunk);
+            long end = UpgradeFromMenu("Build_16_1", TechChunk).TimerEnd;
             Assert.Equal(wood - ServerWorld.BuildCost(level + 1, 2), ServerWorld.ResourceOf(Role, 2));
+            Assert.True(end - ServerWorld.Now() > ServerWorld.FREE_SPEED_UP_SECONDS);
 
-            string menu = TapBuilding("Build_16_1");
-            Assert.Contains("Func_1_", menu);
+            // The speed-up panel shows the upgrade; its free finish is out of reach.
+            string menu = string.Empty;
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_16_1")).Contains("Func_1_"), 30), menu);
             Assert.DoesNotContain("Func_2_", menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 1) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(SpeedUp + "TileInfo").Contains("LeftTime"), 30), game.Tree("UICamera"));
+            string panel = game.Tree(SpeedUp + "TileInfo");
+            Assert.Contains("Name \"BuildName_16   " + level + " ->" + (level + 1) + "\"", panel);
+            Assert.Matches("LeftTime \"[0-9:]+\"", panel);
+            game.Run("click " + SpeedUp + "TileInfo/CImageGray");
+            game.Frames(10);
+            Assert.Equal(end, Building(TechChunk).TimerEnd);
+            if (game.Tree("UICamera").Contains("BuildSpeedUpPanel"))
+                game.Run("click " + SpeedUp + "Close");
+
+            menu = TapBuilding("Build_16_1");
             game.Run("click " + BuildFunc + FuncPath(menu, 13) + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
             game.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
@@ -220,6 +247,32 @@ namespace Civilization.Tests.City
             // The menu offers the upgrade again.
             Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_16_1")).Contains("Func_2_"), 30), menu);
             game.Run("click " + BuildFunc.Replace("Root/", "BG"));
+        }
+
+        [Fact]
+        public void BuildOnAnEmptyPlot()
+        {
+            EnterCity();
+            if (Building(FarmChunk) == null)
+            {
+                long stone = ServerWorld.ResourceOf(Role, 4);
+                game.Run("click BuildRoot/Chunk_" + FarmChunk);
+                Assert.True(game.FramesUntil(() => game.Tree(Upgrade + "FF/CanLevel").Contains("CButton"), 30), game.Tree("UICamera"));
+                Assert.Contains("BuildName_8", game.Tree(Upgrade.TrimEnd('/')));
+                game.Run("click " + Upgrade + "FF/CanLevel/CButton");
+                Assert.True(game.FramesUntil(() => Building(FarmChunk) != null, 60));
+                Assert.Equal(0, Building(FarmChunk).Level);
+                Assert.Equal(stone - ServerWorld.BuildCost(1, 4), ServerWorld.ResourceOf(Role, 4));
+                game.Run("click " + Upgrade + "Close");
+            }
+            // The new building stands on its plot; done or not, a tap on it takes it to level 1.
+            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_8_"), 60), game.Tree("BuildRoot"));
+            if (Building(FarmChunk).Level == 0)
+            {
+                game.Run("click BuildRoot/Build_8_1");
+                Assert.True(game.FramesUntil(() => Building(FarmChunk).Level == 1, 60));
+            }
+            Assert.Equal(0, Building(FarmChunk).TimerEnd);
         }
 
         /// <summary>The menu entry of a function, as Func_id_index.</summary>
