@@ -17,6 +17,7 @@ namespace GameServerStandIn
         {
             public long Id;
             public int Channel;
+            public string Key;
             public readonly List<ChatSession> Members = new List<ChatSession>();
             // The room's last lines, each as S2C_SignalMsgChat carries it.
             public readonly List<VarStore> Lines = new List<VarStore>();
@@ -51,6 +52,8 @@ namespace GameServerStandIn
         private readonly Dictionary<string, ChatRoom> mRoomKeys = new Dictionary<string, ChatRoom>();
         private readonly Dictionary<long, ChatRoom> mRooms = new Dictionary<long, ChatRoom>();
         private readonly Dictionary<int, ChatRoom> mChannels = new Dictionary<int, ChatRoom>();
+        // Rooms of one group on a channel, by "channel:group".
+        private readonly Dictionary<string, ChatRoom> mGroupRooms = new Dictionary<string, ChatRoom>();
         private readonly List<ChatSession> mSessions = new List<ChatSession>();
         // The profile string each role's client last gave the game server (ChatContentInfo.ExtraData).
         private readonly Dictionary<ServerRole, string> mRoleInfo = new Dictionary<ServerRole, string>();
@@ -146,6 +149,32 @@ namespace GameServerStandIn
         /// </summary>
         public string IssueRoom(int channel)
         {
+            return IssueRoom(channel, string.Empty);
+        }
+
+        /// <summary>
+        /// The string that lets a logged-in client into the room of one group (an alliance) on
+        /// the channel; rooms of other groups have strings of their own.
+        /// </summary>
+        public string IssueRoom(int channel, string group)
+        {
+            if (!string.IsNullOrEmpty(group))
+            {
+                lock (mLock)
+                {
+                    ChatRoom room;
+                    string name = channel + ":" + group;
+                    if (!mGroupRooms.TryGetValue(name, out room))
+                    {
+                        room = new ChatRoom { Id = mNextRoomId++, Channel = channel };
+                        mGroupRooms.Add(name, room);
+                        mRooms.Add(room.Id, room);
+                        room.Key = "room:" + Guid.NewGuid().ToString("N");
+                        mRoomKeys.Add(room.Key, room);
+                    }
+                    return room.Key;
+                }
+            }
             lock (mLock)
             {
                 ChatRoom room;

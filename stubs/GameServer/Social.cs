@@ -57,6 +57,8 @@ namespace GameServerStandIn
         private const int NOT_IN_BLACK = 1;
 
         // 111 sub-requests and their 208 answers (ChatLogic).
+        // The alliance channel (ChatTypeData.CHATROOMTYPE_GUILD).
+        private const int CHANNEL_GUILD = 3;
         private const int CHAT_UID_BY_NAME = 1;
         private const int CHAT_WORLD = 2;
         private const int CHAT_WORLD_HEARD = 3;
@@ -221,7 +223,8 @@ namespace GameServerStandIn
         #region Chat
 
         /// <summary>
-        /// 111: 0 the role's chat login (its profile string kept for its lines), 1 a role's uid by
+        /// 111: 0 the role's chat login (its profile string kept for its lines) and rooms (the
+        /// world's, and its alliance's when it has one), 1 a role's uid by
         /// name, 2 leave to speak in the world room, 3 a world line heard, 4 leave to speak in the
         /// area room, 10 a translation used.
         /// </summary>
@@ -233,6 +236,16 @@ namespace GameServerStandIn
                 case 0:
                     mChat.SetRoleInfo(role, args.GetCount() > 1 ? args.GetString(1) : string.Empty);
                     OnChatRoom(session, args);
+                    // A member of an alliance also gets its alliance's room.
+                    string guild = PropString(role, "GuildName");
+                    if (!string.IsNullOrEmpty(guild))
+                    {
+                        VarStore room = VarStore.CreateVarStore();
+                        room.AddInt(1);
+                        room.AddInt(CHANNEL_GUILD);
+                        room.AddString(mChat.IssueRoom(CHANNEL_GUILD, guild));
+                        SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM, room);
+                    }
                     break;
                 case CHAT_UID_BY_NAME:
                     {

@@ -105,5 +105,34 @@ namespace Civilization.Tests.Social
                 Assert.True(game.Server.Chat.LettersTo(uid).Last().Delivered);
             }
         }
+    
+
+        [Fact]
+        public void AllianceRoomIsHeardByItsMembersOnly()
+        {
+            game.InGame();
+            using (OtherPlayer outsider = new OtherPlayer(game.Server, "room-out", "RoomOut"))
+            {
+                foreach (string name in new[] { "RoomA", "RoomB" })
+                {
+                    using (new OtherPlayer(game.Server, "room-" + name, name))
+                    {
+                    }
+                    game.Server.World.FindRole(name).SetProp("GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, "Otters");
+                }
+                using (OtherPlayer a = new OtherPlayer(game.Server, "room-RoomA", "RoomA"))
+                using (OtherPlayer b = new OtherPlayer(game.Server, "room-RoomB", "RoomB"))
+                {
+                    a.EnterRoom(3);
+                    b.EnterRoom(3);
+                    a.Say(3, "otters only");
+                    Assert.True(game.FramesUntil(() => { b.Pump(); return b.RoomLines.Any(l => l.GetString(4) == "otters only"); }, 200));
+                    Assert.Equal(3, b.RoomLines.Last().GetInt(1));
+                    a.Say("everyone");
+                    Assert.True(game.FramesUntil(() => { outsider.Pump(); return outsider.RoomLines.Any(l => l.GetString(4) == "everyone"); }, 200));
+                    Assert.DoesNotContain(outsider.RoomLines, l => l.GetString(4) == "otters only");
+                }
+            }
+        }
     }
 }

@@ -22,7 +22,8 @@ namespace Civilization.Tests.Social
         private readonly NetChatConnect mChat = new NetChatConnect();
         private readonly List<KeyValuePair<int, VarStore>> mEvents = new List<KeyValuePair<int, VarStore>>();
         private bool mChatIn;
-        private long mRoomId;
+        // The rooms it is in, by channel.
+        private readonly Dictionary<int, long> mRooms = new Dictionary<int, long>();
         // The profile string its lines and letters carry (ChatContentInfo.ExtraData's layout).
         private string mInfo;
 
@@ -59,7 +60,7 @@ namespace Civilization.Tests.Social
             mChat.RegistCallback(S2CChatMsgType.S2C_OnLineSecretChat, args => Letters.Add(args.Clone()));
             mChat.RegistCallback(S2CChatMsgType.S2C_OffLineSecretChat, args => KeptLetters.Add(args.Clone()));
             mChat.RegistCallback(S2CChatMsgType.S2C_SignalMsgChat, args => RoomLines.Add(args.Clone()));
-            mChat.RegistCallback(S2CChatMsgType.S2C_EnterRoom, args => mRoomId = args.GetInt64(2));
+            mChat.RegistCallback(S2CChatMsgType.S2C_EnterRoom, args => mRooms[args.GetInt(1)] = args.GetInt64(2));
 
             bool connected = false;
             mSock.RegistCallBack(NetEventCode.on_connected, args => connected = true);
@@ -92,14 +93,35 @@ namespace Civilization.Tests.Social
             VarStore enter = VarStore.CreateVarStore();
             enter.AddString(roomKey);
             Assert.True(mChat.Send(C2SChatMsgType.C2S_EnterRoom, enter));
-            Until(() => mRoomId != 0);
+            Until(() => mRooms.ContainsKey(1));
+        }
+
+        /// <summary>
+        /// Enters the room of the channel whose key the game server names next (the alliance's
+        /// comes after the world's).
+        /// </summary>
+        public void EnterRoom(int channel)
+        {
+            VarStore key = TakeCustom(208);
+            Assert.Equal(1, key.GetInt(2));
+            Assert.Equal(channel, key.GetInt(3));
+            VarStore enter = VarStore.CreateVarStore();
+            enter.AddString(key.GetString(4));
+            Assert.True(mChat.Send(C2SChatMsgType.C2S_EnterRoom, enter));
+            Until(() => mRooms.ContainsKey(channel));
         }
 
         /// <summary>A line in the world room.</summary>
         public void Say(string content)
         {
+            Say(1, content);
+        }
+
+        /// <summary>A line in the room of the channel.</summary>
+        public void Say(int channel, string content)
+        {
             VarStore line = VarStore.CreateVarStore();
-            line.AddInt64(mRoomId);
+            line.AddInt64(mRooms[channel]);
             line.AddString(content);
             line.AddString(string.Empty);
             Assert.True(mChat.Send(C2SChatMsgType.C2S_SignalRoomChat, line));
