@@ -628,6 +628,17 @@ namespace GameServerStandIn
         {
             ServerCity city = CityOf(session.Role);
             int op = args.GetInt(0);
+            if (op == 3)
+            {
+                // The reserves asked by the army panel: 204 (4, the city, infantry, cavalry, archers).
+                VarStore reserves = VarStore.CreateVarStore();
+                reserves.AddInt(4);
+                reserves.AddString(city.Uid);
+                for (int redif = 101; redif <= 103; redif++)
+                    reserves.AddInt64(city.Reserves[redif]);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, reserves);
+                return;
+            }
             int type = args.GetInt(1);
             if (args.GetString(2) != city.Uid)
             {

@@ -125,6 +125,8 @@ namespace GameServerStandIn
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
+        // The role's armies, in the army view (Army.cs).
+        partial void ArmyViews(GameSession session);
         partial void RankAddress(ref string address);
 
         /// <summary>
@@ -360,6 +362,7 @@ namespace GameServerStandIn
                 session.Send(NetEventCode.on_create_view, create);
             }
             EnterViews(session);
+            ArmyViews(session);
 
             PrepareSocial(role);
             VarStore obj = VarStore.CreateVarStore();

@@ -283,7 +283,7 @@ namespace Civilization.GameLogic.Service
             this.panel = Helper.GUI.ShowPanel<FormationPanel>(varStore);
             if (this.panel != null)
             {
-                this.panel.AddEventListener(0x17be4, new OnBubbleEventHandler(this.OnPanelShow));
+                this.panel.AddEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
                 this.panel.AddEventListener(0x3e9, new OnBubbleEventHandler(this.OnShowHeroInfo));
                 this.panel.AddEventListener(0x3eb, new OnBubbleEventHandler(this.SendAddGeneral));
                 this.panel.AddEventListener(0x3ec, new OnBubbleEventHandler(this.SendChangeGeneral));
@@ -887,7 +887,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (this.panel != null)
                 {
-                    this.panel.RemoveEventListener(0x17be4, new OnBubbleEventHandler(this.OnPanelShow));
+                    this.panel.RemoveEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
                     this.panel.RemoveEventListener(0x3e9, new OnBubbleEventHandler(this.OnShowHeroInfo));
                     this.panel.RemoveEventListener(0x3eb, new OnBubbleEventHandler(this.SendAddGeneral));
                     this.panel.RemoveEventListener(0x3ec, new OnBubbleEventHandler(this.SendChangeGeneral));
