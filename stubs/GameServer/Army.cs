@@ -55,6 +55,7 @@ namespace GameServerStandIn
         partial void ServeArmy()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT] = OnArmy;
+            ServeReports();
         }
 
         /// <summary>
@@ -90,11 +91,13 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Puts the role's armies in the army view made at entry, and its army limit on the role.
+        /// Puts the role's armies in the army view made at entry, its army limit on the role, and its
+        /// table of battle reports.
         /// </summary>
         partial void ArmyViews(GameSession session)
         {
             session.Role.SetProp("CreateArmyMaxCounts", VAR_TYPE.VAR_TYPE_INT, ARMY_LIMIT);
+            ReportTable(session.Role);
             foreach (ServerViewObj army in ArmiesOf(session.Role).Armies)
                 SendViewAdd(session, DataViewNameDefine.VIEWPORT_ARMY, army);
         }
