@@ -1,3 +1,4 @@
+using Civilization.GameLogic.Manager;
 using Civilization.Tests.Support;
 using Xunit;
 
@@ -34,6 +35,27 @@ namespace Civilization.Tests.Hud
             game.Run("click UICamera/PlayerResInfoPanel(Clone)/Bg/CloseBtn");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("PlayerResInfoPanel(Clone)"), 60));
             Assert.Contains("MainPanel(Clone)", game.Tree("UICamera"));
+        }
+    
+
+        /// <summary>
+        /// The HUD's city button leads into the main city, where the HUD shows its city side, and
+        /// the same button leads back out to the world map.
+        /// </summary>
+        [Fact]
+        public void TheCityButtonGoesIntoTheMainCityAndBackToTheWorld()
+        {
+            World.WorldSceneTests.ToWorld(game);
+            int mark = game.Log.Length;
+            game.Run("click " + Hud + "/RightBottomPart/CityButton");
+            Assert.True(game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainCityScene && game.Tree(Hud + "/LeftTopPart").Contains("maincitynode"), 300), game.Tree("UICamera"));
+            // The city is up once its scene has loaded and the cloud cover has drawn back.
+            Assert.True(game.FramesUntil(() => game.Log.IndexOf("OnLoadMainCitySceneComplete", mark) >= 0, 300));
+            game.Frames(150);
+
+            game.Run("click " + Hud + "/RightBottomPart/CityButton");
+            Assert.True(game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && game.Tree(Hud + "/LeftTopPart").Contains("worldnode"), 300), game.Tree("UICamera"));
+            Assert.Contains("WorldScenePanel(Clone)", game.Tree("UICamera"));
         }
     }
 }
