@@ -108,6 +108,7 @@ namespace GameServerStandIn
             ServeHeroes();
             ServeProfile();
             ServeArmy();
+            ServeAlliance();
         }
 
         partial void ServeAccount();
@@ -119,6 +120,7 @@ namespace GameServerStandIn
         partial void ServeHeroes();
         partial void ServeProfile();
         partial void ServeArmy();
+        partial void ServeAlliance();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
