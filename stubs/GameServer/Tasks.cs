@@ -57,12 +57,14 @@ namespace GameServerStandIn
         private const int TASK_COLS = 8;
         private const int RED_NOTE_BITS = 64;
 
-        // The main line the server hands out, from the first quest a new role gets. Its ids and
-        // rewards are those of Config/ExtendsXml/TaskMain.xml and Reward.xml.
+        // The quest lines the server hands out: a new role gets the first quest of each line (one
+        // no other quest leads to). Their ids and rewards are those of
+        // Config/ExtendsXml/TaskMain.xml and Reward.xml.
         public static readonly ServerQuest[] Quests =
         {
             new ServerQuest { Id = 1001, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 1, RewardProp = "PlayerExp", RewardCount = 50, Next = 1002 },
             new ServerQuest { Id = 1002, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 100, Next = 0 },
+            new ServerQuest { Id = 1101, Type = TaskTypes.TASK_TYPE_BRANCH, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 40, Next = 0 },
         };
 
         // 128's seven-day login sub-commands (CS_LOGIN_REWARD): the list, a day's claim.
@@ -81,6 +83,7 @@ namespace GameServerStandIn
         public static readonly ServerAchievement[] Achievements =
         {
             new ServerAchievement { Id = 1, CountedProp = "Level", StageTotals = new[] { 1, 2 }, RewardProp = "PlayerExp", RewardCount = 30 },
+            new ServerAchievement { Id = 2, CountedProp = "Level", StageTotals = new[] { 5 }, RewardProp = "PlayerExp", RewardCount = 60 },
         };
 
         partial void ServeTasks()
@@ -111,7 +114,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Before the role's object goes to the client: a role new to quests gets the first one,
+        /// Before the role's object goes to the client: the day counts among the role's login days;
+        /// a role new to quests and achievements gets their first ones, achievements their progress,
         /// and the red-note record.
         /// </summary>
         partial void TasksEntering(ServerRole role)
@@ -123,15 +127,28 @@ namespace GameServerStandIn
             if (!role.Tables.ContainsKey(TASK_RECORD))
             {
                 ServerTable tasks = new ServerTable { Cols = TASK_COLS };
-                tasks.Rows.Add(QuestRow(role, Quests[0]));
+                foreach (ServerQuest quest in Quests)
+                {
+                    if (!Array.Exists(Quests, q => q.Next == quest.Id))
+                        tasks.Rows.Add(QuestRow(role, quest));
+                }
                 role.Tables[TASK_RECORD] = tasks;
             }
-            if (!role.Tables.ContainsKey(ACHIEVEMENT_RECORD))
+            ServerTable achievements;
+            if (!role.Tables.TryGetValue(ACHIEVEMENT_RECORD, out achievements))
             {
-                ServerTable achievements = new ServerTable { Cols = ACHIEVEMENT_COLS };
+                achievements = new ServerTable { Cols = ACHIEVEMENT_COLS };
                 foreach (ServerAchievement achievement in Achievements)
                     achievements.Rows.Add(AchievementRow(role, achievement, 1));
                 role.Tables[ACHIEVEMENT_RECORD] = achievements;
+            }
+            // A stage not yet rewarded has its progress read again from the role.
+            for (int i = 0; i < achievements.Rows.Count; i++)
+            {
+                VarStore row = achievements.Rows[i];
+                ServerAchievement achievement = Array.Find(Achievements, a => a.Id == row.GetInt(0));
+                if (achievement != null && row.GetInt(2) != (int)AchievementState.ACHIEVEMENT_STATE_AWD_RECIEVE)
+                    achievements.Rows[i] = AchievementRow(role, achievement, row.GetInt(1));
             }
             if (!role.Tables.ContainsKey(RED_NOTE_RECORD))
             {

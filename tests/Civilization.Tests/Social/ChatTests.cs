@@ -32,8 +32,7 @@ namespace Civilization.Tests.Social
             {
                 ServerRole role = game.Server.World.FindRole(API.Role.Name);
                 int used = Prop(role, "WorldChatCount");
-                // The HUD's chat button opens the panel so.
-                API.UIService.Open<ChatPanelService>(null);
+                Hud.Click(game, Hud.Chat);
                 Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/ChatPanel(Clone)") != null, 30));
                 game.Run("type UICamera/ChatPanel(Clone)/Right/Input/CInputField hello room");
                 game.Run("click UICamera/ChatPanel(Clone)/Right/Input/SendBtn");
@@ -104,6 +103,35 @@ namespace Civilization.Tests.Social
                 Assert.Equal("LetterBeta", kept.GetString(2));
                 Assert.Equal("while you were out", kept.GetString(4));
                 Assert.True(game.Server.Chat.LettersTo(uid).Last().Delivered);
+            }
+        }
+    
+
+        [Fact]
+        public void AllianceRoomIsHeardByItsMembersOnly()
+        {
+            game.InGame();
+            using (OtherPlayer outsider = new OtherPlayer(game.Server, "room-out", "RoomOut"))
+            {
+                foreach (string name in new[] { "RoomA", "RoomB" })
+                {
+                    using (new OtherPlayer(game.Server, "room-" + name, name))
+                    {
+                    }
+                    game.Server.World.FindRole(name).SetProp("GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, "Otters");
+                }
+                using (OtherPlayer a = new OtherPlayer(game.Server, "room-RoomA", "RoomA"))
+                using (OtherPlayer b = new OtherPlayer(game.Server, "room-RoomB", "RoomB"))
+                {
+                    a.EnterRoom(3);
+                    b.EnterRoom(3);
+                    a.Say(3, "otters only");
+                    Assert.True(game.FramesUntil(() => { b.Pump(); return b.RoomLines.Any(l => l.GetString(4) == "otters only"); }, 200));
+                    Assert.Equal(3, b.RoomLines.Last().GetInt(1));
+                    a.Say("everyone");
+                    Assert.True(game.FramesUntil(() => { outsider.Pump(); return outsider.RoomLines.Any(l => l.GetString(4) == "everyone"); }, 200));
+                    Assert.DoesNotContain(outsider.RoomLines, l => l.GetString(4) == "otters only");
+                }
             }
         }
     }
