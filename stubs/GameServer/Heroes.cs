@@ -93,6 +93,8 @@ namespace GameServerStandIn
         // 232's first value when fragments made a hero (GeneralInfoService).
         private const int FRAGMENT_COMBINED = 0;
 
+        // The troop a new hero leads (Config/Xml/SoldierSubTypeLv.json: sub-type 11, level 1).
+        private const int SOLDIER_LV_TYPE = 1101;
         // The level a new hero may reach before it breaks through (its BreachLevel).
         public const int HERO_LEVEL_CAP = 5;
         // The row of Config/Xml/HeroPropPack.json that says what a level adds to a hero's stats,
@@ -228,6 +230,7 @@ namespace GameServerStandIn
             hero.SetProp("Stage", VAR_TYPE.VAR_TYPE_INT, 0);
             hero.SetProp("CharacterSuitID", VAR_TYPE.VAR_TYPE_INT, cfg.Suit);
             hero.SetProp("SoldierType", VAR_TYPE.VAR_TYPE_INT, cfg.SoldierType);
+            hero.SetProp("SoldierLvType", VAR_TYPE.VAR_TYPE_INT, SOLDIER_LV_TYPE);
             hero.SetProp("Atk", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Atk);
             hero.SetProp("Def", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Def);
             hero.SetProp("Develop", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Develop);
