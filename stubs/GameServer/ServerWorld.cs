@@ -109,6 +109,7 @@ namespace GameServerStandIn
             ServeProfile();
             ServeArmy();
             ServeAlliance();
+            ServeAssist();
         }
 
         partial void ServeAccount();
@@ -121,6 +122,7 @@ namespace GameServerStandIn
         partial void ServeProfile();
         partial void ServeArmy();
         partial void ServeAlliance();
+        partial void ServeAssist();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
