@@ -649,14 +649,6 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         void OnCityRecordChange(RecordMode mode, Record<City> record, City item, int row)
         {
-            // The rows the first query finds are taken as added, as Start expects of them.
-            if (mode == RecordMode.INIT)
-            {
-                for (int i = 0; i < record.Data.Count; i++)
-                {
-                    OnCityRecordChange(RecordMode.ADD, record, record.Data[i], i);
-                }
-            }
             if (mode == RecordMode.ADD)
             {
                 if (item.nMainCity)
