@@ -67,7 +67,8 @@ namespace Civilization.Core.Net
         }
 
         /// <summary>
-        /// Reads the whole table as it stands now and tells INIT.
+        /// Reads the whole table as it stands now, tells each row found as ADD (so that callbacks
+        /// registered before the query see the rows already there), then INIT.
         /// </summary>
         public void QueryData()
         {
@@ -81,6 +82,10 @@ namespace Civilization.Core.Net
                 {
                     m_data.Add(ReadRow(record, row));
                 }
+            }
+            for (int row = 0; row < m_data.Count; row++)
+            {
+                SendCallFunc(RecordMode.ADD, this, m_data[row], row);
             }
             SendCallFunc(RecordMode.INIT, this, default(T), -1);
         }
@@ -252,7 +257,8 @@ namespace Civilization.Core.Net
         }
 
         /// <summary>
-        /// Reads the whole table as it stands now and tells INIT.
+        /// Reads the whole table as it stands now, tells each row found as ADD (so that callbacks
+        /// registered before the query see the rows already there), then INIT.
         /// </summary>
         public void QueryData()
         {
@@ -266,6 +272,10 @@ namespace Civilization.Core.Net
                 {
                     m_data.Add(ReadRow(record, row));
                 }
+            }
+            for (int row = 0; row < m_data.Count; row++)
+            {
+                SendCallFunc(RecordMode.ADD, m_data[row], row);
             }
             SendCallFunc(RecordMode.INIT, default(T), -1);
         }
