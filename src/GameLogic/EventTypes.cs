@@ -45,7 +45,7 @@ namespace Civilization.GameLogic
         public const int Buy_PASS_RIGHT = BuyPassRightPanel.BUYPASSRIGHT;
 
         public const int SELECTEDCITY = 1;
-        public const int CLICK_PAYMENTPANEL = 2;
+        public const int CLICK_PAYMENTPANEL = UI.MainPanel.CLICK_SHOP;
         public const int RES_INFO = 3;
         public const int CLICK_WORLDATTITUDE = 4;
         public const int OPEN_WORLDMAPPANEL = 5;

@@ -176,6 +176,7 @@ namespace Civilization.GameLogic.Net
                 // 初始化SDK支付
                 LogHelper.Log(" Helper.Sdk.Gamepay.Init");
                 Helper.Sdk.Gamepay.Init();
+                Helper.shopHelper.InitShopData();
 
                 LogHelper.Log("进入游戏采集");
                 Singleton<GameDataCollection>.Instance.DataCollect(GameNetData.ServerId, GameNetData.ServerIp, GameNetData.SnailAccount, GameNetData.RoleName);

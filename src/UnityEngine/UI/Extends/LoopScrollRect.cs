@@ -133,6 +133,18 @@ namespace UnityEngine.UI.Extends
             onValueChanged.AddListener(OnScrollValueChanged);
         }
 
+        /// <summary>
+        /// Objects set with no refill after them come in as rows at the end of the frame, as rows
+        /// come in while the list has room for them.
+        /// </summary>
+        protected virtual void LateUpdate()
+        {
+            if (!mFilling && objectsToFill != null && mCells.Count < objectsToFill.Count && ScrollCellClass != null)
+            {
+                FillCells();
+            }
+        }
+
         public void SetCellClass<T>() where T : ScrollCellBase
         {
             ScrollCellClass = typeof(T);
