@@ -1,9 +1,10 @@
-// Stand-in for the game's server: the shop and welfare messages (see Program.cs).
+// Stand-in for the game's server: the shop, welfare, daily sign-in and activity hall messages (see Program.cs).
 using System;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
+using Civilization.GameLogic.Service;
 
 namespace GameServerStandIn
 {
@@ -15,7 +16,7 @@ namespace GameServerStandIn
 
         partial void ServeShop()
         {
-            // 128's welfare sub-commands (CS_CUSTOM_FUN); the seven-day ones are Tasks.cs's.
+            // 128's sign-in and welfare sub-commands; the seven-day ones are Tasks.cs's.
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD] = OnWelfare;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY] = OnActivity;
         }
@@ -27,17 +28,32 @@ namespace GameServerStandIn
         public const string SIGN_IN_ITEM = "Exp1001";
 
         /// <summary>
-        /// 118, the activity hall's messages (answered on 215). A lone 0 asks for the sign-in
-        /// list, 1 with a day's id claims it; 0 with the hall's cycle asks for the hall's
-        /// activities, of which none runs on this server.
+        /// 118, the activity hall's messages (answered on 215): 0 with the hall's cycle asks for
+        /// the hall's activities, of which none runs on this server.
         /// </summary>
         private void OnActivity(GameSession session, VarStore args)
         {
-            ServerRole role = session.Role;
             int sub = args.GetInt(0);
+            if (sub != 0)
+            {
+                Console.WriteLine("GameServer: activity sub-command " + sub + " not served");
+                return;
+            }
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(sub);
-            if (sub == 0 && args.GetCount() == 1)
+            answer.AddInt(args.GetInt(1));
+            answer.AddInt(0);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_ACTIVITY, answer);
+        }
+
+        /// <summary>
+        /// 128 sub-commands 0 and 1, the daily sign-in: the days' list (the days claimed, then
+        /// each day's id, state and items), and a day's claim (the day, 1 when given, its state).
+        /// </summary>
+        private void SignIn(GameSession session, VarStore args, VarStore answer)
+        {
+            ServerRole role = session.Role;
+            if (args.GetInt(0) == 0)
             {
                 answer.AddInt(role.SignedIn.Count);
                 answer.AddInt(SignInDays.Length);
@@ -47,32 +63,19 @@ namespace GameServerStandIn
                     answer.AddInt((int)SignInState(role, day));
                     answer.AddString(string.Empty);
                 }
-            }
-            else if (sub == 0)
-            {
-                answer.AddInt(args.GetInt(1));
-                answer.AddInt(0);
-            }
-            else if (sub == 1)
-            {
-                int day = args.GetInt(1);
-                bool given = SignInState(role, day) == GetAwardState.ACT_AWARD_STATE_CAN;
-                if (given)
-                {
-                    role.SignedIn.Add(day);
-                    role.LastSignIn = DateTime.UtcNow.Date;
-                    GiveItem(session, SIGN_IN_ITEM, Array.IndexOf(SignInDays, day) + 1);
-                }
-                answer.AddInt(day);
-                answer.AddInt(given ? 1 : 0);
-                answer.AddInt((int)SignInState(role, day));
-            }
-            else
-            {
-                Console.WriteLine("GameServer: activity sub-command " + sub + " not served");
                 return;
             }
-            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_ACTIVITY, answer);
+            int id = args.GetInt(1);
+            bool given = SignInState(role, id) == GetAwardState.ACT_AWARD_STATE_CAN;
+            if (given)
+            {
+                role.SignedIn.Add(id);
+                role.LastSignIn = DateTime.UtcNow.Date;
+                GiveItem(session, SIGN_IN_ITEM, Array.IndexOf(SignInDays, id) + 1);
+            }
+            answer.AddInt(id);
+            answer.AddInt(given ? 1 : 0);
+            answer.AddInt((int)SignInState(role, id));
         }
 
         /// <summary>
@@ -115,7 +118,7 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 128, welfare: the gifts' data (first top-up, growth fund and the two investment
+        /// 128, the daily sign-in (see SignIn) and welfare: the gifts' data (first top-up, growth fund and the two investment
         /// plans), a gift's claim, and the week, month and growth pack lists. Answered on 223
         /// with the sub-command first.
         /// </summary>
@@ -127,6 +130,10 @@ namespace GameServerStandIn
             answer.AddInt(sub);
             switch ((CS_CUSTOM_FUN)sub)
             {
+                case (CS_CUSTOM_FUN)LoginActivityPanelService.CS_LOGIN_REWARD.CS_LOGIN_REWARD_LIST:
+                case (CS_CUSTOM_FUN)LoginActivityPanelService.CS_LOGIN_REWARD.CS_LOGIN_REWARD_GET:
+                    SignIn(session, args, answer);
+                    break;
                 case CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_REWARD_DATA:
                     answer.AddInt(HasPaid(role) ? 1 : 0);
                     answer.AddInt(0);

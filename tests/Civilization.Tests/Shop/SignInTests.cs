@@ -11,8 +11,7 @@ using Xunit;
 namespace Civilization.Tests.Shop
 {
     /// <summary>
-    /// The daily sign-in (job 48): the login activity's list from the server, a day's claim, the
-    /// role's reward and the reward pop-up (job 49).
+    /// The daily sign-in's rules (job 48) and its own panel, the login activity.
     /// </summary>
     [Collection("Game")]
     public class SignInTests
@@ -31,11 +30,9 @@ namespace Civilization.Tests.Shop
             return mGame.Server.World.FindAccount(RunningGame.Account).Roles[0];
         }
 
-        /// <summary>How many of the sign-in's item the role's bag holds on the server.</summary>
         private int Bag(ServerRole role)
         {
-            ServerViewObj item = mGame.Server.World.HeroesOf(role).Items.Find(i => i.GetString("Config") == ServerWorld.SIGN_IN_ITEM);
-            return item == null ? 0 : item.GetInt("Amount");
+            return ActivityHallTests.Bag(mGame, role);
         }
 
         private void Claim(int day)
@@ -43,7 +40,7 @@ namespace Civilization.Tests.Shop
             VarStore store = VarStore.CreateVarStore();
             store.AddInt((int)LoginActivityPanelService.CS_LOGIN_REWARD.CS_LOGIN_REWARD_GET);
             store.AddInt(day);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, store);
             mGame.Frames(10);
         }
 
@@ -80,31 +77,24 @@ namespace Civilization.Tests.Shop
         }
 
         [Fact]
-        public void ClaimingTodaysSignInRewardsTheRoleAndShowsTheRewardPopUp()
+        public void TheLoginActivityPanelListsEachDayInTheServersState()
         {
             mGame.InGame();
             ServerRole role = Role();
-            // A role that signed in today already gets the next day's claim tomorrow.
             role.LastSignIn = default(System.DateTime);
             int signed = role.SignedIn.Count;
-            Assert.True(signed < ServerWorld.SignInDays.Length);
-            int day = ServerWorld.SignInDays[signed];
-            int bag = Bag(role);
 
             API.UIService.Open<LoginActivityPanelService>(null);
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("LoginActivityPanel(Clone)"), 60), mGame.Log);
-            Assert.Contains("btnGetReward", mGame.Tree(Panel));
-            mGame.Run("click " + Panel + "/LoginPart/LoopVerticalScrollRect/Cell(Clone)/btnGetReward");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60));
-            Assert.Contains("NumText \"" + (signed + 1) + "\"", mGame.Tree("UICamera/RewardPanel(Clone)/Content"));
-            Assert.Contains("btnGetReward [button disabled]", mGame.Tree(Panel));
-            Assert.Contains(day, role.SignedIn);
-            Assert.Equal(bag + signed + 1, Bag(role));
-            Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, ServerWorld.SignInState(role, day));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("Cell(Clone)"), 10));
+            string list = Panel + "/LoginPart/LoopVerticalScrollRect/Cell(Clone)";
+            for (int i = 0; i < signed; i++)
+                Assert.Contains("btnGetReward [button disabled]", mGame.Tree(list + "[" + i + "]"));
+            if (signed < ServerWorld.SignInDays.Length)
+                Assert.Contains("btnGetReward [button]", mGame.Tree(list + "[" + signed + "]"));
 
-            mGame.Run("click UICamera/RewardPanel(Clone)/Mask");
             mGame.Run("click " + Panel + "/UIFrame/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("LoginActivityPanel(Clone)") && !mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("LoginActivityPanel(Clone)"), 60), mGame.Tree("UICamera"));
         }
     }
 }
