@@ -50,9 +50,7 @@ namespace Civilization.GameLogic.Service
             // 发送请求.
             VarStore requestData = VarStore.CreateVarStore();
             requestData.AddInt((int)CS_ARMY_REWARD.CS_ARMY_REWARD_LIST);
-            // requestData is built but null is sent, so the list tag added just above never goes
-            // out.
-            Helper.Net.SendCustom((int)CustomMessageId.CS_CUSTOM_MESSAGE_ACTIVITY_REWARD, null);
+            Helper.Net.SendCustom((int)CustomMessageId.CS_CUSTOM_MESSAGE_ACTIVITY_REWARD, requestData);
             return base.Start(varStore);
         }
         public override bool Stop()
