@@ -46,10 +46,10 @@ namespace Civilization.GameLogic
 
         public const int SELECTEDCITY = 1;
         public const int CLICK_PAYMENTPANEL = UI.MainPanel.CLICK_SHOP;
-        public const int RES_INFO = 3;
-        public const int CLICK_WORLDATTITUDE = 4;
-        public const int OPEN_WORLDMAPPANEL = 5;
-        public const int CLICK_MAP_SEARCHPANEL = 6;
+        public const int RES_INFO = UI.MainPanel.CLICK_ResInfo;
+        public const int CLICK_WORLDATTITUDE = UI.MainPanel.CLICK_Trend;
+        public const int OPEN_WORLDMAPPANEL = UI.MainPanel.CLICK_MIP_MAP;
+        public const int CLICK_MAP_SEARCHPANEL = UI.MainPanel.CLICK_SEARCH;
         public const int OPEN_LOCALCITYFLYPANEL = 7;
         public const int BUBBLE_WIND_OPENCOUNTRY = 8;
         public const int VIEW_TASK_DIALOG = 9;
