@@ -110,6 +110,7 @@ namespace GameServerStandIn
             ServeArmy();
             ServeAlliance();
             ServeAssist();
+            ServeTrend();
         }
 
         partial void ServeAccount();
@@ -123,6 +124,7 @@ namespace GameServerStandIn
         partial void ServeArmy();
         partial void ServeAlliance();
         partial void ServeAssist();
+        partial void ServeTrend();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
