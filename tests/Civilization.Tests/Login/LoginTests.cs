@@ -133,13 +133,11 @@ namespace Civilization.Tests.Login
             mGame.LogIn("wanderer", "wanderer-pw");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(create).Contains("ButtonSure"), 300));
             Assert.DoesNotContain("SureAccount", mGame.Tree(create));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(create + "/MapNode/SelectArea").Contains("[toggle on]"), 300));
             ServerRole role = Assert.Single(mGame.Server.World.FindAccount("wanderer").Roles);
             Assert.Null(role.Province);
-
-            mGame.ChooseStartRegion();
-            Assert.True(mGame.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300));
-            Assert.NotNull(role.Province);
-            Assert.Equal(0, Prop(role, "FirstLoginFlag"));
+            Assert.Equal(1, Prop(role, "FirstLoginFlag"));
+            // The shared game goes on with the fixture's role only.
             mGame.AtLogin();
         }
         [Fact]

@@ -77,11 +77,16 @@ namespace Civilization.Tests.Support
             get { lock (mSyncLog) { return mLog.ToString(); } }
         }
 
+        // Frames run so far, and the frame of the fixture's last EnterGame click.
+        private int mFrame;
+        private int mEnterGameFrame = -1000;
+
         /// <summary>Runs frames of 1/30 s, giving the sockets a moment between them.</summary>
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++)
             {
+                mFrame++;
                 Host.Frame(1f / 30f);
                 Thread.Sleep(1);
             }
@@ -125,12 +130,16 @@ namespace Civilization.Tests.Support
 
         /// <summary>
         /// Brings the game to the login panel, through the game's own way back (the settings'
-        /// back to login) when it is in a scene after login.
+        /// back to login) when it is in a scene after login; as for a player, only once the
+        /// scene's loading screen has gone.
         /// </summary>
         public void AtLogin()
         {
             if (Scene != SceneManager.SceneType.LoginScene)
+            {
+                FramesUntil(() => !Tree("UICamera").Contains("LoadingPanel(Clone)"), 300);
                 API.Setting.BackToLogin();
+            }
             if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Tree("UICamera").Contains("LoginPanel(Clone)"), 300))
                 throw new InvalidOperationException("the login panel did not come up: " + Tree("UICamera"));
         }
@@ -150,7 +159,11 @@ namespace Civilization.Tests.Support
             Run("type " + Login + "ChildAccountPanel/AccountInput " + account);
             Run("type " + Login + "ChildAccountPanel/PasswordInput " + password);
             Run("click " + Login + "ChildAccountPanel/SureAccount");
+            // EnterGame takes a click once in 3 s (ButtonCool).
+            if (mFrame - mEnterGameFrame < 100)
+                Frames(100 - (mFrame - mEnterGameFrame));
             Run("click " + Login + "ChildLoginPanel/EnterGame");
+            mEnterGameFrame = mFrame;
         }
 
         /// <summary>
