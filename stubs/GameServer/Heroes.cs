@@ -16,6 +16,7 @@ namespace GameServerStandIn
         public int Index;
         public readonly List<string> PropOrder = new List<string>();
         public readonly Dictionary<string, IVar> Props = new Dictionary<string, IVar>();
+        public readonly Dictionary<string, ServerTable> Tables = new Dictionary<string, ServerTable>();
 
         public void SetProp(string name, VAR_TYPE type, object value)
         {
@@ -77,14 +78,23 @@ namespace GameServerStandIn
         public const int ERROR_ITEM_LACK = 3002;
         public const int ERROR_ITEM_NOT_USABLE = 3003;
         public const int ERROR_HERO_LEVEL_MAX = 3004;
+        public const int ERROR_SKILL_NOT_FOUND = 3005;
 
         // 558's sub-messages (MaterialInfoService.CS_ITEM) and 302's level up by cards.
         private const int ITEM_USE = 1;
         private const int ITEM_DONATE = 3;
         private const int CULTIVATE_LEVEL_UP = 1;
+        private const int CULTIVATE_SKILL_UP = 2;
+        // 346's sub-messages (HeroEquipDataService.HeroEquipC2S) and the hero's table of what it
+        // wears: a row per piece, its slot, its type and the item.
+        private const int EQUIP_ADD = 0;
+        private const int EQUIP_REMOVE = 1;
+        private const string EQUIPMENT_TABLE = "equipment_rec";
         // 232's first value when fragments made a hero (GeneralInfoService).
         private const int FRAGMENT_COMBINED = 0;
 
+        // The troop a new hero leads (Config/Xml/SoldierSubTypeLv.json: sub-type 11, level 1).
+        private const int SOLDIER_LV_TYPE = 1101;
         // The level a new hero may reach before it breaks through (its BreachLevel).
         public const int HERO_LEVEL_CAP = 5;
         // The row of Config/Xml/HeroPropPack.json that says what a level adds to a hero's stats,
@@ -95,6 +105,7 @@ namespace GameServerStandIn
 
         private class HeroConfig
         {
+            public string Skill;
             public int Color;
             public int Suit;
             public int SoldierType;
@@ -107,8 +118,8 @@ namespace GameServerStandIn
         // The heroes this world knows (Config/Xml/Hero.json holds the same rows for the client).
         private static readonly Dictionary<string, HeroConfig> HeroConfigs = new Dictionary<string, HeroConfig>
         {
-            { "Hero1001", new HeroConfig { Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
-            { "Hero1002", new HeroConfig { Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
+            { "Hero1001", new HeroConfig { Skill = "101", Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
+            { "Hero1002", new HeroConfig { Skill = "102", Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
         };
 
         private class Fragment
@@ -124,6 +135,24 @@ namespace GameServerStandIn
             { "Frag1002", new Fragment { Hero = "Hero1002", Need = 10 } },
         };
 
+        // The skill-up card of each hero colour (HeroManager.GetSkillUpMatByColor) and how many a
+        // skill takes from each level to the next (Config/Xml/HeroSkillUpgrade.json, whose rows
+        // also give the top level).
+        private static readonly Dictionary<int, string> SkillCards = new Dictionary<int, string>
+        {
+            { 2, "Skill1002" },
+            { 3, "Skill1003" },
+        };
+        private static readonly int[] SkillUpCards = { 1, 2, 3 };
+
+        // Pieces of equipment and their type; a hero wears one piece of a type (the row of
+        // Config/ExtendsXml/EquipmentEffect.xml).
+        private static readonly Dictionary<string, int> Equipment = new Dictionary<string, int>
+        {
+            { "Equip1001", 1 },
+            { "Equip1002", 1 },
+        };
+
         // Experience cards and the experience each gives (Config/Xml/CardExp.json).
         private static readonly Dictionary<string, int> ExpCards = new Dictionary<string, int>
         {
@@ -137,6 +166,7 @@ namespace GameServerStandIn
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER] = OnItemContainer;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE] = OnHeroCultivate;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT] = OnHeroEquipment;
         }
 
         /// <summary>
@@ -161,9 +191,13 @@ namespace GameServerStandIn
                     heroes = new ServerHeroes();
                     mHeroes.Add(role, heroes);
                     NewHero(role, heroes, "Hero1001");
-                    NewItem(heroes, "Exp1001", 30);
+                    NewItem(heroes, "Exp1001", 40);
                     NewItem(heroes, "Exp1002", 2);
-                    NewItem(heroes, "Frag1002", 25);
+                    NewItem(heroes, "Frag1002", 60);
+                    NewItem(heroes, "Skill1002", 6);
+                    NewItem(heroes, "Skill1003", 5);
+                    NewItem(heroes, "Equip1001", 2);
+                    NewItem(heroes, "Equip1002", 2);
                 }
                 return heroes;
             }
@@ -196,6 +230,7 @@ namespace GameServerStandIn
             hero.SetProp("Stage", VAR_TYPE.VAR_TYPE_INT, 0);
             hero.SetProp("CharacterSuitID", VAR_TYPE.VAR_TYPE_INT, cfg.Suit);
             hero.SetProp("SoldierType", VAR_TYPE.VAR_TYPE_INT, cfg.SoldierType);
+            hero.SetProp("SoldierLvType", VAR_TYPE.VAR_TYPE_INT, SOLDIER_LV_TYPE);
             hero.SetProp("Atk", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Atk);
             hero.SetProp("Def", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Def);
             hero.SetProp("Develop", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Develop);
@@ -204,8 +239,10 @@ namespace GameServerStandIn
             hero.SetProp("DefInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Def);
             hero.SetProp("DevelopInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Develop);
             hero.SetProp("PolicyInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Policy);
+            hero.SetProp("Skill", VAR_TYPE.VAR_TYPE_STRING, cfg.Skill + ":1");
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
+            hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
             heroes.Heroes.Add(hero);
             return hero;
         }
@@ -221,7 +258,7 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// on_view_add: view, item, the item's properties, no tables.
+        /// on_view_add: view, item, the item's properties, then its tables.
         /// </summary>
         private static void SendViewAdd(GameSession session, int view, ServerViewObj obj)
         {
@@ -234,7 +271,15 @@ namespace GameServerStandIn
                 args.AddString(name);
                 args.AddVar(obj.Props[name]);
             }
-            args.AddInt(0);
+            args.AddInt(obj.Tables.Count);
+            foreach (KeyValuePair<string, ServerTable> pair in obj.Tables)
+            {
+                args.AddString(pair.Key);
+                args.AddInt(pair.Value.Cols);
+                args.AddInt(pair.Value.Rows.Count);
+                foreach (VarStore row in pair.Value.Rows)
+                    args.Append(row);
+            }
             session.Send(NetEventCode.on_view_add, args);
         }
 
@@ -324,27 +369,35 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 302, sub-message 1 (LevelUpSubUI): hero, capital type, experience card, amount. The
-        /// cards are spent and their experience raises the hero's level, up to its BreachLevel.
+        /// 302: the sub-message, then its values. 1 (LevelUpSubUI): hero, capital type, experience
+        /// card, amount; the cards are spent and their experience raises the hero's level, up to
+        /// its BreachLevel. 2 (HeroSkillUpPanel): hero, skill, card, amount; the skill-up cards of
+        /// the hero's colour that its skill's level takes are spent and the skill goes up a level,
+        /// answered by 402 (2, the skill, its level).
         /// </summary>
         private void OnHeroCultivate(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
-            if (sub != CULTIVATE_LEVEL_UP)
+            if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
                 Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
                 return;
             }
             ServerHeroes heroes = HeroesOf(session.Role);
             ServerViewObj hero = heroes.FindHero(args.GetString(1));
-            string card = args.GetString(3);
-            int amount = args.GetInt(4);
-            ServerViewObj item = heroes.FindItem(card);
             if (hero == null)
             {
                 SendError(session, ERROR_HERO_NOT_FOUND);
                 return;
             }
+            if (sub == CULTIVATE_SKILL_UP)
+            {
+                SkillUp(session, heroes, hero, args.GetInt(2), args.GetString(3), args.GetInt(4));
+                return;
+            }
+            string card = args.GetString(3);
+            int amount = args.GetInt(4);
+            ServerViewObj item = heroes.FindItem(card);
             if (!ExpCards.ContainsKey(card) || amount <= 0 || item == null || item.GetInt("Amount") < amount)
             {
                 SendError(session, ERROR_ITEM_LACK);
@@ -357,6 +410,122 @@ namespace GameServerStandIn
             }
             SpendItem(session, heroes, item, amount);
             GainExp(session, hero, (long)ExpCards[card] * amount);
+        }
+
+        private static void SkillUp(GameSession session, ServerHeroes heroes, ServerViewObj hero, int skill, string card, int amount)
+        {
+            string[] held = hero.GetString("Skill").Split(':');
+            if (held.Length < 2 || held[0] != skill.ToString())
+            {
+                SendError(session, ERROR_SKILL_NOT_FOUND);
+                return;
+            }
+            int level = int.Parse(held[1]);
+            if (level >= SkillUpCards.Length)
+            {
+                SendError(session, ERROR_HERO_LEVEL_MAX);
+                return;
+            }
+            string cardOfColour;
+            ServerViewObj item = heroes.FindItem(card);
+            int need = SkillUpCards[level - 1];
+            if (!SkillCards.TryGetValue(hero.GetInt("Color"), out cardOfColour) || card != cardOfColour || amount != need
+                || item == null || item.GetInt("Amount") < need)
+            {
+                SendError(session, ERROR_ITEM_LACK);
+                return;
+            }
+            SpendItem(session, heroes, item, need);
+            level++;
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "Skill", VAR_TYPE.VAR_TYPE_STRING, held[0] + ":" + level);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(CULTIVATE_SKILL_UP);
+            answer.AddInt(skill);
+            answer.AddInt(level);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+        }
+
+        /// <summary>
+        /// 346: the sub-message, the hero, the piece. Adding takes the piece from the bag and puts
+        /// it on the hero, in place of (and back to the bag) what it wore of that type; removing
+        /// puts a worn piece back in the bag. The hero's equipment_rec follows
+        /// (on_viewobj_record_add_row / on_viewobj_record_remove_row).
+        /// </summary>
+        private void OnHeroEquipment(GameSession session, VarStore args)
+        {
+            int sub = args.GetInt(0);
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj hero = heroes.FindHero(args.GetString(1));
+            string piece = args.GetString(2);
+            int type;
+            if (hero == null)
+            {
+                SendError(session, ERROR_HERO_NOT_FOUND);
+                return;
+            }
+            if (!Equipment.TryGetValue(piece, out type))
+            {
+                SendError(session, ERROR_ITEM_NOT_USABLE);
+                return;
+            }
+            ServerTable worn = hero.Tables[EQUIPMENT_TABLE];
+            int row = worn.Rows.FindIndex(r => r.GetInt(1) == type);
+            switch (sub)
+            {
+                case EQUIP_ADD:
+                    ServerViewObj item = heroes.FindItem(piece);
+                    if (item == null)
+                    {
+                        SendError(session, ERROR_ITEM_LACK);
+                        return;
+                    }
+                    SpendItem(session, heroes, item, 1);
+                    if (row >= 0)
+                        TakeOff(session, heroes, hero, row);
+                    VarStore added = VarStore.CreateVarStore();
+                    added.AddInt(type);
+                    added.AddInt(type);
+                    added.AddString(piece);
+                    worn.Rows.Add(added);
+                    VarStore add = VarStore.CreateVarStore();
+                    add.AddInt(DataViewNameDefine.VIEWPORT_HERO);
+                    add.AddInt(hero.Index);
+                    add.AddString(EQUIPMENT_TABLE);
+                    add.AddInt(worn.Rows.Count - 1);
+                    add.AddInt(1);
+                    add.Append(added);
+                    session.Send(NetEventCode.on_viewobj_record_add_row, add);
+                    break;
+                case EQUIP_REMOVE:
+                    if (row < 0 || worn.Rows[row].GetString(2) != piece)
+                    {
+                        SendError(session, ERROR_ITEM_LACK);
+                        return;
+                    }
+                    TakeOff(session, heroes, hero, row);
+                    break;
+                default:
+                    Console.WriteLine("GameServer: equipment sub-message " + sub + " not served");
+                    break;
+            }
+        }
+
+        private static void TakeOff(GameSession session, ServerHeroes heroes, ServerViewObj hero, int row)
+        {
+            ServerTable worn = hero.Tables[EQUIPMENT_TABLE];
+            string piece = worn.Rows[row].GetString(2);
+            worn.Rows.RemoveAt(row);
+            VarStore remove = VarStore.CreateVarStore();
+            remove.AddInt(DataViewNameDefine.VIEWPORT_HERO);
+            remove.AddInt(hero.Index);
+            remove.AddString(EQUIPMENT_TABLE);
+            remove.AddInt(row);
+            session.Send(NetEventCode.on_viewobj_record_remove_row, remove);
+            ServerViewObj item = heroes.FindItem(piece);
+            if (item != null)
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_MATERIAL, item, "Amount", VAR_TYPE.VAR_TYPE_INT, item.GetInt("Amount") + 1);
+            else
+                SendViewAdd(session, DataViewNameDefine.VIEWPORT_MATERIAL, NewItem(heroes, piece, 1));
         }
 
         private static bool CanGainExp(ServerViewObj hero)

@@ -106,6 +106,10 @@ namespace GameServerStandIn
             ServeShop();
             ServeTasks();
             ServeHeroes();
+            ServeProfile();
+            ServeArmy();
+            ServeAlliance();
+            ServeAssist();
         }
 
         partial void ServeAccount();
@@ -115,6 +119,10 @@ namespace GameServerStandIn
         partial void ServeShop();
         partial void ServeTasks();
         partial void ServeHeroes();
+        partial void ServeProfile();
+        partial void ServeArmy();
+        partial void ServeAlliance();
+        partial void ServeAssist();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);

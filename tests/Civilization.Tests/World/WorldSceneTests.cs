@@ -42,7 +42,7 @@ namespace Civilization.Tests.World
             ToWorld(game);
             ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && c.Main);
             Assert.NotNull(city);
-            Assert.Equal(new IntVector2(city.X, city.Y), API.Role.MainCityPos);
+            Assert.True(new IntVector2(city.X, city.Y) == API.Role.MainCityPos, API.Role.Name + " at " + API.Role.MainCityPos + "; " + string.Join(", ", game.Server.World.WorldCities().ConvertAll(c => c.Owner.Name + "@" + c.X + "," + c.Y)));
 
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y) != null, 200));
             WorldBuildInfo build = WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y);
@@ -50,6 +50,25 @@ namespace Civilization.Tests.World
             Assert.Equal(RunningGame.RoleName, build.PlayerName);
             Assert.Equal(WorldBuildInfo.eCitySort.MainCity, build.CitySort);
             Assert.Contains("WorldScenePanel(Clone)", game.Tree("UICamera"));
+        }
+    
+
+        /// <summary>
+        /// A world scene left for login while it still loads builds no map and opens no HUD over
+        /// the login panel once its load has come.
+        /// </summary>
+        [Fact]
+        public void LeftWhileLoadingTheWorldOpensNoHudOverTheLogin()
+        {
+            game.AtLogin();
+            game.InGame();
+            Assert.DoesNotContain("MainPanel(Clone)", game.Tree("UICamera"));
+            game.AtLogin();
+
+            game.Frames(150);
+            string tree = game.Tree("UICamera");
+            Assert.Contains("LoginPanel(Clone)", tree);
+            Assert.DoesNotContain("MainPanel(Clone)", tree);
         }
     }
 }
