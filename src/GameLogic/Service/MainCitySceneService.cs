@@ -514,6 +514,14 @@ namespace Civilization.GameLogic.Service
             API.UIService.OpenGround<MainPanelService>(tVal);
             API.UIService.OpenGround<HeadInfoPanelService>();
             API.UIService.OpenGround<MainCityPanelService>();
+
+            // The city scene's camera, found by its tag (API.Camera.MainCityCamera).
+            if (API.Camera.MainCityCamera == null)
+            {
+                GameObject camera = new GameObject("MainCityCamera");
+                camera.tag = "MainCityCamera";
+                camera.AddComponent<Camera>().orthographic = true;
+            }
             
             InitBounds();
             

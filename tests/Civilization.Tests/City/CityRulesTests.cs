@@ -25,6 +25,15 @@ namespace Civilization.Tests.City
             this.game = game;
         }
 
+        // The world's map finishes a few frames after its HUD shows.
+        private const int WorldSettleFrames = 30;
+
+        /// <summary>The world's HUD up again.</summary>
+        private bool WorldReady()
+        {
+            return game.Tree("UICamera/MainPanel(Clone)/LeftTopPart").Contains("worldnode");
+        }
+
         /// <summary>
         /// Back to the world through the HUD's city button, as the other tests expect to find the game.
         /// </summary>
@@ -33,7 +42,8 @@ namespace Civilization.Tests.City
             if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
                 return;
             game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && WorldReady(), 300);
+            game.Frames(WorldSettleFrames);
         }
 
         private ServerRole Role

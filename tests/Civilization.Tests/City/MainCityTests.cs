@@ -16,6 +16,7 @@ namespace Civilization.Tests.City
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
         private const string Details = "UICamera/BuildDetailsPanel(Clone)/";
+        private const string Queue = "UICamera/MainCityPanel(Clone)/Item/worldnode/";
         private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
         private const int TaxationChunk = 2;
         private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
@@ -33,6 +34,15 @@ namespace Civilization.Tests.City
             this.game = game;
         }
 
+        // The world's map finishes a few frames after its HUD shows.
+        private const int WorldSettleFrames = 30;
+
+        /// <summary>The world's HUD up again.</summary>
+        private bool WorldReady()
+        {
+            return game.Tree("UICamera/MainPanel(Clone)/LeftTopPart").Contains("worldnode");
+        }
+
         /// <summary>
         /// Back to the world through the HUD's city button, as the other tests expect to find the game.
         /// </summary>
@@ -41,7 +51,8 @@ namespace Civilization.Tests.City
             if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
                 return;
             game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && WorldReady(), 300);
+            game.Frames(WorldSettleFrames);
         }
 
         private ServerRole Role
@@ -79,7 +90,7 @@ namespace Civilization.Tests.City
         }
 
         [Fact]
-        public void DetailsThenUpgradeFromTheBuildingMenuThenFinishForFree()
+        public void DetailsThenUpgradeFromTheBuildingMenuThenFinishForFreeFromTheQueue()
         {
             EnterCity();
             ServerBuilding taxation = Building(TaxationChunk);
@@ -108,9 +119,19 @@ namespace Civilization.Tests.City
             Assert.Equal(crop - ServerWorld.BuildCost(level + 1, 1), ServerWorld.ResourceOf(Role, 1));
             game.Run("click " + Upgrade + "Close");
 
-            // A running upgrade with no more than FreeTime left: the tap finishes it for free.
-            game.Frames(5);
-            game.Run("click BuildRoot/Build_12_1");
+            // The city panel's build queue shows the upgrade, with the free finish while no more
+            // than FreeTime is left.
+            string queueItem = null;
+            Assert.True(game.FramesUntil(() =>
+            {
+                foreach (string item in new[] { "Item1", "Item2" })
+                {
+                    if (game.Tree(Queue + item).Contains("FreeButton"))
+                        queueItem = item;
+                }
+                return queueItem != null;
+            }, 30), game.Tree(Queue.TrimEnd('/')));
+            game.Run("click " + Queue + queueItem + "/TimeRoot/FreeButton");
             Assert.True(game.FramesUntil(() => Building(TaxationChunk).TimerEnd == 0, 60));
             Assert.Equal(level + 1, Building(TaxationChunk).Level);
             Assert.DoesNotContain(TaxationChunk, game.Server.World.CityOf(Role).Queue);
