@@ -1,10 +1,11 @@
-// Stand-in for the game's server: the role's quests, seven-day login, the guide and the red notes
-// (see Program.cs).
+// Stand-in for the game's server: the role's quests, seven-day login, achievements, the guide and
+// the red notes (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
+using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using ClientNet;
@@ -35,6 +36,18 @@ namespace GameServerStandIn
         public readonly HashSet<int> SevenDayClaimed = new HashSet<int>();
     }
 
+    /// <summary>
+    /// An achievement as the server knows it: a role property reaching each stage's total.
+    /// </summary>
+    public class ServerAchievement
+    {
+        public int Id;
+        public string CountedProp;
+        public int[] StageTotals;
+        public string RewardProp;
+        public int RewardCount;
+    }
+
     public partial class ServerWorld
     {
         public const string TASK_RECORD = RecordNameDefine.RECORDNAME_TASKRECORD;
@@ -44,12 +57,14 @@ namespace GameServerStandIn
         private const int TASK_COLS = 8;
         private const int RED_NOTE_BITS = 64;
 
-        // The main line the server hands out, from the first quest a new role gets. Its ids and
-        // rewards are those of Config/ExtendsXml/TaskMain.xml and Reward.xml.
+        // The quest lines the server hands out: a new role gets the first quest of each line (one
+        // no other quest leads to). Their ids and rewards are those of
+        // Config/ExtendsXml/TaskMain.xml and Reward.xml.
         public static readonly ServerQuest[] Quests =
         {
             new ServerQuest { Id = 1001, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 1, RewardProp = "PlayerExp", RewardCount = 50, Next = 1002 },
             new ServerQuest { Id = 1002, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 100, Next = 0 },
+            new ServerQuest { Id = 1101, Type = TaskTypes.TASK_TYPE_BRANCH, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 40, Next = 0 },
         };
 
         // 128's seven-day login sub-commands (CS_LOGIN_REWARD): the list, a day's claim.
@@ -59,8 +74,21 @@ namespace GameServerStandIn
         public const int SEVEN_DAY_REWARD = 1120;
         public const int SEVEN_DAY_EXP = 20;
 
+        public const string ACHIEVEMENT_RECORD = RecordNameDefine.RECORDNAME_ACHIEVEMENTREC;
+        // AchievementRec's columns (AchievementData.SetData): id, stage, state, progress.
+        private const int ACHIEVEMENT_COLS = 4;
+
+        // The achievements the server keeps, as in Config/Xml/Achievement.json; each stage's
+        // reward adds RewardCount times the stage.
+        public static readonly ServerAchievement[] Achievements =
+        {
+            new ServerAchievement { Id = 1, CountedProp = "Level", StageTotals = new[] { 1, 2 }, RewardProp = "PlayerExp", RewardCount = 30 },
+            new ServerAchievement { Id = 2, CountedProp = "Level", StageTotals = new[] { 5 }, RewardProp = "PlayerExp", RewardCount = 60 },
+        };
+
         partial void ServeTasks()
         {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_RECEIVE_AWARD] = OnAchievementAward;
             // 128 also carries other areas' login and welfare rewards: the seven-day ones are
             // served here, the rest go on to whoever registered 128 before.
             Action<GameSession, VarStore> loginReward;
@@ -86,19 +114,31 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Before the role's object goes to the client: a role new to quests gets the first one,
-        /// and the red-note record.
+        /// Before the role's object goes to the client: the day counts among the role's login days;
+        /// a role new to quests and achievements gets their first ones, and the red-note record.
         /// </summary>
         partial void TasksEntering(ServerRole role)
         {
             int today = int.Parse(DateTime.UtcNow.ToString("yyyyMMdd"));
             if (!role.LoginDays.Contains(today))
                 role.LoginDays.Add(today);
+            role.SetProp("MonthlyLoginCount", VAR_TYPE.VAR_TYPE_INT, role.LoginDays.FindAll(d => d / 100 == today / 100).Count);
             if (!role.Tables.ContainsKey(TASK_RECORD))
             {
                 ServerTable tasks = new ServerTable { Cols = TASK_COLS };
-                tasks.Rows.Add(QuestRow(role, Quests[0]));
+                foreach (ServerQuest quest in Quests)
+                {
+                    if (!Array.Exists(Quests, q => q.Next == quest.Id))
+                        tasks.Rows.Add(QuestRow(role, quest));
+                }
                 role.Tables[TASK_RECORD] = tasks;
+            }
+            if (!role.Tables.ContainsKey(ACHIEVEMENT_RECORD))
+            {
+                ServerTable achievements = new ServerTable { Cols = ACHIEVEMENT_COLS };
+                foreach (ServerAchievement achievement in Achievements)
+                    achievements.Rows.Add(AchievementRow(role, achievement, 1));
+                role.Tables[ACHIEVEMENT_RECORD] = achievements;
             }
             if (!role.Tables.ContainsKey(RED_NOTE_RECORD))
             {
@@ -111,8 +151,9 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Once the client is ready, each quest's progress is read again from the role and the
-        /// role's quests are sent afresh (on_record_clear, then on_record_add_row).
+        /// Once the client is ready: the seven-day notice, and each quest's progress read again
+        /// from the role and the role's quests sent afresh (on_record_clear, then
+        /// on_record_add_row).
         /// </summary>
         partial void TasksReady(GameSession session)
         {
@@ -120,6 +161,7 @@ namespace GameServerStandIn
             ServerTable tasks;
             if (role == null || !role.Tables.TryGetValue(TASK_RECORD, out tasks))
                 return;
+            SendSevenDayNotice(session);
             for (int i = 0; i < tasks.Rows.Count; i++)
             {
                 ServerQuest quest = FindQuest(tasks.Rows[i].GetInt(0));
@@ -220,6 +262,67 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// An achievement's row at a stage: done once the counted property has reached the
+        /// stage's total.
+        /// </summary>
+        private static VarStore AchievementRow(ServerRole role, ServerAchievement achievement, int stage)
+        {
+            int total = achievement.StageTotals[stage - 1];
+            int progress = PropInt(role, achievement.CountedProp);
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(achievement.Id);
+            row.AddInt(stage);
+            row.AddInt((int)(progress >= total ? AchievementState.ACHIEVEMENT_STATE_DONE : AchievementState.ACHIEVEMENT_STATE_DOING));
+            row.AddInt64(progress);
+            return row;
+        }
+
+        /// <summary>
+        /// 312 with an achievement: a done stage has its reward added to the role and the row
+        /// moves on to the next stage, or, after the last, to reward received (on_record_grid);
+        /// any other is left as it is.
+        /// </summary>
+        private void OnAchievementAward(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            int id = args.GetInt(0);
+            ServerTable table;
+            ServerAchievement achievement = Array.Find(Achievements, a => a.Id == id);
+            if (achievement == null || !role.Tables.TryGetValue(ACHIEVEMENT_RECORD, out table))
+                return;
+            int row = table.Rows.FindIndex(r => r.GetInt(0) == id);
+            if (row < 0 || table.Rows[row].GetInt(2) != (int)AchievementState.ACHIEVEMENT_STATE_DONE)
+                return;
+            int stage = table.Rows[row].GetInt(1);
+            ChangeProp(session, achievement.RewardProp, VAR_TYPE.VAR_TYPE_INT, PropInt(role, achievement.RewardProp) + achievement.RewardCount * stage);
+            VarStore values;
+            if (stage < achievement.StageTotals.Length)
+            {
+                values = AchievementRow(role, achievement, stage + 1);
+            }
+            else
+            {
+                values = VarStore.CreateVarStore();
+                values.AddInt(id);
+                values.AddInt(stage);
+                values.AddInt((int)AchievementState.ACHIEVEMENT_STATE_AWD_RECIEVE);
+                values.AddInt64(table.Rows[row].GetInt64(3));
+            }
+            table.Rows[row] = values;
+            VarStore grid = VarStore.CreateVarStore();
+            grid.AddUniqueID(role.Ident);
+            grid.AddString(ACHIEVEMENT_RECORD);
+            grid.AddInt(ACHIEVEMENT_COLS - 1);
+            for (int col = 1; col < ACHIEVEMENT_COLS; col++)
+            {
+                grid.AddInt(row);
+                grid.AddInt(col);
+                grid.AddVar(values.GetVar(col));
+            }
+            session.Send(NetEventCode.on_record_grid, grid);
+        }
+
+        /// <summary>
         /// A day of the seven-day login: got once claimed, claimable once the role has come in on
         /// that many days, else not yet.
         /// </summary>
@@ -231,9 +334,24 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// 409 (ACTION_NOTICE_TYPE_SEVEN_DAY): 1 while a day of the seven-day login can be
+        /// claimed, else 0.
+        /// </summary>
+        private static void SendSevenDayNotice(GameSession session)
+        {
+            bool waiting = false;
+            for (int day = 1; day <= 7; day++)
+                waiting |= SevenDayState(session.Role, day) == GetAwardState.ACT_AWARD_STATE_CAN;
+            VarStore notice = VarStore.CreateVarStore();
+            notice.AddInt((int)Civilization.GameLogic.RedPoint.ActionNoticeType.ACTION_NOTICE_TYPE_SEVEN_DAY);
+            notice.AddInt(waiting ? 1 : 0);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, notice);
+        }
+
+        /// <summary>
         /// 128, 2: the seven days (223: 2, 0, 7, then day, reward and state each). 128, 3 with a
         /// day: a claimable day is claimed and its reward added to the role (223: 3, day, 1, got);
-        /// any other day is refused (223: 3, day, 0, its state).
+        /// any other day is refused (223: 3, day, 0, its state); the seven-day notice follows.
         /// </summary>
         private void OnSevenDayLogin(GameSession session, VarStore args)
         {
@@ -268,6 +386,8 @@ namespace GameServerStandIn
                 answer.AddInt((int)state);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, answer);
+            if (args.GetInt(0) == SEVEN_DAY_GET)
+                SendSevenDayNotice(session);
         }
 
         /// <summary>

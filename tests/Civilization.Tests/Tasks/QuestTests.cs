@@ -1,7 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.RedPoint;
-using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Task;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -11,8 +10,8 @@ namespace Civilization.Tests.Tasks
 {
     /// <summary>
     /// Quests (job 50) and the task badge (job 57): the role's TaskRecord from the server, the quest
-    /// list the HUD's task button opens (TaskPanelService with no quest chosen), the finish button,
-    /// and the server's reward and next quest.
+    /// list the HUD's task button opens, its finish button, the server's reward and next quest, and
+    /// the badge on the task button.
     /// </summary>
     [Collection("Game")]
     public class QuestTests
@@ -49,12 +48,12 @@ namespace Civilization.Tests.Tasks
             return lit;
         }
 
+        private const string TaskButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/TaskButton";
+
         private void OpenQuests()
         {
-            VarStore store = VarStore.CreateVarStore();
-            store.AddInt(0);
-            API.UIService.Open<TaskPanelService>(store);
-            mGame.Frames(5);
+            mGame.Run("click " + TaskButton);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("TaskName"), 30));
         }
 
         private void CloseQuests()
@@ -67,10 +66,10 @@ namespace Civilization.Tests.Tasks
         public void FinishingADoneQuestRewardsTheRoleAcceptsTheNextAndPutsTheBadgeOut()
         {
             mGame.InGame();
-            mGame.Frames(10);
             Assert.Equal(1, Prop(Role(), "Level"));
             Assert.Equal((int)TaskStatusTypes.TASK_STATUS_CANSUBMIT, QuestRow(1001).GetInt(2));
-            Assert.True(TaskBadge());
+            Assert.True(mGame.FramesUntil(TaskBadge, 60));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(TaskButton).Contains("RedPoint"), 60));
             int exp = Prop(Role(), "PlayerExp");
 
             OpenQuests();
@@ -92,6 +91,38 @@ namespace Civilization.Tests.Tasks
             Assert.DoesNotContain("Task1001_Name", list);
             Assert.DoesNotContain("FinishNormalTaskButton", list);
             Assert.False(TaskBadge());
+            CloseQuests();
+            Assert.DoesNotContain("RedPoint", mGame.Tree(TaskButton));
+        }
+        [Fact]
+        public void TheListShowsMainThenBranchUnderTheirTitlesAndAQuestChosenShowsItsOwnHandInOrGoTo()
+        {
+            mGame.InGame();
+            VarStore main = Role().Tables[ServerWorld.TASK_RECORD].Rows.Find(r => r.GetInt(1) == (int)TaskTypes.TASK_TYPE_MAIN);
+            Assert.Equal((int)TaskStatusTypes.TASK_STATUS_DOING, QuestRow(1101).GetInt(2));
+
+            OpenQuests();
+            string list = mGame.Tree(Panel + "/LoopVerticalScrollRect");
+            int mainTitle = list.IndexOf("TaskTile1");
+            int mainQuest = list.IndexOf("Task" + main.GetInt(0) + "_Name");
+            int branchTitle = list.IndexOf("TaskTile2");
+            int branchQuest = list.IndexOf("Task1101_Name");
+            Assert.True(0 <= mainTitle && mainTitle < mainQuest && mainQuest < branchTitle && branchTitle < branchQuest, list);
+
+            mGame.Run("click " + Panel + "/LoopVerticalScrollRect/Cell(Clone)[3]/TaskPart/CImage");
+            string chosen = mGame.Tree(Panel + "/Task");
+            Assert.Contains("TaskDes \"Task1101_Des\"", chosen);
+            Assert.DoesNotContain("FinishNormalTaskButton", chosen);
+            Assert.Contains("GotoButton [button]", chosen);
+            mGame.Run("click " + Panel + "/Task/GotoButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("LordPanel(Clone)"), 30));
+            mGame.Run("click UICamera/LordPanel(Clone)/UIFrame/btnClose");
+            Assert.DoesNotContain("LordPanel(Clone)", mGame.Tree("UICamera"));
+
+            mGame.Run("click " + Panel + "/LoopVerticalScrollRect/Cell(Clone)[1]/TaskPart/CImage");
+            chosen = mGame.Tree(Panel + "/Task");
+            Assert.Contains("TaskDes \"Task" + main.GetInt(0) + "_Des\"", chosen);
+            Assert.Equal(main.GetInt(2) == (int)TaskStatusTypes.TASK_STATUS_CANSUBMIT, chosen.Contains("FinishNormalTaskButton [button]"));
             CloseQuests();
         }
     }
