@@ -39,7 +39,7 @@ namespace GameServerStandIn
         public readonly Dictionary<int, int> Areas = new Dictionary<int, int>();
         // Reserve troops by city resource type (101 infantry, 102 cavalry, 103 archers) -> count.
         public readonly Dictionary<int, long> Reserves = new Dictionary<int, long>();
-        // Reserves being recruited, one a camp.
+        // Each camp's recruit: one a camp once it has recruited, its end 0 while none runs.
         public readonly List<ServerRecruit> Recruits = new List<ServerRecruit>();
 
         public ServerBuilding Find(int chunk)
@@ -86,6 +86,8 @@ namespace GameServerStandIn
         private const int RESOURCE_COLS = 11;
 
         private readonly Dictionary<ServerRole, ServerCity> mCities = new Dictionary<ServerRole, ServerCity>();
+        // The timers that tell the clients when their builds and recruits end.
+        private readonly HashSet<System.Threading.Timer> mCityTimers = new HashSet<System.Threading.Timer>();
 
         // Taxation: collections a day (game config MaxFreeCount), the wait after each (FreeCostTime)
         // and the silver per level of the taxation office.
@@ -382,9 +384,9 @@ namespace GameServerStandIn
         private static void Settle(GameSession session, ServerCity city, bool tell)
         {
             long now = Now();
-            foreach (ServerRecruit r in city.Recruits.ToArray())
+            foreach (ServerRecruit r in city.Recruits)
             {
-                if (r.End <= now)
+                if (r.End > 0 && r.End <= now)
                 {
                     city.Reserves[r.Type + 99] += r.Count;
                     EndRecruit(tell ? session : null, city, r);
@@ -395,6 +397,33 @@ namespace GameServerStandIn
                 if (b.TimerEnd > 0 && b.TimerEnd <= now)
                     Finish(tell ? session : null, city, b);
             }
+        }
+
+        /// <summary>
+        /// At the end of a build or recruit the city is settled and the client told what changed.
+        /// </summary>
+        private void SettleAt(GameSession session, ServerCity city, long end)
+        {
+            long delay = Math.Max(0, (end - Now()) * 1000 + 50);
+            System.Threading.Timer timer = null;
+            timer = new System.Threading.Timer(state =>
+            {
+                lock (mLock)
+                {
+                    mCityTimers.Remove(timer);
+                    try
+                    {
+                        Settle(session, city, true);
+                    }
+                    catch (Exception e) when (e is System.IO.IOException || e is ObjectDisposedException || e is InvalidOperationException)
+                    {
+                        // The client has gone; it reads the city anew when it comes back.
+                    }
+                }
+                timer.Dispose();
+            });
+            mCityTimers.Add(timer);
+            timer.Change(delay, System.Threading.Timeout.Infinite);
         }
 
         private static void Finish(GameSession session, ServerCity city, ServerBuilding b)
@@ -510,6 +539,7 @@ namespace GameServerStandIn
                 b.TimerEnd = end;
             }
             city.Queue.Add(chunk);
+            SettleAt(session, city, end);
             VarStore queueRow = VarStore.CreateVarStore();
             queueRow.AddInt(chunk);
             SendCityTable(session, city, "BuildingQueueRec", RECOP_ADD_ROW, city.Queue.Count - 1, queueRow);
@@ -609,11 +639,10 @@ namespace GameServerStandIn
 
         private static void EndRecruit(GameSession session, ServerCity city, ServerRecruit r)
         {
-            VarStore row = RecruitRow(r);
-            city.Recruits.Remove(r);
+            r.End = 0;
             if (session == null)
                 return;
-            SendCityTable(session, city, "BuildingRecruitRec", RECOP_REMOVE_ROW, -1, row);
+            SendCityTable(session, city, "BuildingRecruitRec", RECOP_SET_ROW, city.Recruits.IndexOf(r), RecruitRow(r));
             List<VarStore> rows = ResourceRows(city);
             for (int i = 0; i < rows.Count; i++)
                 SendCityTable(session, city, "city_resource_rec", RECOP_SET_ROW, i, rows[i]);
@@ -635,7 +664,7 @@ namespace GameServerStandIn
                 return;
             }
             Settle(session, city, true);
-            ServerRecruit running = city.Recruits.Find(r => r.Type == type);
+            ServerRecruit running = city.Recruits.Find(r => r.Type == type && r.End > 0);
             ServerBuilding camp = city.Buildings.Find(b => b.Type == type);
             if (op == 2)
             {
@@ -672,9 +701,18 @@ namespace GameServerStandIn
             }
             SetResource(session, 1, ResourceOf(session.Role, 1) - RECRUIT_COST * count);
             SetResource(session, 2, ResourceOf(session.Role, 2) - RECRUIT_COST * count);
-            ServerRecruit recruit = new ServerRecruit { Type = type, Count = count, Start = Now(), End = Now() + RECRUIT_SECONDS * count };
-            city.Recruits.Add(recruit);
-            SendCityTable(session, city, "BuildingRecruitRec", RECOP_ADD_ROW, city.Recruits.Count - 1, RecruitRow(recruit));
+            ServerRecruit recruit = city.Recruits.Find(r => r.Type == type);
+            bool first = recruit == null;
+            if (first)
+            {
+                recruit = new ServerRecruit { Type = type };
+                city.Recruits.Add(recruit);
+            }
+            recruit.Count = count;
+            recruit.Start = Now();
+            recruit.End = recruit.Start + RECRUIT_SECONDS * count;
+            SettleAt(session, city, recruit.End);
+            SendCityTable(session, city, "BuildingRecruitRec", first ? RECOP_ADD_ROW : RECOP_SET_ROW, city.Recruits.IndexOf(recruit), RecruitRow(recruit));
         }
     }
 }

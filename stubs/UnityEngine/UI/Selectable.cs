@@ -466,12 +466,12 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Replaces the text by typing as a keyboard would: each character passes the validation and the limit.</summary>
+        /// <summary>Replaces the text by typing as a keyboard would over the whole text selected: each character passes the validation and the limit, and only the typed text is reported.</summary>
         internal void TypeText(string input)
         {
             if (!IsActive() || !IsInteractable()) return;
             ActivateInputField();
-            SetText("", true);
+            SetText("", false);
             foreach (var ch in input)
             {
                 if (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit) break;

@@ -152,25 +152,25 @@ namespace Civilization.Tests.City
         public void ReservesOneBatchAtATimeWithinTheCampsBatchAndCancelGivesTheCostBack()
         {
             EnterCity();
-            if (City.Recruits.Exists(r => r.Type == CampType))
+            if (City.Recruits.Exists(r => r.Type == CampType && r.End > 0))
                 Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType);
+            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
             long wood = ServerWorld.ResourceOf(Role, 2);
             int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * City.Find(CampChunk).Level;
 
             Reserves(1, CampType, batch + 1);
             Reserves(1, CampType, 0);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType);
+            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
 
             Reserves(1, CampType, batch);
             Reserves(1, CampType, 1);
-            ServerRecruit recruit = City.Recruits.Find(r => r.Type == CampType);
+            ServerRecruit recruit = City.Recruits.Find(r => r.Type == CampType && r.End > 0);
             Assert.Equal(batch, recruit.Count);
-            Assert.Single(City.Recruits, r => r.Type == CampType);
+            Assert.Single(City.Recruits, r => r.Type == CampType && r.End > 0);
             Assert.Equal(wood - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 2));
 
             Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType);
+            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
             Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
         }
 

@@ -22,6 +22,8 @@ namespace Civilization.Tests.City
         private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
         private const int InfantryChunk = 3;
         private const int InfantryCamp = 2;
+        private const int InfantryReserve = 101;
+        private const string Sources = "UICamera/SoliderSourcePanel(Clone)/";
         private const int TechChunk = 4;
         private const int FarmChunk = 5;
         private const string SpeedUp = "UICamera/BuildSpeedUpPanel(Clone)/";
@@ -162,35 +164,42 @@ namespace Civilization.Tests.City
         }
 
         [Fact]
-        public void RecruitReservesAtTheInfantryCamp()
+        public void RecruitReservesAtTheInfantryCampThenSeeThemAmongTheSources()
         {
             EnterCity();
             ServerCity city = game.Server.World.CityOf(Role);
-            Assert.DoesNotContain(city.Recruits, r => r.Type == InfantryCamp);
+            Assert.DoesNotContain(city.Recruits, r => r.Type == InfantryCamp && r.End > 0);
             long crop = ServerWorld.ResourceOf(Role, 1);
+            long reserves = city.Reserves[InfantryReserve];
 
             string menu = TapBuilding("Build_2_1");
             Assert.DoesNotContain("Func_14_", menu);
             game.Run("click " + BuildFunc + FuncPath(menu, 5) + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree(Recruit + "FF").Contains("SureButton"), 30), game.Tree(Recruit.TrimEnd('/')));
+            // The panel offers a full batch; the player asks for a few.
             int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * Building(InfantryChunk).Level;
             Assert.Contains("\"" + batch + "\"", game.Tree(Recruit + "FF/InputField"));
+            game.Run("type " + Recruit + "FF/InputField 2");
             game.Run("click " + Recruit + "FF/SureButton");
-            Assert.True(game.FramesUntil(() => city.Recruits.Exists(r => r.Type == InfantryCamp), 60));
-            ServerRecruit recruit = city.Recruits.Find(r => r.Type == InfantryCamp);
-            Assert.Equal(batch, recruit.Count);
-            Assert.Equal(ServerWorld.RECRUIT_SECONDS * batch, recruit.End - recruit.Start);
-            Assert.Equal(crop - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 1));
+            Assert.True(game.FramesUntil(() => city.Recruits.Exists(r => r.Type == InfantryCamp && r.End > 0) || city.Reserves[InfantryReserve] > reserves, 60));
+            Assert.Equal(crop - 2 * ServerWorld.RECRUIT_COST, ServerWorld.ResourceOf(Role, 1));
             if (game.Tree("UICamera").Contains("RecruitRedifPanel"))
                 game.Run("click " + Recruit + "Close");
 
-            // While the camp recruits, its menu offers the cancel in place of the recruit.
-            game.Frames(5);
-            menu = TapBuilding("Build_2_1");
-            Assert.Contains("Func_14_", menu);
-            Assert.DoesNotContain("Func_5_", menu);
-            game.Run("click " + BuildFunc.Replace("Root/", "BG"));
-            Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
+            // The server ends the recruit on time; the camp's sources show the new reserves.
+            Assert.True(game.FramesUntil(() => city.Reserves[InfantryReserve] == reserves + 2, 3000));
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_2_1")).Contains("Func_5_"), 60), menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 17) + "/Bg");
+            string infantry = SourcePath(city.Uid) + "/Layout/Infantry";
+            Assert.True(game.FramesUntil(() => game.Tree(infantry).Contains("NumTxt \"" + (reserves + 2) + "\""), 60), game.Tree(Sources.TrimEnd('/')));
+            game.Run("click " + Sources + "UIFrame/CloseBtn");
+            game.Frames(2);
+            Assert.DoesNotContain("SoliderSourcePanel", game.Tree("UICamera"));
+        }
+
+        private static string SourcePath(string cityUid)
+        {
+            return Sources + "SourcePart/Scroll/" + cityUid;
         }
 
         [Fact]
