@@ -1,6 +1,7 @@
 // Stand-in for the game's server: each role's main city (its districts, plots, buildings, build
-// queue and resources), sent as the city virtual object (106/205) and changed by the building
-// messages (104/204) and the free speed-up (138).
+// queue, reserves and recruits), sent as the city virtual object (106/205) and changed by the
+// building messages (104/204), the free speed-up (138), the reserves (105) and taxation (109);
+// the role's resources, taxation and research that the city reads.
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;

@@ -16,7 +16,7 @@ namespace Civilization.Tests.City
     [Collection("Game")]
     public class CityRulesTests : IDisposable
     {
-        private const int TaxationChunk = 2, TaxationType = 12, CampChunk = 3, CampType = 2, TechChunk = 4, TechType = 16;
+        private const int LockedArea = 2, LumberChunk = 6, LumberType = 9, TaxationChunk = 2, TaxationType = 12, CampChunk = 3, CampType = 2, TechChunk = 4, TechType = 16;
 
         private readonly RunningGame game;
 
@@ -133,6 +133,16 @@ namespace Civilization.Tests.City
             {
                 resources.Rows[3] = stone;
             }
+        }
+
+        [Fact]
+        public void NothingIsBuiltInALockedDistrict()
+        {
+            EnterCity();
+            Assert.Equal(0, City.Areas[LockedArea]);
+            Building(1, LumberType, LumberChunk);
+            Assert.Null(City.Find(LumberChunk));
+            Assert.Empty(City.Queue);
         }
 
         /// <summary>A reserves message (105): recruit (1) with a count, or cancel (2).</summary>

@@ -1,4 +1,7 @@
 using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -155,9 +158,20 @@ namespace Civilization.Tests.City
             int amount = taken.Rows[count].GetInt(0);
             Assert.Equal(ServerWorld.TAX_PER_LEVEL * Building(TaxationChunk).Level, amount);
             Assert.True(game.FramesUntil(() => game.Tree(Taxation.TrimEnd('/')).Contains(amount.ToString()), 30), game.Tree(Taxation.TrimEnd('/')));
-            // The next free collection waits: the panel offers the paid one.
+            // The next free collection waits: the panel offers the paid one, and the server
+            // refuses another free one (and the paid one, as no silver is held here).
             Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF").Contains("CostButton"), 30));
             Assert.DoesNotContain("FreeButton", game.Tree(Taxation + "FF"));
+            Assert.True(Role.Props["NextTaxationTime"].GetInt64() > ServerWorld.Now());
+            foreach (int type in new[] { 1, 2 })
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt(1);
+                args.AddInt(type);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, args);
+                game.Frames(10);
+            }
+            Assert.Equal(count + 1, taken.Rows.Count);
             game.Run("click " + Taxation + "Close");
             game.Frames(2);
             Assert.DoesNotContain("FreeTaxationPanel", game.Tree("UICamera"));
