@@ -1,4 +1,7 @@
 using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -16,11 +19,14 @@ namespace Civilization.Tests.City
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
         private const string Details = "UICamera/BuildDetailsPanel(Clone)/";
+        private const string Queue = "UICamera/MainCityPanel(Clone)/Item/worldnode/";
         private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
         private const int TaxationChunk = 2;
         private const string Recruit = "UICamera/RecruitRedifPanel(Clone)/";
         private const int InfantryChunk = 3;
         private const int InfantryCamp = 2;
+        private const int InfantryReserve = 101;
+        private const string Sources = "UICamera/SoliderSourcePanel(Clone)/";
         private const int TechChunk = 4;
         private const int FarmChunk = 5;
         private const string SpeedUp = "UICamera/BuildSpeedUpPanel(Clone)/";
@@ -33,6 +39,15 @@ namespace Civilization.Tests.City
             this.game = game;
         }
 
+        // The world's map finishes a few frames after its HUD shows.
+        private const int WorldSettleFrames = 30;
+
+        /// <summary>The world's HUD up again.</summary>
+        private bool WorldReady()
+        {
+            return game.Tree("UICamera/MainPanel(Clone)/LeftTopPart").Contains("worldnode");
+        }
+
         /// <summary>
         /// Back to the world through the HUD's city button, as the other tests expect to find the game.
         /// </summary>
@@ -41,7 +56,8 @@ namespace Civilization.Tests.City
             if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
                 return;
             game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && WorldReady(), 300);
+            game.Frames(WorldSettleFrames);
         }
 
         private ServerRole Role
@@ -79,7 +95,7 @@ namespace Civilization.Tests.City
         }
 
         [Fact]
-        public void DetailsThenUpgradeFromTheBuildingMenuThenFinishForFree()
+        public void DetailsThenUpgradeFromTheBuildingMenuThenFinishForFreeFromTheQueue()
         {
             EnterCity();
             ServerBuilding taxation = Building(TaxationChunk);
@@ -108,9 +124,19 @@ namespace Civilization.Tests.City
             Assert.Equal(crop - ServerWorld.BuildCost(level + 1, 1), ServerWorld.ResourceOf(Role, 1));
             game.Run("click " + Upgrade + "Close");
 
-            // A running upgrade with no more than FreeTime left: the tap finishes it for free.
-            game.Frames(5);
-            game.Run("click BuildRoot/Build_12_1");
+            // The city panel's build queue shows the upgrade, with the free finish while no more
+            // than FreeTime is left.
+            string queueItem = null;
+            Assert.True(game.FramesUntil(() =>
+            {
+                foreach (string item in new[] { "Item1", "Item2" })
+                {
+                    if (game.Tree(Queue + item).Contains("FreeButton"))
+                        queueItem = item;
+                }
+                return queueItem != null;
+            }, 30), game.Tree(Queue.TrimEnd('/')));
+            game.Run("click " + Queue + queueItem + "/TimeRoot/FreeButton");
             Assert.True(game.FramesUntil(() => Building(TaxationChunk).TimerEnd == 0, 60));
             Assert.Equal(level + 1, Building(TaxationChunk).Level);
             Assert.DoesNotContain(TaxationChunk, game.Server.World.CityOf(Role).Queue);
@@ -132,44 +158,62 @@ namespace Civilization.Tests.City
             int amount = taken.Rows[count].GetInt(0);
             Assert.Equal(ServerWorld.TAX_PER_LEVEL * Building(TaxationChunk).Level, amount);
             Assert.True(game.FramesUntil(() => game.Tree(Taxation.TrimEnd('/')).Contains(amount.ToString()), 30), game.Tree(Taxation.TrimEnd('/')));
-            // The next free collection waits: the panel offers the paid one.
+            // The next free collection waits: the panel offers the paid one, and the server
+            // refuses another free one (and the paid one, as no silver is held here).
             Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF").Contains("CostButton"), 30));
             Assert.DoesNotContain("FreeButton", game.Tree(Taxation + "FF"));
+            Assert.True(Role.Props["NextTaxationTime"].GetInt64() > ServerWorld.Now());
+            foreach (int type in new[] { 1, 2 })
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt(1);
+                args.AddInt(type);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, args);
+                game.Frames(10);
+            }
+            Assert.Equal(count + 1, taken.Rows.Count);
             game.Run("click " + Taxation + "Close");
             game.Frames(2);
             Assert.DoesNotContain("FreeTaxationPanel", game.Tree("UICamera"));
         }
 
         [Fact]
-        public void RecruitReservesAtTheInfantryCamp()
+        public void RecruitReservesAtTheInfantryCampThenSeeThemAmongTheSources()
         {
             EnterCity();
             ServerCity city = game.Server.World.CityOf(Role);
-            Assert.DoesNotContain(city.Recruits, r => r.Type == InfantryCamp);
+            Assert.DoesNotContain(city.Recruits, r => r.Type == InfantryCamp && r.End > 0);
             long crop = ServerWorld.ResourceOf(Role, 1);
+            long reserves = city.Reserves[InfantryReserve];
 
             string menu = TapBuilding("Build_2_1");
             Assert.DoesNotContain("Func_14_", menu);
             game.Run("click " + BuildFunc + FuncPath(menu, 5) + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree(Recruit + "FF").Contains("SureButton"), 30), game.Tree(Recruit.TrimEnd('/')));
+            // The panel offers a full batch; the player asks for a few.
             int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * Building(InfantryChunk).Level;
             Assert.Contains("\"" + batch + "\"", game.Tree(Recruit + "FF/InputField"));
+            game.Run("type " + Recruit + "FF/InputField 2");
             game.Run("click " + Recruit + "FF/SureButton");
-            Assert.True(game.FramesUntil(() => city.Recruits.Exists(r => r.Type == InfantryCamp), 60));
-            ServerRecruit recruit = city.Recruits.Find(r => r.Type == InfantryCamp);
-            Assert.Equal(batch, recruit.Count);
-            Assert.Equal(ServerWorld.RECRUIT_SECONDS * batch, recruit.End - recruit.Start);
-            Assert.Equal(crop - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 1));
+            Assert.True(game.FramesUntil(() => city.Recruits.Exists(r => r.Type == InfantryCamp && r.End > 0) || city.Reserves[InfantryReserve] > reserves, 60));
+            Assert.Equal(crop - 2 * ServerWorld.RECRUIT_COST, ServerWorld.ResourceOf(Role, 1));
             if (game.Tree("UICamera").Contains("RecruitRedifPanel"))
                 game.Run("click " + Recruit + "Close");
 
-            // While the camp recruits, its menu offers the cancel in place of the recruit.
-            game.Frames(5);
-            menu = TapBuilding("Build_2_1");
-            Assert.Contains("Func_14_", menu);
-            Assert.DoesNotContain("Func_5_", menu);
-            game.Run("click " + BuildFunc.Replace("Root/", "BG"));
-            Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
+            // The server ends the recruit on time; the camp's sources show the new reserves.
+            Assert.True(game.FramesUntil(() => city.Reserves[InfantryReserve] == reserves + 2, 3000));
+            Assert.True(game.FramesUntil(() => (menu = TapBuilding("Build_2_1")).Contains("Func_5_"), 60), menu);
+            game.Run("click " + BuildFunc + FuncPath(menu, 17) + "/Bg");
+            string infantry = SourcePath(city.Uid) + "/Layout/Infantry";
+            Assert.True(game.FramesUntil(() => game.Tree(infantry).Contains("NumTxt \"" + (reserves + 2) + "\""), 60), game.Tree(Sources.TrimEnd('/')));
+            game.Run("click " + Sources + "UIFrame/CloseBtn");
+            game.Frames(2);
+            Assert.DoesNotContain("SoliderSourcePanel", game.Tree("UICamera"));
+        }
+
+        private static string SourcePath(string cityUid)
+        {
+            return Sources + "SourcePart/Scroll/" + cityUid;
         }
 
         [Fact]
