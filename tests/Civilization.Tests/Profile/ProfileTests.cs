@@ -1,0 +1,96 @@
+using System.Linq;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Profile
+{
+    /// <summary>
+    /// The lord's own profile (job 43): the lord panel, and the portrait changed from it (557/1006).
+    /// </summary>
+    [Collection("Game")]
+    public class ProfileTests
+    {
+        private const string Lord = "UICamera/LordPanel(Clone)";
+        private const string Portrait = "UICamera/ChangePortraitPanel(Clone)";
+        private const string Cells = Portrait + "/Left/Common/TopScrollRect";
+
+        private readonly RunningGame mGame;
+
+        public ProfileTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        private ServerRole Role()
+        {
+            return mGame.Server.World.FindAccount(RunningGame.Account).Roles[0];
+        }
+
+        private int ServerPhoto()
+        {
+            return Role().Props.TryGetValue("PhotoID", out IVar v) ? v.GetInt() : 1;
+        }
+
+        /// <summary>The portrait cells' frame buttons, as the tree lists them: true where one may be picked.</summary>
+        private bool[] Pickable()
+        {
+            return mGame.Tree(Cells).Split('\n').Where(l => l.Contains("Frame [button")).Select(l => !l.Contains("disabled")).ToArray();
+        }
+
+        private void CloseAll()
+        {
+            if (mGame.Tree("UICamera").Contains("ChangePortraitPanel(Clone)"))
+                mGame.Run("click " + Portrait + "/Close");
+            if (mGame.Tree("UICamera").Contains("LordPanel(Clone)"))
+                mGame.Run("click " + Lord + "/UIFrame/btnClose");
+        }
+
+        [Fact]
+        public void APortraitPickedFromTheLordPanelBecomesTheRolesOnTheServerAndInTheList()
+        {
+            mGame.InGame();
+            int before = ServerPhoto();
+            // The HUD portrait opens the lord panel so.
+            API.UIService.Open<LordPanelService>(null);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("Value \"" + API.Role.Name + "\""), 30));
+            mGame.Run("click " + Lord + "/Main/BtnSkin");
+            Assert.True(mGame.FramesUntil(() => Pickable().Length == 4, 30));
+            // The role's own portrait is the one cell that can't be picked.
+            Assert.Equal(1, Pickable().Count(p => !p));
+            Assert.Contains("BtnChange [button disabled]", mGame.Tree(Portrait + "/Right"));
+
+            int pick = System.Array.IndexOf(Pickable(), true);
+            mGame.Run("click " + Cells + "/Cell(Clone)[" + pick + "]/Frame");
+            Assert.Contains("BtnChange [button]", mGame.Tree(Portrait + "/Right"));
+            mGame.Run("click " + Portrait + "/Right/BtnChange");
+
+            Assert.True(mGame.FramesUntil(() => ServerPhoto() != before && API.Role.RoleIconID == ServerPhoto(), 100));
+            Assert.True(mGame.FramesUntil(() => !Pickable()[pick], 30));
+            Assert.Equal(1, Pickable().Count(p => !p));
+            Assert.Contains("BtnChange [button disabled]", mGame.Tree(Portrait + "/Right"));
+
+            CloseAll();
+            Assert.False(API.UIService.StateRunning<ChangePortraitPanelService>());
+            Assert.False(API.UIService.StateRunning<LordPanelService>());
+        }
+
+        [Fact]
+        public void APortraitOutsideTheSystemOnesIsRefused()
+        {
+            mGame.InGame();
+            int before = ServerPhoto();
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(1);
+            args.AddInt(99);
+            Helper.Net.SendCustom(557, args);
+            mGame.Frames(20);
+            Assert.Equal(before, ServerPhoto());
+            Assert.Equal(before, API.Role.RoleIconID);
+        }
+    }
+}
