@@ -135,6 +135,7 @@ namespace Civilization.GameLogic.UI
                     mHeadSrollRect.ClearCells();
                     mHeadSrollRect.SetObjectsToFill(new ArrayList(headFrameDataList));
                     mHeadSrollRect.SelectedIndex = 0;
+                    mHeadSrollRect.RefillCells();
                 }
             }
         }

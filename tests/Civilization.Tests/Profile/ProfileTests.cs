@@ -10,7 +10,8 @@ using Xunit;
 namespace Civilization.Tests.Profile
 {
     /// <summary>
-    /// The lord's own profile (job 43): the lord panel, and the portrait changed from it (557/1006).
+    /// The lord's own profile (job 43): the lord panel, the portrait changed from it (557/1006) and the
+    /// frame put on it (316).
     /// </summary>
     [Collection("Game")]
     public class ProfileTests
@@ -18,6 +19,7 @@ namespace Civilization.Tests.Profile
         private const string Lord = "UICamera/LordPanel(Clone)";
         private const string Portrait = "UICamera/ChangePortraitPanel(Clone)";
         private const string Cells = Portrait + "/Left/Common/TopScrollRect";
+        private const string Frames = "UICamera/ChangeFramePanel(Clone)";
 
         private readonly RunningGame mGame;
 
@@ -91,6 +93,58 @@ namespace Civilization.Tests.Profile
             mGame.Frames(20);
             Assert.Equal(before, ServerPhoto());
             Assert.Equal(before, API.Role.RoleIconID);
+        }
+
+        private int ServerFrame()
+        {
+            return Role().Props.TryGetValue("HeadFrameID", out IVar v) ? v.GetInt() : 0;
+        }
+
+        [Fact]
+        public void AFrameFreeToAllIsPutOnThePortraitAndAHeldOnlyFrameShowsHowToGetIt()
+        {
+            mGame.InGame();
+            API.UIService.Open<LordPanelService>(null);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnSkin"), 30));
+            mGame.Run("click " + Lord + "/Main/BtnSkin");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Portrait).Contains("BtnHeadFrame"), 30));
+            mGame.Run("click " + Portrait + "/BtnHeadFrame");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Frames).Contains("Text \"HeadFrame_2\""), 30));
+            Assert.NotEqual(1, ServerFrame());
+
+            mGame.Run("click " + Frames + "/TopScrollRect/Cell(Clone)[0]/HeadBg");
+            Assert.Contains("BtnChange [button]", mGame.Tree(Frames + "/Right"));
+            mGame.Run("click " + Frames + "/Right/BtnChange");
+            Assert.True(mGame.FramesUntil(() => ServerFrame() == 1 && API.Role.HeadFrame == 1, 100));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Frames + "/Right").Contains("BtnChange [button disabled]"), 30));
+
+            // Frame 2 comes by an item: not held, its way to get it shows instead of the button.
+            mGame.Run("click " + Frames + "/TopScrollRect/Cell(Clone)[1]/HeadBg");
+            string right = mGame.Tree(Frames + "/Right");
+            Assert.Contains("Desc \"HeadFrameDesc_2\"", right);
+            Assert.DoesNotContain("BtnChange", right);
+
+            mGame.Run("click " + Frames + "/Close");
+            CloseAll();
+            Assert.False(API.UIService.StateRunning<ChangeFramePanelService>());
+            Assert.False(API.UIService.StateRunning<LordPanelService>());
+        }
+
+        [Fact]
+        public void AFrameTheRoleDoesNotHoldOrThatIsUnknownIsRefused()
+        {
+            mGame.InGame();
+            int before = ServerFrame();
+            foreach (int frame in new[] { 2, 99 })
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt(2);
+                args.AddInt(frame);
+                Helper.Net.SendCustom(316, args);
+            }
+            mGame.Frames(20);
+            Assert.Equal(before, ServerFrame());
+            Assert.Equal(before, API.Role.HeadFrame);
         }
     }
 }
