@@ -107,6 +107,8 @@ namespace GameServerStandIn
             ServeTasks();
             ServeHeroes();
             ServeProfile();
+            ServeArmy();
+            ServeAlliance();
         }
 
         partial void ServeAccount();
@@ -117,6 +119,8 @@ namespace GameServerStandIn
         partial void ServeTasks();
         partial void ServeHeroes();
         partial void ServeProfile();
+        partial void ServeArmy();
+        partial void ServeAlliance();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
