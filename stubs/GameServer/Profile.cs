@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the lord's own profile, its portrait and frame (see Program.cs).
+// Stand-in for the game's server: the lord's own profile (its portrait and frame) and the main
+// city's upgrade (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -18,10 +19,37 @@ namespace GameServerStandIn
         // (ObtainType 0); the others only once the role's head_frame_rec holds them.
         private static readonly Dictionary<int, bool> HeadFrames = new Dictionary<int, bool> { { 1, true }, { 2, false } };
 
+        // The main city's upgrades (Config/ExtendsXml/UpgradeCity.xml): from each level, the castle
+        // level it needs, its seconds and its cost in crop and wood; the last level goes no further.
+        private class CityUpgrade
+        {
+            public int CastleLevel;
+            public int Seconds;
+            public long Crop;
+            public long Wood;
+        }
+        private static readonly Dictionary<int, CityUpgrade> CityUpgrades = new Dictionary<int, CityUpgrade>
+        {
+            { 1, new CityUpgrade { CastleLevel = 1, Seconds = 600, Crop = 1000, Wood = 1000 } },
+            { 2, new CityUpgrade { CastleLevel = 3, Seconds = 1200, Crop = 2000, Wood = 2000 } },
+        };
+        private const int CASTLE_TYPE = 1;
+
+        // The level of each role's main city and the end of its upgrade (-1: none running).
+        public class CityGrowth
+        {
+            public int Level = 1;
+            public long UpgradeEnd = -1;
+        }
+        private readonly Dictionary<ServerRole, CityGrowth> mCityGrowth = new Dictionary<ServerRole, CityGrowth>();
+
         partial void ServeProfile()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SET_PHOTO] = OnSetPhoto;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HEAD_FRAME] = OnHeadFrame;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CCG_ASK_INFO] = OnCityUpgradeInfo;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL] = OnCityUpgrade;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CANCEL_UPLEVEL] = OnCityUpgradeCancel;
         }
 
         /// <summary>
@@ -72,6 +100,117 @@ namespace GameServerStandIn
             answer.AddInt(SET_PHOTO);
             answer.AddInt(known ? 1 : 0);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, answer);
+        }
+
+        /// <summary>
+        /// The growth of the role's main city, an upgrade whose time is up counted in.
+        /// </summary>
+        public CityGrowth GrowthOf(ServerRole role)
+        {
+            CityGrowth growth;
+            if (!mCityGrowth.TryGetValue(role, out growth))
+            {
+                growth = new CityGrowth();
+                mCityGrowth[role] = growth;
+            }
+            if (growth.UpgradeEnd >= 0 && growth.UpgradeEnd <= Now())
+            {
+                growth.Level++;
+                growth.UpgradeEnd = -1;
+            }
+            return growth;
+        }
+
+        private bool IsMainCity(GameSession session, string uid)
+        {
+            ServerCity city = CityOf(session.Role);
+            return city != null && city.Uid == uid;
+        }
+
+        /// <summary>
+        /// 703: the city's uid. Answers 1010: the uid, the city's level, its castle's level and the
+        /// end of its upgrade (-1: none).
+        /// </summary>
+        private void OnCityUpgradeInfo(GameSession session, VarStore args)
+        {
+            string uid = args.GetString(0);
+            if (!IsMainCity(session, uid))
+            {
+                SendError(session, ERROR_CITY_NOT_FOUND);
+                return;
+            }
+            CityGrowth growth = GrowthOf(session.Role);
+            ServerBuilding castle = CityOf(session.Role).Buildings.Find(b => b.Type == CASTLE_TYPE);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddString(uid);
+            answer.AddInt(growth.Level);
+            answer.AddInt(castle == null ? 0 : castle.Level);
+            answer.AddInt64(growth.UpgradeEnd);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CCG_CITYINFO, answer);
+        }
+
+        /// <summary>
+        /// 701: the city's uid. With no upgrade running, a level below the last, the castle at the
+        /// level it needs and the crop and wood it costs, these are spent and the upgrade runs;
+        /// answered by 1011: the uid, the upgrade's end.
+        /// </summary>
+        private void OnCityUpgrade(GameSession session, VarStore args)
+        {
+            string uid = args.GetString(0);
+            if (!IsMainCity(session, uid))
+            {
+                SendError(session, ERROR_CITY_NOT_FOUND);
+                return;
+            }
+            CityGrowth growth = GrowthOf(session.Role);
+            CityUpgrade next;
+            if (growth.UpgradeEnd >= 0 || !CityUpgrades.TryGetValue(growth.Level, out next))
+            {
+                SendError(session, ERROR_BUILD_BUSY);
+                return;
+            }
+            ServerBuilding castle = CityOf(session.Role).Buildings.Find(b => b.Type == CASTLE_TYPE);
+            long crop = ResourceOf(session.Role, 1);
+            long wood = ResourceOf(session.Role, 2);
+            if (castle == null || castle.Level < next.CastleLevel || crop < next.Crop || wood < next.Wood)
+            {
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            SetResource(session, 1, crop - next.Crop);
+            SetResource(session, 2, wood - next.Wood);
+            growth.UpgradeEnd = Now() + next.Seconds;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddString(uid);
+            answer.AddInt64(growth.UpgradeEnd);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CCG_UPLEVEL_REC, answer);
+        }
+
+        /// <summary>
+        /// 702: the city's uid. A running upgrade stops and its cost comes back; answered by 1012:
+        /// the uid.
+        /// </summary>
+        private void OnCityUpgradeCancel(GameSession session, VarStore args)
+        {
+            string uid = args.GetString(0);
+            if (!IsMainCity(session, uid))
+            {
+                SendError(session, ERROR_CITY_NOT_FOUND);
+                return;
+            }
+            CityGrowth growth = GrowthOf(session.Role);
+            if (growth.UpgradeEnd < 0)
+            {
+                SendError(session, ERROR_BUILD_NOT_RUNNING);
+                return;
+            }
+            CityUpgrade running = CityUpgrades[growth.Level];
+            SetResource(session, 1, ResourceOf(session.Role, 1) + running.Crop);
+            SetResource(session, 2, ResourceOf(session.Role, 2) + running.Wood);
+            growth.UpgradeEnd = -1;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddString(uid);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CCG_CANCEL_UPLEVEL, answer);
         }
     }
 }

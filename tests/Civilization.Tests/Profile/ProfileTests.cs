@@ -95,6 +95,89 @@ namespace Civilization.Tests.Profile
             Assert.Equal(before, API.Role.RoleIconID);
         }
 
+        private const string Upgrade = "UICamera/UpgradeCityPanel(Clone)";
+
+        private long Res(int type)
+        {
+            return ServerWorld.ResourceOf(Role(), type);
+        }
+
+        private void OpenUpgrade()
+        {
+            // The tile menu's city upgrade opens the panel so, with the city's uid.
+            VarStore city = VarStore.CreateVarStore();
+            city.AddString(API.Role.MainCityUID);
+            API.UIService.Open<UpgradeCityPanelService>(city);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Des \"UpgradeCityDes_"), 60));
+        }
+
+        [Fact]
+        public void TheMainCitysUpgradeSpendsItsCostAndCountsDownAndItsCancelGivesTheCostBack()
+        {
+            mGame.InGame();
+            long crop = Res(1), wood = Res(2);
+            Assert.Equal(-1, mGame.Server.World.GrowthOf(Role()).UpgradeEnd);
+            OpenUpgrade();
+            string tree = mGame.Tree(Upgrade);
+            Assert.Contains("Des \"UpgradeCityDes_1\"", tree);
+            Assert.Contains("Text \"UpgradeCityPanel003     1/1\"", tree);
+            Assert.Contains("Text \"1,000/" + crop.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "\"", tree);
+            Assert.Contains("Text \"UIFacility2\"", tree);
+
+            mGame.Run("click " + Upgrade + "/NextLevel/CButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Text \"BuildDetail004\""), 60));
+            Assert.Equal(crop - 1000, Res(1));
+            Assert.Equal(wood - 1000, Res(2));
+            Assert.True(mGame.Server.World.GrowthOf(Role()).UpgradeEnd > ServerWorld.Now());
+            Assert.Contains("Timer \"00:", mGame.Tree(Upgrade));
+
+            // While it runs, the button cancels it.
+            mGame.Run("click " + Upgrade + "/NextLevel/CButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Text \"UIFacility2\""), 60));
+            Assert.Equal(crop, Res(1));
+            Assert.Equal(wood, Res(2));
+            Assert.Equal(-1, mGame.Server.World.GrowthOf(Role()).UpgradeEnd);
+
+            mGame.Run("click " + Upgrade + "/Close");
+            Assert.False(API.UIService.StateRunning<UpgradeCityPanelService>());
+        }
+
+        [Fact]
+        public void AnUpgradeWhoseTimeIsUpRaisesTheLevelAndTheNextNeedsACastleTheCityLacks()
+        {
+            mGame.InGame();
+            ServerWorld.CityGrowth growth = mGame.Server.World.GrowthOf(Role());
+            Assert.Equal(1, growth.Level);
+            VarStore city = VarStore.CreateVarStore();
+            city.AddString(API.Role.MainCityUID);
+            try
+            {
+                Helper.Net.SendCustom(701, city);
+                Assert.True(mGame.FramesUntil(() => growth.UpgradeEnd > 0, 60));
+                long crop = Res(1);
+                growth.UpgradeEnd = ServerWorld.Now() - 1;
+
+                OpenUpgrade();
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Des \"UpgradeCityDes_2\""), 60));
+                string tree = mGame.Tree(Upgrade);
+                Assert.Equal(2, growth.Level);
+                // The castle stands at level 1; level 3 is needed.
+                Assert.Contains("Text \"UpgradeCityPanel003     3/<color=#FF0000>1</color>\"", tree);
+                mGame.Run("click " + Upgrade + "/NextLevel/CButton");
+                mGame.Frames(20);
+                Assert.Equal(-1, growth.UpgradeEnd);
+                Assert.Equal(crop, Res(1));
+            }
+            finally
+            {
+                if (API.UIService.StateRunning<UpgradeCityPanelService>())
+                    mGame.Run("click " + Upgrade + "/Close");
+                // The shared game's city goes back to the level the other tests find.
+                growth.Level = 1;
+                growth.UpgradeEnd = -1;
+            }
+        }
+
         private int ServerFrame()
         {
             return Role().Props.TryGetValue("HeadFrameID", out IVar v) ? v.GetInt() : 0;
