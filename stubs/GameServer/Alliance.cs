@@ -384,7 +384,8 @@ namespace GameServerStandIn
                 answer.AddInt(leader ? IDENTITY_LEADER : 0);
                 answer.AddWideStr(leader ? POSITION_LEADER + ";;0" : string.Empty);
                 answer.AddWideStr(string.Empty);
-                answer.AddInt(0);
+                // A role not yet ennobled stands at the first rank of nobility (1).
+                answer.AddInt(Math.Max(1, PropInt(member, "PlayerNobility")));
                 answer.AddInt(PropInt(member, "Level"));
                 answer.AddInt(0);
                 answer.AddInt(0);

@@ -1,4 +1,7 @@
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
@@ -9,7 +12,7 @@ namespace Civilization.Tests.Alliance
 {
     /// <summary>
     /// The alliance: founded from the create panel that the HUD's alliance button opens, joined by
-    /// another role whose application the leader accepts, left again at the end.
+    /// another role whose application the leader accepts, and dismissed again by its leader.
     /// </summary>
     [Collection("Game")]
     public class AllianceTests
@@ -17,6 +20,9 @@ namespace Civilization.Tests.Alliance
         private const string Button = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/CorrdButton";
         private const string Create = "UICamera/CreatAlliancePanel(Clone)";
         private const string Home = "UICamera/AlliancePanel(Clone)";
+        private const string Member = "UICamera/AllianceMember(Clone)";
+        private const string Manager = "UICamera/AllianceManager(Clone)";
+        private const string Message = "UICamera/MessagePanel(Clone)";
 
         private readonly RunningGame game;
 
@@ -28,6 +34,57 @@ namespace Civilization.Tests.Alliance
         private static bool Open(string path)
         {
             return UnityEngine.GameObject.Find(path) != null;
+        }
+
+        private ServerRole Role
+        {
+            get { return game.Server.World.FindRole(API.Role.Name); }
+        }
+
+        /// <summary>A request of the alliance's message (301), as the panels send it.</summary>
+        private static void Send(int sub, params string[] values)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            foreach (string value in values)
+                args.AddWideStr(value);
+            Helper.Net.SendCustom(301, args);
+        }
+
+        /// <summary>
+        /// The role founds an alliance of that name (the create panel's request) unless it is in one.
+        /// </summary>
+        private void Found(string name)
+        {
+            Assert.True(string.IsNullOrEmpty(API.Role.GuildName), "the role is in " + API.Role.GuildName);
+            Send(0, name, name.Substring(0, 3));
+            Assert.True(game.FramesUntil(() => API.Role.GuildName == name, 100));
+        }
+
+        /// <summary>The HUD's alliance button, then the home's member button.</summary>
+        private void OpenMembers()
+        {
+            Social.Hud.Click(game, Button);
+            Assert.True(game.FramesUntil(() => Open(Home), 100), game.Tree("UICamera"));
+            game.Run("click " + Home + "/Main/Btns/BtnGroup/BtnMember");
+            Assert.True(game.FramesUntil(() => game.Tree(Member + "/Member/Scroll").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// The leader's own row in the member panel offers to dismiss; confirmed, the alliance is gone
+        /// and its panels close.
+        /// </summary>
+        private void Dismiss()
+        {
+            game.Run("click " + Member + "/Member/Scroll/Cell(Clone)/Layout/Manager");
+            Assert.True(game.FramesUntil(() => game.Tree(Manager + "/Btns").Contains("AllianceManager005"), 60), game.Tree("UICamera"));
+            game.Run("click " + Manager + "/Btns/Button(Clone)");
+            Assert.True(game.FramesUntil(() => Open(Message + "/hideNode/Bg/Yes"), 60));
+            game.Run("click " + Message + "/hideNode/Bg/Yes");
+            Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName) && !Open(Member) && !Open(Home), 100), game.Tree("UICamera"));
+            if (Open(Manager))
+                game.Run("click " + Manager + "/UIFrame/btnClose");
+            Assert.True(game.FramesUntil(() => Open("UICamera/MainPanel(Clone)"), 60));
         }
 
         [Fact]
@@ -43,12 +100,54 @@ namespace Civilization.Tests.Alliance
             game.Run("type " + Create + "/UI/CreatPanel/InputAbb FND");
             game.Run("click " + Create + "/UI/CreatPanel/BtnSure");
             Assert.True(game.FramesUntil(() => Open(Home), 100), game.Tree("UICamera"));
+            Assert.False(Open(Create));
             Assert.Contains("\"Founders\"", game.Tree(Home + "/Main/Title"));
 
             ServerAlliance alliance = game.Server.World.FindAlliance("Founders");
-            ServerRole role = game.Server.World.FindRole(API.Role.Name);
-            Assert.Same(role, alliance.Leader);
+            Assert.Same(Role, alliance.Leader);
+            Assert.Equal(new[] { Role }, alliance.Members);
             Assert.Equal("Founders", API.Role.GuildName);
+            Assert.True(API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_ADD_MEMBER));
+
+            game.Run("click " + Home + "/Main/Btns/BtnGroup/BtnMember");
+            Assert.True(game.FramesUntil(() => game.Tree(Member + "/Member/Scroll").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            Dismiss();
+            Assert.Null(game.Server.World.FindAlliance("Founders"));
         }
-    }
+    
+        [Fact]
+        public void ApplicationOfAnotherRoleAcceptedFromTheApplicantsTabMakesItAMember()
+        {
+            game.InGame();
+            Found("Hearth");
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "alliance-beta", "AllianceBeta"))
+            {
+                ServerRole other = game.Server.World.FindRole("AllianceBeta");
+                VarStore apply = VarStore.CreateVarStore();
+                apply.AddInt(3);
+                apply.AddWideStr("Hearth");
+                beta.Custom(301, apply);
+                VarStore applied = beta.TakeCustom(401);
+                Assert.Equal(1, applied.GetInt(3));
+                ServerAlliance alliance = game.Server.World.FindAlliance("Hearth");
+                Assert.Contains(other, alliance.Applicants);
+
+                OpenMembers();
+                game.Run("click " + Member + "/TabGroup/TabButtonApply");
+                Assert.True(game.FramesUntil(() => game.Tree(Member + "/Apply/Scroll").Contains("\"AllianceBeta\""), 100), game.Tree(Member));
+                game.Run("click " + Member + "/Apply/Scroll/Cell(Clone)/BtnAgree");
+                Assert.True(game.FramesUntil(() => !game.Tree(Member + "/Apply/Scroll").Contains("Cell(Clone)"), 100), game.Tree(Member));
+                Assert.Equal(new[] { Role, other }, alliance.Members);
+                Assert.Empty(alliance.Applicants);
+                Assert.Equal("Hearth", other.Props["GuildName"].GetWideStr());
+                Assert.Equal(0, other.Props["GuildRight"].GetInt());
+
+                game.Run("click " + Member + "/TabGroup/TabButtonMember");
+                Assert.True(game.FramesUntil(() => game.Tree(Member + "/Member/Scroll").Split("Cell(Clone)").Length == 3, 100), game.Tree(Member));
+                Dismiss();
+                Assert.Null(game.Server.World.FindAlliance("Hearth"));
+                Assert.Equal(string.Empty, other.Props["GuildName"].GetWideStr());
+            }
+        }
+}
 }
