@@ -1,9 +1,10 @@
 // Stand-in for the game's server: the lord's own profile (its portrait and frame) and the main
-// city's upgrade (see Program.cs).
+// city's upgrade and name (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using ClientNet;
 
 namespace GameServerStandIn
 {
@@ -35,6 +36,9 @@ namespace GameServerStandIn
         };
         private const int CASTLE_TYPE = 1;
 
+        // 122's sub-command that names a city.
+        private const int CITY_NAME_CHANGE = 1;
+
         // The level of each role's main city and the end of its upgrade (-1: none running).
         public class CityGrowth
         {
@@ -50,6 +54,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CCG_ASK_INFO] = OnCityUpgradeInfo;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL] = OnCityUpgrade;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CANCEL_UPLEVEL] = OnCityUpgradeCancel;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SUBCITY_NAME_CHANGE] = OnCityName;
         }
 
         /// <summary>
@@ -211,6 +216,55 @@ namespace GameServerStandIn
             VarStore answer = VarStore.CreateVarStore();
             answer.AddString(uid);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CCG_CANCEL_UPLEVEL, answer);
+        }
+
+        /// <summary>
+        /// 122: 1, a city's uid, its new name. A city of the role's city_rec takes a name no other
+        /// city of the world bears (column 1 of its row, told to the client as one cell).
+        /// </summary>
+        private void OnCityName(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != CITY_NAME_CHANGE)
+            {
+                Console.WriteLine("GameServer: city name " + args.GetInt(0) + " not served");
+                return;
+            }
+            string uid = args.GetString(1);
+            string name = (args.GetWideStr(2) ?? string.Empty).Trim();
+            ServerTable cities = session.Role.Tables[RecordNameDefine.RECORDNAME_CITY];
+            int row = cities.Rows.FindIndex(r => r.GetString(0) == uid);
+            if (row < 0 || name.Length == 0)
+                return;
+            foreach (ServerAccount account in mAccounts.Values)
+            {
+                foreach (ServerRole other in account.Roles)
+                {
+                    ServerTable table;
+                    if (other.Tables.TryGetValue(RecordNameDefine.RECORDNAME_CITY, out table) && table.Rows.Exists(r => r.GetWideStr(1) == name))
+                    {
+                        SendError(session, ERROR_ROLE_NAME_USED);
+                        return;
+                    }
+                }
+            }
+            VarStore old = cities.Rows[row];
+            VarStore renamed = VarStore.CreateVarStore();
+            for (int c = 0; c < old.GetCount(); c++)
+            {
+                if (c == 1)
+                    renamed.AddWideStr(name);
+                else
+                    renamed.AddVar(old.GetVar(c));
+            }
+            cities.Rows[row] = renamed;
+            VarStore cell = VarStore.CreateVarStore();
+            cell.AddUniqueID(session.Role.Ident);
+            cell.AddString(RecordNameDefine.RECORDNAME_CITY);
+            cell.AddInt(1);
+            cell.AddInt(row);
+            cell.AddInt(1);
+            cell.AddWideStr(name);
+            session.Send(NetEventCode.on_record_grid, cell);
         }
     }
 }

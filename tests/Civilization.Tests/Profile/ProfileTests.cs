@@ -178,6 +178,50 @@ namespace Civilization.Tests.Profile
             }
         }
 
+        private string ServerCityName()
+        {
+            return Role().Tables["city_rec"].Rows.Find(r => r.GetString(0) == API.Role.MainCityUID).GetWideStr(1);
+        }
+
+        private string ClientCityName()
+        {
+            return API.DataService.Get<CityInfoService>().GetCityByUID(API.Role.MainCityUID).strName;
+        }
+
+        [Fact]
+        public void ACityRenamedInTheRenamePanelBearsTheNameOnTheServerAndInTheClientsCityList()
+        {
+            mGame.InGame();
+            string name = ServerCityName() == "Rivermouth" ? "Harbourtown" : "Rivermouth";
+            // The tile menu opens the panel so, with the city's uid, once the server allows a rename.
+            VarStore city = VarStore.CreateVarStore();
+            city.AddString(API.Role.MainCityUID);
+            API.UIService.Open<RenameCityPanelService>(city);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/RenameCityPanel(Clone)").Contains("Sure"), 30));
+            mGame.Run("type UICamera/RenameCityPanel(Clone)/ChangeName/name " + name);
+            mGame.Run("click UICamera/RenameCityPanel(Clone)/ChangeName/Sure");
+            Assert.False(API.UIService.StateRunning<RenameCityPanelService>());
+            Assert.True(mGame.FramesUntil(() => ServerCityName() == name && ClientCityName() == name, 100));
+        }
+
+        [Fact]
+        public void ABlankNameOrACityNotTheRolesLeavesTheNamesAsTheyWere()
+        {
+            mGame.InGame();
+            string before = ServerCityName();
+            foreach (string[] request in new[] { new[] { API.Role.MainCityUID, "  " }, new[] { "nobody_city", "Elsewhere" } })
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt(1);
+                args.AddString(request[0]);
+                args.AddWideStr(request[1]);
+                Helper.Net.SendCustom(122, args);
+            }
+            mGame.Frames(20);
+            Assert.Equal(before, ServerCityName());
+            Assert.Equal(before, ClientCityName());
+        }
+
         private int ServerFrame()
         {
             return Role().Props.TryGetValue("HeadFrameID", out IVar v) ? v.GetInt() : 0;
