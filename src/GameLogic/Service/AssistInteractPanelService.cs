@@ -43,6 +43,7 @@ namespace Civilization.GameLogic.Service
 				HeroAssistDataService assistDataService = API.DataService.Get<HeroAssistDataService>();
 				if (assistDataService != null)
 				{
+					assistDataService.mHeroOfficerRecord.QueryData();
 					assistDataService.QueryAllHeroAJRecordData();
 				}
 				mPanel = Helper.GUI.ShowPanel<AssistInteractPanel>(varStore);

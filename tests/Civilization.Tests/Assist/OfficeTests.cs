@@ -1,0 +1,127 @@
+using System;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Manager;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Assist
+{
+    /// <summary>
+    /// The city's offices as the player reaches them: the castle's menu opens the office hall,
+    /// a tap on an open, empty office lists the heroes who may take it.
+    /// </summary>
+    [Collection("Game")]
+    public class OfficeTests : IDisposable
+    {
+        private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
+        private const string Interact = "UICamera/AssistInteractPanel(Clone)/";
+        private const string Choice = "UICamera/AssistChoicePanel(Clone)/";
+        private const int Tallage = (int)HeroAssistDef.OfficerType.OT_TALLAGE;
+
+        private readonly RunningGame game;
+
+        public OfficeTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        public void Dispose()
+        {
+            if (game.Tree("UICamera").Contains("AssistChoicePanel(Clone)"))
+                game.Run("click " + Choice + "UIFrame/btnClose");
+            if (game.Tree("UICamera").Contains("AssistInteractPanel(Clone)"))
+                game.Run("click " + Interact + "UIFrame/btnClose");
+            game.Frames(2);
+            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
+                return;
+            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
+        }
+
+        private ServerRole Role
+        {
+            get { return game.Server.World.FindAccount(RunningGame.Account).Roles[0]; }
+        }
+
+        private int HeroIn(int officerType)
+        {
+            return Role.Tables[ServerWorld.OFFICER_REC].Rows[ServerWorld.OfficeRow(Role, officerType)].GetInt(2);
+        }
+
+        /// <summary>Into the city through the HUD, the castle's menu, then its office hall.</summary>
+        private string OpenOffices()
+        {
+            game.InGame();
+            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
+            {
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)/RightBottomPart").Contains("CityButton"), 200));
+                game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+            }
+            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_1_"), 300), game.Tree(""));
+            game.Run("click BuildRoot/Build_1_1");
+            game.Frames(3);
+            string menu = game.Tree(BuildFunc.TrimEnd('/'));
+            int at = menu.IndexOf("Func_19_", StringComparison.Ordinal);
+            Assert.True(at >= 0, menu);
+            string func = menu.Substring(at, menu.IndexOfAny(new[] { '\n', '\r', ' ' }, at) - at);
+            game.Run("click " + BuildFunc + func + "/Bg");
+            game.FramesUntil(() => game.Tree(Interact + "ProfessionScroll").Contains("OT_TALLAGE"), 60);
+            return game.Tree(Interact + "ProfessionScroll");
+        }
+
+        /// <summary>The path of the list's cell (Name[i]) whose tree holds text.</summary>
+        private static string CellWith(string list, string text)
+        {
+            string[] cells = list.Split(new[] { "Cell(Clone)" }, StringSplitOptions.None);
+            for (int i = 1; i < cells.Length; i++)
+            {
+                if (cells[i].Contains(text))
+                    return "Cell(Clone)[" + (i - 1) + "]";
+            }
+            throw new Xunit.Sdk.XunitException(text + " not in " + list);
+        }
+
+        private string OfficeState()
+        {
+            string list = game.Tree(Interact + "ProfessionScroll");
+            string cell = game.Tree(Interact + "ProfessionScroll/" + CellWith(list, "OT_TALLAGE"));
+            int at = cell.IndexOf("State \"", StringComparison.Ordinal) + 7;
+            return cell.Substring(at, cell.IndexOf('"', at) - at);
+        }
+
+        [Fact]
+        public void AppointAHeroToAnOfficeThenRelieveIt()
+        {
+            string offices = OpenOffices();
+            Assert.Equal(0, HeroIn(Tallage));
+            Assert.Equal("UI_HeroGPInter03", OfficeState());
+            Assert.Contains("UI_HeroGPInter14", offices);
+            string office = Interact + "ProfessionScroll/" + CellWith(offices, "OT_TALLAGE");
+
+            // The open, empty office lists the heroes who may take it.
+            game.Run("click " + office + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice02"), 60), game.Log.Substring(game.Log.Length - 6000));
+            string heroes = game.Tree(Choice + "GPList/GPScroll");
+            game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
+            ServerViewObj hero = game.Server.World.HeroesOf(Role).Heroes.Find(h => h.Index == HeroIn(Tallage));
+            Assert.Equal(Tallage, hero.GetInt("CurOfficer"));
+            Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter01", 60), game.Tree(Interact + "ProfessionScroll"));
+            Assert.DoesNotContain("AssistChoicePanel(Clone)", game.Tree("UICamera"));
+
+            // The hero's portrait in the office: the office's list, where the hero may leave it.
+            game.Run("click " + office + "/Head/imgHeadBg");
+            Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice03"), 60), game.Tree("UICamera"));
+            heroes = game.Tree(Choice + "GPList/GPScroll");
+            game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice03") + "/BtnFun");
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
+            Assert.Equal(0, hero.GetInt("CurOfficer"));
+            Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter03", 60));
+
+            game.Run("click " + Interact + "UIFrame/btnClose");
+            game.Frames(2);
+            Assert.DoesNotContain("AssistInteractPanel(Clone)", game.Tree("UICamera"));
+        }
+    }
+}
