@@ -130,6 +130,8 @@ namespace GameServerStandIn
         partial void TasksEntering(ServerRole role);
         // Before the role's object goes to the client, the records of its profile (Profile.cs).
         partial void ProfileEntering(ServerRole role);
+        // Before the role's object and views go to the client, its city offices (Assist.cs).
+        partial void AssistEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -353,6 +355,7 @@ namespace GameServerStandIn
             session.Role = role;
             TasksEntering(role);
             ProfileEntering(role);
+            AssistEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
