@@ -49,6 +49,7 @@ namespace GameServerStandIn
         private const int GUILD_DISMISS = 12;
         private const int GUILD_NOTICE = 13;
         private const int GUILD_LOG = 34;
+        private const int GUILD_OTHER_INFO = 43;
 
         // Sub-commands of 401 (AllianceService.SC_SUB_MSG).
         private const int GUILD_CREATE_RESULT = 0;
@@ -64,6 +65,7 @@ namespace GameServerStandIn
         private const int GUILD_QUIT_RESULT = 10;
         private const int GUILD_DISMISS_RESULT = 12;
         private const int GUILD_LOG_RESULT = 46;
+        private const int GUILD_OTHER_INFO_RESULT = 55;
         private const int GUILD_RETURN = 77;
 
         // Log types (AllianceLogPanel.GuildLogType): joined, left.
@@ -210,6 +212,13 @@ namespace GameServerStandIn
                         SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
                     }
                     break;
+                case GUILD_OTHER_INFO:
+                    {
+                        ServerAlliance alliance = FindAlliance(args.GetWideStr(1));
+                        if (alliance != null)
+                            SendOtherAlliance(session, alliance);
+                    }
+                    break;
                 default:
                     Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
@@ -334,6 +343,34 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
+        }
+
+        /// <summary>
+        /// 55: another alliance as the other alliance's panel reads it (CreatAlliancePanelService).
+        /// </summary>
+        private static void SendOtherAlliance(GameSession session, ServerAlliance alliance)
+        {
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(GUILD_OTHER_INFO_RESULT);
+            answer.AddWideStr(alliance.Name);
+            answer.AddInt(1);
+            answer.AddWideStr(string.Empty);
+            answer.AddInt(0);
+            answer.AddInt(alliance.Members.Count);
+            answer.AddInt(0);
+            answer.AddInt(alliance.Applicants.Contains(session.Role) ? 1 : 0);
+            answer.AddWideStr(alliance.Leader.Name);
+            answer.AddWideStr(alliance.Notice);
+            answer.AddWideStr(alliance.Short);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(ALLIANCE_MAX_MEMBERS);
+            answer.AddString(string.Empty);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(0);

@@ -317,7 +317,9 @@ namespace Civilization.GameLogic.Manager
             // The player object must be set before SetCreateRoleScene, because that method reads
             // FirstLoginFlag through it.
             this.mRoleObj = Helper.Net.GetCurrentPlayer();
-            callGroup = new Dictionary<string, List<System.Action>>();
+            // Services opened before the role came (on leaving the login scene) keep their binds.
+            if (callGroup == null)
+                callGroup = new Dictionary<string, List<System.Action>>();
             ResetHandler();
             // Registration happens before the init event is sent, so listeners that bind to
             // properties from that event do not miss changes.
@@ -370,13 +372,14 @@ namespace Civilization.GameLogic.Manager
         }
 
         /// <summary>
-        /// Does nothing before Init or after Destroy, when callGroup is null. Duplicate actions are
-        /// kept. With isFirstCall set, the action runs once immediately so the caller sees the
+        /// A bind made before Init (services open on leaving the login scene) holds from then on.
+        /// Duplicate actions are kept. With isFirstCall set, the action runs once immediately so the caller sees the
         /// current value.
         /// </summary>
         public void BindProp(string propertyName, System.Action callAction, bool isFirstCall = false)
         {
-            if (callGroup != null)
+            if (callGroup == null)
+                callGroup = new Dictionary<string, List<System.Action>>();
             {
                 List<System.Action> actionList;
                 if (callGroup.TryGetValue(propertyName, out actionList))

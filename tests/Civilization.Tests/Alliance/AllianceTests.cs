@@ -22,6 +22,7 @@ namespace Civilization.Tests.Alliance
         private const string Home = "UICamera/AlliancePanel(Clone)";
         private const string Member = "UICamera/AllianceMember(Clone)";
         private const string Manager = "UICamera/AllianceManager(Clone)";
+        private const string Other = "UICamera/OtherAlliancePanel(Clone)";
         private const string Message = "UICamera/MessagePanel(Clone)";
 
         private readonly RunningGame game;
@@ -147,6 +148,87 @@ namespace Civilization.Tests.Alliance
                 Dismiss();
                 Assert.Null(game.Server.World.FindAlliance("Hearth"));
                 Assert.Equal(string.Empty, other.Props["GuildName"].GetWideStr());
+            }
+        }
+
+        [Fact]
+        public void RoleFindsAnotherAllianceOnTheCreatePanelViewsItAppliesAndJoinsWhenAccepted()
+        {
+            game.InGame();
+            Assert.True(string.IsNullOrEmpty(API.Role.GuildName), "the role is in " + API.Role.GuildName);
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "alliance-gamma", "AllianceGamma"))
+            {
+                VarStore found = VarStore.CreateVarStore();
+                found.AddInt(0);
+                found.AddWideStr("Outpost");
+                found.AddWideStr("OUT");
+                beta.Custom(301, found);
+                Assert.Equal(1, beta.TakeCustom(401).GetInt(3));
+                ServerAlliance alliance = game.Server.World.FindAlliance("Outpost");
+
+                Social.Hud.Click(game, Button);
+                Assert.True(game.FramesUntil(() => Open(Create), 100), game.Tree("UICamera"));
+                // The name is taken: the panel says the founding failed.
+                game.Run("click " + Create + "/UI/BtnCreat");
+                game.Run("type " + Create + "/UI/CreatPanel/InputAlliance Outpost");
+                game.Run("type " + Create + "/UI/CreatPanel/InputAbb OPT");
+                game.Run("click " + Create + "/UI/CreatPanel/BtnSure");
+                Assert.True(game.FramesUntil(() => game.Tree(Message).Contains("AlliancePanel2"), 100), game.Tree("UICamera"));
+                game.Run("click " + Message + "/hideNode/Bg/Close");
+                Assert.True(game.FramesUntil(() => !Open(Message), 30));
+                game.Run("click " + Create + "/UI/CreatPanel/BtnClose");
+                Assert.Equal(beta.Name, alliance.Leader.Name);
+                Assert.True(string.IsNullOrEmpty(API.Role.GuildName));
+
+                game.Run("type " + Create + "/UI/Input Outp");
+                game.Run("click " + Create + "/UI/BtnSearch");
+                Assert.True(game.FramesUntil(() => game.Tree(Create + "/UI/Alliance").Contains("\"Outpost\""), 100), game.Tree(Create));
+                game.Run("click " + Create + "/UI/Alliance/Cell(Clone)/btndetails");
+                Assert.True(game.FramesUntil(() => Open(Other), 100), game.Tree("UICamera"));
+                Assert.Contains("\"AllianceGamma\"", game.Tree(Other + "/Right/Info/LeaderName"));
+                game.Run("click " + Other + "/UIFrame/btnClose");
+                Assert.True(game.FramesUntil(() => !Open(Other), 60));
+
+                game.Run("click " + Create + "/UI/Alliance/Cell(Clone)/btnapply");
+                Assert.True(game.FramesUntil(() => alliance.Applicants.Exists(r => r.Name == API.Role.Name), 100));
+                Assert.True(game.FramesUntil(() => game.Tree(Message).Contains("AlliancePanel4"), 100), game.Tree("UICamera"));
+                game.Run("click " + Message + "/hideNode/Bg/Close");
+                Assert.True(game.FramesUntil(() => !Open(Message), 30));
+
+                // Accepted by the leader, the role is in: the create panel gives way to the alliance's home.
+                VarStore accept = VarStore.CreateVarStore();
+                accept.AddInt(5);
+                accept.AddWideStr(API.Role.Name);
+                beta.Custom(301, accept);
+                VarStore accepted = beta.TakeCustom(401);
+                Assert.Equal(new[] { 4, 1 }, new[] { accepted.GetInt(2), accepted.GetInt(3) });
+                Assert.True(game.FramesUntil(() => Open(Home) && !Open(Create), 100), game.Tree("UICamera"));
+                Assert.Contains("\"Outpost\"", game.Tree(Home + "/Main/Title"));
+                Assert.Equal("Outpost", API.Role.GuildName);
+                Assert.Equal(new[] { beta.Name, API.Role.Name }, alliance.Members.ConvertAll(r => r.Name));
+                Assert.False(API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_ADD_MEMBER));
+
+                // The role leaves from its own row of the member panel, the one row a member may manage.
+                game.Run("click " + Home + "/Main/Btns/BtnGroup/BtnMember");
+                Assert.True(game.FramesUntil(() => game.Tree(Member + "/Member/Scroll").Split("Cell(Clone)").Length == 3, 100), game.Tree(Member));
+                string[] rows = game.Tree(Member + "/Member/Scroll").Split("Cell(Clone)");
+                Assert.Equal(1, System.Array.FindAll(rows, r => r.Contains("Manager [button]")).Length);
+                int own = System.Array.FindIndex(rows, r => r.Contains("Manager [button]")) - 1;
+                game.Run("click " + Member + "/Member/Scroll/Cell(Clone)[" + own + "]/Layout/Manager");
+                Assert.True(game.FramesUntil(() => game.Tree(Manager + "/Btns").Contains("AllianceManager003"), 60), game.Tree("UICamera"));
+                game.Run("click " + Manager + "/Btns/Button(Clone)");
+                Assert.True(game.FramesUntil(() => Open(Message + "/hideNode/Bg/Yes"), 60));
+                game.Run("click " + Message + "/hideNode/Bg/Yes");
+                Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName) && !Open(Member) && !Open(Home), 100), game.Tree("UICamera"));
+                if (Open(Manager))
+                    game.Run("click " + Manager + "/UIFrame/btnClose");
+                Assert.Equal(new[] { beta.Name }, alliance.Members.ConvertAll(r => r.Name));
+
+                VarStore dismiss = VarStore.CreateVarStore();
+                dismiss.AddInt(12);
+                beta.Custom(301, dismiss);
+                VarStore dismissed = beta.TakeCustom(401);
+                Assert.Equal(new[] { 12, 1 }, new[] { dismissed.GetInt(2), dismissed.GetInt(3) });
             }
         }
 }
