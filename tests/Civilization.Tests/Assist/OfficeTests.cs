@@ -101,7 +101,7 @@ namespace Civilization.Tests.Assist
 
             // The open, empty office lists the heroes who may take it.
             game.Run("click " + office + "/Bg");
-            Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice02"), 60), game.Log.Substring(game.Log.Length - 6000));
+            Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice02"), 60), game.Tree("UICamera"));
             string heroes = game.Tree(Choice + "GPList/GPScroll");
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
