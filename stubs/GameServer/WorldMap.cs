@@ -62,7 +62,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 101: the sub-message, then its values. 1 (x, y, w, h, force) asks for the tiles of a w by
-        /// h range centred on x, y; 7 for the versions of the map's area, region and page data
+        /// h range centred on x, y; 2 (x, y) for one tile's details; 7 for the versions of the map's area, region and page data
         /// (201: 7, then name and version of each).
         /// </summary>
         private void OnMap(GameSession session, VarStore args)
@@ -71,6 +71,9 @@ namespace GameServerStandIn
             {
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRIDS:
                     SendGrids(session, args.GetInt(1), args.GetInt(2), args.GetInt(3), args.GetInt(4));
+                    break;
+                case WorldSceneService.CS_SUB_MSG_QUERY_GRID:
+                    SendGridInfo(session, args.GetInt(1), args.GetInt(2));
                     break;
                 case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
                     VarStore versions = VarStore.CreateVarStore();
@@ -145,6 +148,43 @@ namespace GameServerStandIn
                 answer.AddInt64(0);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
+        }
+
+        /// <summary>
+        /// 201/3: one tile's details: owner's name, alliance name, durability now and at most, peace
+        /// end and its cooldown, output, player bonus, alliance level, defenders' level, count,
+        /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
+        /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
+        /// people now and at most, the owner's head. A tile without a city has no owner.
+        /// </summary>
+        private void SendGridInfo(GameSession session, int x, int y)
+        {
+            WorldCity city = WorldCities().Find(c => c.X == x && c.Y == y);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
+            answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
+            answer.AddWideStr(string.Empty);
+            answer.AddInt(city != null ? 100 : 0);
+            answer.AddInt(city != null ? 100 : 0);
+            answer.AddInt64(0);
+            answer.AddInt64(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt64(0);
+            answer.AddInt64(0);
+            answer.AddInt64(0);
+            answer.AddFloat(0);
+            answer.AddInt64(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            answer.AddInt(0);
+            answer.AddInt((int)MathTools.SpellInt((ushort)x, (ushort)y));
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddWideStr(string.Empty);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, answer);
         }
     }
 }

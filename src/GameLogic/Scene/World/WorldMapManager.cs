@@ -125,6 +125,8 @@ namespace Civilization.GameLogic.Scene.World
                 mMapRoot.AddComponent<UIRoot>();
                 GameObject space = new GameObject("UISpaceRotation");
                 space.transform.parent = mMapRoot.transform;
+                space.transform.rotation = Quaternion.Euler(new Vector3(0, 0, TileMap.mapRotAngle));
+                space.transform.localScale = new Vector3(0.001f, 0.001f, 0.001f);
                 GameObject camera = new GameObject("Camera");
                 camera.tag = "MainCamera";
                 camera.transform.parent = mMapRoot.transform;
@@ -385,6 +387,26 @@ namespace Civilization.GameLogic.Scene.World
             }
             CurClickCoord = new IntVector2(tile.dataX, tile.dataY);
             QueryTile(tile.dataX, tile.dataY);
+
+            // The tile's menu opens on the tapped tile (its tile info, then the tile); an empty
+            // tile has a blank tile info of its coordinate.
+            uint coord = Civilization.Launch.Tools.MathTools.SpellInt((ushort)tile.dataX, (ushort)tile.dataY);
+            TileInfo tileInfo = WorldTile != null ? WorldTile.GetTileInfo(coord) : null;
+            if (tileInfo == null)
+            {
+                tileInfo = new TileInfo(0, coord);
+            }
+            VarStore varStore = VarStore.CreateVarStore();
+            varStore.AddObject(tileInfo);
+            varStore.AddObject(tile);
+            if (API.UIService.StateRunning<Service.RedeployPanelService>())
+            {
+                API.UIService.Get<Service.RedeployPanelService>().Update(varStore);
+            }
+            else
+            {
+                API.UIService.Open<Service.RedeployPanelService>(varStore);
+            }
         }
 
         /// <summary>
@@ -464,9 +486,7 @@ namespace Civilization.GameLogic.Scene.World
             }
             if (CurClickCoord.x == info.ServerX && CurClickCoord.y == info.ServerY)
             {
-                VarStore varStore = VarStore.CreateVarStore();
-                varStore.AddObject(info);
-                API.Event.Send(Launch.Event.EventDefine.Reserved_Message_Define_2, varStore);
+                API.UIService.Get<Service.RedeployPanelService>().UpdateTileDetail(info);
             }
         }
         #endregion

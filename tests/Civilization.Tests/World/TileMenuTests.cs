@@ -1,0 +1,60 @@
+using System.Reflection;
+using Civilization.Core.Helpers;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.World
+{
+    /// <summary>
+    /// The world tile's action menu: a tap on a tile opens it, with the tile's details the server
+    /// holds.
+    /// </summary>
+    [Collection("Game")]
+    public class TileMenuTests
+    {
+        private readonly RunningGame game;
+
+        public TileMenuTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>
+        /// Taps a map tile as the tile map does on a click (its click handler with the tile).
+        /// </summary>
+        public static void TapTile(int x, int y)
+        {
+            TileMap map = WorldMapManager.Instance.TileMap;
+            PropertyInfo handler = typeof(TileMap).GetProperty("SetOnClickTileHandler");
+            TileMap.OnClickTileHandler onClick = (TileMap.OnClickTileHandler)handler.GetGetMethod(true).Invoke(map, null);
+            onClick(WorldMapManager.Instance.GetTileByDataCoord(x, y));
+        }
+
+        /// <summary>
+        /// A tap on the role's main city opens the tile menu over it, which asks the server for the
+        /// tile's details and shows the durability the server holds for the city.
+        /// </summary>
+        [Fact]
+        public void ATapOnTheOwnMainCityOpensItsMenuWithTheServersDetail()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && c.Main);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y) != null, 200));
+
+            TapTile(city.X, city.Y);
+            Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains("[slider 1 of 0..1]"), 200), game.Tree(Menu));
+            TileDetailInfo detail = Helper.worldTileCache.GetTileDetailInfo((ushort)city.X, (ushort)city.Y, false);
+            Assert.Equal(city.Owner.Name, detail.strOwnerName);
+            Assert.Equal(new IntVector2(city.X, city.Y), WorldMapManager.Instance.CurClickCoord);
+
+            API.UIService.Close<RedeployPanelService>();
+            Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
+        }
+
+        private const string Menu = "UICamera/RedeployPanel(Clone)";
+    }
+}
