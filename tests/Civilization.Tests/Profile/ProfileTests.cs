@@ -1,0 +1,233 @@
+using System.Linq;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Profile
+{
+    /// <summary>
+    /// The lord's own profile (job 43): the lord panel, the portrait changed from it (557/1006) and the
+    /// frame put on it (316).
+    /// </summary>
+    [Collection("Game")]
+    public class ProfileTests
+    {
+        private const string Lord = "UICamera/LordPanel(Clone)";
+        private const string Portrait = "UICamera/ChangePortraitPanel(Clone)";
+        private const string Cells = Portrait + "/Left/Common/TopScrollRect";
+        private const string Frames = "UICamera/ChangeFramePanel(Clone)";
+
+        private readonly RunningGame mGame;
+
+        public ProfileTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        private ServerRole Role()
+        {
+            return mGame.Server.World.FindAccount(RunningGame.Account).Roles[0];
+        }
+
+        private int ServerPhoto()
+        {
+            return Role().Props.TryGetValue("PhotoID", out IVar v) ? v.GetInt() : 1;
+        }
+
+        /// <summary>The portrait cells' frame buttons, as the tree lists them: true where one may be picked.</summary>
+        private bool[] Pickable()
+        {
+            return mGame.Tree(Cells).Split('\n').Where(l => l.Contains("Frame [button")).Select(l => !l.Contains("disabled")).ToArray();
+        }
+
+        private void CloseAll()
+        {
+            if (mGame.Tree("UICamera").Contains("ChangePortraitPanel(Clone)"))
+                mGame.Run("click " + Portrait + "/Close");
+            if (mGame.Tree("UICamera").Contains("LordPanel(Clone)"))
+                mGame.Run("click " + Lord + "/UIFrame/btnClose");
+        }
+
+        [Fact]
+        public void APortraitPickedFromTheLordPanelBecomesTheRolesOnTheServerAndInTheList()
+        {
+            mGame.InGame();
+            int before = ServerPhoto();
+            // The HUD portrait opens the lord panel so.
+            API.UIService.Open<LordPanelService>(null);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("Value \"" + API.Role.Name + "\""), 30));
+            mGame.Run("click " + Lord + "/Main/BtnSkin");
+            Assert.True(mGame.FramesUntil(() => Pickable().Length == 4, 30));
+            // The role's own portrait is the one cell that can't be picked.
+            Assert.Equal(1, Pickable().Count(p => !p));
+            Assert.Contains("BtnChange [button disabled]", mGame.Tree(Portrait + "/Right"));
+
+            int pick = System.Array.IndexOf(Pickable(), true);
+            mGame.Run("click " + Cells + "/Cell(Clone)[" + pick + "]/Frame");
+            Assert.Contains("BtnChange [button]", mGame.Tree(Portrait + "/Right"));
+            mGame.Run("click " + Portrait + "/Right/BtnChange");
+
+            Assert.True(mGame.FramesUntil(() => ServerPhoto() != before && API.Role.RoleIconID == ServerPhoto(), 100));
+            Assert.True(mGame.FramesUntil(() => !Pickable()[pick], 30));
+            Assert.Equal(1, Pickable().Count(p => !p));
+            Assert.Contains("BtnChange [button disabled]", mGame.Tree(Portrait + "/Right"));
+
+            CloseAll();
+            Assert.False(API.UIService.StateRunning<ChangePortraitPanelService>());
+            Assert.False(API.UIService.StateRunning<LordPanelService>());
+        }
+
+        [Fact]
+        public void APortraitOutsideTheSystemOnesIsRefused()
+        {
+            mGame.InGame();
+            int before = ServerPhoto();
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(1);
+            args.AddInt(99);
+            Helper.Net.SendCustom(557, args);
+            mGame.Frames(20);
+            Assert.Equal(before, ServerPhoto());
+            Assert.Equal(before, API.Role.RoleIconID);
+        }
+
+        private const string Upgrade = "UICamera/UpgradeCityPanel(Clone)";
+
+        private long Res(int type)
+        {
+            return ServerWorld.ResourceOf(Role(), type);
+        }
+
+        private void OpenUpgrade()
+        {
+            // The tile menu's city upgrade opens the panel so, with the city's uid.
+            VarStore city = VarStore.CreateVarStore();
+            city.AddString(API.Role.MainCityUID);
+            API.UIService.Open<UpgradeCityPanelService>(city);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Des \"UpgradeCityDes_"), 60));
+        }
+
+        [Fact]
+        public void TheMainCitysUpgradeSpendsItsCostAndCountsDownAndItsCancelGivesTheCostBack()
+        {
+            mGame.InGame();
+            long crop = Res(1), wood = Res(2);
+            Assert.Equal(-1, mGame.Server.World.GrowthOf(Role()).UpgradeEnd);
+            OpenUpgrade();
+            string tree = mGame.Tree(Upgrade);
+            Assert.Contains("Des \"UpgradeCityDes_1\"", tree);
+            Assert.Contains("Text \"UpgradeCityPanel003     1/1\"", tree);
+            Assert.Contains("Text \"1,000/" + crop.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "\"", tree);
+            Assert.Contains("Text \"UIFacility2\"", tree);
+
+            mGame.Run("click " + Upgrade + "/NextLevel/CButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Text \"BuildDetail004\""), 60));
+            Assert.Equal(crop - 1000, Res(1));
+            Assert.Equal(wood - 1000, Res(2));
+            Assert.True(mGame.Server.World.GrowthOf(Role()).UpgradeEnd > ServerWorld.Now());
+            Assert.Contains("Timer \"00:", mGame.Tree(Upgrade));
+
+            // While it runs, the button cancels it.
+            mGame.Run("click " + Upgrade + "/NextLevel/CButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Text \"UIFacility2\""), 60));
+            Assert.Equal(crop, Res(1));
+            Assert.Equal(wood, Res(2));
+            Assert.Equal(-1, mGame.Server.World.GrowthOf(Role()).UpgradeEnd);
+
+            mGame.Run("click " + Upgrade + "/Close");
+            Assert.False(API.UIService.StateRunning<UpgradeCityPanelService>());
+        }
+
+        [Fact]
+        public void AnUpgradeWhoseTimeIsUpRaisesTheLevelAndTheNextNeedsACastleTheCityLacks()
+        {
+            mGame.InGame();
+            ServerWorld.CityGrowth growth = mGame.Server.World.GrowthOf(Role());
+            Assert.Equal(1, growth.Level);
+            VarStore city = VarStore.CreateVarStore();
+            city.AddString(API.Role.MainCityUID);
+            try
+            {
+                Helper.Net.SendCustom(701, city);
+                Assert.True(mGame.FramesUntil(() => growth.UpgradeEnd > 0, 60));
+                long crop = Res(1);
+                growth.UpgradeEnd = ServerWorld.Now() - 1;
+
+                OpenUpgrade();
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("Des \"UpgradeCityDes_2\""), 60));
+                string tree = mGame.Tree(Upgrade);
+                Assert.Equal(2, growth.Level);
+                // The castle stands at level 1; level 3 is needed.
+                Assert.Contains("Text \"UpgradeCityPanel003     3/<color=#FF0000>1</color>\"", tree);
+                mGame.Run("click " + Upgrade + "/NextLevel/CButton");
+                mGame.Frames(20);
+                Assert.Equal(-1, growth.UpgradeEnd);
+                Assert.Equal(crop, Res(1));
+            }
+            finally
+            {
+                if (API.UIService.StateRunning<UpgradeCityPanelService>())
+                    mGame.Run("click " + Upgrade + "/Close");
+                // The shared game's city goes back to the level the other tests find.
+                growth.Level = 1;
+                growth.UpgradeEnd = -1;
+            }
+        }
+
+        private int ServerFrame()
+        {
+            return Role().Props.TryGetValue("HeadFrameID", out IVar v) ? v.GetInt() : 0;
+        }
+
+        [Fact]
+        public void AFrameFreeToAllIsPutOnThePortraitAndAHeldOnlyFrameShowsHowToGetIt()
+        {
+            mGame.InGame();
+            API.UIService.Open<LordPanelService>(null);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnSkin"), 30));
+            mGame.Run("click " + Lord + "/Main/BtnSkin");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Portrait).Contains("BtnHeadFrame"), 30));
+            mGame.Run("click " + Portrait + "/BtnHeadFrame");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Frames).Contains("Text \"HeadFrame_2\""), 30));
+            Assert.NotEqual(1, ServerFrame());
+
+            mGame.Run("click " + Frames + "/TopScrollRect/Cell(Clone)[0]/HeadBg");
+            Assert.Contains("BtnChange [button]", mGame.Tree(Frames + "/Right"));
+            mGame.Run("click " + Frames + "/Right/BtnChange");
+            Assert.True(mGame.FramesUntil(() => ServerFrame() == 1 && API.Role.HeadFrame == 1, 100));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Frames + "/Right").Contains("BtnChange [button disabled]"), 30));
+
+            // Frame 2 comes by an item: not held, its way to get it shows instead of the button.
+            mGame.Run("click " + Frames + "/TopScrollRect/Cell(Clone)[1]/HeadBg");
+            string right = mGame.Tree(Frames + "/Right");
+            Assert.Contains("Desc \"HeadFrameDesc_2\"", right);
+            Assert.DoesNotContain("BtnChange", right);
+
+            mGame.Run("click " + Frames + "/Close");
+            CloseAll();
+            Assert.False(API.UIService.StateRunning<ChangeFramePanelService>());
+            Assert.False(API.UIService.StateRunning<LordPanelService>());
+        }
+
+        [Fact]
+        public void AFrameTheRoleDoesNotHoldOrThatIsUnknownIsRefused()
+        {
+            mGame.InGame();
+            int before = ServerFrame();
+            foreach (int frame in new[] { 2, 99 })
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt(2);
+                args.AddInt(frame);
+                Helper.Net.SendCustom(316, args);
+            }
+            mGame.Frames(20);
+            Assert.Equal(before, ServerFrame());
+            Assert.Equal(before, API.Role.HeadFrame);
+        }
+    }
+}
