@@ -128,6 +128,8 @@ namespace GameServerStandIn
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
+        // Before the role's object goes to the client, its era rewards (Trend.cs).
+        partial void TrendEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -348,6 +350,7 @@ namespace GameServerStandIn
             }
             session.Role = role;
             TasksEntering(role);
+            TrendEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

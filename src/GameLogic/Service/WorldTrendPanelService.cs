@@ -30,6 +30,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<WorldTrendPanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 mPanel.AddEventListener(WorldTrendPanel.CLICK_RECEIVE, OnReceiveHandler);
+                mPanel.AddEventListener(98003, OnPanelStartHandler);
                 BuildCellList();
                 mPanel.SetTrendList(mCellList);
                 return true;
@@ -45,6 +46,7 @@ namespace Civilization.GameLogic.Service
                 {
                     mPanel.RemoveEventListener(99001, OnCloseHandler);
                     mPanel.RemoveEventListener(WorldTrendPanel.CLICK_RECEIVE, OnReceiveHandler);
+                    mPanel.RemoveEventListener(98003, OnPanelStartHandler);
                     Helper.GUI.HidePanel<WorldTrendPanel>();
                     mPanel = null;
                 }
@@ -183,6 +185,17 @@ namespace Civilization.GameLogic.Service
             varStore.AddInt((int)WorldTrendHelper.CS_Award.CS_SUB_MSG_RECEIVE_REWARD);
             varStore.AddInt(evt.data.GetInt(0));
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_WORLD_TREND, varStore);
+        }
+
+        /// <summary>
+        /// The panel's prefab loads after Start: the rows are shown once it has started.
+        /// </summary>
+        private void OnPanelStartHandler(BubbleEventBase bEvent)
+        {
+            if (mPanel != null)
+            {
+                mPanel.SetTrendList(mCellList);
+            }
         }
 
         private void OnCloseHandler(BubbleEventBase bEvent)

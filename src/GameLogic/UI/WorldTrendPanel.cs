@@ -37,6 +37,7 @@ namespace Civilization.GameLogic.UI
                 mTrendScroll.SetCellClass<WorldTrendCell>();
                 mTrendScroll.AddEventListener(1, OnClickReceive);
             }
+            base.OnStart();
         }
 
         /// <summary>
