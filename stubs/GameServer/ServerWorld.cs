@@ -128,11 +128,17 @@ namespace GameServerStandIn
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
+        // Before the role's object goes to the client, the records of its profile (Profile.cs).
+        partial void ProfileEntering(ServerRole role);
+        // Before the role's object and views go to the client, its city offices (Assist.cs).
+        partial void AssistEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
+        // The role's armies, in the army view (Army.cs).
+        partial void ArmyViews(GameSession session);
         partial void RankAddress(ref string address);
 
         /// <summary>
@@ -350,6 +356,8 @@ namespace GameServerStandIn
             }
             session.Role = role;
             TasksEntering(role);
+            ProfileEntering(role);
+            AssistEntering(role);
             TrendEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
@@ -369,6 +377,7 @@ namespace GameServerStandIn
                 session.Send(NetEventCode.on_create_view, create);
             }
             EnterViews(session);
+            ArmyViews(session);
 
             PrepareSocial(role);
             VarStore obj = VarStore.CreateVarStore();
