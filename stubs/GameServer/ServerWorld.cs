@@ -108,6 +108,9 @@ namespace GameServerStandIn
             ServeHeroes();
             ServeProfile();
             ServeArmy();
+            ServeAlliance();
+            ServeAssist();
+            ServeTrend();
         }
 
         partial void ServeAccount();
@@ -119,9 +122,18 @@ namespace GameServerStandIn
         partial void ServeHeroes();
         partial void ServeProfile();
         partial void ServeArmy();
+        partial void ServeAlliance();
+        partial void ServeAssist();
+        partial void ServeTrend();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
+        // Before the role's object goes to the client, the records of its profile (Profile.cs).
+        partial void ProfileEntering(ServerRole role);
+        // Before the role's object and views go to the client, its city offices (Assist.cs).
+        partial void AssistEntering(ServerRole role);
+        // Before the role's object goes to the client, its era rewards (Trend.cs).
+        partial void TrendEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -344,6 +356,9 @@ namespace GameServerStandIn
             }
             session.Role = role;
             TasksEntering(role);
+            ProfileEntering(role);
+            AssistEntering(role);
+            TrendEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

@@ -16,13 +16,22 @@ namespace Civilization.Tests.City
     [Collection("Game")]
     public class CityRulesTests : IDisposable
     {
-        private const int TaxationChunk = 2, TaxationType = 12, CampChunk = 3, CampType = 2, TechChunk = 4, TechType = 16;
+        private const int LockedArea = 2, LumberChunk = 6, LumberType = 9, TaxationChunk = 2, TaxationType = 12, CampChunk = 3, CampType = 2, TechChunk = 4, TechType = 16;
 
         private readonly RunningGame game;
 
         public CityRulesTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        // The world's map finishes a few frames after its HUD shows.
+        private const int WorldSettleFrames = 30;
+
+        /// <summary>The world's HUD up again.</summary>
+        private bool WorldReady()
+        {
+            return game.Tree("UICamera/MainPanel(Clone)/LeftTopPart").Contains("worldnode");
         }
 
         /// <summary>
@@ -33,7 +42,8 @@ namespace Civilization.Tests.City
             if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
                 return;
             game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 300);
+            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && WorldReady(), 300);
+            game.Frames(WorldSettleFrames);
         }
 
         private ServerRole Role
@@ -125,6 +135,16 @@ namespace Civilization.Tests.City
             }
         }
 
+        [Fact]
+        public void NothingIsBuiltInALockedDistrict()
+        {
+            EnterCity();
+            Assert.Equal(0, City.Areas[LockedArea]);
+            Building(1, LumberType, LumberChunk);
+            Assert.Null(City.Find(LumberChunk));
+            Assert.Empty(City.Queue);
+        }
+
         /// <summary>A reserves message (105): recruit (1) with a count, or cancel (2).</summary>
         private void Reserves(int op, int campType, int count = 0)
         {
@@ -142,25 +162,25 @@ namespace Civilization.Tests.City
         public void ReservesOneBatchAtATimeWithinTheCampsBatchAndCancelGivesTheCostBack()
         {
             EnterCity();
-            if (City.Recruits.Exists(r => r.Type == CampType))
+            if (City.Recruits.Exists(r => r.Type == CampType && r.End > 0))
                 Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType);
+            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
             long wood = ServerWorld.ResourceOf(Role, 2);
             int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * City.Find(CampChunk).Level;
 
             Reserves(1, CampType, batch + 1);
             Reserves(1, CampType, 0);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType);
+            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
 
             Reserves(1, CampType, batch);
             Reserves(1, CampType, 1);
-            ServerRecruit recruit = City.Recruits.Find(r => r.Type == CampType);
+            ServerRecruit recruit = City.Recruits.Find(r => r.Type == CampType && r.End > 0);
             Assert.Equal(batch, recruit.Count);
-            Assert.Single(City.Recruits, r => r.Type == CampType);
+            Assert.Single(City.Recruits, r => r.Type == CampType && r.End > 0);
             Assert.Equal(wood - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 2));
 
             Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType);
+            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
             Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
         }
 
