@@ -35,16 +35,20 @@ namespace Civilization.Tests.Army
             string uid = mGame.Server.World.AddBattleReport(role, "Raiders", 40, 240, 180);
             Assert.Equal(held + 1, role.Tables[ServerWorld.REPORT_TABLE].Rows.Count);
 
+            BattleReportDataService reports = API.DataService.Get<BattleReportDataService>();
+            Assert.True(mGame.FramesUntil(() => reports.GetPersonalReports(AttackType.ALL).Any(u => u.mstrBrrColUid == uid), 100));
             Assert.True(mGame.FramesUntil(() => mGame.Tree(ReportButton).StartsWith("ReportButton"), 300));
             mGame.Run("click " + ReportButton);
-            string cell = Reports + "/ReportNode/ReportScroll/0__" + uid;
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(cell).StartsWith("0__"), 100), mGame.Tree(Reports));
+            // A row is named by its place and the report's uid.
+            string list = Reports + "/ReportNode/ReportScroll";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(list).Contains("__" + uid), 100), mGame.Tree(list));
+            string row = mGame.Tree(list).Split('\n').First(l => l.Contains("__" + uid)).Trim();
+            string cell = list + "/" + row;
             Assert.Contains("location \"UIBattleReport_Area(240,180)\"", mGame.Tree(cell));
             mGame.Run("click " + cell + "/Bg");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(OverView).StartsWith("BattleReportOverView"), 100));
 
             // The overview asked the server for the battle's detail and holds what it keeps.
-            BattleReportDataService reports = API.DataService.Get<BattleReportDataService>();
             BattleReportUnit unit = reports.GetBattleReportUnitByUID(uid);
             Assert.True(mGame.FramesUntil(() => reports.GetDetailInfo(unit) != null, 60));
             Assert.Contains("\"soldierCount\":40", reports.GetDetailInfo(unit).result_info);
