@@ -70,7 +70,7 @@ namespace Civilization.Tests.Army
             add.AddString(mGame.Server.World.CityOf(role).Uid);
             Helper.GUI.GetPanel<FormationPanel>().DispatchEvent(new UIEvent(FormationPanel.ADD_GENERAL, add));
 
-            Assert.True(mGame.FramesUntil(() => armies.OfHero(hero.GetString("UniqueID")) != null, 100), mGame.Log);
+            Assert.True(mGame.FramesUntil(() => armies.OfHero(hero.GetString("UniqueID")) != null && hero.GetString("ArmyUID").Length > 0, 100));
             ServerViewObj army = armies.OfHero(hero.GetString("UniqueID"));
             Assert.Equal(army.GetString("UniqueID"), hero.GetString("ArmyUID"));
             Assert.Equal(formed + 1, armies.Formed);
