@@ -401,6 +401,23 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// Gives the role a guide from its start; the role's client, when in the game, starts it at once.
+        /// </summary>
+        public void GiveGuide(ServerRole role, int guideId)
+        {
+            lock (mLock)
+            {
+                role.SetProp("GuideStep", VAR_TYPE.VAR_TYPE_INT, 0);
+                role.SetProp("GuideID", VAR_TYPE.VAR_TYPE_INT, guideId);
+                foreach (GameSession session in mSessions.FindAll(s => s.Role == role))
+                {
+                    ChangeProp(session, "GuideStep", VAR_TYPE.VAR_TYPE_INT, 0);
+                    ChangeProp(session, "GuideID", VAR_TYPE.VAR_TYPE_INT, guideId);
+                }
+            }
+        }
+
+        /// <summary>
         /// 120: 0 (next step) with the guide and its step, kept as the role's GuideID and
         /// GuideStep; 1 (finish) ends the role's guide (GuideID 0).
         /// </summary>
