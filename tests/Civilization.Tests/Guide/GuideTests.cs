@@ -2,6 +2,7 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
 namespace Civilization.Tests.Guide
@@ -33,11 +34,36 @@ namespace Civilization.Tests.Guide
             return role.Props.ContainsKey(name) ? role.Props[name].GetInt() : 0;
         }
 
+        private void Skip()
+        {
+            mGame.Run("click " + Panel + "/Over/OverGuideBtn");
+            Assert.Contains("Yes", mGame.Tree(Panel + "/Message"));
+            mGame.Run("click " + Panel + "/Message/hideNode/Bg/Yes");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("GuidePanel(Clone)"), 60));
+            Assert.True(mGame.FramesUntil(() => Prop("GuideID") == 0, 60));
+        }
+
+        /// <summary>
+        /// The skip mark of the role on this device (the game sets it on a skip); the tests put
+        /// back what they found.
+        /// </summary>
+        private string SkipKey
+        {
+            get { return "strSkipGuideKey" + API.Role.UniqueId; }
+        }
+
+        /// <summary>
+        /// The server gives a guide: its pointer shows on the HUD button of its first step and the
+        /// server keeps that step; a click on that button moves the guide to its next step on the
+        /// panel the click opened; the guide's skip ends it on both sides.
+        /// </summary>
         [Fact]
-        public void AGivenGuideShowsOverTheHudAndItsSkipEndsItOnTheServer()
+        public void AGivenGuideLeadsThroughItsStepsAndItsSkipEndsItOnTheServer()
         {
             mGame.InGame();
             Assert.Equal(0, Prop("GuideID"));
+            string mark = PlayerPrefs.GetString(SkipKey);
+            PlayerPrefs.DeleteKey(SkipKey);
             Assert.DoesNotContain("GuidePanel(Clone)", mGame.Tree("UICamera"));
 
             mGame.Server.World.GiveGuide(Role(), 2);
@@ -46,13 +72,44 @@ namespace Civilization.Tests.Guide
             Assert.Equal(2, Prop("GuideID"));
             Assert.True(API.DataService.Get<GuideDataService>().HasGuide());
 
-            mGame.Run("click " + Panel + "/Over/OverGuideBtn");
-            Assert.Contains("Yes", mGame.Tree(Panel + "/Message"));
-            mGame.Run("click " + Panel + "/Message/hideNode/Bg/Yes");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("GuidePanel(Clone)"), 60));
-            Assert.True(mGame.FramesUntil(() => Prop("GuideID") == 0, 60));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/parent").Contains("content \"Guide2_1\""), 30));
+            mGame.Run("click UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/TaskButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("TaskPanel(Clone)"), 30));
+            Assert.True(mGame.FramesUntil(() => Prop("GuideStep") == 2, 60));
+            Assert.Equal(2, Prop("GuideID"));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/parent").Contains("content \"Guide2_2\""), 30));
+            Assert.DoesNotContain("Guide2_1", mGame.Tree(Panel + "/parent"));
+
+            Skip();
             Assert.Equal(0, Prop("GuideStep"));
             Assert.False(API.DataService.Get<GuideDataService>().HasGuide());
+            mGame.Run("click UICamera/TaskPanel(Clone)/Close");
+            Assert.DoesNotContain("TaskPanel(Clone)", mGame.Tree("UICamera"));
+            PlayerPrefs.SetString(SkipKey, mark);
+        }
+
+        /// <summary>
+        /// A role that skipped the guide on this device is shown no guide its role state gives
+        /// again.
+        /// </summary>
+        [Fact]
+        public void AGuideGivenAfterASkipOnThisDeviceIsNotShown()
+        {
+            mGame.InGame();
+            Assert.Equal(0, Prop("GuideID"));
+            string mark = PlayerPrefs.GetString(SkipKey);
+            PlayerPrefs.SetString(SkipKey, API.Role.UniqueId);
+
+            mGame.Server.World.GiveGuide(Role(), 2);
+            Assert.True(mGame.FramesUntil(() => API.Role.GuideID == 2, 60));
+            mGame.Frames(10);
+            Assert.DoesNotContain("GuidePanel(Clone)", mGame.Tree("UICamera"));
+            Assert.False(API.DataService.Get<GuideDataService>().HasGuide());
+            Assert.Equal(0, Prop("GuideStep"));
+
+            mGame.Server.World.GiveGuide(Role(), 0);
+            Assert.True(mGame.FramesUntil(() => API.Role.GuideID == 0, 60));
+            PlayerPrefs.SetString(SkipKey, mark);
         }
     }
 }
