@@ -111,5 +111,36 @@ namespace Civilization.Tests.Guide
             Assert.True(mGame.FramesUntil(() => API.Role.GuideID == 0, 60));
             PlayerPrefs.SetString(SkipKey, mark);
         }
+
+        /// <summary>
+        /// A story step plays its dialogue line by line on taps, and the guide goes on to its next
+        /// step once the last line is passed.
+        /// </summary>
+        [Fact]
+        public void AStoryStepPlaysItsLinesAndTheGuideGoesOnAfterTheLast()
+        {
+            const string Dialogue = "UICamera/DialoguePanel(Clone)";
+            mGame.InGame();
+            Assert.Equal(0, Prop("GuideID"));
+            string mark = PlayerPrefs.GetString(SkipKey);
+            PlayerPrefs.DeleteKey(SkipKey);
+
+            mGame.Server.World.GiveGuide(Role(), 3);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Dialogue).Contains("content \"Dialogue3_1\""), 60));
+            Assert.True(mGame.FramesUntil(() => Prop("GuideStep") == 1, 60));
+            Assert.DoesNotContain("GuidePanel(Clone)", mGame.Tree("UICamera"));
+
+            mGame.Run("click " + Dialogue + "/Mask");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Dialogue).Contains("content \"Dialogue3_2\""), 30));
+            Assert.Equal(1, Prop("GuideStep"));
+
+            mGame.Run("click " + Dialogue + "/Mask");
+            Assert.True(mGame.FramesUntil(() => Prop("GuideStep") == 2, 60));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/parent").Contains("content \"Guide3_2\""), 30));
+            Assert.DoesNotContain("DialoguePanel(Clone)", mGame.Tree("UICamera"));
+
+            Skip();
+            PlayerPrefs.SetString(SkipKey, mark);
+        }
     }
 }
