@@ -231,5 +231,52 @@ namespace Civilization.Tests.Alliance
                 Assert.Equal(new[] { 12, 1 }, new[] { dismissed.GetInt(2), dismissed.GetInt(3) });
             }
         }
+
+        /// <summary>A request of 301 from another player and the answer's sub-command and result.</summary>
+        private static int[] Ask(OtherPlayer player, int sub, params string[] values)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            foreach (string value in values)
+                args.AddWideStr(value);
+            player.Custom(301, args);
+            VarStore answer = player.TakeCustom(401);
+            return new[] { answer.GetInt(2), answer.GetInt(3) };
+        }
+
+        [Fact]
+        public void OnlyTheLeaderTakesInAndDismissesAMemberQuitsAndARoleBelongsToOneAllianceAtATime()
+        {
+            using (OtherPlayer leader = new OtherPlayer(game.Server, "alliance-lead", "AllianceLead"))
+            using (OtherPlayer member = new OtherPlayer(game.Server, "alliance-member", "AllianceMember"))
+            using (OtherPlayer applicant = new OtherPlayer(game.Server, "alliance-applicant", "AllianceApplicant"))
+            {
+                Assert.Equal(new[] { 0, 1 }, Ask(leader, 0, "Ruled", "RUL"));
+                ServerAlliance alliance = game.Server.World.FindAlliance("Ruled");
+                Assert.Equal(new[] { 2, 1 }, Ask(member, 3, "Ruled"));
+                Assert.Equal(new[] { 2, 0 }, Ask(member, 3, "Ruled"));
+                Assert.Equal(new[] { 2, 1 }, Ask(applicant, 3, "Ruled"));
+                Assert.Equal(new[] { 4, 1 }, Ask(leader, 5, member.Name));
+
+                // A member holds no right to take in, dismiss or found another; the leader cannot walk out.
+                Assert.Equal(new[] { 4, 0 }, Ask(member, 5, applicant.Name));
+                Assert.Equal(new[] { 12, 0 }, Ask(member, 12));
+                Assert.Equal(new[] { 0, 0 }, Ask(member, 0, "Splinter", "SPL"));
+                Assert.Equal(new[] { 2, 0 }, Ask(member, 3, "Ruled"));
+                Assert.Equal(new[] { 10, 0 }, Ask(leader, 10));
+                Assert.Equal(new[] { "AllianceLead", "AllianceMember" }, alliance.Members.ConvertAll(r => r.Name));
+                Assert.Equal(new[] { "AllianceApplicant" }, alliance.Applicants.ConvertAll(r => r.Name));
+                Assert.Null(game.Server.World.FindAlliance("Splinter"));
+
+                Assert.Equal(new[] { 10, 1 }, Ask(member, 10));
+                ServerRole gone = game.Server.World.FindRole(member.Name);
+                Assert.Equal(string.Empty, gone.Props["GuildName"].GetWideStr());
+                Assert.Equal(new[] { 1, 1, 2 }, alliance.Log.ConvertAll(l => l.Type));
+
+                Assert.Equal(new[] { 12, 1 }, Ask(leader, 12));
+                Assert.Null(game.Server.World.FindAlliance("Ruled"));
+                Assert.Equal(new[] { 2, 0 }, Ask(applicant, 3, "Ruled"));
+            }
+        }
 }
 }
