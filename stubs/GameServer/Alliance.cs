@@ -80,6 +80,8 @@ namespace GameServerStandIn
         private const int RIGHTS_ALL = (1 << 13) - 1;
         // The right to take in applicants (EAllianceRight.GUILD_AUZ_ADD_MEMBER).
         private const int RIGHT_ADD_MEMBER = 1 << 1;
+        // The right to write the notice (EAllianceRight.GUILD_AUZ_CHANGE_MODIFY_NOTICE).
+        private const int RIGHT_MODIFY_NOTICE = 1 << 9;
         private const int ALLIANCE_MAX_MEMBERS = 50;
 
         private readonly Dictionary<string, ServerAlliance> mAlliances = new Dictionary<string, ServerAlliance>();
@@ -165,7 +167,7 @@ namespace GameServerStandIn
                     break;
                 case GUILD_NOTICE:
                     {
-                        bool ok = own != null && own.Leader == role;
+                        bool ok = own != null && (PropInt(role, "GuildRight") & RIGHT_MODIFY_NOTICE) != 0;
                         if (ok)
                             own.Notice = args.GetWideStr(1) ?? string.Empty;
                         SendAllianceAnswer(session, GUILD_NOTICE_RESULT, ok ? 1 : 0, own != null ? own.Notice : string.Empty);

@@ -110,6 +110,15 @@ namespace Civilization.Tests.Alliance
             Assert.Equal("Founders", API.Role.GuildName);
             Assert.True(API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_ADD_MEMBER));
 
+            // The leader writes the notice.
+            game.Run("click " + Home + "/Main/Notice/BtnPublish");
+            game.Run("type " + Home + "/Main/NoticeEditSubUI/NoticeInput Gather at dawn");
+            game.Run("click " + Home + "/Main/NoticeEditSubUI/BtnPublish");
+            Assert.True(game.FramesUntil(() => game.Tree(Message).Contains("AlliancePanel7"), 100), game.Tree("UICamera"));
+            game.Run("click " + Message + "/hideNode/Bg/Close");
+            Assert.Equal("Gather at dawn", alliance.Notice);
+            Assert.Contains("\"Gather at dawn\"", game.Tree(Home + "/Main/Notice/NoticeTxt"));
+
             game.Run("click " + Home + "/Main/Btns/BtnGroup/BtnMember");
             Assert.True(game.FramesUntil(() => game.Tree(Member + "/Member/Scroll").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
             Dismiss();
@@ -261,6 +270,7 @@ namespace Civilization.Tests.Alliance
                 // A member holds no right to take in, dismiss or found another; the leader cannot walk out.
                 Assert.Equal(new[] { 4, 0 }, Ask(member, 5, applicant.Name));
                 Assert.Equal(new[] { 12, 0 }, Ask(member, 12));
+                Assert.Equal(new[] { 9, 0 }, Ask(member, 13, "Mutiny"));
                 Assert.Equal(new[] { 0, 0 }, Ask(member, 0, "Splinter", "SPL"));
                 Assert.Equal(new[] { 2, 0 }, Ask(member, 3, "Ruled"));
                 Assert.Equal(new[] { 10, 0 }, Ask(leader, 10));
