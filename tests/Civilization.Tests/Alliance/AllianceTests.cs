@@ -283,6 +283,10 @@ namespace Civilization.Tests.Alliance
                 Assert.Equal(string.Empty, gone.Props["GuildName"].GetWideStr());
                 Assert.Equal(new[] { 1, 1, 2 }, alliance.Log.ConvertAll(l => l.Type));
 
+                // Turned away, the applicant is no longer waiting.
+                Assert.Equal(new[] { 5, 1 }, Ask(leader, 6, applicant.Name));
+                Assert.Empty(alliance.Applicants);
+                Assert.Equal(new[] { 4, 0 }, Ask(leader, 5, applicant.Name));
                 Assert.Equal(new[] { 12, 1 }, Ask(leader, 12));
                 Assert.Null(game.Server.World.FindAlliance("Ruled"));
                 Assert.Equal(new[] { 2, 0 }, Ask(applicant, 3, "Ruled"));
