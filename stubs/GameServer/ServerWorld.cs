@@ -132,6 +132,8 @@ namespace GameServerStandIn
         partial void ProfileEntering(ServerRole role);
         // Before the role's object and views go to the client, its city offices (Assist.cs).
         partial void AssistEntering(ServerRole role);
+        // Before the role's object goes to the client, its bookmarked tiles (WorldMap.cs).
+        partial void WorldMapEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -356,6 +358,7 @@ namespace GameServerStandIn
             TasksEntering(role);
             ProfileEntering(role);
             AssistEntering(role);
+            WorldMapEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

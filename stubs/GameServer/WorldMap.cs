@@ -30,6 +30,56 @@ namespace GameServerStandIn
         partial void ServeWorldMap()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
+        }
+
+        // The save-point message's operations: a bookmark added, one deleted.
+        public const int SAVE_POINT_ADD = 2;
+        public const int SAVE_POINT_DELETE = (int)CollectPosService.COLLECT_POSINFO_TYPE.COLLECT_POSINFO_TYPE_DEL;
+        // CollectPosRec: x, y, name, remark, whether the player may delete it.
+        private const int COLLECT_POS_COLS = 5;
+
+        /// <summary>
+        /// The tiles the role has bookmarked (CollectPosRec), none at first.
+        /// </summary>
+        partial void WorldMapEntering(ServerRole role)
+        {
+            if (!role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_COLLECTPOS))
+                role.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS] = new ServerTable { Cols = COLLECT_POS_COLS };
+        }
+
+        /// <summary>
+        /// 102: the operation, then its values. 2 (x, y, remark, name) bookmarks a tile, a tile
+        /// bookmarked already keeping its one row; 3 (row, x, y) deletes the bookmark in that row
+        /// when it is of that tile.
+        /// </summary>
+        private void OnSavePoint(GameSession session, VarStore args)
+        {
+            ServerTable marks = session.Role.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS];
+            switch (args.GetInt(0))
+            {
+                case SAVE_POINT_ADD:
+                    int x = args.GetInt(1);
+                    int y = args.GetInt(2);
+                    if (marks.Rows.Exists(r => r.GetInt(0) == x && r.GetInt(1) == y))
+                        return;
+                    VarStore row = VarStore.CreateVarStore();
+                    row.AddInt(x);
+                    row.AddInt(y);
+                    row.AddString(args.GetWideStr(4));
+                    row.AddWideStr(args.GetWideStr(3));
+                    row.AddInt(1);
+                    AddRow(session, RecordNameDefine.RECORDNAME_COLLECTPOS, row);
+                    break;
+                case SAVE_POINT_DELETE:
+                    int index = args.GetInt(1);
+                    if (index >= 0 && index < marks.Rows.Count && marks.Rows[index].GetInt(0) == args.GetInt(2) && marks.Rows[index].GetInt(1) == args.GetInt(3))
+                        RemoveRow(session.Role, RecordNameDefine.RECORDNAME_COLLECTPOS, index);
+                    break;
+                default:
+                    Console.WriteLine("GameServer: save-point operation " + args.GetInt(0) + " not served");
+                    break;
+            }
         }
 
         /// <summary>

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Reflection;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Scene.World;
@@ -53,6 +56,40 @@ namespace Civilization.Tests.World
 
             API.UIService.Close<RedeployPanelService>();
             Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// The menu's bookmark button on the main city, a remark typed and confirmed: the server
+        /// holds the bookmark and the HUD's bookmark list lists it.
+        /// </summary>
+        [Fact]
+        public void ABookmarkSavedFromTheMenuIsHeldByTheServerAndListed()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && c.Main);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y) != null, 200));
+            List<VarStore> marks = city.Owner.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS].Rows;
+            Assert.False(API.DataService.Get<CollectPosService>().Contains(city.X, city.Y));
+            int before = marks.Count;
+
+            TapTile(city.X, city.Y);
+            Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains("BtnCollect"), 100), game.Tree("UICamera"));
+            game.Run("click " + Menu + "/UI/SubGo/BtnCollect");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CollectPosSubPanel(Clone)"), 100), game.Tree("UICamera"));
+            game.Run("type UICamera/CollectPosSubPanel(Clone)/Notice/InputField home");
+            game.Run("click UICamera/CollectPosSubPanel(Clone)/BtnEnsure");
+
+            Assert.True(game.FramesUntil(() => API.DataService.Get<CollectPosService>().Contains(city.X, city.Y), 100));
+            Assert.Equal(before + 1, marks.Count);
+            VarStore mark = marks[marks.Count - 1];
+            Assert.Equal(new[] { city.X, city.Y }, new[] { mark.GetInt(0), mark.GetInt(1) });
+            Assert.Equal("home", mark.GetWideStr(3));
+            Assert.DoesNotContain("CollectPosSubPanel(Clone)", game.Tree("UICamera"));
+
+            game.Run("click UICamera/MainPanel(Clone)/RightTopPart/worldnode/CollectButton");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/CollectPosPanel(Clone)").Contains("\"home\""), 100), game.Tree("UICamera"));
+            game.Run("click UICamera/CollectPosPanel(Clone)/UIFrame/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("CollectPosPanel(Clone)"), 50));
         }
 
         private const string Menu = "UICamera/RedeployPanel(Clone)";
