@@ -134,6 +134,8 @@ namespace GameServerStandIn
         partial void AssistEntering(ServerRole role);
         // Before the role's object goes to the client, its bookmarked tiles (WorldMap.cs).
         partial void WorldMapEntering(ServerRole role);
+        // Before the role's object goes to the client, its era rewards (Trend.cs).
+        partial void TrendEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -359,6 +361,7 @@ namespace GameServerStandIn
             ProfileEntering(role);
             AssistEntering(role);
             WorldMapEntering(role);
+            TrendEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
