@@ -132,6 +132,8 @@ namespace GameServerStandIn
         partial void ProfileEntering(ServerRole role);
         // Before the role's object and views go to the client, its city offices (Assist.cs).
         partial void AssistEntering(ServerRole role);
+        // Before the role's object goes to the client, its bookmarked tiles (WorldMap.cs).
+        partial void WorldMapEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
@@ -358,6 +360,7 @@ namespace GameServerStandIn
             TasksEntering(role);
             ProfileEntering(role);
             AssistEntering(role);
+            WorldMapEntering(role);
             TrendEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
