@@ -1,9 +1,11 @@
 // Stand-in for the game's server: the world's trend (its era, when the era began, the level caps
-// the era allows) and each role's era rewards (see Program.cs).
+// the era allows), each role's era rewards, and each role's daily city affairs (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
+using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Service;
 using ClientNet;
 using SysUtils;
 
@@ -31,9 +33,43 @@ namespace GameServerStandIn
         public int TrendEra;
         public long TrendEraBegin = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
+        // Columns of DailyAffairsRec: the affair, whether it can still be chosen
+        // (AffairsChooseState: 0 yes), the options chosen so far ("id,id").
+        private const int AFFAIRS_COLS = 3;
+        private const int AFFAIRS_CAN_CHOOSE = 0;
+        private const int AFFAIRS_DONE = 1;
+        // Answers of 212 (DailyTaskPanelService): the affair's first options; a choice's reward.
+        private const int AFFAIRS_OPTIONS = 1;
+        private const int AFFAIRS_REWARD = 2;
+
+        /// <summary>An option of a daily affair: the options it leads to (none: the affair
+        /// ends with it) and the reward its choice gives.</summary>
+        public class ServerAffairOption
+        {
+            public int[] Next;
+            public int Reward;
+        }
+
+        // The daily affairs each role has and their first options (Config/Xml/EuropeStyle/
+        // DailyAffairs.json), and the options (Config/Xml/AffairsOption.json).
+        private static readonly Dictionary<int, int[]> DailyAffairs = new Dictionary<int, int[]>
+        {
+            { 1, new[] { 101, 102 } },
+            { 2, new[] { 101, 102 } },
+        };
+        private static readonly Dictionary<int, ServerAffairOption> AffairOptions = new Dictionary<int, ServerAffairOption>
+        {
+            { 101, new ServerAffairOption { Next = new[] { 111, 112 }, Reward = 1 } },
+            { 102, new ServerAffairOption { Next = new int[0], Reward = 2 } },
+            { 111, new ServerAffairOption { Next = new int[0], Reward = 3 } },
+            { 112, new ServerAffairOption { Next = new int[0], Reward = 4 } },
+        };
+
         partial void ServeTrend()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_WORLD_TREND] = OnWorldTrend;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_DAILY_AFFAIRS] = OnDailyAffairs;
+            mCustoms[(int)DNResMsgType.CODE_C2S_REQ_TRADE_HOUSE_SELECT_OPT] = OnAffairOption;
         }
 
         /// <summary>
@@ -51,6 +87,78 @@ namespace GameServerStandIn
             {
                 table.Rows.Add(TrendRewardRow(era));
             }
+            if (!role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_DAILYAFFAIRSRECORD))
+            {
+                ServerTable affairs = new ServerTable { Cols = AFFAIRS_COLS };
+                foreach (int affair in DailyAffairs.Keys)
+                {
+                    VarStore row = VarStore.CreateVarStore();
+                    row.AddInt(affair);
+                    row.AddInt(AFFAIRS_CAN_CHOOSE);
+                    row.AddString(string.Empty);
+                    affairs.Rows.Add(row);
+                }
+                role.Tables[RecordNameDefine.RECORDNAME_DAILYAFFAIRSRECORD] = affairs;
+            }
+        }
+
+        /// <summary>
+        /// 115 [1, affair]: the affair's first options, 212 [1, affair, option...], when the role
+        /// has that affair.
+        /// </summary>
+        private void OnDailyAffairs(GameSession session, VarStore args)
+        {
+            int affair = args.GetInt(1);
+            ServerTable table;
+            int[] options;
+            if (args.GetInt(0) != (int)ClientToServerType.Query || !DailyAffairs.TryGetValue(affair, out options)
+                || !session.Role.Tables.TryGetValue(RecordNameDefine.RECORDNAME_DAILYAFFAIRSRECORD, out table)
+                || table.Rows.Find(r => r.GetInt(0) == affair) == null)
+                return;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(AFFAIRS_OPTIONS);
+            answer.AddInt(affair);
+            foreach (int option in options)
+                answer.AddInt(option);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_DAILY_AFFAIRS, answer);
+        }
+
+        /// <summary>
+        /// 1302 [1, row, option]: an option of the affair in that row of DailyAffairsRec, one of
+        /// those offered now (the first options, or those the last choice leads to). It joins the
+        /// row's history; an option that leads nowhere ends the affair. Answered by its reward,
+        /// 212 [2, reward].
+        /// </summary>
+        private void OnAffairOption(GameSession session, VarStore args)
+        {
+            int rowIndex = args.GetInt(1);
+            int option = args.GetInt(2);
+            ServerTable table;
+            if (args.GetInt(0) != (int)TradeHouseSelectOptionOpCode.TRADE_HOUSE_SELECT_OPT_OP_SELECT_OPT
+                || !session.Role.Tables.TryGetValue(RecordNameDefine.RECORDNAME_DAILYAFFAIRSRECORD, out table)
+                || rowIndex < 0 || rowIndex >= table.Rows.Count)
+                return;
+            VarStore row = table.Rows[rowIndex];
+            int[] offered;
+            if (row.GetInt(1) != AFFAIRS_CAN_CHOOSE || !DailyAffairs.TryGetValue(row.GetInt(0), out offered))
+                return;
+            string history = row.GetString(2);
+            if (history.Length > 0)
+            {
+                string[] chosen = history.Split(',');
+                offered = AffairOptions[int.Parse(chosen[chosen.Length - 1])].Next;
+            }
+            if (Array.IndexOf(offered, option) < 0)
+                return;
+            ServerAffairOption picked = AffairOptions[option];
+            SetCell(session.Role, RecordNameDefine.RECORDNAME_DAILYAFFAIRSRECORD, rowIndex, 2, VAR_TYPE.VAR_TYPE_STRING,
+                history.Length > 0 ? history + "," + option : option.ToString());
+            if (picked.Next.Length == 0)
+                SetCell(session.Role, RecordNameDefine.RECORDNAME_DAILYAFFAIRSRECORD, rowIndex, 1, VAR_TYPE.VAR_TYPE_INT, AFFAIRS_DONE);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(AFFAIRS_REWARD);
+            answer.AddInt(picked.Reward);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_DAILY_AFFAIRS, answer);
         }
 
         private static VarStore TrendRewardRow(int era)
