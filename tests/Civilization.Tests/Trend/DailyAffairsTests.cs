@@ -4,7 +4,7 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
-using Civilization.Lanuch.Serializer;
+using Civilization.Logic.InnerCity;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -44,27 +44,19 @@ namespace Civilization.Tests.Trend
             Assert.True(game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainCityScene && API.SceneService.StateRunning<MainCitySceneService>(), 300), game.Tree("UICamera"));
         }
 
-        /// <summary>
-        /// Opens the conversation as the task NPC's head button does: the affair, its row and
-        /// the NPC.
-        /// </summary>
-        private void TalkTo(int row)
-        {
-            NpcInfo npc = API.Serial.GetSerializer<NpcSerializer>(ResourceDefine.XMLPath + "EuropeStyle/Npc").GetNpcInfo(1);
-            VarStore args = VarStore.CreateVarStore();
-            args.AddInt(Affairs.Rows[row].GetInt(0));
-            args.AddInt(row);
-            args.AddObject(npc);
-            API.UIService.Open<DailyTaskPanelService>(args);
-        }
-
         [Fact]
         public void TheTaskNpcOffersTheAffairsOptionsAndAChoiceIsKept()
         {
             ToCity();
-            int row = Affairs.Rows.FindIndex(r => r.GetInt(1) == 0 && r.GetString(2).Length == 0);
-            Assert.True(row >= 0, "no open affair left");
-            TalkTo(row);
+            // The city hands the first open affair to its task NPC, whose head shows the task.
+            string head = "UICamera/HeadInfoPanel(Clone)/Root/CharacterHeadItem_1/Task/TaskIcon";
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/HeadInfoPanel(Clone)").Contains("TaskIcon"), 300), game.Tree("UICamera"));
+            TaskObject npc = API.SceneService.Get<MainCitySceneService>().SceneHelper.GetPathingObject("TaskNpc", 1) as TaskObject;
+            int row = npc.Row;
+            Assert.Equal(Affairs.Rows.FindIndex(r => r.GetInt(1) == 0), row);
+            Assert.Equal(string.Empty, Affairs.Rows[row].GetString(2));
+
+            game.Run("click " + head);
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("DailyTaskPanel(Clone)"), 60), game.Tree("UICamera"));
             Assert.Contains("content \"DailyAffairs_StartSoliloquy_1\"", game.Tree(Panel + "/FF/DialogArea"));
             Assert.Contains("Npc_Name_1", game.Tree(Panel + "/FF/PersonArea"));
