@@ -92,6 +92,54 @@ namespace Civilization.Tests.World
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("CollectPosPanel(Clone)"), 50));
         }
 
+        /// <summary>
+        /// The save-point rules: a tile bookmarked twice keeps one bookmark; a delete naming the
+        /// row of another tile deletes nothing; a delete of the row and its tile deletes it, on the
+        /// server and in the client's list.
+        /// </summary>
+        [Fact]
+        public void ASavePointIsKeptOnceAndDeletedOnlyByItsRowAndTile()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerRole role = game.Server.World.FindAccount(RunningGame.Account).Roles[0];
+            List<VarStore> marks = role.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS].Rows;
+            CollectPosService service = API.DataService.Get<CollectPosService>();
+            int x = 7, y = 9;
+            Assert.False(service.Contains(x, y));
+            int before = marks.Count;
+
+            SavePoint(ServerWorld.SAVE_POINT_ADD, x, y, "a", "b");
+            SavePoint(ServerWorld.SAVE_POINT_ADD, x, y, "a", "b");
+            Assert.True(game.FramesUntil(() => service.Contains(x, y), 50));
+            game.Frames(10);
+            Assert.Equal(before + 1, marks.Count);
+            Assert.Equal(before + 1, service.Datas.Count);
+
+            int row = service.GetIndex(x, y);
+            SavePoint(ServerWorld.SAVE_POINT_DELETE, row, x + 1, y);
+            game.Frames(10);
+            Assert.True(service.Contains(x, y));
+            Assert.Equal(before + 1, marks.Count);
+
+            SavePoint(ServerWorld.SAVE_POINT_DELETE, row, x, y);
+            Assert.True(game.FramesUntil(() => !service.Contains(x, y), 50));
+            Assert.Equal(before, marks.Count);
+        }
+
+        private static void SavePoint(int op, params object[] values)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(op);
+            foreach (object value in values)
+            {
+                if (value is int)
+                    args.AddInt((int)value);
+                else
+                    args.AddWideStr((string)value);
+            }
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_REGION, args);
+        }
+
         private const string Menu = "UICamera/RedeployPanel(Clone)";
     }
 }
