@@ -110,6 +110,15 @@ namespace Civilization.Tests.Alliance
             Assert.Equal("Founders", API.Role.GuildName);
             Assert.True(API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_ADD_MEMBER));
 
+            // The leader writes the notice.
+            game.Run("click " + Home + "/Main/Notice/BtnPublish");
+            game.Run("type " + Home + "/Main/NoticeEditSubUI/NoticeInput Gather at dawn");
+            game.Run("click " + Home + "/Main/NoticeEditSubUI/BtnPublish");
+            Assert.True(game.FramesUntil(() => game.Tree(Message).Contains("AlliancePanel7"), 100), game.Tree("UICamera"));
+            game.Run("click " + Message + "/hideNode/Bg/Close");
+            Assert.Equal("Gather at dawn", alliance.Notice);
+            Assert.Contains("\"Gather at dawn\"", game.Tree(Home + "/Main/Notice/NoticeTxt"));
+
             game.Run("click " + Home + "/Main/Btns/BtnGroup/BtnMember");
             Assert.True(game.FramesUntil(() => game.Tree(Member + "/Member/Scroll").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
             Dismiss();
@@ -229,6 +238,58 @@ namespace Civilization.Tests.Alliance
                 beta.Custom(301, dismiss);
                 VarStore dismissed = beta.TakeCustom(401);
                 Assert.Equal(new[] { 12, 1 }, new[] { dismissed.GetInt(2), dismissed.GetInt(3) });
+            }
+        }
+
+        /// <summary>A request of 301 from another player and the answer's sub-command and result.</summary>
+        private static int[] Ask(OtherPlayer player, int sub, params string[] values)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            foreach (string value in values)
+                args.AddWideStr(value);
+            player.Custom(301, args);
+            VarStore answer = player.TakeCustom(401);
+            return new[] { answer.GetInt(2), answer.GetInt(3) };
+        }
+
+        [Fact]
+        public void OnlyTheLeaderTakesInAndDismissesAMemberQuitsAndARoleBelongsToOneAllianceAtATime()
+        {
+            using (OtherPlayer leader = new OtherPlayer(game.Server, "alliance-lead", "AllianceLead"))
+            using (OtherPlayer member = new OtherPlayer(game.Server, "alliance-member", "AllianceMember"))
+            using (OtherPlayer applicant = new OtherPlayer(game.Server, "alliance-applicant", "AllianceApplicant"))
+            {
+                Assert.Equal(new[] { 0, 1 }, Ask(leader, 0, "Ruled", "RUL"));
+                ServerAlliance alliance = game.Server.World.FindAlliance("Ruled");
+                Assert.Equal(new[] { 2, 1 }, Ask(member, 3, "Ruled"));
+                Assert.Equal(new[] { 2, 0 }, Ask(member, 3, "Ruled"));
+                Assert.Equal(new[] { 2, 1 }, Ask(applicant, 3, "Ruled"));
+                Assert.Equal(new[] { 4, 1 }, Ask(leader, 5, member.Name));
+
+                // A member holds no right to take in, dismiss or found another; the leader cannot walk out.
+                Assert.Equal(new[] { 4, 0 }, Ask(member, 5, applicant.Name));
+                Assert.Equal(new[] { 12, 0 }, Ask(member, 12));
+                Assert.Equal(new[] { 9, 0 }, Ask(member, 13, "Mutiny"));
+                Assert.Equal(new[] { 0, 0 }, Ask(member, 0, "Splinter", "SPL"));
+                Assert.Equal(new[] { 2, 0 }, Ask(member, 3, "Ruled"));
+                Assert.Equal(new[] { 10, 0 }, Ask(leader, 10));
+                Assert.Equal(new[] { "AllianceLead", "AllianceMember" }, alliance.Members.ConvertAll(r => r.Name));
+                Assert.Equal(new[] { "AllianceApplicant" }, alliance.Applicants.ConvertAll(r => r.Name));
+                Assert.Null(game.Server.World.FindAlliance("Splinter"));
+
+                Assert.Equal(new[] { 10, 1 }, Ask(member, 10));
+                ServerRole gone = game.Server.World.FindRole(member.Name);
+                Assert.Equal(string.Empty, gone.Props["GuildName"].GetWideStr());
+                Assert.Equal(new[] { 1, 1, 2 }, alliance.Log.ConvertAll(l => l.Type));
+
+                // Turned away, the applicant is no longer waiting.
+                Assert.Equal(new[] { 5, 1 }, Ask(leader, 6, applicant.Name));
+                Assert.Empty(alliance.Applicants);
+                Assert.Equal(new[] { 4, 0 }, Ask(leader, 5, applicant.Name));
+                Assert.Equal(new[] { 12, 1 }, Ask(leader, 12));
+                Assert.Null(game.Server.World.FindAlliance("Ruled"));
+                Assert.Equal(new[] { 2, 0 }, Ask(applicant, 3, "Ruled"));
             }
         }
 }
