@@ -57,8 +57,7 @@ namespace Civilization.Tests.Profile
         {
             mGame.InGame();
             int before = ServerPhoto();
-            // The HUD portrait opens the lord panel so.
-            API.UIService.Open<LordPanelService>(null);
+            mGame.Run("click UICamera/MainPanel(Clone)/LeftTopPart/Portrait/btnPortrait");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("Value \"" + API.Role.Name + "\""), 30));
             mGame.Run("click " + Lord + "/Main/BtnSkin");
             Assert.True(mGame.FramesUntil(() => Pickable().Length == 4, 30));
@@ -231,7 +230,7 @@ namespace Civilization.Tests.Profile
         public void AFrameFreeToAllIsPutOnThePortraitAndAHeldOnlyFrameShowsHowToGetIt()
         {
             mGame.InGame();
-            API.UIService.Open<LordPanelService>(null);
+            mGame.Run("click UICamera/MainPanel(Clone)/LeftTopPart/Portrait/btnPortrait");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnSkin"), 30));
             mGame.Run("click " + Lord + "/Main/BtnSkin");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Portrait).Contains("BtnHeadFrame"), 30));

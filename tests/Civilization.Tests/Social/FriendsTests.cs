@@ -33,8 +33,8 @@ namespace Civilization.Tests.Social
             {
                 ServerRole alpha = game.Server.World.FindRole(API.Role.Name);
                 ServerRole other = game.Server.World.FindRole("FriendBeta");
-                // The friends button of the lord panel (the HUD's portrait opens that panel).
-                API.UIService.Open<LordPanelService>();
+                // The friends button of the lord panel, which the HUD's portrait opens.
+                game.Run("click UICamera/MainPanel(Clone)/LeftTopPart/Portrait/btnPortrait");
                 Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/LordPanel(Clone)/Main/BtnFriend") != null, 30));
                 game.Run("click UICamera/LordPanel(Clone)/Main/BtnFriend");
                 Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("UICamera/FriendsPanel(Clone)") != null, 30));

@@ -50,7 +50,7 @@ namespace Civilization.Tests.Tasks
 
         private void OpenAchievements()
         {
-            API.UIService.Open<LordPanelService>(null);
+            mGame.Run("click UICamera/MainPanel(Clone)/LeftTopPart/Portrait/btnPortrait");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnAchievement"), 30));
             mGame.Run("click " + Lord + "/Main/BtnAchievement");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("btnGetAward"), 30));
