@@ -53,5 +53,21 @@ namespace Civilization.Tests.World
             game.Run("click UICamera/LocalPostionPanel(Clone)/CloseBtn");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("LocalPostionPanel(Clone)"), 50), game.Tree("UICamera"));
         }
+
+        /// <summary>
+        /// The HUD's territory counter opens the territory panel with its land categories; its
+        /// close button closes it.
+        /// </summary>
+        [Fact]
+        public void TheTerritoryCounterOpensTheTerritoryPanel()
+        {
+            WorldSceneTests.ToWorld(game);
+            game.Run("click UICamera/MainPanel(Clone)/MidTopPart/Statics/tile/btnClick");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("PlayerResInfoPanel(Clone)"), 100), game.Tree("UICamera"));
+            Assert.Contains("buttonPerBuild [toggle", game.Tree("UICamera/PlayerResInfoPanel(Clone)/landPart/buttonNode"));
+
+            game.Run("click UICamera/PlayerResInfoPanel(Clone)/Bg/CloseBtn");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("PlayerResInfoPanel(Clone)"), 50), game.Tree("UICamera"));
+        }
     }
 }
