@@ -34,6 +34,9 @@ namespace Civilization.Tests.Army
             int held = role.Tables[ServerWorld.REPORT_TABLE].Rows.Count;
             string uid = mGame.Server.World.AddBattleReport(role, "Raiders", 40, 240, 180);
             Assert.Equal(held + 1, role.Tables[ServerWorld.REPORT_TABLE].Rows.Count);
+            // The list is read once, as it opens: the report has to have come first.
+            BattleReportDataService reports = API.DataService.Get<BattleReportDataService>();
+            Assert.True(mGame.FramesUntil(() => reports.GetBattleReportUnitByUID(uid) != null, 60));
 
             Assert.True(mGame.FramesUntil(() => mGame.Tree(ReportButton).StartsWith("ReportButton"), 300));
             mGame.Run("click " + ReportButton);
@@ -44,7 +47,6 @@ namespace Civilization.Tests.Army
             Assert.True(mGame.FramesUntil(() => mGame.Tree(OverView).StartsWith("BattleReportOverView"), 100));
 
             // The overview asked the server for the battle's detail and holds what it keeps.
-            BattleReportDataService reports = API.DataService.Get<BattleReportDataService>();
             BattleReportUnit unit = reports.GetBattleReportUnitByUID(uid);
             Assert.True(mGame.FramesUntil(() => reports.GetDetailInfo(unit) != null, 60));
             Assert.Contains("\"soldierCount\":40", reports.GetDetailInfo(unit).result_info);
