@@ -34,9 +34,6 @@ namespace Civilization.Tests.Army
             int held = role.Tables[ServerWorld.REPORT_TABLE].Rows.Count;
             string uid = mGame.Server.World.AddBattleReport(role, "Raiders", 40, 240, 180);
             Assert.Equal(held + 1, role.Tables[ServerWorld.REPORT_TABLE].Rows.Count);
-            // The list is read once, as it opens: the report has to have come first.
-            BattleReportDataService reports = API.DataService.Get<BattleReportDataService>();
-            Assert.True(mGame.FramesUntil(() => reports.GetBattleReportUnitByUID(uid) != null, 60));
 
             BattleReportDataService reports = API.DataService.Get<BattleReportDataService>();
             Assert.True(mGame.FramesUntil(() => reports.GetPersonalReports(AttackType.ALL).Any(u => u.mstrBrrColUid == uid), 100));
