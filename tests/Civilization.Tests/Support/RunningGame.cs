@@ -140,7 +140,7 @@ namespace Civilization.Tests.Support
                 FramesUntil(() => !Tree("UICamera").Contains("LoadingPanel(Clone)"), 300);
                 API.Setting.BackToLogin();
             }
-            if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Tree("UICamera").Contains("LoginPanel(Clone)"), 300))
+            if (!FramesUntil(() => Scene == SceneManager.SceneType.LoginScene && Loaded("LoginPanel(Clone)"), 300))
                 throw new InvalidOperationException("the login panel did not come up: " + Tree("UICamera"));
         }
 
@@ -169,12 +169,35 @@ namespace Civilization.Tests.Support
         /// <summary>
         /// Brings the game into the main scene with the test account's role, logging it in (and
         /// making the role and choosing its start region the first time) when the game stands at
-        /// login. Waits for the client's scene switch, not for the scene's panels.
+        /// login. Returns once the scene's loading screen has gone and its HUD is up.
         /// </summary>
         public void InGame()
         {
-            if ((Scene == SceneManager.SceneType.MainScene || Scene == SceneManager.SceneType.MainCityScene) && API.Role.Name == RoleName)
+            if (!((Scene == SceneManager.SceneType.MainScene || Scene == SceneManager.SceneType.MainCityScene) && API.Role.Name == RoleName))
+                EnterGame();
+            if (Loaded("MainPanel(Clone)"))
                 return;
+            if (!FramesUntil(() => Loaded("MainPanel(Clone)"), 600))
+                throw new InvalidOperationException("the main scene's loading did not end: " + Tree("UICamera"));
+            // The HUD settles (its parts' first tweens and timers) a second after it shows.
+            Frames(SettleFrames);
+        }
+
+        private const int SettleFrames = 30;
+
+        /// <summary>The loading screen gone and the panel (one of the UICamera's own) up.</summary>
+        private bool Loaded(string panel)
+        {
+            string ui = Tree("UICamera");
+            return !ui.Contains("LoadingPanel(Clone)") && ui.Contains("\n  " + panel);
+        }
+
+        /// <summary>
+        /// InGame's way in from login, returning at the client's switch to the main scene, while
+        /// the scene still loads.
+        /// </summary>
+        public void EnterGame()
+        {
             AtLogin();
             LogIn(Account, Password);
             FramesUntil(() => Scene != SceneManager.SceneType.LoginScene, 300);

@@ -61,7 +61,7 @@ namespace Civilization.Tests.World
         public void LeftWhileLoadingTheWorldOpensNoHudOverTheLogin()
         {
             game.AtLogin();
-            game.InGame();
+            game.EnterGame();
             Assert.DoesNotContain("MainPanel(Clone)", game.Tree("UICamera"));
             game.AtLogin();
 
