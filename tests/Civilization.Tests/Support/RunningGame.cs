@@ -179,7 +179,7 @@ namespace Civilization.Tests.Support
                 return;
             if (!FramesUntil(() => Loaded("MainPanel(Clone)"), 600))
                 throw new InvalidOperationException("the main scene's loading did not end: " + Tree("UICamera"));
-            // The HUD settles (its parts' first tweens and timers) a second after it shows.
+            // The world's map finishes a few frames after its HUD shows.
             Frames(SettleFrames);
         }
 
