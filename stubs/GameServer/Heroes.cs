@@ -265,21 +265,7 @@ namespace GameServerStandIn
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(view);
             args.AddInt(obj.Index);
-            args.AddInt(obj.PropOrder.Count);
-            foreach (string name in obj.PropOrder)
-            {
-                args.AddString(name);
-                args.AddVar(obj.Props[name]);
-            }
-            args.AddInt(obj.Tables.Count);
-            foreach (KeyValuePair<string, ServerTable> pair in obj.Tables)
-            {
-                args.AddString(pair.Key);
-                args.AddInt(pair.Value.Cols);
-                args.AddInt(pair.Value.Rows.Count);
-                foreach (VarStore row in pair.Value.Rows)
-                    args.Append(row);
-            }
+            WriteContent(args, obj.PropOrder, obj.Props, obj.Tables);
             session.Send(NetEventCode.on_view_add, args);
         }
 

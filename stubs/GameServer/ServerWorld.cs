@@ -399,14 +399,23 @@ namespace GameServerStandIn
 
         private static void WriteContent(VarStore args, ServerRole role)
         {
-            args.AddInt(role.PropOrder.Count);
-            foreach (string name in role.PropOrder)
+            WriteContent(args, role.PropOrder, role.Props, role.Tables);
+        }
+
+        /// <summary>
+        /// An object's properties in their order, then its tables with their rows, as on_add_object
+        /// and on_view_add carry them.
+        /// </summary>
+        private static void WriteContent(VarStore args, List<string> propOrder, Dictionary<string, IVar> props, Dictionary<string, ServerTable> tables)
+        {
+            args.AddInt(propOrder.Count);
+            foreach (string name in propOrder)
             {
                 args.AddString(name);
-                args.AddVar(role.Props[name]);
+                args.AddVar(props[name]);
             }
-            args.AddInt(role.Tables.Count);
-            foreach (KeyValuePair<string, ServerTable> pair in role.Tables)
+            args.AddInt(tables.Count);
+            foreach (KeyValuePair<string, ServerTable> pair in tables)
             {
                 args.AddString(pair.Key);
                 args.AddInt(pair.Value.Cols);

@@ -14,57 +14,18 @@ namespace Civilization.Tests.City
     /// limit, what a role can pay, the free finish's reach, and the reserves' limits.
     /// </summary>
     [Collection("Game")]
-    public class CityRulesTests : IDisposable
+    public class CityRulesTests : CityTestsBase
     {
-        private const int LockedArea = 2, LumberChunk = 6, LumberType = 9, TaxationChunk = 2, TaxationType = 12, CampChunk = 3, CampType = 2, TechChunk = 4, TechType = 16;
-
-        private readonly RunningGame game;
-
         public CityRulesTests(RunningGame game)
+            : base(game)
         {
-            this.game = game;
         }
 
-        // The world's map finishes a few frames after its HUD shows.
-        private const int WorldSettleFrames = 30;
-
-        /// <summary>The world's HUD up again.</summary>
-        private bool WorldReady()
-        {
-            return game.Tree("UICamera/MainPanel(Clone)/LeftTopPart").Contains("worldnode");
-        }
-
-        /// <summary>
-        /// Back to the world through the HUD's city button, as the other tests expect to find the game.
-        /// </summary>
-        public void Dispose()
-        {
-            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
-                return;
-            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && WorldReady(), 300);
-            game.Frames(WorldSettleFrames);
-        }
-
-        private ServerRole Role
-        {
-            get { return game.Server.World.FindAccount(RunningGame.Account).Roles[0]; }
-        }
+        private const int LockedArea = 2, LumberChunk = 6, LumberType = 9, TaxationChunk = 2, TaxationType = 12, CampChunk = 3, CampType = 2, TechChunk = 4, TechType = 16;
 
         private ServerCity City
         {
             get { return game.Server.World.CityOf(Role); }
-        }
-
-        private void EnterCity()
-        {
-            game.InGame();
-            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
-            {
-                Assert.True(game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)/RightBottomPart").Contains("CityButton"), 200));
-                game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            }
-            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_12_"), 300));
         }
 
         /// <summary>A building message (104) as the city's panels send it: operation, type, plot, then the rest.</summary>

@@ -14,8 +14,13 @@ namespace Civilization.Tests.City
     /// buildings and the panels they open, against the city the server holds.
     /// </summary>
     [Collection("Game")]
-    public class MainCityTests : IDisposable
+    public class MainCityTests : CityTestsBase
     {
+        public MainCityTests(RunningGame game)
+            : base(game)
+        {
+        }
+
         private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
         private const string Details = "UICamera/BuildDetailsPanel(Clone)/";
@@ -32,56 +37,10 @@ namespace Civilization.Tests.City
         private const string SpeedUp = "UICamera/BuildSpeedUpPanel(Clone)/";
         private const string Technology = "UICamera/TechnologyPanel(Clone)/";
 
-        private readonly RunningGame game;
-
-        public MainCityTests(RunningGame game)
-        {
-            this.game = game;
-        }
-
-        // The world's map finishes a few frames after its HUD shows.
-        private const int WorldSettleFrames = 30;
-
-        /// <summary>The world's HUD up again.</summary>
-        private bool WorldReady()
-        {
-            return game.Tree("UICamera/MainPanel(Clone)/LeftTopPart").Contains("worldnode");
-        }
-
-        /// <summary>
-        /// Back to the world through the HUD's city button, as the other tests expect to find the game.
-        /// </summary>
-        public void Dispose()
-        {
-            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
-                return;
-            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && WorldReady(), 300);
-            game.Frames(WorldSettleFrames);
-        }
-
-        private ServerRole Role
-        {
-            get { return game.Server.World.FindAccount(RunningGame.Account).Roles[0]; }
-        }
 
         private ServerBuilding Building(int chunk)
         {
             return game.Server.World.CityOf(Role).Find(chunk);
-        }
-
-        /// <summary>
-        /// Into the game, then the HUD's city button, until the city's buildings stand.
-        /// </summary>
-        private void EnterCity()
-        {
-            game.InGame();
-            if (RunningGame.Scene != SceneManager.SceneType.MainCityScene)
-            {
-                Assert.True(game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)/RightBottomPart").Contains("CityButton"), 200));
-                game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
-            }
-            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_12_"), 300), game.Tree(""));
         }
 
         /// <summary>A tap on the building of a plot (an open menu closed first); its menu, once laid out.</summary>
