@@ -24,20 +24,14 @@ namespace Civilization.Tests.Dialogs
             mGame = game;
             mGame.AtLogin();
             if (mGame.Tree("UICamera").Contains("BillboardPanel(Clone)"))
-                Click("UICamera/BillboardPanel(Clone)/btnClose");
-        }
-
-        private void Click(string path)
-        {
-            Assert.Contains("clicked", mGame.Run("click " + path));
-            mGame.Frames(5);
+                mGame.Click("UICamera/BillboardPanel(Clone)/btnClose");
         }
 
         private void ChooseLocal()
         {
-            Click(Login + "ChildLoginPanel/SelectServer");
-            Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
-            Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
+            mGame.Click(Login + "ChildLoginPanel/SelectServer");
+            mGame.Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
+            mGame.Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
         }
 
         [Fact]

@@ -229,6 +229,13 @@ namespace Civilization.Tests.Support
             Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
         }
 
+        /// <summary>A click that something must take, then a few frames for what it opens.</summary>
+        public void Click(string path)
+        {
+            Assert.Contains("clicked", Run("click " + path));
+            Frames(5);
+        }
+
         public string Tree(string path)
         {
             return Run("tree " + path);

@@ -25,16 +25,10 @@ namespace Civilization.Tests.Login.Panels
             mGame = game;
             mGame.AtLogin();
             if (mGame.Tree("UICamera").Contains("BillboardPanel(Clone)"))
-                Click(Board + "btnClose");
+                mGame.Click(Board + "btnClose");
         }
 
         /// <summary>A tap, then a few frames for what it opens or closes.</summary>
-        private void Click(string path)
-        {
-            Assert.Contains("clicked", mGame.Run("click " + path));
-            mGame.Frames(5);
-        }
-
         private void Toggle(string path)
         {
             mGame.Run("toggle " + path);
@@ -44,15 +38,15 @@ namespace Civilization.Tests.Login.Panels
         [Fact]
         public void ChoosingTheRecommendedServerPutsItOnTheLoginPanel()
         {
-            Click(Login + "ChildLoginPanel/SelectServer");
+            mGame.Click(Login + "ChildLoginPanel/SelectServer");
             string menu = mGame.Tree(ChooseServer + "Menu");
             Assert.Contains("\"uilogin_PastLogin\"", menu);
             Assert.Contains("\"uilogin_RecommendLogin\"", menu);
 
-            Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
+            mGame.Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
             Assert.Contains("name \"Local\"", mGame.Tree(ChooseServer + "ServerScrollView"));
 
-            Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
+            mGame.Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
             string tree = mGame.Tree("UICamera");
             Assert.DoesNotContain("ChooseServerPanel(Clone)", tree);
             Assert.Contains("ServerInfo \"Local\"", tree);
@@ -71,22 +65,22 @@ namespace Civilization.Tests.Login.Panels
             }
             Assert.NotNull(activity);
 
-            Click(Login + "Btns/btnNotice");
+            mGame.Click(Login + "Btns/btnNotice");
             Assert.Contains("BillboardPanel(Clone)", mGame.Tree("UICamera"));
             int announcements = Config.AnnouncementDic.Count;
-            Click(Board + "LeftScroll/Cell(Clone)[" + announcements + "]/BtnActivity");
+            mGame.Click(Board + "LeftScroll/Cell(Clone)[" + announcements + "]/BtnActivity");
             string board = mGame.Tree(Board + "RightPart");
             Assert.Contains("Title \"" + activity.Name + "\"", board);
             Assert.Contains("Content \"" + activity.Text + "\"", board);
 
-            Click(Board + "btnClose");
+            mGame.Click(Board + "btnClose");
             Assert.DoesNotContain("BillboardPanel(Clone)", mGame.Tree("UICamera"));
         }
 
         [Fact]
         public void TheUserContractOpensFromTheLoginPanelAndCloses()
         {
-            Click(Login + "Privacy/ContractBtn");
+            mGame.Click(Login + "Privacy/ContractBtn");
             Assert.Contains("UserContractPanel(Clone)", mGame.Tree("UICamera"));
             mGame.Run("click UICamera/UserContractPanel(Clone)/btnClose");
             Assert.DoesNotContain("UserContractPanel(Clone)", mGame.Tree("UICamera"));
@@ -104,7 +98,7 @@ namespace Civilization.Tests.Login.Panels
                 Toggle(Login + "Privacy/Toggle");
             Assert.False(LoginDataManager.Instance.IsAgreeUserContract);
 
-            Click(Login + "ChildLoginPanel/EnterGame");
+            mGame.Click(Login + "ChildLoginPanel/EnterGame");
             string tree = mGame.Tree("UICamera");
             Assert.Contains("content \"UI_Privacy03\"", tree);
             Assert.DoesNotContain("SystemWaitPanel(Clone)", tree);
@@ -119,9 +113,9 @@ namespace Civilization.Tests.Login.Panels
         }
         private void ChooseLocal()
         {
-            Click(Login + "ChildLoginPanel/SelectServer");
-            Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
-            Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
+            mGame.Click(Login + "ChildLoginPanel/SelectServer");
+            mGame.Click(ChooseServer + "Menu/Cell(Clone)[1]/Background");
+            mGame.Click(ChooseServer + "ServerScrollView/Cell(Clone)/bg");
         }
 
         /// <summary>
@@ -142,11 +136,11 @@ namespace Civilization.Tests.Login.Panels
 
                 if (!agreed)
                     Toggle(Login + "Privacy/Toggle");
-                Click(Login + "ChildLoginPanel/EnterGame");
+                mGame.Click(Login + "ChildLoginPanel/EnterGame");
                 string tree = mGame.Tree("UICamera");
                 Assert.Contains("content \"UI_LOGIN_WEIHU_ERROR\"", tree);
                 Assert.DoesNotContain("SystemWaitPanel(Clone)", tree);
-                Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
+                mGame.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
             }
             finally
             {
@@ -171,10 +165,10 @@ namespace Civilization.Tests.Login.Panels
             mGame.AtLogin();
             Assert.Equal("1", LoginDataManager.Instance.LastSvrIDList[0]);
 
-            Click(Login + "ChildLoginPanel/SelectServer");
+            mGame.Click(Login + "ChildLoginPanel/SelectServer");
             Assert.Contains("Checkmark", mGame.Tree(ChooseServer + "Menu/Cell(Clone)"));
             Assert.Contains("name \"Local\"", mGame.Tree(ChooseServer + "ServerScrollView"));
-            Click(ChooseServer + "CloseBtn");
+            mGame.Click(ChooseServer + "CloseBtn");
             Assert.DoesNotContain("ChooseServerPanel(Clone)", mGame.Tree("UICamera"));
         }
 
@@ -198,13 +192,13 @@ namespace Civilization.Tests.Login.Panels
             Assert.NotNull(fresh);
             fresh.IsRead = false;
 
-            Click(Login + "Btns/btnNotice");
+            mGame.Click(Login + "Btns/btnNotice");
             string entry = Board + "LeftScroll/Cell(Clone)[" + cell + "]/BtnActivity";
             Assert.Contains("New", mGame.Tree(entry));
-            Click(entry);
+            mGame.Click(entry);
             Assert.DoesNotContain("New", mGame.Tree(entry));
             Assert.True(fresh.IsRead);
-            Click(Board + "btnClose");
+            mGame.Click(Board + "btnClose");
         }
     }
 }

@@ -24,24 +24,18 @@ namespace Civilization.Tests.Login.Panels
             mGame = game;
             mGame.AtLogin();
             if (mGame.Tree("UICamera").Contains("BillboardPanel(Clone)"))
-                Click("UICamera/BillboardPanel(Clone)/btnClose");
-        }
-
-        private void Click(string path)
-        {
-            Assert.Contains("clicked", mGame.Run("click " + path));
-            mGame.Frames(5);
+                mGame.Click("UICamera/BillboardPanel(Clone)/btnClose");
         }
 
         private void OpenSettings()
         {
-            Click("UICamera/LoginPanel(Clone)/UI/Btns/btnSetting");
+            mGame.Click("UICamera/LoginPanel(Clone)/UI/Btns/btnSetting");
             Assert.Contains("SystemSettingPanel(Clone)", mGame.Tree("UICamera"));
         }
 
         private void CloseSettings()
         {
-            Click(Settings + "UIFrame/btnClose");
+            mGame.Click(Settings + "UIFrame/btnClose");
             Assert.DoesNotContain("SystemSettingPanel(Clone)", mGame.Tree("UICamera"));
         }
 
@@ -72,10 +66,10 @@ namespace Civilization.Tests.Login.Panels
         public void RepairAsksFirstAndCancelDoesNothing()
         {
             OpenSettings();
-            Click(Settings + "btnRepair");
+            mGame.Click(Settings + "btnRepair");
             Assert.Contains("content \"UI_SystemSetting_20\"", mGame.Tree("UICamera/MessagePanel(Clone)"));
 
-            Click("UICamera/MessagePanel(Clone)/hideNode/Bg/No");
+            mGame.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/No");
             string tree = mGame.Tree("UICamera");
             Assert.DoesNotContain("MessagePanel(Clone)", tree);
             Assert.Contains("SystemSettingPanel(Clone)", tree);
