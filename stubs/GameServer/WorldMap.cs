@@ -213,7 +213,7 @@ namespace GameServerStandIn
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
-            answer.AddWideStr(string.Empty);
+            answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
             answer.AddInt(city != null ? 100 : 0);
             answer.AddInt(city != null ? 100 : 0);
             answer.AddInt64(0);
