@@ -672,6 +672,7 @@ void Start()
             // returned.
             if (targetIndex == sourceIndex)
             {
+                emptylist.Clear();
                 emptylist.Add(source);
                 emptylist.Add(target);
                 return emptylist;

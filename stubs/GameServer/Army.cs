@@ -83,6 +83,8 @@ namespace GameServerStandIn
                         army.SetProp("ReturnZ", VAR_TYPE.VAR_TYPE_INT, role.MainCityY);
                         army.SetProp("CurPosX", VAR_TYPE.VAR_TYPE_INT, role.MainCityX);
                         army.SetProp("CurPosZ", VAR_TYPE.VAR_TYPE_INT, role.MainCityY);
+                        army.SetProp("Speed", VAR_TYPE.VAR_TYPE_FLOAT, MARCH_SPEED);
+                        army.SetProp("MoveStatus", VAR_TYPE.VAR_TYPE_INT, ARMY_IDLE);
                         armies.Armies.Add(army);
                     }
                 }

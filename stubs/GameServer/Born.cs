@@ -135,6 +135,7 @@ namespace GameServerStandIn
             ChangeProp(session, "BornSuperRegion", VAR_TYPE.VAR_TYPE_INT, province.Id / 1000);
             ChangeProp(session, "IsMainCityExist", VAR_TYPE.VAR_TYPE_INT, 1);
             ChangeProp(session, "FirstLoginFlag", VAR_TYPE.VAR_TYPE_INT, 0);
+            ArmiesHome(role);
             return BORN_SUCCESS;
         }
     }

@@ -50,7 +50,16 @@ namespace GameServerStandIn
         {
             lock (mLock)
             {
-                ServerViewObj army = ArmiesOf(role).Armies.Find(a => a.GetString("ChiefUID").Length > 0);
+                return AddBattleReport(role, ArmiesOf(role).Armies.Find(a => a.GetString("ChiefUID").Length > 0), enemy, enemySoldiers, x, y);
+            }
+        }
+
+        /// <summary>
+        /// The same for a battle the given army fought.
+        /// </summary>
+        private string AddBattleReport(ServerRole role, ServerViewObj army, string enemy, int enemySoldiers, int x, int y)
+        {
+            {
                 ServerViewObj chief = army == null ? null : HeroesOf(role).FindHero(army.GetString("ChiefUID"));
                 int soldiers = army == null ? 0 : army.GetInt("SoldierCountMax");
                 // The larger side wins; each side loses as many as the other brought, at most its own.

@@ -111,6 +111,7 @@ namespace GameServerStandIn
             ServeAlliance();
             ServeAssist();
             ServeTrend();
+            ServeMarch();
         }
 
         partial void ServeAccount();
@@ -125,6 +126,7 @@ namespace GameServerStandIn
         partial void ServeAlliance();
         partial void ServeAssist();
         partial void ServeTrend();
+        partial void ServeMarch();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -136,6 +138,8 @@ namespace GameServerStandIn
         partial void WorldMapEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
+        // Before the role's object goes to the client, its marches' tables (March.cs).
+        partial void MarchEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -362,6 +366,7 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
+            MarchEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

@@ -125,6 +125,9 @@ namespace GameServerStandIn
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRID:
                     SendGridInfo(session, args.GetInt(1), args.GetInt(2));
                     break;
+                case WorldSceneService.CS_SUB_MSG_MARCH:
+                    OnMarch(session, args);
+                    break;
                 case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
                     VarStore versions = VarStore.CreateVarStore();
                     versions.AddInt(WorldSceneService.SC_SUB_MSG_BYTE_FILE_VERSION);

@@ -1028,6 +1028,10 @@ namespace Civilization.GameLogic.Scene.World
         #endregion
 
         #region 寻路
+        /// <summary>
+        /// The way from one tile to another: the centres of the areas between, ending on the target
+        /// tile itself (within one area, the two tiles).
+        /// </summary>
         public List<IntVector2> FindPath(IntVector2 from, IntVector2 to, MarchType marchType)
         {
             if (TileMap == null)
@@ -1037,7 +1041,7 @@ namespace Civilization.GameLogic.Scene.World
             bool isTrade = marchType == MarchType.PURPOSE_TYPE_TRADE_HOME_TO_SRC
                 || marchType == MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST
                 || marchType == MarchType.PURPOSE_TYPE_TRADE_DST_TO_SRC;
-            return TileMap.RequestPath(from, to, isTrade);
+            return TileMap.RequestPathClosest(from, to, isTrade);
         }
 
         public bool PathComplete(List<IntVector2> path, IntVector2 target)

@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Social;
+using Civilization.Tests.Support;
+using Civilization.Tests.World;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.March
+{
+    /// <summary>
+    /// Job 20: an army marches from the world tile's menu on another role's city (Battle, the
+    /// army chooser, the march's confirmation), is shown on the HUD's march strip while it goes,
+    /// fights there and comes home; the server holds the march and the battle's report.
+    /// </summary>
+    [Collection("Game")]
+    public class MarchTests
+    {
+        internal const string Menu = "UICamera/RedeployPanel(Clone)";
+        internal const string Chooser = "UICamera/ChooseArmyPanel(Clone)";
+        internal const string Sure = "UICamera/ChooseArmySurePanel(Clone)";
+        internal const string Strip = "UICamera/MainPanel(Clone)/LeftMidPart/ArmyList";
+        internal const string RivalAccount = "march-rival";
+        internal const string RivalName = "Rival";
+
+        private readonly RunningGame game;
+
+        public MarchTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        internal static ServerRole Role(RunningGame game)
+        {
+            return game.Server.World.FindAccount(RunningGame.Account).Roles[0];
+        }
+
+        /// <summary>
+        /// On the world map, with an army formed with a hero (as the formation panel forms it),
+        /// idle at home.
+        /// </summary>
+        internal static ServerViewObj ArmyAtHome(RunningGame game)
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerRole role = Role(game);
+            ServerArmies armies = game.Server.World.ArmiesOf(role);
+            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
+            ServerViewObj army = armies.Armies.Find(a => a.GetString("ChiefUID").Length > 0);
+            if (army == null)
+            {
+                army = armies.Armies.Find(a => a.GetString("ChiefUID").Length == 0);
+                ServerViewObj hero = game.Server.World.HeroesOf(role).Heroes.Find(h => h.GetString("ArmyUID").Length == 0);
+                VarStore add = VarStore.CreateVarStore();
+                add.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_ADD);
+                add.AddString(game.Server.World.CityOf(role).Uid);
+                add.AddString(army.GetString("UniqueID"));
+                add.AddInt(1);
+                add.AddString(hero.GetString("UniqueID"));
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+            }
+            ArmyInfoService held = API.DataService.Get<ArmyInfoService>();
+            Assert.True(game.FramesUntil(() => held.ArmyList.Values.Count > 0 && new List<ArmyInfo>(held.ArmyList.Values).Exists(a => a.strUID == army.GetString("UniqueID") && a.generalUID.Length > 0 && a.nReturnX == role.MainCityX), 200));
+            return army;
+        }
+
+        /// <summary>
+        /// Another role, with its main city in the fixture's province; the player's map shows it
+        /// once scrolled to.
+        /// </summary>
+        internal static ServerWorld.WorldCity RivalCity(RunningGame game, OtherPlayer rival)
+        {
+            ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == RivalName);
+            if (city == null)
+            {
+                VarStore born = VarStore.CreateVarStore();
+                born.AddInt(3);
+                rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
+                rival.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
+                city = game.Server.World.WorldCities().Find(c => c.Owner.Name == RivalName);
+            }
+            WorldMapManager.Instance.QueryRangInfo(city.X, city.Y, true);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y) != null, 200));
+            return city;
+        }
+
+        /// <summary>
+        /// The tile menu on the city, its Battle button, the army's cell in the chooser and the
+        /// confirmation's march button.
+        /// </summary>
+        internal static void MarchOn(RunningGame game, ServerWorld.WorldCity city)
+        {
+            TileMenuTests.TapTile(city.X, city.Y);
+            Assert.True(game.FramesUntil(() => game.Tree(Menu + "/UI/SubGo/btns").Contains("Button(Clone) [button]"), 200), game.Tree(Menu));
+            game.Click(Menu + "/UI/SubGo/btns/Button(Clone)");
+            Assert.True(game.FramesUntil(() => game.Tree(Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            game.Click(Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(Sure + "/UI/SurePanel/BtnSureChuZheng");
+        }
+
+        [Fact]
+        public void AnArmyMarchesOnAnotherRolesCityFightsAndComesHome()
+        {
+            ServerViewObj army = ArmyAtHome(game);
+            ServerRole role = Role(game);
+            int reports = role.Tables.ContainsKey(ServerWorld.REPORT_TABLE) ? role.Tables[ServerWorld.REPORT_TABLE].Rows.Count : 0;
+            using (OtherPlayer rival = new OtherPlayer(game.Server, RivalAccount, RivalName))
+            {
+                ServerWorld.WorldCity city = RivalCity(game, rival);
+                MarchOn(game, city);
+
+                MarchingRecordService marches = API.DataService.Get<MarchingRecordService>();
+                Assert.True(game.FramesUntil(() => marches.MineArmy.Count == 1, 100), game.Log);
+                ServerMarch march = game.Server.World.Marches.Find(m => m.Army == army);
+                Assert.NotNull(march);
+                Assert.Equal(new[] { city.X, city.Y }, march.To);
+                Assert.Equal(new[] { role.MainCityX, role.MainCityY }, march.From);
+                MarchInfo shown = marches.MineArmy[0];
+                Assert.Equal(march.Uid, shown.uniqueId);
+                Assert.Equal(march.End, shown.endTime);
+                Assert.Equal(ServerWorld.ARMY_MARCHING, army.GetInt("MoveStatus"));
+                Assert.True(game.FramesUntil(() => game.Tree(Strip).Contains("Cell(Clone)"), 100));
+                Assert.DoesNotContain("ChooseArmyPanel(Clone)", game.Tree("UICamera"));
+
+                // It arrives, fights, and its report reaches the client; then it comes home.
+                ReportsHeld(game, reports + 1, 600);
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && marches.MineArmy.Count == 0, 900));
+                Assert.Equal(ServerWorld.ARMY_IDLE, army.GetInt("MoveStatus"));
+                ArmyInfo home = API.DataService.Get<ArmyInfoService>().ArmyList.Values.Find(a => a.strUID == army.GetString("UniqueID"));
+                Assert.True(game.FramesUntil(() => home.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL, 60));
+                Assert.True(game.FramesUntil(() => !game.Tree(Strip).Contains("Cell(Clone)"), 100));
+                VarStore report = role.Tables[ServerWorld.REPORT_TABLE].Rows[reports];
+                Assert.Equal(new[] { city.X, city.Y }, new[] { (int)report.GetShort(3), (int)report.GetShort(4) });
+                Assert.Contains(RivalName, report.GetWideStr(11));
+            }
+        }
+
+        /// <summary>The server holds the count of reports, and the client's list has them too.</summary>
+        internal static void ReportsHeld(RunningGame game, int count, int frames)
+        {
+            ServerRole role = Role(game);
+            Assert.True(game.FramesUntil(() => role.Tables.ContainsKey(ServerWorld.REPORT_TABLE) && role.Tables[ServerWorld.REPORT_TABLE].Rows.Count == count, frames));
+            Assert.True(game.FramesUntil(() => Helper.Net.GetCurrentPlayer().GetRecord(ServerWorld.REPORT_TABLE).GetRowCount() == count, 60));
+        }
+    }
+}
