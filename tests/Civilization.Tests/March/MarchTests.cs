@@ -141,6 +141,35 @@ namespace Civilization.Tests.March
             }
         }
 
+        /// <summary>
+        /// An army already out is refused a second march: its row in the army chooser shows it
+        /// marching and takes no tap, so no confirmation opens, and the server holds its one march.
+        /// </summary>
+        [Fact]
+        public void AnArmyOnTheMarchIsRefusedASecondMarch()
+        {
+            ServerViewObj army = ArmyAtHome(game);
+            using (OtherPlayer rival = new OtherPlayer(game.Server, RivalAccount, RivalName))
+            {
+                ServerWorld.WorldCity city = RivalCity(game, rival);
+                MarchOn(game, city);
+                Assert.True(game.FramesUntil(() => API.DataService.Get<MarchingRecordService>().MineArmy.Count == 1, 100));
+                ArmyInfo shown = API.DataService.Get<ArmyInfoService>().ArmyList.Values.Find(a => a.strUID == army.GetString("UniqueID"));
+                Assert.True(game.FramesUntil(() => shown.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_MARCH, 60));
+
+                TileMenuTests.TapTile(city.X, city.Y);
+                Assert.True(game.FramesUntil(() => game.Tree(Menu + "/UI/SubGo/btns").Contains("Button(Clone) [button]"), 200), game.Tree(Menu));
+                game.Click(Menu + "/UI/SubGo/btns/Button(Clone)");
+                Assert.True(game.FramesUntil(() => game.Tree(Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                Assert.Contains("Text \"ArmyDynamicStatus1\"", game.Tree(Chooser + "/UI/BigArmyList/Cell(Clone)/BaseHero/state"));
+                Assert.Contains("nothing takes a click", game.Run("click " + Chooser + "/UI/BigArmyList/Cell(Clone)/Click"));
+                Assert.DoesNotContain("ChooseArmySurePanel(Clone)", game.Tree("UICamera"));
+                Assert.Single(game.Server.World.Marches);
+                game.Run("click " + Chooser + "/UI/BtnClose");
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
+            }
+        }
+
         /// <summary>The server holds the count of reports, and the client's list has them too.</summary>
         internal static void ReportsHeld(RunningGame game, int count, int frames)
         {

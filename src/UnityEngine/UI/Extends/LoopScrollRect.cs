@@ -130,6 +130,9 @@ namespace UnityEngine.UI.Extends
         protected override void Awake()
         {
             base.Awake();
+            // With no content wired, the rows stand under the scroll itself, which is then its content.
+            if (content == null)
+                content = GetComponent<RectTransform>();
             onValueChanged.AddListener(OnScrollValueChanged);
         }
 
