@@ -207,6 +207,10 @@ namespace GameServerStandIn
                 return;
             }
             List<ServerViewObj> heroes = HeroesOf(session.Role).Heroes.FindAll(h => h.GetString("ArmyUID") == armyUid);
+            // The army is empty before its heroes are free, so a client that sees a hero free
+            // sees its army empty too.
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "ChiefUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "SoldierCountMax", VAR_TYPE.VAR_TYPE_INT, 0);
             VarStore removed = VarStore.CreateVarStore();
             removed.AddInt(ARMY_REMOVE);
             removed.AddInt(heroes.Count);
@@ -215,8 +219,6 @@ namespace GameServerStandIn
                 ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
                 removed.AddString(hero.GetString("UniqueID"));
             }
-            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "ChiefUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
-            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "SoldierCountMax", VAR_TYPE.VAR_TYPE_INT, 0);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, removed);
         }
 

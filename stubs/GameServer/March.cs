@@ -58,6 +58,7 @@ namespace GameServerStandIn
         partial void ServeMarch()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MARCH] = OnQueryMarch;
+            ServeBattle();
         }
 
         /// <summary>
@@ -156,8 +157,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// At its end an outgoing march fights the city of another role there (the report goes to
-        /// both roles) and turns home; a march home stands its army at home again.
+        /// At its end an outgoing march fights the city of another role there (Battle.cs), then
+        /// turns home; a march home stands its army at home again.
         /// </summary>
         private void Arrive(ServerMarch march)
         {
@@ -165,40 +166,29 @@ namespace GameServerStandIn
                 return;
             WorldCity target = TargetCity(march);
             Leave(march);
-            if (march.Sub == MARCH_SUB_OUT)
-            {
-                if (target != null)
-                    Fight(march, target);
-                ServerMarch back = new ServerMarch
-                {
-                    Uid = march.Uid,
-                    Owner = march.Owner,
-                    Army = march.Army,
-                    Type = march.Type,
-                    Sub = MARCH_SUB_RETURN,
-                    Soldiers = march.Army.GetInt("TotalCount"),
-                };
-                back.Path.AddRange(march.Path);
-                back.Path.Reverse();
-                Go(back, ARMY_RETURNING);
-                return;
-            }
-            SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_IDLE);
+            if (march.Sub != MARCH_SUB_OUT)
+                SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_IDLE);
+            else if (target != null)
+                Fight(march, target);
+            else
+                Return(march);
         }
 
-        /// <summary>
-        /// The march's army against the armies standing in the target role's cities: the report
-        /// goes to the marching role.
-        /// </summary>
-        private void Fight(ServerMarch march, WorldCity target)
+        /// <summary>The march's army goes back along its path.</summary>
+        private void Return(ServerMarch march)
         {
-            int defenders = 0;
-            foreach (ServerViewObj army in ArmiesOf(target.Owner).Armies)
+            ServerMarch back = new ServerMarch
             {
-                if (army.GetString("ChiefUID").Length > 0 && army.GetInt("MoveStatus") == ARMY_IDLE)
-                    defenders += army.GetInt("TotalCount");
-            }
-            AddBattleReport(march.Owner, march.Army, target.Owner.Name, defenders, target.X, target.Y);
+                Uid = march.Uid,
+                Owner = march.Owner,
+                Army = march.Army,
+                Type = march.Type,
+                Sub = MARCH_SUB_RETURN,
+                Soldiers = march.Army.GetInt("TotalCount"),
+            };
+            back.Path.AddRange(march.Path);
+            back.Path.Reverse();
+            Go(back, ARMY_RETURNING);
         }
 
         /// <summary>Takes the march off the map and out of every table that shows it.</summary>

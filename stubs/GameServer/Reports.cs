@@ -15,6 +15,9 @@ namespace GameServerStandIn
     {
         public string Uid;
         public string Result;
+        // The two sides' json, as the battle engine took them (empty for a battle not computed).
+        public string Attack = string.Empty;
+        public string Defend = string.Empty;
     }
 
     public partial class ServerWorld
@@ -55,17 +58,29 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The same for a battle the given army fought.
+        /// The same for a battle the given army fought, the larger side winning and each side
+        /// losing as many as the other brought, at most its own.
         /// </summary>
         private string AddBattleReport(ServerRole role, ServerViewObj army, string enemy, int enemySoldiers, int x, int y)
         {
+            int soldiers = army == null ? 0 : army.GetInt("SoldierCountMax");
+            int result = soldiers > enemySoldiers ? FIGHT_WIN : FIGHT_FAILURE;
+            int lost = Math.Min(soldiers, enemySoldiers);
+            int enemyLost = Math.Min(enemySoldiers, soldiers);
+            string json = "{\"result\":" + result + ",\"army\":[" + TeamResult(soldiers, lost) + "," + TeamResult(enemySoldiers, enemyLost) + "]}";
+            return AddBattleReport(role, army, enemy, new[] { soldiers, lost, enemySoldiers, enemyLost }, result, x, y, json, string.Empty, string.Empty);
+        }
+
+        /// <summary>
+        /// A report of a fought battle: the army's and the enemy's soldiers and losses (soldiers,
+        /// lost, enemy soldiers, enemy lost), the result, the tile, and the detail the overview
+        /// and the replay read: the result json and the two sides' json.
+        /// </summary>
+        private string AddBattleReport(ServerRole role, ServerViewObj army, string enemy, int[] counts, int result, int x, int y, string resultJson, string attackJson, string defendJson)
+        {
             {
                 ServerViewObj chief = army == null ? null : HeroesOf(role).FindHero(army.GetString("ChiefUID"));
-                int soldiers = army == null ? 0 : army.GetInt("SoldierCountMax");
-                // The larger side wins; each side loses as many as the other brought, at most its own.
-                int result = soldiers > enemySoldiers ? FIGHT_WIN : FIGHT_FAILURE;
-                int lost = Math.Min(soldiers, enemySoldiers);
-                int enemyLost = Math.Min(enemySoldiers, soldiers);
+                int soldiers = counts[0], lost = counts[1], enemySoldiers = counts[2], enemyLost = counts[3];
                 string uid = role.Ident + "-report" + mNextReport++;
 
                 string[] summary =
@@ -90,14 +105,20 @@ namespace GameServerStandIn
                 row.AddShort(0);
                 row.AddWideStr(string.Join("|", summary));
 
-                mReportDetails[uid] = new ServerReportDetail
-                {
-                    Uid = uid,
-                    Result = "{\"result\":" + result + ",\"army\":[" + TeamResult(soldiers, lost) + "," + TeamResult(enemySoldiers, enemyLost) + "]}",
-                };
+                mReportDetails[uid] = new ServerReportDetail { Uid = uid, Result = resultJson, Attack = attackJson, Defend = defendJson };
                 ReportTable(role);
                 AddRow(role, REPORT_TABLE, row);
                 return uid;
+            }
+        }
+
+        /// <summary>A report's detail, or null.</summary>
+        public ServerReportDetail ReportDetail(string uid)
+        {
+            lock (mLock)
+            {
+                ServerReportDetail detail;
+                return mReportDetails.TryGetValue(uid, out detail) ? detail : null;
             }
         }
 
@@ -149,8 +170,8 @@ namespace GameServerStandIn
                     }
                     answer.AddInt(REPORT_SEND_DETAIL);
                     answer.AddWideStr(string.Empty);
-                    answer.AddString(string.Empty);
-                    answer.AddString(string.Empty);
+                    answer.AddString(detail.Attack);
+                    answer.AddString(detail.Defend);
                     answer.AddString(detail.Result);
                     answer.AddString(detail.Uid);
                     break;

@@ -50,7 +50,7 @@ namespace Civilization.Tests.March
             WorldSceneTests.ToWorld(game);
             ServerRole role = Role(game);
             ServerArmies armies = game.Server.World.ArmiesOf(role);
-            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
+            Assert.True(game.FramesUntil(() => AllHome(game), 900));
             ServerViewObj army = armies.Armies.Find(a => a.GetString("ChiefUID").Length > 0);
             if (army == null)
             {
@@ -65,7 +65,8 @@ namespace Civilization.Tests.March
                 Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
             }
             ArmyInfoService held = API.DataService.Get<ArmyInfoService>();
-            Assert.True(game.FramesUntil(() => held.ArmyList.Values.Count > 0 && new List<ArmyInfo>(held.ArmyList.Values).Exists(a => a.strUID == army.GetString("UniqueID") && a.generalUID.Length > 0 && a.nReturnX == role.MainCityX), 200));
+            Assert.True(game.FramesUntil(() => new List<ArmyInfo>(held.ArmyList.Values).Exists(a => a.strUID == army.GetString("UniqueID") && a.generalUID.Length > 0 && a.nReturnX == role.MainCityX
+                && a.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL), 200));
             return army;
         }
 
@@ -138,6 +139,16 @@ namespace Civilization.Tests.March
                 VarStore report = role.Tables[ServerWorld.REPORT_TABLE].Rows[reports];
                 Assert.Equal(new[] { city.X, city.Y }, new[] { (int)report.GetShort(3), (int)report.GetShort(4) });
                 Assert.Contains(RivalName, report.GetWideStr(11));
+
+                // The battle was computed by the client's battle engine, which the server handed
+                // both sides: the report's detail holds them and the engine's result.
+                ServerReportDetail detail = game.Server.World.ReportDetail(report.GetString(1));
+                Assert.Contains("\"soldierCount\":" + army.GetInt("SoldierCountMax"), detail.Attack);
+                Assert.StartsWith("{\"team\":[", detail.Defend);
+                Assert.Contains("\"heroId\":", detail.Result);
+                Assert.Equal(ServerWorld.FIGHT_WIN, (int)report.GetShort(5));
+                Assert.Equal(0, game.Server.World.BattlesComputing);
+                Assert.DoesNotContain("DllNotFoundException", game.Log);
             }
         }
 
@@ -166,8 +177,15 @@ namespace Civilization.Tests.March
                 Assert.DoesNotContain("ChooseArmySurePanel(Clone)", game.Tree("UICamera"));
                 Assert.Single(game.Server.World.Marches);
                 game.Run("click " + Chooser + "/UI/BtnClose");
-                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
+                Assert.True(game.FramesUntil(() => AllHome(game), 900));
             }
+        }
+
+        /// <summary>No march out, no battle fought, every army of the role at home.</summary>
+        internal static bool AllHome(RunningGame game)
+        {
+            return game.Server.World.Marches.Count == 0 && game.Server.World.BattlesComputing == 0
+                && game.Server.World.ArmiesOf(Role(game)).Armies.TrueForAll(a => a.GetInt("MoveStatus") == ServerWorld.ARMY_IDLE);
         }
 
         /// <summary>The server holds the count of reports, and the client's list has them too.</summary>
