@@ -506,6 +506,15 @@ namespace Civilization.GameLogic.Service
             // loads.
             LoadSceneConfig();
 
+            // The city scene's camera, found by its tag (API.Camera.MainCityCamera), before the HUD that
+            // hangs its effects on it.
+            if (API.Camera.MainCityCamera == null)
+            {
+                GameObject camera = new GameObject("MainCityCamera");
+                camera.tag = "MainCityCamera";
+                camera.AddComponent<Camera>().orthographic = true;
+            }
+
             API.CommonUI.PlayReverse();
 
             //打开界面
@@ -515,14 +524,6 @@ namespace Civilization.GameLogic.Service
             API.UIService.OpenGround<HeadInfoPanelService>();
             API.UIService.OpenGround<MainCityPanelService>();
 
-            // The city scene's camera, found by its tag (API.Camera.MainCityCamera).
-            if (API.Camera.MainCityCamera == null)
-            {
-                GameObject camera = new GameObject("MainCityCamera");
-                camera.tag = "MainCityCamera";
-                camera.AddComponent<Camera>().orthographic = true;
-            }
-            
             InitBounds();
             
             // Buildings, scene pathing and challenge NPCs are all built against the same camera

@@ -140,7 +140,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Makes the asset for a path: files become textures (images), text, data or filled tables; missing art becomes a blank placeholder.</summary>
+    /// <summary>Makes the asset for a path: files become textures (images), text, data or filled tables, a .prefab file a placeholder prefab whose components take its fields; missing art becomes a blank placeholder.</summary>
     internal static class AssetFactory
     {
         internal static Object Make(string path, string file, Type type)
@@ -164,6 +164,12 @@ namespace UnityEngine
                     var tex = new Texture2D(2, 2) { name = name };
                     tex.LoadImage(File.ReadAllBytes(file));
                     return tex;
+                }
+                if (ext == ".prefab" && (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type)))
+                {
+                    var prefab = GameObject.MakeAsset(name, true);
+                    using (var doc = JsonDocument.Parse(File.ReadAllText(file))) prefab.m_PrefabData = doc.RootElement.Clone();
+                    return type == typeof(GameObject) || type == typeof(Object) ? prefab : prefab.GetComponent(type);
                 }
                 if (type.IsAssignableFrom(typeof(TextAsset)))
                     return new TextAsset(File.ReadAllBytes(file)) { name = name };
@@ -206,7 +212,7 @@ namespace UnityEngine
             FillFrom(target, doc.RootElement);
         }
 
-        static void FillFrom(object target, JsonElement e)
+        internal static void FillFrom(object target, JsonElement e)
         {
             if (e.ValueKind != JsonValueKind.Object) return;
             for (var t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)

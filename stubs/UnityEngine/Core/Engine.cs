@@ -362,6 +362,7 @@ namespace UnityEngine
             dst.tag = src.tag; dst.layer = src.layer;
             dst.m_ActiveSelf = src.m_ActiveSelf;
             dst.m_Placeholder = src.m_Placeholder;
+            dst.m_PrefabData = src.m_PrefabData;
             var st = src.transform; var dt = dst.transform;
             dt.m_LocalPosition = st.m_LocalPosition; dt.m_LocalRotation = st.m_LocalRotation; dt.m_LocalScale = st.m_LocalScale;
             if (st is RectTransform sr) { var dr = (RectTransform)dt; dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.sizeDelta = sr.sizeDelta; dr.pivot = sr.pivot; dt.m_LocalPosition = st.m_LocalPosition; }

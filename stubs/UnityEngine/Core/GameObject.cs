@@ -16,6 +16,8 @@ namespace UnityEngine
         internal bool m_IsAsset;
         /// <summary>True for a placeholder made for missing art: looked-up children and asked-for components are made on first use.</summary>
         internal bool m_Placeholder;
+        /// <summary>On a placeholder prefab made from a .prefab file: its components' serialized fields, keyed by component type.</summary>
+        internal System.Text.Json.JsonElement? m_PrefabData;
         internal Scene m_Scene;
 
         public GameObject() : this("New Game Object") { }
@@ -85,6 +87,7 @@ namespace UnityEngine
             var c = NewComponent(componentType);
             c.m_GameObject = this;
             EmptySerializedLists(c);
+            if (m_Placeholder) FillFromPrefab(c);
             m_Components.Add(c);
             Engine.ComponentAdded(c);
             return c;
@@ -105,7 +108,18 @@ namespace UnityEngine
             return c;
         }
 
-        /// <summary>As Unity's serializer leaves them, a new script's serialized arrays and lists are empty, not null.</summary>
+        /// <summary>A component made under a placeholder prefab takes the fields its prefab's file gives its type.</summary>
+        void FillFromPrefab(Component c)
+        {
+            for (var t = m_Transform; t != null; t = t.m_Parent)
+                if (t.gameObject.m_PrefabData.HasValue)
+                {
+                    if (t.gameObject.m_PrefabData.Value.TryGetProperty(c.GetType().Name, out var fields)) AssetFactory.FillFrom(c, fields);
+                    return;
+                }
+        }
+
+        /// <summary>As Unity's serializer leaves them, a new script's serialized arrays and lists are empty, not null, and its curves have no keys.</summary>
         static void EmptySerializedLists(Component c)
         {
             for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
@@ -114,6 +128,7 @@ namespace UnityEngine
                     if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
                     if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                     else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    else if (f.FieldType == typeof(AnimationCurve)) f.SetValue(c, new AnimationCurve());
                 }
         }
 

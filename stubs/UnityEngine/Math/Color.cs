@@ -148,7 +148,7 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        float m_Time, m_Value, m_InTangent, m_OutTangent;
+        [SerializeField] float m_Time, m_Value, m_InTangent, m_OutTangent;
         public Keyframe(float time, float value) { m_Time = time; m_Value = value; m_InTangent = 0; m_OutTangent = 0; }
         public Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
         public float time { get { return m_Time; } set { m_Time = value; } }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
+using Civilization.Lanuch.SystemText;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -83,6 +84,36 @@ namespace Civilization.Tests.Login
             Assert.Contains("sys_account_password_is_empty", mGame.Tree("UICamera"));
             Assert.Equal(SceneManager.SceneType.LoginScene, RunningGame.Scene);
             Assert.DoesNotContain("ConnectTo ::", mGame.Log.Substring(start));
+        }
+
+        /// <summary>
+        /// The prompt is a tip of the system tips panel, whose items take their curves from the
+        /// panel's prefab: a second tip lifts the first into the next slot, and each fades out
+        /// and clears its text.
+        /// </summary>
+        [Fact]
+        public void PromptTipRisesAsTheNextComesAndFadesOut()
+        {
+            mGame.AtLogin();
+            int start = mGame.Log.Length;
+            mGame.Run("click UICamera/LoginPanel(Clone)/UI/ChildLoginPanel/SnailAccount");
+            mGame.Run("type " + Account + "AccountInput");
+            mGame.Run("click " + Account + "SureAccount");
+            mGame.Frames(10);
+            mGame.Run("click " + Account + "SureAccount");
+            mGame.Frames(10);
+
+            SystemTextItem[] items = UnityEngine.GameObject.Find("UICamera/SystemTipsPanel(Clone)").GetComponentsInChildren<SystemTextItem>();
+            SystemTextItem first = Array.Find(items, i => i.Index == 1);
+            Assert.NotNull(first);
+            Assert.Equal(54f, first.transform.localPosition.y, 1);
+            Assert.Equal("sys_account_password_is_empty", first.Content);
+            Assert.NotNull(Array.Find(items, i => i.Index == 0));
+
+            Assert.True(mGame.FramesUntil(() => Array.TrueForAll(items, i => i.Index == -1), 120));
+            Assert.DoesNotContain("sys_account_password_is_empty", mGame.Tree("UICamera"));
+            Assert.DoesNotContain("Exception", mGame.Log.Substring(start));
+            Assert.DoesNotContain("posCurve", mGame.Log.Substring(start));
         }
 
         [Fact]
