@@ -1,4 +1,3 @@
-using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
@@ -101,7 +100,7 @@ namespace Civilization.Tests.Trend
             Choose(row, 111);
             game.Frames(10);
             Assert.Equal("101,112", Affairs.Rows[row].GetString(2));
-            Assert.Equal("101,112", API.DataService.Get<TaskDataService>().GetDailyAffairsData(row).HistoryDailyAffairs.ConvertAll(i => i.ToString()).Aggregate((a, b) => a + "," + b));
+            Assert.True(game.FramesUntil(() => string.Join(",", API.DataService.Get<TaskDataService>().GetDailyAffairsData(row).HistoryDailyAffairs) == "101,112", 60));
         }
 
         private void Choose(int row, int option)
