@@ -28,7 +28,16 @@ namespace UnityEngine.UI
 
         protected ScrollRect() { }
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        /// <summary>A blank prefab's scroll rect holds its rows itself: its content is its own rect.</summary>
+        public RectTransform content
+        {
+            get
+            {
+                if (m_Content == null && gameObject.m_Placeholder) m_Content = (RectTransform)transform;
+                return m_Content;
+            }
+            set { m_Content = value; }
+        }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
