@@ -141,6 +141,10 @@ namespace GameServerStandIn
                     changed.AddInt(args.GetInt(3));
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, changed);
                     break;
+                case ARMY_QUERY_REFILL:
+                case ARMY_REFILL:
+                    OnRefill(session, sub, args);
+                    break;
                 case ARMY_CITY_COUNTS:
                     VarStore counts = VarStore.CreateVarStore();
                     counts.AddInt(ARMY_CITY_COUNTS);

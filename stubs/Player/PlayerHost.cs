@@ -62,12 +62,13 @@ public sealed class PlayerHost
                 case "click": Click(TakeWord(ref line)); break;
                 case "type": TypeInto(TakeWord(ref line), line); break;
                 case "toggle": Toggle(TakeWord(ref line)); break;
+                case "drag": Drag(TakeWord(ref line), TakeWord(ref line)); break;
                 case "frames":
                     if (!int.TryParse(line, out var n) || n < 0) { m_Out.WriteLine("frames N: N is a count of frames"); break; }
                     FramesToRun = n;
                     break;
                 case "quit": Quit(); break;
-                default: m_Out.WriteLine("commands: tree [path] | click PATH | type PATH TEXT | toggle PATH | frames N | quit"); break;
+                default: m_Out.WriteLine("commands: tree [path] | click PATH | type PATH TEXT | toggle PATH | drag PATH TO | frames N | quit"); break;
             }
         }
         catch (Exception e) { m_Out.WriteLine("error: " + e.Message); }
@@ -203,6 +204,28 @@ public sealed class PlayerHost
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
         EventSystem.s_PointerOver = null;
         m_Out.WriteLine(handled ? "clicked " + PathOf(clicked.transform) : "nothing takes a click at " + path);
+    }
+
+    /// <summary>A drag as the input module sends it: begin and drag to the object under PATH that
+    /// takes drags, drop to the object at TO that takes drops, then end. The drag starts upward, as
+    /// a card is pulled out of a row of cards.</summary>
+    void Drag(string path, string to)
+    {
+        var go = Find(path);
+        var target = Find(to);
+        var dragged = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+        if (dragged == null) { m_Out.WriteLine("nothing takes a drag at " + path); return; }
+        var data = Pointer(go);
+        var end = Pointer(target).position;
+        data.pointerDrag = dragged;
+        data.delta = Vector2.up;
+        ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+        ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+        data.position = end;
+        data.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+        var dropped = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
+        ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        m_Out.WriteLine(dropped != null ? "dragged " + PathOf(dragged.transform) + " onto " + PathOf(dropped.transform) : "nothing takes a drop at " + to);
     }
 
     void TypeInto(string path, string text)

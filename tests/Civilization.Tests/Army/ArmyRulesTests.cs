@@ -60,7 +60,7 @@ namespace Civilization.Tests.Army
             open.AddString(armies.Armies[0].GetString("UniqueID"));
             open.AddInt(0);
             API.UIService.Open<FormationService>(open);
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(ArmyTests.Formation).Contains("CreatBtn"), 100));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(ArmyTests.Formation).Contains("Close [button]"), 100));
 
             ServerViewObj led = armies.Armies.FirstOrDefault(a => a.GetString("ChiefUID").Length > 0);
             if (led == null)

@@ -44,6 +44,25 @@ namespace Civilization.Tests.Army
             Assert.True(game.FramesUntil(() => game.Tree(ArmyPanel).Contains("CreatArmy [button]"), 100), game.Log.Substring(mark));
         }
 
+        /// <summary>
+        /// Drags the hero's card in the formation panel's card row (Content/slot/hero uid) onto
+        /// the create panel's slot.
+        /// </summary>
+        internal static void DragCardToCreateSlot(RunningGame game, string heroUid)
+        {
+            const string Row = Formation + "/UI/GeneralScrollView/ViewPort/Content";
+            string slot = null;
+            foreach (string line in game.Tree(Row).Split('\n'))
+            {
+                if (line.StartsWith("  ") && !line.StartsWith("    "))
+                    slot = line.Trim();
+                if (line.Trim().StartsWith(heroUid + " "))
+                    break;
+            }
+            Assert.Contains("dragged", game.Run("drag " + Row + "/" + slot + "/" + heroUid + " " + CreateSlot));
+            game.Frames(5);
+        }
+
         [Fact]
         public void ArmyFormedWithAHeroIsHeldByTheServerAndShownInTheArmyPanel()
         {
@@ -57,18 +76,12 @@ namespace Civilization.Tests.Army
             OpenArmyPanel(mGame);
             Assert.Contains("NumText \"" + formed + "/" + ServerWorld.ARMY_LIMIT + "\"", mGame.Tree(ArmyPanel + "/TopInfo/Army"));
             mGame.Run("click " + ArmyPanel + "/CreatArmy");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Formation).Contains("CreatBtn"), 100));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Formation).Contains(hero.GetString("UniqueID")), 100));
 
-            // The player drags the hero's card onto the new army's slot and confirms; the panel
-            // hands its service the army, the slot, the hero, the formation and the city (the card
-            // row needs the prefab's wiring, which a blank prefab lacks).
-            VarStore add = VarStore.CreateVarStore();
-            add.AddString(armies.Armies.First(a => a.GetString("ChiefUID").Length == 0).GetString("UniqueID"));
-            add.AddInt(1);
-            add.AddString(hero.GetString("UniqueID"));
-            add.AddInt(0);
-            add.AddString(mGame.Server.World.CityOf(role).Uid);
-            Helper.GUI.GetPanel<FormationPanel>().DispatchEvent(new UIEvent(FormationPanel.ADD_GENERAL, add));
+            // The player drags the hero's card from the card row onto the new army's slot and confirms.
+            DragCardToCreateSlot(mGame, hero.GetString("UniqueID"));
+            Assert.Contains("HeroSuit_", mGame.Tree(Formation + "/UI/CreatPanel/GeneralInfo/textGeneralName"));
+            mGame.Click(Formation + "/UI/CreatPanel/GeneralInfo/CreatBtn");
 
             Assert.True(mGame.FramesUntil(() => armies.OfHero(hero.GetString("UniqueID")) != null && hero.GetString("ArmyUID").Length > 0, 100));
             ServerViewObj army = armies.OfHero(hero.GetString("UniqueID"));

@@ -48,6 +48,10 @@ public class CHorizontalCardLayoutGroup : UIBehaviour
     {
         rectTransform = transform as RectTransform;
         elements = new List<Element>();
+        // Links the prefab leaves unset: the viewport above, and its pools of slots and cards.
+        viewPort = viewPort ?? transform.parent as RectTransform;
+        ElementPool = ElementPool ?? viewPort.Find("ElementPool").GetComponent<ScrollRectPool>();
+        PrefabPool = PrefabPool ?? viewPort.Find("CardPool").GetComponent<ScrollRectPool>();
         // The viewport width is read once here, so later resizes of the viewport are not picked
         // up.
         viewPortWidth = viewPort.rect.width;

@@ -11,6 +11,17 @@ namespace UnityEngine.UI.Extends
         [System.NonSerialized]
         public ScrollDragBaseLogic Logic;
 
+        /// <summary>
+        /// A card slot takes the cards dropped on it too: its DropHandler answers through this Logic.
+        /// </summary>
+        protected virtual void Awake()
+        {
+            if (GetComponent<DropHandler>() == null)
+            {
+                gameObject.AddComponent<DropHandler>();
+            }
+        }
+
         public void OnBeginDrag(PointerEventData eventData)
         {
             if (Logic != null)

@@ -34,14 +34,16 @@ namespace UnityEngine.UI.Extends
                 return;
             }
             ScrollDragBaseLogic dragLogic = null;
-            DragHandler dragHandler = dragged.GetComponent<DragHandler>();
+            // The dragged object's own handler, the one the drag went to.
+            IDragHandler handler = dragged.GetComponent<IDragHandler>();
+            DragHandler dragHandler = handler as DragHandler;
             if (dragHandler != null)
             {
                 dragLogic = dragHandler.Logic;
             }
             else
             {
-                ScrollDrag scrollDrag = dragged.GetComponent<ScrollDrag>();
+                ScrollDrag scrollDrag = handler as ScrollDrag;
                 dragLogic = scrollDrag != null ? scrollDrag.Logic as ScrollDragBaseLogic : null;
             }
             if (dragLogic != null)

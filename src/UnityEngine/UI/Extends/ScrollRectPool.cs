@@ -13,7 +13,29 @@ namespace UnityEngine.UI.Extends
         public const string POOLS = "Pools";
         private const string TEMPLATE = "Cell";
 
-        public GameObject poolObjectPrefab;
+        [SerializeField]
+        private GameObject m_PoolObjectPrefab;
+
+        /// <summary>
+        /// The prefab copied; a pool given none takes its template.
+        /// </summary>
+        public GameObject poolObjectPrefab
+        {
+            get
+            {
+                if (m_PoolObjectPrefab == null)
+                {
+                    Transform template = transform.childCount > 0 ? transform.GetChild(0) : transform.Find(TEMPLATE);
+                    if (template != null)
+                    {
+                        m_PoolObjectPrefab = template.gameObject;
+                        m_PoolObjectPrefab.SetActive(false);
+                    }
+                }
+                return m_PoolObjectPrefab;
+            }
+            set { m_PoolObjectPrefab = value; }
+        }
 
         private Stack<PoolObject> mAvailable = new Stack<PoolObject>();
 
@@ -29,15 +51,6 @@ namespace UnityEngine.UI.Extends
             }
             if (poolObject == null)
             {
-                if (poolObjectPrefab == null)
-                {
-                    Transform template = transform.childCount > 0 ? transform.GetChild(0) : transform.Find(TEMPLATE);
-                    if (template != null)
-                    {
-                        poolObjectPrefab = template.gameObject;
-                        poolObjectPrefab.SetActive(false);
-                    }
-                }
                 if (poolObjectPrefab == null)
                 {
                     Debug.LogError("ScrollRectPool has no prefab: " + name);

@@ -1,0 +1,149 @@
+// Stand-in for the game's server: an army's troops, refilled from the city's reserves (see
+// Program.cs).
+using System;
+using System.Collections.Generic;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using ClientNet;
+
+namespace GameServerStandIn
+{
+    public partial class ServerWorld
+    {
+        public const int ERROR_REFILL_COUNT = 5001;
+        public const int ERROR_REFILL_RESERVES = 5002;
+
+        // 201's refill sub-messages: the query of what a refill takes, and the refill.
+        private const int ARMY_QUERY_REFILL = 3;
+        private const int ARMY_REFILL = 4;
+
+        // The role's resources the refill panel is told of (Graphic.GoodsType: crop, wood, metal,
+        // stone), and the reserve it reads for each soldier type (infantry, archers, cavalry).
+        private static readonly int[] RefillResources = { 1, 2, 3, 4 };
+        private static readonly int[,] RefillReserves = { { 6, 101 }, { 8, 103 }, { 11, 102 } };
+
+        // A soldier's crop and wood (Config/Xml/CorpsCost.json, the row of the troop's level type).
+        public const int REFILL_COST = 1;
+
+        partial void ServeTroops()
+        {
+        }
+
+
+        /// <summary>
+        /// The city reserve a hero's soldiers come from: its SoldierType (0 infantry, 1 cavalry,
+        /// 2 archers) as the city's resource type.
+        /// </summary>
+        public static int ReserveOf(ServerViewObj hero)
+        {
+            return 101 + hero.GetInt("SoldierType");
+        }
+
+        /// <summary>
+        /// 301 (3): the army's heroes (uid, army, soldiers, slot, the most it leads), then the
+        /// role's resources and reserves as (type, amount) pairs, then the population (none).
+        /// </summary>
+        private void SendRefill(GameSession session, ServerViewObj army)
+        {
+            ServerCity city = CityOf(session.Role);
+            string armyUid = army.GetString("UniqueID");
+            List<ServerViewObj> heroes = HeroesOf(session.Role).Heroes.FindAll(h => h.GetString("ArmyUID") == armyUid);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(ARMY_QUERY_REFILL);
+            answer.AddInt(heroes.Count);
+            foreach (ServerViewObj hero in heroes)
+            {
+                answer.AddString(hero.GetString("UniqueID"));
+                answer.AddString(armyUid);
+                answer.AddInt(hero.GetInt("SoldierCount"));
+                answer.AddInt(hero.GetString("UniqueID") == army.GetString("ChiefUID") ? 1 : 0);
+                answer.AddInt(hero.GetInt("SoldierCountMax"));
+            }
+            answer.AddInt(RefillResources.Length + RefillReserves.GetLength(0));
+            foreach (int res in RefillResources)
+            {
+                answer.AddInt(res);
+                answer.AddInt64(ResourceOf(session.Role, res));
+            }
+            for (int i = 0; i < RefillReserves.GetLength(0); i++)
+            {
+                answer.AddInt(RefillReserves[i, 0]);
+                answer.AddInt64(city.Reserves[RefillReserves[i, 1]]);
+            }
+            answer.AddInt(0);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, answer);
+        }
+
+        /// <summary>
+        /// 201 (3): the army; answered by what a refill of it takes. 201 (4): the army, a count the
+        /// panel leaves 0, then (hero, soldiers) pairs: each hero of the army gets the soldiers, up
+        /// to the most it leads, from its type's reserves of the army's city, for REFILL_COST crop
+        /// and wood a soldier; answered again by what a refill takes now.
+        /// </summary>
+        private void OnRefill(GameSession session, int sub, VarStore args)
+        {
+            ServerViewObj army = ArmiesOf(session.Role).Find(args.GetString(1));
+            if (army == null)
+            {
+                SendError(session, ERROR_ARMY_NOT_FOUND);
+                return;
+            }
+            if (sub == ARMY_QUERY_REFILL)
+            {
+                SendRefill(session, army);
+                return;
+            }
+            ServerCity city = CityOf(session.Role);
+            ServerHeroes heroes = HeroesOf(session.Role);
+            Dictionary<ServerViewObj, int> adds = new Dictionary<ServerViewObj, int>();
+            Dictionary<int, long> taken = new Dictionary<int, long>();
+            long soldiers = 0;
+            for (int i = 3; i + 1 < args.GetCount(); i += 2)
+            {
+                ServerViewObj hero = heroes.FindHero(args.GetString(i));
+                int count = args.GetInt(i + 1);
+                if (hero == null || hero.GetString("ArmyUID") != army.GetString("UniqueID") || adds.ContainsKey(hero)
+                    || count <= 0 || hero.GetInt("SoldierCount") + count > hero.GetInt("SoldierCountMax"))
+                {
+                    SendError(session, ERROR_REFILL_COUNT);
+                    return;
+                }
+                adds[hero] = count;
+                long had;
+                taken.TryGetValue(ReserveOf(hero), out had);
+                taken[ReserveOf(hero)] = had + count;
+                soldiers += count;
+            }
+            if (adds.Count == 0)
+            {
+                SendError(session, ERROR_REFILL_COUNT);
+                return;
+            }
+            foreach (KeyValuePair<int, long> reserve in taken)
+            {
+                long held;
+                if (!city.Reserves.TryGetValue(reserve.Key, out held) || held < reserve.Value)
+                {
+                    SendError(session, ERROR_REFILL_RESERVES);
+                    return;
+                }
+            }
+            if (ResourceOf(session.Role, 1) < REFILL_COST * soldiers || ResourceOf(session.Role, 2) < REFILL_COST * soldiers)
+            {
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            SetResource(session, 1, ResourceOf(session.Role, 1) - REFILL_COST * soldiers);
+            SetResource(session, 2, ResourceOf(session.Role, 2) - REFILL_COST * soldiers);
+            foreach (KeyValuePair<int, long> reserve in taken)
+                city.Reserves[reserve.Key] -= reserve.Value;
+            List<VarStore> rows = ResourceRows(city);
+            for (int i = 0; i < rows.Count; i++)
+                SendCityTable(session, city, "city_resource_rec", RECOP_SET_ROW, i, rows[i]);
+            foreach (KeyValuePair<ServerViewObj, int> add in adds)
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, add.Key, "SoldierCount", VAR_TYPE.VAR_TYPE_INT, add.Key.GetInt("SoldierCount") + add.Value);
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "TotalCount", VAR_TYPE.VAR_TYPE_INT, army.GetInt("TotalCount") + (int)soldiers);
+            SendRefill(session, army);
+        }
+    }
+}
