@@ -138,6 +138,7 @@ namespace GameServerStandIn
         partial void WorldMapEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
+        partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -364,6 +365,7 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
+            TroopsEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

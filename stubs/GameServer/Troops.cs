@@ -1,5 +1,5 @@
-// Stand-in for the game's server: an army's troops, refilled from the city's reserves (see
-// Program.cs).
+// Stand-in for the game's server: an army's troops, refilled from the city's reserves, and the
+// role's saved lineups (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -25,8 +25,81 @@ namespace GameServerStandIn
         // A soldier's crop and wood (Config/Xml/CorpsCost.json, the row of the troop's level type).
         public const int REFILL_COST = 1;
 
+        // 345's sub-messages (FormationPanel, SaveArmyPanel, FormationService) and the role's table
+        // of saved lineups: uid, five hero uids (the chief first), name, formation.
+        private const int LINEUP_SAVE = 1;
+        private const int LINEUP_DELETE = 2;
+        private const int LINEUP_LOAD = 3;
+        public const string LINEUP_TABLE = "CustomFormationRec";
+        private const int LINEUP_HEROES = 5;
+
+        private int mNextLineup = 1;
+
         partial void ServeTroops()
         {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM] = OnLineup;
+        }
+
+        partial void TroopsEntering(ServerRole role)
+        {
+            if (!role.Tables.ContainsKey(LINEUP_TABLE))
+                role.Tables[LINEUP_TABLE] = new ServerTable { Cols = LINEUP_HEROES + 3 };
+        }
+
+        /// <summary>
+        /// 345: 1, name, army: the army's heroes and formation are kept as a lineup of that name.
+        /// 2, lineup: the lineup is deleted. 3, lineup, city, army: the lineup's chief leads the
+        /// empty army, in the lineup's formation. The table of lineups follows.
+        /// </summary>
+        private void OnLineup(GameSession session, VarStore args)
+        {
+            int sub = args.GetInt(0);
+            ServerArmies armies = ArmiesOf(session.Role);
+            List<VarStore> lineups = session.Role.Tables[LINEUP_TABLE].Rows;
+            switch (sub)
+            {
+                case LINEUP_SAVE:
+                    ServerViewObj army = armies.Find(args.GetString(2));
+                    if (army == null || army.GetString("ChiefUID").Length == 0)
+                    {
+                        SendError(session, ERROR_ARMY_NOT_FOUND);
+                        return;
+                    }
+                    List<string> heroes = HeroesOf(session.Role).Heroes.FindAll(h => h.GetString("ArmyUID") == army.GetString("UniqueID"))
+                        .ConvertAll(h => h.GetString("UniqueID"));
+                    heroes.Remove(army.GetString("ChiefUID"));
+                    heroes.Insert(0, army.GetString("ChiefUID"));
+                    VarStore row = VarStore.CreateVarStore();
+                    row.AddString(session.Role.Ident + "-lineup" + mNextLineup++);
+                    for (int i = 0; i < LINEUP_HEROES; i++)
+                        row.AddString(i < heroes.Count ? heroes[i] : string.Empty);
+                    row.AddWideStr(args.GetWideStr(1));
+                    row.AddShort((short)army.GetInt("Formation"));
+                    AddRow(session.Role, LINEUP_TABLE, row);
+                    break;
+                case LINEUP_DELETE:
+                case LINEUP_LOAD:
+                    int index = lineups.FindIndex(r => r.GetString(0) == args.GetString(1));
+                    if (index < 0)
+                    {
+                        SendError(session, ERROR_ARMY_NOT_FOUND);
+                        return;
+                    }
+                    if (sub == LINEUP_DELETE)
+                    {
+                        RemoveRow(session.Role, LINEUP_TABLE, index);
+                        return;
+                    }
+                    VarStore lineup = lineups[index];
+                    AddChief(session, armies, args.GetString(2), args.GetString(3), lineup.GetString(1));
+                    ServerViewObj loaded = armies.Find(args.GetString(3));
+                    if (loaded != null && loaded.GetString("ChiefUID") == lineup.GetString(1))
+                        ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, loaded, "Formation", VAR_TYPE.VAR_TYPE_INT, (int)lineup.GetShort(LINEUP_HEROES + 2));
+                    break;
+                default:
+                    Console.WriteLine("GameServer: lineup sub-message " + sub + " not served");
+                    break;
+            }
         }
 
 

@@ -46,6 +46,20 @@ namespace Civilization.Tests.Troops
         }
 
         /// <summary>
+        /// The army panel's row of the army the chief leads (the row shows the chief's name), and
+        /// the formation panel it opens.
+        /// </summary>
+        internal static void OpenArmy(RunningGame game, ServerViewObj chief)
+        {
+            ArmyTests.OpenArmyPanel(game);
+            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.ArmyPanel).Contains("Cell(Clone)"), 100));
+            string[] rows = game.Tree(ArmyTests.ArmyPanel + "/LoopVerticalScrollRect").Split("\n  Cell(Clone)");
+            int row = System.Array.FindIndex(rows, r => r.Contains("\"HeroSuit_" + chief.GetInt("CharacterSuitID") + "\"")) - 1;
+            game.Click(ArmyTests.ArmyPanel + "/LoopVerticalScrollRect/Cell(Clone)[" + row + "]/BaseHero/Hero/Component/imgFrame");
+            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains("Conscription [button]"), 100));
+        }
+
+        /// <summary>
         /// The army's chief, emptied of soldiers, and its type's reserves in the city set to
         /// reserves; then the army panel's row of the army, and the formation panel's conscription
         /// button to the refill panel.
@@ -57,24 +71,18 @@ namespace Civilization.Tests.Troops
             ServerViewObj chief = game.Server.World.HeroesOf(role).FindHero(army.GetString("ChiefUID"));
             chief.SetProp("SoldierCount", Civilization.Core.Var.VAR_TYPE.VAR_TYPE_INT, 0);
             game.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)] = reserves;
-            ArmyTests.OpenArmyPanel(game);
-            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.ArmyPanel).Contains("Cell(Clone)"), 100));
-            // The row of the army shows its chief's name.
-            string[] rows = game.Tree(ArmyTests.ArmyPanel + "/LoopVerticalScrollRect").Split("\n  Cell(Clone)");
-            int row = System.Array.FindIndex(rows, r => r.Contains("\"HeroSuit_" + chief.GetInt("CharacterSuitID") + "\"")) - 1;
-            game.Click(ArmyTests.ArmyPanel + "/LoopVerticalScrollRect/Cell(Clone)[" + row + "]/BaseHero/Hero/Component/imgFrame");
-            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains("Conscription [button]"), 100));
+            OpenArmy(game, chief);
             game.Click(ArmyTests.Formation + "/UI/ShowPanel/Conscription");
             Assert.True(game.FramesUntil(() => game.Tree(Refill).Contains("txtTroops \"0(+"), 100));
             return chief;
         }
 
-        private void CloseAll()
+        internal static void CloseAll(RunningGame game)
         {
-            foreach (string panel in new[] { Refill + "/UI", ArmyTests.Formation + "/UI", ArmyTests.ArmyPanel })
+            foreach (string panel in new[] { Refill + "/UI", "UICamera/SaveArmyPanel(Clone)", ArmyTests.Formation + "/UI", ArmyTests.ArmyPanel })
             {
-                if (mGame.Tree("UICamera").Contains(panel.Split('/')[1]))
-                    mGame.Click(panel + "/Close");
+                if (game.Tree("UICamera").Contains(panel.Split('/')[1]))
+                    game.Click(panel + "/Close");
             }
         }
 
@@ -97,7 +105,7 @@ namespace Civilization.Tests.Troops
             Assert.Equal(max, chief.GetInt("SoldierCount"));
             Assert.Equal(300 - max, mGame.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)]);
             Assert.Equal(crop - ServerWorld.REFILL_COST * max, ServerWorld.ResourceOf(role, 1));
-            CloseAll();
+            CloseAll(mGame);
         }
 
         [Fact]
@@ -118,7 +126,7 @@ namespace Civilization.Tests.Troops
             Assert.Equal(0, chief.GetInt("SoldierCount"));
             Assert.Equal(10, mGame.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)]);
             Assert.Contains("RecruitPanel(Clone)", mGame.Tree("UICamera"));
-            CloseAll();
+            CloseAll(mGame);
         }
     }
 }
