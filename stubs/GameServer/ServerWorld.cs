@@ -112,6 +112,7 @@ namespace GameServerStandIn
             ServeAssist();
             ServeTrend();
             ServeMarch();
+            ServeTroops();
         }
 
         partial void ServeAccount();
@@ -127,6 +128,7 @@ namespace GameServerStandIn
         partial void ServeAssist();
         partial void ServeTrend();
         partial void ServeMarch();
+        partial void ServeTroops();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -140,6 +142,7 @@ namespace GameServerStandIn
         partial void TrendEntering(ServerRole role);
         // Before the role's object goes to the client, its marches' tables (March.cs).
         partial void MarchEntering(ServerRole role);
+        partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -367,6 +370,7 @@ namespace GameServerStandIn
             WorldMapEntering(role);
             TrendEntering(role);
             MarchEntering(role);
+            TroopsEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
