@@ -79,6 +79,7 @@ namespace GameServerStandIn
             { 4, 1, 16, 1 },  // technology centre
             { 5, 1, 8, 0 },   // farm plot, empty
             { 6, 2, 9, 0 },   // lumber plot in the locked district
+            { 7, 1, 3, 1 },   // cavalry reserve camp
         };
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.

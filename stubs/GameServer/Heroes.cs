@@ -364,6 +364,11 @@ namespace GameServerStandIn
         private void OnHeroCultivate(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
+            if (sub == CULTIVATE_TRAIN)
+            {
+                OnHeroTrain(session, args);
+                return;
+            }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
                 Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
