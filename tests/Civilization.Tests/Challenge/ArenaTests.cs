@@ -1,0 +1,122 @@
+using System.Linq;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Challenge
+{
+    /// <summary>
+    /// Job 24: the arena, tab 19 of the activity hall (the HUD's arena button): sign-up of the
+    /// role's armies (131/226, 0), the fight of one against the arena's army (1 and 2) and its
+    /// score, and the ranking the panel shows (3).
+    /// </summary>
+    [Collection("Game")]
+    public class ArenaTests
+    {
+        private const string Hud = "UICamera/MainPanel(Clone)";
+        private const string Arena = "UICamera/OperationActivityPanel(Clone)/BattleArena/Frame";
+        private const string SignUp = "UICamera/BattleArenaSignUpPanel(Clone)";
+        private const string Start = "UICamera/BattleArenaStartPanel(Clone)";
+        private readonly RunningGame game;
+
+        public ArenaTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>
+        /// In the game with an army that a hero leads: if the role has none, its first hero is
+        /// made the chief of an empty army, as the formation panel asks the server (201, 1).
+        /// </summary>
+        internal static ServerViewObj FormedArmy(RunningGame game)
+        {
+            game.InGame();
+            ServerRole role = TrainingTests.Role(game);
+            ServerArmies armies = game.Server.World.ArmiesOf(role);
+            if (armies.Formed == 0)
+            {
+                ServerViewObj hero = game.Server.World.HeroesOf(role).Heroes.First();
+                VarStore add = VarStore.CreateVarStore();
+                add.AddInt(1);
+                add.AddString(game.Server.World.CityOf(role).Uid);
+                add.AddString(armies.Armies[0].GetString("UniqueID"));
+                add.AddInt(1);
+                add.AddString(hero.GetString("UniqueID"));
+                add.AddInt(0);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+                Assert.True(game.FramesUntil(() => armies.Formed > 0 && API.DataService.Get<BattleArenaDataService>().GetAllArmyGenerals().Count > 0, 100));
+            }
+            return armies.Armies.First(a => a.GetString("ChiefUID").Length > 0);
+        }
+
+        internal static void OpenArena(RunningGame game)
+        {
+            game.Click(Hud + "/RightBottomPart/LayoutGroup/ArenaButton");
+            Assert.True(game.FramesUntil(() => game.Tree(Arena).Contains("MiddleFrame"), 100), game.Tree("UICamera/OperationActivityPanel(Clone)"));
+        }
+
+        [Fact]
+        public void ArmiesSignedUpFightTheArenasArmyForTheirScore()
+        {
+            ServerViewObj army = FormedArmy(game);
+            ServerRole role = TrainingTests.Role(game);
+            ServerArena arena = game.Server.World.ArenaOf(role);
+            OpenArena(game);
+            Assert.Contains("BattleArenaPanel004", game.Tree(Arena + "/MiddleFrame/btnSignUp"));
+
+            game.Click(Arena + "/MiddleFrame/btnSignUp");
+            Assert.True(game.FramesUntil(() => game.Tree(SignUp).Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+            game.Click(SignUp + "/LoopVerticalScrollRect/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
+            Assert.Contains("SelectedState", game.Tree(SignUp + "/LoopVerticalScrollRect/Cell(Clone)[0]"));
+            game.Click(SignUp + "/BtnSure");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleArenaSignUpPanel(Clone)"), 60), game.Tree(SignUp));
+            Assert.Equal(new[] { army.GetString("UniqueID") }, arena.Armies);
+            Assert.Equal(2, API.Role.ArenaTodayState);
+
+            // The role's army against the arena's first army, whose hero is of level 1.
+            Assert.True(game.FramesUntil(() => game.Tree(Arena + "/MiddleFrame").Contains("btnStartBattle"), 60), game.Tree(Arena));
+            game.Click(Arena + "/MiddleFrame/btnStartBattle");
+            Assert.True(game.FramesUntil(() => game.Tree(Start + "/AemySelect/EnemyScroll").Contains("ArenaNpc_3"), 60), game.Tree("UICamera"));
+            game.Click(Start + "/AemySelect/EnemyScroll/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
+            game.Click(Start + "/AemySelect/SelfScroll/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
+            int score = API.Role.ArenaScorePoint;
+            game.Click(Start + "/Info/btnStartBattle");
+            Assert.True(game.FramesUntil(() => API.Role.ArenaScorePoint == score + ServerWorld.ARENA_WIN_SCORE, 60), game.Tree(Start));
+            Assert.Equal(1, arena.Victories);
+            Assert.Equal("ArenaNpc_1", arena.Reports.Last().Enemy);
+            Assert.Equal(1, API.Role.ArenaTodayVictoryCount);
+            // The day's armies have all fought: the arena says the day is over.
+            Assert.Equal(3, API.Role.ArenaTodayState);
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleArenaStartPanel(Clone)"), 60));
+            Assert.True(game.FramesUntil(() => game.Tree(Arena + "/MiddleFrame/btnSignUp").Contains("BattleScene_Over"), 60), game.Tree(Arena));
+        }
+
+        /// <summary>
+        /// A sign-up with no army chosen is not sent: the panel says to choose one, stays open,
+        /// and the server holds no more armies than before.
+        /// </summary>
+        [Fact]
+        public void ASignUpWithNoArmyChosenIsNotSent()
+        {
+            FormedArmy(game);
+            ServerArena arena = game.Server.World.ArenaOf(TrainingTests.Role(game));
+            int signed = arena.Armies.Count;
+            API.UIService.Open<BattleArenaSignUpPanelService>();
+            Assert.True(game.FramesUntil(() => game.Tree(SignUp).Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+            Assert.DoesNotContain("SelectedState", game.Tree(SignUp));
+            int at = game.Log.Length;
+            game.Click(SignUp + "/BtnSure");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleArenaPanel018"), 30), game.Tree("UICamera"));
+            Assert.DoesNotContain("custom message", game.Log.Substring(at));
+            Assert.Equal(signed, arena.Armies.Count);
+            Assert.Contains("BattleArenaSignUpPanel(Clone)", game.Tree("UICamera"));
+            game.Click(SignUp + "/Close");
+            Assert.DoesNotContain("BattleArenaSignUpPanel(Clone)", game.Tree("UICamera"));
+        }
+    }
+}
