@@ -112,6 +112,7 @@ namespace GameServerStandIn
             ServeAssist();
             ServeTrend();
             ServeArena();
+            ServeChallenge();
         }
 
         partial void ServeAccount();
@@ -127,6 +128,11 @@ namespace GameServerStandIn
         partial void ServeAssist();
         partial void ServeTrend();
         partial void ServeArena();
+        partial void ServeChallenge();
+        // Before the role's object goes to the client, its challenges (Challenge.cs).
+        partial void ChallengeEntering(ServerRole role);
+        // Once the client has taken the role in, its challenges are open (Challenge.cs).
+        partial void ChallengeReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -215,6 +221,7 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        ChallengeReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -364,6 +371,7 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
+            ChallengeEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
