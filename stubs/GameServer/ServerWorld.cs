@@ -113,6 +113,8 @@ namespace GameServerStandIn
             ServeTrend();
             ServeMarch();
             ServeTroops();
+            ServeArena();
+            ServeChallenge();
         }
 
         partial void ServeAccount();
@@ -129,6 +131,12 @@ namespace GameServerStandIn
         partial void ServeTrend();
         partial void ServeMarch();
         partial void ServeTroops();
+        partial void ServeArena();
+        partial void ServeChallenge();
+        // Before the role's object goes to the client, its challenges (Challenge.cs).
+        partial void ChallengeEntering(ServerRole role);
+        // Once the client has taken the role in, its challenges are open (Challenge.cs).
+        partial void ChallengeReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -220,6 +228,7 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        ChallengeReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -371,6 +380,7 @@ namespace GameServerStandIn
             TrendEntering(role);
             MarchEntering(role);
             TroopsEntering(role);
+            ChallengeEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
