@@ -169,9 +169,55 @@ public class Regin
                 Tile tile = Tile.Allocate(tx, dataY);
                 tile.map = map;
                 tile.regin = this;
+                ReadGround(tile);
                 tiles.Add(tile);
                 tile.SetVisible();
             }
+        }
+    }
+
+    /// <summary>
+    /// Side of a page of RegionPageData in tiles (TileMapManager.RegionDataPageSize tiles), and of
+    /// a page file "MapData/FX_FY" in pages: the file holds the pages of its square row by row.
+    /// </summary>
+    public const int PageSide = 64;
+    public const int FilePages = 16;
+
+    private static Dictionary<string, RegionPageData> sPageFiles = new Dictionary<string, RegionPageData>();
+
+    /// <summary>
+    /// The tile's ground from the map's page data: its page's indexBuffer names the entry of the
+    /// page's splatBuffer that holds the tile's terrain layers (combinNumbers), and resBuffer its
+    /// packed resource. A page or file the data lacks is open sea.
+    /// </summary>
+    public static void ReadGround(Tile tile)
+    {
+        tile.combinNumbers = 0;
+        tile.res = 0;
+        int px = tile.dataX / PageSide, py = tile.dataY / PageSide;
+        string path = "MapData/" + (px / FilePages) + "_" + (py / FilePages);
+        RegionPageData file;
+        if (!sPageFiles.TryGetValue(path, out file))
+        {
+            file = Civilization.Launch.Utils.DelegateProxy.Instance.OnLoadAsset(path, null) as RegionPageData;
+            sPageFiles[path] = file;
+        }
+        int page = py % FilePages * FilePages + px % FilePages;
+        if (file == null || file.data == null || page >= file.data.Count)
+        {
+            return;
+        }
+        int offset = tile.dataY % PageSide * PageSide + tile.dataX % PageSide;
+        List<ulong> splats = file.GetSplatBuffer(page);
+        int index = file.GetIndex(page, offset);
+        if (splats != null && index < splats.Count)
+        {
+            tile.combinNumbers = splats[index];
+        }
+        ushort[] res = file.GetResBuffer(page);
+        if (res != null && offset < res.Length)
+        {
+            tile.res = res[offset];
         }
     }
 

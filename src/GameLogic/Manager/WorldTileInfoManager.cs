@@ -96,6 +96,11 @@ namespace Civilization.GameLogic.Manager
                 defaultMaxX = 0;
                 defaultMaxY = 0;
             }
+            else
+            {
+                // Every tile of a building's footprint names the building by its own tile.
+                tileInfo.BuildId = tileInfo.Coord;
+            }
 
             //读取配置中的正确数据
             DPersonalBuildInfoSer personalBuildInfoSer = API.Serial.GetXmlSerializer<DPersonalBuildInfoSer>(string.Empty);

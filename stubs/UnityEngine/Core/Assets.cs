@@ -179,7 +179,7 @@ namespace UnityEngine
             else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(1, 1);
             else if (type == typeof(AudioClip)) o = new AudioClip();
             else if (type == typeof(Video.VideoClip)) o = new Video.VideoClip();
-            else if (type == typeof(Material)) o = new Material((Shader)null);
+            else if (type == typeof(Material)) o = new Material((Shader)null) { mainTexture = new Texture2D(1, 1) };
             else if (type == typeof(Font)) o = new Font();
             else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
                 return GameObject.MakeAsset(name, true).GetComponent(type);

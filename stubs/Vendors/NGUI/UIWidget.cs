@@ -107,7 +107,14 @@ public class UISprite : UIWidget
 
 public class UITexture : UIWidget
 {
-    public Texture mainTexture;
+    private Texture mTexture;
+
+    /// <summary>The texture set on the widget, or else its material's.</summary>
+    public Texture mainTexture
+    {
+        get { return mTexture != null ? mTexture : material != null ? material.mainTexture : null; }
+        set { mTexture = value; }
+    }
     public Material material;
     public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 }

@@ -130,6 +130,11 @@ namespace UnityEngine.UI.Extends
         protected override void Awake()
         {
             base.Awake();
+            // With no content of its own the list holds its cells itself.
+            if (content == null)
+            {
+                content = transform as RectTransform;
+            }
             onValueChanged.AddListener(OnScrollValueChanged);
         }
 
