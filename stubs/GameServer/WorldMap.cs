@@ -31,6 +31,7 @@ namespace GameServerStandIn
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
+            ServeCityMove();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
