@@ -74,6 +74,31 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// Gives the role a city beside its main one (a row of its city record, main flag 0) on a
+        /// free tile, as taking a city on the map does; returns the city's uid, or null when the
+        /// tile is taken.
+        /// </summary>
+        public string GiveCity(ServerRole role, string name, int x, int y)
+        {
+            lock (mLock)
+            {
+                if (!TileFreeForCity(x, y, null))
+                    return null;
+                ServerTable cities = role.Tables[RecordNameDefine.RECORDNAME_CITY];
+                VarStore city = VarStore.CreateVarStore();
+                city.AddString(role.Ident + "_city" + (cities.Rows.Count + 1));
+                city.AddWideStr(name);
+                city.AddInt(x);
+                city.AddInt(y);
+                city.AddInt(1);
+                city.AddInt(0);
+                city.AddInt64(0);
+                AddRow(role, RecordNameDefine.RECORDNAME_CITY, city);
+                return city.GetString(0);
+            }
+        }
+
+        /// <summary>
         /// A tile on the map with no city but the moving one (its uid) within CITY_SPACING - 1
         /// tiles of it.
         /// </summary>

@@ -1,3 +1,4 @@
+using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
@@ -54,6 +55,56 @@ namespace Civilization.Tests.WorldMap
             Assert.Equal(city.Uid, MainCity().Uid);
             Assert.Equal(new IntVector2(x, y), new IntVector2(API.DataService.Get<CityInfoService>().MainCity.nPosX, API.DataService.Get<CityInfoService>().MainCity.nPosY));
             Assert.True(game.FramesUntil(() => API.Role.MigrateCount == moves + 1, 50));
+            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, city.X, city.Y);
+            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(city.X, city.Y), 100));
+        }
+
+        /// <summary>
+        /// The city list, opened as the HUD opens it, lists the role's two cities; the other
+        /// city's set-main button, confirmed, makes it the main city on the server and in the
+        /// client, and the old main city a branch city.
+        /// </summary>
+        [Fact]
+        public void TheCityListMakesAnotherCityTheMainCity()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerWorld.WorldCity main = MainCity();
+            int x = main.X, y = main.Y - 6;
+            while (!game.Server.World.TileFreeForCity(x, y, null))
+                x += ServerWorld.CITY_SPACING;
+            string uid = game.Server.World.GiveCity(main.Owner, "Outpost", x, y);
+            Assert.True(game.FramesUntil(() => API.DataService.Get<CityInfoService>().CityList.Exists(c => c.strUID == uid), 100));
+
+            API.UIService.Open<CityPanleService>();
+            string list = "UICamera/CityPanle(Clone)/VerticalScrollRect";
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"Outpost\""), 100), game.Tree("UICamera/CityPanle(Clone)"));
+            int row = API.DataService.Get<CityInfoService>().CityList.FindIndex(c => c.strUID == uid);
+            game.Click(list + "/Cell(Clone)[" + row + "]/SetMainCity");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
+            game.Click(Tips + "Sure");
+
+            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == uid, 100), API.Role.MainCityUID);
+            Assert.Equal(uid, MainCity().Uid);
+            Assert.False(game.Server.World.WorldCities().Find(c => c.Uid == main.Uid).Main);
+            Assert.Equal(new IntVector2(x, y), API.Role.MainCityPos);
+            API.UIService.Close<CityPanleService>();
+            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION, main.Uid);
+            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == main.Uid, 100));
+        }
+
+        /// <summary>A city move sent as the city service sends it.</summary>
+        private static void Send(CityConvertService.C2S_CONVERTCITY_MSG sub, params object[] values)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt((int)sub);
+            foreach (object value in values)
+            {
+                if (value is int)
+                    args.AddInt((int)value);
+                else
+                    args.AddString((string)value);
+            }
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, args);
         }
 
         /// <summary>
