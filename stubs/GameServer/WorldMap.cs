@@ -136,7 +136,8 @@ namespace GameServerStandIn
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, versions);
                     break;
                 default:
-                    Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
+                    if (!CityWarMap(session, args))
+                        Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
                     break;
             }
         }
@@ -190,11 +191,12 @@ namespace GameServerStandIn
                 answer.AddInt(city.Level);
                 answer.AddInt((int)(city.Main ? WorldBuildInfo.eCitySort.MainCity : WorldBuildInfo.eCitySort.SubCity));
                 answer.AddInt(0);
-                answer.AddInt(100);
+                CityWarState war = CityWar(city.X, city.Y);
+                answer.AddInt(DurabilityPercent(city.X, city.Y));
                 answer.AddWideStr(city.Name);
-                answer.AddInt64(0);
-                answer.AddInt((int)WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL);
-                answer.AddInt64(0);
+                answer.AddInt64(war.DeclareEnd);
+                answer.AddInt((int)war.Shield);
+                answer.AddInt64(war.ShieldEnd);
                 answer.AddInt64(0);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
@@ -214,10 +216,11 @@ namespace GameServerStandIn
             answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
             answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
-            answer.AddInt(city != null ? 100 : 0);
-            answer.AddInt(city != null ? 100 : 0);
-            answer.AddInt64(0);
-            answer.AddInt64(0);
+            CityWarState war = CityWar(x, y);
+            answer.AddInt(city != null ? war.Durability : 0);
+            answer.AddInt(city != null ? CITY_DURABILITY : 0);
+            answer.AddInt64(city != null ? war.ShieldEnd : 0);
+            answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(0);

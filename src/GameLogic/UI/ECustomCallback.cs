@@ -4,12 +4,12 @@ namespace Civilization.GameLogic.UI
 {
     /// <summary>
     /// The map message's city declaration query and the replies the city styles read, as
-    /// ClientMsgDefine and ServerMsgDefine number them. The declaration check's sub message, which
-    /// no define numbers, takes the first value.
+    /// ClientMsgDefine and ServerMsgDefine number them; the declaration check is the map
+    /// message's forced-declaration query, asked and answered under one sub message.
     /// </summary>
     public enum ECustomCallback
     {
-        CityDeclare,
+        CityDeclare = Service.WorldSceneService.CS_SUB_MSG_FORCEFULLY_DECLARE_QUERY,
         QueryCustom = ClientMsgDefine.CLIENT_CUSTOMMSG_MAP,
         CityQueryDeclare = ServerMsgDefine.SERVER_CUSTOMMSG_MAP,
         Abandon = ServerMsgDefine.SERVER_CUSTOMMSG_MAP,
