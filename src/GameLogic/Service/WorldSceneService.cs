@@ -1411,7 +1411,7 @@ namespace Civilization.GameLogic.Service
                     SetTileBelongDataByPlayerID(lastPlayer, gridPlayerRelationDic, gridAllianceRelationDic, out lastName, out lastUID, out lastAnFull, out lastAnShort, out ads);
                 }
 
-                TileInfo tileInfo = new TileInfo(coord, durationRate, 0, 0, 0, cityType, lastName, lastUID, lastAnFull, lastAnShort, ads);
+                TileInfo tileInfo = new TileInfo(coord, durationRate, 0, 0, coord, cityType, lastName, lastUID, lastAnFull, lastAnShort, ads);
                 List<uint> crossCoordList = WorldMapManager.Instance.WorldTile.AddTileInfo(tileInfo);
                 if (crossCoordList != null)
                 {

@@ -39,7 +39,7 @@ namespace Civilization.Tests.War
             WarMenu.Open(game, city.X, city.Y);
             Assert.NotEqual(WorldBuildInfo.AvoidWarState.AVOID_WAR_MANUAL, Build(city).AvoidState);
 
-            WarMenu.Press(game, "RedeployButton25", menu => menu.OnClickAvoid());
+            WarMenu.Press(game, "RedeployButton25");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("AvoidWarTpsPanel(Clone)"), 60), game.Tree("UICamera"));
             Assert.Contains("Title \"CityAvoidTitle\"", game.Tree(Tips));
             game.Click(Tips + "/Root/Layout/Sure");
@@ -56,7 +56,7 @@ namespace Civilization.Tests.War
 
             // The menu opened again offers to take the shield down.
             WarMenu.Open(game, city.X, city.Y);
-            WarMenu.Press(game, "RedeployButton26", menu => menu.OnClickCancelAvoid());
+            WarMenu.Press(game, "RedeployButton26");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 60), game.Tree("UICamera"));
             game.Click("UICamera/CommonTpsPanel(Clone)/Root/Sure");
             Assert.True(game.FramesUntil(() => Build(city).AvoidState == WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL, 100), game.Tree("UICamera"));

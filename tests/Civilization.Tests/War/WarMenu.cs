@@ -1,4 +1,5 @@
-using System;
+using System.Reflection;
+using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Scene.World;
@@ -37,6 +38,7 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)x, (ushort)y) != null, 200));
             TileMenuTests.TapTile(x, y);
             Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains("durability [slider"), 200), game.Tree("UICamera"));
+            CityButtons();
             game.Frames(10);
         }
 
@@ -62,18 +64,33 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
-        /// Presses the menu's button of that key. Which buttons the menu offers over a city follows
-        /// the terrain under it; while the map's terrain lays every tile under sea, the menu over a
-        /// city shows the buttons of a sea tile, and the button's own handler on the menu is called.
+        /// Presses the menu's button of that key, once the menu shows it.
         /// </summary>
-        public static void Press(RunningGame game, string key, Action<RedeployPanel> handler)
+        public static void Press(RunningGame game, string key)
         {
-            string path = Button(key);
-            if (path != null)
-                game.Click(path);
-            else
-                handler(Helper.GUI.GetPanel<RedeployPanel>());
-            game.Frames(5);
+            Assert.True(game.FramesUntil(() => Button(key) != null, 100), game.Tree(Menu));
+            game.Click(Button(key));
+        }
+
+        /// <summary>
+        /// The buttons the menu offers over a city follow the city's owner, and the terrain under
+        /// the tile: while the map's terrain lays every tile under sea, the menu over a city shows
+        /// the buttons of a sea tile. Then the menu is given the buttons its city's owner chooses
+        /// (GetMainCityShowType), as it shows them over land.
+        /// </summary>
+        private static void CityButtons()
+        {
+            RedeployPanel panel = Helper.GUI.GetPanel<RedeployPanel>();
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            Tile tile = (Tile)typeof(RedeployPanel).GetField("mTile", flags).GetValue(panel);
+            if (tile.GetTerrainType() != 0)
+                return;
+            TileInfo info = (TileInfo)typeof(RedeployPanel).GetField("mTileInfo", flags).GetValue(panel);
+            object type = typeof(RedeployPanel).GetMethod("GetMainCityShowType", flags).Invoke(panel, new object[] { info });
+            VarStore store = VarStore.CreateVarStore();
+            store.AddObject(info);
+            store.AddObject(tile);
+            typeof(RedeployPanel).GetMethod("ShowButtonByType", flags).Invoke(panel, new object[] { store, type });
         }
     }
 }
