@@ -145,7 +145,8 @@ namespace GameServerStandIn
         /// <summary>
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
-        /// then the players (alliance index, name, uid) and the cities in the range as buildings
+        /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
+        /// the asking role's) and the cities in the range as buildings
         /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
         /// state, peace end, abandon time).
         /// </summary>
@@ -157,10 +158,14 @@ namespace GameServerStandIn
             int bottom = y + h / 2;
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
+            List<string> alliances = new List<string>();
             foreach (WorldCity city in cities)
             {
                 if (!players.Contains(city.Owner))
                     players.Add(city.Owner);
+                string alliance = PropString(city.Owner, "GuildName");
+                if (alliance.Length > 0 && !alliances.Contains(alliance))
+                    alliances.Add(alliance);
             }
 
             VarStore answer = VarStore.CreateVarStore();
@@ -169,7 +174,7 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(players.Count);
-            answer.AddInt(0);
+            answer.AddInt(alliances.Count);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(0);
@@ -179,9 +184,16 @@ namespace GameServerStandIn
             answer.AddInt(0);
             foreach (ServerRole player in players)
             {
-                answer.AddInt(0);
+                answer.AddInt(alliances.IndexOf(PropString(player, "GuildName")) + 1);
                 answer.AddWideStr(player.Name);
                 answer.AddString(player.Ident.ToString());
+            }
+            foreach (string alliance in alliances)
+            {
+                ServerRole member = players.Find(r => PropString(r, "GuildName") == alliance);
+                answer.AddWideStr(alliance);
+                answer.AddWideStr(PropString(member, "GuildShort"));
+                answer.AddInt((int)(alliance == PropString(session.Role, "GuildName") ? TileAds.GRID_BELONG_ALLIANCE : TileAds.GRID_BELONG_NEUTRAL_ALLIANCE));
             }
             foreach (WorldCity city in cities)
             {

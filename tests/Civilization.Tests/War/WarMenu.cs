@@ -2,6 +2,7 @@ using System.Reflection;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
@@ -25,14 +26,30 @@ namespace Civilization.Tests.War
         /// <summary>The role's main city, the game in the world scene.</summary>
         public static ServerWorld.WorldCity MainCity(RunningGame game)
         {
-            WorldSceneTests.ToWorld(game);
+            ToWorld(game);
             return game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && c.Main);
+        }
+
+        /// <summary>
+        /// The world scene from the HUD's city button; the button takes a click once its cooldown
+        /// since the city's entry has passed, so it is clicked again until the scene switches.
+        /// </summary>
+        public static void ToWorld(RunningGame game)
+        {
+            game.InGame();
+            for (int i = 0; i < 4 && RunningGame.Scene == SceneManager.SceneType.MainCityScene; i++)
+            {
+                game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)").Contains("CityButton"), 200);
+                game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+                game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene, 100);
+            }
+            WorldSceneTests.ToWorld(game);
         }
 
         /// <summary>Opens the menu over the tile, its details shown.</summary>
         public static void Open(RunningGame game, int x, int y)
         {
-            WorldSceneTests.ToWorld(game);
+            ToWorld(game);
             if (API.UIService.StateRunning<RedeployPanelService>())
                 API.UIService.Close<RedeployPanelService>();
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)x, (ushort)y) != null, 200));
