@@ -12,9 +12,11 @@ namespace GameServerStandIn
         public long Time;
         public int Type;
         public string Content;
+        // The log panel's tab (AliLogEventType): the members' comings and goings unless said.
+        public Civilization.GameLogic.Service.AliLogEventType Kind = Civilization.GameLogic.Service.AliLogEventType.Member;
     }
 
-    public class ServerAlliance
+    public partial class ServerAlliance
     {
         public string Name;
         public string Short;
@@ -134,7 +136,7 @@ namespace GameServerStandIn
                 case GUILD_APPLY:
                     {
                         ServerAlliance alliance = FindAlliance(args.GetWideStr(1));
-                        bool ok = own == null && alliance != null && !alliance.Applicants.Contains(role);
+                        bool ok = own == null && alliance != null && !alliance.Applicants.Contains(role) && PropInt(role, "Level") >= alliance.ApplyLevel;
                         if (ok)
                             alliance.Applicants.Add(role);
                         SendAllianceAnswer(session, GUILD_APPLY_RESULT, ok ? 1 : 0, args.GetWideStr(1));
@@ -180,6 +182,7 @@ namespace GameServerStandIn
                         if (ok)
                         {
                             own.Members.Remove(role);
+                            ReleaseMember(own, role);
                             AddAllianceLog(own, GUILD_LOG_LEAVE, role.Name);
                             LeaveAlliance(role);
                         }
@@ -209,7 +212,7 @@ namespace GameServerStandIn
                             answer.AddInt64(log.Time);
                             answer.AddInt(log.Type);
                             answer.AddWideStr(log.Content);
-                            answer.AddInt((int)Civilization.GameLogic.Service.AliLogEventType.Member);
+                            answer.AddInt((int)log.Kind);
                         }
                         SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
                     }
@@ -222,7 +225,8 @@ namespace GameServerStandIn
                     }
                     break;
                 default:
-                    Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
+                    if (!OnAllianceHome(session, own, args))
+                        Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
             }
         }
@@ -281,8 +285,9 @@ namespace GameServerStandIn
             alliance.Members.Add(role);
             AddAllianceLog(alliance, GUILD_LOG_JOIN, role.Name);
             SetRoleProp(role, "GuildShort", VAR_TYPE.VAR_TYPE_WIDESTR, alliance.Short);
-            SetRoleProp(role, "GuildPosition", VAR_TYPE.VAR_TYPE_INT, leader ? POSITION_LEADER : 0);
-            SetRoleProp(role, "GuildRight", VAR_TYPE.VAR_TYPE_INT, leader ? RIGHTS_ALL : 0);
+            if (leader)
+                PositionsOf(alliance)[0].Holder = role;
+            UpdatePositionProps(role, alliance);
             SetRoleProp(role, "GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, alliance.Name);
         }
 
@@ -292,6 +297,8 @@ namespace GameServerStandIn
             SetRoleProp(role, "GuildShort", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
             SetRoleProp(role, "GuildPosition", VAR_TYPE.VAR_TYPE_INT, 0);
             SetRoleProp(role, "GuildRight", VAR_TYPE.VAR_TYPE_INT, 0);
+            SetRoleProp(role, "GuildPositionStr", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
+            SetRoleProp(role, "GroupName", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
         }
 
         /// <summary>
@@ -304,9 +311,10 @@ namespace GameServerStandIn
                 ChangeProp(session, name, type, value);
         }
 
-        private static void AddAllianceLog(ServerAlliance alliance, int type, string content)
+        private static void AddAllianceLog(ServerAlliance alliance, int type, string content,
+            Civilization.GameLogic.Service.AliLogEventType kind = Civilization.GameLogic.Service.AliLogEventType.Member)
         {
-            alliance.Log.Add(new ServerAllianceLog { Time = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Type = type, Content = content });
+            alliance.Log.Add(new ServerAllianceLog { Time = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Type = type, Content = content, Kind = kind });
         }
 
         private static void SendAllianceAnswer(GameSession session, int sub, params object[] values)
@@ -344,8 +352,8 @@ namespace GameServerStandIn
             answer.AddWideStr(alliance.Short);
             answer.AddInt(0);
             answer.AddInt(0);
-            answer.AddInt(0);
-            answer.AddInt(0);
+            answer.AddInt(alliance.ApplyLevel);
+            answer.AddInt(alliance.CloseDiplomacy);
             answer.AddInt(0);
             answer.AddInt(0);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
@@ -421,8 +429,8 @@ namespace GameServerStandIn
                 answer.AddInt(member.MainCityX);
                 answer.AddInt(member.MainCityY);
                 answer.AddInt(leader ? IDENTITY_LEADER : 0);
-                answer.AddWideStr(leader ? POSITION_LEADER + ";;0" : string.Empty);
-                answer.AddWideStr(string.Empty);
+                answer.AddWideStr(PositionString(PositionOf(alliance, member)));
+                answer.AddWideStr(GroupString(alliance, member));
                 // A role not yet ennobled stands at the first rank of nobility (1).
                 answer.AddInt(Math.Max(1, PropInt(member, "PlayerNobility")));
                 answer.AddInt(PropInt(member, "Level"));

@@ -239,7 +239,9 @@ namespace UnityEngine
                 foreach (var item in v.EnumerateArray()) list.Add(Convert(item, et));
                 return list;
             }
-            var o = Activator.CreateInstance(t, true);
+            // A row class with no parameterless constructor is made without one, as Unity's serializer does.
+            var o = t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             FillFrom(o, v);
             return o;
         }
