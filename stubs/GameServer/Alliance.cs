@@ -225,7 +225,7 @@ namespace GameServerStandIn
                     }
                     break;
                 default:
-                    if (!OnAllianceHome(session, own, args))
+                    if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args))
                         Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
             }
@@ -287,6 +287,7 @@ namespace GameServerStandIn
             SetRoleProp(role, "GuildShort", VAR_TYPE.VAR_TYPE_WIDESTR, alliance.Short);
             if (leader)
                 PositionsOf(alliance)[0].Holder = role;
+            SetRoleProp(role, "GuildState", VAR_TYPE.VAR_TYPE_INT, alliance.State);
             UpdatePositionProps(role, alliance);
             SetRoleProp(role, "GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, alliance.Name);
         }
@@ -299,6 +300,7 @@ namespace GameServerStandIn
             SetRoleProp(role, "GuildRight", VAR_TYPE.VAR_TYPE_INT, 0);
             SetRoleProp(role, "GuildPositionStr", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
             SetRoleProp(role, "GroupName", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
+            SetRoleProp(role, "GuildState", VAR_TYPE.VAR_TYPE_INT, 0);
         }
 
         /// <summary>
@@ -346,9 +348,9 @@ namespace GameServerStandIn
             answer.AddWideStr(alliance.Notice);
             answer.AddInt(alliance.Applicants.Count);
             answer.AddInt(0);
+            answer.AddInt(alliance.State);
             answer.AddInt(0);
-            answer.AddInt(0);
-            answer.AddInt(0);
+            answer.AddInt(alliance.Colour);
             answer.AddWideStr(alliance.Short);
             answer.AddInt(0);
             answer.AddInt(0);
