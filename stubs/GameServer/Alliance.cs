@@ -195,6 +195,11 @@ namespace GameServerStandIn
                         if (ok)
                         {
                             mAlliances.Remove(own.Name);
+                            foreach (ServerAlliance other in mAlliances.Values)
+                            {
+                                other.Relations.Remove(own);
+                                other.Requests.Remove(own);
+                            }
                             foreach (ServerRole member in own.Members)
                                 LeaveAlliance(member);
                         }
@@ -221,11 +226,11 @@ namespace GameServerStandIn
                     {
                         ServerAlliance alliance = FindAlliance(args.GetWideStr(1));
                         if (alliance != null)
-                            SendOtherAlliance(session, alliance);
+                            SendOtherAlliance(session, alliance, RelationSeen(own, alliance, role));
                     }
                     break;
                 default:
-                    if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args))
+                    if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args) && !OnAllianceDiplomacy(session, own, args))
                         Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
             }
@@ -364,7 +369,7 @@ namespace GameServerStandIn
         /// <summary>
         /// 55: another alliance as the other alliance's panel reads it (CreatAlliancePanelService).
         /// </summary>
-        private static void SendOtherAlliance(GameSession session, ServerAlliance alliance)
+        private static void SendOtherAlliance(GameSession session, ServerAlliance alliance, int[] relation)
         {
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(GUILD_OTHER_INFO_RESULT);
@@ -373,18 +378,18 @@ namespace GameServerStandIn
             answer.AddWideStr(string.Empty);
             answer.AddInt(0);
             answer.AddInt(alliance.Members.Count);
-            answer.AddInt(0);
-            answer.AddInt(alliance.Applicants.Contains(session.Role) ? 1 : 0);
+            answer.AddInt(relation[0]);
+            answer.AddInt(relation[1]);
             answer.AddWideStr(alliance.Leader.Name);
             answer.AddWideStr(alliance.Notice);
             answer.AddWideStr(alliance.Short);
+            answer.AddInt(alliance.State);
             answer.AddInt(0);
-            answer.AddInt(0);
-            answer.AddInt(0);
+            answer.AddInt(alliance.Colour);
             answer.AddInt(ALLIANCE_MAX_MEMBERS);
             answer.AddString(string.Empty);
-            answer.AddInt(0);
-            answer.AddInt(0);
+            answer.AddInt(alliance.ApplyLevel);
+            answer.AddInt(alliance.CloseDiplomacy);
             answer.AddInt(0);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
         }
