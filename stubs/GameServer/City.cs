@@ -96,6 +96,12 @@ namespace GameServerStandIn
         public const int TAX_WAIT_SECONDS = 600;
         public const int TAX_PER_LEVEL = 100;
         public const string TAXATION_REC = "TaxationGetRec";
+        // The role's copper and silver (player_capital_rec: type, text key, amount), and the silver
+        // a collection at once costs (game config FreeCostMoney).
+        public const string CAPITAL_REC = "player_capital_rec";
+        public const int CAPITAL_SILVER = 2;
+        public const long START_SILVER = 1000;
+        public const int TAX_NOW_COST = 50;
         private const int TAXATION_TYPE_BUILDING = 12;
 
         // Reserves: a batch a camp (RecruitingRedif TrainingNum), the camp's limit (its city
@@ -180,6 +186,16 @@ namespace GameServerStandIn
             }
             role.Tables[RESOURCE_REC] = table;
             role.Tables[TAXATION_REC] = new ServerTable { Cols = 1 };
+            ServerTable capital = new ServerTable { Cols = 3 };
+            for (int type = 1; type <= CAPITAL_SILVER; type++)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(type);
+                row.AddString("CapitalName_" + type);
+                row.AddInt64(type == CAPITAL_SILVER ? START_SILVER : 0);
+                capital.Rows.Add(row);
+            }
+            role.Tables[CAPITAL_REC] = capital;
             // The research the role starts with (ScieTech row 1) and its speed bonuses.
             role.SetProp("ScieTechID", VAR_TYPE.VAR_TYPE_INT, FIRST_TECH);
             role.SetProp("STFinishTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FIRST_TECH_SECONDS);
@@ -196,6 +212,30 @@ namespace GameServerStandIn
             if (!role.Tables.TryGetValue(RESOURCE_REC, out table) || resType < 1 || resType > table.Rows.Count)
                 return 0;
             return table.Rows[resType - 1].GetInt64(1);
+        }
+
+        /// <summary>
+        /// The role's amount of a capital (1 copper, 2 silver).
+        /// </summary>
+        public static long CapitalOf(ServerRole role, int type)
+        {
+            ServerTable table;
+            if (!role.Tables.TryGetValue(CAPITAL_REC, out table))
+                return 0;
+            VarStore row = table.Rows.Find(r => r.GetInt(0) == type);
+            return row == null ? 0 : row.GetInt64(2);
+        }
+
+        /// <summary>
+        /// Takes an amount of a capital, when the role holds it; false when it does not.
+        /// </summary>
+        private bool PayCapital(ServerRole role, int type, long amount)
+        {
+            if (CapitalOf(role, type) < amount)
+                return false;
+            int row = role.Tables[CAPITAL_REC].Rows.FindIndex(r => r.GetInt(0) == type);
+            SetCell(role, CAPITAL_REC, row, 2, VAR_TYPE.VAR_TYPE_INT64, CapitalOf(role, type) - amount);
+            return true;
         }
 
         /// <summary>
@@ -585,9 +625,10 @@ namespace GameServerStandIn
         }
     
         /// <summary>
-        /// 109: 1 (collect), then 1 (free) or 2 (at once, for silver). A free collection needs the
-        /// wait after the last one to be over; at most TAX_MAX_COUNT a day. Each adds the silver
-        /// collected as a row of the role's TaxationGetRec and starts the wait (NextTaxationTime).
+        /// 109: 1 (collect), then 1 (free) or 2 (at once, for TAX_NOW_COST silver). A free
+        /// collection needs the wait after the last one to be over; at most TAX_MAX_COUNT a day.
+        /// Each adds the silver collected as a row of the role's TaxationGetRec; a free one starts
+        /// the wait (NextTaxationTime).
         /// </summary>
         private void OnTaxation(GameSession session, VarStore args)
         {
@@ -600,14 +641,14 @@ namespace GameServerStandIn
             ServerTable taken = role.Tables[TAXATION_REC];
             IVar next;
             long nextTime = role.Props.TryGetValue("NextTaxationTime", out next) ? next.GetInt64() : 0;
+            bool free = args.GetInt(1) == 1;
             if (taken.Rows.Count >= TAX_MAX_COUNT)
             {
                 SendError(session, ERROR_TAX_COUNT);
                 return;
             }
-            if (args.GetInt(1) != 1 || (taken.Rows.Count > 0 && Now() < nextTime))
+            if (free ? taken.Rows.Count > 0 && Now() < nextTime : !PayCapital(role, CAPITAL_SILVER, TAX_NOW_COST))
             {
-                // No silver is held by a role here, so only the free collection can be paid for.
                 SendError(session, ERROR_RESOURCE_LACK);
                 return;
             }
@@ -615,7 +656,8 @@ namespace GameServerStandIn
             VarStore row = VarStore.CreateVarStore();
             row.AddInt(TAX_PER_LEVEL * (office == null ? 1 : Math.Max(1, office.Level)));
             AddRow(session, TAXATION_REC, row);
-            ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
+            if (free)
+                ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
         }
     
         /// <summary>

@@ -37,6 +37,26 @@ namespace Civilization.Tests.City
             game.Frames(WorldSettleFrames);
         }
 
+        protected const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
+
+        /// <summary>A tap on the building of a plot (an open menu closed first); its menu, once laid out.</summary>
+        protected string TapBuilding(string name)
+        {
+            if (game.Tree("UICamera").Contains("BuildFunctionPanel(Clone)"))
+                game.Run("click " + BuildFunc.Replace("Root/", "BG"));
+            game.Run("click BuildRoot/" + name);
+            game.Frames(3);
+            return game.Tree(BuildFunc.TrimEnd('/'));
+        }
+
+        /// <summary>The menu entry of a function, as Func_id_index.</summary>
+        protected static string FuncPath(string menu, int funcId)
+        {
+            int at = menu.IndexOf("Func_" + funcId + "_", StringComparison.Ordinal);
+            int end = menu.IndexOfAny(new[] { '\n', '\r', ' ' }, at);
+            return menu.Substring(at, end - at);
+        }
+
         protected ServerRole Role
         {
             get { return game.Server.World.FindAccount(RunningGame.Account).Roles[0]; }

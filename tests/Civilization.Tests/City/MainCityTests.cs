@@ -21,7 +21,6 @@ namespace Civilization.Tests.City
         {
         }
 
-        private const string BuildFunc = "UICamera/BuildFunctionPanel(Clone)/Root/";
         private const string Upgrade = "UICamera/UpgradeBuildPanel(Clone)/";
         private const string Details = "UICamera/BuildDetailsPanel(Clone)/";
         private const string Queue = "UICamera/MainCityPanel(Clone)/Item/worldnode/";
@@ -41,16 +40,6 @@ namespace Civilization.Tests.City
         private ServerBuilding Building(int chunk)
         {
             return game.Server.World.CityOf(Role).Find(chunk);
-        }
-
-        /// <summary>A tap on the building of a plot (an open menu closed first); its menu, once laid out.</summary>
-        private string TapBuilding(string name)
-        {
-            if (game.Tree("UICamera").Contains("BuildFunctionPanel(Clone)"))
-                game.Run("click " + BuildFunc.Replace("Root/", "BG"));
-            game.Run("click BuildRoot/" + name);
-            game.Frames(3);
-            return game.Tree(BuildFunc.TrimEnd('/'));
         }
 
         [Fact]
@@ -118,18 +107,15 @@ namespace Civilization.Tests.City
             Assert.Equal(ServerWorld.TAX_PER_LEVEL * Building(TaxationChunk).Level, amount);
             Assert.True(game.FramesUntil(() => game.Tree(Taxation.TrimEnd('/')).Contains(amount.ToString()), 30), game.Tree(Taxation.TrimEnd('/')));
             // The next free collection waits: the panel offers the paid one, and the server
-            // refuses another free one (and the paid one, as no silver is held here).
+            // refuses another free one.
             Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF").Contains("CostButton"), 30));
             Assert.DoesNotContain("FreeButton", game.Tree(Taxation + "FF"));
             Assert.True(Role.Props["NextTaxationTime"].GetInt64() > ServerWorld.Now());
-            foreach (int type in new[] { 1, 2 })
-            {
-                VarStore args = VarStore.CreateVarStore();
-                args.AddInt(1);
-                args.AddInt(type);
-                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, args);
-                game.Frames(10);
-            }
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(1);
+            args.AddInt(1);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, args);
+            game.Frames(10);
             Assert.Equal(count + 1, taken.Rows.Count);
             game.Run("click " + Taxation + "Close");
             game.Frames(2);
@@ -284,14 +270,6 @@ namespace Civilization.Tests.City
                 Assert.True(game.FramesUntil(() => Building(FarmChunk).Level == 1, 60));
             }
             Assert.Equal(0, Building(FarmChunk).TimerEnd);
-        }
-
-        /// <summary>The menu entry of a function, as Func_id_index.</summary>
-        private static string FuncPath(string menu, int funcId)
-        {
-            int at = menu.IndexOf("Func_" + funcId + "_", StringComparison.Ordinal);
-            int end = menu.IndexOfAny(new[] { '\n', '\r', ' ' }, at);
-            return menu.Substring(at, end - at);
         }
     }
 }
