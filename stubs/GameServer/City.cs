@@ -113,6 +113,20 @@ namespace GameServerStandIn
         public const int ERROR_RECRUIT_BUSY = 2010;
         public const int ERROR_RECRUIT_COUNT = 2011;
 
+        // Forced collection (game config ForceCollectFree, ForceCollectAll, ForceCollectRatio as a
+        // divisor, ForceCollectCost, ForceCollectImportCost): the city's base yield of each resource
+        // (city_base_res_rec), raised by a tenth a level of the resource's building.
+        public const int FORCE_FREE = 2;
+        public const int FORCE_ALL = 4;
+        public const int FORCE_DIVISOR = 4;
+        public const int FORCE_NOW_COST = 20;
+        public static readonly int[] FORCE_IMPORT_COST = { 30, 50 };
+        public const int FORCE_WAIT_SECONDS = 1800;
+        public static readonly int[] BaseYield = { 1000, 1000, 500, 500 };
+        // The building whose level raises each resource's yield (ResPercentBuild), 0 for none.
+        private static readonly int[] YieldBuilding = { 8, 9, 0, 0 };
+        public const int ERROR_FORCE_COUNT = 2012;
+
         public const int FIRST_TECH = 1;
         public const int FIRST_TECH_SECONDS = 3600;
 
@@ -123,6 +137,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN] = OnCitySyn;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK] = OnAreaUnlock;
         }
 
         /// <summary>
@@ -196,6 +211,8 @@ namespace GameServerStandIn
                 capital.Rows.Add(row);
             }
             role.Tables[CAPITAL_REC] = capital;
+            role.SetProp("ForceCollectCount", VAR_TYPE.VAR_TYPE_INT, 0);
+            role.SetProp("NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, 0L);
             // The research the role starts with (ScieTech row 1) and its speed bonuses.
             role.SetProp("ScieTechID", VAR_TYPE.VAR_TYPE_INT, FIRST_TECH);
             role.SetProp("STFinishTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FIRST_TECH_SECONDS);
@@ -301,7 +318,7 @@ namespace GameServerStandIn
             AddTable(answer, "UnlockLineRec", 1, new List<VarStore>());
             AddTable(answer, "city_army_rec", 1, new List<VarStore>());
             AddTable(answer, "transfer_army_rec", 1, new List<VarStore>());
-            AddTable(answer, "city_base_res_rec", 4, new List<VarStore>());
+            AddTable(answer, "city_base_res_rec", 4, BaseResRows(city));
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CITY_SYN, answer);
         }
 
@@ -355,6 +372,32 @@ namespace GameServerStandIn
                 row.AddInt(chunk);
                 return row;
             });
+        }
+
+        /// <summary>
+        /// The city's base yield of a resource (1 crop, 2 wood, 3 metal, 4 stone) with its
+        /// building's rise.
+        /// </summary>
+        public static long Yield(ServerCity city, int resType)
+        {
+            ServerBuilding b = city.Buildings.Find(x => x.Type == YieldBuilding[resType - 1]);
+            int level = b == null ? 0 : b.Level;
+            return (BaseYield[resType - 1] * (10L + level) + 9) / 10;
+        }
+
+        private static List<VarStore> BaseResRows(ServerCity city)
+        {
+            List<VarStore> rows = new List<VarStore>();
+            for (int res = 1; res <= BaseYield.Length; res++)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(res);
+                row.AddInt(BaseYield[res - 1]);
+                row.AddInt(BaseYield[res - 1] * 10);
+                row.AddInt(BaseYield[res - 1]);
+                rows.Add(row);
+            }
+            return rows;
         }
 
         private static List<VarStore> ResourceRows(ServerCity city)
@@ -660,6 +703,58 @@ namespace GameServerStandIn
                 ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
         }
     
+        /// <summary>
+        /// The silver the next forced collection costs: none for a free one after its wait,
+        /// FORCE_NOW_COST for a free one within it, then each import's price; -1 when none is left.
+        /// </summary>
+        public static int ForceCost(ServerRole role)
+        {
+            int count = PropInt(role, "ForceCollectCount");
+            if (count >= FORCE_ALL)
+                return -1;
+            if (count < FORCE_FREE)
+                return Now() < role.Props["NextForceCollectTime"].GetInt64() ? FORCE_NOW_COST : 0;
+            return count - FORCE_FREE < FORCE_IMPORT_COST.Length ? FORCE_IMPORT_COST[count - FORCE_FREE] : 0;
+        }
+
+        /// <summary>
+        /// 103: 2 (forced collection), the resource type. The role gets a FORCE_DIVISOR-th of the
+        /// city's yield of it, for what ForceCost asks; a free one starts the wait. Answers 203:
+        /// 0 (done), the resource type, the amount.
+        /// </summary>
+        private void OnAreaUnlock(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != 2)
+            {
+                Console.WriteLine("GameServer: area request " + args.GetInt(0) + " not served");
+                return;
+            }
+            ServerRole role = session.Role;
+            int res = args.GetInt(1);
+            int cost = ForceCost(role);
+            if (cost < 0)
+            {
+                SendError(session, ERROR_FORCE_COUNT);
+                return;
+            }
+            if (res < 1 || res > BaseYield.Length || !PayCapital(role, CAPITAL_SILVER, cost))
+            {
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            long gain = (Yield(CityOf(role), res) + FORCE_DIVISOR - 1) / FORCE_DIVISOR;
+            SetResource(session, res, ResourceOf(role, res) + gain);
+            int count = PropInt(role, "ForceCollectCount");
+            if (count < FORCE_FREE)
+                ChangeProp(session, "NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FORCE_WAIT_SECONDS);
+            ChangeProp(session, "ForceCollectCount", VAR_TYPE.VAR_TYPE_INT, count + 1);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(0);
+            answer.AddInt(res);
+            answer.AddInt((int)gain);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_AREA_UNLOCK, answer);
+        }
+
         /// <summary>
         /// The most reserves a camp type (2, 3, 4) may hold: by the level of its camp.
         /// </summary>

@@ -20,6 +20,48 @@ namespace Civilization.Tests.City
         private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
         private const string Yes = "UICamera/MessagePanel(Clone)/hideNode/Bg/Yes";
 
+        private const string Impress = "UICamera/ImpressResPanel(Clone)/";
+
+        /// <summary>
+        /// The taxation office's forced collection: the panel shows the quarter of the city's crop
+        /// yield that the server gives; the free one starts its wait, and the next one costs silver.
+        /// </summary>
+        [Fact]
+        public void ForcedCollectionFromTheTaxationOffice()
+        {
+            EnterCity();
+            ServerCity city = game.Server.World.CityOf(Role);
+            string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 16) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Impress + "FF").Contains("txtGainNum"), 30), game.Tree("UICamera"));
+            long gain = (ServerWorld.Yield(city, 1) + ServerWorld.FORCE_DIVISOR - 1) / ServerWorld.FORCE_DIVISOR;
+            string food = Impress + "FF/ResChoose/Ali/TabFood";
+            Assert.Contains("txtGainNum \"" + gain + "\"", game.Tree(food));
+            Assert.Contains("txtYieldNum \"" + ServerWorld.BaseYield[0] + "\"", game.Tree(food));
+
+            int count = Role.Props["ForceCollectCount"].GetInt();
+            int cost = ServerWorld.ForceCost(Role);
+            long crop = ServerWorld.ResourceOf(Role, 1);
+            long silver = ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER);
+            string button = cost == 0 ? "SureButton" : count < ServerWorld.FORCE_FREE ? "NowButton" : "ImportButton";
+            Assert.Contains(button, game.Tree(Impress + "FF"));
+            game.Run("click " + Impress + "FF/" + button);
+            if (cost > 0)
+            {
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
+                game.Run("click " + Yes);
+            }
+            Assert.True(game.FramesUntil(() => Role.Props["ForceCollectCount"].GetInt() == count + 1, 60), game.Log.Substring(Math.Max(0, game.Log.Length - 3000)));
+            Assert.Equal(crop + gain, ServerWorld.ResourceOf(Role, 1));
+            Assert.Equal(silver - cost, ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER));
+            Assert.True(Role.Props["NextForceCollectTime"].GetInt64() > ServerWorld.Now());
+            // Within the wait, the next one is offered for silver.
+            Assert.True(game.FramesUntil(() => !game.Tree(Impress + "FF").Contains("SureButton"), 30));
+            game.Run("click " + Impress + "Frame/btnClose");
+            game.Frames(2);
+            Assert.DoesNotContain("ImpressResPanel", game.Tree("UICamera"));
+        }
+
         [Fact]
         public void TaxationAtOnceForSilverWhileTheFreeOneWaits()
         {
