@@ -79,6 +79,7 @@ namespace GameServerStandIn
             { 4, 1, 16, 1 },  // technology centre
             { 5, 1, 8, 0 },   // farm plot, empty
             { 6, 2, 9, 0 },   // lumber plot in the locked district
+            { 7, 1, 13, 1 },  // market
         };
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
@@ -138,6 +139,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK] = OnAreaUnlock;
+            ServeTrade();
         }
 
         /// <summary>
@@ -213,6 +215,7 @@ namespace GameServerStandIn
             role.Tables[CAPITAL_REC] = capital;
             role.SetProp("ForceCollectCount", VAR_TYPE.VAR_TYPE_INT, 0);
             role.SetProp("NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, 0L);
+            role.SetProp("MarketExchange", VAR_TYPE.VAR_TYPE_INT, MARKET_RATIO);
             // The research the role starts with (ScieTech row 1) and its speed bonuses.
             role.SetProp("ScieTechID", VAR_TYPE.VAR_TYPE_INT, FIRST_TECH);
             role.SetProp("STFinishTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FIRST_TECH_SECONDS);

@@ -91,5 +91,35 @@ namespace Civilization.Tests.City
             Assert.True(game.FramesUntil(() => game.Tree(Taxation.TrimEnd('/')).Contains("\"" + amount + "\""), 30), game.Tree(Taxation.TrimEnd('/')));
             game.Run("click " + Taxation + "Close");
         }
+
+        private const string ResTrade = "UICamera/ResTradePanel(Clone)/FF/";
+
+        /// <summary>
+        /// The market's resource exchange: crop given for wood at the role's rate.
+        /// </summary>
+        [Fact]
+        public void ExchangeCropForWoodAtTheMarket()
+        {
+            EnterCity();
+            long crop = ServerWorld.ResourceOf(Role, 1);
+            long wood = ServerWorld.ResourceOf(Role, 2);
+            string menu = TapBuilding("Build_13_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 15) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(ResTrade + "ResSelecetion").Contains("TabFood"), 30), game.Tree("UICamera"));
+            Assert.Contains("txtResNum \"" + crop + "\"", game.Tree(ResTrade + "ResSelecetion/OriTab/TabFood"));
+            game.Run("click " + ResTrade + "ResSelecetion/OriTab/TabFood");
+            game.Run("click " + ResTrade + "ResSelecetion/DesTab/TabWood");
+            game.Run("type " + ResTrade + "DownArea/InputField 100");
+            game.Frames(2);
+            long gain = 100 * ServerWorld.MARKET_RATIO / 100;
+            Assert.Contains("txtGetResNum \"" + gain + "\"", game.Tree(ResTrade + "DownArea"));
+            game.Run("click " + ResTrade + "DownArea/SureButton");
+            Assert.True(game.FramesUntil(() => ServerWorld.ResourceOf(Role, 2) == wood + gain, 60), game.Tree("UICamera"));
+            Assert.Equal(crop - 100, ServerWorld.ResourceOf(Role, 1));
+            Assert.True(game.FramesUntil(() => game.Tree(ResTrade + "ResSelecetion/OriTab/TabWood").Contains("\"" + (wood + gain) + "\""), 30));
+            game.Run("click UICamera/ResTradePanel(Clone)/btnClose");
+            game.Frames(2);
+            Assert.DoesNotContain("ResTradePanel", game.Tree("UICamera"));
+        }
     }
 }
