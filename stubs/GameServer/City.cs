@@ -30,7 +30,7 @@ namespace GameServerStandIn
         public long End;
     }
 
-    public class ServerCity
+    public partial class ServerCity
     {
         public string Uid;
         public readonly List<ServerBuilding> Buildings = new List<ServerBuilding>();
@@ -309,15 +309,17 @@ namespace GameServerStandIn
             answer.AddInt(1);
             answer.AddString(city.Uid);
             answer.AddString("CityNpc");
-            answer.AddInt(0);
+            answer.AddInt(1);
+            answer.AddString(MARKET_REFRESH);
+            answer.AddInt(city.MarketRefresh);
             answer.AddInt(10);
             AddTable(answer, "UnlockAreaRec", 2, AreaRows(city));
             AddTable(answer, "BuildingIndexRec", 9, BuildingRows(city));
             AddTable(answer, "BuildingQueueRec", 1, QueueRows(city));
             AddTable(answer, "BuildingRecruitRec", 5, city.Recruits.ConvertAll(RecruitRow));
             AddTable(answer, "city_resource_rec", 4, ResourceRows(city));
-            // The city's market, routes, armies and base resources: none here.
-            AddTable(answer, "MarketRec", 1, new List<VarStore>());
+            AddTable(answer, "MarketRec", 2, MarketRows(city));
+            // The city's routes and armies: none here.
             AddTable(answer, "UnlockLineRec", 1, new List<VarStore>());
             AddTable(answer, "city_army_rec", 1, new List<VarStore>());
             AddTable(answer, "transfer_army_rec", 1, new List<VarStore>());

@@ -121,5 +121,46 @@ namespace Civilization.Tests.City
             game.Frames(2);
             Assert.DoesNotContain("ResTradePanel", game.Tree("UICamera"));
         }
+
+        private const string Market = "UICamera/MarketPanel(Clone)/";
+
+        /// <summary>
+        /// The black market: goods bought from the market's menu, then a free refresh of the goods.
+        /// </summary>
+        [Fact]
+        public void BuyGoodsAtTheBlackMarketThenRefreshThem()
+        {
+            EnterCity();
+            ServerCity city = game.Server.World.CityOf(Role);
+            string menu = TapBuilding("Build_13_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 9) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Market + "FF/OpenPart").Contains("BuyBtn"), 30), game.Tree("UICamera"));
+            int slot = city.Market.FindIndex(m => m[1] == 0);
+            int goods = 0;
+            while (ServerWorld.MarketGoods[goods, 0] != city.Market[slot][0])
+                goods++;
+            int got = ServerWorld.MarketGoods[goods, 2], paid = ServerWorld.MarketGoods[goods, 4];
+            long gotBefore = ServerWorld.ResourceOf(Role, got);
+            long paidBefore = paid == 0 ? ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER) : ServerWorld.ResourceOf(Role, paid);
+            string cell = Market + "FF/OpenPart/LoopVerticalScrollRect/Cell(Clone)[" + slot + "]";
+            Assert.Contains("CostNum \"" + ServerWorld.MarketGoods[goods, 5] + "\"", game.Tree(cell));
+            game.Run("click " + cell + "/BuyBtn");
+            game.Run("click " + Market + "ConfirmPurchasePanel/Info/CButton");
+            Assert.True(game.FramesUntil(() => city.Market[slot][1] == 1, 60), game.Tree(Market.TrimEnd('/')));
+            Assert.Equal(gotBefore + ServerWorld.MarketGoods[goods, 3] - (got == paid ? ServerWorld.MarketGoods[goods, 5] : 0), ServerWorld.ResourceOf(Role, got));
+            long paidAfter = paid == 0 ? ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER) : ServerWorld.ResourceOf(Role, paid);
+            Assert.Equal(paidBefore - ServerWorld.MarketGoods[goods, 5], paidAfter);
+            Assert.True(game.FramesUntil(() => game.Tree(cell).Contains("CostNum \"UIMarketPanel001\""), 30), game.Tree(cell));
+
+            // The first refresh is free; the next one's price shows.
+            int refresh = city.MarketRefresh;
+            game.Run("click " + Market + "FF/OpenPart/CButton");
+            Assert.True(game.FramesUntil(() => city.MarketRefresh == refresh + 1, 60));
+            Assert.DoesNotContain(city.Market, m => m[1] == 1);
+            Assert.True(game.FramesUntil(() => !game.Tree(Market + "FF/OpenPart").Contains("UIMarketPanel001"), 30));
+            game.Run("click " + Market + "Close");
+            game.Frames(2);
+            Assert.DoesNotContain("MarketPanel", game.Tree("UICamera"));
+        }
     }
 }
