@@ -1,4 +1,7 @@
 using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -161,6 +164,72 @@ namespace Civilization.Tests.City
             game.Run("click " + Market + "Close");
             game.Frames(2);
             Assert.DoesNotContain("MarketPanel", game.Tree("UICamera"));
+        }
+
+        private static void Send(int msg, params object[] values)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            foreach (object value in values)
+            {
+                if (value is long)
+                    args.AddInt64((long)value);
+                else
+                    args.AddInt((int)value);
+            }
+            Helper.Net.SendCustom(msg, args);
+        }
+
+        /// <summary>
+        /// What the role can't pay for, sent as the panels send it: more crop than it holds for
+        /// the exchange, and, with no silver, taxation at once and a forced collection that costs.
+        /// </summary>
+        [Fact]
+        public void NoTradeTheRoleCannotPayFor()
+        {
+            EnterCity();
+            long crop = ServerWorld.ResourceOf(Role, 1);
+            long wood = ServerWorld.ResourceOf(Role, 2);
+            Send(ClientMsgDefine.CLIENT_CUSTOMMSG_MARKET, 3, 1, crop + 1, 2);
+            game.Frames(10);
+            Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
+            Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
+
+            ServerTable capital = Role.Tables[ServerWorld.CAPITAL_REC];
+            int row = capital.Rows.FindIndex(r => r.GetInt(0) == ServerWorld.CAPITAL_SILVER);
+            VarStore silver = capital.Rows[row];
+            VarStore none = VarStore.CreateVarStore();
+            none.AddInt(ServerWorld.CAPITAL_SILVER);
+            none.AddString(silver.GetString(1));
+            none.AddInt64(0L);
+            capital.Rows[row] = none;
+            try
+            {
+                int taxes = Role.Tables[ServerWorld.TAXATION_REC].Rows.Count;
+                Send(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, 1, 2);
+                game.Frames(10);
+                Assert.Equal(taxes, Role.Tables[ServerWorld.TAXATION_REC].Rows.Count);
+
+                // Within the free one's wait, the forced collection costs silver.
+                IVar wait = Role.Props["NextForceCollectTime"];
+                Role.SetProp("NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, ServerWorld.Now() + 600);
+                try
+                {
+                    int forced = Role.Props["ForceCollectCount"].GetInt();
+                    Assert.NotEqual(0, ServerWorld.ForceCost(Role));
+                    Send(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, 2, 1);
+                    game.Frames(10);
+                    Assert.Equal(forced, Role.Props["ForceCollectCount"].GetInt());
+                    Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
+                }
+                finally
+                {
+                    Role.Props["NextForceCollectTime"] = wait;
+                }
+            }
+            finally
+            {
+                capital.Rows[row] = silver;
+            }
         }
     }
 }
