@@ -1,0 +1,235 @@
+using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.City
+{
+    /// <summary>
+    /// What the city's buildings sell and buy: taxation at once for silver, forced collection,
+    /// the district unlock, the trade houses and the pub, as the player taps them.
+    /// </summary>
+    [Collection("Game")]
+    public class CityTradeTests : CityTestsBase
+    {
+        public CityTradeTests(RunningGame game)
+            : base(game)
+        {
+        }
+
+        private const string Taxation = "UICamera/FreeTaxationPanel(Clone)/";
+        private const string Yes = "UICamera/MessagePanel(Clone)/hideNode/Bg/Yes";
+
+        private const string Impress = "UICamera/ImpressResPanel(Clone)/";
+
+        /// <summary>
+        /// The taxation office's forced collection: the panel shows the quarter of the city's crop
+        /// yield that the server gives; the free one starts its wait, and the next one costs silver.
+        /// </summary>
+        [Fact]
+        public void ForcedCollectionFromTheTaxationOffice()
+        {
+            EnterCity();
+            ServerCity city = game.Server.World.CityOf(Role);
+            string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 16) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Impress + "FF").Contains("txtGainNum"), 30), game.Tree("UICamera"));
+            long gain = (ServerWorld.Yield(city, 1) + ServerWorld.FORCE_DIVISOR - 1) / ServerWorld.FORCE_DIVISOR;
+            string food = Impress + "FF/ResChoose/Ali/TabFood";
+            Assert.Contains("txtGainNum \"" + gain + "\"", game.Tree(food));
+            Assert.Contains("txtYieldNum \"" + ServerWorld.BaseYield[0] + "\"", game.Tree(food));
+
+            int count = Role.Props["ForceCollectCount"].GetInt();
+            int cost = ServerWorld.ForceCost(Role);
+            long crop = ServerWorld.ResourceOf(Role, 1);
+            long silver = ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER);
+            string button = cost == 0 ? "SureButton" : count < ServerWorld.FORCE_FREE ? "NowButton" : "ImportButton";
+            Assert.Contains(button, game.Tree(Impress + "FF"));
+            game.Run("click " + Impress + "FF/" + button);
+            if (cost > 0)
+            {
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
+                game.Run("click " + Yes);
+            }
+            Assert.True(game.FramesUntil(() => Role.Props["ForceCollectCount"].GetInt() == count + 1, 60), game.Log.Substring(Math.Max(0, game.Log.Length - 3000)));
+            Assert.Equal(crop + gain, ServerWorld.ResourceOf(Role, 1));
+            Assert.Equal(silver - cost, ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER));
+            Assert.True(Role.Props["NextForceCollectTime"].GetInt64() > ServerWorld.Now());
+            // Within the wait, the next one is offered for silver.
+            Assert.True(game.FramesUntil(() => !game.Tree(Impress + "FF").Contains("SureButton"), 30));
+            game.Run("click " + Impress + "Frame/btnClose");
+            game.Frames(2);
+            Assert.DoesNotContain("ImpressResPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void TaxationAtOnceForSilverWhileTheFreeOneWaits()
+        {
+            EnterCity();
+            ServerTable taken = Role.Tables[ServerWorld.TAXATION_REC];
+            string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 8) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF").Contains("Button"), 30), game.Tree(Taxation.TrimEnd('/')));
+            if (game.Tree(Taxation + "FF").Contains("FreeButton"))
+            {
+                int before = taken.Rows.Count;
+                game.Run("click " + Taxation + "FF/Free/FreeButton");
+                Assert.True(game.FramesUntil(() => taken.Rows.Count == before + 1, 60));
+            }
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation + "FF").Contains("CostButton"), 30));
+            int count = taken.Rows.Count;
+            long silver = ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER);
+            long next = Role.Props["NextTaxationTime"].GetInt64();
+
+            game.Run("click " + Taxation + "FF/Cost/CostButton");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
+            game.Run("click " + Yes);
+            Assert.True(game.FramesUntil(() => taken.Rows.Count == count + 1, 60));
+            Assert.Equal(silver - ServerWorld.TAX_NOW_COST, ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER));
+            Assert.Equal(next, Role.Props["NextTaxationTime"].GetInt64());
+            int amount = taken.Rows[count].GetInt(0);
+            Assert.True(game.FramesUntil(() => game.Tree(Taxation.TrimEnd('/')).Contains("\"" + amount + "\""), 30), game.Tree(Taxation.TrimEnd('/')));
+            game.Run("click " + Taxation + "Close");
+        }
+
+        private const string ResTrade = "UICamera/ResTradePanel(Clone)/FF/";
+
+        /// <summary>
+        /// The market's resource exchange: crop given for wood at the role's rate.
+        /// </summary>
+        [Fact]
+        public void ExchangeCropForWoodAtTheMarket()
+        {
+            EnterCity();
+            long crop = ServerWorld.ResourceOf(Role, 1);
+            long wood = ServerWorld.ResourceOf(Role, 2);
+            string menu = TapBuilding("Build_13_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 15) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(ResTrade + "ResSelecetion").Contains("TabFood"), 30), game.Tree("UICamera"));
+            Assert.Contains("txtResNum \"" + crop + "\"", game.Tree(ResTrade + "ResSelecetion/OriTab/TabFood"));
+            game.Run("click " + ResTrade + "ResSelecetion/OriTab/TabFood");
+            game.Run("click " + ResTrade + "ResSelecetion/DesTab/TabWood");
+            game.Run("type " + ResTrade + "DownArea/InputField 100");
+            game.Frames(2);
+            long gain = 100 * ServerWorld.MARKET_RATIO / 100;
+            Assert.Contains("txtGetResNum \"" + gain + "\"", game.Tree(ResTrade + "DownArea"));
+            game.Run("click " + ResTrade + "DownArea/SureButton");
+            Assert.True(game.FramesUntil(() => ServerWorld.ResourceOf(Role, 2) == wood + gain, 60), game.Tree("UICamera"));
+            Assert.Equal(crop - 100, ServerWorld.ResourceOf(Role, 1));
+            Assert.True(game.FramesUntil(() => game.Tree(ResTrade + "ResSelecetion/OriTab/TabWood").Contains("\"" + (wood + gain) + "\""), 30));
+            game.Run("click UICamera/ResTradePanel(Clone)/btnClose");
+            game.Frames(2);
+            Assert.DoesNotContain("ResTradePanel", game.Tree("UICamera"));
+        }
+
+        private const string Market = "UICamera/MarketPanel(Clone)/";
+
+        /// <summary>
+        /// The black market: goods bought from the market's menu, then a free refresh of the goods.
+        /// </summary>
+        [Fact]
+        public void BuyGoodsAtTheBlackMarketThenRefreshThem()
+        {
+            EnterCity();
+            ServerCity city = game.Server.World.CityOf(Role);
+            string menu = TapBuilding("Build_13_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 9) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Market + "FF/OpenPart").Contains("BuyBtn"), 30), game.Tree("UICamera"));
+            int slot = city.Market.FindIndex(m => m[1] == 0);
+            int goods = 0;
+            while (ServerWorld.MarketGoods[goods, 0] != city.Market[slot][0])
+                goods++;
+            int got = ServerWorld.MarketGoods[goods, 2], paid = ServerWorld.MarketGoods[goods, 4];
+            long gotBefore = ServerWorld.ResourceOf(Role, got);
+            long paidBefore = paid == 0 ? ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER) : ServerWorld.ResourceOf(Role, paid);
+            string cell = Market + "FF/OpenPart/LoopVerticalScrollRect/Cell(Clone)[" + slot + "]";
+            Assert.Contains("CostNum \"" + ServerWorld.MarketGoods[goods, 5] + "\"", game.Tree(cell));
+            game.Run("click " + cell + "/BuyBtn");
+            game.Run("click " + Market + "ConfirmPurchasePanel/Info/CButton");
+            Assert.True(game.FramesUntil(() => city.Market[slot][1] == 1, 60), game.Tree(Market.TrimEnd('/')));
+            Assert.Equal(gotBefore + ServerWorld.MarketGoods[goods, 3] - (got == paid ? ServerWorld.MarketGoods[goods, 5] : 0), ServerWorld.ResourceOf(Role, got));
+            long paidAfter = paid == 0 ? ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER) : ServerWorld.ResourceOf(Role, paid);
+            Assert.Equal(paidBefore - ServerWorld.MarketGoods[goods, 5], paidAfter);
+            Assert.True(game.FramesUntil(() => game.Tree(cell).Contains("CostNum \"UIMarketPanel001\""), 30), game.Tree(cell));
+
+            // The first refresh is free; the next one's price shows.
+            int refresh = city.MarketRefresh;
+            game.Run("click " + Market + "FF/OpenPart/CButton");
+            Assert.True(game.FramesUntil(() => city.MarketRefresh == refresh + 1, 60));
+            Assert.DoesNotContain(city.Market, m => m[1] == 1);
+            Assert.True(game.FramesUntil(() => !game.Tree(Market + "FF/OpenPart").Contains("UIMarketPanel001"), 30));
+            game.Run("click " + Market + "Close");
+            game.Frames(2);
+            Assert.DoesNotContain("MarketPanel", game.Tree("UICamera"));
+        }
+
+        private static void Send(int msg, params object[] values)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            foreach (object value in values)
+            {
+                if (value is long)
+                    args.AddInt64((long)value);
+                else
+                    args.AddInt((int)value);
+            }
+            Helper.Net.SendCustom(msg, args);
+        }
+
+        /// <summary>
+        /// What the role can't pay for, sent as the panels send it: more crop than it holds for
+        /// the exchange, and, with no silver, taxation at once and a forced collection that costs.
+        /// </summary>
+        [Fact]
+        public void NoTradeTheRoleCannotPayFor()
+        {
+            EnterCity();
+            long crop = ServerWorld.ResourceOf(Role, 1);
+            long wood = ServerWorld.ResourceOf(Role, 2);
+            Send(ClientMsgDefine.CLIENT_CUSTOMMSG_MARKET, 3, 1, crop + 1, 2);
+            game.Frames(10);
+            Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
+            Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
+
+            ServerTable capital = Role.Tables[ServerWorld.CAPITAL_REC];
+            int row = capital.Rows.FindIndex(r => r.GetInt(0) == ServerWorld.CAPITAL_SILVER);
+            VarStore silver = capital.Rows[row];
+            VarStore none = VarStore.CreateVarStore();
+            none.AddInt(ServerWorld.CAPITAL_SILVER);
+            none.AddString(silver.GetString(1));
+            none.AddInt64(0L);
+            capital.Rows[row] = none;
+            try
+            {
+                int taxes = Role.Tables[ServerWorld.TAXATION_REC].Rows.Count;
+                Send(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, 1, 2);
+                game.Frames(10);
+                Assert.Equal(taxes, Role.Tables[ServerWorld.TAXATION_REC].Rows.Count);
+
+                // Within the free one's wait, the forced collection costs silver.
+                IVar wait = Role.Props["NextForceCollectTime"];
+                Role.SetProp("NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, ServerWorld.Now() + 600);
+                try
+                {
+                    int forced = Role.Props["ForceCollectCount"].GetInt();
+                    Assert.NotEqual(0, ServerWorld.ForceCost(Role));
+                    Send(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, 2, 1);
+                    game.Frames(10);
+                    Assert.Equal(forced, Role.Props["ForceCollectCount"].GetInt());
+                    Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
+                }
+                finally
+                {
+                    Role.Props["NextForceCollectTime"] = wait;
+                }
+            }
+            finally
+            {
+                capital.Rows[row] = silver;
+            }
+        }
+    }
+}
