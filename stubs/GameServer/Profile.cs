@@ -55,6 +55,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL] = OnCityUpgrade;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CANCEL_UPLEVEL] = OnCityUpgradeCancel;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SUBCITY_NAME_CHANGE] = OnCityName;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_NOBILITY] = OnNobility;
         }
 
         /// <summary>
