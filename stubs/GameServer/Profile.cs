@@ -56,6 +56,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CANCEL_UPLEVEL] = OnCityUpgradeCancel;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SUBCITY_NAME_CHANGE] = OnCityName;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_NOBILITY] = OnNobility;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUFFER] = OnQueryBuff;
         }
 
         /// <summary>
