@@ -198,6 +198,8 @@ namespace GameServerStandIn
                     NewItem(heroes, "Skill1003", 5);
                     NewItem(heroes, "Equip1001", 2);
                     NewItem(heroes, "Equip1002", 2);
+                    NewItem(heroes, "Medal1001", 2);
+                    NewItem(heroes, "Medal1002", 1);
                 }
                 return heroes;
             }

@@ -49,6 +49,8 @@ namespace GameServerStandIn
         {
             { "NewbieShield", 1 },
             { "NewbieHarvest", 2 },
+            { "MedalBuff1001", 3 },
+            { "MedalBuff1002", 4 },
         };
 
         // The buffs on each object (a role or a city, by its uid); a new role's lord and main city

@@ -57,15 +57,17 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SUBCITY_NAME_CHANGE] = OnCityName;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_NOBILITY] = OnNobility;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUFFER] = OnQueryBuff;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL] = OnMedal;
         }
 
         /// <summary>
-        /// The frames the role holds (head_frame_rec: the frame's id), none at first.
+        /// The frames the role holds (head_frame_rec: the frame's id), none at first, and its medals.
         /// </summary>
         partial void ProfileEntering(ServerRole role)
         {
             if (!role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_HEADFRAME))
                 role.Tables[RecordNameDefine.RECORDNAME_HEADFRAME] = new ServerTable { Cols = 1 };
+            CollectionsEntering(role);
         }
 
         /// <summary>
