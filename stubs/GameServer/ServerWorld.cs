@@ -112,6 +112,9 @@ namespace GameServerStandIn
             ServeAssist();
             ServeTrend();
             ServeMarch();
+            ServeTroops();
+            ServeArena();
+            ServeChallenge();
         }
 
         partial void ServeAccount();
@@ -127,6 +130,13 @@ namespace GameServerStandIn
         partial void ServeAssist();
         partial void ServeTrend();
         partial void ServeMarch();
+        partial void ServeTroops();
+        partial void ServeArena();
+        partial void ServeChallenge();
+        // Before the role's object goes to the client, its challenges (Challenge.cs).
+        partial void ChallengeEntering(ServerRole role);
+        // Once the client has taken the role in, its challenges are open (Challenge.cs).
+        partial void ChallengeReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -140,6 +150,7 @@ namespace GameServerStandIn
         partial void TrendEntering(ServerRole role);
         // Before the role's object goes to the client, its marches' tables (March.cs).
         partial void MarchEntering(ServerRole role);
+        partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -217,6 +228,7 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        ChallengeReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -367,6 +379,8 @@ namespace GameServerStandIn
             WorldMapEntering(role);
             TrendEntering(role);
             MarchEntering(role);
+            TroopsEntering(role);
+            ChallengeEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
