@@ -54,6 +54,7 @@ namespace Civilization.GameLogic
         public const int BUBBLE_WIND_OPENCOUNTRY = 8;
         public const int VIEW_TASK_DIALOG = 9;
         public const int EVENT_DIALOG_CHANGE = 10;
-        public const int EVENT_TEAMHEAD_SHOW = 11;
+        // The fight's head panel shown: the show every panel raises (IPanel.OnShow).
+        public const int EVENT_TEAMHEAD_SHOW = 98004;
     }
 }

@@ -36,6 +36,9 @@ namespace GameServerStandIn
         // The engine's step in milliseconds, and its terrain.
         public const int BATTLE_STEP = 100;
         private const int BATTLE_TERRAIN = 0;
+        // ActionID.BAI_BATTLE_INIT, and the teams a side may bring (the report's MAXHEROS).
+        private const int BATTLE_INIT = 2;
+        private const int MAX_SIDE_TEAMS = 5;
 
         private readonly HashSet<GameSession> mFreeComputers = new HashSet<GameSession>();
         private readonly Dictionary<string, ServerBattle> mBattles = new Dictionary<string, ServerBattle>();
@@ -146,6 +149,23 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// The flow's opening (BAI_BATTLE_INIT) for each team of a side: its index in the battle
+        /// (the attacker's from 0, the defender's from MAX_SIDE_TEAMS), its chief's config, ranks
+        /// and level, its soldiers and troop kind, and its station.
+        /// </summary>
+        private string Flow(ServerRole role, List<ServerViewObj> armies, int first)
+        {
+            List<string> actions = new List<string>();
+            for (int i = 0; i < armies.Count; i++)
+            {
+                ServerViewObj chief = HeroesOf(role).FindHero(armies[i].GetString("ChiefUID"));
+                actions.Add(string.Join(",", BATTLE_INIT, first + i, chief == null ? string.Empty : chief.GetString("Config"), 0, 0,
+                    chief == null ? 0 : chief.GetInt("Level"), armies[i].GetInt("SoldierCountMax"), chief == null ? 0 : chief.GetInt("SoldierType"), i));
+            }
+            return string.Join("#", actions);
+        }
+
+        /// <summary>
         /// The battle's end: from the engine's result json (the result, then each side's teams
         /// with their soldiers and losses), or, with none, by the larger side. The report goes to
         /// the marching role; the march turns home.
@@ -177,7 +197,8 @@ namespace GameServerStandIn
                         }
                     }
                 }
-                AddBattleReport(march.Owner, march.Army, battle.Target.Owner.Name, counts, result, battle.Target.X, battle.Target.Y, resultJson, battle.Attack, battle.Defend);
+                string uid = AddBattleReport(march.Owner, march.Army, battle.Target.Owner.Name, counts, result, battle.Target.X, battle.Target.Y, resultJson, battle.Attack, battle.Defend);
+                mReportDetails[uid].Flow = string.Join("#", new[] { Flow(march.Owner, new List<ServerViewObj> { march.Army }, 0), Flow(battle.Target.Owner, battle.Defenders, MAX_SIDE_TEAMS) }).TrimEnd('#');
             }
             Return(march);
         }

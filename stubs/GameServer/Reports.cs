@@ -18,6 +18,8 @@ namespace GameServerStandIn
         // The two sides' json, as the battle engine took them (empty for a battle not computed).
         public string Attack = string.Empty;
         public string Defend = string.Empty;
+        // The battle's flow: its actions, '#' between them, each an id and its values (ActionID).
+        public string Flow = string.Empty;
     }
 
     public partial class ServerWorld
@@ -169,7 +171,7 @@ namespace GameServerStandIn
                         return;
                     }
                     answer.AddInt(REPORT_SEND_DETAIL);
-                    answer.AddWideStr(string.Empty);
+                    answer.AddWideStr(detail.Flow);
                     answer.AddString(detail.Attack);
                     answer.AddString(detail.Defend);
                     answer.AddString(detail.Result);

@@ -1258,6 +1258,13 @@ namespace Civilization.GameLogic.Service
                 }
             }
 
+            // The fight scene's camera, found by its tag (API.Camera.FightCamera).
+            if ( API.Camera.FightCamera == null )
+            {
+                GameObject camera = new GameObject( "FightCamera" );
+                camera.tag = "FightCamera";
+                camera.AddComponent<Camera>().orthographic = true;
+            }
             CameraAdaptation();
             VarStore vs = new VarStore();
             vs.AddObject( this.mSelectUnitdata );

@@ -1,0 +1,126 @@
+using System.Linq;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Manager;
+using Civilization.Tests.March;
+using Civilization.Tests.Social;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Battle
+{
+    /// <summary>
+    /// Jobs 22 and 23: the report of a battle a march fought, opened from the HUD's reports list:
+    /// its overview shows the battle, its share goes to the world chat, and its replay plays it
+    /// in the fight scene on the battle engine, ending in the result panel.
+    /// </summary>
+    [Collection("Game")]
+    public class BattleTests
+    {
+        private const string ReportButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/ReportButton";
+        private const string Reports = "UICamera/BattleReportPanel(Clone)";
+        private const string OverView = "UICamera/BattleReportOverView(Clone)";
+        private const string Share = "UICamera/SharePosSubPanel(Clone)";
+        private const string FightMain = "UICamera/FightMainPanel(Clone)";
+
+        private readonly RunningGame game;
+
+        public BattleTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>
+        /// A report of a battle the role's army fought on the rival's city, computed by the
+        /// client's battle engine: the last one the server holds, or a new march's.
+        /// </summary>
+        private string FoughtReport()
+        {
+            MarchTests.ArmyAtHome(game);
+            ServerRole role = MarchTests.Role(game);
+            ServerTable table;
+            if (role.Tables.TryGetValue(ServerWorld.REPORT_TABLE, out table))
+            {
+                VarStore last = table.Rows.LastOrDefault(r => game.Server.World.ReportDetail(r.GetString(1)).Attack.Length > 0);
+                if (last != null)
+                    return last.GetString(1);
+            }
+            int reports = table == null ? 0 : table.Rows.Count;
+            using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
+            {
+                MarchTests.MarchOn(game, MarchTests.RivalCity(game, rival));
+                MarchTests.ReportsHeld(game, reports + 1, 600);
+            }
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            return role.Tables[ServerWorld.REPORT_TABLE].Rows[reports].GetString(1);
+        }
+
+        /// <summary>The reports list from the HUD, and the overview of the report.</summary>
+        private void OpenOverview(string uid)
+        {
+            Assert.True(game.FramesUntil(() => game.Tree(ReportButton).StartsWith("ReportButton"), 300));
+            game.Run("click " + ReportButton);
+            string list = Reports + "/ReportNode/ReportScroll";
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("__" + uid), 100), game.Tree(list));
+            string row = game.Tree(list).Split('\n').First(l => l.Contains("__" + uid)).Trim();
+            game.Run("click " + list + "/" + row + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(OverView + "/ScrollRect").Contains("\"BattleReportWin\""), 100), game.Tree(OverView));
+        }
+
+        /// <summary>
+        /// Job 23: the overview shows the battle's result and both sides from the server's
+        /// detail, and its share sends the report to the world chat room.
+        /// </summary>
+        [Fact]
+        public void AReportsOverviewShowsTheBattleAndSharesItToTheWorldChat()
+        {
+            string uid = FoughtReport();
+            OpenOverview(uid);
+            string content = game.Tree(OverView + "/ScrollRect/Content");
+            Assert.Contains("PowerText \"" + RunningGame.RoleName + "\"", game.Tree(OverView + "/ScrollRect/Content/LeftArmy/Name"));
+            Assert.Contains("TextObj \"BattleReportWin\"", content);
+            Assert.Contains("location \"UIBattleReport_Area(", game.Tree(OverView + "/BtnGroup/BtnPosition"));
+
+            GameChat.Ready(game);
+            int lines = game.Server.Chat.RoomLines(1).Count;
+            game.Click(OverView + "/BtnGroup/BattleShare");
+            Assert.True(game.FramesUntil(() => game.Tree(Share).Contains("UI_ShareToChat"), 60), game.Tree("UICamera"));
+            game.Run("click " + Share + "/Frame/BtnList/LoopVerticalScrollRect/Cell(Clone)/Button");
+            Assert.True(game.FramesUntil(() => game.Server.Chat.RoomLines(1).Count > lines, 100));
+            var line = game.Server.Chat.RoomLines(1).Last();
+            Assert.Equal(RunningGame.RoleName, line.Key);
+            Assert.StartsWith("BattleHead_", line.Value);
+            Assert.Contains("\"BattleUID\":\"" + uid + "\"", line.Value);
+            Assert.Contains("\"Defend\":\"" + MarchTests.RivalName + "\"", line.Value);
+
+            game.Run("click " + OverView + "/UIFrame/btnClose");
+            game.Run("click " + Reports + "/UIFrame/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleReportPanel(Clone)"), 60));
+        }
+
+        /// <summary>
+        /// Jobs 22 and 23: the overview's replay switches to the fight scene, where the battle
+        /// engine builds the battle from the report's two sides (a head for each team) and the
+        /// fight panel shows them; its result button ends the fight in the result panel.
+        /// </summary>
+        [Fact]
+        public void AReportsReplayPlaysTheBattleInTheFightSceneToItsResult()
+        {
+            string uid = FoughtReport();
+            OpenOverview(uid);
+            int mark = game.Log.Length;
+            game.Click(OverView + "/BtnGroup/BtnReview");
+            Assert.True(game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.FightScene && game.Tree(FightMain).Contains("btnFightResult"), 300), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/FightTeamHeadPanel(Clone)").Contains("\n  10000"), 100), game.Log.Substring(mark));
+            string title = game.Tree(FightMain + "/SubView/Title");
+            Assert.Contains("PowerText \"" + RunningGame.RoleName + "\"", title);
+            Assert.Contains("PowerText \"" + MarchTests.RivalName + "\"", title);
+            Assert.Contains("Battle::Create Version = FsBattle", game.Log.Substring(mark));
+
+            game.Click(FightMain + "/btnFightResult");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.DoesNotContain("Exception", game.Log.Substring(mark));
+        }
+    }
+}
