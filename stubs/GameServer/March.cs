@@ -145,7 +145,10 @@ namespace GameServerStandIn
             AddRow(march.Owner, RecordNameDefine.RECORDNAME_MARCH, MarchRow(march, RELATION_SELF));
             WorldCity target = TargetCity(march);
             if (march.Sub == MARCH_SUB_OUT && target != null)
+            {
                 AddRow(target.Owner, RecordNameDefine.RECORDNAME_OTHER_MARCH, MarchRow(march, RELATION_ALERT_ENEMY));
+                SetRoleInt(target.Owner, "AlertFlag", 1);
+            }
             SetArmy(march.Owner, march.Army, "MoveStatus", armyStatus);
             At(march.End, () => Arrive(march));
         }
@@ -205,8 +208,12 @@ namespace GameServerStandIn
                         if (!role.Tables.TryGetValue(name, out table))
                             continue;
                         int row = table.Rows.FindIndex(r => r.GetString(0) == march.Uid);
-                        if (row >= 0)
-                            RemoveRow(role, name, row);
+                        if (row < 0)
+                            continue;
+                        RemoveRow(role, name, row);
+                        // The role's alert stands while an enemy march still comes at it.
+                        if (name == RecordNameDefine.RECORDNAME_OTHER_MARCH && !table.Rows.Exists(r => r.GetInt(4) == RELATION_ALERT_ENEMY))
+                            SetRoleInt(role, "AlertFlag", 0);
                     }
                 }
             }
@@ -288,6 +295,20 @@ namespace GameServerStandIn
                 SetArmy(role, army, "ReturnZ", role.MainCityY);
                 SetArmy(role, army, "CurPosX", role.MainCityX);
                 SetArmy(role, army, "CurPosZ", role.MainCityY);
+            }
+        }
+
+        /// <summary>An int property of a role, told to each of its clients.</summary>
+        private void SetRoleInt(ServerRole role, string name, int value)
+        {
+            role.SetProp(name, VAR_TYPE.VAR_TYPE_INT, value);
+            foreach (GameSession session in SessionsOf(role))
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddUniqueID(role.Ident);
+                args.AddString(name);
+                args.AddVar(role.Props[name]);
+                session.Send(ClientNet.NetEventCode.on_object_property_change, args);
             }
         }
 

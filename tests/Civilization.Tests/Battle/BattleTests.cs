@@ -2,6 +2,8 @@ using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
 using Civilization.Tests.March;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
@@ -122,5 +124,64 @@ namespace Civilization.Tests.Battle
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 60), game.Tree("UICamera"));
             Assert.DoesNotContain("Exception", game.Log.Substring(mark));
         }
-    }
+    
+        /// <summary>
+        /// Job 22: another role's army marching on the role's main city raises the HUD's attack
+        /// alert, the role's client holding it as an enemy coming; its battle is fought there (the
+        /// role's client computing it) and the alert falls once the march has arrived.
+        /// </summary>
+        [Fact]
+        public void AnEnemyMarchOnTheRolesCityRaisesTheHudsAttackAlertUntilItArrives()
+        {
+            MarchTests.ArmyAtHome(game);
+            ServerRole role = MarchTests.Role(game);
+            ServerWorld.WorldCity home = game.Server.World.WorldCities().Find(c => c.Owner == role && c.Main);
+            using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
+            {
+                ServerWorld.WorldCity from = MarchTests.RivalCity(game, rival);
+                ServerRole rivalRole = from.Owner;
+                ServerViewObj army = game.Server.World.ArmiesOf(rivalRole).Armies.Find(a => a.GetString("ChiefUID").Length > 0);
+                if (army == null)
+                {
+                    army = game.Server.World.ArmiesOf(rivalRole).Armies[0];
+                    VarStore add = VarStore.CreateVarStore();
+                    add.AddInt(1);
+                    add.AddString(game.Server.World.CityOf(rivalRole).Uid);
+                    add.AddString(army.GetString("UniqueID"));
+                    add.AddInt(1);
+                    add.AddString(game.Server.World.HeroesOf(rivalRole).Heroes[0].GetString("UniqueID"));
+                    rival.Custom(201, add);
+                    rival.TakeCustom(301);
+                }
+                int reports = rivalRole.Tables.ContainsKey(ServerWorld.REPORT_TABLE) ? rivalRole.Tables[ServerWorld.REPORT_TABLE].Rows.Count : 0;
+                Assert.False(API.Role.AlertFlag);
+
+                VarStore march = VarStore.CreateVarStore();
+                march.AddInt(3);
+                march.AddString(army.GetString("UniqueID"));
+                march.AddInt(0);
+                march.AddInt(0);
+                march.AddInt(4);
+                march.AddInt(from.X);
+                march.AddInt(from.Y);
+                march.AddInt(home.X);
+                march.AddInt(home.Y);
+                rival.Custom(101, march);
+
+                MarchingRecordService marches = API.DataService.Get<MarchingRecordService>();
+                Assert.True(game.FramesUntil(() => API.Role.AlertFlag && marches.OtherArmy.Count == 1, 100));
+                Assert.Equal(MarchInfo.Relation.REL_TYPE_ALERT_ENEMY, marches.OtherArmy[0].relation);
+                Assert.Equal(new UnityEngine.Vector2(home.X, home.Y), marches.OtherArmy[0].endDataPos);
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera/BeAttackEffect").Contains("BeAttack(Clone)"), 60), game.Tree("UICamera/BeAttackEffect"));
+
+                // It arrives and fights; the rival holds the report, and the alert falls.
+                Assert.True(game.FramesUntil(() => rivalRole.Tables.ContainsKey(ServerWorld.REPORT_TABLE) && rivalRole.Tables[ServerWorld.REPORT_TABLE].Rows.Count == reports + 1, 600));
+                Assert.True(game.FramesUntil(() => !API.Role.AlertFlag && marches.OtherArmy.Count == 0, 100));
+                Assert.Equal(0, role.Props["AlertFlag"].GetInt());
+                ServerReportDetail detail = game.Server.World.ReportDetail(rivalRole.Tables[ServerWorld.REPORT_TABLE].Rows[reports].GetString(1));
+                Assert.Contains("\"heroId\":", detail.Result);
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && game.Server.World.BattlesComputing == 0, 900));
+            }
+        }
+}
 }
