@@ -243,6 +243,7 @@ namespace GameServerStandIn
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
+            hero.Tables[TROOP_TABLE] = TroopTable(hero);
             heroes.Heroes.Add(hero);
             return hero;
         }
@@ -366,7 +367,8 @@ namespace GameServerStandIn
             int sub = args.GetInt(0);
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
-                Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
+                if (!OnHeroTroops(session, sub, args))
+                    Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
                 return;
             }
             ServerHeroes heroes = HeroesOf(session.Role);

@@ -1,5 +1,5 @@
-// Stand-in for the game's server: an army's troops, refilled from the city's reserves, and the
-// role's saved lineups (see Program.cs).
+// Stand-in for the game's server: an army's troops, refilled from the city's reserves, the role's
+// saved lineups, and the heroes' troop types (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -217,6 +217,56 @@ namespace GameServerStandIn
                 ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, add.Key, "SoldierCount", VAR_TYPE.VAR_TYPE_INT, add.Key.GetInt("SoldierCount") + add.Value);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "TotalCount", VAR_TYPE.VAR_TYPE_INT, army.GetInt("TotalCount") + (int)soldiers);
             SendRefill(session, army);
+        }
+
+        // 302's troop sub-message (NewHeroCardInfoPanelSvr.CS_SUB_MSG) and a hero's table of troop
+        // types: type, sub-type, level type, level (Config/Xml/SoldierSubTypeLv.json), all open.
+        private const int TROOP_QUERY = 6;
+        public const string TROOP_TABLE = "soldier_type_rec";
+        private const int TROOP_OPEN = 2;
+
+        /// <summary>
+        /// A new hero's troop types: the one it leads, at level 1.
+        /// </summary>
+        private static ServerTable TroopTable(ServerViewObj hero)
+        {
+            int levelType = hero.GetInt("SoldierLvType");
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(hero.GetInt("SoldierType"));
+            row.AddInt(levelType / 100);
+            row.AddInt(levelType);
+            row.AddInt(levelType % 100);
+            ServerTable table = new ServerTable { Cols = 4 };
+            table.Rows.Add(row);
+            return table;
+        }
+
+        /// <summary>
+        /// 302 (6): the hero; answered by 402 (6, then each troop type of the hero: its level type,
+        /// its state, its level). False for a sub-message that is not the troops'.
+        /// </summary>
+        private bool OnHeroTroops(GameSession session, int sub, VarStore args)
+        {
+            if (sub != TROOP_QUERY)
+                return false;
+            ServerViewObj hero = HeroesOf(session.Role).FindHero(args.GetString(1));
+            if (hero == null)
+            {
+                SendError(session, ERROR_HERO_NOT_FOUND);
+                return true;
+            }
+            List<VarStore> troops = hero.Tables[TROOP_TABLE].Rows;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(TROOP_QUERY);
+            answer.AddInt(troops.Count);
+            foreach (VarStore troop in troops)
+            {
+                answer.AddInt(troop.GetInt(2));
+                answer.AddInt(TROOP_OPEN);
+                answer.AddInt(troop.GetInt(3));
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+            return true;
         }
     }
 }
