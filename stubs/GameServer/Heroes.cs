@@ -196,6 +196,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Frag1002", 60);
                     NewItem(heroes, "Skill1002", 6);
                     NewItem(heroes, "Skill1003", 5);
+                    NewItem(heroes, "Soldier11", 3);
                     NewItem(heroes, "Equip1001", 2);
                     NewItem(heroes, "Equip1002", 2);
                 }

@@ -219,11 +219,27 @@ namespace GameServerStandIn
             SendRefill(session, army);
         }
 
-        // 302's troop sub-message (NewHeroCardInfoPanelSvr.CS_SUB_MSG) and a hero's table of troop
+        // 302's troop sub-messages (NewHeroCardInfoPanelSvr.CS_SUB_MSG) and a hero's table of troop
         // types: type, sub-type, level type, level (Config/Xml/SoldierSubTypeLv.json), all open.
         private const int TROOP_QUERY = 6;
         public const string TROOP_TABLE = "soldier_type_rec";
         private const int TROOP_OPEN = 2;
+        private const int TROOP_LEVEL_UP = 5;
+
+        private class TroopLevel
+        {
+            public int LevelType;
+            public string Card;
+            public int Cards;
+        }
+
+        // Each troop level type's next level, and the upgrade cards it takes (the next level's
+        // ConsumeItem and ConsumeValue in Config/Xml/SoldierSubTypeLv.json).
+        private static readonly Dictionary<int, TroopLevel> TroopLevels = new Dictionary<int, TroopLevel>
+        {
+            { 1101, new TroopLevel { LevelType = 1102, Card = "Soldier11", Cards = 2 } },
+            { 1102, new TroopLevel { LevelType = 1103, Card = "Soldier11", Cards = 2 } },
+        };
 
         /// <summary>
         /// A new hero's troop types: the one it leads, at level 1.
@@ -242,19 +258,31 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 302 (6): the hero; answered by 402 (6, then each troop type of the hero: its level type,
-        /// its state, its level). False for a sub-message that is not the troops'.
+        /// 302 (6): the hero; answered by its troop types. 302 (5): a troop type's level up. False for
+        /// a sub-message that is not the troops'.
         /// </summary>
         private bool OnHeroTroops(GameSession session, int sub, VarStore args)
         {
-            if (sub != TROOP_QUERY)
+            if (sub != TROOP_QUERY && sub != TROOP_LEVEL_UP)
                 return false;
-            ServerViewObj hero = HeroesOf(session.Role).FindHero(args.GetString(1));
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj hero = heroes.FindHero(args.GetString(1));
             if (hero == null)
             {
                 SendError(session, ERROR_HERO_NOT_FOUND);
                 return true;
             }
+            if (sub == TROOP_LEVEL_UP && !TroopLevelUp(session, heroes, hero, args.GetInt(2)))
+                return true;
+            SendTroops(session, hero);
+            return true;
+        }
+
+        /// <summary>
+        /// 402 (6): each troop type of the hero: its level type, its state, its level.
+        /// </summary>
+        private static void SendTroops(GameSession session, ServerViewObj hero)
+        {
             List<VarStore> troops = hero.Tables[TROOP_TABLE].Rows;
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(TROOP_QUERY);
@@ -265,6 +293,43 @@ namespace GameServerStandIn
                 answer.AddInt(TROOP_OPEN);
                 answer.AddInt(troop.GetInt(3));
             }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+        }
+
+        /// <summary>
+        /// 302 (5): the hero, its troop type's level type, then the card and count the panel names.
+        /// The troop type goes up a level (the next level type of its sub-type) for the cards of
+        /// that level, and a hero leading it leads the new level; answered by 402 (5), then the
+        /// troop types. False, with an error, when the hero lacks the troop type, the type is at its
+        /// top level, or the role lacks the cards.
+        /// </summary>
+        private static bool TroopLevelUp(GameSession session, ServerHeroes heroes, ServerViewObj hero, int levelType)
+        {
+            List<VarStore> troops = hero.Tables[TROOP_TABLE].Rows;
+            int row = troops.FindIndex(t => t.GetInt(2) == levelType);
+            TroopLevel next;
+            if (row < 0 || !TroopLevels.TryGetValue(levelType, out next))
+            {
+                SendError(session, ERROR_HERO_LEVEL_MAX);
+                return false;
+            }
+            ServerViewObj cards = heroes.FindItem(next.Card);
+            if (cards == null || cards.GetInt("Amount") < next.Cards)
+            {
+                SendError(session, ERROR_ITEM_LACK);
+                return false;
+            }
+            SpendItem(session, heroes, cards, next.Cards);
+            VarStore raised = VarStore.CreateVarStore();
+            raised.AddInt(troops[row].GetInt(0));
+            raised.AddInt(troops[row].GetInt(1));
+            raised.AddInt(next.LevelType);
+            raised.AddInt(troops[row].GetInt(3) + 1);
+            troops[row] = raised;
+            if (hero.GetInt("SoldierLvType") == levelType)
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierLvType", VAR_TYPE.VAR_TYPE_INT, next.LevelType);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(TROOP_LEVEL_UP);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
             return true;
         }

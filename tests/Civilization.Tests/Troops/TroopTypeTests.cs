@@ -8,12 +8,15 @@ namespace Civilization.Tests.Troops
 {
     /// <summary>
     /// Job 17: a hero's card asks the server for the hero's troop types (302/402, 6) and lists
-    /// them, the one the hero leads chosen, with its sub-type's name and level.
+    /// them, the one the hero leads chosen, with its sub-type's name and level; its upgrade button
+    /// opens HeroSoldierUpgradePanel, which raises the troop type a level for upgrade cards
+    /// (302/402, 5).
     /// </summary>
     [Collection("Game")]
     public class TroopTypeTests
     {
         private const string Soldier = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier";
+        private const string Upgrade = "UICamera/HeroSoldierUpgradePanel(Clone)";
 
         private readonly RunningGame mGame;
 
@@ -38,6 +41,47 @@ namespace Civilization.Tests.Troops
 
             Assert.Equal(troops.Count, shown.Split("Cell(Clone)").Length - 1);
             Assert.Contains("SoldierTypeName \"SoldierUpgrade" + subType, shown);
+        }
+
+        [Fact]
+        public void TroopTypeLevelsUpForItsCardsAndNotForCardsTheRoleLacks()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = held.Heroes.First(h => h.GetString("Config") == "Hero1001");
+            var troops = hero.Tables[ServerWorld.TROOP_TABLE].Rows;
+            int levelType = troops[0].GetInt(2);
+            int cards = held.Amount("Soldier11");
+            Assert.Equal(hero.GetInt("SoldierLvType"), levelType);
+
+            BagTests.OpenBag(mGame, 0, "Hero1001");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Contains("Cell(Clone)")
+                && mGame.Tree(Soldier + "/Left").Contains("btnSoldierFun [button]"), 60), mGame.Tree(Soldier));
+            int mark = mGame.Log.Length;
+            mGame.Click(Soldier + "/Left/btnSoldierFun");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("btnUnLock [button]"), 60), mGame.Log.Substring(mark));
+            mGame.Click(Upgrade + "/btnUnLock");
+
+            Assert.True(mGame.FramesUntil(() => troops[0].GetInt(2) == levelType + 1, 60));
+            Assert.Equal(levelType + 1, hero.GetInt("SoldierLvType"));
+            Assert.Equal(cards - 2, held.Amount("Soldier11"));
+
+            // The next level takes two cards more than the role holds: the panel offers no
+            // upgrade, and the server refuses one asked for all the same.
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("btnUnLock [button disabled]"), 60), mGame.Tree(Upgrade));
+            Civilization.Core.Var.VarStore ask = Civilization.Core.Var.VarStore.CreateVarStore();
+            ask.AddInt(5);
+            ask.AddString(hero.GetString("UniqueID"));
+            ask.AddInt(levelType + 1);
+            ask.AddString("Soldier11");
+            ask.AddInt(2);
+            Civilization.Core.Helpers.Helper.Net.SendCustom(302, ask);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_ITEM_LACK), 60));
+            Assert.Equal(levelType + 1, troops[0].GetInt(2));
+            Assert.Equal(cards - 2, held.Amount("Soldier11"));
+
+            mGame.Click(Upgrade + "/BtnClose");
+            GrowthTests.CloseCard(mGame);
         }
     }
 }
