@@ -241,11 +241,15 @@ namespace GameServerStandIn
             { 1102, new TroopLevel { LevelType = 1103, Card = "Soldier11", Cards = 2 } },
         };
 
+        // The formation a new hero knows (Config/ExtendsXml/Formation.xml).
+        private const string HERO_FORMATIONS = "1";
+
         /// <summary>
-        /// A new hero's troop types: the one it leads, at level 1.
+        /// A new hero's troop types: the one it leads, at level 1; and its formations.
         /// </summary>
         private static ServerTable TroopTable(ServerViewObj hero)
         {
+            hero.SetProp("FormationID", VAR_TYPE.VAR_TYPE_STRING, HERO_FORMATIONS);
             int levelType = hero.GetInt("SoldierLvType");
             VarStore row = VarStore.CreateVarStore();
             row.AddInt(hero.GetInt("SoldierType"));

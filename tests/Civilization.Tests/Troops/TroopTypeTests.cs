@@ -10,7 +10,7 @@ namespace Civilization.Tests.Troops
     /// Job 17: a hero's card asks the server for the hero's troop types (302/402, 6) and lists
     /// them, the one the hero leads chosen, with its sub-type's name and level; its upgrade button
     /// opens HeroSoldierUpgradePanel, which raises the troop type a level for upgrade cards
-    /// (302/402, 5).
+    /// (302/402, 5). Its formation button lists the hero's formations (NewHeroFormationInfoPanel).
     /// </summary>
     [Collection("Game")]
     public class TroopTypeTests
@@ -81,6 +81,26 @@ namespace Civilization.Tests.Troops
             Assert.Equal(cards - 2, held.Amount("Soldier11"));
 
             mGame.Click(Upgrade + "/BtnClose");
+            GrowthTests.CloseCard(mGame);
+        }
+
+        [Fact]
+        public void HerosCardShowsTheFormationsTheServerGaveIt()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = held.Heroes.First(h => h.GetString("Config") == "Hero1001");
+            string[] formations = hero.GetString("FormationID").Split(',');
+
+            BagTests.OpenBag(mGame, 0, "Hero1001");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1/Choice/SubBtns").Contains("Formation [button]"), 60));
+            mGame.Click(GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Formation");
+            const string Formations = "UICamera/NewHeroFormationInfoPanel(Clone)";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Formations).Contains("Title \"Formation_" + formations[0] + "\""), 60), mGame.Tree(Formations));
+            Assert.Equal(formations.Length, mGame.Tree(Formations + "/TabGroup/RightSoldierTypeScroll").Split("Cell(Clone)").Length - 1);
+
+            mGame.Click(Formations + "/BtnClose");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("NewHeroFormationInfoPanel(Clone)"), 60));
             GrowthTests.CloseCard(mGame);
         }
     }
