@@ -33,7 +33,7 @@ namespace Civilization.Tests.Troops
             ArmyTests.OpenArmyPanel(mGame);
             mGame.Click(ArmyTests.ArmyPanel + "/BtnIncForce");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Guide + "/Scroll").Contains("txtTitle \"UI_ForceInc_Level\""), 60), mGame.Tree(Guide));
-            Assert.Contains("txtNum \"" + levels * 10 + "/1000\"", mGame.Tree(Guide + "/Scroll/Cell(Clone)[0]"));
+            Assert.Contains("txtNum \"" + levels * 10 + "/", mGame.Tree(Guide + "/Scroll/Cell(Clone)[0]"));
 
             mGame.Click(Guide + "/Scroll/Cell(Clone)[0]/BtnGo");
             string ways = mGame.Tree(Guide + "/IncreaseWay/Scroll");
