@@ -225,6 +225,7 @@ namespace GameServerStandIn
         public const string TROOP_TABLE = "soldier_type_rec";
         private const int TROOP_OPEN = 2;
         private const int TROOP_LEVEL_UP = 5;
+        private const int TROOP_CHANGE = 4;
 
         private class TroopLevel
         {
@@ -244,30 +245,36 @@ namespace GameServerStandIn
         // The formation a new hero knows (Config/ExtendsXml/Formation.xml).
         private const string HERO_FORMATIONS = "1";
 
+        // The other troop type a new hero may lead, of the same soldiers (sub-type 12, level 1).
+        private const int SECOND_TROOP = 1201;
+
         /// <summary>
-        /// A new hero's troop types: the one it leads, at level 1; and its formations.
+        /// A new hero's troop types: the one it leads and a second one, at level 1; and its
+        /// formations.
         /// </summary>
         private static ServerTable TroopTable(ServerViewObj hero)
         {
             hero.SetProp("FormationID", VAR_TYPE.VAR_TYPE_STRING, HERO_FORMATIONS);
-            int levelType = hero.GetInt("SoldierLvType");
-            VarStore row = VarStore.CreateVarStore();
-            row.AddInt(hero.GetInt("SoldierType"));
-            row.AddInt(levelType / 100);
-            row.AddInt(levelType);
-            row.AddInt(levelType % 100);
             ServerTable table = new ServerTable { Cols = 4 };
-            table.Rows.Add(row);
+            foreach (int levelType in new[] { hero.GetInt("SoldierLvType"), SECOND_TROOP })
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(hero.GetInt("SoldierType"));
+                row.AddInt(levelType / 100);
+                row.AddInt(levelType);
+                row.AddInt(levelType % 100);
+                table.Rows.Add(row);
+            }
             return table;
         }
 
         /// <summary>
-        /// 302 (6): the hero; answered by its troop types. 302 (5): a troop type's level up. False for
-        /// a sub-message that is not the troops'.
+        /// 302 (6): the hero; answered by its troop types. 302 (5): a troop type's level up; 302 (4):
+        /// the troop type the hero leads. False for a sub-message that is not the troops'.
         /// </summary>
         private bool OnHeroTroops(GameSession session, int sub, VarStore args)
         {
-            if (sub != TROOP_QUERY && sub != TROOP_LEVEL_UP)
+            if (sub != TROOP_QUERY && sub != TROOP_LEVEL_UP && sub != TROOP_CHANGE)
                 return false;
             ServerHeroes heroes = HeroesOf(session.Role);
             ServerViewObj hero = heroes.FindHero(args.GetString(1));
@@ -277,6 +284,8 @@ namespace GameServerStandIn
                 return true;
             }
             if (sub == TROOP_LEVEL_UP && !TroopLevelUp(session, heroes, hero, args.GetInt(2)))
+                return true;
+            if (sub == TROOP_CHANGE && !TroopChange(session, hero, args.GetInt(2)))
                 return true;
             SendTroops(session, hero);
             return true;
@@ -298,6 +307,28 @@ namespace GameServerStandIn
                 answer.AddInt(troop.GetInt(3));
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+        }
+
+        /// <summary>
+        /// 302 (4): the hero, the level type of one of its troop types, which it leads from now on;
+        /// answered by 402 (4, the level type), then the troop types. False, with an error, for a
+        /// troop type the hero lacks.
+        /// </summary>
+        private static bool TroopChange(GameSession session, ServerViewObj hero, int levelType)
+        {
+            VarStore troop = hero.Tables[TROOP_TABLE].Rows.Find(t => t.GetInt(2) == levelType);
+            if (troop == null)
+            {
+                SendError(session, ERROR_ITEM_NOT_USABLE);
+                return false;
+            }
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierType", VAR_TYPE.VAR_TYPE_INT, troop.GetInt(0));
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierLvType", VAR_TYPE.VAR_TYPE_INT, levelType);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(TROOP_CHANGE);
+            answer.AddInt(levelType);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+            return true;
         }
 
         /// <summary>

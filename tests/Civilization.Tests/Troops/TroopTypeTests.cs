@@ -10,7 +10,9 @@ namespace Civilization.Tests.Troops
     /// Job 17: a hero's card asks the server for the hero's troop types (302/402, 6) and lists
     /// them, the one the hero leads chosen, with its sub-type's name and level; its upgrade button
     /// opens HeroSoldierUpgradePanel, which raises the troop type a level for upgrade cards
-    /// (302/402, 5). Its formation button lists the hero's formations (NewHeroFormationInfoPanel).
+    /// (302/402, 5), and its change button, for another troop type, the one the hero leads
+    /// (HeroSoldierChangePanel, 302/402, 4). Its formation button lists the hero's formations
+    /// (NewHeroFormationInfoPanel).
     /// </summary>
     [Collection("Game")]
     public class TroopTypeTests
@@ -101,6 +103,44 @@ namespace Civilization.Tests.Troops
 
             mGame.Click(Formations + "/BtnClose");
             Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("NewHeroFormationInfoPanel(Clone)"), 60));
+            GrowthTests.CloseCard(mGame);
+        }
+
+        /// <summary>
+        /// Chooses the troop type of the card's row, and has the hero lead it through the change
+        /// panel; returns once the server holds it.
+        /// </summary>
+        private void Lead(ServerViewObj hero, int row, int levelType)
+        {
+            mGame.Click(Soldier + "/RightSoldierTypeScroll/Cell(Clone)[" + row + "]/Soldier");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/Left").Contains("btnChange [button]"), 30), mGame.Tree(Soldier));
+            mGame.Click(Soldier + "/Left/btnChange");
+            const string Change = "UICamera/HeroSoldierChangePanel(Clone)";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Change).Contains("btnUnLock [button]"), 60), mGame.Tree(Change));
+            mGame.Click(Change + "/btnUnLock");
+            Assert.True(mGame.FramesUntil(() => hero.GetInt("SoldierLvType") == levelType, 60));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("HeroSoldierChangePanel(Clone)"), 60));
+        }
+
+        [Fact]
+        public void HeroLeadsAnotherOfItsTroopTypesChosenOnItsCard()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = held.Heroes.First(h => h.GetString("Config") == "Hero1001");
+            var troops = hero.Tables[ServerWorld.TROOP_TABLE].Rows;
+            int led = hero.GetInt("SoldierLvType");
+            int ledRow = troops.FindIndex(t => t.GetInt(2) == led);
+            int otherRow = troops.FindIndex(t => t.GetInt(2) != led);
+            int other = troops[otherRow].GetInt(2);
+
+            BagTests.OpenBag(mGame, 0, "Hero1001");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Split("Cell(Clone)").Length - 1 == troops.Count, 60), mGame.Tree(Soldier));
+            Lead(hero, otherRow, other);
+            Assert.Contains("SoldierTypeName \"SoldierUpgrade" + other / 100, mGame.Tree(Soldier + "/Left"));
+
+            // And back to the troop type it led.
+            Lead(hero, ledRow, led);
             GrowthTests.CloseCard(mGame);
         }
     }
