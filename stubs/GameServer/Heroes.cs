@@ -196,6 +196,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Frag1002", 60);
                     NewItem(heroes, "Skill1002", 6);
                     NewItem(heroes, "Skill1003", 5);
+                    NewItem(heroes, "Soldier11", 3);
                     NewItem(heroes, "Equip1001", 2);
                     NewItem(heroes, "Equip1002", 2);
                     NewItem(heroes, "Medal1001", 2);
@@ -245,6 +246,7 @@ namespace GameServerStandIn
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
+            hero.Tables[TROOP_TABLE] = TroopTable(hero);
             heroes.Heroes.Add(hero);
             return hero;
         }
@@ -373,7 +375,8 @@ namespace GameServerStandIn
             }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
-                Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
+                if (!OnHeroTroops(session, sub, args))
+                    Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
                 return;
             }
             ServerHeroes heroes = HeroesOf(session.Role);
