@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the main city's challenges (see Program.cs).
 using System;
+using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using ClientNet;
@@ -43,6 +44,8 @@ namespace GameServerStandIn
         private const int CHALLENGE_LOST = 2;
 
         private int mNextChallengeFight = 1;
+        // The rewards of the fights won that the client has not yet said it is done with (310).
+        private readonly Dictionary<string, int> mChallengeRewards = new Dictionary<string, int>();
 
         partial void ServeChallenge()
         {
@@ -85,7 +88,7 @@ namespace GameServerStandIn
         /// <summary>
         /// 309: the sub-message, then its values. 1 and 3 (challenge type, army, city): the army's
         /// chief fights the NPC army of the challenge's round and wins at the round's level or
-        /// above; a win gives the round's reward and opens the next round. The fight is answered
+        /// above; a win opens the next round, its reward waits for 310. The fight is answered
         /// by 408 (1, the type, the city) and 411 (in sight, the fight, its type, the result, the
         /// NPC, type and round). 2 (type): the fight is not watched, answered by 408 (5).
         /// </summary>
@@ -138,11 +141,9 @@ namespace GameServerStandIn
                     row.AddVar(table.Rows[at].GetVar(c));
             }
             SetRow(session, CHALLENGE_REC, at, row);
+            string fightUid = role.Ident + "-challenge" + mNextChallengeFight++;
             if (win)
-            {
-                int exp = PropInt(role, "PlayerExp") + ChallengeRewardExp[round - 1];
-                ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, exp);
-            }
+                mChallengeRewards[fightUid] = ChallengeRewardExp[round - 1];
 
             string city = args.GetString(3);
             VarStore over = VarStore.CreateVarStore();
@@ -152,7 +153,7 @@ namespace GameServerStandIn
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, over);
             VarStore fight = VarStore.CreateVarStore();
             fight.AddInt(FIGHT_IN_SIGHT);
-            fight.AddString(role.Ident + "-challenge" + mNextChallengeFight++);
+            fight.AddString(fightUid);
             fight.AddInt(BATTLE_TYPE_YANWU);
             fight.AddInt(win ? CHALLENGE_WON : CHALLENGE_LOST);
             fight.AddWideStr(ChallengeNpcs[round - 1] + "," + type + "," + round);
@@ -160,11 +161,17 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 310 (2, the fight, 1 watched or 2 not): the client has seen a challenge's fight; its
-        /// result was kept when it was fought.
+        /// 310 (2, the fight, 1 watched or 2 not): the client is done with a challenge's fight, and
+        /// the reward of a fight won is given then, once.
         /// </summary>
         private void OnChallengeSeen(GameSession session, VarStore args)
         {
+            int exp;
+            string fightUid = args.GetString(1);
+            if (!fightUid.StartsWith(session.Role.Ident + "-") || !mChallengeRewards.TryGetValue(fightUid, out exp))
+                return;
+            mChallengeRewards.Remove(fightUid);
+            ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(session.Role, "PlayerExp") + exp);
         }
 
         /// <summary>

@@ -1,0 +1,110 @@
+using System.Linq;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Challenge
+{
+    /// <summary>
+    /// Job 21: the challenge NPC of the main city opens the general challenge
+    /// (NewGeneralChallengePanel); its attack button opens the army chooser, and the army sent
+    /// (309) fights the round's NPC army on the server, which keeps the round won and its reward
+    /// (challenge_rec, 408, 411).
+    /// </summary>
+    [Collection("Game")]
+    public class ChallengeTests
+    {
+        private const string Heads = "UICamera/HeadInfoPanel(Clone)/Root";
+        private const string Panel = "UICamera/NewGeneralChallengePanel(Clone)";
+        private const string Chooser = "UICamera/ChooseArmyPanel(Clone)";
+        private readonly RunningGame game;
+
+        public ChallengeTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        private ServerTable Challenges
+        {
+            get { return TrainingTests.Role(game).Tables[ServerWorld.CHALLENGE_REC]; }
+        }
+
+        private static int Round(ServerTable challenges)
+        {
+            return challenges.Rows.Single(r => r.GetInt(0) == ServerWorld.CHALLENGE_GENERAL).GetInt(1);
+        }
+
+        [Fact]
+        public void TheChallengeNpcsArmySentWinsItsRoundAndReward()
+        {
+            ServerViewObj army = ArenaTests.FormedArmy(game);
+            TrainingTests.ToCity(game);
+            ServerRole role = TrainingTests.Role(game);
+            ChallengeDataService challenges = API.DataService.Get<ChallengeDataService>();
+            int round = Round(Challenges);
+            Assert.Equal(round, challenges.GetChallengeData(ServerWorld.CHALLENGE_GENERAL).mCurIndex);
+
+            Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30030"), 300), game.Tree(Heads));
+            Assert.Contains("UIChallengeName_2", game.Tree(Heads + "/CharacterHeadItem_30030"));
+            game.Click(Heads + "/CharacterHeadItem_30030/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("NewGeneralChallengePanel(Clone)"), 60), game.Tree("UICamera"));
+
+            game.Click(Panel + "/UI/ChallengeArea/Buttons/Attack");
+            Assert.True(game.FramesUntil(() => game.Tree(Chooser + "/UI/BigArmyList").Contains("HeroSuit_1001"), 60), game.Tree("UICamera"));
+            // The chosen army goes to the challenge as the chooser's confirmation hands it on
+            // (ChooseArmyLogicChallenge.OnSendChooseArmy).
+            int exp = API.Role.PlayerExp;
+            Assert.True(challenges.TryChallenge(army.GetString("UniqueID"), ServerWorld.CHALLENGE_GENERAL));
+            Assert.True(game.FramesUntil(() => challenges.GetChallengeData(ServerWorld.CHALLENGE_GENERAL).mCurIndex == round + 1, 60));
+            Assert.Equal(round + 1, Round(Challenges));
+            // The client is done with the fight (310), and the round's reward comes.
+            Assert.True(game.FramesUntil(() => API.Role.PlayerExp > exp, 30));
+
+            // Closing the chooser brings the HUD back.
+            game.Click(Chooser + "/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+            if (game.Tree("UICamera").Contains("NewGeneralChallengePanel(Clone)"))
+                game.Click(Panel + "/UI/btnClose");
+            Assert.DoesNotContain("NewGeneralChallengePanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// An army that no hero leads is refused the challenge: the round and the day's fights
+        /// stay as they were, on the server and in the client's record.
+        /// </summary>
+        [Fact]
+        public void AnArmyWithNoHeroIsRefusedTheChallenge()
+        {
+            game.InGame();
+            ServerArmies armies = game.Server.World.ArmiesOf(TrainingTests.Role(game));
+            ServerViewObj empty = armies.Armies.FirstOrDefault(a => a.GetString("ChiefUID").Length == 0);
+            if (empty == null)
+            {
+                // The army panel's dismissal of an army's heroes (201, 15).
+                empty = armies.Armies.Last();
+                VarStore fire = VarStore.CreateVarStore();
+                fire.AddInt(15);
+                fire.AddString(empty.GetString("UniqueID"));
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, fire);
+                Assert.True(game.FramesUntil(() => empty.GetString("ChiefUID").Length == 0, 60));
+            }
+            ChallengeDataService challenges = API.DataService.Get<ChallengeDataService>();
+            VarStore before = Challenges.Rows.Single(r => r.GetInt(0) == ServerWorld.CHALLENGE_GENERAL);
+            int round = before.GetInt(1);
+            int fights = before.GetInt(2);
+
+            Assert.True(challenges.TryChallenge(empty.GetString("UniqueID"), ServerWorld.CHALLENGE_GENERAL, ChallengeDataService.CS_CHALLENGE_MSG.CS_CHALLENGE_MSG_CHALLENGE, game.Server.World.CityOf(TrainingTests.Role(game)).Uid));
+            game.Frames(20);
+            VarStore after = Challenges.Rows.Single(r => r.GetInt(0) == ServerWorld.CHALLENGE_GENERAL);
+            Assert.Equal(round, after.GetInt(1));
+            Assert.Equal(fights, after.GetInt(2));
+            Assert.Equal(round, challenges.GetChallengeData(ServerWorld.CHALLENGE_GENERAL).mCurIndex);
+            Assert.Equal(fights, challenges.GetChallengeData(ServerWorld.CHALLENGE_GENERAL).ChallengeCount);
+        }
+    }
+}
