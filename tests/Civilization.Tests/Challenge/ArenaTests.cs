@@ -94,6 +94,14 @@ namespace Civilization.Tests.Challenge
             Assert.Equal(3, API.Role.ArenaTodayState);
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleArenaStartPanel(Clone)"), 60));
             Assert.True(game.FramesUntil(() => game.Tree(Arena + "/MiddleFrame/btnSignUp").Contains("BattleScene_Over"), 60), game.Tree(Arena));
+
+            // The arena's reports (132/227) list the fight.
+            game.Click(Arena + "/BottomBtns/btnReport");
+            string report = "UICamera/ArenaBattleReportPanel(Clone)/ReportNode/ReportScroll/0__" + arena.Reports.Last().Uid;
+            Assert.True(game.FramesUntil(() => game.Tree(report).Contains("RoleName \"ArenaNpc_1\""), 60), game.Tree("UICamera"));
+            Assert.Contains("RoleName \"" + RunningGame.RoleName + "\"", game.Tree(report + "/MeFrame"));
+            game.Click("UICamera/ArenaBattleReportPanel(Clone)/UIFrame/btnClose");
+            Assert.DoesNotContain("ArenaBattleReportPanel(Clone)", game.Tree("UICamera"));
         }
 
         /// <summary>
