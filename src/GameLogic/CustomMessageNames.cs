@@ -60,7 +60,7 @@ namespace Civilization.GameLogic
     /// </summary>
     public static class S2C
     {
-        public const int SC_GENERAL_CHALLENGE_OPERATION = ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE;
+        public const int SC_GENERAL_CHALLENGE_OPERATION = ServerMsgDefine.SERVER_CUSTOMMSG_GENERAL_REWARD;
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ namespace Civilization.GameLogic
     public static class C2S
     {
         public const int C2S_TRADE = ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE;
-        public const int CS_GENERAL_CHALLENGE_OPERATION = ClientMsgDefine.CLIENT_CUSTOMMSG_CHALLENGE;
+        public const int CS_GENERAL_CHALLENGE_OPERATION = ClientMsgDefine.CLIENT_CUSTOMMSG_GENERAL_REWARD;
         public const int CS_GENERAE_OPERATION = ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE;
     }
 

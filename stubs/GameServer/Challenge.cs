@@ -47,10 +47,23 @@ namespace GameServerStandIn
         // The rewards of the fights won that the client has not yet said it is done with (310).
         private readonly Dictionary<string, int> mChallengeRewards = new Dictionary<string, int>();
 
+        // Idle battle (143, NBATTLEFIELD_REWARD_MODE_GUAJI): while the general challenge stands
+        // at a round, each IDLE_SECONDS give an experience card for each round won, collected when
+        // the client asks (at most IDLE_MAX_SECONDS at once). The time each role last collected.
+        private const int IDLE_MODE = 1;
+        public const int IDLE_SECONDS = 60;
+        private const int IDLE_MAX_SECONDS = 8 * 3600;
+        private const string IDLE_ITEM = "Exp1001";
+        private readonly Dictionary<ServerRole, long> mIdleSince = new Dictionary<ServerRole, long>();
+        // The rounds whose reward (314) the role has taken.
+        private readonly Dictionary<ServerRole, HashSet<int>> mRoundRewards = new Dictionary<ServerRole, HashSet<int>>();
+
         partial void ServeChallenge()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CHALLENGE] = OnChallenge;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_DELAY_BT_REWARD] = OnChallengeSeen;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_FIELD] = OnIdleBattle;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GENERAL_REWARD] = OnChallengeRewards;
         }
 
         /// <summary>
@@ -172,6 +185,98 @@ namespace GameServerStandIn
                 return;
             mChallengeRewards.Remove(fightUid);
             ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(session.Role, "PlayerExp") + exp);
+        }
+
+        /// <summary>
+        /// The round the role's general challenge stands at (the first not yet won).
+        /// </summary>
+        private static int ChallengeRound(ServerRole role)
+        {
+            ServerTable table;
+            if (!role.Tables.TryGetValue(CHALLENGE_REC, out table))
+                return 1;
+            VarStore row = table.Rows.Find(r => r.GetInt(0) == CHALLENGE_GENERAL);
+            return row == null ? 1 : row.GetInt(CHALLENGE_COL_ROUND);
+        }
+
+        /// <summary>
+        /// 143 (the idle battle's mode): the idle rewards since the role last collected them go to
+        /// its bag; answered by 244 (0, how many kinds, each item and amount).
+        /// The first request starts the role's idle time.
+        /// </summary>
+        private void OnIdleBattle(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != IDLE_MODE)
+            {
+                Console.WriteLine("GameServer: battle field mode " + args.GetInt(0) + " not served");
+                return;
+            }
+            ServerRole role = session.Role;
+            long now = Now();
+            long since;
+            if (!mIdleSince.TryGetValue(role, out since))
+                since = now;
+            long periods = Math.Min(now - since, IDLE_MAX_SECONDS) / IDLE_SECONDS;
+            int amount = (int)periods * (ChallengeRound(role) - 1);
+            mIdleSince[role] = periods > 0 ? now : since;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(0);
+            answer.AddInt64(amount > 0 ? 1 : 0);
+            if (amount > 0)
+            {
+                GiveItem(session, IDLE_ITEM, amount);
+                answer.AddString(IDLE_ITEM);
+                answer.AddInt(amount);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_FIELD, answer);
+        }
+
+        /// <summary>
+        /// 314 (HeroChallengeRewardPanel, NewGeneralChallengePanel): 2 asks for the general
+        /// challenge's round rewards, answered by 412 (2, how many, then each: the reward, its
+        /// state (GernaerRewardStatus: 1 not yet, 2 to take, 3 taken), the round); 1 (the row, the
+        /// round) takes a won round's reward once, answered by 412 (1, 1 taken or 0, the round,
+        /// the reward).
+        /// </summary>
+        private void OnChallengeRewards(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            HashSet<int> taken;
+            if (!mRoundRewards.TryGetValue(role, out taken))
+            {
+                taken = new HashSet<int>();
+                mRoundRewards.Add(role, taken);
+            }
+            VarStore answer = VarStore.CreateVarStore();
+            int sub = args.GetInt(0);
+            answer.AddInt(sub);
+            if (sub == 2)
+            {
+                int won = ChallengeRound(role) - 1;
+                answer.AddInt(CHALLENGE_ROUNDS);
+                for (int round = 1; round <= CHALLENGE_ROUNDS; round++)
+                {
+                    answer.AddInt(int.Parse(ChallengeRewards[round - 1]));
+                    answer.AddInt(taken.Contains(round) ? 3 : round <= won ? 2 : 1);
+                    answer.AddInt(round);
+                }
+            }
+            else if (sub == 1)
+            {
+                int round = args.GetInt(2);
+                bool ok = round >= 1 && round < ChallengeRound(role) && round <= CHALLENGE_ROUNDS && taken.Add(round);
+                if (ok)
+                    ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "PlayerExp") + ChallengeRewardExp[round - 1]);
+                answer.AddInt(ok ? 1 : 0);
+                answer.AddInt(round);
+                answer.AddInt(ok ? int.Parse(ChallengeRewards[round - 1]) : 0);
+            }
+            else
+            {
+                Console.WriteLine("GameServer: general reward sub-message " + sub + " not served");
+                return;
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GENERAL_REWARD, answer);
         }
 
         /// <summary>

@@ -68,8 +68,17 @@ namespace Civilization.Tests.Challenge
             // Closing the chooser brings the HUD back.
             game.Click(Chooser + "/UI/BtnClose");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
-            if (game.Tree("UICamera").Contains("NewGeneralChallengePanel(Clone)"))
-                game.Click(Panel + "/UI/btnClose");
+            // The round won is offered its reward in the challenge's reward list (314/412), and
+            // taken once.
+            string rewards = "UICamera/HeroChallengeRewardPanel(Clone)/RewardPart/LoopVerticalScrollRect/Cell(Clone)[0]";
+            game.Click(Panel + "/UI/Gift/BtnCountRwd");
+            Assert.True(game.FramesUntil(() => game.Tree(rewards).Contains("btnGetReward"), 60), game.Tree("UICamera"));
+            exp = API.Role.PlayerExp;
+            game.Click(rewards + "/btnGetReward");
+            Assert.True(game.FramesUntil(() => API.Role.PlayerExp == exp + 20, 60));
+            Assert.True(game.FramesUntil(() => game.Tree(rewards).Contains("btnGetReward [button disabled]"), 30), game.Tree(rewards));
+            game.Click("UICamera/HeroChallengeRewardPanel(Clone)/UIFrame/Close");
+            game.Click(Panel + "/UI/btnClose");
             Assert.DoesNotContain("NewGeneralChallengePanel(Clone)", game.Tree("UICamera"));
         }
 
