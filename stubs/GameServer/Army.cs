@@ -83,6 +83,8 @@ namespace GameServerStandIn
                         army.SetProp("ReturnZ", VAR_TYPE.VAR_TYPE_INT, role.MainCityY);
                         army.SetProp("CurPosX", VAR_TYPE.VAR_TYPE_INT, role.MainCityX);
                         army.SetProp("CurPosZ", VAR_TYPE.VAR_TYPE_INT, role.MainCityY);
+                        army.SetProp("Speed", VAR_TYPE.VAR_TYPE_FLOAT, MARCH_SPEED);
+                        army.SetProp("MoveStatus", VAR_TYPE.VAR_TYPE_INT, ARMY_IDLE);
                         armies.Armies.Add(army);
                     }
                 }
@@ -140,6 +142,10 @@ namespace GameServerStandIn
                     changed.AddInt(ARMY_FORMATION);
                     changed.AddInt(args.GetInt(3));
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, changed);
+                    break;
+                case ARMY_QUERY_REFILL:
+                case ARMY_REFILL:
+                    OnRefill(session, sub, args);
                     break;
                 case ARMY_CITY_COUNTS:
                     VarStore counts = VarStore.CreateVarStore();

@@ -111,6 +111,8 @@ namespace GameServerStandIn
             ServeAlliance();
             ServeAssist();
             ServeTrend();
+            ServeMarch();
+            ServeTroops();
             ServeArena();
             ServeChallenge();
         }
@@ -127,6 +129,8 @@ namespace GameServerStandIn
         partial void ServeAlliance();
         partial void ServeAssist();
         partial void ServeTrend();
+        partial void ServeMarch();
+        partial void ServeTroops();
         partial void ServeArena();
         partial void ServeChallenge();
         // Before the role's object goes to the client, its challenges (Challenge.cs).
@@ -144,6 +148,9 @@ namespace GameServerStandIn
         partial void WorldMapEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
+        // Before the role's object goes to the client, its marches' tables (March.cs).
+        partial void MarchEntering(ServerRole role);
+        partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -371,6 +378,8 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
+            MarchEntering(role);
+            TroopsEntering(role);
             ChallengeEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
