@@ -11,12 +11,17 @@ namespace GameServerStandIn
         public const int ERROR_TRAIN_LIMIT = 3101;
         public const int ERROR_TRAIN_NO_CAMP = 3102;
         public const int ERROR_TRAIN_RESOURCES = 3103;
+        public const int ERROR_TRAIN_SILVER = 3104;
 
         // 302's sub-message for training a hero (TrainGeneralPanelService.CS_SUB_MSG), answered
         // by 402 with the same sub-message.
         private const int CULTIVATE_TRAIN = 7;
-        // Trainings a role may take (TrainGeneralPanel: 8 free and 8 more).
+        // Trainings a role may take (TrainGeneralPanel: 8 free and 8 more), and the silver each
+        // of the 8 more costs (Config/ExtendsXml/HeroTrainingConfig.xml: 50 for the 9th, 50 more
+        // for each after it).
         public const int TRAIN_LIMIT = 16;
+        public const int TRAIN_FREE = 8;
+        public const int TRAIN_SILVER_STEP = 50;
         private const string TRAIN_COUNT = "HeroTrainCount";
         // The camp whose level sets a training's cost is the reserve camp of the hero's troop
         // (SoldierType 0, 1, 2: infantry, cavalry, archers; building types 2, 3, 4).
@@ -34,9 +39,9 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 302 sub-message 7: the hero, then 1 (one training) or 2 (one more). A training takes the
-        /// crop, wood and metal of the camp's level and gives the hero its experience, once more
-        /// than the role has trained so far, up to TRAIN_LIMIT; answered by 402 (7, the hero, the
-        /// experience gained).
+        /// crop, wood and metal of the camp's level (and past the free ones, silver) and gives the
+        /// hero its experience, once more than the role has trained so far, up to TRAIN_LIMIT;
+        /// answered by 402 (7, the hero, the experience gained).
         /// </summary>
         private void OnHeroTrain(GameSession session, VarStore args)
         {
@@ -75,6 +80,12 @@ namespace GameServerStandIn
             if (!CanGainExp(hero))
             {
                 SendError(session, ERROR_HERO_LEVEL_MAX);
+                return;
+            }
+            int count = PropInt(role, TRAIN_COUNT);
+            if (count >= TRAIN_FREE && !PayCapital(role, CAPITAL_SILVER, TRAIN_SILVER_STEP * (count + 1 - TRAIN_FREE)))
+            {
+                SendError(session, ERROR_TRAIN_SILVER);
                 return;
             }
             for (int res = 1; res <= 3; res++)
