@@ -82,6 +82,12 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => game.Tree(Arena + "/MiddleFrame").Contains("btnStartBattle"), 60), game.Tree(Arena));
             game.Click(Arena + "/MiddleFrame/btnStartBattle");
             Assert.True(game.FramesUntil(() => game.Tree(Start + "/AemySelect/EnemyScroll").Contains("ArenaNpc_3"), 60), game.Tree("UICamera"));
+            // The grades (BattleArenaStagePanel) rank the roles signed up in the role's grade (131, 3).
+            string stage = "UICamera/BattleArenaStagePanel(Clone)/BottomInfo/BottomLeftFrame/Scroll";
+            game.Click(Start + "/Info/btnStageDes");
+            Assert.True(game.FramesUntil(() => game.Tree(stage).Contains("Text \"" + RunningGame.RoleName + "\""), 60), game.Tree("UICamera"));
+            Assert.Contains("txtScore \"" + API.Role.ArenaScorePoint + "\"", game.Tree(stage));
+            game.Click("UICamera/BattleArenaStagePanel(Clone)/UIFrame/btnClose");
             game.Click(Start + "/AemySelect/EnemyScroll/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
             game.Click(Start + "/AemySelect/SelfScroll/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
             int score = API.Role.ArenaScorePoint;
