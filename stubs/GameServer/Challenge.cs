@@ -25,6 +25,22 @@ namespace GameServerStandIn
         // The challenge NPC of the main city (Config/ExtendsXml/ChallengeConf.xml).
         private const int CHALLENGE_NPC = 30030;
 
+        // The new formation challenge (CHALLENGE_FORMATION_NEW): a day's fights against its NPC
+        // armies in turn, each of a level one above the one before.
+        public const int CHALLENGE_FORMATION_NEW = 4;
+        public const int FORMATION_NEW_FIGHTS = 3;
+        public const int FORMATION_NEW_ARMIES = 3;
+        private const int FORMATION_NEW_NPC = 20001;
+        private const int FORMATION_NEW_EXP = 30;
+        // challenge_rec_new (NewFormationChallengeRecord): type, fights today, fights a day,
+        // difficulty, armies, armies left, army, NPC army, start time, state, army type, cleared.
+        public const string FORMATION_NEW_REC = "challenge_rec_new";
+        private const int FORMATION_NEW_COL_COUNT = 1;
+        private const int FORMATION_NEW_COL_TOTAL = 2;
+        private const int FORMATION_NEW_COL_ARMIES = 4;
+        private const int FORMATION_NEW_COL_LEFT = 5;
+        private const int FORMATION_NEW_COL_NPC = 7;
+        private const int FORMATION_NEW_COL_CLEARED = 11;
         // challenge_rec (ChallengeRecord): type, round, fights today, army, start time, state.
         public const string CHALLENGE_REC = "challenge_rec";
         private const int CHALLENGE_COL_ROUND = 1;
@@ -84,6 +100,7 @@ namespace GameServerStandIn
             row.AddInt(0);
             table.Rows.Add(row);
             role.Tables[CHALLENGE_REC] = table;
+            role.Tables[FORMATION_NEW_REC] = new ServerTable { Cols = 12 };
             role.SetProp("GeneralFinalRound", VAR_TYPE.VAR_TYPE_INT, CHALLENGE_ROUNDS);
         }
 
@@ -96,12 +113,43 @@ namespace GameServerStandIn
             VarStore open = VarStore.CreateVarStore();
             open.AddInt(CHALLENGE_OPEN);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, open);
+
+            // The new formation challenge's row, told to the client as it is added (its record
+            // is read from the start of the game, before the role comes).
+            ServerTable table = session.Role.Tables[FORMATION_NEW_REC];
+            List<VarStore> rows = new List<VarStore>(table.Rows);
+            if (rows.Count == 0)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(CHALLENGE_FORMATION_NEW);
+                row.AddInt(0);
+                row.AddInt(FORMATION_NEW_FIGHTS);
+                row.AddInt(1);
+                row.AddInt(FORMATION_NEW_ARMIES);
+                row.AddInt(FORMATION_NEW_ARMIES);
+                row.AddString(string.Empty);
+                row.AddInt(FORMATION_NEW_NPC);
+                row.AddInt64(0L);
+                row.AddInt(0);
+                row.AddInt(0);
+                row.AddInt(0);
+                rows.Add(row);
+            }
+            VarStore clear = VarStore.CreateVarStore();
+            clear.AddUniqueID(session.Role.Ident);
+            clear.AddString(FORMATION_NEW_REC);
+            session.Send(NetEventCode.on_record_clear, clear);
+            table.Rows.Clear();
+            foreach (VarStore row in rows)
+                AddRow(session, FORMATION_NEW_REC, row);
         }
 
         /// <summary>
         /// 309: the sub-message, then its values. 1 and 3 (challenge type, army, city): the army's
-        /// chief fights the NPC army of the challenge's round and wins at the round's level or
-        /// above; a win opens the next round, its reward waits for 310. The fight is answered
+        /// chief fights the NPC army of the challenge's round (the general challenge's round, or
+        /// the new formation challenge's next army, while the day's fights last) and wins at the
+        /// round's level or above; a win opens the next round and gives its reward (the general
+        /// challenge's once the client is done with the fight, 310). The fight is answered
         /// by 408 (1, the type, the city) and 411 (in sight, the fight, its type, the result, the
         /// NPC, type and round). 2 (type): the fight is not watched, answered by 408 (5).
         /// </summary>
@@ -122,7 +170,8 @@ namespace GameServerStandIn
             }
             ServerRole role = session.Role;
             int type = args.GetInt(1);
-            ServerTable table = role.Tables[CHALLENGE_REC];
+            string name = type == CHALLENGE_FORMATION_NEW ? FORMATION_NEW_REC : CHALLENGE_REC;
+            ServerTable table = role.Tables[name];
             int at = table.Rows.FindIndex(r => r.GetInt(0) == type);
             if (at < 0)
             {
@@ -136,27 +185,61 @@ namespace GameServerStandIn
                 SendError(session, ERROR_CHALLENGE_NO_HERO);
                 return;
             }
-            int round = table.Rows[at].GetInt(CHALLENGE_COL_ROUND);
-            if (round > CHALLENGE_ROUNDS)
+            VarStore old = table.Rows[at];
+            // The round (the general challenge's, or the new formation's next NPC army) and the
+            // level its NPC army's hero is of.
+            int round;
+            int roundCol;
+            int countCol;
+            if (type == CHALLENGE_FORMATION_NEW)
             {
-                SendError(session, ERROR_CHALLENGE_DONE);
-                return;
+                round = old.GetInt(FORMATION_NEW_COL_ARMIES) - old.GetInt(FORMATION_NEW_COL_LEFT) + 1;
+                roundCol = FORMATION_NEW_COL_LEFT;
+                countCol = FORMATION_NEW_COL_COUNT;
+                if (old.GetInt(FORMATION_NEW_COL_COUNT) >= old.GetInt(FORMATION_NEW_COL_TOTAL) || old.GetInt(FORMATION_NEW_COL_LEFT) <= 0)
+                {
+                    SendError(session, ERROR_CHALLENGE_DONE);
+                    return;
+                }
+            }
+            else
+            {
+                round = old.GetInt(CHALLENGE_COL_ROUND);
+                roundCol = CHALLENGE_COL_ROUND;
+                countCol = CHALLENGE_COL_COUNT;
+                if (round > CHALLENGE_ROUNDS)
+                {
+                    SendError(session, ERROR_CHALLENGE_DONE);
+                    return;
+                }
             }
             bool win = hero.GetInt("Level") >= round;
+            // What a win leaves in the round's column: the new formation's armies left, or the
+            // general challenge's next round.
+            int won = type == CHALLENGE_FORMATION_NEW ? old.GetInt(FORMATION_NEW_COL_LEFT) - 1 : round + 1;
             VarStore row = VarStore.CreateVarStore();
             for (int c = 0; c < table.Cols; c++)
             {
-                if (c == CHALLENGE_COL_ROUND)
-                    row.AddInt(win ? round + 1 : round);
-                else if (c == CHALLENGE_COL_COUNT)
-                    row.AddInt(table.Rows[at].GetInt(c) + 1);
+                if (c == roundCol)
+                    row.AddInt(win ? won : old.GetInt(c));
+                else if (c == countCol)
+                    row.AddInt(old.GetInt(c) + 1);
+                else if (type == CHALLENGE_FORMATION_NEW && c == FORMATION_NEW_COL_NPC)
+                    row.AddInt(FORMATION_NEW_NPC + (win ? round : round - 1));
+                else if (type == CHALLENGE_FORMATION_NEW && c == FORMATION_NEW_COL_CLEARED)
+                    row.AddInt(win && won == 0 ? 1 : 0);
                 else
-                    row.AddVar(table.Rows[at].GetVar(c));
+                    row.AddVar(old.GetVar(c));
             }
-            SetRow(session, CHALLENGE_REC, at, row);
+            SetRow(session, name, at, row);
             string fightUid = role.Ident + "-challenge" + mNextChallengeFight++;
-            if (win)
+            // The general challenge's reward waits for the client to be done with the fight (310);
+            // the new formation's comes with it.
+            if (win && type == CHALLENGE_FORMATION_NEW)
+                ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "PlayerExp") + FORMATION_NEW_EXP);
+            else if (win)
                 mChallengeRewards[fightUid] = ChallengeRewardExp[round - 1];
+            int npc = type == CHALLENGE_FORMATION_NEW ? old.GetInt(FORMATION_NEW_COL_NPC) : ChallengeNpcs[round - 1];
 
             string city = args.GetString(3);
             VarStore over = VarStore.CreateVarStore();
@@ -169,7 +252,7 @@ namespace GameServerStandIn
             fight.AddString(fightUid);
             fight.AddInt(BATTLE_TYPE_YANWU);
             fight.AddInt(win ? CHALLENGE_WON : CHALLENGE_LOST);
-            fight.AddWideStr(ChallengeNpcs[round - 1] + "," + type + "," + round);
+            fight.AddWideStr(npc + "," + type + "," + round);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_INNER_FIGHT, fight);
         }
 

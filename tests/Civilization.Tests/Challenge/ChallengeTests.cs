@@ -83,6 +83,41 @@ namespace Civilization.Tests.Challenge
         }
 
         /// <summary>
+        /// The new formation challenge's NPC (NewFormationChallengePanel): an army sent beats the
+        /// next of its NPC armies, one fight of the day's spent (challenge_rec_new).
+        /// </summary>
+        [Fact]
+        public void TheNewFormationChallengesArmySentBeatsItsNextArmy()
+        {
+            ServerViewObj army = ArenaTests.FormedArmy(game);
+            TrainingTests.ToCity(game);
+            ChallengeDataService challenges = API.DataService.Get<ChallengeDataService>();
+            ServerTable table = TrainingTests.Role(game).Tables[ServerWorld.FORMATION_NEW_REC];
+            int fights = table.Rows[0].GetInt(1);
+            int left = table.Rows[0].GetInt(5);
+            Assert.True(fights < ServerWorld.FORMATION_NEW_FIGHTS && left > 0);
+
+            string formation = "UICamera/NewFormationChallengePanel(Clone)";
+            Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30031"), 300), game.Tree(Heads));
+            game.Click(Heads + "/CharacterHeadItem_30031/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree(formation + "/UI/BottomInfo/LeftInfo").Contains("UIChallenge004"), 60), game.Tree("UICamera"));
+            game.Click(formation + "/UI/Attack");
+            Assert.True(game.FramesUntil(() => game.Tree(Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+            int exp = API.Role.PlayerExp;
+            Assert.True(challenges.TryChallenge(army.GetString("UniqueID"), ServerWorld.CHALLENGE_FORMATION_NEW));
+            Assert.True(game.FramesUntil(() => challenges.GetNewFormationChallengeData(ServerWorld.CHALLENGE_FORMATION_NEW).ChallengeCount == fights + 1, 60));
+            Assert.Equal(left - 1, table.Rows[0].GetInt(5));
+            Assert.Equal(left - 1, challenges.GetNewFormationChallengeData(ServerWorld.CHALLENGE_FORMATION_NEW).ArmyCount);
+            Assert.True(game.FramesUntil(() => API.Role.PlayerExp > exp, 30));
+
+            game.Click(Chooser + "/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+            if (game.Tree("UICamera").Contains("NewFormationChallengePanel(Clone)"))
+                game.Click(formation + "/UI/TopInfo/btnClose");
+            Assert.DoesNotContain("NewFormationChallengePanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
         /// An army that no hero leads is refused the challenge: the round and the day's fights
         /// stay as they were, on the server and in the client's record.
         /// </summary>
