@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the main city's challenges (see Program.cs).
 using System;
+using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using ClientNet;
@@ -24,6 +25,22 @@ namespace GameServerStandIn
         // The challenge NPC of the main city (Config/ExtendsXml/ChallengeConf.xml).
         private const int CHALLENGE_NPC = 30030;
 
+        // The new formation challenge (CHALLENGE_FORMATION_NEW): a day's fights against its NPC
+        // armies in turn, each of a level one above the one before.
+        public const int CHALLENGE_FORMATION_NEW = 4;
+        public const int FORMATION_NEW_FIGHTS = 3;
+        public const int FORMATION_NEW_ARMIES = 3;
+        private const int FORMATION_NEW_NPC = 20001;
+        private const int FORMATION_NEW_EXP = 30;
+        // challenge_rec_new (NewFormationChallengeRecord): type, fights today, fights a day,
+        // difficulty, armies, armies left, army, NPC army, start time, state, army type, cleared.
+        public const string FORMATION_NEW_REC = "challenge_rec_new";
+        private const int FORMATION_NEW_COL_COUNT = 1;
+        private const int FORMATION_NEW_COL_TOTAL = 2;
+        private const int FORMATION_NEW_COL_ARMIES = 4;
+        private const int FORMATION_NEW_COL_LEFT = 5;
+        private const int FORMATION_NEW_COL_NPC = 7;
+        private const int FORMATION_NEW_COL_CLEARED = 11;
         // challenge_rec (ChallengeRecord): type, round, fights today, army, start time, state.
         public const string CHALLENGE_REC = "challenge_rec";
         private const int CHALLENGE_COL_ROUND = 1;
@@ -43,11 +60,26 @@ namespace GameServerStandIn
         private const int CHALLENGE_LOST = 2;
 
         private int mNextChallengeFight = 1;
+        // The rewards of the fights won that the client has not yet said it is done with (310).
+        private readonly Dictionary<string, int> mChallengeRewards = new Dictionary<string, int>();
+
+        // Idle battle (143, NBATTLEFIELD_REWARD_MODE_GUAJI): while the general challenge stands
+        // at a round, each IDLE_SECONDS give an experience card for each round won, collected when
+        // the client asks (at most IDLE_MAX_SECONDS at once). The time each role last collected.
+        private const int IDLE_MODE = 1;
+        public const int IDLE_SECONDS = 60;
+        private const int IDLE_MAX_SECONDS = 8 * 3600;
+        private const string IDLE_ITEM = "Exp1001";
+        private readonly Dictionary<ServerRole, long> mIdleSince = new Dictionary<ServerRole, long>();
+        // The rounds whose reward (314) the role has taken.
+        private readonly Dictionary<ServerRole, HashSet<int>> mRoundRewards = new Dictionary<ServerRole, HashSet<int>>();
 
         partial void ServeChallenge()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CHALLENGE] = OnChallenge;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_DELAY_BT_REWARD] = OnChallengeSeen;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_FIELD] = OnIdleBattle;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GENERAL_REWARD] = OnChallengeRewards;
         }
 
         /// <summary>
@@ -68,6 +100,7 @@ namespace GameServerStandIn
             row.AddInt(0);
             table.Rows.Add(row);
             role.Tables[CHALLENGE_REC] = table;
+            role.Tables[FORMATION_NEW_REC] = new ServerTable { Cols = 12 };
             role.SetProp("GeneralFinalRound", VAR_TYPE.VAR_TYPE_INT, CHALLENGE_ROUNDS);
         }
 
@@ -80,12 +113,43 @@ namespace GameServerStandIn
             VarStore open = VarStore.CreateVarStore();
             open.AddInt(CHALLENGE_OPEN);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, open);
+
+            // The new formation challenge's row, told to the client as it is added (its record
+            // is read from the start of the game, before the role comes).
+            ServerTable table = session.Role.Tables[FORMATION_NEW_REC];
+            List<VarStore> rows = new List<VarStore>(table.Rows);
+            if (rows.Count == 0)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(CHALLENGE_FORMATION_NEW);
+                row.AddInt(0);
+                row.AddInt(FORMATION_NEW_FIGHTS);
+                row.AddInt(1);
+                row.AddInt(FORMATION_NEW_ARMIES);
+                row.AddInt(FORMATION_NEW_ARMIES);
+                row.AddString(string.Empty);
+                row.AddInt(FORMATION_NEW_NPC);
+                row.AddInt64(0L);
+                row.AddInt(0);
+                row.AddInt(0);
+                row.AddInt(0);
+                rows.Add(row);
+            }
+            VarStore clear = VarStore.CreateVarStore();
+            clear.AddUniqueID(session.Role.Ident);
+            clear.AddString(FORMATION_NEW_REC);
+            session.Send(NetEventCode.on_record_clear, clear);
+            table.Rows.Clear();
+            foreach (VarStore row in rows)
+                AddRow(session, FORMATION_NEW_REC, row);
         }
 
         /// <summary>
         /// 309: the sub-message, then its values. 1 and 3 (challenge type, army, city): the army's
-        /// chief fights the NPC army of the challenge's round and wins at the round's level or
-        /// above; a win gives the round's reward and opens the next round. The fight is answered
+        /// chief fights the NPC army of the challenge's round (the general challenge's round, or
+        /// the new formation challenge's next army, while the day's fights last) and wins at the
+        /// round's level or above; a win opens the next round and gives its reward (the general
+        /// challenge's once the client is done with the fight, 310). The fight is answered
         /// by 408 (1, the type, the city) and 411 (in sight, the fight, its type, the result, the
         /// NPC, type and round). 2 (type): the fight is not watched, answered by 408 (5).
         /// </summary>
@@ -106,7 +170,8 @@ namespace GameServerStandIn
             }
             ServerRole role = session.Role;
             int type = args.GetInt(1);
-            ServerTable table = role.Tables[CHALLENGE_REC];
+            string name = type == CHALLENGE_FORMATION_NEW ? FORMATION_NEW_REC : CHALLENGE_REC;
+            ServerTable table = role.Tables[name];
             int at = table.Rows.FindIndex(r => r.GetInt(0) == type);
             if (at < 0)
             {
@@ -120,29 +185,61 @@ namespace GameServerStandIn
                 SendError(session, ERROR_CHALLENGE_NO_HERO);
                 return;
             }
-            int round = table.Rows[at].GetInt(CHALLENGE_COL_ROUND);
-            if (round > CHALLENGE_ROUNDS)
+            VarStore old = table.Rows[at];
+            // The round (the general challenge's, or the new formation's next NPC army) and the
+            // level its NPC army's hero is of.
+            int round;
+            int roundCol;
+            int countCol;
+            if (type == CHALLENGE_FORMATION_NEW)
             {
-                SendError(session, ERROR_CHALLENGE_DONE);
-                return;
+                round = old.GetInt(FORMATION_NEW_COL_ARMIES) - old.GetInt(FORMATION_NEW_COL_LEFT) + 1;
+                roundCol = FORMATION_NEW_COL_LEFT;
+                countCol = FORMATION_NEW_COL_COUNT;
+                if (old.GetInt(FORMATION_NEW_COL_COUNT) >= old.GetInt(FORMATION_NEW_COL_TOTAL) || old.GetInt(FORMATION_NEW_COL_LEFT) <= 0)
+                {
+                    SendError(session, ERROR_CHALLENGE_DONE);
+                    return;
+                }
+            }
+            else
+            {
+                round = old.GetInt(CHALLENGE_COL_ROUND);
+                roundCol = CHALLENGE_COL_ROUND;
+                countCol = CHALLENGE_COL_COUNT;
+                if (round > CHALLENGE_ROUNDS)
+                {
+                    SendError(session, ERROR_CHALLENGE_DONE);
+                    return;
+                }
             }
             bool win = hero.GetInt("Level") >= round;
+            // What a win leaves in the round's column: the new formation's armies left, or the
+            // general challenge's next round.
+            int won = type == CHALLENGE_FORMATION_NEW ? old.GetInt(FORMATION_NEW_COL_LEFT) - 1 : round + 1;
             VarStore row = VarStore.CreateVarStore();
             for (int c = 0; c < table.Cols; c++)
             {
-                if (c == CHALLENGE_COL_ROUND)
-                    row.AddInt(win ? round + 1 : round);
-                else if (c == CHALLENGE_COL_COUNT)
-                    row.AddInt(table.Rows[at].GetInt(c) + 1);
+                if (c == roundCol)
+                    row.AddInt(win ? won : old.GetInt(c));
+                else if (c == countCol)
+                    row.AddInt(old.GetInt(c) + 1);
+                else if (type == CHALLENGE_FORMATION_NEW && c == FORMATION_NEW_COL_NPC)
+                    row.AddInt(FORMATION_NEW_NPC + (win ? round : round - 1));
+                else if (type == CHALLENGE_FORMATION_NEW && c == FORMATION_NEW_COL_CLEARED)
+                    row.AddInt(win && won == 0 ? 1 : 0);
                 else
-                    row.AddVar(table.Rows[at].GetVar(c));
+                    row.AddVar(old.GetVar(c));
             }
-            SetRow(session, CHALLENGE_REC, at, row);
-            if (win)
-            {
-                int exp = PropInt(role, "PlayerExp") + ChallengeRewardExp[round - 1];
-                ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, exp);
-            }
+            SetRow(session, name, at, row);
+            string fightUid = role.Ident + "-challenge" + mNextChallengeFight++;
+            // The general challenge's reward waits for the client to be done with the fight (310);
+            // the new formation's comes with it.
+            if (win && type == CHALLENGE_FORMATION_NEW)
+                ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "PlayerExp") + FORMATION_NEW_EXP);
+            else if (win)
+                mChallengeRewards[fightUid] = ChallengeRewardExp[round - 1];
+            int npc = type == CHALLENGE_FORMATION_NEW ? old.GetInt(FORMATION_NEW_COL_NPC) : ChallengeNpcs[round - 1];
 
             string city = args.GetString(3);
             VarStore over = VarStore.CreateVarStore();
@@ -152,19 +249,117 @@ namespace GameServerStandIn
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, over);
             VarStore fight = VarStore.CreateVarStore();
             fight.AddInt(FIGHT_IN_SIGHT);
-            fight.AddString(role.Ident + "-challenge" + mNextChallengeFight++);
+            fight.AddString(fightUid);
             fight.AddInt(BATTLE_TYPE_YANWU);
             fight.AddInt(win ? CHALLENGE_WON : CHALLENGE_LOST);
-            fight.AddWideStr(ChallengeNpcs[round - 1] + "," + type + "," + round);
+            fight.AddWideStr(npc + "," + type + "," + round);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_INNER_FIGHT, fight);
         }
 
         /// <summary>
-        /// 310 (2, the fight, 1 watched or 2 not): the client has seen a challenge's fight; its
-        /// result was kept when it was fought.
+        /// 310 (2, the fight, 1 watched or 2 not): the client is done with a challenge's fight, and
+        /// the reward of a fight won is given then, once.
         /// </summary>
         private void OnChallengeSeen(GameSession session, VarStore args)
         {
+            int exp;
+            string fightUid = args.GetString(1);
+            if (!fightUid.StartsWith(session.Role.Ident + "-") || !mChallengeRewards.TryGetValue(fightUid, out exp))
+                return;
+            mChallengeRewards.Remove(fightUid);
+            ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(session.Role, "PlayerExp") + exp);
+        }
+
+        /// <summary>
+        /// The round the role's general challenge stands at (the first not yet won).
+        /// </summary>
+        private static int ChallengeRound(ServerRole role)
+        {
+            ServerTable table;
+            if (!role.Tables.TryGetValue(CHALLENGE_REC, out table))
+                return 1;
+            VarStore row = table.Rows.Find(r => r.GetInt(0) == CHALLENGE_GENERAL);
+            return row == null ? 1 : row.GetInt(CHALLENGE_COL_ROUND);
+        }
+
+        /// <summary>
+        /// 143 (the idle battle's mode): the idle rewards since the role last collected them go to
+        /// its bag; answered by 244 (0, how many kinds, each item and amount).
+        /// The first request starts the role's idle time.
+        /// </summary>
+        private void OnIdleBattle(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != IDLE_MODE)
+            {
+                Console.WriteLine("GameServer: battle field mode " + args.GetInt(0) + " not served");
+                return;
+            }
+            ServerRole role = session.Role;
+            long now = Now();
+            long since;
+            if (!mIdleSince.TryGetValue(role, out since))
+                since = now;
+            long periods = Math.Min(now - since, IDLE_MAX_SECONDS) / IDLE_SECONDS;
+            int amount = (int)periods * (ChallengeRound(role) - 1);
+            mIdleSince[role] = periods > 0 ? now : since;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(0);
+            answer.AddInt64(amount > 0 ? 1 : 0);
+            if (amount > 0)
+            {
+                GiveItem(session, IDLE_ITEM, amount);
+                answer.AddString(IDLE_ITEM);
+                answer.AddInt(amount);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_FIELD, answer);
+        }
+
+        /// <summary>
+        /// 314 (HeroChallengeRewardPanel, NewGeneralChallengePanel): 2 asks for the general
+        /// challenge's round rewards, answered by 412 (2, how many, then each: the reward, its
+        /// state (GernaerRewardStatus: 1 not yet, 2 to take, 3 taken), the round); 1 (the row, the
+        /// round) takes a won round's reward once, answered by 412 (1, 1 taken or 0, the round,
+        /// the reward).
+        /// </summary>
+        private void OnChallengeRewards(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            HashSet<int> taken;
+            if (!mRoundRewards.TryGetValue(role, out taken))
+            {
+                taken = new HashSet<int>();
+                mRoundRewards.Add(role, taken);
+            }
+            VarStore answer = VarStore.CreateVarStore();
+            int sub = args.GetInt(0);
+            answer.AddInt(sub);
+            if (sub == 2)
+            {
+                int won = ChallengeRound(role) - 1;
+                answer.AddInt(CHALLENGE_ROUNDS);
+                for (int round = 1; round <= CHALLENGE_ROUNDS; round++)
+                {
+                    answer.AddInt(int.Parse(ChallengeRewards[round - 1]));
+                    answer.AddInt(taken.Contains(round) ? 3 : round <= won ? 2 : 1);
+                    answer.AddInt(round);
+                }
+            }
+            else if (sub == 1)
+            {
+                int round = args.GetInt(2);
+                bool ok = round >= 1 && round < ChallengeRound(role) && round <= CHALLENGE_ROUNDS && taken.Add(round);
+                if (ok)
+                    ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "PlayerExp") + ChallengeRewardExp[round - 1]);
+                answer.AddInt(ok ? 1 : 0);
+                answer.AddInt(round);
+                answer.AddInt(ok ? int.Parse(ChallengeRewards[round - 1]) : 0);
+            }
+            else
+            {
+                Console.WriteLine("GameServer: general reward sub-message " + sub + " not served");
+                return;
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GENERAL_REWARD, answer);
         }
 
         /// <summary>
