@@ -126,6 +126,9 @@ namespace GameServerStandIn
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRID:
                     SendGridInfo(session, args.GetInt(1), args.GetInt(2));
                     break;
+                case WorldSceneService.CS_SUB_MSG_WILD_OCCUPATION:
+                    SendTileOwners(session, args);
+                    break;
                 case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
                     VarStore versions = VarStore.CreateVarStore();
                     versions.AddInt(WorldSceneService.SC_SUB_MSG_BYTE_FILE_VERSION);
@@ -199,6 +202,36 @@ namespace GameServerStandIn
                 answer.AddInt64(0);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
+        }
+
+        /// <summary>
+        /// The role whose city covers the tile (a city covers the 3 x 3 tiles around its own), or
+        /// null.
+        /// </summary>
+        public ServerRole TileOwner(int x, int y)
+        {
+            WorldCity city = WorldCities().Find(c => Math.Abs(c.X - x) <= 1 && Math.Abs(c.Y - y) <= 1);
+            return city != null ? city.Owner : null;
+        }
+
+        /// <summary>
+        /// 101/29 (x, y of each tile) asks who holds the tiles: 201/29, the count (int64), then x,
+        /// y, the holder's name and alliance name of each (empty for a free tile).
+        /// </summary>
+        private void SendTileOwners(GameSession session, VarStore args)
+        {
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(WorldSceneService.CS_SUB_MSG_WILD_OCCUPATION);
+            answer.AddInt64((args.GetCount() - 1) / 2);
+            for (int i = 1; i + 1 < args.GetCount(); i += 2)
+            {
+                ServerRole owner = TileOwner(args.GetInt(i), args.GetInt(i + 1));
+                answer.AddInt(args.GetInt(i));
+                answer.AddInt(args.GetInt(i + 1));
+                answer.AddWideStr(owner != null ? owner.Name : string.Empty);
+                answer.AddWideStr(owner != null ? PropString(owner, "GuildName") : string.Empty);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, answer);
         }
 
         /// <summary>
