@@ -2,6 +2,7 @@
 // cities of every role, as their city records (city_rec) list them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
@@ -32,6 +33,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
             ServeCityMove();
+            ServeMapBuild();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -47,6 +49,7 @@ namespace GameServerStandIn
         {
             if (!role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_COLLECTPOS))
                 role.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS] = new ServerTable { Cols = COLLECT_POS_COLS };
+            MapBuildEntering(role);
         }
 
         /// <summary>
@@ -148,9 +151,10 @@ namespace GameServerStandIn
         /// <summary>
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
-        /// then the players (alliance index, name, uid) and the cities in the range as buildings
-        /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
-        /// state, peace end, abandon time).
+        /// then the players (alliance index, name, uid), the lands in the range (tile, player
+        /// index), the cities as buildings (tile, player index, type, level, sort, style,
+        /// durability %, name, declare end, peace state, peace end, abandon time) and the personal
+        /// buildings (tile, player index, type, level, durability %).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
         {
@@ -159,11 +163,13 @@ namespace GameServerStandIn
             int right = x + w / 2;
             int bottom = y + h / 2;
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
+            List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
+            List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
-            foreach (WorldCity city in cities)
+            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner)))
             {
-                if (!players.Contains(city.Owner))
-                    players.Add(city.Owner);
+                if (!players.Contains(owner))
+                    players.Add(owner);
             }
 
             VarStore answer = VarStore.CreateVarStore();
@@ -173,11 +179,11 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(players.Count);
             answer.AddInt(0);
-            answer.AddInt(0);
+            answer.AddInt(lands.Count);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(cities.Count);
-            answer.AddInt(0);
+            answer.AddInt(builds.Count);
             answer.AddInt(0);
             answer.AddInt(0);
             foreach (ServerRole player in players)
@@ -185,6 +191,11 @@ namespace GameServerStandIn
                 answer.AddInt(0);
                 answer.AddWideStr(player.Name);
                 answer.AddString(player.Ident.ToString());
+            }
+            foreach (WorldLand land in lands)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)land.X, (ushort)land.Y));
+                answer.AddInt(players.IndexOf(land.Owner) + 1);
             }
             foreach (WorldCity city in cities)
             {
@@ -200,6 +211,14 @@ namespace GameServerStandIn
                 answer.AddInt((int)WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL);
                 answer.AddInt64(0);
                 answer.AddInt64(0);
+            }
+            foreach (WorldPersonalBuild build in builds)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));
+                answer.AddInt(players.IndexOf(build.Owner) + 1);
+                answer.AddInt(build.Type);
+                answer.AddInt(build.Level);
+                answer.AddInt(100);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
         }

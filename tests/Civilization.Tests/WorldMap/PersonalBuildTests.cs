@@ -1,0 +1,143 @@
+using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using Civilization.Tests.World;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.WorldMap
+{
+    /// <summary>
+    /// Personal buildings on the role's lands: built from the tile menu's new-building button
+    /// through the building list and its build button, raised a level and taken down from the
+    /// building's own menu; none on a tile the role does not hold.
+    /// </summary>
+    [Collection("Game")]
+    public class PersonalBuildTests
+    {
+        private const string Menu = "UICamera/RedeployPanel(Clone)/UI/SubGo/btns";
+        private readonly RunningGame game;
+
+        public PersonalBuildTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>In the world, out of the peace era (whose lands take no buildings).</summary>
+        private ServerRole ToWorldAtWar()
+        {
+            WorldSceneTests.ToWorld(game);
+            WorldTrendDataService trend = API.DataService.Get<WorldTrendDataService>();
+            if (trend.InPeaceWorld())
+                game.Server.World.AdvanceEra();
+            Assert.True(game.FramesUntil(() => !trend.InPeaceWorld(), 100));
+            return game.Server.World.FindRole(RunningGame.RoleName);
+        }
+
+        /// <summary>A free tile of the main city's area, three rows under it and its neighbours.</summary>
+        private IntVector2 FreeLand(int dy)
+        {
+            IntVector2 city = API.Role.MainCityPos;
+            int x = city.x;
+            while (game.Server.World.TileOwner(x, city.y + dy) != null || game.Server.World.WorldLands().Exists(l => l.X == x && l.Y == city.y + dy))
+                x += 3;
+            return new IntVector2(x, city.y + dy);
+        }
+
+        /// <summary>Taps the tile once its menu can show the building, and clicks the button of the style.</summary>
+        private void MenuButton(IntVector2 tile, int style)
+        {
+            TileMenuTests.TapTile(tile.x, tile.y);
+            string text = "\"RedeployButton" + style + "\"";
+            Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains(text), 100), game.Tree(Menu));
+            string[] buttons = game.Tree(Menu).Split("Button(Clone)");
+            int index = Array.FindIndex(buttons, b => b.Contains(text)) - 1;
+            game.Click(Menu + "/Button(Clone)[" + index + "]");
+        }
+
+        private ServerWorld.WorldPersonalBuild BuildAt(IntVector2 tile)
+        {
+            return game.Server.World.PersonalBuilds().Find(b => b.X == tile.x && b.Y == tile.y);
+        }
+
+        [Fact]
+        public void ABuildingIsBuiltRaisedAndTakenDownOnTheRolesLand()
+        {
+            ServerRole role = ToWorldAtWar();
+            IntVector2 land = FreeLand(5);
+            Assert.True(game.Server.World.OccupyTile(role, land.x, land.y));
+            WorldMapManager.Instance.OnWorldMapGotoPos(land.x, land.y);
+            Assert.True(game.FramesUntil(() => Helper.worldTileCache != null && WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)land.x, (ushort)land.y) != null
+                && WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)land.x, (ushort)land.y).Adscription == TileAds.GRID_BELONG_SELF, 100));
+
+            // The new-building button, the list's first building and its build button.
+            MenuButton(land, 50);
+            string list = "UICamera/PersonalBuildPanel(Clone)/UI/ShowList/ScrollRect";
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("Cell(Clone)"), 50), game.Tree("UICamera/PersonalBuildPanel(Clone)"));
+            game.Click(list + "/Cell(Clone)[0]/BG");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("PersonalBuildUPanel(Clone)"), 50), game.Tree("UICamera"));
+            game.Click("UICamera/PersonalBuildUPanel(Clone)/CanLevel/BuildBtn");
+            Assert.True(game.FramesUntil(() => BuildAt(land) != null, 100));
+            Assert.Equal(150, BuildAt(land).Type);
+            Assert.True(game.FramesUntil(() => API.DataService.Get<PersonalBuildDataService>().GetPersonalData(land.x, land.y) != null, 100));
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y) != null, 100));
+            Assert.Equal(WorldBuildInfo.eCitySort.PersonalBuild, WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y).CitySort);
+
+            Send(PersonalBuildDataService.CS_PSBUILDING_LEVEL_UP, land);
+            Assert.True(game.FramesUntil(() => BuildAt(land).Level == 2, 100));
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y).Level == 2, 100));
+
+            Send(PersonalBuildDataService.CS_PSBUILDING_DISTORY, land);
+            Assert.True(game.FramesUntil(() => BuildAt(land) == null, 100));
+            Assert.True(game.FramesUntil(() => API.DataService.Get<PersonalBuildDataService>().GetPersonalData(land.x, land.y) == null, 100));
+        }
+
+        /// <summary>
+        /// A building asked for on a tile the role does not hold, or a second one on a land that
+        /// has one, is refused.
+        /// </summary>
+        [Fact]
+        public void NoBuildingGoesOnATileTheRoleDoesNotHold()
+        {
+            ServerRole role = ToWorldAtWar();
+            IntVector2 free = FreeLand(7);
+            Build(free, 150);
+            IntVector2 land = FreeLand(9);
+            Assert.True(game.Server.World.OccupyTile(role, land.x, land.y));
+            Build(land, 150);
+            Assert.True(game.FramesUntil(() => BuildAt(land) != null, 100));
+            Build(land, 151);
+            game.Frames(20);
+            Assert.Null(BuildAt(free));
+            Assert.Equal(150, BuildAt(land).Type);
+            Assert.Single(game.Server.World.PersonalBuilds().FindAll(b => b.X == land.x && b.Y == land.y));
+            Send(PersonalBuildDataService.CS_PSBUILDING_DISTORY, land);
+            Assert.True(game.FramesUntil(() => BuildAt(land) == null, 100));
+        }
+
+        private static void Build(IntVector2 tile, int type)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(PersonalBuildDataService.CS_PSBUILDING_BUILD);
+            args.AddInt(tile.x);
+            args.AddInt(tile.y);
+            args.AddWideStr("PersonalBuild" + type);
+            args.AddInt(type);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, args);
+        }
+
+        private static void Send(int op, IntVector2 tile)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(op);
+            args.AddInt(tile.x);
+            args.AddInt(tile.y);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, args);
+        }
+    }
+}
