@@ -88,11 +88,16 @@ namespace Civilization.Tests.WorldMap
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y) != null, 100));
             Assert.Equal(WorldBuildInfo.eCitySort.PersonalBuild, WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y).CitySort);
 
-            Send(PersonalBuildDataService.CS_PSBUILDING_LEVEL_UP, land);
+            // The building's own menu: its details' upgrade button, then its take-down button.
+            MenuButton(land, 54);
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("PersonalBuildUPanel(Clone)"), 50), game.Tree("UICamera"));
+            game.Click("UICamera/PersonalBuildUPanel(Clone)/CanLevel/UpgradeBtn");
             Assert.True(game.FramesUntil(() => BuildAt(land).Level == 2, 100));
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y).Level == 2, 100));
 
-            Send(PersonalBuildDataService.CS_PSBUILDING_DISTORY, land);
+            MenuButton(land, 53);
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 50), game.Tree("UICamera"));
+            game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
             Assert.True(game.FramesUntil(() => BuildAt(land) == null, 100));
             Assert.True(game.FramesUntil(() => API.DataService.Get<PersonalBuildDataService>().GetPersonalData(land.x, land.y) == null, 100));
         }
