@@ -2,6 +2,7 @@
 // cities of every role, as their city records (city_rec) list them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
@@ -32,6 +33,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
             ServeCityMove();
+            ServeMapBuild();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -47,6 +49,7 @@ namespace GameServerStandIn
         {
             if (!role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_COLLECTPOS))
                 role.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS] = new ServerTable { Cols = COLLECT_POS_COLS };
+            MapBuildEntering(role);
         }
 
         /// <summary>
@@ -129,6 +132,9 @@ namespace GameServerStandIn
                 case WorldSceneService.CS_SUB_MSG_MARCH:
                     OnMarch(session, args);
                     break;
+                case WorldSceneService.CS_SUB_MSG_WILD_OCCUPATION:
+                    SendTileOwners(session, args);
+                    break;
                 case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
                     VarStore versions = VarStore.CreateVarStore();
                     versions.AddInt(WorldSceneService.SC_SUB_MSG_BYTE_FILE_VERSION);
@@ -150,9 +156,10 @@ namespace GameServerStandIn
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
-        /// the asking role's) and the cities in the range as buildings
-        /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
-        /// state, peace end, abandon time).
+        /// the asking role's), the lands in the range (tile, player index), the cities as
+        /// buildings (tile, player index, type, level, sort, style, durability %, name, declare
+        /// end, peace state, peace end, abandon time) and the personal buildings (tile, player
+        /// index, type, level, durability %).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
         {
@@ -161,13 +168,15 @@ namespace GameServerStandIn
             int right = x + w / 2;
             int bottom = y + h / 2;
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
+            List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
+            List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
             List<string> alliances = new List<string>();
-            foreach (WorldCity city in cities)
+            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner)))
             {
-                if (!players.Contains(city.Owner))
-                    players.Add(city.Owner);
-                string alliance = PropString(city.Owner, "GuildName");
+                if (!players.Contains(owner))
+                    players.Add(owner);
+                string alliance = PropString(owner, "GuildName");
                 if (alliance.Length > 0 && !alliances.Contains(alliance))
                     alliances.Add(alliance);
             }
@@ -179,11 +188,11 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(players.Count);
             answer.AddInt(alliances.Count);
-            answer.AddInt(0);
+            answer.AddInt(lands.Count);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(cities.Count);
-            answer.AddInt(0);
+            answer.AddInt(builds.Count);
             answer.AddInt(0);
             answer.AddInt(0);
             foreach (ServerRole player in players)
@@ -198,6 +207,11 @@ namespace GameServerStandIn
                 answer.AddWideStr(alliance);
                 answer.AddWideStr(PropString(member, "GuildShort"));
                 answer.AddInt((int)(alliance == PropString(session.Role, "GuildName") ? TileAds.GRID_BELONG_ALLIANCE : TileAds.GRID_BELONG_NEUTRAL_ALLIANCE));
+            }
+            foreach (WorldLand land in lands)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)land.X, (ushort)land.Y));
+                answer.AddInt(players.IndexOf(land.Owner) + 1);
             }
             foreach (WorldCity city in cities)
             {
@@ -215,7 +229,45 @@ namespace GameServerStandIn
                 answer.AddInt64(war.ShieldEnd);
                 answer.AddInt64(0);
             }
+            foreach (WorldPersonalBuild build in builds)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));
+                answer.AddInt(players.IndexOf(build.Owner) + 1);
+                answer.AddInt(build.Type);
+                answer.AddInt(build.Level);
+                answer.AddInt(100);
+            }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
+        }
+
+        /// <summary>
+        /// The role whose city covers the tile (a city covers the 3 x 3 tiles around its own), or
+        /// null.
+        /// </summary>
+        public ServerRole TileOwner(int x, int y)
+        {
+            WorldCity city = WorldCities().Find(c => Math.Abs(c.X - x) <= 1 && Math.Abs(c.Y - y) <= 1);
+            return city != null ? city.Owner : null;
+        }
+
+        /// <summary>
+        /// 101/29 (x, y of each tile) asks who holds the tiles: 201/29, the count (int64), then x,
+        /// y, the holder's name and alliance name of each (empty for a free tile).
+        /// </summary>
+        private void SendTileOwners(GameSession session, VarStore args)
+        {
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(WorldSceneService.CS_SUB_MSG_WILD_OCCUPATION);
+            answer.AddInt64((args.GetCount() - 1) / 2);
+            for (int i = 1; i + 1 < args.GetCount(); i += 2)
+            {
+                ServerRole owner = TileOwner(args.GetInt(i), args.GetInt(i + 1));
+                answer.AddInt(args.GetInt(i));
+                answer.AddInt(args.GetInt(i + 1));
+                answer.AddWideStr(owner != null ? owner.Name : string.Empty);
+                answer.AddWideStr(owner != null ? PropString(owner, "GuildName") : string.Empty);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, answer);
         }
 
         /// <summary>
