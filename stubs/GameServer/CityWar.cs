@@ -73,7 +73,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A city takes damage in war: its durability falls by the amount, to 0 at least; a city
-        /// behind a peace shield takes none. Every client in the world is sent the city's tile.
+        /// behind a peace shield takes none. Every client in the world is sent the city's tile, and
+        /// the alliances at war over it their scores.
         /// Returns whether it fell.
         /// </summary>
         public bool DamageCity(int x, int y, int amount)
@@ -87,6 +88,7 @@ namespace GameServerStandIn
                 foreach (GameSession session in mSessions)
                     if (session.Role != null)
                         SendGrids(session, x, y, 1, 1);
+                CityWarScored(x, y);
                 return true;
             }
         }

@@ -111,6 +111,7 @@ namespace GameServerStandIn
             ServeAlliance();
             ServeAssist();
             ServeTrend();
+            ServeRuins();
         }
 
         partial void ServeAccount();
@@ -125,6 +126,7 @@ namespace GameServerStandIn
         partial void ServeAlliance();
         partial void ServeAssist();
         partial void ServeTrend();
+        partial void ServeRuins();
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
