@@ -233,14 +233,21 @@ namespace GameServerStandIn
             SendDeclareState(session, x, y);
         }
 
-        /// <summary>Puts alliance orders into a role's bag, as the alliance hands them out.</summary>
-        public void GiveAllianceOrders(ServerRole role, int amount)
+        /// <summary>Makes the alliance orders in a role's bag that many, as the alliance hands them out.</summary>
+        public void SetAllianceOrders(ServerRole role, int amount)
         {
             lock (mLock)
             {
                 GameSession session = mSessions.Find(s => s.Role == role);
-                if (session != null)
-                    GiveItem(session, ALLIANCE_ORDER_ITEM, amount);
+                if (session == null)
+                    return;
+                ServerHeroes heroes = HeroesOf(role);
+                ServerViewObj item = heroes.Items.Find(i => i.GetString("Config") == ALLIANCE_ORDER_ITEM);
+                int held = item != null ? item.GetInt("Amount") : 0;
+                if (amount > held)
+                    GiveItem(session, ALLIANCE_ORDER_ITEM, amount - held);
+                else if (amount < held)
+                    SpendItem(session, heroes, item, held - amount);
             }
         }
     }

@@ -112,6 +112,7 @@ namespace GameServerStandIn
             ServeAssist();
             ServeTrend();
             ServeRuins();
+            ServeTreasure();
         }
 
         partial void ServeAccount();
@@ -127,6 +128,11 @@ namespace GameServerStandIn
         partial void ServeAssist();
         partial void ServeTrend();
         partial void ServeRuins();
+        partial void ServeTreasure();
+        // Before the role's object goes to the client, its capital (Treasure.cs).
+        partial void TreasureEntering(ServerRole role);
+        // Once the client has taken the role in, the functions the world has on (Treasure.cs).
+        partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -215,6 +221,7 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        TreasureReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -364,6 +371,7 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
+            TreasureEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

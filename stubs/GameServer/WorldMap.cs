@@ -146,7 +146,8 @@ namespace GameServerStandIn
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
-        /// the asking role's) and the cities in the range as buildings
+        /// the asking role's), the big treasures (tile, row, durability %) and the cities in the
+        /// range as buildings
         /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
         /// state, peace end, abandon time).
         /// </summary>
@@ -177,7 +178,8 @@ namespace GameServerStandIn
             answer.AddInt(alliances.Count);
             answer.AddInt(0);
             answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
+            answer.AddInt(treasures.Count);
             answer.AddInt(cities.Count);
             answer.AddInt(0);
             answer.AddInt(0);
@@ -194,6 +196,12 @@ namespace GameServerStandIn
                 answer.AddWideStr(alliance);
                 answer.AddWideStr(PropString(member, "GuildShort"));
                 answer.AddInt((int)(alliance == PropString(session.Role, "GuildName") ? TileAds.GRID_BELONG_ALLIANCE : TileAds.GRID_BELONG_NEUTRAL_ALLIANCE));
+            }
+            foreach (WorldTreasure treasure in treasures)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)treasure.X, (ushort)treasure.Y));
+                answer.AddInt(treasure.Id);
+                answer.AddInt(100);
             }
             foreach (WorldCity city in cities)
             {

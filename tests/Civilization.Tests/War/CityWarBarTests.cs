@@ -64,6 +64,7 @@ namespace Civilization.Tests.War
         {
             ServerWorld.WorldCity own = WarMenu.MainCity(game);
             using (OtherPlayer foe = new OtherPlayer(game.Server, "war-foe", "WarFoe"))
+            try
             {
                 VarStore born = VarStore.CreateVarStore();
                 born.AddInt(3);
@@ -93,8 +94,12 @@ namespace Civilization.Tests.War
                 game.Server.World.EndCityWar(match);
                 Assert.True(game.FramesUntil(() => !Bar.Contains("Text1"), 100), Bar);
                 enemyCity.Durability = ServerWorld.CITY_DURABILITY;
+            }
+            finally
+            {
                 foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, Guild(12, null));
-                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, Guild(12, null));
+                if (!string.IsNullOrEmpty(API.Role.GuildName))
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, Guild(12, null));
                 Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName), 100));
             }
         }

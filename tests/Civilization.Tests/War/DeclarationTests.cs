@@ -62,8 +62,8 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => alliance.Members.Exists(r => r.Name == member.Name), 100));
 
             ServerRole role = game.Server.World.FindRole(RunningGame.RoleName);
-            game.Server.World.GiveAllianceOrders(role, orders);
-            Assert.True(game.FramesUntil(() => API.DataService.Get<MaterialInfoService>().GetMaterialCardCount(ServerWorld.ALLIANCE_ORDER_ITEM) >= orders, 100));
+            game.Server.World.SetAllianceOrders(role, orders);
+            Assert.True(game.FramesUntil(() => Orders() == orders, 100));
             ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == member.Name);
             WorldMapManager.Instance.OnWorldMapGotoPos(city.X, city.Y, true);
             Assert.True(game.FramesUntil(() =>
@@ -83,6 +83,8 @@ namespace Civilization.Tests.War
         {
             if (API.UIService.StateRunning<RedeployPanelService>())
                 API.UIService.Close<RedeployPanelService>();
+            if (string.IsNullOrEmpty(API.Role.GuildName))
+                return;
             Guild(12);
             Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName), 100));
         }
@@ -92,6 +94,7 @@ namespace Civilization.Tests.War
         {
             WarMenu.MainCity(game);
             using (OtherPlayer member = new OtherPlayer(game.Server, "war-member", "WarMember"))
+            try
             {
                 ServerWorld.WorldCity city = AllianceWithMember(member, ServerWorld.DECLARE_ORDER_COST + 1);
                 ServerWorld.CityWarState war = game.Server.World.CityWar(city.X, city.Y);
@@ -124,6 +127,9 @@ namespace Civilization.Tests.War
                 Assert.Equal(orders - ServerWorld.DECLARE_ORDER_COST, Orders());
 
                 war.DeclareEnd = 0;
+            }
+            finally
+            {
                 Dismiss();
             }
         }
@@ -137,6 +143,7 @@ namespace Civilization.Tests.War
         {
             ServerWorld.WorldCity own = WarMenu.MainCity(game);
             using (OtherPlayer member = new OtherPlayer(game.Server, "war-rival", "WarRival"))
+            try
             {
                 ServerWorld.WorldCity city = AllianceWithMember(member, 0);
                 ServerWorld.CityWarState war = game.Server.World.CityWar(city.X, city.Y);
@@ -151,8 +158,8 @@ namespace Civilization.Tests.War
                 quit.AddInt(10);
                 member.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, quit);
                 Assert.True(game.FramesUntil(() => !game.Server.World.FindAlliance(Alliance).Members.Exists(r => r.Name == member.Name), 100));
-                game.Server.World.GiveAllianceOrders(game.Server.World.FindRole(RunningGame.RoleName), ServerWorld.DECLARE_ORDER_COST);
-                Assert.True(game.FramesUntil(() => Orders() >= ServerWorld.DECLARE_ORDER_COST, 100));
+                game.Server.World.SetAllianceOrders(game.Server.World.FindRole(RunningGame.RoleName), ServerWorld.DECLARE_ORDER_COST);
+                Assert.True(game.FramesUntil(() => Orders() == ServerWorld.DECLARE_ORDER_COST, 100));
                 MapRequest(WorldSceneService.CS_SUB_MSG_FORCEFULLY_DECLARE, city.X, city.Y);
                 game.Frames(20);
                 Assert.False(war.Declared(ServerWorld.Now()));
@@ -164,6 +171,9 @@ namespace Civilization.Tests.War
                 Assert.True(game.FramesUntil(() => ownWar.Declared(ServerWorld.Now()), 50));
                 Assert.True(game.FramesUntil(() => Orders() == orders - ServerWorld.DECLARE_ORDER_COST, 50));
                 ownWar.DeclareEnd = 0;
+            }
+            finally
+            {
                 Dismiss();
             }
         }
