@@ -13,14 +13,18 @@ namespace GameServerStandIn
 {
     public partial class ServerWorld
     {
-        /// <summary>A big treasure on the map: its row of BigTreasureData, its kind and tile.</summary>
+        /// <summary>A big treasure on the map: its row of BigTreasureData, its kind, tile and durability.</summary>
         public class WorldTreasure
         {
             public int Id;
             public int Type;
             public int X;
             public int Y;
+            public int Durability = TREASURE_DURABILITY;
         }
+
+        // A big treasure's durability when whole.
+        public const int TREASURE_DURABILITY = 5000;
 
         // The kinds of big treasure (Config/ExtendsXml/BigTreasureType.xml) and the row of
         // BigTreasureData that lays each.

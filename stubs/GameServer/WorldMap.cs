@@ -201,7 +201,7 @@ namespace GameServerStandIn
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)treasure.X, (ushort)treasure.Y));
                 answer.AddInt(treasure.Id);
-                answer.AddInt(100);
+                answer.AddInt(treasure.Durability * 100 / TREASURE_DURABILITY);
             }
             foreach (WorldCity city in cities)
             {
@@ -227,7 +227,8 @@ namespace GameServerStandIn
         /// end and its cooldown, output, player bonus, alliance level, defenders' level, count,
         /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
         /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
-        /// people now and at most, the owner's head. A tile without a city has no owner.
+        /// people now and at most, the owner's head. A tile without a city has no owner; a big
+        /// treasure's durability is its own.
         /// </summary>
         private void SendGridInfo(GameSession session, int x, int y)
         {
@@ -237,8 +238,9 @@ namespace GameServerStandIn
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
             answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
             CityWarState war = CityWar(x, y);
-            answer.AddInt(city != null ? war.Durability : 0);
-            answer.AddInt(city != null ? CITY_DURABILITY : 0);
+            WorldTreasure treasure = Treasures.Find(t => t.X == x && t.Y == y);
+            answer.AddInt(city != null ? war.Durability : treasure != null ? treasure.Durability : 0);
+            answer.AddInt(city != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
             answer.AddInt64(city != null ? war.ShieldEnd : 0);
             answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);

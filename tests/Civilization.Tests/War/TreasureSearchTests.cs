@@ -84,6 +84,15 @@ namespace Civilization.Tests.War
             game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
             game.Click(Hall + "/btnClose");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), game.Tree("UICamera"));
+
+            // A tap on the treasure's tile opens its panel with the durability the server holds.
+            World.TileMenuTests.TapTile(treasure.X, treasure.Y);
+            string panel = "UICamera/BigTreasurePanel(Clone)";
+            Assert.True(game.FramesUntil(() => game.Tree(panel).Contains("Dur"), 100), game.Tree("UICamera"));
+            Assert.Equal(new[] { treasure.Durability, ServerWorld.TREASURE_DURABILITY }, new[] { Helper.worldTileCache.GetTileDetailInfo((ushort)treasure.X, (ushort)treasure.Y, false).nBuildCurValue, Helper.worldTileCache.GetTileDetailInfo((ushort)treasure.X, (ushort)treasure.Y, false).nBuildTotalValue });
+            Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
+            game.Click(panel + "/Area/Close");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BigTreasurePanel(Clone)"), 60), game.Tree("UICamera"));
         }
 
         /// <summary>

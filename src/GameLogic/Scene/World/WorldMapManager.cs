@@ -396,6 +396,17 @@ namespace Civilization.GameLogic.Scene.World
             {
                 tileInfo = new TileInfo(0, coord);
             }
+            // A big treasure opens its own panel (its tile, its row and its kind) instead.
+            if (tileInfo.CityType == CityType.CONF_CITY_TYPE_BIG_TREASURE)
+            {
+                VarStore treasure = VarStore.CreateVarStore();
+                treasure.AddInt(tileInfo.ServerX);
+                treasure.AddInt(tileInfo.ServerY);
+                treasure.AddInt(tileInfo.bigtreasureID);
+                treasure.AddInt(tileInfo.bigtreasureType);
+                API.UIService.Open<Service.BigTreasurePanelService>(treasure);
+                return;
+            }
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(tileInfo);
             varStore.AddObject(tile);
@@ -476,10 +487,16 @@ namespace Civilization.GameLogic.Scene.World
         }
 
         /// <summary>
-        /// New details of a tile arrived; the tile menu shows them when it is open on that tile.
+        /// New details of a tile arrived; the tile menu shows them when it is open on that tile, and
+        /// an open big treasure's panel when they are its tile's.
         /// </summary>
         public void UpdateReddployPanelUpdateInfo(TileDetailInfo info)
         {
+            UI.BigTreasurePanel treasurePanel;
+            if (info != null && API.UIService.StateRunning<Service.BigTreasurePanelService>() && Core.Helpers.Helper.GUI.TryGetPanel(out treasurePanel))
+            {
+                treasurePanel.UpdateTileDetail(info);
+            }
             if (info == null || !API.UIService.StateRunning<Service.RedeployPanelService>())
             {
                 return;
