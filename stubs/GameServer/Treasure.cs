@@ -1,12 +1,15 @@
-// Stand-in for the game's server: the world's big treasures (see Program.cs): a search from the
-// activity hall's treasure tab lays one on the map near the searcher's city, for alliance orders
-// and copper from the searcher's bag and capital; the tab asks how many of each kind lie on the map.
+// Stand-in for the game's server: the world's big treasures and singularity sites (see
+// Program.cs): a search from the activity hall's treasure tab lays a treasure on the map near the
+// searcher's city, for alliance orders and copper from the searcher's bag and capital; the tab
+// asks how many of each kind lie on the map. A singularity site's study state is asked by its
+// panel and by the army panel that sends armies to study it.
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.GameFuncSwitch;
 using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
 using Civilization.Launch.Tools;
 
 namespace GameServerStandIn
@@ -40,10 +43,121 @@ namespace GameServerStandIn
         public readonly List<WorldTreasure> Treasures = new List<WorldTreasure>();
         private int mTreasureSearches;
 
+        /// <summary>
+        /// A singularity site on the map: its kind and level (a row of base_config), the armies
+        /// studying it and the study done so far, and when the study ends.
+        /// </summary>
+        public class WorldSingularity
+        {
+            public int X;
+            public int Y;
+            public int SubType;
+            public int Level;
+            public int People;
+            public int Study;
+            public long FinishTime;
+        }
+
+        /// <summary>A row of base_config, as the server holds it for a site's kind and level.</summary>
+        private class SingularityConfig
+        {
+            public string NickName;
+            public int Policy;
+            public int[] Skills;
+            public int SkillLevel;
+            public int TotalValue;
+            public int TotalPeople;
+            public int Stamina;
+        }
+
+        // Config/ExtendsXml/base_config.xml by kind and level.
+        private static readonly Dictionary<int, SingularityConfig> SingularityConfigs = new Dictionary<int, SingularityConfig>
+        {
+            { 1 * 100 + 1, new SingularityConfig { NickName = "Singularity_Name_1", Policy = 10, Skills = new[] { 101 }, SkillLevel = 1, TotalValue = 1000, TotalPeople = 5, Stamina = 10 } },
+        };
+
+        public readonly List<WorldSingularity> Singularities = new List<WorldSingularity>();
+
         partial void ServeTreasure()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_BIGT_COUNT] = OnTreasureCount;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BIGTREASURE_SEARCH] = OnTreasureSearch;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SINGULARITY] = OnSingularity;
+        }
+
+        /// <summary>
+        /// The world lays a singularity site of that kind and level on a tile; its study, once
+        /// begun, takes the day. The clients in the world are sent its tile.
+        /// </summary>
+        public WorldSingularity LaySingularity(int x, int y, int subType, int level)
+        {
+            lock (mLock)
+            {
+                WorldSingularity site = new WorldSingularity { X = x, Y = y, SubType = subType, Level = level, FinishTime = Now() + 24 * 3600 };
+                Singularities.Add(site);
+                foreach (GameSession session in mSessions)
+                    if (session.Role != null)
+                        SendGrids(session, x, y, 1, 1);
+                return site;
+            }
+        }
+
+        /// <summary>
+        /// 141 [sub, x, y]: 0 asks for the site's state, answered 240 [0, x, y, name, kind, level,
+        /// policy, skills (count, then id and level each), armies now and at most, study done and
+        /// whole, study a minute, seconds left, percent done]; 1 asks what an army's study adds,
+        /// answered 240 [1, x, y, the study an army adds, study done, whole, the stamina it costs,
+        /// the stamina the role's armies hold].
+        /// </summary>
+        private void OnSingularity(GameSession session, VarStore args)
+        {
+            int sub = args.GetInt(0);
+            WorldSingularity site = Singularities.Find(t => t.X == args.GetInt(1) && t.Y == args.GetInt(2));
+            SingularityConfig config;
+            if (site == null || !SingularityConfigs.TryGetValue(site.SubType * 100 + site.Level, out config))
+                return;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(sub);
+            answer.AddInt(site.X);
+            answer.AddInt(site.Y);
+            long left = Math.Max(0, site.FinishTime - Now());
+            if (sub == (int)SingularityDataService.SingularityC2S.CS_SINGULARITY_SUB_MSG_QUERY_INFO)
+            {
+                answer.AddWideStr(config.NickName);
+                answer.AddInt(site.SubType);
+                answer.AddInt(site.Level);
+                answer.AddFloat(config.Policy);
+                answer.AddInt(config.Skills.Length);
+                foreach (int skill in config.Skills)
+                {
+                    answer.AddInt(skill);
+                    answer.AddInt(config.SkillLevel);
+                }
+                answer.AddInt(site.People);
+                answer.AddInt(config.TotalPeople);
+                answer.AddFloat(site.Study);
+                answer.AddFloat(config.TotalValue);
+                answer.AddFloat(left > 0 ? (config.TotalValue - site.Study) * 60f / left : 0);
+                answer.AddInt64(left);
+                answer.AddInt(site.Study * 100 / config.TotalValue);
+            }
+            else if (sub == (int)SingularityDataService.SingularityC2S.CS_SINGULARITY_SUB_MSG_SINGULARTY_ARMY_STUDY)
+            {
+                answer.AddInt(config.TotalValue / config.TotalPeople);
+                answer.AddInt64(site.Study);
+                answer.AddInt64(config.TotalValue);
+                answer.AddInt(config.Stamina);
+                answer.AddInt(0);
+            }
+            else
+                return;
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SINGULARITY, answer);
+        }
+
+        /// <summary>The singularity sites in a range of tiles, as the map's grids carry them.</summary>
+        private List<WorldSingularity> SingularitiesIn(int left, int top, int right, int bottom)
+        {
+            return Singularities.FindAll(t => t.X >= left && t.X <= right && t.Y >= top && t.Y <= bottom);
         }
 
         /// <summary>The role's capital: its copper, the first time.</summary>

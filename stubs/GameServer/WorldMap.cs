@@ -146,10 +146,11 @@ namespace GameServerStandIn
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
-        /// the asking role's), the big treasures (tile, row, durability %) and the cities in the
+        /// the asking role's), the big treasures (tile, row, durability %), the cities in the
         /// range as buildings
         /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
-        /// state, peace end, abandon time).
+        /// state, peace end, abandon time) and the singularity sites (tile, kind, level, armies now
+        /// and at most, study done, study end).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
         {
@@ -183,7 +184,8 @@ namespace GameServerStandIn
             answer.AddInt(cities.Count);
             answer.AddInt(0);
             answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
+            answer.AddInt(sites.Count);
             foreach (ServerRole player in players)
             {
                 answer.AddInt(alliances.IndexOf(PropString(player, "GuildName")) + 1);
@@ -218,6 +220,16 @@ namespace GameServerStandIn
                 answer.AddInt((int)war.Shield);
                 answer.AddInt64(war.ShieldEnd);
                 answer.AddInt64(0);
+            }
+            foreach (WorldSingularity site in sites)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)site.X, (ushort)site.Y));
+                answer.AddInt(site.SubType);
+                answer.AddInt(site.Level);
+                answer.AddInt(site.People);
+                answer.AddInt(SingularityConfigs[site.SubType * 100 + site.Level].TotalPeople);
+                answer.AddInt(site.Study);
+                answer.AddInt64(site.FinishTime);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
         }

@@ -407,6 +407,15 @@ namespace Civilization.GameLogic.Scene.World
                 API.UIService.Open<Service.BigTreasurePanelService>(treasure);
                 return;
             }
+            // A singularity site opens its panel on the site's building.
+            WorldBuildInfo site = WorldBuild != null ? WorldBuild.GetBuildInfo((ushort)tileInfo.ServerX, (ushort)tileInfo.ServerY) : null;
+            if (tileInfo.CityType == CityType.CONF_CITY_TYPE_PERSONAL_SINGULARITY && site != null)
+            {
+                VarStore store = VarStore.CreateVarStore();
+                store.AddObject(site);
+                API.UIService.Open<Service.SingularityPanelService>(store);
+                return;
+            }
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(tileInfo);
             varStore.AddObject(tile);
