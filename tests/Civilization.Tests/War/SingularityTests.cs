@@ -9,7 +9,7 @@ namespace Civilization.Tests.War
 {
     /// <summary>
     /// A singularity site the world lays on the map: a tap on it opens its panel, which shows the
-    /// study state the server holds for the site.
+    /// study state the server holds for the site, and whose study button opens the army picker.
     /// </summary>
     [Collection("Game")]
     public class SingularityTests
@@ -45,8 +45,10 @@ namespace Civilization.Tests.War
             Assert.Equal(5, info.maxPeople);
             Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
 
-            game.Click(Panel + "/Area/Close");
-            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("SingularityPanel(Clone)"), 60), game.Tree("UICamera"));
+            // The study goes on in the army picker, whose march is the world's.
+            game.Click(Panel + "/Area/StudyBtn");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)") && !game.Tree("UICamera").Contains("SingularityPanel(Clone)"), 60), game.Tree("UICamera"));
+            API.UIService.Close<ChooseArmyPanelService>();
         }
     }
 }
