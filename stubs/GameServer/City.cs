@@ -30,7 +30,7 @@ namespace GameServerStandIn
         public long End;
     }
 
-    public class ServerCity
+    public partial class ServerCity
     {
         public string Uid;
         public readonly List<ServerBuilding> Buildings = new List<ServerBuilding>();
@@ -79,6 +79,8 @@ namespace GameServerStandIn
             { 4, 1, 16, 1 },  // technology centre
             { 5, 1, 8, 0 },   // farm plot, empty
             { 6, 2, 9, 0 },   // lumber plot in the locked district
+            { 7, 1, 3, 1 },   // cavalry reserve camp
+            { 8, 1, 13, 1 },  // market
         };
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
@@ -96,6 +98,13 @@ namespace GameServerStandIn
         public const int TAX_WAIT_SECONDS = 600;
         public const int TAX_PER_LEVEL = 100;
         public const string TAXATION_REC = "TaxationGetRec";
+        // The role's copper and silver (player_capital_rec: type, text key, amount), and the silver
+        // a collection at once costs (game config FreeCostMoney).
+        public const string CAPITAL_REC = "player_capital_rec";
+        public const int CAPITAL_SILVER = 2;
+        public const long START_SILVER = 1000;
+        public const long START_COPPER = 5000;
+        public const int TAX_NOW_COST = 50;
         private const int TAXATION_TYPE_BUILDING = 12;
 
         // Reserves: a batch a camp (RecruitingRedif TrainingNum), the camp's limit (its city
@@ -107,6 +116,20 @@ namespace GameServerStandIn
         public const int ERROR_RECRUIT_BUSY = 2010;
         public const int ERROR_RECRUIT_COUNT = 2011;
 
+        // Forced collection (game config ForceCollectFree, ForceCollectAll, ForceCollectRatio as a
+        // divisor, ForceCollectCost, ForceCollectImportCost): the city's base yield of each resource
+        // (city_base_res_rec), raised by a tenth a level of the resource's building.
+        public const int FORCE_FREE = 2;
+        public const int FORCE_ALL = 4;
+        public const int FORCE_DIVISOR = 4;
+        public const int FORCE_NOW_COST = 20;
+        public static readonly int[] FORCE_IMPORT_COST = { 30, 50 };
+        public const int FORCE_WAIT_SECONDS = 1800;
+        public static readonly int[] BaseYield = { 1000, 1000, 500, 500 };
+        // The building whose level raises each resource's yield (ResPercentBuild), 0 for none.
+        private static readonly int[] YieldBuilding = { 8, 9, 0, 0 };
+        public const int ERROR_FORCE_COUNT = 2012;
+
         public const int FIRST_TECH = 1;
         public const int FIRST_TECH_SECONDS = 3600;
 
@@ -117,6 +140,8 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN] = OnCitySyn;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK] = OnAreaUnlock;
+            ServeTrade();
         }
 
         /// <summary>
@@ -180,6 +205,19 @@ namespace GameServerStandIn
             }
             role.Tables[RESOURCE_REC] = table;
             role.Tables[TAXATION_REC] = new ServerTable { Cols = 1 };
+            ServerTable capital = new ServerTable { Cols = 3 };
+            for (int type = 1; type <= CAPITAL_SILVER; type++)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(type);
+                row.AddString("CapitalName_" + type);
+                row.AddInt64(type == CAPITAL_SILVER ? START_SILVER : START_COPPER);
+                capital.Rows.Add(row);
+            }
+            role.Tables[CAPITAL_REC] = capital;
+            role.SetProp("ForceCollectCount", VAR_TYPE.VAR_TYPE_INT, 0);
+            role.SetProp("NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, 0L);
+            role.SetProp("MarketExchange", VAR_TYPE.VAR_TYPE_INT, MARKET_RATIO);
             // The research the role starts with (ScieTech row 1) and its speed bonuses.
             role.SetProp("ScieTechID", VAR_TYPE.VAR_TYPE_INT, FIRST_TECH);
             role.SetProp("STFinishTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FIRST_TECH_SECONDS);
@@ -196,6 +234,30 @@ namespace GameServerStandIn
             if (!role.Tables.TryGetValue(RESOURCE_REC, out table) || resType < 1 || resType > table.Rows.Count)
                 return 0;
             return table.Rows[resType - 1].GetInt64(1);
+        }
+
+        /// <summary>
+        /// The role's amount of a capital (1 copper, 2 silver).
+        /// </summary>
+        public static long CapitalOf(ServerRole role, int type)
+        {
+            ServerTable table;
+            if (!role.Tables.TryGetValue(CAPITAL_REC, out table))
+                return 0;
+            VarStore row = table.Rows.Find(r => r.GetInt(0) == type);
+            return row == null ? 0 : row.GetInt64(2);
+        }
+
+        /// <summary>
+        /// Takes an amount of a capital, when the role holds it; false when it does not.
+        /// </summary>
+        private bool PayCapital(ServerRole role, int type, long amount)
+        {
+            if (CapitalOf(role, type) < amount)
+                return false;
+            int row = role.Tables[CAPITAL_REC].Rows.FindIndex(r => r.GetInt(0) == type);
+            SetCell(role, CAPITAL_REC, row, 2, VAR_TYPE.VAR_TYPE_INT64, CapitalOf(role, type) - amount);
+            return true;
         }
 
         /// <summary>
@@ -249,19 +311,21 @@ namespace GameServerStandIn
             answer.AddInt(1);
             answer.AddString(city.Uid);
             answer.AddString("CityNpc");
-            answer.AddInt(0);
+            answer.AddInt(1);
+            answer.AddString(MARKET_REFRESH);
+            answer.AddInt(city.MarketRefresh);
             answer.AddInt(10);
             AddTable(answer, "UnlockAreaRec", 2, AreaRows(city));
             AddTable(answer, "BuildingIndexRec", 9, BuildingRows(city));
             AddTable(answer, "BuildingQueueRec", 1, QueueRows(city));
             AddTable(answer, "BuildingRecruitRec", 5, city.Recruits.ConvertAll(RecruitRow));
             AddTable(answer, "city_resource_rec", 4, ResourceRows(city));
-            // The city's market, routes, armies and base resources: none here.
-            AddTable(answer, "MarketRec", 1, new List<VarStore>());
+            AddTable(answer, "MarketRec", 2, MarketRows(city));
+            // The city's routes and armies: none here.
             AddTable(answer, "UnlockLineRec", 1, new List<VarStore>());
             AddTable(answer, "city_army_rec", 1, new List<VarStore>());
             AddTable(answer, "transfer_army_rec", 1, new List<VarStore>());
-            AddTable(answer, "city_base_res_rec", 4, new List<VarStore>());
+            AddTable(answer, "city_base_res_rec", 4, BaseResRows(city));
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CITY_SYN, answer);
         }
 
@@ -315,6 +379,32 @@ namespace GameServerStandIn
                 row.AddInt(chunk);
                 return row;
             });
+        }
+
+        /// <summary>
+        /// The city's base yield of a resource (1 crop, 2 wood, 3 metal, 4 stone) with its
+        /// building's rise.
+        /// </summary>
+        public static long Yield(ServerCity city, int resType)
+        {
+            ServerBuilding b = city.Buildings.Find(x => x.Type == YieldBuilding[resType - 1]);
+            int level = b == null ? 0 : b.Level;
+            return (BaseYield[resType - 1] * (10L + level) + 9) / 10;
+        }
+
+        private static List<VarStore> BaseResRows(ServerCity city)
+        {
+            List<VarStore> rows = new List<VarStore>();
+            for (int res = 1; res <= BaseYield.Length; res++)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(res);
+                row.AddInt(BaseYield[res - 1]);
+                row.AddInt(BaseYield[res - 1] * 10);
+                row.AddInt(BaseYield[res - 1]);
+                rows.Add(row);
+            }
+            return rows;
         }
 
         private static List<VarStore> ResourceRows(ServerCity city)
@@ -585,9 +675,10 @@ namespace GameServerStandIn
         }
     
         /// <summary>
-        /// 109: 1 (collect), then 1 (free) or 2 (at once, for silver). A free collection needs the
-        /// wait after the last one to be over; at most TAX_MAX_COUNT a day. Each adds the silver
-        /// collected as a row of the role's TaxationGetRec and starts the wait (NextTaxationTime).
+        /// 109: 1 (collect), then 1 (free) or 2 (at once, for TAX_NOW_COST silver). A free
+        /// collection needs the wait after the last one to be over; at most TAX_MAX_COUNT a day.
+        /// Each adds the silver collected as a row of the role's TaxationGetRec; a free one starts
+        /// the wait (NextTaxationTime).
         /// </summary>
         private void OnTaxation(GameSession session, VarStore args)
         {
@@ -600,14 +691,14 @@ namespace GameServerStandIn
             ServerTable taken = role.Tables[TAXATION_REC];
             IVar next;
             long nextTime = role.Props.TryGetValue("NextTaxationTime", out next) ? next.GetInt64() : 0;
+            bool free = args.GetInt(1) == 1;
             if (taken.Rows.Count >= TAX_MAX_COUNT)
             {
                 SendError(session, ERROR_TAX_COUNT);
                 return;
             }
-            if (args.GetInt(1) != 1 || (taken.Rows.Count > 0 && Now() < nextTime))
+            if (free ? taken.Rows.Count > 0 && Now() < nextTime : !PayCapital(role, CAPITAL_SILVER, TAX_NOW_COST))
             {
-                // No silver is held by a role here, so only the free collection can be paid for.
                 SendError(session, ERROR_RESOURCE_LACK);
                 return;
             }
@@ -615,9 +706,62 @@ namespace GameServerStandIn
             VarStore row = VarStore.CreateVarStore();
             row.AddInt(TAX_PER_LEVEL * (office == null ? 1 : Math.Max(1, office.Level)));
             AddRow(session, TAXATION_REC, row);
-            ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
+            if (free)
+                ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
         }
     
+        /// <summary>
+        /// The silver the next forced collection costs: none for a free one after its wait,
+        /// FORCE_NOW_COST for a free one within it, then each import's price; -1 when none is left.
+        /// </summary>
+        public static int ForceCost(ServerRole role)
+        {
+            int count = PropInt(role, "ForceCollectCount");
+            if (count >= FORCE_ALL)
+                return -1;
+            if (count < FORCE_FREE)
+                return Now() < role.Props["NextForceCollectTime"].GetInt64() ? FORCE_NOW_COST : 0;
+            return count - FORCE_FREE < FORCE_IMPORT_COST.Length ? FORCE_IMPORT_COST[count - FORCE_FREE] : 0;
+        }
+
+        /// <summary>
+        /// 103: 2 (forced collection), the resource type. The role gets a FORCE_DIVISOR-th of the
+        /// city's yield of it, for what ForceCost asks; a free one starts the wait. Answers 203:
+        /// 0 (done), the resource type, the amount.
+        /// </summary>
+        private void OnAreaUnlock(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != 2)
+            {
+                Console.WriteLine("GameServer: area request " + args.GetInt(0) + " not served");
+                return;
+            }
+            ServerRole role = session.Role;
+            int res = args.GetInt(1);
+            int cost = ForceCost(role);
+            if (cost < 0)
+            {
+                SendError(session, ERROR_FORCE_COUNT);
+                return;
+            }
+            if (res < 1 || res > BaseYield.Length || !PayCapital(role, CAPITAL_SILVER, cost))
+            {
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            long gain = (Yield(CityOf(role), res) + FORCE_DIVISOR - 1) / FORCE_DIVISOR;
+            SetResource(session, res, ResourceOf(role, res) + gain);
+            int count = PropInt(role, "ForceCollectCount");
+            if (count < FORCE_FREE)
+                ChangeProp(session, "NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FORCE_WAIT_SECONDS);
+            ChangeProp(session, "ForceCollectCount", VAR_TYPE.VAR_TYPE_INT, count + 1);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(0);
+            answer.AddInt(res);
+            answer.AddInt((int)gain);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_AREA_UNLOCK, answer);
+        }
+
         /// <summary>
         /// The most reserves a camp type (2, 3, 4) may hold: by the level of its camp.
         /// </summary>

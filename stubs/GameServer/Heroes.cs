@@ -198,6 +198,8 @@ namespace GameServerStandIn
                     NewItem(heroes, "Skill1003", 5);
                     NewItem(heroes, "Equip1001", 2);
                     NewItem(heroes, "Equip1002", 2);
+                    NewItem(heroes, "Medal1001", 2);
+                    NewItem(heroes, "Medal1002", 1);
                 }
                 return heroes;
             }
@@ -364,6 +366,11 @@ namespace GameServerStandIn
         private void OnHeroCultivate(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
+            if (sub == CULTIVATE_TRAIN)
+            {
+                OnHeroTrain(session, args);
+                return;
+            }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
                 Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");

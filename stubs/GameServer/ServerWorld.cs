@@ -111,6 +111,10 @@ namespace GameServerStandIn
             ServeAlliance();
             ServeAssist();
             ServeTrend();
+            ServeMarch();
+            ServeTroops();
+            ServeArena();
+            ServeChallenge();
             ServeRuins();
             ServeTreasure();
         }
@@ -127,10 +131,16 @@ namespace GameServerStandIn
         partial void ServeAlliance();
         partial void ServeAssist();
         partial void ServeTrend();
+        partial void ServeMarch();
+        partial void ServeTroops();
+        partial void ServeArena();
+        partial void ServeChallenge();
+        // Before the role's object goes to the client, its challenges (Challenge.cs).
+        partial void ChallengeEntering(ServerRole role);
+        // Once the client has taken the role in, its challenges are open (Challenge.cs).
+        partial void ChallengeReady(GameSession session);
         partial void ServeRuins();
         partial void ServeTreasure();
-        // Before the role's object goes to the client, its capital (Treasure.cs).
-        partial void TreasureEntering(ServerRole role);
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
@@ -144,6 +154,9 @@ namespace GameServerStandIn
         partial void WorldMapEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
+        // Before the role's object goes to the client, its marches' tables (March.cs).
+        partial void MarchEntering(ServerRole role);
+        partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -221,6 +234,7 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        ChallengeReady(session);
                         TreasureReady(session);
                         break;
                     default:
@@ -371,7 +385,9 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
-            TreasureEntering(role);
+            MarchEntering(role);
+            TroopsEntering(role);
+            ChallengeEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

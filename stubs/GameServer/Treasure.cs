@@ -1,8 +1,8 @@
 // Stand-in for the game's server: the world's big treasures and singularity sites (see
 // Program.cs): a search from the activity hall's treasure tab lays a treasure on the map near the
-// searcher's city, for alliance orders and copper from the searcher's bag and capital; the tab
-// asks how many of each kind lie on the map. A singularity site's study state is asked by its
-// panel and by the army panel that sends armies to study it.
+// searcher's city, for alliance orders and copper from the searcher's bag and capital (City.cs);
+// the tab asks how many of each kind lie on the map. A singularity site's study state is asked by
+// its panel and by the army panel that sends armies to study it.
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -35,10 +35,6 @@ namespace GameServerStandIn
         // A search's cost (game config BigTreasureSearchAlOderNum, BigTreasureSearchCopperNum).
         public const int TREASURE_SEARCH_ORDERS = 1;
         public const int TREASURE_SEARCH_COPPER = 1000;
-        // The copper a role starts with.
-        public const long START_COPPER = 5000;
-        // player_capital_rec: kind, name, amount.
-        private const int CAPITAL_COLS = 3;
 
         public readonly List<WorldTreasure> Treasures = new List<WorldTreasure>();
         private int mTreasureSearches;
@@ -160,20 +156,6 @@ namespace GameServerStandIn
             return Singularities.FindAll(t => t.X >= left && t.X <= right && t.Y >= top && t.Y <= bottom);
         }
 
-        /// <summary>The role's capital: its copper, the first time.</summary>
-        partial void TreasureEntering(ServerRole role)
-        {
-            if (role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_PLAYER_CAPITAL_REC))
-                return;
-            ServerTable capital = new ServerTable { Cols = CAPITAL_COLS };
-            VarStore copper = VarStore.CreateVarStore();
-            copper.AddInt((int)CapitalType.CAPITAL_COPPRE);
-            copper.AddString("Copper");
-            copper.AddInt64(START_COPPER);
-            capital.Rows.Add(copper);
-            role.Tables[RecordNameDefine.RECORDNAME_PLAYER_CAPITAL_REC] = capital;
-        }
-
         /// <summary>The functions this world has on: the activity hall's big treasures.</summary>
         partial void TreasureReady(GameSession session)
         {
@@ -184,8 +166,7 @@ namespace GameServerStandIn
 
         public long Copper(ServerRole role)
         {
-            VarStore row = role.Tables[RecordNameDefine.RECORDNAME_PLAYER_CAPITAL_REC].Rows.Find(r => r.GetInt(0) == (int)CapitalType.CAPITAL_COPPRE);
-            return row != null ? row.GetInt64(2) : 0;
+            return CapitalOf(role, (int)CapitalType.CAPITAL_COPPRE);
         }
 
         /// <summary>322: 415 [kind, how many lie on the map] for each kind.</summary>
@@ -209,12 +190,10 @@ namespace GameServerStandIn
         {
             ServerRole role = session.Role;
             WorldCity main = WorldCities().Find(c => c.Owner == role && c.Main);
-            if (main == null || AllianceOrders(role) < TREASURE_SEARCH_ORDERS || Copper(role) < TREASURE_SEARCH_COPPER)
+            if (main == null || AllianceOrders(role) < TREASURE_SEARCH_ORDERS || !PayCapital(role, (int)CapitalType.CAPITAL_COPPRE, TREASURE_SEARCH_COPPER))
                 return;
             ServerHeroes heroes = HeroesOf(role);
             SpendItem(session, heroes, heroes.Items.Find(i => i.GetString("Config") == ALLIANCE_ORDER_ITEM), TREASURE_SEARCH_ORDERS);
-            int row = role.Tables[RecordNameDefine.RECORDNAME_PLAYER_CAPITAL_REC].Rows.FindIndex(r => r.GetInt(0) == (int)CapitalType.CAPITAL_COPPRE);
-            SetCell(role, RecordNameDefine.RECORDNAME_PLAYER_CAPITAL_REC, row, 2, VAR_TYPE.VAR_TYPE_INT64, Copper(role) - TREASURE_SEARCH_COPPER);
 
             int type = TreasureTypes[mTreasureSearches++ % TreasureTypes.Length];
             WorldTreasure treasure = new WorldTreasure { Id = type, Type = type };

@@ -31,6 +31,7 @@ namespace GameServerStandIn
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
+            ServeCityMove();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -124,6 +125,9 @@ namespace GameServerStandIn
                     break;
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRID:
                     SendGridInfo(session, args.GetInt(1), args.GetInt(2));
+                    break;
+                case WorldSceneService.CS_SUB_MSG_MARCH:
+                    OnMarch(session, args);
                     break;
                 case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
                     VarStore versions = VarStore.CreateVarStore();

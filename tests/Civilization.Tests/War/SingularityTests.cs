@@ -48,7 +48,8 @@ namespace Civilization.Tests.War
             // The study goes on in the army picker, whose march is the world's.
             game.Click(Panel + "/Area/StudyBtn");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)") && !game.Tree("UICamera").Contains("SingularityPanel(Clone)"), 60), game.Tree("UICamera"));
-            API.UIService.Close<ChooseArmyPanelService>();
+            game.Click("UICamera/ChooseArmyPanel(Clone)/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)") && game.Tree("UICamera/MainPanel(Clone)").Contains("RightBottomPart"), 60), game.Tree("UICamera"));
         }
     }
 }
