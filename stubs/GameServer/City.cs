@@ -103,6 +103,7 @@ namespace GameServerStandIn
         public const string CAPITAL_REC = "player_capital_rec";
         public const int CAPITAL_SILVER = 2;
         public const long START_SILVER = 1000;
+        public const long START_COPPER = 5000;
         public const int TAX_NOW_COST = 50;
         private const int TAXATION_TYPE_BUILDING = 12;
 
@@ -210,7 +211,7 @@ namespace GameServerStandIn
                 VarStore row = VarStore.CreateVarStore();
                 row.AddInt(type);
                 row.AddString("CapitalName_" + type);
-                row.AddInt64(type == CAPITAL_SILVER ? START_SILVER : 0);
+                row.AddInt64(type == CAPITAL_SILVER ? START_SILVER : START_COPPER);
                 capital.Rows.Add(row);
             }
             role.Tables[CAPITAL_REC] = capital;

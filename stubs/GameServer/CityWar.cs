@@ -73,7 +73,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A city takes damage in war: its durability falls by the amount, to 0 at least; a city
-        /// behind a peace shield takes none. Every client in the world is sent the city's tile.
+        /// behind a peace shield takes none. Every client in the world is sent the city's tile, and
+        /// the alliances at war over it their scores.
         /// Returns whether it fell.
         /// </summary>
         public bool DamageCity(int x, int y, int amount)
@@ -87,6 +88,7 @@ namespace GameServerStandIn
                 foreach (GameSession session in mSessions)
                     if (session.Role != null)
                         SendGrids(session, x, y, 1, 1);
+                CityWarScored(x, y);
                 return true;
             }
         }
@@ -231,14 +233,21 @@ namespace GameServerStandIn
             SendDeclareState(session, x, y);
         }
 
-        /// <summary>Puts alliance orders into a role's bag, as the alliance hands them out.</summary>
-        public void GiveAllianceOrders(ServerRole role, int amount)
+        /// <summary>Makes the alliance orders in a role's bag that many, as the alliance hands them out.</summary>
+        public void SetAllianceOrders(ServerRole role, int amount)
         {
             lock (mLock)
             {
                 GameSession session = mSessions.Find(s => s.Role == role);
-                if (session != null)
-                    GiveItem(session, ALLIANCE_ORDER_ITEM, amount);
+                if (session == null)
+                    return;
+                ServerHeroes heroes = HeroesOf(role);
+                ServerViewObj item = heroes.Items.Find(i => i.GetString("Config") == ALLIANCE_ORDER_ITEM);
+                int held = item != null ? item.GetInt("Amount") : 0;
+                if (amount > held)
+                    GiveItem(session, ALLIANCE_ORDER_ITEM, amount - held);
+                else if (amount < held)
+                    SpendItem(session, heroes, item, held - amount);
             }
         }
     }

@@ -156,10 +156,11 @@ namespace GameServerStandIn
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
-        /// the asking role's), the lands in the range (tile, player index), the cities as
-        /// buildings (tile, player index, type, level, sort, style, durability %, name, declare
-        /// end, peace state, peace end, abandon time) and the personal buildings (tile, player
-        /// index, type, level, durability %).
+        /// the asking role's), the lands in the range (tile, player index), the big treasures
+        /// (tile, row, durability %), the cities as buildings (tile, player index, type, level,
+        /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
+        /// personal buildings (tile, player index, type, level, durability %) and the singularity
+        /// sites (tile, kind, level, armies now and at most, study done, study end).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
         {
@@ -190,11 +191,13 @@ namespace GameServerStandIn
             answer.AddInt(alliances.Count);
             answer.AddInt(lands.Count);
             answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
+            answer.AddInt(treasures.Count);
             answer.AddInt(cities.Count);
             answer.AddInt(builds.Count);
             answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
+            answer.AddInt(sites.Count);
             foreach (ServerRole player in players)
             {
                 answer.AddInt(alliances.IndexOf(PropString(player, "GuildName")) + 1);
@@ -212,6 +215,12 @@ namespace GameServerStandIn
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)land.X, (ushort)land.Y));
                 answer.AddInt(players.IndexOf(land.Owner) + 1);
+            }
+            foreach (WorldTreasure treasure in treasures)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)treasure.X, (ushort)treasure.Y));
+                answer.AddInt(treasure.Id);
+                answer.AddInt(treasure.Durability * 100 / TREASURE_DURABILITY);
             }
             foreach (WorldCity city in cities)
             {
@@ -236,6 +245,16 @@ namespace GameServerStandIn
                 answer.AddInt(build.Type);
                 answer.AddInt(build.Level);
                 answer.AddInt(100);
+            }
+            foreach (WorldSingularity site in sites)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)site.X, (ushort)site.Y));
+                answer.AddInt(site.SubType);
+                answer.AddInt(site.Level);
+                answer.AddInt(site.People);
+                answer.AddInt(SingularityConfigs[site.SubType * 100 + site.Level].TotalPeople);
+                answer.AddInt(site.Study);
+                answer.AddInt64(site.FinishTime);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
         }
@@ -275,7 +294,8 @@ namespace GameServerStandIn
         /// end and its cooldown, output, player bonus, alliance level, defenders' level, count,
         /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
         /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
-        /// people now and at most, the owner's head. A tile without a city has no owner.
+        /// people now and at most, the owner's head. A tile without a city has no owner; a big
+        /// treasure's durability is its own.
         /// </summary>
         private void SendGridInfo(GameSession session, int x, int y)
         {
@@ -285,8 +305,9 @@ namespace GameServerStandIn
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
             answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
             CityWarState war = CityWar(x, y);
-            answer.AddInt(city != null ? war.Durability : 0);
-            answer.AddInt(city != null ? CITY_DURABILITY : 0);
+            WorldTreasure treasure = Treasures.Find(t => t.X == x && t.Y == y);
+            answer.AddInt(city != null ? war.Durability : treasure != null ? treasure.Durability : 0);
+            answer.AddInt(city != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
             answer.AddInt64(city != null ? war.ShieldEnd : 0);
             answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);
