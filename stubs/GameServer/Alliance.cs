@@ -91,6 +91,7 @@ namespace GameServerStandIn
         partial void ServeAlliance()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD] = OnAlliance;
+            ServeAllianceFunds();
         }
 
         /// <summary>The alliance of that name, or null.</summary>
@@ -361,7 +362,7 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(alliance.ApplyLevel);
             answer.AddInt(alliance.CloseDiplomacy);
-            answer.AddInt(0);
+            answer.AddInt(alliance.Orders);
             answer.AddInt(0);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
         }

@@ -198,6 +198,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Skill1003", 5);
                     NewItem(heroes, "Equip1001", 2);
                     NewItem(heroes, "Equip1002", 2);
+                    NewItem(heroes, ALLIANCE_ORDER, 20);
                 }
                 return heroes;
             }
@@ -324,6 +325,8 @@ namespace GameServerStandIn
             switch (sub)
             {
                 case ITEM_USE:
+                    if (UseAllianceItem(session, heroes, item, config, amount))
+                        break;
                     Fragment fragment;
                     if (!Fragments.TryGetValue(config, out fragment))
                     {

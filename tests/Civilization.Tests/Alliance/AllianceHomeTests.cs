@@ -80,13 +80,13 @@ namespace Civilization.Tests.Alliance
             return alliance;
         }
 
-        /// <summary>The HUD's alliance button opens the home; then one of its buttons.</summary>
+        /// <summary>The HUD's alliance button opens the home; then one of its buttons (a path under the home, or one of its row of buttons).</summary>
         public static void OpenFromHome(RunningGame game, string button)
         {
             if (!Open(Home))
                 Social.Hud.Click(game, Button);
             Assert.True(game.FramesUntil(() => Open(Home), 100), game.Tree("UICamera"));
-            game.Run("click " + Home + "/Main/Btns/BtnGroup/" + button);
+            game.Run("click " + Home + (button.Contains("/") ? "/" : "/Main/Btns/BtnGroup/") + button);
         }
 
         /// <summary>The leader dismisses the alliance and the panels close.</summary>
