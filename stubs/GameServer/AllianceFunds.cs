@@ -24,8 +24,6 @@ namespace GameServerStandIn
     /// </summary>
     public partial class ServerWorld
     {
-        // The item a member gives its alliance (MaterialInfoService's "AllianceOrder").
-        public const string ALLIANCE_ORDER = "AllianceOrder";
         public const int HUNTS_A_DAY = 3;
         public const int HUNTS_A_WEEK = 10;
         // The right to manage the alliance's buildings (EAllianceRight.GUILD_AUZ_MANAGE_GUILD_BUILD).
@@ -48,7 +46,7 @@ namespace GameServerStandIn
         /// </summary>
         private bool UseAllianceItem(GameSession session, ServerHeroes heroes, ServerViewObj item, string config, int amount)
         {
-            if (config != ALLIANCE_ORDER)
+            if (config != ALLIANCE_ORDER_ITEM)
                 return false;
             ServerAlliance alliance = AllianceOf(session.Role);
             if (alliance == null)

@@ -25,8 +25,8 @@ namespace GameServerStandIn
 
     /// <summary>
     /// Each order a member has paid for gives its alliance a red packet of a few shares; each
-    /// member claims one share of a packet once, and a claimed share is an alliance order in the
-    /// bag.
+    /// member claims one share of a packet once (what a share holds the client draws from the
+    /// packet's own table).
     /// </summary>
     public partial class ServerWorld
     {
@@ -74,7 +74,6 @@ namespace GameServerStandIn
             if (ok)
             {
                 claimed.Claimed.Add(session.Role);
-                GiveItem(session, ALLIANCE_ORDER, 1);
                 SendPacketPoint(own, session.Role);
             }
             if (claimed == null)

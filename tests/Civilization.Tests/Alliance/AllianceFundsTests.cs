@@ -50,12 +50,13 @@ namespace Civilization.Tests.Alliance
         public void MemberGivesOrdersFromTheDonationBoxAndTheLeaderSpendsThemOnATreasureHunt()
         {
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Coffer", null);
-            int held = Bag().Amount(ServerWorld.ALLIANCE_ORDER);
-            Assert.True(held >= 10, "orders held: " + held);
+            game.Server.World.GiveAllianceOrders(game.Server.World.FindRole(API.Role.Name), 20);
+            int held = Bag().Amount(ServerWorld.ALLIANCE_ORDER_ITEM);
+            Assert.True(held >= 20, "orders held: " + held);
 
             // The bag as the client holds it, then half of it.
             MaterialInfoService bag = API.DataService.Get<MaterialInfoService>();
-            Assert.True(game.FramesUntil(() => bag.GetMaterialCardsByFilterType(100) != null && bag.GetMaterialCardCount(ServerWorld.ALLIANCE_ORDER) == held, 200));
+            Assert.True(game.FramesUntil(() => bag.GetMaterialCardsByFilterType(100) != null && bag.GetMaterialCardCount(ServerWorld.ALLIANCE_ORDER_ITEM) == held, 200));
             AllianceHomeTests.OpenFromHome(game, "Main/BtnContri");
             Assert.True(game.FramesUntil(() => Open(Donate + "/NumSlider"), 100), game.Tree("UICamera"));
             Assert.Contains("\"" + held + "\"", game.Tree(Donate + "/CNumText"));
@@ -64,9 +65,17 @@ namespace Civilization.Tests.Alliance
             Assert.Contains("\"" + given + "\"", game.Tree(Donate + "/CNumText"));
             game.Run("click " + Donate + "/sure");
             Assert.True(game.FramesUntil(() => alliance.Orders == given, 100));
-            Assert.Equal(held - given, Bag().Amount(ServerWorld.ALLIANCE_ORDER));
+            Assert.Equal(held - given, Bag().Amount(ServerWorld.ALLIANCE_ORDER_ITEM));
             Assert.True(game.FramesUntil(() => game.Tree(AllianceHomeTests.Home + "/Main/Info/Contri").Contains("\"" + given + "\""), 100),
                 game.Tree(AllianceHomeTests.Home + "/Main/Info"));
+            // Then the rest, the whole of what is left at the slider's start.
+            AllianceHomeTests.OpenFromHome(game, "Main/BtnContri");
+            Assert.True(game.FramesUntil(() => Open(Donate + "/NumSlider"), 100), game.Tree("UICamera"));
+            Assert.Contains("\"" + (held - given) + "\"", game.Tree(Donate + "/CNumText"));
+            game.Run("click " + Donate + "/sure");
+            Assert.True(game.FramesUntil(() => alliance.Orders == held, 100));
+            Assert.Equal(0, Bag().Amount(ServerWorld.ALLIANCE_ORDER_ITEM));
+            given = held;
 
             // The hunts open in the third era.
             int era = game.Server.World.TrendEra;
@@ -93,7 +102,7 @@ namespace Civilization.Tests.Alliance
         {
             VarStore use = VarStore.CreateVarStore();
             use.AddInt(1);
-            use.AddString(ServerWorld.ALLIANCE_ORDER);
+            use.AddString(ServerWorld.ALLIANCE_ORDER_ITEM);
             use.AddInt(amount);
             use.AddString(string.Empty);
             player.Custom(558, use);
@@ -107,7 +116,9 @@ namespace Civilization.Tests.Alliance
             using (OtherPlayer member = new OtherPlayer(game.Server, "funds-member", "FundsMember"))
             {
                 ServerHeroes bag = game.Server.World.HeroesOf(game.Server.World.FindRole(member.Name));
-                int held = bag.Amount(ServerWorld.ALLIANCE_ORDER);
+                game.Server.World.GiveAllianceOrders(game.Server.World.FindRole(member.Name), 20);
+                int held = bag.Amount(ServerWorld.ALLIANCE_ORDER_ITEM);
+                Assert.Equal(20, held);
                 // In no alliance, the orders stay in the bag.
                 UseOrders(member, 1);
                 Assert.Equal(1, AllianceHomeTests.Ask(leader, 0, "Treasury", "TRE").GetInt(3));
@@ -118,7 +129,7 @@ namespace Civilization.Tests.Alliance
                 UseOrders(member, held + 1);
                 UseOrders(member, held);
                 Assert.True(game.FramesUntil(() => alliance.Orders == held, 100), "orders " + alliance.Orders);
-                Assert.Equal(0, bag.Amount(ServerWorld.ALLIANCE_ORDER));
+                Assert.Equal(0, bag.Amount(ServerWorld.ALLIANCE_ORDER_ITEM));
 
                 // A member without the right to manage the buildings hunts nothing.
                 member.Custom(334, Hunt(1));

@@ -102,7 +102,11 @@ namespace Civilization.Tests.Alliance
                 if (Open(panel + "/UIFrame/btnClose"))
                     game.Run("click " + panel + "/UIFrame/btnClose");
             }
-            Assert.True(game.FramesUntil(() => Open("UICamera/MainPanel(Clone)"), 60), game.Tree("UICamera"));
+            // A role in no alliance that asks for its own is shown the founding panel.
+            game.Frames(10);
+            if (Open("UICamera/CreatAlliancePanel(Clone)/UI/BtnClose"))
+                game.Run("click UICamera/CreatAlliancePanel(Clone)/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => Open("UICamera/MainPanel(Clone)") && !Open("UICamera/CreatAlliancePanel(Clone)"), 60), game.Tree("UICamera"));
         }
 
         [Fact]

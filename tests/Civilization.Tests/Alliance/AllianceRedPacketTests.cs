@@ -43,8 +43,6 @@ namespace Civilization.Tests.Alliance
             {
                 ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Bounty", giver);
                 Paid(giver, "packet-order-1");
-                ServerHeroes bag = game.Server.World.HeroesOf(game.Server.World.FindRole(API.Role.Name));
-                int held = bag.Amount(ServerWorld.ALLIANCE_ORDER);
 
                 Social.Hud.Click(game, HudButton);
                 Assert.True(game.FramesUntil(() => game.Tree(Packets + "/UI/RewardArea/Scroll").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
@@ -53,7 +51,6 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Packets + "/UI/RewardArea/Scroll/Cell(Clone)/imgBg");
                 ServerRedPacket packet = alliance.RedPackets[0];
                 Assert.True(game.FramesUntil(() => packet.Claimed.Count == 1, 100));
-                Assert.Equal(held + 1, bag.Amount(ServerWorld.ALLIANCE_ORDER));
                 Assert.True(game.FramesUntil(() => game.Tree(AllianceHomeTests.Message).Contains("UI_RedPacket_8"), 100), game.Tree("UICamera"));
                 game.Run("click " + AllianceHomeTests.Message + "/hideNode/Bg/Close");
                 Assert.True(game.FramesUntil(() => Open(Packets + "/UI/RewardArea/Scroll/Cell(Clone)/State/Yes"), 60), game.Tree(Packets));
