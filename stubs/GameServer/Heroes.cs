@@ -328,6 +328,8 @@ namespace GameServerStandIn
             switch (sub)
             {
                 case ITEM_USE:
+                    if (UseAllianceItem(session, heroes, item, config, amount))
+                        break;
                     Fragment fragment;
                     if (!Fragments.TryGetValue(config, out fragment))
                     {
