@@ -80,6 +80,7 @@ namespace GameServerStandIn
             { 5, 1, 8, 0 },   // farm plot, empty
             { 6, 2, 9, 0 },   // lumber plot in the locked district
             { 7, 1, 13, 1 },  // market
+            { 8, 1, 6, 1 },   // tavern
         };
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
@@ -102,6 +103,7 @@ namespace GameServerStandIn
         public const string CAPITAL_REC = "player_capital_rec";
         public const int CAPITAL_SILVER = 2;
         public const long START_SILVER = 1000;
+        public const long START_COPPER = 5000;
         public const int TAX_NOW_COST = 50;
         private const int TAXATION_TYPE_BUILDING = 12;
 
@@ -140,6 +142,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK] = OnAreaUnlock;
             ServeTrade();
+            ServePub();
         }
 
         /// <summary>
@@ -209,13 +212,14 @@ namespace GameServerStandIn
                 VarStore row = VarStore.CreateVarStore();
                 row.AddInt(type);
                 row.AddString("CapitalName_" + type);
-                row.AddInt64(type == CAPITAL_SILVER ? START_SILVER : 0);
+                row.AddInt64(type == CAPITAL_SILVER ? START_SILVER : START_COPPER);
                 capital.Rows.Add(row);
             }
             role.Tables[CAPITAL_REC] = capital;
             role.SetProp("ForceCollectCount", VAR_TYPE.VAR_TYPE_INT, 0);
             role.SetProp("NextForceCollectTime", VAR_TYPE.VAR_TYPE_INT64, 0L);
             role.SetProp("MarketExchange", VAR_TYPE.VAR_TYPE_INT, MARKET_RATIO);
+            MakePub(role);
             // The research the role starts with (ScieTech row 1) and its speed bonuses.
             role.SetProp("ScieTechID", VAR_TYPE.VAR_TYPE_INT, FIRST_TECH);
             role.SetProp("STFinishTime", VAR_TYPE.VAR_TYPE_INT64, Now() + FIRST_TECH_SECONDS);
