@@ -36,7 +36,7 @@ namespace GameServerStandIn
         public readonly List<ServerBuilding> Buildings = new List<ServerBuilding>();
         // Plots whose building is being built or upgraded, in the order they were started.
         public readonly List<int> Queue = new List<int>();
-        // District id -> 1 unlocked (districts not listed are locked).
+        // District id -> its state (RegionState: 0 locked, AREA_UNLOCKED unlocked).
         public readonly Dictionary<int, int> Areas = new Dictionary<int, int>();
         // Reserve troops by city resource type (101 infantry, 102 cavalry, 103 archers) -> count.
         public readonly Dictionary<int, long> Reserves = new Dictionary<int, long>();
@@ -61,6 +61,11 @@ namespace GameServerStandIn
         public const int ERROR_BUILD_BUSY = 2007;
         public const int ERROR_AREA_LOCKED = 2008;
         public const int ERROR_TAX_COUNT = 2009;
+        public const int ERROR_AREA_CONDITION = 2013;
+        public const int AREA_UNLOCKED = 2;
+        // The soldiers of the NPC army that guards each locked district (npc_army_conf row 1); an
+        // army that leads as many takes the district.
+        public const int AREA_GUARD_SOLDIERS = 100;
 
         public const int BUILD_QUEUE_LIMIT = 2;
         public const int BUILD_MAX_LEVEL = 5;
@@ -81,6 +86,7 @@ namespace GameServerStandIn
             { 6, 2, 9, 0 },   // lumber plot in the locked district
             { 7, 1, 13, 1 },  // market
             { 8, 1, 6, 1 },   // tavern
+            { 9, 3, 9, 0 },   // lumber plot in the second locked district
         };
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
@@ -141,6 +147,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK] = OnAreaUnlock;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION] = OnCityMigration;
             ServeTrade();
             ServePub();
         }
@@ -173,7 +180,7 @@ namespace GameServerStandIn
                     city = new ServerCity();
                     for (int i = 0; i < CityPlots.GetLength(0); i++)
                     {
-                        city.Areas[CityPlots[i, 1]] = CityPlots[i, 1] == 1 ? 1 : 0;
+                        city.Areas[CityPlots[i, 1]] = CityPlots[i, 1] == 1 ? AREA_UNLOCKED : 0;
                         if (CityPlots[i, 3] > 0)
                             city.Buildings.Add(new ServerBuilding { Chunk = CityPlots[i, 0], Area = CityPlots[i, 1], Type = CityPlots[i, 2], Level = CityPlots[i, 3] });
                     }
@@ -582,7 +589,7 @@ namespace GameServerStandIn
                 return;
             }
             int area;
-            if (!city.Areas.TryGetValue(CityPlots[plot, 1], out area) || area != 1)
+            if (!city.Areas.TryGetValue(CityPlots[plot, 1], out area) || area != AREA_UNLOCKED)
             {
                 SendError(session, ERROR_AREA_LOCKED);
                 return;
@@ -712,6 +719,40 @@ namespace GameServerStandIn
                 ChangeProp(session, "NextTaxationTime", VAR_TYPE.VAR_TYPE_INT64, Now() + TAX_WAIT_SECONDS);
         }
     
+        /// <summary>
+        /// 123, 1 with a district: the district, the army sent against its guard, the city's uid
+        /// (ChooseArmyLogicInnerCity). A formed army of the role that leads AREA_GUARD_SOLDIERS takes
+        /// the locked district: the city's UnlockAreaRec marks it unlocked.
+        /// </summary>
+        private void OnCityMigration(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != 1 || args.GetVar(1).GetVarType() != VAR_TYPE.VAR_TYPE_INT)
+            {
+                Console.WriteLine("GameServer: city migration request " + args.GetInt(0) + " not served");
+                return;
+            }
+            ServerCity city = CityOf(session.Role);
+            int area = args.GetInt(1);
+            int state;
+            if (args.GetString(3) != city.Uid || !city.Areas.TryGetValue(area, out state) || state != 0)
+            {
+                SendError(session, ERROR_AREA_LOCKED);
+                return;
+            }
+            ServerViewObj army = ArmiesOf(session.Role).Find(args.GetString(2));
+            if (army == null || army.GetString("ChiefUID").Length == 0 || army.GetInt("SoldierCountMax") < AREA_GUARD_SOLDIERS)
+            {
+                SendError(session, ERROR_AREA_CONDITION);
+                return;
+            }
+            city.Areas[area] = AREA_UNLOCKED;
+            int row = new List<int>(city.Areas.Keys).IndexOf(area);
+            VarStore values = VarStore.CreateVarStore();
+            values.AddInt(area);
+            values.AddInt(AREA_UNLOCKED);
+            SendCityTable(session, city, "UnlockAreaRec", RECOP_SET_ROW, row, values);
+        }
+
         /// <summary>
         /// The silver the next forced collection costs: none for a free one after its wait,
         /// FORCE_NOW_COST for a free one within it, then each import's price; -1 when none is left.
