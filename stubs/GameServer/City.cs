@@ -87,6 +87,7 @@ namespace GameServerStandIn
             { 7, 1, 13, 1 },  // market
             { 8, 1, 6, 1 },   // tavern
             { 9, 3, 9, 0 },   // lumber plot in the second locked district
+            { 55, 1, 55, 2 }, // shipyard, whose second level opens the sea trade
         };
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
@@ -150,6 +151,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION] = OnCityMigration;
             ServeTrade();
             ServePub();
+            ServeSeaTrade();
         }
 
         /// <summary>

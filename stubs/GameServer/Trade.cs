@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the main city's market (message 110, answered on 218): the
 // black market's goods (the city's MarketRec, refreshed for silver) and the exchange of one
-// resource for another at the role's rate.
+// resource for another at the role's rate; the sea trade's routes to the trade houses (message
+// 140, answered on 239).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -43,7 +44,51 @@ namespace GameServerStandIn
         private const int TRADE_SUB_EXCHANGE = 3;
         private const int TRADE_ANSWER_EXCHANGE = 1;
 
+        // The trade houses of the world (TradeHouseBaseData: trade id) and the tasks each offers a
+        // day (its Count).
+        public static readonly int[,] TradeHouses = { { 1, 5 } };
+        // The sea trade tasks a role may complete a day.
+        public const int SEA_TRADE_DAILY = 10;
+        private const int SEA_TRADE_QUERY_INNER_CITY = 8;
+
         partial void ServeTrade();
+        partial void ServeSeaTrade();
+
+        partial void ServeSeaTrade()
+        {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE] = OnTradeHouse;
+        }
+
+        /// <summary>
+        /// 140, 8: the sea trade's routes. Answers 239: 8, the tasks done today, the day's most,
+        /// 0, the routes, then each route's trade house, tasks left and its most; then no
+        /// proclaimed house (0, 0, 0, "").
+        /// </summary>
+        private void OnTradeHouse(GameSession session, VarStore args)
+        {
+            if (args.GetInt(0) != SEA_TRADE_QUERY_INNER_CITY)
+            {
+                Console.WriteLine("GameServer: trade house request " + args.GetInt(0) + " not served");
+                return;
+            }
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(SEA_TRADE_QUERY_INNER_CITY);
+            answer.AddInt(0);
+            answer.AddInt(SEA_TRADE_DAILY);
+            answer.AddInt(0);
+            answer.AddInt(TradeHouses.GetLength(0));
+            for (int i = 0; i < TradeHouses.GetLength(0); i++)
+            {
+                answer.AddInt(TradeHouses[i, 0]);
+                answer.AddInt(TradeHouses[i, 1]);
+                answer.AddInt(TradeHouses[i, 1]);
+            }
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddInt(0);
+            answer.AddWideStr(string.Empty);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, answer);
+        }
 
         partial void ServeTrade()
         {

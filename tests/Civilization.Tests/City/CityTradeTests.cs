@@ -2,6 +2,8 @@ using System;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -164,6 +166,28 @@ namespace Civilization.Tests.City
             game.Run("click " + Market + "Close");
             game.Frames(2);
             Assert.DoesNotContain("MarketPanel", game.Tree("UICamera"));
+        }
+
+        private const string SeaTrade = "UICamera/SeaborneTradePanel(Clone)/";
+
+        /// <summary>
+        /// The shipyard's sea trade: the trade houses' routes with the tasks they offer; a route's
+        /// button sets off for its trade house and closes the panel.
+        /// </summary>
+        [Fact]
+        public void SeaTradeRoutesFromTheShipyard()
+        {
+            EnterCity();
+            string menu = TapBuilding("Build_55_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 20) + "/Bg");
+            string list = SeaTrade + "FF/GPList/GPScroll";
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("BtnFun"), 60), game.Tree("UICamera"));
+            Assert.Equal(ServerWorld.TradeHouses.GetLength(0), game.Tree(list).Split("Cell(Clone)").Length - 1);
+            SearborneTradeDataService data = API.DataService.Get<SearborneTradeDataService>();
+            Assert.Equal(ServerWorld.SEA_TRADE_DAILY, data.mInnerTradeData.maxCount);
+            Assert.Equal(ServerWorld.TradeHouses[0, 1], data.mInnerTradeData.perDataList[0].remainCount);
+            game.Run("click " + list + "/Cell(Clone)/BtnFun");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("SeaborneTradePanel(Clone)"), 30));
         }
 
         private static void Send(int msg, params object[] values)
