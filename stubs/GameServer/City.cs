@@ -84,9 +84,10 @@ namespace GameServerStandIn
             { 4, 1, 16, 1 },  // technology centre
             { 5, 1, 8, 0 },   // farm plot, empty
             { 6, 2, 9, 0 },   // lumber plot in the locked district
-            { 7, 1, 13, 1 },  // market
-            { 8, 1, 6, 1 },   // tavern
+            { 7, 1, 3, 1 },   // cavalry reserve camp
+            { 8, 1, 13, 1 },  // market
             { 9, 3, 9, 0 },   // lumber plot in the second locked district
+            { 10, 1, 6, 1 },  // tavern
             { 55, 1, 55, 2 }, // shipyard, whose second level opens the sea trade
         };
 
@@ -148,7 +149,6 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE] = OnBuilding;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK] = OnAreaUnlock;
-            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION] = OnCityMigration;
             ServeTrade();
             ServePub();
             ServeSeaTrade();
@@ -722,17 +722,12 @@ namespace GameServerStandIn
         }
     
         /// <summary>
-        /// 123, 1 with a district: the district, the army sent against its guard, the city's uid
-        /// (ChooseArmyLogicInnerCity). A formed army of the role that leads AREA_GUARD_SOLDIERS takes
-        /// the locked district: the city's UnlockAreaRec marks it unlocked.
+        /// 123, 1 with a district (CityMove.cs hands it on): the district, the army sent against its
+        /// guard, the city's uid (ChooseArmyLogicInnerCity). A formed army of the role that leads
+        /// AREA_GUARD_SOLDIERS takes the locked district: the city's UnlockAreaRec marks it unlocked.
         /// </summary>
-        private void OnCityMigration(GameSession session, VarStore args)
+        private void UnlockDistrict(GameSession session, VarStore args)
         {
-            if (args.GetInt(0) != 1 || args.GetVar(1).GetVarType() != VAR_TYPE.VAR_TYPE_INT)
-            {
-                Console.WriteLine("GameServer: city migration request " + args.GetInt(0) + " not served");
-                return;
-            }
             ServerCity city = CityOf(session.Role);
             int area = args.GetInt(1);
             int state;

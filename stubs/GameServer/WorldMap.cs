@@ -31,6 +31,7 @@ namespace GameServerStandIn
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
+            ServeCityMove();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -125,6 +126,9 @@ namespace GameServerStandIn
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRID:
                     SendGridInfo(session, args.GetInt(1), args.GetInt(2));
                     break;
+                case WorldSceneService.CS_SUB_MSG_MARCH:
+                    OnMarch(session, args);
+                    break;
                 case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
                     VarStore versions = VarStore.CreateVarStore();
                     versions.AddInt(WorldSceneService.SC_SUB_MSG_BYTE_FILE_VERSION);
@@ -136,7 +140,8 @@ namespace GameServerStandIn
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, versions);
                     break;
                 default:
-                    Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
+                    if (!CityWarMap(session, args))
+                        Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
                     break;
             }
         }
@@ -144,7 +149,8 @@ namespace GameServerStandIn
         /// <summary>
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
-        /// then the players (alliance index, name, uid) and the cities in the range as buildings
+        /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
+        /// the asking role's) and the cities in the range as buildings
         /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
         /// state, peace end, abandon time).
         /// </summary>
@@ -156,10 +162,14 @@ namespace GameServerStandIn
             int bottom = y + h / 2;
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
+            List<string> alliances = new List<string>();
             foreach (WorldCity city in cities)
             {
                 if (!players.Contains(city.Owner))
                     players.Add(city.Owner);
+                string alliance = PropString(city.Owner, "GuildName");
+                if (alliance.Length > 0 && !alliances.Contains(alliance))
+                    alliances.Add(alliance);
             }
 
             VarStore answer = VarStore.CreateVarStore();
@@ -168,7 +178,7 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(players.Count);
-            answer.AddInt(0);
+            answer.AddInt(alliances.Count);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(0);
@@ -178,9 +188,16 @@ namespace GameServerStandIn
             answer.AddInt(0);
             foreach (ServerRole player in players)
             {
-                answer.AddInt(0);
+                answer.AddInt(alliances.IndexOf(PropString(player, "GuildName")) + 1);
                 answer.AddWideStr(player.Name);
                 answer.AddString(player.Ident.ToString());
+            }
+            foreach (string alliance in alliances)
+            {
+                ServerRole member = players.Find(r => PropString(r, "GuildName") == alliance);
+                answer.AddWideStr(alliance);
+                answer.AddWideStr(PropString(member, "GuildShort"));
+                answer.AddInt((int)(alliance == PropString(session.Role, "GuildName") ? TileAds.GRID_BELONG_ALLIANCE : TileAds.GRID_BELONG_NEUTRAL_ALLIANCE));
             }
             foreach (WorldCity city in cities)
             {
@@ -190,11 +207,12 @@ namespace GameServerStandIn
                 answer.AddInt(city.Level);
                 answer.AddInt((int)(city.Main ? WorldBuildInfo.eCitySort.MainCity : WorldBuildInfo.eCitySort.SubCity));
                 answer.AddInt(0);
-                answer.AddInt(100);
+                CityWarState war = CityWar(city.X, city.Y);
+                answer.AddInt(DurabilityPercent(city.X, city.Y));
                 answer.AddWideStr(city.Name);
-                answer.AddInt64(0);
-                answer.AddInt((int)WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL);
-                answer.AddInt64(0);
+                answer.AddInt64(war.DeclareEnd);
+                answer.AddInt((int)war.Shield);
+                answer.AddInt64(war.ShieldEnd);
                 answer.AddInt64(0);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
@@ -214,10 +232,11 @@ namespace GameServerStandIn
             answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
             answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
-            answer.AddInt(city != null ? 100 : 0);
-            answer.AddInt(city != null ? 100 : 0);
-            answer.AddInt64(0);
-            answer.AddInt64(0);
+            CityWarState war = CityWar(x, y);
+            answer.AddInt(city != null ? war.Durability : 0);
+            answer.AddInt(city != null ? CITY_DURABILITY : 0);
+            answer.AddInt64(city != null ? war.ShieldEnd : 0);
+            answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(0);
