@@ -1,5 +1,7 @@
 // Stand-in for the game's server: the offices of the role's city and the heroes appointed to them
-// (messages 706 and 707).
+// (messages 706 and 707), and the events an officer handles for copper and the gift it brings
+// back (708 and 709).
+using System;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using SysUtils;
@@ -24,8 +26,24 @@ namespace GameServerStandIn
             { (int)HeroAssistDef.OfficerType.OT_WARCRAFT, 0 },
         };
 
+        public const int ERROR_EVENT = 7006;
+
+        // The events an officer may handle, as AJEvent lists them: id, seconds it takes, the copper
+        // it costs, and the crop it brings back.
+        public static readonly int[,] AssistEvents =
+        {
+            { 1, 2, 100, 200 },
+            { 2, 2, 50, 100 },
+        };
+        private const string EVENT_REC = "EventRec";
+        private const int AJ_NONE = 0;
+        private const int AJ_ACCEPT = 1;
+        private const int AJ_OVER_WAITGIFT = 2;
+
         partial void ServeAssist()
         {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_PROC_EVENT] = OnProcEvent;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_DRAW_AJEVENT_GIFT] = OnDrawEventGift;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE] = OnTakeOffice;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE] = OnRelieve;
         }
@@ -58,7 +76,18 @@ namespace GameServerStandIn
                 hero.SetProp("CurOfficer", VAR_TYPE.VAR_TYPE_INT, 0);
                 hero.SetProp("SumState", VAR_TYPE.VAR_TYPE_INT, (int)HeroAssistDef.SumState.SS_NONE);
                 hero.Tables["AssistSkillRec"] = new ServerTable { Cols = 2 };
-                hero.Tables["EventRec"] = new ServerTable { Cols = 1 };
+                ServerTable events = new ServerTable { Cols = 1 };
+                for (int i = 0; i < AssistEvents.GetLength(0); i++)
+                {
+                    VarStore row = VarStore.CreateVarStore();
+                    row.AddInt(AssistEvents[i, 0]);
+                    events.Rows.Add(row);
+                }
+                hero.Tables[EVENT_REC] = events;
+                hero.SetProp("AJState", VAR_TYPE.VAR_TYPE_INT, AJ_NONE);
+                hero.SetProp("CurEventID", VAR_TYPE.VAR_TYPE_INT, 0);
+                hero.SetProp("EndEventTime", VAR_TYPE.VAR_TYPE_INT64, 0L);
+                hero.SetProp("AJGiftInfo", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
             }
         }
 
@@ -127,6 +156,85 @@ namespace GameServerStandIn
             SetCell(role, OFFICER_REC, row, 2, VAR_TYPE.VAR_TYPE_INT, 0);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "CurOfficer", VAR_TYPE.VAR_TYPE_INT, 0);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SumState", VAR_TYPE.VAR_TYPE_INT, (int)HeroAssistDef.SumState.SS_NONE);
+        }
+
+        private static int EventRow(int id)
+        {
+            for (int i = 0; i < AssistEvents.GetLength(0); i++)
+            {
+                if (AssistEvents[i, 0] == id)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// 708: the hero's view index, the row of its EventRec. A hero in office with no event
+        /// running takes the event for its copper: AJState 1 with the event and its end; when it
+        /// ends, AJState 2 and the gift it brings (AJGiftInfo).
+        /// </summary>
+        private void OnProcEvent(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            ServerViewObj hero = HeroesOf(role).Heroes.Find(h => h.Index == args.GetInt(0));
+            int row = args.GetInt(1);
+            ServerTable events;
+            if (hero == null || hero.GetInt("CurOfficer") == 0 || hero.GetInt("AJState") != AJ_NONE
+                || !hero.Tables.TryGetValue(EVENT_REC, out events) || row < 0 || row >= events.Rows.Count)
+            {
+                SendError(session, ERROR_EVENT);
+                return;
+            }
+            int kind = EventRow(events.Rows[row].GetInt(0));
+            if (kind < 0 || !PayCapital(role, 1, AssistEvents[kind, 2]))
+            {
+                SendError(session, ERROR_RESOURCE_LACK);
+                return;
+            }
+            int view = DataViewNameDefine.VIEWPORT_HERO;
+            long end = Now() + AssistEvents[kind, 1];
+            ChangeViewProp(session, view, hero, "CurEventID", VAR_TYPE.VAR_TYPE_INT, AssistEvents[kind, 0]);
+            ChangeViewProp(session, view, hero, "EndEventTime", VAR_TYPE.VAR_TYPE_INT64, end);
+            ChangeViewProp(session, view, hero, "AJState", VAR_TYPE.VAR_TYPE_INT, AJ_ACCEPT);
+            System.Threading.Timer timer = null;
+            timer = new System.Threading.Timer(state =>
+            {
+                lock (mLock)
+                {
+                    try
+                    {
+                        ChangeViewProp(session, view, hero, "AJGiftInfo", VAR_TYPE.VAR_TYPE_STRING, "ResCrop:" + AssistEvents[kind, 3]);
+                        ChangeViewProp(session, view, hero, "AJState", VAR_TYPE.VAR_TYPE_INT, AJ_OVER_WAITGIFT);
+                    }
+                    catch (Exception e) when (e is System.IO.IOException || e is ObjectDisposedException || e is InvalidOperationException)
+                    {
+                        // The client has gone; the hero shows its gift when it comes back.
+                    }
+                }
+                timer.Dispose();
+            });
+            timer.Change(AssistEvents[kind, 1] * 1000 + 50, System.Threading.Timeout.Infinite);
+        }
+
+        /// <summary>
+        /// 709: the hero's view index. A hero back from its event gives the role the crop it
+        /// brought, and is free for the next event.
+        /// </summary>
+        private void OnDrawEventGift(GameSession session, VarStore args)
+        {
+            ServerViewObj hero = HeroesOf(session.Role).Heroes.Find(h => h.Index == args.GetInt(0));
+            if (hero == null || hero.GetInt("AJState") != AJ_OVER_WAITGIFT)
+            {
+                SendError(session, ERROR_EVENT);
+                return;
+            }
+            int kind = EventRow(hero.GetInt("CurEventID"));
+            if (kind >= 0)
+                SetResource(session, 1, ResourceOf(session.Role, 1) + AssistEvents[kind, 3]);
+            int view = DataViewNameDefine.VIEWPORT_HERO;
+            ChangeViewProp(session, view, hero, "AJGiftInfo", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
+            ChangeViewProp(session, view, hero, "CurEventID", VAR_TYPE.VAR_TYPE_INT, 0);
+            ChangeViewProp(session, view, hero, "AJState", VAR_TYPE.VAR_TYPE_INT, AJ_NONE);
         }
     }
 }
