@@ -54,6 +54,24 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// The medals the role shows.
+        /// </summary>
+        private static List<string> MedalsShown(ServerRole role)
+        {
+            List<string> shown = new List<string>();
+            ServerTable medals;
+            if (role.Tables.TryGetValue(MEDAL_TABLE, out medals))
+            {
+                foreach (VarStore row in medals.Rows)
+                {
+                    if (row.GetShort(MEDAL_SHOWN_COL) == 1)
+                        shown.Add(row.GetString(0));
+                }
+            }
+            return shown;
+        }
+
+        /// <summary>
         /// 348: the sub-message and a medal of the role's. Shown, while fewer than MedalMax are, it
         /// counts in MedalCur and its buff is on the lord; taken off, both go. The medal's row
         /// follows (on_record_grid).

@@ -543,7 +543,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 125: 2 asks for a role's profile by name (220: 2, then the profile as
-        /// RoleInfoPanelService reads it); 3 reports a role (name, kind, text, quoted text), kept in
+        /// RoleInfoPanelService reads it, and the medals it shows, as OtherLordPanelService reads
+        /// them); 3 reports a role (name, kind, text, quoted text), kept in
         /// Reports.
         /// </summary>
         private void OnPlayer(GameSession session, VarStore args)
@@ -569,7 +570,7 @@ namespace GameServerStandIn
             answer.AddInt(PLAYER_INFO);
             answer.AddWideStr(PropString(other, "GuildName"));
             answer.AddWideStr(other.Name);
-            answer.AddInt(PropInt(other, "PlayerNobility"));
+            answer.AddInt(NobilityOf(other));
             answer.AddInt(PropInt(other, "Prestige"));
             // lands, sub-cities and extra cities: held and allowed
             for (int i = 0; i < 6; i++)
@@ -586,6 +587,10 @@ namespace GameServerStandIn
             answer.AddInt(PropInt(other, "HeadFrameID"));
             answer.AddWideStr(string.Empty);
             answer.AddInt(0);
+            List<string> medals = MedalsShown(other);
+            answer.AddInt64(medals.Count);
+            foreach (string medal in medals)
+                answer.AddString(medal);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, answer);
         }
 
