@@ -111,6 +111,10 @@ namespace GameServerStandIn
             ServeAlliance();
             ServeAssist();
             ServeTrend();
+            ServeMarch();
+            ServeTroops();
+            ServeArena();
+            ServeChallenge();
         }
 
         partial void ServeAccount();
@@ -125,6 +129,14 @@ namespace GameServerStandIn
         partial void ServeAlliance();
         partial void ServeAssist();
         partial void ServeTrend();
+        partial void ServeMarch();
+        partial void ServeTroops();
+        partial void ServeArena();
+        partial void ServeChallenge();
+        // Before the role's object goes to the client, its challenges (Challenge.cs).
+        partial void ChallengeEntering(ServerRole role);
+        // Once the client has taken the role in, its challenges are open (Challenge.cs).
+        partial void ChallengeReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -136,6 +148,9 @@ namespace GameServerStandIn
         partial void WorldMapEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
+        // Before the role's object goes to the client, its marches' tables (March.cs).
+        partial void MarchEntering(ServerRole role);
+        partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         partial void EnterViews(GameSession session);
@@ -213,6 +228,7 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        ChallengeReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -362,6 +378,9 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
+            MarchEntering(role);
+            TroopsEntering(role);
+            ChallengeEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
