@@ -200,6 +200,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Equip1002", 2);
                     NewItem(heroes, "Medal1001", 2);
                     NewItem(heroes, "Medal1002", 1);
+                    NewItem(heroes, "Up1001", 2);
                 }
                 return heroes;
             }
@@ -357,7 +358,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 302: the sub-message, then its values. 1 (LevelUpSubUI): hero, capital type, experience
+        /// 302: the sub-message, then its values. 0 (HeroCardAdvancePanel): an advance, see
+        /// HeroGrowth.cs. 1 (LevelUpSubUI): hero, capital type, experience
         /// card, amount; the cards are spent and their experience raises the hero's level, up to
         /// its BreachLevel. 2 (HeroSkillUpPanel): hero, skill, card, amount; the skill-up cards of
         /// the hero's colour that its skill's level takes are spent and the skill goes up a level,
@@ -369,6 +371,11 @@ namespace GameServerStandIn
             if (sub == CULTIVATE_TRAIN)
             {
                 OnHeroTrain(session, args);
+                return;
+            }
+            if (sub == CULTIVATE_STAGE_UP)
+            {
+                OnHeroStageUp(session, args);
                 return;
             }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)

@@ -1170,9 +1170,9 @@ namespace Civilization.GameLogic.UI
         }
         /// <summary>
         /// Context is appended only when the event holds just the clicked General, so a
-        /// re-dispatched event is not extended twice. The tab index followed by the list it came
-        /// from are added: 2 for the handbook, 0 for owned heroes. Other tabs pass the event on
-        /// unchanged.
+        /// re-dispatched event is not extended twice. The card's source (HeroCardPhoto.Type)
+        /// followed by the list it came from are added: ILLUSTRATED for the handbook, HERO_LIST for
+        /// owned heroes. Other tabs pass the event on unchanged.
         /// </summary>
         void OnRecivedEvent(Launch.Event.BubbleEventBase bEvent)
         {
@@ -1186,7 +1186,7 @@ namespace Civilization.GameLogic.UI
                 }
                 else if (TabState == TabType.GENERALTAB)
                 {
-                    e.data.AddInt(0);
+                    e.data.AddInt((int)HeroCardPhoto.Type.HERO_LIST);
                     e.data.AddObject((object)mHavingGeneralList);
                 }
             }

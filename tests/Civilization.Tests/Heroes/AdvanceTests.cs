@@ -1,0 +1,83 @@
+using System.Linq;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Heroes
+{
+    /// <summary>
+    /// Job 15, a hero's advance: the card of a hero from the bag's hero list offers it; the advance
+    /// panel names the hero's advance card and how many the bag holds, and its confirm (302, 0)
+    /// spends one and raises the hero a stage on the server, which the card shown after it (402)
+    /// and the client's hero agree on. An advance without its card is refused.
+    /// </summary>
+    [Collection("Game")]
+    public class AdvanceTests
+    {
+        private const string Advance = "UICamera/HeroCardAdvancePanel(Clone)";
+
+        private readonly RunningGame mGame;
+
+        public AdvanceTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        private static void StageUp(string hero, string card)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(0);
+            args.AddString(hero);
+            args.AddString(card);
+            args.AddInt(1);
+            Helper.Net.SendCustom(302, args);
+        }
+
+        [Fact]
+        public void TheAdvanceSpendsTheHerosCardAndRaisesItsStage()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = held.Heroes.First(h => h.GetString("Config") == "Hero1001");
+            string uid = hero.GetString("UniqueID");
+            int stage = hero.GetInt("Stage");
+            int cards = held.Amount("Up1001");
+            Assert.True(cards >= 1 && stage < hero.GetInt("Color"));
+
+            BagTests.OpenBag(mGame, 0, "Hero1001");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1").Contains("Advanced [button]"), 60));
+            mGame.Run("click " + GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Advanced");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Advance).Contains("ExpendNum \"1/" + cards + "\""), 30));
+
+            mGame.Run("click " + Advance + "/BtnSure");
+            Assert.True(mGame.FramesUntil(() => hero.GetInt("Stage") == stage + 1, 60));
+            Assert.Equal(cards - 1, held.Amount("Up1001"));
+            // The card shown after it, and the client's hero, at the new stage.
+            BagTests.CloseNewHeroCard(mGame);
+            Assert.Equal(stage + 1, API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).nStage);
+            Assert.False(API.UIService.StateRunning<HeroCardAdvancePanelService>());
+            GrowthTests.CloseCard(mGame);
+
+            // Without its own card a hero does not advance: Hero1002's is not in the bag, and
+            // Hero1001's is not Hero1002's.
+            ServerViewObj other = held.Heroes.FirstOrDefault(h => h.GetString("Config") == "Hero1002");
+            if (other == null)
+            {
+                API.DataService.Get<MaterialInfoService>().SendUseItem("Frag1002", 10, string.Empty);
+                Assert.True(mGame.FramesUntil(() => held.Heroes.Any(h => h.GetString("Config") == "Hero1002"), 60));
+                BagTests.CloseNewHeroCard(mGame);
+                other = held.Heroes.First(h => h.GetString("Config") == "Hero1002");
+            }
+            Assert.Equal(0, held.Amount("Up1002"));
+            StageUp(other.GetString("UniqueID"), "Up1002");
+            StageUp(other.GetString("UniqueID"), "Up1001");
+            mGame.Frames(20);
+            Assert.Equal(0, other.GetInt("Stage"));
+            Assert.Equal(cards - 1, held.Amount("Up1001"));
+        }
+    }
+}
