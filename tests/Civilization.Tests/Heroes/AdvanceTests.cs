@@ -13,12 +13,15 @@ namespace Civilization.Tests.Heroes
     /// Job 15, a hero's advance: the card of a hero from the bag's hero list offers it; the advance
     /// panel names the hero's advance card and how many the bag holds, and its confirm (302, 0)
     /// spends one and raises the hero a stage on the server, which the card shown after it (402)
-    /// and the client's hero agree on. An advance without its card is refused.
+    /// and the client's hero agree on. An advance without its card is refused. Job 14, where to
+    /// get an item: the advance panel's tip tells where the card comes from (AcquiringWayPanel),
+    /// and its go-to opens the pub that recruits it.
     /// </summary>
     [Collection("Game")]
     public class AdvanceTests
     {
         private const string Advance = "UICamera/HeroCardAdvancePanel(Clone)";
+        private const string Way = "UICamera/AcquiringWayPanel(Clone)";
 
         private readonly RunningGame mGame;
 
@@ -37,6 +40,35 @@ namespace Civilization.Tests.Heroes
             Helper.Net.SendCustom(302, args);
         }
 
+        private void OpenAdvance()
+        {
+            BagTests.OpenBag(mGame, 0, "Hero1001");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1").Contains("Advanced [button]"), 60));
+            mGame.Run("click " + GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Advanced");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Advance).Contains("ExpendNum \"1/"), 30));
+        }
+
+        [Fact]
+        public void TheAdvancePanelsTipTellsWhereTheCardComesFromAndGoesThere()
+        {
+            BagTests.InGame(mGame);
+            OpenAdvance();
+            Assert.Contains("ExpendName \"HeroSuit_1001Upgrade3001\"", mGame.Tree(Advance));
+            mGame.Run("click " + Advance + "/tips/Btn");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Way).Contains("Text \"Hero1001_GetWayDesc\""), 30));
+            mGame.Run("click " + Way + "/Area/UnlockInfo/BtnGo");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("PubRecruitPanel(Clone)"), 30));
+
+            mGame.Run("click UICamera/PubRecruitPanel(Clone)/Frame/Close");
+            mGame.Run("click " + Way + "/Area/Close");
+            mGame.Run("click " + Advance + "/BtnCannel");
+            Assert.False(API.UIService.StateRunning<PubRecruitPanelService>());
+            Assert.False(API.UIService.StateRunning<AcquiringWayPanelService>());
+            Assert.False(API.UIService.StateRunning<HeroCardAdvancePanelService>());
+            GrowthTests.CloseCard(mGame);
+        }
+
         [Fact]
         public void TheAdvanceSpendsTheHerosCardAndRaisesItsStage()
         {
@@ -47,11 +79,8 @@ namespace Civilization.Tests.Heroes
             int cards = held.Amount("Up1001");
             Assert.True(cards >= 1 && stage < hero.GetInt("Color"));
 
-            BagTests.OpenBag(mGame, 0, "Hero1001");
-            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1").Contains("Advanced [button]"), 60));
-            mGame.Run("click " + GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Advanced");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Advance).Contains("ExpendNum \"1/" + cards + "\""), 30));
+            OpenAdvance();
+            Assert.Contains("ExpendNum \"1/" + cards + "\"", mGame.Tree(Advance));
 
             mGame.Run("click " + Advance + "/BtnSure");
             Assert.True(mGame.FramesUntil(() => hero.GetInt("Stage") == stage + 1, 60));
