@@ -18,10 +18,30 @@ namespace GameServerStandIn
             { "Hero1002", "Up1002" },
         };
 
+        // What each stage a hero reaches adds to its attack, defence, development and policy
+        // (Config/Xml/HeroStage.json: every stage's pack is row 2 of Config/Xml/HeroPropPack.json).
+        private static readonly float[] StageAdds = { 10, 8, 5, 5 };
+
+        /// <summary>
+        /// A hero's stats at a level and stage: each is its initial value and what is added to it
+        /// (the stat's Add, as the hero card's stat details take it apart): the growth pack for
+        /// each level past the first and the stage pack for each stage.
+        /// </summary>
+        private static void SetStats(GameSession session, ServerViewObj hero, int level, int stage)
+        {
+            for (int i = 0; i < GrowthStats.Length; i++)
+            {
+                float init = hero.Props[GrowthStats[i] + "Init"].GetFloat();
+                float add = GrowthAdds[i] * (level - 1) + StageAdds[i] * stage;
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, GrowthStats[i] + "Add", VAR_TYPE.VAR_TYPE_FLOAT, add);
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, GrowthStats[i], VAR_TYPE.VAR_TYPE_FLOAT, init + add);
+            }
+        }
+
         /// <summary>
         /// 302: 0, the hero, the advance card, 1. A hero below its top stage (its Color) that the
-        /// card is for, with the card in the bag, spends it and goes up a stage; answered by 402
-        /// (0, the stage). Anything else changes nothing.
+        /// card is for, with the card in the bag, spends it and goes up a stage, which adds the
+        /// stage pack to its stats; answered by 402 (0, the stage). Anything else changes nothing.
         /// </summary>
         private void OnHeroStageUp(GameSession session, VarStore args)
         {
@@ -48,6 +68,7 @@ namespace GameServerStandIn
                 return;
             }
             SpendItem(session, heroes, item, 1);
+            SetStats(session, hero, hero.GetInt("Level"), stage + 1);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "Stage", VAR_TYPE.VAR_TYPE_INT, stage + 1);
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(CULTIVATE_STAGE_UP);

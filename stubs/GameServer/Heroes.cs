@@ -536,7 +536,7 @@ namespace GameServerStandIn
         /// <summary>
         /// Adds experience: each time it reaches the level's MaxExp the hero goes up a level, until
         /// its BreachLevel, where it keeps at most that level's MaxExp. Each level adds the growth
-        /// pack to the hero's stats.
+        /// pack to the hero's stats (SetStats).
         /// </summary>
         private static void GainExp(GameSession session, ServerViewObj hero, long exp)
         {
@@ -553,11 +553,7 @@ namespace GameServerStandIn
             int view = DataViewNameDefine.VIEWPORT_HERO;
             ChangeViewProp(session, view, hero, "Exp", VAR_TYPE.VAR_TYPE_INT64, have);
             ChangeViewProp(session, view, hero, "MaxExp", VAR_TYPE.VAR_TYPE_INT64, LevelExp(level));
-            for (int i = 0; i < GrowthStats.Length; i++)
-            {
-                float init = hero.Props[GrowthStats[i] + "Init"].GetFloat();
-                ChangeViewProp(session, view, hero, GrowthStats[i], VAR_TYPE.VAR_TYPE_FLOAT, init + GrowthAdds[i] * (level - 1));
-            }
+            SetStats(session, hero, level, hero.GetInt("Stage"));
             ChangeViewProp(session, view, hero, "Level", VAR_TYPE.VAR_TYPE_INT, level);
         }
     }

@@ -12,11 +12,11 @@ namespace Civilization.Lanuch.Serializer
         [SerializeField]
         private int mTargetStage;
         [SerializeField]
-        private int mConfigID;
+        private string mConfigID;
 
         public string AddPropsID { get { return mAddPropsID; } }
         public int ConsumeMoney { get { return mConsumeMoney; } }
         public int TargetStage { get { return mTargetStage; } }
-        public int ConfigID { get { return mConfigID; } }
+        public string ConfigID { get { return mConfigID; } }
     }
 }
