@@ -201,6 +201,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Equip1002", 2);
                     NewItem(heroes, "Medal1001", 2);
                     NewItem(heroes, "Medal1002", 1);
+                    NewItem(heroes, "Up1001", 2);
                 }
                 return heroes;
             }
@@ -361,7 +362,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 302: the sub-message, then its values. 1 (LevelUpSubUI): hero, capital type, experience
+        /// 302: the sub-message, then its values. 0 (HeroCardAdvancePanel): an advance, see
+        /// HeroGrowth.cs. 1 (LevelUpSubUI): hero, capital type, experience
         /// card, amount; the cards are spent and their experience raises the hero's level, up to
         /// its BreachLevel. 2 (HeroSkillUpPanel): hero, skill, card, amount; the skill-up cards of
         /// the hero's colour that its skill's level takes are spent and the skill goes up a level,
@@ -373,6 +375,11 @@ namespace GameServerStandIn
             if (sub == CULTIVATE_TRAIN)
             {
                 OnHeroTrain(session, args);
+                return;
+            }
+            if (sub == CULTIVATE_STAGE_UP)
+            {
+                OnHeroStageUp(session, args);
                 return;
             }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
@@ -534,7 +541,7 @@ namespace GameServerStandIn
         /// <summary>
         /// Adds experience: each time it reaches the level's MaxExp the hero goes up a level, until
         /// its BreachLevel, where it keeps at most that level's MaxExp. Each level adds the growth
-        /// pack to the hero's stats.
+        /// pack to the hero's stats (SetStats).
         /// </summary>
         private static void GainExp(GameSession session, ServerViewObj hero, long exp)
         {
@@ -551,11 +558,7 @@ namespace GameServerStandIn
             int view = DataViewNameDefine.VIEWPORT_HERO;
             ChangeViewProp(session, view, hero, "Exp", VAR_TYPE.VAR_TYPE_INT64, have);
             ChangeViewProp(session, view, hero, "MaxExp", VAR_TYPE.VAR_TYPE_INT64, LevelExp(level));
-            for (int i = 0; i < GrowthStats.Length; i++)
-            {
-                float init = hero.Props[GrowthStats[i] + "Init"].GetFloat();
-                ChangeViewProp(session, view, hero, GrowthStats[i], VAR_TYPE.VAR_TYPE_FLOAT, init + GrowthAdds[i] * (level - 1));
-            }
+            SetStats(session, hero, level, hero.GetInt("Stage"));
             ChangeViewProp(session, view, hero, "Level", VAR_TYPE.VAR_TYPE_INT, level);
         }
     }
