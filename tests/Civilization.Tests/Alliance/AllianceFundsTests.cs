@@ -50,7 +50,7 @@ namespace Civilization.Tests.Alliance
         public void MemberGivesOrdersFromTheDonationBoxAndTheLeaderSpendsThemOnATreasureHunt()
         {
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Coffer", null);
-            game.Server.World.GiveAllianceOrders(game.Server.World.FindRole(API.Role.Name), 20);
+            game.Server.World.SetAllianceOrders(game.Server.World.FindRole(API.Role.Name), 20);
             int held = Bag().Amount(ServerWorld.ALLIANCE_ORDER_ITEM);
             Assert.True(held >= 20, "orders held: " + held);
 
@@ -116,7 +116,7 @@ namespace Civilization.Tests.Alliance
             using (OtherPlayer member = new OtherPlayer(game.Server, "funds-member", "FundsMember"))
             {
                 ServerHeroes bag = game.Server.World.HeroesOf(game.Server.World.FindRole(member.Name));
-                game.Server.World.GiveAllianceOrders(game.Server.World.FindRole(member.Name), 20);
+                game.Server.World.SetAllianceOrders(game.Server.World.FindRole(member.Name), 20);
                 int held = bag.Amount(ServerWorld.ALLIANCE_ORDER_ITEM);
                 Assert.Equal(20, held);
                 // In no alliance, the orders stay in the bag.
