@@ -106,17 +106,19 @@ namespace GameServerStandIn
 
         /// <summary>
         /// Tells the client that its challenges are open (408, 4), so that it reads them from the
-        /// role's challenge_rec.
+        /// role's challenge_rec, and adds the new formation challenge's row to challenge_rec_new.
         /// </summary>
         partial void ChallengeReady(GameSession session)
         {
+            ServerTable table;
+            if (session.Role == null || !session.Role.Tables.TryGetValue(FORMATION_NEW_REC, out table))
+                return;
             VarStore open = VarStore.CreateVarStore();
             open.AddInt(CHALLENGE_OPEN);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, open);
 
             // The new formation challenge's row, told to the client as it is added (its record
             // is read from the start of the game, before the role comes).
-            ServerTable table = session.Role.Tables[FORMATION_NEW_REC];
             List<VarStore> rows = new List<VarStore>(table.Rows);
             if (rows.Count == 0)
             {
