@@ -65,6 +65,7 @@ namespace GameServerStandIn
             new ServerQuest { Id = 1001, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 1, RewardProp = "PlayerExp", RewardCount = 50, Next = 1002 },
             new ServerQuest { Id = 1002, Type = TaskTypes.TASK_TYPE_MAIN, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 100, Next = 0 },
             new ServerQuest { Id = 1101, Type = TaskTypes.TASK_TYPE_BRANCH, CountedProp = "Level", Total = 2, RewardProp = "PlayerExp", RewardCount = 40, Next = 0 },
+            new ServerQuest { Id = 1201, Type = TaskTypes.TASK_TYPE_GROW, CountedProp = "Level", Total = 1, RewardProp = "PlayerExp", RewardCount = 30, Next = 0 },
         };
 
         // 128's seven-day login sub-commands (CS_LOGIN_REWARD): the list, a day's claim.
