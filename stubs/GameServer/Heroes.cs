@@ -202,6 +202,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Medal1001", 2);
                     NewItem(heroes, "Medal1002", 1);
                     NewItem(heroes, "Up1001", 2);
+                    NewItem(heroes, "Roll1001", 1);
                 }
                 return heroes;
             }

@@ -143,6 +143,8 @@ namespace GameServerStandIn
         partial void ServeRuins();
         partial void ServeTreasure();
         partial void ServeWelfare();
+        // Before the role's object goes to the client, its wheels' buy counts (Welfare.cs).
+        partial void WelfareEntering(ServerRole role);
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
@@ -390,6 +392,7 @@ namespace GameServerStandIn
             MarchEntering(role);
             TroopsEntering(role);
             ChallengeEntering(role);
+            WelfareEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

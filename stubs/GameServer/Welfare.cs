@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
+using SysUtils;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Model;
 
@@ -22,6 +23,20 @@ namespace GameServerStandIn
         public string Hero;
     }
 
+    /// <summary>
+    /// A lucky wheel: spun with one of its cards, or, with none left, bought with silver up to
+    /// BuyTimes spins; each slot gives Num of its item. As in Config/ExtendsXml/DrawRollsKind.xml
+    /// and DrawRollsMain.xml.
+    /// </summary>
+    public class ServerWheel
+    {
+        public string Card;
+        public long Price;
+        public int BuyTimes;
+        public string[] SlotItems;
+        public int[] SlotNums;
+    }
+
     public partial class ServerRole
     {
         // The army-count rewards the role has claimed.
@@ -37,6 +52,22 @@ namespace GameServerStandIn
             new ServerCapacityReward { Id = 1013, Capacity = 1000, RewardId = "Capacity1013", Hero = "Hero1002" },
         };
 
+        public const string WHEEL_BUY_REC = RecordNameDefine.LOTTERY_BUY_COUNT_REC;
+        // The wheel's answer (NetCommand.SC_SUB_MSG_NEW_RECV_CHALLENGE_MSG_LOTTERY_GET_REWARD).
+        private const int WHEEL_ANSWER = 0;
+
+        public static readonly ServerWheel[] Wheels =
+        {
+            new ServerWheel
+            {
+                Card = "Roll1001", Price = 500, BuyTimes = 3,
+                SlotItems = new[] { "Exp1001", "Exp1001", "Exp1002", "Exp1001", "Exp1002", "Exp1001", "Exp1002", "Exp1001" },
+                SlotNums = new[] { 1, 2, 1, 3, 2, 5, 3, 10 },
+            },
+        };
+
+        private readonly Random mWheelRandom = new Random();
+
         // 129's sub-commands (ArmyCntActivityService): the list, a reward's claim.
         private const int CAPACITY_LIST = 0;
         private const int CAPACITY_GET = 1;
@@ -44,6 +75,79 @@ namespace GameServerStandIn
         partial void ServeWelfare()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_CAPACITY_REWARD] = OnCapacityReward;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_LOTTERY] = OnWheel;
+        }
+
+        /// <summary>The wheels' buy counts (lottery_buy_count_rec: the wheel's card, the spins bought).</summary>
+        partial void WelfareEntering(ServerRole role)
+        {
+            if (!role.Tables.ContainsKey(WHEEL_BUY_REC))
+                role.Tables[WHEEL_BUY_REC] = new ServerTable { Cols = 2 };
+        }
+
+        /// <summary>The spins of a wheel the role has bought.</summary>
+        public static int WheelBought(ServerRole role, string card)
+        {
+            ServerTable table;
+            VarStore row = role.Tables.TryGetValue(WHEEL_BUY_REC, out table) ? table.Rows.Find(r => r.GetString(0) == card) : null;
+            return row == null ? 0 : row.GetInt(1);
+        }
+
+        /// <summary>
+        /// 318 (0, the wheel's card): a spin costs one of the wheel's cards, or, with none in the
+        /// bag, the wheel's price in silver while buys are left; a spin not paid for is refused
+        /// with (0). A paid spin stops on a slot at random, whose items go into the bag: answered
+        /// by (1, 1, "", the item, its number, the slot).
+        /// </summary>
+        private void OnWheel(GameSession session, VarStore args)
+        {
+            ServerRole role = session.Role;
+            string card = args.GetString(1);
+            ServerWheel wheel = Array.Find(Wheels, w => w.Card == card);
+            VarStore answer = VarStore.CreateVarStore();
+            if (args.GetInt(0) != 0 || wheel == null || !PayWheel(session, wheel))
+            {
+                answer.AddInt(0);
+                SendCustom(session, WHEEL_ANSWER, answer);
+                return;
+            }
+            int slot = mWheelRandom.Next(wheel.SlotItems.Length);
+            GiveItem(session, wheel.SlotItems[slot], wheel.SlotNums[slot]);
+            answer.AddInt(1);
+            answer.AddInt(1);
+            answer.AddString(string.Empty);
+            answer.AddString(wheel.SlotItems[slot]);
+            answer.AddInt(wheel.SlotNums[slot]);
+            answer.AddInt(slot + 1);
+            SendCustom(session, WHEEL_ANSWER, answer);
+        }
+
+        private bool PayWheel(GameSession session, ServerWheel wheel)
+        {
+            ServerRole role = session.Role;
+            ServerHeroes heroes = HeroesOf(role);
+            ServerViewObj item = heroes.FindItem(wheel.Card);
+            if (item != null && item.GetInt("Amount") > 0)
+            {
+                SpendItem(session, heroes, item, 1);
+                return true;
+            }
+            int bought = WheelBought(role, wheel.Card);
+            if (bought >= wheel.BuyTimes || !PayCapital(role, CAPITAL_SILVER, wheel.Price))
+                return false;
+            int row = role.Tables[WHEEL_BUY_REC].Rows.FindIndex(r => r.GetString(0) == wheel.Card);
+            if (row >= 0)
+            {
+                SetCell(role, WHEEL_BUY_REC, row, 1, VAR_TYPE.VAR_TYPE_INT, bought + 1);
+            }
+            else
+            {
+                VarStore added = VarStore.CreateVarStore();
+                added.AddString(wheel.Card);
+                added.AddInt(1);
+                AddRow(session, WHEEL_BUY_REC, added);
+            }
+            return true;
         }
 
         /// <summary>The soldiers of all the role's armies.</summary>
