@@ -136,17 +136,45 @@ namespace GameServerStandIn
                     break;
                 case CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_REWARD_DATA:
                     answer.AddInt(HasPaid(role) ? 1 : 0);
-                    answer.AddInt(0);
-                    answer.AddInt(0);
-                    answer.AddInt(0);
+                    answer.AddInt(HasPaidFor(role, WelfarePanelService.FoundationOrderIndex) ? 1 : 0);
+                    answer.AddInt(HasPaidFor(role, WelfarePanelService.InvestOneOrderIndex) ? 1 : 0);
+                    answer.AddInt(HasPaidFor(role, WelfarePanelService.InvestTwoOrderIndex) ? 1 : 0);
                     answer.AddInt(FIRST_CHARGE_REWARD);
                     answer.AddInt((int)FirstChargeState(role));
-                    answer.AddInt(0);
-                    answer.AddInt(0);
+                    ServerFund[] foundation = Array.FindAll(Funds, f => f.Type == WelfareType.Foundation);
+                    answer.AddInt(foundation.Length);
+                    foreach (ServerFund fund in foundation)
+                    {
+                        answer.AddInt(fund.Id);
+                        answer.AddInt((int)FundState(role, fund));
+                    }
+                    ServerFund[] invest = Array.FindAll(Funds, f => f.Type != WelfareType.Foundation);
+                    answer.AddInt(invest.Length);
+                    foreach (ServerFund fund in invest)
+                    {
+                        answer.AddInt(fund.Id);
+                        answer.AddInt((int)FundState(role, fund));
+                    }
                     break;
                 case CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_GET_AWARD:
                     int id = args.GetInt(1);
-                    bool given = id == FIRST_CHARGE_REWARD && FirstChargeState(role) == GetAwardState.ACT_AWARD_STATE_CAN;
+                    ServerFund claimed = Array.Find(Funds, f => f.Id == id);
+                    bool given;
+                    if (claimed != null)
+                    {
+                        given = FundState(role, claimed) == GetAwardState.ACT_AWARD_STATE_CAN;
+                        if (given)
+                        {
+                            role.FundsClaimed.Add(id);
+                            GiveItem(session, claimed.Item, claimed.Count);
+                        }
+                        answer.AddInt((int)claimed.Type);
+                        answer.AddInt(id);
+                        answer.AddInt(given ? 1 : 0);
+                        answer.AddInt((int)FundState(role, claimed));
+                        break;
+                    }
+                    given = id == FIRST_CHARGE_REWARD && FirstChargeState(role) == GetAwardState.ACT_AWARD_STATE_CAN;
                     if (given)
                         role.FirstChargeClaimed = true;
                     answer.AddInt(FIRST_CHARGE_TYPE);
@@ -167,6 +195,34 @@ namespace GameServerStandIn
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, answer);
         }
 
+        /// <summary>
+        /// The growth fund's and the two investment plans' rewards (Config/ExtendsXml/LoginReward.xml
+        /// types 5, 3 and 4, and Reward.xml): each opens at the role level of its day once the
+        /// fund or plan is bought, and is claimed once.
+        /// </summary>
+        public static readonly ServerFund[] Funds =
+        {
+            new ServerFund { Id = 501, Type = WelfareType.Foundation, Level = 1, Item = "Exp1001", Count = 5 },
+            new ServerFund { Id = 502, Type = WelfareType.Foundation, Level = 5, Item = "Exp1001", Count = 10 },
+            new ServerFund { Id = 301, Type = WelfareType.Invest1, Level = 1, Item = "Exp1002", Count = 1 },
+            new ServerFund { Id = 401, Type = WelfareType.Invest2, Level = 1, Item = "Exp1002", Count = 2 },
+        };
+
+        /// <summary>True once an order of the product is paid.</summary>
+        public static bool HasPaidFor(ServerRole role, string product)
+        {
+            return role.Orders.Exists(o => o.Paid && o.ProductId == product);
+        }
+
+        public static GetAwardState FundState(ServerRole role, ServerFund fund)
+        {
+            if (role.FundsClaimed.Contains(fund.Id))
+                return GetAwardState.ACT_AWARD_STATE_GOT;
+            string product = fund.Type == WelfareType.Foundation ? WelfarePanelService.FoundationOrderIndex
+                : fund.Type == WelfareType.Invest1 ? WelfarePanelService.InvestOneOrderIndex : WelfarePanelService.InvestTwoOrderIndex;
+            return HasPaidFor(role, product) && PropInt(role, "Level") >= fund.Level ? GetAwardState.ACT_AWARD_STATE_CAN : GetAwardState.ACT_AWARD_STATE_CANNOT;
+        }
+
         private static GetAwardState FirstChargeState(ServerRole role)
         {
             if (role.FirstChargeClaimed)
@@ -175,8 +231,20 @@ namespace GameServerStandIn
         }
     }
 
+    /// <summary>A reward of the growth fund or an investment plan.</summary>
+    public class ServerFund
+    {
+        public int Id;
+        public WelfareType Type;
+        public int Level;
+        public string Item;
+        public int Count;
+    }
+
     public partial class ServerRole
     {
+        // The fund and plan rewards claimed.
+        public readonly System.Collections.Generic.HashSet<int> FundsClaimed = new System.Collections.Generic.HashSet<int>();
         // The first top-up gift has been claimed.
         public bool FirstChargeClaimed;
         // The sign-in days claimed, in order, and the date of the last claim.
