@@ -138,6 +138,8 @@ namespace GameServerStandIn
         partial void TrendEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
+        // Once the client has taken the role in, the relations its map colours areas by (Regions.cs).
+        partial void WorldMapReady(GameSession session);
         partial void EnterViews(GameSession session);
         // The role's armies, in the army view (Army.cs).
         partial void ArmyViews(GameSession session);
@@ -213,6 +215,7 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        WorldMapReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");

@@ -34,6 +34,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
             ServeCityMove();
             ServeMapBuild();
+            ServeRegions();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -50,6 +51,7 @@ namespace GameServerStandIn
             if (!role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_COLLECTPOS))
                 role.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS] = new ServerTable { Cols = COLLECT_POS_COLS };
             MapBuildEntering(role);
+            RegionsEntering(role);
         }
 
         /// <summary>

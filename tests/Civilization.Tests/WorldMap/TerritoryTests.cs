@@ -35,6 +35,7 @@ namespace Civilization.Tests.WorldMap
             int branches = game.Server.World.WorldCities().FindAll(c => c.Owner == role && !c.Main).Count;
             int lands = game.Server.World.WorldLands().FindAll(l => l.Owner == role).Count;
             Assert.True(game.FramesUntil(() => API.DataService.Get<Civilization.GameLogic.Service.CityInfoService>().CityList.Count == branches + 1, 100));
+            Assert.True(game.FramesUntil(() => API.DataService.Get<Civilization.GameLogic.Service.PlayerGridInfoService>().PlayerGridList.Count == lands, 100));
 
             game.Click("UICamera/MainPanel(Clone)/MidTopPart/Statics/tile/btnClick");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("PlayerResInfoPanel(Clone)"), 100), game.Tree("UICamera"));

@@ -1,0 +1,43 @@
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using Civilization.Tests.World;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.WorldMap
+{
+    /// <summary>
+    /// The areas roles hold: an area the role takes is the role's on its map, with its province's
+    /// version moved on; left free, it is no one's again.
+    /// </summary>
+    [Collection("Game")]
+    public class RegionTests
+    {
+        private readonly RunningGame game;
+
+        public RegionTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void AnAreaTheRoleTakesIsItsOwnOnTheMap()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerRole role = game.Server.World.FindRole(RunningGame.RoleName);
+            WorldRegionService regions = API.DataService.Get<WorldRegionService>();
+            // Area 12, far from the provinces the roles start in.
+            const int area = 12;
+            Assert.Equal(RegionAds.None, regions.GetRegionAds(area));
+            long version = role.Tables[ServerWorld.REGION_VERSION_TABLE].Rows.Find(r => r.GetInt(0) == ServerWorld.ProvinceOfArea(area)).GetInt64(1);
+
+            game.Server.World.TakeArea(role, area);
+            Assert.True(game.FramesUntil(() => regions.GetRegionAds(area) == RegionAds.Mine, 100));
+            Assert.Equal(version + 1, role.Tables[ServerWorld.REGION_VERSION_TABLE].Rows.Find(r => r.GetInt(0) == ServerWorld.ProvinceOfArea(area)).GetInt64(1));
+
+            game.Server.World.TakeArea(null, area);
+            Assert.True(game.FramesUntil(() => regions.GetRegionAds(area) == RegionAds.None, 100));
+        }
+    }
+}
