@@ -107,6 +107,9 @@ namespace GameServerStandIn
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE, answer);
         }
 
+        // The role's main city has its first tile (Regions.cs: the fog lifts over its province).
+        partial void MainCityPlaced(GameSession session);
+
         private int PlaceMainCity(GameSession session, ServerProvince province)
         {
             ServerRole role = session.Role;
@@ -130,6 +133,7 @@ namespace GameServerStandIn
             city.AddInt(1);
             city.AddInt64(0);
             AddRow(session, RecordNameDefine.RECORDNAME_CITY, city);
+            MainCityPlaced(session);
             ChangeProp(session, "MainCityUID", VAR_TYPE.VAR_TYPE_STRING, role.Ident + "_city");
             ChangeProp(session, "BornRegion", VAR_TYPE.VAR_TYPE_INT, province.Id);
             ChangeProp(session, "BornSuperRegion", VAR_TYPE.VAR_TYPE_INT, province.Id / 1000);

@@ -2,6 +2,7 @@
 // (region_version_rec; 1300 asks for a province's holders, 202 tells of a change).
 using System.Collections.Generic;
 using Civilization.Core.Var;
+using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 
 namespace GameServerStandIn
@@ -9,6 +10,9 @@ namespace GameServerStandIn
     public partial class ServerWorld
     {
         public const string REGION_VERSION_TABLE = "region_version_rec";
+        // The areas whose fog has lifted for the role: the kind (1 a province with its areas, 2
+        // one area) and the province or area.
+        public const string FOG_TABLE = "unlock_fog_rec";
         // 202's sub-messages: an area's holder changed; the relations between alliances.
         private const int SC_UPDATE_REGION = 2;
         private const int SC_INIT_RELATION = 5;
@@ -55,6 +59,26 @@ namespace GameServerStandIn
                 }
             }
             role.Tables[REGION_VERSION_TABLE] = versions;
+            if (!role.Tables.ContainsKey(FOG_TABLE))
+                role.Tables[FOG_TABLE] = new ServerTable { Cols = 2 };
+        }
+
+        /// <summary>The fog lifts over the province the role's main city starts in.</summary>
+        partial void MainCityPlaced(GameSession session)
+        {
+            LiftFog(session.Role, FreeAreaType.PROVINCE, session.Role.Province.Id);
+        }
+
+        private void LiftFog(ServerRole role, FreeAreaType kind, int id)
+        {
+            if (!role.Tables.ContainsKey(FOG_TABLE))
+                role.Tables[FOG_TABLE] = new ServerTable { Cols = 2 };
+            if (role.Tables[FOG_TABLE].Rows.Exists(r => r.GetShort(0) == (short)kind && r.GetInt(1) == id))
+                return;
+            VarStore row = VarStore.CreateVarStore();
+            row.AddShort((short)kind);
+            row.AddInt(id);
+            AddRow(role, FOG_TABLE, row);
         }
 
         /// <summary>
@@ -69,8 +93,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The role takes the area (as taking its town does), or with no role the area is left
-        /// free: the province's version goes up in every role's copy and every client is told
+        /// The role takes the area (as taking its town does), and the fog over it lifts for the
+        /// role; or with no role the area is left free: the province's version goes up in every role's copy and every client is told
         /// (202/2: area, holder's uid and alliance name, empty for a free area).
         /// </summary>
         public void TakeArea(ServerRole role, int area)
@@ -78,7 +102,10 @@ namespace GameServerStandIn
             lock (mLock)
             {
                 if (role != null)
+                {
                     mAreaOwners[area] = role;
+                    LiftFog(role, FreeAreaType.URBAN_AREA, area);
+                }
                 else
                     mAreaOwners.Remove(area);
                 int province = ProvinceOfArea(area);
