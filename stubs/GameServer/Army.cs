@@ -83,6 +83,8 @@ namespace GameServerStandIn
                         army.SetProp("ReturnZ", VAR_TYPE.VAR_TYPE_INT, role.MainCityY);
                         army.SetProp("CurPosX", VAR_TYPE.VAR_TYPE_INT, role.MainCityX);
                         army.SetProp("CurPosZ", VAR_TYPE.VAR_TYPE_INT, role.MainCityY);
+                        army.SetProp("Speed", VAR_TYPE.VAR_TYPE_FLOAT, MARCH_SPEED);
+                        army.SetProp("MoveStatus", VAR_TYPE.VAR_TYPE_INT, ARMY_IDLE);
                         armies.Armies.Add(army);
                     }
                 }
@@ -140,6 +142,10 @@ namespace GameServerStandIn
                     changed.AddInt(ARMY_FORMATION);
                     changed.AddInt(args.GetInt(3));
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, changed);
+                    break;
+                case ARMY_QUERY_REFILL:
+                case ARMY_REFILL:
+                    OnRefill(session, sub, args);
                     break;
                 case ARMY_CITY_COUNTS:
                     VarStore counts = VarStore.CreateVarStore();
@@ -205,6 +211,10 @@ namespace GameServerStandIn
                 return;
             }
             List<ServerViewObj> heroes = HeroesOf(session.Role).Heroes.FindAll(h => h.GetString("ArmyUID") == armyUid);
+            // The army is empty before its heroes are free, so a client that sees a hero free
+            // sees its army empty too.
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "ChiefUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "SoldierCountMax", VAR_TYPE.VAR_TYPE_INT, 0);
             VarStore removed = VarStore.CreateVarStore();
             removed.AddInt(ARMY_REMOVE);
             removed.AddInt(heroes.Count);
@@ -213,8 +223,6 @@ namespace GameServerStandIn
                 ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
                 removed.AddString(hero.GetString("UniqueID"));
             }
-            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "ChiefUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
-            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "SoldierCountMax", VAR_TYPE.VAR_TYPE_INT, 0);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, removed);
         }
 

@@ -39,6 +39,12 @@ namespace GameServerStandIn
             switch (args.GetInt(0))
             {
                 case (int)CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION:
+                    // With a district (an int) in place of a city, an army is sent to unlock it (City.cs).
+                    if (args.GetVar(1).GetVarType() == VAR_TYPE.VAR_TYPE_INT)
+                    {
+                        UnlockDistrict(session, args);
+                        return;
+                    }
                     int chosen = FindRow(role, RecordNameDefine.RECORDNAME_CITY, args.GetString(1));
                     if (chosen < 0 || chosen == main)
                         return;

@@ -196,8 +196,12 @@ namespace GameServerStandIn
                     NewItem(heroes, "Frag1002", 60);
                     NewItem(heroes, "Skill1002", 6);
                     NewItem(heroes, "Skill1003", 5);
+                    NewItem(heroes, "Soldier11", 3);
                     NewItem(heroes, "Equip1001", 2);
                     NewItem(heroes, "Equip1002", 2);
+                    NewItem(heroes, "Medal1001", 2);
+                    NewItem(heroes, "Medal1002", 1);
+                    NewItem(heroes, "Up1001", 2);
                 }
                 return heroes;
             }
@@ -243,6 +247,7 @@ namespace GameServerStandIn
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
+            hero.Tables[TROOP_TABLE] = TroopTable(hero);
             heroes.Heroes.Add(hero);
             return hero;
         }
@@ -324,6 +329,8 @@ namespace GameServerStandIn
             switch (sub)
             {
                 case ITEM_USE:
+                    if (UseAllianceItem(session, heroes, item, config, amount))
+                        break;
                     Fragment fragment;
                     if (!Fragments.TryGetValue(config, out fragment))
                     {
@@ -355,7 +362,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 302: the sub-message, then its values. 1 (LevelUpSubUI): hero, capital type, experience
+        /// 302: the sub-message, then its values. 0 (HeroCardAdvancePanel): an advance, see
+        /// HeroGrowth.cs. 1 (LevelUpSubUI): hero, capital type, experience
         /// card, amount; the cards are spent and their experience raises the hero's level, up to
         /// its BreachLevel. 2 (HeroSkillUpPanel): hero, skill, card, amount; the skill-up cards of
         /// the hero's colour that its skill's level takes are spent and the skill goes up a level,
@@ -364,9 +372,20 @@ namespace GameServerStandIn
         private void OnHeroCultivate(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
+            if (sub == CULTIVATE_TRAIN)
+            {
+                OnHeroTrain(session, args);
+                return;
+            }
+            if (sub == CULTIVATE_STAGE_UP)
+            {
+                OnHeroStageUp(session, args);
+                return;
+            }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
-                Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
+                if (!OnHeroTroops(session, sub, args))
+                    Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
                 return;
             }
             ServerHeroes heroes = HeroesOf(session.Role);
@@ -522,7 +541,7 @@ namespace GameServerStandIn
         /// <summary>
         /// Adds experience: each time it reaches the level's MaxExp the hero goes up a level, until
         /// its BreachLevel, where it keeps at most that level's MaxExp. Each level adds the growth
-        /// pack to the hero's stats.
+        /// pack to the hero's stats (SetStats).
         /// </summary>
         private static void GainExp(GameSession session, ServerViewObj hero, long exp)
         {
@@ -539,11 +558,7 @@ namespace GameServerStandIn
             int view = DataViewNameDefine.VIEWPORT_HERO;
             ChangeViewProp(session, view, hero, "Exp", VAR_TYPE.VAR_TYPE_INT64, have);
             ChangeViewProp(session, view, hero, "MaxExp", VAR_TYPE.VAR_TYPE_INT64, LevelExp(level));
-            for (int i = 0; i < GrowthStats.Length; i++)
-            {
-                float init = hero.Props[GrowthStats[i] + "Init"].GetFloat();
-                ChangeViewProp(session, view, hero, GrowthStats[i], VAR_TYPE.VAR_TYPE_FLOAT, init + GrowthAdds[i] * (level - 1));
-            }
+            SetStats(session, hero, level, hero.GetInt("Stage"));
             ChangeViewProp(session, view, hero, "Level", VAR_TYPE.VAR_TYPE_INT, level);
         }
     }

@@ -111,6 +111,12 @@ namespace GameServerStandIn
             ServeAlliance();
             ServeAssist();
             ServeTrend();
+            ServeMarch();
+            ServeTroops();
+            ServeArena();
+            ServeChallenge();
+            ServeRuins();
+            ServeTreasure();
         }
 
         partial void ServeAccount();
@@ -125,6 +131,18 @@ namespace GameServerStandIn
         partial void ServeAlliance();
         partial void ServeAssist();
         partial void ServeTrend();
+        partial void ServeMarch();
+        partial void ServeTroops();
+        partial void ServeArena();
+        partial void ServeChallenge();
+        // Before the role's object goes to the client, its challenges (Challenge.cs).
+        partial void ChallengeEntering(ServerRole role);
+        // Once the client has taken the role in, its challenges are open (Challenge.cs).
+        partial void ChallengeReady(GameSession session);
+        partial void ServeRuins();
+        partial void ServeTreasure();
+        // Once the client has taken the role in, the functions the world has on (Treasure.cs).
+        partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -136,6 +154,9 @@ namespace GameServerStandIn
         partial void WorldMapEntering(ServerRole role);
         // Before the role's object goes to the client, its era rewards (Trend.cs).
         partial void TrendEntering(ServerRole role);
+        // Before the role's object goes to the client, its marches' tables (March.cs).
+        partial void MarchEntering(ServerRole role);
+        partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         // Once the client has taken the role in, the relations its map colours areas by (Regions.cs).
@@ -215,6 +236,8 @@ namespace GameServerStandIn
                     case GameSender.Request.ClientReady:
                         ClientReady(session);
                         TasksReady(session);
+                        ChallengeReady(session);
+                        TreasureReady(session);
                         WorldMapReady(session);
                         break;
                     default:
@@ -365,6 +388,9 @@ namespace GameServerStandIn
             AssistEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
+            MarchEntering(role);
+            TroopsEntering(role);
+            ChallengeEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

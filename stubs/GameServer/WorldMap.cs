@@ -131,6 +131,9 @@ namespace GameServerStandIn
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRID:
                     SendGridInfo(session, args.GetInt(1), args.GetInt(2));
                     break;
+                case WorldSceneService.CS_SUB_MSG_MARCH:
+                    OnMarch(session, args);
+                    break;
                 case WorldSceneService.CS_SUB_MSG_WILD_OCCUPATION:
                     SendTileOwners(session, args);
                     break;
@@ -145,7 +148,8 @@ namespace GameServerStandIn
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, versions);
                     break;
                 default:
-                    Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
+                    if (!CityWarMap(session, args))
+                        Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
                     break;
             }
         }
@@ -153,10 +157,12 @@ namespace GameServerStandIn
         /// <summary>
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
-        /// then the players (alliance index, name, uid), the lands in the range (tile, player
-        /// index), the cities as buildings (tile, player index, type, level, sort, style,
-        /// durability %, name, declare end, peace state, peace end, abandon time) and the personal
-        /// buildings (tile, player index, type, level, durability %).
+        /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
+        /// the asking role's), the lands in the range (tile, player index), the big treasures
+        /// (tile, row, durability %), the cities as buildings (tile, player index, type, level,
+        /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
+        /// personal buildings (tile, player index, type, level, durability %) and the singularity
+        /// sites (tile, kind, level, armies now and at most, study done, study end).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
         {
@@ -168,10 +174,14 @@ namespace GameServerStandIn
             List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
             List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
+            List<string> alliances = new List<string>();
             foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner)))
             {
                 if (!players.Contains(owner))
                     players.Add(owner);
+                string alliance = PropString(owner, "GuildName");
+                if (alliance.Length > 0 && !alliances.Contains(alliance))
+                    alliances.Add(alliance);
             }
 
             VarStore answer = VarStore.CreateVarStore();
@@ -180,24 +190,39 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(players.Count);
-            answer.AddInt(0);
+            answer.AddInt(alliances.Count);
             answer.AddInt(lands.Count);
             answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
+            answer.AddInt(treasures.Count);
             answer.AddInt(cities.Count);
             answer.AddInt(builds.Count);
             answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
+            answer.AddInt(sites.Count);
             foreach (ServerRole player in players)
             {
-                answer.AddInt(0);
+                answer.AddInt(alliances.IndexOf(PropString(player, "GuildName")) + 1);
                 answer.AddWideStr(player.Name);
                 answer.AddString(player.Ident.ToString());
+            }
+            foreach (string alliance in alliances)
+            {
+                ServerRole member = players.Find(r => PropString(r, "GuildName") == alliance);
+                answer.AddWideStr(alliance);
+                answer.AddWideStr(PropString(member, "GuildShort"));
+                answer.AddInt((int)(alliance == PropString(session.Role, "GuildName") ? TileAds.GRID_BELONG_ALLIANCE : TileAds.GRID_BELONG_NEUTRAL_ALLIANCE));
             }
             foreach (WorldLand land in lands)
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)land.X, (ushort)land.Y));
                 answer.AddInt(players.IndexOf(land.Owner) + 1);
+            }
+            foreach (WorldTreasure treasure in treasures)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)treasure.X, (ushort)treasure.Y));
+                answer.AddInt(treasure.Id);
+                answer.AddInt(treasure.Durability * 100 / TREASURE_DURABILITY);
             }
             foreach (WorldCity city in cities)
             {
@@ -207,11 +232,12 @@ namespace GameServerStandIn
                 answer.AddInt(city.Level);
                 answer.AddInt((int)(city.Main ? WorldBuildInfo.eCitySort.MainCity : WorldBuildInfo.eCitySort.SubCity));
                 answer.AddInt(0);
-                answer.AddInt(100);
+                CityWarState war = CityWar(city.X, city.Y);
+                answer.AddInt(DurabilityPercent(city.X, city.Y));
                 answer.AddWideStr(city.Name);
-                answer.AddInt64(0);
-                answer.AddInt((int)WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL);
-                answer.AddInt64(0);
+                answer.AddInt64(war.DeclareEnd);
+                answer.AddInt((int)war.Shield);
+                answer.AddInt64(war.ShieldEnd);
                 answer.AddInt64(0);
             }
             foreach (WorldPersonalBuild build in builds)
@@ -221,6 +247,16 @@ namespace GameServerStandIn
                 answer.AddInt(build.Type);
                 answer.AddInt(build.Level);
                 answer.AddInt(100);
+            }
+            foreach (WorldSingularity site in sites)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)site.X, (ushort)site.Y));
+                answer.AddInt(site.SubType);
+                answer.AddInt(site.Level);
+                answer.AddInt(site.People);
+                answer.AddInt(SingularityConfigs[site.SubType * 100 + site.Level].TotalPeople);
+                answer.AddInt(site.Study);
+                answer.AddInt64(site.FinishTime);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
         }
@@ -260,7 +296,8 @@ namespace GameServerStandIn
         /// end and its cooldown, output, player bonus, alliance level, defenders' level, count,
         /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
         /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
-        /// people now and at most, the owner's head. A tile without a city has no owner.
+        /// people now and at most, the owner's head. A tile without a city has no owner; a big
+        /// treasure's durability is its own.
         /// </summary>
         private void SendGridInfo(GameSession session, int x, int y)
         {
@@ -269,10 +306,12 @@ namespace GameServerStandIn
             answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
             answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
-            answer.AddInt(city != null ? 100 : 0);
-            answer.AddInt(city != null ? 100 : 0);
-            answer.AddInt64(0);
-            answer.AddInt64(0);
+            CityWarState war = CityWar(x, y);
+            WorldTreasure treasure = Treasures.Find(t => t.X == x && t.Y == y);
+            answer.AddInt(city != null ? war.Durability : treasure != null ? treasure.Durability : 0);
+            answer.AddInt(city != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
+            answer.AddInt64(city != null ? war.ShieldEnd : 0);
+            answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);
             answer.AddInt(0);
             answer.AddInt(0);

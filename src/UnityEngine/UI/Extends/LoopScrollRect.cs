@@ -130,11 +130,9 @@ namespace UnityEngine.UI.Extends
         protected override void Awake()
         {
             base.Awake();
-            // With no content of its own the list holds its cells itself.
+            // With no content wired, the rows stand under the scroll itself, which is then its content.
             if (content == null)
-            {
-                content = transform as RectTransform;
-            }
+                content = GetComponent<RectTransform>();
             onValueChanged.AddListener(OnScrollValueChanged);
         }
 
