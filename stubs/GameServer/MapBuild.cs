@@ -125,6 +125,42 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// 332/5 (x, y, w, h): the other roles' buildings in the w by h range centred on x, y.
+        /// 315/5: their count, then each one's tile, type, name, alliance name and short name,
+        /// owner's uid and name, level, fire effect, style, state, build finish and upgrade times,
+        /// armies, abandon time, occupy begin and end, sub-type.
+        /// </summary>
+        private void SendOtherBuilds(GameSession session, int x, int y, int w, int h)
+        {
+            List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.Owner != session.Role && Math.Abs(b.X - x) <= w / 2 && Math.Abs(b.Y - y) <= h / 2);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(PersonalBuildDataService.SC_QUERY_OTHER_BUILD_INFO);
+            answer.AddInt(builds.Count);
+            foreach (WorldPersonalBuild build in builds)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));
+                answer.AddInt(build.Type);
+                answer.AddWideStr(build.Name);
+                answer.AddWideStr(PropString(build.Owner, "GuildName"));
+                answer.AddWideStr(string.Empty);
+                answer.AddString(build.Owner.Ident.ToString());
+                answer.AddWideStr(build.Owner.Name);
+                answer.AddInt(build.Level);
+                answer.AddInt(0);
+                answer.AddInt(0);
+                answer.AddInt(0);
+                answer.AddInt64(0);
+                answer.AddInt64(0);
+                answer.AddInt(0);
+                answer.AddInt64(0);
+                answer.AddInt64(0);
+                answer.AddInt64(0);
+                answer.AddInt(0);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, answer);
+        }
+
+        /// <summary>
         /// 332: the operation, then its values. 0 (x, y, name, type) puts a building of the type
         /// on a land of the role that has none; 1 (x, y) raises the role's building there a
         /// level; 3 (x, y) takes it down. A request on a tile the role does not hold, or with no
@@ -135,6 +171,11 @@ namespace GameServerStandIn
         {
             ServerRole role = session.Role;
             MapBuildEntering(role);
+            if (args.GetInt(0) == PersonalBuildDataService.CS_QUERY_OTHER_BUILD_INFO)
+            {
+                SendOtherBuilds(session, args.GetInt(1), args.GetInt(2), args.GetInt(3), args.GetInt(4));
+                return;
+            }
             int x = args.GetInt(1);
             int y = args.GetInt(2);
             List<VarStore> rows = role.Tables[PERSONAL_BUILD_TABLE].Rows;
