@@ -5,6 +5,7 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
+using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using Civilization.Tests.World;
 using GameServerStandIn;
@@ -15,7 +16,7 @@ namespace Civilization.Tests.WorldMap
     /// <summary>
     /// Personal buildings on the role's lands: built from the tile menu's new-building button
     /// through the building list and its build button, raised a level and taken down from the
-    /// building's own menu; none on a tile the role does not hold.
+    /// building's own menu, and seen by other roles; none on a tile the role does not hold.
     /// </summary>
     [Collection("Game")]
     public class PersonalBuildTests
@@ -87,6 +88,22 @@ namespace Civilization.Tests.WorldMap
             Assert.True(game.FramesUntil(() => API.DataService.Get<PersonalBuildDataService>().GetPersonalData(land.x, land.y) != null, 100));
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y) != null, 100));
             Assert.Equal(WorldBuildInfo.eCitySort.PersonalBuild, WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)land.x, (ushort)land.y).CitySort);
+            // Another role looking at the range sees the building and its owner.
+            using (OtherPlayer other = new OtherPlayer(game.Server, "build-beta", "BuildBeta"))
+            {
+                VarStore query = VarStore.CreateVarStore();
+                query.AddInt(PersonalBuildDataService.CS_QUERY_OTHER_BUILD_INFO);
+                query.AddInt(land.x);
+                query.AddInt(land.y);
+                query.AddInt(10);
+                query.AddInt(10);
+                other.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, query);
+                VarStore seen = other.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING);
+                Assert.Equal(PersonalBuildDataService.SC_QUERY_OTHER_BUILD_INFO, seen.GetInt(2));
+                Assert.Equal(1, seen.GetInt(3));
+                Assert.Equal(150, seen.GetInt(5));
+                Assert.Equal(RunningGame.RoleName, seen.GetWideStr(10));
+            }
 
             // The building's own menu: its details' upgrade button, then its take-down button.
             MenuButton(land, 54);
