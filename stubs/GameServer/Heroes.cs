@@ -167,6 +167,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER] = OnItemContainer;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE] = OnHeroCultivate;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT] = OnHeroEquipment;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE] = OnTalentTree;
         }
 
         /// <summary>
@@ -246,6 +247,9 @@ namespace GameServerStandIn
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
+            hero.Tables[TALENT_TABLE] = new ServerTable { Cols = 4 };
+            hero.SetProp("TalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
+            hero.SetProp("AllTalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
             heroes.Heroes.Add(hero);
             return hero;
         }
