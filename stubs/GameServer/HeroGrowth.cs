@@ -1,4 +1,5 @@
 // Stand-in for the game's server: a hero's growth past its level, its advance (see Program.cs).
+using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
@@ -21,6 +22,47 @@ namespace GameServerStandIn
         // What each stage a hero reaches adds to its attack, defence, development and policy
         // (Config/Xml/HeroStage.json: every stage's pack is row 2 of Config/Xml/HeroPropPack.json).
         private static readonly float[] StageAdds = { 10, 8, 5, 5 };
+
+        // The choice chests (Config/ExtendsXml/HeroCardFragment.xml) and the heroes one may be
+        // opened for; a hero the role holds is given as its advance card instead
+        // (ItemChoicePanel offers it so).
+        private static readonly Dictionary<string, string[]> ChoiceChests = new Dictionary<string, string[]>
+        {
+            { "Choice1001", new[] { "Hero1001", "Hero1002" } },
+        };
+
+        /// <summary>
+        /// 558, 1 with a choice chest: the chest, 1, the choice. A hero of the chest the role does
+        /// not hold joins it (232: 0, the hero, 1); one it holds gives its advance card; the chest
+        /// is spent. Any other choice is refused.
+        /// </summary>
+        private void OpenChoiceChest(GameSession session, ServerHeroes heroes, ServerViewObj chest, string choice)
+        {
+            string[] offered = ChoiceChests[chest.GetString("Config")];
+            string hero = Array.Find(offered, h => h == choice || AdvanceCards[h] == choice);
+            bool held = hero != null && heroes.Heroes.Exists(h => h.GetString("Config") == hero);
+            if (hero == null || (choice == hero) == held)
+            {
+                SendError(session, ERROR_ITEM_NOT_USABLE);
+                return;
+            }
+            SpendItem(session, heroes, chest, 1);
+            if (!held)
+            {
+                SendViewAdd(session, DataViewNameDefine.VIEWPORT_HERO, NewHero(session.Role, heroes, hero));
+                VarStore answer = VarStore.CreateVarStore();
+                answer.AddInt(FRAGMENT_COMBINED);
+                answer.AddString(hero);
+                answer.AddInt(1);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CARD_FRAGMENT, answer);
+                return;
+            }
+            ServerViewObj card = heroes.FindItem(choice);
+            if (card != null)
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_MATERIAL, card, "Amount", VAR_TYPE.VAR_TYPE_INT, card.GetInt("Amount") + 1);
+            else
+                SendViewAdd(session, DataViewNameDefine.VIEWPORT_MATERIAL, NewItem(heroes, choice, 1));
+        }
 
         /// <summary>
         /// A hero's stats at a level and stage: each is its initial value and what is added to it

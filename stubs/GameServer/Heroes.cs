@@ -202,6 +202,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Medal1001", 2);
                     NewItem(heroes, "Medal1002", 1);
                     NewItem(heroes, "Up1001", 2);
+                    NewItem(heroes, "Choice1001", 2);
                 }
                 return heroes;
             }
@@ -331,6 +332,11 @@ namespace GameServerStandIn
             switch (sub)
             {
                 case ITEM_USE:
+                    if (ChoiceChests.ContainsKey(config))
+                    {
+                        OpenChoiceChest(session, heroes, item, args.GetString(3));
+                        return;
+                    }
                     Fragment fragment;
                     if (!Fragments.TryGetValue(config, out fragment))
                     {
