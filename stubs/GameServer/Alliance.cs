@@ -91,6 +91,7 @@ namespace GameServerStandIn
         partial void ServeAlliance()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD] = OnAlliance;
+            ServeAllianceFunds();
         }
 
         /// <summary>The alliance of that name, or null.</summary>
@@ -230,7 +231,8 @@ namespace GameServerStandIn
                     }
                     break;
                 default:
-                    if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args) && !OnAllianceDiplomacy(session, own, args))
+                    if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args) && !OnAllianceDiplomacy(session, own, args)
+                        && !OnAllianceRedPackets(session, own, args))
                         Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
             }
@@ -361,7 +363,7 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(alliance.ApplyLevel);
             answer.AddInt(alliance.CloseDiplomacy);
-            answer.AddInt(0);
+            answer.AddInt(alliance.Orders);
             answer.AddInt(0);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
         }

@@ -197,6 +197,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Frag1002", 60);
                     NewItem(heroes, "Skill1002", 6);
                     NewItem(heroes, "Skill1003", 5);
+                    NewItem(heroes, "Soldier11", 3);
                     NewItem(heroes, "Equip1001", 2);
                     NewItem(heroes, "Equip1002", 2);
                     NewItem(heroes, "Medal1001", 2);
@@ -251,6 +252,7 @@ namespace GameServerStandIn
             hero.Tables[TALENT_TABLE] = new ServerTable { Cols = 4 };
             hero.SetProp("TalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
             hero.SetProp("AllTalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
+            hero.Tables[TROOP_TABLE] = TroopTable(hero);
             heroes.Heroes.Add(hero);
             return hero;
         }
@@ -337,6 +339,8 @@ namespace GameServerStandIn
                         OpenChoiceChest(session, heroes, item, args.GetString(3));
                         return;
                     }
+                    if (UseAllianceItem(session, heroes, item, config, amount))
+                        break;
                     Fragment fragment;
                     if (!Fragments.TryGetValue(config, out fragment))
                     {
@@ -390,7 +394,8 @@ namespace GameServerStandIn
             }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)
             {
-                Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
+                if (!OnHeroTroops(session, sub, args))
+                    Console.WriteLine("GameServer: hero cultivate sub-message " + sub + " not served");
                 return;
             }
             ServerHeroes heroes = HeroesOf(session.Role);

@@ -1,5 +1,5 @@
-// Stand-in for the game's server: an army's troops, refilled from the city's reserves, and the
-// role's saved lineups (see Program.cs).
+// Stand-in for the game's server: an army's troops, refilled from the city's reserves, the role's
+// saved lineups, and the heroes' troop types (see Program.cs).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -217,6 +217,156 @@ namespace GameServerStandIn
                 ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, add.Key, "SoldierCount", VAR_TYPE.VAR_TYPE_INT, add.Key.GetInt("SoldierCount") + add.Value);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "TotalCount", VAR_TYPE.VAR_TYPE_INT, army.GetInt("TotalCount") + (int)soldiers);
             SendRefill(session, army);
+        }
+
+        // 302's troop sub-messages (NewHeroCardInfoPanelSvr.CS_SUB_MSG) and a hero's table of troop
+        // types: type, sub-type, level type, level (Config/Xml/SoldierSubTypeLv.json), all open.
+        private const int TROOP_QUERY = 6;
+        public const string TROOP_TABLE = "soldier_type_rec";
+        private const int TROOP_OPEN = 2;
+        private const int TROOP_LEVEL_UP = 5;
+        private const int TROOP_CHANGE = 4;
+
+        private class TroopLevel
+        {
+            public int LevelType;
+            public string Card;
+            public int Cards;
+        }
+
+        // Each troop level type's next level, and the upgrade cards it takes (the next level's
+        // ConsumeItem and ConsumeValue in Config/Xml/SoldierSubTypeLv.json).
+        private static readonly Dictionary<int, TroopLevel> TroopLevels = new Dictionary<int, TroopLevel>
+        {
+            { 1101, new TroopLevel { LevelType = 1102, Card = "Soldier11", Cards = 2 } },
+            { 1102, new TroopLevel { LevelType = 1103, Card = "Soldier11", Cards = 2 } },
+        };
+
+        // The formation a new hero knows (Config/ExtendsXml/Formation.xml).
+        private const string HERO_FORMATIONS = "1";
+
+        // The other troop type a new hero may lead, of the same soldiers (sub-type 12, level 1).
+        private const int SECOND_TROOP = 1201;
+
+        /// <summary>
+        /// A new hero's troop types: the one it leads and a second one, at level 1; and its
+        /// formations.
+        /// </summary>
+        private static ServerTable TroopTable(ServerViewObj hero)
+        {
+            hero.SetProp("FormationID", VAR_TYPE.VAR_TYPE_STRING, HERO_FORMATIONS);
+            ServerTable table = new ServerTable { Cols = 4 };
+            foreach (int levelType in new[] { hero.GetInt("SoldierLvType"), SECOND_TROOP })
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(hero.GetInt("SoldierType"));
+                row.AddInt(levelType / 100);
+                row.AddInt(levelType);
+                row.AddInt(levelType % 100);
+                table.Rows.Add(row);
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// 302 (6): the hero; answered by its troop types. 302 (5): a troop type's level up; 302 (4):
+        /// the troop type the hero leads. False for a sub-message that is not the troops'.
+        /// </summary>
+        private bool OnHeroTroops(GameSession session, int sub, VarStore args)
+        {
+            if (sub != TROOP_QUERY && sub != TROOP_LEVEL_UP && sub != TROOP_CHANGE)
+                return false;
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj hero = heroes.FindHero(args.GetString(1));
+            if (hero == null)
+            {
+                SendError(session, ERROR_HERO_NOT_FOUND);
+                return true;
+            }
+            if (sub == TROOP_LEVEL_UP && !TroopLevelUp(session, heroes, hero, args.GetInt(2)))
+                return true;
+            if (sub == TROOP_CHANGE && !TroopChange(session, hero, args.GetInt(2)))
+                return true;
+            SendTroops(session, hero);
+            return true;
+        }
+
+        /// <summary>
+        /// 402 (6): each troop type of the hero: its level type, its state, its level.
+        /// </summary>
+        private static void SendTroops(GameSession session, ServerViewObj hero)
+        {
+            List<VarStore> troops = hero.Tables[TROOP_TABLE].Rows;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(TROOP_QUERY);
+            answer.AddInt(troops.Count);
+            foreach (VarStore troop in troops)
+            {
+                answer.AddInt(troop.GetInt(2));
+                answer.AddInt(TROOP_OPEN);
+                answer.AddInt(troop.GetInt(3));
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+        }
+
+        /// <summary>
+        /// 302 (4): the hero, the level type of one of its troop types, which it leads from now on;
+        /// answered by 402 (4, the level type), then the troop types. False, with an error, for a
+        /// troop type the hero lacks.
+        /// </summary>
+        private static bool TroopChange(GameSession session, ServerViewObj hero, int levelType)
+        {
+            VarStore troop = hero.Tables[TROOP_TABLE].Rows.Find(t => t.GetInt(2) == levelType);
+            if (troop == null)
+            {
+                SendError(session, ERROR_ITEM_NOT_USABLE);
+                return false;
+            }
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierType", VAR_TYPE.VAR_TYPE_INT, troop.GetInt(0));
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierLvType", VAR_TYPE.VAR_TYPE_INT, levelType);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(TROOP_CHANGE);
+            answer.AddInt(levelType);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+            return true;
+        }
+
+        /// <summary>
+        /// 302 (5): the hero, its troop type's level type, then the card and count the panel names.
+        /// The troop type goes up a level (the next level type of its sub-type) for the cards of
+        /// that level, and a hero leading it leads the new level; answered by 402 (5), then the
+        /// troop types. False, with an error, when the hero lacks the troop type, the type is at its
+        /// top level, or the role lacks the cards.
+        /// </summary>
+        private static bool TroopLevelUp(GameSession session, ServerHeroes heroes, ServerViewObj hero, int levelType)
+        {
+            List<VarStore> troops = hero.Tables[TROOP_TABLE].Rows;
+            int row = troops.FindIndex(t => t.GetInt(2) == levelType);
+            TroopLevel next;
+            if (row < 0 || !TroopLevels.TryGetValue(levelType, out next))
+            {
+                SendError(session, ERROR_HERO_LEVEL_MAX);
+                return false;
+            }
+            ServerViewObj cards = heroes.FindItem(next.Card);
+            if (cards == null || cards.GetInt("Amount") < next.Cards)
+            {
+                SendError(session, ERROR_ITEM_LACK);
+                return false;
+            }
+            SpendItem(session, heroes, cards, next.Cards);
+            VarStore raised = VarStore.CreateVarStore();
+            raised.AddInt(troops[row].GetInt(0));
+            raised.AddInt(troops[row].GetInt(1));
+            raised.AddInt(next.LevelType);
+            raised.AddInt(troops[row].GetInt(3) + 1);
+            troops[row] = raised;
+            if (hero.GetInt("SoldierLvType") == levelType)
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierLvType", VAR_TYPE.VAR_TYPE_INT, next.LevelType);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(TROOP_LEVEL_UP);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+            return true;
         }
     }
 }
