@@ -14,6 +14,11 @@ namespace GameServerStandIn
         private const int TALENT_LEVEL_UP = 0;
         private const int TALENT_CLEAR = 1;
         private const int TALENT_QUERY = 2;
+        private const int TALENT_FREE_QUERY = 5;
+        // The level from which a hero has a free talent's slot (HeroTalentDataService), and the
+        // talent books that fill one (Config/ExtendsXml/TalentBookEffect.xml).
+        private const int FREE_TALENT_LEVEL = 50;
+        private static readonly string[] TalentBooks = { "TalentBook1001" };
         // A hero's talents: a row per point it has put in, its tree, point, level and a note.
         public const string TALENT_TABLE = "TalentTreeRec";
         // The points a new hero has to put in its trees.
@@ -55,7 +60,9 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 304: the sub-message and the hero, then 0: the tree and the point to raise a level;
-        /// 1: nothing more, to take every point back; 2: the tree to show.
+        /// 1: nothing more, to take every point back; 2: the tree to show; 5: nothing more, to ask
+        /// whether the hero may learn a free talent (404: 5, the hero, 1 when it has reached the
+        /// level of a free talent's slot and the bag holds a talent book, else 0).
         /// </summary>
         private void OnTalentTree(GameSession session, VarStore args)
         {
@@ -76,6 +83,14 @@ namespace GameServerStandIn
                     break;
                 case TALENT_QUERY:
                     TalentQuery(session, hero, args.GetInt(2));
+                    break;
+                case TALENT_FREE_QUERY:
+                    ServerHeroes heroes = HeroesOf(session.Role);
+                    VarStore answer = VarStore.CreateVarStore();
+                    answer.AddInt(TALENT_FREE_QUERY);
+                    answer.AddString(args.GetString(1));
+                    answer.AddInt(hero.GetInt("Level") >= FREE_TALENT_LEVEL && Array.Exists(TalentBooks, b => heroes.Amount(b) > 0) ? 1 : 0);
+                    SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, answer);
                     break;
                 default:
                     Console.WriteLine("GameServer: talent tree " + sub + " not served");
