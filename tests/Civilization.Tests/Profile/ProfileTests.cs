@@ -191,7 +191,8 @@ namespace Civilization.Tests.Profile
         public void ACityRenamedInTheRenamePanelBearsTheNameOnTheServerAndInTheClientsCityList()
         {
             mGame.InGame();
-            string name = ServerCityName() == "Rivermouth" ? "Harbourtown" : "Rivermouth";
+            string before = ServerCityName();
+            string name = before == "Rivermouth" ? "Harbourtown" : "Rivermouth";
             // The tile menu opens the panel so, with the city's uid, once the server allows a rename.
             VarStore city = VarStore.CreateVarStore();
             city.AddString(API.Role.MainCityUID);
@@ -201,6 +202,14 @@ namespace Civilization.Tests.Profile
             mGame.Run("click UICamera/RenameCityPanel(Clone)/ChangeName/Sure");
             Assert.False(API.UIService.StateRunning<RenameCityPanelService>());
             Assert.True(mGame.FramesUntil(() => ServerCityName() == name && ClientCityName() == name, 100));
+
+            // The shared game's city takes its name back for the other tests.
+            VarStore back = VarStore.CreateVarStore();
+            back.AddInt(1);
+            back.AddString(API.Role.MainCityUID);
+            back.AddWideStr(before);
+            Helper.Net.SendCustom(122, back);
+            Assert.True(mGame.FramesUntil(() => ServerCityName() == before && ClientCityName() == before, 100));
         }
 
         [Fact]
