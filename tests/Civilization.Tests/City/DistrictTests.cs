@@ -44,7 +44,7 @@ namespace Civilization.Tests.City
             open.AddString(led.GetString("UniqueID"));
             open.AddInt(0);
             API.UIService.Open<FormationService>(open);
-            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains("CreatBtn"), 100));
+            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains("Close [button]"), 100), game.Tree("UICamera"));
             VarStore data = VarStore.CreateVarStore();
             data.AddString(led.GetString("UniqueID"));
             data.AddInt(1);
