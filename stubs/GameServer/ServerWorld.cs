@@ -115,6 +115,8 @@ namespace GameServerStandIn
             ServeTroops();
             ServeArena();
             ServeChallenge();
+            ServeRuins();
+            ServeTreasure();
         }
 
         partial void ServeAccount();
@@ -137,6 +139,10 @@ namespace GameServerStandIn
         partial void ChallengeEntering(ServerRole role);
         // Once the client has taken the role in, its challenges are open (Challenge.cs).
         partial void ChallengeReady(GameSession session);
+        partial void ServeRuins();
+        partial void ServeTreasure();
+        // Once the client has taken the role in, the functions the world has on (Treasure.cs).
+        partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
         // Before the role's object goes to the client, the quests and red notes it holds (Tasks.cs).
         partial void TasksEntering(ServerRole role);
@@ -229,6 +235,7 @@ namespace GameServerStandIn
                         ClientReady(session);
                         TasksReady(session);
                         ChallengeReady(session);
+                        TreasureReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");

@@ -2,6 +2,7 @@
 // cities of every role, as their city records (city_rec) list them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
@@ -32,6 +33,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MAP] = OnMap;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_REGION] = OnSavePoint;
             ServeCityMove();
+            ServeMapBuild();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -47,6 +49,7 @@ namespace GameServerStandIn
         {
             if (!role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_COLLECTPOS))
                 role.Tables[RecordNameDefine.RECORDNAME_COLLECTPOS] = new ServerTable { Cols = COLLECT_POS_COLS };
+            MapBuildEntering(role);
         }
 
         /// <summary>
@@ -129,6 +132,9 @@ namespace GameServerStandIn
                 case WorldSceneService.CS_SUB_MSG_MARCH:
                     OnMarch(session, args);
                     break;
+                case WorldSceneService.CS_SUB_MSG_WILD_OCCUPATION:
+                    SendTileOwners(session, args);
+                    break;
                 case WorldSceneService.CS_SUB_MSG_BYTE_FILE_VERSION:
                     VarStore versions = VarStore.CreateVarStore();
                     versions.AddInt(WorldSceneService.SC_SUB_MSG_BYTE_FILE_VERSION);
@@ -150,9 +156,11 @@ namespace GameServerStandIn
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
-        /// the asking role's) and the cities in the range as buildings
-        /// (tile, player index, type, level, sort, style, durability %, name, declare end, peace
-        /// state, peace end, abandon time).
+        /// the asking role's), the lands in the range (tile, player index), the big treasures
+        /// (tile, row, durability %), the cities as buildings (tile, player index, type, level,
+        /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
+        /// personal buildings (tile, player index, type, level, durability %) and the singularity
+        /// sites (tile, kind, level, armies now and at most, study done, study end).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
         {
@@ -161,13 +169,15 @@ namespace GameServerStandIn
             int right = x + w / 2;
             int bottom = y + h / 2;
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
+            List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
+            List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
             List<string> alliances = new List<string>();
-            foreach (WorldCity city in cities)
+            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner)))
             {
-                if (!players.Contains(city.Owner))
-                    players.Add(city.Owner);
-                string alliance = PropString(city.Owner, "GuildName");
+                if (!players.Contains(owner))
+                    players.Add(owner);
+                string alliance = PropString(owner, "GuildName");
                 if (alliance.Length > 0 && !alliances.Contains(alliance))
                     alliances.Add(alliance);
             }
@@ -179,13 +189,15 @@ namespace GameServerStandIn
             answer.AddInt(0);
             answer.AddInt(players.Count);
             answer.AddInt(alliances.Count);
+            answer.AddInt(lands.Count);
             answer.AddInt(0);
-            answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
+            answer.AddInt(treasures.Count);
             answer.AddInt(cities.Count);
+            answer.AddInt(builds.Count);
             answer.AddInt(0);
-            answer.AddInt(0);
-            answer.AddInt(0);
+            List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
+            answer.AddInt(sites.Count);
             foreach (ServerRole player in players)
             {
                 answer.AddInt(alliances.IndexOf(PropString(player, "GuildName")) + 1);
@@ -198,6 +210,17 @@ namespace GameServerStandIn
                 answer.AddWideStr(alliance);
                 answer.AddWideStr(PropString(member, "GuildShort"));
                 answer.AddInt((int)(alliance == PropString(session.Role, "GuildName") ? TileAds.GRID_BELONG_ALLIANCE : TileAds.GRID_BELONG_NEUTRAL_ALLIANCE));
+            }
+            foreach (WorldLand land in lands)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)land.X, (ushort)land.Y));
+                answer.AddInt(players.IndexOf(land.Owner) + 1);
+            }
+            foreach (WorldTreasure treasure in treasures)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)treasure.X, (ushort)treasure.Y));
+                answer.AddInt(treasure.Id);
+                answer.AddInt(treasure.Durability * 100 / TREASURE_DURABILITY);
             }
             foreach (WorldCity city in cities)
             {
@@ -215,7 +238,55 @@ namespace GameServerStandIn
                 answer.AddInt64(war.ShieldEnd);
                 answer.AddInt64(0);
             }
+            foreach (WorldPersonalBuild build in builds)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));
+                answer.AddInt(players.IndexOf(build.Owner) + 1);
+                answer.AddInt(build.Type);
+                answer.AddInt(build.Level);
+                answer.AddInt(100);
+            }
+            foreach (WorldSingularity site in sites)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)site.X, (ushort)site.Y));
+                answer.AddInt(site.SubType);
+                answer.AddInt(site.Level);
+                answer.AddInt(site.People);
+                answer.AddInt(SingularityConfigs[site.SubType * 100 + site.Level].TotalPeople);
+                answer.AddInt(site.Study);
+                answer.AddInt64(site.FinishTime);
+            }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);
+        }
+
+        /// <summary>
+        /// The role whose city covers the tile (a city covers the 3 x 3 tiles around its own), or
+        /// null.
+        /// </summary>
+        public ServerRole TileOwner(int x, int y)
+        {
+            WorldCity city = WorldCities().Find(c => Math.Abs(c.X - x) <= 1 && Math.Abs(c.Y - y) <= 1);
+            return city != null ? city.Owner : null;
+        }
+
+        /// <summary>
+        /// 101/29 (x, y of each tile) asks who holds the tiles: 201/29, the count (int64), then x,
+        /// y, the holder's name and alliance name of each (empty for a free tile).
+        /// </summary>
+        private void SendTileOwners(GameSession session, VarStore args)
+        {
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(WorldSceneService.CS_SUB_MSG_WILD_OCCUPATION);
+            answer.AddInt64((args.GetCount() - 1) / 2);
+            for (int i = 1; i + 1 < args.GetCount(); i += 2)
+            {
+                ServerRole owner = TileOwner(args.GetInt(i), args.GetInt(i + 1));
+                answer.AddInt(args.GetInt(i));
+                answer.AddInt(args.GetInt(i + 1));
+                answer.AddWideStr(owner != null ? owner.Name : string.Empty);
+                answer.AddWideStr(owner != null ? PropString(owner, "GuildName") : string.Empty);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, answer);
         }
 
         /// <summary>
@@ -223,7 +294,8 @@ namespace GameServerStandIn
         /// end and its cooldown, output, player bonus, alliance level, defenders' level, count,
         /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
         /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
-        /// people now and at most, the owner's head. A tile without a city has no owner.
+        /// people now and at most, the owner's head. A tile without a city has no owner; a big
+        /// treasure's durability is its own.
         /// </summary>
         private void SendGridInfo(GameSession session, int x, int y)
         {
@@ -233,8 +305,9 @@ namespace GameServerStandIn
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
             answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
             CityWarState war = CityWar(x, y);
-            answer.AddInt(city != null ? war.Durability : 0);
-            answer.AddInt(city != null ? CITY_DURABILITY : 0);
+            WorldTreasure treasure = Treasures.Find(t => t.X == x && t.Y == y);
+            answer.AddInt(city != null ? war.Durability : treasure != null ? treasure.Durability : 0);
+            answer.AddInt(city != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
             answer.AddInt64(city != null ? war.ShieldEnd : 0);
             answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);

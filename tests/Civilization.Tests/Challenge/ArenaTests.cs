@@ -82,6 +82,12 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => game.Tree(Arena + "/MiddleFrame").Contains("btnStartBattle"), 60), game.Tree(Arena));
             game.Click(Arena + "/MiddleFrame/btnStartBattle");
             Assert.True(game.FramesUntil(() => game.Tree(Start + "/AemySelect/EnemyScroll").Contains("ArenaNpc_3"), 60), game.Tree("UICamera"));
+            // The grades (BattleArenaStagePanel) rank the roles signed up in the role's grade (131, 3).
+            string stage = "UICamera/BattleArenaStagePanel(Clone)/BottomInfo/BottomLeftFrame/Scroll";
+            game.Click(Start + "/Info/btnStageDes");
+            Assert.True(game.FramesUntil(() => game.Tree(stage).Contains("Text \"" + RunningGame.RoleName + "\""), 60), game.Tree("UICamera"));
+            Assert.Contains("txtScore \"" + API.Role.ArenaScorePoint + "\"", game.Tree(stage));
+            game.Click("UICamera/BattleArenaStagePanel(Clone)/UIFrame/btnClose");
             game.Click(Start + "/AemySelect/EnemyScroll/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
             game.Click(Start + "/AemySelect/SelfScroll/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
             int score = API.Role.ArenaScorePoint;
@@ -94,6 +100,14 @@ namespace Civilization.Tests.Challenge
             Assert.Equal(3, API.Role.ArenaTodayState);
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleArenaStartPanel(Clone)"), 60));
             Assert.True(game.FramesUntil(() => game.Tree(Arena + "/MiddleFrame/btnSignUp").Contains("BattleScene_Over"), 60), game.Tree(Arena));
+
+            // The arena's reports (132/227) list the fight.
+            game.Click(Arena + "/BottomBtns/btnReport");
+            string report = "UICamera/ArenaBattleReportPanel(Clone)/ReportNode/ReportScroll/0__" + arena.Reports.Last().Uid;
+            Assert.True(game.FramesUntil(() => game.Tree(report).Contains("RoleName \"ArenaNpc_1\""), 60), game.Tree("UICamera"));
+            Assert.Contains("RoleName \"" + RunningGame.RoleName + "\"", game.Tree(report + "/MeFrame"));
+            game.Click("UICamera/ArenaBattleReportPanel(Clone)/UIFrame/btnClose");
+            Assert.DoesNotContain("ArenaBattleReportPanel(Clone)", game.Tree("UICamera"));
         }
 
         /// <summary>
