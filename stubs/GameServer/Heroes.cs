@@ -167,6 +167,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER] = OnItemContainer;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE] = OnHeroCultivate;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT] = OnHeroEquipment;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE] = OnTalentTree;
         }
 
         /// <summary>
@@ -202,6 +203,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Medal1001", 2);
                     NewItem(heroes, "Medal1002", 1);
                     NewItem(heroes, "Up1001", 2);
+                    NewItem(heroes, "Choice1001", 2);
                     NewItem(heroes, "Roll1001", 1);
                 }
                 return heroes;
@@ -248,6 +250,9 @@ namespace GameServerStandIn
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
+            hero.Tables[TALENT_TABLE] = new ServerTable { Cols = 4 };
+            hero.SetProp("TalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
+            hero.SetProp("AllTalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
             hero.Tables[TROOP_TABLE] = TroopTable(hero);
             heroes.Heroes.Add(hero);
             return hero;
@@ -330,6 +335,11 @@ namespace GameServerStandIn
             switch (sub)
             {
                 case ITEM_USE:
+                    if (ChoiceChests.ContainsKey(config))
+                    {
+                        OpenChoiceChest(session, heroes, item, args.GetString(3));
+                        return;
+                    }
                     if (UseAllianceItem(session, heroes, item, config, amount))
                         break;
                     Fragment fragment;
