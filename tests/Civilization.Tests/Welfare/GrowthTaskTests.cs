@@ -65,6 +65,8 @@ namespace Civilization.Tests.Welfare
                 Assert.Null(role.Tables[ServerWorld.TASK_RECORD].Rows.Find(r => r.GetInt(0) == GROW_QUEST));
                 Assert.Equal(exp + ServerWorld.FindQuest(GROW_QUEST).RewardCount, Exp(role));
                 Assert.DoesNotContain("Cell(Clone)", mGame.Tree(list));
+                // No grow quest left: the tips of an empty list show.
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/MainPart").Contains("Tips"), 10), mGame.Tree(Panel));
 
                 mGame.Run("click UICamera/RewardPanel(Clone)/Mask");
                 mGame.Run("click " + Panel + "/MainPart/Close");

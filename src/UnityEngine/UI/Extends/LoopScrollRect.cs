@@ -67,6 +67,12 @@ namespace UnityEngine.UI.Extends
                 {
                     m_PrefabPool = GetComponentInChildren<ScrollRectPool>(true);
                 }
+                // A list that is its own content keeps its pool beside it, so that its content
+                // holds its rows alone (callers count content's children as the rows).
+                if (m_PrefabPool != null && m_PrefabPool.transform.parent == content && content == transform && transform.parent != null)
+                {
+                    m_PrefabPool.transform.SetParent(transform.parent, false);
+                }
                 return m_PrefabPool;
             }
             set { m_PrefabPool = value; }
