@@ -1,5 +1,3 @@
-using System.Reflection;
-using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Manager;
@@ -55,7 +53,6 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)x, (ushort)y) != null, 200));
             TileMenuTests.TapTile(x, y);
             Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains("durability [slider"), 200), game.Tree("UICamera"));
-            CityButtons();
             game.Frames(10);
         }
 
@@ -87,27 +84,6 @@ namespace Civilization.Tests.War
         {
             Assert.True(game.FramesUntil(() => Button(key) != null, 100), game.Tree(Menu));
             game.Click(Button(key));
-        }
-
-        /// <summary>
-        /// The buttons the menu offers over a city follow the city's owner, and the terrain under
-        /// the tile: while the map's terrain lays every tile under sea, the menu over a city shows
-        /// the buttons of a sea tile. Then the menu is given the buttons its city's owner chooses
-        /// (GetMainCityShowType), as it shows them over land.
-        /// </summary>
-        private static void CityButtons()
-        {
-            RedeployPanel panel = Helper.GUI.GetPanel<RedeployPanel>();
-            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            Tile tile = (Tile)typeof(RedeployPanel).GetField("mTile", flags).GetValue(panel);
-            if (tile.GetTerrainType() != 0)
-                return;
-            TileInfo info = (TileInfo)typeof(RedeployPanel).GetField("mTileInfo", flags).GetValue(panel);
-            object type = typeof(RedeployPanel).GetMethod("GetMainCityShowType", flags).Invoke(panel, new object[] { info });
-            VarStore store = VarStore.CreateVarStore();
-            store.AddObject(info);
-            store.AddObject(tile);
-            typeof(RedeployPanel).GetMethod("ShowButtonByType", flags).Invoke(panel, new object[] { store, type });
         }
     }
 }
