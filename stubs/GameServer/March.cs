@@ -188,7 +188,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// The march's army against the armies standing in the target role's cities: the report
-        /// goes to the marching role.
+        /// goes to the marching role, and a winning army lowers the city's durability.
         /// </summary>
         private void Fight(ServerMarch march, WorldCity target)
         {
@@ -199,6 +199,8 @@ namespace GameServerStandIn
                     defenders += army.GetInt("TotalCount");
             }
             AddBattleReport(march.Owner, march.Army, target.Owner.Name, defenders, target.X, target.Y);
+            // The soldiers that outnumber the defenders fall on the city's walls (CityWar.cs).
+            DamageCity(target.X, target.Y, march.Army.GetInt("SoldierCountMax") - defenders);
         }
 
         /// <summary>Takes the march off the map and out of every table that shows it.</summary>

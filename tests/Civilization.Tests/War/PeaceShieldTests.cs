@@ -3,6 +3,8 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
+using Civilization.GameLogic;
+using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -65,21 +67,33 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
-        /// A city's durability falls in war and the menu shows what the server holds.
+        /// A city's durability falls in war: an army that outnumbers a rival city's defenders
+        /// marches on it from the city's menu, and the menu over the city shows the durability the
+        /// server then holds.
         /// </summary>
         [Fact]
-        public void ACitysDurabilityFallsInWarAndTheMenuShowsIt()
+        public void AMarchThatWinsLowersTheCitysDurabilityAndTheMenuShowsIt()
         {
-            ServerWorld.WorldCity city = WarMenu.MainCity(game);
-            ServerWorld.CityWarState war = game.Server.World.CityWar(city.X, city.Y);
-            war.ShieldEnd = 0;
-            war.Durability = ServerWorld.CITY_DURABILITY;
-            Assert.True(game.Server.World.DamageCity(city.X, city.Y, ServerWorld.CITY_DURABILITY / 4));
-            Assert.Equal(ServerWorld.CITY_DURABILITY * 3 / 4, war.Durability);
+            ServerViewObj army = March.MarchTests.ArmyAtHome(game);
+            using (OtherPlayer rival = new OtherPlayer(game.Server, March.MarchTests.RivalAccount, March.MarchTests.RivalName))
+            {
+                ServerWorld.WorldCity city = March.MarchTests.RivalCity(game, rival);
+                ServerWorld.CityWarState war = game.Server.World.CityWar(city.X, city.Y);
+                war.ShieldEnd = 0;
+                war.Durability = ServerWorld.CITY_DURABILITY;
+                int soldiers = army.GetInt("SoldierCountMax");
+                Assert.True(soldiers > 0);
+                March.MarchTests.MarchOn(game, city);
 
-            WarMenu.Open(game, city.X, city.Y);
-            Assert.True(game.FramesUntil(() => game.Tree(WarMenu.Menu).Contains("durability [slider 0.75 of 0..1]"), 100), game.Tree(WarMenu.Menu));
-            war.Durability = ServerWorld.CITY_DURABILITY;
+                int expected = System.Math.Max(0, ServerWorld.CITY_DURABILITY - soldiers);
+                Assert.True(game.FramesUntil(() => war.Durability == expected, 900), "durability " + war.Durability);
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
+                WarMenu.Open(game, city.X, city.Y);
+                string slider = "durability [slider " + ((float)expected / ServerWorld.CITY_DURABILITY).ToString(System.Globalization.CultureInfo.InvariantCulture) + " of 0..1]";
+                Assert.True(game.FramesUntil(() => game.Tree(WarMenu.Menu).Contains(slider), 100), game.Tree(WarMenu.Menu));
+                API.UIService.Close<RedeployPanelService>();
+                war.Durability = ServerWorld.CITY_DURABILITY;
+            }
         }
 
         /// <summary>
