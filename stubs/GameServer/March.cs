@@ -58,6 +58,7 @@ namespace GameServerStandIn
         partial void ServeMarch()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MARCH] = OnQueryMarch;
+            ServeBattle();
         }
 
         /// <summary>
@@ -144,7 +145,10 @@ namespace GameServerStandIn
             AddRow(march.Owner, RecordNameDefine.RECORDNAME_MARCH, MarchRow(march, RELATION_SELF));
             WorldCity target = TargetCity(march);
             if (march.Sub == MARCH_SUB_OUT && target != null)
+            {
                 AddRow(target.Owner, RecordNameDefine.RECORDNAME_OTHER_MARCH, MarchRow(march, RELATION_ALERT_ENEMY));
+                SetRoleInt(target.Owner, "AlertFlag", 1);
+            }
             SetArmy(march.Owner, march.Army, "MoveStatus", armyStatus);
             At(march.End, () => Arrive(march));
         }
@@ -156,8 +160,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// At its end an outgoing march fights the city of another role there (the report goes to
-        /// both roles) and turns home; a march home stands its army at home again.
+        /// At its end an outgoing march fights the city of another role there (Battle.cs), then
+        /// turns home; a march home stands its army at home again.
         /// </summary>
         private void Arrive(ServerMarch march)
         {
@@ -165,42 +169,29 @@ namespace GameServerStandIn
                 return;
             WorldCity target = TargetCity(march);
             Leave(march);
-            if (march.Sub == MARCH_SUB_OUT)
-            {
-                if (target != null)
-                    Fight(march, target);
-                ServerMarch back = new ServerMarch
-                {
-                    Uid = march.Uid,
-                    Owner = march.Owner,
-                    Army = march.Army,
-                    Type = march.Type,
-                    Sub = MARCH_SUB_RETURN,
-                    Soldiers = march.Army.GetInt("TotalCount"),
-                };
-                back.Path.AddRange(march.Path);
-                back.Path.Reverse();
-                Go(back, ARMY_RETURNING);
-                return;
-            }
-            SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_IDLE);
+            if (march.Sub != MARCH_SUB_OUT)
+                SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_IDLE);
+            else if (target != null)
+                Fight(march, target);
+            else
+                Return(march);
         }
 
-        /// <summary>
-        /// The march's army against the armies standing in the target role's cities: the report
-        /// goes to the marching role, and a winning army lowers the city's durability.
-        /// </summary>
-        private void Fight(ServerMarch march, WorldCity target)
+        /// <summary>The march's army goes back along its path.</summary>
+        private void Return(ServerMarch march)
         {
-            int defenders = 0;
-            foreach (ServerViewObj army in ArmiesOf(target.Owner).Armies)
+            ServerMarch back = new ServerMarch
             {
-                if (army.GetString("ChiefUID").Length > 0 && army.GetInt("MoveStatus") == ARMY_IDLE)
-                    defenders += army.GetInt("TotalCount");
-            }
-            AddBattleReport(march.Owner, march.Army, target.Owner.Name, defenders, target.X, target.Y);
-            // The soldiers that outnumber the defenders fall on the city's walls (CityWar.cs).
-            DamageCity(target.X, target.Y, march.Army.GetInt("SoldierCountMax") - defenders);
+                Uid = march.Uid,
+                Owner = march.Owner,
+                Army = march.Army,
+                Type = march.Type,
+                Sub = MARCH_SUB_RETURN,
+                Soldiers = march.Army.GetInt("TotalCount"),
+            };
+            back.Path.AddRange(march.Path);
+            back.Path.Reverse();
+            Go(back, ARMY_RETURNING);
         }
 
         /// <summary>Takes the march off the map and out of every table that shows it.</summary>
@@ -217,8 +208,12 @@ namespace GameServerStandIn
                         if (!role.Tables.TryGetValue(name, out table))
                             continue;
                         int row = table.Rows.FindIndex(r => r.GetString(0) == march.Uid);
-                        if (row >= 0)
-                            RemoveRow(role, name, row);
+                        if (row < 0)
+                            continue;
+                        RemoveRow(role, name, row);
+                        // The role's alert stands while an enemy march still comes at it.
+                        if (name == RecordNameDefine.RECORDNAME_OTHER_MARCH && !table.Rows.Exists(r => r.GetInt(4) == RELATION_ALERT_ENEMY))
+                            SetRoleInt(role, "AlertFlag", 0);
                     }
                 }
             }
@@ -300,6 +295,20 @@ namespace GameServerStandIn
                 SetArmy(role, army, "ReturnZ", role.MainCityY);
                 SetArmy(role, army, "CurPosX", role.MainCityX);
                 SetArmy(role, army, "CurPosZ", role.MainCityY);
+            }
+        }
+
+        /// <summary>An int property of a role, told to each of its clients.</summary>
+        private void SetRoleInt(ServerRole role, string name, int value)
+        {
+            role.SetProp(name, VAR_TYPE.VAR_TYPE_INT, value);
+            foreach (GameSession session in SessionsOf(role))
+            {
+                VarStore args = VarStore.CreateVarStore();
+                args.AddUniqueID(role.Ident);
+                args.AddString(name);
+                args.AddVar(role.Props[name]);
+                session.Send(ClientNet.NetEventCode.on_object_property_change, args);
             }
         }
 
