@@ -168,7 +168,8 @@ namespace GameServerStandIn
         /// <summary>
         /// The battle's end: from the engine's result json (the result, then each side's teams
         /// with their soldiers and losses), or, with none, by the larger side. The report goes to
-        /// the marching role; the march turns home.
+        /// the marching role, a winning side's soldiers left lower the city's durability, and the
+        /// march turns home.
         /// </summary>
         private void Fought(ServerBattle battle, string resultJson)
         {
@@ -179,6 +180,8 @@ namespace GameServerStandIn
                 foreach (ServerViewObj army in battle.Defenders)
                     defenders += army.GetInt("SoldierCountMax");
                 AddBattleReport(march.Owner, march.Army, battle.Target.Owner.Name, defenders, battle.Target.X, battle.Target.Y);
+                // The soldiers that outnumber the defenders fall on the city's walls (CityWar.cs).
+                DamageCity(battle.Target.X, battle.Target.Y, march.Army.GetInt("SoldierCountMax") - defenders);
             }
             else
             {
@@ -198,6 +201,9 @@ namespace GameServerStandIn
                     }
                 }
                 string uid = AddBattleReport(march.Owner, march.Army, battle.Target.Owner.Name, counts, result, battle.Target.X, battle.Target.Y, resultJson, battle.Attack, battle.Defend);
+                // A won battle's surviving soldiers fall on the city's walls (CityWar.cs).
+                if (result == FIGHT_WIN)
+                    DamageCity(battle.Target.X, battle.Target.Y, counts[0] - counts[1]);
                 mReportDetails[uid].Flow = string.Join("#", new[] { Flow(march.Owner, new List<ServerViewObj> { march.Army }, 0), Flow(battle.Target.Owner, battle.Defenders, MAX_SIDE_TEAMS) }).TrimEnd('#');
             }
             Return(march);
