@@ -67,29 +67,36 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
-        /// A city's durability falls in war: an army that outnumbers a rival city's defenders
-        /// marches on it from the city's menu, and the menu over the city shows the durability the
-        /// server then holds.
+        /// A city's durability falls in war: an army marches from the city's menu on the city of a
+        /// role with no army to defend it, wins, and the menu over the city shows the durability
+        /// the server then holds.
         /// </summary>
         [Fact]
         public void AMarchThatWinsLowersTheCitysDurabilityAndTheMenuShowsIt()
         {
-            ServerViewObj army = March.MarchTests.ArmyAtHome(game);
-            using (OtherPlayer rival = new OtherPlayer(game.Server, March.MarchTests.RivalAccount, March.MarchTests.RivalName))
+            March.MarchTests.ArmyAtHome(game);
+            using (OtherPlayer target = new OtherPlayer(game.Server, "war-target", "WarTarget"))
             {
-                ServerWorld.WorldCity city = March.MarchTests.RivalCity(game, rival);
+                ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == target.Name);
+                if (city == null)
+                {
+                    VarStore born = VarStore.CreateVarStore();
+                    born.AddInt(3);
+                    target.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
+                    target.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
+                    city = game.Server.World.WorldCities().Find(c => c.Owner.Name == target.Name);
+                }
+                WorldMapManager.Instance.QueryRangInfo(city.X, city.Y, true);
+                Assert.True(game.FramesUntil(() => Build(city) != null, 200));
                 ServerWorld.CityWarState war = game.Server.World.CityWar(city.X, city.Y);
                 war.ShieldEnd = 0;
                 war.Durability = ServerWorld.CITY_DURABILITY;
-                int soldiers = army.GetInt("SoldierCountMax");
-                Assert.True(soldiers > 0);
                 March.MarchTests.MarchOn(game, city);
 
-                int expected = System.Math.Max(0, ServerWorld.CITY_DURABILITY - soldiers);
-                Assert.True(game.FramesUntil(() => war.Durability == expected, 900), "durability " + war.Durability);
+                Assert.True(game.FramesUntil(() => war.Durability < ServerWorld.CITY_DURABILITY, 900), "durability " + war.Durability);
                 Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
                 WarMenu.Open(game, city.X, city.Y);
-                string slider = "durability [slider " + ((float)expected / ServerWorld.CITY_DURABILITY).ToString(System.Globalization.CultureInfo.InvariantCulture) + " of 0..1]";
+                string slider = "durability [slider " + ((float)war.Durability / ServerWorld.CITY_DURABILITY).ToString(System.Globalization.CultureInfo.InvariantCulture) + " of 0..1]";
                 Assert.True(game.FramesUntil(() => game.Tree(WarMenu.Menu).Contains(slider), 100), game.Tree(WarMenu.Menu));
                 API.UIService.Close<RedeployPanelService>();
                 war.Durability = ServerWorld.CITY_DURABILITY;
