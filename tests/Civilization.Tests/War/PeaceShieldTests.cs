@@ -3,6 +3,8 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
+using Civilization.GameLogic;
+using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -65,21 +67,40 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
-        /// A city's durability falls in war and the menu shows what the server holds.
+        /// A city's durability falls in war: an army marches from the city's menu on the city of a
+        /// role with no army to defend it, wins, and the menu over the city shows the durability
+        /// the server then holds.
         /// </summary>
         [Fact]
-        public void ACitysDurabilityFallsInWarAndTheMenuShowsIt()
+        public void AMarchThatWinsLowersTheCitysDurabilityAndTheMenuShowsIt()
         {
-            ServerWorld.WorldCity city = WarMenu.MainCity(game);
-            ServerWorld.CityWarState war = game.Server.World.CityWar(city.X, city.Y);
-            war.ShieldEnd = 0;
-            war.Durability = ServerWorld.CITY_DURABILITY;
-            Assert.True(game.Server.World.DamageCity(city.X, city.Y, ServerWorld.CITY_DURABILITY / 4));
-            Assert.Equal(ServerWorld.CITY_DURABILITY * 3 / 4, war.Durability);
+            March.MarchTests.ArmyAtHome(game);
+            using (OtherPlayer target = new OtherPlayer(game.Server, "war-target", "WarTarget"))
+            {
+                ServerWorld.WorldCity city = game.Server.World.WorldCities().Find(c => c.Owner.Name == target.Name);
+                if (city == null)
+                {
+                    VarStore born = VarStore.CreateVarStore();
+                    born.AddInt(3);
+                    target.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
+                    target.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
+                    city = game.Server.World.WorldCities().Find(c => c.Owner.Name == target.Name);
+                }
+                WorldMapManager.Instance.QueryRangInfo(city.X, city.Y, true);
+                Assert.True(game.FramesUntil(() => Build(city) != null, 200));
+                ServerWorld.CityWarState war = game.Server.World.CityWar(city.X, city.Y);
+                war.ShieldEnd = 0;
+                war.Durability = ServerWorld.CITY_DURABILITY;
+                March.MarchTests.MarchOn(game, city);
 
-            WarMenu.Open(game, city.X, city.Y);
-            Assert.True(game.FramesUntil(() => game.Tree(WarMenu.Menu).Contains("durability [slider 0.75 of 0..1]"), 100), game.Tree(WarMenu.Menu));
-            war.Durability = ServerWorld.CITY_DURABILITY;
+                Assert.True(game.FramesUntil(() => war.Durability < ServerWorld.CITY_DURABILITY, 900), "durability " + war.Durability);
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
+                WarMenu.Open(game, city.X, city.Y);
+                string slider = "durability [slider " + ((float)war.Durability / ServerWorld.CITY_DURABILITY).ToString(System.Globalization.CultureInfo.InvariantCulture) + " of 0..1]";
+                Assert.True(game.FramesUntil(() => game.Tree(WarMenu.Menu).Contains(slider), 100), game.Tree(WarMenu.Menu));
+                API.UIService.Close<RedeployPanelService>();
+                war.Durability = ServerWorld.CITY_DURABILITY;
+            }
         }
 
         /// <summary>
