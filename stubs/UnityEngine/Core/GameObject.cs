@@ -16,7 +16,7 @@ namespace UnityEngine
         internal bool m_IsAsset;
         /// <summary>True for a placeholder made for missing art: looked-up children and asked-for components are made on first use.</summary>
         internal bool m_Placeholder;
-        /// <summary>On a placeholder prefab made from a .prefab file: its components' serialized fields, keyed by component type.</summary>
+        /// <summary>On a placeholder prefab made from a .prefab file: its components' serialized fields, keyed by component type (a child's under its path).</summary>
         internal System.Text.Json.JsonElement? m_PrefabData;
         internal Scene m_Scene;
 
@@ -114,7 +114,12 @@ namespace UnityEngine
             for (var t = m_Transform; t != null; t = t.m_Parent)
                 if (t.gameObject.m_PrefabData.HasValue)
                 {
-                    if (t.gameObject.m_PrefabData.Value.TryGetProperty(c.GetType().Name, out var fields)) AssetFactory.FillFrom(c, fields);
+                    // A child's own fields stand under its path from the prefab's root.
+                    string path = null;
+                    for (var p = m_Transform; p != t; p = p.m_Parent) path = path == null ? p.gameObject.name : p.gameObject.name + "/" + path;
+                    var data = t.gameObject.m_PrefabData.Value;
+                    if (path != null && data.TryGetProperty(path, out var child)) data = child;
+                    if (data.TryGetProperty(c.GetType().Name, out var fields)) AssetFactory.FillFrom(c, fields);
                     return;
                 }
         }
