@@ -117,6 +117,7 @@ namespace GameServerStandIn
             ServeChallenge();
             ServeRuins();
             ServeTreasure();
+            ServeGM();
         }
 
         partial void ServeAccount();
@@ -141,6 +142,7 @@ namespace GameServerStandIn
         partial void ChallengeReady(GameSession session);
         partial void ServeRuins();
         partial void ServeTreasure();
+        partial void ServeGM();
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);

@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service
                 // A new loader is made on every Start; Stop unloads it, but only Destroy releases
                 // it.
                 mLoader = new WWWLoader();
-                mLoader.Load("https://config.example/android/android_sh/config_out/GM.xml");
+                mLoader.Load(Civilization.Launch.Utils.Config.GMConfigUrl);
                 mLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_PROGRESS, OnProgressEvent);
                 mLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnCompleteEvent);
                 mLoader.AddEventListener(DispatchEventDefine.PROGRESSEVENT_ERROR, OnErrorEvent);

@@ -91,6 +91,8 @@ namespace Civilization.Launch.Utils
         public static string uscloudUrl = string.Empty;
         public static string strShowAppAdUrl = string.Empty;
         public static string NoticeUrl = string.Empty;
+        // The GM tools' menu (GMPanelService).
+        public static string GMConfigUrl = string.Empty;
         public static string pushServiceIP = string.Empty;
         public static string pushServicePOST = string.Empty;
         public static string errorLogUrl = string.Empty;

@@ -176,7 +176,8 @@ namespace UnityEngine.Networking
         {
             try
             {
-                if (Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.IsFile)
+                // An address that is a plain path is a file of the content folder (Resources').
+                if (Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.IsFile || !url.Contains("://") && Uri.TryCreate(System.IO.Path.Combine(Resources.root, url), UriKind.Absolute, out uri))
                 {
                     var fileBytes = await System.IO.File.ReadAllBytesAsync(uri.LocalPath);
                     responseCode = 200;
