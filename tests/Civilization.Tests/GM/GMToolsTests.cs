@@ -77,5 +77,42 @@ namespace Civilization.Tests.GM
                 LaunchInfo.bGM = gm;
             }
         }
+            /// <summary>
+        /// The log tools: "/showlogcontent" written as a mail's text switches the log on and puts up
+        /// the log button, which opens the log panel on the log's newest lines; its filter keeps
+        /// the lines that hold its text, and "/hidelogcontent" switches it off again.
+        /// </summary>
+        [Fact]
+        public void TheLogButtonShowsTheLoggedLinesThroughItsFilter()
+        {
+            const string Write = "UICamera/WriteMailPanel(Clone)/WriteMail/";
+            const string Log = "UICamera/LogPanel(Clone)/UI/";
+            mGame.InGame();
+            mGame.Click("UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/MailButton");
+            mGame.Click("UICamera/MailPanel(Clone)/BtnWriteMail");
+            mGame.Run("type " + Write + "InputContent /showlogcontent");
+            mGame.Click(Write + "BtnSend");
+            Assert.True(Civilization.Launch.Helpers.LogHelper.bShowLog);
+            Assert.Contains("EnableLog", mGame.Tree("UICamera/SystemTipsPanel(Clone)"));
+            Civilization.Launch.Helpers.LogHelper.Log("GM log line one");
+            Civilization.Launch.Helpers.LogHelper.Log("GM log line two");
+
+            mGame.Click("UICamera/LogTipPanel(Clone)/LogButton");
+            string content = mGame.Tree(Log + "ScrollView/Viewport/Content");
+            Assert.Contains("GM log line two", content);
+            mGame.Run("type " + Log + "Filter line one");
+            content = mGame.Tree(Log + "ScrollView/Viewport/Content");
+            Assert.Contains("GM log line one", content);
+            Assert.DoesNotContain("GM log line two", content);
+            mGame.Click(Log + "Close");
+            Assert.DoesNotContain("LogPanel(Clone)", mGame.Tree("UICamera"));
+
+            mGame.Run("type " + Write + "InputContent /hidelogcontent");
+            mGame.Click(Write + "BtnSend");
+            Assert.False(Civilization.Launch.Helpers.LogHelper.bShowLog);
+            Assert.DoesNotContain("LogButton", mGame.Tree("UICamera"));
+            mGame.Click("UICamera/WriteMailPanel(Clone)/Frame/BtnClose");
+            mGame.Click("UICamera/MailPanel(Clone)/Frame/BtnClose");
+        }
     }
 }
