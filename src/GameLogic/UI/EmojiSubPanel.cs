@@ -52,6 +52,8 @@ namespace Civilization.GameLogic.UI
             {
                 mCloseBtn.onClick.AddListener(Close);
             }
+            // The list stays closed until the emoji button opens it.
+            Active = false;
         }
 
         public void Open()
