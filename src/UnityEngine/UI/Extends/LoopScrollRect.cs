@@ -53,6 +53,8 @@ namespace UnityEngine.UI.Extends
         private int mSelectedIndex = -1;
         private int mPageItemNum;
         private bool mFilling;
+        // Set by ClearCells: the rows stay cleared until the list is filled again.
+        private bool mCleared;
 
         public ScrollRectPool PrefabPool
         {
@@ -142,7 +144,7 @@ namespace UnityEngine.UI.Extends
         /// </summary>
         protected virtual void LateUpdate()
         {
-            if (!mFilling && objectsToFill != null && mCells.Count < objectsToFill.Count && ScrollCellClass != null)
+            if (!mFilling && !mCleared && objectsToFill != null && mCells.Count < objectsToFill.Count && ScrollCellClass != null)
             {
                 FillCells();
             }
@@ -157,6 +159,7 @@ namespace UnityEngine.UI.Extends
         {
             if (values != null)
             {
+                mCleared = false;
                 objectsToFill = values;
             }
             else
@@ -245,6 +248,7 @@ namespace UnityEngine.UI.Extends
                 RemoveCell(mCells[i], destroy);
             }
             mCells.Clear();
+            mCleared = true;
             itemTypeStart = 0;
             itemTypeEnd = 0;
             if (destroy)
@@ -404,6 +408,7 @@ namespace UnityEngine.UI.Extends
         {
             int count = objectsToFill != null ? objectsToFill.Count : 0;
             mFilling = true;
+            mCleared = false;
             try
             {
                 for (int i = mCells.Count - 1; i >= count; i--)
