@@ -11,7 +11,8 @@ namespace Civilization.Tests.Account
     /// <summary>
     /// Binding a phone (job 1) on an iPhone build, where the HUD offers it while the role's
     /// PhoneBindState is 0: the bind panel opens on its first-bind view, a number is needed before
-    /// a code is asked for, and the channel SDK, which completes nothing here, sends no code.
+    /// a code is asked for, and the channel SDK, which completes nothing here, sends no code. A bind
+    /// that completes is reported with 137, which the role keeps and the HUD follows.
     /// </summary>
     [Collection("Game")]
     public class BindPhoneTests
