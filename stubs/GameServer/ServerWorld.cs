@@ -161,6 +161,8 @@ namespace GameServerStandIn
         partial void TroopsEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
+        // Once the client has taken the role in, the relations its map colours areas by (Regions.cs).
+        partial void WorldMapReady(GameSession session);
         partial void EnterViews(GameSession session);
         // The role's armies, in the army view (Army.cs).
         partial void ArmyViews(GameSession session);
@@ -238,6 +240,7 @@ namespace GameServerStandIn
                         TasksReady(session);
                         ChallengeReady(session);
                         TreasureReady(session);
+                        WorldMapReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
