@@ -118,6 +118,7 @@ namespace GameServerStandIn
             ServeRuins();
             ServeTreasure();
             ServeWelfare();
+            ServeGM();
         }
 
         partial void ServeAccount();
@@ -145,6 +146,7 @@ namespace GameServerStandIn
         partial void ServeWelfare();
         // Before the role's object goes to the client, its wheels' buy counts (Welfare.cs).
         partial void WelfareEntering(ServerRole role);
+        partial void ServeGM();
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
