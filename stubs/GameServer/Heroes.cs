@@ -168,6 +168,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE] = OnHeroCultivate;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT] = OnHeroEquipment;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE] = OnTalentTree;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BOND] = OnHeroBond;
         }
 
         /// <summary>
@@ -250,6 +251,7 @@ namespace GameServerStandIn
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
             hero.Tables[TALENT_TABLE] = new ServerTable { Cols = 4 };
+            hero.Tables[BOND_TABLE] = new ServerTable { Cols = 2 };
             hero.SetProp("TalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
             hero.SetProp("AllTalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
             hero.Tables[TROOP_TABLE] = TroopTable(hero);

@@ -167,10 +167,10 @@ namespace Civilization.GameLogic.UI
             }
 
             // The handbook is only offered when the hero has at least one bond and the panel was
-            // opened with the NONE source type. Every other source hides both the handbook and its
-            // button.
+            // opened from the role's hero list (where the card's legend red point tells of a bond to
+            // activate). Every other source hides both the handbook and its button.
             mbCanShowHandBook = false;
-            if (bondIDList != null && bondIDList.Count > 0 && mFromType == HeroCardPhoto.Type.NONE)
+            if (bondIDList != null && bondIDList.Count > 0 && mFromType == HeroCardPhoto.Type.HERO_LIST)
             {
                 mbCanShowHandBook = true;
             }
@@ -300,10 +300,10 @@ namespace Civilization.GameLogic.UI
             if (mHandBookTransTween != null)
             {
                 mHandBookTransTween.enabled = true;
-                // The slide only plays forward for the NONE source type, but the alpha below still
+                // The slide only plays forward for the hero list, but the alpha below still
                 // follows the flag alone. So for other sources, opening only fades the panel in
                 // place.
-                if (mbHandBookFadeState == false && mFromType == HeroCardPhoto.Type.NONE)
+                if (mbHandBookFadeState == false && mFromType == HeroCardPhoto.Type.HERO_LIST)
                 {
                     mHandBookTransTween.PlayForward();
                 }
