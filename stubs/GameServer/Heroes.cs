@@ -169,6 +169,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT] = OnHeroEquipment;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE] = OnTalentTree;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BOND] = OnHeroBond;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK] = OnTalentBook;
         }
 
         /// <summary>
@@ -205,6 +206,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Medal1002", 1);
                     NewItem(heroes, "Up1001", 2);
                     NewItem(heroes, "Choice1001", 2);
+                    NewItem(heroes, "TalentBook1001", 2);
                 }
                 return heroes;
             }

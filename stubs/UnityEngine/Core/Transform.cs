@@ -125,7 +125,12 @@ namespace UnityEngine
             if (wasActive != isActive) Engine.HierarchyActiveChanged(gameObject, isActive);
         }
 
-        public Transform GetChild(int index) { return m_Children[index]; }
+        public Transform GetChild(int index)
+        {
+            // A placeholder has the children a script asks for, by index as by name.
+            while (gameObject.m_Placeholder && index >= m_Children.Count) MakePath(gameObject.name + m_Children.Count);
+            return m_Children[index];
+        }
         public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
