@@ -232,7 +232,7 @@ namespace GameServerStandIn
                     break;
                 default:
                     if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args) && !OnAllianceDiplomacy(session, own, args)
-                        && !OnAllianceRedPackets(session, own, args))
+                        && !OnAllianceRedPackets(session, own, args) && !OnAllianceShop(session, own, args))
                         Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
             }
@@ -295,6 +295,7 @@ namespace GameServerStandIn
             if (leader)
                 PositionsOf(alliance)[0].Holder = role;
             SetRoleProp(role, "GuildState", VAR_TYPE.VAR_TYPE_INT, alliance.State);
+            SetRoleProp(role, "JoinGuildDate", VAR_TYPE.VAR_TYPE_INT64, Now());
             UpdatePositionProps(role, alliance);
             SetRoleProp(role, "GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, alliance.Name);
         }

@@ -157,6 +157,9 @@ namespace GameServerStandIn
         // Before the role's object goes to the client, its marches' tables (March.cs).
         partial void MarchEntering(ServerRole role);
         partial void TroopsEntering(ServerRole role);
+        // Before the role's object goes to the client, its nation-shop purchases; once it is in, the modules on (AllianceShop.cs).
+        partial void AllianceShopEntering(ServerRole role);
+        partial void AllianceShopReady(GameSession session);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         // Once the client has taken the role in, the relations its map colours areas by (Regions.cs).
@@ -239,6 +242,7 @@ namespace GameServerStandIn
                         ChallengeReady(session);
                         TreasureReady(session);
                         WorldMapReady(session);
+                        AllianceShopReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -391,6 +395,7 @@ namespace GameServerStandIn
             MarchEntering(role);
             TroopsEntering(role);
             ChallengeEntering(role);
+            AllianceShopEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();
