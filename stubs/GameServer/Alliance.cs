@@ -92,6 +92,7 @@ namespace GameServerStandIn
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD] = OnAlliance;
             ServeAllianceFunds();
+            ServeConquerShop();
         }
 
         /// <summary>The alliance of that name, or null.</summary>

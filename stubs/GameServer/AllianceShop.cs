@@ -51,9 +51,12 @@ namespace GameServerStandIn
 
         private readonly Dictionary<ServerRole, DateTime> mNationShopDay = new Dictionary<ServerRole, DateTime>();
 
+        /// <summary>The role's purchases of the nation shop and of the conquer shop.</summary>
         partial void AllianceShopEntering(ServerRole role)
         {
             Table(role, NATION_SHOP_REC, 1);
+            Table(role, CONQUER_SHOP_REC, 3);
+            NewConquerDay(role);
         }
 
         /// <summary>The modules this world has on (SWITCH_MODULE_QUERY): the alliances' shop.</summary>

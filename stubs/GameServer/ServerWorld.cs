@@ -157,7 +157,7 @@ namespace GameServerStandIn
         // Before the role's object goes to the client, its marches' tables (March.cs).
         partial void MarchEntering(ServerRole role);
         partial void TroopsEntering(ServerRole role);
-        // Before the role's object goes to the client, its nation-shop purchases; once it is in, the modules on (AllianceShop.cs).
+        // Before the role's object goes to the client, its shop purchases; once it is in, the modules on (AllianceShop.cs).
         partial void AllianceShopEntering(ServerRole role);
         partial void AllianceShopReady(GameSession session);
         // Once the client has taken the role in, its quests (Tasks.cs).

@@ -38,6 +38,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<ConquerShopPanel>(varStore);
+                mPanel.AddEventListener(98004, OnPanelShow);
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 mPanel.AddEventListener(ConquerShopPanel.OnGetShopItemClickEvent, OnBuyHandler);
                 API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_CSSHOP_BUY_SUCCEED, OnBuySucceed);
@@ -57,6 +58,7 @@ namespace Civilization.GameLogic.Service
                 API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_CSSHOP_BUY_SUCCEED, OnBuySucceed);
                 if (mPanel != null)
                 {
+                    mPanel.RemoveEventListener(98004, OnPanelShow);
                     mPanel.RemoveEventListener(99001, OnCloseHandler);
                     mPanel.RemoveEventListener(ConquerShopPanel.OnGetShopItemClickEvent, OnBuyHandler);
                     Helper.GUI.HidePanel<ConquerShopPanel>();
@@ -140,6 +142,11 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel.FreshShopData(GetShopItems());
             }
+        }
+
+        private void OnPanelShow(BubbleEventBase bEvent)
+        {
+            FreshShop();
         }
 
         private void OnRecordChange(RecordMode mode, Record<ConquerShopRecordData> record, ConquerShopRecordData item, int row)
