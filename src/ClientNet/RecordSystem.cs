@@ -82,6 +82,13 @@ namespace ClientNet
             if (!Helper.Net.IsPlayer(args.GetUniqueID(0)))
                 return;
             Finished = true;
+            IGameSceneObj player = Helper.Net.GetCurrentPlayer();
+            foreach (IRecord record in mRecords.ToArray())
+            {
+                Civilization.Core.Net.IPlayerTableRecord table = record as Civilization.Core.Net.IPlayerTableRecord;
+                if (table != null && player != null)
+                    table.on_record_table(player.GetRecord(table.RecordName));
+            }
             if (mOnFinished != null)
                 mOnFinished();
         }

@@ -13,7 +13,17 @@ namespace Civilization.Core.Net
     /// ReadItemData; it follows the table's changes and tells each of them to its callbacks.
     /// It watches the table from its making until Destory.
     /// </summary>
-    public abstract class Record<T> : IRecord
+    /// <summary>
+    /// A record of the player's that takes in the table the player object came with.
+    /// </summary>
+    public interface IPlayerTableRecord
+    {
+        string RecordName { get; }
+
+        void on_record_table(IGameRecord record);
+    }
+
+    public abstract class Record<T> : IRecord, IPlayerTableRecord
     {
         protected List<T> m_data = new List<T>();
 
@@ -118,6 +128,17 @@ namespace Civilization.Core.Net
                 m_data.Insert(Math.Min(row, m_data.Count), item);
                 SendCallFunc(RecordMode.ADD, this, item, row);
             }
+        }
+
+        /// <summary>
+        /// The player's tables have all come: a record queried before the player object came (as
+        /// the services opened on leaving the login scene for a new role are) holds none of its
+        /// table's rows, and takes them in as added rows.
+        /// </summary>
+        public void on_record_table(IGameRecord record)
+        {
+            if (m_data.Count == 0 && record != null && record.GetRowCount() > 0)
+                on_record_add_row(RecordName, record, 0, record.GetRowCount());
         }
 
         public void on_record_remove_row(string strRecordName, IGameRecord record, int nRow)
