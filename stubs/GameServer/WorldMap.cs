@@ -159,7 +159,7 @@ namespace GameServerStandIn
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
         /// the asking role's), the lands in the range (tile, player index), the big treasures
-        /// (tile, row, durability %), the cities as buildings (tile, player index, type, level,
+        /// (tile, row, durability %), the cities and barbarian camps as buildings (tile, player index, type, level,
         /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
         /// personal buildings (tile, player index, type, level, durability %) and the singularity
         /// sites (tile, kind, level, armies now and at most, study done, study end).
@@ -195,7 +195,8 @@ namespace GameServerStandIn
             answer.AddInt(0);
             List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
             answer.AddInt(treasures.Count);
-            answer.AddInt(cities.Count);
+            List<BarbarianCamp> camps = BarbarianCampsIn(left, top, right, bottom);
+            answer.AddInt(cities.Count + camps.Count);
             answer.AddInt(builds.Count);
             answer.AddInt(0);
             List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
@@ -240,6 +241,8 @@ namespace GameServerStandIn
                 answer.AddInt64(war.ShieldEnd);
                 answer.AddInt64(0);
             }
+            foreach (BarbarianCamp camp in camps)
+                AddCampBuilding(answer, camp);
             foreach (WorldPersonalBuild build in builds)
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));

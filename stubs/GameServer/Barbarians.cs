@@ -1,0 +1,96 @@
+// Stand-in for the game's server: the barbarian camps on the world map, one a province beside its
+// cities, shown to the clients as towns that no role holds; a march that reaches one takes it.
+using System;
+using System.Collections.Generic;
+using Civilization.GameLogic.Scene.World;
+using Civilization.Launch.Tools;
+
+namespace GameServerStandIn
+{
+    public partial class ServerWorld
+    {
+        /// <summary>A barbarian camp: its id, tile and level.</summary>
+        public class BarbarianCamp
+        {
+            public int Id;
+            public int X;
+            public int Y;
+            public int Level;
+        }
+
+        // Where a province's camp stands from the province's centre: east of the rows of its
+        // cities (eight a row, CITY_SPACING apart) and above them.
+        public const int CAMP_OFFSET_X = 30;
+        public const int CAMP_OFFSET_Y = -6;
+
+        private List<BarbarianCamp> mBarbarianCamps;
+
+        /// <summary>The camps that stand on the map, one a province at first.</summary>
+        public List<BarbarianCamp> BarbarianCamps
+        {
+            get
+            {
+                lock (mLock)
+                {
+                    if (mBarbarianCamps == null)
+                    {
+                        mBarbarianCamps = new List<BarbarianCamp>();
+                        foreach (ServerProvince province in Provinces)
+                            mBarbarianCamps.Add(new BarbarianCamp { Id = province.Id, X = province.CenterX + CAMP_OFFSET_X, Y = province.CenterY + CAMP_OFFSET_Y, Level = province.Id % 1000 });
+                    }
+                    return mBarbarianCamps;
+                }
+            }
+        }
+
+        /// <summary>The camp on the tile, or null.</summary>
+        public BarbarianCamp FindBarbarianCamp(int x, int y)
+        {
+            lock (mLock)
+                return BarbarianCamps.Find(c => c.X == x && c.Y == y);
+        }
+
+        /// <summary>
+        /// A march of the role's has reached the tile: the camp there is beaten and leaves the map.
+        /// False when no camp stands there.
+        /// </summary>
+        public bool TakeBarbarianCamp(ServerRole role, int x, int y)
+        {
+            lock (mLock)
+            {
+                BarbarianCamp camp = FindBarbarianCamp(x, y);
+                if (role == null || camp == null)
+                    return false;
+                BarbarianCamps.Remove(camp);
+                Console.WriteLine("GameServer: " + role.Name + " takes the barbarian camp at " + x + "," + y);
+                return true;
+            }
+        }
+
+        private List<BarbarianCamp> BarbarianCampsIn(int left, int top, int right, int bottom)
+        {
+            lock (mLock)
+                return BarbarianCamps.FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
+        }
+
+        /// <summary>
+        /// 1200's building of a camp: tile, no player, a town's type, level, no sort, style,
+        /// durability %, no name, no declaration, peace or abandon time.
+        /// </summary>
+        private static void AddCampBuilding(Civilization.Core.Var.VarStore answer, BarbarianCamp camp)
+        {
+            answer.AddInt((int)MathTools.SpellInt((ushort)camp.X, (ushort)camp.Y));
+            answer.AddInt(0);
+            answer.AddInt((int)CityType.CONF_CITY_TYPE_C_0);
+            answer.AddInt(camp.Level);
+            answer.AddInt((int)WorldBuildInfo.eCitySort.None);
+            answer.AddInt(0);
+            answer.AddInt(100);
+            answer.AddWideStr(string.Empty);
+            answer.AddInt64(0);
+            answer.AddInt(0);
+            answer.AddInt64(0);
+            answer.AddInt64(0);
+        }
+    }
+}
