@@ -169,6 +169,18 @@ namespace UnityEngine
                 {
                     var prefab = GameObject.MakeAsset(name, true);
                     using (var doc = JsonDocument.Parse(File.ReadAllText(file))) prefab.m_PrefabData = doc.RootElement.Clone();
+                    // m_Children: objects the prefab holds that no code looks up by path (by their path, then
+                    // their components by type name, each with its fields).
+                    if (prefab.m_PrefabData.Value.TryGetProperty("m_Children", out var children))
+                        foreach (var child in children.EnumerateObject())
+                        {
+                            var go = prefab.transform.Find(child.Name).gameObject;
+                            foreach (var component in child.Value.EnumerateObject())
+                            {
+                                var ct = ComponentType(component.Name);
+                                if (ct != null) FillFrom(go.GetComponent(ct), component.Value);
+                            }
+                        }
                     return type == typeof(GameObject) || type == typeof(Object) ? prefab : prefab.GetComponent(type);
                 }
                 if (type.IsAssignableFrom(typeof(TextAsset)))
@@ -201,6 +213,18 @@ namespace UnityEngine
             {
                 var t = assembly.GetType(script.GetString());
                 if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return t;
+            }
+            return null;
+        }
+
+        static Type ComponentType(string name)
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var t in types)
+                    if (t != null && t.Name == name && typeof(Component).IsAssignableFrom(t)) return t;
             }
             return null;
         }
