@@ -68,7 +68,8 @@ namespace GameServerStandIn
                     ChangeProp(session, "MigrateCount", VAR_TYPE.VAR_TYPE_INT, (role.Props.TryGetValue("MigrateCount", out count) ? count.GetInt() : 0) + 1);
                     break;
                 default:
-                    Console.WriteLine("GameServer: city move " + args.GetInt(0) + " not served");
+                    if (!OnReborn(session, args))
+                        Console.WriteLine("GameServer: city move " + args.GetInt(0) + " not served");
                     return;
             }
             role.MainCityX = cities.Rows[main].GetInt(CITY_X);
