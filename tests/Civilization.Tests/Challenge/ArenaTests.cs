@@ -13,7 +13,7 @@ namespace Civilization.Tests.Challenge
     /// <summary>
     /// Job 24: the arena, tab 19 of the activity hall (the HUD's arena button): sign-up of the
     /// role's armies (131/226, 0), the fight of one against the arena's army (1 and 2) and its
-    /// score, and the ranking the panel shows (3).
+    /// score, the ranking the panel shows (3), and the fight's report and its detail (132/227).
     /// </summary>
     [Collection("Game")]
     public class ArenaTests
@@ -95,7 +95,7 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => API.Role.ArenaScorePoint == score + ServerWorld.ARENA_WIN_SCORE, 60), game.Tree(Start));
             Assert.Equal(1, arena.Victories);
             Assert.Equal("ArenaNpc_1", arena.Reports.Last().Enemy);
-            Assert.Equal(1, API.Role.ArenaTodayVictoryCount);
+            Assert.True(game.FramesUntil(() => API.Role.ArenaTodayVictoryCount == 1 && API.Role.ArenaTodayState == 3, 30));
             // The day's armies have all fought: the arena says the day is over.
             Assert.Equal(3, API.Role.ArenaTodayState);
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleArenaStartPanel(Clone)"), 60));
@@ -106,6 +106,15 @@ namespace Civilization.Tests.Challenge
             string report = "UICamera/ArenaBattleReportPanel(Clone)/ReportNode/ReportScroll/0__" + arena.Reports.Last().Uid;
             Assert.True(game.FramesUntil(() => game.Tree(report).Contains("RoleName \"ArenaNpc_1\""), 60), game.Tree("UICamera"));
             Assert.Contains("RoleName \"" + RunningGame.RoleName + "\"", game.Tree(report + "/MeFrame"));
+            // Its detail (132, 2) shows the fight's result and the score it gave.
+            string overView = "UICamera/ArenaBattleReportOverViewPanel(Clone)";
+            string text = overView + "/ReportOverView/ScrollRect/Content/TextParent";
+            game.Click(report + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(text).Contains("BattleReportArenaScore"), 60), game.Tree(overView));
+            Assert.Contains("BattleReportWin", game.Tree(text));
+            Assert.Contains("BattleShare", game.Tree(overView + "/ReportOverView/BtnGroup"));
+            game.Click(overView + "/UIFrame/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ArenaBattleReportOverViewPanel(Clone)"), 30), game.Tree("UICamera"));
             game.Click("UICamera/ArenaBattleReportPanel(Clone)/UIFrame/btnClose");
             Assert.DoesNotContain("ArenaBattleReportPanel(Clone)", game.Tree("UICamera"));
         }
