@@ -125,13 +125,14 @@ namespace Civilization.GameLogic
     }
 
     /// <summary>
-    /// Battlefield reward modes (message 143): idle rewards, the 1 the reward preview sends.
+    /// Battlefield reward modes (message 143): the idle rewards won since the last ask
+    /// (CLIENT_CUSTOMMSG_BATTLE_FIELD_Enum.CS_ONLINE_REWARD_CAL_ITEM, answered by its 0).
     /// </summary>
     public static class NBattlefieldMode
     {
         public enum NBATTLEFIELD_REWARD_MODE
         {
-            NMSG_BATTLEFIELD_REWARD_MODE_GUAJI = 1,
+            NMSG_BATTLEFIELD_REWARD_MODE_GUAJI = 0,
         }
     }
 

@@ -63,14 +63,18 @@ namespace GameServerStandIn
         // The rewards of the fights won that the client has not yet said it is done with (310).
         private readonly Dictionary<string, int> mChallengeRewards = new Dictionary<string, int>();
 
-        // Idle battle (143, NBATTLEFIELD_REWARD_MODE_GUAJI): while the general challenge stands
-        // at a round, each IDLE_SECONDS give an experience card for each round won, collected when
-        // the client asks (at most IDLE_MAX_SECONDS at once). The time each role last collected.
-        private const int IDLE_MODE = 1;
+        // Idle battle (143): while the general challenge stands at a round, each IDLE_SECONDS give
+        // an experience card for that round and one for each round won before it into the role's
+        // box (BattleField_Item_Rec: item, amount, and BattleField_TotalOnlineTime, the idle
+        // seconds it holds, at most IDLE_MAX_SECONDS), which the role collects into its bag. The
+        // time each role's box was last filled up to.
+        private const int IDLE_CAL_ITEM = 0;
+        private const int IDLE_GET_REWARD = 1;
         public const int IDLE_SECONDS = 60;
         private const int IDLE_MAX_SECONDS = 8 * 3600;
-        private const string IDLE_ITEM = "Exp1001";
-        private readonly Dictionary<ServerRole, long> mIdleSince = new Dictionary<ServerRole, long>();
+        public const string IDLE_ITEM = "Exp1001";
+        public const string IDLE_ITEM_REC = "BattleField_Item_Rec";
+        public readonly Dictionary<ServerRole, long> IdleSince = new Dictionary<ServerRole, long>();
         // The rounds whose reward (314) the role has taken.
         private readonly Dictionary<ServerRole, HashSet<int>> mRoundRewards = new Dictionary<ServerRole, HashSet<int>>();
 
@@ -101,6 +105,7 @@ namespace GameServerStandIn
             table.Rows.Add(row);
             role.Tables[CHALLENGE_REC] = table;
             role.Tables[FORMATION_NEW_REC] = new ServerTable { Cols = 12 };
+            role.Tables[IDLE_ITEM_REC] = new ServerTable { Cols = 2 };
             role.SetProp("GeneralFinalRound", VAR_TYPE.VAR_TYPE_INT, CHALLENGE_ROUNDS);
         }
 
@@ -285,33 +290,68 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 143 (the idle battle's mode): the idle rewards since the role last collected them go to
-        /// its bag; answered by 244 (0, how many kinds, each item and amount).
+        /// 143: 0 fills the role's box with the idle periods passed since it was last filled
+        /// (answered by 244: 0, how many kinds, each item and amount added); 1 empties the box into
+        /// the role's bag (244: 1, how many kinds, each item and amount, no heroes' experience).
         /// The first request starts the role's idle time.
         /// </summary>
         private void OnIdleBattle(GameSession session, VarStore args)
         {
-            if (args.GetInt(0) != IDLE_MODE)
-            {
-                Console.WriteLine("GameServer: battle field mode " + args.GetInt(0) + " not served");
-                return;
-            }
+            int sub = args.GetInt(0);
             ServerRole role = session.Role;
-            long now = Now();
-            long since;
-            if (!mIdleSince.TryGetValue(role, out since))
-                since = now;
-            long periods = Math.Min(now - since, IDLE_MAX_SECONDS) / IDLE_SECONDS;
-            int amount = (int)periods * (ChallengeRound(role) - 1);
-            mIdleSince[role] = periods > 0 ? now : since;
+            if (!role.Tables.ContainsKey(IDLE_ITEM_REC))
+                role.Tables[IDLE_ITEM_REC] = new ServerTable { Cols = 2 };
+            List<VarStore> box = role.Tables[IDLE_ITEM_REC].Rows;
             VarStore answer = VarStore.CreateVarStore();
-            answer.AddInt(0);
-            answer.AddInt64(amount > 0 ? 1 : 0);
-            if (amount > 0)
+            answer.AddInt(sub);
+            if (sub == IDLE_CAL_ITEM)
             {
-                GiveItem(session, IDLE_ITEM, amount);
-                answer.AddString(IDLE_ITEM);
-                answer.AddInt(amount);
+                long now = Now();
+                long since;
+                if (!IdleSince.TryGetValue(role, out since))
+                    since = now;
+                int held = PropInt(role, "BattleField_TotalOnlineTime");
+                long periods = Math.Min(now - since, IDLE_MAX_SECONDS - held) / IDLE_SECONDS;
+                int amount = (int)Math.Max(0, periods) * ChallengeRound(role);
+                IdleSince[role] = periods > 0 ? since + periods * IDLE_SECONDS : since;
+                answer.AddInt64(amount > 0 ? 1 : 0);
+                if (amount > 0)
+                {
+                    ChangeProp(session, "BattleField_TotalOnlineTime", VAR_TYPE.VAR_TYPE_INT, held + (int)periods * IDLE_SECONDS);
+                    int at = box.FindIndex(r => r.GetString(0) == IDLE_ITEM);
+                    VarStore row = VarStore.CreateVarStore();
+                    row.AddString(IDLE_ITEM);
+                    row.AddInt((at < 0 ? 0 : box[at].GetInt(1)) + amount);
+                    if (at < 0)
+                        AddRow(session, IDLE_ITEM_REC, row);
+                    else
+                        SetRow(session, IDLE_ITEM_REC, at, row);
+                    answer.AddString(IDLE_ITEM);
+                    answer.AddInt(amount);
+                }
+            }
+            else if (sub == IDLE_GET_REWARD)
+            {
+                answer.AddInt(box.Count);
+                foreach (VarStore row in box)
+                {
+                    GiveItem(session, row.GetString(0), row.GetInt(1));
+                    answer.AddString(row.GetString(0));
+                    answer.AddInt(row.GetInt(1));
+                }
+                answer.AddInt(0);
+                box.Clear();
+                VarStore clear = VarStore.CreateVarStore();
+                clear.AddUniqueID(role.Ident);
+                clear.AddString(IDLE_ITEM_REC);
+                session.Send(NetEventCode.on_record_clear, clear);
+                ChangeProp(session, "BattleField_TotalOnlineTime", VAR_TYPE.VAR_TYPE_INT, 0);
+                IdleSince[role] = Now();
+            }
+            else
+            {
+                Console.WriteLine("GameServer: battle field sub-message " + sub + " not served");
+                return;
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_FIELD, answer);
         }
