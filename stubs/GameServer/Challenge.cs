@@ -24,6 +24,8 @@ namespace GameServerStandIn
         private static readonly int[] ChallengeRewardExp = { 20, 40, 60 };
         // The challenge NPC of the main city (Config/ExtendsXml/ChallengeConf.xml).
         private const int CHALLENGE_NPC = 30030;
+        // The hero that leads a challenge's NPC army.
+        private const string CHALLENGE_NPC_HERO = "Hero1002";
 
         // The new formation challenge (CHALLENGE_FORMATION_NEW): a day's fights against its NPC
         // armies in turn, each of a level one above the one before.
@@ -37,6 +39,7 @@ namespace GameServerStandIn
         public const string FORMATION_NEW_REC = "challenge_rec_new";
         private const int FORMATION_NEW_COL_COUNT = 1;
         private const int FORMATION_NEW_COL_TOTAL = 2;
+        private const int FORMATION_NEW_COL_DIFFICULTY = 3;
         private const int FORMATION_NEW_COL_ARMIES = 4;
         private const int FORMATION_NEW_COL_LEFT = 5;
         private const int FORMATION_NEW_COL_NPC = 7;
@@ -248,6 +251,9 @@ namespace GameServerStandIn
                 mChallengeRewards[fightUid] = ChallengeRewardExp[round - 1];
             int npc = type == CHALLENGE_FORMATION_NEW ? old.GetInt(FORMATION_NEW_COL_NPC) : ChallengeNpcs[round - 1];
 
+            if (type == CHALLENGE_FORMATION_NEW)
+                ChallengeReport(role, army, hero, npc, type, round, win, old.GetInt(FORMATION_NEW_COL_DIFFICULTY));
+
             string city = args.GetString(3);
             VarStore over = VarStore.CreateVarStore();
             over.AddInt(CHALLENGE_OVER);
@@ -261,6 +267,40 @@ namespace GameServerStandIn
             fight.AddInt(win ? CHALLENGE_WON : CHALLENGE_LOST);
             fight.AddWideStr(npc + "," + type + "," + round);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_INNER_FIGHT, fight);
+        }
+
+        /// <summary>
+        /// A new formation challenge's fight goes to the role's reports (and its client) as a
+        /// challenge fight (BattleType.BT_YANWU; its NPC army, the challenge's type and the
+        /// round): the day's fights at a difficulty are the rounds of one flow, which the client
+        /// replays round by round (BattleDemoPanel). The NPC army's hero is of the round's level.
+        /// </summary>
+        private void ChallengeReport(ServerRole role, ServerViewObj army, ServerViewObj hero, int npc, int type, int round, bool win, int flow)
+        {
+            int soldiers = army.GetInt("SoldierCountMax");
+            string uid = role.Ident + "-report" + mNextReport++;
+            string[] summary =
+            {
+                army.GetInt("Formation").ToString(), role.Name, string.Empty, hero.GetString("Config"), hero.GetInt("CharacterSuitID").ToString(),
+                hero.GetInt("Level").ToString(), "0", "0", win ? "0" : soldiers.ToString(), soldiers.ToString(), "0",
+                "0", "Npc_" + npc, string.Empty, CHALLENGE_NPC_HERO, "0", round.ToString(), "0", "0", "0", "0", "0",
+                "0", "0", "0", string.Empty, "0", BATTLE_TYPE_YANWU.ToString(), "0", uid, "0", npc + "," + type + "," + round, string.Empty, "1", "0",
+            };
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt64(Now());
+            row.AddString(uid);
+            row.AddShort(0);
+            row.AddShort(0);
+            row.AddShort(0);
+            row.AddShort((short)(win ? FIGHT_WIN : FIGHT_FAILURE));
+            row.AddShort(0);
+            row.AddShort(0);
+            row.AddShort(0);
+            row.AddShort(1);
+            row.AddShort((short)flow);
+            row.AddWideStr(string.Join("|", summary));
+            ReportTable(role);
+            AddRow(role, REPORT_TABLE, row);
         }
 
         /// <summary>

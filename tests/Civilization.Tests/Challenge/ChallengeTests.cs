@@ -109,8 +109,16 @@ namespace Civilization.Tests.Challenge
             Assert.Equal(left - 1, table.Rows[0].GetInt(5));
             Assert.Equal(left - 1, challenges.GetNewFormationChallengeData(ServerWorld.CHALLENGE_FORMATION_NEW).ArmyCount);
             Assert.True(game.FramesUntil(() => API.Role.PlayerExp > exp, 30));
+            // The fight is a round of the day's flow at its difficulty (the role's reports), and
+            // the rounds are replayed one by one (BattleDemoPanel).
+            string demo = "UICamera/BattleDemoPanel(Clone)";
+            Assert.True(game.FramesUntil(() => game.Tree(demo + "/Battle/BattleScroll").Contains("UI_BattleDemo_Defeat"), 120), game.Tree("UICamera"));
+            Assert.Equal(fights + 1, game.Tree(demo + "/Battle/BattleScroll").Split("UI_BattleDemo_").Length - 1);
+            game.Click(demo + "/BtnSure");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleDemoPanel(Clone)"), 60), game.Tree("UICamera"));
 
-            game.Click(Chooser + "/UI/BtnClose");
+            if (game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"))
+                game.Click(Chooser + "/UI/BtnClose");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
             if (game.Tree("UICamera").Contains("NewFormationChallengePanel(Clone)"))
                 game.Click(formation + "/UI/TopInfo/btnClose");
