@@ -117,6 +117,8 @@ namespace GameServerStandIn
             ServeChallenge();
             ServeRuins();
             ServeTreasure();
+            ServeWelfare();
+            ServeGM();
         }
 
         partial void ServeAccount();
@@ -141,6 +143,10 @@ namespace GameServerStandIn
         partial void ChallengeReady(GameSession session);
         partial void ServeRuins();
         partial void ServeTreasure();
+        partial void ServeWelfare();
+        // Before the role's object goes to the client, its wheels' buy counts (Welfare.cs).
+        partial void WelfareEntering(ServerRole role);
+        partial void ServeGM();
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
@@ -157,6 +163,9 @@ namespace GameServerStandIn
         // Before the role's object goes to the client, its marches' tables (March.cs).
         partial void MarchEntering(ServerRole role);
         partial void TroopsEntering(ServerRole role);
+        // Before the role's object goes to the client, its shop purchases; once it is in, the modules on (AllianceShop.cs).
+        partial void AllianceShopEntering(ServerRole role);
+        partial void AllianceShopReady(GameSession session);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         // Once the client has taken the role in, the relations its map colours areas by (Regions.cs).
@@ -239,6 +248,7 @@ namespace GameServerStandIn
                         ChallengeReady(session);
                         TreasureReady(session);
                         WorldMapReady(session);
+                        AllianceShopReady(session);
                         break;
                     default:
                         Console.WriteLine("GameServer: request " + request + " not served");
@@ -391,6 +401,8 @@ namespace GameServerStandIn
             MarchEntering(role);
             TroopsEntering(role);
             ChallengeEntering(role);
+            WelfareEntering(role);
+            AllianceShopEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

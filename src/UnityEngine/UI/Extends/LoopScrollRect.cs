@@ -53,6 +53,8 @@ namespace UnityEngine.UI.Extends
         private int mSelectedIndex = -1;
         private int mPageItemNum;
         private bool mFilling;
+        // Set by ClearCells: the rows stay cleared until the list is filled again.
+        private bool mCleared;
 
         public ScrollRectPool PrefabPool
         {
@@ -66,6 +68,12 @@ namespace UnityEngine.UI.Extends
                 if (m_PrefabPool == null)
                 {
                     m_PrefabPool = GetComponentInChildren<ScrollRectPool>(true);
+                }
+                // A list that is its own content keeps its pool beside it, so that its content
+                // holds its rows alone (callers count content's children as the rows).
+                if (m_PrefabPool != null && m_PrefabPool.transform.parent == content && content == transform && transform.parent != null)
+                {
+                    m_PrefabPool.transform.SetParent(transform.parent, false);
                 }
                 return m_PrefabPool;
             }
@@ -142,7 +150,7 @@ namespace UnityEngine.UI.Extends
         /// </summary>
         protected virtual void LateUpdate()
         {
-            if (!mFilling && objectsToFill != null && mCells.Count < objectsToFill.Count && ScrollCellClass != null)
+            if (!mFilling && !mCleared && objectsToFill != null && mCells.Count < objectsToFill.Count && ScrollCellClass != null)
             {
                 FillCells();
             }
@@ -157,6 +165,7 @@ namespace UnityEngine.UI.Extends
         {
             if (values != null)
             {
+                mCleared = false;
                 objectsToFill = values;
             }
             else
@@ -245,6 +254,7 @@ namespace UnityEngine.UI.Extends
                 RemoveCell(mCells[i], destroy);
             }
             mCells.Clear();
+            mCleared = true;
             itemTypeStart = 0;
             itemTypeEnd = 0;
             if (destroy)
@@ -404,6 +414,7 @@ namespace UnityEngine.UI.Extends
         {
             int count = objectsToFill != null ? objectsToFill.Count : 0;
             mFilling = true;
+            mCleared = false;
             try
             {
                 for (int i = mCells.Count - 1; i >= count; i--)
