@@ -178,6 +178,12 @@ public class EnterCityEffect : EventDispatcher
     // 正向（进入大地图）
     public void PlayForward(VarStore varStore)
     {
+        // A switch asked for while the clouds still part closes them again from where they are.
+        if (Playing && CurrentStyle == Style.Reverse)
+        {
+            Helpers.Helper.Timer.DestroyTimer(OnEffectPlayCompleteReverse_Key);
+            Playing = false;
+        }
         if (!CanPlay())
         {
             return;
