@@ -28,6 +28,8 @@ namespace UnityEngine.UI.Extends
 
         public void Init()
         {
+            // A layout without its own cell gets the placeholder's one, made by the lookup.
+            if (transform.childCount == 0) transform.Find("Item");
             if (mTemplate == null && transform.childCount > 0)
             {
                 mTemplate = transform.GetChild(0).gameObject;
