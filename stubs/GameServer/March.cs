@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 
 namespace GameServerStandIn
@@ -161,7 +162,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// At its end an outgoing march fights the city of another role there (Battle.cs), then
-        /// turns home; a march home stands its army at home again.
+        /// turns home, or does what it was sent for on the tile (MarchArrival.cs); a march home
+        /// stands its army at home again.
         /// </summary>
         private void Arrive(ServerMarch march)
         {
@@ -174,7 +176,69 @@ namespace GameServerStandIn
             else if (target != null)
                 Fight(march, target);
             else
-                Return(march);
+                ArriveOnTile(march);
+        }
+
+        /// <summary>
+        /// 101's orders to a march or to an army standing out: 16 (the march or army, 1, the
+        /// target's x, y, the start's x, y) calls it home from where it is now; 6 (the march or
+        /// army) brings it home at once.
+        /// </summary>
+        private bool MarchOrder(GameSession session, VarStore args)
+        {
+            int order = args.GetInt(0);
+            if (order != WorldSceneService.CS_SUB_MSG_GROUP_ARMY_RECRUIT && order != WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW)
+                return false;
+            string uid = args.GetString(1);
+            ServerMarch march = mMarches.Find(m => m.Owner == session.Role && (m.Uid == uid || m.Army.GetString("UniqueID") == uid));
+            ServerViewObj army = march != null ? march.Army : ArmiesOf(session.Role).Find(uid);
+            if (army == null || (march == null && !Standing(session.Role, army)))
+            {
+                SendError(session, ERROR_ARMY_NOT_FOUND);
+                return true;
+            }
+            if (order == WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW)
+            {
+                if (march != null)
+                    Leave(march);
+                StandDown(session.Role, army);
+                SetArmy(session.Role, army, "MoveStatus", ARMY_IDLE);
+                return true;
+            }
+            if (march != null && march.Sub != MARCH_SUB_OUT)
+                return true;
+            int[] here = march != null ? Position(march) : new[] { army.GetInt("CurPosX"), army.GetInt("CurPosZ") };
+            if (march != null)
+                Leave(march);
+            StandDown(session.Role, army);
+            ServerMarch back = new ServerMarch
+            {
+                Uid = march != null ? march.Uid : session.Role.Ident + "-march" + mNextMarch++,
+                Owner = session.Role,
+                Army = army,
+                Type = march != null ? march.Type : (int)MarchType.PURPOSE_TYPE_RETURN,
+                Sub = MARCH_SUB_RETURN,
+                Soldiers = army.GetInt("TotalCount"),
+            };
+            back.Path.Add(here);
+            back.Path.Add(new[] { army.GetInt("ReturnX"), army.GetInt("ReturnZ") });
+            Go(back, ARMY_RETURNING);
+            return true;
+        }
+
+        /// <summary>The tile a march has reached now along its path.</summary>
+        private static int[] Position(ServerMarch march)
+        {
+            long now = Now();
+            for (int i = 1; i < march.Path.Count; i++)
+            {
+                if (now >= march.Times[i])
+                    continue;
+                double part = march.Times[i] == march.Times[i - 1] ? 1 : (double)(now - march.Times[i - 1]) / (march.Times[i] - march.Times[i - 1]);
+                return new[] { (int)Math.Round(march.Path[i - 1][0] + part * (march.Path[i][0] - march.Path[i - 1][0])),
+                    (int)Math.Round(march.Path[i - 1][1] + part * (march.Path[i][1] - march.Path[i - 1][1])) };
+            }
+            return march.To;
         }
 
         /// <summary>The march's army goes back along its path.</summary>

@@ -146,7 +146,7 @@ namespace GameServerStandIn
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_MAP, versions);
                     break;
                 default:
-                    if (!CityWarMap(session, args))
+                    if (!CityWarMap(session, args) && !MarchOrder(session, args))
                         Console.WriteLine("GameServer: map sub-message " + args.GetInt(0) + " not served");
                     break;
             }
