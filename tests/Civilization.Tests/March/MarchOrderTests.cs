@@ -1,8 +1,10 @@
+using Civilization.Core.Helpers;
 using Civilization.GameLogic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
+using Civilization.Tests.World;
 using GameServerStandIn;
 using Xunit;
 
@@ -53,6 +55,49 @@ namespace Civilization.Tests.March
                 Assert.Equal(0, game.Server.World.BattlesComputing);
                 Assert.True(game.FramesUntil(() => marches.MineArmy.Count == 0, 100));
             }
+        }
+
+        /// <summary>
+        /// The Battle button of a free tile's menu sends an army there: on arrival the tile
+        /// becomes the role's land, in the server's land records and the client's, and the army
+        /// comes home.
+        /// </summary>
+        [Fact]
+        public void AnArmySentOnAFreeTileOccupiesItAndComesHome()
+        {
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerRole role = MarchTests.Role(game);
+            int x = role.MainCityX + 3;
+            int y = role.MainCityY + 3;
+            while (game.Server.World.WorldLands().Exists(l => l.X == x && l.Y == y))
+                x++;
+            Assert.Null(game.Server.World.TileOwner(x, y));
+
+            TileMenuTests.TapTile(x, y);
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Menu + "/UI/SubGo/btns").Contains("RedeployButton10"), 200), game.Tree(MarchTests.Menu));
+            game.Click(MarchTests.Menu + "/UI/SubGo/btns/Button(Clone)");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+
+            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Exists(m => m.Army == army), 100), game.Log);
+            Assert.Equal(new[] { x, y }, game.Server.World.Marches.Find(m => m.Army == army).To);
+            Assert.True(game.FramesUntil(() => game.Server.World.WorldLands().Exists(l => l.Owner == role && l.X == x && l.Y == y), 900), game.Log);
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            Assert.Equal(0, game.Server.World.BattlesComputing);
+            ClientNet.IGameRecord lands = Helper.Net.GetCurrentPlayer().GetRecord(ServerWorld.LAND_TABLE);
+            Assert.True(game.FramesUntil(() => LandHeld(lands, x, y), 60));
+        }
+
+        private static bool LandHeld(ClientNet.IGameRecord lands, int x, int y)
+        {
+            for (int row = 0; row < lands.GetRowCount(); row++)
+            {
+                if (lands.GetRow(row).GetShort(0) == x && lands.GetRow(row).GetShort(1) == y)
+                    return true;
+            }
+            return false;
         }
     }
 }
