@@ -1060,19 +1060,31 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         public List<IntVector2> FindPath(IntVector2 from, IntVector2 to, MarchType marchType)
         {
-            if (TileMap == null)
-            {
-                return new List<IntVector2>();
-            }
             bool isTrade = marchType == MarchType.PURPOSE_TYPE_TRADE_HOME_TO_SRC
                 || marchType == MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST
                 || marchType == MarchType.PURPOSE_TYPE_TRADE_DST_TO_SRC;
+            if (TileMap == null)
+            {
+                // Out of the world scene (in a city) the tile map is gone: the way is found on the
+                // map's data as the tile map finds it, ending on the target tile.
+                List<IntVector2> path = PathManager.CalculatePath(from, to, isTrade).ConvertAll(a => a.center);
+                if (path.Count > 1)
+                {
+                    path[path.Count - 1] = to;
+                    return path;
+                }
+                TileMapData data = MapData;
+                return data != null && data.GetAreaAt(from.x, from.y, true) == data.GetAreaAt(to.x, to.y, true) ? new List<IntVector2> { from, to } : new List<IntVector2>();
+            }
             return TileMap.RequestPathClosest(from, to, isTrade);
         }
 
+        /// <summary>
+        /// A path reaches the target when it has two points at least and ends on the target.
+        /// </summary>
         public bool PathComplete(List<IntVector2> path, IntVector2 target)
         {
-            return TileMap != null && TileMap.PathComplete(path, target);
+            return path.Count >= 2 && path[path.Count - 1] == target;
         }
 
         /// <summary>
