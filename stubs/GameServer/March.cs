@@ -63,7 +63,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The role's marches (march_rec) and the marches of others on its tiles (other_march_rec).
+        /// The role's marches (march_rec), the marches of others on its tiles (other_march_rec) and
+        /// its armies standing on tiles (army_pos_rec).
         /// </summary>
         partial void MarchEntering(ServerRole role)
         {
@@ -72,6 +73,7 @@ namespace GameServerStandIn
                 if (!role.Tables.ContainsKey(name))
                     role.Tables[name] = new ServerTable { Cols = MARCH_COLS };
             }
+            ArmyPosTable(role);
         }
 
         /// <summary>The marches out now, of every role.</summary>

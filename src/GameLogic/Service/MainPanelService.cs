@@ -1133,7 +1133,8 @@ namespace Civilization.GameLogic.Service
                 RetreatInfoCellData data = store.GetObject(0) as RetreatInfoCellData;
                 if (data != null)
                 {
-                    if (data.relation == MarchInfo.Relation.REL_TYPE_SELF)
+                    // Own marches come as SELF, own armies standing on tiles as MINE.
+                    if (data.relation == MarchInfo.Relation.REL_TYPE_SELF || data.relation == MarchInfo.Relation.REL_TYPE_MINE)
                     {
                         if (store.GetCount() > 1)
                         {

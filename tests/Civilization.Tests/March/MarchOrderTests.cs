@@ -1,5 +1,6 @@
 using Civilization.Core.Helpers;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Social;
@@ -90,6 +91,16 @@ namespace Civilization.Tests.March
             Assert.True(game.FramesUntil(() => LandHeld(lands, x, y), 60));
         }
 
+        /// <summary>The tile menu shows the text, the tile tapped again while it does not.</summary>
+        private bool Tapped(int x, int y, string path, string text)
+        {
+            if (game.Tree(path).Contains(text))
+                return true;
+            if (!game.Tree("UICamera").Contains("RedeployPanel(Clone)"))
+                TileMenuTests.TapTile(x, y);
+            return false;
+        }
+
         private static bool LandHeld(ClientNet.IGameRecord lands, int x, int y)
         {
             for (int row = 0; row < lands.GetRowCount(); row++)
@@ -98,6 +109,58 @@ namespace Civilization.Tests.March
                     return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// The garrison button of the role's own land sends an army to stand there on guard: the
+        /// server holds it on the tile (army_pos_rec) and the strip shows it; its detail's Return
+        /// calls it home from the tile.
+        /// </summary>
+        [Fact]
+        public void AnArmyGarrisonedOnOwnLandIsCalledHomeFromTheStrip()
+        {
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerRole role = MarchTests.Role(game);
+            ServerWorld world = game.Server.World;
+            int x = role.MainCityX - 3;
+            int y = role.MainCityY + 3;
+            while (world.WorldLands().Exists(l => l.X == x && l.Y == y && l.Owner != role))
+                x--;
+            world.OccupyTile(role, x, y);
+            WorldMapManager.Instance.QueryRangInfo(x, y, true);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)x, (ushort)y)?.Adscription == TileAds.GRID_BELONG_SELF, 200));
+
+            // The map is moved to the tile, as a player scrolls to it.
+            WorldMapManager.Instance.OnWorldMapGotoPos(x, y, true, false, 0, 0);
+            string btns = MarchTests.Menu + "/UI/SubGo/btns";
+            Assert.True(game.FramesUntil(() => Tapped(x, y, btns, "\"RedeployButton3\""), 300), game.Tree("UICamera"));
+            int garrison = 0;
+            while (!game.Tree(btns + "/Button(Clone)[" + garrison + "]").Contains("\"RedeployButton3\""))
+                garrison++;
+            game.Click(btns + "/Button(Clone)[" + garrison + "]");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+
+            Assert.True(game.FramesUntil(() => world.StandingArmies(role).Contains(army.GetString("UniqueID")), 900), game.Log);
+            Assert.Empty(world.Marches);
+            Assert.Equal((int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_DEFEND, army.GetInt("MoveStatus"));
+            Assert.Equal(new[] { x, y }, new[] { army.GetInt("CurPosX"), army.GetInt("CurPosZ") });
+            ArmyPosRecordService standing = API.DataService.Get<ArmyPosRecordService>();
+            Assert.True(game.FramesUntil(() => standing.ArmyDatas.Exists(a => a.strArmyUID == army.GetString("UniqueID") && a.nPosX == x && a.nPosY == y), 100));
+
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Strip).Contains("Cell(Clone)"), 100), game.Tree(MarchTests.Strip));
+            game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
+            Assert.True(game.FramesUntil(() => game.Tree(Detail).Contains("\"MainPanel_Return\""), 60), game.Tree(Detail));
+            game.Click(Detail + "/Cell(Clone)/BackButton");
+
+            Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army && m.Sub == ServerWorld.MARCH_SUB_RETURN), 100), game.Log);
+            Assert.Equal(new[] { x, y }, world.Marches.Find(m => m.Army == army).From);
+            Assert.DoesNotContain(army.GetString("UniqueID"), world.StandingArmies(role));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            Assert.True(game.FramesUntil(() => !standing.ArmyDatas.Exists(a => a.strArmyUID == army.GetString("UniqueID")), 100));
+            Assert.DoesNotContain("RoleInfoPanel(Clone)", game.Tree("UICamera"));
         }
     }
 }
