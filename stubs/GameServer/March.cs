@@ -22,6 +22,8 @@ namespace GameServerStandIn
         public List<int[]> Path = new List<int[]>();
         public List<long> Times = new List<long>();
         public int Soldiers;
+        // A transport's resource kind, amount pairs.
+        public List<long> Cargo = new List<long>();
 
         public int[] From { get { return Path[0]; } }
 
@@ -59,6 +61,7 @@ namespace GameServerStandIn
         partial void ServeMarch()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_MARCH] = OnQueryMarch;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TRANSPORT] = OnTransport;
             ServeBattle();
         }
 
@@ -164,7 +167,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// At its end an outgoing march fights the city of another role there (Battle.cs), then
-        /// turns home, or does what it was sent for on the tile (MarchArrival.cs); a march home
+        /// turns home, or does what it was sent for on the tile (MarchArrival.cs); a transport
+        /// hands its cargo over and turns home (MarchTransport.cs); a march home
         /// stands its army at home again.
         /// </summary>
         private void Arrive(ServerMarch march)
@@ -175,6 +179,8 @@ namespace GameServerStandIn
             Leave(march);
             if (march.Sub != MARCH_SUB_OUT)
                 SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_IDLE);
+            else if (march.Type == (int)MarchType.PURPOSE_TYPE_ALLIANCETRANSPORT)
+                Return(march);
             else if (target != null)
                 Fight(march, target);
             else
