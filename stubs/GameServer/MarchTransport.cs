@@ -1,6 +1,7 @@
 // Stand-in for the game's server: transports (307/406, MarchTransPortService). An army carries
 // resources to a city along the path its client found, as much as its soldiers can carry, and
 // comes back (see March.cs).
+using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
@@ -10,7 +11,6 @@ namespace GameServerStandIn
 {
     public partial class ServerWorld
     {
-        public const int ERROR_TRANSPORT_OVERLOAD = 4103;
         // What a soldier of the army carries.
         public const int TRANSPORT_PER_SOLDIER = 10;
         // 307's sub-messages (MarchTransPortService.C2S_MARCHTRANS_SUB) and 406's.
@@ -58,9 +58,11 @@ namespace GameServerStandIn
                 cargo.Add(amount);
                 load += amount;
             }
+            // A cargo past the army's load is refused; no error code, which would send the
+            // client back to its login.
             if (load > TransportLimit(army))
             {
-                SendError(session, ERROR_TRANSPORT_OVERLOAD);
+                Console.WriteLine("GameServer: transport of " + load + " past the load of " + army.GetString("UniqueID") + " refused");
                 return;
             }
             // The rest is a march's path, as 101/3 carries it after its head.

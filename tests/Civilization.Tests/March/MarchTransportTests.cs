@@ -41,7 +41,7 @@ namespace Civilization.Tests.March
             {
                 ServerWorld.WorldCity city = MarchTests.RivalCity(game, rival);
                 transport.TransPort(Cargo(army, limit + 1, city, role));
-                game.Frames(30);
+                Assert.True(game.FramesUntil(() => game.Log.Contains("past the load of " + army.GetString("UniqueID")), 60));
                 Assert.Empty(game.Server.World.Marches);
 
                 transport.TransPort(Cargo(army, limit, city, role));
