@@ -52,8 +52,12 @@ namespace Civilization.Tests.WorldMap
                 Assert.True(game.FramesUntil(() => Helper.worldTileCache.GetTileDetailInfo((ushort)city.X, (ushort)city.Y, false) != null, 100));
                 Assert.Equal("MenuBeta", Helper.worldTileCache.GetTileDetailInfo((ushort)city.X, (ushort)city.Y, false).strOwnerName);
 
-                // The first field of area 1's rows of resources (src/Resources/MapData).
-                TileMenuTests.TapTile(232, 190);
+                // The first field of area 1's rows of resources (src/Resources/MapData) that no
+                // earlier test's city or land holds.
+                int fx = 232;
+                while (game.Server.World.TileOwner(fx, 190) != null || game.Server.World.WorldLands().Exists(l => l.X == fx && l.Y == 190))
+                    fx++;
+                TileMenuTests.TapTile(fx, 190);
                 Assert.True(game.FramesUntil(() => game.Tree(Menu + "Title").Contains("\"ResField UIUnLockRegion007\""), 100), game.Tree(Menu));
                 string buttons = game.Tree(Menu + "btns");
                 Assert.Contains("\"RedeployButton10\"", buttons);
