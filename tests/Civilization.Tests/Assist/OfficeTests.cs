@@ -1,4 +1,7 @@
 using System;
+using Civilization.GameLogic;
+using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.Tests.Support;
@@ -122,6 +125,58 @@ namespace Civilization.Tests.Assist
             game.Run("click " + Interact + "UIFrame/btnClose");
             game.Frames(2);
             Assert.DoesNotContain("AssistInteractPanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// An officer's events: the officer sent on an event for copper, and the gift it brings
+        /// back claimed once the event is over.
+        /// </summary>
+        [Fact]
+        public void AnOfficerHandlesAnEventForCopperAndBringsBackItsGift()
+        {
+            string offices = OpenOffices();
+            string office = Interact + "ProfessionScroll/" + CellWith(offices, "OT_TALLAGE");
+
+            // An officer in the tallage office.
+            if (HeroIn(Tallage) == 0)
+            {
+                game.Run("click " + office + "/Bg");
+                Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice02"), 60), game.Tree("UICamera"));
+                string heroes = game.Tree(Choice + "GPList/GPScroll");
+                game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
+                Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
+                game.Frames(10);
+            }
+            ServerViewObj hero = game.Server.World.HeroesOf(Role).Heroes.Find(h => h.Index == HeroIn(Tallage));
+            Assert.Equal(0, hero.GetInt("AJState"));
+
+            // The officer's events; the first taken for its copper.
+            game.Run("click " + office + "/Bg");
+            string events = Interact + "Actions/InteractScroll";
+            Assert.True(game.FramesUntil(() => game.Tree(events).Contains("BtnAction"), 60), game.Tree(Interact.TrimEnd('/')));
+            long copper = ServerWorld.CapitalOf(Role, 1);
+            game.Run("click " + events + "/Cell(Clone)[0]/BtnAction");
+            Assert.True(game.FramesUntil(() => hero.GetInt("AJState") == 1, 60), game.Tree(Interact.TrimEnd('/')));
+            Assert.Equal(ServerWorld.AssistEvents[0, 0], hero.GetInt("CurEventID"));
+            Assert.Equal(copper - ServerWorld.AssistEvents[0, 2], ServerWorld.CapitalOf(Role, 1));
+
+            // Once over, the gift is claimed and the officer is free again.
+            Assert.True(game.FramesUntil(() => hero.GetInt("AJState") == 2, 3000));
+            long crop = ServerWorld.ResourceOf(Role, 1);
+            game.Run("click " + office + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Interact + "Actions/ObtainItems").Contains("GetItemBtn"), 60), game.Tree(Interact.TrimEnd('/')));
+            game.Run("click " + Interact + "Actions/ObtainItems/GetItemBtn");
+            Assert.True(game.FramesUntil(() => hero.GetInt("AJState") == 0, 60), game.Tree("UICamera"));
+            Assert.Equal(crop + ServerWorld.AssistEvents[0, 3], ServerWorld.ResourceOf(Role, 1));
+
+            // The officer leaves the office again, once the client has it free.
+            GeneralInfoService generals = API.DataService.Get<GeneralInfoService>();
+            Assert.True(game.FramesUntil(() => generals.GetGeneralByPos(hero.Index).AJState == General.AJStateEnum.AJS_NONE, 60));
+            game.Run("click " + office + "/Head/imgHeadBg");
+            Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice03"), 60), game.Tree("UICamera"));
+            string list = game.Tree(Choice + "GPList/GPScroll");
+            game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(list, "UI_HeroGPChoice03") + "/BtnFun");
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
         }
     }
 }
