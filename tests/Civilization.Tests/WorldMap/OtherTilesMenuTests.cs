@@ -57,8 +57,12 @@ namespace Civilization.Tests.WorldMap
                 int fx = 232;
                 while (game.Server.World.TileOwner(fx, 190) != null || game.Server.World.WorldLands().Exists(l => l.X == fx && l.Y == 190))
                     fx++;
+                // The city's menu closed and the map moved to the field, as a player scrolls to it.
+                API.UIService.Close<RedeployPanelService>();
+                WorldMapManager.Instance.OnWorldMapGotoPos(fx, 190);
+                game.Frames(10);
                 TileMenuTests.TapTile(fx, 190);
-                Assert.True(game.FramesUntil(() => game.Tree(Menu + "Title").Contains("\"ResField UIUnLockRegion007\""), 100), game.Tree(Menu));
+                Assert.True(game.FramesUntil(() => game.Tree(Menu + "Title").Contains("\"ResField UIUnLockRegion007\""), 200), game.Tree(Menu));
                 string buttons = game.Tree(Menu + "btns");
                 Assert.Contains("\"RedeployButton10\"", buttons);
                 Assert.Contains("\"RedeployButton59\"", buttons);
