@@ -120,6 +120,7 @@ namespace GameServerStandIn
         {
             { "Hero1001", new HeroConfig { Skill = "101", Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
             { "Hero1002", new HeroConfig { Skill = "102", Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
+            { "Hero2002", new HeroConfig { Skill = "202", Color = 3, Suit = 2002, SoldierType = 2, Atk = 55, Def = 65, Develop = 40, Policy = 45 } },
         };
 
         private class Fragment
@@ -143,7 +144,7 @@ namespace GameServerStandIn
             { 2, "Skill1002" },
             { 3, "Skill1003" },
         };
-        private static readonly int[] SkillUpCards = { 1, 2, 3 };
+        private static readonly int[] SkillUpCards = { 1, 2, 3, 3, 3, 3, 3, 3, 3, 3 };
 
         // Pieces of equipment and their type; a hero wears one piece of a type (the row of
         // Config/ExtendsXml/EquipmentEffect.xml).
@@ -170,6 +171,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE] = OnTalentTree;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BOND] = OnHeroBond;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK] = OnTalentBook;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EVOLUTION] = OnHeroEvolve;
         }
 
         /// <summary>

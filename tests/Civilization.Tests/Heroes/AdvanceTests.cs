@@ -30,7 +30,7 @@ namespace Civilization.Tests.Heroes
             mGame = game;
         }
 
-        private static void StageUp(string hero, string card)
+        internal static void StageUp(string hero, string card)
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(0);

@@ -13,8 +13,9 @@ namespace Civilization.Tests.Heroes
     /// <summary>
     /// The server's rules under the bag and the hero growth jobs, sent as the client's panels send
     /// them: fragments make heroes only in whole lots, a level-up stops at the hero's level cap,
-    /// a skill-up takes the cards of the hero's colour, as many as its level asks, up to the top
-    /// level, and a hero wears one piece of a type. What is refused spends nothing.
+    /// a skill-up takes the cards of the hero's colour, as many as its level asks (its top level
+    /// is tried in EvolveTests), and a hero wears one piece of a type. What is refused spends
+    /// nothing.
     /// </summary>
     [Collection("Game")]
     public class HeroRulesTests
@@ -31,7 +32,7 @@ namespace Civilization.Tests.Heroes
             API.DataService.Get<MaterialInfoService>().SendUseItem(item, amount, string.Empty);
         }
 
-        private static void Cultivate(int sub, string hero, object second, string card, int amount)
+        internal static void Cultivate(int sub, string hero, object second, string card, int amount)
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(sub);
@@ -160,7 +161,7 @@ namespace Civilization.Tests.Heroes
         }
 
         [Fact]
-        public void SkillUpTakesTheCardsOfTheHerosColourAsItsLevelAsksUpToTheTop()
+        public void SkillUpTakesTheCardsOfTheHerosColourAsItsLevelAsks()
         {
             ServerHeroes held = BagTests.InGame(mGame);
             ServerViewObj hero = NewHero(held);
@@ -179,7 +180,7 @@ namespace Civilization.Tests.Heroes
             Assert.True(mGame.FramesUntil(() => hero.GetString("Skill") == "102:3", 60));
             Assert.Equal(cards - 3, held.Amount("Skill1002"));
 
-            Refused(state, () => Cultivate(2, uid, 102, "Skill1002", 3));
+            Refused(state, () => Cultivate(2, uid, 102, "Skill1002", 2));
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).skillLevel == 3, 30));
         }
     }

@@ -1,0 +1,145 @@
+using System.Linq;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Heroes
+{
+    /// <summary>
+    /// Job 15, a hero's evolution: a hero at its top stage shows the evolve button on its card;
+    /// HeroEvoPanel shows the evolution's cost and conditions, and its confirm (317) makes the
+    /// hero the evolved hero on the server (233), shown on the new-hero card. A hero below its
+    /// top stage or skill level, or without the evolution card, does not evolve.
+    /// </summary>
+    [Collection("Game")]
+    public class EvolveTests
+    {
+        private const string Evo = "UICamera/HeroEvoPanel(Clone)";
+
+        private readonly RunningGame mGame;
+
+        public EvolveTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        private static void GM(string command)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddWideStr(command);
+            Helper.Net.SendCustom(NetHelper.CLIENT_CUSTOMMSG_GM, args);
+        }
+
+        private static void Evolve(string config)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(0);
+            args.AddString(config);
+            Helper.Net.SendCustom(317, args);
+        }
+
+        /// <summary>
+        /// The role's first Hero1002 (made from fragments if it has none), the one the evolution
+        /// takes.
+        /// </summary>
+        private ServerViewObj FirstHero1002(ServerHeroes held)
+        {
+            if (!held.Heroes.Any(h => h.GetString("Config") == "Hero1002"))
+            {
+                API.DataService.Get<MaterialInfoService>().SendUseItem("Frag1002", 10, string.Empty);
+                Assert.True(mGame.FramesUntil(() => held.Heroes.Any(h => h.GetString("Config") == "Hero1002"), 60));
+                BagTests.CloseNewHeroCard(mGame);
+            }
+            return held.Heroes.First(h => h.GetString("Config") == "Hero1002");
+        }
+
+        /// <summary>
+        /// Raises the hero to its top stage and its skill to the evolution's level with cards the
+        /// GM tools put in the bag.
+        /// </summary>
+        private void Raise(ServerHeroes held, ServerViewObj hero)
+        {
+            string uid = hero.GetString("UniqueID");
+            int stages = hero.GetInt("Color") - hero.GetInt("Stage");
+            if (stages > 0)
+            {
+                GM("additem Up1002 " + stages);
+                Assert.True(mGame.FramesUntil(() => held.Amount("Up1002") >= stages, 60));
+            }
+            for (int i = 0; i < stages; i++)
+                AdvanceTests.StageUp(uid, "Up1002");
+            GM("additem Skill1002 30");
+            Assert.True(mGame.FramesUntil(() => held.Amount("Skill1002") >= 30, 60));
+            for (int level = int.Parse(hero.GetString("Skill").Split(':')[1]); level < ServerWorld.EVOLVE_SKILL_LEVEL; level++)
+            {
+                HeroRulesTests.Cultivate(2, uid, 102, "Skill1002", level < 3 ? level : 3);
+                int next = level + 1;
+                Assert.True(mGame.FramesUntil(() => hero.GetString("Skill") == "102:" + next, 60), hero.GetString("Skill"));
+            }
+            Assert.True(mGame.FramesUntil(() => hero.GetInt("Stage") == hero.GetInt("Color"), 60));
+        }
+
+        /// <summary>
+        /// One evolution card in the bag.
+        /// </summary>
+        private void GiveCard(ServerHeroes held)
+        {
+            if (held.Amount("Evo1002") == 0)
+                GM("additem Evo1002 1");
+            Assert.True(mGame.FramesUntil(() => held.Amount("Evo1002") == 1, 60));
+        }
+
+        [Fact]
+        public void TheEvolvePanelMakesAHeroAtItsTopTheEvolvedHero()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = FirstHero1002(held);
+            string uid = hero.GetString("UniqueID");
+            Raise(held, hero);
+            GiveCard(held);
+            long copper = mGame.Server.World.Copper(mGame.Server.World.FindAccount(RunningGame.Account).Roles[0]);
+
+            BagTests.OpenBag(mGame, 0, "Hero1002");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1002");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1").Contains("Evo [button]"), 60));
+            mGame.Run("click " + GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Evo");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Evo).Contains("BtnEvo [button]"), 60), mGame.Tree(Evo));
+            string panel = mGame.Tree(Evo);
+            Assert.Contains("CostCard \"Evo1002\"\n        CostValue \"1/1\"", panel);
+            Assert.Contains("CostValue \"500/" + copper.ToString("N0") + "\"", panel);
+
+            mGame.Run("click " + Evo + "/BtnEvo");
+            Assert.True(mGame.FramesUntil(() => hero.GetString("Config") == "Hero2002", 60));
+            Assert.Equal(0, held.Amount("Evo1002"));
+            Assert.Equal(copper - 500, mGame.Server.World.Copper(mGame.Server.World.FindAccount(RunningGame.Account).Roles[0]));
+            Assert.Equal("202:1", hero.GetString("Skill"));
+            BagTests.CloseNewHeroCard(mGame);
+            Assert.False(API.UIService.StateRunning<HeroEvoPanelService>());
+            Assert.Equal("Hero2002", API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).strID);
+            GrowthTests.CloseCard(mGame);
+        }
+
+        [Fact]
+        public void AHeroBelowItsTopStageDoesNotEvolveAndASkillStopsAtTheEvolutionsLevel()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = FirstHero1002(held);
+            GiveCard(held);
+            Assert.True(hero.GetInt("Stage") < hero.GetInt("Color"));
+            Evolve("Hero1002");
+            mGame.Frames(20);
+            Assert.Equal("Hero1002", hero.GetString("Config"));
+            Assert.Equal(1, held.Amount("Evo1002"));
+            Raise(held, hero);
+            int cards = held.Amount("Skill1002");
+            HeroRulesTests.Cultivate(2, hero.GetString("UniqueID"), 102, "Skill1002", 3);
+            mGame.Frames(20);
+            Assert.Equal("102:" + ServerWorld.EVOLVE_SKILL_LEVEL, hero.GetString("Skill"));
+            Assert.Equal(cards, held.Amount("Skill1002"));
+        }
+    }
+}
