@@ -103,9 +103,18 @@ namespace Civilization.Tests.Heroes
             GiveCard(held);
             long copper = mGame.Server.World.Copper(mGame.Server.World.FindAccount(RunningGame.Account).Roles[0]);
 
+            // The roster shows the role's Hero1002s in no set order: the one raised shows the
+            // evolve button on its card.
             BagTests.OpenBag(mGame, 0, "Hero1002");
-            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1002");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1").Contains("Evo [button]"), 60));
+            for (int i = 0; ; i++)
+            {
+                Assert.True(i < held.Heroes.Count);
+                mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1002[" + i + "]");
+                if (mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1").Contains("Evo [button]"), 30))
+                    break;
+                API.UIService.Close<NewHeroCardInfoPanelSvr>();
+                Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("NewHeroCardInfoPanel(Clone)"), 60));
+            }
             mGame.Run("click " + GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Evo");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Evo).Contains("BtnEvo [button]"), 60), mGame.Tree(Evo));
             string panel = mGame.Tree(Evo);
@@ -140,6 +149,11 @@ namespace Civilization.Tests.Heroes
             mGame.Frames(20);
             Assert.Equal("102:" + ServerWorld.EVOLVE_SKILL_LEVEL, hero.GetString("Skill"));
             Assert.Equal(cards, held.Amount("Skill1002"));
+
+            // At its top it evolves, so the role's next Hero1002 is the first again.
+            Evolve("Hero1002");
+            Assert.True(mGame.FramesUntil(() => hero.GetString("Config") == "Hero2002", 60));
+            BagTests.CloseNewHeroCard(mGame);
         }
     }
 }
