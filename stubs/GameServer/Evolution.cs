@@ -1,7 +1,9 @@
-// Stand-in for the game's server: a hero's evolution into its evolved hero (see Program.cs).
+// Stand-in for the game's server: a hero's evolution into its evolved hero, and the troop types
+// an evolved hero learns (see Program.cs).
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.ServerData;
 
 namespace GameServerStandIn
 {
@@ -15,6 +17,17 @@ namespace GameServerStandIn
         private const int EVOLVE_DONE = 0;
         // The skill level an evolution asks of the hero (HeroEvoPanel.ShowCost).
         public const int EVOLVE_SKILL_LEVEL = 10;
+
+        // 302's and 402's sub-message of a troop type learnt (SoldierLearnPanelService), what a
+        // learning costs (SoldierLearnPanel: copper and the random troop card), the troop types
+        // an evolved hero of colour 5 and up holds at most (HeroInfoSubUI's learn slots) and
+        // those it may learn, at level 1.
+        private const int TROOP_LEARN = 12;
+        public const long TROOP_LEARN_COPPER = 1000000;
+        public const string TROOP_LEARN_CARD = "RandomArmCard";
+        private const int LEARN_COLOR = 5;
+        private const int LEARN_TROOPS = 4;
+        private static readonly int[] LearntTroops = { 1301 };
 
         private class Evolution
         {
@@ -78,6 +91,47 @@ namespace GameServerStandIn
             answer.AddInt(EVOLVE_DONE);
             answer.AddString(evolution.NewHero);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_EVOLUTION, answer);
+        }
+
+        /// <summary>
+        /// 302 (12): an evolved hero of colour 5 and up with fewer than LEARN_TROOPS troop types
+        /// spends the copper and card of a learning and learns the first troop type of
+        /// LearntTroops it lacks; answered by 402 (12, its sub-type, 1, 0), after which the card
+        /// asks for the troop types again. Anything else changes nothing.
+        /// </summary>
+        private bool TroopLearn(GameSession session, string uid)
+        {
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj hero = heroes.FindHero(uid);
+            List<VarStore> troops = hero == null ? null : hero.Tables[TROOP_TABLE].Rows;
+            bool evolved = hero != null && new List<Evolution>(Evolutions.Values).Exists(e => e.NewHero == hero.GetString("Config"));
+            int learnt = troops == null ? 0 : System.Array.Find(LearntTroops, t => !troops.Exists(r => r.GetInt(2) == t));
+            if (!evolved || hero.GetInt("Color") < LEARN_COLOR || troops.Count >= LEARN_TROOPS || learnt == 0)
+            {
+                SendError(session, ERROR_ITEM_NOT_USABLE);
+                return true;
+            }
+            ServerViewObj card = heroes.FindItem(TROOP_LEARN_CARD);
+            if (card == null || CapitalOf(session.Role, (int)CapitalType.CAPITAL_COPPRE) < TROOP_LEARN_COPPER)
+            {
+                SendError(session, ERROR_ITEM_LACK);
+                return true;
+            }
+            PayCapital(session.Role, (int)CapitalType.CAPITAL_COPPRE, TROOP_LEARN_COPPER);
+            SpendItem(session, heroes, card, 1);
+            VarStore row = VarStore.CreateVarStore();
+            row.AddInt(hero.GetInt("SoldierType"));
+            row.AddInt(learnt / 100);
+            row.AddInt(learnt);
+            row.AddInt(learnt % 100);
+            troops.Add(row);
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(TROOP_LEARN);
+            answer.AddInt(learnt / 100);
+            answer.AddInt(1);
+            answer.AddInt(0);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+            return true;
         }
     }
 }

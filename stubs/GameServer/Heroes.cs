@@ -120,7 +120,7 @@ namespace GameServerStandIn
         {
             { "Hero1001", new HeroConfig { Skill = "101", Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
             { "Hero1002", new HeroConfig { Skill = "102", Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
-            { "Hero2002", new HeroConfig { Skill = "202", Color = 3, Suit = 2002, SoldierType = 2, Atk = 55, Def = 65, Develop = 40, Policy = 45 } },
+            { "Hero2002", new HeroConfig { Skill = "202", Color = 5, Suit = 2002, SoldierType = 2, Atk = 55, Def = 65, Develop = 40, Policy = 45 } },
         };
 
         private class Fragment

@@ -274,6 +274,8 @@ namespace GameServerStandIn
         /// </summary>
         private bool OnHeroTroops(GameSession session, int sub, VarStore args)
         {
+            if (sub == TROOP_LEARN)
+                return TroopLearn(session, args.GetString(1));
             if (sub != TROOP_QUERY && sub != TROOP_LEVEL_UP && sub != TROOP_CHANGE)
                 return false;
             ServerHeroes heroes = HeroesOf(session.Role);

@@ -155,5 +155,44 @@ namespace Civilization.Tests.Heroes
             Assert.True(mGame.FramesUntil(() => hero.GetString("Config") == "Hero2002", 60));
             BagTests.CloseNewHeroCard(mGame);
         }
+
+        [Fact]
+        public void AnEvolvedHerosLearnSlotOpensTheLearningThatAsksItsCopperAndCard()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = held.Heroes.FirstOrDefault(h => h.GetString("Config") == "Hero2002");
+            if (hero == null)
+            {
+                hero = FirstHero1002(held);
+                Raise(held, hero);
+                GiveCard(held);
+                Evolve("Hero1002");
+                Assert.True(mGame.FramesUntil(() => hero.GetString("Config") == "Hero2002", 60));
+                BagTests.CloseNewHeroCard(mGame);
+            }
+            int troops = hero.Tables[ServerWorld.TROOP_TABLE].Rows.Count;
+
+            BagTests.OpenBag(mGame, 0, "Hero2002");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero2002");
+            const string Scroll = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier/RightSoldierTypeScroll";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Scroll).Contains("Learn [button]"), 60), mGame.Tree(Scroll));
+            // The troop types may come twice as the card shows; the slot is tapped once they stand.
+            mGame.Frames(20);
+            mGame.Run("click " + Scroll + "/Cell(Clone)[" + troops + "]/Learn");
+            const string Learn = "UICamera/SoldierLearnPanel(Clone)";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Learn).Contains("Copper"), 60), mGame.Tree(Scroll));
+            Assert.Contains("value \"1M/", mGame.Tree(Learn + "/Copper"));
+            mGame.Run("click " + Learn + "/Close");
+            Assert.False(API.UIService.StateRunning<SoldierLearnPanelService>());
+            GrowthTests.CloseCard(mGame);
+
+            // Without the copper and card the server teaches it nothing.
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(12);
+            args.AddString(hero.GetString("UniqueID"));
+            Helper.Net.SendCustom(302, args);
+            mGame.Frames(20);
+            Assert.Equal(troops, hero.Tables[ServerWorld.TROOP_TABLE].Rows.Count);
+        }
     }
 }
