@@ -35,6 +35,14 @@ namespace GameServerStandIn
 
         private readonly Random mPubRandom = new Random();
 
+        // The card pack the pool is drawn from (Config/ExtendsXml/CardPack.xml, pack 1, of the
+        // newcomers' source 0) and its heroes, and the role's table of its packs
+        // (pub_cardpack_refresh_rec: pack, refreshes, free uses, cool-down start, source, state,
+        // cool-down).
+        private const short PUB_CARD_PACK = 1;
+        private static readonly string[] PubPackHeroes = { "Hero1001", "Hero1002" };
+        public const string PUB_CARD_PACK_REC = "pub_cardpack_refresh_rec";
+
         partial void ServePub();
 
         partial void ServePub()
@@ -43,8 +51,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The role's tavern, made with the role: a pool of the heroes this world knows, no favour
-        /// yet.
+        /// The role's tavern, made with the role: a pool of its card pack's heroes, no favour yet,
+        /// and the pack.
         /// </summary>
         private void MakePub(ServerRole role)
         {
@@ -54,12 +62,23 @@ namespace GameServerStandIn
                 pool.Rows.Add(PubCard(index++, config, string.Empty, CARD_NORMAL));
             role.Tables[PUB_RECRUIT_REC] = pool;
             role.Tables[PUB_FAVOR_REC] = new ServerTable { Cols = 3 };
+            ServerTable packs = new ServerTable { Cols = 7 };
+            VarStore pack = VarStore.CreateVarStore();
+            pack.AddShort(PUB_CARD_PACK);
+            pack.AddShort(0);
+            pack.AddShort(0);
+            pack.AddInt64(0L);
+            pack.AddShort(0);
+            pack.AddShort(0);
+            pack.AddInt64(0L);
+            packs.Rows.Add(pack);
+            role.Tables[PUB_CARD_PACK_REC] = packs;
         }
 
         /// <summary>PUB_POOL_SIZE heroes drawn from those this world knows, none twice.</summary>
         private List<string> PubDraw()
         {
-            List<string> left = new List<string>(HeroConfigs.Keys);
+            List<string> left = new List<string>(PubPackHeroes);
             List<string> drawn = new List<string>();
             while (drawn.Count < PUB_POOL_SIZE && left.Count > 0)
             {

@@ -19,8 +19,8 @@ namespace Civilization.GameLogic.UI
     /// "PubFavorRec") and the player's copper and silver. Tapping a hero opens the interaction
     /// (CLICK_HEROBG with its CardRecruitInfo), its info button the hero card (OPEN_HEROCARDINFO
     /// with a General); the refresh button asks the server to refresh the pool (OPEN_PUBINTERACT
-    /// with the refresh request), the preview button lists the cards of the pool's source
-    /// (OPEN_DROPCARDSLIST), and a hero won is shown on the card panel (CLICK_HEROGETCARD).
+    /// with the refresh request), the preview button lists the cards of the pool's source's
+    /// card pack (OPEN_DROPCARDSLIST), and a hero won is shown on the card panel (CLICK_HEROGETCARD).
     /// </summary>
     public class PubRecruitPanel : IPanel
     {
@@ -219,10 +219,23 @@ namespace Civilization.GameLogic.UI
             DispatchEvent(new UIEvent((int)UIEventID.OPEN_PUBINTERACT, varStore));
         }
 
+        /// <summary>
+        /// The card pack of the pool's source ("pub_cardpack_refresh_rec"; a pool no refresh has
+        /// named the source of is the newcomers') and its row of the pack table, as the drop list
+        /// reads them.
+        /// </summary>
         private void OnClickPreview()
         {
+            PubCardPackRecord packs = new PubCardPackRecord();
+            packs.QueryData();
+            PubRecruitPanelService.CARD_PACK_SOURCE source = mCardSource == PubRecruitPanelService.CARD_PACK_SOURCE.None
+                ? PubRecruitPanelService.CARD_PACK_SOURCE.CARD_PACK_NEW_HAND : mCardSource;
+            ArrayList ofSource = packs.GetCardBySource((int)source);
+            PubCardPack pack = ofSource.Count > 0 ? ofSource[0] as PubCardPack : null;
+            PubCardPackConfSerializer conf = API.Serial.GetSerializer<PubCardPackConfSerializer>();
             VarStore varStore = VarStore.CreateVarStore();
-            varStore.AddInt((int)mCardSource);
+            varStore.AddObject(pack);
+            varStore.AddObject(pack != null && conf != null ? conf.GetInfoByID(pack.nCardPackId) : null);
             DispatchEvent(new UIEvent((int)UIEventID.OPEN_DROPCARDSLIST, varStore));
         }
 

@@ -7,8 +7,9 @@ using Xunit;
 namespace Civilization.Tests.City
 {
     /// <summary>
-    /// The tavern, from its building's menu: its pool of heroes, the refresh for silver, and the
-    /// interactions with a hero that raise its favour and recruit it.
+    /// The tavern, from its building's menu: its pool of heroes, the refresh for silver, the
+    /// interactions with a hero that raise its favour and recruit it, and the preview of the
+    /// heroes its card pack drops (HeroDropCardsPanel).
     /// </summary>
     [Collection("Game")]
     public class PubTests : CityTestsBase
@@ -71,6 +72,26 @@ namespace Civilization.Tests.City
                 game.Run("click " + Interact + "UIFrame/btnClose");
             game.Run("click " + Pub + "Frame/Close");
             game.Frames(2);
+            Assert.DoesNotContain("PubRecruitPanel", game.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void ThePreviewListsTheHeroesOfThePoolsCardPack()
+        {
+            EnterCity();
+            string menu = TapBuilding("Build_6_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 6) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Pub + "UI/CardScroll").Contains("Cell(Clone)"), 30), game.Tree("UICamera"));
+            game.Run("click " + Pub + "UI/PreviewBtn");
+            const string Drops = "UICamera/HeroDropCardsPanel(Clone)/";
+            Assert.True(game.FramesUntil(() => game.Tree(Drops + "HandBookScroll").Contains("Hero1002"), 30), game.Tree("UICamera"));
+            Assert.Contains("Hero1001", game.Tree(Drops + "HandBookScroll"));
+            Assert.DoesNotContain("Hero2002", game.Tree(Drops + "HandBookScroll"));
+
+            game.Run("click " + Drops + "UIFrame/btnClose");
+            game.Run("click " + Pub + "Frame/Close");
+            game.Frames(2);
+            Assert.DoesNotContain("HeroDropCardsPanel", game.Tree("UICamera"));
             Assert.DoesNotContain("PubRecruitPanel", game.Tree("UICamera"));
         }
     }
