@@ -240,6 +240,12 @@ namespace GameServerStandIn
         {
             { 1101, new TroopLevel { LevelType = 1102, Card = "Soldier11", Cards = 2 } },
             { 1102, new TroopLevel { LevelType = 1103, Card = "Soldier11", Cards = 2 } },
+            { 1301, new TroopLevel { LevelType = 1302, Card = "Soldier13", Cards = 1 } },
+            { 1302, new TroopLevel { LevelType = 1303, Card = "Soldier13", Cards = 1 } },
+            { 1303, new TroopLevel { LevelType = 1304, Card = "Soldier13", Cards = 1 } },
+            { 1304, new TroopLevel { LevelType = 1305, Card = "Soldier13", Cards = 1 } },
+            { 1305, new TroopLevel { LevelType = 1306, Card = "Soldier13", Cards = 1 } },
+            { 1306, new TroopLevel { LevelType = 1307, Card = "Soldier13", Cards = 1 } },
         };
 
         // The formation a new hero knows (Config/ExtendsXml/Formation.xml).

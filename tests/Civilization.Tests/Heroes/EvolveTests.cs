@@ -156,10 +156,11 @@ namespace Civilization.Tests.Heroes
             BagTests.CloseNewHeroCard(mGame);
         }
 
-        [Fact]
-        public void AnEvolvedHerosLearnSlotOpensTheLearningThatAsksItsCopperAndCard()
+        /// <summary>
+        /// An evolved hero, evolving the first Hero1002 when the role has none.
+        /// </summary>
+        private ServerViewObj Evolved(ServerHeroes held)
         {
-            ServerHeroes held = BagTests.InGame(mGame);
             ServerViewObj hero = held.Heroes.FirstOrDefault(h => h.GetString("Config") == "Hero2002");
             if (hero == null)
             {
@@ -170,15 +171,24 @@ namespace Civilization.Tests.Heroes
                 Assert.True(mGame.FramesUntil(() => hero.GetString("Config") == "Hero2002", 60));
                 BagTests.CloseNewHeroCard(mGame);
             }
+            return hero;
+        }
+
+        [Fact]
+        public void AnEvolvedHerosLearnSlotOpensTheLearningThatAsksItsCopperAndCard()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            ServerViewObj hero = Evolved(held);
             int troops = hero.Tables[ServerWorld.TROOP_TABLE].Rows.Count;
 
+            // Its last learn slot (the card pads them up to the fourth troop type).
             BagTests.OpenBag(mGame, 0, "Hero2002");
             mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero2002");
             const string Scroll = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier/RightSoldierTypeScroll";
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Scroll).Contains("Learn [button]"), 60), mGame.Tree(Scroll));
             // The troop types may come twice as the card shows; the slot is tapped once they stand.
             mGame.Frames(20);
-            mGame.Run("click " + Scroll + "/Cell(Clone)[" + troops + "]/Learn");
+            mGame.Run("click " + Scroll + "/Cell(Clone)[3]/Learn");
             const string Learn = "UICamera/SoldierLearnPanel(Clone)";
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Learn).Contains("Copper"), 60), mGame.Tree(Scroll));
             Assert.Contains("value \"1M/", mGame.Tree(Learn + "/Copper"));
@@ -193,6 +203,56 @@ namespace Civilization.Tests.Heroes
             Helper.Net.SendCustom(302, args);
             mGame.Frames(20);
             Assert.Equal(troops, hero.Tables[ServerWorld.TROOP_TABLE].Rows.Count);
+        }
+
+        [Fact]
+        public void AnEvolvedHerosTroopAtLevelSevenOpensItsEvolution()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            Evolved(held);
+            // Each evolved hero holds the learnt troop type (learning takes a million copper that
+            // no role here comes by), raised to level 7 with its cards.
+            GM("additem Soldier13 12");
+            Assert.True(mGame.FramesUntil(() => held.Amount("Soldier13") >= 12, 60));
+            foreach (ServerViewObj hero in held.Heroes.Where(h => h.GetString("Config") == "Hero2002"))
+            {
+                var troops = hero.Tables[ServerWorld.TROOP_TABLE].Rows;
+                if (troops.Exists(t => t.GetInt(1) == 13))
+                    continue;
+                VarStore learnt = VarStore.CreateVarStore();
+                learnt.AddInt(hero.GetInt("SoldierType"));
+                learnt.AddInt(13);
+                learnt.AddInt(1301);
+                learnt.AddInt(1);
+                troops.Add(learnt);
+                for (int level = 1; level < 7; level++)
+                {
+                    VarStore args = VarStore.CreateVarStore();
+                    args.AddInt(5);
+                    args.AddString(hero.GetString("UniqueID"));
+                    args.AddInt(1300 + level);
+                    Helper.Net.SendCustom(302, args);
+                    Assert.True(mGame.FramesUntil(() => troops.Exists(t => t.GetInt(2) == 1301 + level), 60));
+                }
+            }
+
+            BagTests.OpenBag(mGame, 0, "Hero2002");
+            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero2002");
+            const string Soldier = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Contains("Learn [button]"), 60));
+            mGame.Frames(20);
+            mGame.Run("click " + Soldier + "/RightSoldierTypeScroll/Cell(Clone)[2]/Soldier");
+            mGame.Run("click " + Soldier + "/Left/btnSoldierFun");
+            const string Evo = "UICamera/HeroSoldierEvoPanel(Clone)";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Evo).Contains("CostName"), 60), mGame.Tree(Soldier));
+            string panel = mGame.Tree(Evo);
+            Assert.Contains("CostName \"1,000/", panel);
+            // The troop evolution itself is for the newer worlds only.
+            Assert.Contains("Text \"UI_SoldierEvoBtn2\"", panel);
+
+            mGame.Run("click " + Evo + "/BtnClose");
+            Assert.False(API.UIService.StateRunning<HeroSoldierEvoPanelService>());
+            GrowthTests.CloseCard(mGame);
         }
     }
 }
