@@ -117,6 +117,8 @@ namespace Civilization.Tests.Heroes
             }
             mGame.Run("click " + GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Evo");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Evo).Contains("BtnEvo [button]"), 60), mGame.Tree(Evo));
+            // The evolved hero's stats show once its card has loaded.
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree(Evo + "/HeroCompare/PropChange/Attack").Contains("textAfterValue \"\""), 60));
             string panel = mGame.Tree(Evo);
             Assert.Contains("CostCard \"Evo1002\"\n        CostValue \"1/1\"", panel);
             Assert.Contains("CostValue \"500/" + copper.ToString("N0") + "\"", panel);
@@ -126,6 +128,7 @@ namespace Civilization.Tests.Heroes
             Assert.Equal(0, held.Amount("Evo1002"));
             Assert.Equal(copper - 500, mGame.Server.World.Copper(mGame.Server.World.FindAccount(RunningGame.Account).Roles[0]));
             Assert.Equal("202:1", hero.GetString("Skill"));
+            Assert.Contains("textAfterValue \"" + (int)hero.Props["Atk"].GetFloat() + "UIHeroBoardPanel10\"", panel);
             BagTests.CloseNewHeroCard(mGame);
             Assert.False(API.UIService.StateRunning<HeroEvoPanelService>());
             Assert.Equal("Hero2002", API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).strID);
