@@ -23,8 +23,8 @@ namespace GameServerStandIn
         // an evolved hero of colour 5 and up holds at most (HeroInfoSubUI's learn slots) and
         // those it may learn, at level 1.
         private const int TROOP_LEARN = 12;
-        public const long TROOP_LEARN_COPPER = 1000000;
-        public const string TROOP_LEARN_CARD = "RandomArmCard";
+        private const long TROOP_LEARN_COPPER = 1000000;
+        private const string TROOP_LEARN_CARD = "RandomArmCard";
         private const int LEARN_COLOR = 5;
         private const int LEARN_TROOPS = 4;
         private static readonly int[] LearntTroops = { 1301 };
@@ -47,7 +47,7 @@ namespace GameServerStandIn
         /// <summary>
         /// 317: 0, the hero's config. The role's first hero of that config, at its top stage (its
         /// Color) with its skill at EVOLVE_SKILL_LEVEL, spends the evolution card and the price and
-        /// becomes the evolved hero: its config, colour, troop suit and skill (at level 1) are the
+        /// becomes the evolved hero: its config, colour, suit and skill (at level 1) are the
         /// evolved hero's, its stage starts again at 0 and its stats are the evolved hero's at its
         /// level; its level, troops and talents stay. Answered by 233 (0, the evolved hero's
         /// config). Anything else changes nothing.
