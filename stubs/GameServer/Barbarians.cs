@@ -1,9 +1,11 @@
 // Stand-in for the game's server: the barbarian camps on the world map, one a province beside its
-// cities, shown to the clients as towns that no role holds; a march that reaches one takes it.
+// cities, shown to the clients as towns that no role holds; a march that reaches one fights its
+// barbarians and, winning, takes it.
 using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Scene.World;
 using Civilization.Launch.Tools;
+using SysUtils;
 
 namespace GameServerStandIn
 {
@@ -19,8 +21,9 @@ namespace GameServerStandIn
         }
 
         // Where a province's camp stands from the province's centre: east of the rows of its
-        // cities (eight a row, CITY_SPACING apart) and above them.
-        public const int CAMP_OFFSET_X = 30;
+        // cities (eight a row, CITY_SPACING apart) and above them, inside the province's area
+        // (TileMap/TileMapData.txt: 40 tiles wide from 10 west of the centre), where marches reach.
+        public const int CAMP_OFFSET_X = 26;
         public const int CAMP_OFFSET_Y = -6;
 
         private List<BarbarianCamp> mBarbarianCamps;
@@ -65,6 +68,45 @@ namespace GameServerStandIn
                 Console.WriteLine("GameServer: " + role.Name + " takes the barbarian camp at " + x + "," + y);
                 return true;
             }
+        }
+
+        // A camp's barbarians: one team of its level's soldiers led by an NPC hero, and the name its
+        // battle reports give the enemy.
+        public const int CAMP_SOLDIERS_A_LEVEL = 30;
+        private const string CAMP_HERO = "Hero1002";
+        public const string CAMP_ENEMY = "Npc_Barbarian";
+
+        private static int CampSoldiers(BarbarianCamp camp)
+        {
+            return CAMP_SOLDIERS_A_LEVEL * Math.Max(1, camp.Level);
+        }
+
+        /// <summary>
+        /// A march reaches a camp: its army against the camp's barbarians, computed as any battle
+        /// is (Battle.cs).
+        /// </summary>
+        private void FightCamp(ServerMarch march, BarbarianCamp camp)
+        {
+            ServerBattle battle = new ServerBattle { Ident = new UniqueID(mNextBattle++, 9), March = march, Camp = camp };
+            battle.Attack = SideJson(march.Owner, new List<ServerViewObj> { march.Army });
+            battle.Defend = "{\"team\":[{\"heroId\":\"" + CAMP_HERO + "\",\"armyPos\":0,\"subSoldierType\":0,\"soldierCount\":" + CampSoldiers(camp) + "}]}";
+            Compute(battle);
+        }
+
+        /// <summary>The flow's opening (BAI_BATTLE_INIT) of the camp's team.</summary>
+        private static string CampFlow(BarbarianCamp camp)
+        {
+            return string.Join(",", BATTLE_INIT, MAX_SIDE_TEAMS, CAMP_HERO, 0, 0, camp.Level, CampSoldiers(camp), 0, 0);
+        }
+
+        /// <summary>The camp, beaten by the role's march, leaves the map: the clients are sent its tile.</summary>
+        private void CampTaken(ServerRole role, BarbarianCamp camp)
+        {
+            if (!TakeBarbarianCamp(role, camp.X, camp.Y))
+                return;
+            foreach (GameSession session in mSessions)
+                if (session.Role != null)
+                    SendGrids(session, camp.X, camp.Y, 1, 1);
         }
 
         private List<BarbarianCamp> BarbarianCampsIn(int left, int top, int right, int bottom)

@@ -12,14 +12,15 @@ using SysUtils;
 namespace GameServerStandIn
 {
     /// <summary>
-    /// A battle handed to a client to compute: the march that fights it, the city it fights at,
-    /// and the two sides as the engine takes them.
+    /// A battle handed to a client to compute: the march that fights it, the city (or the
+    /// barbarian camp) it fights at, and the two sides as the engine takes them.
     /// </summary>
     public class ServerBattle
     {
         public UniqueID Ident;
         public ServerMarch March;
         public ServerWorld.WorldCity Target;
+        public ServerWorld.BarbarianCamp Camp;
         public List<ServerViewObj> Defenders = new List<ServerViewObj>();
         public string Attack;
         public string Defend;
@@ -108,7 +109,16 @@ namespace GameServerStandIn
             }
             battle.Attack = SideJson(march.Owner, new List<ServerViewObj> { march.Army });
             battle.Defend = SideJson(target.Owner, battle.Defenders);
+            Compute(battle);
+        }
 
+        /// <summary>
+        /// The battle goes to a free battle computer, the marching role's own first; with none,
+        /// it is fought here by the larger side.
+        /// </summary>
+        private void Compute(ServerBattle battle)
+        {
+            ServerMarch march = battle.March;
             List<GameSession> free = new List<GameSession>(mFreeComputers).FindAll(s => mSessions.Contains(s));
             GameSession computer = free.Find(s => s.Role == march.Owner) ?? (free.Count > 0 ? free[0] : null);
             if (computer == null)
@@ -168,25 +178,28 @@ namespace GameServerStandIn
         /// <summary>
         /// The battle's end: from the engine's result json (the result, then each side's teams
         /// with their soldiers and losses), or, with none, by the larger side. The report goes to
-        /// the marching role, a winning side's soldiers left lower the city's durability, and the
-        /// march turns home.
+        /// the marching role, a winning side's soldiers left lower the city's durability (or take
+        /// the camp), and the march turns home.
         /// </summary>
         private void Fought(ServerBattle battle, string resultJson)
         {
             ServerMarch march = battle.March;
+            string enemy = battle.Camp != null ? CAMP_ENEMY : battle.Target.Owner.Name;
+            int x = march.To[0], y = march.To[1];
+            int result;
             if (string.IsNullOrEmpty(resultJson))
             {
-                int defenders = 0;
+                int defenders = battle.Camp != null ? CampSoldiers(battle.Camp) : 0;
                 foreach (ServerViewObj army in battle.Defenders)
                     defenders += army.GetInt("SoldierCountMax");
-                AddBattleReport(march.Owner, march.Army, battle.Target.Owner.Name, defenders, battle.Target.X, battle.Target.Y);
+                AddBattleReport(march.Owner, march.Army, enemy, defenders, x, y);
+                result = march.Army.GetInt("SoldierCountMax") > defenders ? FIGHT_WIN : FIGHT_FAILURE;
                 // The soldiers that outnumber the defenders fall on the city's walls (CityWar.cs).
-                DamageCity(battle.Target.X, battle.Target.Y, march.Army.GetInt("SoldierCountMax") - defenders);
+                DamageCity(x, y, march.Army.GetInt("SoldierCountMax") - defenders);
             }
             else
             {
                 int[] counts = new int[4];
-                int result;
                 using (JsonDocument doc = JsonDocument.Parse(resultJson))
                 {
                     result = doc.RootElement.GetProperty("result").GetInt32();
@@ -200,12 +213,16 @@ namespace GameServerStandIn
                         }
                     }
                 }
-                string uid = AddBattleReport(march.Owner, march.Army, battle.Target.Owner.Name, counts, result, battle.Target.X, battle.Target.Y, resultJson, battle.Attack, battle.Defend);
+                string uid = AddBattleReport(march.Owner, march.Army, enemy, counts, result, x, y, resultJson, battle.Attack, battle.Defend);
                 // A won battle's surviving soldiers fall on the city's walls (CityWar.cs).
                 if (result == FIGHT_WIN)
-                    DamageCity(battle.Target.X, battle.Target.Y, counts[0] - counts[1]);
-                mReportDetails[uid].Flow = string.Join("#", new[] { Flow(march.Owner, new List<ServerViewObj> { march.Army }, 0), Flow(battle.Target.Owner, battle.Defenders, MAX_SIDE_TEAMS) }).TrimEnd('#');
+                    DamageCity(x, y, counts[0] - counts[1]);
+                string defence = battle.Camp != null ? CampFlow(battle.Camp) : Flow(battle.Target.Owner, battle.Defenders, MAX_SIDE_TEAMS);
+                mReportDetails[uid].Flow = string.Join("#", new[] { Flow(march.Owner, new List<ServerViewObj> { march.Army }, 0), defence }).TrimEnd('#');
             }
+            // A camp beaten leaves the map (Barbarians.cs).
+            if (battle.Camp != null && result == FIGHT_WIN)
+                CampTaken(march.Owner, battle.Camp);
             Return(march);
         }
     }

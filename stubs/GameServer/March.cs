@@ -166,8 +166,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// At its end an outgoing march fights the city of another role there (Battle.cs), then
-        /// turns home, or does what it was sent for on the tile (MarchArrival.cs); a transport
+        /// At its end an outgoing march fights the city of another role there (Battle.cs) or the
+        /// barbarian camp there (Barbarians.cs), then turns home, or does what it was sent for on the tile (MarchArrival.cs); a transport
         /// hands its cargo over and turns home (MarchTransport.cs); a march home
         /// stands its army at home again.
         /// </summary>
@@ -183,6 +183,8 @@ namespace GameServerStandIn
                 Return(march);
             else if (target != null)
                 Fight(march, target);
+            else if (FindBarbarianCamp(march.To[0], march.To[1]) != null)
+                FightCamp(march, FindBarbarianCamp(march.To[0], march.To[1]));
             else
                 ArriveOnTile(march);
         }

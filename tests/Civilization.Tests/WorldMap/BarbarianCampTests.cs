@@ -1,7 +1,10 @@
 using Civilization.GameLogic;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
+using Civilization.Core.Var;
+using Civilization.Tests.March;
 using Civilization.Tests.Support;
+using Civilization.Tests.War;
 using Civilization.Tests.World;
 using GameServerStandIn;
 using Xunit;
@@ -10,8 +13,8 @@ namespace Civilization.Tests.WorldMap
 {
     /// <summary>
     /// The barbarian camp of the role's province stands on the map as a town no role holds, its
-    /// tile menu offers the unheld town's actions, and a march of the role's that reaches it takes
-    /// it off the map.
+    /// tile menu offers the unheld town's actions, and the role's army sent from its Battle button
+    /// fights its barbarians there, brings its report home and takes the camp off the map.
     /// </summary>
     [Collection("Game")]
     public class BarbarianCampTests
@@ -27,7 +30,7 @@ namespace Civilization.Tests.WorldMap
         [Fact]
         public void TheProvincesCampStandsOnTheMapUntilAMarchTakesIt()
         {
-            WorldSceneTests.ToWorld(game);
+            MarchTests.ArmyAtHome(game);
             ServerRole role = game.Server.World.FindRole(RunningGame.RoleName);
             ServerProvince province = role.Province;
             int x = province.CenterX + ServerWorld.CAMP_OFFSET_X;
@@ -42,11 +45,24 @@ namespace Civilization.Tests.WorldMap
             TileMenuTests.TapTile(x, y);
             Assert.True(game.FramesUntil(() => game.Tree(Menu + "btns").Contains("\"RedeployButton10\""), 100), game.Tree(Menu));
             Assert.DoesNotContain("\"RedeployButton3\"", game.Tree(Menu + "btns"));
-            API.UIService.Close<RedeployPanelService>();
+            int reports = role.Tables.ContainsKey(ServerWorld.REPORT_TABLE) ? role.Tables[ServerWorld.REPORT_TABLE].Rows.Count : 0;
 
-            Assert.True(game.Server.World.TakeBarbarianCamp(role, x, y));
+            WarMenu.Press(game, "RedeployButton10");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Exists(m => m.To[0] == x && m.To[1] == y), 100), game.Log);
+
+            // It arrives, its battle is computed by the client's engine, and the camp is taken.
+            MarchTests.ReportsHeld(game, reports + 1, 6000);
+            VarStore report = role.Tables[ServerWorld.REPORT_TABLE].Rows[reports];
+            Assert.Equal(new[] { x, y, ServerWorld.FIGHT_WIN }, new[] { (int)report.GetShort(3), (int)report.GetShort(4), (int)report.GetShort(5) });
+            Assert.Contains(ServerWorld.CAMP_ENEMY, report.GetWideStr(11));
+            Assert.Contains("\"soldierCount\":" + ServerWorld.CAMP_SOLDIERS_A_LEVEL * System.Math.Max(1, province.Id % 1000), game.Server.World.ReportDetail(report.GetString(1)).Defend);
             Assert.Null(game.Server.World.FindBarbarianCamp(x, y));
             Assert.False(game.Server.World.TakeBarbarianCamp(role, x, y));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 6000));
         }
     }
 }
