@@ -40,6 +40,8 @@ namespace GameServerStandIn
         // ActionID.BAI_BATTLE_INIT, and the teams a side may bring (the report's MAXHEROS).
         private const int BATTLE_INIT = 2;
         private const int MAX_SIDE_TEAMS = 5;
+        // ARMY_DYNAMIC_STATUS_FIGHT: an army in a battle.
+        public const int ARMY_FIGHTING = 10;
 
         private readonly HashSet<GameSession> mFreeComputers = new HashSet<GameSession>();
         private readonly Dictionary<string, ServerBattle> mBattles = new Dictionary<string, ServerBattle>();
@@ -119,6 +121,10 @@ namespace GameServerStandIn
         private void Compute(ServerBattle battle)
         {
             ServerMarch march = battle.March;
+            // The armies of both sides are in the fight until it ends.
+            SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_FIGHTING);
+            foreach (ServerViewObj army in battle.Defenders)
+                SetArmy(battle.Target.Owner, army, "MoveStatus", ARMY_FIGHTING);
             List<GameSession> free = new List<GameSession>(mFreeComputers).FindAll(s => mSessions.Contains(s));
             GameSession computer = free.Find(s => s.Role == march.Owner) ?? (free.Count > 0 ? free[0] : null);
             if (computer == null)
@@ -220,6 +226,8 @@ namespace GameServerStandIn
                 string defence = battle.Camp != null ? CampFlow(battle.Camp) : Flow(battle.Target.Owner, battle.Defenders, MAX_SIDE_TEAMS);
                 mReportDetails[uid].Flow = string.Join("#", new[] { Flow(march.Owner, new List<ServerViewObj> { march.Army }, 0), defence }).TrimEnd('#');
             }
+            foreach (ServerViewObj army in battle.Defenders)
+                SetArmy(battle.Target.Owner, army, "MoveStatus", ARMY_IDLE);
             // A camp beaten leaves the map (Barbarians.cs).
             if (battle.Camp != null && result == FIGHT_WIN)
                 CampTaken(march.Owner, battle.Camp);

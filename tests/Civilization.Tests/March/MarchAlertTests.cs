@@ -1,6 +1,7 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Social;
@@ -71,6 +72,37 @@ namespace Civilization.Tests.March
                 Assert.True(game.FramesUntil(() => !game.Tree(MarchTests.Strip).Contains("×1"), 100), game.Tree(MarchTests.Strip));
                 Assert.True(game.FramesUntil(() => world.Marches.Count == 0 && world.BattlesComputing == 0, 900));
             }
+        }
+
+        /// <summary>
+        /// The role's army that fights (its march on the rival's city) is noticed on the HUD's
+        /// fight tip; the notice panel lists it, and choosing it moves the map to its return tile
+        /// and clears its notice.
+        /// </summary>
+        [Fact]
+        public void AnArmyThatFightsIsNoticedOnTheHudUntilChosenFromTheNoticePanel()
+        {
+            const string Tip = "UICamera/MainPanel(Clone)/LeftBottomPart/Tipper/ArmyTip";
+            const string Notice = "UICamera/FightNoticePanel(Clone)/UI/ArmyList";
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerRole role = MarchTests.Role(game);
+            int reports = role.Tables.ContainsKey(ServerWorld.REPORT_TABLE) ? role.Tables[ServerWorld.REPORT_TABLE].Rows.Count : 0;
+            using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
+            {
+                MarchTests.MarchOn(game, MarchTests.RivalCity(game, rival));
+                MarchTests.ReportsHeld(game, reports + 1, 600);
+            }
+            Assert.True(game.FramesUntil(() => game.Tree(Tip).StartsWith("ArmyTip"), 100), game.Tree("UICamera/MainPanel(Clone)/LeftBottomPart"));
+            for (int seen = 0; game.Tree(Tip).StartsWith("ArmyTip") && seen < 10; seen++)
+            {
+                game.Click(Tip);
+                Assert.True(game.FramesUntil(() => game.Tree(Notice).Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+                game.Click(Notice + "/Cell(Clone)");
+                Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("FightNoticePanel(Clone)"), 60));
+            }
+            Assert.False(game.Tree(Tip).StartsWith("ArmyTip"));
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.CurDataCoord == new IntVector2(role.MainCityX, role.MainCityY), 100));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
         }
     }
 }
