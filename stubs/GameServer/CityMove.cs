@@ -74,6 +74,8 @@ namespace GameServerStandIn
             }
             role.MainCityX = cities.Rows[main].GetInt(CITY_X);
             role.MainCityY = cities.Rows[main].GetInt(CITY_Y);
+            // The armies at home move with the main city (March.cs).
+            ArmiesHome(role);
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(role.MainCityX);
             answer.AddInt(role.MainCityY);

@@ -107,6 +107,7 @@ namespace GameServerStandIn
                 AddRow(role, RecordNameDefine.RECORDNAME_CITY, city);
             }
             MainCityPlaced(session);
+            ArmiesHome(role);
             SetRoleProp(role, "MainCityUID", VAR_TYPE.VAR_TYPE_STRING, role.Ident + "_city");
             SetRoleProp(role, "LostCityReason", VAR_TYPE.VAR_TYPE_INT, (int)RolePropertyManager.LostCityReasonType.None);
             SetRoleProp(role, "IsMainCityExist", VAR_TYPE.VAR_TYPE_INT, 1);

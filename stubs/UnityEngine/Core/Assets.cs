@@ -243,7 +243,9 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsStatic || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-                    if (e.TryGetProperty(f.Name, out var v)) f.SetValue(target, Convert(v, f.FieldType));
+                    // A serialized property's field goes by the property's name.
+                    string name = f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name;
+                    if (e.TryGetProperty(name, out var v)) f.SetValue(target, Convert(v, f.FieldType));
                 }
         }
 
@@ -253,6 +255,14 @@ namespace UnityEngine
             if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
             if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString()) : Enum.ToObject(t, v.GetInt64());
             if (t.IsPrimitive) return t == typeof(bool) ? (object)(v.ValueKind == JsonValueKind.True || (v.ValueKind == JsonValueKind.Number && v.GetInt32() != 0)) : System.Convert.ChangeType(v.GetDouble(), t, System.Globalization.CultureInfo.InvariantCulture);
+            // An asset the file holds itself (such as an animation clip) is written out in place, its name under m_Name.
+            if (typeof(Object).IsAssignableFrom(t) && v.ValueKind == JsonValueKind.Object && !t.IsAbstract && !typeof(Component).IsAssignableFrom(t))
+            {
+                var asset = (Object)Activator.CreateInstance(t, true);
+                if (v.TryGetProperty("m_Name", out var n)) asset.name = n.GetString();
+                FillFrom(asset, v);
+                return asset;
+            }
             if (typeof(Object).IsAssignableFrom(t)) return v.ValueKind == JsonValueKind.String ? Resources.Load(v.GetString(), t) : null;
             if (t.IsArray)
             {

@@ -150,6 +150,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
+            if (s_Suspend == 0 && c is Animation a && c.gameObject.activeInHierarchy) a.Enabled();
             if (s_Suspend > 0 || !(c is MonoBehaviour mb) || !c.gameObject.activeInHierarchy) return;
             Activate(mb);
         }
@@ -184,6 +185,7 @@ namespace UnityEngine
             if (s_Suspend > 0 || go.m_IsAsset) return;
             foreach (var c in go.m_Components.ToArray())
             {
+                if (active && c is Animation a && !c.m_Destroyed && go.activeInHierarchy) a.Enabled();
                 if (!(c is MonoBehaviour mb) || c.m_Destroyed || go.activeInHierarchy != active) continue;
                 if (active) Activate(mb); else Deactivate(mb, true);
             }

@@ -318,8 +318,8 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         [SerializeField] List<AnimationEvent> m_Events = new List<AnimationEvent>();
-        public float length { get; set; } = 1f;
-        public WrapMode wrapMode { get; set; }
+        [field: SerializeField] public float length { get; set; } = 1f;
+        [field: SerializeField] public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; } = true;
         public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events = new List<AnimationEvent>(value); } }
         public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
@@ -329,11 +329,11 @@ namespace UnityEngine
     [Serializable]
     public sealed class AnimationEvent
     {
-        public string functionName { get; set; }
-        public float time { get; set; }
-        public string stringParameter { get; set; }
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
+        [field: SerializeField] public string functionName { get; set; }
+        [field: SerializeField] public float time { get; set; }
+        [field: SerializeField] public string stringParameter { get; set; }
+        [field: SerializeField] public float floatParameter { get; set; }
+        [field: SerializeField] public int intParameter { get; set; }
         public Object objectReferenceParameter { get; set; }
     }
 
@@ -359,6 +359,10 @@ namespace UnityEngine
 
         [field: SerializeField] public AnimationClip clip { get; set; }
         [field: SerializeField] public WrapMode wrapMode { get; set; }
+        [field: SerializeField] public bool playAutomatically { get; set; } = true;
+
+        /// <summary>As its object becomes active, the default clip plays when it plays automatically.</summary>
+        internal void Enabled() { if (playAutomatically && clip != null && m_Playing == null) Play(); }
 
         public AnimationState this[string name] { get { return m_States.TryGetValue(name, out var s) ? s : null; } }
 

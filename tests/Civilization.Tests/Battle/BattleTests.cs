@@ -104,7 +104,8 @@ namespace Civilization.Tests.Battle
         /// <summary>
         /// Jobs 22 and 23: the overview's replay switches to the fight scene, where the battle
         /// engine builds the battle from the report's two sides (a head for each team) and the
-        /// fight panel shows them; its result button ends the fight in the result panel.
+        /// fight panel shows them; the opening's end starts the battle, which is fought to its end
+        /// in the result panel.
         /// </summary>
         [Fact]
         public void AReportsReplayPlaysTheBattleInTheFightSceneToItsResult()
@@ -120,8 +121,10 @@ namespace Civilization.Tests.Battle
             Assert.Contains("PowerText \"" + MarchTests.RivalName + "\"", title);
             Assert.Contains("Battle::Create Version = FsBattle", game.Log.Substring(mark));
 
-            game.Click(FightMain + "/btnFightResult");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 60), game.Tree("UICamera"));
+            // The opening plays its clip to the end, whose event starts the battle; it is fought
+            // to its end on the engine, and the result panel opens.
+            Assert.True(game.FramesUntil(() => game.Log.Substring(mark).Contains("Fight OnStartAnimFinished"), 100), game.Log.Substring(mark));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 900), game.Tree("UICamera"));
             Assert.DoesNotContain("Exception", game.Log.Substring(mark));
         }
     
