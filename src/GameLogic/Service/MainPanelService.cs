@@ -1078,7 +1078,8 @@ namespace Civilization.GameLogic.Service
                     {
                         mPanel.UpdateRereatHandler(mArmyInfo);
                     }
-                    // An army that goes into a fight is noticed, with its return tile, until it is chosen from the notice panel.
+                    // An army that goes into a fight is noticed, with its return tile, until it is
+                    // chosen from the notice panel.
                     if (mArmyInfo != null && mArmyInfo.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_FIGHT && !mFightArmyList.Exists(item => item.armyInfo.strUID == mArmyInfo.strUID))
                     {
                         mFightArmyList.Add(new FightArmyItemData(mArmyInfo, mArmyInfo.nReturnX, mArmyInfo.nReturnY));
