@@ -95,6 +95,7 @@ namespace GameServerStandIn
         /// </summary>
         partial void ChallengeEntering(ServerRole role)
         {
+            ArenaShopEntering(role);
             if (role.Tables.ContainsKey(CHALLENGE_REC))
                 return;
             ServerTable table = new ServerTable { Cols = 6 };

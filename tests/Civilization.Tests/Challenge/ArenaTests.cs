@@ -141,5 +141,52 @@ namespace Civilization.Tests.Challenge
             game.Click(SignUp + "/Close");
             Assert.DoesNotContain("BattleArenaSignUpPanel(Clone)", game.Tree("UICamera"));
         }
+        /// <summary>
+        /// The arena's credit shop button opens the shop's dialogue (CDialog 20001), which opens
+        /// ShopArenaPanel; a ware bought (601/501) costs arena points, gives its item and stays
+        /// bought. A ware is not sold twice.
+        /// </summary>
+        [Fact]
+        public void TheArenaShopSellsAWareOnceForArenaPoints()
+        {
+            game.InGame();
+            ServerRole role = TrainingTests.Role(game);
+            // The role's points of a day at the arena.
+            game.Server.World.SetArenaPoints(role, Points(role) + 10);
+            int points = Points(role);
+            int held = game.Server.World.HeroesOf(role).Amount("Exp1001");
+            Assert.True(game.FramesUntil(() => API.Role.ArenaScorePoint == points, 30));
+            OpenArena(game);
+            game.Click(Arena + "/BottomBtns/btnCreditShop");
+            string shop = "UICamera/ShopArenaPanel(Clone)";
+            string ware = shop + "/UI/LoopVerticalScrollRect/Cell(Clone)[0]";
+            Assert.True(game.FramesUntil(() => game.Tree(ware).Contains("CostNum \"10\""), 60), game.Tree("UICamera"));
+            game.Click(ware + "/BuyBtn");
+            game.Click(shop + "/ConfirmPurchasePanel/Info/CButton");
+            Assert.True(game.FramesUntil(() => game.Tree(ware).Contains("UIMarketPanel001"), 60), game.Tree(shop));
+            Assert.Equal(points - 10, Points(role));
+            Assert.Equal(held + 1, game.Server.World.HeroesOf(role).Amount("Exp1001"));
+
+            // A second buy of the same ware is refused: nothing more is paid or given.
+            VarStore again = VarStore.CreateVarStore();
+            again.AddInt(1);
+            again.AddInt(2);
+            again.AddInt(1);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SHOP, again);
+            game.Frames(20);
+            Assert.Equal(points - 10, Points(role));
+            Assert.Equal(held + 1, game.Server.World.HeroesOf(role).Amount("Exp1001"));
+
+            game.Click(shop + "/Close");
+            if (game.Tree("UICamera").Contains("CDialogPanel(Clone)"))
+                game.Click("UICamera/CDialogPanel(Clone)/Mask");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ShopArenaPanel(Clone)") && !game.Tree("UICamera").Contains("CDialogPanel(Clone)"), 60), game.Tree("UICamera"));
+        }
+
+        private static int Points(ServerRole role)
+        {
+            IVar points;
+            return role.Props.TryGetValue("ArenaScorePoint", out points) ? points.GetInt() : 0;
+        }
     }
 }
