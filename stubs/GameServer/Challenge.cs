@@ -22,6 +22,8 @@ namespace GameServerStandIn
         private static readonly string[] ChallengeRewards = { "1121", "1122", "1123" };
         // What a round's reward gives (Reward.xml: its PlayerExp).
         private static readonly int[] ChallengeRewardExp = { 20, 40, 60 };
+        // The general challenge's rank list (general_rank_list) is by the rounds a role has won.
+        private const string GENERAL_ROUNDS_WON = "GeneralRoundsWon";
         // The challenge NPC of the main city (Config/ExtendsXml/ChallengeConf.xml).
         private const int CHALLENGE_NPC = 30030;
         // The hero that leads a challenge's NPC army.

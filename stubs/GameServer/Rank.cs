@@ -33,6 +33,7 @@ namespace GameServerStandIn
             { "level_rank_list", new[] { "Level", "RankNobility", "ExploitCur", "PlayerCityCounts", "GridAmount", "Name" } },
             { "grid_amount_rank_list", new[] { "GridAmount", "RankNobility", "ExploitCur", "Level", "PlayerCityCounts", "Name" } },
             { "cur_atk_value_list", new[] { "TotalAtkCityValue", "RankNobility", "ExploitCur", "Level", "PlayerCityCounts", "GridAmount", "Name" } },
+            { "general_rank_list", new[] { GENERAL_ROUNDS_WON, "Level", "RankNobility", "GuildName", "Name" } },
             { "tre_unitescore_list", new[] { "Tre_UnitScore", "GridAmount", "RankNobility", "ExploitCur", "Level", "PlayerCityCounts", "Name" } },
         };
 
@@ -107,6 +108,8 @@ namespace GameServerStandIn
 
         private static long RankValue(ServerRole role, string prop)
         {
+            if (prop == GENERAL_ROUNDS_WON)
+                return ChallengeRound(role) - 1;
             IVar value;
             if (!role.Props.TryGetValue(prop, out value))
                 return 0;
@@ -140,7 +143,13 @@ namespace GameServerStandIn
             {
                 if (i > 0)
                     row.Append('|');
-                row.Append(columns[i] == "Name" ? role.Name : RankValue(role, columns[i]).ToString());
+                IVar text;
+                if (columns[i] == "Name")
+                    row.Append(role.Name);
+                else if (role.Props.TryGetValue(columns[i], out text) && (text.GetVarType() == VAR_TYPE.VAR_TYPE_STRING || text.GetVarType() == VAR_TYPE.VAR_TYPE_WIDESTR))
+                    row.Append(text.GetVarType() == VAR_TYPE.VAR_TYPE_STRING ? text.GetString() : text.GetWideStr());
+                else
+                    row.Append(RankValue(role, columns[i]));
             }
             return row.ToString();
         }

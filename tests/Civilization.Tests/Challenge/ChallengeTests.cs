@@ -126,6 +126,29 @@ namespace Civilization.Tests.Challenge
         }
 
         /// <summary>
+        /// The general challenge's rank button opens its ranking (ChallengeRankPanel): the roles
+        /// by the rounds they have won, from the rank service, with the role's own place.
+        /// </summary>
+        [Fact]
+        public void TheGeneralChallengesRankingListsTheRoleByItsRoundsWon()
+        {
+            TrainingTests.ToCity(game);
+            int won = Round(Challenges) - 1;
+            Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30030"), 300), game.Tree(Heads));
+            game.Click(Heads + "/CharacterHeadItem_30030/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("NewGeneralChallengePanel(Clone)"), 60), game.Tree("UICamera"));
+            game.Click(Panel + "/UI/Gift/BtnRank");
+            string rank = "UICamera/ChallengeRankPanel(Clone)/UI";
+            Assert.True(game.FramesUntil(() => game.Tree(rank + "/Rank/Scroll").Contains("txt \"" + RunningGame.RoleName + "\""), 120), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree(rank + "/MyInfo").Contains("number \"" + won + "\""), 60), game.Tree(rank + "/MyInfo"));
+            Assert.DoesNotContain("UIRankPanel9", game.Tree(rank + "/MyInfo/RankID"));
+            game.Click(rank + "/BtnClose");
+            Assert.DoesNotContain("ChallengeRankPanel(Clone)", game.Tree("UICamera"));
+            game.Click(Panel + "/UI/btnClose");
+            Assert.DoesNotContain("NewGeneralChallengePanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
         /// An army that no hero leads is refused the challenge: the round and the day's fights
         /// stay as they were, on the server and in the client's record.
         /// </summary>
