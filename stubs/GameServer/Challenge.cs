@@ -46,6 +46,16 @@ namespace GameServerStandIn
         private const int FORMATION_NEW_COL_LEFT = 5;
         private const int FORMATION_NEW_COL_NPC = 7;
         private const int FORMATION_NEW_COL_CLEARED = 11;
+        // The rank challenge (CHALLENGE_FORMATION_RANK): as the new formation challenge, the day's
+        // fights against its NPC armies in turn, at its difficulty (50: the NPC group of
+        // RankChallenge50); each army beaten counts in the role's RankChallengeVecNum, by which
+        // the rank service ranks the roles (rank_challenge_list). challenge_rec_rank
+        // (RankChallengeRecord): challenge_rec_new's columns, then city type and NPC group.
+        public const int CHALLENGE_FORMATION_RANK = 5;
+        public const string RANK_REC = "challenge_rec_rank";
+        private const string RANK_REWARD_REC = "rank_reward_rec";
+        private const int RANK_DIFFICULTY = 50;
+        private const int RANK_NPC_GROUP = 1;
         // challenge_rec (ChallengeRecord): type, round, fights today, army, start time, state.
         public const string CHALLENGE_REC = "challenge_rec";
         private const int CHALLENGE_COL_ROUND = 1;
@@ -98,6 +108,12 @@ namespace GameServerStandIn
         partial void ChallengeEntering(ServerRole role)
         {
             ArenaShopEntering(role);
+            if (!role.Tables.ContainsKey(RANK_REC))
+            {
+                role.Tables[RANK_REC] = new ServerTable { Cols = 14 };
+                role.Tables[RANK_REWARD_REC] = new ServerTable { Cols = 3 };
+                role.SetProp("RankChallengeVecNum", VAR_TYPE.VAR_TYPE_INT, 0);
+            }
             if (role.Tables.ContainsKey(CHALLENGE_REC))
                 return;
             ServerTable table = new ServerTable { Cols = 6 };
@@ -117,27 +133,36 @@ namespace GameServerStandIn
 
         /// <summary>
         /// Tells the client that its challenges are open (408, 4), so that it reads them from the
-        /// role's challenge_rec, and adds the new formation challenge's row to challenge_rec_new.
+        /// role's challenge_rec, and adds the new formation and rank challenges' rows to
+        /// challenge_rec_new and challenge_rec_rank.
         /// </summary>
         partial void ChallengeReady(GameSession session)
         {
-            ServerTable table;
-            if (session.Role == null || !session.Role.Tables.TryGetValue(FORMATION_NEW_REC, out table))
+            if (session.Role == null || !session.Role.Tables.ContainsKey(FORMATION_NEW_REC))
                 return;
             VarStore open = VarStore.CreateVarStore();
             open.AddInt(CHALLENGE_OPEN);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, open);
+            ReadyFormationRow(session, FORMATION_NEW_REC, CHALLENGE_FORMATION_NEW, 1);
+            ReadyFormationRow(session, RANK_REC, CHALLENGE_FORMATION_RANK, RANK_DIFFICULTY);
+        }
 
-            // The new formation challenge's row, told to the client as it is added (its record
-            // is read from the start of the game, before the role comes).
+        /// <summary>
+        /// A formation challenge's row (the day's fights, its difficulty, its armies and the next
+        /// NPC army), told to the client as it is added (its record is read from the start of the
+        /// game, before the role comes).
+        /// </summary>
+        private void ReadyFormationRow(GameSession session, string name, int type, int difficulty)
+        {
+            ServerTable table = session.Role.Tables[name];
             List<VarStore> rows = new List<VarStore>(table.Rows);
             if (rows.Count == 0)
             {
                 VarStore row = VarStore.CreateVarStore();
-                row.AddInt(CHALLENGE_FORMATION_NEW);
+                row.AddInt(type);
                 row.AddInt(0);
                 row.AddInt(FORMATION_NEW_FIGHTS);
-                row.AddInt(1);
+                row.AddInt(difficulty);
                 row.AddInt(FORMATION_NEW_ARMIES);
                 row.AddInt(FORMATION_NEW_ARMIES);
                 row.AddString(string.Empty);
@@ -146,15 +171,20 @@ namespace GameServerStandIn
                 row.AddInt(0);
                 row.AddInt(0);
                 row.AddInt(0);
+                if (table.Cols > 12)
+                {
+                    row.AddInt(0);
+                    row.AddInt(RANK_NPC_GROUP);
+                }
                 rows.Add(row);
             }
             VarStore clear = VarStore.CreateVarStore();
             clear.AddUniqueID(session.Role.Ident);
-            clear.AddString(FORMATION_NEW_REC);
+            clear.AddString(name);
             session.Send(NetEventCode.on_record_clear, clear);
             table.Rows.Clear();
             foreach (VarStore row in rows)
-                AddRow(session, FORMATION_NEW_REC, row);
+                AddRow(session, name, row);
         }
 
         /// <summary>
@@ -183,7 +213,9 @@ namespace GameServerStandIn
             }
             ServerRole role = session.Role;
             int type = args.GetInt(1);
-            string name = type == CHALLENGE_FORMATION_NEW ? FORMATION_NEW_REC : CHALLENGE_REC;
+            // The rank challenge is fought as the new formation challenge, in its own table.
+            bool formation = type == CHALLENGE_FORMATION_NEW || type == CHALLENGE_FORMATION_RANK;
+            string name = type == CHALLENGE_FORMATION_RANK ? RANK_REC : formation ? FORMATION_NEW_REC : CHALLENGE_REC;
             ServerTable table = role.Tables[name];
             int at = table.Rows.FindIndex(r => r.GetInt(0) == type);
             if (at < 0)
@@ -204,7 +236,7 @@ namespace GameServerStandIn
             int round;
             int roundCol;
             int countCol;
-            if (type == CHALLENGE_FORMATION_NEW)
+            if (formation)
             {
                 round = old.GetInt(FORMATION_NEW_COL_ARMIES) - old.GetInt(FORMATION_NEW_COL_LEFT) + 1;
                 roundCol = FORMATION_NEW_COL_LEFT;
@@ -229,7 +261,7 @@ namespace GameServerStandIn
             bool win = hero.GetInt("Level") >= round;
             // What a win leaves in the round's column: the new formation's armies left, or the
             // general challenge's next round.
-            int won = type == CHALLENGE_FORMATION_NEW ? old.GetInt(FORMATION_NEW_COL_LEFT) - 1 : round + 1;
+            int won = formation ? old.GetInt(FORMATION_NEW_COL_LEFT) - 1 : round + 1;
             VarStore row = VarStore.CreateVarStore();
             for (int c = 0; c < table.Cols; c++)
             {
@@ -237,9 +269,9 @@ namespace GameServerStandIn
                     row.AddInt(win ? won : old.GetInt(c));
                 else if (c == countCol)
                     row.AddInt(old.GetInt(c) + 1);
-                else if (type == CHALLENGE_FORMATION_NEW && c == FORMATION_NEW_COL_NPC)
+                else if (formation && c == FORMATION_NEW_COL_NPC)
                     row.AddInt(FORMATION_NEW_NPC + (win ? round : round - 1));
-                else if (type == CHALLENGE_FORMATION_NEW && c == FORMATION_NEW_COL_CLEARED)
+                else if (formation && c == FORMATION_NEW_COL_CLEARED)
                     row.AddInt(win && won == 0 ? 1 : 0);
                 else
                     row.AddVar(old.GetVar(c));
@@ -248,13 +280,15 @@ namespace GameServerStandIn
             string fightUid = role.Ident + "-challenge" + mNextChallengeFight++;
             // The general challenge's reward waits for the client to be done with the fight (310);
             // the new formation's comes with it.
-            if (win && type == CHALLENGE_FORMATION_NEW)
+            if (win && formation)
                 ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "PlayerExp") + FORMATION_NEW_EXP);
+            if (win && type == CHALLENGE_FORMATION_RANK)
+                ChangeProp(session, "RankChallengeVecNum", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "RankChallengeVecNum") + 1);
             else if (win)
                 mChallengeRewards[fightUid] = ChallengeRewardExp[round - 1];
-            int npc = type == CHALLENGE_FORMATION_NEW ? old.GetInt(FORMATION_NEW_COL_NPC) : ChallengeNpcs[round - 1];
+            int npc = formation ? old.GetInt(FORMATION_NEW_COL_NPC) : ChallengeNpcs[round - 1];
 
-            if (type == CHALLENGE_FORMATION_NEW)
+            if (formation)
                 ChallengeReport(role, army, hero, npc, type, round, win, old.GetInt(FORMATION_NEW_COL_DIFFICULTY));
 
             string city = args.GetString(3);

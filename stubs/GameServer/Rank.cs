@@ -33,6 +33,7 @@ namespace GameServerStandIn
             { "level_rank_list", new[] { "Level", "RankNobility", "ExploitCur", "PlayerCityCounts", "GridAmount", "Name" } },
             { "grid_amount_rank_list", new[] { "GridAmount", "RankNobility", "ExploitCur", "Level", "PlayerCityCounts", "Name" } },
             { "cur_atk_value_list", new[] { "TotalAtkCityValue", "RankNobility", "ExploitCur", "Level", "PlayerCityCounts", "GridAmount", "Name" } },
+            { "rank_challenge_list", new[] { "RankChallengeVecNum", "Level", "Name", "PhotoID", "HeadFrameID" } },
             { "general_rank_list", new[] { GENERAL_ROUNDS_WON, "Level", "RankNobility", "GuildName", "Name" } },
             { "tre_unitescore_list", new[] { "Tre_UnitScore", "GridAmount", "RankNobility", "ExploitCur", "Level", "PlayerCityCounts", "Name" } },
         };

@@ -149,6 +149,49 @@ namespace Civilization.Tests.Challenge
         }
 
         /// <summary>
+        /// The rank challenge's NPC (RankChallengePanel): an army sent beats the next of its NPC
+        /// armies (challenge_rec_rank), which counts in the role's armies beaten; the ranking on
+        /// the panel lists the role by them, and the reward button shows the ranking's rewards
+        /// (RankChaRewardPanel).
+        /// </summary>
+        [Fact]
+        public void TheRankChallengesArmyBeatenRanksTheRole()
+        {
+            ServerViewObj army = ArenaTests.FormedArmy(game);
+            TrainingTests.ToCity(game);
+            ChallengeDataService challenges = API.DataService.Get<ChallengeDataService>();
+            VarStore row = TrainingTests.Role(game).Tables[ServerWorld.RANK_REC].Rows[0];
+            int beaten = API.Role.RankChallengeVecNum;
+            string rank = "UICamera/RankChallengePanel(Clone)";
+            string right = rank + "/BottomInfo/BottomRightFrame";
+            Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30032"), 300), game.Tree(Heads));
+            game.Click(Heads + "/CharacterHeadItem_30032/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree(right + "/ChallengeCount").Contains("UIRankCha12"), 60), game.Tree("UICamera"));
+            game.Click(right + "/Buttons/Attack");
+            Assert.True(game.FramesUntil(() => game.Tree(Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(challenges.TryChallenge(army.GetString("UniqueID"), ServerWorld.CHALLENGE_FORMATION_RANK));
+            Assert.True(game.FramesUntil(() => challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK).ChallengeCount == row.GetInt(1) + 1, 60));
+            Assert.True(game.FramesUntil(() => API.Role.RankChallengeVecNum == beaten + 1, 30));
+            Assert.Equal(row.GetInt(5) - 1, challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK).ArmyCount);
+            if (game.Tree("UICamera").Contains("BattleDemoPanel(Clone)"))
+                game.Click("UICamera/BattleDemoPanel(Clone)/BtnSure");
+            if (game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"))
+                game.Click(Chooser + "/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+
+            // The ranking (rank_challenge_list) lists the role by its armies beaten.
+            if (!game.Tree("UICamera").Contains("RankChallengePanel(Clone)"))
+                game.Click(Heads + "/CharacterHeadItem_30032/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree(rank + "/BottomInfo/BottomLeftFrame/RankScroll").Contains("Text \"" + RunningGame.RoleName + "\""), 200), game.Tree(rank + "/BottomInfo/BottomLeftFrame"));
+            game.Click(right + "/BtnCountRwd");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/RankChaRewardPanel(Clone)/RewardScroll").Contains("UIRankCha15"), 60), game.Tree("UICamera"));
+            game.Click("UICamera/RankChaRewardPanel(Clone)/btnClose");
+            game.Click(rank + "/UIFrame/btnClose");
+            Assert.DoesNotContain("RankChaRewardPanel(Clone)", game.Tree("UICamera"));
+            Assert.DoesNotContain("RankChallengePanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
         /// An army that no hero leads is refused the challenge: the round and the day's fights
         /// stay as they were, on the server and in the client's record.
         /// </summary>
