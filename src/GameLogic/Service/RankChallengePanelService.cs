@@ -169,7 +169,7 @@ namespace Civilization.GameLogic.Service
             {
                 //保存防守阵容
                 challengeDataService.SaveTemRankChallengeEnemyArmy();
-                NewFormationChallengeData challengeData = challengeDataService.GetNewFormationChallengeData(mChallengeType);
+                RankChallengeData challengeData = challengeDataService.GetRankChallengeData(mChallengeType);
                 // A null challenge data entry skips the check and lets the challenge go ahead.
                 if (challengeData != null &&
                     challengeData.TotalChallengeCount - challengeData.ChallengeCount <= 0)

@@ -4,6 +4,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
+using Civilization.GameLogic.ServerData;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -152,7 +153,7 @@ namespace Civilization.Tests.Challenge
         /// The rank challenge's NPC (RankChallengePanel): an army sent beats the next of its NPC
         /// armies (challenge_rec_rank), which counts in the role's armies beaten; the ranking on
         /// the panel lists the role by them, and the reward button shows the ranking's rewards
-        /// (RankChaRewardPanel).
+        /// (RankChaRewardPanel). Once the day's fights are spent, an attack is refused.
         /// </summary>
         [Fact]
         public void TheRankChallengesArmyBeatenRanksTheRole()
@@ -186,8 +187,22 @@ namespace Civilization.Tests.Challenge
             game.Click(right + "/BtnCountRwd");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera/RankChaRewardPanel(Clone)/RewardScroll").Contains("UIRankCha15"), 60), game.Tree("UICamera"));
             game.Click("UICamera/RankChaRewardPanel(Clone)/btnClose");
-            game.Click(rank + "/UIFrame/btnClose");
             Assert.DoesNotContain("RankChaRewardPanel(Clone)", game.Tree("UICamera"));
+
+            // Once the day's fights are spent, the attack button says so and opens no chooser.
+            RankChallengeData data = challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK);
+            while (data.ChallengeCount < data.TotalChallengeCount)
+            {
+                int count = data.ChallengeCount;
+                Assert.True(challenges.TryChallenge(army.GetString("UniqueID"), ServerWorld.CHALLENGE_FORMATION_RANK));
+                Assert.True(game.FramesUntil(() => (data = challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK)).ChallengeCount == count + 1, 60));
+            }
+            if (game.Tree("UICamera").Contains("BattleDemoPanel(Clone)"))
+                game.Click("UICamera/BattleDemoPanel(Clone)/BtnSure");
+            game.Click(right + "/Buttons/Attack");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("UIChallenge002"), 30), game.Tree("UICamera"));
+            Assert.DoesNotContain("ChooseArmyPanel(Clone)", game.Tree("UICamera"));
+            game.Click(rank + "/UIFrame/btnClose");
             Assert.DoesNotContain("RankChallengePanel(Clone)", game.Tree("UICamera"));
         }
 
