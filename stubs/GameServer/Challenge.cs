@@ -188,7 +188,7 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 309: the sub-message, then its values. 1 and 3 (challenge type, army, city): the army's
+        /// 309: the sub-message, then its values. 0 is a hero's super training (Training.cs). 1 and 3 (challenge type, army, city): the army's
         /// chief fights the NPC army of the challenge's round (the general challenge's round, or
         /// the new formation challenge's next army, while the day's fights last) and wins at the
         /// round's level or above; a win opens the next round and gives its reward (the general
@@ -199,6 +199,11 @@ namespace GameServerStandIn
         private void OnChallenge(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
+            if (sub == SUPER_TRAIN)
+            {
+                OnSuperTrain(session, args);
+                return;
+            }
             if (sub == CHALLENGE_SKIP)
             {
                 VarStore skipped = VarStore.CreateVarStore();

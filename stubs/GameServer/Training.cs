@@ -12,6 +12,17 @@ namespace GameServerStandIn
         public const int ERROR_TRAIN_NO_CAMP = 3102;
         public const int ERROR_TRAIN_RESOURCES = 3103;
         public const int ERROR_TRAIN_SILVER = 3104;
+        public const int ERROR_STRAIN_ERA = 3105;
+        public const int ERROR_STRAIN_TROOP = 3106;
+
+        // Super training (STrainGeneralPanel): 309's sub-message 0, answered by 408 (0). It opens
+        // from the emperor era (WorldTrendHelper.EraIndex) and takes a hero whose troop type is of
+        // colour 4 or above (Config/Xml/SoldierSubTypeLv.json); each spends one of the era's
+        // training items (Config/ExtendsXml/HeroTrain.xml: ConsumeItem) for a level's experience.
+        private const int SUPER_TRAIN = 0;
+        public const int SUPER_TRAIN_ERA = 4;
+        public const string SUPER_TRAIN_ITEM = "STrainBook1";
+        private static readonly int[] SuperTrainTroops = { 1202 };
 
         // 302's sub-message for training a hero (TrainGeneralPanelService.CS_SUB_MSG), answered
         // by 402 with the same sub-message.
@@ -97,6 +108,34 @@ namespace GameServerStandIn
             answer.AddString(hero.GetString("UniqueID"));
             answer.AddInt64(Trainings[row, 0]);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, answer);
+        }
+
+        /// <summary>
+        /// 309 (0, the hero's config): a super training of the role's hero of that config.
+        /// </summary>
+        private void OnSuperTrain(GameSession session, VarStore args)
+        {
+            ServerHeroes heroes = HeroesOf(session.Role);
+            ServerViewObj hero = heroes.Heroes.Find(h => h.GetString("Config") == args.GetString(1));
+            ServerViewObj item = heroes.FindItem(SUPER_TRAIN_ITEM);
+            if (hero == null)
+                SendError(session, ERROR_HERO_NOT_FOUND);
+            else if (TrendEra < SUPER_TRAIN_ERA)
+                SendError(session, ERROR_STRAIN_ERA);
+            else if (Array.IndexOf(SuperTrainTroops, hero.GetInt("SoldierLvType")) < 0)
+                SendError(session, ERROR_STRAIN_TROOP);
+            else if (item == null || item.GetInt("Amount") < 1)
+                SendError(session, ERROR_ITEM_LACK);
+            else if (!CanGainExp(hero))
+                SendError(session, ERROR_HERO_LEVEL_MAX);
+            else
+            {
+                SpendItem(session, heroes, item, 1);
+                GainExp(session, hero, LevelExp(hero.GetInt("Level")) - hero.GetInt64("Exp"));
+                VarStore answer = VarStore.CreateVarStore();
+                answer.AddInt(SUPER_TRAIN);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, answer);
+            }
         }
     }
 }

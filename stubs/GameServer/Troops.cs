@@ -240,6 +240,7 @@ namespace GameServerStandIn
         {
             { 1101, new TroopLevel { LevelType = 1102, Card = "Soldier11", Cards = 2 } },
             { 1102, new TroopLevel { LevelType = 1103, Card = "Soldier11", Cards = 2 } },
+            { 1201, new TroopLevel { LevelType = 1202, Card = "Soldier12", Cards = 2 } },
         };
 
         // The formation a new hero knows (Config/ExtendsXml/Formation.xml).
