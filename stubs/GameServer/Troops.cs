@@ -240,6 +240,7 @@ namespace GameServerStandIn
         {
             { 1101, new TroopLevel { LevelType = 1102, Card = "Soldier11", Cards = 2 } },
             { 1102, new TroopLevel { LevelType = 1103, Card = "Soldier11", Cards = 2 } },
+            { 1201, new TroopLevel { LevelType = 1202, Card = "Soldier12", Cards = 2 } },
             { 1301, new TroopLevel { LevelType = 1302, Card = "Soldier13", Cards = 1 } },
             { 1302, new TroopLevel { LevelType = 1303, Card = "Soldier13", Cards = 1 } },
             { 1303, new TroopLevel { LevelType = 1304, Card = "Soldier13", Cards = 1 } },

@@ -4,6 +4,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
+using Civilization.GameLogic.ServerData;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -123,6 +124,86 @@ namespace Civilization.Tests.Challenge
             if (game.Tree("UICamera").Contains("NewFormationChallengePanel(Clone)"))
                 game.Click(formation + "/UI/TopInfo/btnClose");
             Assert.DoesNotContain("NewFormationChallengePanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// The general challenge's rank button opens its ranking (ChallengeRankPanel): the roles
+        /// by the rounds they have won, from the rank service, with the role's own place.
+        /// </summary>
+        [Fact]
+        public void TheGeneralChallengesRankingListsTheRoleByItsRoundsWon()
+        {
+            TrainingTests.ToCity(game);
+            int won = Round(Challenges) - 1;
+            Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30030"), 300), game.Tree(Heads));
+            game.Click(Heads + "/CharacterHeadItem_30030/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("NewGeneralChallengePanel(Clone)"), 60), game.Tree("UICamera"));
+            game.Click(Panel + "/UI/Gift/BtnRank");
+            string rank = "UICamera/ChallengeRankPanel(Clone)/UI";
+            Assert.True(game.FramesUntil(() => game.Tree(rank + "/Rank/Scroll").Contains("txt \"" + RunningGame.RoleName + "\""), 120), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree(rank + "/MyInfo").Contains("number \"" + won + "\""), 60), game.Tree(rank + "/MyInfo"));
+            Assert.DoesNotContain("UIRankPanel9", game.Tree(rank + "/MyInfo/RankID"));
+            game.Click(rank + "/BtnClose");
+            Assert.DoesNotContain("ChallengeRankPanel(Clone)", game.Tree("UICamera"));
+            game.Click(Panel + "/UI/btnClose");
+            Assert.DoesNotContain("NewGeneralChallengePanel(Clone)", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// The rank challenge's NPC (RankChallengePanel): an army sent beats the next of its NPC
+        /// armies (challenge_rec_rank), which counts in the role's armies beaten; the ranking on
+        /// the panel lists the role by them, and the reward button shows the ranking's rewards
+        /// (RankChaRewardPanel). Once the day's fights are spent, an attack is refused.
+        /// </summary>
+        [Fact]
+        public void TheRankChallengesArmyBeatenRanksTheRole()
+        {
+            ServerViewObj army = ArenaTests.FormedArmy(game);
+            TrainingTests.ToCity(game);
+            ChallengeDataService challenges = API.DataService.Get<ChallengeDataService>();
+            VarStore row = TrainingTests.Role(game).Tables[ServerWorld.RANK_REC].Rows[0];
+            int beaten = API.Role.RankChallengeVecNum;
+            string rank = "UICamera/RankChallengePanel(Clone)";
+            string right = rank + "/BottomInfo/BottomRightFrame";
+            Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30032"), 300), game.Tree(Heads));
+            game.Click(Heads + "/CharacterHeadItem_30032/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree(right + "/ChallengeCount").Contains("UIRankCha12"), 60), game.Tree("UICamera"));
+            game.Click(right + "/Buttons/Attack");
+            Assert.True(game.FramesUntil(() => game.Tree(Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(challenges.TryChallenge(army.GetString("UniqueID"), ServerWorld.CHALLENGE_FORMATION_RANK));
+            Assert.True(game.FramesUntil(() => challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK).ChallengeCount == row.GetInt(1) + 1, 60));
+            Assert.True(game.FramesUntil(() => API.Role.RankChallengeVecNum == beaten + 1, 30));
+            Assert.Equal(row.GetInt(5) - 1, challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK).ArmyCount);
+            if (game.Tree("UICamera").Contains("BattleDemoPanel(Clone)"))
+                game.Click("UICamera/BattleDemoPanel(Clone)/BtnSure");
+            if (game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"))
+                game.Click(Chooser + "/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+
+            // The ranking (rank_challenge_list) lists the role by its armies beaten.
+            if (!game.Tree("UICamera").Contains("RankChallengePanel(Clone)"))
+                game.Click(Heads + "/CharacterHeadItem_30032/UnLock/Name");
+            Assert.True(game.FramesUntil(() => game.Tree(rank + "/BottomInfo/BottomLeftFrame/RankScroll").Contains("Text \"" + RunningGame.RoleName + "\""), 200), game.Tree(rank + "/BottomInfo/BottomLeftFrame"));
+            game.Click(right + "/BtnCountRwd");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/RankChaRewardPanel(Clone)/RewardScroll").Contains("UIRankCha15"), 60), game.Tree("UICamera"));
+            game.Click("UICamera/RankChaRewardPanel(Clone)/btnClose");
+            Assert.DoesNotContain("RankChaRewardPanel(Clone)", game.Tree("UICamera"));
+
+            // Once the day's fights are spent, the attack button says so and opens no chooser.
+            RankChallengeData data = challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK);
+            while (data.ChallengeCount < data.TotalChallengeCount)
+            {
+                int count = data.ChallengeCount;
+                Assert.True(challenges.TryChallenge(army.GetString("UniqueID"), ServerWorld.CHALLENGE_FORMATION_RANK));
+                Assert.True(game.FramesUntil(() => (data = challenges.GetRankChallengeData(ServerWorld.CHALLENGE_FORMATION_RANK)).ChallengeCount == count + 1, 60));
+            }
+            if (game.Tree("UICamera").Contains("BattleDemoPanel(Clone)"))
+                game.Click("UICamera/BattleDemoPanel(Clone)/BtnSure");
+            game.Click(right + "/Buttons/Attack");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("UIChallenge002"), 30), game.Tree("UICamera"));
+            Assert.DoesNotContain("ChooseArmyPanel(Clone)", game.Tree("UICamera"));
+            game.Click(rank + "/UIFrame/btnClose");
+            Assert.DoesNotContain("RankChallengePanel(Clone)", game.Tree("UICamera"));
         }
 
         /// <summary>
