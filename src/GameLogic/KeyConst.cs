@@ -58,6 +58,7 @@ namespace Civilization.GameLogic
 
         public enum GUILD_SPECIAL_STATE
         {
+            GUILD_SPECIAL_STATE_NONE,
             GUILD_SPECIAL_STATE_PROTECTED,
         }
 

@@ -26,6 +26,7 @@ namespace GameServerStandIn
         partial void ServeRuins()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SCITY_WAR] = OnCityWarQuery;
+            ServeFamousCities();
         }
 
         /// <summary>

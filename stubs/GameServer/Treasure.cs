@@ -156,11 +156,11 @@ namespace GameServerStandIn
             return Singularities.FindAll(t => t.X >= left && t.X <= right && t.Y >= top && t.Y <= bottom);
         }
 
-        /// <summary>The functions this world has on: the activity hall's big treasures.</summary>
+        /// <summary>The functions this world has on: the activity hall's big treasures, the wars on famous cities.</summary>
         partial void TreasureReady(GameSession session)
         {
             VarStore switches = VarStore.CreateVarStore();
-            switches.AddString((int)SWITCH_FUNCTION.SWITCH_FUNCTION_BIG_TREASUREWELFARE + ":1");
+            switches.AddString((int)SWITCH_FUNCTION.SWITCH_FUNCTION_BIG_TREASUREWELFARE + ":1," + (int)SWITCH_FUNCTION.SWITCH_FUNCTION_GUILD_SCITY_WAR + ":1");
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SWITCH_STATE, switches);
         }
 

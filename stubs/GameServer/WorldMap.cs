@@ -159,7 +159,8 @@ namespace GameServerStandIn
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
         /// the asking role's), the lands in the range (tile, player index), the big treasures
-        /// (tile, row, durability %), the cities and barbarian camps as buildings (tile, player index, type, level,
+        /// (tile, row, durability %), the cities, barbarian camps and famous cities (whose index is
+        /// their holder's among the alliances) as buildings (tile, player index, type, level,
         /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
         /// personal buildings (tile, player index, type, level, durability %) and the singularity
         /// sites (tile, kind, level, armies now and at most, study done, study end).
@@ -183,6 +184,10 @@ namespace GameServerStandIn
                 if (alliance.Length > 0 && !alliances.Contains(alliance))
                     alliances.Add(alliance);
             }
+            List<FamousCity> famous = FamousCitiesIn(left, top, right, bottom);
+            foreach (FamousCity city in famous)
+                if (city.Holder.Length > 0 && !alliances.Contains(city.Holder))
+                    alliances.Add(city.Holder);
 
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt((int)MathTools.SpellInt((ushort)left, (ushort)top));
@@ -196,7 +201,7 @@ namespace GameServerStandIn
             List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
             answer.AddInt(treasures.Count);
             List<BarbarianCamp> camps = BarbarianCampsIn(left, top, right, bottom);
-            answer.AddInt(cities.Count + camps.Count);
+            answer.AddInt(cities.Count + camps.Count + famous.Count);
             answer.AddInt(builds.Count);
             answer.AddInt(0);
             List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
@@ -211,7 +216,7 @@ namespace GameServerStandIn
             {
                 ServerRole member = players.Find(r => PropString(r, "GuildName") == alliance);
                 answer.AddWideStr(alliance);
-                answer.AddWideStr(PropString(member, "GuildShort"));
+                answer.AddWideStr(member != null ? PropString(member, "GuildShort") : FindAlliance(alliance)?.Short ?? string.Empty);
                 answer.AddInt((int)(alliance == PropString(session.Role, "GuildName") ? TileAds.GRID_BELONG_ALLIANCE : TileAds.GRID_BELONG_NEUTRAL_ALLIANCE));
             }
             foreach (WorldLand land in lands)
@@ -243,6 +248,8 @@ namespace GameServerStandIn
             }
             foreach (BarbarianCamp camp in camps)
                 AddCampBuilding(answer, camp);
+            foreach (FamousCity city in famous)
+                AddFamousCity(answer, city, alliances);
             foreach (WorldPersonalBuild build in builds)
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));
@@ -300,7 +307,7 @@ namespace GameServerStandIn
         /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
         /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
         /// people now and at most, the owner's head. A tile without a city has no owner; a big
-        /// treasure's durability is its own.
+        /// treasure's durability is its own; a famous city's holder stands as its alliance.
         /// </summary>
         private void SendGridInfo(GameSession session, int x, int y)
         {
@@ -308,11 +315,12 @@ namespace GameServerStandIn
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
             answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
-            answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
+            FamousCity famous = FamousCityAt(x, y);
+            answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : famous != null ? famous.Holder : string.Empty);
             CityWarState war = CityWar(x, y);
             WorldTreasure treasure = Treasures.Find(t => t.X == x && t.Y == y);
-            answer.AddInt(city != null ? war.Durability : treasure != null ? treasure.Durability : 0);
-            answer.AddInt(city != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
+            answer.AddInt(city != null || famous != null ? war.Durability : treasure != null ? treasure.Durability : 0);
+            answer.AddInt(city != null || famous != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
             answer.AddInt64(city != null ? war.ShieldEnd : 0);
             answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);

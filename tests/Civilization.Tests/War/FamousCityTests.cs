@@ -1,0 +1,210 @@
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Social;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.War
+{
+    /// <summary>
+    /// The famous city of the map's S area: a kingdom declares war on it from its tile menu while
+    /// another alliance holds it, choosing an attack stratagem in the declaration; its holder sets
+    /// its defence stratagem from the same menu.
+    /// </summary>
+    [Collection("Game")]
+    public class FamousCityTests
+    {
+        private const string Alliance = "Athens";
+        private const string Holder = "Sparta";
+        private const string Declare = "UICamera/DeclaWarPanel(Clone)";
+        private const string Stratagems = "UICamera/StratagemPanel(Clone)";
+        private readonly RunningGame game;
+
+        public FamousCityTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        private static void Guild(int sub, string name = null)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(sub);
+            if (name != null)
+            {
+                args.AddWideStr(name);
+                args.AddWideStr(name.Substring(0, 3));
+            }
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
+        }
+
+        private ServerWorld World
+        {
+            get { return game.Server.World; }
+        }
+
+        /// <summary>
+        /// The role leads a kingdom; the city is held by the alliance given (its own or another
+        /// player's kingdom) and its tile has come to the client.
+        /// </summary>
+        private ServerWorld.FamousCity Kingdom(OtherPlayer foe)
+        {
+            WarMenu.MainCity(game);
+            if (foe != null)
+            {
+                VarStore born = VarStore.CreateVarStore();
+                born.AddInt(3);
+                foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
+                foe.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
+                VarStore create = VarStore.CreateVarStore();
+                create.AddInt(0);
+                create.AddWideStr(Holder);
+                create.AddWideStr(Holder.Substring(0, 3));
+                foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, create);
+                Assert.True(game.FramesUntil(() => World.FindAlliance(Holder) != null, 100));
+                World.SetAllianceState(World.FindAlliance(Holder), KeyConst.GUILD_CAPITAL);
+            }
+            Assert.True(string.IsNullOrEmpty(API.Role.GuildName), "the role is in " + API.Role.GuildName);
+            Guild(0, Alliance);
+            Assert.True(game.FramesUntil(() => World.FindAlliance(Alliance) != null, 100));
+            World.SetAllianceState(World.FindAlliance(Alliance), KeyConst.GUILD_CAPITAL);
+            Assert.True(game.FramesUntil(() => API.Role.GuildName == Alliance && API.Role.GuildState == KeyConst.GUILD_CAPITAL, 100));
+
+            ServerWorld.FamousCity city = World.FamousCities[0];
+            World.HoldFamousCity(city, foe != null ? Holder : Alliance);
+            WorldMapManager.Instance.OnWorldMapGotoPos(city.X, city.Y, true);
+            Assert.True(game.FramesUntil(() =>
+            {
+                WorldBuildInfo build = WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y);
+                return build != null && build.CityType == CityType.CONF_CITY_TYPE_S && build.AllianceName == city.Holder;
+            }, 300));
+            return city;
+        }
+
+        private void Dismiss(ServerWorld.FamousCity city)
+        {
+            World.HoldFamousCity(city, string.Empty);
+            if (API.UIService.StateRunning<RedeployPanelService>())
+                API.UIService.Close<RedeployPanelService>();
+            if (!string.IsNullOrEmpty(API.Role.GuildName))
+                Guild(12);
+            Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName), 100));
+        }
+
+        [Fact]
+        public void AKingdomDeclaresWarOnAFamousCityWithAnAttackStratagem()
+        {
+            WarMenu.MainCity(game);
+            using (OtherPlayer foe = new OtherPlayer(game.Server, "famous-holder", "FamousHolder"))
+            {
+                ServerWorld.FamousCity city = Kingdom(foe);
+                try
+                {
+                    ServerWorld.CityWarState war = World.CityWar(city.X, city.Y);
+                    WarMenu.Open(game, city.X, city.Y);
+                    WarMenu.Press(game, "RedeployButton35");
+                    Assert.True(game.FramesUntil(() => game.Tree(Declare).Contains("BtnDecla [button]"), 100), game.Tree("UICamera"));
+                    Assert.Contains("Text \"UI_Stratagem_Random\"", game.Tree(Declare + "/StratagemName"));
+
+                    game.Click(Declare + "/BtnStratagem");
+                    Assert.True(game.FramesUntil(() => game.Tree(Stratagems).Contains("Stratagem_1"), 60), game.Tree("UICamera"));
+                    Assert.DoesNotContain("Stratagem_3", game.Tree(Stratagems));
+                    game.Click(Stratagems + "/CondScroll/Cell(Clone)[0]/BtnOk");
+                    Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("StratagemPanel(Clone)"), 60));
+                    Assert.Contains("Text \"Stratagem_1\"", game.Tree(Declare + "/StratagemName"));
+
+                    game.Click(Declare + "/BtnDecla");
+                    Assert.True(game.FramesUntil(() => war.Declared(ServerWorld.Now()) && city.Stratagems.Count == 1, 100));
+                    Assert.Equal(Alliance, war.DeclaredBy);
+                    Assert.Equal(new object[] { 1, Alliance, true }, new object[] { city.Stratagems[0].Id, city.Stratagems[0].Alliance, city.Stratagems[0].Attack });
+                    Assert.DoesNotContain("DeclaWarPanel(Clone)", game.Tree("UICamera"));
+                    Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y).DeclareType == WorldBuildInfo.DeclareTypeEnum.IsDeclaring, 100));
+                }
+                finally
+                {
+                    Dismiss(city);
+                    VarStore dismiss = VarStore.CreateVarStore();
+                    dismiss.AddInt(12);
+                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, dismiss);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheHolderSetsItsFamousCitysDefenceStratagem()
+        {
+            ServerWorld.FamousCity city = Kingdom(null);
+            try
+            {
+                if (World.TrendEra == 0)
+                    World.AdvanceEra();
+                Assert.True(game.FramesUntil(() => !API.DataService.Get<WorldTrendDataService>().InPeaceWorld(), 100));
+                WarMenu.Open(game, city.X, city.Y);
+                WarMenu.Press(game, "RedeployButton36");
+                Assert.True(game.FramesUntil(() => game.Tree(Stratagems).Contains("Stratagem_3"), 60), game.Tree("UICamera"));
+                Assert.DoesNotContain("Stratagem_1", game.Tree(Stratagems));
+                game.Click(Stratagems + "/CondScroll/Cell(Clone)[1]/BtnOk");
+                Assert.True(game.FramesUntil(() => city.Stratagems.Count == 1, 100));
+                Assert.Equal(new object[] { 4, Alliance, false }, new object[] { city.Stratagems[0].Id, city.Stratagems[0].Alliance, city.Stratagems[0].Attack });
+                Assert.DoesNotContain("StratagemPanel(Clone)", game.Tree("UICamera"));
+            }
+            finally
+            {
+                Dismiss(city);
+            }
+        }
+
+        /// <summary>
+        /// A declaration is the kingdoms': none on the alliance's own city, none by an alliance
+        /// below a kingdom.
+        /// </summary>
+        [Fact]
+        public void ADeclarationOnAnOwnCityOrBelowAKingdomIsRefused()
+        {
+            ServerWorld.FamousCity city = Kingdom(null);
+            try
+            {
+                ServerWorld.CityWarState war = World.CityWar(city.X, city.Y);
+                VarStore args = VarStore.CreateVarStore();
+                args.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_PVP_START);
+                args.AddInt(city.X);
+                args.AddInt(city.Y);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
+                game.Frames(20);
+                Assert.False(war.Declared(ServerWorld.Now()));
+
+                using (OtherPlayer foe = new OtherPlayer(game.Server, "famous-rival", "FamousRival"))
+                {
+                    VarStore born = VarStore.CreateVarStore();
+                    born.AddInt(3);
+                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
+                    foe.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
+                    VarStore create = VarStore.CreateVarStore();
+                    create.AddInt(0);
+                    create.AddWideStr("Thebes");
+                    create.AddWideStr("The");
+                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, create);
+                    Assert.True(game.FramesUntil(() => World.FindAlliance("Thebes") != null, 100));
+                    World.HoldFamousCity(city, "Thebes");
+                    World.SetAllianceState(World.FindAlliance("Thebes"), KeyConst.GUILD_CAPITAL);
+                    World.SetAllianceState(World.FindAlliance(Alliance), KeyConst.GUILD_CAPITAL - 1);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
+                    game.Frames(20);
+                    Assert.False(war.Declared(ServerWorld.Now()));
+                    VarStore dismiss = VarStore.CreateVarStore();
+                    dismiss.AddInt(12);
+                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, dismiss);
+                }
+            }
+            finally
+            {
+                Dismiss(city);
+            }
+        }
+    }
+}
