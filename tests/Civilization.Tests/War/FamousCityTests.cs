@@ -86,11 +86,15 @@ namespace Civilization.Tests.War
             return city;
         }
 
+        /// <summary>The city left to none, the role out of its alliance and the map back over its own city.</summary>
         private void Dismiss(ServerWorld.FamousCity city)
         {
             World.HoldFamousCity(city, string.Empty);
             if (API.UIService.StateRunning<RedeployPanelService>())
                 API.UIService.Close<RedeployPanelService>();
+            ServerWorld.WorldCity own = WarMenu.MainCity(game);
+            WorldMapManager.Instance.OnWorldMapGotoPos(own.X, own.Y, true);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.GetTileByDataCoord(own.X, own.Y) != null, 300));
             if (!string.IsNullOrEmpty(API.Role.GuildName))
                 Guild(12);
             Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName), 100));
