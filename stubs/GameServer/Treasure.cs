@@ -79,6 +79,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_BIGT_COUNT] = OnTreasureCount;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BIGTREASURE_SEARCH] = OnTreasureSearch;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SINGULARITY] = OnSingularity;
+            ServeDailyTreasures();
         }
 
         /// <summary>
@@ -156,11 +157,12 @@ namespace GameServerStandIn
             return Singularities.FindAll(t => t.X >= left && t.X <= right && t.Y >= top && t.Y <= bottom);
         }
 
-        /// <summary>The functions this world has on: the activity hall's big treasures, the wars on famous cities.</summary>
+        /// <summary>The functions this world has on: the activity hall's big and daily treasures, the wars on famous cities.</summary>
         partial void TreasureReady(GameSession session)
         {
             VarStore switches = VarStore.CreateVarStore();
-            switches.AddString((int)SWITCH_FUNCTION.SWITCH_FUNCTION_BIG_TREASUREWELFARE + ":1," + (int)SWITCH_FUNCTION.SWITCH_FUNCTION_GUILD_SCITY_WAR + ":1");
+            switches.AddString((int)SWITCH_FUNCTION.SWITCH_FUNCTION_BIG_TREASUREWELFARE + ":1," + (int)SWITCH_FUNCTION.SWITCH_FUNCTION_TREASUREWELFARE + ":1,"
+                + (int)SWITCH_FUNCTION.SWITCH_FUNCTION_GUILD_SCITY_WAR + ":1");
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SWITCH_STATE, switches);
         }
 

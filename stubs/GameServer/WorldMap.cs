@@ -156,9 +156,10 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 1200: the range's corners (packed x, y), an empty second range, the counts of players,
-        /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
+        /// alliances, lands, small treasures, big treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
-        /// the asking role's), the lands in the range (tile, player index), the big treasures
+        /// the asking role's), the lands in the range (tile, player index), the asking role's
+        /// small treasures (tile, treasure box, level), the big treasures
         /// (tile, row, durability %), the cities, barbarian camps and famous cities (whose index is
         /// their holder's among the alliances) as buildings (tile, player index, type, level,
         /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
@@ -197,7 +198,8 @@ namespace GameServerStandIn
             answer.AddInt(players.Count);
             answer.AddInt(alliances.Count);
             answer.AddInt(lands.Count);
-            answer.AddInt(0);
+            List<SmallTreasure> smallTreasures = SmallTreasuresIn(session.Role, left, top, right, bottom);
+            answer.AddInt(smallTreasures.Count);
             List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
             answer.AddInt(treasures.Count);
             List<BarbarianCamp> camps = BarbarianCampsIn(left, top, right, bottom);
@@ -223,6 +225,12 @@ namespace GameServerStandIn
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)land.X, (ushort)land.Y));
                 answer.AddInt(players.IndexOf(land.Owner) + 1);
+            }
+            foreach (SmallTreasure treasure in smallTreasures)
+            {
+                answer.AddInt((int)MathTools.SpellInt((ushort)treasure.X, (ushort)treasure.Y));
+                answer.AddInt(treasure.ResId);
+                answer.AddInt(treasure.Level);
             }
             foreach (WorldTreasure treasure in treasures)
             {

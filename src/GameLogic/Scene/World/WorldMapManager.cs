@@ -416,6 +416,16 @@ namespace Civilization.GameLogic.Scene.World
                 API.UIService.Open<Service.SingularityPanelService>(store);
                 return;
             }
+            // A small treasure opens the world treasure panel on its tile and its resource (box * 100 + level).
+            if (tileInfo.bTreasureBox())
+            {
+                VarStore store = VarStore.CreateVarStore();
+                store.AddInt(tileInfo.ServerX);
+                store.AddInt(tileInfo.ServerY);
+                store.AddInt(tileInfo.SmallTreasureResID * 100 + tileInfo.SmallTreasureLevel);
+                API.UIService.Open<Service.WorldTreasurePanelService>(store);
+                return;
+            }
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(tileInfo);
             varStore.AddObject(tile);

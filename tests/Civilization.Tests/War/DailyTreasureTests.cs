@@ -1,0 +1,99 @@
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Scene.World;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.War
+{
+    /// <summary>
+    /// The activity hall's daily world treasures: the free refresh lays the role's small treasures
+    /// beside its city, and a tap on one shows it in the world treasure panel.
+    /// </summary>
+    [Collection("Game")]
+    public class DailyTreasureTests
+    {
+        private const string Hall = "UICamera/OperationActivityPanel(Clone)";
+        private const string Tab = Hall + "/TreasurePart";
+        private const string Panel = "UICamera/WorldTreasurePanel(Clone)";
+        private readonly RunningGame game;
+
+        public DailyTreasureTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        private ServerRole Role
+        {
+            get { return game.Server.World.FindRole(RunningGame.RoleName); }
+        }
+
+        /// <summary>The hall's list cell of the daily treasure tab.</summary>
+        private string TabCell()
+        {
+            string[] cells = game.Tree(Hall + "/Left/LeftScroll").Split("Cell(Clone)");
+            for (int i = 1; i < cells.Length; i++)
+                if (cells[i].Contains("UI_DailyActivity_03"))
+                    return Hall + "/Left/LeftScroll/Cell(Clone)[" + (i - 1) + "]";
+            return null;
+        }
+
+        [Fact]
+        public void TheFreeRefreshLaysSmallTreasuresThatATapShows()
+        {
+            WarMenu.MainCity(game);
+            game.Server.World.NewTreasureDay(Role);
+            Assert.True(game.FramesUntil(() => API.Role.PlayerResCount == 0, 100));
+            game.Click("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/ActivityButton");
+            Assert.True(game.FramesUntil(() => TabCell() != null, 60), game.Tree(Hall));
+            game.Click(TabCell() + "/BtnActivity");
+            Assert.True(game.FramesUntil(() => game.Tree(Tab).Contains("BtnFree [button]"), 60), game.Tree(Tab));
+
+            game.Click(Tab + "/BtnFree");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("UI_DailyActivity_14"), 100), game.Tree("UICamera"));
+            Assert.Equal(ServerWorld.SMALL_TREASURES_LAID, game.Server.World.SmallTreasures[Role].Count);
+            Assert.True(game.FramesUntil(() => game.Tree(Tab).Contains("BtnCost [button]") && !game.Tree(Tab).Contains("BtnFree"), 60), game.Tree(Tab));
+            game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/No");
+            game.Click(Hall + "/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), game.Tree("UICamera"));
+
+            ServerWorld.SmallTreasure treasure = game.Server.World.SmallTreasures[Role][0];
+            Assert.True(game.FramesUntil(() =>
+            {
+                TileInfo tile = WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)treasure.X, (ushort)treasure.Y);
+                return tile != null && tile.bTreasureBox();
+            }, 100));
+            World.TileMenuTests.TapTile(treasure.X, treasure.Y);
+            Assert.True(game.FramesUntil(() => game.Tree(Panel).Contains("Name \"WorldTreasure_20\""), 100), game.Tree("UICamera"));
+            Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
+            Assert.Contains("NpcDesc \"WorldTreasureDesc_20\"", game.Tree(Panel));
+
+            // Its attack goes on in the army picker.
+            game.Click(Panel + "/Area/Attack");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)") && !game.Tree("UICamera").Contains("WorldTreasurePanel(Clone)"), 60), game.Tree("UICamera"));
+            game.Click("UICamera/ChooseArmyPanel(Clone)/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+        }
+
+        /// <summary>The free refresh is once a day: a second one lays nothing.</summary>
+        [Fact]
+        public void ASecondFreeRefreshIsRefused()
+        {
+            WarMenu.MainCity(game);
+            game.Server.World.NewTreasureDay(Role);
+            VarStore free = VarStore.CreateVarStore();
+            free.AddInt(1);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER_RES, free);
+            Assert.True(game.FramesUntil(() => API.Role.PlayerResCount == 1, 100));
+            System.Collections.Generic.List<ServerWorld.SmallTreasure> laid = game.Server.World.SmallTreasures[Role];
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER_RES, free);
+            game.Frames(20);
+            Assert.Same(laid, game.Server.World.SmallTreasures[Role]);
+            Assert.Equal(1, API.Role.PlayerResCount);
+        }
+    }
+}
