@@ -1,9 +1,10 @@
 // Stand-in for the game's server: the activity hall's daily world treasures (see Program.cs). A
 // refresh (134, free once a day, then once for copper) lays the role's small treasures on free
 // tiles around its main city, which the map's grids carry as tiles with a treasure box
-// (Config/Xml/DynamicResType.json) and a tap on one shows.
+// (Config/Xml/DynamicResType.json), a tap on one shows, and a march that reaches one takes.
 using System.Collections.Generic;
 using Civilization.Core.Var;
+using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.UI;
@@ -73,6 +74,34 @@ namespace GameServerStandIn
             {
                 SetRoleProp(role, "PlayerResCount", VAR_TYPE.VAR_TYPE_INT, (int)SubTreasurePart.FreshCount.CanFree);
             }
+        }
+
+        /// <summary>
+        /// A march that reaches one of its role's small treasures takes it: the treasure leaves
+        /// the map, and the role is told of the win (312 [win, x, y, box, level, city, hero]).
+        /// False when no treasure of the role lies there.
+        /// </summary>
+        private bool TakeSmallTreasure(ServerMarch march)
+        {
+            List<SmallTreasure> laid;
+            SmallTreasure treasure = SmallTreasures.TryGetValue(march.Owner, out laid) ? laid.Find(t => t.X == march.To[0] && t.Y == march.To[1]) : null;
+            if (treasure == null)
+                return false;
+            laid.Remove(treasure);
+            foreach (GameSession session in SessionsOf(march.Owner))
+            {
+                VarStore won = VarStore.CreateVarStore();
+                won.AddInt((int)FightResultType.Win);
+                won.AddInt(treasure.X);
+                won.AddInt(treasure.Y);
+                won.AddInt(treasure.ResId);
+                won.AddInt(treasure.Level);
+                won.AddString(string.Empty);
+                won.AddString(string.Empty);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_RES_BATTLE_RESULT, won);
+                SendGrids(session, treasure.X, treasure.Y, 1, 1);
+            }
+            return true;
         }
 
         /// <summary>The role's small treasures in a range of tiles, as the map's grids carry them.</summary>

@@ -12,7 +12,8 @@ namespace Civilization.Tests.War
 {
     /// <summary>
     /// The activity hall's daily world treasures: the free refresh lays the role's small treasures
-    /// beside its city, and a tap on one shows it in the world treasure panel.
+    /// beside its city, a tap on one shows it in the world treasure panel, and an army sent from
+    /// there takes it and shows its rewards.
     /// </summary>
     [Collection("Game")]
     public class DailyTreasureTests
@@ -43,9 +44,10 @@ namespace Civilization.Tests.War
         }
 
         [Fact]
-        public void TheFreeRefreshLaysSmallTreasuresThatATapShows()
+        public void TheFreeRefreshLaysSmallTreasuresThatATapShowsAndAMarchTakes()
         {
             WarMenu.MainCity(game);
+            March.MarchTests.ArmyAtHome(game);
             game.Server.World.NewTreasureDay(Role);
             Assert.True(game.FramesUntil(() => API.Role.PlayerResCount == 0, 100));
             game.Click("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/ActivityButton");
@@ -72,11 +74,16 @@ namespace Civilization.Tests.War
             Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
             Assert.Contains("NpcDesc \"WorldTreasureDesc_20\"", game.Tree(Panel));
 
-            // Its attack goes on in the army picker.
+            // Its attack sends an army, which takes the treasure and shows its rewards.
             game.Click(Panel + "/Area/Attack");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)") && !game.Tree("UICamera").Contains("WorldTreasurePanel(Clone)"), 60), game.Tree("UICamera"));
-            game.Click("UICamera/ChooseArmyPanel(Clone)/UI/BtnClose");
-            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)") && !game.Tree("UICamera").Contains("WorldTreasurePanel(Clone)"), 100), game.Tree("UICamera"));
+            game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 900), game.Tree("UICamera"));
+            Assert.DoesNotContain(treasure, game.Server.World.SmallTreasures[Role]);
+            game.Click("UICamera/WorldTreasureRewardPanel(Clone)/UI/BtnSure");
+            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && !game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 900), game.Tree("UICamera"));
         }
 
         /// <summary>The free refresh is once a day: a second one lays nothing.</summary>
