@@ -99,9 +99,26 @@ namespace GameServerStandIn
                 CityWarState war = CityWar(city.X, city.Y);
                 war.DeclareEnd = 0;
                 war.DeclaredBy = string.Empty;
-                foreach (GameSession session in mSessions)
+                SendCityToAll(city.X, city.Y);
+            }
+        }
+
+        /// <summary>
+        /// Every client in the world is sent the city's tile; one whose socket is closing as it
+        /// leaves is passed over.
+        /// </summary>
+        private void SendCityToAll(int x, int y)
+        {
+            foreach (GameSession session in mSessions.ToArray())
+            {
+                try
+                {
                     if (session.Role != null)
-                        SendGrids(session, city.X, city.Y, 1, 1);
+                        SendGrids(session, x, y, 1, 1);
+                }
+                catch (System.IO.IOException)
+                {
+                }
             }
         }
 
@@ -192,9 +209,7 @@ namespace GameServerStandIn
                 CityWarState war = CityWar(x, y);
                 war.DeclareEnd = Now() + FAMOUS_DECLARE_SECONDS;
                 war.DeclaredBy = own.Name;
-                foreach (GameSession other in mSessions)
-                    if (other.Role != null)
-                        SendGrids(other, x, y, 1, 1);
+                SendCityToAll(x, y);
                 conditions = DeclareConditions(session.Role, x, y);
             }
             VarStore answer = VarStore.CreateVarStore();
