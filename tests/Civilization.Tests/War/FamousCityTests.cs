@@ -48,6 +48,29 @@ namespace Civilization.Tests.War
             get { return game.Server.World; }
         }
 
+        /// <summary>Another player, with its city on the map, leads a kingdom of that name.</summary>
+        private void RivalKingdom(OtherPlayer foe, string name)
+        {
+            VarStore born = VarStore.CreateVarStore();
+            born.AddInt(3);
+            foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
+            foe.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
+            VarStore create = VarStore.CreateVarStore();
+            create.AddInt(0);
+            create.AddWideStr(name);
+            create.AddWideStr(name.Substring(0, 3));
+            foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, create);
+            Assert.True(game.FramesUntil(() => World.FindAlliance(name) != null, 100));
+            World.SetAllianceState(World.FindAlliance(name), KeyConst.GUILD_CAPITAL);
+        }
+
+        private static void Dismiss(OtherPlayer foe)
+        {
+            VarStore dismiss = VarStore.CreateVarStore();
+            dismiss.AddInt(12);
+            foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, dismiss);
+        }
+
         /// <summary>
         /// The role leads a kingdom; the city is held by the alliance given (its own or another
         /// player's kingdom) and its tile has come to the client.
@@ -56,19 +79,7 @@ namespace Civilization.Tests.War
         {
             WarMenu.MainCity(game);
             if (foe != null)
-            {
-                VarStore born = VarStore.CreateVarStore();
-                born.AddInt(3);
-                foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
-                foe.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
-                VarStore create = VarStore.CreateVarStore();
-                create.AddInt(0);
-                create.AddWideStr(Holder);
-                create.AddWideStr(Holder.Substring(0, 3));
-                foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, create);
-                Assert.True(game.FramesUntil(() => World.FindAlliance(Holder) != null, 100));
-                World.SetAllianceState(World.FindAlliance(Holder), KeyConst.GUILD_CAPITAL);
-            }
+                RivalKingdom(foe, Holder);
             Assert.True(string.IsNullOrEmpty(API.Role.GuildName), "the role is in " + API.Role.GuildName);
             Guild(0, Alliance);
             Assert.True(game.FramesUntil(() => World.FindAlliance(Alliance) != null, 100));
@@ -132,9 +143,7 @@ namespace Civilization.Tests.War
                 finally
                 {
                     Dismiss(city);
-                    VarStore dismiss = VarStore.CreateVarStore();
-                    dismiss.AddInt(12);
-                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, dismiss);
+                    Dismiss(foe);
                 }
             }
         }
@@ -184,25 +193,13 @@ namespace Civilization.Tests.War
 
                 using (OtherPlayer foe = new OtherPlayer(game.Server, "famous-rival", "FamousRival"))
                 {
-                    VarStore born = VarStore.CreateVarStore();
-                    born.AddInt(3);
-                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
-                    foe.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
-                    VarStore create = VarStore.CreateVarStore();
-                    create.AddInt(0);
-                    create.AddWideStr("Thebes");
-                    create.AddWideStr("The");
-                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, create);
-                    Assert.True(game.FramesUntil(() => World.FindAlliance("Thebes") != null, 100));
+                    RivalKingdom(foe, "Thebes");
                     World.HoldFamousCity(city, "Thebes");
-                    World.SetAllianceState(World.FindAlliance("Thebes"), KeyConst.GUILD_CAPITAL);
                     World.SetAllianceState(World.FindAlliance(Alliance), KeyConst.GUILD_CAPITAL - 1);
                     Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
                     game.Frames(20);
                     Assert.False(war.Declared(ServerWorld.Now()));
-                    VarStore dismiss = VarStore.CreateVarStore();
-                    dismiss.AddInt(12);
-                    foe.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, dismiss);
+                    Dismiss(foe);
                 }
             }
             finally
