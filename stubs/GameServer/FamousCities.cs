@@ -1,7 +1,7 @@
 // Stand-in for the game's server: the world's famous cities (see Program.cs), the S-type cities
 // that stand at the centres of the S areas of the map's data (src/Resources/TileMap/TileMapData.txt).
-// An alliance holds one or none; another alliance that is a kingdom declares war on it from the
-// city's tile menu (the alliance message 301: 67 asks the declaration's conditions, 68 declares,
+// An alliance holds one or none, and takes it by marches that break its walls; another alliance
+// that is a kingdom declares war on it from the city's tile menu (the alliance message 301: 67 asks the declaration's conditions, 68 declares,
 // answered on 401/78) with an attack stratagem, and the holder sets the city's defence stratagem
 // (321, answered on 414).
 using System;
@@ -120,6 +120,34 @@ namespace GameServerStandIn
                 {
                 }
             }
+        }
+
+        /// <summary>
+        /// A march that reaches a famous city fights for its role's alliance: when the city is
+        /// held by none, or by another alliance that its own alliance has declared war on, the
+        /// march's soldiers fall on its walls, and at none left the alliance takes it, whole. The
+        /// march turns home. False when no famous city stands there.
+        /// </summary>
+        private bool AttackFamousCity(ServerMarch march)
+        {
+            FamousCity city = FamousCityAt(march.To[0], march.To[1]);
+            if (city == null)
+                return false;
+            string alliance = PropString(march.Owner, "GuildName");
+            CityWarState war = CityWar(city.X, city.Y);
+            if (alliance.Length > 0 && alliance != city.Holder && (city.Holder.Length == 0 || (war.Declared(Now()) && war.DeclaredBy == alliance)))
+            {
+                war.Durability = Math.Max(0, war.Durability - march.Army.GetInt("SoldierCountMax"));
+                if (war.Durability == 0)
+                {
+                    war.Durability = CITY_DURABILITY;
+                    HoldFamousCity(city, alliance);
+                }
+                else
+                    SendCityToAll(city.X, city.Y);
+            }
+            Return(march);
+            return true;
         }
 
         /// <summary>The alliance becomes a nation of that rank (GuildState), as its founding and promotions make it.</summary>

@@ -16,9 +16,9 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A march's arrival on a tile with no city of another role: a gathering march stands
-        /// there gathering, a garrison stands on guard; any other march takes its role's small
-        /// treasure there (DailyTreasures.cs), or else the tile as its role's land when no one
-        /// holds it, and turns home.
+        /// there gathering, a garrison stands on guard; any other march fights for a famous city
+        /// there (FamousCities.cs), takes its role's small treasure there (DailyTreasures.cs), or
+        /// else the tile as its role's land when no one holds it, and turns home.
         /// </summary>
         private void ArriveOnTile(ServerMarch march)
         {
@@ -36,6 +36,8 @@ namespace GameServerStandIn
             }
             else
             {
+                if (AttackFamousCity(march))
+                    return;
                 if (!TakeSmallTreasure(march) && TileOwner(march.To[0], march.To[1]) == null)
                     OccupyTile(march.Owner, march.To[0], march.To[1]);
                 Return(march);

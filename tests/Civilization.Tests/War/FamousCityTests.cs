@@ -13,9 +13,9 @@ using Xunit;
 namespace Civilization.Tests.War
 {
     /// <summary>
-    /// The famous city of the map's S area: a kingdom declares war on it from its tile menu while
-    /// another alliance holds it, choosing an attack stratagem in the declaration; its holder sets
-    /// its defence stratagem from the same menu.
+    /// The famous city of the map's S area: an alliance takes it by a march from its tile menu and
+    /// sets its defence stratagem there; a kingdom declares war on it while another alliance holds
+    /// it, choosing an attack stratagem in the declaration.
     /// </summary>
     [Collection("Game")]
     public class FamousCityTests
@@ -72,10 +72,10 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
-        /// The role leads a kingdom; the city is held by the alliance given (its own or another
-        /// player's kingdom) and its tile has come to the client.
+        /// The role leads a kingdom; the city is held by the alliance given (another player's
+        /// kingdom, its own, or none) and its tile has come to the client.
         /// </summary>
-        private ServerWorld.FamousCity Kingdom(OtherPlayer foe)
+        private ServerWorld.FamousCity Kingdom(OtherPlayer foe, string holder)
         {
             WarMenu.MainCity(game);
             if (foe != null)
@@ -87,7 +87,7 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => API.Role.GuildName == Alliance && API.Role.GuildState == KeyConst.GUILD_CAPITAL, 100));
 
             ServerWorld.FamousCity city = World.FamousCities[0];
-            World.HoldFamousCity(city, foe != null ? Holder : Alliance);
+            World.HoldFamousCity(city, holder);
             WorldMapManager.Instance.OnWorldMapGotoPos(city.X, city.Y, true);
             Assert.True(game.FramesUntil(() =>
             {
@@ -117,7 +117,7 @@ namespace Civilization.Tests.War
             WarMenu.MainCity(game);
             using (OtherPlayer foe = new OtherPlayer(game.Server, "famous-holder", "FamousHolder"))
             {
-                ServerWorld.FamousCity city = Kingdom(foe);
+                ServerWorld.FamousCity city = Kingdom(foe, Holder);
                 try
                 {
                     ServerWorld.CityWarState war = World.CityWar(city.X, city.Y);
@@ -149,14 +149,35 @@ namespace Civilization.Tests.War
         }
 
         [Fact]
-        public void TheHolderSetsItsFamousCitysDefenceStratagem()
+        public void AnAllianceTakesAFamousCityByMarchAndSetsItsDefenceStratagem()
         {
-            ServerWorld.FamousCity city = Kingdom(null);
+            March.MarchTests.ArmyAtHome(game);
+            ServerWorld.FamousCity city = Kingdom(null, string.Empty);
             try
             {
                 if (World.TrendEra == 0)
                     World.AdvanceEra();
                 Assert.True(game.FramesUntil(() => !API.DataService.Get<WorldTrendDataService>().InPeaceWorld(), 100));
+                World.CityWar(city.X, city.Y).Durability = 1;
+                WarMenu.Open(game, city.X, city.Y);
+                WarMenu.Press(game, "RedeployButton10");
+                Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+                Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+                game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+                // The march is a tile a second on its way; once the city is taken, the army is
+                // brought home at once.
+                System.DateTime end = System.DateTime.UtcNow.AddSeconds(90);
+                while (city.Holder != Alliance && System.DateTime.UtcNow < end)
+                    game.Frames(10);
+                Assert.Equal(Alliance, city.Holder);
+                Assert.Equal(ServerWorld.CITY_DURABILITY, World.CityWar(city.X, city.Y).Durability);
+                VarStore home = VarStore.CreateVarStore();
+                home.AddInt(WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW);
+                home.AddString(World.Marches[0].Uid);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
+                Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y).AllianceName == Alliance && World.Marches.Count == 0, 300));
+
                 WarMenu.Open(game, city.X, city.Y);
                 WarMenu.Press(game, "RedeployButton36");
                 Assert.True(game.FramesUntil(() => game.Tree(Stratagems).Contains("Stratagem_3"), 60), game.Tree("UICamera"));
@@ -179,7 +200,7 @@ namespace Civilization.Tests.War
         [Fact]
         public void ADeclarationOnAnOwnCityOrBelowAKingdomIsRefused()
         {
-            ServerWorld.FamousCity city = Kingdom(null);
+            ServerWorld.FamousCity city = Kingdom(null, Alliance);
             try
             {
                 ServerWorld.CityWarState war = World.CityWar(city.X, city.Y);
