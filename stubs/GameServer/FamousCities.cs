@@ -1,9 +1,9 @@
 // Stand-in for the game's server: the world's famous cities (see Program.cs), the S-type cities
 // that stand at the centres of the S areas of the map's data (src/Resources/TileMap/TileMapData.txt).
 // An alliance holds one or none, and takes it by marches that break its walls; another alliance
-// that is a kingdom declares war on it from the city's tile menu (the alliance message 301: 67 asks the declaration's conditions, 68 declares,
-// answered on 401/78) with an attack stratagem, and the holder sets the city's defence stratagem
-// (321, answered on 414).
+// that is a kingdom declares war on it from the city's tile menu (the alliance message 301: 67
+// asks the declaration's conditions, 68 declares, answered on 401/78) with an attack stratagem,
+// and the holder sets the city's defence stratagem (321, answered on 414).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
