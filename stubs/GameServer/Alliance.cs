@@ -93,6 +93,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD] = OnAlliance;
             ServeAllianceFunds();
             ServeConquerShop();
+            ServeAllianceBuild();
         }
 
         /// <summary>The alliance of that name, or null.</summary>

@@ -161,7 +161,8 @@ namespace GameServerStandIn
         /// the asking role's), the lands in the range (tile, player index), the big treasures
         /// (tile, row, durability %), the cities and barbarian camps as buildings (tile, player index, type, level,
         /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
-        /// personal buildings (tile, player index, type, level, durability %) and the singularity
+        /// personal buildings (tile, player index, type, level, durability %), the alliance buildings
+        /// (AddAllianceBuilding) and the singularity
         /// sites (tile, kind, level, armies now and at most, study done, study end).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
@@ -173,9 +174,11 @@ namespace GameServerStandIn
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
             List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
             List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
+            List<ServerAllianceBuild> allianceBuilds = AllianceBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
             List<string> alliances = new List<string>();
-            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner)))
+            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner))
+                .Concat(allianceBuilds.ConvertAll(b => b.Builder)))
             {
                 if (!players.Contains(owner))
                     players.Add(owner);
@@ -198,7 +201,7 @@ namespace GameServerStandIn
             List<BarbarianCamp> camps = BarbarianCampsIn(left, top, right, bottom);
             answer.AddInt(cities.Count + camps.Count);
             answer.AddInt(builds.Count);
-            answer.AddInt(0);
+            answer.AddInt(allianceBuilds.Count);
             List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
             answer.AddInt(sites.Count);
             foreach (ServerRole player in players)
@@ -251,6 +254,8 @@ namespace GameServerStandIn
                 answer.AddInt(build.Level);
                 answer.AddInt(100);
             }
+            foreach (ServerAllianceBuild build in allianceBuilds)
+                AddAllianceBuilding(answer, build, alliances);
             foreach (WorldSingularity site in sites)
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)site.X, (ushort)site.Y));

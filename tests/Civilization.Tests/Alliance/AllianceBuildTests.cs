@@ -1,0 +1,96 @@
+using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Social;
+using Civilization.Tests.Support;
+using Civilization.Tests.World;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Alliance
+{
+    /// <summary>
+    /// Alliance buildings on the world map: put up from the tile menu's build button through the
+    /// building list, its detail panel and the name it is given, and seen on the map.
+    /// </summary>
+    [Collection("Game")]
+    public class AllianceBuildTests
+    {
+        private const string Menu = "UICamera/RedeployPanel(Clone)/UI/SubGo/btns";
+        private const string List = "UICamera/AllianceBuildPanel(Clone)";
+        private const string Detail = "UICamera/AllianceBuildUPanel(Clone)";
+        private readonly RunningGame game;
+
+        public AllianceBuildTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>A free tile of the main city's area whose 3 x 3 block nothing takes, dy rows from it.</summary>
+        private IntVector2 FreeBlock(int dy)
+        {
+            IntVector2 city = API.Role.MainCityPos;
+            int x = city.x;
+            while (!Free(x, city.y + dy))
+                x += 3;
+            return new IntVector2(x, city.y + dy);
+        }
+
+        private bool Free(int x, int y)
+        {
+            ServerWorld world = game.Server.World;
+            for (int i = x - 1; i <= x + 1; i++)
+                for (int j = y - 1; j <= y + 1; j++)
+                    if (world.TileOwner(i, j) != null || world.WorldLands().Exists(l => l.X == i && l.Y == j) || world.PersonalBuilds().Exists(b => b.X == i && b.Y == j)
+                        || world.AllianceBuilds().Exists(b => Math.Abs(b.X - i) <= 1 && Math.Abs(b.Y - j) <= 1))
+                        return false;
+            return true;
+        }
+
+        /// <summary>Taps the tile and clicks the menu's button of the style, once it shows.</summary>
+        private void MenuButton(IntVector2 tile, int style)
+        {
+            WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
+            game.Frames(10);
+            TileMenuTests.TapTile(tile.x, tile.y);
+            string text = "\"RedeployButton" + style + "\"";
+            Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains(text), 100), game.Tree(Menu));
+            string[] buttons = game.Tree(Menu).Split("Button(Clone)");
+            game.Click(Menu + "/Button(Clone)[" + (Array.FindIndex(buttons, b => b.Contains(text)) - 1) + "]");
+        }
+
+        [Fact]
+        public void TheLeaderPutsUpAFortFromTheTileMenuAndTheMapShowsIt()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Masons", null);
+            IntVector2 tile = FreeBlock(-6);
+
+            // The tile menu's build button, the list's fort, its build button and the name offered.
+            MenuButton(tile, 1);
+            Assert.True(game.FramesUntil(() => game.Tree(List + "/UI/ShowList/ScrollRect").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+            game.Click(List + "/UI/ShowList/ScrollRect/Cell(Clone)[0]/BG");
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail), 60), game.Tree("UICamera"));
+            game.Click(Detail + "/CanLevel/BuildBtn");
+            game.Click(Detail + "/Sure/Sure");
+            Assert.True(game.FramesUntil(() => game.Server.World.AllianceBuildAt(tile.x, tile.y) != null, 100), game.Tree("UICamera"));
+            ServerAllianceBuild build = game.Server.World.AllianceBuildAt(tile.x, tile.y);
+            Assert.Equal(121, build.Type);
+            Assert.Same(alliance, build.Alliance);
+            Assert.False(AllianceHomeTests.Open(List) || AllianceHomeTests.Open(Detail));
+
+            // The map shows the fort as the alliance's, and its menu offers its details.
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y) != null, 100));
+            Assert.Equal("Masons", WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y).AllianceName);
+            WorldMapManager.Instance.OnWorldMapGotoPos(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
+            game.Frames(10);
+            MenuButton(tile, 18);
+            API.UIService.CloseAllNormalUI();
+            AllianceHomeTests.Dismiss(game);
+        }
+    }
+}
