@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Tools;
 
@@ -19,6 +21,8 @@ namespace GameServerStandIn
         public int Y;
         public string Name;
         public int Level;
+        // The fort's log (AllianceFortMain): the type (Fort_Log_TYPE), the time and the '|'-joined arguments.
+        public readonly List<Tuple<int, long, string>> Log = new List<Tuple<int, long, string>>();
     }
 
     public partial class ServerAlliance
@@ -35,10 +39,13 @@ namespace GameServerStandIn
         private const int ALLIANCE_BUILD_LAST = 147;
         // The durability a new building is put up with, sent as its build value.
         private const int ALLIANCE_BUILD_VALUE = 100;
+        // The armies a building takes in at most (the table's MaxBuildArmy of the fort).
+        private const int ALLIANCE_BUILD_ARMIES = 5;
 
         private void ServeAllianceBuild()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_FORT] = OnFort;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_UNION] = OnFortUnion;
         }
 
         /// <summary>Every alliance's buildings.</summary>
@@ -67,6 +74,19 @@ namespace GameServerStandIn
                 case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_BUILD_FORT:
                     BuildForAlliance(session, own, args.GetWideStr(1), args.GetInt(2), args.GetInt(3), args.GetInt(4));
                     break;
+                case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_FORT_LEVEL_INFO:
+                    {
+                        ServerAllianceBuild build = OwnBuild(own, args.GetInt(1), args.GetInt(2));
+                        if (build == null)
+                            break;
+                        VarStore answer = VarStore.CreateVarStore();
+                        answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG.SC_SUB_MSG_FORT_LEVEL_INFO);
+                        answer.AddInt64(0);
+                        answer.AddInt(build.Level);
+                        answer.AddInt(build.Type);
+                        SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, answer);
+                    }
+                    break;
                 default:
                     Console.WriteLine("GameServer: fort request " + args.GetInt(0) + " not served");
                     break;
@@ -90,7 +110,9 @@ namespace GameServerStandIn
                     Console.WriteLine("GameServer: alliance building refused at " + x + "," + y);
                     return;
                 }
-                own.Builds.Add(new ServerAllianceBuild { Alliance = own, Builder = session.Role, Type = type, X = x, Y = y, Name = name, Level = 1 });
+                ServerAllianceBuild build = new ServerAllianceBuild { Alliance = own, Builder = session.Role, Type = type, X = x, Y = y, Name = name, Level = 1 };
+                build.Log.Add(Tuple.Create((int)Fort_Log_TYPE.FORT_LOG_TYPE_BUILD, Now(), session.Role.Name));
+                own.Builds.Add(build);
                 VarStore notice = VarStore.CreateVarStore();
                 notice.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG.SC_SUB_MSG_BUILD_FORT);
                 notice.AddWideStr(name);
@@ -103,6 +125,107 @@ namespace GameServerStandIn
                     foreach (GameSession other in SessionsOf(member))
                         SendCustom(other, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, notice);
                 }
+            }
+        }
+
+        /// <summary>The building of the role's own alliance on x, y, or null.</summary>
+        private ServerAllianceBuild OwnBuild(ServerAlliance own, int x, int y)
+        {
+            ServerAllianceBuild build = AllianceBuildAt(x, y);
+            return build != null && build.Alliance == own ? build : null;
+        }
+
+        /// <summary>
+        /// 119 (sub-command, x, y) on a building of the role's alliance: 4 the armies garrisoned in
+        /// it (216/1), 5 what it holds (216/2, nothing yet), 7 its log (216/6).
+        /// </summary>
+        private void OnFortUnion(GameSession session, VarStore args)
+        {
+            ServerAllianceBuild build = OwnBuild(AllianceOf(session.Role), args.GetInt(1), args.GetInt(2));
+            if (build == null)
+            {
+                Console.WriteLine("GameServer: union request " + args.GetInt(0) + " on no building of the role's alliance");
+                return;
+            }
+            VarStore answer = VarStore.CreateVarStore();
+            switch (args.GetInt(0))
+            {
+                case (int)AllianceFortMainPanelService.CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_ARMIES:
+                    answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG_UNION.SC_SUB_MSG_QUERY_ARMIES);
+                    AddGarrison(answer, build);
+                    break;
+                case (int)AllianceFortMainPanelService.CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_RES:
+                    answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG_UNION.SC_SUB_MSG_QUERY_RES);
+                    answer.AddInt(0);
+                    break;
+                case (int)AllianceFortMainPanelService.CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_LOG_REC:
+                    answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG_UNION.SC_SUB_MSG_QUERY_LOG_REC);
+                    answer.AddInt(build.Log.Count);
+                    foreach (Tuple<int, long, string> log in build.Log)
+                    {
+                        answer.AddInt(log.Item1);
+                        answer.AddInt64(log.Item2);
+                        answer.AddWideStr(log.Item3);
+                    }
+                    break;
+                default:
+                    Console.WriteLine("GameServer: union request " + args.GetInt(0) + " not served");
+                    return;
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_UNION, answer);
+        }
+
+        /// <summary>The armies garrisoned on the building's tile, as the members' army_pos_rec holds them.</summary>
+        public List<Tuple<ServerRole, ServerViewObj>> Garrison(ServerAllianceBuild build)
+        {
+            List<Tuple<ServerRole, ServerViewObj>> armies = new List<Tuple<ServerRole, ServerViewObj>>();
+            lock (mLock)
+            {
+                foreach (ServerRole member in build.Alliance.Members)
+                {
+                    foreach (VarStore row in ArmyPosTable(member).Rows)
+                    {
+                        ServerViewObj army = ArmiesOf(member).Find(row.GetString(0));
+                        if (army != null && row.GetInt(4) == build.X && row.GetInt(5) == build.Y && row.GetInt(6) == (int)ArmyStateOnGrid.GRID_STATUS_DEFEND)
+                            armies.Add(Tuple.Create(member, army));
+                    }
+                }
+            }
+            return armies;
+        }
+
+        /// <summary>
+        /// 216/1: the building's name, the armies it takes at most, their count, the builder's
+        /// name, then each army's role name, uid, hero's config, level, star, stage, troop type,
+        /// soldiers now and at most, suit, city uid, group, state, move state and two times.
+        /// </summary>
+        private void AddGarrison(VarStore answer, ServerAllianceBuild build)
+        {
+            List<Tuple<ServerRole, ServerViewObj>> armies = Garrison(build);
+            answer.AddWideStr(build.Name);
+            answer.AddInt(ALLIANCE_BUILD_ARMIES);
+            answer.AddInt(armies.Count);
+            answer.AddWideStr(build.Builder.Name);
+            foreach (Tuple<ServerRole, ServerViewObj> garrison in armies)
+            {
+                ServerViewObj army = garrison.Item2;
+                ServerViewObj hero = HeroesOf(garrison.Item1).FindHero(army.GetString("ChiefUID"));
+                answer.AddWideStr(garrison.Item1.Name);
+                answer.AddString(army.GetString("UniqueID"));
+                answer.AddString(hero == null ? string.Empty : hero.GetString("Config"));
+                answer.AddInt(hero == null ? 0 : hero.GetInt("Level"));
+                answer.AddInt(0);
+                answer.AddInt(hero == null ? 0 : hero.GetInt("Stage"));
+                answer.AddInt(hero == null ? 0 : hero.GetInt("SoldierType"));
+                answer.AddInt(army.GetInt("TotalCount"));
+                answer.AddInt(army.GetInt("SoldierCountMax"));
+                answer.AddInt(hero == null ? 0 : hero.GetInt("CharacterSuitID"));
+                answer.AddString(army.GetString("CityUID"));
+                answer.AddWideStr(PropString(garrison.Item1, "GroupName"));
+                answer.AddInt(0);
+                answer.AddInt(army.GetInt("MoveStatus"));
+                answer.AddInt64(0);
+                answer.AddInt64(0);
             }
         }
 

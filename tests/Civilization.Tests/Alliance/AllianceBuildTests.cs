@@ -31,16 +31,16 @@ namespace Civilization.Tests.Alliance
         }
 
         /// <summary>A free tile of the main city's area whose 3 x 3 block nothing takes, dy rows from it.</summary>
-        private IntVector2 FreeBlock(int dy)
+        internal static IntVector2 FreeBlock(RunningGame game, int dy)
         {
             IntVector2 city = API.Role.MainCityPos;
             int x = city.x;
-            while (!Free(x, city.y + dy))
+            while (!Free(game, x, city.y + dy))
                 x += 3;
             return new IntVector2(x, city.y + dy);
         }
 
-        private bool Free(int x, int y)
+        private static bool Free(RunningGame game, int x, int y)
         {
             ServerWorld world = game.Server.World;
             for (int i = x - 1; i <= x + 1; i++)
@@ -52,7 +52,7 @@ namespace Civilization.Tests.Alliance
         }
 
         /// <summary>Taps the tile and clicks the menu's button of the style, once it shows.</summary>
-        private void MenuButton(IntVector2 tile, int style)
+        internal static void MenuButton(RunningGame game, IntVector2 tile, int style)
         {
             WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
             game.Frames(10);
@@ -68,10 +68,10 @@ namespace Civilization.Tests.Alliance
         {
             WorldSceneTests.ToWorld(game);
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Masons", null);
-            IntVector2 tile = FreeBlock(-6);
+            IntVector2 tile = FreeBlock(game, -6);
 
             // The tile menu's build button, the list's fort, its build button and the name offered.
-            MenuButton(tile, 1);
+            MenuButton(game, tile, 1);
             Assert.True(game.FramesUntil(() => game.Tree(List + "/UI/ShowList/ScrollRect").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
             game.Click(List + "/UI/ShowList/ScrollRect/Cell(Clone)[0]/BG");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail), 60), game.Tree("UICamera"));
@@ -88,7 +88,7 @@ namespace Civilization.Tests.Alliance
             Assert.Equal("Masons", WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y).AllianceName);
             WorldMapManager.Instance.OnWorldMapGotoPos(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
             game.Frames(10);
-            MenuButton(tile, 18);
+            MenuButton(game, tile, 18);
             API.UIService.CloseAllNormalUI();
             AllianceHomeTests.Dismiss(game);
         }
