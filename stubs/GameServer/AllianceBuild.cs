@@ -34,6 +34,8 @@ namespace GameServerStandIn
     {
         // The right to put up alliance buildings (EAllianceRight.GUILD_AUZ_BUILD_GUILD_BUILD).
         private const int RIGHT_BUILD = 1 << 3;
+        // The right to take them down (EAllianceRight.GUILD_AUZ_DESTORY_GUILD_BUILD).
+        private const int RIGHT_DESTROY = 1 << 5;
         // The alliance buildings' band of city types (CityType.CONF_CITY_TYPE_MIN to _ALLIANCE_MAX).
         private const int ALLIANCE_BUILD_FIRST = 101;
         private const int ALLIANCE_BUILD_LAST = 147;
@@ -73,6 +75,9 @@ namespace GameServerStandIn
             {
                 case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_BUILD_FORT:
                     BuildForAlliance(session, own, args.GetWideStr(1), args.GetInt(2), args.GetInt(3), args.GetInt(4));
+                    break;
+                case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_DISTORY_FORT:
+                    DestroyForAlliance(session, own, args.GetInt(1), args.GetInt(2));
                     break;
                 case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_FORT_LEVEL_INFO:
                     {
@@ -120,6 +125,34 @@ namespace GameServerStandIn
                 notice.AddInt(y);
                 notice.AddInt(ALLIANCE_BUILD_VALUE);
                 notice.AddInt(type);
+                foreach (ServerRole member in own.Members)
+                {
+                    foreach (GameSession other in SessionsOf(member))
+                        SendCustom(other, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, notice);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 303/1 (x, y): a member with the right to take buildings down takes down one of its
+        /// alliance's; every member in the game hears of it on 403/4 (x, y). The armies that stood
+        /// in it stay on the tile.
+        /// </summary>
+        private void DestroyForAlliance(GameSession session, ServerAlliance own, int x, int y)
+        {
+            lock (mLock)
+            {
+                ServerAllianceBuild build = OwnBuild(own, x, y);
+                if (build == null || (PropInt(session.Role, "GuildRight") & RIGHT_DESTROY) == 0)
+                {
+                    Console.WriteLine("GameServer: taking down the alliance building at " + x + "," + y + " refused");
+                    return;
+                }
+                own.Builds.Remove(build);
+                VarStore notice = VarStore.CreateVarStore();
+                notice.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG.SC_SUB_MSG_DESTORY_FORT);
+                notice.AddInt(x);
+                notice.AddInt(y);
                 foreach (ServerRole member in own.Members)
                 {
                     foreach (GameSession other in SessionsOf(member))

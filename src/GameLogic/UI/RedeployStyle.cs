@@ -520,6 +520,9 @@ namespace Civilization.GameLogic.UI
 									case RedeployButtonStyle.FortDetail:
 											CreateButton((RedeployButtonStyle)itemList[i], mParent.OnClickFortInfo);
 											break;
+									case RedeployButtonStyle.Fort:
+											CreateButton((RedeployButtonStyle)itemList[i], mParent.OnClickAllianceFort);
+											break;
 									case RedeployButtonStyle.Delete:
 											CreateButton((RedeployButtonStyle)itemList[i], mParent.OnClickDelete);
 											break;

@@ -23,6 +23,9 @@ namespace Civilization.Tests.Alliance
         private const string Menu = "UICamera/RedeployPanel(Clone)/UI/SubGo/btns";
         private const string List = "UICamera/AllianceBuildPanel(Clone)";
         private const string Detail = "UICamera/AllianceBuildUPanel(Clone)";
+        private const string Fort = "UICamera/AllianceFortMain(Clone)";
+        private const string Log = "UICamera/AllianceBuildLogPanel(Clone)";
+        private const string Entrance = "UICamera/AllianceFortEntrancePanel(Clone)";
         private readonly RunningGame game;
 
         public AllianceBuildTests(RunningGame game)
@@ -83,13 +86,31 @@ namespace Civilization.Tests.Alliance
             Assert.Same(alliance, build.Alliance);
             Assert.False(AllianceHomeTests.Open(List) || AllianceHomeTests.Open(Detail));
 
-            // The map shows the fort as the alliance's, and its menu offers its details.
+            // The map shows the fort as the alliance's; its details hold its log, the building of it.
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y) != null, 100));
             Assert.Equal("Masons", WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y).AllianceName);
             WorldMapManager.Instance.OnWorldMapGotoPos(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
             game.Frames(10);
             MenuButton(game, tile, 18);
-            API.UIService.CloseAllNormalUI();
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Fort), 60), game.Tree("UICamera"));
+            game.Click(Fort + "/BtnLog");
+            Assert.True(game.FramesUntil(() => game.Tree(Log).Contains("AllianceFortInfoPanel6"), 100), game.Tree("UICamera"));
+            game.Click(Log + "/UIFrame/btnClose");
+            game.Click(Fort + "/UIFrame/btnClose");
+            Assert.False(AllianceHomeTests.Open(Fort) || AllianceHomeTests.Open(Log));
+
+            // The fort's own view, titled with its name, and back to the HUD.
+            MenuButton(game, tile, 7);
+            Assert.True(game.FramesUntil(() => game.Tree(Entrance + "/Frame").Contains("AllianceBuild121\""), 60), game.Tree("UICamera"));
+            game.Click(Entrance + "/UI/btnClose");
+            Assert.True(game.FramesUntil(() => !AllianceHomeTests.Open(Entrance) && AllianceHomeTests.Open("UICamera/MainPanel(Clone)"), 60), game.Tree("UICamera"));
+
+            // Taken down from its menu.
+            MenuButton(game, tile, 21);
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(AllianceHomeTests.Message + "/hideNode/Bg/Yes"), 60), game.Tree("UICamera"));
+            game.Click(AllianceHomeTests.Message + "/hideNode/Bg/Yes");
+            Assert.True(game.FramesUntil(() => game.Server.World.AllianceBuildAt(tile.x, tile.y) == null, 100));
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y) == null, 100));
             AllianceHomeTests.Dismiss(game);
         }
     }
