@@ -113,5 +113,49 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y) == null, 100));
             AllianceHomeTests.Dismiss(game);
         }
+
+        private static VarStore Build(int type, int x, int y)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(0);
+            args.AddWideStr("Outpost");
+            args.AddInt(type);
+            args.AddInt(x);
+            args.AddInt(y);
+            return args;
+        }
+
+        /// <summary>
+        /// A member without the right to build or take down puts up or takes down nothing; nor
+        /// does the leader on a block a city takes or with a type out of the alliance band.
+        /// </summary>
+        [Fact]
+        public void NoBuildingGoesUpWithoutTheRightOrOnATakenBlock()
+        {
+            WorldSceneTests.ToWorld(game);
+            using (OtherPlayer member = new OtherPlayer(game.Server, "build-member", "BuildMember"))
+            {
+                AllianceHomeTests.FoundWith(game, "Quarry", member);
+                ServerWorld world = game.Server.World;
+                IntVector2 tile = FreeBlock(game, -9);
+                member.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, tile.x, tile.y));
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, API.Role.MainCityPos.x + 1, API.Role.MainCityPos.y));
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(150, tile.x, tile.y));
+                game.Frames(20);
+                Assert.Empty(world.AllianceBuilds());
+
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, tile.x, tile.y));
+                Assert.True(game.FramesUntil(() => world.AllianceBuildAt(tile.x, tile.y) != null, 100));
+                VarStore down = VarStore.CreateVarStore();
+                down.AddInt(1);
+                down.AddInt(tile.x);
+                down.AddInt(tile.y);
+                member.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, down);
+                game.Frames(20);
+                Assert.NotNull(world.AllianceBuildAt(tile.x, tile.y));
+                AllianceHomeTests.Dismiss(game);
+                Assert.Empty(world.AllianceBuilds());
+            }
+        }
     }
 }
