@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the alliances' buildings and forts on the world map (message
-// 303, answered on 403) and what stands in them (message 119, answered on 216).
+// 303, answered on 403), what stands in them (message 119, answered on 216) and the list of
+// them as the alliance's cities (301/40).
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -159,6 +160,31 @@ namespace GameServerStandIn
                         SendCustom(other, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, notice);
                 }
             }
+        }
+
+        /// <summary>
+        /// 301/40: the alliance's cities, its buildings on the map; 401/52, their count, then each
+        /// one's id (its place in the list), name, type, x, y and level.
+        /// </summary>
+        private bool OnAllianceCities(GameSession session, ServerAlliance own, VarStore args)
+        {
+            if (args.GetInt(0) != (int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_GUILD_CITY_INFO)
+                return false;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt((int)AllianceService.SC_SUB_MSG.SC_GUILD_REQUEST_GUILD_CITY_INFO);
+            List<ServerAllianceBuild> builds = own == null ? new List<ServerAllianceBuild>() : new List<ServerAllianceBuild>(own.Builds);
+            answer.AddInt(builds.Count);
+            for (int i = 0; i < builds.Count; i++)
+            {
+                answer.AddInt(i + 1);
+                answer.AddWideStr(builds[i].Name);
+                answer.AddInt(builds[i].Type);
+                answer.AddInt(builds[i].X);
+                answer.AddInt(builds[i].Y);
+                answer.AddInt(builds[i].Level);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
+            return true;
         }
 
         /// <summary>The building of the role's own alliance on x, y, or null.</summary>

@@ -24,6 +24,7 @@ namespace Civilization.Tests.Alliance
         private const string List = "UICamera/AllianceBuildPanel(Clone)";
         private const string Detail = "UICamera/AllianceBuildUPanel(Clone)";
         private const string Fort = "UICamera/AllianceFortMain(Clone)";
+        private const string Cities = "UICamera/AllianceCityPanel(Clone)";
         private const string Log = "UICamera/AllianceBuildLogPanel(Clone)";
         private const string Entrance = "UICamera/AllianceFortEntrancePanel(Clone)";
         private readonly RunningGame game;
@@ -104,6 +105,15 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => game.Tree(Entrance + "/Frame").Contains("AllianceBuild121\""), 60), game.Tree("UICamera"));
             game.Click(Entrance + "/UI/btnClose");
             Assert.True(game.FramesUntil(() => !AllianceHomeTests.Open(Entrance) && AllianceHomeTests.Open("UICamera/MainPanel(Clone)"), 60), game.Tree("UICamera"));
+
+            // The alliance's cities, from its home, list the fort.
+            Social.Hud.Click(game, AllianceHomeTests.Button);
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(AllianceHomeTests.Home) && API.UIService.Get<AlliancePanelService>().CityList.Count == 1, 100), game.Tree("UICamera"));
+            AllianceHomeTests.OpenFromHome(game, "BtnDomain");
+            Assert.True(game.FramesUntil(() => game.Tree(Cities + "/CityList/Scroll").Contains("AllianceBuild121"), 100), game.Tree("UICamera"));
+            game.Click(Cities + "/UIFrame/btnClose");
+            game.Click(AllianceHomeTests.Home + "/UIFrame/btnClose");
+            Assert.False(AllianceHomeTests.Open(Cities) || AllianceHomeTests.Open(AllianceHomeTests.Home));
 
             // Taken down from its menu.
             MenuButton(game, tile, 21);
