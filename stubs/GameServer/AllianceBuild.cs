@@ -24,6 +24,8 @@ namespace GameServerStandIn
         public int Level;
         // The fort's log (AllianceFortMain): the type (Fort_Log_TYPE), the time and the '|'-joined arguments.
         public readonly List<Tuple<int, long, string>> Log = new List<Tuple<int, long, string>>();
+        // What the members have carried into it, by resource kind (ResType).
+        public readonly Dictionary<int, long> Held = new Dictionary<int, long>();
     }
 
     public partial class ServerAlliance
@@ -44,6 +46,10 @@ namespace GameServerStandIn
         private const int ALLIANCE_BUILD_VALUE = 100;
         // The armies a building takes in at most (the table's MaxBuildArmy of the fort).
         private const int ALLIANCE_BUILD_ARMIES = 5;
+        // What a building holds at most of each kind, and the kinds it holds: crop, wood, metal,
+        // stone, then the reserve infantry, cavalry and archers (ResType).
+        private const long ALLIANCE_BUILD_STORE = 100000;
+        private static readonly int[] ALLIANCE_BUILD_KINDS = { 1, 2, 3, 4, 101, 102, 103 };
 
         private void ServeAllianceBuild()
         {
@@ -196,7 +202,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 119 (sub-command, x, y) on a building of the role's alliance: 4 the armies garrisoned in
-        /// it (216/1), 5 what it holds (216/2, nothing yet), 7 its log (216/6).
+        /// it (216/1), 5 what it holds and at most of each kind (216/2), 7 its log (216/6).
         /// </summary>
         private void OnFortUnion(GameSession session, VarStore args)
         {
@@ -215,7 +221,15 @@ namespace GameServerStandIn
                     break;
                 case (int)AllianceFortMainPanelService.CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_RES:
                     answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG_UNION.SC_SUB_MSG_QUERY_RES);
-                    answer.AddInt(0);
+                    answer.AddInt(ALLIANCE_BUILD_KINDS.Length);
+                    foreach (int kind in ALLIANCE_BUILD_KINDS)
+                    {
+                        long held;
+                        build.Held.TryGetValue(kind, out held);
+                        answer.AddInt(kind);
+                        answer.AddInt64(held);
+                        answer.AddInt64(ALLIANCE_BUILD_STORE);
+                    }
                     break;
                 case (int)AllianceFortMainPanelService.CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_LOG_REC:
                     answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG_UNION.SC_SUB_MSG_QUERY_LOG_REC);
@@ -232,6 +246,31 @@ namespace GameServerStandIn
                     return;
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_UNION, answer);
+        }
+
+        /// <summary>
+        /// A transport of a member that ends on a building of its alliance leaves its cargo there,
+        /// as much as the building has room for, and the building's log tells of it.
+        /// </summary>
+        private void StoreInAllianceBuild(ServerMarch march)
+        {
+            ServerAllianceBuild build = OwnBuild(AllianceOf(march.Owner), march.To[0], march.To[1]);
+            if (build == null)
+                return;
+            for (int i = 0; i + 1 < march.Cargo.Count; i += 2)
+            {
+                int kind = (int)march.Cargo[i];
+                long held;
+                build.Held.TryGetValue(kind, out held);
+                build.Held[kind] = Math.Min(ALLIANCE_BUILD_STORE, held + march.Cargo[i + 1]);
+            }
+            List<string> carried = new List<string> { march.Owner.Name };
+            foreach (int kind in ALLIANCE_BUILD_KINDS)
+            {
+                int at = march.Cargo.IndexOf(kind);
+                carried.Add(at >= 0 && at % 2 == 0 ? march.Cargo[at + 1].ToString() : "0");
+            }
+            build.Log.Add(Tuple.Create((int)Fort_Log_TYPE.FORT_LOG_TYPE_CARRIAGE, Now(), string.Join("|", carried)));
         }
 
         /// <summary>The armies garrisoned on the building's tile, as the members' army_pos_rec holds them.</summary>

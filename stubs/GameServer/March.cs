@@ -180,7 +180,10 @@ namespace GameServerStandIn
             if (march.Sub != MARCH_SUB_OUT)
                 SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_IDLE);
             else if (march.Type == (int)MarchType.PURPOSE_TYPE_ALLIANCETRANSPORT)
+            {
+                StoreInAllianceBuild(march);
                 Return(march);
+            }
             else if (target != null)
                 Fight(march, target);
             else

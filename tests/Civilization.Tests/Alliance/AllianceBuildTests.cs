@@ -5,6 +5,7 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
+using Civilization.Tests.March;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using Civilization.Tests.World;
@@ -25,6 +26,7 @@ namespace Civilization.Tests.Alliance
         private const string Detail = "UICamera/AllianceBuildUPanel(Clone)";
         private const string Fort = "UICamera/AllianceFortMain(Clone)";
         private const string Cities = "UICamera/AllianceCityPanel(Clone)";
+        private const string Transport = "UICamera/AllianceTransportPanel(Clone)";
         private const string Log = "UICamera/AllianceBuildLogPanel(Clone)";
         private const string Entrance = "UICamera/AllianceFortEntrancePanel(Clone)";
         private readonly RunningGame game;
@@ -166,6 +168,44 @@ namespace Civilization.Tests.Alliance
                 AllianceHomeTests.Dismiss(game);
                 Assert.Empty(world.AllianceBuilds());
             }
+        }
+
+        /// <summary>
+        /// The fort's transport button sends an army with what the role chose to carry: the fort
+        /// holds it and its log tells of it.
+        /// </summary>
+        [Fact]
+        public void AMemberCarriesCropIntoTheFort()
+        {
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerWorld world = game.Server.World;
+            AllianceHomeTests.FoundWith(game, "Carters", null);
+            IntVector2 tile = FreeBlock(game, 9);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, tile.x, tile.y));
+            Assert.True(game.FramesUntil(() => world.AllianceBuildAt(tile.x, tile.y) != null, 100));
+            WorldMapManager.Instance.QueryRangInfo(tile.x, tile.y, true);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y)?.Level == 1, 200));
+
+            MenuButton(game, tile, 4);
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Transport + "/BtnSure"), 100), game.Tree("UICamera"));
+            game.Frames(10);
+            game.Run("type " + Transport + "/Res/1/InputField 100");
+            game.Click(Transport + "/BtnSure");
+            Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);
+            Assert.Equal(new System.Collections.Generic.List<long> { 1, 100 }, world.Marches.Find(m => m.Army == army).Cargo);
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
+            ServerAllianceBuild fort = world.AllianceBuildAt(tile.x, tile.y);
+            Assert.Equal(100, fort.Held[1]);
+
+            MenuButton(game, tile, 18);
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Fort + "/BtnLog"), 100), game.Tree("UICamera"));
+            game.Click(Fort + "/BtnLog");
+            Assert.True(game.FramesUntil(() => game.Tree(Log).Contains("AllianceFortInfoPanel2"), 100), game.Tree("UICamera"));
+            game.Click(Log + "/UIFrame/btnClose");
+            game.Click(Fort + "/UIFrame/btnClose");
+            AllianceHomeTests.Dismiss(game);
         }
     }
 }
