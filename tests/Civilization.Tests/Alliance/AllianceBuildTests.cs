@@ -206,6 +206,7 @@ namespace Civilization.Tests.Alliance
             game.Click(Log + "/UIFrame/btnClose");
             game.Click(Fort + "/UIFrame/btnClose");
             AllianceHomeTests.Dismiss(game);
+            Army.FortGarrisonTests.Disband(game, army);
         }
     }
 }

@@ -4,6 +4,7 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
 using Civilization.Tests.Alliance;
 using Civilization.Tests.March;
 using Civilization.Tests.Support;
@@ -71,6 +72,20 @@ namespace Civilization.Tests.Army
             Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
             Assert.Empty(world.Garrison(world.AllianceBuildAt(tile.x, tile.y)));
             AllianceHomeTests.Dismiss(game);
+            Disband(game, army);
+        }
+
+        /// <summary>The army formed for the test is dissolved again, its hero free for the next test.</summary>
+        internal static void Disband(RunningGame game, ServerViewObj army)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_REMOVE);
+            args.AddString(game.Server.World.CityOf(MarchTests.Role(game)).Uid);
+            args.AddString(army.GetString("UniqueID"));
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, args);
+            ServerArmies armies = game.Server.World.ArmiesOf(MarchTests.Role(game));
+            Assert.True(game.FramesUntil(() => army.GetString("ChiefUID").Length == 0
+                && API.DataService.Get<ArmyInfoService>().GetHasGeneralCount() == armies.Formed, 60));
         }
     }
 }
