@@ -39,6 +39,13 @@ namespace GameServerStandIn
         private const int RIGHT_BUILD = 1 << 3;
         // The right to take them down (EAllianceRight.GUILD_AUZ_DESTORY_GUILD_BUILD).
         private const int RIGHT_DESTROY = 1 << 5;
+        // The right to manage them, raising their level (EAllianceRight.GUILD_AUZ_MANAGE_GUILD_BUILD).
+        private const int RIGHT_MANAGE = 1 << 4;
+        // The top level of a building, and what a level costs out of its holdings (crop), as the
+        // GuidBuildLevelConf table has them.
+        private const int ALLIANCE_BUILD_TOP_LEVEL = 2;
+        private const int ALLIANCE_BUILD_UPGRADE_KIND = 1;
+        private const long ALLIANCE_BUILD_UPGRADE_COST = 100;
         // The alliance buildings' band of city types (CityType.CONF_CITY_TYPE_MIN to _ALLIANCE_MAX).
         private const int ALLIANCE_BUILD_FIRST = 101;
         private const int ALLIANCE_BUILD_LAST = 147;
@@ -86,17 +93,14 @@ namespace GameServerStandIn
                 case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_DISTORY_FORT:
                     DestroyForAlliance(session, own, args.GetInt(1), args.GetInt(2));
                     break;
+                case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_FORT_LEVEL_UP:
+                    UpgradeForAlliance(session, own, args.GetInt(1), args.GetInt(2));
+                    break;
                 case (int)AllianceFortMainPanelService.CS_SUB_MSG.CS_SUB_MSG_FORT_LEVEL_INFO:
                     {
                         ServerAllianceBuild build = OwnBuild(own, args.GetInt(1), args.GetInt(2));
-                        if (build == null)
-                            break;
-                        VarStore answer = VarStore.CreateVarStore();
-                        answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG.SC_SUB_MSG_FORT_LEVEL_INFO);
-                        answer.AddInt64(0);
-                        answer.AddInt(build.Level);
-                        answer.AddInt(build.Type);
-                        SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, answer);
+                        if (build != null)
+                            SendLevelInfo(session, build);
                     }
                     break;
                 default:
@@ -191,6 +195,42 @@ namespace GameServerStandIn
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, answer);
             return true;
+        }
+
+        /// <summary>403/6: the building's upgrade end (none: upgrades finish at once), level and type.</summary>
+        private static void SendLevelInfo(GameSession session, ServerAllianceBuild build)
+        {
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt((int)AllianceFortMainPanelService.SC_SUB_MSG.SC_SUB_MSG_FORT_LEVEL_INFO);
+            answer.AddInt64(0);
+            answer.AddInt(build.Level);
+            answer.AddInt(build.Type);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, answer);
+        }
+
+        /// <summary>
+        /// 303/5 (x, y): a member with the right to manage buildings raises one of its alliance's
+        /// a level, below the top one, paying what the level costs (the GuidBuildLevelConf table's
+        /// ConsTab) out of what the building holds; answered by its level (403/6).
+        /// </summary>
+        private void UpgradeForAlliance(GameSession session, ServerAlliance own, int x, int y)
+        {
+            lock (mLock)
+            {
+                ServerAllianceBuild build = OwnBuild(own, x, y);
+                long held = 0;
+                if (build != null)
+                    build.Held.TryGetValue(ALLIANCE_BUILD_UPGRADE_KIND, out held);
+                if (build == null || (PropInt(session.Role, "GuildRight") & RIGHT_MANAGE) == 0 || build.Level >= ALLIANCE_BUILD_TOP_LEVEL
+                    || held < ALLIANCE_BUILD_UPGRADE_COST)
+                {
+                    Console.WriteLine("GameServer: upgrade of the alliance building at " + x + "," + y + " refused");
+                    return;
+                }
+                build.Held[ALLIANCE_BUILD_UPGRADE_KIND] = held - ALLIANCE_BUILD_UPGRADE_COST;
+                build.Level++;
+                SendLevelInfo(session, build);
+            }
         }
 
         /// <summary>The building of the role's own alliance on x, y, or null.</summary>

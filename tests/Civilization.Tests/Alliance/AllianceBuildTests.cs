@@ -172,10 +172,11 @@ namespace Civilization.Tests.Alliance
 
         /// <summary>
         /// The fort's transport button sends an army with what the role chose to carry: the fort
-        /// holds it and its log tells of it.
+        /// holds it and its log tells of it, and it pays for the fort's next level, which nothing
+        /// held could not.
         /// </summary>
         [Fact]
-        public void AMemberCarriesCropIntoTheFort()
+        public void AMemberCarriesCropIntoTheFortThatPaysForItsNextLevel()
         {
             ServerViewObj army = MarchTests.ArmyAtHome(game);
             ServerWorld world = game.Server.World;
@@ -185,6 +186,14 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => world.AllianceBuildAt(tile.x, tile.y) != null, 100));
             WorldMapManager.Instance.QueryRangInfo(tile.x, tile.y, true);
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y)?.Level == 1, 200));
+            // Nothing held yet to pay for a level.
+            VarStore upgrade = VarStore.CreateVarStore();
+            upgrade.AddInt(5);
+            upgrade.AddInt(tile.x);
+            upgrade.AddInt(tile.y);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, upgrade);
+            game.Frames(20);
+            Assert.Equal(1, world.AllianceBuildAt(tile.x, tile.y).Level);
 
             MenuButton(game, tile, 4);
             Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
@@ -204,6 +213,13 @@ namespace Civilization.Tests.Alliance
             game.Click(Fort + "/BtnLog");
             Assert.True(game.FramesUntil(() => game.Tree(Log).Contains("AllianceFortInfoPanel2"), 100), game.Tree("UICamera"));
             game.Click(Log + "/UIFrame/btnClose");
+
+            // The crop pays for the fort's next level, from its details' upgrade button.
+            game.Click(Fort + "/BtnUpgrade");
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail + "/CanLevel/UpgradeBtn"), 100), game.Tree("UICamera"));
+            game.Click(Detail + "/CanLevel/UpgradeBtn");
+            Assert.True(game.FramesUntil(() => fort.Level == 2, 100));
+            Assert.Equal(0, fort.Held[1]);
             game.Click(Fort + "/UIFrame/btnClose");
             AllianceHomeTests.Dismiss(game);
             Army.FortGarrisonTests.Disband(game, army);
