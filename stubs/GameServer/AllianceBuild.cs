@@ -112,8 +112,8 @@ namespace GameServerStandIn
         /// <summary>
         /// 303/0 (name, type, x, y): a member with the right to build puts up a building of the
         /// alliance band on a tile whose 3 x 3 block no city, land, personal or alliance building
-        /// takes. Every member in the game hears of it on 403/0 (name, x, y, build value, type);
-        /// a refused one is left unanswered.
+        /// takes. The builder hears of it on 403/0 (name, x, y, build value, type), the other
+        /// members in the map's grids (1200); a refused one is left unanswered.
         /// </summary>
         private void BuildForAlliance(GameSession session, ServerAlliance own, string name, int type, int x, int y)
         {
@@ -136,11 +136,7 @@ namespace GameServerStandIn
                 notice.AddInt(y);
                 notice.AddInt(ALLIANCE_BUILD_VALUE);
                 notice.AddInt(type);
-                foreach (ServerRole member in own.Members)
-                {
-                    foreach (GameSession other in SessionsOf(member))
-                        SendCustom(other, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, notice);
-                }
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, notice);
             }
         }
 

@@ -305,19 +305,20 @@ namespace GameServerStandIn
         /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
         /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
         /// people now and at most, the owner's head. A tile without a city has no owner; a big
-        /// treasure's durability is its own.
+        /// treasure's durability is its own; an alliance building's owner is its builder.
         /// </summary>
         private void SendGridInfo(GameSession session, int x, int y)
         {
             WorldCity city = WorldCities().Find(c => c.X == x && c.Y == y);
+            ServerAllianceBuild build = AllianceBuildAt(x, y);
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
-            answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
-            answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : string.Empty);
+            answer.AddWideStr(city != null ? city.Owner.Name : build != null ? build.Builder.Name : string.Empty);
+            answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : build != null ? build.Alliance.Name : string.Empty);
             CityWarState war = CityWar(x, y);
             WorldTreasure treasure = Treasures.Find(t => t.X == x && t.Y == y);
-            answer.AddInt(city != null ? war.Durability : treasure != null ? treasure.Durability : 0);
-            answer.AddInt(city != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
+            answer.AddInt(city != null ? war.Durability : treasure != null ? treasure.Durability : build != null ? ALLIANCE_BUILD_VALUE : 0);
+            answer.AddInt(city != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : build != null ? ALLIANCE_BUILD_VALUE : 0);
             answer.AddInt64(city != null ? war.ShieldEnd : 0);
             answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);

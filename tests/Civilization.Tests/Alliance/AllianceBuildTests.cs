@@ -57,6 +57,22 @@ namespace Civilization.Tests.Alliance
             return true;
         }
 
+        /// <summary>
+        /// The role's alliance puts up a fort on a free block dy rows from the main city, with the
+        /// map moved there as the role looks at the place; the map shows it once built.
+        /// </summary>
+        internal static IntVector2 FortAt(RunningGame game, int dy)
+        {
+            IntVector2 tile = FreeBlock(game, dy);
+            WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)tile.x, (ushort)tile.y) != null, 200));
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, tile.x, tile.y));
+            Assert.True(game.FramesUntil(() => game.Server.World.AllianceBuildAt(tile.x, tile.y) != null, 100));
+            WorldMapManager.Instance.QueryRangInfo(tile.x, tile.y, true);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y)?.Level == 1, 200));
+            return tile;
+        }
+
         /// <summary>Taps the tile and clicks the menu's button of the style, once it shows.</summary>
         internal static void MenuButton(RunningGame game, IntVector2 tile, int style)
         {
@@ -126,7 +142,7 @@ namespace Civilization.Tests.Alliance
             AllianceHomeTests.Dismiss(game);
         }
 
-        private static VarStore Build(int type, int x, int y)
+        internal static VarStore Build(int type, int x, int y)
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(0);
@@ -150,6 +166,8 @@ namespace Civilization.Tests.Alliance
                 AllianceHomeTests.FoundWith(game, "Quarry", member);
                 ServerWorld world = game.Server.World;
                 IntVector2 tile = FreeBlock(game, -9);
+                WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
+                Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)tile.x, (ushort)tile.y) != null, 200));
                 member.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, tile.x, tile.y));
                 Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, API.Role.MainCityPos.x + 1, API.Role.MainCityPos.y));
                 Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(150, tile.x, tile.y));
@@ -181,11 +199,7 @@ namespace Civilization.Tests.Alliance
             ServerViewObj army = MarchTests.ArmyAtHome(game);
             ServerWorld world = game.Server.World;
             AllianceHomeTests.FoundWith(game, "Carters", null);
-            IntVector2 tile = FreeBlock(game, 9);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, tile.x, tile.y));
-            Assert.True(game.FramesUntil(() => world.AllianceBuildAt(tile.x, tile.y) != null, 100));
-            WorldMapManager.Instance.QueryRangInfo(tile.x, tile.y, true);
-            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y)?.Level == 1, 200));
+            IntVector2 tile = FortAt(game, 9);
             // Nothing held yet to pay for a level.
             VarStore upgrade = VarStore.CreateVarStore();
             upgrade.AddInt(5);

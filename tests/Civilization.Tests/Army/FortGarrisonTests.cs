@@ -35,17 +35,7 @@ namespace Civilization.Tests.Army
             ServerRole role = MarchTests.Role(game);
             ServerWorld world = game.Server.World;
             AllianceHomeTests.FoundWith(game, "Garrison", null);
-            IntVector2 tile = AllianceBuildTests.FreeBlock(game, 6);
-            VarStore build = VarStore.CreateVarStore();
-            build.AddInt(0);
-            build.AddWideStr("Watch");
-            build.AddInt((int)CityType.CONF_CITY_TYPE_FORT);
-            build.AddInt(tile.x);
-            build.AddInt(tile.y);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, build);
-            Assert.True(game.FramesUntil(() => world.AllianceBuildAt(tile.x, tile.y) != null, 100));
-            WorldMapManager.Instance.QueryRangInfo(tile.x, tile.y, true);
-            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y)?.Level == 1, 200));
+            IntVector2 tile = AllianceBuildTests.FortAt(game, 6);
 
             // The fort's garrison button, the army's cell in the chooser and the march button.
             AllianceBuildTests.MenuButton(game, tile, 3);
