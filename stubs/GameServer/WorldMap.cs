@@ -163,7 +163,8 @@ namespace GameServerStandIn
         /// (tile, row, durability %), the cities, barbarian camps and famous cities (whose index is
         /// their holder's among the alliances) as buildings (tile, player index, type, level,
         /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
-        /// personal buildings (tile, player index, type, level, durability %) and the singularity
+        /// personal buildings (tile, player index, type, level, durability %), the alliance buildings
+        /// (AddAllianceBuilding) and the singularity
         /// sites (tile, kind, level, armies now and at most, study done, study end).
         /// </summary>
         private void SendGrids(GameSession session, int x, int y, int w, int h)
@@ -175,9 +176,11 @@ namespace GameServerStandIn
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
             List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
             List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
+            List<ServerAllianceBuild> allianceBuilds = AllianceBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
             List<ServerRole> players = new List<ServerRole>();
             List<string> alliances = new List<string>();
-            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner)))
+            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner))
+                .Concat(allianceBuilds.ConvertAll(b => b.Builder)))
             {
                 if (!players.Contains(owner))
                     players.Add(owner);
@@ -205,7 +208,7 @@ namespace GameServerStandIn
             List<BarbarianCamp> camps = BarbarianCampsIn(left, top, right, bottom);
             answer.AddInt(cities.Count + camps.Count + famous.Count);
             answer.AddInt(builds.Count);
-            answer.AddInt(0);
+            answer.AddInt(allianceBuilds.Count);
             List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
             answer.AddInt(sites.Count);
             foreach (ServerRole player in players)
@@ -266,6 +269,8 @@ namespace GameServerStandIn
                 answer.AddInt(build.Level);
                 answer.AddInt(100);
             }
+            foreach (ServerAllianceBuild build in allianceBuilds)
+                AddAllianceBuilding(answer, build, alliances);
             foreach (WorldSingularity site in sites)
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)site.X, (ushort)site.Y));
@@ -315,20 +320,22 @@ namespace GameServerStandIn
         /// leaving count and time, marshal end and cooldown, added defence (float), the time of the
         /// data, the actions the tile permits (a bit a tile state), the packed tile, treasure
         /// people now and at most, the owner's head. A tile without a city has no owner; a big
-        /// treasure's durability is its own; a famous city's holder stands as its alliance.
+        /// treasure's durability is its own; a famous city's holder stands as its alliance; an alliance
+        /// building's owner is its builder.
         /// </summary>
         private void SendGridInfo(GameSession session, int x, int y)
         {
             WorldCity city = WorldCities().Find(c => c.X == x && c.Y == y);
+            ServerAllianceBuild build = AllianceBuildAt(x, y);
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(WorldSceneService.SC_SUB_MSG_GRID_INFO);
-            answer.AddWideStr(city != null ? city.Owner.Name : string.Empty);
             FamousCity famous = FamousCityAt(x, y);
-            answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : famous != null ? famous.Holder : string.Empty);
+            answer.AddWideStr(city != null ? city.Owner.Name : build != null ? build.Builder.Name : string.Empty);
+            answer.AddWideStr(city != null ? PropString(city.Owner, "GuildName") : famous != null ? famous.Holder : build != null ? build.Alliance.Name : string.Empty);
             CityWarState war = CityWar(x, y);
             WorldTreasure treasure = Treasures.Find(t => t.X == x && t.Y == y);
-            answer.AddInt(city != null || famous != null ? war.Durability : treasure != null ? treasure.Durability : 0);
-            answer.AddInt(city != null || famous != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : 0);
+            answer.AddInt(city != null || famous != null ? war.Durability : treasure != null ? treasure.Durability : build != null ? ALLIANCE_BUILD_VALUE : 0);
+            answer.AddInt(city != null || famous != null ? CITY_DURABILITY : treasure != null ? TREASURE_DURABILITY : build != null ? ALLIANCE_BUILD_VALUE : 0);
             answer.AddInt64(city != null ? war.ShieldEnd : 0);
             answer.AddInt64(city != null ? war.ShieldCooldownEnd : 0);
             answer.AddInt(0);
