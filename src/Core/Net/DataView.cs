@@ -61,11 +61,13 @@ namespace Civilization.Core.Net
         }
 
         /// <summary>
-        /// Reads every object of the view as it stands now and tells CREATE.
+        /// Reads every object of the view as it stands now, tells each as added, then CREATE.
         /// </summary>
         public void QueryData()
         {
             ReadAll();
+            foreach (KeyValuePair<int, T> pair in new List<KeyValuePair<int, T>>(Data))
+                SendCallFunc(ViewMode.ADDVIEWOBJ, pair.Value, pair.Key);
             SendCallFunc(ViewMode.CREATE, default(T), -1);
         }
 

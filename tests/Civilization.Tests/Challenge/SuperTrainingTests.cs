@@ -107,9 +107,6 @@ namespace Civilization.Tests.Challenge
                 int items = heroes.Amount(ServerWorld.SUPER_TRAIN_ITEM);
                 int level = hero.GetInt("Level");
                 Assert.True(level < ServerWorld.HERO_LEVEL_CAP);
-                // The player looks into the bag, where the item shows.
-                Civilization.Tests.Heroes.BagTests.OpenBag(game, 4, ServerWorld.SUPER_TRAIN_ITEM);
-                Civilization.Tests.Heroes.BagTests.CloseBag(game);
 
                 OpenSuperTraining();
                 Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("STrainGeneralPanel(Clone)"), 60), game.Tree("UICamera"));

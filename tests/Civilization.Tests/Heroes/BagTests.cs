@@ -98,6 +98,26 @@ namespace Civilization.Tests.Heroes
             return tree.Substring(amount, tree.IndexOf('"', amount) - amount);
         }
 
+        /// <summary>
+        /// From a fresh entry, with the bag never opened, the item service counts what the
+        /// material view holds, and an item added in play (the GM tools' additem).
+        /// </summary>
+        [Fact]
+        public void ItemsAreCountedWithoutOpeningTheBag()
+        {
+            mGame.AtLogin();
+            mGame.InGame();
+            ServerHeroes held = Held(mGame);
+            int amount = held.Amount("Exp1001");
+            Assert.True(amount > 0);
+            MaterialInfoService items = API.DataService.Get<MaterialInfoService>();
+            Assert.True(mGame.FramesUntil(() => items.GetMaterialCardCount("Exp1001") == amount, 200));
+            VarStore args = VarStore.CreateVarStore();
+            args.AddWideStr("additem Exp1001 2");
+            Civilization.Core.Helpers.Helper.Net.SendCustom(Civilization.Core.Helpers.NetHelper.CLIENT_CUSTOMMSG_GM, args);
+            Assert.True(mGame.FramesUntil(() => items.GetMaterialCardCount("Exp1001") == amount + 2, 60));
+        }
+
         [Fact]
         public void BagShowsTheItemsAndTenFragmentsUsedMakeTheirHero()
         {
