@@ -124,13 +124,10 @@ public abstract class UITweener : MonoBehaviour
             Sample(mFactor, true);
             enabled = false;
 
-            // Callbacks set during the run (for example by a callback that starts the next tween)
-            // are kept for the next run; the ones that ran are kept as well.
-            List<EventDelegate> finished = onFinished;
-            onFinished = new List<EventDelegate>();
+            // The ones that ran are kept for the next run, with those added meanwhile, unless a
+            // callback starts the next run itself (Begin, SetOnFinished), which drops them.
+            List<EventDelegate> finished = new List<EventDelegate>(onFinished);
             for (int i = 0; i < finished.Count; ++i) finished[i].Execute();
-            finished.AddRange(onFinished);
-            onFinished = finished;
         }
         else
         {
