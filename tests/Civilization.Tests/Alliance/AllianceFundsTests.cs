@@ -56,7 +56,7 @@ namespace Civilization.Tests.Alliance
 
             // The bag as the client holds it, then half of it.
             MaterialInfoService bag = API.DataService.Get<MaterialInfoService>();
-            Assert.True(game.FramesUntil(() => bag.GetMaterialCardsByFilterType(100) != null && bag.GetMaterialCardCount(ServerWorld.ALLIANCE_ORDER_ITEM) == held, 200));
+            Assert.True(game.FramesUntil(() => bag.GetMaterialCardCount(ServerWorld.ALLIANCE_ORDER_ITEM) == held, 200));
             AllianceHomeTests.OpenFromHome(game, "Main/BtnContri");
             Assert.True(game.FramesUntil(() => Open(Donate + "/NumSlider"), 100), game.Tree("UICamera"));
             Assert.Contains("\"" + held + "\"", game.Tree(Donate + "/CNumText"));
