@@ -137,6 +137,10 @@ namespace GameServerStandIn
             return roles;
         }
 
+        /// <summary>
+        /// A list's row: its columns joined by '|'; a text column the role holds empty (an
+        /// alliance left) goes as the number it would have with none, as the client drops empty fields.
+        /// </summary>
         private static string RankRow(ServerRole role, string[] columns)
         {
             StringBuilder row = new StringBuilder();
@@ -147,7 +151,8 @@ namespace GameServerStandIn
                 IVar text;
                 if (columns[i] == "Name")
                     row.Append(role.Name);
-                else if (role.Props.TryGetValue(columns[i], out text) && (text.GetVarType() == VAR_TYPE.VAR_TYPE_STRING || text.GetVarType() == VAR_TYPE.VAR_TYPE_WIDESTR))
+                else if (role.Props.TryGetValue(columns[i], out text) && (text.GetVarType() == VAR_TYPE.VAR_TYPE_STRING || text.GetVarType() == VAR_TYPE.VAR_TYPE_WIDESTR)
+                    && (text.GetVarType() == VAR_TYPE.VAR_TYPE_STRING ? text.GetString() : text.GetWideStr()).Length > 0)
                     row.Append(text.GetVarType() == VAR_TYPE.VAR_TYPE_STRING ? text.GetString() : text.GetWideStr());
                 else
                     row.Append(RankValue(role, columns[i]));
