@@ -1,6 +1,7 @@
-// Stands in for the Unity player's screen and input device: the first scene, frames, and the typed commands tree, click, type, toggle, frames and quit.
+// Stands in for the Unity player's screen and input device: the first scene, frames, and the typed commands tree, click, type, toggle, drag, tap, frames and quit.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -17,6 +18,9 @@ public sealed class PlayerHost
     public bool Stopped { get { return Application.s_QuitRequested; } }
     /// <summary>Frames a frames command still waits for before the next command is read.</summary>
     public int FramesToRun { get; private set; }
+    /// <summary>The frames a tap still waits for: its button goes down after the first (which sees a click just
+    /// sent) and up after the second.</summary>
+    int m_Tap;
 
     /// <summary>The first scene: the UI camera, the event system and the game's start script.
     /// The camera and the event system are the player's screen and input, so they stay when the game loads other scenes.</summary>
@@ -45,6 +49,9 @@ public sealed class PlayerHost
     public void Frame(float dt)
     {
         Engine.Tick(dt);
+        // The frame has seen the last click with the pointer on its object, which it now leaves; a tap's button goes down or up for the next frame.
+        EventSystem.s_PointerOver = null;
+        if (m_Tap > 0) Input.SetMouseButton(0, m_Tap-- == 2);
         if (FramesToRun > 0) FramesToRun--;
     }
 
@@ -63,12 +70,13 @@ public sealed class PlayerHost
                 case "type": TypeInto(TakeWord(ref line), line); break;
                 case "toggle": Toggle(TakeWord(ref line)); break;
                 case "drag": Drag(TakeWord(ref line), TakeWord(ref line)); break;
+                case "tap": Tap(TakeWord(ref line), line); break;
                 case "frames":
                     if (!int.TryParse(line, out var n) || n < 0) { m_Out.WriteLine("frames N: N is a count of frames"); break; }
                     FramesToRun = n;
                     break;
                 case "quit": Quit(); break;
-                default: m_Out.WriteLine("commands: tree [path] | click PATH | type PATH TEXT | toggle PATH | drag PATH TO | frames N | quit"); break;
+                default: m_Out.WriteLine("commands: tree [path] | click PATH | type PATH TEXT | toggle PATH | drag PATH TO | tap X Y | frames N | quit"); break;
             }
         }
         catch (Exception e) { m_Out.WriteLine("error: " + e.Message); }
@@ -185,13 +193,16 @@ public sealed class PlayerHost
         return data;
     }
 
-    /// <summary>A tap as the input module sends it: enter, down, up, click (to the object that took the press), exit.</summary>
+    /// <summary>A tap as the input module sends it: enter, down, up, click (to the object that took the press), exit.
+    /// The mouse button goes down and up over the object, which the next frame sees with the pointer on it.</summary>
     void Click(string path)
     {
         var go = Find(path);
         var data = Pointer(go);
         Input.mousePosition = data.position;
         EventSystem.s_PointerOver = go;
+        Input.SetMouseButton(0, true);
+        Input.SetMouseButton(0, false);
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerEnterHandler);
         var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
         if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
@@ -202,8 +213,22 @@ public sealed class PlayerHost
         var clicked = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
         bool handled = clicked != null && clicked == pressed && ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerClickHandler);
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerExitHandler);
-        EventSystem.s_PointerOver = null;
         m_Out.WriteLine(handled ? "clicked " + PathOf(clicked.transform) : "nothing takes a click at " + path);
+    }
+
+    /// <summary>A tap on the screen at pixel X Y (from its bottom left, as Input.mousePosition), on no UI
+    /// object: the left button is down in the second frame to come and up in the third, where the game reads it.</summary>
+    void Tap(string x, string y)
+    {
+        if (!float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out var px) || !float.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out var py))
+        {
+            m_Out.WriteLine("tap X Y: a point on the screen in pixels");
+            return;
+        }
+        Input.mousePosition = new Vector3(px, py, 0);
+        m_Tap = 2;
+        FramesToRun = 3;
+        m_Out.WriteLine("tapped " + x + " " + y);
     }
 
     /// <summary>A drag as the input module sends it: begin and drag to the object under PATH that

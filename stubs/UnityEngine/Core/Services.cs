@@ -64,13 +64,26 @@ namespace UnityEngine
     /// <summary>No input device is attached: keys, buttons and touches stay released; the Player sends UI events directly.</summary>
     public static class Input
     {
+        static readonly bool[] s_Held = new bool[3];
+        static readonly int[] s_DownFrame = { -1, -1, -1 }, s_UpFrame = { -1, -1, -1 };
+
         public static Vector3 mousePosition { get; internal set; }
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return s_Held[button]; }
+        public static bool GetMouseButtonDown(int button) { return s_DownFrame[button] == Engine.frameCount; }
+        public static bool GetMouseButtonUp(int button) { return s_UpFrame[button] == Engine.frameCount; }
+
+        /// <summary>The player's mouse: a press or a release between frames is seen by the next frame
+        /// (GetMouseButtonDown or GetMouseButtonUp); the button is held from its press to its release.</summary>
+        internal static void SetMouseButton(int button, bool pressed)
+        {
+            if (s_Held[button] == pressed) return;
+            s_Held[button] = pressed;
+            if (pressed) s_DownFrame[button] = Engine.frameCount + 1;
+            else s_UpFrame[button] = Engine.frameCount + 1;
+        }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }

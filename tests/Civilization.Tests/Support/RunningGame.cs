@@ -32,6 +32,9 @@ namespace Civilization.Tests.Support
 
         public PlayerHost Host { get; private set; }
 
+        /// <summary>The one game of the test run, for helpers that tap on it.</summary>
+        public static RunningGame Current { get; private set; }
+
         public GameServer Server { get; private set; }
 
         /// <summary>The UICamera's tree as the start left it.</summary>
@@ -52,6 +55,7 @@ namespace Civilization.Tests.Support
             Console.SetOut(mSyncLog);
             Host = new PlayerHost(mSyncLog);
             Host.CreateFirstScene();
+            Current = this;
             Frames(90);
             BootTree = Tree("UICamera");
         }

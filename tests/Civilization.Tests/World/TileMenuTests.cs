@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Reflection;
+using System.Globalization;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Helpers;
@@ -8,6 +8,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
 namespace Civilization.Tests.World
@@ -27,14 +28,21 @@ namespace Civilization.Tests.World
         }
 
         /// <summary>
-        /// Taps a map tile as the tile map does on a click (its click handler with the tile).
+        /// Taps a map tile as a player does: the Player's tap at the tile's point on the screen,
+        /// through the world camera, which the tile map reads from the mouse, once the view stands
+        /// still.
         /// </summary>
         public static void TapTile(int x, int y)
         {
             TileMap map = WorldMapManager.Instance.TileMap;
-            PropertyInfo handler = typeof(TileMap).GetProperty("SetOnClickTileHandler");
-            TileMap.OnClickTileHandler onClick = (TileMap.OnClickTileHandler)handler.GetGetMethod(true).Invoke(map, null);
-            onClick(WorldMapManager.Instance.GetTileByDataCoord(x, y));
+            Vector3 point = -Vector3.one, last;
+            RunningGame.Current.FramesUntil(() =>
+            {
+                last = point;
+                point = map.GetCamera().WorldToScreenPoint(map.GetWorldPosByData(x, y));
+                return point == last;
+            }, 100);
+            RunningGame.Current.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", point.x, point.y));
         }
 
         /// <summary>
