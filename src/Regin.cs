@@ -168,6 +168,9 @@ public class Regin
                 }
                 Tile tile = Tile.Allocate(tx, dataY);
                 tile.map = map;
+                // The tile's centre in the map's UI space (TileMap.GetUIPosByTileCoord).
+                tile.tileWorldX = tx * TileMap.tileWidth;
+                tile.tileWorldY = ty * TileMap.tileHeight;
                 tile.regin = this;
                 ReadGround(tile);
                 tiles.Add(tile);

@@ -199,7 +199,10 @@ public sealed class PlayerHost
     {
         var go = Find(path);
         var data = Pointer(go);
-        Input.mousePosition = data.position;
+        // The mouse is on the object's point of the screen, through its canvas's camera.
+        var canvas = go.GetComponentInParent<Canvas>();
+        var cam = canvas != null && canvas.rootCanvas.renderMode != RenderMode.ScreenSpaceOverlay ? canvas.rootCanvas.worldCamera : null;
+        Input.mousePosition = RectTransformUtility.WorldToScreenPoint(cam, data.position);
         EventSystem.s_PointerOver = go;
         Input.SetMouseButton(0, true);
         Input.SetMouseButton(0, false);

@@ -67,8 +67,9 @@ namespace Civilization.Tests.World
         }
 
         /// <summary>
-        /// The menu's bookmark button on the main city, a remark typed and confirmed: the server
-        /// holds the bookmark and the HUD's bookmark list lists it.
+        /// The menu's bookmark button on the main city (a click over the city's tile that does not
+        /// tap the tile again), a remark typed and confirmed: the server holds the bookmark and the
+        /// HUD's bookmark list lists it.
         /// </summary>
         [Fact]
         public void ABookmarkSavedFromTheMenuIsHeldByTheServerAndListed()
@@ -82,7 +83,12 @@ namespace Civilization.Tests.World
 
             TapTile(city.X, city.Y);
             Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains("BtnCollect"), 100), game.Tree("UICamera"));
+            // The menu stands over its tile from its first frames; the click on its button there
+            // does not tap the tile again.
+            game.Frames(2);
             game.Run("click " + Menu + "/UI/SubGo/BtnCollect");
+            game.Frames(1);
+            Assert.False(API.UIService.StateRunning<RedeployPanelService>());
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CollectPosSubPanel(Clone)"), 100), game.Tree("UICamera"));
             game.Run("type UICamera/CollectPosSubPanel(Clone)/Notice/InputField home");
             game.Run("click UICamera/CollectPosSubPanel(Clone)/BtnEnsure");
