@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Reflection;
+using System.Globalization;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Helpers;
@@ -8,6 +8,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
 namespace Civilization.Tests.World
@@ -27,14 +28,21 @@ namespace Civilization.Tests.World
         }
 
         /// <summary>
-        /// Taps a map tile as the tile map does on a click (its click handler with the tile).
+        /// Taps a map tile as a player does: the Player's tap at the tile's point on the screen,
+        /// through the world camera, which the tile map reads from the mouse, once the view stands
+        /// still.
         /// </summary>
         public static void TapTile(int x, int y)
         {
             TileMap map = WorldMapManager.Instance.TileMap;
-            PropertyInfo handler = typeof(TileMap).GetProperty("SetOnClickTileHandler");
-            TileMap.OnClickTileHandler onClick = (TileMap.OnClickTileHandler)handler.GetGetMethod(true).Invoke(map, null);
-            onClick(WorldMapManager.Instance.GetTileByDataCoord(x, y));
+            Vector3 point = -Vector3.one, last;
+            RunningGame.Current.FramesUntil(() =>
+            {
+                last = point;
+                point = map.GetCamera().WorldToScreenPoint(map.GetWorldPosByData(x, y));
+                return point == last;
+            }, 100);
+            RunningGame.Current.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", point.x, point.y));
         }
 
         /// <summary>
@@ -59,8 +67,9 @@ namespace Civilization.Tests.World
         }
 
         /// <summary>
-        /// The menu's bookmark button on the main city, a remark typed and confirmed: the server
-        /// holds the bookmark and the HUD's bookmark list lists it.
+        /// The menu's bookmark button on the main city (a click over the city's tile that does not
+        /// tap the tile again), a remark typed and confirmed: the server holds the bookmark and the
+        /// HUD's bookmark list lists it.
         /// </summary>
         [Fact]
         public void ABookmarkSavedFromTheMenuIsHeldByTheServerAndListed()
@@ -74,7 +83,12 @@ namespace Civilization.Tests.World
 
             TapTile(city.X, city.Y);
             Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains("BtnCollect"), 100), game.Tree("UICamera"));
+            // The menu stands over its tile from its first frames; the click on its button there
+            // does not tap the tile again.
+            game.Frames(2);
             game.Run("click " + Menu + "/UI/SubGo/BtnCollect");
+            game.Frames(1);
+            Assert.False(API.UIService.StateRunning<RedeployPanelService>());
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CollectPosSubPanel(Clone)"), 100), game.Tree("UICamera"));
             game.Run("type UICamera/CollectPosSubPanel(Clone)/Notice/InputField home");
             game.Run("click UICamera/CollectPosSubPanel(Clone)/BtnEnsure");
