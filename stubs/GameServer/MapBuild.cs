@@ -95,14 +95,16 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The role takes the tile as its land, as an army that occupies it does; a tile a city
-        /// covers or another land is refused (false).
+        /// The role takes the tile as its land, as an army that occupies it does, or the bridge on
+        /// it (Bridges.cs); a tile a city covers or another land is refused (false).
         /// </summary>
         public bool OccupyTile(ServerRole role, int x, int y)
         {
             lock (mLock)
             {
                 MapBuildEntering(role);
+                if (Bridges.Exists(b => b.X == x && b.Y == y))
+                    return TakeBridge(role, x, y);
                 if (TileOwner(x, y) != null || WorldLands().Exists(l => l.X == x && l.Y == y))
                     return false;
                 VarStore land = VarStore.CreateVarStore();

@@ -35,6 +35,7 @@ namespace GameServerStandIn
             ServeCityMove();
             ServeMapBuild();
             ServeRegions();
+            ServeBridges();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -159,7 +160,7 @@ namespace GameServerStandIn
         /// alliances, lands, towers, treasures, buildings, personal and alliance builds and sites,
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
         /// the asking role's), the lands in the range (tile, player index), the big treasures
-        /// (tile, row, durability %), the cities and barbarian camps as buildings (tile, player index, type, level,
+        /// (tile, row, durability %), the cities, barbarian camps and bridges as buildings (tile, player index, type, level,
         /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
         /// personal buildings (tile, player index, type, level, durability %) and the singularity
         /// sites (tile, kind, level, armies now and at most, study done, study end).
@@ -173,9 +174,11 @@ namespace GameServerStandIn
             List<WorldCity> cities = WorldCities().FindAll(c => c.X >= left && c.X <= right && c.Y >= top && c.Y <= bottom);
             List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
             List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
+            List<WorldBridge> bridges = BridgesIn(left, top, right, bottom);
             List<ServerRole> players = new List<ServerRole>();
             List<string> alliances = new List<string>();
-            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner)))
+            foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner))
+                .Concat(bridges.FindAll(b => b.Owner != null).ConvertAll(b => b.Owner)))
             {
                 if (!players.Contains(owner))
                     players.Add(owner);
@@ -196,7 +199,7 @@ namespace GameServerStandIn
             List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
             answer.AddInt(treasures.Count);
             List<BarbarianCamp> camps = BarbarianCampsIn(left, top, right, bottom);
-            answer.AddInt(cities.Count + camps.Count);
+            answer.AddInt(cities.Count + camps.Count + bridges.Count);
             answer.AddInt(builds.Count);
             answer.AddInt(0);
             List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
@@ -243,6 +246,8 @@ namespace GameServerStandIn
             }
             foreach (BarbarianCamp camp in camps)
                 AddCampBuilding(answer, camp);
+            foreach (WorldBridge bridge in bridges)
+                AddBridgeBuilding(answer, bridge, players.IndexOf(bridge.Owner) + 1);
             foreach (WorldPersonalBuild build in builds)
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));

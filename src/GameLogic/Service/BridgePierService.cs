@@ -53,6 +53,7 @@ namespace Civilization.GameLogic.Service
             {
                 //注册接收到的消息回调。
                 API.Recived.RegistCustomCallback(CMD_OPERATE_BRIDGE_PIER, OnReciveBridgePier);
+                QueryLink();
                 return true;
             }
             return false;
@@ -118,9 +119,11 @@ namespace Civilization.GameLogic.Service
             //更新连接。
             if (subMsg == SC_SUB_MSG_UPDATE_LINK)
             {
-                // Only the single-link update is handled here. A link-list reply with sub-message
-                // 0 gets no handling and is dropped.
                 OnReciveChange(ref p, args);
+            }
+            else if (subMsg == SC_SUB_MSG_QUERY_LINKS)
+            {
+                OnReciveBridgeConnect(ref p, args);
             }
         }
 

@@ -658,13 +658,14 @@ namespace Civilization.GameLogic.Scene.World
         }
 
         /// <summary>
-        /// A smooth area can be passed by marches; a blocked one cannot.
+        /// Cuts the area for marches (true) or opens it (false), as the region and bridge services
+        /// call it: SetAreaSmooth(false) for the areas the player may pass.
         /// </summary>
         public void SetAreaSmooth(ushort areaIndex, bool smooth)
         {
             if (TileMap != null)
             {
-                TileMap.SetAreaBlock(areaIndex, !smooth);
+                TileMap.SetAreaBlock(areaIndex, smooth);
             }
         }
 
