@@ -96,7 +96,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// The role takes the tile as its land, as an army that occupies it does, or the bridge on
-        /// it (Bridges.cs); a tile a city covers or another land is refused (false).
+        /// it (Bridges.cs), or digs the big treasure there (TreasureDig.cs); a tile a city covers
+        /// or another land is refused (false).
         /// </summary>
         public bool OccupyTile(ServerRole role, int x, int y)
         {
@@ -105,6 +106,8 @@ namespace GameServerStandIn
                 MapBuildEntering(role);
                 if (Bridges.Exists(b => b.X == x && b.Y == y))
                     return TakeBridge(role, x, y);
+                if (Treasures.Exists(t => t.X == x && t.Y == y))
+                    return DigTreasure(role, x, y);
                 if (TileOwner(x, y) != null || WorldLands().Exists(l => l.X == x && l.Y == y))
                     return false;
                 VarStore land = VarStore.CreateVarStore();
