@@ -36,6 +36,7 @@ namespace GameServerStandIn
             ServeMapBuild();
             ServeRegions();
             ServeBridges();
+            ServeCatapult();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.

@@ -136,16 +136,16 @@ namespace Civilization.GameLogic.UI
 
         /// <summary>
         /// Reply layout: x, y, error code, end time (int64), alliance order count, throw-tone
-        /// building level, at indexes 0 to 5 in that order.
+        /// building level, at indexes 2 to 7 in that order (after the custom message's own two).
         /// </summary>
         private void OnCatapultHandler(VarStore var)
         {
-            int x = var.GetInt(0);
-            int y = var.GetInt(1);
-            ThrowToneErrCode code = (ThrowToneErrCode)var.GetInt(2);
-            long endTime = var.GetInt64(3);
-            int alliOrderCount = var.GetInt(4);
-            int throwTonebuildLv = var.GetInt(5);
+            int x = var.GetInt(2);
+            int y = var.GetInt(3);
+            ThrowToneErrCode code = (ThrowToneErrCode)var.GetInt(4);
+            long endTime = var.GetInt64(5);
+            int alliOrderCount = var.GetInt(6);
+            int throwTonebuildLv = var.GetInt(7);
             // Remaining cooldown in server-timestamp units. For example, an end time of 1000
             // against a server time of 940 gives 60, and a past end time gives a negative value.
             long attackCD = endTime - API.GameTime.GetServerTimestamp;
