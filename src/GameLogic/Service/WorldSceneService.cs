@@ -2635,6 +2635,7 @@ namespace Civilization.GameLogic.Service
         {
             TileInfo tileInfo = WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)nDatax, (ushort)nDatay);
             tileInfo.CityType = (CityType)type;
+            WorldMapManager.Instance.WorldTile.AddTileInfo(tileInfo);
             // Built with level 0, an empty UID and the local player's alliance. Progress starts at
             // 0 out of nBuildTotalValue.
             WorldBuildInfo buildInfo = WorldMapManager.Instance.WorldBuild.AddBuildInfo(tileInfo.Coord, (CityType)type, strName, API.Role.GuildName, 0, "", API.Role.GuildShort);
