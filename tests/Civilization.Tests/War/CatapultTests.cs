@@ -53,7 +53,8 @@ namespace Civilization.Tests.War
             try
             {
                 VarStore born = VarStore.CreateVarStore();
-                born.AddInt(3);
+                born.AddInt(1);
+                born.AddInt(game.Server.World.Provinces[game.Server.World.Provinces.Count - 1].Id);
                 enemy.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, born);
                 enemy.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE);
                 Guild(0, "Slingers", "Sli");
