@@ -35,6 +35,8 @@ namespace GameServerStandIn
             ServeCityMove();
             ServeMapBuild();
             ServeRegions();
+            ServeBridges();
+            ServeCatapult();
         }
 
         // The save-point message's operations: a bookmark added, one deleted.
@@ -160,8 +162,8 @@ namespace GameServerStandIn
         /// then the players (alliance index, name, uid), their alliances (name, short name, tie to
         /// the asking role's), the lands in the range (tile, player index), the asking role's
         /// small treasures (tile, treasure box, level), the big treasures
-        /// (tile, row, durability %), the cities, barbarian camps and famous cities (whose index is
-        /// their holder's among the alliances) as buildings (tile, player index, type, level,
+        /// (tile, row, durability %), the cities, barbarian camps, famous cities (whose index is
+        /// their holder's among the alliances) and bridges as buildings (tile, player index, type, level,
         /// sort, style, durability %, name, declare end, peace state, peace end, abandon time), the
         /// personal buildings (tile, player index, type, level, durability %), the alliance buildings
         /// (AddAllianceBuilding) and the singularity
@@ -177,10 +179,11 @@ namespace GameServerStandIn
             List<WorldLand> lands = WorldLands().FindAll(l => l.X >= left && l.X <= right && l.Y >= top && l.Y <= bottom);
             List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
             List<ServerAllianceBuild> allianceBuilds = AllianceBuilds().FindAll(b => b.X >= left && b.X <= right && b.Y >= top && b.Y <= bottom);
+            List<WorldBridge> bridges = BridgesIn(left, top, right, bottom);
             List<ServerRole> players = new List<ServerRole>();
             List<string> alliances = new List<string>();
             foreach (ServerRole owner in cities.ConvertAll(c => c.Owner).Concat(lands.ConvertAll(l => l.Owner)).Concat(builds.ConvertAll(b => b.Owner))
-                .Concat(allianceBuilds.ConvertAll(b => b.Builder)))
+                .Concat(allianceBuilds.ConvertAll(b => b.Builder)).Concat(bridges.FindAll(b => b.Owner != null).ConvertAll(b => b.Owner)))
             {
                 if (!players.Contains(owner))
                     players.Add(owner);
@@ -206,7 +209,7 @@ namespace GameServerStandIn
             List<WorldTreasure> treasures = TreasuresIn(left, top, right, bottom);
             answer.AddInt(treasures.Count);
             List<BarbarianCamp> camps = BarbarianCampsIn(left, top, right, bottom);
-            answer.AddInt(cities.Count + camps.Count + famous.Count);
+            answer.AddInt(cities.Count + camps.Count + famous.Count + bridges.Count);
             answer.AddInt(builds.Count);
             answer.AddInt(allianceBuilds.Count);
             List<WorldSingularity> sites = SingularitiesIn(left, top, right, bottom);
@@ -261,6 +264,8 @@ namespace GameServerStandIn
                 AddCampBuilding(answer, camp);
             foreach (FamousCity city in famous)
                 AddFamousCity(answer, city, alliances);
+            foreach (WorldBridge bridge in bridges)
+                AddBridgeBuilding(answer, bridge, players.IndexOf(bridge.Owner) + 1);
             foreach (WorldPersonalBuild build in builds)
             {
                 answer.AddInt((int)MathTools.SpellInt((ushort)build.X, (ushort)build.Y));
