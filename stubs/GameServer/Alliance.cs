@@ -233,7 +233,7 @@ namespace GameServerStandIn
                     break;
                 default:
                     if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args) && !OnAllianceDiplomacy(session, own, args)
-                        && !OnAllianceRedPackets(session, own, args) && !OnAllianceShop(session, own, args))
+                        && !OnAllianceRedPackets(session, own, args) && !OnAllianceShop(session, own, args) && !OnAllianceActivity(session, own, args))
                         Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
             }

@@ -166,6 +166,8 @@ namespace GameServerStandIn
         // Before the role's object goes to the client, its shop purchases; once it is in, the modules on (AllianceShop.cs).
         partial void AllianceShopEntering(ServerRole role);
         partial void AllianceShopReady(GameSession session);
+        // Before the role's object goes to the client, the alliance activities running (AllianceActivity.cs).
+        partial void AllianceActivityEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         // Once the client has taken the role in, the relations its map colours areas by (Regions.cs).
@@ -403,6 +405,7 @@ namespace GameServerStandIn
             ChallengeEntering(role);
             WelfareEntering(role);
             AllianceShopEntering(role);
+            AllianceActivityEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

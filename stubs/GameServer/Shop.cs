@@ -29,11 +29,17 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 118, the activity hall's messages (answered on 215): 0 with the hall's cycle asks for
-        /// the hall's activities, of which none runs on this server.
+        /// the hall's activities, of which none runs on this server; 1 (activity) is a look at an
+        /// alliance activity (AllianceActivity.cs).
         /// </summary>
         private void OnActivity(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
+            if (sub == ACTIVITY_LOOK)
+            {
+                LookAtActivity(session, args.GetInt(1));
+                return;
+            }
             if (sub != 0)
             {
                 Console.WriteLine("GameServer: activity sub-command " + sub + " not served");
