@@ -7,7 +7,7 @@ namespace Civilization.Tests.Alliance
     /// <summary>
     /// The alliance activities (job 38): the HUD's button lists the era's activities, the one the
     /// world runs no longer new once the role has looked at it, with the alliance's figures under
-    /// its tasks; another activity shows its own layout; a role in no alliance sees no figures.
+    /// its tasks; another activity shows the sub-panel's layout; a role in no alliance sees no figures.
     /// </summary>
     [Collection("Game")]
     public class AllianceActivityTests
@@ -53,9 +53,10 @@ namespace Civilization.Tests.Alliance
             Assert.DoesNotContain("RedPoint", game.Tree(List + "/1"));
 
             game.Run("click " + List + "/2/Background");
-            Assert.True(game.FramesUntil(() => game.Tree(Panel + "/OldPanel/BottomArea/Type3").Contains("\"AllianceActivityMain_Content_2\""), 30), game.Tree(Panel));
+            // The second has the sub-panel's layout, with its own task list.
+            Assert.True(game.FramesUntil(() => game.Tree(Panel + "/SubPanel1/BottomArea/Type4/RewardScroll").Contains("\"AllianceActivityTask_1003\""), 30), game.Tree(Panel));
             Assert.Contains("Checkmark", game.Tree(List + "/2"));
-            Assert.DoesNotContain("Type1", game.Tree(Panel + "/OldPanel"));
+            Assert.False(AllianceHomeTests.Open(Panel + "/OldPanel"));
             Close();
             AllianceHomeTests.Dismiss(game);
         }
