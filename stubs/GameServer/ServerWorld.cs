@@ -119,6 +119,7 @@ namespace GameServerStandIn
             ServeTreasure();
             ServeWelfare();
             ServeGM();
+            ServeQQWelfare();
         }
 
         partial void ServeAccount();
@@ -168,6 +169,9 @@ namespace GameServerStandIn
         partial void AllianceShopReady(GameSession session);
         // Before the role's object goes to the client, the alliance activities running (AllianceActivity.cs).
         partial void AllianceActivityEntering(ServerRole role);
+        // The QQ game hall's gifts (QQWelfare.cs): their messages, and before the role's object goes to the client, their state.
+        partial void ServeQQWelfare();
+        partial void QQWelfareEntering(ServerRole role);
         // Once the client has taken the role in, its quests (Tasks.cs).
         partial void TasksReady(GameSession session);
         // Once the client has taken the role in, the relations its map colours areas by (Regions.cs).
@@ -406,6 +410,7 @@ namespace GameServerStandIn
             WelfareEntering(role);
             AllianceShopEntering(role);
             AllianceActivityEntering(role);
+            QQWelfareEntering(role);
             role.SetProp("RoleLoginTime", VAR_TYPE.VAR_TYPE_INT64, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             VarStore entry = VarStore.CreateVarStore();

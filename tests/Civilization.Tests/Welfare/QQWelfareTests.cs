@@ -1,0 +1,94 @@
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.Launch;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.Welfare
+{
+    /// <summary>
+    /// The QQ game hall's gifts (job 47), on a build of that channel: the HUD's QQ welfare button
+    /// opens them; the new player's gift is given once (726), the day's once a day (727), and a
+    /// level's gift only once the role has reached that level (728).
+    /// </summary>
+    [Collection("Game")]
+    public class QQWelfareTests
+    {
+        private const string Panel = "UICamera/QQWelfarePanel(Clone)";
+        private const string Menu = Panel + "/UIFrame/LoopVerticalScrollRect/Cell(Clone)";
+
+        private readonly RunningGame mGame;
+
+        public QQWelfareTests(RunningGame game)
+        {
+            mGame = game;
+        }
+
+        private int Held(ServerRole role, string config)
+        {
+            ServerViewObj item = mGame.Server.World.HeroesOf(role).Items.Find(i => i.GetString("Config") == config);
+            return item == null ? 0 : item.GetInt("Amount");
+        }
+
+        [Fact]
+        public void TheHallsGiftsAreGivenOnceAndALevelsOnlyWhenReached()
+        {
+            // The hall signs the player in, which it cannot here: the channel's switch goes on once
+            // the role is in, before the HUD comes up.
+            mGame.AtLogin();
+            mGame.EnterGame();
+            LaunchInfo.bQQ = true;
+            try
+            {
+                mGame.InGame();
+                ServerRole role = mGame.Server.World.FindRole(RunningGame.RoleName);
+                int held = Held(role, "Exp1001");
+                Assert.True(role.Props["Level"].GetInt() < 10, "the tenth level's gift is to wait for the role");
+                mGame.Click("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/QQWelfare");
+                Assert.Contains("ResNum \"3\"", mGame.Tree(Panel + "/FirstCharge/ItemScroll"));
+
+                // The new player's gift, then the same click again, which gives nothing more.
+                mGame.Click(Panel + "/FirstCharge/BtnGet");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/FirstCharge/BtnGet").Contains("\"UI_Activity_03\""), 60));
+                mGame.Run("click " + Panel + "/FirstCharge/BtnGet");
+                Helper.Net.SendCustom(726, null);
+                mGame.Frames(10);
+                Assert.Equal(held + 3, Held(role, "Exp1001"));
+
+                // The day's gift.
+                mGame.Run("toggle " + Menu + "[1]");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("\n  DiaryGift"), 30), mGame.Tree(Panel));
+                mGame.Click(Panel + "/DiaryGift/BtnGet");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/DiaryGift/BtnGet").Contains("\"UI_Activity_03\""), 60));
+                Helper.Net.SendCustom(727, null);
+                mGame.Frames(10);
+                Assert.Equal(held + 4, Held(role, "Exp1001"));
+
+                // The first level's gift; the tenth's waits for the level.
+                mGame.Run("toggle " + Menu + "[2]");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("\n  PlayerLvGift"), 30), mGame.Tree(Panel));
+                string rows = Panel + "/PlayerLvGift/LvGift/Scroll/Cell(Clone)";
+                Assert.Contains("BtnGet [button disabled]", mGame.Tree(rows + "[1]"));
+                mGame.Click(rows + "[0]/BtnGet");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(rows + "[0]/BtnGet").Contains("\"UI_Activity_03\""), 60), mGame.Tree(rows + "[0]"));
+                Assert.Equal(held + 6, Held(role, "Exp1001"));
+                int tenth = Held(role, "Exp1002");
+                VarStore level = VarStore.CreateVarStore();
+                level.AddInt(10);
+                Helper.Net.SendCustom(728, level);
+                mGame.Frames(10);
+                Assert.Equal(tenth, Held(role, "Exp1002"));
+                Assert.Single(role.Tables[ServerWorld.QQ_LEVEL_GIFT_REC].Rows);
+
+                mGame.Run("click " + Panel + "/UIFrame/Close");
+                Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("QQWelfarePanel(Clone)"), 60));
+            }
+            finally
+            {
+                LaunchInfo.bQQ = false;
+            }
+        }
+    }
+}
