@@ -25,9 +25,6 @@ namespace Civilization.GameLogic.UI
         public override void Init()
         {
             mToggle = GetComponent<CToggle>();
-            // A tab turned on is the cell's choice of its menu.
-            if (mToggle != null)
-                mToggle.onValueChanged.AddListener(on => { if (on) OnCellClick(); });
             mName = GetChild<CText>("Label");
             mRedPoint = GetChild("RedPoint");
 

@@ -46,9 +46,6 @@ namespace Civilization.GameLogic.UI
 		public override void Init()
         {
             mToggle = base.GetComponent<CToggle>();
-            // A tab turned on is the cell's choice of its menu.
-            if (mToggle != null)
-                mToggle.onValueChanged.AddListener(on => { if (on) OnCellClick(); });
             mName = GetChild<CText>("Label");
             mRedPoint = GetChild("RedPoint");
             // Hidden until SetData asks the red-dot service, so a reused cell does not show the

@@ -11,7 +11,8 @@ namespace Civilization.Tests.Welfare
     /// <summary>
     /// The QQ game hall's gifts (job 47), on a build of that channel: the HUD's QQ welfare button
     /// opens them; the new player's gift is given once (726), the day's once a day (727), and a
-    /// level's gift only once the role has reached that level (728).
+    /// level's gift only once the role has reached that level (728). The blue diamond's gifts ask
+    /// for a membership of the hall's, which no role has here.
     /// </summary>
     [Collection("Game")]
     public class QQWelfareTests
@@ -32,17 +33,53 @@ namespace Civilization.Tests.Welfare
             return item == null ? 0 : item.GetInt("Amount");
         }
 
-        [Fact]
-        public void TheHallsGiftsAreGivenOnceAndALevelsOnlyWhenReached()
+        /// <summary>
+        /// The HUD of the channel's build. The hall signs the player in, which it cannot here: the
+        /// channel's switch is on from the role's entry until the HUD is up.
+        /// </summary>
+        private void InQQGame()
         {
-            // The hall signs the player in, which it cannot here: the channel's switch goes on once
-            // the role is in, before the HUD comes up.
+            mGame.InGame();
+            if (mGame.Tree("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup").Contains("QQWelfare [button]"))
+                return;
             mGame.AtLogin();
             mGame.EnterGame();
             LaunchInfo.bQQ = true;
             try
             {
                 mGame.InGame();
+            }
+            finally
+            {
+                LaunchInfo.bQQ = false;
+            }
+        }
+
+        [Fact]
+        public void TheBlueDiamondsGiftsWaitForAMembershipThatIsNotHad()
+        {
+            InQQGame();
+            mGame.Click("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/BlueDiamond");
+            const string bd = "UICamera/BlueDiamondWelfarePanel(Clone)";
+            string first = mGame.Tree(bd + "/FirstCharge");
+            Assert.Contains("ResNum \"3\"", first);
+            Assert.Contains("BtnGet [button disabled]", first);
+
+            // The daily gifts by the diamond's level, each waiting for it.
+            mGame.Run("toggle " + bd + "/UIFrame/LoopVerticalScrollRect/Cell(Clone)[1]");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree(bd).Contains("\n  FirstCharge"), 30), mGame.Tree(bd));
+            string daily = mGame.Tree(bd + "/DiaryGift/NormalGift/Scroll");
+            Assert.Contains("ResNum \"2\"", daily);
+            Assert.DoesNotContain("BtnGet [button]", daily);
+            mGame.Run("click " + bd + "/UIFrame/Close");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("BlueDiamondWelfarePanel(Clone)"), 60));
+        }
+
+        [Fact]
+        public void TheHallsGiftsAreGivenOnceAndALevelsOnlyWhenReached()
+        {
+            InQQGame();
+            {
                 ServerRole role = mGame.Server.World.FindRole(RunningGame.RoleName);
                 int held = Held(role, "Exp1001");
                 Assert.True(role.Props["Level"].GetInt() < 10, "the tenth level's gift is to wait for the role");
@@ -60,6 +97,7 @@ namespace Civilization.Tests.Welfare
                 // The day's gift.
                 mGame.Run("toggle " + Menu + "[1]");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("\n  DiaryGift"), 30), mGame.Tree(Panel));
+                Assert.DoesNotContain("\n  FirstCharge", mGame.Tree(Panel));
                 mGame.Click(Panel + "/DiaryGift/BtnGet");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/DiaryGift/BtnGet").Contains("\"UI_Activity_03\""), 60));
                 Helper.Net.SendCustom(727, null);
@@ -84,10 +122,6 @@ namespace Civilization.Tests.Welfare
 
                 mGame.Run("click " + Panel + "/UIFrame/Close");
                 Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("QQWelfarePanel(Clone)"), 60));
-            }
-            finally
-            {
-                LaunchInfo.bQQ = false;
             }
         }
     }
