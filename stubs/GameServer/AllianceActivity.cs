@@ -24,7 +24,7 @@ namespace GameServerStandIn
         /// </summary>
         public readonly Dictionary<int, long> AllianceActivities = new Dictionary<int, long>
         {
-            { 1, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7 * 24 * 3600 },
+            { 1, Now() + 7 * 24 * 3600 },
         };
 
         /// <summary>Each activity running that the role's table lacks comes in unseen.</summary>

@@ -31,7 +31,7 @@ namespace GameServerStandIn
 
         /// <summary>The world's era (an index of the arrays above) and when it began.</summary>
         public int TrendEra;
-        public long TrendEraBegin = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        public long TrendEraBegin = Now();
 
         // Columns of DailyAffairsRec: the affair, whether it can still be chosen
         // (AffairsChooseState: 0 yes), the options chosen so far ("id,id").
@@ -222,7 +222,7 @@ namespace GameServerStandIn
 
             VarStore days = VarStore.CreateVarStore();
             days.AddInt(TREND_DAYS);
-            days.AddInt((int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - TrendEraBegin));
+            days.AddInt((int)(Now() - TrendEraBegin));
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_WORLD_TREND, days);
         }
 
@@ -237,7 +237,7 @@ namespace GameServerStandIn
                 if (TrendEra + 1 >= EraRewardId.Length)
                     return;
                 TrendEra++;
-                TrendEraBegin = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                TrendEraBegin = Now();
                 foreach (ServerAccount account in mAccounts.Values)
                     foreach (ServerRole role in account.Roles)
                         if (role.Tables.ContainsKey(RecordNameDefine.RECORDNAME_WorldTrendRewardRec))
