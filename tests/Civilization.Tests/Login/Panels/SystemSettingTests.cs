@@ -9,7 +9,8 @@ namespace Civilization.Tests.Login.Panels
     /// <summary>
     /// Settings (job 53) as the login panel's settings button opens them: the game tab shows the
     /// stored settings, a change is kept in PlayerPrefs and shown again on the next opening, and
-    /// repair asks before it clears anything.
+    /// repair asks before it clears anything; screen recording is offered only where the device
+    /// records.
     /// </summary>
     [Collection("Game")]
     public class SystemSettingTests
@@ -37,6 +38,15 @@ namespace Civilization.Tests.Login.Panels
         {
             mGame.Click(Settings + "UIFrame/btnClose");
             Assert.DoesNotContain("SystemSettingPanel(Clone)", mGame.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void ScreenRecordingIsNotOfferedWhereTheDeviceCannotRecord()
+        {
+            OpenSettings();
+            Assert.Contains("Sound", mGame.Tree(Settings + "GameSetting/ScrollView/Viewport/Content"));
+            Assert.DoesNotContain("VideoRecord", mGame.Tree(Settings + "GameSetting/ScrollView/Viewport/Content"));
+            CloseSettings();
         }
 
         [Fact]
