@@ -93,6 +93,7 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD] = OnAlliance;
             ServeAllianceFunds();
             ServeConquerShop();
+            ServeAllianceWar();
         }
 
         /// <summary>The alliance of that name, or null.</summary>

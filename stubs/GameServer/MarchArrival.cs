@@ -16,8 +16,9 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A march's arrival on a tile with no city of another role: a gathering march stands
-        /// there gathering, a garrison stands on guard; any other march takes the tile as its
-        /// role's land when no one holds it, and turns home.
+        /// there gathering, a garrison stands on guard; any other march stands fighting the armies
+        /// of others there, or, with none, takes the tile as its role's land when no one holds it,
+        /// and turns home.
         /// </summary>
         private void ArriveOnTile(ServerMarch march)
         {
@@ -32,6 +33,12 @@ namespace GameServerStandIn
             {
                 state = ArmyStateOnGrid.GRID_STATUS_DEFEND;
                 status = (int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_DEFEND;
+            }
+            else if (HostileStanding(march.Owner, march.To[0], march.To[1]).Count > 0)
+            {
+                // Armies of others stand there: the army stands fighting them (AllianceWar.cs).
+                state = ArmyStateOnGrid.GRID_STATUS_BATTLE;
+                status = (int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_FIGHT;
             }
             else
             {
