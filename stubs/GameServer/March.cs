@@ -99,6 +99,13 @@ namespace GameServerStandIn
                 SendError(session, ERROR_ARMY_NOT_FOUND);
                 return;
             }
+            // A retreat (the war panel's: the return purpose, where the army stands, its home)
+            // brings an army standing out home (AllianceWar.cs).
+            if (args.GetInt(2) == (int)MarchType.PURPOSE_TYPE_RETURN && Standing(role, army))
+            {
+                SendHome(role, army, army.GetInt("CurPosX"), army.GetInt("CurPosZ"));
+                return;
+            }
             if (army.GetInt("MoveStatus") != ARMY_IDLE)
             {
                 SendError(session, ERROR_ARMY_BUSY);

@@ -17,7 +17,7 @@ namespace Civilization.Tests.Alliance
     /// War on a tile (job 37): an army that marches onto a tile where another role's army stands
     /// on guard stands there fighting; chosen in the march strip, it opens the war panel, whose
     /// change button lists the opponents there (108/207), and the one picked is fought: the larger
-    /// side wins, the loser goes home, and the role holds the report.
+    /// side wins, the loser goes home, and the role holds the report. Its retreat brings it home.
     /// </summary>
     [Collection("Game")]
     public class AllianceWarTests
@@ -53,9 +53,11 @@ namespace Civilization.Tests.Alliance
         /// </summary>
         private void AtWar(System.Action<ServerViewObj, ServerViewObj, OtherPlayer> check)
         {
-            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            game.InGame();
             ServerRole role = MarchTests.Role(game);
             ServerWorld world = game.Server.World;
+            bool formed = world.ArmiesOf(role).Armies.Exists(a => a.GetString("ChiefUID").Length > 0);
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
             using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
             {
                 ServerWorld.WorldCity from = MarchTests.RivalCity(game, rival);
@@ -104,6 +106,16 @@ namespace Civilization.Tests.Alliance
                     Assert.True(game.FramesUntil(() => MarchTests.AllHome(game) && !world.StandingArmies(rivalRole).Contains(guardUid), 900), game.Log);
                     if (AllianceHomeTests.Open(Panel))
                         game.Run("click " + Panel + "/UI/CloseBtn");
+                    // An army formed for the war is dissolved again, its hero free for the other tests.
+                    if (!formed)
+                    {
+                        VarStore dissolve = VarStore.CreateVarStore();
+                        dissolve.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_REMOVE);
+                        dissolve.AddString(world.CityOf(role).Uid);
+                        dissolve.AddString(army.GetString("UniqueID"));
+                        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, dissolve);
+                        Assert.True(game.FramesUntil(() => army.GetString("ChiefUID").Length == 0, 100));
+                    }
                 }
             }
         }
@@ -128,7 +140,7 @@ namespace Civilization.Tests.Alliance
         }
 
         [Fact]
-        public void WithItsOpponentGoneThePanelClosesAndNoBattleIsFought()
+        public void WithItsOpponentGoneNoBattleIsFoughtAndTheArmyRetreats()
         {
             AtWar((army, guard, rival) =>
             {
@@ -141,15 +153,21 @@ namespace Civilization.Tests.Alliance
                 rival.Custom(101, home);
                 Assert.True(game.FramesUntil(() => !world.StandingArmies(world.FindRole(MarchTests.RivalName)).Contains(guard.GetString("UniqueID")), 100));
 
-                // A challenge of the army no longer there is refused; the list, now empty, closes the panel.
+                // A challenge of the army no longer there is refused.
                 VarStore challenge = VarStore.CreateVarStore();
                 challenge.AddInt((int)AllianceWarPanelService.CS_SUB_MSG.CS_SUB_MSG_CHALLENGE);
                 challenge.AddString(army.GetString("UniqueID"));
                 challenge.AddString(guard.GetString("UniqueID"));
                 Helper.Net.SendCustom(108, challenge);
-                game.Click(Panel + "/UI/Btns/BtnChangeArmy");
-                Assert.True(game.FramesUntil(() => !AllianceHomeTests.Open(Panel), 60), game.Tree(Panel));
+                game.Frames(10);
                 Assert.Equal(reports, role.Tables[ServerWorld.REPORT_TABLE].Rows.Count);
+                Assert.Contains(army.GetString("UniqueID"), world.StandingArmies(role));
+
+                // The army retreats from the panel and goes home.
+                game.Click(Panel + "/UI/Btns/BtnRetreat");
+                Assert.False(AllianceHomeTests.Open(Panel));
+                Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army && m.Sub == ServerWorld.MARCH_SUB_RETURN), 100), game.Log);
+                Assert.DoesNotContain(army.GetString("UniqueID"), world.StandingArmies(role));
             });
         }
     }
