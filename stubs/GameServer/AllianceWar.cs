@@ -34,9 +34,11 @@ namespace GameServerStandIn
             {
                 foreach (ServerRole other in account.Roles)
                 {
-                    if (other == role || (alliance.Length > 0 && PropString(other, "GuildName") == alliance))
+                    ServerTable table;
+                    if (other == role || (alliance.Length > 0 && PropString(other, "GuildName") == alliance)
+                        || !other.Tables.TryGetValue(RecordNameDefine.RECORDNAME_ARMY_POS, out table))
                         continue;
-                    foreach (VarStore row in ArmyPosTable(other).Rows)
+                    foreach (VarStore row in table.Rows)
                     {
                         if (row.GetInt(4) == x && row.GetInt(5) == y)
                             found.Add(new StandingArmy { Role = other, Row = row });
