@@ -94,6 +94,7 @@ namespace GameServerStandIn
             ServeAllianceFunds();
             ServeConquerShop();
             ServeAllianceBuild();
+            ServeAllianceWar();
         }
 
         /// <summary>The alliance of that name, or null.</summary>
@@ -235,7 +236,7 @@ namespace GameServerStandIn
                 default:
                     if (!OnAllianceHome(session, own, args) && !OnAllianceNation(session, own, args) && !OnAllianceDiplomacy(session, own, args)
                         && !OnAllianceRedPackets(session, own, args) && !OnAllianceShop(session, own, args)
-                        && !OnAllianceCities(session, own, args))
+                        && !OnAllianceCities(session, own, args) && !OnAllianceActivity(session, own, args))
                         Console.WriteLine("GameServer: alliance request " + args.GetInt(0) + " not served");
                     break;
             }
