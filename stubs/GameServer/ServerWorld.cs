@@ -119,6 +119,7 @@ namespace GameServerStandIn
             ServeTreasure();
             ServeWelfare();
             ServeGM();
+            ServeSkins();
         }
 
         partial void ServeAccount();
@@ -147,6 +148,9 @@ namespace GameServerStandIn
         // Before the role's object goes to the client, its wheels' buy counts (Welfare.cs).
         partial void WelfareEntering(ServerRole role);
         partial void ServeGM();
+        // The role's styles (Skins.cs), and its style table before its object goes to the client.
+        partial void ServeSkins();
+        partial void SkinsEntering(ServerRole role);
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
@@ -396,6 +400,7 @@ namespace GameServerStandIn
             TasksEntering(role);
             ProfileEntering(role);
             AssistEntering(role);
+            SkinsEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
             MarchEntering(role);
