@@ -251,6 +251,8 @@ namespace GameServerStandIn
             hero.SetProp("PolicyInit", VAR_TYPE.VAR_TYPE_FLOAT, cfg.Policy);
             hero.SetProp("Skill", VAR_TYPE.VAR_TYPE_STRING, cfg.Skill + ":1");
             hero.SetProp("Stamina", VAR_TYPE.VAR_TYPE_FLOAT, 100f);
+            // In no army yet: the client compares every hero's army uid.
+            hero.SetProp("ArmyUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
             hero.SetProp("MaxStamina", VAR_TYPE.VAR_TYPE_INT, 100);
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
             hero.Tables[TALENT_TABLE] = new ServerTable { Cols = 4 };

@@ -99,6 +99,8 @@ namespace GameServerStandIn
                 SendError(session, ERROR_ARMY_NOT_FOUND);
                 return;
             }
+            if (TradeMarch(session, army, args))
+                return;
             if (army.GetInt("MoveStatus") != ARMY_IDLE)
             {
                 SendError(session, ERROR_ARMY_BUSY);

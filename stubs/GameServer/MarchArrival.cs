@@ -16,8 +16,9 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A march's arrival on a tile with no city of another role: a gathering march stands
-        /// there gathering, a garrison stands on guard; any other march takes the tile as its
-        /// role's land when no one holds it, and turns home.
+        /// there gathering, a garrison stands on guard, a trade march waits at its trade house
+        /// (Bourse.cs); any other march takes the tile as its role's land when no one holds it,
+        /// and turns home.
         /// </summary>
         private void ArriveOnTile(ServerMarch march)
         {
@@ -33,7 +34,7 @@ namespace GameServerStandIn
                 state = ArmyStateOnGrid.GRID_STATUS_DEFEND;
                 status = (int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_DEFEND;
             }
-            else
+            else if (!TradeArrival(march, out state, out status))
             {
                 if (TileOwner(march.To[0], march.To[1]) == null)
                     OccupyTile(march.Owner, march.To[0], march.To[1]);

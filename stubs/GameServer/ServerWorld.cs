@@ -151,6 +151,8 @@ namespace GameServerStandIn
         // The role's styles (Skins.cs), and its style table before its object goes to the client.
         partial void ServeSkins();
         partial void SkinsEntering(ServerRole role);
+        // Before the role's object goes to the client, its trade capacity and trade records (Bourse.cs).
+        partial void BourseEntering(ServerRole role);
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
@@ -401,6 +403,7 @@ namespace GameServerStandIn
             ProfileEntering(role);
             AssistEntering(role);
             SkinsEntering(role);
+            BourseEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
             MarchEntering(role);

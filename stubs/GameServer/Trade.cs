@@ -68,7 +68,8 @@ namespace GameServerStandIn
         {
             if (args.GetInt(0) != SEA_TRADE_QUERY_INNER_CITY)
             {
-                Console.WriteLine("GameServer: trade house request " + args.GetInt(0) + " not served");
+                if (!Bourse(session, args))
+                    Console.WriteLine("GameServer: trade house request " + args.GetInt(0) + " not served");
                 return;
             }
             VarStore answer = VarStore.CreateVarStore();

@@ -183,6 +183,7 @@ namespace GameServerStandIn
                 if (alliance.Length > 0 && !alliances.Contains(alliance))
                     alliances.Add(alliance);
             }
+            builds.AddRange(TradeHousesIn(left, top, right, bottom));
 
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt((int)MathTools.SpellInt((ushort)left, (ushort)top));

@@ -587,18 +587,13 @@ namespace Civilization.GameLogic.Scene.World
         }
 
         /// <summary>
-        /// Whether the fog still covers a server tile.
+        /// Whether a server tile is clear of the war fog (its area's fog, as FogWarService sets
+        /// it); its callers take false for a tile in the fog.
         /// </summary>
         public bool bFogWarTile(int x, int y)
         {
-            if (TileMap == null)
-            {
-                return false;
-            }
-            int tileX = 0;
-            int tileY = 0;
-            TileMap.GetTileCoordByData(x, y, ref tileX, ref tileY);
-            return TileMap.GetWarFogValue(tileX, tileY);
+            Area area = TileMap == null ? null : GetArea(x, y);
+            return area != null && !area.fog;
         }
 
         /// <summary>
@@ -606,7 +601,7 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         public bool FogNeedExplore(int x, int y)
         {
-            return bFogWarTile(x, y);
+            return !bFogWarTile(x, y);
         }
 
         /// <summary>
@@ -614,7 +609,7 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         public bool ShowExplorerTip(int x, int y)
         {
-            return bFogWarTile(x, y);
+            return !bFogWarTile(x, y);
         }
 
         public void SetWarFog(ushort areaIndex, bool value, float alpha)

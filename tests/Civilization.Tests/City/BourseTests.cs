@@ -1,0 +1,110 @@
+using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.March;
+using Civilization.Tests.Support;
+using Civilization.Tests.World;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.City
+{
+    /// <summary>
+    /// The bourse of a trade house (job 9): an army sent there from the house's tile menu waits
+    /// at it; the menu's trade button opens the house's dialogue, which opens the bourse with the
+    /// routes to the other houses; a route taken sends the army on to the other house, where it
+    /// waits for the role to pay for the goods.
+    /// </summary>
+    [Collection("Game")]
+    public class BourseTests
+    {
+        private const string Menu = "UICamera/RedeployPanel(Clone)/UI/SubGo/btns";
+        private const string Dialog = "UICamera/CDialogPanel(Clone)";
+        private const string Bourse = "UICamera/BoursePanel(Clone)";
+        private const string Repay = "UICamera/BourseRepayPanel(Clone)";
+
+        private readonly RunningGame game;
+
+        public BourseTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        private static int[] House(int row)
+        {
+            return new[] { ServerWorld.TradeHousePlaces[row, 0], ServerWorld.TradeHousePlaces[row, 1], ServerWorld.TradeHousePlaces[row, 2] };
+        }
+
+        /// <summary>The house's tile once its building shows, tapped, and the menu's button of the style.</summary>
+        private void MenuButton(int[] house, int style)
+        {
+            WorldMapManager.Instance.QueryRangInfo(house[1], house[2], true);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)house[1], (ushort)house[2]) != null, 200));
+            TileMenuTests.TapTile(house[1], house[2]);
+            string text = "\"RedeployButton" + style + "\"";
+            Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains(text), 100), game.Tree(Menu));
+            string[] buttons = game.Tree(Menu).Split("Button(Clone)");
+            int index = Array.FindIndex(buttons, b => b.Contains(text)) - 1;
+            game.Click(Menu + "/Button(Clone)[" + index + "]");
+        }
+
+        /// <summary>The status of the role's army as the client holds it.</summary>
+        private static ARMY_DYNAMIC_STATUS Held(string uid)
+        {
+            ArmyInfo info = API.DataService.Get<ArmyInfoService>().GetArmyInfoByUID(uid);
+            return info == null ? ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL : info.GetMoveStatus();
+        }
+
+        [Fact]
+        public void AnArmyAtATradeHouseTakesARouteOfItsBourse()
+        {
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            string uid = army.GetString("UniqueID");
+            int[] house = House(0);
+            // The chooser offers only an army of five heroes with a merchant among them for
+            // trade; the role has no such army, so its march goes as the chooser sends it.
+            VarStore march = VarStore.CreateVarStore();
+            march.AddInt(WorldSceneService.CS_SUB_MSG_MARCH);
+            march.AddString(uid);
+            march.AddInt((int)MarchType.PURPOSE_TYPE_TRADE_HOME_TO_SRC);
+            march.AddInt(0);
+            march.AddInt(4);
+            march.AddInt(army.GetInt("ReturnX"));
+            march.AddInt(army.GetInt("ReturnZ"));
+            march.AddInt(house[1]);
+            march.AddInt(house[2]);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, march);
+            Assert.True(game.FramesUntil(() => Held(uid) == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_HOME_TO_SRC, 1500));
+
+            MenuButton(house, 63);
+            Assert.True(game.FramesUntil(() => game.Tree(Dialog).Contains("UI_CDialog_TradeHouse_01"), 60), game.Tree("UICamera"));
+            game.Click(Dialog + "/Mask");
+            Assert.True(game.FramesUntil(() => game.Tree(Bourse).Contains("TakeBtn"), 60), game.Tree("UICamera"));
+            string bourse = game.Tree(Bourse);
+            Assert.Contains("(" + ServerWorld.TradeHousePlaces[1, 1] + "," + ServerWorld.TradeHousePlaces[1, 2] + ")", bourse);
+            game.Click(Bourse + "/FF/GPList/GPScroll/Cell(Clone)/TakeBtn");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng2 [button]"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng2");
+            Assert.True(game.FramesUntil(() => army.GetInt("MoveStatus") == (int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_SRC_TO_DST, 100), game.Tree("UICamera"));
+
+            // At the other house its goods wait for money: the fleet's goods at that house's price
+            // come to more copper than the role holds, so the repay panel offers no payment, and
+            // the task given up brings the army home.
+            ServerTable tasks = MarchTests.Role(game).Tables[ServerWorld.TRADE_TASK_REC];
+            Assert.True(game.FramesUntil(() => tasks.Rows.Count == 1 && tasks.Rows[0].GetInt(4) == (int)SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY, 6000));
+            Assert.True(game.FramesUntil(() => API.DataService.Get<SearborneTradeDataService>().tradeHouseTaskRecord.GetDataByArmyUID(uid).TaskState == SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY, 30));
+            MenuButton(House(1), 63);
+            Assert.True(game.FramesUntil(() => game.Tree(Repay).Contains("GiveupBtn"), 60), game.Tree("UICamera"));
+            Assert.Contains("PayBtn [button disabled]", game.Tree(Repay));
+            game.Click(Repay + "/SubPanel/GiveupBtn");
+            Assert.True(game.FramesUntil(() => tasks.Rows.Count == 0 && army.GetInt("MoveStatus") == ServerWorld.ARMY_IDLE, 6000));
+            Assert.DoesNotContain("BourseRepayPanel(Clone)", game.Tree("UICamera"));
+            API.UIService.Close<RedeployPanelService>();
+        }
+    }
+}
