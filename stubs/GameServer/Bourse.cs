@@ -25,6 +25,12 @@ namespace GameServerStandIn
         // they are bought for.
         public const int BOURSE_CAPACITY = 300;
         public const int BOURSE_MARGIN = 10;
+        // The exchanges of the trade houses that offer them (Config/ExtendsXml/ExChangeInfo.xml):
+        // the house, the exchange, the crop it costs (NeedAwardId's Resource), the item got
+        // (ExChangeAId's Item) and the exchanges a day; a role makes EXCHANGE_DAILY a day in all (the client's
+        // TradeHouseMaxExchangeCount).
+        private static readonly object[,] Exchanges = { { 1, 1, 100L, "Exp1001", 2 } };
+        public const int EXCHANGE_DAILY = 3;
         // The shipyard's trade capacity a level (role property TradeShipyardLevelUpCap), and the
         // trade tasks a role may run at once (TradeHouseTaskMaxDispatchCount).
         public const int SHIPYARD_CAP_PER_LEVEL = 300;
@@ -38,13 +44,16 @@ namespace GameServerStandIn
         // trade_house_task_rec's columns (TradeHouseTaskData), and the other trade records.
         private const int TRADE_TASK_COLS = 19;
         private const int TASK_COL_STATE = 4;
-        private static readonly string[] TradeRecords = { "trade_house_exchange_rec", "trade_house_player_exchange_rec", "trade_house_new_task_uid_rec" };
+        public const string EXCHANGE_REC = "trade_house_exchange_rec";
+        private static readonly string[] TradeRecords = { EXCHANGE_REC, "trade_house_player_exchange_rec", "trade_house_new_task_uid_rec" };
         private static readonly int[] TradeRecordCols = { 2, 3, 3 };
 
         private const int BOURSE_QUERY = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_QUERY_INFO;
         private const int BOURSE_ACCEPT = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_ACCECT_TASK;
         private const int BOURSE_REPAY = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_BUY_ITEM;
         private const int BOURSE_GIVE_UP = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_CANEL_BUY;
+        private const int EXCHANGE_QUERY = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_QUERY_EXCHANGE_INFO;
+        private const int EXCHANGE_DO = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_EXCHANGE_ID;
         private const int BOURSE_ANSWER_DELETED = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeS2C.SC_TRADE_HOUSE_SUB_MSG_DEL_TASK;
         private const int TASK_SRC_TO_DST = (int)Civilization.GameLogic.Service.SearborneTradeDataService.TaskState.TH_TASK_STATE_SRC_TO_DST;
         private const int TASK_NO_MONEY = (int)Civilization.GameLogic.Service.SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY;
@@ -68,6 +77,26 @@ namespace GameServerStandIn
             {
                 if (!role.Tables.ContainsKey(TradeRecords[i]))
                     role.Tables[TradeRecords[i]] = new ServerTable { Cols = TradeRecordCols[i] };
+            }
+            // The houses with exchanges (trade_house_exchange_rec: house, world type), and what is
+            // left of each exchange today.
+            ServerTable offers = role.Tables[EXCHANGE_REC];
+            for (int i = 0; i < Exchanges.GetLength(0); i++)
+            {
+                if (!offers.Rows.Exists(r => r.GetInt(0) == (int)Exchanges[i, 0]))
+                {
+                    VarStore offer = VarStore.CreateVarStore();
+                    offer.AddInt((int)Exchanges[i, 0]);
+                    offer.AddInt(0);
+                    offers.Rows.Add(offer);
+                }
+            }
+            if (!mExchangesLeft.ContainsKey(role))
+            {
+                int[] left = new int[Exchanges.GetLength(0)];
+                for (int i = 0; i < left.Length; i++)
+                    left[i] = (int)Exchanges[i, 4];
+                mExchangesLeft[role] = left;
             }
         }
 
@@ -188,6 +217,12 @@ namespace GameServerStandIn
                     return true;
                 case BOURSE_GIVE_UP:
                     GiveUpRoute(session, args.GetString(2), args.GetString(3));
+                    return true;
+                case EXCHANGE_QUERY:
+                    SendExchanges(session, EXCHANGE_QUERY, args.GetInt(1));
+                    return true;
+                case EXCHANGE_DO:
+                    Exchange(session, args.GetInt(1), args.GetInt(2));
                     return true;
             }
             return false;
@@ -394,6 +429,54 @@ namespace GameServerStandIn
             SetCell(role, TRADE_TASK_REC, task, TASK_COL_STATE, VAR_TYPE.VAR_TYPE_INT, TASK_BUY_DONE);
             SailTo(role, ArmiesOf(role).Find(armyUid), TradeHouseRow(role.Tables[TRADE_TASK_REC].Rows[task].GetInt(1)),
                 MarchType.PURPOSE_TYPE_TRADE_DST_TO_SRC, ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_DST_TO_SRC);
+        }
+
+        private readonly Dictionary<ServerRole, int[]> mExchangesLeft = new Dictionary<ServerRole, int[]>();
+
+        /// <summary>
+        /// 239: the sub-message, the house, its exchanges (row, exchange, left today, next
+        /// refresh: the next day).
+        /// </summary>
+        private void SendExchanges(GameSession session, int sub, int tradeId)
+        {
+            List<int> rows = new List<int>();
+            for (int i = 0; i < Exchanges.GetLength(0); i++)
+            {
+                if ((int)Exchanges[i, 0] == tradeId)
+                    rows.Add(i);
+            }
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(sub);
+            answer.AddInt(tradeId);
+            answer.AddInt(rows.Count);
+            foreach (int i in rows)
+            {
+                answer.AddInt(i);
+                answer.AddInt((int)Exchanges[i, 1]);
+                answer.AddInt(mExchangesLeft[session.Role][i]);
+                answer.AddInt64(Now() - Now() % 86400 + 86400);
+            }
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, answer);
+        }
+
+        /// <summary>
+        /// 140, 21, the house, an exchange's row: within the day's exchanges of the role and of
+        /// the row, its crop buys its item (TradeHouseExchangeCount counts it). Answers 239: 21
+        /// with the house's exchanges.
+        /// </summary>
+        private void Exchange(GameSession session, int tradeId, int row)
+        {
+            ServerRole role = session.Role;
+            if (row < 0 || row >= Exchanges.GetLength(0) || (int)Exchanges[row, 0] != tradeId || mExchangesLeft[role][row] <= 0
+                || PropInt(role, "TradeHouseExchangeCount") >= EXCHANGE_DAILY || !PayGoods(session, 1, (long)Exchanges[row, 2]))
+            {
+                Console.WriteLine("GameServer: exchange " + row + " at trade house " + tradeId + " refused");
+                return;
+            }
+            mExchangesLeft[role][row]--;
+            ChangeProp(session, "TradeHouseExchangeCount", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "TradeHouseExchangeCount") + 1);
+            GiveItem(session, (string)Exchanges[row, 3], 1);
+            SendExchanges(session, EXCHANGE_DO, tradeId);
         }
     }
 }

@@ -60,14 +60,16 @@ namespace Civilization.Tests.City
             return info == null ? ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL : info.GetMoveStatus();
         }
 
-        [Fact]
-        public void AnArmyAtATradeHouseTakesARouteOfItsBourse()
+        /// <summary>
+        /// An army of the role's waiting at the first trade house. The chooser offers only an army
+        /// of five heroes with a merchant among them for trade; the role has no such army, so its
+        /// march goes as the chooser sends it.
+        /// </summary>
+        private ServerViewObj ArmyAtHouse()
         {
             ServerViewObj army = MarchTests.ArmyAtHome(game);
             string uid = army.GetString("UniqueID");
             int[] house = House(0);
-            // The chooser offers only an army of five heroes with a merchant among them for
-            // trade; the role has no such army, so its march goes as the chooser sends it.
             VarStore march = VarStore.CreateVarStore();
             march.AddInt(WorldSceneService.CS_SUB_MSG_MARCH);
             march.AddString(uid);
@@ -80,10 +82,58 @@ namespace Civilization.Tests.City
             march.AddInt(house[2]);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, march);
             Assert.True(game.FramesUntil(() => Held(uid) == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_HOME_TO_SRC, 1500));
+            return army;
+        }
+
+        /// <summary>
+        /// The house's exchange from its dialogue: crop for an item, within what is left of it
+        /// today; the army is called home after.
+        /// </summary>
+        [Fact]
+        public void TheTradeHousesExchangeGivesItsItemForCrop()
+        {
+            ServerViewObj army = ArmyAtHouse();
+            ServerRole role = MarchTests.Role(game);
+            int[] house = House(0);
+            MenuButton(house, 63);
+            Assert.True(game.FramesUntil(() => game.Tree(Dialog).Contains("UI_CDialog_TradeHouse_01"), 60), game.Tree("UICamera"));
+            game.Click(Dialog + "/Mask");
+            Assert.True(game.FramesUntil(() => game.Tree(Dialog).Contains("Cell(Clone)"), 60), game.Tree(Dialog));
+            game.Click(Dialog + "/FF/DialogArea/Dialog/ChosenScroll/Cell(Clone)[1]/Button");
+            string cell = "UICamera/TradeExchangePanel(Clone)/FF/Scroll/Cell(Clone)";
+            Assert.True(game.FramesUntil(() => game.Tree(cell).Contains("BtnBuy [button]"), 100), game.Tree("UICamera"));
+            long crop = ServerWorld.ResourceOf(role, 1);
+            int count = role.Props.ContainsKey("TradeHouseExchangeCount") ? role.Props["TradeHouseExchangeCount"].GetInt() : 0;
+            game.Click(cell + "/BtnBuy");
+            Assert.True(game.FramesUntil(() => ServerWorld.ResourceOf(role, 1) == crop - 100, 60));
+            Assert.True(game.FramesUntil(() => API.Role.TradeHouseExchangeCount == count + 1, 60));
+            game.Click("UICamera/TradeExchangePanel(Clone)/Close");
+            API.UIService.Close<CDialogPanelService>();
+            API.UIService.Close<RedeployPanelService>();
+
+            VarStore home = VarStore.CreateVarStore();
+            home.AddInt(WorldSceneService.CS_SUB_MSG_GROUP_ARMY_RECRUIT);
+            home.AddString(army.GetString("UniqueID"));
+            home.AddInt(1);
+            home.AddInt(house[1]);
+            home.AddInt(house[2]);
+            home.AddInt(house[1]);
+            home.AddInt(house[2]);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
+            Assert.True(game.FramesUntil(() => army.GetInt("MoveStatus") == ServerWorld.ARMY_IDLE, 1500));
+        }
+
+        [Fact]
+        public void AnArmyAtATradeHouseTakesARouteOfItsBourse()
+        {
+            ServerViewObj army = ArmyAtHouse();
+            string uid = army.GetString("UniqueID");
+            int[] house = House(0);
 
             MenuButton(house, 63);
             Assert.True(game.FramesUntil(() => game.Tree(Dialog).Contains("UI_CDialog_TradeHouse_01"), 60), game.Tree("UICamera"));
             game.Click(Dialog + "/Mask");
+            game.Click(Dialog + "/FF/DialogArea/Dialog/ChosenScroll/Cell(Clone)[0]/Button");
             Assert.True(game.FramesUntil(() => game.Tree(Bourse).Contains("TakeBtn"), 60), game.Tree("UICamera"));
             string bourse = game.Tree(Bourse);
             Assert.Contains("(" + ServerWorld.TradeHousePlaces[1, 1] + "," + ServerWorld.TradeHousePlaces[1, 2] + ")", bourse);
