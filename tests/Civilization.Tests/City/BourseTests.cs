@@ -15,10 +15,10 @@ using Xunit;
 namespace Civilization.Tests.City
 {
     /// <summary>
-    /// The bourse of a trade house (job 9): an army sent there from the house's tile menu waits
-    /// at it; the menu's trade button opens the house's dialogue, which opens the bourse with the
-    /// routes to the other houses; a route taken sends the army on to the other house, where it
-    /// waits for the role to pay for the goods.
+    /// The trade houses of the world map (job 9): with an army of the role's waiting at a house,
+    /// the house's tile menu opens its dialogue, which leads to its bourse, with the routes to the
+    /// other houses (a route taken sends the army on to the other house, where it waits for the
+    /// role to pay for the goods), or to its exchange.
     /// </summary>
     [Collection("Game")]
     public class BourseTests
