@@ -106,6 +106,8 @@ namespace GameServerStandIn
                 SendHome(role, army, army.GetInt("CurPosX"), army.GetInt("CurPosZ"));
                 return;
             }
+            if (TradeMarch(session, army, args))
+                return;
             if (army.GetInt("MoveStatus") != ARMY_IDLE)
             {
                 SendError(session, ERROR_ARMY_BUSY);

@@ -16,10 +16,10 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A march's arrival on a tile with no city of another role: a gathering march stands
-        /// there gathering, a garrison stands on guard; any other march stands fighting the armies
-        /// of others there, or, with none, fights for a famous city there (FamousCities.cs), takes
-        /// its role's small treasure there (DailyTreasures.cs), or else the tile as its role's land
-        /// when no one holds it, and turns home.
+        /// there gathering, a garrison stands on guard, a trade march waits at its trade house
+        /// (Bourse.cs); any other march stands fighting the armies of others there, or, with none,
+        /// fights for a famous city there (FamousCities.cs), takes its role's small treasure there
+        /// (DailyTreasures.cs), or else the tile as its role's land when no one holds it, and turns home.
         /// </summary>
         private void ArriveOnTile(ServerMarch march)
         {
@@ -41,7 +41,7 @@ namespace GameServerStandIn
                 state = ArmyStateOnGrid.GRID_STATUS_BATTLE;
                 status = (int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_FIGHT;
             }
-            else
+            else if (!TradeArrival(march, out state, out status))
             {
                 if (AttackFamousCity(march))
                     return;

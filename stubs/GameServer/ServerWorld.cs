@@ -120,6 +120,7 @@ namespace GameServerStandIn
             ServeWelfare();
             ServeGM();
             ServeQQWelfare();
+            ServeSkins();
         }
 
         partial void ServeAccount();
@@ -148,6 +149,11 @@ namespace GameServerStandIn
         // Before the role's object goes to the client, its wheels' buy counts (Welfare.cs).
         partial void WelfareEntering(ServerRole role);
         partial void ServeGM();
+        // The role's styles (Skins.cs), and its style table before its object goes to the client.
+        partial void ServeSkins();
+        partial void SkinsEntering(ServerRole role);
+        // Before the role's object goes to the client, its trade capacity and trade records (Bourse.cs).
+        partial void BourseEntering(ServerRole role);
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
         partial void TreasureReady(GameSession session);
         partial void PrepareSocial(ServerRole role);
@@ -402,6 +408,8 @@ namespace GameServerStandIn
             TasksEntering(role);
             ProfileEntering(role);
             AssistEntering(role);
+            SkinsEntering(role);
+            BourseEntering(role);
             WorldMapEntering(role);
             TrendEntering(role);
             MarchEntering(role);

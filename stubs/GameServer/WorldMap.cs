@@ -195,6 +195,7 @@ namespace GameServerStandIn
             foreach (FamousCity city in famous)
                 if (city.Holder.Length > 0 && !alliances.Contains(city.Holder))
                     alliances.Add(city.Holder);
+            builds.AddRange(TradeHousesIn(left, top, right, bottom));
 
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt((int)MathTools.SpellInt((ushort)left, (ushort)top));
