@@ -225,7 +225,7 @@ namespace GameServerStandIn
                     Exchange(session, args.GetInt(1), args.GetInt(2));
                     return true;
             }
-            return false;
+            return BourseLottery(session, args);
         }
 
         /// <summary>

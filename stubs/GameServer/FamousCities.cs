@@ -67,6 +67,7 @@ namespace GameServerStandIn
         private void ServeFamousCities()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_STRATAGEM] = OnStratagem;
+            ServeFamousCityUpgrade();
             Action<GameSession, VarStore> alliance = mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD];
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD] = (session, args) =>
             {
