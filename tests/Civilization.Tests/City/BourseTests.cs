@@ -156,5 +156,57 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain("BourseRepayPanel(Clone)", game.Tree("UICamera"));
             API.UIService.Close<RedeployPanelService>();
         }
+
+        /// <summary>
+        /// A task whose fleet is back at its house is handed in from the bourse, which opens the
+        /// equipment lottery: a box opened for free gives an item, an opened box takes no second
+        /// click, and the lottery closed ends the task while the army comes home.
+        /// </summary>
+        [Fact]
+        public void AHandedInTaskOpensItsLotteryToItsReward()
+        {
+            ServerViewObj army = ArmyAtHouse();
+            string uid = army.GetString("UniqueID");
+            ServerRole role = MarchTests.Role(game);
+            ServerTable tasks = role.Tables[ServerWorld.TRADE_TASK_REC];
+            int[] house = House(0);
+            VarStore take = VarStore.CreateVarStore();
+            take.AddInt(1);
+            take.AddInt(house[0]);
+            take.AddString("route-" + house[0] + "-" + House(1)[0]);
+            take.AddString(uid);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE, take);
+            Assert.True(game.FramesUntil(() => tasks.Rows.Count == 1, 100));
+            game.Server.World.TradeTaskBack(role, uid);
+            SearborneTradeDataService trade = API.DataService.Get<SearborneTradeDataService>();
+            Assert.True(game.FramesUntil(() => trade.tradeHouseTaskRecord.GetDataByArmyUID(uid)?.TaskState == SearborneTradeDataService.TaskState.TH_TASK_STATE_CAN_SUBMIT, 100));
+
+            MenuButton(house, 63);
+            Assert.True(game.FramesUntil(() => game.Tree(Dialog).Contains("UI_CDialog_TradeHouse_01"), 60), game.Tree("UICamera"));
+            game.Click(Dialog + "/Mask");
+            game.Click(Dialog + "/FF/DialogArea/Dialog/ChosenScroll/Cell(Clone)[0]/Button");
+            Assert.True(game.FramesUntil(() => game.Tree(Bourse).Contains("UI_Trade19"), 60), game.Tree("UICamera"));
+            game.Click(Bourse + "/FF/GPList/GPScroll/Cell(Clone)/TakeBtn");
+            string box = "UICamera/EquipLotteryPanel(Clone)/ItemScroll/Cell(Clone)[2]/Box";
+            Assert.True(game.FramesUntil(() => game.Tree(box).Contains("Box") && tasks.Rows[0].GetInt(4) == (int)SearborneTradeDataService.TaskState.TH_TASK_STATE_CAN_GET_REWARD, 100), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/EquipLotteryPanel(Clone)/Tip").Contains("UI_Trade22"), 60));
+
+            game.Click(box);
+            Assert.True(game.FramesUntil(() => trade.tradeHouseTaskRecord.GetDataByArmyUID(uid).TaskIndexList.Contains(2), 100));
+            Assert.Equal(1, tasks.Rows[0].GetInt(11));
+            Assert.Contains(",1", tasks.Rows[0].GetString(16));
+            long silver = ServerWorld.CapitalOf(role, 2);
+            game.Frames(30);
+            game.Click(box);
+            game.Frames(30);
+            Assert.Equal(new long[] { 1, silver }, new long[] { tasks.Rows[0].GetInt(11), ServerWorld.CapitalOf(role, 2) });
+
+            game.Click("UICamera/EquipLotteryPanel(Clone)/Area/Close");
+            Assert.True(game.FramesUntil(() => tasks.Rows.Count == 0 && army.GetInt("MoveStatus") == ServerWorld.ARMY_IDLE, 6000));
+            Assert.DoesNotContain("EquipLotteryPanel(Clone)", game.Tree("UICamera"));
+            API.UIService.Close<BoursePanelService>();
+            API.UIService.Close<CDialogPanelService>();
+            API.UIService.Close<RedeployPanelService>();
+        }
     }
 }

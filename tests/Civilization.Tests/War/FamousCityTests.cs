@@ -228,5 +228,41 @@ namespace Civilization.Tests.War
                 Dismiss(city);
             }
         }
+
+        /// <summary>
+        /// The holder's upgrade from the city's tile menu: the panel shows the city's level and
+        /// starts the upgrade of the city's tile; a cancel by the tile stops it.
+        /// </summary>
+        [Fact]
+        public void TheHoldersUpgradeOfAFamousCityRunsFromItsTileMenu()
+        {
+            ServerWorld.FamousCity city = Kingdom(null, Alliance);
+            const string panel = "UICamera/FamousCityUpgradePanel(Clone)";
+            try
+            {
+                WarMenu.Open(game, city.X, city.Y);
+                WarMenu.Press(game, "RedeployButton29");
+                Assert.True(game.FramesUntil(() => game.Tree(panel).Contains("CButton [button]"), 100), game.Tree("UICamera"));
+                Assert.Contains("ui_landinfo_cityname", game.Tree(panel + "/NameLevel"));
+                game.Click(panel + "/CanLevel/CButton");
+                Assert.True(game.FramesUntil(() => World.FamousUpgradeEnds.ContainsKey(city), 100));
+                Assert.DoesNotContain("FamousCityUpgradePanel(Clone)", game.Tree("UICamera"));
+                VarStore tile = VarStore.CreateVarStore();
+                tile.AddInt(city.X);
+                tile.AddInt(city.Y);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CANCEL_UPLEVEL, tile);
+                Assert.True(game.FramesUntil(() => !World.FamousUpgradeEnds.ContainsKey(city), 100));
+
+                // A city another alliance holds takes no upgrade from the role.
+                World.HoldFamousCity(city, Holder);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL, tile);
+                game.Frames(20);
+                Assert.False(World.FamousUpgradeEnds.ContainsKey(city));
+            }
+            finally
+            {
+                Dismiss(city);
+            }
+        }
     }
 }
