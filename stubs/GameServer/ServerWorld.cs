@@ -121,6 +121,7 @@ namespace GameServerStandIn
             ServeGM();
             ServeQQWelfare();
             ServeSkins();
+            ServeWarForts();
         }
 
         partial void ServeAccount();
@@ -151,6 +152,9 @@ namespace GameServerStandIn
         partial void ServeGM();
         // The role's styles (Skins.cs), and its style table before its object goes to the client.
         partial void ServeSkins();
+        // The war effects and conscription of forts and the marches from them (WarForts.cs); they
+        // share the talent books', marches' and forts' messages, so they come after those.
+        partial void ServeWarForts();
         partial void SkinsEntering(ServerRole role);
         // Before the role's object goes to the client, its trade capacity and trade records (Bourse.cs).
         partial void BourseEntering(ServerRole role);

@@ -1,0 +1,87 @@
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Service;
+using Civilization.Tests.Alliance;
+using Civilization.Tests.March;
+using Civilization.Tests.Support;
+using GameServerStandIn;
+using Xunit;
+
+namespace Civilization.Tests.War
+{
+    /// <summary>
+    /// A fort's war buttons, for a leader of level 20: its fort and warning effects, bought with
+    /// alliance orders, and the conscription of the role's armies into it.
+    /// </summary>
+    [Collection("Game")]
+    public class WarFortTests
+    {
+        private const string FortSel = "UICamera/WarFortSelPanel(Clone)";
+        private const string WarnSel = "UICamera/WarWarnSelPanel(Clone)";
+        private const string Conscript = "UICamera/ConfirmConscriptPanel(Clone)";
+        private readonly RunningGame game;
+
+        public WarFortTests(RunningGame game)
+        {
+            this.game = game;
+        }
+
+        internal static void Level(RunningGame game, int level)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddWideStr("level " + level);
+            Helper.Net.SendCustom(NetHelper.CLIENT_CUSTOMMSG_GM, args);
+            Assert.True(game.FramesUntil(() => API.Role.Level == level, 60));
+        }
+
+        [Fact]
+        public void TheLeaderSetsTheFortsEffectsAndConscriptsArmiesIntoIt()
+        {
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerWorld world = game.Server.World;
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Wardens", null);
+            alliance.Orders = 3;
+            Level(game, 20);
+            IntVector2 tile = AllianceBuildTests.FortAt(game, 12);
+            ServerWarEffects effects = world.WarEffectsOf(world.AllianceBuildAt(tile.x, tile.y));
+
+            AllianceBuildTests.MenuButton(game, tile, 45);
+            Assert.True(game.FramesUntil(() => game.Tree(FortSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
+            game.Click(FortSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
+            Assert.True(game.FramesUntil(() => effects.FortEffect == 1, 100));
+            Assert.Equal(2, alliance.Orders);
+            Assert.False(AllianceHomeTests.Open(FortSel));
+
+            AllianceBuildTests.MenuButton(game, tile, 46);
+            Assert.True(game.FramesUntil(() => game.Tree(WarnSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
+            game.Click(WarnSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
+            Assert.True(game.FramesUntil(() => effects.WarnEffect == 1, 100));
+            Assert.Equal(1, alliance.Orders);
+
+            AllianceBuildTests.MenuButton(game, tile, 43);
+            Assert.True(game.FramesUntil(() => game.Tree(Conscript).Contains("sure [button]"), 100), game.Tree("UICamera"));
+            game.Click(Conscript + "/sure");
+            Assert.True(game.FramesUntil(() => world.Garrison(world.AllianceBuildAt(tile.x, tile.y)).Count == 1, 2400), game.Log);
+            Assert.Equal(0, alliance.Orders);
+            Assert.False(AllianceHomeTests.Open(Conscript));
+
+            Level(game, 1);
+            Home(game, army);
+            AllianceHomeTests.Dismiss(game);
+        }
+
+        /// <summary>The army standing out is brought home at once and dissolved.</summary>
+        internal static void Home(RunningGame game, ServerViewObj army)
+        {
+            VarStore args = VarStore.CreateVarStore();
+            args.AddInt(WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW);
+            args.AddString(army.GetString("UniqueID"));
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, args);
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 100));
+            Army.FortGarrisonTests.Disband(game, army);
+        }
+    }
+}
