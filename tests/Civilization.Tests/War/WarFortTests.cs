@@ -6,6 +6,7 @@ using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Alliance;
 using Civilization.Tests.March;
+using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -14,7 +15,7 @@ namespace Civilization.Tests.War
 {
     /// <summary>
     /// A fort's war buttons, for a leader of level 20: its fort and warning effects, bought with
-    /// alliance orders, and the conscription of the role's armies into it.
+    /// alliance orders, and the conscription of the role's armies into it; the march from it.
     /// </summary>
     [Collection("Game")]
     public class WarFortTests
@@ -22,6 +23,8 @@ namespace Civilization.Tests.War
         private const string FortSel = "UICamera/WarFortSelPanel(Clone)";
         private const string WarnSel = "UICamera/WarWarnSelPanel(Clone)";
         private const string Conscript = "UICamera/ConfirmConscriptPanel(Clone)";
+        private const string Forts = "UICamera/ChooseFortPanel(Clone)";
+        private const string FortSure = "UICamera/ChooseFortSurePanel(Clone)";
         private readonly RunningGame game;
 
         public WarFortTests(RunningGame game)
@@ -48,6 +51,17 @@ namespace Civilization.Tests.War
             IntVector2 tile = AllianceBuildTests.FortAt(game, 12);
             ServerWarEffects effects = world.WarEffectsOf(world.AllianceBuildAt(tile.x, tile.y));
 
+            // An effect above the fort's level, whose button the list greys out, is refused.
+            VarStore above = VarStore.CreateVarStore();
+            above.AddInt(0);
+            above.AddInt(2);
+            above.AddInt(tile.x);
+            above.AddInt(tile.y);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_FORT_EFFECT, above);
+            game.Frames(20);
+            Assert.Equal(0, effects.FortEffect);
+            Assert.Equal(3, alliance.Orders);
+
             AllianceBuildTests.MenuButton(game, tile, 45);
             Assert.True(game.FramesUntil(() => game.Tree(FortSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
             game.Click(FortSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
@@ -70,6 +84,48 @@ namespace Civilization.Tests.War
 
             Level(game, 1);
             Home(game, army);
+            AllianceHomeTests.Dismiss(game);
+        }
+
+        /// <summary>
+        /// The army conscripted into a level 2 fort near a rival's city marches from the fort on
+        /// the city, from the city's attack button, the fort chosen from the list and confirmed.
+        /// </summary>
+        [Fact]
+        public void AnArmyInTheFortMarchesFromItOnARivalsCity()
+        {
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerWorld world = game.Server.World;
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Vanguard", null);
+            alliance.Orders = 2;
+            Level(game, 20);
+            IntVector2 tile = AllianceBuildTests.FortAt(game, 6);
+            world.AllianceBuildAt(tile.x, tile.y).Level = 2;
+            VarStore conscript = VarStore.CreateVarStore();
+            conscript.AddInt(4);
+            conscript.AddInt(tile.x);
+            conscript.AddInt(tile.y);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, conscript);
+            Assert.True(game.FramesUntil(() => world.Garrison(world.AllianceBuildAt(tile.x, tile.y)).Count == 1, 2400), game.Log);
+            using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
+            {
+                ServerWorld.WorldCity city = MarchTests.RivalCity(game, rival);
+                WarMenu.Open(game, city.X, city.Y);
+                WarMenu.Press(game, "RedeployButton41");
+                Assert.True(game.FramesUntil(() => game.Tree(Forts).Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                game.Click(Forts + "/UI/FortScroll/Cell(Clone)/BaseFort/Fort/Component/imgFrame");
+                Assert.True(game.FramesUntil(() => game.Tree(FortSure).Contains("BtnSureChuZheng [button]"), 100), game.Tree("UICamera"));
+                game.Click(FortSure + "/UI/SurePanel/BtnSureChuZheng");
+                Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);
+                ServerMarch march = world.Marches.Find(m => m.Army == army);
+                Assert.Equal(new[] { tile.x, tile.y }, march.From);
+                Assert.Equal(new[] { city.X, city.Y }, march.To);
+                Assert.Equal(0, alliance.Orders);
+                Assert.False(AllianceHomeTests.Open(Forts) || AllianceHomeTests.Open(FortSure));
+                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400), game.Log);
+            }
+            Level(game, 1);
+            Army.FortGarrisonTests.Disband(game, army);
             AllianceHomeTests.Dismiss(game);
         }
 
