@@ -87,6 +87,11 @@ namespace Civilization.Tests.Assist
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
             Assert.Equal(0, hero.GetInt("CurOfficer"));
             Assert.Equal((int)HeroAssistDef.SumState.SS_NONE, hero.GetInt("SumState"));
+
+            // The refusals' error box (its close goes back to login, as after any server error)
+            // stands over no later test.
+            game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
+            game.AtLogin();
         }
     }
 }
