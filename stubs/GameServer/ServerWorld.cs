@@ -121,6 +121,7 @@ namespace GameServerStandIn
             ServeGM();
             ServeQQWelfare();
             ServeSkins();
+            ServeGameTime();
         }
 
         partial void ServeAccount();
@@ -151,6 +152,8 @@ namespace GameServerStandIn
         partial void ServeGM();
         // The role's styles (Skins.cs), and its style table before its object goes to the client.
         partial void ServeSkins();
+        // The server's clock (GameTime.cs).
+        partial void ServeGameTime();
         partial void SkinsEntering(ServerRole role);
         // Before the role's object goes to the client, its trade capacity and trade records (Bourse.cs).
         partial void BourseEntering(ServerRole role);

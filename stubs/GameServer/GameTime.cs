@@ -1,0 +1,25 @@
+// Stand-in for the game's server: its clock (message 503, answered with 1003), by which the client
+// sets its server time: the seconds since the year 1 (as Now()), and the milliseconds since 1970 in
+// UTC and in the server's own zone, which is UTC here.
+using System;
+using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
+
+namespace GameServerStandIn
+{
+    public partial class ServerWorld
+    {
+        partial void ServeGameTime()
+        {
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GET_SERVERTIME] = (session, args) =>
+            {
+                long utc = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                VarStore time = VarStore.CreateVarStore();
+                time.AddInt64(Now());
+                time.AddInt64(utc);
+                time.AddInt64(utc);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_TIME, time);
+            };
+        }
+    }
+}
