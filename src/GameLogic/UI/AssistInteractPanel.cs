@@ -810,6 +810,10 @@ namespace Civilization.GameLogic.UI
 
             API.Event.Remove(EventDefine.Reserved_Message_Define_1, OnHeroAssitInteractDataChange);
             API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
+            if (Helper.Timer.IsHaveTimer(HeroAssistPropChangeTimer))
+            {
+                Helper.Timer.DestroyTimer(HeroAssistPropChangeTimer);
+            }
             base.OnDestroy();
         }
 
