@@ -122,6 +122,7 @@ namespace GameServerStandIn
             ServeQQWelfare();
             ServeSkins();
             ServeWarForts();
+            ServeGameTime();
         }
 
         partial void ServeAccount();
@@ -152,10 +153,12 @@ namespace GameServerStandIn
         partial void ServeGM();
         // The role's styles (Skins.cs), and its style table before its object goes to the client.
         partial void ServeSkins();
+        partial void SkinsEntering(ServerRole role);
         // The war effects and conscription of forts and the marches from them (WarForts.cs); they
         // share the talent books', marches' and forts' messages, so they come after those.
         partial void ServeWarForts();
-        partial void SkinsEntering(ServerRole role);
+        // The server's clock (GameTime.cs).
+        partial void ServeGameTime();
         // Before the role's object goes to the client, its trade capacity and trade records (Bourse.cs).
         partial void BourseEntering(ServerRole role);
         // Once the client has taken the role in, the functions the world has on (Treasure.cs).
