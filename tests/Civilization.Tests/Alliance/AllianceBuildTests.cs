@@ -89,8 +89,13 @@ namespace Civilization.Tests.Alliance
         public void TheLeaderPutsUpAFortFromTheTileMenuAndTheMapShowsIt()
         {
             WorldSceneTests.ToWorld(game);
-            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Masons", null);
+            // Forts go up in an area of the role or its alliance, which the map reads from the cities
+            // standing in it: the rival, whose city may stand in the role's start area, joins too.
+            using OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName);
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Masons", rival);
             IntVector2 tile = FreeBlock(game, -6);
+            WorldMapManager.Instance.QueryRangInfo(API.Role.MainCityPos.x, API.Role.MainCityPos.y, true);
+            game.Frames(20);
 
             // The tile menu's build button, the list's fort, its build button and the name offered.
             MenuButton(game, tile, 1);
@@ -218,7 +223,8 @@ namespace Civilization.Tests.Alliance
             game.Click(Transport + "/BtnSure");
             Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);
             Assert.Equal(new System.Collections.Generic.List<long> { 1, 100 }, world.Marches.Find(m => m.Army == army).Cargo);
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
+            // Nine tiles there and back at a tile a second, however fast the frames run.
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 6000));
             ServerAllianceBuild fort = world.AllianceBuildAt(tile.x, tile.y);
             Assert.Equal(100, fort.Held[1]);
 
