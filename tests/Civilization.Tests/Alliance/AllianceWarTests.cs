@@ -63,6 +63,7 @@ namespace Civilization.Tests.Alliance
                 ServerWorld.WorldCity from = MarchTests.RivalCity(game, rival);
                 ServerRole rivalRole = from.Owner;
                 ServerViewObj guard = world.ArmiesOf(rivalRole).Armies.Find(a => a.GetString("ChiefUID").Length > 0);
+                bool guardFormed = guard == null;
                 if (guard == null)
                 {
                     guard = world.ArmiesOf(rivalRole).Armies[0];
@@ -106,7 +107,17 @@ namespace Civilization.Tests.Alliance
                     Assert.True(game.FramesUntil(() => MarchTests.AllHome(game) && !world.StandingArmies(rivalRole).Contains(guardUid), 900), game.Log);
                     if (AllianceHomeTests.Open(Panel))
                         game.Run("click " + Panel + "/UI/CloseBtn");
-                    // An army formed for the war is dissolved again, its hero free for the other tests.
+                    // An army formed for the war is dissolved again, its hero free for the other tests;
+                    // the rival's city is left with no defender that other tests' battles don't expect.
+                    if (guardFormed)
+                    {
+                        VarStore remove = VarStore.CreateVarStore();
+                        remove.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_REMOVE);
+                        remove.AddString(world.CityOf(rivalRole).Uid);
+                        remove.AddString(guardUid);
+                        rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, remove);
+                        Assert.True(game.FramesUntil(() => guard.GetString("ChiefUID").Length == 0, 100));
+                    }
                     if (!formed)
                     {
                         VarStore dissolve = VarStore.CreateVarStore();
