@@ -130,14 +130,14 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 332/5 (x, y, w, h): the other roles' buildings in the w by h range centred on x, y.
+        /// 332/5 (x, y, w, h): the other roles' buildings up to w columns and h rows either side of x, y.
         /// 315/5: their count, then each one's tile, type, name, alliance name and short name,
         /// owner's uid and name, level, fire effect, style, state, build finish and upgrade times,
         /// armies, abandon time, occupy begin and end, sub-type.
         /// </summary>
         private void SendOtherBuilds(GameSession session, int x, int y, int w, int h)
         {
-            List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.Owner != session.Role && Math.Abs(b.X - x) <= w / 2 && Math.Abs(b.Y - y) <= h / 2);
+            List<WorldPersonalBuild> builds = PersonalBuilds().FindAll(b => b.Owner != session.Role && Math.Abs(b.X - x) <= w && Math.Abs(b.Y - y) <= h);
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(PersonalBuildDataService.SC_QUERY_OTHER_BUILD_INFO);
             answer.AddInt(builds.Count);

@@ -119,8 +119,9 @@ namespace GameServerStandIn
         public const int MAP_DATA_VERSION = 1;
 
         /// <summary>
-        /// 101: the sub-message, then its values. 1 (x, y, w, h, force) asks for the tiles of a w by
-        /// h range centred on x, y; 2 (x, y) for one tile's details; 7 for the versions of the map's area, region and page data
+        /// 101: the sub-message, then its values. 1 (x, y, w, h, force) asks for the tiles up to w
+        /// columns and h rows either side of x, y (the view's 14 by 10 reaches past the 10 tiles the
+        /// map's centre drifts before it asks again); 2 (x, y) for one tile's details; 7 for the versions of the map's area, region and page data
         /// (201: 7, then name and version of each).
         /// </summary>
         private void OnMap(GameSession session, VarStore args)
@@ -128,7 +129,7 @@ namespace GameServerStandIn
             switch (args.GetInt(0))
             {
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRIDS:
-                    SendGrids(session, args.GetInt(1), args.GetInt(2), args.GetInt(3), args.GetInt(4));
+                    SendGrids(session, args.GetInt(1), args.GetInt(2), 2 * args.GetInt(3) + 1, 2 * args.GetInt(4) + 1);
                     break;
                 case WorldSceneService.CS_SUB_MSG_QUERY_GRID:
                     SendGridInfo(session, args.GetInt(1), args.GetInt(2));
