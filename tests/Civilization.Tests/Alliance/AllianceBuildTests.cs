@@ -73,10 +73,11 @@ namespace Civilization.Tests.Alliance
             return tile;
         }
 
-        /// <summary>Taps the tile and clicks the menu's button of the style, once it shows.</summary>
-        internal static void MenuButton(RunningGame game, IntVector2 tile, int style)
+        /// <summary>Taps the tile (the view on it, or on the main city) and clicks the menu's button of the style, once it shows.</summary>
+        internal static void MenuButton(RunningGame game, IntVector2 tile, int style, bool fromCity = false)
         {
-            WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
+            IntVector2 view = fromCity ? API.Role.MainCityPos : tile;
+            WorldMapManager.Instance.OnWorldMapGotoPos(view.x, view.y);
             game.Frames(10);
             TileMenuTests.TapTile(tile.x, tile.y);
             string text = "\"RedeployButton" + style + "\"";
@@ -92,8 +93,10 @@ namespace Civilization.Tests.Alliance
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Masons", null);
             IntVector2 tile = FreeBlock(game, -6);
 
-            // The tile menu's build button, the list's fort, its build button and the name offered.
-            MenuButton(game, tile, 1);
+            // The tile menu's build button, tapped with the view on the city as a user finds the
+            // tile (its block reaches past the view's rows), the list's fort, its build button and
+            // the name offered.
+            MenuButton(game, tile, 1, true);
             Assert.True(game.FramesUntil(() => game.Tree(List + "/UI/ShowList/ScrollRect").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
             game.Click(List + "/UI/ShowList/ScrollRect/Cell(Clone)[0]/BG");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail), 60), game.Tree("UICamera"));
