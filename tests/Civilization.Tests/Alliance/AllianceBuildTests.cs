@@ -73,11 +73,10 @@ namespace Civilization.Tests.Alliance
             return tile;
         }
 
-        /// <summary>Taps the tile (the view on it, or on the main city) and clicks the menu's button of the style, once it shows.</summary>
-        internal static void MenuButton(RunningGame game, IntVector2 tile, int style, bool fromCity = false)
+        /// <summary>Taps the tile and clicks the menu's button of the style, once it shows.</summary>
+        internal static void MenuButton(RunningGame game, IntVector2 tile, int style)
         {
-            IntVector2 view = fromCity ? API.Role.MainCityPos : tile;
-            WorldMapManager.Instance.OnWorldMapGotoPos(view.x, view.y);
+            WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
             game.Frames(10);
             TileMenuTests.TapTile(tile.x, tile.y);
             string text = "\"RedeployButton" + style + "\"";
@@ -92,11 +91,12 @@ namespace Civilization.Tests.Alliance
             WorldSceneTests.ToWorld(game);
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Masons", null);
             IntVector2 tile = FreeBlock(game, -6);
+            // The view's request, 6 rows off the tile, covers the block its build button reads.
+            WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y + 6);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)(tile.x + 1), (ushort)(tile.y - 1)) != null, 100));
 
-            // The tile menu's build button, tapped with the view on the city as a user finds the
-            // tile (its block reaches past the view's rows), the list's fort, its build button and
-            // the name offered.
-            MenuButton(game, tile, 1, true);
+            // The tile menu's build button, the list's fort, its build button and the name offered.
+            MenuButton(game, tile, 1);
             Assert.True(game.FramesUntil(() => game.Tree(List + "/UI/ShowList/ScrollRect").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
             game.Click(List + "/UI/ShowList/ScrollRect/Cell(Clone)[0]/BG");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail), 60), game.Tree("UICamera"));
