@@ -94,8 +94,9 @@ namespace Civilization.Tests.Alliance
             using OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName);
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Masons", rival);
             IntVector2 tile = FreeBlock(game, -6);
-            WorldMapManager.Instance.QueryRangInfo(API.Role.MainCityPos.x, API.Role.MainCityPos.y, true);
-            game.Frames(20);
+            // The view's request, 6 rows off the tile, covers the block its build button reads.
+            WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y + 6);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)(tile.x + 1), (ushort)(tile.y - 1)) != null, 100));
 
             // The tile menu's build button, the list's fort, its build button and the name offered.
             MenuButton(game, tile, 1);
