@@ -91,7 +91,7 @@ namespace GameServerStandIn
                     chief == null ? string.Empty : chief.GetString("Config"), chief == null ? "0" : chief.GetInt("CharacterSuitID").ToString(),
                     chief == null ? "0" : chief.GetInt("Level").ToString(), "0", "0", lost.ToString(), soldiers.ToString(), "0",
                     "0", enemy, string.Empty, string.Empty, "0", "0", "0", "0", enemyLost.ToString(), enemySoldiers.ToString(), "0",
-                    "0", "0", "0", string.Empty, "0", "0", "0", uid, "0", string.Empty, string.Empty, "1", "0",
+                    "0", "0", "0", string.Empty, "0", "0", "0", uid, BATTLE_STEP.ToString(), string.Empty, string.Empty, "1", "0",
                 };
                 VarStore row = VarStore.CreateVarStore();
                 row.AddInt64(DateTimeOffset.UtcNow.ToUnixTimeSeconds());

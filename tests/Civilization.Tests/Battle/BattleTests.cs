@@ -35,14 +35,15 @@ namespace Civilization.Tests.Battle
 
         /// <summary>
         /// A report of a battle the role's army fought on the rival's city, computed by the
-        /// client's battle engine: the last one the server holds, or a new march's.
+        /// client's battle engine: the last one the server holds, or a new march's (on the rival's
+        /// city defended by a formed army, dissolved again after the battle, when asked).
         /// </summary>
-        private string FoughtReport()
+        private string FoughtReport(bool defended = false)
         {
             MarchTests.ArmyAtHome(game);
             ServerRole role = MarchTests.Role(game);
             ServerTable table;
-            if (role.Tables.TryGetValue(ServerWorld.REPORT_TABLE, out table))
+            if (role.Tables.TryGetValue(ServerWorld.REPORT_TABLE, out table) && !defended)
             {
                 VarStore last = table.Rows.LastOrDefault(r => game.Server.World.ReportDetail(r.GetString(1)).Attack.Length > 0);
                 if (last != null)
@@ -51,11 +52,37 @@ namespace Civilization.Tests.Battle
             int reports = table == null ? 0 : table.Rows.Count;
             using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
             {
-                MarchTests.MarchOn(game, MarchTests.RivalCity(game, rival));
+                ServerWorld.WorldCity city = MarchTests.RivalCity(game, rival);
+                ServerViewObj army = game.Server.World.ArmiesOf(city.Owner).Armies.Find(a => a.GetString("ChiefUID").Length > 0);
+                if (defended && army == null)
+                    Form(rival, 1, city.Uid, (army = game.Server.World.ArmiesOf(city.Owner).Armies[0]).GetString("UniqueID"), 1, game.Server.World.HeroesOf(city.Owner).Heroes[0].GetString("UniqueID"));
+                MarchTests.MarchOn(game, city);
                 MarchTests.ReportsHeld(game, reports + 1, 600);
+                if (defended)
+                {
+                    Assert.True(game.FramesUntil(() => army.GetInt("MoveStatus") != ServerWorld.ARMY_FIGHTING, 100));
+                    Form(rival, (int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_REMOVE, city.Uid, army.GetString("UniqueID"));
+                    Assert.True(game.FramesUntil(() => army.GetString("ChiefUID").Length == 0, 100));
+                }
             }
             Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
             return role.Tables[ServerWorld.REPORT_TABLE].Rows[reports].GetString(1);
+        }
+
+        /// <summary>The rival's army message (201): 1 forms an army under a hero, 2 dissolves it.</summary>
+        private static void Form(OtherPlayer rival, params object[] args)
+        {
+            VarStore form = VarStore.CreateVarStore();
+            foreach (object arg in args)
+            {
+                if (arg is int)
+                    form.AddInt((int)arg);
+                else
+                    form.AddString((string)arg);
+            }
+            rival.Custom(201, form);
+            if ((int)args[0] == 1)
+                rival.TakeCustom(301);
         }
 
         /// <summary>The reports list from the HUD, and the overview of the report.</summary>
@@ -105,12 +132,12 @@ namespace Civilization.Tests.Battle
         /// Jobs 22 and 23: the overview's replay switches to the fight scene, where the battle
         /// engine builds the battle from the report's two sides (a head for each team) and the
         /// fight panel shows them; the opening's end starts the battle, which is fought to its end
-        /// in the result panel.
+        /// in the result panel. The rival's city is defended by a formed army.
         /// </summary>
         [Fact]
         public void AReportsReplayPlaysTheBattleInTheFightSceneToItsResult()
         {
-            string uid = FoughtReport();
+            string uid = FoughtReport(true);
             OpenOverview(uid);
             int mark = game.Log.Length;
             game.Click(OverView + "/BtnGroup/BtnReview");
@@ -124,7 +151,7 @@ namespace Civilization.Tests.Battle
             // The opening plays its clip to the end, whose event starts the battle; it is fought
             // to its end on the engine, and the result panel opens.
             Assert.True(game.FramesUntil(() => game.Log.Substring(mark).Contains("Fight OnStartAnimFinished"), 100), game.Log.Substring(mark));
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 900), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 1500), game.Tree("UICamera"));
             Assert.DoesNotContain("Exception", game.Log.Substring(mark));
         }
     
