@@ -103,7 +103,7 @@ namespace Civilization.Tests.Alliance
                         else if (uid != guardUid && world.StandingArmies(role).Contains(uid))
                             Helper.Net.SendCustom(101, home);
                     }
-                    Assert.True(game.FramesUntil(() => MarchTests.AllHome(game) && !world.StandingArmies(rivalRole).Contains(guardUid), 900), game.Log);
+                    Assert.True(game.FramesUntil(() => MarchTests.AllHome(game) && !world.StandingArmies(rivalRole).Contains(guardUid), 2400), game.Log);
                     if (AllianceHomeTests.Open(Panel))
                         game.Run("click " + Panel + "/UI/CloseBtn");
                     // An army formed for the war is dissolved again, its hero free for the other tests.

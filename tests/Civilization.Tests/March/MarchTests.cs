@@ -177,7 +177,7 @@ namespace Civilization.Tests.March
                 Assert.DoesNotContain("ChooseArmySurePanel(Clone)", game.Tree("UICamera"));
                 Assert.Single(game.Server.World.Marches);
                 game.Run("click " + Chooser + "/UI/BtnClose");
-                Assert.True(game.FramesUntil(() => AllHome(game), 900));
+                Assert.True(game.FramesUntil(() => AllHome(game), 2400));
             }
         }
 

@@ -51,7 +51,7 @@ namespace Civilization.Tests.March
                 Assert.Equal(new List<long> { 1, limit }, march.Cargo);
                 Assert.Equal(new[] { city.X, city.Y }, march.To);
                 Assert.True(game.FramesUntil(() => API.DataService.Get<MarchingRecordService>().MineArmy.Count == 1, 100));
-                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
                 Assert.Equal(0, game.Server.World.BattlesComputing);
             }
         }

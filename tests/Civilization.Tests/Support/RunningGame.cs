@@ -96,13 +96,10 @@ namespace Civilization.Tests.Support
             }
         }
 
-        /// <summary>Runs frames until the condition holds, at most maxFrames of them or their time.</summary>
+        /// <summary>Runs frames until the condition holds, at most maxFrames of them.</summary>
         public bool FramesUntil(Func<bool> condition, int maxFrames = 300)
         {
-            // The frames run faster than their 1/30 s, and the server's timers (a march's arrival)
-            // count real seconds: the wait lasts as long on the clock as its frames stand for.
-            DateTime until = DateTime.UtcNow.AddSeconds(maxFrames / 30.0);
-            for (int i = 0; i < maxFrames || DateTime.UtcNow < until; i++)
+            for (int i = 0; i < maxFrames; i++)
             {
                 if (condition())
                     return true;

@@ -93,8 +93,8 @@ namespace Civilization.Tests.War
                 war.Durability = ServerWorld.CITY_DURABILITY;
                 March.MarchTests.MarchOn(game, city);
 
-                Assert.True(game.FramesUntil(() => war.Durability < ServerWorld.CITY_DURABILITY, 900), "durability " + war.Durability);
-                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 900));
+                Assert.True(game.FramesUntil(() => war.Durability < ServerWorld.CITY_DURABILITY, 2400), "durability " + war.Durability);
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0, 2400));
                 WarMenu.Open(game, city.X, city.Y);
                 string slider = "durability [slider " + ((float)war.Durability / ServerWorld.CITY_DURABILITY).ToString(System.Globalization.CultureInfo.InvariantCulture) + " of 0..1]";
                 Assert.True(game.FramesUntil(() => game.Tree(WarMenu.Menu).Contains(slider), 100), game.Tree(WarMenu.Menu));
