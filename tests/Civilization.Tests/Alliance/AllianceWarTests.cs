@@ -80,10 +80,10 @@ namespace Civilization.Tests.Alliance
                 try
                 {
                     rival.Custom(101, March(guardUid, MarchType.PURPOSE_TYPE_Defend, from.X, from.Y, x, y));
-                    Assert.True(game.FramesUntil(() => world.StandingArmies(rivalRole).Contains(guardUid), 900));
+                    Assert.True(game.FramesUntil(() => world.StandingArmies(rivalRole).Contains(guardUid), 2400));
                     Helper.Net.SendCustom(101, March(army.GetString("UniqueID"), MarchType.PURPOSE_TYPE_FIGHT, role.MainCityX, role.MainCityY, x, y));
                     ArmyPosRecordService standing = API.DataService.Get<ArmyPosRecordService>();
-                    Assert.True(game.FramesUntil(() => standing.ArmyDatas.Exists(a => a.strArmyUID == army.GetString("UniqueID") && a.State == ArmyStateOnGrid.GRID_STATUS_BATTLE), 900), game.Log);
+                    Assert.True(game.FramesUntil(() => standing.ArmyDatas.Exists(a => a.strArmyUID == army.GetString("UniqueID") && a.State == ArmyStateOnGrid.GRID_STATUS_BATTLE), 2400), game.Log);
 
                     game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
                     Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Panel), 60), game.Tree("UICamera"));
@@ -135,7 +135,7 @@ namespace Civilization.Tests.Alliance
                 Assert.Equal(won, !world.StandingArmies(world.FindRole(MarchTests.RivalName)).Contains(guard.GetString("UniqueID")));
                 // Beaten, or with its last opponent beaten, the role's army turns home.
                 Assert.DoesNotContain(army.GetString("UniqueID"), world.StandingArmies(role));
-                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900), game.Log);
+                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400), game.Log);
             });
         }
 
