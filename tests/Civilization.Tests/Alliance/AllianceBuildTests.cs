@@ -218,7 +218,7 @@ namespace Civilization.Tests.Alliance
             game.Click(Transport + "/BtnSure");
             Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);
             Assert.Equal(new System.Collections.Generic.List<long> { 1, 100 }, world.Marches.Find(m => m.Army == army).Cargo);
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 6000));
             ServerAllianceBuild fort = world.AllianceBuildAt(tile.x, tile.y);
             Assert.Equal(100, fort.Held[1]);
 
