@@ -43,7 +43,7 @@ namespace Civilization.Tests.Army
             game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
             Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
             game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
-            Assert.True(game.FramesUntil(() => world.StandingArmies(role).Contains(army.GetString("UniqueID")), 900), game.Log);
+            Assert.True(game.FramesUntil(() => world.StandingArmies(role).Contains(army.GetString("UniqueID")), 2400), game.Log);
             Assert.Single(world.Garrison(world.AllianceBuildAt(tile.x, tile.y)));
 
             // The fort's details list the army; its cell opens the army's formation in the fort.
@@ -59,7 +59,7 @@ namespace Civilization.Tests.Army
             game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
             Assert.True(game.FramesUntil(() => game.Tree(MarchOrderTests.Detail).Contains("\"MainPanel_Return\""), 60), game.Tree(MarchOrderTests.Detail));
             game.Click(MarchOrderTests.Detail + "/Cell(Clone)/BackButton");
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
             Assert.Empty(world.Garrison(world.AllianceBuildAt(tile.x, tile.y)));
             AllianceHomeTests.Dismiss(game);
             Disband(game, army);

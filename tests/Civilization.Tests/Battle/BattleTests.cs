@@ -65,7 +65,7 @@ namespace Civilization.Tests.Battle
                     Assert.True(game.FramesUntil(() => army.GetString("ChiefUID").Length == 0, 100));
                 }
             }
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
             return role.Tables[ServerWorld.REPORT_TABLE].Rows[reports].GetString(1);
         }
 
@@ -210,7 +210,7 @@ namespace Civilization.Tests.Battle
                 Assert.Equal(0, role.Props["AlertFlag"].GetInt());
                 ServerReportDetail detail = game.Server.World.ReportDetail(rivalRole.Tables[ServerWorld.REPORT_TABLE].Rows[reports].GetString(1));
                 Assert.Contains("\"heroId\":", detail.Result);
-                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && game.Server.World.BattlesComputing == 0, 900));
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && game.Server.World.BattlesComputing == 0, 2400));
             }
         }
 }

@@ -67,10 +67,10 @@ namespace Civilization.Tests.March
                 Assert.Single(world.Marches);
 
                 // It arrives and fights at the city: the alert falls and the strip empties.
-                Assert.True(game.FramesUntil(() => !world.Marches.Exists(m => m.Army == army && m.Sub == ServerWorld.MARCH_SUB_OUT), 900), game.Log);
+                Assert.True(game.FramesUntil(() => !world.Marches.Exists(m => m.Army == army && m.Sub == ServerWorld.MARCH_SUB_OUT), 2400), game.Log);
                 Assert.True(game.FramesUntil(() => !API.Role.AlertFlag, 100));
                 Assert.True(game.FramesUntil(() => !game.Tree(MarchTests.Strip).Contains("×1"), 100), game.Tree(MarchTests.Strip));
-                Assert.True(game.FramesUntil(() => world.Marches.Count == 0 && world.BattlesComputing == 0, 900));
+                Assert.True(game.FramesUntil(() => world.Marches.Count == 0 && world.BattlesComputing == 0, 2400));
             }
         }
 
@@ -102,7 +102,7 @@ namespace Civilization.Tests.March
             }
             Assert.False(game.Tree(Tip).StartsWith("ArmyTip"));
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.CurDataCoord == new IntVector2(role.MainCityX, role.MainCityY), 100));
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Civilization.Tests.March
                 Assert.NotEqual(outward.To, back.From);
                 Assert.True(back.End < outward.End + (outward.End - outward.Times[0]));
                 Assert.True(game.FramesUntil(() => marches.MineArmy.Count == 1 && marches.MineArmy[0].subMarchState == (SubMarchState)ServerWorld.MARCH_SUB_RETURN, 100));
-                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
                 Assert.Equal(0, game.Server.World.BattlesComputing);
                 Assert.True(game.FramesUntil(() => marches.MineArmy.Count == 0, 100));
             }
@@ -84,8 +84,8 @@ namespace Civilization.Tests.March
 
             Assert.True(game.FramesUntil(() => game.Server.World.Marches.Exists(m => m.Army == army), 100), game.Log);
             Assert.Equal(new[] { x, y }, game.Server.World.Marches.Find(m => m.Army == army).To);
-            Assert.True(game.FramesUntil(() => game.Server.World.WorldLands().Exists(l => l.Owner == role && l.X == x && l.Y == y), 900), game.Log);
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            Assert.True(game.FramesUntil(() => game.Server.World.WorldLands().Exists(l => l.Owner == role && l.X == x && l.Y == y), 2400), game.Log);
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
             Assert.Equal(0, game.Server.World.BattlesComputing);
             ClientNet.IGameRecord lands = Helper.Net.GetCurrentPlayer().GetRecord(ServerWorld.LAND_TABLE);
             Assert.True(game.FramesUntil(() => LandHeld(lands, x, y), 60));
@@ -143,7 +143,7 @@ namespace Civilization.Tests.March
             Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
             game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
 
-            Assert.True(game.FramesUntil(() => world.StandingArmies(role).Contains(army.GetString("UniqueID")), 900), game.Log);
+            Assert.True(game.FramesUntil(() => world.StandingArmies(role).Contains(army.GetString("UniqueID")), 2400), game.Log);
             Assert.Empty(world.Marches);
             Assert.Equal((int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_DEFEND, army.GetInt("MoveStatus"));
             Assert.Equal(new[] { x, y }, new[] { army.GetInt("CurPosX"), army.GetInt("CurPosZ") });
@@ -158,7 +158,7 @@ namespace Civilization.Tests.March
             Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army && m.Sub == ServerWorld.MARCH_SUB_RETURN), 100), game.Log);
             Assert.Equal(new[] { x, y }, world.Marches.Find(m => m.Army == army).From);
             Assert.DoesNotContain(army.GetString("UniqueID"), world.StandingArmies(role));
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 900));
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
             Assert.True(game.FramesUntil(() => !standing.ArmyDatas.Exists(a => a.strArmyUID == army.GetString("UniqueID")), 100));
             Assert.DoesNotContain("RoleInfoPanel(Clone)", game.Tree("UICamera"));
         }

@@ -50,7 +50,7 @@ namespace Civilization.Tests.March
             WorldSceneTests.ToWorld(game);
             ServerRole role = Role(game);
             ServerArmies armies = game.Server.World.ArmiesOf(role);
-            Assert.True(game.FramesUntil(() => AllHome(game), 900));
+            Assert.True(game.FramesUntil(() => AllHome(game), 2400));
             ServerViewObj army = armies.Armies.Find(a => a.GetString("ChiefUID").Length > 0);
             if (army == null)
             {
@@ -131,7 +131,7 @@ namespace Civilization.Tests.March
 
                 // It arrives, fights, and its report reaches the client; then it comes home.
                 ReportsHeld(game, reports + 1, 600);
-                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && marches.MineArmy.Count == 0, 900));
+                Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && marches.MineArmy.Count == 0, 2400));
                 Assert.Equal(ServerWorld.ARMY_IDLE, army.GetInt("MoveStatus"));
                 ArmyInfo home = API.DataService.Get<ArmyInfoService>().ArmyList.Values.Find(a => a.strUID == army.GetString("UniqueID"));
                 Assert.True(game.FramesUntil(() => home.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL, 60));

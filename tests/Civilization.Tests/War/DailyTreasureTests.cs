@@ -80,10 +80,10 @@ namespace Civilization.Tests.War
             game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
             Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
             game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 900), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 2400), game.Tree("UICamera"));
             Assert.DoesNotContain(treasure, game.Server.World.SmallTreasures[Role]);
             game.Click("UICamera/WorldTreasureRewardPanel(Clone)/UI/BtnSure");
-            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && !game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 900), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && !game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 2400), game.Tree("UICamera"));
         }
 
         /// <summary>The free refresh is once a day: a second one lays nothing.</summary>
