@@ -187,7 +187,11 @@ namespace GameServerStandIn
             WorldCity target = TargetCity(march);
             Leave(march);
             if (march.Sub != MARCH_SUB_OUT)
+            {
+                SetArmy(march.Owner, march.Army, "CurPosX", march.Army.GetInt("ReturnX"));
+                SetArmy(march.Owner, march.Army, "CurPosZ", march.Army.GetInt("ReturnZ"));
                 SetArmy(march.Owner, march.Army, "MoveStatus", ARMY_IDLE);
+            }
             else if (march.Type == (int)MarchType.PURPOSE_TYPE_ALLIANCETRANSPORT)
             {
                 StoreInAllianceBuild(march);

@@ -81,7 +81,9 @@ namespace Civilization.Tests.City
             march.AddInt(house[1]);
             march.AddInt(house[2]);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, march);
-            Assert.True(game.FramesUntil(() => Held(uid) == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_HOME_TO_SRC, 1500));
+            ArmyInfo info = null;
+            Assert.True(game.FramesUntil(() => (info = API.DataService.Get<ArmyInfoService>().GetArmyInfoByUID(uid)) != null && info.nCurPosX == house[1] && info.nCurPosY == house[2]
+                && info.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_HOME_TO_SRC, 6000));
             return army;
         }
 
