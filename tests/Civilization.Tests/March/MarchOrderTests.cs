@@ -38,7 +38,8 @@ namespace Civilization.Tests.March
                 MarchingRecordService marches = API.DataService.Get<MarchingRecordService>();
                 Assert.True(game.FramesUntil(() => marches.MineArmy.Count == 1 && game.Tree(MarchTests.Strip).Contains("Cell(Clone)"), 100), game.Log);
                 ServerMarch outward = game.Server.World.Marches.Find(m => m.Army == army);
-                game.Frames(40);
+                // Under way a second on the server's clock, so that it has left its first tile.
+                Assert.True(game.FramesUntil(() => ServerWorld.Now() > outward.Times[0], 2400));
 
                 game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
                 Assert.True(game.FramesUntil(() => game.Tree(Detail).Contains("BackButton"), 60), game.Tree("UICamera/MainPanel(Clone)/RightMidPart"));
