@@ -388,19 +388,7 @@ namespace GameServerStandIn
                 return;
             int from = role.Tables[TRADE_TASK_REC].Rows[task].GetInt(1);
             RemoveRow(role, TRADE_TASK_REC, task);
-            StandDown(role, army);
-            ServerMarch back = new ServerMarch
-            {
-                Uid = role.Ident + "-march" + mNextMarch++,
-                Owner = role,
-                Army = army,
-                Type = (int)MarchType.PURPOSE_TYPE_RETURN,
-                Sub = MARCH_SUB_RETURN,
-                Soldiers = army.GetInt("TotalCount"),
-            };
-            back.Path.Add(new[] { army.GetInt("CurPosX"), army.GetInt("CurPosZ") });
-            back.Path.Add(new[] { army.GetInt("ReturnX"), army.GetInt("ReturnZ") });
-            Go(back, ARMY_RETURNING);
+            SendHome(role, army, army.GetInt("CurPosX"), army.GetInt("CurPosZ"));
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(BOURSE_ANSWER_DELETED);
             answer.AddInt(from);

@@ -84,21 +84,7 @@ namespace GameServerStandIn
             SetCell(role, TRADE_TASK_REC, task, TASK_COL_STATE, VAR_TYPE.VAR_TYPE_INT, TASK_CAN_GET_REWARD);
             ServerViewObj army = ArmiesOf(role).Find(row.GetString(3));
             if (army != null)
-            {
-                StandDown(role, army);
-                ServerMarch back = new ServerMarch
-                {
-                    Uid = role.Ident + "-march" + mNextMarch++,
-                    Owner = role,
-                    Army = army,
-                    Type = (int)MarchType.PURPOSE_TYPE_RETURN,
-                    Sub = MARCH_SUB_RETURN,
-                    Soldiers = army.GetInt("TotalCount"),
-                };
-                back.Path.Add(new[] { army.GetInt("CurPosX"), army.GetInt("CurPosZ") });
-                back.Path.Add(new[] { army.GetInt("ReturnX"), army.GetInt("ReturnZ") });
-                Go(back, ARMY_RETURNING);
-            }
+                SendHome(role, army, army.GetInt("CurPosX"), army.GetInt("CurPosZ"));
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(BOURSE_SUBMIT);
             answer.AddString(row.GetString(0));
