@@ -38,8 +38,11 @@ namespace Civilization.Tests.March
                 MarchingRecordService marches = API.DataService.Get<MarchingRecordService>();
                 Assert.True(game.FramesUntil(() => marches.MineArmy.Count == 1 && game.Tree(MarchTests.Strip).Contains("Cell(Clone)"), 100), game.Log);
                 ServerMarch outward = game.Server.World.Marches.Find(m => m.Army == army);
-                // Under way a second on the server's clock, so that it has left its first tile.
-                Assert.True(game.FramesUntil(() => ServerWorld.Now() > outward.Times[0], 2400));
+                // Under way a second on the server's clock, so that it has left its first tile. The
+                // wait runs no frames: they count game time faster than the server's real seconds,
+                // and the client would see the short march arrive first.
+                while (ServerWorld.Now() <= outward.Times[0])
+                    System.Threading.Thread.Sleep(50);
 
                 game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
                 Assert.True(game.FramesUntil(() => game.Tree(Detail).Contains("BackButton"), 60), game.Tree("UICamera/MainPanel(Clone)/RightMidPart"));
