@@ -27,11 +27,25 @@ namespace Civilization.GameLogic.Scene.World
             {
                 return;
             }
+            city.onReleased = OnCityReleased;
             city.Init(level);
             city.UpdateDisplayer(x, y);
             if (!mCities.Contains(city))
             {
                 mCities.Add(city);
+            }
+        }
+
+        /// <summary>
+        /// A city whose tile has left the view goes back to the free cities, so that the next map
+        /// answer draws it anew; a city destroyed here is already off the list.
+        /// </summary>
+        private void OnCityReleased(MapCity city)
+        {
+            city.onReleased = null;
+            if (mCities.Remove(city))
+            {
+                city.Destroy();
             }
         }
 
@@ -53,14 +67,15 @@ namespace Civilization.GameLogic.Scene.World
 
         public void Clear()
         {
-            for (int i = 0; i < mCities.Count; i++)
+            List<MapCity> cities = new List<MapCity>(mCities);
+            mCities.Clear();
+            for (int i = 0; i < cities.Count; i++)
             {
-                if (mCities[i] != null)
+                if (cities[i] != null)
                 {
-                    mCities[i].Destroy();
+                    cities[i].Destroy();
                 }
             }
-            mCities.Clear();
         }
     }
 }
