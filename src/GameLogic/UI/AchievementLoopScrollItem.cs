@@ -537,7 +537,7 @@ namespace Civilization.GameLogic.UI
 	public class AchievementAwardItemCell : ScrollCellBase
 	{
 		public const int AchievementAwardItemCellClick = 20001;
-		private FlyEffect flyEffect;
+		private FlyEffect flyEffect = new FlyEffect();
 		private AwardItemCellData awardItem;
 		private Transform mItemPosTrans;
 		private PropItemBase mPropItem;
