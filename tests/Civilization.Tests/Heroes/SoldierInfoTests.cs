@@ -10,7 +10,7 @@ namespace Civilization.Tests.Heroes
     /// <summary>
     /// Job 17, a troop type's details: the detail area of the hero card's troop type opens
     /// HeroSoldierInfoPanel, which asks the server for the hero's talent trees (304/404, 2) and
-    /// shows the troop type with what the hero's talents add to it.
+    /// shows the troop type and its skill with what the hero's talents add to it.
     /// </summary>
     [Collection("Game")]
     public class SoldierInfoTests
@@ -39,6 +39,8 @@ namespace Civilization.Tests.Heroes
             // The panel stays blank until the talent trees' answer, then names the troop type.
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Info + "/Name").Contains("\"SoldierUpgrade" + subType + "\""), 60), mGame.Tree(Info));
             Assert.Contains("Name \"SoldierUpgrade" + subType + "\"", mGame.Tree(Info + "/SubUI"));
+            // With its type skill, named by the troop type.
+            Assert.Contains("SkillDesc \"Skill_" + subType + "_Desc\"", mGame.Tree(Info + "/SubUI"));
 
             mGame.Run("click " + Info + "/BtnClose");
             Assert.False(API.UIService.StateRunning<HeroSoldierInfoPanelService>());
