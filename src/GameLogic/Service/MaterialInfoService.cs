@@ -65,6 +65,7 @@ namespace Civilization.GameLogic.Service
             {
                 API.Event.Remove(EventDefine.EnterGameSuccess, EnterGame);
                 API.Event.Remove(EventDefine.Scene_Switch, OnSwitchScene);
+                API.Timer.DestroyTimer(DelayQuery);
                 // The view is kept after Stop so a later Start can reuse it; only its callback and
                 // data are dropped.
                 if (mMaterialDataView != null)

@@ -262,6 +262,7 @@ namespace Civilization.GameLogic.UI
 
         public override void OnDestroy()
         {
+            Helper.Timer.DestroyTimer("OnSetContentPosTimerHandler");
             mContentTxt = null;
             if (mCloseBtn != null)
             {
