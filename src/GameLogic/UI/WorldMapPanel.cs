@@ -397,6 +397,7 @@ namespace Civilization.GameLogic.UI
 			API.NextFrame.Remove (RefreshWindow);
 			API.NextFrame.Remove (NextFrameCall);
 			API.NextFrame.Remove (NextShowCall);
+			API.NextFrame.Remove (OnNextSetFilterState);
 			mapFrameLoadHelper.ClearData ();
 
 			base.OnHide();

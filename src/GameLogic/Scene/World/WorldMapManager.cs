@@ -209,9 +209,12 @@ namespace Civilization.GameLogic.Scene.World
             mAllArmiesCountDic.Clear();
             mSelectedTile = null;
             Disable();
-            // The map goes with the scene that is loaded next; its pooled tiles and sprites are
-            // let go while they still stand.
+            // The map goes with the world scene: its pooled tiles and sprites are let go while they
+            // still stand, and a scene that loads none (login, role creation) keeps no map that the
+            // panels' check would show again over cleared tiles.
             TileMap.Clear();
+            GameObject.Destroy(mMapRoot);
+            TileMap = null;
         }
 
         /// <summary>
