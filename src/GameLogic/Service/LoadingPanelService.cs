@@ -24,6 +24,9 @@ namespace Civilization.GameLogic.Service
         private LoadingPanel panel = null;
         private float mCaheCur = 0;
         private float mCaheTotal = 0;
+        // Whether the screen is asked to show; a hide asked for while its prefab still loads
+        // takes effect once the GUI system shows it.
+        private bool mActive = false;
 
         public LoadingPanelService() : base() { }
 
@@ -54,6 +57,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Progress is reset to 0 of 100 before showing, so an earlier load's value never
                 // flashes.
+                mActive = true;
                 Progress(0, 100);
                 panel.OnShow(varStore);
             }
@@ -63,6 +67,7 @@ namespace Civilization.GameLogic.Service
         {
             if (panel != null)
             {
+                mActive = false;
                 Progress(0, 100);
                 panel.OnHide();
             }
@@ -72,7 +77,11 @@ namespace Civilization.GameLogic.Service
         {
             // Replays the cached progress after the show animation, since Progress skips the panel
             // while it is not yet shown.
-            if (panel != null && panel.IsShow())
+            if (panel != null && !mActive)
+            {
+                panel.OnHide();
+            }
+            else if (panel != null && panel.IsShow())
             {
                 panel.Progress(mCaheCur,mCaheTotal);
             }

@@ -402,6 +402,8 @@ namespace Civilization.GameLogic.Service
                 {
                     Helper.Timer.DestroyTimer(mCheckProgressTimer);
                 }
+                // A scene left while it loads leaves no loading screen over the next one.
+                API.CommonUI.StopLoading();
                 mPrevLoadQueueVal = 0;
                 // A scene left before its load completed does not build its map afterwards.
                 mLoaderQueue.RemoveEventListener(96002, OnLoaderQueueComplete);
