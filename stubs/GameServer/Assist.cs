@@ -46,6 +46,8 @@ namespace GameServerStandIn
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_DRAW_AJEVENT_GIFT] = OnDrawEventGift;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE] = OnTakeOffice;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE] = OnRelieve;
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SELECT_ASSIST] = (session, args) => OnCareer(session, args, false);
+            mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_CHANGE_JOB] = (session, args) => OnCareer(session, args, true);
         }
 
         /// <summary>
