@@ -120,6 +120,9 @@ namespace GameServerStandIn
         {
             { "Hero1001", new HeroConfig { Skill = "101", Color = 3, Suit = 1001, SoldierType = 1, Atk = 60, Def = 50, Develop = 40, Policy = 30 } },
             { "Hero1002", new HeroConfig { Skill = "102", Color = 2, Suit = 1002, SoldierType = 2, Atk = 45, Def = 55, Develop = 35, Policy = 40 } },
+            { "Hero1003", new HeroConfig { Skill = "101", Color = 2, Suit = 1003, SoldierType = 1, Atk = 50, Def = 45, Develop = 40, Policy = 35 } },
+            { "Hero1004", new HeroConfig { Skill = "102", Color = 2, Suit = 1004, SoldierType = 2, Atk = 40, Def = 50, Develop = 45, Policy = 50 } },
+            { "Hero1005", new HeroConfig { Skill = "101", Color = 3, Suit = 1005, SoldierType = 1, Atk = 35, Def = 40, Develop = 60, Policy = 110 } },
             { "Hero2002", new HeroConfig { Skill = "202", Color = 5, Suit = 2002, SoldierType = 2, Atk = 55, Def = 65, Develop = 40, Policy = 45 } },
         };
 

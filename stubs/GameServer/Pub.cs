@@ -40,7 +40,7 @@ namespace GameServerStandIn
         // (pub_cardpack_refresh_rec: pack, refreshes, free uses, cool-down start, source, state,
         // cool-down).
         private const short PUB_CARD_PACK = 1;
-        private static readonly string[] PubPackHeroes = { "Hero1001", "Hero1002" };
+        private static readonly string[] PubPackHeroes = { "Hero1001", "Hero1002", "Hero1003", "Hero1004", "Hero1005" };
         public const string PUB_CARD_PACK_REC = "pub_cardpack_refresh_rec";
 
         partial void ServePub();
