@@ -41,6 +41,8 @@ namespace GameServerStandIn
         // How many armies a role may form (its CreateArmyMaxCounts), and the soldiers a chief leads.
         public const int ARMY_LIMIT = 2;
         public const int ARMY_SOLDIERS = 100;
+        // An army's slots: the chief's (1) and four more (FormationPanel's five).
+        public const int ARMY_SLOTS = 5;
 
         // 201's sub-messages (FormationService.CS_SUB_MSG) and 301's answers (SC_SUB_MSG).
         private const int ARMY_ADD = 1;
@@ -106,7 +108,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 201: the sub-message, then its values. 1 (FormationPanel): city, army, slot, hero, [the
-        /// formation]; the hero leads the army. 2: city, army, slot; 15: army; the army's heroes
+        /// formation]; the hero leads the army (slot 1) or joins it (slots 2 to 5). 2: city, army, slot; 15: army; the army's heroes
         /// leave it. 7: army; answered by its heroes. 8: city, army, formation. 14: answered by
         /// each city's formed armies and limit.
         /// </summary>
@@ -117,7 +119,10 @@ namespace GameServerStandIn
             switch (sub)
             {
                 case ARMY_ADD:
-                    AddChief(session, armies, args.GetString(1), args.GetString(2), args.GetString(4));
+                    if (args.GetInt(3) > 1)
+                        AddToSlot(session, armies.Find(args.GetString(2)), args.GetInt(3), args.GetString(4));
+                    else
+                        AddChief(session, armies, args.GetString(1), args.GetString(2), args.GetString(4));
                     break;
                 case ARMY_REMOVE:
                     Dissolve(session, armies, args.GetString(2));
@@ -195,7 +200,33 @@ namespace GameServerStandIn
             ChangeViewProp(session, view, army, "SoldierCountMax", VAR_TYPE.VAR_TYPE_INT, ARMY_SOLDIERS);
             ChangeViewProp(session, view, army, "ChiefUID", VAR_TYPE.VAR_TYPE_STRING, heroUid);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierCountMax", VAR_TYPE.VAR_TYPE_INT, ARMY_SOLDIERS);
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyPos", VAR_TYPE.VAR_TYPE_INT, 1);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyUID", VAR_TYPE.VAR_TYPE_STRING, armyUid);
+            SendArmyHeroes(session, army);
+        }
+
+        /// <summary>
+        /// A hero of the role, in no army, takes a free slot (2 to 5) of a formed army at home,
+        /// unless a hero of its kind is there already.
+        /// </summary>
+        private void AddToSlot(GameSession session, ServerViewObj army, int slot, string heroUid)
+        {
+            ServerViewObj hero = HeroesOf(session.Role).FindHero(heroUid);
+            if (army == null || army.GetString("ChiefUID").Length == 0 || army.GetInt("MoveStatus") != ARMY_IDLE)
+            {
+                SendError(session, ERROR_ARMY_NOT_FOUND);
+                return;
+            }
+            List<ServerViewObj> inArmy = HeroesOf(session.Role).Heroes.FindAll(h => h.GetString("ArmyUID") == army.GetString("UniqueID"));
+            if (hero == null || slot > ARMY_SLOTS || hero.GetString("ArmyUID").Length > 0
+                || inArmy.Exists(h => h.GetInt("ArmyPos") == slot || h.GetString("Config") == hero.GetString("Config")))
+            {
+                SendError(session, ERROR_HERO_IN_ARMY);
+                return;
+            }
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "SoldierCountMax", VAR_TYPE.VAR_TYPE_INT, ARMY_SOLDIERS);
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyPos", VAR_TYPE.VAR_TYPE_INT, slot);
+            ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyUID", VAR_TYPE.VAR_TYPE_STRING, army.GetString("UniqueID"));
             SendArmyHeroes(session, army);
         }
 
@@ -221,6 +252,7 @@ namespace GameServerStandIn
             foreach (ServerViewObj hero in heroes)
             {
                 ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyUID", VAR_TYPE.VAR_TYPE_STRING, string.Empty);
+                ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "ArmyPos", VAR_TYPE.VAR_TYPE_INT, 0);
                 removed.AddString(hero.GetString("UniqueID"));
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, removed);
@@ -248,7 +280,7 @@ namespace GameServerStandIn
                 answer.AddString(hero.GetString("UniqueID"));
                 answer.AddInt64(0L);
                 answer.AddInt(hero.GetInt("SoldierCount"));
-                answer.AddInt(hero.GetString("UniqueID") == army.GetString("ChiefUID") ? 1 : 0);
+                answer.AddInt(hero.GetInt("ArmyPos"));
                 answer.AddInt(0);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, answer);
