@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
@@ -6,7 +7,9 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
+using Civilization.Tests.Assist;
 using Civilization.Tests.March;
+using Civilization.Tests.Welfare;
 using Civilization.Tests.Support;
 using Civilization.Tests.World;
 using GameServerStandIn;
@@ -27,6 +30,7 @@ namespace Civilization.Tests.City
         private const string Dialog = "UICamera/CDialogPanel(Clone)";
         private const string Bourse = "UICamera/BoursePanel(Clone)";
         private const string Repay = "UICamera/BourseRepayPanel(Clone)";
+        private const string Chooser = "UICamera/ChooseArmyPanel(Clone)/UI/BigArmyList";
 
         private readonly RunningGame game;
 
@@ -61,26 +65,87 @@ namespace Civilization.Tests.City
         }
 
         /// <summary>
-        /// An army of the role's waiting at the first trade house. The chooser offers only an army
-        /// of five heroes with a merchant among them for trade; the role has no such army, so its
-        /// march goes as the chooser sends it.
+        /// A free hero of the role's of a kind, recruited at the tavern (107) when the role has
+        /// none, its pool refreshed until it offers one.
+        /// </summary>
+        private ServerViewObj FreeHero(ServerRole role, string kind)
+        {
+            ServerTable pool = role.Tables[ServerWorld.PUB_RECRUIT_REC];
+            ServerViewObj hero = null;
+            for (int i = 0; i < 50 && (hero = game.Server.World.HeroesOf(role).Heroes.Find(h => h.GetString("Config") == kind && h.GetString("ArmyUID").Length == 0)) == null; i++)
+            {
+                if (ServerWorld.CapitalOf(role, ServerWorld.CAPITAL_SILVER) < 200)
+                    WheelTests.SetSilver(role, 1000);
+                VarStore card = pool.Rows.Find(r => r.GetString(1) == kind && r.GetShort(4) == 1);
+                VarStore ask = VarStore.CreateVarStore();
+                ask.AddInt(card == null ? 1 : 0);
+                ask.AddInt(card == null ? 0 : card.GetShort(0));
+                ask.AddInt(2);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUB, ask);
+                game.Frames(20);
+            }
+            Assert.NotNull(hero);
+            return hero;
+        }
+
+        /// <summary>
+        /// The role's army of five heroes of five kinds, one a merchant: a hero whose policy
+        /// reaches the merchant's learns the career from its card, and the heroes join the army
+        /// formed at home, each in its slot (201, 1).
+        /// </summary>
+        private ServerViewObj MerchantArmy()
+        {
+            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerRole role = MarchTests.Role(game);
+            string uid = army.GetString("UniqueID");
+            List<ServerViewObj> heroes = game.Server.World.HeroesOf(role).Heroes;
+            Predicate<ServerViewObj> merchant = h => h.GetInt("AssistJob") == (int)HeroAssistDef.AssistJobType.AJT_MERCHANT;
+            if (!heroes.Exists(merchant))
+            {
+                FreeHero(role, "Hero1005");
+                CareerTests.MerchantOf(game, "Hero1005");
+                game.Click(CareerTests.Learn + "Bottom/LearnBtn");
+                Assert.True(game.FramesUntil(() => heroes.Exists(merchant), 60));
+                CareerTests.CloseCard(game);
+            }
+            for (int slot = 2; slot <= ServerWorld.ARMY_SLOTS; slot++)
+            {
+                List<ServerViewObj> inArmy = heroes.FindAll(h => h.GetString("ArmyUID") == uid);
+                if (inArmy.Exists(h => h.GetInt("ArmyPos") == slot))
+                    continue;
+                string kind = Array.Find(new[] { "Hero1001", "Hero1002", "Hero1003", "Hero1004" }, k => !inArmy.Exists(h => h.GetString("Config") == k));
+                ServerViewObj hero = inArmy.Exists(merchant) ? FreeHero(role, kind) : heroes.Find(merchant);
+                VarStore add = VarStore.CreateVarStore();
+                add.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_ADD);
+                add.AddString(army.GetString("CityUID"));
+                add.AddString(uid);
+                add.AddInt(slot);
+                add.AddString(hero.GetString("UniqueID"));
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+                Assert.True(game.FramesUntil(() => hero.GetString("ArmyUID") == uid, 60), game.Log);
+            }
+            Assert.True(game.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByArmyUID(uid).Count == ServerWorld.ARMY_SLOTS, 60));
+            return army;
+        }
+
+        /// <summary>
+        /// The role's merchant army waiting at the first trade house: the house's menu sends it
+        /// (button 62) through the army chooser, which offers it for trade, and its confirmation.
         /// </summary>
         private ServerViewObj ArmyAtHouse()
         {
-            ServerViewObj army = MarchTests.ArmyAtHome(game);
+            ServerViewObj army = MerchantArmy();
             string uid = army.GetString("UniqueID");
             int[] house = House(0);
-            VarStore march = VarStore.CreateVarStore();
-            march.AddInt(WorldSceneService.CS_SUB_MSG_MARCH);
-            march.AddString(uid);
-            march.AddInt((int)MarchType.PURPOSE_TYPE_TRADE_HOME_TO_SRC);
-            march.AddInt(0);
-            march.AddInt(4);
-            march.AddInt(army.GetInt("ReturnX"));
-            march.AddInt(army.GetInt("ReturnZ"));
-            march.AddInt(house[1]);
-            march.AddInt(house[2]);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, march);
+            MenuButton(house, 62);
+            Assert.True(game.FramesUntil(() => game.Tree(Chooser).Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            int cell = Array.FindIndex(game.Tree(Chooser).Split("Cell(Clone)"), c => c.Contains("Click [button]\n")) - 1;
+            game.Click(Chooser + "/Cell(Clone)[" + cell + "]/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng2");
+            // The trade march keeps the confirmation and the chooser open, for the player to close.
+            game.Click(MarchTests.Sure + "/UI/SurePanel/CloseBtn");
+            game.Click("UICamera/ChooseArmyPanel(Clone)/UI/BtnClose");
             ArmyInfo info = null;
             Assert.True(game.FramesUntil(() => (info = API.DataService.Get<ArmyInfoService>().GetArmyInfoByUID(uid)) != null && info.nCurPosX == house[1] && info.nCurPosY == house[2]
                 && info.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_HOME_TO_SRC, 6000));

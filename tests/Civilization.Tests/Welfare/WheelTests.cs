@@ -140,7 +140,7 @@ namespace Civilization.Tests.Welfare
             }
         }
 
-        private static void SetSilver(ServerRole role, long amount)
+        internal static void SetSilver(ServerRole role, long amount)
         {
             List<VarStore> rows = role.Tables[ServerWorld.CAPITAL_REC].Rows;
             int row = rows.FindIndex(r => r.GetInt(0) == ServerWorld.CAPITAL_SILVER);
