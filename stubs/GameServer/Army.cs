@@ -51,6 +51,7 @@ namespace GameServerStandIn
         private const int ARMY_FORMATION = 8;
         private const int ARMY_CITY_COUNTS = 14;
         private const int ARMY_FIRE_FORCED = 15;
+        private const int ARMY_RECRUIT_MARCH = 15;
 
         private readonly Dictionary<ServerRole, ServerArmies> mArmies = new Dictionary<ServerRole, ServerArmies>();
 

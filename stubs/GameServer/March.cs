@@ -107,7 +107,10 @@ namespace GameServerStandIn
                 return;
             }
             if (TradeMarch(session, army, args))
+            {
+                RecruitMarched(session, args);
                 return;
+            }
             if (army.GetInt("MoveStatus") != ARMY_IDLE)
             {
                 SendError(session, ERROR_ARMY_BUSY);
@@ -137,6 +140,21 @@ namespace GameServerStandIn
                 Soldiers = army.GetInt("TotalCount"),
             };
             Go(march, ARMY_MARCHING);
+            RecruitMarched(session, args);
+        }
+
+        /// <summary>
+        /// A march sent with the auto-recruit flag (the confirmation's second button) is answered
+        /// by 301 (15, 1: it went), on which the client closes its confirmation.
+        /// </summary>
+        private static void RecruitMarched(GameSession session, VarStore args)
+        {
+            if (args.GetInt(3) != 1)
+                return;
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(ARMY_RECRUIT_MARCH);
+            answer.AddInt(1);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, answer);
         }
 
         /// <summary>

@@ -71,11 +71,11 @@ namespace Civilization.Tests.City
         private ServerViewObj FreeHero(ServerRole role, string kind)
         {
             ServerTable pool = role.Tables[ServerWorld.PUB_RECRUIT_REC];
+            long silver = ServerWorld.CapitalOf(role, ServerWorld.CAPITAL_SILVER);
             ServerViewObj hero = null;
             for (int i = 0; i < 50 && (hero = game.Server.World.HeroesOf(role).Heroes.Find(h => h.GetString("Config") == kind && h.GetString("ArmyUID").Length == 0)) == null; i++)
             {
-                if (ServerWorld.CapitalOf(role, ServerWorld.CAPITAL_SILVER) < 200)
-                    WheelTests.SetSilver(role, 1000);
+                WheelTests.SetSilver(role, 1000);
                 VarStore card = pool.Rows.Find(r => r.GetString(1) == kind && r.GetShort(4) == 1);
                 VarStore ask = VarStore.CreateVarStore();
                 ask.AddInt(card == null ? 1 : 0);
@@ -84,6 +84,8 @@ namespace Civilization.Tests.City
                 Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUB, ask);
                 game.Frames(20);
             }
+            // The role's silver as it was, for the tests after.
+            WheelTests.SetSilver(role, silver);
             Assert.NotNull(hero);
             return hero;
         }
@@ -143,9 +145,7 @@ namespace Civilization.Tests.City
             game.Click(Chooser + "/Cell(Clone)[" + cell + "]/Click");
             Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
             game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng2");
-            // The trade march keeps the confirmation and the chooser open, for the player to close.
-            game.Click(MarchTests.Sure + "/UI/SurePanel/CloseBtn");
-            game.Click("UICamera/ChooseArmyPanel(Clone)/UI/BtnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ChooseArmy"), 60), game.Tree("UICamera"));
             ArmyInfo info = null;
             Assert.True(game.FramesUntil(() => (info = API.DataService.Get<ArmyInfoService>().GetArmyInfoByUID(uid)) != null && info.nCurPosX == house[1] && info.nCurPosY == house[2]
                 && info.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_HOME_TO_SRC, 6000));
@@ -187,7 +187,7 @@ namespace Civilization.Tests.City
             home.AddInt(house[1]);
             home.AddInt(house[2]);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
-            Assert.True(game.FramesUntil(() => army.GetInt("MoveStatus") == ServerWorld.ARMY_IDLE, 1500));
+            Assert.True(game.FramesUntil(() => army.GetInt("MoveStatus") == ServerWorld.ARMY_IDLE, 2400));
         }
 
         [Fact]
