@@ -15,10 +15,13 @@ namespace GameServerStandIn
         private const int TALENT_CLEAR = 1;
         private const int TALENT_QUERY = 2;
         private const int TALENT_FREE_QUERY = 5;
+        private const int TALENT_BOOKS_BY_COLOUR = 6;
         // The level from which a hero has a free talent's slot (HeroTalentDataService), and the
         // talent books that fill one (Config/ExtendsXml/TalentBookEffect.xml).
         private const int FREE_TALENT_LEVEL = 50;
         private static readonly string[] TalentBooks = { "TalentBook1001" };
+        // Each book's colour (its mColor in Config/Xml/Hero.json).
+        private static readonly Dictionary<string, int> TalentBookColours = new Dictionary<string, int> { { "TalentBook1001", 3 } };
         // A hero's talents: a row per point it has put in, its tree, point, level and a note.
         public const string TALENT_TABLE = "TalentTreeRec";
         // The points a new hero has to put in its trees.
@@ -62,11 +65,25 @@ namespace GameServerStandIn
         /// 304: the sub-message and the hero, then 0: the tree and the point to raise a level;
         /// 1: nothing more, to take every point back; 2: the tree to show; 5: nothing more, to ask
         /// whether the hero may learn a free talent (404: 5, the hero, 1 when it has reached the
-        /// level of a free talent's slot and the bag holds a talent book, else 0).
+        /// level of a free talent's slot and the bag holds a talent book, else 0). 6, with no hero:
+        /// the books the role's heroes have learnt, by colour (404: 6, then how many of colour 6
+        /// down to 1), which the power guide scores.
         /// </summary>
         private void OnTalentTree(GameSession session, VarStore args)
         {
             int sub = args.GetInt(0);
+            if (sub == TALENT_BOOKS_BY_COLOUR)
+            {
+                VarStore counts = VarStore.CreateVarStore();
+                counts.AddInt(TALENT_BOOKS_BY_COLOUR);
+                List<string> learnt = new List<string>();
+                foreach (ServerViewObj held in HeroesOf(session.Role).Heroes)
+                    learnt.AddRange(FreeTalentsOf(held).Values);
+                for (int colour = 6; colour >= 1; colour--)
+                    counts.AddInt(learnt.FindAll(b => TalentBookColours.ContainsKey(b) && TalentBookColours[b] == colour).Count);
+                SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, counts);
+                return;
+            }
             ServerViewObj hero = HeroesOf(session.Role).FindHero(args.GetString(1));
             if (hero == null)
             {

@@ -34,6 +34,8 @@ namespace Civilization.Tests.Troops
             mGame.Click(ArmyTests.ArmyPanel + "/BtnIncForce");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Guide + "/Scroll").Contains("txtTitle \"UI_ForceInc_Level\""), 60), mGame.Tree(Guide));
             Assert.Contains("txtNum \"" + levels * 10 + "/", mGame.Tree(Guide + "/Scroll/Cell(Clone)[0]"));
+            // The guide's query of the learnt talent books by colour is answered, not refused.
+            Assert.DoesNotContain("ErrorCode" + ServerWorld.ERROR_HERO_NOT_FOUND, mGame.Tree("UICamera"));
 
             mGame.Click(Guide + "/Scroll/Cell(Clone)[0]/BtnGo");
             string ways = mGame.Tree(Guide + "/IncreaseWay/Scroll");
