@@ -70,6 +70,9 @@ namespace Civilization.Tests.Troops
             ServerRole role = ArmyTests.Role(game);
             ServerViewObj chief = game.Server.World.HeroesOf(role).FindHero(army.GetString("ChiefUID"));
             chief.SetProp("SoldierCount", Civilization.Core.Var.VAR_TYPE.VAR_TYPE_INT, 0);
+            // The army's other heroes (a trade army has five) are full, so the gap is the chief's.
+            foreach (ServerViewObj other in game.Server.World.HeroesOf(role).Heroes.Where(h => h != chief && h.GetString("ArmyUID") == army.GetString("UniqueID")))
+                other.SetProp("SoldierCount", Civilization.Core.Var.VAR_TYPE.VAR_TYPE_INT, other.GetInt("SoldierCountMax"));
             game.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)] = reserves;
             OpenArmy(game, chief);
             game.Click(ArmyTests.Formation + "/UI/ShowPanel/Conscription");
