@@ -117,13 +117,7 @@ namespace Civilization.Tests.City
                     continue;
                 string kind = Array.Find(new[] { "Hero1001", "Hero1002", "Hero1003", "Hero1004" }, k => !inArmy.Exists(h => h.GetString("Config") == k));
                 ServerViewObj hero = inArmy.Exists(merchant) ? FreeHero(role, kind) : heroes.Find(merchant);
-                VarStore add = VarStore.CreateVarStore();
-                add.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_ADD);
-                add.AddString(army.GetString("CityUID"));
-                add.AddString(uid);
-                add.AddInt(slot);
-                add.AddString(hero.GetString("UniqueID"));
-                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+                MarchTests.AddHero(army.GetString("CityUID"), army, slot, hero);
                 Assert.True(game.FramesUntil(() => hero.GetString("ArmyUID") == uid, 60), game.Log);
             }
             Assert.True(game.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByArmyUID(uid).Count == ServerWorld.ARMY_SLOTS, 60));

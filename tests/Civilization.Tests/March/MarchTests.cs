@@ -41,6 +41,18 @@ namespace Civilization.Tests.March
             return game.Server.World.FindAccount(RunningGame.Account).Roles[0];
         }
 
+        /// <summary>The hero joins the army in the slot (1 leads it), as the formation panel asks (201, 1).</summary>
+        internal static void AddHero(string cityUid, ServerViewObj army, int slot, ServerViewObj hero)
+        {
+            VarStore add = VarStore.CreateVarStore();
+            add.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_ADD);
+            add.AddString(cityUid);
+            add.AddString(army.GetString("UniqueID"));
+            add.AddInt(slot);
+            add.AddString(hero.GetString("UniqueID"));
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+        }
+
         /// <summary>
         /// On the world map, with an army formed with a hero (as the formation panel forms it),
         /// idle at home.
@@ -56,13 +68,7 @@ namespace Civilization.Tests.March
             {
                 army = armies.Armies.Find(a => a.GetString("ChiefUID").Length == 0);
                 ServerViewObj hero = game.Server.World.HeroesOf(role).Heroes.Find(h => h.GetString("ArmyUID").Length == 0);
-                VarStore add = VarStore.CreateVarStore();
-                add.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_ARMY_ADD);
-                add.AddString(game.Server.World.CityOf(role).Uid);
-                add.AddString(army.GetString("UniqueID"));
-                add.AddInt(1);
-                add.AddString(hero.GetString("UniqueID"));
-                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+                AddHero(game.Server.World.CityOf(role).Uid, army, 1, hero);
             }
             ArmyInfoService held = API.DataService.Get<ArmyInfoService>();
             Assert.True(game.FramesUntil(() => new List<ArmyInfo>(held.ArmyList.Values).Exists(a => a.strUID == army.GetString("UniqueID") && a.generalUID.Length > 0 && a.nReturnX == role.MainCityX
