@@ -117,11 +117,11 @@ public static class MobileSDKDllImport
         return deviceData.TryGetValue(key, out value) ? value : string.Empty;
     }
 
-    // The account service is not reachable: a request that answers at once reports -1, the others
-    // get no reply.
-    public static int RepeatPhoneNumberFbiSendAndValidateBindingMobileWith(string phone, string code) { return -1; }
-    public static int RepeatPhoneNumberBindingSendWith(string phone) { return -1; }
-    public static int RepeatPhoneNumberBindingValideWith(string phone, string code) { return -1; }
+    // Phone binding answers at once through PhoneBinding (with no code, the first bind sends one); a
+    // change of the bound number gets no reply.
+    public static int RepeatPhoneNumberFbiSendAndValidateBindingMobileWith(string phone, string code) { return string.IsNullOrEmpty(code) ? PhoneBinding.Send(phone) : PhoneBinding.Check(phone, code); }
+    public static int RepeatPhoneNumberBindingSendWith(string phone) { return PhoneBinding.Send(phone); }
+    public static int RepeatPhoneNumberBindingValideWith(string phone, string code) { return PhoneBinding.Check(phone, code); }
     public static void BindMobileChangeSendOldWithCallBack(string oldNum) { }
     public static void BindMobileChangeCheckCodeWithCallBack(string oldNum, string code) { }
     public static void BindMobileChangeSendNewWithCallBack(string newNum) { }
