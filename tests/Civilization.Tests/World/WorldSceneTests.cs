@@ -50,6 +50,7 @@ namespace Civilization.Tests.World
             Assert.Equal(RunningGame.RoleName, build.PlayerName);
             Assert.Equal(WorldBuildInfo.eCitySort.MainCity, build.CitySort);
             Assert.Contains("WorldScenePanel(Clone)", game.Tree("UICamera"));
+            Assert.DoesNotContain("FileName=EraRegion", game.Log);
         }
     
 
