@@ -285,12 +285,18 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A password login makes the account if it is new, else the password must match; a login
-        /// by string must bring the validate string this server last gave the account. A good login
-        /// gets a new validate string (on_charge_validstring) and the role list.
+        /// by string must bring the validate string this server last gave the account, or be the QQ
+        /// game hall's string (QQHall.cs), which logs in the account of its OpenID, whatever the
+        /// name, and makes it, with no password, if it is new. A good login gets a new validate
+        /// string (on_charge_validstring) and the role list.
         /// </summary>
         private bool Login(GameSession session, string name, string password, string validate)
         {
             ServerAccount account;
+            string hallId = password == null ? HallLogin(validate) : null;
+            bool byHall = hallId != null;
+            if (byHall)
+                name = hallId;
             if (string.IsNullOrEmpty(name))
             {
                 SendError(session, (int)EnumErrorCode.GS_LOGIN_PASSWORD_ERROR);
@@ -298,19 +304,19 @@ namespace GameServerStandIn
             }
             if (!mAccounts.TryGetValue(name, out account))
             {
-                if (validate != null && password == null)
+                if (validate != null && password == null && !byHall)
                 {
                     SendError(session, (int)EnumErrorCode.GS_LOGIN_PASSWORD_ERROR);
                     return false;
                 }
-                account = new ServerAccount { Name = name, Password = password ?? string.Empty, AccountId = mNextAccountId++ };
+                account = new ServerAccount { Name = name, Password = password, AccountId = mNextAccountId++ };
                 mAccounts.Add(name, account);
             }
             else
             {
                 bool byString = !string.IsNullOrEmpty(validate) && validate == account.ValidateString;
                 bool byPassword = password != null && password == account.Password;
-                if (!byString && !byPassword)
+                if (!byString && !byPassword && !byHall)
                 {
                     SendError(session, (int)EnumErrorCode.GS_LOGIN_PASSWORD_ERROR);
                     return false;
@@ -624,6 +630,10 @@ namespace GameServerStandIn
                     answer.AddString(order.OrderId);
                     answer.AddInt(order.Paid ? 1 : 0);
                     break;
+                case 19:
+                    // The QQ game hall's session (QQHall.cs), which the client reads no answer to.
+                    OnQQHallSession(session, args);
+                    return;
                 case 14:
                     answer.AddInt((int)PayShopCallBack.REFRESH_ADD_ITEM_MALL);
                     answer.AddInt(0);

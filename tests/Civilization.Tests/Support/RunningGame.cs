@@ -149,8 +149,9 @@ namespace Civilization.Tests.Support
         }
 
         /// <summary>
-        /// Types an account and password into the login panel and enters the game, closing the
-        /// notice board and accepting the privacy terms first when they ask for it.
+        /// Types an account and password into the login panel (none on a build whose platform
+        /// signs the player in) and enters the game, closing the notice board and accepting the
+        /// privacy terms first when they ask for it.
         /// </summary>
         public void LogIn(string account, string password)
         {
@@ -158,11 +159,14 @@ namespace Civilization.Tests.Support
                 Run("click UICamera/BillboardPanel(Clone)/btnClose");
             if (Tree(Login + "Privacy").Contains("Toggle [toggle off]"))
                 Run("toggle " + Login + "Privacy/Toggle");
-            if (!Tree("UICamera/LoginPanel(Clone)").Contains("ChildAccountPanel"))
-                Run("click " + Login + "ChildLoginPanel/SnailAccount");
-            Run("type " + Login + "ChildAccountPanel/AccountInput " + account);
-            Run("type " + Login + "ChildAccountPanel/PasswordInput " + password);
-            Run("click " + Login + "ChildAccountPanel/SureAccount");
+            if (account != null)
+            {
+                if (!Tree("UICamera/LoginPanel(Clone)").Contains("ChildAccountPanel"))
+                    Run("click " + Login + "ChildLoginPanel/SnailAccount");
+                Run("type " + Login + "ChildAccountPanel/AccountInput " + account);
+                Run("type " + Login + "ChildAccountPanel/PasswordInput " + password);
+                Run("click " + Login + "ChildAccountPanel/SureAccount");
+            }
             // EnterGame takes a click once in 3 s (ButtonCool).
             if (mFrame - mEnterGameFrame < 100)
                 Frames(100 - (mFrame - mEnterGameFrame));
@@ -205,15 +209,21 @@ namespace Civilization.Tests.Support
         /// </summary>
         public void EnterGame()
         {
+            EnterGame(Account, Password, RoleName);
+        }
+
+        /// <summary>EnterGame with another account (see LogIn) and its role's name.</summary>
+        public void EnterGame(string account, string password, string roleName)
+        {
             AtLogin();
-            LogIn(Account, Password);
+            LogIn(account, password);
             FramesUntil(() => Scene != SceneManager.SceneType.LoginScene, 300);
             if (Scene == SceneManager.SceneType.CreatScene)
             {
                 FramesUntil(() => Tree("UICamera").Contains("CreatPowerPanel(Clone)"), 100);
                 if (Tree(Create.TrimEnd('/')).Contains("SureAccount"))
                 {
-                    Run("type " + Create + "NameNode/Creat/name " + RoleName);
+                    Run("type " + Create + "NameNode/Creat/name " + roleName);
                     Run("click " + Create + "NameNode/Creat/SureAccount");
                 }
                 ChooseStartRegion();

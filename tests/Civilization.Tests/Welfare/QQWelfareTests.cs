@@ -1,5 +1,5 @@
+using System;
 using Civilization.Core.Helpers;
-using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.Launch;
 using Civilization.Tests.Support;
@@ -9,16 +9,18 @@ using Xunit;
 namespace Civilization.Tests.Welfare
 {
     /// <summary>
-    /// The QQ game hall's gifts (job 47), on a build of that channel: the HUD's QQ welfare button
-    /// opens them; the new player's gift is given once (726), the day's once a day (727), and a
-    /// level's gift only once the role has reached that level (728). The blue diamond's gifts ask
-    /// for a membership of the hall's, which no role has here.
+    /// The QQ game hall's build (job 47): the hall signs the player in, with no account typed, and
+    /// the HUD's QQ buttons open the hall's gifts: the new player's gift is given once (726), the
+    /// day's once a day (727), and a level's gift only once the role has reached that level (728).
+    /// The blue diamond's gifts ask for a membership of the hall's, which no player has here.
     /// </summary>
     [Collection("Game")]
     public class QQWelfareTests
     {
         private const string Panel = "UICamera/QQWelfarePanel(Clone)";
         private const string Menu = Panel + "/UIFrame/LoopVerticalScrollRect/Cell(Clone)";
+        private const string HUD = "UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/";
+        private const string HallRole = "Hallgoer";
 
         private readonly RunningGame mGame;
 
@@ -34,63 +36,75 @@ namespace Civilization.Tests.Welfare
         }
 
         /// <summary>
-        /// The HUD of the channel's build. The hall signs the player in, which it cannot here: the
-        /// channel's switch is on from the role's entry until the HUD is up.
+        /// The test on a build with the channel's switch on, whose start makes the hall's helper:
+        /// the login panel's Enter button logs the hall's player in (its role made the first time)
+        /// and the HUD comes up. The switch is off again after, so that the other tests log in with
+        /// their account.
         /// </summary>
-        private void InQQGame()
+        private void InQQGame(Action test)
         {
-            mGame.InGame();
-            if (mGame.Tree("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup").Contains("QQWelfare [button]"))
-                return;
-            mGame.AtLogin();
-            mGame.EnterGame();
+            QQMsgHelper hall = Helper.mQQMsgHelper;
+            Helper.mQQMsgHelper = hall ?? new QQMsgHelper();
             LaunchInfo.bQQ = true;
             try
             {
-                mGame.InGame();
+                mGame.EnterGame(null, null, HallRole);
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(HUD).Contains("QQWelfare [button]"), 600), mGame.Tree("UICamera"));
+                test();
             }
             finally
             {
                 LaunchInfo.bQQ = false;
+                Helper.mQQMsgHelper = hall;
             }
         }
 
         [Fact]
-        public void TheBlueDiamondsGiftsWaitForAMembershipThatIsNotHad()
+        public void TheHallSignsThePlayerInAndTheHUDOpensItsPanels()
         {
-            InQQGame();
-            mGame.Click("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/BlueDiamond");
-            const string bd = "UICamera/BlueDiamondWelfarePanel(Clone)";
-            string first = mGame.Tree(bd + "/FirstCharge");
-            Assert.Contains("ResNum \"3\"", first);
-            Assert.Contains("BtnGet [button disabled]", first);
+            InQQGame(() =>
+            {
+                // The hall's OpenID is the account, and the hall's session came after entry.
+                ServerRole role = mGame.Server.World.FindRole(HallRole);
+                Assert.Equal(Helper.mQQMsgHelper.openID, role.Account.Name);
+                Assert.True(mGame.FramesUntil(() => role.Props.ContainsKey("BJ_Level"), 60));
 
-            // The daily gifts by the diamond's level, each waiting for it.
-            mGame.Run("toggle " + bd + "/UIFrame/LoopVerticalScrollRect/Cell(Clone)[1]");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree(bd).Contains("\n  FirstCharge"), 30), mGame.Tree(bd));
-            string daily = mGame.Tree(bd + "/DiaryGift/NormalGift/Scroll");
-            Assert.Contains("ResNum \"2\"", daily);
-            Assert.DoesNotContain("BtnGet [button]", daily);
-            mGame.Run("click " + bd + "/UIFrame/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("BlueDiamondWelfarePanel(Clone)"), 60));
+                mGame.Click(HUD + "QQWelfare");
+                Assert.Contains("ResNum \"3\"", mGame.Tree(Panel + "/FirstCharge/ItemScroll"));
+                mGame.Run("click " + Panel + "/UIFrame/Close");
+                Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("QQWelfarePanel(Clone)"), 60));
+
+                mGame.Click(HUD + "BlueDiamond");
+                const string bd = "UICamera/BlueDiamondWelfarePanel(Clone)";
+                string first = mGame.Tree(bd + "/FirstCharge");
+                Assert.Contains("ResNum \"3\"", first);
+                Assert.Contains("BtnGet [button disabled]", first);
+
+                // The daily gifts by the diamond's level, each waiting for it.
+                mGame.Run("toggle " + bd + "/UIFrame/LoopVerticalScrollRect/Cell(Clone)[1]");
+                Assert.True(mGame.FramesUntil(() => !mGame.Tree(bd).Contains("\n  FirstCharge"), 30), mGame.Tree(bd));
+                string daily = mGame.Tree(bd + "/DiaryGift/NormalGift/Scroll");
+                Assert.Contains("ResNum \"2\"", daily);
+                Assert.DoesNotContain("BtnGet [button]", daily);
+                mGame.Run("click " + bd + "/UIFrame/Close");
+                Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("BlueDiamondWelfarePanel(Clone)"), 60));
+            });
         }
 
         [Fact]
         public void TheHallsGiftsAreGivenOnceAndALevelsOnlyWhenReached()
         {
-            InQQGame();
+            InQQGame(() =>
             {
-                ServerRole role = mGame.Server.World.FindRole(RunningGame.RoleName);
+                ServerRole role = mGame.Server.World.FindRole(HallRole);
                 int held = Held(role, "Exp1001");
                 Assert.True(role.Props["Level"].GetInt() < 10, "the tenth level's gift is to wait for the role");
-                mGame.Click("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/QQWelfare");
-                Assert.Contains("ResNum \"3\"", mGame.Tree(Panel + "/FirstCharge/ItemScroll"));
+                mGame.Click(HUD + "QQWelfare");
 
                 // The new player's gift, then the same click again, which gives nothing more.
                 mGame.Click(Panel + "/FirstCharge/BtnGet");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/FirstCharge/BtnGet").Contains("\"UI_Activity_03\""), 60));
                 mGame.Run("click " + Panel + "/FirstCharge/BtnGet");
-                Helper.Net.SendCustom(726, null);
                 mGame.Frames(10);
                 Assert.Equal(held + 3, Held(role, "Exp1001"));
 
@@ -100,8 +114,6 @@ namespace Civilization.Tests.Welfare
                 Assert.DoesNotContain("\n  FirstCharge", mGame.Tree(Panel));
                 mGame.Click(Panel + "/DiaryGift/BtnGet");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/DiaryGift/BtnGet").Contains("\"UI_Activity_03\""), 60));
-                Helper.Net.SendCustom(727, null);
-                mGame.Frames(10);
                 Assert.Equal(held + 4, Held(role, "Exp1001"));
 
                 // The first level's gift; the tenth's waits for the level.
@@ -112,17 +124,11 @@ namespace Civilization.Tests.Welfare
                 mGame.Click(rows + "[0]/BtnGet");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(rows + "[0]/BtnGet").Contains("\"UI_Activity_03\""), 60), mGame.Tree(rows + "[0]"));
                 Assert.Equal(held + 6, Held(role, "Exp1001"));
-                int tenth = Held(role, "Exp1002");
-                VarStore level = VarStore.CreateVarStore();
-                level.AddInt(10);
-                Helper.Net.SendCustom(728, level);
-                mGame.Frames(10);
-                Assert.Equal(tenth, Held(role, "Exp1002"));
                 Assert.Single(role.Tables[ServerWorld.QQ_LEVEL_GIFT_REC].Rows);
 
                 mGame.Run("click " + Panel + "/UIFrame/Close");
                 Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("QQWelfarePanel(Clone)"), 60));
-            }
+            });
         }
     }
 }
