@@ -609,7 +609,8 @@ namespace GameServerStandIn
         /// <summary>
         /// 600: the sub-command, then its values; the answer (500) names the sub-command it
         /// answers. 1 (product, order id, ...) keeps the order, unpaid, and answers it so; 14
-        /// answers the limited mall's list (none on sale here); 15 the role's month and quarter cards.
+        /// answers the limited mall's list (none on sale here); 15 the role's month and quarter cards;
+        /// 30 deactivates the role (Deactivation.cs).
         /// </summary>
         private void OnPay(GameSession session, VarStore args)
         {
@@ -636,6 +637,9 @@ namespace GameServerStandIn
                     answer.AddInt(role.QuarterCardDays > 0 ? 1 : 0);
                     answer.AddInt(role.QuarterCardDays);
                     break;
+                case 30:
+                    OnDeactivate(session, args);
+                    return;
                 default:
                     Console.WriteLine("GameServer: pay sub-command " + args.GetInt(0) + " not served");
                     return;

@@ -1,7 +1,8 @@
 // Stand-in for the iOS mobile SDK's native entry points (device information, local notifications, web
 // views, a device key-value store and the account services). Device questions are answered from this
 // machine; notifications, web views and account services have no device or service behind them here,
-// so they are accepted and no result comes back.
+// so they are accepted and no result comes back, apart from account deactivation's requests, which
+// AccountDeactivation.cs answers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -126,12 +127,12 @@ public static class MobileSDKDllImport
     public static void BindMobileChangeCheckCodeWithCallBack(string oldNum, string code) { }
     public static void BindMobileChangeSendNewWithCallBack(string newNum) { }
     public static void BindMobileChangeWithCallBack(string aid, string newNum, string code) { }
-    public static void MatchingRole(string identity, string realName, string account) { }
-    public static void DestructionRole(string identity, string realName, string account, string gameid, string serverid, string roletype, string role, string type) { }
+    public static void MatchingRole(string identity, string realName, string account) { AccountDeactivation.MatchingRole(identity, realName, account); }
+    public static void DestructionRole(string identity, string realName, string account, string gameid, string serverid, string roletype, string role, string type) { AccountDeactivation.DestructionRole(identity, realName, account, role); }
     public static void QueryRole(string gameid, string account, string serverId) { }
-    public static void SignAppleLoginComplete() { }
-    public static void AuthEmailRole(string account) { }
-    public static void DestructionRoleAccount(string account, string gameid, string serverid, string roletype, string role, string type, string authCode) { }
+    public static void SignAppleLoginComplete() { AccountDeactivation.SignAppleLoginComplete(); }
+    public static void AuthEmailRole(string account) { AccountDeactivation.AuthEmailRole(account); }
+    public static void DestructionRoleAccount(string account, string gameid, string serverid, string roletype, string role, string type, string authCode) { AccountDeactivation.DestructionRoleAccount(account, role, authCode); }
 }
 
 public static class iOSSnailAnySDK
