@@ -1,8 +1,8 @@
 // Stand-in for the iOS mobile SDK's native entry points (device information, local notifications, web
 // views, a device key-value store and the account services). Device questions are answered from this
 // machine; notifications, web views and account services have no device or service behind them here,
-// so they are accepted and no result comes back, apart from account deactivation's requests, which
-// AccountDeactivation.cs answers.
+// so they are accepted and no result comes back, apart from phone binding, which PhoneBinding.cs
+// answers, and account deactivation's requests, which AccountDeactivation.cs answers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
