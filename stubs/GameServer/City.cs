@@ -16,7 +16,7 @@ namespace GameServerStandIn
         public int Area;
         public int Type;
         public int Level;
-        // Second (counted from the year 1, as the game's server time is) at which the running build
+        // Second (counted from 1970 in UTC, as the game's server time is) at which the running build
         // or upgrade ends; 0 when none runs.
         public long TimerEnd;
     }
@@ -297,11 +297,11 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The server's time: seconds from the year 1 (the client's GameTime counts from there).
+        /// The server's time: seconds since 1970 in UTC, the unit of every time the client reads.
         /// </summary>
         public static long Now()
         {
-            return DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace GameServerStandIn
                 NewConquerDay(role);
                 int row = ware == null ? -1 : ConquerRow(bought, ware.ID);
                 if (ware == null || PropInt(role, "CS_CurBuyCount") >= CONQUER_BUYS_A_DAY
-                    || (row >= 0 && (bought.Rows[row].GetInt(1) >= ware.Most || new DateTime(bought.Rows[row].GetInt64(2) * TimeSpan.TicksPerSecond).Date == DateTime.UtcNow.Date)))
+                    || (row >= 0 && (bought.Rows[row].GetInt(1) >= ware.Most || DateTimeOffset.FromUnixTimeSeconds(bought.Rows[row].GetInt64(2)).UtcDateTime.Date == DateTime.UtcNow.Date)))
                     return;
                 if (ware.Price == CSType.CST_EXPLOIT)
                 {

@@ -135,8 +135,15 @@ namespace Civilization.Tests.March
                 Assert.True(game.FramesUntil(() => game.Tree(Strip).Contains("Cell(Clone)"), 100));
                 Assert.DoesNotContain("ChooseArmyPanel(Clone)", game.Tree("UICamera"));
 
-                // It arrives, fights, and its report reaches the client; then it comes home.
+                // It arrives, fights, and its report reaches the client, whose HUD slides in the
+                // report's preview; its read button opens the report's overview. Then it comes home.
                 ReportsHeld(game, reports + 1, 600);
+                string tip = "UICamera/MainPanel(Clone)/RightBottomPart/ReportTip";
+                Assert.True(game.FramesUntil(() => game.Tree(tip).Contains("pos \"UIBattleReport_Area"), 30), game.Tree("UICamera/MainPanel(Clone)/RightBottomPart"));
+                game.Click(tip + "/readReport");
+                string overview = "UICamera/BattleReportOverView(Clone)";
+                Assert.True(game.FramesUntil(() => game.Tree(overview + "/ScrollRect").Contains("\"BattleReportWin\""), 100), game.Tree("UICamera"));
+                game.Click(overview + "/UIFrame/btnClose");
                 Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && marches.MineArmy.Count == 0, 2400));
                 Assert.Equal(ServerWorld.ARMY_IDLE, army.GetInt("MoveStatus"));
                 ArmyInfo home = API.DataService.Get<ArmyInfoService>().ArmyList.Values.Find(a => a.strUID == army.GetString("UniqueID"));
