@@ -49,8 +49,8 @@ namespace Civilization.Tests.WorldMap
                 TileMenuTests.TapTile(city.X, city.Y);
                 Assert.True(game.FramesUntil(() => game.Tree(Menu + "btns").Contains("\"RedeployButton10\""), 100), game.Tree(Menu));
                 Assert.DoesNotContain("\"RedeployButton3\"", game.Tree(Menu + "btns"));
-                Assert.True(game.FramesUntil(() => Helper.worldTileCache.GetTileDetailInfo((ushort)city.X, (ushort)city.Y, false) != null, 100));
-                Assert.Equal("MenuBeta", Helper.worldTileCache.GetTileDetailInfo((ushort)city.X, (ushort)city.Y, false).strOwnerName);
+                // The tile may hold an earlier answer of a city gone from it until the tap's query is answered.
+                Assert.True(game.FramesUntil(() => Helper.worldTileCache.GetTileDetailInfo((ushort)city.X, (ushort)city.Y, false)?.strOwnerName == "MenuBeta", 100));
 
                 // The first field of area 1's rows of resources (src/Resources/MapData) that no
                 // earlier test's city or land holds.
