@@ -352,10 +352,10 @@ namespace GameServerStandIn
             answer.AddInt(GUILD_INFO_RESULT);
             answer.AddWideStr(alliance.Name);
             answer.AddWideStr(alliance.Leader.Name);
-            answer.AddInt(1);
+            answer.AddInt(alliance.Level);
             answer.AddInt(alliance.Members.Count);
             answer.AddInt(ALLIANCE_MAX_MEMBERS);
-            answer.AddInt64(0);
+            answer.AddInt64(alliance.Exp);
             answer.AddInt(0);
             answer.AddWideStr(alliance.Notice);
             answer.AddInt(alliance.Applicants.Count);

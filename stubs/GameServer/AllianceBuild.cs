@@ -31,6 +31,9 @@ namespace GameServerStandIn
     public partial class ServerAlliance
     {
         public readonly List<ServerAllianceBuild> Builds = new List<ServerAllianceBuild>();
+        // The alliance's level and the experience its members have brought it.
+        public int Level = 1;
+        public long Exp;
     }
 
     public partial class ServerWorld
@@ -57,6 +60,10 @@ namespace GameServerStandIn
         // stone, then the reserve infantry, cavalry and archers (ResType).
         private const long ALLIANCE_BUILD_STORE = 100000;
         private static readonly int[] ALLIANCE_BUILD_KINDS = { 1, 2, 3, 4, 101, 102, 103 };
+        // The alliance's levels, as the LevelConfig table has them: the experience each starts
+        // from, and the forts an alliance of that level puts up at most.
+        private static readonly long[] ALLIANCE_LEVEL_EXP = { 0, 1000 };
+        private static readonly int[] ALLIANCE_LEVEL_FORTS = { 3, 5 };
 
         private void ServeAllianceBuild()
         {
@@ -112,15 +119,18 @@ namespace GameServerStandIn
         /// <summary>
         /// 303/0 (name, type, x, y): a member with the right to build puts up a building of the
         /// alliance band on a tile whose 3 x 3 block no city, land, personal or alliance building
-        /// takes. The builder hears of it on 403/0 (name, x, y, build value, type), the other
-        /// members in the map's grids (1200); a refused one is left unanswered.
+        /// takes, while the alliance has fewer than its level allows. The builder hears of it on
+        /// 403/0 (name, x, y, build value, type), then of its block in the map's grids (1200),
+        /// where the building stands at level 1; the other members in the grids they ask for. A
+        /// refused one is left unanswered.
         /// </summary>
         private void BuildForAlliance(GameSession session, ServerAlliance own, string name, int type, int x, int y)
         {
             lock (mLock)
             {
                 bool ok = own != null && (PropInt(session.Role, "GuildRight") & RIGHT_BUILD) != 0
-                    && type >= ALLIANCE_BUILD_FIRST && type <= ALLIANCE_BUILD_LAST && !string.IsNullOrEmpty(name) && BlockFree(x, y);
+                    && type >= ALLIANCE_BUILD_FIRST && type <= ALLIANCE_BUILD_LAST && !string.IsNullOrEmpty(name) && BlockFree(x, y)
+                    && own.Builds.Count < ALLIANCE_LEVEL_FORTS[own.Level - 1];
                 if (!ok)
                 {
                     Console.WriteLine("GameServer: alliance building refused at " + x + "," + y);
@@ -137,7 +147,19 @@ namespace GameServerStandIn
                 notice.AddInt(ALLIANCE_BUILD_VALUE);
                 notice.AddInt(type);
                 SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_FORT, notice);
+                SendGrids(session, x, y, 3, 3);
             }
+        }
+
+        /// <summary>
+        /// Experience brought to the alliance, which goes up a level each time it reaches the
+        /// next level's.
+        /// </summary>
+        private static void AddAllianceExp(ServerAlliance alliance, long exp)
+        {
+            alliance.Exp += exp;
+            while (alliance.Level < ALLIANCE_LEVEL_EXP.Length && alliance.Exp >= ALLIANCE_LEVEL_EXP[alliance.Level])
+                alliance.Level++;
         }
 
         /// <summary>

@@ -329,7 +329,7 @@ namespace GameServerStandIn
         /// 558: sub-message, item, amount (then, to use, a target the fragments here do not need).
         /// Using a hero's fragments takes them in lots of the number its card needs and puts one
         /// hero a lot in the hero view, then answers 232 (0, the hero, how many). Donating gives
-        /// the items away.
+        /// medals away (Collections.cs).
         /// </summary>
         private void OnItemContainer(GameSession session, VarStore args)
         {
@@ -375,7 +375,7 @@ namespace GameServerStandIn
                     SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CARD_FRAGMENT, answer);
                     break;
                 case ITEM_DONATE:
-                    SpendItem(session, heroes, item, amount);
+                    DonateMedal(session, heroes, item, config, amount);
                     break;
                 default:
                     Console.WriteLine("GameServer: item sub-message " + sub + " not served");

@@ -2,8 +2,11 @@ using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
+using Civilization.Tests.Alliance;
 using Civilization.Tests.Heroes;
+using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -22,6 +25,8 @@ namespace Civilization.Tests.Profile
         private const string Lord = "UICamera/LordPanel(Clone)";
         private const string Collections = "UICamera/CollectionsPanel(Clone)";
         private const string Display = Collections + "/Detail/btnDisplayCollections";
+        private const string Donate = "UICamera/CollectionsDonatePanel(Clone)";
+        private const string Give = "UICamera/GiveCollectionsPanel(Clone)";
 
         private readonly RunningGame mGame;
 
@@ -48,11 +53,14 @@ namespace Civilization.Tests.Profile
             Helper.Net.SendCustom(348, args);
         }
 
-        [Fact]
-        public void AMedalPickedInTheCollectionsGoesOnDisplayWithItsBuffAndComesOffAgain()
+        /// <summary>
+        /// The lord panel's medal button opens the collections, where the rarer medal, Medal1001,
+        /// is listed first and picked. The client reads the role's medals as it enters the game (a
+        /// role made in this game's run, on its next entry), and shows those whose items the bag
+        /// holds.
+        /// </summary>
+        private void PickMedal1001()
         {
-            // The client reads the role's medals as it enters the game (a role made in this game's
-            // run, on its next entry), and shows those whose items the bag holds.
             BagTests.InGame(mGame);
             if (API.DataService.Get<PlayerMedalDataService>().playerMedalRecord.Data.Count == 0)
             {
@@ -63,11 +71,33 @@ namespace Civilization.Tests.Profile
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnMedal"), 30));
             mGame.Run("click " + Lord + "/Main/BtnMedal");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Collections + "/Collections").Contains("name \"Medal1002\""), 30));
-            Assert.DoesNotContain("Cell(Clone)", mGame.Tree(Collections + "/DisplayingCollections"));
-
-            // The rarer medal is listed first.
             mGame.Run("click " + Collections + "/Collections/ItemScroll/Cell(Clone)[0]/HeroItem/HeroItem(Clone)(Clone)");
             Assert.Contains("Desc \"MedalDesc_1001\"", mGame.Tree(Collections + "/Detail"));
+        }
+
+        private void CloseCollections()
+        {
+            mGame.Run("click " + Collections + "/BG/BtnClose");
+            mGame.Run("click " + Lord + "/UIFrame/btnClose");
+            Assert.False(API.UIService.StateRunning<CollectionsPanelService>());
+            Assert.False(API.UIService.StateRunning<LordPanelService>());
+        }
+
+        /// <summary>The GM tools' additem: the medals given away come back, for the tests after.</summary>
+        private void MedalsBack(int held)
+        {
+            ServerHeroes heroes = BagTests.Held(mGame);
+            VarStore args = VarStore.CreateVarStore();
+            args.AddWideStr("additem Medal1001 " + (held - heroes.Amount("Medal1001")));
+            Helper.Net.SendCustom(NetHelper.CLIENT_CUSTOMMSG_GM, args);
+            Assert.True(mGame.FramesUntil(() => heroes.Amount("Medal1001") == held && API.DataService.Get<MaterialInfoService>().GetMaterialCard("Medal1001")?.nAmount == held, 60));
+        }
+
+        [Fact]
+        public void AMedalPickedInTheCollectionsGoesOnDisplayWithItsBuffAndComesOffAgain()
+        {
+            PickMedal1001();
+            Assert.DoesNotContain("Cell(Clone)", mGame.Tree(Collections + "/DisplayingCollections"));
             Assert.Contains("Text \"UI_DisplayCollections\"", mGame.Tree(Display));
             mGame.Run("click " + Display);
             Assert.True(mGame.FramesUntil(() => Shown("Medal1001") && API.Role.MedalCur == 1, 60));
@@ -86,11 +116,99 @@ namespace Civilization.Tests.Profile
             Assert.True(mGame.FramesUntil(() => !Shown("Medal1001") && API.Role.MedalCur == 0, 60));
             Assert.DoesNotContain("MedalBuff1001", mGame.Server.World.BuffsOf(API.Role.UniqueId));
             Assert.True(mGame.FramesUntil(() => !mGame.Tree(Collections + "/DisplayingCollections").Contains("Cell(Clone)"), 30));
+            CloseCollections();
+        }
 
-            mGame.Run("click " + Collections + "/BG/BtnClose");
-            mGame.Run("click " + Lord + "/UIFrame/btnClose");
-            Assert.False(API.UIService.StateRunning<CollectionsPanelService>());
-            Assert.False(API.UIService.StateRunning<LordPanelService>());
+        /// <summary>
+        /// The detail's donate button: the panel offers one medal (the role keeps one) and lists
+        /// what it brings, the contribution and its drop's experience cards; donated, the server
+        /// takes it and gives those, and the alliance's experience shows on its home's bar against
+        /// the next level's.
+        /// </summary>
+        [Fact]
+        public void AMedalDonatedBringsItsRewardAndTheAlliancesBarShowsTheExperience()
+        {
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(mGame, "Donors", null);
+            ServerRole role = Role();
+            ServerHeroes heroes = BagTests.Held(mGame);
+            int cards = heroes.Amount("Exp1001");
+            PickMedal1001();
+            mGame.Run("click " + Collections + "/Detail/btnDonateCollections");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Donate).Contains("CNumText"), 30), mGame.Tree("UICamera"));
+            // The reward's items come as their tiles load.
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Donate).Contains("ResNum \"5\""), 60), mGame.Tree(Donate));
+            string panel = mGame.Tree(Donate);
+            Assert.Contains("CNumText \"1\"", panel);
+            Assert.Contains("DescText \"UI_CollectionsDonate\"", panel);
+            Assert.Contains("ResName \"AllianceContribution\"", panel);
+            Assert.Contains("ResNum \"10\"", panel);
+            Assert.Contains("ResName \"Exp1001\"", panel);
+            mGame.Run("click " + Donate + "/sure");
+            Assert.True(mGame.FramesUntil(() => heroes.Amount("Medal1001") == 1, 60));
+            Assert.Equal(new long[] { cards + 5, 10, 100 }, new long[] { heroes.Amount("Exp1001"), role.Props["Contribution"].GetInt(), alliance.Exp });
+            Assert.False(API.UIService.StateRunning<CollectionsDonatePanelService>());
+            CloseCollections();
+
+            Social.Hud.Click(mGame, AllianceHomeTests.Button);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(AllianceHomeTests.Home).Contains("\"100/1000\""), 100), mGame.Tree(AllianceHomeTests.Home));
+            AllianceHomeTests.Dismiss(mGame);
+            MedalsBack(2);
+        }
+
+        /// <summary>
+        /// The detail's give button lists the role's friends and the gift's silver; its button
+        /// waits for a friend picked, then the medal goes to the friend for its cost. The friend
+        /// gives it back the same way.
+        /// </summary>
+        [Fact]
+        public void AMedalIsGivenToAFriendForItsSilver()
+        {
+            mGame.InGame();
+            using (OtherPlayer friend = new OtherPlayer(mGame.Server, "gift-friend", "GiftFriend"))
+            {
+                ServerRole role = Role();
+                ServerRole other = mGame.Server.World.FindRole(friend.Name);
+                VarStore ask = VarStore.CreateVarStore();
+                ask.AddInt(2);
+                ask.AddWideStr(API.Role.Name);
+                friend.Custom(313, ask);
+                Assert.True(mGame.FramesUntil(() => role.Tables[RecordNameDefine.RECORDNAME_APPLYFRIENDS].Rows.Exists(r => r.GetWideStr(1) == friend.Name), 100));
+                VarStore confirm = VarStore.CreateVarStore();
+                confirm.AddInt(3);
+                confirm.AddWideStr(friend.Name);
+                Helper.Net.SendCustom(313, confirm);
+                Assert.True(mGame.FramesUntil(() => API.DataService.Get<FriendsDataService>().FriendsData.Exists(f => f.playerName == friend.Name), 100));
+
+                long silver = ServerWorld.CapitalOf(role, ServerWorld.CAPITAL_SILVER);
+                int theirs = mGame.Server.World.HeroesOf(other).Amount("Medal1001");
+                PickMedal1001();
+                mGame.Run("click " + Collections + "/Detail/btnGiveCollections");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Give).Contains("txtPlayerName \"GiftFriend\""), 60), mGame.Tree("UICamera"));
+                // The gift's silver is met; the button waits for a friend picked.
+                Assert.Contains("Amount \"StaticsFontColorGreen\"", mGame.Tree(Give + "/Give/Cost"));
+                Assert.Contains("BtnGive [button disabled]", mGame.Tree(Give + "/Give"));
+                string[] cells = mGame.Tree(Give + "/Friends/FriendsScrollRect").Split("Cell(Clone)");
+                int cell = System.Array.FindIndex(cells, c => c.Contains("\"GiftFriend\"")) - 1;
+                mGame.Run("click " + Give + "/Friends/FriendsScrollRect/Cell(Clone)[" + cell + "]/Item/Click");
+                mGame.Run("click " + Give + "/Give/BtnGive");
+                Assert.True(mGame.FramesUntil(() => mGame.Server.World.HeroesOf(other).Amount("Medal1001") == theirs + 1, 60));
+                Assert.Equal(new long[] { 1, silver - 100 }, new long[] { BagTests.Held(mGame).Amount("Medal1001"), ServerWorld.CapitalOf(role, ServerWorld.CAPITAL_SILVER) });
+                Assert.False(API.UIService.StateRunning<GiveCollectionsPanelService>());
+                CloseCollections();
+
+                VarStore back = VarStore.CreateVarStore();
+                back.AddInt(2);
+                back.AddString("Medal1001");
+                back.AddString(role.Ident.ToString());
+                back.AddInt(1);
+                friend.Custom(348, back);
+                Assert.True(mGame.FramesUntil(() => API.DataService.Get<MaterialInfoService>().GetMaterialCard("Medal1001")?.nAmount == 2, 60));
+                VarStore end = VarStore.CreateVarStore();
+                end.AddInt(5);
+                end.AddWideStr(friend.Name);
+                Helper.Net.SendCustom(313, end);
+                Assert.True(mGame.FramesUntil(() => !API.DataService.Get<FriendsDataService>().FriendsData.Exists(f => f.playerName == friend.Name), 100));
+            }
         }
     }
 }
