@@ -78,6 +78,12 @@ namespace Civilization.Tests.Alliance
         {
             WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
             game.Frames(10);
+            TapMenuButton(game, tile, style);
+        }
+
+        /// <summary>Taps the tile where the map stands and clicks the menu's button of the style, once it shows.</summary>
+        private static void TapMenuButton(RunningGame game, IntVector2 tile, int style)
+        {
             TileMenuTests.TapTile(tile.x, tile.y);
             string text = "\"RedeployButton" + style + "\"";
             Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains(text), 100), game.Tree(Menu));
@@ -103,6 +109,12 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => game.Tree(List + "/UI/ShowList/ScrollRect").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
             game.Click(List + "/UI/ShowList/ScrollRect/Cell(Clone)[0]/BG");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail), 60), game.Tree("UICamera"));
+            // Its conditions: a fort of the few this alliance level allows, and the right to build.
+            string conditions = game.Tree(Detail + "/CanLevel");
+            Assert.Contains("Text \"PersonBuilding03\"", conditions);
+            Assert.Contains("Text \"AllianceBuildPanel7\"", conditions);
+            Assert.Contains("BuildBtn [button]", conditions);
+            Assert.DoesNotContain("FileName=LevelConfig", game.Log);
             game.Click(Detail + "/CanLevel/BuildBtn");
             game.Click(Detail + "/Sure/Sure");
             Assert.True(game.FramesUntil(() => game.Server.World.AllianceBuildAt(tile.x, tile.y) != null, 100), game.Tree("UICamera"));
@@ -111,12 +123,11 @@ namespace Civilization.Tests.Alliance
             Assert.Same(alliance, build.Alliance);
             Assert.False(AllianceHomeTests.Open(List) || AllianceHomeTests.Open(Detail));
 
-            // The map shows the fort as the alliance's; its details hold its log, the building of it.
+            // The map shows the fort as the alliance's, built: a tap opens its own menu, whose details
+            // hold its log, the building of it.
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y) != null, 100));
             Assert.Equal("Masons", WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y).AllianceName);
-            WorldMapManager.Instance.OnWorldMapGotoPos(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
-            game.Frames(10);
-            MenuButton(game, tile, 18);
+            TapMenuButton(game, tile, 18);
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Fort), 60), game.Tree("UICamera"));
             game.Click(Fort + "/BtnLog");
             Assert.True(game.FramesUntil(() => game.Tree(Log).Contains("AllianceFortInfoPanel6"), 100), game.Tree("UICamera"));
@@ -161,7 +172,8 @@ namespace Civilization.Tests.Alliance
 
         /// <summary>
         /// A member without the right to build or take down puts up or takes down nothing; nor
-        /// does the leader on a block a city takes or with a type out of the alliance band.
+        /// does the leader on a block a city takes, with a type out of the alliance band, or
+        /// beyond the three forts of an alliance of level 1.
         /// </summary>
         [Fact]
         public void NoBuildingGoesUpWithoutTheRightOrOnATakenBlock()
@@ -189,6 +201,14 @@ namespace Civilization.Tests.Alliance
                 member.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, down);
                 game.Frames(20);
                 Assert.NotNull(world.AllianceBuildAt(tile.x, tile.y));
+
+                for (int i = 0; i < 3; i++)
+                {
+                    IntVector2 next = FreeBlock(game, -9);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, next.x, next.y));
+                    game.Frames(20);
+                }
+                Assert.Equal(3, world.AllianceBuilds().Count);
                 AllianceHomeTests.Dismiss(game);
                 Assert.Empty(world.AllianceBuilds());
             }
@@ -206,14 +226,20 @@ namespace Civilization.Tests.Alliance
             ServerWorld world = game.Server.World;
             AllianceHomeTests.FoundWith(game, "Carters", null);
             IntVector2 tile = FortAt(game, 9);
-            // Nothing held yet to pay for a level.
-            VarStore upgrade = VarStore.CreateVarStore();
-            upgrade.AddInt(5);
-            upgrade.AddInt(tile.x);
-            upgrade.AddInt(tile.y);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, upgrade);
+            // Nothing held yet to pay for a level: the fort's details list the cost unmet and hold
+            // the upgrade back.
+            MenuButton(game, tile, 18);
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Fort + "/BtnUpgrade"), 100), game.Tree("UICamera"));
+            game.Frames(10);
+            game.Click(Fort + "/BtnUpgrade");
+            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail + "/CanLevel/UpgradeBtn"), 100), game.Tree("UICamera"));
+            Assert.Contains("Text \"100/<color=#FF0000>0</color>UIResNotEnough\"", game.Tree(Detail + "/CanLevel/LoopScrollRect"));
+            Assert.Contains("UpgradeBtn [button disabled]", game.Tree(Detail + "/CanLevel"));
+            game.Click(Detail + "/CanLevel/UpgradeBtn");
             game.Frames(20);
             Assert.Equal(1, world.AllianceBuildAt(tile.x, tile.y).Level);
+            game.Click(Detail + "/BackGround/Close");
+            game.Click(Fort + "/UIFrame/btnClose");
 
             MenuButton(game, tile, 4);
             Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
@@ -238,6 +264,7 @@ namespace Civilization.Tests.Alliance
             // The crop pays for the fort's next level, from its details' upgrade button.
             game.Click(Fort + "/BtnUpgrade");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail + "/CanLevel/UpgradeBtn"), 100), game.Tree("UICamera"));
+            Assert.Contains("Text \"100/100\"", game.Tree(Detail + "/CanLevel/LoopScrollRect"));
             game.Click(Detail + "/CanLevel/UpgradeBtn");
             Assert.True(game.FramesUntil(() => fort.Level == 2, 100));
             Assert.Equal(0, fort.Held[1]);

@@ -143,6 +143,8 @@ namespace Civilization.Tests.Profile
             Assert.Contains("ResName \"AllianceContribution\"", panel);
             Assert.Contains("ResNum \"10\"", panel);
             Assert.Contains("ResName \"Exp1001\"", panel);
+            Assert.DoesNotContain("FileName=DonateAward", mGame.Log);
+            Assert.DoesNotContain("FileName=DropGroupConf", mGame.Log);
             mGame.Run("click " + Donate + "/sure");
             Assert.True(mGame.FramesUntil(() => heroes.Amount("Medal1001") == 1, 60));
             Assert.Equal(new long[] { cards + 5, 10, 100 }, new long[] { heroes.Amount("Exp1001"), role.Props["Contribution"].GetInt(), alliance.Exp });
@@ -151,8 +153,37 @@ namespace Civilization.Tests.Profile
 
             Social.Hud.Click(mGame, AllianceHomeTests.Button);
             Assert.True(mGame.FramesUntil(() => mGame.Tree(AllianceHomeTests.Home).Contains("\"100/1000\""), 100), mGame.Tree(AllianceHomeTests.Home));
+            Assert.DoesNotContain("FileName=LevelConfig", mGame.Log);
             AllianceHomeTests.Dismiss(mGame);
             MedalsBack(2);
+        }
+
+        /// <summary>
+        /// A donation keeps one medal of its kind back, and a medal goes only to a friend: the
+        /// server takes none for either.
+        /// </summary>
+        [Fact]
+        public void ADonationLeavesOneMedalAndAGiftGoesOnlyToAFriend()
+        {
+            ServerHeroes heroes = BagTests.InGame(mGame);
+            using (OtherPlayer stranger = new OtherPlayer(mGame.Server, "gift-stranger", "GiftStranger"))
+            {
+                ServerHeroes theirs = mGame.Server.World.HeroesOf(mGame.Server.World.FindRole(stranger.Name));
+                int held = theirs.Amount("Medal1001");
+                VarStore donate = VarStore.CreateVarStore();
+                donate.AddInt(3);
+                donate.AddString("Medal1001");
+                donate.AddInt(2);
+                Helper.Net.SendCustom(558, donate);
+                VarStore give = VarStore.CreateVarStore();
+                give.AddInt(2);
+                give.AddString("Medal1001");
+                give.AddString(stranger.Uid);
+                give.AddInt(1);
+                Helper.Net.SendCustom(348, give);
+                mGame.Frames(20);
+                Assert.Equal(new[] { 2, held }, new[] { heroes.Amount("Medal1001"), theirs.Amount("Medal1001") });
+            }
         }
 
         /// <summary>
@@ -187,6 +218,7 @@ namespace Civilization.Tests.Profile
                 // The gift's silver is met; the button waits for a friend picked.
                 Assert.Contains("Amount \"StaticsFontColorGreen\"", mGame.Tree(Give + "/Give/Cost"));
                 Assert.Contains("BtnGive [button disabled]", mGame.Tree(Give + "/Give"));
+                Assert.DoesNotContain("FileName=MedalGiftCost", mGame.Log);
                 string[] cells = mGame.Tree(Give + "/Friends/FriendsScrollRect").Split("Cell(Clone)");
                 int cell = System.Array.FindIndex(cells, c => c.Contains("\"GiftFriend\"")) - 1;
                 mGame.Run("click " + Give + "/Friends/FriendsScrollRect/Cell(Clone)[" + cell + "]/Item/Click");
