@@ -137,7 +137,7 @@ namespace GameServerStandIn
             }
             SetCell(role, MEDAL_TABLE, row, MEDAL_SHOWN_COL, VAR_TYPE.VAR_TYPE_SHORT, (short)(sub == MEDAL_SHOW ? 1 : 0));
         }
-    
+
         /// <summary>
         /// 558/3 (medal, amount): the role donates medals of its bag, keeping one at least; each
         /// brings its contribution to the role, its experience to the role's alliance, if any,

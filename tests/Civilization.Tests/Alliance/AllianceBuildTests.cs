@@ -202,6 +202,7 @@ namespace Civilization.Tests.Alliance
                 game.Frames(20);
                 Assert.NotNull(world.AllianceBuildAt(tile.x, tile.y));
 
+                // Two more forts go up, a fourth does not.
                 for (int i = 0; i < 3; i++)
                 {
                     IntVector2 next = FreeBlock(game, -9);
