@@ -153,6 +153,9 @@ namespace Civilization.Tests.Battle
             Assert.True(game.FramesUntil(() => game.Log.Substring(mark).Contains("Fight OnStartAnimFinished"), 100), game.Log.Substring(mark));
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 1500), game.Tree("UICamera"));
             Assert.DoesNotContain("Exception", game.Log.Substring(mark));
+            // The battlefield's terrain and the fight scene's fog colour come from their tables.
+            Assert.DoesNotContain("FileName=BattleTerrainType", game.Log.Substring(mark));
+            Assert.DoesNotContain("FileName=SceneEffectColor", game.Log.Substring(mark));
         }
     
         /// <summary>

@@ -117,6 +117,8 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ArenaBattleReportOverViewPanel(Clone)"), 30), game.Tree("UICamera"));
             game.Click("UICamera/ArenaBattleReportPanel(Clone)/UIFrame/btnClose");
             Assert.DoesNotContain("ArenaBattleReportPanel(Clone)", game.Tree("UICamera"));
+            // The arena's grades read the era's highest grade from their table.
+            Assert.DoesNotContain("FileName=BattleArenaStage", game.Log);
         }
 
         /// <summary>
