@@ -108,15 +108,16 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// A tile on the map with no city but the moving one (its uid), nor barbarian camp, within CITY_SPACING - 1
-        /// tiles of it.
+        /// A tile on the map with no city but the moving one (its uid), nor barbarian camp or
+        /// singularity site, within CITY_SPACING - 1 tiles of it.
         /// </summary>
         public bool TileFreeForCity(int x, int y, string movingUid)
         {
             if (x < 1 || y < 1 || x >= MAP_SIZE - 1 || y >= MAP_SIZE - 1)
                 return false;
             return !WorldCities().Exists(c => c.Uid != movingUid && Math.Abs(c.X - x) < CITY_SPACING && Math.Abs(c.Y - y) < CITY_SPACING)
-                && !BarbarianCamps.Exists(c => Math.Abs(c.X - x) < CITY_SPACING && Math.Abs(c.Y - y) < CITY_SPACING);
+                && !BarbarianCamps.Exists(c => Math.Abs(c.X - x) < CITY_SPACING && Math.Abs(c.Y - y) < CITY_SPACING)
+                && !Singularities.Exists(s => Math.Abs(s.X - x) < CITY_SPACING && Math.Abs(s.Y - y) < CITY_SPACING);
         }
 
         // The map's side in tiles (MapResInitManager's grid).

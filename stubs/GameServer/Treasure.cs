@@ -2,7 +2,8 @@
 // Program.cs): a search from the activity hall's treasure tab lays a treasure on the map near the
 // searcher's city, for alliance orders and copper from the searcher's bag and capital (City.cs);
 // the tab asks how many of each kind lie on the map. A singularity site's study state is asked by
-// its panel and by the army panel that sends armies to study it.
+// its panel and by the army panel that sends armies to study it; the world lays one site in each
+// province, beside its cities.
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -74,12 +75,22 @@ namespace GameServerStandIn
 
         public readonly List<WorldSingularity> Singularities = new List<WorldSingularity>();
 
+        // Where a province's singularity site lies from the province's centre: west of the rows of
+        // its cities and below their first row, inside the province's area, in view of its first
+        // cities' tiles.
+        public const int SINGULARITY_OFFSET_X = -5;
+        public const int SINGULARITY_OFFSET_Y = 8;
+
         partial void ServeTreasure()
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_BIGT_COUNT] = OnTreasureCount;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_BIGTREASURE_SEARCH] = OnTreasureSearch;
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_SINGULARITY] = OnSingularity;
             ServeDailyTreasures();
+            // The world lays a singularity site of the first kind in each province, as it lays
+            // its barbarian camps.
+            foreach (ServerProvince province in Provinces)
+                LaySingularity(province.CenterX + SINGULARITY_OFFSET_X, province.CenterY + SINGULARITY_OFFSET_Y, 1, 1);
         }
 
         /// <summary>
