@@ -10,15 +10,16 @@ using Xunit;
 namespace Civilization.Tests.Heroes
 {
     /// <summary>
-    /// Job 16, free talents: the talent trees' fourth tab shows the hero's free slots
-    /// (TalentBookConfig); an open slot opens the books to learn (TalentTreeLearnPanel), and the
-    /// book chosen and learnt there (327) takes the slot on the server and is spent from the bag,
-    /// which the tab then shows. A slot the hero's level has not reached is refused.
+    /// Job 16, free talents: the fourth tab of the talent trees, opened from the hero's card, shows
+    /// the hero's free slots (TalentBookConfig); an open slot opens the books to learn
+    /// (TalentTreeLearnPanel), and the book chosen and learnt there (327) takes the slot on the
+    /// server and is spent from the bag, which the tab then shows. A slot the hero's level has not
+    /// reached is refused.
     /// </summary>
     [Collection("Game")]
     public class FreeTalentTests
     {
-        private const string Talents = "UICamera/HeroTalentTreePanel(Clone)";
+        private const string Talents = TalentTests.Talents;
         private const string Learn = "UICamera/TalentTreeLearn(Clone)";
 
         private readonly RunningGame mGame;
@@ -38,12 +39,8 @@ namespace Civilization.Tests.Heroes
             ServerRole role = mGame.Server.World.FindAccount(RunningGame.Account).Roles.Single();
             long copper = mGame.Server.World.Copper(role);
 
-            // The trees' tab toggles are not in the panel here: it is opened on the fourth tab as
-            // its store allows (the hero, the tab).
-            VarStore open = VarStore.CreateVarStore();
-            open.AddObject(API.DataService.Get<GeneralInfoService>().GetGeneralByUID(hero.GetString("UniqueID")));
-            open.AddInt(4);
-            API.UIService.Open<HeroTalentTreePanelService>(open);
+            TalentTests.OpenTalents(mGame);
+            mGame.Run("toggle " + Talents + "/BtnToggles/Tree04");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Talents).Contains("TalentTree04(Clone)"), 30), mGame.Tree(Talents));
             const string Slots = Talents + "/TalentTree04/TalentTree04(Clone)/Sub/Scroll";
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Slots).Contains("Lock"), 30), mGame.Tree(Talents));
@@ -74,6 +71,7 @@ namespace Civilization.Tests.Heroes
 
             mGame.Run("click " + Talents + "/BtnClose");
             Assert.False(API.UIService.StateRunning<HeroTalentTreePanelService>());
+            GrowthTests.CloseCard(mGame);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
@@ -11,15 +12,15 @@ namespace Civilization.Tests.Heroes
 {
     /// <summary>
     /// Job 16, a hero's talents: the talent button of the hero's card opens its talent trees
-    /// (HeroTalentTreePanel, which asks the server for each tree's points, 304/404); points raised
-    /// as a point's upgrade button sends them take the hero's talent points on the server, and the
-    /// hero's TalentTreeRec follows, so the card names the tree the hero has put most in. A point
-    /// whose point before it has not been learnt is refused.
+    /// (HeroTalentTreePanel, which asks the server for each tree's points, 304/404), a tree a tab;
+    /// a point chosen shows its detail, whose upgrade button raises it: the hero's talent points
+    /// are taken on the server, and the hero's TalentTreeRec follows, so the card names the tree
+    /// the hero has put most in. A point whose point before it has not been learnt is refused.
     /// </summary>
     [Collection("Game")]
     public class TalentTests
     {
-        private const string Talents = "UICamera/HeroTalentTreePanel(Clone)";
+        internal const string Talents = "UICamera/HeroTalentTreePanel(Clone)";
         private const string TalentState = GrowthTests.Card + "/FF/RightHeroInfo/Info/KBG/talentbg/TalentState";
 
         private readonly RunningGame mGame;
@@ -39,15 +40,40 @@ namespace Civilization.Tests.Heroes
             Helper.Net.SendCustom(304, args);
         }
 
-        private void OpenCard(string shows)
+        private static void OpenCard(RunningGame game, string shows)
         {
-            BagTests.OpenBag(mGame, 0, "Hero1001");
-            mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(TalentState).Contains(shows), 60));
+            BagTests.OpenBag(game, 0, "Hero1001");
+            game.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1001");
+            Assert.True(game.FramesUntil(() => game.Tree(TalentState).Contains(shows), 60));
+        }
+
+        /// <summary>
+        /// The hero's card, then its talent trees from the card's talent button.
+        /// </summary>
+        internal static void OpenTalents(RunningGame game)
+        {
+            OpenCard(game, "TalentTreeType");
+            game.Run("click " + GrowthTests.Card + "/FF/RightHeroInfo/Info/KBG/talentbg/TalentBtn");
+            // On the tree the hero has put most in.
+            Assert.True(game.FramesUntil(() => Regex.IsMatch(game.Tree(Talents), @"TalentTree0\d\(Clone\)"), 30), game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// A point of the open tree chosen, its detail's upgrade button clicked, until the point
+        /// shows its new level.
+        /// </summary>
+        private void Learn(int point)
+        {
+            string tree = Talents + "/TalentTree0" + point / 100 + "/TalentTree0" + point / 100 + "(Clone)/TalentP" + point;
+            mGame.Run("click " + tree + "/Icon");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Talents + "/Detail").Contains("btnUpgrade [button]"), 30), mGame.Tree(Talents));
+            mGame.Run("click " + Talents + "/Detail/btnUpgrade");
+            // The point shows its first level of three.
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(tree + "/Points").Contains("HeroTalentTree016"), 60), mGame.Tree(tree));
         }
 
         [Fact]
-        public void PointsRaisedInATreeTakeTheHerosTalentPointsAndTheCardNamesThatTree()
+        public void PointsLearntFromTheirDetailTakeTheHerosTalentPointsAndTheCardNamesThatTree()
         {
             ServerHeroes held = BagTests.InGame(mGame);
             ServerViewObj hero = held.Heroes.First(h => h.GetString("Config") == "Hero1001");
@@ -55,20 +81,23 @@ namespace Civilization.Tests.Heroes
             Assert.Equal(0, ServerWorld.TalentLevel(hero, 201));
             Assert.Equal(ServerWorld.HERO_TALENT_POINTS, hero.GetInt("TalentPoint"));
 
-            OpenCard("TalentTreeType1");
-            mGame.Run("click " + GrowthTests.Card + "/FF/RightHeroInfo/Info/KBG/talentbg/TalentBtn");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("HeroTalentTreePanel(Clone)"), 30));
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Talents).Contains("TalentTree01(Clone)"), 30));
+            OpenTalents(mGame);
+            Assert.Contains("TalentP102", mGame.Tree(Talents + "/TalentTree01"));
+            mGame.Run("toggle " + Talents + "/BtnToggles/Tree02");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Talents + "/TalentTree02").Contains("TalentP202"), 30), mGame.Tree(Talents));
 
-            // The second point of tree 2 needs its first: refused until that is learnt.
+            // The second point of tree 2 needs its first: its detail offers no upgrade, and the
+            // server refuses it until that is learnt.
+            mGame.Run("click " + Talents + "/TalentTree02/TalentTree02(Clone)/TalentP202/Icon");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Talents + "/Detail").Contains("btnUpgrade [button disabled]"), 30), mGame.Tree(Talents + "/Detail"));
             Raise(uid, 202);
-            mGame.Frames(20);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_SKILL_NOT_FOUND), 30));
             Assert.Equal(0, ServerWorld.TalentLevel(hero, 202));
             Assert.Equal(ServerWorld.HERO_TALENT_POINTS, hero.GetInt("TalentPoint"));
-            Raise(uid, 201);
-            Assert.True(mGame.FramesUntil(() => ServerWorld.TalentLevel(hero, 201) == 1, 60));
-            Raise(uid, 202);
-            Assert.True(mGame.FramesUntil(() => ServerWorld.TalentLevel(hero, 202) == 1, 60));
+            Learn(201);
+            Learn(202);
+            Assert.Equal(1, ServerWorld.TalentLevel(hero, 201));
+            Assert.Equal(1, ServerWorld.TalentLevel(hero, 202));
             Assert.Equal(ServerWorld.HERO_TALENT_POINTS - 2, hero.GetInt("TalentPoint"));
             HeroTalentDataService talents = API.DataService.Get<HeroTalentDataService>();
             Assert.True(mGame.FramesUntil(() => talents.GetTalentTreeIDByMaxNodeCount(hero.Index) == 2, 30));
@@ -78,8 +107,10 @@ namespace Civilization.Tests.Heroes
             Assert.False(API.UIService.StateRunning<HeroTalentTreePanelService>());
             GrowthTests.CloseCard(mGame);
             // The card opened again names tree 2.
-            OpenCard("TalentTreeType2");
+            OpenCard(mGame, "TalentTreeType2");
             GrowthTests.CloseCard(mGame);
+            foreach (string table in new[] { "TalentTree", "TalentPoint", "PropAttri" })
+                Assert.DoesNotContain(table + "Has Exist", mGame.Log);
         }
     }
 }
