@@ -51,8 +51,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The role's offices, made on its first entry; its heroes serve as officers, free, with no
-        /// assistant skills or events yet.
+        /// The role's offices, made on its first entry; its heroes serve as officers, free, with the
+        /// officer's skills and no events yet.
         /// </summary>
         partial void AssistEntering(ServerRole role)
         {
@@ -77,7 +77,8 @@ namespace GameServerStandIn
                 hero.SetProp("AssistLevel", VAR_TYPE.VAR_TYPE_INT, 1);
                 hero.SetProp("CurOfficer", VAR_TYPE.VAR_TYPE_INT, 0);
                 hero.SetProp("SumState", VAR_TYPE.VAR_TYPE_INT, (int)HeroAssistDef.SumState.SS_NONE);
-                hero.Tables["AssistSkillRec"] = new ServerTable { Cols = 2 };
+                hero.Tables[ASSIST_SKILL_REC] = new ServerTable { Cols = 2 };
+                hero.Tables[ASSIST_SKILL_REC].Rows.AddRange(SkillsOfCareer((int)HeroAssistDef.AssistJobType.AJT_OFFICER));
                 ServerTable events = new ServerTable { Cols = 1 };
                 for (int i = 0; i < AssistEvents.GetLength(0); i++)
                 {

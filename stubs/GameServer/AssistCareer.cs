@@ -1,5 +1,6 @@
 // Stand-in for the game's server: a hero's assistant career, learnt (705) or switched (710) for
-// copper by a hero with the policy it needs.
+// copper by a hero with the policy it needs, and the career's skills the hero holds.
+using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 
@@ -17,10 +18,39 @@ namespace GameServerStandIn
             { (int)HeroAssistDef.AssistJobType.AJT_EXPLORER, 2000, 120 },
         };
 
+        // A hero's assistant skills: a row per skill, its id and level.
+        public const string ASSIST_SKILL_REC = "AssistSkillRec";
+        // The skills of each career (Config/ExtendsXml/AJSkill.xml): job, skill; a hero taking the
+        // career holds them at level 1.
+        public static readonly int[,] CareerSkills =
+        {
+            { (int)HeroAssistDef.AssistJobType.AJT_OFFICER, 1 },
+            { (int)HeroAssistDef.AssistJobType.AJT_MERCHANT, 2 },
+            { (int)HeroAssistDef.AssistJobType.AJT_EXPLORER, 101 },
+        };
+
+        /// <summary>
+        /// The rows of a career's skills, each at level 1.
+        /// </summary>
+        private static List<VarStore> SkillsOfCareer(int job)
+        {
+            List<VarStore> rows = new List<VarStore>();
+            for (int i = 0; i < CareerSkills.GetLength(0); i++)
+            {
+                if (CareerSkills[i, 0] != job)
+                    continue;
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(CareerSkills[i, 1]);
+                row.AddInt(1);
+                rows.Add(row);
+            }
+            return rows;
+        }
+
         /// <summary>
         /// 705 and 710: the hero's view index, the career. A hero in no office takes the career,
         /// one it has none of (705) or another than its own (710), when its policy reaches the
-        /// career's and the role pays its copper.
+        /// career's and the role pays its copper; the hero's skills become the career's.
         /// </summary>
         private void OnCareer(GameSession session, VarStore args, bool change)
         {
@@ -45,6 +75,11 @@ namespace GameServerStandIn
                 return;
             }
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, hero, "AssistJob", VAR_TYPE.VAR_TYPE_INT, job);
+            // The skills of the career left go, those of the career taken come.
+            while (hero.Tables[ASSIST_SKILL_REC].Rows.Count > 0)
+                RemoveHeroRow(session, hero, ASSIST_SKILL_REC, hero.Tables[ASSIST_SKILL_REC].Rows.Count - 1);
+            foreach (VarStore skill in SkillsOfCareer(job))
+                AddHeroRow(session, hero, ASSIST_SKILL_REC, skill);
         }
     }
 }

@@ -262,6 +262,7 @@ namespace GameServerStandIn
             hero.Tables[EQUIPMENT_TABLE] = new ServerTable { Cols = 3 };
             hero.Tables[TALENT_TABLE] = new ServerTable { Cols = 4 };
             hero.Tables[BOND_TABLE] = new ServerTable { Cols = 2 };
+            hero.Tables[ASSIST_SKILL_REC] = new ServerTable { Cols = 2 };
             hero.SetProp("TalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
             hero.SetProp("AllTalentPoint", VAR_TYPE.VAR_TYPE_INT, HERO_TALENT_POINTS);
             hero.Tables[TROOP_TABLE] = TroopTable(hero);

@@ -102,10 +102,11 @@ namespace Civilization.Tests.Assist
             Assert.Contains("UI_HeroGPInter14", offices);
             string office = Interact + "ProfessionScroll/" + CellWith(offices, "OT_TALLAGE");
 
-            // The open, empty office lists the heroes who may take it.
+            // The open, empty office lists the heroes who may take it, each with its officer's skill.
             game.Run("click " + office + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice02"), 60), game.Tree("UICamera"));
             string heroes = game.Tree(Choice + "GPList/GPScroll");
+            Assert.Contains("\"AJSkill_Name_1 ", heroes);
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
             ServerViewObj hero = game.Server.World.HeroesOf(Role).Heroes.Find(h => h.Index == HeroIn(Tallage));

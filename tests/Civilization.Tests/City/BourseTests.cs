@@ -68,7 +68,7 @@ namespace Civilization.Tests.City
         /// A free hero of the role's of a kind, recruited at the tavern (107) when the role has
         /// none, its pool refreshed until it offers one.
         /// </summary>
-        private ServerViewObj FreeHero(ServerRole role, string kind)
+        internal static ServerViewObj FreeHero(RunningGame game, ServerRole role, string kind)
         {
             ServerTable pool = role.Tables[ServerWorld.PUB_RECRUIT_REC];
             long silver = ServerWorld.CapitalOf(role, ServerWorld.CAPITAL_SILVER);
@@ -102,21 +102,14 @@ namespace Civilization.Tests.City
             string uid = army.GetString("UniqueID");
             List<ServerViewObj> heroes = game.Server.World.HeroesOf(role).Heroes;
             Predicate<ServerViewObj> merchant = h => h.GetInt("AssistJob") == (int)HeroAssistDef.AssistJobType.AJT_MERCHANT;
-            if (!heroes.Exists(merchant))
-            {
-                FreeHero(role, "Hero1005");
-                CareerTests.MerchantOf(game, "Hero1005");
-                game.Click(CareerTests.Learn + "Bottom/LearnBtn");
-                Assert.True(game.FramesUntil(() => heroes.Exists(merchant), 60));
-                CareerTests.CloseCard(game);
-            }
+            CareerTests.Merchant(game);
             for (int slot = 2; slot <= ServerWorld.ARMY_SLOTS; slot++)
             {
                 List<ServerViewObj> inArmy = heroes.FindAll(h => h.GetString("ArmyUID") == uid);
                 if (inArmy.Exists(h => h.GetInt("ArmyPos") == slot))
                     continue;
                 string kind = Array.Find(new[] { "Hero1001", "Hero1002", "Hero1003", "Hero1004" }, k => !inArmy.Exists(h => h.GetString("Config") == k));
-                ServerViewObj hero = inArmy.Exists(merchant) ? FreeHero(role, kind) : heroes.Find(merchant);
+                ServerViewObj hero = inArmy.Exists(merchant) ? FreeHero(game, role, kind) : heroes.Find(merchant);
                 MarchTests.AddHero(army.GetString("CityUID"), army, slot, hero);
                 Assert.True(game.FramesUntil(() => hero.GetString("ArmyUID") == uid, 60), game.Log);
             }
