@@ -213,6 +213,7 @@ namespace GameServerStandIn
                     NewItem(heroes, "Choice1001", 2);
                     NewItem(heroes, "Roll1001", 1);
                     NewItem(heroes, "TalentBook1001", 2);
+                    NewItem(heroes, "GradeBreakthrough1001", 3);
                 }
                 return heroes;
             }
@@ -385,7 +386,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 302: the sub-message, then its values. 0 (HeroCardAdvancePanel): an advance, see
-        /// HeroGrowth.cs. 1 (LevelUpSubUI): hero, capital type, experience
+        /// HeroGrowth.cs; 15 (NewHeroLevelBreachUI): a breakthrough, see HeroBreach.cs. 1 (LevelUpSubUI): hero, capital type, experience
         /// card, amount; the cards are spent and their experience raises the hero's level, up to
         /// its BreachLevel. 2 (HeroSkillUpPanel): hero, skill, card, amount; the skill-up cards of
         /// the hero's colour that its skill's level takes are spent and the skill goes up a level,
@@ -402,6 +403,11 @@ namespace GameServerStandIn
             if (sub == CULTIVATE_STAGE_UP)
             {
                 OnHeroStageUp(session, args);
+                return;
+            }
+            if (sub == CULTIVATE_BREACH)
+            {
+                OnHeroBreach(session, args);
                 return;
             }
             if (sub != CULTIVATE_LEVEL_UP && sub != CULTIVATE_SKILL_UP)

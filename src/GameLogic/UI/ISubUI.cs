@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.UI
             Running,
             Stoped,
             Destroied,
-            Loaded = Started,
+            Loaded = Stoped,
         }
         public StatusEnum Status { get; private set; }
         

@@ -47,8 +47,7 @@ namespace Civilization.Tests.Assist
         {
             if (game.Tree("UICamera").Contains("AssistLearnPanel(Clone)"))
                 game.Click("UICamera/AssistLearnPanel(Clone)/Mask");
-            API.UIService.Close<NewHeroCardInfoPanelSvr>();
-            BagTests.CloseBag(game);
+            GrowthTests.CloseCard(game);
         }
 
         /// <summary>

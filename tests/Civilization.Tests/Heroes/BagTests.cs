@@ -19,7 +19,8 @@ namespace Civilization.Tests.Heroes
     {
         internal const string Bag = "UICamera/HeroCardsPanel(Clone)";
         private const string BagButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/BagButton";
-        private const int ItemTab = 4;
+        internal const int ItemTab = 4;
+        internal const int HandBookTab = 2;
 
         private readonly RunningGame mGame;
 
@@ -48,24 +49,16 @@ namespace Civilization.Tests.Heroes
         }
 
         /// <summary>
-        /// Opens the bag: on its heroes with the HUD's bag button, on another tab the way the
-        /// power guide does (ForceIncreasePanel: the city flag, then the tab), as the tabs'
-        /// toggles are not in the panel here.
+        /// Opens the bag with the HUD's bag button, on its heroes, and chooses the tab's toggle
+        /// (the handbook, 2, or the items, 4) for another tab.
         /// </summary>
         internal static void OpenBag(RunningGame game, int tab, string shows)
         {
-            if (tab == 0)
-            {
-                Assert.True(game.FramesUntil(() => game.Tree(BagButton).Contains("BagButton"), 300));
-                game.Run("click " + BagButton);
-            }
-            else
-            {
-                VarStore args = VarStore.CreateVarStore();
-                args.AddInt(0);
-                args.AddInt(tab);
-                API.UIService.Open<HeroCardsPanelService>(args);
-            }
+            Assert.True(game.FramesUntil(() => game.Tree(BagButton).Contains("BagButton"), 300));
+            game.Run("click " + BagButton);
+            Assert.True(game.FramesUntil(() => game.Tree(Bag + "/BtnToggles").Contains("General [toggle on]"), 100), game.Tree(Bag));
+            if (tab != 0)
+                Assert.Contains("is on", game.Run("toggle " + Bag + "/BtnToggles/" + (tab == ItemTab ? "Item" : "HandBook")));
             Assert.True(game.FramesUntil(() => game.Tree(Bag).Contains(shows), 100), game.Tree(Bag));
         }
 

@@ -112,7 +112,7 @@ namespace Civilization.Tests.Heroes
                 mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero1002[" + i + "]");
                 if (mGame.FramesUntil(() => mGame.Tree(GrowthTests.Card + "/FF/Controls1").Contains("Evo [button]"), 30))
                     break;
-                API.UIService.Close<NewHeroCardInfoPanelSvr>();
+                mGame.Click(GrowthTests.Card + "/FF/btnClose");
                 Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("NewHeroCardInfoPanel(Clone)"), 60));
             }
             mGame.Run("click " + GrowthTests.Card + "/FF/Controls1/Choice/SubBtns/Evo");

@@ -113,6 +113,39 @@ namespace Civilization.Tests.Heroes
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).nLevel == ServerWorld.HERO_LEVEL_CAP, 30));
         }
 
+        /// <summary>
+        /// A breakthrough (302, 15) is refused below the hero's cap; at its cap it takes the item,
+        /// raises the cap, and the experience kept at the old cap raises the hero a level.
+        /// </summary>
+        [Fact]
+        public void BreakthroughOnlyAtTheCapRaisesItAndSpendsTheExperienceKept()
+        {
+            ServerHeroes held = BagTests.InGame(mGame);
+            // The hero's fragments come from the GM tools, so the bag keeps its own for the others.
+            int fragments = held.Amount("Frag1002");
+            VarStore gm = VarStore.CreateVarStore();
+            gm.AddWideStr("additem Frag1002 10");
+            Helper.Net.SendCustom(NetHelper.CLIENT_CUSTOMMSG_GM, gm);
+            Assert.True(mGame.FramesUntil(() => held.Amount("Frag1002") == fragments + 10, 60));
+            ServerViewObj hero = NewHero(held);
+            string uid = hero.GetString("UniqueID");
+            int items = held.Amount("GradeBreakthrough1001");
+            Assert.True(items >= 1);
+            System.Func<string> state = () => held.Amount("GradeBreakthrough1001") + "/" + hero.GetInt("BreachLevel");
+
+            Refused(state, () => Cultivate(15, uid, 0, string.Empty, 0));
+            Cultivate(1, uid, 1, "Exp1001", 15);
+            Assert.True(mGame.FramesUntil(() => GrowthTests.TotalExp(hero) == 1500, 60));
+            Assert.Equal(ServerWorld.HERO_LEVEL_CAP, hero.GetInt("Level"));
+
+            Cultivate(15, uid, 0, string.Empty, 0);
+            Assert.True(mGame.FramesUntil(() => hero.GetInt("BreachLevel") == 10, 60));
+            Assert.Equal(items - 1, held.Amount("GradeBreakthrough1001"));
+            Assert.Equal(ServerWorld.HERO_LEVEL_CAP + 1, hero.GetInt("Level"));
+            Assert.Equal(0, hero.GetInt64("Exp"));
+            Refused(state, () => Cultivate(15, uid, 0, string.Empty, 0));
+        }
+
         private static void Equipment(int sub, string hero, string piece)
         {
             VarStore args = VarStore.CreateVarStore();

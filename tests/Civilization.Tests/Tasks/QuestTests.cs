@@ -62,6 +62,23 @@ namespace Civilization.Tests.Tasks
             Assert.DoesNotContain("TaskPanel(Clone)", mGame.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// A quest's reward icon opens the reward's details with its description, and they stay
+        /// open until closed.
+        /// </summary>
+        [Fact]
+        public void AQuestsRewardIconShowsTheRewardsDetails()
+        {
+            mGame.InGame();
+            OpenQuests();
+            mGame.Click(Panel + "/Task/TaskAward/LoopHorizontalScrollRect/Cell(Clone)/PropItem/item/imgBg");
+            mGame.Frames(10);
+            Assert.Contains("txtDesc \"PlayerExp_Desc\"", mGame.Tree("UICamera/ItemDetailPanel(Clone)"));
+            mGame.Run("click UICamera/ItemDetailPanel(Clone)/UI/Close");
+            Assert.DoesNotContain("ItemDetailPanel(Clone)", mGame.Tree("UICamera"));
+            CloseQuests();
+        }
+
         [Fact]
         public void FinishingADoneQuestRewardsTheRoleAcceptsTheNextAndPutsTheBadgeOut()
         {
