@@ -10,9 +10,9 @@ using Xunit;
 namespace Civilization.Tests.Heroes
 {
     /// <summary>
-    /// Job 14: the bag (HeroCardsPanel), showing the heroes and items the server holds in the
-    /// role's hero and material views, and an item used from it (ItemUsePanel, 558) changing what
-    /// the server holds.
+    /// Job 14: the bag (HeroCardsPanel), showing on its tabs the heroes and items the server holds
+    /// in the role's hero and material views, and the handbook; an item used from it (ItemUsePanel,
+    /// 558) changing what the server holds.
     /// </summary>
     [Collection("Game")]
     public class BagTests
@@ -141,6 +141,24 @@ namespace Civilization.Tests.Heroes
             CloseBag(mGame);
             OpenBag(mGame, 0, "Hero1002");
             CloseBag(mGame);
+        }
+
+        /// <summary>
+        /// The handbook tab lists the heroes the role has not met too; a hero's card from it shows
+        /// the troop types the hero may take, and a troop type's details open from it.
+        /// </summary>
+        [Fact]
+        public void TheHandbookShowsEveryHeroAndItsTroopTypes()
+        {
+            InGame(mGame);
+            OpenBag(mGame, HandBookTab, "Hero1005");
+            mGame.Run("click " + Bag + "/HandBookScroll/Hero1002");
+            const string Soldier = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Split("Cell(Clone)").Length == 3, 60), mGame.Tree(Soldier));
+            mGame.Run("click " + Soldier + "/Left/btnDetailArea");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/HeroSoldierInfoPanel(Clone)").Contains("Name \"SoldierUpgrade11\""), 30));
+            mGame.Run("click UICamera/HeroSoldierInfoPanel(Clone)/BtnClose");
+            GrowthTests.CloseCard(mGame);
         }
     }
 }

@@ -10,7 +10,8 @@ namespace Civilization.Tests.Heroes
     /// <summary>
     /// Job 15: a hero's portrait in the roster opens its card (NewHeroCardInfoPanel), whose level
     /// button opens the level-up part; experience cards chosen there and sent (302) raise the
-    /// hero on the server, which spends the cards.
+    /// hero on the server, which spends the cards; at its level cap the part offers the
+    /// breakthrough (302, 15), which its item pays for.
     /// </summary>
     [Collection("Game")]
     public class GrowthTests
