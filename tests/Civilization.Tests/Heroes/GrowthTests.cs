@@ -118,6 +118,8 @@ namespace Civilization.Tests.Heroes
 
             mGame.Run("click " + Right + "/btnClose");
             CloseCard(mGame);
+            foreach (string table in new[] { "HeroLevelBreach", "ShowHeroCfg", "HeroPanelEffect" })
+                Assert.DoesNotContain("FileName=" + table, mGame.Log);
         }
     }
 }
