@@ -186,8 +186,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The role's heroes and items; a role starts with one hero, and experience cards and a
-        /// second hero's fragments in its bag.
+        /// The role's heroes and items; a role starts with one hero, and experience cards, a
+        /// second hero's fragments and breakthrough items in its bag.
         /// </summary>
         public ServerHeroes HeroesOf(ServerRole role)
         {
@@ -386,11 +386,12 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 302: the sub-message, then its values. 0 (HeroCardAdvancePanel): an advance, see
-        /// HeroGrowth.cs; 15 (NewHeroLevelBreachUI): a breakthrough, see HeroBreach.cs. 1 (LevelUpSubUI): hero, capital type, experience
-        /// card, amount; the cards are spent and their experience raises the hero's level, up to
-        /// its BreachLevel. 2 (HeroSkillUpPanel): hero, skill, card, amount; the skill-up cards of
-        /// the hero's colour that its skill's level takes are spent and the skill goes up a level,
-        /// answered by 402 (2, the skill, its level).
+        /// HeroGrowth.cs; 15 (NewHeroLevelBreachUI): a breakthrough, see HeroBreach.cs. 1
+        /// (LevelUpSubUI): hero, capital type, experience card, amount; the cards are spent and
+        /// their experience raises the hero's level, up to its BreachLevel. 2 (HeroSkillUpPanel):
+        /// hero, skill, card, amount; the skill-up cards of the hero's colour that its skill's
+        /// level takes are spent and the skill goes up a level, answered by 402 (2, the skill, its
+        /// level).
         /// </summary>
         private void OnHeroCultivate(GameSession session, VarStore args)
         {
