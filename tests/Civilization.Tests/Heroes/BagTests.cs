@@ -10,16 +10,17 @@ using Xunit;
 namespace Civilization.Tests.Heroes
 {
     /// <summary>
-    /// Job 14: the bag (HeroCardsPanel), showing the heroes and items the server holds in the
-    /// role's hero and material views, and an item used from it (ItemUsePanel, 558) changing what
-    /// the server holds.
+    /// Job 14: the bag (HeroCardsPanel), showing on its tabs the heroes and items the server holds
+    /// in the role's hero and material views, and the handbook; an item used from it (ItemUsePanel,
+    /// 558) changing what the server holds.
     /// </summary>
     [Collection("Game")]
     public class BagTests
     {
         internal const string Bag = "UICamera/HeroCardsPanel(Clone)";
         private const string BagButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/BagButton";
-        private const int ItemTab = 4;
+        internal const int ItemTab = 4;
+        internal const int HandBookTab = 2;
 
         private readonly RunningGame mGame;
 
@@ -48,24 +49,16 @@ namespace Civilization.Tests.Heroes
         }
 
         /// <summary>
-        /// Opens the bag: on its heroes with the HUD's bag button, on another tab the way the
-        /// power guide does (ForceIncreasePanel: the city flag, then the tab), as the tabs'
-        /// toggles are not in the panel here.
+        /// Opens the bag with the HUD's bag button, on its heroes, and chooses the tab's toggle
+        /// (the handbook, 2, or the items, 4) for another tab.
         /// </summary>
         internal static void OpenBag(RunningGame game, int tab, string shows)
         {
-            if (tab == 0)
-            {
-                Assert.True(game.FramesUntil(() => game.Tree(BagButton).Contains("BagButton"), 300));
-                game.Run("click " + BagButton);
-            }
-            else
-            {
-                VarStore args = VarStore.CreateVarStore();
-                args.AddInt(0);
-                args.AddInt(tab);
-                API.UIService.Open<HeroCardsPanelService>(args);
-            }
+            Assert.True(game.FramesUntil(() => game.Tree(BagButton).Contains("BagButton"), 300));
+            game.Run("click " + BagButton);
+            Assert.True(game.FramesUntil(() => game.Tree(Bag + "/BtnToggles").Contains("General [toggle on]"), 100), game.Tree(Bag));
+            if (tab != 0)
+                Assert.Contains("is on", game.Run("toggle " + Bag + "/BtnToggles/" + (tab == ItemTab ? "Item" : "HandBook")));
             Assert.True(game.FramesUntil(() => game.Tree(Bag).Contains(shows), 100), game.Tree(Bag));
         }
 
@@ -148,6 +141,24 @@ namespace Civilization.Tests.Heroes
             CloseBag(mGame);
             OpenBag(mGame, 0, "Hero1002");
             CloseBag(mGame);
+        }
+
+        /// <summary>
+        /// The handbook tab lists the heroes the role has not met too; a hero's card from it shows
+        /// the troop types the hero may take, and a troop type's details open from it.
+        /// </summary>
+        [Fact]
+        public void TheHandbookShowsEveryHeroAndItsTroopTypes()
+        {
+            InGame(mGame);
+            OpenBag(mGame, HandBookTab, "Hero1005");
+            mGame.Run("click " + Bag + "/HandBookScroll/Hero1002");
+            const string Soldier = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Split("Cell(Clone)").Length == 3, 60), mGame.Tree(Soldier));
+            mGame.Run("click " + Soldier + "/Left/btnDetailArea");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/HeroSoldierInfoPanel(Clone)").Contains("Name \"SoldierUpgrade11\""), 30));
+            mGame.Run("click UICamera/HeroSoldierInfoPanel(Clone)/BtnClose");
+            GrowthTests.CloseCard(mGame);
         }
     }
 }
