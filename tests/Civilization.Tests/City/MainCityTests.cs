@@ -91,10 +91,26 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// The sprite a head item's notice icon over the city asks of its atlas (no art here, so
+        /// the name it was given), shown or not.
+        /// </summary>
+        private static string HeadIcon(string item)
+        {
+            UnityEngine.Transform icon = UnityEngine.GameObject.Find("UICamera/HeadInfoPanel(Clone)/Root").transform.Find(item + "/Ani_UI_1/T/HeadIconBg/Icon");
+            return typeof(UnityEngine.UI.Extends.CImage).GetField("CurSpriteName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(icon.GetComponent<UnityEngine.UI.Extends.CImage>()) as string;
+        }
+
         [Fact]
         public void FreeTaxationFromTheTaxationOffice()
         {
             EnterCity();
+            // The heads over the city take their notice icons from InnerCityStateDisplay: the
+            // taxation office's and the training NPC's.
+            Assert.Equal("UI_InnerCity_State_Tax", HeadIcon("BuildHeadItem_" + TaxationChunk));
+            Assert.Equal("UI_InnerCity_State_Train", HeadIcon("CharacterHeadItem_30023"));
+            Assert.DoesNotContain("InnerCityStateDisplayHas Exist", game.Log);
             ServerTable taken = Role.Tables[ServerWorld.TAXATION_REC];
             int count = taken.Rows.Count;
 

@@ -30,6 +30,30 @@ namespace Civilization.Tests.Shop
             return item == null ? 0 : item.GetInt("Amount");
         }
 
+        /// <summary>
+        /// The hall's first tab, the vitality tasks: a box for each of the era's VitalityReward
+        /// rows, the first box's reward shown, and its claim not yet open (the role has no
+        /// vitality).
+        /// </summary>
+        [Fact]
+        public void TheVitalityTabShowsTheErasBoxesAndTheFirstBoxsReward()
+        {
+            mGame.InGame();
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Hud).Contains("ActivityButton"), 300), mGame.Tree("UICamera"));
+            mGame.Run("click " + Hud + "/RightMidPart/LayoutGroup/ActivityButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("UI_DailyActivity_05"), 60), mGame.Tree("UICamera"));
+            mGame.Run("click " + Panel + "/Left/LeftScroll/Cell(Clone)[0]/BtnActivity");
+            string part = mGame.Tree(Panel + "/VitalityPart");
+            Assert.Contains("TabGroup\n    0 [button] [toggle on]", part.Replace("\r", ""));
+            Assert.Contains("\n    2 [button]", part.Replace("\r", ""));
+            Assert.Contains("ResNum \"500\"", mGame.Tree(Panel + "/VitalityPart/AwardScroll"));
+            Assert.Contains("BtnGet [button disabled]", part);
+            Assert.DoesNotContain("VitalityRewardHas Exist", mGame.Log);
+
+            mGame.Run("click " + Panel + "/btnClose");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), mGame.Tree("UICamera"));
+        }
+
         [Fact]
         public void TheHallsSignInTabClaimsTodaysDayIntoTheBagAndShowsTheRewardPopUp()
         {
