@@ -56,6 +56,9 @@ namespace Civilization.Tests.City
             game.Run("click " + BuildFunc + FuncPath(menu, 3) + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree(Details.TrimEnd('/')).Contains("Describe"), 30));
             Assert.Contains("Describe \"BuildDescribe_12\"", game.Tree(Details.TrimEnd('/')));
+            // The details' column heads, from BuildDetailTile: the level and the tax.
+            Assert.Contains("\"UIBuildDetail_Level\"\n  CText(Clone) \"UIBuildDetail_12_1\"", game.Tree(Details + "MoreDeatails/Tiles").Replace("\r", ""));
+            Assert.DoesNotContain("BuildDetailTileHas Exist", game.Log);
             game.Run("click " + Details + "Close");
 
             menu = TapBuilding("Build_12_1");

@@ -139,6 +139,11 @@ namespace Civilization.Tests.Heroes
             Assert.Equal(fragments - 10, held.Amount("Frag1002"));
             Assert.Equal(heroes + 1, held.Heroes.Count);
             Assert.Equal("Hero1002", held.Heroes.Last().GetString("Config"));
+            // The new hero's line from HeroVoice, on the card's artwork layout (which, with no
+            // artwork here, gives way to the plain card).
+            UnityEngine.Transform line = UnityEngine.GameObject.Find("UICamera/GetHeroCradPanel(Clone)").transform.Find("FF/New/DialogArea/Dialog/content");
+            Assert.Equal("HeroVoice_Get_1002", line.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.DoesNotContain("FileName=HeroVoice", mGame.Log);
             CloseNewHeroCard(mGame);
             CloseBag(mGame);
             Assert.DoesNotContain("HeroCardsPanel(Clone)", mGame.Tree("UICamera"));

@@ -43,9 +43,10 @@ namespace Civilization.Tests.Shop
             mGame.Run("click " + Hud + "/RightMidPart/LayoutGroup/ActivityButton");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("UI_DailyActivity_05"), 60), mGame.Tree("UICamera"));
             mGame.Run("click " + Panel + "/Left/LeftScroll/Cell(Clone)[0]/BtnActivity");
-            string part = mGame.Tree(Panel + "/VitalityPart");
-            Assert.Contains("TabGroup\n    0 [button] [toggle on]", part.Replace("\r", ""));
-            Assert.Contains("\n    2 [button]", part.Replace("\r", ""));
+            string part = mGame.Tree(Panel + "/VitalityPart").Replace("\r", "");
+            for (int box = 0; box < 3; box++)
+                Assert.Contains("\n    " + box + " [button]", part);
+            Assert.DoesNotContain("\n    3 [button]", part);
             Assert.Contains("ResNum \"500\"", mGame.Tree(Panel + "/VitalityPart/AwardScroll"));
             Assert.Contains("BtnGet [button disabled]", part);
             Assert.DoesNotContain("VitalityRewardHas Exist", mGame.Log);

@@ -82,6 +82,9 @@ namespace Civilization.Tests.WorldMap
             Assert.True(game.FramesUntil(() => game.Tree(list).Contains("Cell(Clone)"), 50), game.Tree("UICamera/PersonalBuildPanel(Clone)"));
             game.Click(list + "/Cell(Clone)[0]/BG");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("PersonalBuildUPanel(Clone)"), 50), game.Tree("UICamera"));
+            // Its conditions count the role's buildings of the kind against BuildCount's cap.
+            Assert.Contains("PersonBuilding03", game.Tree("UICamera/PersonalBuildUPanel(Clone)"));
+            Assert.DoesNotContain("FileName=BuildCount", game.Log);
             game.Click("UICamera/PersonalBuildUPanel(Clone)/CanLevel/BuildBtn");
             Assert.True(game.FramesUntil(() => BuildAt(land) != null, 100));
             Assert.Equal(150, BuildAt(land).Type);
