@@ -49,6 +49,7 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => game.Tree(cells + "[0]").Contains("\"10/10\""), 100), game.Tree("UICamera"));
             Assert.Contains("\"450\"", game.Tree(Shop + "/UI/ExploitVal"));
             Assert.Contains("\"2\"", game.Tree(Shop + "/UI/LeftBuyTimesVal"));
+            Assert.DoesNotContain("FileName=ShopWaresUnlock", game.Log);
             int cards = game.Server.World.HeroesOf(role).Amount("Exp1001");
 
             game.Run("click " + cells + "[0]/btnGet");

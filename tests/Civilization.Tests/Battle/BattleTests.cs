@@ -109,6 +109,8 @@ namespace Civilization.Tests.Battle
             string content = game.Tree(OverView + "/ScrollRect/Content");
             Assert.Contains("PowerText \"" + RunningGame.RoleName + "\"", game.Tree(OverView + "/ScrollRect/Content/LeftArmy/Name"));
             Assert.Contains("TextObj \"BattleReportWin\"", content);
+            // Its heroes' experience takes no cut for their level (ExpLevelDiff ships with no rows).
+            Assert.DoesNotContain("ExpLevelDiffHas Exist", game.Log);
             Assert.Contains("location \"UIBattleReport_Area(", game.Tree(OverView + "/BtnGroup/BtnPosition"));
 
             GameChat.Ready(game);
@@ -153,6 +155,8 @@ namespace Civilization.Tests.Battle
             Assert.True(game.FramesUntil(() => game.Log.Substring(mark).Contains("Fight OnStartAnimFinished"), 100), game.Log.Substring(mark));
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 1500), game.Tree("UICamera"));
             Assert.DoesNotContain("Exception", game.Log.Substring(mark));
+            // The fight scene's general challenge dialogue table ships with no rows.
+            Assert.DoesNotContain("FileName=CDialogGeneralChallengeKV", game.Log.Substring(mark));
         }
     
         /// <summary>

@@ -109,6 +109,7 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => challenges.GetNewFormationChallengeData(ServerWorld.CHALLENGE_FORMATION_NEW).ChallengeCount == fights + 1, 60));
             Assert.Equal(left - 1, table.Rows[0].GetInt(5));
             Assert.Equal(left - 1, challenges.GetNewFormationChallengeData(ServerWorld.CHALLENGE_FORMATION_NEW).ArmyCount);
+            Assert.DoesNotContain("FileName=NewFormationChallengeCampLayout", game.Log);
             Assert.True(game.FramesUntil(() => API.Role.PlayerExp > exp, 30));
             // The fight is a round of the day's flow at its difficulty (the role's reports), and
             // the rounds are replayed one by one (BattleDemoPanel).

@@ -63,6 +63,8 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => game.Tree(NpcHead).Contains("Npc_Name_30023"), 300), game.Tree("UICamera/HeadInfoPanel(Clone)"));
             game.Click(NpcHead);
             Assert.Contains("UI_TrainGeneral_01", game.Tree("UICamera/UISelPanel(Clone)"));
+            // The NPC has no dialogue in place of its choice (CDialogInnerNPCKV ships with no rows).
+            Assert.DoesNotContain("FileName=CDialogInnerNPCKV", game.Log);
             game.Click("UICamera/UISelPanel(Clone)/Scroll/Cell(Clone)[0]/Btn");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("TrainGeneralPanel(Clone)"), 60), game.Tree("UICamera"));
             Assert.Contains("UI_TrainGeneral_08", game.Tree(Panel + "/CreatPanel/Cost/CountTip"));

@@ -59,6 +59,10 @@ namespace Civilization.Tests.City
             // The details' column heads, from BuildDetailTile: the level and the tax.
             Assert.Contains("\"UIBuildDetail_Level\"\n  CText(Clone) \"UIBuildDetail_12_1\"", game.Tree(Details + "MoreDeatails/Tiles").Replace("\r", ""));
             Assert.DoesNotContain("BuildDetailTileHas Exist", game.Log);
+            // The menu's functions open their panels at once: no building has a dialogue or a
+            // level reward here.
+            foreach (string table in new[] { "CDialogInnerBuildKV", "CDialogInnerBuildLvUpRewardKV", "BuildLevelReward" })
+                Assert.DoesNotContain("FileName=" + table + "\n", game.Log.Replace("\r", ""));
             game.Run("click " + Details + "Close");
 
             menu = TapBuilding("Build_12_1");
@@ -245,6 +249,7 @@ namespace Civilization.Tests.City
             string panel = game.Tree(SpeedUp + "TileInfo");
             Assert.Contains("Name \"BuildName_16   " + level + " ->" + (level + 1) + "\"", panel);
             Assert.Matches("LeftTime \"[0-9:]+\"", panel);
+            Assert.DoesNotContain("BuildSpeedUpHas Exist", game.Log);
             game.Run("click " + SpeedUp + "TileInfo/CImageGray");
             game.Frames(10);
             Assert.Equal(end, Building(TechChunk).TimerEnd);

@@ -82,6 +82,9 @@ namespace Civilization.Tests.Heroes
             OpenAdvance();
             Assert.Contains("ExpendNum \"1/" + cards + "\"", mGame.Tree(Advance));
 
+            // A stage brings no talent points here: HeroPoint and PropAffect ship with no rows.
+            Assert.DoesNotContain("HeroPointHas Exist", mGame.Log);
+            Assert.DoesNotContain("PropAffectHas Exist", mGame.Log);
             mGame.Run("click " + Advance + "/BtnSure");
             Assert.True(mGame.FramesUntil(() => hero.GetInt("Stage") == stage + 1, 60));
             Assert.Equal(cards - 1, held.Amount("Up1001"));

@@ -62,6 +62,8 @@ namespace Civilization.Tests.Profile
             Assert.Contains("BtnUp [button disabled]", upgrade);
             Assert.Contains("Value \"Nobility_3\"", mGame.Tree(Lord + "/Main/InfoUp/Nobility"));
 
+            // No rank gives a city prop pack here (CityPropPack ships with no rows).
+            Assert.DoesNotContain("CityPropPackHas Exist", mGame.Log);
             mGame.Run("click " + Nobility + "/UIFrame/btnClose");
             mGame.Run("click " + Lord + "/UIFrame/btnClose");
             Assert.False(API.UIService.StateRunning<NobilityPanelService>());

@@ -43,11 +43,11 @@ namespace Civilization.Tests.Shop
             mGame.Run("click " + Hud + "/RightMidPart/LayoutGroup/ActivityButton");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("UI_DailyActivity_05"), 60), mGame.Tree("UICamera"));
             mGame.Run("click " + Panel + "/Left/LeftScroll/Cell(Clone)[0]/BtnActivity");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/VitalityPart/AwardScroll").Contains("ResNum \"500\""), 30), mGame.Tree(Panel));
             string part = mGame.Tree(Panel + "/VitalityPart").Replace("\r", "");
             for (int box = 0; box < 3; box++)
                 Assert.Contains("\n    " + box + " [button]", part);
             Assert.DoesNotContain("\n    3 [button]", part);
-            Assert.Contains("ResNum \"500\"", mGame.Tree(Panel + "/VitalityPart/AwardScroll"));
             Assert.Contains("BtnGet [button disabled]", part);
             Assert.DoesNotContain("VitalityRewardHas Exist", mGame.Log);
 
@@ -81,6 +81,8 @@ namespace Civilization.Tests.Shop
             Assert.Contains(day, role.SignedIn);
             Assert.Equal(bag + signed + 1, Bag(mGame, role));
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, ServerWorld.SignInState(role, day));
+            // The sign-in's table is named by the role's language (language: no reward variant).
+            Assert.DoesNotContain("FileName=language", mGame.Log);
 
             mGame.Run("click " + Reward + "/Mask");
             mGame.Run("click " + Panel + "/btnClose");

@@ -49,6 +49,8 @@ namespace Civilization.Tests.Shop
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("WelfarePanel(Clone)"), 60), mGame.Log);
             string panel = mGame.Tree(Panel);
             Assert.Contains("HeroWelfare001", panel);
+            // The hero tab lists no tasks: the server keeps none (HeroWelfare ships with no rows).
+            Assert.DoesNotContain("FileName=HeroWelfare", mGame.Log);
             Assert.False(Role().FirstChargeClaimed);
 
             mGame.Run("click " + Panel + "/UIFrame/Close");

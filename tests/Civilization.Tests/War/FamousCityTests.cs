@@ -162,6 +162,8 @@ namespace Civilization.Tests.War
                 WarMenu.Open(game, city.X, city.Y);
                 WarMenu.Press(game, "RedeployButton10");
                 Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                // The city has no NPC defenders here (city_npc_random ships with no rows).
+                Assert.DoesNotContain("city_npc_randomHas Exist", game.Log);
                 game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
                 Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
                 game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");

@@ -34,6 +34,8 @@ namespace Civilization.Tests.War
 
             game.Click(Tips + "/Type1/bg");
             Assert.True(game.FramesUntil(() => game.Tree(Hall + "/RuinsBattle").Contains("ScrollRect [scroll]"), 60), game.Tree("UICamera"));
+            // No exploit reward: the server keeps no exploits of a role (ExploitRewardConfig ships with no rows).
+            Assert.DoesNotContain("FileName=ExploitRewardConfig", game.Log);
             Assert.Contains(game.Tree(Hall + "/Left").Split("Cell(Clone)"), cell => cell.Contains("UI_Ruins_01") && cell.Contains("imgSelected"));
             game.Click(Hall + "/btnClose");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), game.Tree("UICamera"));
