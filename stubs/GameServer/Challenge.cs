@@ -108,6 +108,8 @@ namespace GameServerStandIn
         partial void ChallengeEntering(ServerRole role)
         {
             ArenaShopEntering(role);
+            if (!role.Tables.ContainsKey(RecordNameDefine.CHALLENGE_GUARD_REC))
+                role.Tables[RecordNameDefine.CHALLENGE_GUARD_REC] = new ServerTable { Cols = 2 };
             if (!role.Tables.ContainsKey(RANK_REC))
             {
                 role.Tables[RANK_REC] = new ServerTable { Cols = 14 };
@@ -145,6 +147,31 @@ namespace GameServerStandIn
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, open);
             ReadyFormationRow(session, FORMATION_NEW_REC, CHALLENGE_FORMATION_NEW, 1);
             ReadyFormationRow(session, RANK_REC, CHALLENGE_FORMATION_RANK, RANK_DIFFICULTY);
+            ReadyGuards(session);
+        }
+
+        /// <summary>
+        /// The new formation challenge's NPC armies in challenge_guard_rec (the army, 1 once it is
+        /// beaten), told to the client as they are added, as the challenge's row is.
+        /// </summary>
+        private void ReadyGuards(GameSession session)
+        {
+            ServerTable table = session.Role.Tables[RecordNameDefine.CHALLENGE_GUARD_REC];
+            List<VarStore> rows = new List<VarStore>(table.Rows);
+            for (int i = rows.Count; i < FORMATION_NEW_ARMIES; i++)
+            {
+                VarStore row = VarStore.CreateVarStore();
+                row.AddInt(FORMATION_NEW_NPC + i);
+                row.AddInt(0);
+                rows.Add(row);
+            }
+            VarStore clear = VarStore.CreateVarStore();
+            clear.AddUniqueID(session.Role.Ident);
+            clear.AddString(RecordNameDefine.CHALLENGE_GUARD_REC);
+            session.Send(NetEventCode.on_record_clear, clear);
+            table.Rows.Clear();
+            foreach (VarStore row in rows)
+                AddRow(session, RecordNameDefine.CHALLENGE_GUARD_REC, row);
         }
 
         /// <summary>
@@ -287,6 +314,13 @@ namespace GameServerStandIn
             // the new formation's comes with it.
             if (win && formation)
                 ChangeProp(session, "PlayerExp", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "PlayerExp") + FORMATION_NEW_EXP);
+            if (win && type == CHALLENGE_FORMATION_NEW && round <= role.Tables[RecordNameDefine.CHALLENGE_GUARD_REC].Rows.Count)
+            {
+                VarStore beaten = VarStore.CreateVarStore();
+                beaten.AddInt(FORMATION_NEW_NPC + round - 1);
+                beaten.AddInt(1);
+                SetRow(session, RecordNameDefine.CHALLENGE_GUARD_REC, round - 1, beaten);
+            }
             if (win && type == CHALLENGE_FORMATION_RANK)
                 ChangeProp(session, "RankChallengeVecNum", VAR_TYPE.VAR_TYPE_INT, PropInt(role, "RankChallengeVecNum") + 1);
             else if (win)

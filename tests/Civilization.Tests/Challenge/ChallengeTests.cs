@@ -102,6 +102,9 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30031"), 300), game.Tree(Heads));
             game.Click(Heads + "/CharacterHeadItem_30031/UnLock/Name");
             Assert.True(game.FramesUntil(() => game.Tree(formation + "/UI/BottomInfo/LeftInfo").Contains("UIChallenge004"), 60), game.Tree("UICamera"));
+            // The challenge's three NPC armies stand in their camps (NewFormationChallengeCampLayout).
+            Assert.True(game.FramesUntil(() => game.Tree(formation + "/UI/BGScroll").Contains("Index \"3\""), 60), game.Tree(formation + "/UI/BGScroll"));
+            Assert.Contains("Index \"1\"", game.Tree(formation + "/UI/BGScroll"));
             game.Click(formation + "/UI/Attack");
             Assert.True(game.FramesUntil(() => game.Tree(Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
             int exp = API.Role.PlayerExp;
@@ -110,6 +113,7 @@ namespace Civilization.Tests.Challenge
             Assert.Equal(left - 1, table.Rows[0].GetInt(5));
             Assert.Equal(left - 1, challenges.GetNewFormationChallengeData(ServerWorld.CHALLENGE_FORMATION_NEW).ArmyCount);
             Assert.DoesNotContain("FileName=NewFormationChallengeCampLayout", game.Log);
+            Assert.True(game.FramesUntil(() => challenges.newFormationChallengeGuardRecord.Data[ServerWorld.FORMATION_NEW_ARMIES - left].NPCIsDefeated == 1, 30));
             Assert.True(game.FramesUntil(() => API.Role.PlayerExp > exp, 30));
             // The fight is a round of the day's flow at its difficulty (the role's reports), and
             // the rounds are replayed one by one (BattleDemoPanel).
