@@ -50,6 +50,8 @@ namespace Civilization.Tests.Shop
             Assert.DoesNotContain("\n    3 [button]", part);
             Assert.Contains("BtnGet [button disabled]", part);
             Assert.DoesNotContain("VitalityRewardHas Exist", mGame.Log);
+            // The tab's task list is empty: the server keeps no vitality tasks (VitalityTask ships with no rows).
+            Assert.DoesNotContain("VitalityTaskHas Exist", mGame.Log);
 
             mGame.Run("click " + Panel + "/btnClose");
             Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), mGame.Tree("UICamera"));
