@@ -109,6 +109,8 @@ namespace Civilization.Tests.Battle
             string content = game.Tree(OverView + "/ScrollRect/Content");
             Assert.Contains("PowerText \"" + RunningGame.RoleName + "\"", game.Tree(OverView + "/ScrollRect/Content/LeftArmy/Name"));
             Assert.Contains("TextObj \"BattleReportWin\"", content);
+            // Its heroes' experience takes no cut for their level (ExpLevelDiff ships with no rows).
+            Assert.DoesNotContain("ExpLevelDiffHas Exist", game.Log);
             Assert.Contains("location \"UIBattleReport_Area(", game.Tree(OverView + "/BtnGroup/BtnPosition"));
 
             GameChat.Ready(game);
@@ -156,6 +158,8 @@ namespace Civilization.Tests.Battle
             // The battlefield's terrain and the fight scene's fog colour come from their tables.
             Assert.DoesNotContain("FileName=BattleTerrainType", game.Log.Substring(mark));
             Assert.DoesNotContain("FileName=SceneEffectColor", game.Log.Substring(mark));
+            // The fight scene's general challenge dialogue table ships with no rows.
+            Assert.DoesNotContain("FileName=CDialogGeneralChallengeKV", game.Log.Substring(mark));
         }
     
         /// <summary>

@@ -56,6 +56,13 @@ namespace Civilization.Tests.City
             game.Run("click " + BuildFunc + FuncPath(menu, 3) + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree(Details.TrimEnd('/')).Contains("Describe"), 30));
             Assert.Contains("Describe \"BuildDescribe_12\"", game.Tree(Details.TrimEnd('/')));
+            // The details' column heads, from BuildDetailTile: the level and the tax.
+            Assert.Contains("\"UIBuildDetail_Level\"\n  CText(Clone) \"UIBuildDetail_12_1\"", game.Tree(Details + "MoreDeatails/Tiles").Replace("\r", ""));
+            Assert.DoesNotContain("BuildDetailTileHas Exist", game.Log);
+            // The menu's functions open their panels at once: no building has a dialogue or a
+            // level reward here.
+            foreach (string table in new[] { "CDialogInnerBuildKV", "CDialogInnerBuildLvUpRewardKV", "BuildLevelReward" })
+                Assert.DoesNotContain("FileName=" + table + "\n", game.Log.Replace("\r", ""));
             game.Run("click " + Details + "Close");
 
             menu = TapBuilding("Build_12_1");
@@ -91,10 +98,26 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// The sprite a head item's notice icon over the city asks of its atlas (no art here, so
+        /// the name it was given), shown or not.
+        /// </summary>
+        private static string HeadIcon(string item)
+        {
+            UnityEngine.Transform icon = UnityEngine.GameObject.Find("UICamera/HeadInfoPanel(Clone)/Root").transform.Find(item + "/Ani_UI_1/T/HeadIconBg/Icon");
+            return typeof(UnityEngine.UI.Extends.CImage).GetField("CurSpriteName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(icon.GetComponent<UnityEngine.UI.Extends.CImage>()) as string;
+        }
+
         [Fact]
         public void FreeTaxationFromTheTaxationOffice()
         {
             EnterCity();
+            // The heads over the city take their notice icons from InnerCityStateDisplay: the
+            // taxation office's and the training NPC's.
+            Assert.Equal("UI_InnerCity_State_Tax", HeadIcon("BuildHeadItem_" + TaxationChunk));
+            Assert.Equal("UI_InnerCity_State_Train", HeadIcon("CharacterHeadItem_30023"));
+            Assert.DoesNotContain("InnerCityStateDisplayHas Exist", game.Log);
             ServerTable taken = Role.Tables[ServerWorld.TAXATION_REC];
             int count = taken.Rows.Count;
 
@@ -226,6 +249,7 @@ namespace Civilization.Tests.City
             string panel = game.Tree(SpeedUp + "TileInfo");
             Assert.Contains("Name \"BuildName_16   " + level + " ->" + (level + 1) + "\"", panel);
             Assert.Matches("LeftTime \"[0-9:]+\"", panel);
+            Assert.DoesNotContain("BuildSpeedUpHas Exist", game.Log);
             game.Run("click " + SpeedUp + "TileInfo/CImageGray");
             game.Frames(10);
             Assert.Equal(end, Building(TechChunk).TimerEnd);

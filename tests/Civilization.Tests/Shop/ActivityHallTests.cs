@@ -30,6 +30,33 @@ namespace Civilization.Tests.Shop
             return item == null ? 0 : item.GetInt("Amount");
         }
 
+        /// <summary>
+        /// The hall's first tab, the vitality tasks: a box for each of the era's VitalityReward
+        /// rows, the first box's reward shown, and its claim not yet open (the role has no
+        /// vitality).
+        /// </summary>
+        [Fact]
+        public void TheVitalityTabShowsTheErasBoxesAndTheFirstBoxsReward()
+        {
+            mGame.InGame();
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Hud).Contains("ActivityButton"), 300), mGame.Tree("UICamera"));
+            mGame.Run("click " + Hud + "/RightMidPart/LayoutGroup/ActivityButton");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("UI_DailyActivity_05"), 60), mGame.Tree("UICamera"));
+            mGame.Run("click " + Panel + "/Left/LeftScroll/Cell(Clone)[0]/BtnActivity");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/VitalityPart/AwardScroll").Contains("ResNum \"500\""), 30), mGame.Tree(Panel));
+            string part = mGame.Tree(Panel + "/VitalityPart").Replace("\r", "");
+            for (int box = 0; box < 3; box++)
+                Assert.Contains("\n    " + box + " [button]", part);
+            Assert.DoesNotContain("\n    3 [button]", part);
+            Assert.Contains("BtnGet [button disabled]", part);
+            Assert.DoesNotContain("VitalityRewardHas Exist", mGame.Log);
+            // The tab's task list is empty: the server keeps no vitality tasks (VitalityTask ships with no rows).
+            Assert.DoesNotContain("VitalityTaskHas Exist", mGame.Log);
+
+            mGame.Run("click " + Panel + "/btnClose");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), mGame.Tree("UICamera"));
+        }
+
         [Fact]
         public void TheHallsSignInTabClaimsTodaysDayIntoTheBagAndShowsTheRewardPopUp()
         {
@@ -56,6 +83,8 @@ namespace Civilization.Tests.Shop
             Assert.Contains(day, role.SignedIn);
             Assert.Equal(bag + signed + 1, Bag(mGame, role));
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, ServerWorld.SignInState(role, day));
+            // The sign-in's table is named by the role's language (language: no reward variant).
+            Assert.DoesNotContain("FileName=language", mGame.Log);
 
             mGame.Run("click " + Reward + "/Mask");
             mGame.Run("click " + Panel + "/btnClose");
