@@ -27,6 +27,9 @@ namespace GameServerStandIn
         public const int SMALL_TREASURE_RES = 20;
         public const int SMALL_TREASURES_LAID = 3;
         public const int DAILY_TREASURE_COST = 1000;
+        // The item a small treasure gives its taker (the box's drop group 2, item group 3 in
+        // Config/ExtendsXml/DropGroupConf.xml and ItemGroupConf.xml).
+        public const string SMALL_TREASURE_REWARD = "Exp1001";
 
         // Each role's small treasures, as its last refresh laid them.
         public readonly Dictionary<ServerRole, List<SmallTreasure>> SmallTreasures = new Dictionary<ServerRole, List<SmallTreasure>>();
@@ -78,7 +81,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A march that reaches one of its role's small treasures takes it: the treasure leaves
-        /// the map, and the role is told of the win (312 [win, x, y, box, level, city, hero]).
+        /// the map, its item is the role's, and the role is told of the win (312 [win, x, y, box,
+        /// level, city, hero]).
         /// False when no treasure of the role lies there.
         /// </summary>
         private bool TakeSmallTreasure(ServerMarch march)
@@ -88,8 +92,12 @@ namespace GameServerStandIn
             if (treasure == null)
                 return false;
             laid.Remove(treasure);
+            bool given = false;
             foreach (GameSession session in SessionsOf(march.Owner))
             {
+                if (!given)
+                    GiveItem(session, SMALL_TREASURE_REWARD, 1);
+                given = true;
                 VarStore won = VarStore.CreateVarStore();
                 won.AddInt((int)FightResultType.Win);
                 won.AddInt(treasure.X);

@@ -120,6 +120,9 @@ namespace Civilization.Tests.Alliance
 
                 // Rights: the posts of the table, the leader's first with every right fixed on.
                 OpenFromHome(game, "BtnPosition");
+                // The home shows the leader's portrait in the first post's place (PosPic).
+                Assert.True(game.FramesUntil(() => game.Tree(Home + "/Background/Member").Contains("RoleItem(Clone)") && game.Tree(Home + "/Background/Member").Contains("txtName \"" + RunningGame.RoleName + "\""), 60), game.Tree(Home + "/Background"));
+                Assert.DoesNotContain("PosPicHas Exist", game.Log);
                 Assert.True(game.FramesUntil(() => game.Tree(Author + "/OfficialPosition/Scroll").Contains("AlliancePosition2"), 100), game.Tree("UICamera"));
                 Assert.True(game.FramesUntil(() => game.Tree(Author + "/Authorization/Scroll").Contains("[toggle on disabled]"), 100), game.Tree(Author));
                 // The deputy's post: its group-leading right (7) taken away.

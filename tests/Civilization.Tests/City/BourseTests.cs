@@ -220,7 +220,7 @@ namespace Civilization.Tests.City
 
         /// <summary>
         /// A task whose fleet is back at its house is handed in from the bourse, which opens the
-        /// equipment lottery: a box opened for free gives an item, an opened box takes no second
+        /// equipment lottery, whose preview lists its items: a box opened for free gives an item, an opened box takes no second
         /// click, and the lottery closed ends the task while the army comes home.
         /// </summary>
         [Fact]
@@ -251,6 +251,12 @@ namespace Civilization.Tests.City
             string box = "UICamera/EquipLotteryPanel(Clone)/ItemScroll/Cell(Clone)[2]/Box";
             Assert.True(game.FramesUntil(() => game.Tree(box).Contains("Box") && tasks.Rows[0].GetInt(4) == (int)SearborneTradeDataService.TaskState.TH_TASK_STATE_CAN_GET_REWARD, 100), game.Tree("UICamera"));
             Assert.True(game.FramesUntil(() => game.Tree("UICamera/EquipLotteryPanel(Clone)/Tip").Contains("UI_Trade22"), 60));
+            // Its preview lists the items of the house's drop group with their chances.
+            game.Click("UICamera/EquipLotteryPanel(Clone)/btnTip");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/HeroDropCardsPanel(Clone)/PreviewScroll").Contains("Exp1001 [button]"), 60), game.Tree("UICamera"));
+            Assert.Contains("Exp1002 [button]", game.Tree("UICamera/HeroDropCardsPanel(Clone)/PreviewScroll"));
+            game.Click("UICamera/HeroDropCardsPanel(Clone)/UIFrame/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("HeroDropCardsPanel(Clone)"), 60), game.Tree("UICamera"));
 
             game.Click(box);
             Assert.True(game.FramesUntil(() => trade.tradeHouseTaskRecord.GetDataByArmyUID(uid).TaskIndexList.Contains(2), 100));

@@ -165,6 +165,10 @@ namespace Civilization.Tests.Login
             Assert.True(mGame.FramesUntil(() => mGame.Tree(create).Contains("ButtonSure"), 300));
             Assert.DoesNotContain("SureAccount", mGame.Tree(create));
             Assert.True(mGame.FramesUntil(() => mGame.Tree(create + "/MapNode/SelectArea").Contains("[toggle on]"), 300));
+            // The map names its four regions (WorldTextsBorn) over the provinces' states.
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(create + "/MapNode/Image/DragMap/Attach/TextTags").Contains("\"SuperRegion4\""), 100), mGame.Tree(create + "/MapNode"));
+            Assert.DoesNotContain("WorldTextsBornHas Exist", mGame.Log);
+            Assert.DoesNotContain("CreateRole_ProvinceStateHas Exist", mGame.Log);
             ServerRole role = Assert.Single(mGame.Server.World.FindAccount("wanderer").Roles);
             Assert.Null(role.Province);
             Assert.Equal(1, Prop(role, "FirstLoginFlag"));

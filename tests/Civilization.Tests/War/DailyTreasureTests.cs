@@ -54,6 +54,8 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => TabCell() != null, 60), game.Tree(Hall));
             game.Click(TabCell() + "/BtnActivity");
             Assert.True(game.FramesUntil(() => game.Tree(Tab).Contains("BtnFree [button]"), 60), game.Tree(Tab));
+            // The tab lists the treasures a refresh lays, from its table.
+            Assert.Contains("Cell(Clone)", game.Tree(Tab + "/LoopVerticalScrollRect"));
 
             game.Click(Tab + "/BtnFree");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("UI_DailyActivity_14"), 100), game.Tree("UICamera"));
@@ -73,17 +75,26 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => game.Tree(Panel).Contains("Name \"WorldTreasure_20\""), 100), game.Tree("UICamera"));
             Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
             Assert.Contains("NpcDesc \"WorldTreasureDesc_20\"", game.Tree(Panel));
+            // It lists its rewards, the items of its drop group.
+            Assert.True(game.FramesUntil(() => game.Tree(Panel + "/Area/RewartPart/ItemRewardScroll").Contains("Cell(Clone)"), 30), game.Tree(Panel));
 
             // Its attack sends an army, which takes the treasure and shows its rewards.
+            int cards = game.Server.World.HeroesOf(Role).Amount(ServerWorld.SMALL_TREASURE_REWARD);
             game.Click(Panel + "/Area/Attack");
             Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)") && !game.Tree("UICamera").Contains("WorldTreasurePanel(Clone)"), 100), game.Tree("UICamera"));
+            Assert.DoesNotContain("UI_WorldTreasure_16", game.Tree(March.MarchTests.Chooser));
             game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
             Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            // The army's 100 soldiers against the treasure's 100 defenders (grid_npc_random's NPC army).
+            Assert.Contains("Warn \"UIChooseArmy33\"", game.Tree(March.MarchTests.Sure));
             game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 2400), game.Tree("UICamera"));
             Assert.DoesNotContain(treasure, game.Server.World.SmallTreasures[Role]);
+            Assert.Equal(cards + 1, game.Server.World.HeroesOf(Role).Amount(ServerWorld.SMALL_TREASURE_REWARD));
             game.Click("UICamera/WorldTreasureRewardPanel(Clone)/UI/BtnSure");
             Assert.True(game.FramesUntil(() => game.Server.World.Marches.Count == 0 && !game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 2400), game.Tree("UICamera"));
+            foreach (string table in new[] { "DailyWorldTreasureHas", "FileName=DropGroupConf", "grid_npc_randomHas", "FileName=ResMaxLevel" })
+                Assert.DoesNotContain(table, game.Log);
         }
 
         /// <summary>The free refresh is once a day: a second one lays nothing.</summary>

@@ -47,7 +47,7 @@ namespace Civilization.Tests.World
 
         /// <summary>
         /// A tap on the role's main city opens the tile menu over it, which asks the server for the
-        /// tile's details and shows the durability the server holds for the city.
+        /// tile's details and shows the durability the server holds for the city, and its tips.
         /// </summary>
         [Fact]
         public void ATapOnTheOwnMainCityOpensItsMenuWithTheServersDetail()
@@ -61,6 +61,9 @@ namespace Civilization.Tests.World
             TileDetailInfo detail = Helper.worldTileCache.GetTileDetailInfo((ushort)city.X, (ushort)city.Y, false);
             Assert.Equal(city.Owner.Name, detail.strOwnerName);
             Assert.Equal(new IntVector2(city.X, city.Y), WorldMapManager.Instance.CurClickCoord);
+            // The tips list the land's battle-loss line (PreLose, by terrain) in their rows' styles (RedeployTips).
+            Assert.True(game.FramesUntil(() => game.Tree(Menu + "/UI/SubGo/Tips").Contains("text \"PreLose5\""), 30), game.Tree(Menu + "/UI/SubGo/Tips"));
+            Assert.DoesNotContain("RedeployTipsHas Exist", game.Log);
 
             API.UIService.Close<RedeployPanelService>();
             Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));

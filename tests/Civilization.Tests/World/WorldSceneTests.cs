@@ -51,6 +51,9 @@ namespace Civilization.Tests.World
             Assert.Equal(WorldBuildInfo.eCitySort.MainCity, build.CitySort);
             Assert.Contains("WorldScenePanel(Clone)", game.Tree("UICamera"));
             Assert.DoesNotContain("FileName=EraRegion", game.Log);
+            // The regions' passing rules and styles load from their tables.
+            Assert.DoesNotContain("FileName=RegionThrough", game.Log);
+            Assert.DoesNotContain("RegionStyleHas Exist", game.Log);
         }
     
 
