@@ -127,6 +127,8 @@ namespace Civilization.Tests.Guide
 
             mGame.Server.World.GiveGuide(Role(), 3);
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Dialogue).Contains("content \"Dialogue3_1\""), 60));
+            // The story's lines come from the dialogue table the role's country names (JoinCountry).
+            Assert.DoesNotContain("FileName=JoinCountry", mGame.Log);
             Assert.True(mGame.FramesUntil(() => Prop("GuideStep") == 1, 60));
             Assert.DoesNotContain("GuidePanel(Clone)", mGame.Tree("UICamera"));
 

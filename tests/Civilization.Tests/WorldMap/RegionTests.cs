@@ -9,8 +9,8 @@ using Xunit;
 namespace Civilization.Tests.WorldMap
 {
     /// <summary>
-    /// The areas roles hold: an area the role takes is the role's on its map, with its province's
-    /// version moved on and its fog lifted; left free, it is no one's again. The fog is lifted
+    /// The areas roles hold: an area the role takes is the role's on its map, open to its marches,
+    /// with its province's version moved on and its fog lifted; left free, it is no one's again. The fog is lifted
     /// from the start over the main city's province.
     /// </summary>
     [Collection("Game")]
@@ -42,8 +42,13 @@ namespace Civilization.Tests.WorldMap
             Assert.True(game.FramesUntil(() => fog.bMapClearRegion(area), 100));
             Assert.Equal(version + 1, role.Tables[ServerWorld.REGION_VERSION_TABLE].Rows.Find(r => r.GetInt(0) == ServerWorld.ProvinceOfArea(area)).GetInt64(1));
 
+            Assert.False(WorldMapManager.Instance.GetAreaBlock(area));
+
+            // Left free, the province's passing rule (RegionThrough: no era opens it, and no famous
+            // city or alliance base is in it) cuts it for marches.
             game.Server.World.TakeArea(null, area);
             Assert.True(game.FramesUntil(() => regions.GetRegionAds(area) == RegionAds.None, 100));
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.GetAreaBlock(area), 100));
         }
     }
 }
