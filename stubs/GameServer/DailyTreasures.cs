@@ -27,7 +27,7 @@ namespace GameServerStandIn
         public const int SMALL_TREASURE_RES = 20;
         public const int SMALL_TREASURES_LAID = 3;
         public const int DAILY_TREASURE_COST = 1000;
-        // The item a small treasure gives its taker (the box's drop group 2, item group 3 in
+        // The item a small treasure gives its taker (the box's drop group and item group 2001 in
         // Config/ExtendsXml/DropGroupConf.xml and ItemGroupConf.xml).
         public const string SMALL_TREASURE_REWARD = "Exp1001";
 

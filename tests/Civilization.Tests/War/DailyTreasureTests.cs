@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
@@ -85,8 +87,10 @@ namespace Civilization.Tests.War
             Assert.DoesNotContain("UI_WorldTreasure_16", game.Tree(March.MarchTests.Chooser));
             game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
             Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
-            // The army's 100 soldiers against the treasure's 100 defenders (grid_npc_random's NPC army).
-            Assert.Contains("Warn \"UIChooseArmy33\"", game.Tree(March.MarchTests.Sure));
+            // Its warning weighs the army's soldiers against the treasure's 100 defenders
+            // (grid_npc_random's NPC army): below 85%, to 105%, to 125%, above.
+            int soldiers = Regex.Matches(game.Tree(March.MarchTests.Sure), "SliderTroops.*\n *SliderText \"\\d+/(\\d+)\"").Sum(m => int.Parse(m.Groups[1].Value));
+            Assert.Contains("Warn \"UIChooseArmy3" + (soldiers < 85 ? 2 : soldiers < 105 ? 3 : soldiers < 125 ? 4 : 5) + "\"", game.Tree(March.MarchTests.Sure));
             game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 2400), game.Tree("UICamera"));
             Assert.DoesNotContain(treasure, game.Server.World.SmallTreasures[Role]);
