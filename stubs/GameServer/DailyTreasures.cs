@@ -92,12 +92,11 @@ namespace GameServerStandIn
             if (treasure == null)
                 return false;
             laid.Remove(treasure);
-            bool given = false;
-            foreach (GameSession session in SessionsOf(march.Owner))
+            List<GameSession> sessions = SessionsOf(march.Owner);
+            if (sessions.Count > 0)
+                GiveItem(sessions[0], SMALL_TREASURE_REWARD, 1);
+            foreach (GameSession session in sessions)
             {
-                if (!given)
-                    GiveItem(session, SMALL_TREASURE_REWARD, 1);
-                given = true;
                 VarStore won = VarStore.CreateVarStore();
                 won.AddInt((int)FightResultType.Win);
                 won.AddInt(treasure.X);

@@ -220,8 +220,9 @@ namespace Civilization.Tests.City
 
         /// <summary>
         /// A task whose fleet is back at its house is handed in from the bourse, which opens the
-        /// equipment lottery, whose preview lists its items: a box opened for free gives an item, an opened box takes no second
-        /// click, and the lottery closed ends the task while the army comes home.
+        /// equipment lottery, whose preview lists its items: a box opened for free gives an item,
+        /// an opened box takes no second click, and the lottery closed ends the task while the army
+        /// comes home.
         /// </summary>
         [Fact]
         public void AHandedInTaskOpensItsLotteryToItsReward()
