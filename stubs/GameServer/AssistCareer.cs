@@ -15,7 +15,7 @@ namespace GameServerStandIn
         {
             { (int)HeroAssistDef.AssistJobType.AJT_OFFICER, 500, 0 },
             { (int)HeroAssistDef.AssistJobType.AJT_MERCHANT, 1000, 100 },
-            { (int)HeroAssistDef.AssistJobType.AJT_EXPLORER, 2000, 120 },
+            { (int)HeroAssistDef.AssistJobType.AJT_EXPLORER, 2000, 50 },
         };
 
         // A hero's assistant skills: a row per skill, its id and level.

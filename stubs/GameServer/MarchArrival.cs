@@ -1,6 +1,6 @@
 // Stand-in for the game's server: what a march does where no city stands (see March.cs). It takes
-// a free tile as its role's land and turns home, or stands on the tile, gathering or garrisoning,
-// shown in its role's army_pos_rec until it is called home.
+// a free tile as its role's land and turns home, or stands on the tile, gathering, garrisoning or
+// studying a singularity site, shown in its role's army_pos_rec until it is called home.
 using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
@@ -16,8 +16,9 @@ namespace GameServerStandIn
 
         /// <summary>
         /// A march's arrival on a tile with no city of another role: a gathering march stands
-        /// there gathering, a garrison stands on guard, a trade march waits at its trade house
-        /// (Bourse.cs); any other march stands fighting the armies of others there, or, with none,
+        /// there gathering, a garrison stands on guard, a study march studies the singularity site
+        /// there (Treasure.cs), a trade march waits at its trade house (Bourse.cs); any other march
+        /// stands fighting the armies of others there, or, with none,
         /// fights for a famous city there (FamousCities.cs), takes its role's small treasure there
         /// (DailyTreasures.cs), or else the tile as its role's land when no one holds it, and turns home.
         /// </summary>
@@ -34,6 +35,17 @@ namespace GameServerStandIn
             {
                 state = ArmyStateOnGrid.GRID_STATUS_DEFEND;
                 status = (int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_DEFEND;
+            }
+            else if (march.Type == (int)MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY)
+            {
+                // A study march studies the site there (Treasure.cs), or turns home.
+                if (!StudyArrival(march))
+                {
+                    Return(march);
+                    return;
+                }
+                state = ArmyStateOnGrid.GRID_STATUS_SEC_SINGULARITY;
+                status = (int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_SINGULARITY;
             }
             else if (HostileStanding(march.Owner, march.To[0], march.To[1]).Count > 0)
             {
@@ -91,6 +103,7 @@ namespace GameServerStandIn
             int row = ArmyPosTable(role).Rows.FindIndex(r => r.GetString(0) == army.GetString("UniqueID"));
             if (row >= 0)
                 RemoveRow(role, RecordNameDefine.RECORDNAME_ARMY_POS, row);
+            StudyLeft(army);
         }
 
         /// <summary>The armies of the role standing out on tiles, by their army_pos_rec rows.</summary>

@@ -3,9 +3,12 @@
 // searcher's city, for alliance orders and copper from the searcher's bag and capital (City.cs);
 // the tab asks how many of each kind lie on the map. A singularity site's study state is asked by
 // its panel and by the army panel that sends armies to study it; the world lays one site in each
-// province, beside its cities.
+// province, beside its cities. An army with an explorer marched to a site studies it: its
+// explorers' policy a minute adds to the site's study, until the study is whole or its day is
+// over, when the armies studying it turn home, or until the army is called home.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.GameFuncSwitch;
@@ -53,6 +56,16 @@ namespace GameServerStandIn
             public int People;
             public int Study;
             public long FinishTime;
+            public readonly List<SiteStudy> Studies = new List<SiteStudy>();
+        }
+
+        /// <summary>An army studying a site: its role, the study it adds a minute, and since when.</summary>
+        public class SiteStudy
+        {
+            public ServerRole Role;
+            public ServerViewObj Army;
+            public float PerMinute;
+            public long Since;
         }
 
         /// <summary>A row of base_config, as the server holds it for a site's kind and level.</summary>
@@ -129,6 +142,7 @@ namespace GameServerStandIn
             answer.AddInt(site.X);
             answer.AddInt(site.Y);
             long left = Math.Max(0, site.FinishTime - Now());
+            int study = StudyNow(site);
             if (sub == (int)SingularityDataService.SingularityC2S.CS_SINGULARITY_SUB_MSG_QUERY_INFO)
             {
                 answer.AddWideStr(config.NickName);
@@ -143,16 +157,16 @@ namespace GameServerStandIn
                 }
                 answer.AddInt(site.People);
                 answer.AddInt(config.TotalPeople);
-                answer.AddFloat(site.Study);
+                answer.AddFloat(study);
                 answer.AddFloat(config.TotalValue);
-                answer.AddFloat(left > 0 ? (config.TotalValue - site.Study) * 60f / left : 0);
+                answer.AddFloat(site.Studies.Sum(s => s.PerMinute));
                 answer.AddInt64(left);
-                answer.AddInt(site.Study * 100 / config.TotalValue);
+                answer.AddInt(study * 100 / config.TotalValue);
             }
             else if (sub == (int)SingularityDataService.SingularityC2S.CS_SINGULARITY_SUB_MSG_SINGULARTY_ARMY_STUDY)
             {
                 answer.AddInt(config.TotalValue / config.TotalPeople);
-                answer.AddInt64(site.Study);
+                answer.AddInt64(study);
                 answer.AddInt64(config.TotalValue);
                 answer.AddInt(config.Stamina);
                 answer.AddInt(0);
@@ -160,6 +174,86 @@ namespace GameServerStandIn
             else
                 return;
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SINGULARITY, answer);
+        }
+
+        /// <summary>The site's study done by now: what the armies gone gave, and what those studying give a minute since they came.</summary>
+        public int StudyNow(WorldSingularity site)
+        {
+            lock (mLock)
+            {
+                SingularityConfig config = SingularityConfigs[site.SubType * 100 + site.Level];
+                float study = site.Study;
+                foreach (SiteStudy s in site.Studies)
+                    study += s.PerMinute * (Math.Min(Now(), site.FinishTime) - s.Since) / 60f;
+                return Math.Min(config.TotalValue, (int)study);
+            }
+        }
+
+        /// <summary>
+        /// A study march (21) reaches its site: the army studies it, when the site's study is not
+        /// whole, its day not over, its places not all taken and the army's explorers reach its
+        /// policy and skills; each such explorer adds its policy a minute. False when it may not.
+        /// </summary>
+        private bool StudyArrival(ServerMarch march)
+        {
+            WorldSingularity site = Singularities.Find(t => t.X == march.To[0] && t.Y == march.To[1]);
+            if (site == null)
+                return false;
+            SingularityConfig config = SingularityConfigs[site.SubType * 100 + site.Level];
+            float perMinute = 0;
+            foreach (ServerViewObj hero in HeroesOf(march.Owner).Heroes.FindAll(h => h.GetString("ArmyUID") == march.Army.GetString("UniqueID")))
+            {
+                float policy = hero.Props["Policy"].GetFloat();
+                if (hero.GetInt("AssistJob") == (int)HeroAssistDef.AssistJobType.AJT_EXPLORER && policy >= config.Policy
+                    && config.Skills.All(id => hero.Tables[ASSIST_SKILL_REC].Rows.Exists(r => r.GetInt(0) == id && r.GetInt(1) >= config.SkillLevel)))
+                    perMinute += policy;
+            }
+            if (perMinute <= 0 || Now() >= site.FinishTime || StudyNow(site) >= config.TotalValue || site.Studies.Count >= config.TotalPeople)
+                return false;
+            site.Studies.Add(new SiteStudy { Role = march.Owner, Army = march.Army, PerMinute = perMinute, Since = Now() });
+            site.People = site.Studies.Count;
+            StudyEndsAt(site);
+            return true;
+        }
+
+        /// <summary>
+        /// The army studying a site leaves it (called home, or the study over): what it gave stays
+        /// in the site's study.
+        /// </summary>
+        private void StudyLeft(ServerViewObj army)
+        {
+            foreach (WorldSingularity site in Singularities)
+            {
+                SiteStudy study = site.Studies.Find(s => s.Army == army);
+                if (study == null)
+                    continue;
+                site.Study = StudyNow(site);
+                site.Studies.Remove(study);
+                foreach (SiteStudy other in site.Studies)
+                    other.Since = Math.Min(Now(), site.FinishTime);
+                site.People = site.Studies.Count;
+                StudyEndsAt(site);
+            }
+        }
+
+        /// <summary>
+        /// At the time the site's study is whole at the armies' pace, or at the end of its day, the
+        /// armies studying it turn home.
+        /// </summary>
+        private void StudyEndsAt(WorldSingularity site)
+        {
+            SingularityConfig config = SingularityConfigs[site.SubType * 100 + site.Level];
+            float perMinute = site.Studies.Sum(s => s.PerMinute);
+            if (perMinute <= 0)
+                return;
+            long end = Math.Min(site.FinishTime, Now() + (long)Math.Ceiling((config.TotalValue - StudyNow(site)) * 60f / perMinute));
+            At(end, () =>
+            {
+                if (Now() < site.FinishTime && StudyNow(site) < config.TotalValue)
+                    return;
+                foreach (SiteStudy study in site.Studies.ToList())
+                    SendHome(study.Role, study.Army, site.X, site.Y);
+            });
         }
 
         /// <summary>The singularity sites in a range of tiles, as the map's grids carry them.</summary>

@@ -285,7 +285,7 @@ namespace GameServerStandIn
                 answer.AddInt(site.Level);
                 answer.AddInt(site.People);
                 answer.AddInt(SingularityConfigs[site.SubType * 100 + site.Level].TotalPeople);
-                answer.AddInt(site.Study);
+                answer.AddInt(StudyNow(site));
                 answer.AddInt64(site.FinishTime);
             }
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, answer);

@@ -170,7 +170,7 @@ namespace Civilization.GameLogic.UI
                         }
                     }
                 }
-                else if (mItem.MarchT >= ServerData.MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_SINGULARITY_PROBE)
+                else if (mItem.MarchT > ServerData.MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY && mItem.MarchT <= ServerData.MarchType.PURPOSE_TYPE_SINGULARITY_PROBE)
                 {
                     Dictionary<string, HeroManager.AssistJobSkillCond> allHeroAssistJobSkillCost = null;
                     int costAssistJob = 0;

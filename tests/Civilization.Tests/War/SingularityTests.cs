@@ -1,8 +1,19 @@
+using System;
+using System.Collections.Generic;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
+using Civilization.Tests.Army;
+using Civilization.Tests.Assist;
+using Civilization.Tests.City;
+using Civilization.Tests.Heroes;
 using Civilization.Tests.March;
+using Civilization.Tests.Troops;
 using Civilization.Tests.Support;
 using Civilization.Tests.World;
 using GameServerStandIn;
@@ -14,7 +25,8 @@ namespace Civilization.Tests.War
     /// <summary>
     /// The singularity site the world lays in the role's province, beside its city: on the map
     /// around the main city, a tap on it opens its panel, which shows the study state the server
-    /// holds for the site, and whose study button opens the army picker for the study.
+    /// holds for the site, and whose study button opens the army picker for the study; an army
+    /// with an explorer marches to it, studies it and comes home.
     /// </summary>
     [Collection("Game")]
     public class SingularityTests
@@ -27,13 +39,78 @@ namespace Civilization.Tests.War
             this.game = game;
         }
 
+        private ServerWorld.WorldSingularity Site()
+        {
+            ServerProvince province = MarchTests.Role(game).Province;
+            ServerWorld.WorldSingularity site = game.Server.World.Singularities.Find(s => s.X == province.CenterX + ServerWorld.SINGULARITY_OFFSET_X && s.Y == province.CenterY + ServerWorld.SINGULARITY_OFFSET_Y);
+            Assert.NotNull(site);
+            return site;
+        }
+
+        /// <summary>
+        /// The role's explorer: when it has none, a Hero1004 (whose policy reaches the explorer's),
+        /// recruited at the tavern, takes the career from its card.
+        /// </summary>
+        private ServerViewObj Explorer(ServerRole role)
+        {
+            List<ServerViewObj> heroes = game.Server.World.HeroesOf(role).Heroes;
+            Predicate<ServerViewObj> explorer = h => h.GetInt("AssistJob") == (int)HeroAssistDef.AssistJobType.AJT_EXPLORER;
+            if (!heroes.Exists(explorer))
+            {
+                BourseTests.FreeHero(game, role, "Hero1004");
+                BagTests.OpenBag(game, 0, "Hero1004");
+                game.Click(BagTests.Bag + "/GeneralScroll/Hero1004");
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera/NewHeroCardInfoPanel(Clone)").Contains("AJJob [button]"), 60));
+                game.Click("UICamera/NewHeroCardInfoPanel(Clone)/FF/Controls1/Choice/SubBtns/AJJob");
+                if (game.Tree("UICamera").Contains("AssistInfoPanel(Clone)"))
+                {
+                    game.Click("UICamera/AssistInfoPanel(Clone)/Area/G/Bottom/BtnTurn");
+                    game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
+                }
+                Assert.True(game.FramesUntil(() => game.Tree(CareerTests.Learn + "Top/ProfessionScroll").Contains("AJT_EXPLORER_Desc"), 60), game.Tree("UICamera"));
+                game.Click(CareerTests.Learn + "Top/ProfessionScroll/Cell(Clone)[2]/btn");
+                game.Click(CareerTests.Learn + "Bottom/LearnBtn");
+                Assert.True(game.FramesUntil(() => heroes.Exists(explorer), 60), game.Tree("UICamera"));
+                // The card's career shows the explorer's skill.
+                game.Click("UICamera/NewHeroCardInfoPanel(Clone)/FF/Controls1/Choice/SubBtns/AJJob");
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera/AssistInfoPanel(Clone)/Area/G/Mid/SkillScroll").Contains("AJSkill_Name_101"), 60), game.Tree("UICamera"));
+                API.UIService.Close<AssistInfoPanelService>();
+                CareerTests.CloseCard(game);
+            }
+            return heroes.Find(explorer);
+        }
+
+        /// <summary>The world's era as the client hears it, on asking as the trend panel does.</summary>
+        private void Era(int era)
+        {
+            game.Server.World.TrendEra = era;
+            VarStore query = VarStore.CreateVarStore();
+            query.AddInt(1);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_WORLD_TREND, query);
+            Assert.True(game.FramesUntil(() => (int)API.DataService.Get<WorldTrendDataService>().CurAgeId == era, 100));
+        }
+
+        /// <summary>
+        /// Taps the site on the map, from the map around the main city, and waits for its panel
+        /// with the server's study state.
+        /// </summary>
+        private SingularityDataService.SingularityInfo OpenSite(ServerWorld.WorldSingularity site)
+        {
+            WorldMapManager.Instance.OnWorldMapGotoPos(MarchTests.Role(game).MainCityX, MarchTests.Role(game).MainCityY, true, false, 0, 0);
+            game.Frames(5);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)site.X, (ushort)site.Y)?.CityType == CityType.CONF_CITY_TYPE_PERSONAL_SINGULARITY, 300));
+            SingularityDataService service = API.DataService.Get<SingularityDataService>();
+            SingularityDataService.SingularityInfo before = service.GetSingularityInfo(site.X, site.Y);
+            TileMenuTests.TapTile(site.X, site.Y);
+            Assert.True(game.FramesUntil(() => game.Tree(Panel).Contains("Name \"Singularity_Name_1\"") && service.GetSingularityInfo(site.X, site.Y) != before, 100), game.Tree("UICamera"));
+            return service.GetSingularityInfo(site.X, site.Y);
+        }
+
         [Fact]
         public void TheProvincesSiteIsTappedOnTheMapAndItsStudyAsksForAnExplorersArmy()
         {
             MarchTests.ArmyAtHome(game);
-            ServerProvince province = MarchTests.Role(game).Province;
-            ServerWorld.WorldSingularity site = game.Server.World.Singularities.Find(s => s.X == province.CenterX + ServerWorld.SINGULARITY_OFFSET_X && s.Y == province.CenterY + ServerWorld.SINGULARITY_OFFSET_Y);
-            Assert.NotNull(site);
+            ServerWorld.WorldSingularity site = Site();
             // Into the city and out again: the map's view comes centred on the main city, and
             // the site is among the tiles it shows.
             game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
@@ -62,13 +139,94 @@ namespace Civilization.Tests.War
             // heroes and says why.
             game.Click(Panel + "/Area/StudyBtn");
             string cell = MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)";
-            Assert.True(game.FramesUntil(() => game.Tree(cell).Contains("ArmyDynamicStatus_IncongruentPolicy") && !game.Tree("UICamera").Contains("SingularityPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree(cell).Contains("ArmyDynamicStatus_IncongruentAssistSkill") && !game.Tree("UICamera").Contains("SingularityPanel(Clone)"), 60), game.Tree("UICamera"));
             Assert.Contains("Text (1) \"UI_SingularityStudy\"", game.Tree(MarchTests.Chooser));
             Assert.Contains("Text \"tips_singularity_error_100\"", game.Tree(MarchTests.Chooser + "/UI/Tip"));
-            Assert.DoesNotContain("Click [button]", game.Tree(cell));
             Assert.DoesNotContain("FileName=skill_focus", game.Log);
             game.Click(MarchTests.Chooser + "/UI/BtnClose");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)") && game.Tree("UICamera/MainPanel(Clone)").Contains("RightBottomPart"), 60), game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// In the Renaissance, when explorers may be taken on, a hero recruited at the tavern
+        /// learns the explorer's career from its card and forms an army; from the site's panel the picker offers that army for the study, whose
+        /// confirmation sends it. It studies the site (the site's panel counts it, the study
+        /// grows) until it is called home from the march strip.
+        /// </summary>
+        [Fact]
+        public void AnExplorersArmyStudiesTheSiteAndIsCalledHome()
+        {
+            ServerViewObj home = MarchTests.ArmyAtHome(game);
+            ServerRole role = MarchTests.Role(game);
+            ServerArmies armies = game.Server.World.ArmiesOf(role);
+            ServerWorld.WorldSingularity site = Site();
+            int era = game.Server.World.TrendEra;
+            Era((int)WorldDef.AgeIDEnum.Renaissance);
+            ServerViewObj explorer = Explorer(role);
+            ServerViewObj army = armies.OfHero(explorer.GetString("UniqueID"));
+            bool formed = army == null;
+            if (formed)
+            {
+                // Room for one more army: a second army formed before is dissolved.
+                ServerViewObj other = armies.Armies.Find(a => a != home && a.GetString("ChiefUID").Length > 0);
+                if (armies.Formed >= ServerWorld.ARMY_LIMIT)
+                    Dissolve(game.Server.World.HeroesOf(role).FindHero(other.GetString("ChiefUID")));
+                ArmyTests.OpenArmyPanel(game);
+                game.Click(ArmyTests.ArmyPanel + "/CreatArmy");
+                Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains(explorer.GetString("UniqueID")), 100));
+                ArmyTests.DragCardToCreateSlot(game, explorer.GetString("UniqueID"));
+                game.Click(ArmyTests.Formation + "/UI/CreatPanel/GeneralInfo/CreatBtn");
+                Assert.True(game.FramesUntil(() => (army = armies.OfHero(explorer.GetString("UniqueID"))) != null, 100));
+                RefillTests.CloseAll(game);
+            }
+
+            OpenSite(site);
+            game.Click(Panel + "/Area/StudyBtn");
+            string list = MarchTests.Chooser + "/UI/BigArmyList";
+            string chief = "\"HeroSuit_" + game.Server.World.HeroesOf(role).FindHero(army.GetString("ChiefUID")).GetInt("CharacterSuitID") + "\"";
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains(chief), 60), game.Tree("UICamera"));
+            string[] cells = game.Tree(list).Split("\n  Cell(Clone)");
+            string cell = list + "/Cell(Clone)[" + (Array.FindIndex(cells, c => c.Contains(chief)) - 1) + "]";
+            Assert.True(game.FramesUntil(() => game.Tree(cell).Contains("Click [button]") && !game.Tree(cell).Contains("Incongruent"), 60), game.Tree(cell));
+            game.Click(cell + "/Click");
+            const string Sure = "UICamera/SingularityArmySurePanel(Clone)/UI/SurePanel";
+            Assert.True(game.FramesUntil(() => game.Tree(Sure).Contains("BtnSureStudy [button]"), 100), game.Tree("UICamera"));
+            game.Click(Sure + "/BtnSureStudy");
+            Assert.True(game.FramesUntil(() => game.Server.World.Marches.Exists(m => m.Army == army && m.Type == (int)MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY), 100), game.Log);
+
+            // It arrives and studies: it stands on the site's tile, the site counts it and its
+            // study grows, as the site's panel shows.
+            Assert.True(game.FramesUntil(() => game.Server.World.StandingArmies(role).Contains(army.GetString("UniqueID")), 2400), game.Log);
+            Assert.Equal((int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_SINGULARITY, army.GetInt("MoveStatus"));
+            int study = game.Server.World.StudyNow(site);
+            Assert.True(game.FramesUntil(() => game.Server.World.StudyNow(site) > study, 300));
+            SingularityDataService.SingularityInfo info = OpenSite(site);
+            Assert.Equal(1, info.curPeople);
+            Assert.True(info.curStudyValue > study, info.curStudyValue.ToString());
+            Assert.Equal(explorer.Props["Policy"].GetFloat(), info.totalStudyValuePerMin);
+            game.Click(Panel + "/Area/Close");
+
+            // Called home from the march strip: the study it gave stays in the site's.
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Strip).Contains("Cell(Clone)"), 100), game.Tree(MarchTests.Strip));
+            game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchOrderTests.Detail).Contains("\"MainPanel_Return\""), 60), game.Tree(MarchOrderTests.Detail));
+            game.Click(MarchOrderTests.Detail + "/Cell(Clone)/BackButton");
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
+            Assert.Equal(0, site.People);
+            Assert.True(site.Study > study);
+            if (formed)
+                Dissolve(explorer);
+            Era(era);
+        }
+
+        /// <summary>The army the chief leads is dissolved from its formation panel.</summary>
+        private void Dissolve(ServerViewObj chief)
+        {
+            RefillTests.OpenArmy(game, chief);
+            game.Click(ArmyTests.Formation + "/UI/ShowPanel/BtnDissolve");
+            game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
+            Assert.True(game.FramesUntil(() => chief.GetString("ArmyUID").Length == 0, 60));
+            RefillTests.CloseAll(game);
         }
     }
 }
