@@ -148,42 +148,45 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
-        /// In the Renaissance, when explorers may be taken on, a hero recruited at the tavern
-        /// learns the explorer's career from its card and forms an army; from the site's panel the picker offers that army for the study, whose
-        /// confirmation sends it. It studies the site (the site's panel counts it, the study
-        /// grows) until it is called home from the march strip.
+        /// The role's explorer's army, in the Renaissance, when explorers may be taken on: a hero
+        /// recruited at the tavern learns the career from its card and, in no army, forms one (a
+        /// second army formed before is dissolved to make room); formed tells that it did.
         /// </summary>
-        [Fact]
-        public void AnExplorersArmyStudiesTheSiteAndIsCalledHome()
+        private ServerViewObj ExplorersArmy(out ServerViewObj explorer, out bool formed)
         {
             ServerViewObj home = MarchTests.ArmyAtHome(game);
             ServerRole role = MarchTests.Role(game);
             ServerArmies armies = game.Server.World.ArmiesOf(role);
-            ServerWorld.WorldSingularity site = Site();
-            int era = game.Server.World.TrendEra;
             Era((int)WorldDef.AgeIDEnum.Renaissance);
-            ServerViewObj explorer = Explorer(role);
-            ServerViewObj army = armies.OfHero(explorer.GetString("UniqueID"));
-            bool formed = army == null;
+            ServerViewObj hero = explorer = Explorer(role);
+            ServerViewObj army = armies.Find(hero.GetString("ArmyUID"));
+            formed = army == null;
             if (formed)
             {
-                // Room for one more army: a second army formed before is dissolved.
                 ServerViewObj other = armies.Armies.Find(a => a != home && a.GetString("ChiefUID").Length > 0);
                 if (armies.Formed >= ServerWorld.ARMY_LIMIT)
                     Dissolve(game.Server.World.HeroesOf(role).FindHero(other.GetString("ChiefUID")));
                 ArmyTests.OpenArmyPanel(game);
                 game.Click(ArmyTests.ArmyPanel + "/CreatArmy");
-                Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains(explorer.GetString("UniqueID")), 100));
-                ArmyTests.DragCardToCreateSlot(game, explorer.GetString("UniqueID"));
+                Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains(hero.GetString("UniqueID")), 100));
+                ArmyTests.DragCardToCreateSlot(game, hero.GetString("UniqueID"));
                 game.Click(ArmyTests.Formation + "/UI/CreatPanel/GeneralInfo/CreatBtn");
-                Assert.True(game.FramesUntil(() => (army = armies.OfHero(explorer.GetString("UniqueID"))) != null, 100));
+                Assert.True(game.FramesUntil(() => (army = armies.Find(hero.GetString("ArmyUID"))) != null, 100));
                 RefillTests.CloseAll(game);
             }
+            return army;
+        }
 
+        /// <summary>
+        /// The site's panel's study button, the army's cell in the picker (offered, with no
+        /// condition unmet) and the confirmation's study button send the army to the site.
+        /// </summary>
+        private void SendToStudy(ServerWorld.WorldSingularity site, ServerViewObj army)
+        {
             OpenSite(site);
             game.Click(Panel + "/Area/StudyBtn");
             string list = MarchTests.Chooser + "/UI/BigArmyList";
-            string chief = "\"HeroSuit_" + game.Server.World.HeroesOf(role).FindHero(army.GetString("ChiefUID")).GetInt("CharacterSuitID") + "\"";
+            string chief = "\"HeroSuit_" + game.Server.World.HeroesOf(MarchTests.Role(game)).FindHero(army.GetString("ChiefUID")).GetInt("CharacterSuitID") + "\"";
             Assert.True(game.FramesUntil(() => game.Tree(list).Contains(chief), 60), game.Tree("UICamera"));
             string[] cells = game.Tree(list).Split("\n  Cell(Clone)");
             string cell = list + "/Cell(Clone)[" + (Array.FindIndex(cells, c => c.Contains(chief)) - 1) + "]";
@@ -193,10 +196,25 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => game.Tree(Sure).Contains("BtnSureStudy [button]"), 100), game.Tree("UICamera"));
             game.Click(Sure + "/BtnSureStudy");
             Assert.True(game.FramesUntil(() => game.Server.World.Marches.Exists(m => m.Army == army && m.Type == (int)MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY), 100), game.Log);
+            Assert.True(game.FramesUntil(() => game.Server.World.StandingArmies(MarchTests.Role(game)).Contains(army.GetString("UniqueID")), 2400), game.Log);
+        }
 
-            // It arrives and studies: it stands on the site's tile, the site counts it and its
-            // study grows, as the site's panel shows.
-            Assert.True(game.FramesUntil(() => game.Server.World.StandingArmies(role).Contains(army.GetString("UniqueID")), 2400), game.Log);
+        /// <summary>
+        /// A hero recruited at the tavern learns the explorer's career and forms an army, which
+        /// the site's panel sends to study it. It studies the site (the site's panel counts it,
+        /// the study grows at its explorer's policy a minute) until it is called home from the
+        /// march strip.
+        /// </summary>
+        [Fact]
+        public void AnExplorersArmyStudiesTheSiteAndIsCalledHome()
+        {
+            int era = game.Server.World.TrendEra;
+            ServerViewObj army = ExplorersArmy(out ServerViewObj explorer, out bool formed);
+            ServerWorld.WorldSingularity site = Site();
+            SendToStudy(site, army);
+
+            // It studies: it stands on the site's tile, the site counts it and its study grows,
+            // as the site's panel shows.
             Assert.Equal((int)ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_SINGULARITY, army.GetInt("MoveStatus"));
             int study = game.Server.World.StudyNow(site);
             Assert.True(game.FramesUntil(() => game.Server.World.StudyNow(site) > study, 300));
@@ -214,6 +232,31 @@ namespace Civilization.Tests.War
             Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
             Assert.Equal(0, site.People);
             Assert.True(site.Study > study);
+            if (formed)
+                Dissolve(explorer);
+            Era(era);
+        }
+
+        /// <summary>
+        /// An army whose study makes the site's whole comes home by itself, and the site stands
+        /// whole with no army studying it.
+        /// </summary>
+        [Fact]
+        public void TheArmiesStudyingASiteComeHomeWhenItsStudyIsWhole()
+        {
+            int era = game.Server.World.TrendEra;
+            ServerViewObj army = ExplorersArmy(out ServerViewObj explorer, out bool formed);
+            ServerWorld.WorldSingularity site = Site();
+            int held = site.Study;
+            int whole = (int)OpenSite(site).maxStudyValue;
+            game.Click(Panel + "/Area/Close");
+            site.Study = whole - 1;
+            SendToStudy(site, army);
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
+            Assert.Equal(whole, site.Study);
+            Assert.Equal(0, site.People);
+            // The site as it was, for the tests after.
+            site.Study = held;
             if (formed)
                 Dissolve(explorer);
             Era(era);
