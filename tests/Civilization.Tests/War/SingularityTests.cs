@@ -13,8 +13,8 @@ using Civilization.Tests.Assist;
 using Civilization.Tests.City;
 using Civilization.Tests.Heroes;
 using Civilization.Tests.March;
-using Civilization.Tests.Troops;
 using Civilization.Tests.Support;
+using Civilization.Tests.Troops;
 using Civilization.Tests.World;
 using GameServerStandIn;
 using UnityEngine;
@@ -32,6 +32,7 @@ namespace Civilization.Tests.War
     public class SingularityTests
     {
         private const string Panel = "UICamera/SingularityPanel(Clone)";
+        private const string Sure = "UICamera/SingularityArmySurePanel(Clone)/UI/SurePanel";
         private readonly RunningGame game;
 
         public SingularityTests(RunningGame game)
@@ -135,7 +136,7 @@ namespace Civilization.Tests.War
             Assert.InRange(info.remainSec, 1, 24 * 3600);
             Assert.DoesNotContain("RedeployPanel(Clone)", game.Tree("UICamera"));
 
-            // The study goes on in the army picker, which bars an army with no explorer among its
+            // The study goes on in the army picker, which marks an army with no explorer among its
             // heroes and says why.
             game.Click(Panel + "/Area/StudyBtn");
             string cell = MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)";
@@ -143,6 +144,14 @@ namespace Civilization.Tests.War
             Assert.Contains("Text (1) \"UI_SingularityStudy\"", game.Tree(MarchTests.Chooser));
             Assert.Contains("Text \"tips_singularity_error_100\"", game.Tree(MarchTests.Chooser + "/UI/Tip"));
             Assert.DoesNotContain("FileName=skill_focus", game.Log);
+            // Its confirmation offers no study.
+            game.Click(cell + "/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(Sure).Contains("BtnSureStudy [button disabled]"), 100), game.Tree("UICamera"));
+            game.Run("click " + Sure + "/BtnSureStudy");
+            game.Frames(10);
+            Assert.Empty(game.Server.World.Marches);
+            game.Click(Sure + "/CloseBtn");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("SingularityArmySurePanel(Clone)"), 60), game.Tree("UICamera"));
             game.Click(MarchTests.Chooser + "/UI/BtnClose");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)") && game.Tree("UICamera/MainPanel(Clone)").Contains("RightBottomPart"), 60), game.Tree("UICamera"));
         }
@@ -192,7 +201,6 @@ namespace Civilization.Tests.War
             string cell = list + "/Cell(Clone)[" + (Array.FindIndex(cells, c => c.Contains(chief)) - 1) + "]";
             Assert.True(game.FramesUntil(() => game.Tree(cell).Contains("Click [button]") && !game.Tree(cell).Contains("Incongruent"), 60), game.Tree(cell));
             game.Click(cell + "/Click");
-            const string Sure = "UICamera/SingularityArmySurePanel(Clone)/UI/SurePanel";
             Assert.True(game.FramesUntil(() => game.Tree(Sure).Contains("BtnSureStudy [button]"), 100), game.Tree("UICamera"));
             game.Click(Sure + "/BtnSureStudy");
             Assert.True(game.FramesUntil(() => game.Server.World.Marches.Exists(m => m.Army == army && m.Type == (int)MarchType.PURPOSE_TYPE_STUDY_SINGULARTIY), 100), game.Log);
