@@ -20,7 +20,8 @@ namespace GameServerStandIn
 
         /// <summary>
         /// "level N" sets the role's level (1 and up); "additem CONFIG N" puts N of an item into the
-        /// role's bag. Every command is answered with what it did, or why it did nothing.
+        /// role's bag; "era next" moves the world on to its next era. Every command is answered with
+        /// what it did, or why it did nothing.
         /// </summary>
         private void OnGMCommand(GameSession session, VarStore args)
         {
@@ -37,6 +38,11 @@ namespace GameServerStandIn
             {
                 GiveItem(session, words[1], amount);
                 answer = words[1] + " +" + amount + " in the bag";
+            }
+            else if (words.Length == 2 && words[0] == "era" && words[1] == "next")
+            {
+                AdvanceEra();
+                answer = "The world is in era " + TrendEra;
             }
             else
             {
