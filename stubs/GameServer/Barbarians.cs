@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the barbarian camps on the world map, one a province beside its
-// cities, shown to the clients as towns that no role holds; a march that reaches one fights its
-// barbarians and, winning, takes it.
+// cities, shown to the clients as towns that no role holds, and the towns they hold (Towns.cs); a
+// march that reaches one fights its barbarians and, winning, takes it.
 using System;
 using System.Collections.Generic;
 using Civilization.GameLogic.Scene.World;
@@ -11,13 +11,14 @@ namespace GameServerStandIn
 {
     public partial class ServerWorld
     {
-        /// <summary>A barbarian camp: its id, tile and level.</summary>
+        /// <summary>A barbarian camp: its id, tile and level, and the name of the town it holds, or null.</summary>
         public class BarbarianCamp
         {
             public int Id;
             public int X;
             public int Y;
             public int Level;
+            public string Town;
         }
 
         // Where a province's camp stands from the province's centre: east of the rows of its
@@ -39,7 +40,10 @@ namespace GameServerStandIn
                     {
                         mBarbarianCamps = new List<BarbarianCamp>();
                         foreach (ServerProvince province in Provinces)
+                        {
                             mBarbarianCamps.Add(new BarbarianCamp { Id = province.Id, X = province.CenterX + CAMP_OFFSET_X, Y = province.CenterY + CAMP_OFFSET_Y, Level = province.Id % 1000 });
+                            mBarbarianCamps.AddRange(Towns(province));
+                        }
                     }
                     return mBarbarianCamps;
                 }
@@ -99,11 +103,16 @@ namespace GameServerStandIn
             return string.Join(",", BATTLE_INIT, MAX_SIDE_TEAMS, CAMP_HERO, 0, 0, camp.Level, CampSoldiers(camp), 0, 0);
         }
 
-        /// <summary>The camp, beaten by the role's march, leaves the map: the clients are sent its tile.</summary>
+        /// <summary>
+        /// The camp, beaten by the role's march, leaves the map, and a town becomes a city of the
+        /// role's (Towns.cs): the clients are sent its tile.
+        /// </summary>
         private void CampTaken(ServerRole role, BarbarianCamp camp)
         {
             if (!TakeBarbarianCamp(role, camp.X, camp.Y))
                 return;
+            if (camp.Town != null)
+                TownTaken(role, camp);
             foreach (GameSession session in mSessions)
                 if (session.Role != null)
                     SendGrids(session, camp.X, camp.Y, 1, 1);
@@ -116,19 +125,19 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 1200's building of a camp: tile, no player, a town's type, level, no sort, style,
-        /// durability %, no name, no declaration, peace or abandon time.
+        /// 1200's building of a camp: tile, no player, a town's type (a held town's own), level, no
+        /// sort, style, durability %, the town's name, no declaration, peace or abandon time.
         /// </summary>
         private static void AddCampBuilding(Civilization.Core.Var.VarStore answer, BarbarianCamp camp)
         {
             answer.AddInt((int)MathTools.SpellInt((ushort)camp.X, (ushort)camp.Y));
             answer.AddInt(0);
-            answer.AddInt((int)CityType.CONF_CITY_TYPE_C_0);
+            answer.AddInt((int)(camp.Town != null ? TOWN_TYPE : CityType.CONF_CITY_TYPE_C_0));
             answer.AddInt(camp.Level);
             answer.AddInt((int)WorldBuildInfo.eCitySort.None);
             answer.AddInt(0);
             answer.AddInt(100);
-            answer.AddWideStr(string.Empty);
+            answer.AddWideStr(camp.Town ?? string.Empty);
             answer.AddInt64(0);
             answer.AddInt(0);
             answer.AddInt64(0);

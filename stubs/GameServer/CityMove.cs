@@ -57,11 +57,15 @@ namespace GameServerStandIn
                 case (int)CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY:
                     int x = args.GetInt(1);
                     int y = args.GetInt(2);
-                    if (main < 0 || !TileFreeForCity(x, y, cities.Rows[main].GetString(0)))
+                    // A town's tile takes the main city in the town's place (Towns.cs).
+                    BarbarianCamp town = FindTown(x, y);
+                    if (main < 0 || !TileFreeForCity(x, y, cities.Rows[main].GetString(0), town))
                     {
                         Console.WriteLine("GameServer: no city may move to " + x + "," + y);
                         return;
                     }
+                    if (town != null)
+                        TownMovedOnto(town);
                     SetCell(role, RecordNameDefine.RECORDNAME_CITY, main, CITY_X, VAR_TYPE.VAR_TYPE_INT, x);
                     SetCell(role, RecordNameDefine.RECORDNAME_CITY, main, CITY_Y, VAR_TYPE.VAR_TYPE_INT, y);
                     IVar count;
@@ -108,15 +112,15 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// A tile on the map with no city but the moving one (its uid), nor barbarian camp, within CITY_SPACING - 1
-        /// tiles of it.
+        /// A tile on the map with no city but the moving one (its uid), nor barbarian camp but the
+        /// town it moves onto, within CITY_SPACING - 1 tiles of it.
         /// </summary>
-        public bool TileFreeForCity(int x, int y, string movingUid)
+        public bool TileFreeForCity(int x, int y, string movingUid, BarbarianCamp town = null)
         {
             if (x < 1 || y < 1 || x >= MAP_SIZE - 1 || y >= MAP_SIZE - 1)
                 return false;
             return !WorldCities().Exists(c => c.Uid != movingUid && Math.Abs(c.X - x) < CITY_SPACING && Math.Abs(c.Y - y) < CITY_SPACING)
-                && !BarbarianCamps.Exists(c => Math.Abs(c.X - x) < CITY_SPACING && Math.Abs(c.Y - y) < CITY_SPACING);
+                && !BarbarianCamps.Exists(c => c != town && Math.Abs(c.X - x) < CITY_SPACING && Math.Abs(c.Y - y) < CITY_SPACING);
         }
 
         // The map's side in tiles (MapResInitManager's grid).

@@ -36,7 +36,8 @@ namespace GameServerStandIn
         };
         private const int CASTLE_TYPE = 1;
 
-        // 122's sub-command that names a city.
+        // 122's sub-commands: whether a city may be named, and its naming.
+        private const int CITY_NAME_CAN_CHANGE = 0;
         private const int CITY_NAME_CHANGE = 1;
 
         // The level of each role's main city and the end of its upgrade (-1: none running).
@@ -223,11 +224,28 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// 122: 0, a city's uid: answered 217 (0, then 0 when the city is the role's, which opens
+        /// the rename panel, or 1).
+        /// </summary>
+        private void CityMayBeNamed(GameSession session, string uid)
+        {
+            VarStore answer = VarStore.CreateVarStore();
+            answer.AddInt(CITY_NAME_CAN_CHANGE);
+            answer.AddInt(FindRow(session.Role, RecordNameDefine.RECORDNAME_CITY, uid) >= 0 ? 0 : 1);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SUBCITY_NAME_CHANGE, answer);
+        }
+
+        /// <summary>
         /// 122: 1, a city's uid, its new name. A city of the role's city_rec takes a name no other
         /// city of the world bears (column 1 of its row, told to the client as one cell).
         /// </summary>
         private void OnCityName(GameSession session, VarStore args)
         {
+            if (args.GetInt(0) == CITY_NAME_CAN_CHANGE)
+            {
+                CityMayBeNamed(session, args.GetString(1));
+                return;
+            }
             if (args.GetInt(0) != CITY_NAME_CHANGE)
             {
                 Console.WriteLine("GameServer: city name " + args.GetInt(0) + " not served");

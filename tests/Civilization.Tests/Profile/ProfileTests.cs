@@ -4,6 +4,8 @@ using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
+using Civilization.Tests.War;
+using Civilization.Tests.WorldMap;
 using GameServerStandIn;
 using Xunit;
 
@@ -177,46 +179,46 @@ namespace Civilization.Tests.Profile
             }
         }
 
-        private string ServerCityName()
+        private string ServerCityName(string uid)
         {
-            return Role().Tables["city_rec"].Rows.Find(r => r.GetString(0) == API.Role.MainCityUID).GetWideStr(1);
+            return Role().Tables["city_rec"].Rows.Find(r => r.GetString(0) == uid).GetWideStr(1);
         }
 
-        private string ClientCityName()
+        private string ClientCityName(string uid)
         {
-            return API.DataService.Get<CityInfoService>().GetCityByUID(API.Role.MainCityUID).strName;
+            return API.DataService.Get<CityInfoService>().GetCityByUID(uid).strName;
         }
 
+        /// <summary>
+        /// The branch city's tile menu's rename button, once the server allows it, opens the rename
+        /// panel, which refuses an empty name; the name typed is the city's on the server and in the
+        /// client's city list.
+        /// </summary>
         [Fact]
-        public void ACityRenamedInTheRenamePanelBearsTheNameOnTheServerAndInTheClientsCityList()
+        public void ACityRenamedFromItsTileMenuBearsTheNameOnTheServerAndInTheClientsCityList()
         {
-            mGame.InGame();
-            string before = ServerCityName();
+            ServerWorld.WorldCity city = CityMoveTests.BranchCity(mGame);
+            string before = ServerCityName(city.Uid);
             string name = before == "Rivermouth" ? "Harbourtown" : "Rivermouth";
-            // The tile menu opens the panel so, with the city's uid, once the server allows a rename.
-            VarStore city = VarStore.CreateVarStore();
-            city.AddString(API.Role.MainCityUID);
-            API.UIService.Open<RenameCityPanelService>(city);
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/RenameCityPanel(Clone)").Contains("Sure"), 30));
-            mGame.Run("type UICamera/RenameCityPanel(Clone)/ChangeName/name " + name);
-            mGame.Run("click UICamera/RenameCityPanel(Clone)/ChangeName/Sure");
+            CityMoveTests.OpenMenu(mGame, new IntVector2(city.X, city.Y));
+            WarMenu.Press(mGame, "RedeployButton20");
+            string panel = "UICamera/RenameCityPanel(Clone)/ChangeName/";
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/RenameCityPanel(Clone)").Contains("Sure"), 100), mGame.Tree("UICamera"));
+            mGame.Run("click " + panel + "Sure");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera/SystemTipsPanel(Clone)").Contains("UIRedeploy38"), 30));
+            Assert.True(API.UIService.StateRunning<RenameCityPanelService>());
+            mGame.Run("type " + panel + "name " + name);
+            mGame.Run("click " + panel + "Sure");
             Assert.False(API.UIService.StateRunning<RenameCityPanelService>());
-            Assert.True(mGame.FramesUntil(() => ServerCityName() == name && ClientCityName() == name, 100));
-
-            // The shared game's city takes its name back for the other tests.
-            VarStore back = VarStore.CreateVarStore();
-            back.AddInt(1);
-            back.AddString(API.Role.MainCityUID);
-            back.AddWideStr(before);
-            Helper.Net.SendCustom(122, back);
-            Assert.True(mGame.FramesUntil(() => ServerCityName() == before && ClientCityName() == before, 100));
+            Assert.True(mGame.FramesUntil(() => ServerCityName(city.Uid) == name && ClientCityName(city.Uid) == name, 100));
+            API.UIService.Close<RedeployPanelService>();
         }
 
         [Fact]
         public void ABlankNameOrACityNotTheRolesLeavesTheNamesAsTheyWere()
         {
             mGame.InGame();
-            string before = ServerCityName();
+            string before = ServerCityName(API.Role.MainCityUID);
             foreach (string[] request in new[] { new[] { API.Role.MainCityUID, "  " }, new[] { "nobody_city", "Elsewhere" } })
             {
                 VarStore args = VarStore.CreateVarStore();
@@ -226,8 +228,8 @@ namespace Civilization.Tests.Profile
                 Helper.Net.SendCustom(122, args);
             }
             mGame.Frames(20);
-            Assert.Equal(before, ServerCityName());
-            Assert.Equal(before, ClientCityName());
+            Assert.Equal(before, ServerCityName(API.Role.MainCityUID));
+            Assert.Equal(before, ClientCityName(API.Role.MainCityUID));
         }
 
         private int ServerFrame()

@@ -2,9 +2,12 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
+using Civilization.Tests.March;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
+using Civilization.Tests.War;
 using Civilization.Tests.World;
 using GameServerStandIn;
 using Xunit;
@@ -12,8 +15,9 @@ using Xunit;
 namespace Civilization.Tests.WorldMap
 {
     /// <summary>
-    /// The main city moved to another tile: the move's dialog confirmed, the server's city record
-    /// and the client's main city follow it; a tile another city stands on takes no city.
+    /// The role's cities: a town of its province taken by a march as a branch city, a branch city
+    /// made the main city from its tile menu, and the main city moved; a tile another city stands
+    /// on takes no city.
     /// </summary>
     [Collection("Game")]
     public class CityMoveTests
@@ -31,65 +35,108 @@ namespace Civilization.Tests.WorldMap
             return game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && c.Main);
         }
 
+        /// <summary>The tile of the province's town of that index (Towns.cs).</summary>
+        private static IntVector2 Town(RunningGame game, int index)
+        {
+            ServerProvince province = MarchTests.Role(game).Province;
+            return new IntVector2(province.CenterX + ServerWorld.TOWN_OFFSETS[index][0], province.CenterY + ServerWorld.TOWN_OFFSETS[index][1]);
+        }
+
+        /// <summary>The tile menu over the town or city on the tile, with the map moved there as a player scrolls to it.</summary>
+        internal static void OpenMenu(RunningGame game, IntVector2 tile)
+        {
+            if (API.UIService.StateRunning<RedeployPanelService>())
+                API.UIService.Close<RedeployPanelService>();
+            WorldMapManager.Instance.OnWorldMapGotoPos(tile.x, tile.y);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)tile.x, (ushort)tile.y) != null, 200));
+            // The view moves there over some frames.
+            game.Frames(60);
+            TileMenuTests.TapTile(tile.x, tile.y);
+            Assert.True(game.FramesUntil(() => game.Tree(WarMenu.Menu).Contains("Button(Clone)"), 200), game.Tree(WarMenu.Menu));
+        }
+
+        /// <summary>
+        /// The role's army sent on the town from its tile menu's Battle button beats its
+        /// barbarians and comes home; the town is the role's.
+        /// </summary>
+        private static ServerWorld.WorldCity TakeTown(RunningGame game, IntVector2 town)
+        {
+            MarchTests.ArmyAtHome(game);
+            OpenMenu(game, town);
+            WarMenu.Press(game, "RedeployButton10");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+            Assert.True(game.FramesUntil(() => API.DataService.Get<CityInfoService>().GetCityByPos(town.x, town.y) != null, 6000), game.Log);
+            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 6000));
+            return game.Server.World.WorldCities().Find(c => c.X == town.x && c.Y == town.y);
+        }
+
+        /// <summary>A branch city of the role's: one it holds, or the first town it takes.</summary>
+        internal static ServerWorld.WorldCity BranchCity(RunningGame game)
+        {
+            WarMenu.ToWorld(game);
+            ServerWorld.WorldCity held = game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && !c.Main);
+            return held ?? TakeTown(game, Town(game, 0));
+        }
+
+        [Fact]
+        public void AMarchThatBeatsATownsBarbariansTakesTheTownAsABranchCity()
+        {
+            WarMenu.ToWorld(game);
+            IntVector2 town = game.Server.World.FindTown(Town(game, 0).x, Town(game, 0).y) != null ? Town(game, 0) : Town(game, 1);
+            string name = game.Server.World.FindTown(town.x, town.y).Town;
+
+            ServerWorld.WorldCity city = TakeTown(game, town);
+            Assert.Equal(name, city.Name);
+            Assert.False(city.Main);
+            Assert.Null(game.Server.World.FindTown(town.x, town.y));
+            Civilization.GameLogic.ServerData.City shown = API.DataService.Get<CityInfoService>().GetCityByPos(town.x, town.y);
+            Assert.Equal(city.Uid, shown.strUID);
+            Assert.Equal(name, shown.strName);
+            Assert.False(shown.nMainCity);
+            // The map shows it as the role's, whose tile menu offers a branch city's actions.
+            OpenMenu(game, town);
+            Assert.True(game.FramesUntil(() => WarMenu.Button("RedeployButton11") != null, 100), game.Tree(WarMenu.Menu));
+            API.UIService.Close<RedeployPanelService>();
+        }
+
+        /// <summary>
+        /// The branch city's tile menu makes it the main city, confirmed in its dialog: the server
+        /// and the client hold it as the main city, and the old main city is a branch city, whose
+        /// menu makes it the main city again.
+        /// </summary>
+        [Fact]
+        public void ABranchCitysMenuMakesItTheMainCity()
+        {
+            ServerWorld.WorldCity branch = BranchCity(game);
+            ServerWorld.WorldCity main = MainCity();
+
+            MakeMain(branch);
+            Assert.Equal(branch.Uid, MainCity().Uid);
+            Assert.False(game.Server.World.WorldCities().Find(c => c.Uid == main.Uid).Main);
+            Assert.Equal(new IntVector2(branch.X, branch.Y), API.Role.MainCityPos);
+
+            MakeMain(main);
+            Assert.Equal(new IntVector2(main.X, main.Y), API.Role.MainCityPos);
+        }
+
+        private void MakeMain(ServerWorld.WorldCity city)
+        {
+            OpenMenu(game, new IntVector2(city.X, city.Y));
+            WarMenu.Press(game, "RedeployButton11");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
+            game.Click(Tips + "Sure");
+            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == city.Uid, 100), API.Role.MainCityUID);
+        }
+
         /// <summary>The move of the main city to the tile, confirmed in its dialog.</summary>
         private void MoveTo(int x, int y)
         {
             API.DataService.Get<CityConvertService>().ImmediatelyMoveCity(x, y, false);
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
             game.Click(Tips + "Sure");
-        }
-
-        [Fact]
-        public void AConfirmedMoveTakesTheMainCityToTheTile()
-        {
-            WorldSceneTests.ToWorld(game);
-            ServerWorld.WorldCity city = MainCity();
-            int x = city.X, y = city.Y + 9;
-            while (!game.Server.World.TileFreeForCity(x, y, city.Uid))
-                x += ServerWorld.CITY_SPACING;
-            int moves = API.Role.MigrateCount;
-
-            MoveTo(x, y);
-            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(x, y), 100), API.Role.MainCityPos.ToString());
-            Assert.Equal(new[] { x, y }, new[] { MainCity().X, MainCity().Y });
-            Assert.Equal(city.Uid, MainCity().Uid);
-            Assert.Equal(new IntVector2(x, y), new IntVector2(API.DataService.Get<CityInfoService>().MainCity.nPosX, API.DataService.Get<CityInfoService>().MainCity.nPosY));
-            Assert.True(game.FramesUntil(() => API.Role.MigrateCount == moves + 1, 50));
-            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, city.X, city.Y);
-            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(city.X, city.Y), 100));
-        }
-
-        /// <summary>
-        /// The city list, opened as the HUD opens it, lists the role's two cities; the other
-        /// city's set-main button, confirmed, makes it the main city on the server and in the
-        /// client, and the old main city a branch city.
-        /// </summary>
-        [Fact]
-        public void TheCityListMakesAnotherCityTheMainCity()
-        {
-            WorldSceneTests.ToWorld(game);
-            ServerWorld.WorldCity main = MainCity();
-            int x = main.X, y = main.Y - 6;
-            while (!game.Server.World.TileFreeForCity(x, y, null))
-                x += ServerWorld.CITY_SPACING;
-            string uid = game.Server.World.GiveCity(main.Owner, "Outpost", x, y);
-            Assert.True(game.FramesUntil(() => API.DataService.Get<CityInfoService>().CityList.Exists(c => c.strUID == uid), 100));
-
-            API.UIService.Open<CityPanleService>();
-            string list = "UICamera/CityPanle(Clone)/VerticalScrollRect";
-            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"Outpost\""), 100), game.Tree("UICamera/CityPanle(Clone)"));
-            int row = API.DataService.Get<CityInfoService>().CityList.FindIndex(c => c.strUID == uid);
-            game.Click(list + "/Cell(Clone)[" + row + "]/SetMainCity");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
-            game.Click(Tips + "Sure");
-
-            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == uid, 100), API.Role.MainCityUID);
-            Assert.Equal(uid, MainCity().Uid);
-            Assert.False(game.Server.World.WorldCities().Find(c => c.Uid == main.Uid).Main);
-            Assert.Equal(new IntVector2(x, y), API.Role.MainCityPos);
-            API.UIService.Close<CityPanleService>();
-            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION, main.Uid);
-            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == main.Uid, 100));
         }
 
         /// <summary>A city move sent as the city service sends it.</summary>
