@@ -26,7 +26,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// 123: the sub-message, then its values. 1 (city uid) makes that city of the role its main
-        /// city; 5 (x, y) moves the main city to the tile, counting the move. Each answers 235 with
+        /// city, the main city again when it had lost it; 5 (x, y) moves the main city to the tile, counting the move. Each answers 235 with
         /// the main city's tile; a request the role may not make changes nothing and is not answered.
         /// </summary>
         private void OnCityMove(GameSession session, VarStore args)
@@ -50,6 +50,13 @@ namespace GameServerStandIn
                         return;
                     if (main >= 0)
                         SetCell(role, RecordNameDefine.RECORDNAME_CITY, main, CITY_MAIN, VAR_TYPE.VAR_TYPE_INT, 0);
+                    else
+                    {
+                        // With the main city lost (Reborn.cs), the branch city stands as the main city.
+                        if (role.Province != null && !role.Province.Cities.Contains(role))
+                            role.Province.Cities.Add(role);
+                        SetRoleProp(role, "IsMainCityExist", VAR_TYPE.VAR_TYPE_INT, 1);
+                    }
                     SetCell(role, RecordNameDefine.RECORDNAME_CITY, chosen, CITY_MAIN, VAR_TYPE.VAR_TYPE_INT, 1);
                     ChangeProp(session, "MainCityUID", VAR_TYPE.VAR_TYPE_STRING, cities.Rows[chosen].GetString(0));
                     main = chosen;
@@ -98,8 +105,12 @@ namespace GameServerStandIn
                 if (!TileFreeForCity(x, y, null))
                     return null;
                 ServerTable cities = role.Tables[RecordNameDefine.RECORDNAME_CITY];
+                // A uid no city of the role's bears, the count of its cities having gone down and up again.
+                int n = cities.Rows.Count + 1;
+                while (cities.Rows.Exists(r => r.GetString(0) == role.Ident + "_city" + n))
+                    n++;
                 VarStore city = VarStore.CreateVarStore();
-                city.AddString(role.Ident + "_city" + (cities.Rows.Count + 1));
+                city.AddString(role.Ident + "_city" + n);
                 city.AddWideStr(name);
                 city.AddInt(x);
                 city.AddInt(y);

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the towns on the world map, three a province west of the row of
+// Stand-in for the game's server: the towns on the world map, five a province west of the row of
 // its barbarian camp, each held by barbarians as a camp is (Barbarians.cs) and shown to the
 // clients as a town that no role holds. A march that beats a town's barbarians takes the town as a
 // city of the role's (a branch city of its city record), and the role's main city moved onto a
@@ -12,7 +12,7 @@ namespace GameServerStandIn
     {
         // Where a province's towns stand from its centre: west of its cities' rows and above them,
         // inside the province's area (TileMap/TileMapData.txt), CITY_SPACING apart and more.
-        public static readonly int[][] TOWN_OFFSETS = { new[] { -8, -7 }, new[] { -4, -7 }, new[] { 0, -7 } };
+        public static readonly int[][] TOWN_OFFSETS = { new[] { -8, -7 }, new[] { -4, -7 }, new[] { -8, 1 }, new[] { -4, 1 }, new[] { 0, -7 } };
         // A town's type on the map: a city (C_1), which the tile menu offers to take or to move the
         // main city to.
         public const CityType TOWN_TYPE = CityType.CONF_CITY_TYPE_C_1;

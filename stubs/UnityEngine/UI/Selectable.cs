@@ -548,7 +548,17 @@ namespace UnityEngine.UI
         protected Dropdown() { }
 
         public RectTransform template { get { return m_Template; } set { m_Template = value; } }
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
+        /// <summary>A placeholder's dropdown shows its caption on its child Label, as Unity's default dropdown is made.</summary>
+        public Text captionText
+        {
+            get
+            {
+                if (m_CaptionText == null && gameObject.m_Placeholder)
+                    m_CaptionText = transform.Find("Label")?.GetComponent<Text>();
+                return m_CaptionText;
+            }
+            set { m_CaptionText = value; RefreshShownValue(); }
+        }
         public List<OptionData> options { get { return m_Options.options; } set { m_Options.options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public int value { get { return m_Value; } set { Set(value, true); } }

@@ -2,6 +2,7 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.March;
@@ -73,19 +74,28 @@ namespace Civilization.Tests.WorldMap
             return game.Server.World.WorldCities().Find(c => c.X == town.x && c.Y == town.y);
         }
 
-        /// <summary>A branch city of the role's: one it holds, or the first town it takes.</summary>
+        /// <summary>The first of the towns to be taken (all but the last, where the main city moves) that still stands.</summary>
+        private static IntVector2 StandingTown(RunningGame game)
+        {
+            for (int i = 0; ; i++)
+                if (game.Server.World.FindTown(Town(game, i).x, Town(game, i).y) != null)
+                    return Town(game, i);
+        }
+
+        /// <summary>A branch city of the role's that was a town: one it holds, or the first town it takes.</summary>
         internal static ServerWorld.WorldCity BranchCity(RunningGame game)
         {
             WarMenu.ToWorld(game);
-            ServerWorld.WorldCity held = game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && !c.Main);
-            return held ?? TakeTown(game, Town(game, 0));
+            ServerWorld.WorldCity held = game.Server.World.WorldCities().Find(c => c.Owner.Name == RunningGame.RoleName && !c.Main
+                && System.Array.Exists(ServerWorld.TOWN_OFFSETS, o => c.X == c.Owner.Province.CenterX + o[0] && c.Y == c.Owner.Province.CenterY + o[1]));
+            return held ?? TakeTown(game, StandingTown(game));
         }
 
         [Fact]
         public void AMarchThatBeatsATownsBarbariansTakesTheTownAsABranchCity()
         {
             WarMenu.ToWorld(game);
-            IntVector2 town = game.Server.World.FindTown(Town(game, 0).x, Town(game, 0).y) != null ? Town(game, 0) : Town(game, 1);
+            IntVector2 town = StandingTown(game);
             string name = game.Server.World.FindTown(town.x, town.y).Town;
 
             ServerWorld.WorldCity city = TakeTown(game, town);
@@ -100,6 +110,34 @@ namespace Civilization.Tests.WorldMap
             OpenMenu(game, town);
             Assert.True(game.FramesUntil(() => WarMenu.Button("RedeployButton11") != null, 100), game.Tree(WarMenu.Menu));
             API.UIService.Close<RedeployPanelService>();
+        }
+
+        /// <summary>
+        /// In the inner city the city selector's next button switches to the branch city, and
+        /// its previous button back to the main city.
+        /// </summary>
+        [Fact]
+        public void TheInnerCitySwitchesToTheBranchCityAndBack()
+        {
+            ServerWorld.WorldCity branch = BranchCity(game);
+            Civilization.Tests.Challenge.TrainingTests.ToCity(game);
+            MainCityDataService city = API.DataService.Get<MainCityDataService>();
+            string selector = "UICamera/MainPanel(Clone)/MidTopPart/Statics/ChangeCity/imgCityName";
+            Assert.True(game.FramesUntil(() => game.Tree(selector).Contains("btnGoRightCity"), 200), game.Tree("UICamera/MainPanel(Clone)"));
+            string main = API.Role.MainCityUID;
+            for (int i = 0; i < 8 && city.strCityUID != branch.Uid; i++)
+            {
+                game.Click(selector + "/btnGoRightCity");
+                game.FramesUntil(() => city.strCityUID != main && game.Tree(selector).Contains("btnGoRightCity"), 300);
+            }
+            Assert.Equal(branch.Uid, city.strCityUID);
+            Assert.Contains("\"" + branch.Name + "\"", game.Tree(selector));
+            for (int i = 0; i < 8 && city.strCityUID != main; i++)
+            {
+                game.Click(selector + "/btnGoLeftCity");
+                game.FramesUntil(() => city.strCityUID == main && game.Tree(selector).Contains("btnGoLeftCity"), 300);
+            }
+            Assert.Equal(main, city.strCityUID);
         }
 
         /// <summary>
@@ -129,6 +167,36 @@ namespace Civilization.Tests.WorldMap
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
             game.Click(Tips + "Sure");
             Assert.True(game.FramesUntil(() => API.Role.MainCityUID == city.Uid, 100), API.Role.MainCityUID);
+        }
+
+        /// <summary>
+        /// With the main city lost (as to an occupier), the city list opens by itself and the HUD
+        /// offers its change-city button; the list shows the branch city, whose set-main button,
+        /// confirmed, makes it the main city again.
+        /// </summary>
+        [Fact]
+        public void WithTheMainCityLostTheCityListMakesTheBranchCityTheMainCity()
+        {
+            ServerWorld.WorldCity branch = BranchCity(game);
+            ServerWorld.WorldCity main = MainCity();
+            Assert.True(game.Server.World.LoseMainCity(branch.Owner, RolePropertyManager.LostCityReasonType.LOST_REASON_BE_OCCUPY));
+            string list = "UICamera/CityPanle(Clone)/VerticalScrollRect";
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"" + branch.Name + "\""), 300), game.Tree("UICamera"));
+            game.Click("UICamera/CityPanle(Clone)/UIFrame/btnClose");
+            game.Click("UICamera/MainPanel(Clone)/MidMidPart/ChangeCityButton");
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"" + branch.Name + "\""), 100), game.Tree("UICamera"));
+
+            int row = API.DataService.Get<CityInfoService>().CityList.FindIndex(c => c.strUID == branch.Uid);
+            game.Click(list + "/Cell(Clone)[" + row + "]/SetMainCity");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
+            game.Click(Tips + "Sure");
+            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == branch.Uid && API.Role.IsMainCityExist, 100), API.Role.MainCityUID);
+            Assert.Equal(branch.Uid, MainCity().Uid);
+            Assert.DoesNotContain("CityPanle(Clone)", game.Tree("UICamera"));
+
+            // The main city goes back to the tile the other tests find it on.
+            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, main.X, main.Y);
+            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(main.X, main.Y), 100));
         }
 
         /// <summary>The move of the main city to the tile, confirmed in its dialog.</summary>
