@@ -223,6 +223,33 @@ namespace Civilization.Tests.WorldMap
         }
 
         /// <summary>
+        /// The move of the main city onto the province's last town, confirmed in the move's dialog
+        /// (which the town's tile menu does not offer here: the region service passes no province,
+        /// WorldRegionService.CanPassInTheArea): the main city stands on the town's tile, the
+        /// town leaves the map, and the move is counted.
+        /// </summary>
+        [Fact]
+        public void AConfirmedMoveTakesTheMainCityOntoATownsTile()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerWorld.WorldCity city = MainCity();
+            IntVector2 town = Town(game, ServerWorld.TOWN_OFFSETS.Length - 1);
+            Assert.NotNull(game.Server.World.FindTown(town.x, town.y));
+            int moves = API.Role.MigrateCount;
+
+            MoveTo(town.x, town.y);
+            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == town, 100), API.Role.MainCityPos.ToString());
+            Assert.Equal(new[] { town.x, town.y }, new[] { MainCity().X, MainCity().Y });
+            Assert.Equal(city.Uid, MainCity().Uid);
+            Assert.Null(game.Server.World.FindTown(town.x, town.y));
+            Assert.True(game.FramesUntil(() => API.Role.MigrateCount == moves + 1, 50));
+
+            // The main city goes back to the tile the other tests find it on.
+            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, city.X, city.Y);
+            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(city.X, city.Y), 100));
+        }
+
+        /// <summary>
         /// A move onto another role's city, or next to it, leaves the main city where it stands.
         /// </summary>
         [Fact]
