@@ -48,9 +48,10 @@ namespace Civilization.Tests.Profile
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnNobility"), 30));
             mGame.Run("click " + Lord + "/Main/BtnNobility");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Nobility).Contains("txtCur \"Nobility_" + ServerWorld.NobilityOf(Role()) + "\""), 60));
-            // The first rank shown, 3, is chosen: it asks one city, which the lord has.
+            // The first rank shown, 3, is chosen: it asks one city, which the lord has (with any
+            // branch city the lord holds).
             string upgrade = mGame.Tree(Nobility + "/Upgrade");
-            Assert.Contains("txtNum \"1/1\"", upgrade);
+            Assert.Contains("txtNum \"" + API.DataService.Get<CityInfoService>().CityList.Count + "/1\"", upgrade);
             Assert.Contains("BtnUp [button]", upgrade);
 
             mGame.Run("click " + Nobility + "/Upgrade/BtnUp");
