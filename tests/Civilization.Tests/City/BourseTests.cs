@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
@@ -44,11 +45,18 @@ namespace Civilization.Tests.City
             return new[] { ServerWorld.TradeHousePlaces[row, 0], ServerWorld.TradeHousePlaces[row, 1], ServerWorld.TradeHousePlaces[row, 2] };
         }
 
-        /// <summary>The house's tile once its building shows, tapped, and the menu's button of the style.</summary>
-        private void MenuButton(int[] house, int style)
+        /// <summary>
+        /// The house's tile once its building shows, tapped, and the menu's button of the style.
+        /// The trade buttons read the army's status and tile as the client holds them (they come
+        /// after the task's state), so with an army given the tap waits for them.
+        /// </summary>
+        private void MenuButton(int[] house, int style, string army = null, ARMY_DYNAMIC_STATUS status = ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_HOME_TO_SRC)
         {
             WorldMapManager.Instance.QueryRangInfo(house[1], house[2], true);
             Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)house[1], (ushort)house[2]) != null, 200));
+            ArmyInfo info = null;
+            Assert.True(army == null || game.FramesUntil(() => (info = API.DataService.Get<ArmyInfoService>().GetArmyInfoByUID(army)) != null
+                && info.GetMoveStatus() == status && info.nCurPosX == house[1] && info.nCurPosY == house[2], 200), army + " held as " + Held(army));
             TileMenuTests.TapTile(house[1], house[2]);
             string text = "\"RedeployButton" + style + "\"";
             Assert.True(game.FramesUntil(() => game.Tree(Menu).Contains(text), 100), game.Tree(Menu));
@@ -209,7 +217,7 @@ namespace Civilization.Tests.City
             ServerTable tasks = MarchTests.Role(game).Tables[ServerWorld.TRADE_TASK_REC];
             Assert.True(game.FramesUntil(() => tasks.Rows.Count == 1 && tasks.Rows[0].GetInt(4) == (int)SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY, 6000));
             Assert.True(game.FramesUntil(() => API.DataService.Get<SearborneTradeDataService>().tradeHouseTaskRecord.GetDataByArmyUID(uid).TaskState == SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY, 30));
-            MenuButton(House(1), 63);
+            MenuButton(House(1), 63, uid, ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_SRC_TO_DST);
             Assert.True(game.FramesUntil(() => game.Tree(Repay).Contains("GiveupBtn"), 60), game.Tree("UICamera"));
             Assert.Contains("PayBtn [button disabled]", game.Tree(Repay));
             game.Click(Repay + "/SubPanel/GiveupBtn");
@@ -237,12 +245,15 @@ namespace Civilization.Tests.City
             take.AddString("route-" + house[0] + "-" + House(1)[0]);
             take.AddString(uid);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE, take);
-            Assert.True(game.FramesUntil(() => tasks.Rows.Count == 1, 100));
+            // The task's fleet is back before the client, at the next frame, reads the route's
+            // answer and sends the army on: its march then finds the task handed in and is refused,
+            // so the army waits at its house. Hence a wait that runs no frames.
+            Assert.True(SpinWait.SpinUntil(() => tasks.Rows.Count == 1, 5000));
             game.Server.World.TradeTaskBack(role, uid);
             SearborneTradeDataService trade = API.DataService.Get<SearborneTradeDataService>();
             Assert.True(game.FramesUntil(() => trade.tradeHouseTaskRecord.GetDataByArmyUID(uid)?.TaskState == SearborneTradeDataService.TaskState.TH_TASK_STATE_CAN_SUBMIT, 100));
 
-            MenuButton(house, 63);
+            MenuButton(house, 63, uid);
             Assert.True(game.FramesUntil(() => game.Tree(Dialog).Contains("UI_CDialog_TradeHouse_01"), 60), game.Tree("UICamera"));
             game.Click(Dialog + "/Mask");
             game.Click(Dialog + "/FF/DialogArea/Dialog/ChosenScroll/Cell(Clone)[0]/Button");

@@ -60,9 +60,11 @@ namespace Civilization.Tests.March
         internal static ServerViewObj ArmyAtHome(RunningGame game)
         {
             WorldSceneTests.ToWorld(game);
+            // Panels an earlier test left open over the map are backed out of, as a player does.
+            API.UIService.CloseAllNormalUI();
+            ArmiesHome(game);
             ServerRole role = Role(game);
             ServerArmies armies = game.Server.World.ArmiesOf(role);
-            Assert.True(game.FramesUntil(() => AllHome(game), 2400));
             ServerViewObj army = armies.Armies.Find(a => a.GetString("ChiefUID").Length > 0);
             if (army == null)
             {
@@ -192,6 +194,27 @@ namespace Civilization.Tests.March
                 game.Run("click " + Chooser + "/UI/BtnClose");
                 Assert.True(game.FramesUntil(() => AllHome(game), 2400));
             }
+        }
+
+        /// <summary>
+        /// Every army of the role home: one that an earlier test left out (on its way, on a tile,
+        /// at a trade house) is called home from the HUD's march strip, its cell's detail and the
+        /// detail's Return, and awaited with those on their way home.
+        /// </summary>
+        internal static void ArmiesHome(RunningGame game)
+        {
+            if (AllHome(game))
+                return;
+            WorldSceneTests.ToWorld(game);
+            game.FramesUntil(() => game.Server.World.BattlesComputing == 0, 600);
+            int cells = game.Tree(Strip).Split("\n  Cell(Clone)").Length - 1;
+            for (int i = 0; i < cells; i++)
+            {
+                game.Click(Strip + "/Cell(Clone)[" + i + "]/Button");
+                if (game.FramesUntil(() => game.Tree(MarchOrderTests.Detail).Contains("\"MainPanel_Return\""), 30))
+                    game.Click(MarchOrderTests.Detail + "/Cell(Clone)/BackButton");
+            }
+            Assert.True(game.FramesUntil(() => AllHome(game), 6000), game.Tree(Strip));
         }
 
         /// <summary>No march out, no battle fought, every army of the role at home.</summary>

@@ -23,11 +23,12 @@ namespace Civilization.Tests.Troops
         }
 
         /// <summary>
-        /// An army of the role with a chief: the first formed one, or one formed now by dragging a
+        /// An army of the role with a chief, home: the first formed one, or one formed now by dragging a
         /// free hero's card onto the create slot.
         /// </summary>
         internal static ServerViewObj FormedArmy(RunningGame game)
         {
+            March.MarchTests.ArmiesHome(game);
             ServerRole role = ArmyTests.Role(game);
             ServerArmies armies = game.Server.World.ArmiesOf(role);
             ServerViewObj army = armies.Armies.FirstOrDefault(a => a.GetString("ChiefUID").Length > 0);
