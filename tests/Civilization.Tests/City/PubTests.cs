@@ -44,8 +44,7 @@ namespace Civilization.Tests.City
                 shown.QueryData();
                 return shown.Data.Count > 0 && shown.Data[0].nIndex == pool.Rows[0].GetShort(0);
             }, 60));
-            game.Frames(5);
-            Assert.Equal(ServerWorld.PUB_POOL_SIZE, game.Tree(Pub + "UI/CardScroll").Split("Cell(Clone)").Length - 1);
+            Assert.True(game.FramesUntil(() => game.Tree(Pub + "UI/CardScroll").Split("Cell(Clone)").Length - 1 == ServerWorld.PUB_POOL_SIZE, 60), game.Tree(Pub + "UI/CardScroll"));
 
             // The first hero: its favour raised for copper, then it is recruited for silver.
             string hero = pool.Rows[0].GetString(1);

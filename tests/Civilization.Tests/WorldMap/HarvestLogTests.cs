@@ -30,7 +30,7 @@ namespace Civilization.Tests.WorldMap
             game.Click("UICamera/MainPanel(Clone)/MidTopPart/Statics/tile/btnClick");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("PlayerResInfoPanel(Clone)"), 100), game.Tree("UICamera"));
             game.Click(Panel + "/choosepart/resbtn");
-            game.Frames(5);
+            Assert.True(game.FramesUntil(() => game.Tree(Panel + "/resPart/Scroll").Contains("\"UIResType4\""), 60), game.Tree(Panel));
             string log = game.Tree(Panel + "/resPart/Scroll");
             for (int type = 1; type <= 4; type++)
                 Assert.Contains("\"UIResType" + type + "\"", log);
