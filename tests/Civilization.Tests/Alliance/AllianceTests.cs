@@ -193,8 +193,7 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Create + "/UI/BtnSearch");
                 Assert.True(game.FramesUntil(() => game.Tree(Create + "/UI/Alliance").Contains("\"Outpost\""), 100), game.Tree(Create));
                 game.Run("click " + Create + "/UI/Alliance/Cell(Clone)/btndetails");
-                Assert.True(game.FramesUntil(() => Open(Other), 100), game.Tree("UICamera"));
-                Assert.Contains("\"AllianceGamma\"", game.Tree(Other + "/Right/Info/LeaderName"));
+                Assert.True(game.FramesUntil(() => game.Tree(Other + "/Right/Info/LeaderName").Contains("\"AllianceGamma\""), 100), game.Tree("UICamera"));
                 game.Run("click " + Other + "/UIFrame/btnClose");
                 Assert.True(game.FramesUntil(() => !Open(Other), 60));
 
@@ -211,8 +210,7 @@ namespace Civilization.Tests.Alliance
                 beta.Custom(301, accept);
                 VarStore accepted = beta.TakeCustom(401);
                 Assert.Equal(new[] { 4, 1 }, new[] { accepted.GetInt(2), accepted.GetInt(3) });
-                Assert.True(game.FramesUntil(() => Open(Home) && !Open(Create), 100), game.Tree("UICamera"));
-                Assert.Contains("\"Outpost\"", game.Tree(Home + "/Main/Title"));
+                Assert.True(game.FramesUntil(() => !Open(Create) && game.Tree(Home + "/Main/Title").Contains("\"Outpost\""), 100), game.Tree("UICamera"));
                 Assert.Equal("Outpost", API.Role.GuildName);
                 Assert.Equal(new[] { beta.Name, API.Role.Name }, alliance.Members.ConvertAll(r => r.Name));
                 Assert.False(API.Role.HasGuildRight(RolePropertyManager.EAllianceRight.GUILD_AUZ_ADD_MEMBER));

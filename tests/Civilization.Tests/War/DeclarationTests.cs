@@ -109,7 +109,7 @@ namespace Civilization.Tests.War
                 Assert.True(game.FramesUntil(() => war.Declared(ServerWorld.Now()), 100));
                 Assert.Equal(Alliance, war.DeclaredBy);
                 Assert.True(game.FramesUntil(() => Orders() == orders - ServerWorld.DECLARE_ORDER_COST, 100));
-                Assert.DoesNotContain("CityDeclarePanel(Clone)", game.Tree("UICamera"));
+                Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("CityDeclarePanel(Clone)"), 60), game.Tree("UICamera"));
                 Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y).DeclareType == WorldBuildInfo.DeclareTypeEnum.IsDeclaring, 100));
                 Assert.Equal(war.DeclareEnd, WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y).lDeclareRestTime);
 

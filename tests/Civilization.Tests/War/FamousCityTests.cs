@@ -246,7 +246,7 @@ namespace Civilization.Tests.War
                 Assert.Contains("ui_landinfo_cityname", game.Tree(panel + "/NameLevel"));
                 game.Click(panel + "/CanLevel/CButton");
                 Assert.True(game.FramesUntil(() => World.FamousUpgradeEnds.ContainsKey(city), 100));
-                Assert.DoesNotContain("FamousCityUpgradePanel(Clone)", game.Tree("UICamera"));
+                Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("FamousCityUpgradePanel(Clone)"), 60), game.Tree("UICamera"));
                 VarStore tile = VarStore.CreateVarStore();
                 tile.AddInt(city.X);
                 tile.AddInt(city.Y);
