@@ -96,7 +96,7 @@ namespace Civilization.Tests.City
                 Assert.Equal(0, city.Areas[District]);
             }
             SendArmy(army);
-            Assert.Equal(ServerWorld.AREA_UNLOCKED, city.Areas[District]);
+            Assert.True(game.FramesUntil(() => city.Areas[District] == ServerWorld.AREA_UNLOCKED, 60));
             MainCityDataService data = API.DataService.Get<MainCityDataService>();
             Assert.True(game.FramesUntil(() => data.bUnLockArea(District) == Civilization.Logic.InnerCity.RegionState.UNLOCKED, 60));
         }

@@ -64,8 +64,8 @@ namespace Civilization.Tests.Shop
 
                 Claim(ServerWorld.SignInDays[0]);
                 Claim(ServerWorld.SignInDays[1]);
+                Assert.True(mGame.FramesUntil(() => Bag(role) == bag + 1, 60));
                 Assert.Equal(new[] { ServerWorld.SignInDays[0] }, role.SignedIn);
-                Assert.Equal(bag + 1, Bag(role));
                 Assert.Equal(GetAwardState.ACT_AWARD_STATE_CANNOT, ServerWorld.SignInState(role, ServerWorld.SignInDays[1]));
             }
             finally

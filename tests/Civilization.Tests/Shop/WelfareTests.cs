@@ -74,7 +74,7 @@ namespace Civilization.Tests.Shop
 
                 order.Paid = true;
                 ClaimFirstCharge();
-                Assert.True(role.FirstChargeClaimed);
+                Assert.True(mGame.FramesUntil(() => role.FirstChargeClaimed, 60));
             }
             finally
             {
