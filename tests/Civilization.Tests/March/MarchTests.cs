@@ -61,7 +61,11 @@ namespace Civilization.Tests.March
         {
             WorldSceneTests.ToWorld(game);
             // Panels an earlier test left open over the map are backed out of, as a player does.
-            API.UIService.CloseAllNormalUI();
+            for (int i = 0; i < 10 && LeftOpen(game); i++)
+            {
+                API.UIService.Back();
+                game.Frames(2);
+            }
             ArmiesHome(game);
             ServerRole role = Role(game);
             ServerArmies armies = game.Server.World.ArmiesOf(role);
@@ -194,6 +198,15 @@ namespace Civilization.Tests.March
                 game.Run("click " + Chooser + "/UI/BtnClose");
                 Assert.True(game.FramesUntil(() => AllHome(game), 2400));
             }
+        }
+
+        // The panels of a march and of a trade house, which open over the map.
+        private static readonly string[] MarchPanels = { "RedeployPanel", "ChooseArmyPanel", "ChooseArmySurePanel", "CDialogPanel", "BoursePanel", "BourseRepayPanel", "EquipLotteryPanel", "TradeExchangePanel" };
+
+        private static bool LeftOpen(RunningGame game)
+        {
+            string ui = game.Tree("UICamera");
+            return System.Array.Exists(MarchPanels, p => ui.Contains("\n  " + p + "(Clone)"));
         }
 
         /// <summary>
