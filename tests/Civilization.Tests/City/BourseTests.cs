@@ -245,9 +245,9 @@ namespace Civilization.Tests.City
             take.AddString("route-" + house[0] + "-" + House(1)[0]);
             take.AddString(uid);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE, take);
-            // The task's fleet is back before the client, at the next frame, reads the route's
-            // answer and sends the army on: its march then finds the task handed in and is refused,
-            // so the army waits at its house. Hence a wait that runs no frames.
+            // The task's fleet is back before the client, at its next frame, reads the route's
+            // answer and sends the army on: that march then finds the task back and is refused, so
+            // the army waits at its house. Hence a wait that runs no frames.
             Assert.True(SpinWait.SpinUntil(() => tasks.Rows.Count == 1, 5000));
             game.Server.World.TradeTaskBack(role, uid);
             SearborneTradeDataService trade = API.DataService.Get<SearborneTradeDataService>();

@@ -23,8 +23,8 @@ namespace Civilization.Tests.Troops
         }
 
         /// <summary>
-        /// An army of the role with a chief, home: the first formed one, or one formed now by dragging a
-        /// free hero's card onto the create slot.
+        /// An army of the role with a chief, the role's armies home: the first formed one, or one
+        /// formed now by dragging a free hero's card onto the create slot.
         /// </summary>
         internal static ServerViewObj FormedArmy(RunningGame game)
         {
