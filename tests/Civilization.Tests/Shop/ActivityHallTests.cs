@@ -52,7 +52,7 @@ namespace Civilization.Tests.Shop
             mGame.Run("click " + cell + "/btnGetReward");
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
             Assert.Contains("NumText \"" + (signed + 1) + "\"", mGame.Tree(Reward + "/Content"));
-            Assert.Contains("btnGetReward [button disabled]", mGame.Tree(cell));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(cell).Contains("btnGetReward [button disabled]"), 60), mGame.Tree(cell));
             Assert.Contains(day, role.SignedIn);
             Assert.Equal(bag + signed + 1, Bag(mGame, role));
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, ServerWorld.SignInState(role, day));

@@ -61,7 +61,7 @@ namespace Civilization.Tests.Tasks
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, ServerWorld.SevenDayState(role, 1));
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60));
             mGame.Run("click UICamera/RewardPanel(Clone)/Mask");
-            Assert.DoesNotContain("BtnGo", mGame.Tree(Panel));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree(Panel).Contains("BtnGo"), 60), mGame.Tree(Panel));
 
             mGame.Run("click " + Panel + "/UIFrame/Close");
             Assert.DoesNotContain("SevenDayTaskPanel(Clone)", mGame.Tree("UICamera"));

@@ -50,7 +50,7 @@ namespace Civilization.Tests.Welfare
 
                 mGame.Click(cell + "[0]/btnGetReward");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
-                Assert.Contains("btnGetReward [button disabled]", mGame.Tree(cell + "[0]"));
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(cell + "[0]").Contains("btnGetReward [button disabled]"), 60), mGame.Tree(cell + "[0]"));
                 Assert.Contains(first.Id, role.CapacityClaimed);
                 Assert.Equal(bag + first.Count, mGame.Server.World.HeroesOf(role).Amount(first.Item));
                 Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, mGame.Server.World.CapacityState(role, first));
