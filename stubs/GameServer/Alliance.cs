@@ -302,10 +302,12 @@ namespace GameServerStandIn
             SetRoleProp(role, "JoinGuildDate", VAR_TYPE.VAR_TYPE_INT64, Now());
             UpdatePositionProps(role, alliance);
             SetRoleProp(role, "GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, alliance.Name);
+            SendMemberPasses(role, GUILD_ADD_PASS, alliance.Name);
         }
 
         private void LeaveAlliance(ServerRole role)
         {
+            SendMemberPasses(role, GUILD_DEL_PASS, PropString(role, "GuildName"));
             SetRoleProp(role, "GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
             SetRoleProp(role, "GuildShort", VAR_TYPE.VAR_TYPE_WIDESTR, string.Empty);
             SetRoleProp(role, "GuildPosition", VAR_TYPE.VAR_TYPE_INT, 0);

@@ -68,6 +68,7 @@ namespace GameServerStandIn
         {
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_STRATAGEM] = OnStratagem;
             ServeFamousCityUpgrade();
+            ServeFamousCityPasses();
             Action<GameSession, VarStore> alliance = mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD];
             mCustoms[ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD] = (session, args) =>
             {
@@ -95,12 +96,14 @@ namespace GameServerStandIn
         {
             lock (mLock)
             {
+                string before = city.Holder;
                 city.Holder = alliance ?? string.Empty;
                 city.Stratagems.Clear();
                 CityWarState war = CityWar(city.X, city.Y);
                 war.DeclareEnd = 0;
                 war.DeclaredBy = string.Empty;
                 SendCityToAll(city.X, city.Y);
+                PassesChanged(city, before);
             }
         }
 

@@ -98,7 +98,7 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>The city left to none, the role out of its alliance and the map back over its own city.</summary>
-        private void Dismiss(ServerWorld.FamousCity city)
+        internal void Dismiss(ServerWorld.FamousCity city)
         {
             World.HoldFamousCity(city, string.Empty);
             if (API.UIService.StateRunning<RedeployPanelService>())
@@ -148,38 +148,48 @@ namespace Civilization.Tests.War
             }
         }
 
-        [Fact]
-        public void AnAllianceTakesAFamousCityByMarchAndSetsItsDefenceStratagem()
+        /// <summary>
+        /// The role's alliance, a kingdom, takes the city held by none with the role's army sent
+        /// from its tile menu; the army is brought home.
+        /// </summary>
+        internal ServerWorld.FamousCity TakenByMarch()
         {
             March.MarchTests.ArmyAtHome(game);
             ServerWorld.FamousCity city = Kingdom(null, string.Empty);
+            if (World.TrendEra == 0)
+                World.AdvanceEra();
+            Assert.True(game.FramesUntil(() => !API.DataService.Get<WorldTrendDataService>().InPeaceWorld(), 100));
+            World.CityWar(city.X, city.Y).Durability = 1;
+            WarMenu.Open(game, city.X, city.Y);
+            WarMenu.Press(game, "RedeployButton10");
+            Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+            // The city has no NPC defenders here (city_npc_random ships with no rows).
+            Assert.DoesNotContain("city_npc_randomHas Exist", game.Log);
+            game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+            Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+            game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+            // The march is a tile a second on its way; once the city is taken, the army is
+            // brought home at once.
+            System.DateTime end = System.DateTime.UtcNow.AddSeconds(90);
+            while (city.Holder != Alliance && System.DateTime.UtcNow < end)
+                game.Frames(10);
+            Assert.Equal(Alliance, city.Holder);
+            Assert.Equal(ServerWorld.CITY_DURABILITY, World.CityWar(city.X, city.Y).Durability);
+            VarStore home = VarStore.CreateVarStore();
+            home.AddInt(WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW);
+            home.AddString(World.Marches[0].Uid);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y).AllianceName == Alliance && World.Marches.Count == 0, 300));
+            return city;
+        }
+
+        [Fact]
+        public void AnAllianceTakesAFamousCityByMarchAndSetsItsDefenceStratagem()
+        {
+            ServerWorld.FamousCity city = World.FamousCities[0];
             try
             {
-                if (World.TrendEra == 0)
-                    World.AdvanceEra();
-                Assert.True(game.FramesUntil(() => !API.DataService.Get<WorldTrendDataService>().InPeaceWorld(), 100));
-                World.CityWar(city.X, city.Y).Durability = 1;
-                WarMenu.Open(game, city.X, city.Y);
-                WarMenu.Press(game, "RedeployButton10");
-                Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
-                // The city has no NPC defenders here (city_npc_random ships with no rows).
-                Assert.DoesNotContain("city_npc_randomHas Exist", game.Log);
-                game.Click(March.MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
-                Assert.True(game.FramesUntil(() => game.Tree(March.MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
-                game.Click(March.MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
-                // The march is a tile a second on its way; once the city is taken, the army is
-                // brought home at once.
-                System.DateTime end = System.DateTime.UtcNow.AddSeconds(90);
-                while (city.Holder != Alliance && System.DateTime.UtcNow < end)
-                    game.Frames(10);
-                Assert.Equal(Alliance, city.Holder);
-                Assert.Equal(ServerWorld.CITY_DURABILITY, World.CityWar(city.X, city.Y).Durability);
-                VarStore home = VarStore.CreateVarStore();
-                home.AddInt(WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW);
-                home.AddString(World.Marches[0].Uid);
-                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
-                Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y).AllianceName == Alliance && World.Marches.Count == 0, 300));
-
+                city = TakenByMarch();
                 WarMenu.Open(game, city.X, city.Y);
                 WarMenu.Press(game, "RedeployButton36");
                 Assert.True(game.FramesUntil(() => game.Tree(Stratagems).Contains("Stratagem_3"), 60), game.Tree("UICamera"));

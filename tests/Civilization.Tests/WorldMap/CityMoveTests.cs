@@ -223,30 +223,44 @@ namespace Civilization.Tests.WorldMap
         }
 
         /// <summary>
-        /// The move of the main city onto the province's last town, confirmed in the move's dialog
-        /// (which the town's tile menu does not offer here: the region service passes no province,
-        /// WorldRegionService.CanPassInTheArea): the main city stands on the town's tile, the
+        /// A town's tile menu offers the move of the main city only in a province the role's
+        /// alliance holds passage through: with the famous city beside the province taken by the
+        /// alliance's march, the move, confirmed, takes the main city onto the town's tile, the
         /// town leaves the map, and the move is counted.
         /// </summary>
         [Fact]
-        public void AConfirmedMoveTakesTheMainCityOntoATownsTile()
+        public void WhereTheAllianceHoldsTheFamousCityATownsMenuMovesTheMainCityThere()
         {
             WorldSceneTests.ToWorld(game);
             ServerWorld.WorldCity city = MainCity();
             IntVector2 town = Town(game, ServerWorld.TOWN_OFFSETS.Length - 1);
             Assert.NotNull(game.Server.World.FindTown(town.x, town.y));
+            OpenMenu(game, town);
+            Assert.Null(WarMenu.Button("RedeployButton17"));
             int moves = API.Role.MigrateCount;
 
-            MoveTo(town.x, town.y);
-            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == town, 100), API.Role.MainCityPos.ToString());
-            Assert.Equal(new[] { town.x, town.y }, new[] { MainCity().X, MainCity().Y });
-            Assert.Equal(city.Uid, MainCity().Uid);
-            Assert.Null(game.Server.World.FindTown(town.x, town.y));
-            Assert.True(game.FramesUntil(() => API.Role.MigrateCount == moves + 1, 50));
-
-            // The main city goes back to the tile the other tests find it on.
-            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, city.X, city.Y);
-            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(city.X, city.Y), 100));
+            FamousCityTests famous = new FamousCityTests(game);
+            ServerWorld.FamousCity famousCity = game.Server.World.FamousCities[0];
+            try
+            {
+                famousCity = famous.TakenByMarch();
+                OpenMenu(game, town);
+                WarMenu.Press(game, "RedeployButton17");
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
+                game.Click(Tips + "Sure");
+                Assert.True(game.FramesUntil(() => API.Role.MainCityPos == town, 100), API.Role.MainCityPos.ToString());
+                Assert.Equal(new[] { town.x, town.y }, new[] { MainCity().X, MainCity().Y });
+                Assert.Equal(city.Uid, MainCity().Uid);
+                Assert.Null(game.Server.World.FindTown(town.x, town.y));
+                Assert.True(game.FramesUntil(() => API.Role.MigrateCount == moves + 1, 50));
+            }
+            finally
+            {
+                // The main city goes back to the tile the other tests find it on.
+                Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, city.X, city.Y);
+                Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(city.X, city.Y), 100));
+                famous.Dismiss(famousCity);
+            }
         }
 
         /// <summary>
