@@ -74,7 +74,7 @@ namespace Civilization.Tests.WorldMap
             return game.Server.World.WorldCities().Find(c => c.X == town.x && c.Y == town.y);
         }
 
-        /// <summary>The first of the towns to be taken (all but the last, where the main city moves) that still stands.</summary>
+        /// <summary>The first of the province's towns that still stands.</summary>
         private static IntVector2 StandingTown(RunningGame game)
         {
             for (int i = 0; ; i++)
@@ -224,23 +224,27 @@ namespace Civilization.Tests.WorldMap
 
         /// <summary>
         /// A town's tile menu offers the move of the main city only in a province the role's
-        /// alliance holds passage through: with the famous city beside the province taken by the
-        /// alliance's march, the move, confirmed, takes the main city onto the town's tile, the
-        /// town leaves the map, and the move is counted.
+        /// alliance holds passage through: with the famous city between the role's province and
+        /// the next taken by the alliance's march, the move, confirmed, takes the main city onto
+        /// the next province's town, the town leaves the map, and the move is counted.
         /// </summary>
         [Fact]
         public void WhereTheAllianceHoldsTheFamousCityATownsMenuMovesTheMainCityThere()
         {
             WorldSceneTests.ToWorld(game);
             ServerWorld.WorldCity city = MainCity();
-            IntVector2 town = Town(game, ServerWorld.TOWN_OFFSETS.Length - 1);
+            // The famous city's other province, where no other role's city stands: the client
+            // takes an area another role holds a city in for enemy land, which the pass keeps closed.
+            ServerWorld.FamousCity famousCity = game.Server.World.FamousCities[0];
+            ServerProvince province = game.Server.World.FindProvince(System.Array.Find(famousCity.Neighbours, p => p != city.Owner.Province.Id));
+            int[] offset = ServerWorld.TOWN_OFFSETS[ServerWorld.TOWN_OFFSETS.Length - 1];
+            IntVector2 town = new IntVector2(province.CenterX + offset[0], province.CenterY + offset[1]);
             Assert.NotNull(game.Server.World.FindTown(town.x, town.y));
             OpenMenu(game, town);
             Assert.Null(WarMenu.Button("RedeployButton17"));
             int moves = API.Role.MigrateCount;
 
             FamousCityTests famous = new FamousCityTests(game);
-            ServerWorld.FamousCity famousCity = game.Server.World.FamousCities[0];
             try
             {
                 famousCity = famous.TakenByMarch();
