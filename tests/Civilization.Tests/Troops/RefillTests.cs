@@ -57,7 +57,7 @@ namespace Civilization.Tests.Troops
             string[] rows = game.Tree(ArmyTests.ArmyPanel + "/LoopVerticalScrollRect").Split("\n  Cell(Clone)");
             int row = System.Array.FindIndex(rows, r => r.Contains("\"HeroSuit_" + chief.GetInt("CharacterSuitID") + "\"")) - 1;
             game.Click(ArmyTests.ArmyPanel + "/LoopVerticalScrollRect/Cell(Clone)[" + row + "]/BaseHero/Hero/Component/imgFrame");
-            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains("Conscription [button]"), 100));
+            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains("BtnDissolve [button]"), 100));
         }
 
         /// <summary>
@@ -76,6 +76,8 @@ namespace Civilization.Tests.Troops
                 other.SetProp("SoldierCount", Civilization.Core.Var.VAR_TYPE.VAR_TYPE_INT, other.GetInt("SoldierCountMax"));
             game.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)] = reserves;
             OpenArmy(game, chief);
+            // Conscription opens to an army short of its troops.
+            Assert.True(game.FramesUntil(() => game.Tree(ArmyTests.Formation).Contains("Conscription [button]"), 100));
             game.Click(ArmyTests.Formation + "/UI/ShowPanel/Conscription");
             Assert.True(game.FramesUntil(() => game.Tree(Refill).Contains("txtTroops \"0(+"), 100));
             return chief;

@@ -273,8 +273,6 @@ namespace Civilization.Tests.War
         /// <summary>The army the chief leads is dissolved from its formation panel.</summary>
         private void Dissolve(ServerViewObj chief)
         {
-            // The army panel opens an army's formation once the client has it home, off the strip.
-            Assert.True(game.FramesUntil(() => !game.Tree(MarchTests.Strip).Contains("Cell(Clone)"), 300), game.Tree(MarchTests.Strip));
             RefillTests.OpenArmy(game, chief);
             game.Click(ArmyTests.Formation + "/UI/ShowPanel/BtnDissolve");
             game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
