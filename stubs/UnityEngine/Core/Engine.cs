@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static int s_Suspend;
         internal static int frameCount;
+        static readonly System.Diagnostics.Stopwatch s_FrameClock = System.Diagnostics.Stopwatch.StartNew();
 
         sealed class InvokeEntry { public MonoBehaviour mb; public string name; public float time; public float rate; }
 
@@ -27,6 +28,11 @@ namespace UnityEngine
         /// <summary>Runs one frame of dt seconds: Start, FixedUpdate, Update, Invoke, coroutines, animation events, LateUpdate, OnGUI, end of frame, Destroy.</summary>
         internal static void Tick(float dt)
         {
+            // While a web request is out, a frame lasts its dt of real time as in Unity, so that the
+            // seconds a request is given (counted in realtimeSinceStartup) are not outrun by fast frames.
+            while (Networking.UnityWebRequest.s_InFlight > 0 && s_FrameClock.Elapsed.TotalSeconds < dt)
+                System.Threading.Thread.Sleep(1);
+            s_FrameClock.Restart();
             frameCount++;
             Time.Advance(dt);
             Canvas.DriveRoots();

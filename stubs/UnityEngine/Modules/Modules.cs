@@ -124,6 +124,7 @@ namespace UnityEngine.Networking
         readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
         volatile bool m_Done;
+        internal static int s_InFlight;
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
@@ -164,6 +165,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            System.Threading.Interlocked.Increment(ref s_InFlight);
             Task.Run(SendAsync);
             Engine.AddAsync(op);
             return op;
@@ -207,6 +209,10 @@ namespace UnityEngine.Networking
             {
                 isNetworkError = true;
                 error = e is TaskCanceledException ? "Request timeout" : e.GetBaseException().Message;
+            }
+            finally
+            {
+                System.Threading.Interlocked.Decrement(ref s_InFlight);
             }
             m_Done = true;
         }

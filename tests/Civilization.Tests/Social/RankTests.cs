@@ -35,7 +35,8 @@ namespace Civilization.Tests.Social
             Assert.True(game.FramesUntil(() =>
             {
                 list = game.Tree("UICamera/RankPanel(Clone)/UI/Personal/PersonalScrollNobility");
-                return list.Contains("name \"" + API.Role.Name + "\"");
+                // The player's own place comes in its own reply.
+                return list.Contains("name \"" + API.Role.Name + "\"") && !game.Tree("UICamera/RankPanel(Clone)/UI/Personal/MyInfo").Contains("RankID \"\"");
             }, 1000));
             // Best first: the other role, then the player, who also reads the place on the panel.
             Assert.True(list.IndexOf("name \"RankBeta\"") < list.IndexOf("name \"" + API.Role.Name + "\""));
