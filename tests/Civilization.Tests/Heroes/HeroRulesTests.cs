@@ -139,9 +139,9 @@ namespace Civilization.Tests.Heroes
             Assert.Equal(ServerWorld.HERO_LEVEL_CAP, hero.GetInt("Level"));
 
             Cultivate(15, uid, 0, string.Empty, 0);
-            Assert.True(mGame.FramesUntil(() => hero.GetInt("BreachLevel") == 10, 60));
+            // The server raises the cap, then the level, on its own thread: both are waited for.
+            Assert.True(mGame.FramesUntil(() => hero.GetInt("BreachLevel") == 10 && hero.GetInt("Level") == ServerWorld.HERO_LEVEL_CAP + 1, 60));
             Assert.Equal(items - 1, held.Amount("GradeBreakthrough1001"));
-            Assert.Equal(ServerWorld.HERO_LEVEL_CAP + 1, hero.GetInt("Level"));
             Assert.Equal(0, hero.GetInt64("Exp"));
             Refused(state, () => Cultivate(15, uid, 0, string.Empty, 0));
         }
