@@ -96,10 +96,15 @@ namespace Civilization.Tests.Support
             }
         }
 
-        /// <summary>Runs frames until the condition holds, at most maxFrames of them.</summary>
+        /// <summary>
+        /// Runs frames until the condition holds, at most maxFrames of them, or more while fewer
+        /// real seconds than the frames' own (1/30 s each) have gone: the server's threads answer
+        /// in real time, later on a loaded machine.
+        /// </summary>
         public bool FramesUntil(Func<bool> condition, int maxFrames = 300)
         {
-            for (int i = 0; i < maxFrames; i++)
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < maxFrames || clock.Elapsed.TotalSeconds < maxFrames / 30.0; i++)
             {
                 if (condition())
                     return true;
