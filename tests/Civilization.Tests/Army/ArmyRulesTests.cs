@@ -76,7 +76,7 @@ namespace Civilization.Tests.Army
             if (other != null)
             {
                 Send(FormationPanel.ADD_GENERAL, other.GetString("UniqueID"), leader.GetString("UniqueID"), city);
-                mGame.Frames(30);
+                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_HERO_IN_ARMY), 60), mGame.Tree("UICamera"));
                 Assert.Equal(string.Empty, other.GetString("ChiefUID"));
                 Assert.Equal(armyUid, leader.GetString("ArmyUID"));
             }

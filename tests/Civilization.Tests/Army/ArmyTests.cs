@@ -72,6 +72,7 @@ namespace Civilization.Tests.Army
             ServerViewObj hero = mGame.Server.World.HeroesOf(role).Heroes.First(h => h.GetString("ArmyUID").Length == 0);
             int formed = armies.Formed;
             Assert.True(formed < ServerWorld.ARMY_LIMIT);
+            Assert.True(mGame.FramesUntil(() => API.DataService.Get<ArmyInfoService>().GetHasGeneralCount() == formed, 60));
 
             OpenArmyPanel(mGame);
             Assert.Contains("NumText \"" + formed + "/" + ServerWorld.ARMY_LIMIT + "\"", mGame.Tree(ArmyPanel + "/TopInfo/Army"));

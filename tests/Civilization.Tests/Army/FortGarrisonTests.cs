@@ -35,33 +35,39 @@ namespace Civilization.Tests.Army
             ServerRole role = MarchTests.Role(game);
             ServerWorld world = game.Server.World;
             AllianceHomeTests.FoundWith(game, "Garrison", null);
-            IntVector2 tile = AllianceBuildTests.FortAt(game, 6);
+            try
+            {
+                IntVector2 tile = AllianceBuildTests.FortAt(game, 6);
 
-            // The fort's garrison button, the army's cell in the chooser and the march button.
-            AllianceBuildTests.MenuButton(game, tile, 3);
-            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
-            game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
-            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
-            game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
-            Assert.True(game.FramesUntil(() => world.StandingArmies(role).Contains(army.GetString("UniqueID")), 2400), game.Log);
-            Assert.Single(world.Garrison(world.AllianceBuildAt(tile.x, tile.y)));
+                // The fort's garrison button, the army's cell in the chooser and the march button.
+                AllianceBuildTests.MenuButton(game, tile, 3);
+                Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
+                Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Sure).Contains("BtnSureChuZheng"), 100), game.Tree("UICamera"));
+                game.Click(MarchTests.Sure + "/UI/SurePanel/BtnSureChuZheng");
+                Assert.True(game.FramesUntil(() => world.StandingArmies(role).Contains(army.GetString("UniqueID")), 2400), game.Log);
+                Assert.Single(world.Garrison(world.AllianceBuildAt(tile.x, tile.y)));
 
-            // The fort's details list the army; its cell opens the army's formation in the fort.
-            AllianceBuildTests.MenuButton(game, tile, 18);
-            Assert.True(game.FramesUntil(() => game.Tree(Fort + "/Army").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
-            Assert.Contains("\"AllianceBuildPanel9\"", game.Tree(Fort + "/Army/imgTip"));
-            game.Click(Fort + "/Army/LoopVerticalScrollRect/Cell(Clone)/BaseHero/Hero/Component/imgFrame");
-            Assert.True(game.FramesUntil(() => AllianceHomeTests.Open("UICamera/FortFormationPanel(Clone)"), 100), game.Tree("UICamera"));
-            API.UIService.CloseAllNormalUI();
+                // The fort's details list the army; its cell opens the army's formation in the fort.
+                AllianceBuildTests.MenuButton(game, tile, 18);
+                Assert.True(game.FramesUntil(() => game.Tree(Fort + "/Army").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                Assert.Contains("\"AllianceBuildPanel9\"", game.Tree(Fort + "/Army/imgTip"));
+                game.Click(Fort + "/Army/LoopVerticalScrollRect/Cell(Clone)/BaseHero/Hero/Component/imgFrame");
+                Assert.True(game.FramesUntil(() => AllianceHomeTests.Open("UICamera/FortFormationPanel(Clone)"), 100), game.Tree("UICamera"));
+                API.UIService.CloseAllNormalUI();
 
-            // Called home from the march strip's detail.
-            Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Strip).Contains("Cell(Clone)"), 100), game.Tree(MarchTests.Strip));
-            game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
-            Assert.True(game.FramesUntil(() => game.Tree(MarchOrderTests.Detail).Contains("\"MainPanel_Return\""), 60), game.Tree(MarchOrderTests.Detail));
-            game.Click(MarchOrderTests.Detail + "/Cell(Clone)/BackButton");
-            Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
-            Assert.Empty(world.Garrison(world.AllianceBuildAt(tile.x, tile.y)));
-            AllianceHomeTests.Dismiss(game);
+                // Called home from the march strip's detail.
+                Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Strip).Contains("Cell(Clone)"), 100), game.Tree(MarchTests.Strip));
+                game.Click(MarchTests.Strip + "/Cell(Clone)/Button");
+                Assert.True(game.FramesUntil(() => game.Tree(MarchOrderTests.Detail).Contains("\"MainPanel_Return\""), 60), game.Tree(MarchOrderTests.Detail));
+                game.Click(MarchOrderTests.Detail + "/Cell(Clone)/BackButton");
+                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400));
+                Assert.Empty(world.Garrison(world.AllianceBuildAt(tile.x, tile.y)));
+            }
+            finally
+            {
+                AllianceHomeTests.Dismiss(game);
+            }
             Disband(game, army);
         }
 

@@ -107,6 +107,7 @@ namespace Civilization.Tests.War
         {
             WarMenu.MainCity(game);
             game.Server.World.NewTreasureDay(Role);
+            Assert.True(game.FramesUntil(() => API.Role.PlayerResCount == 0, 100));
             VarStore free = VarStore.CreateVarStore();
             free.AddInt(1);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER_RES, free);

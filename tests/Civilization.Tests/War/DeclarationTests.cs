@@ -106,8 +106,7 @@ namespace Civilization.Tests.War
                 Assert.Contains("sure [button]", game.Tree(Panel));
                 game.Click(Panel + "/sure");
 
-                Assert.True(game.FramesUntil(() => war.Declared(ServerWorld.Now()), 100));
-                Assert.Equal(Alliance, war.DeclaredBy);
+                Assert.True(game.FramesUntil(() => war.Declared(ServerWorld.Now()) && war.DeclaredBy == Alliance, 100));
                 Assert.True(game.FramesUntil(() => Orders() == orders - ServerWorld.DECLARE_ORDER_COST, 100));
                 Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("CityDeclarePanel(Clone)"), 60), game.Tree("UICamera"));
                 Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)city.X, (ushort)city.Y).DeclareType == WorldBuildInfo.DeclareTypeEnum.IsDeclaring, 100));

@@ -129,7 +129,7 @@ namespace Civilization.Tests.War
             game.Frames(20);
             Assert.Equal(end, war.ShieldEnd);
             MapRequest(WorldSceneService.CS_SUB_MSG_CANCEL_INIT_AVOID_WAR, city.X, city.Y);
-            Assert.True(game.FramesUntil(() => !war.Shielded(ServerWorld.Now()), 50));
+            Assert.True(game.FramesUntil(() => !war.Shielded(ServerWorld.Now()) && Build(city).AvoidState == WorldBuildInfo.AvoidWarState.AVOID_WAR_NULL, 50));
         }
 
         private static void MapRequest(int sub, int x, int y)

@@ -71,7 +71,7 @@ namespace Civilization.Tests.War
                 Assert.True(game.FramesUntil(() => game.Tree(CareerTests.Learn + "Top/ProfessionScroll").Contains("AJT_EXPLORER_Desc"), 60), game.Tree("UICamera"));
                 game.Click(CareerTests.Learn + "Top/ProfessionScroll/Cell(Clone)[2]/btn");
                 game.Click(CareerTests.Learn + "Bottom/LearnBtn");
-                Assert.True(game.FramesUntil(() => heroes.Exists(explorer), 60), game.Tree("UICamera"));
+                Assert.True(game.FramesUntil(() => heroes.Exists(explorer) && API.DataService.Get<GeneralInfoService>().GetGenerals.Exists(g => g.strUID == heroes.Find(explorer).GetString("UniqueID") && g.AssistJob == HeroAssistDef.AssistJobType.AJT_EXPLORER), 60), game.Tree("UICamera"));
                 // The card's career shows the explorer's skill.
                 game.Click("UICamera/NewHeroCardInfoPanel(Clone)/FF/Controls1/Choice/SubBtns/AJJob");
                 Assert.True(game.FramesUntil(() => game.Tree("UICamera/AssistInfoPanel(Clone)/Area/G/Mid/SkillScroll").Contains("AJSkill_Name_101"), 60), game.Tree("UICamera"));

@@ -48,7 +48,7 @@ namespace Civilization.Tests.War
             Assert.DoesNotContain(treasure, game.Server.World.Treasures);
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 100), game.Tree("UICamera"));
             Assert.Contains("Text \"UI_BigTreasure_01\"", game.Tree(Reward));
-            Assert.Equal(CityType.CONF_CITY_TYPE_BLOCK, WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)treasure.X, (ushort)treasure.Y).CityType);
+            Assert.True(game.FramesUntil(() => WorldMapManager.Instance.WorldTile.GetTileInfo((ushort)treasure.X, (ushort)treasure.Y).CityType == CityType.CONF_CITY_TYPE_BLOCK, 60));
             Assert.False(game.Server.World.DigTreasure(role, treasure.X, treasure.Y));
             game.Click(Reward + "/UI/BtnSure");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("WorldTreasureRewardPanel(Clone)"), 60), game.Tree("UICamera"));

@@ -46,45 +46,51 @@ namespace Civilization.Tests.War
             ServerViewObj army = MarchTests.ArmyAtHome(game);
             ServerWorld world = game.Server.World;
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Wardens", null);
-            alliance.Orders = 3;
-            Level(game, 20);
-            IntVector2 tile = AllianceBuildTests.FortAt(game, 12);
-            ServerWarEffects effects = world.WarEffectsOf(world.AllianceBuildAt(tile.x, tile.y));
+            try
+            {
+                alliance.Orders = 3;
+                Level(game, 20);
+                IntVector2 tile = AllianceBuildTests.FortAt(game, 12);
+                ServerWarEffects effects = world.WarEffectsOf(world.AllianceBuildAt(tile.x, tile.y));
 
-            // An effect above the fort's level, whose button the list greys out, is refused.
-            VarStore above = VarStore.CreateVarStore();
-            above.AddInt(0);
-            above.AddInt(2);
-            above.AddInt(tile.x);
-            above.AddInt(tile.y);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_FORT_EFFECT, above);
-            game.Frames(20);
-            Assert.Equal(0, effects.FortEffect);
-            Assert.Equal(3, alliance.Orders);
+                // An effect above the fort's level, whose button the list greys out, is refused.
+                VarStore above = VarStore.CreateVarStore();
+                above.AddInt(0);
+                above.AddInt(2);
+                above.AddInt(tile.x);
+                above.AddInt(tile.y);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_FORT_EFFECT, above);
+                Assert.True(game.FramesUntil(() => game.Log.Contains("war effect 2 refused at " + tile.x + "," + tile.y), 60), game.Log);
+                Assert.Equal(0, effects.FortEffect);
+                Assert.Equal(3, alliance.Orders);
 
-            AllianceBuildTests.MenuButton(game, tile, 45);
-            Assert.True(game.FramesUntil(() => game.Tree(FortSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
-            game.Click(FortSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
-            Assert.True(game.FramesUntil(() => effects.FortEffect == 1, 100));
-            Assert.Equal(2, alliance.Orders);
-            Assert.False(AllianceHomeTests.Open(FortSel));
+                AllianceBuildTests.MenuButton(game, tile, 45);
+                Assert.True(game.FramesUntil(() => game.Tree(FortSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
+                game.Click(FortSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
+                Assert.True(game.FramesUntil(() => effects.FortEffect == 1, 100));
+                Assert.Equal(2, alliance.Orders);
+                Assert.False(AllianceHomeTests.Open(FortSel));
 
-            AllianceBuildTests.MenuButton(game, tile, 46);
-            Assert.True(game.FramesUntil(() => game.Tree(WarnSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
-            game.Click(WarnSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
-            Assert.True(game.FramesUntil(() => effects.WarnEffect == 1, 100));
-            Assert.Equal(1, alliance.Orders);
+                AllianceBuildTests.MenuButton(game, tile, 46);
+                Assert.True(game.FramesUntil(() => game.Tree(WarnSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
+                game.Click(WarnSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
+                Assert.True(game.FramesUntil(() => effects.WarnEffect == 1, 100));
+                Assert.Equal(1, alliance.Orders);
 
-            AllianceBuildTests.MenuButton(game, tile, 43);
-            Assert.True(game.FramesUntil(() => game.Tree(Conscript).Contains("sure [button]"), 100), game.Tree("UICamera"));
-            game.Click(Conscript + "/sure");
-            Assert.True(game.FramesUntil(() => world.Garrison(world.AllianceBuildAt(tile.x, tile.y)).Count == 1, 2400), game.Log);
-            Assert.Equal(0, alliance.Orders);
-            Assert.False(AllianceHomeTests.Open(Conscript));
+                AllianceBuildTests.MenuButton(game, tile, 43);
+                Assert.True(game.FramesUntil(() => game.Tree(Conscript).Contains("sure [button]"), 100), game.Tree("UICamera"));
+                game.Click(Conscript + "/sure");
+                Assert.True(game.FramesUntil(() => world.Garrison(world.AllianceBuildAt(tile.x, tile.y)).Count == 1, 2400), game.Log);
+                Assert.Equal(0, alliance.Orders);
+                Assert.False(AllianceHomeTests.Open(Conscript));
 
-            Level(game, 1);
-            Home(game, army);
-            AllianceHomeTests.Dismiss(game);
+                Level(game, 1);
+                Home(game, army);
+            }
+            finally
+            {
+                AllianceHomeTests.Dismiss(game);
+            }
         }
 
         /// <summary>
@@ -97,36 +103,42 @@ namespace Civilization.Tests.War
             ServerViewObj army = MarchTests.ArmyAtHome(game);
             ServerWorld world = game.Server.World;
             ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Vanguard", null);
-            alliance.Orders = 2;
-            Level(game, 20);
-            IntVector2 tile = AllianceBuildTests.FortAt(game, 6);
-            world.AllianceBuildAt(tile.x, tile.y).Level = 2;
-            VarStore conscript = VarStore.CreateVarStore();
-            conscript.AddInt(4);
-            conscript.AddInt(tile.x);
-            conscript.AddInt(tile.y);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, conscript);
-            Assert.True(game.FramesUntil(() => world.Garrison(world.AllianceBuildAt(tile.x, tile.y)).Count == 1, 2400), game.Log);
-            using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
+            try
             {
-                ServerWorld.WorldCity city = MarchTests.RivalCity(game, rival);
-                WarMenu.Open(game, city.X, city.Y);
-                WarMenu.Press(game, "RedeployButton41");
-                Assert.True(game.FramesUntil(() => game.Tree(Forts).Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
-                game.Click(Forts + "/UI/FortScroll/Cell(Clone)/BaseFort/Fort/Component/imgFrame");
-                Assert.True(game.FramesUntil(() => game.Tree(FortSure).Contains("BtnSureChuZheng [button]"), 100), game.Tree("UICamera"));
-                game.Click(FortSure + "/UI/SurePanel/BtnSureChuZheng");
-                Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);
-                ServerMarch march = world.Marches.Find(m => m.Army == army);
-                Assert.Equal(new[] { tile.x, tile.y }, march.From);
-                Assert.Equal(new[] { city.X, city.Y }, march.To);
-                Assert.Equal(0, alliance.Orders);
-                Assert.False(AllianceHomeTests.Open(Forts) || AllianceHomeTests.Open(FortSure));
-                Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400), game.Log);
+                alliance.Orders = 2;
+                Level(game, 20);
+                IntVector2 tile = AllianceBuildTests.FortAt(game, 6);
+                world.AllianceBuildAt(tile.x, tile.y).Level = 2;
+                VarStore conscript = VarStore.CreateVarStore();
+                conscript.AddInt(4);
+                conscript.AddInt(tile.x);
+                conscript.AddInt(tile.y);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, conscript);
+                Assert.True(game.FramesUntil(() => world.Garrison(world.AllianceBuildAt(tile.x, tile.y)).Count == 1, 2400), game.Log);
+                using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
+                {
+                    ServerWorld.WorldCity city = MarchTests.RivalCity(game, rival);
+                    WarMenu.Open(game, city.X, city.Y);
+                    WarMenu.Press(game, "RedeployButton41");
+                    Assert.True(game.FramesUntil(() => game.Tree(Forts).Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                    game.Click(Forts + "/UI/FortScroll/Cell(Clone)/BaseFort/Fort/Component/imgFrame");
+                    Assert.True(game.FramesUntil(() => game.Tree(FortSure).Contains("BtnSureChuZheng [button]"), 100), game.Tree("UICamera"));
+                    game.Click(FortSure + "/UI/SurePanel/BtnSureChuZheng");
+                    Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);
+                    ServerMarch march = world.Marches.Find(m => m.Army == army);
+                    Assert.Equal(new[] { tile.x, tile.y }, march.From);
+                    Assert.Equal(new[] { city.X, city.Y }, march.To);
+                    Assert.Equal(0, alliance.Orders);
+                    Assert.False(AllianceHomeTests.Open(Forts) || AllianceHomeTests.Open(FortSure));
+                    Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 2400), game.Log);
+                }
+                Level(game, 1);
+                Army.FortGarrisonTests.Disband(game, army);
             }
-            Level(game, 1);
-            Army.FortGarrisonTests.Disband(game, army);
-            AllianceHomeTests.Dismiss(game);
+            finally
+            {
+                AllianceHomeTests.Dismiss(game);
+            }
         }
 
         /// <summary>The army standing out is brought home at once and dissolved.</summary>
