@@ -78,7 +78,8 @@ namespace Civilization.Tests.March
             }
             ArmyInfoService held = API.DataService.Get<ArmyInfoService>();
             Assert.True(game.FramesUntil(() => new List<ArmyInfo>(held.ArmyList.Values).Exists(a => a.strUID == army.GetString("UniqueID") && a.generalUID.Length > 0 && a.nReturnX == role.MainCityX
-                && a.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL), 200));
+                && a.GetMoveStatus() == ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_NULL
+                && API.DataService.Get<GeneralInfoService>().GetGeneralByUID(a.generalUID)?.strArmyID == a.strUID), 200));
             return army;
         }
 
