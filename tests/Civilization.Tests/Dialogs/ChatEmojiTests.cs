@@ -36,7 +36,7 @@ namespace Civilization.Tests.Dialogs
             mGame.Click(Chat + "EmojiPanel/EmojiScroll/Cell(Clone)[1]");
             Assert.Contains("[input \"hi[Emoji_02]\"]", mGame.Tree(Chat + "Right/Input/CInputField"));
             mGame.Click(Chat + "Right/Input/SendBtn");
-            Assert.True(mGame.FramesUntil(() => mGame.Server.Chat.RoomLines(1).Last().Value == "hi[Emoji_02]", 200));
+            Assert.True(mGame.FramesUntil(() => mGame.Server.Chat.RoomLines(1).LastOrDefault().Value == "hi[Emoji_02]", 200));
             // The room's line shows the emoji as the atlas's picture.
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Chat + "Right").Contains("Text \"hi<quad name=Emoji_02 "), 60));
             // The world channel's cooldown passes before the next line.

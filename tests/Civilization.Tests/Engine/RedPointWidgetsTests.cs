@@ -37,7 +37,12 @@ namespace Civilization.Tests.EngineAttached
             lock (sessions)
                 mSession = sessions.FindLast(s => s.Role != null && s.Role.Name == RunningGame.RoleName);
             ServerWorld.SetRedNote(mSession, Note, false);
-            mGame.Frames(5);
+            Assert.True(mGame.FramesUntil(() => !ClientNote(), 60));
+        }
+
+        private static bool ClientNote()
+        {
+            return API.DataService.Get<RedPointDataService>().mRedPointRecord.GetRedFlag(Note);
         }
 
         private bool ServerNote()
@@ -74,7 +79,7 @@ namespace Civilization.Tests.EngineAttached
         public void RedDispatcherShowsTheObjectsOfTheNotesThatChange()
         {
             ServerWorld.SetRedNote(mSession, Note, true);
-            mGame.Frames(5);
+            Assert.True(mGame.FramesUntil(ClientNote, 60));
             GameObject hall = new GameObject("ActivityHall", typeof(RectTransform));
             hall.SetActive(false);
             GameObject tip = new GameObject("Tip", typeof(RectTransform));

@@ -66,7 +66,8 @@ namespace Civilization.Tests.Framework
 
         private static void RunFramesUntil(ThreadPools pools, System.Func<bool> done)
         {
-            for (int i = 0; i < 500 && !done(); i++)
+            // Frames for up to ten real seconds: the job's thread may start late on a loaded machine.
+            for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 10 && !done();)
             {
                 Frame(pools);
                 Thread.Sleep(2);

@@ -146,7 +146,8 @@ namespace Civilization.Tests.Profile
             Assert.DoesNotContain("FileName=DonateAward", mGame.Log);
             Assert.DoesNotContain("FileName=DropGroupConf", mGame.Log);
             mGame.Run("click " + Donate + "/sure");
-            Assert.True(mGame.FramesUntil(() => heroes.Amount("Medal1001") == 1, 60));
+            // The drop's items are the last the server gives, after the medal, contribution and experience.
+            Assert.True(mGame.FramesUntil(() => heroes.Amount("Medal1001") == 1 && heroes.Amount("Exp1001") == cards + 5, 60));
             Assert.Equal(new long[] { cards + 5, 10, 100 }, new long[] { heroes.Amount("Exp1001"), role.Props["Contribution"].GetInt(), alliance.Exp });
             Assert.False(API.UIService.StateRunning<CollectionsDonatePanelService>());
             CloseCollections();
