@@ -77,8 +77,8 @@ namespace Civilization.Tests.Shop
             Assert.True(mGame.FramesUntil(() => mGame.Tree(cell).Contains("btnGetReward [button]"), 30), mGame.Tree(Panel));
 
             mGame.Run("click " + cell + "/btnGetReward");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
-            Assert.Contains("NumText \"" + (signed + 1) + "\"", mGame.Tree(Reward + "/Content"));
+            // The pop-up's own count, not a reward panel an earlier test may have left up.
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Reward + "/Content").Contains("NumText \"" + (signed + 1) + "\""), 60), mGame.Tree("UICamera"));
             Assert.True(mGame.FramesUntil(() => mGame.Tree(cell).Contains("btnGetReward [button disabled]"), 60), mGame.Tree(cell));
             Assert.Contains(day, role.SignedIn);
             Assert.Equal(bag + signed + 1, Bag(mGame, role));
