@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Civilization.Tests.Support;
+using GameServerStandIn;
 using Xunit;
 
 namespace Civilization.Tests.Dialogs
@@ -19,10 +22,21 @@ namespace Civilization.Tests.Dialogs
             mGame = game;
         }
 
+        /// <summary>
+        /// The game's own role alone in the game: another player's session that an earlier test
+        /// closed stays on the server until its thread reads the end.
+        /// </summary>
+        private bool AloneOnline()
+        {
+            var sessions = (List<GameSession>)typeof(ServerWorld).GetField("mSessions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mGame.Server.World);
+            return sessions.FindAll(s => s != null && s.Role != null).Count == 1;
+        }
+
         [Fact]
         public void AnOperatorsBroadcastScrollsAcrossTheGame()
         {
             mGame.InGame();
+            Assert.True(mGame.FramesUntil(AloneOnline, 60));
             Assert.Equal(1, mGame.Server.World.Broadcast("Maintenance at noon"));
 
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("Text \"Maintenance at noon\""), 60), mGame.Tree("UICamera"));
@@ -43,6 +57,7 @@ namespace Civilization.Tests.Dialogs
         public void ARoleTakenOutOfTheGameIsToldAndSentBackToLogin()
         {
             mGame.InGame();
+            Assert.True(mGame.FramesUntil(AloneOnline, 60));
             Assert.True(mGame.Server.World.Kick(RunningGame.RoleName, 2));
             Assert.False(mGame.Server.World.Kick(RunningGame.RoleName, 2));
 

@@ -129,34 +129,41 @@ namespace Civilization.Tests.Profile
         public void AMedalDonatedBringsItsRewardAndTheAlliancesBarShowsTheExperience()
         {
             ServerAlliance alliance = AllianceHomeTests.FoundWith(mGame, "Donors", null);
-            ServerRole role = Role();
-            ServerHeroes heroes = BagTests.Held(mGame);
-            int cards = heroes.Amount("Exp1001");
-            PickMedal1001();
-            mGame.Run("click " + Collections + "/Detail/btnDonateCollections");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Donate).Contains("CNumText"), 30), mGame.Tree("UICamera"));
-            // The reward's items come as their tiles load.
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Donate).Contains("ResNum \"5\""), 60), mGame.Tree(Donate));
-            string panel = mGame.Tree(Donate);
-            Assert.Contains("CNumText \"1\"", panel);
-            Assert.Contains("DescText \"UI_CollectionsDonate\"", panel);
-            Assert.Contains("ResName \"AllianceContribution\"", panel);
-            Assert.Contains("ResNum \"10\"", panel);
-            Assert.Contains("ResName \"Exp1001\"", panel);
-            Assert.DoesNotContain("FileName=DonateAward", mGame.Log);
-            Assert.DoesNotContain("FileName=DropGroupConf", mGame.Log);
-            mGame.Run("click " + Donate + "/sure");
-            // The drop's items are the last the server gives, after the medal, contribution and experience.
-            Assert.True(mGame.FramesUntil(() => heroes.Amount("Medal1001") == 1 && heroes.Amount("Exp1001") == cards + 5, 60));
-            Assert.Equal(new long[] { cards + 5, 10, 100 }, new long[] { heroes.Amount("Exp1001"), role.Props["Contribution"].GetInt(), alliance.Exp });
-            Assert.False(API.UIService.StateRunning<CollectionsDonatePanelService>());
-            CloseCollections();
+            // The alliance goes and the medals come back even when a step fails: the tests after found their own.
+            try
+            {
+                ServerRole role = Role();
+                ServerHeroes heroes = BagTests.Held(mGame);
+                int cards = heroes.Amount("Exp1001");
+                PickMedal1001();
+                mGame.Run("click " + Collections + "/Detail/btnDonateCollections");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Donate).Contains("CNumText"), 30), mGame.Tree("UICamera"));
+                // The reward's items come as their tiles load.
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Donate).Contains("ResNum \"5\""), 60), mGame.Tree(Donate));
+                string panel = mGame.Tree(Donate);
+                Assert.Contains("CNumText \"1\"", panel);
+                Assert.Contains("DescText \"UI_CollectionsDonate\"", panel);
+                Assert.Contains("ResName \"AllianceContribution\"", panel);
+                Assert.Contains("ResNum \"10\"", panel);
+                Assert.Contains("ResName \"Exp1001\"", panel);
+                Assert.DoesNotContain("FileName=DonateAward", mGame.Log);
+                Assert.DoesNotContain("FileName=DropGroupConf", mGame.Log);
+                mGame.Run("click " + Donate + "/sure");
+                // The drop's items are the last the server gives, after the medal, contribution and experience.
+                Assert.True(mGame.FramesUntil(() => heroes.Amount("Medal1001") == 1 && heroes.Amount("Exp1001") == cards + 5, 60));
+                Assert.Equal(new long[] { cards + 5, 10, 100 }, new long[] { heroes.Amount("Exp1001"), role.Props["Contribution"].GetInt(), alliance.Exp });
+                Assert.False(API.UIService.StateRunning<CollectionsDonatePanelService>());
+                CloseCollections();
 
-            Social.Hud.Click(mGame, AllianceHomeTests.Button);
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(AllianceHomeTests.Home).Contains("\"100/1000\""), 100), mGame.Tree(AllianceHomeTests.Home));
-            Assert.DoesNotContain("FileName=LevelConfig", mGame.Log);
-            AllianceHomeTests.Dismiss(mGame);
-            MedalsBack(2);
+                Social.Hud.Click(mGame, AllianceHomeTests.Button);
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(AllianceHomeTests.Home).Contains("\"100/1000\""), 100), mGame.Tree(AllianceHomeTests.Home));
+                Assert.DoesNotContain("FileName=LevelConfig", mGame.Log);
+            }
+            finally
+            {
+                MedalsBack(2);
+                AllianceHomeTests.Dismiss(mGame);
+            }
         }
 
         /// <summary>
