@@ -55,6 +55,7 @@ namespace Civilization.Tests.City
             long crop = ServerWorld.ResourceOf(Role, 1);
             Building(1, TechType, TechChunk);
             Building(1, CampType, CampChunk);
+            Assert.True(game.FramesUntil(() => City.Queue.Count == 2, 60));
             Assert.Equal(new[] { TechChunk, CampChunk }, City.Queue.ToArray());
             Assert.True(Timer(TechChunk) > 0 && Timer(CampChunk) > 0);
 
@@ -64,7 +65,7 @@ namespace Civilization.Tests.City
 
             Building(2, TechType, TechChunk);
             Building(2, CampType, CampChunk);
-            Assert.Empty(City.Queue);
+            Assert.True(game.FramesUntil(() => City.Queue.Count == 0, 60));
             Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
         }
 
@@ -86,7 +87,7 @@ namespace Civilization.Tests.City
             try
             {
                 long crop = ServerWorld.ResourceOf(Role, 1);
-                Building(1, TechType, TechChunk);
+                Refused(() => Building(1, TechType, TechChunk));
                 Assert.Equal(0, Timer(TechChunk));
                 Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
             }
@@ -125,7 +126,7 @@ namespace Civilization.Tests.City
             EnterCity();
             if (City.Recruits.Exists(r => r.Type == CampType && r.End > 0))
                 Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
+            Assert.True(game.FramesUntil(() => !City.Recruits.Exists(r => r.Type == CampType && r.End > 0), 60));
             long wood = ServerWorld.ResourceOf(Role, 2);
             int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * City.Find(CampChunk).Level;
 
@@ -135,13 +136,14 @@ namespace Civilization.Tests.City
 
             Reserves(1, CampType, batch);
             Reserves(1, CampType, 1);
+            Assert.True(game.FramesUntil(() => City.Recruits.Exists(r => r.Type == CampType && r.End > 0), 60));
             ServerRecruit recruit = City.Recruits.Find(r => r.Type == CampType && r.End > 0);
             Assert.Equal(batch, recruit.Count);
             Assert.Single(City.Recruits, r => r.Type == CampType && r.End > 0);
             Assert.Equal(wood - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 2));
 
             Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
+            Assert.True(game.FramesUntil(() => !City.Recruits.Exists(r => r.Type == CampType && r.End > 0), 60));
             Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
         }
 
@@ -158,9 +160,9 @@ namespace Civilization.Tests.City
             {
                 Assert.True(ServerWorld.BuildSeconds(2) <= ServerWorld.FREE_SPEED_UP_SECONDS);
                 Building(1, TechType, TechChunk);
-                Assert.True(Timer(TechChunk) > 0);
+                Assert.True(game.FramesUntil(() => Timer(TechChunk) > 0, 60));
                 Building(3, TechType, TechChunk, -2);
-                Assert.Equal(0, Timer(TechChunk));
+                Assert.True(game.FramesUntil(() => Timer(TechChunk) == 0, 60));
                 Assert.Equal(2, City.Find(TechChunk).Level);
             }
             // Level 3 takes longer: the free finish is refused until it is within reach.
@@ -168,10 +170,10 @@ namespace Civilization.Tests.City
             level = City.Find(TechChunk).Level;
             Building(1, TechType, TechChunk);
             Building(3, TechType, TechChunk, -2);
-            Assert.True(Timer(TechChunk) > 0);
+            Assert.True(game.FramesUntil(() => Timer(TechChunk) > 0, 60));
             Assert.Equal(level, City.Find(TechChunk).Level);
             Building(2, TechType, TechChunk);
-            Assert.Empty(City.Queue);
+            Assert.True(game.FramesUntil(() => City.Queue.Count == 0, 60));
         }
     }
 }

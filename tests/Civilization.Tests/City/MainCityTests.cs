@@ -74,8 +74,9 @@ namespace Civilization.Tests.City
             Assert.Contains("BuildName_12", panel);
             Assert.Contains(ServerWorld.BuildCost(level + 1, 1) + "/", panel);
             game.Run("click " + Upgrade + "FF/CanLevel/CButton");
-            Assert.True(game.FramesUntil(() => Building(TaxationChunk).TimerEnd > 0, 60));
-            Assert.Contains(TaxationChunk, game.Server.World.CityOf(Role).Queue);
+            // The server queues the plot after it starts the timer.
+            Assert.True(game.FramesUntil(() => game.Server.World.CityOf(Role).Queue.Contains(TaxationChunk), 60));
+            Assert.True(Building(TaxationChunk).TimerEnd > 0);
             Assert.Equal(crop - ServerWorld.BuildCost(level + 1, 1), ServerWorld.ResourceOf(Role, 1));
             game.Run("click " + Upgrade + "Close");
 
@@ -92,7 +93,8 @@ namespace Civilization.Tests.City
                 return queueItem != null;
             }, 30), game.Tree(Queue.TrimEnd('/')));
             game.Run("click " + Queue + queueItem + "/TimeRoot/FreeButton");
-            Assert.True(game.FramesUntil(() => Building(TaxationChunk).TimerEnd == 0, 60));
+            // The server takes the plot off the queue after it stops the timer.
+            Assert.True(game.FramesUntil(() => Building(TaxationChunk).TimerEnd == 0 && !game.Server.World.CityOf(Role).Queue.Contains(TaxationChunk), 60));
             Assert.Equal(level + 1, Building(TaxationChunk).Level);
             Assert.DoesNotContain(TaxationChunk, game.Server.World.CityOf(Role).Queue);
             Assert.DoesNotContain("BuildFunctionPanel", game.Tree("UICamera"));
@@ -260,7 +262,7 @@ namespace Civilization.Tests.City
             game.Run("click " + BuildFunc + FuncPath(menu, 13) + "/Bg");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
             game.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
-            Assert.True(game.FramesUntil(() => Building(TechChunk).TimerEnd == 0, 60));
+            Assert.True(game.FramesUntil(() => Building(TechChunk).TimerEnd == 0 && !game.Server.World.CityOf(Role).Queue.Contains(TechChunk), 60));
             Assert.Equal(level, Building(TechChunk).Level);
             Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
             Assert.DoesNotContain(TechChunk, game.Server.World.CityOf(Role).Queue);
@@ -291,7 +293,8 @@ namespace Civilization.Tests.City
             if (Building(FarmChunk).Level == 0)
             {
                 game.Run("click BuildRoot/Build_8_1");
-                Assert.True(game.FramesUntil(() => Building(FarmChunk).Level == 1, 60));
+                // The server raises the level, then stops the timer.
+                Assert.True(game.FramesUntil(() => Building(FarmChunk).Level == 1 && Building(FarmChunk).TimerEnd == 0, 60));
             }
             Assert.Equal(0, Building(FarmChunk).TimerEnd);
         }

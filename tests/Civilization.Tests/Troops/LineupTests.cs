@@ -1,3 +1,5 @@
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
 using Civilization.Tests.Army;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -44,13 +46,16 @@ namespace Civilization.Tests.Troops
             mGame.Click(ArmyTests.Formation + "/UI/ShowPanel/BtnDissolve");
             mGame.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
             Assert.True(mGame.FramesUntil(() => chief.GetString("ArmyUID").Length == 0, 60));
+            // The army panel forms the new army from the armies and heroes as the client holds them.
+            Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByArmyUID(army.GetString("UniqueID")).Count == 0, 60));
             RefillTests.CloseAll(mGame);
             ArmyTests.OpenArmyPanel(mGame);
             mGame.Click(ArmyTests.ArmyPanel + "/CreatArmy");
             mGame.Click(ArmyTests.Formation + "/UI/CreatPanel/btnReadFormation");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(SavedLineups).Contains("HeroSuit_" + chief.GetInt("CharacterSuitID")), 60));
             mGame.Click(SavedLineups + "/LoopVerticalScrollRect/Cell(Clone)[" + saved + "]/BaseHero/Hero/Component/imgFrame");
-            Assert.True(mGame.FramesUntil(() => armies.OfHero(chief.GetString("UniqueID")) != null, 60));
+            // The server gives the army its chief before it puts the hero in the army.
+            Assert.True(mGame.FramesUntil(() => armies.OfHero(chief.GetString("UniqueID")) != null && chief.GetString("ArmyUID").Length > 0, 60));
             Assert.Equal(armies.OfHero(chief.GetString("UniqueID")).GetString("UniqueID"), chief.GetString("ArmyUID"));
             RefillTests.CloseAll(mGame);
         }

@@ -64,7 +64,8 @@ namespace Civilization.Tests.Troops
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Upgrade).Contains("btnUnLock [button]"), 60), mGame.Log.Substring(mark));
             mGame.Click(Upgrade + "/btnUnLock");
 
-            Assert.True(mGame.FramesUntil(() => troops[0].GetInt(2) == levelType + 1, 60));
+            // The server raises the troop type, then the level type the hero leads.
+            Assert.True(mGame.FramesUntil(() => troops[0].GetInt(2) == levelType + 1 && hero.GetInt("SoldierLvType") == levelType + 1, 60));
             Assert.Equal(levelType + 1, hero.GetInt("SoldierLvType"));
             Assert.Equal(cards - 2, held.Amount("Soldier11"));
 

@@ -60,7 +60,8 @@ namespace Civilization.Tests.WorldMap
             Assert.Equal(new[] { x, y, ServerWorld.FIGHT_WIN }, new[] { (int)report.GetShort(3), (int)report.GetShort(4), (int)report.GetShort(5) });
             Assert.Contains(ServerWorld.CAMP_ENEMY, report.GetWideStr(11));
             Assert.Contains("\"soldierCount\":" + ServerWorld.CAMP_SOLDIERS_A_LEVEL * System.Math.Max(1, province.Id % 1000), game.Server.World.ReportDetail(report.GetString(1)).Defend);
-            Assert.Null(game.Server.World.FindBarbarianCamp(x, y));
+            // The camp leaves the map after the report is written.
+            Assert.True(game.FramesUntil(() => game.Server.World.FindBarbarianCamp(x, y) == null, 60));
             Assert.False(game.Server.World.TakeBarbarianCamp(role, x, y));
             Assert.True(game.FramesUntil(() => MarchTests.AllHome(game), 6000));
         }

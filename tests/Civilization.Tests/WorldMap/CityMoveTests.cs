@@ -166,7 +166,8 @@ namespace Civilization.Tests.WorldMap
             WarMenu.Press(game, "RedeployButton11");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
             game.Click(Tips + "Sure");
-            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == city.Uid, 100), API.Role.MainCityUID);
+            // The city's tile comes in the move's answer, after the main city's uid.
+            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == city.Uid && API.Role.MainCityPos == new IntVector2(city.X, city.Y), 100), API.Role.MainCityUID);
         }
 
         /// <summary>
@@ -190,7 +191,7 @@ namespace Civilization.Tests.WorldMap
             game.Click(list + "/Cell(Clone)[" + row + "]/SetMainCity");
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
             game.Click(Tips + "Sure");
-            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == branch.Uid && API.Role.IsMainCityExist, 100), API.Role.MainCityUID);
+            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == branch.Uid && API.Role.IsMainCityExist && API.Role.MainCityPos == new IntVector2(branch.X, branch.Y), 100), API.Role.MainCityUID);
             Assert.Equal(branch.Uid, MainCity().Uid);
             Assert.DoesNotContain("CityPanle(Clone)", game.Tree("UICamera"));
 
