@@ -152,11 +152,17 @@ namespace Civilization.Tests.WorldMap
             ServerWorld.WorldCity main = MainCity();
 
             MakeMain(branch);
-            Assert.Equal(branch.Uid, MainCity().Uid);
-            Assert.False(game.Server.World.WorldCities().Find(c => c.Uid == main.Uid).Main);
-            Assert.Equal(new IntVector2(branch.X, branch.Y), API.Role.MainCityPos);
-
-            MakeMain(main);
+            try
+            {
+                Assert.Equal(branch.Uid, MainCity().Uid);
+                Assert.False(game.Server.World.WorldCities().Find(c => c.Uid == main.Uid).Main);
+                Assert.Equal(new IntVector2(branch.X, branch.Y), API.Role.MainCityPos);
+            }
+            finally
+            {
+                // The main city the other tests find.
+                MakeMain(main);
+            }
             Assert.Equal(new IntVector2(main.X, main.Y), API.Role.MainCityPos);
         }
 
@@ -182,22 +188,30 @@ namespace Civilization.Tests.WorldMap
             ServerWorld.WorldCity main = MainCity();
             Assert.True(game.Server.World.LoseMainCity(branch.Owner, RolePropertyManager.LostCityReasonType.LOST_REASON_BE_OCCUPY));
             string list = "UICamera/CityPanle(Clone)/VerticalScrollRect";
-            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"" + branch.Name + "\""), 300), game.Tree("UICamera"));
-            game.Click("UICamera/CityPanle(Clone)/UIFrame/btnClose");
-            game.Click("UICamera/MainPanel(Clone)/MidMidPart/ChangeCityButton");
-            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"" + branch.Name + "\""), 100), game.Tree("UICamera"));
+            try
+            {
+                Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"" + branch.Name + "\""), 300), game.Tree("UICamera"));
+                game.Click("UICamera/CityPanle(Clone)/UIFrame/btnClose");
+                game.Click("UICamera/MainPanel(Clone)/MidMidPart/ChangeCityButton");
+                Assert.True(game.FramesUntil(() => game.Tree(list).Contains("\"" + branch.Name + "\""), 100), game.Tree("UICamera"));
 
-            int row = API.DataService.Get<CityInfoService>().CityList.FindIndex(c => c.strUID == branch.Uid);
-            game.Click(list + "/Cell(Clone)[" + row + "]/SetMainCity");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
-            game.Click(Tips + "Sure");
-            Assert.True(game.FramesUntil(() => API.Role.MainCityUID == branch.Uid && API.Role.IsMainCityExist && API.Role.MainCityPos == new IntVector2(branch.X, branch.Y), 100), API.Role.MainCityUID);
-            Assert.Equal(branch.Uid, MainCity().Uid);
-            Assert.DoesNotContain("CityPanle(Clone)", game.Tree("UICamera"));
-
-            // The main city goes back to the tile the other tests find it on.
-            Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, main.X, main.Y);
-            Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(main.X, main.Y), 100));
+                int row = API.DataService.Get<CityInfoService>().CityList.FindIndex(c => c.strUID == branch.Uid);
+                game.Click(list + "/Cell(Clone)[" + row + "]/SetMainCity");
+                Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("CommonTpsPanel(Clone)"), 50), game.Tree("UICamera"));
+                game.Click(Tips + "Sure");
+                Assert.True(game.FramesUntil(() => API.Role.MainCityUID == branch.Uid && API.Role.IsMainCityExist && API.Role.MainCityPos == new IntVector2(branch.X, branch.Y), 100), API.Role.MainCityUID);
+                Assert.Equal(branch.Uid, MainCity().Uid);
+                Assert.DoesNotContain("CityPanle(Clone)", game.Tree("UICamera"));
+            }
+            finally
+            {
+                // The main city goes back to the tile the other tests find it on (the branch city
+                // made the main city first, if the test stopped before).
+                if (MainCity() == null)
+                    Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION, branch.Uid);
+                Send(CityConvertService.C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_PAY, main.X, main.Y);
+                Assert.True(game.FramesUntil(() => API.Role.MainCityPos == new IntVector2(main.X, main.Y), 100));
+            }
         }
 
         /// <summary>The move of the main city to the tile, confirmed in its dialog.</summary>
