@@ -36,14 +36,16 @@ namespace Civilization.Tests.City
             long silver = ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER);
             int index = pool.Rows[0].GetShort(0);
             game.Run("click " + Pub + "UI/RefreshBtn");
-            Assert.True(game.FramesUntil(() => pool.Rows.Count > 0 && pool.Rows[0].GetShort(0) > index, 60));
-            Assert.Equal(silver - ServerWorld.PUB_REFRESH_COST, ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER));
+            // The server takes the old cards out and lays the new ones one by one: the client holds
+            // the whole new pool once the server has laid it.
             PubRecuitRecord shown = new PubRecuitRecord();
             Assert.True(game.FramesUntil(() =>
             {
                 shown.QueryData();
-                return shown.Data.Count > 0 && shown.Data[0].nIndex == pool.Rows[0].GetShort(0);
+                return shown.Data.Count == ServerWorld.PUB_POOL_SIZE && shown.Data[0].nIndex > index;
             }, 60));
+            Assert.Equal(silver - ServerWorld.PUB_REFRESH_COST, ServerWorld.CapitalOf(Role, ServerWorld.CAPITAL_SILVER));
+            Assert.Equal(pool.Rows[0].GetShort(0), shown.Data[0].nIndex);
             Assert.True(game.FramesUntil(() => game.Tree(Pub + "UI/CardScroll").Split("Cell(Clone)").Length - 1 == ServerWorld.PUB_POOL_SIZE, 60), game.Tree(Pub + "UI/CardScroll"));
 
             // The first hero: its favour raised for copper, then it is recruited for silver.
