@@ -55,16 +55,17 @@ namespace Civilization.Tests.City
             long crop = ServerWorld.ResourceOf(Role, 1);
             Building(1, TechType, TechChunk);
             Building(1, CampType, CampChunk);
+            Assert.True(game.FramesUntil(() => City.Queue.Count == 2, 60));
             Assert.Equal(new[] { TechChunk, CampChunk }, City.Queue.ToArray());
             Assert.True(Timer(TechChunk) > 0 && Timer(CampChunk) > 0);
 
-            Building(1, TaxationType, TaxationChunk);
+            Refused(() => Building(1, TaxationType, TaxationChunk));
             Assert.Equal(0, Timer(TaxationChunk));
             Assert.Equal(2, City.Queue.Count);
 
             Building(2, TechType, TechChunk);
             Building(2, CampType, CampChunk);
-            Assert.Empty(City.Queue);
+            Assert.True(game.FramesUntil(() => City.Queue.Count == 0, 60));
             Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
         }
 
@@ -86,7 +87,7 @@ namespace Civilization.Tests.City
             try
             {
                 long crop = ServerWorld.ResourceOf(Role, 1);
-                Building(1, TechType, TechChunk);
+                Refused(() => Building(1, TechType, TechChunk));
                 Assert.Equal(0, Timer(TechChunk));
                 Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
             }
@@ -101,7 +102,7 @@ namespace Civilization.Tests.City
         {
             EnterCity();
             Assert.Equal(0, City.Areas[LockedArea]);
-            Building(1, LumberType, LumberChunk);
+            Refused(() => Building(1, LumberType, LumberChunk));
             Assert.Null(City.Find(LumberChunk));
             Assert.Empty(City.Queue);
         }
@@ -125,23 +126,24 @@ namespace Civilization.Tests.City
             EnterCity();
             if (City.Recruits.Exists(r => r.Type == CampType && r.End > 0))
                 Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
+            Assert.True(game.FramesUntil(() => !City.Recruits.Exists(r => r.Type == CampType && r.End > 0), 60));
             long wood = ServerWorld.ResourceOf(Role, 2);
             int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * City.Find(CampChunk).Level;
 
-            Reserves(1, CampType, batch + 1);
-            Reserves(1, CampType, 0);
+            Refused(() => Reserves(1, CampType, batch + 1));
+            Refused(() => Reserves(1, CampType, 0));
             Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
 
             Reserves(1, CampType, batch);
-            Reserves(1, CampType, 1);
+            Refused(() => Reserves(1, CampType, 1));
+            Assert.True(game.FramesUntil(() => City.Recruits.Exists(r => r.Type == CampType && r.End > 0), 60));
             ServerRecruit recruit = City.Recruits.Find(r => r.Type == CampType && r.End > 0);
             Assert.Equal(batch, recruit.Count);
             Assert.Single(City.Recruits, r => r.Type == CampType && r.End > 0);
             Assert.Equal(wood - ServerWorld.RECRUIT_COST * batch, ServerWorld.ResourceOf(Role, 2));
 
             Reserves(2, CampType);
-            Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
+            Assert.True(game.FramesUntil(() => !City.Recruits.Exists(r => r.Type == CampType && r.End > 0), 60));
             Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
         }
 
@@ -150,7 +152,7 @@ namespace Civilization.Tests.City
         {
             EnterCity();
             int level = City.Find(TechChunk).Level;
-            Building(3, TechType, TechChunk, -2);
+            Refused(() => Building(3, TechType, TechChunk, -2));
             Assert.Equal(level, City.Find(TechChunk).Level);
 
             // Level 2 takes no longer than the free finish reaches: it ends at once.
@@ -158,20 +160,20 @@ namespace Civilization.Tests.City
             {
                 Assert.True(ServerWorld.BuildSeconds(2) <= ServerWorld.FREE_SPEED_UP_SECONDS);
                 Building(1, TechType, TechChunk);
-                Assert.True(Timer(TechChunk) > 0);
+                Assert.True(game.FramesUntil(() => Timer(TechChunk) > 0, 60));
                 Building(3, TechType, TechChunk, -2);
-                Assert.Equal(0, Timer(TechChunk));
+                Assert.True(game.FramesUntil(() => Timer(TechChunk) == 0, 60));
                 Assert.Equal(2, City.Find(TechChunk).Level);
             }
             // Level 3 takes longer: the free finish is refused until it is within reach.
             Assert.True(ServerWorld.BuildSeconds(3) > ServerWorld.FREE_SPEED_UP_SECONDS);
             level = City.Find(TechChunk).Level;
             Building(1, TechType, TechChunk);
-            Building(3, TechType, TechChunk, -2);
+            Refused(() => Building(3, TechType, TechChunk, -2));
             Assert.True(Timer(TechChunk) > 0);
             Assert.Equal(level, City.Find(TechChunk).Level);
             Building(2, TechType, TechChunk);
-            Assert.Empty(City.Queue);
+            Assert.True(game.FramesUntil(() => City.Queue.Count == 0, 60));
         }
     }
 }
