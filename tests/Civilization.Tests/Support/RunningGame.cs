@@ -188,11 +188,11 @@ namespace Civilization.Tests.Support
         {
             if (!((Scene == SceneManager.SceneType.MainScene || Scene == SceneManager.SceneType.MainCityScene) && API.Role.Name == RoleName))
                 EnterGame();
-            if (Loaded("MainPanel(Clone)"))
-                return;
             // Panels that an earlier test left open over the HUD are backed out of, as a player does.
             if (!Tree("UICamera").Contains("LoadingPanel(Clone)"))
                 API.UIService.CloseAllNormalUI();
+            if (Loaded("MainPanel(Clone)"))
+                return;
             if (!FramesUntil(() => Loaded("MainPanel(Clone)"), 600))
                 throw new InvalidOperationException("the main scene's loading did not end: " + Tree("UICamera"));
             // The world's map finishes a few frames after its HUD shows.
