@@ -62,7 +62,8 @@ namespace Civilization.Tests.Assist
                 BourseTests.FreeHero(game, role, "Hero1005");
                 MerchantOf(game, "Hero1005");
                 game.Click(Learn + "Bottom/LearnBtn");
-                Assert.True(game.FramesUntil(() => heroes.Exists(merchant), 60));
+                // The career's skill comes after the career itself.
+                Assert.True(game.FramesUntil(() => heroes.Exists(h => merchant(h) && h.Tables[ServerWorld.ASSIST_SKILL_REC].Rows.Exists(r => r.GetInt(0) == ServerWorld.CareerSkills[1, 1])), 60));
                 CloseCard(game);
             }
             return heroes.Find(merchant);
@@ -125,7 +126,8 @@ namespace Civilization.Tests.Assist
             Assert.True(game.FramesUntil(() => game.Tree(Learn + "Top/ProfessionScroll").Contains("AJT_OFFICER_Desc"), 60), game.Tree("UICamera"));
             game.Click(Learn + "Top/ProfessionScroll/Cell(Clone)[0]/btn");
             game.Click(Learn + "Bottom/LearnBtn");
-            Assert.True(game.FramesUntil(() => hero.GetInt("AssistJob") == (int)HeroAssistDef.AssistJobType.AJT_OFFICER, 60));
+            Assert.True(game.FramesUntil(() => hero.GetInt("AssistJob") == (int)HeroAssistDef.AssistJobType.AJT_OFFICER
+                && skills.Exists(r => r.GetInt(0) == ServerWorld.CareerSkills[0, 1]), 60));
             Assert.Equal(new[] { ServerWorld.CareerSkills[0, 1] }, skills.ConvertAll(r => r.GetInt(0)));
             CloseCard(game);
             // A merchant again, for the tests after.

@@ -75,7 +75,8 @@ namespace Civilization.Tests.Assist
             Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Tallage));
 
             Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, hero.Index, Tallage);
-            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == hero.Index, 60));
+            // The office's row first, then the hero's office and state.
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == hero.Index && hero.GetInt("SumState") == (int)HeroAssistDef.SumState.SS_TAKEOFFICE, 60));
             Assert.Equal(Tallage, hero.GetInt("CurOfficer"));
             Assert.Equal((int)HeroAssistDef.SumState.SS_TAKEOFFICE, hero.GetInt("SumState"));
 
@@ -84,7 +85,7 @@ namespace Civilization.Tests.Assist
             Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Farming));
 
             Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Tallage);
-            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0 && hero.GetInt("SumState") == (int)HeroAssistDef.SumState.SS_NONE, 60));
             Assert.Equal(0, hero.GetInt("CurOfficer"));
             Assert.Equal((int)HeroAssistDef.SumState.SS_NONE, hero.GetInt("SumState"));
 

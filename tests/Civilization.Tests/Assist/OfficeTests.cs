@@ -110,7 +110,8 @@ namespace Civilization.Tests.Assist
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
             ServerViewObj hero = game.Server.World.HeroesOf(Role).Heroes.Find(h => h.Index == HeroIn(Tallage));
-            Assert.Equal(Tallage, hero.GetInt("CurOfficer"));
+            // The hero's office comes after the office's row.
+            Assert.True(game.FramesUntil(() => hero.GetInt("CurOfficer") == Tallage, 60));
             Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter01", 60), game.Tree(Interact + "ProfessionScroll"));
             Assert.DoesNotContain("AssistChoicePanel(Clone)", game.Tree("UICamera"));
 
@@ -120,7 +121,7 @@ namespace Civilization.Tests.Assist
             heroes = game.Tree(Choice + "GPList/GPScroll");
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice03") + "/BtnFun");
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
-            Assert.Equal(0, hero.GetInt("CurOfficer"));
+            Assert.True(game.FramesUntil(() => hero.GetInt("CurOfficer") == 0, 60));
             Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter03", 60));
 
             game.Run("click " + Interact + "UIFrame/btnClose");
@@ -146,7 +147,8 @@ namespace Civilization.Tests.Assist
                 string heroes = game.Tree(Choice + "GPList/GPScroll");
                 game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
                 Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
-                game.Frames(10);
+                // The office's cell holds the hero once the client has it, which its click reads.
+                Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter01", 60));
             }
             ServerViewObj hero = game.Server.World.HeroesOf(Role).Heroes.Find(h => h.Index == HeroIn(Tallage));
             Assert.Equal(0, hero.GetInt("AJState"));
@@ -177,7 +179,7 @@ namespace Civilization.Tests.Assist
             Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice03"), 60), game.Tree("UICamera"));
             string list = game.Tree(Choice + "GPList/GPScroll");
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(list, "UI_HeroGPChoice03") + "/BtnFun");
-            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0 && hero.GetInt("SumState") == (int)HeroAssistDef.SumState.SS_NONE, 60));
         }
     }
 }
