@@ -50,7 +50,8 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => game.Tree(Type1 + "/UIScroll").Contains("Num \"AllianceNation101\""), 60), game.Tree(Type1));
             Assert.Contains("txtName \"Pageant\"", game.Tree(Type1 + "/AllianceName"));
             Assert.Contains("Checkmark", game.Tree(List + "/1"));
-            Assert.DoesNotContain("RedPoint", game.Tree(List + "/1"));
+            // The list's red point goes with the activity's row, which comes in its own message.
+            Assert.True(game.FramesUntil(() => !game.Tree(List + "/1").Contains("RedPoint"), 60), game.Tree(List));
 
             game.Run("click " + List + "/2/Background");
             // The second has the sub-panel's layout, with its own task list.

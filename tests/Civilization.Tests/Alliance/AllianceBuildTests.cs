@@ -207,7 +207,11 @@ namespace Civilization.Tests.Alliance
                 {
                     IntVector2 next = FreeBlock(game, -9);
                     Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, next.x, next.y));
-                    game.Frames(20);
+                    // Each fort stands before the next free block is looked for.
+                    if (i < 2)
+                        Assert.True(game.FramesUntil(() => world.AllianceBuildAt(next.x, next.y) != null, 100));
+                    else
+                        game.Frames(20);
                 }
                 Assert.Equal(3, world.AllianceBuilds().Count);
                 AllianceHomeTests.Dismiss(game);

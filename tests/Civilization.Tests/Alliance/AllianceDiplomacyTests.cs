@@ -60,8 +60,8 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Diplomacy + "/Diplomacy/Scroll/Cell(Clone)/Name");
                 Assert.True(game.FramesUntil(() => Open(Other + "/Left/InRelation/BtnCancel"), 100), game.Tree("UICamera"));
                 game.Run("click " + Other + "/Left/InRelation/BtnCancel");
-                Assert.True(game.FramesUntil(() => !concord.Relations.ContainsKey(accord), 100));
-                Assert.False(accord.Relations.ContainsKey(concord));
+                // Ended on the role's side first, then on the other's.
+                Assert.True(game.FramesUntil(() => !concord.Relations.ContainsKey(accord) && !accord.Relations.ContainsKey(concord), 100));
                 Assert.True(game.FramesUntil(() => !game.Tree(Diplomacy + "/Diplomacy/Scroll").Contains("\"Accord\""), 100), game.Tree(Diplomacy));
                 game.Run("click " + Other + "/UIFrame/btnClose");
                 Assert.True(game.FramesUntil(() => !Open(Other), 60));
@@ -77,7 +77,7 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Other + "/NonRelation/ToEnemy");
                 Assert.True(game.FramesUntil(() => Open(Other + "/ConfirmBoard/BtnConfirm"), 60), game.Tree(Other));
                 game.Run("click " + Other + "/ConfirmBoard/BtnConfirm");
-                Assert.True(game.FramesUntil(() => concord.Relations.ContainsKey(accord), 100));
+                Assert.True(game.FramesUntil(() => concord.Relations.ContainsKey(accord) && accord.Relations.ContainsKey(concord), 100));
                 Assert.Equal(2, concord.Relations[accord]);
                 Assert.Equal(2, accord.Relations[concord]);
                 if (Open(Other))

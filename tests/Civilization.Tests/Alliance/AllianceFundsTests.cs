@@ -86,8 +86,8 @@ namespace Civilization.Tests.Alliance
                 Assert.True(game.FramesUntil(() => game.Tree(Treasure + "/GPList/GPScroll").Contains("GuildFindTre_Name_1"), 100), game.Tree("UICamera"));
                 Assert.True(game.FramesUntil(() => game.Tree(Treasure + "/GPList/GPScroll/Cell(Clone)[0]/BtnFun").Contains("BtnFun [button]"), 100), game.Tree(Treasure));
                 game.Run("click " + Treasure + "/GPList/GPScroll/Cell(Clone)[0]/BtnFun");
-                Assert.True(game.FramesUntil(() => alliance.Orders == given - 5, 100), game.Tree(Treasure));
-                Assert.Equal(1, alliance.HuntsToday);
+                // The orders are spent first, then the hunt counted.
+                Assert.True(game.FramesUntil(() => alliance.Orders == given - 5 && alliance.HuntsToday == 1, 100), game.Tree(Treasure));
                 game.Run("click " + Treasure + "/UIFrame/btnClose");
                 Assert.True(game.FramesUntil(() => !Open(Treasure), 60));
             }

@@ -164,7 +164,8 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Assign + "/Positions/Scroll/Cell(Clone)[0]/Button");
                 Assert.True(game.FramesUntil(() => Open(Message + "/hideNode/Bg/Yes"), 60), game.Tree("UICamera"));
                 game.Run("click " + Message + "/hideNode/Bg/Yes");
-                Assert.True(game.FramesUntil(() => post.Holder == deputy, 100));
+                // The post's holder first, then the holder's post and rights.
+                Assert.True(game.FramesUntil(() => post.Holder == deputy && deputy.Props["GuildRight"].GetInt() == post.Rights, 100));
                 Assert.Equal(2, deputy.Props["GuildPosition"].GetInt());
                 Assert.Equal(post.Rights, deputy.Props["GuildRight"].GetInt());
                 // The member panel shows the post given.
@@ -213,7 +214,8 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Log + "/UIFrame/btnClose");
 
                 Dismiss(game);
-                Assert.Equal(string.Empty, deputy.Props["GroupName"].GetWideStr());
+                // The members leave after the leader, each its group last.
+                Assert.True(game.FramesUntil(() => deputy.Props["GroupName"].GetWideStr() == string.Empty, 60));
             }
         }
 

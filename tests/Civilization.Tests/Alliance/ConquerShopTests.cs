@@ -50,7 +50,8 @@ namespace Civilization.Tests.Alliance
                 Assert.True(game.FramesUntil(() => game.Tree(cells + "[0]").Contains("\"4/5\""), 100), game.Tree(Shop));
                 Assert.Equal(cards + 3, game.Server.World.HeroesOf(role).Amount("Exp1001"));
                 Assert.Equal(70, API.Role.ExploitCur);
-                Assert.Contains("\"2\"", game.Tree(Shop + "/UI/LeftBuyTimesVal"));
+                // The day's count comes after the bought row the ware's cell reads.
+                Assert.True(game.FramesUntil(() => game.Tree(Shop + "/UI/LeftBuyTimesVal").Contains("\"2\""), 100), game.Tree(Shop));
                 // Bought today: its button is off until tomorrow.
                 Assert.Contains("btnGet [button disabled]", game.Tree(cells + "[0]"));
                 Assert.Single(role.Tables[ServerWorld.CONQUER_SHOP_REC].Rows);
