@@ -60,6 +60,9 @@ namespace Civilization.Tests.Alliance
         public static ServerAlliance FoundWith(RunningGame game, string name, OtherPlayer other)
         {
             game.InGame();
+            // An alliance that an earlier test's failure left the role leading is dismissed first.
+            if (!string.IsNullOrEmpty(API.Role.GuildName))
+                Dismiss(game);
             Assert.True(string.IsNullOrEmpty(API.Role.GuildName), "the role is in " + API.Role.GuildName);
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(0);

@@ -1,3 +1,4 @@
+using System;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
@@ -12,7 +13,7 @@ namespace Civilization.Tests.Guide
     /// server keeps the step shown, and the guide's own skip ends it on both sides.
     /// </summary>
     [Collection("Game")]
-    public class GuideTests
+    public class GuideTests : IDisposable
     {
         private const string Panel = "UICamera/GuidePanel(Clone)";
 
@@ -21,6 +22,19 @@ namespace Civilization.Tests.Guide
         public GuideTests(RunningGame game)
         {
             mGame = game;
+        }
+
+        /// <summary>
+        /// A guide that a failed test left running is ended on both sides, so that it stands over
+        /// no later test.
+        /// </summary>
+        public void Dispose()
+        {
+            if (Prop("GuideID") == 0)
+                return;
+            API.DataService.Get<GuideDataService>().EndCurGuide();
+            mGame.Server.World.GiveGuide(Role(), 0);
+            mGame.FramesUntil(() => API.Role.GuideID == 0, 60);
         }
 
         private ServerRole Role()
