@@ -114,6 +114,9 @@ namespace Civilization.Tests.Assist
             Assert.True(game.FramesUntil(() => hero.GetInt("CurOfficer") == Tallage, 60));
             Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter01", 60), game.Tree(Interact + "ProfessionScroll"));
             Assert.DoesNotContain("AssistChoicePanel(Clone)", game.Tree("UICamera"));
+            // The office's list reads the hero's office as the client holds it, which comes after the office's row.
+            GeneralInfoService generals = API.DataService.Get<GeneralInfoService>();
+            Assert.True(game.FramesUntil(() => generals.GetGeneralByPos(hero.Index).CurOfficer == HeroAssistDef.OfficerType.OT_TALLAGE, 60));
 
             // The hero's portrait in the office: the office's list, where the hero may leave it.
             game.Run("click " + office + "/Head/imgHeadBg");
