@@ -235,7 +235,10 @@ namespace Civilization.Tests.Alliance
             // the upgrade back.
             MenuButton(game, tile, 18);
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Fort + "/BtnUpgrade"), 100), game.Tree("UICamera"));
-            game.Frames(10);
+            // The details list only what the fort panel has heard the fort holds (216/2), an answer of its own.
+            System.Collections.ICollection heard = (System.Collections.ICollection)typeof(AllianceFortMainPanelService)
+                .GetField("mResDic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(API.UIService.Get<AllianceFortMainPanelService>());
+            Assert.True(game.FramesUntil(() => heard.Count > 0, 100));
             game.Click(Fort + "/BtnUpgrade");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail + "/CanLevel/UpgradeBtn"), 100), game.Tree("UICamera"));
             Assert.Contains("Text \"100/<color=#FF0000>0</color>UIResNotEnough\"", game.Tree(Detail + "/CanLevel/LoopScrollRect"));
@@ -250,7 +253,8 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
             game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Transport + "/BtnSure"), 100), game.Tree("UICamera"));
-            game.Frames(10);
+            // A row takes what is typed once the army's load and the fort's room have come, each in its own answer.
+            Assert.True(game.FramesUntil(() => game.Tree(Transport + "/Res/1/SliderTroops").Contains("0.." + world.TransportLimit(army) + "]"), 100), game.Tree(Transport));
             game.Run("type " + Transport + "/Res/1/InputField 100");
             game.Click(Transport + "/BtnSure");
             Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);
