@@ -137,8 +137,11 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Author + "/Authorization/BtnConfirm");
                 ServerPosition post = alliance.Positions.Find(p => p.Id == 2);
                 Assert.True(game.FramesUntil(() => (post.Rights & (1 << 6)) == 0, 100));
-                // ... and given back.
-                Assert.True(game.FramesUntil(() => game.Tree(Author + "/Authorization/Scroll/Cell(Clone)[6]").Contains("[toggle off]"), 100), game.Tree(Author));
+                // ... and given back, once the post's rights have come again after the change (the
+                // panel's changes cleared), which the toggle, off already, does not show.
+                System.Collections.IList changes = (System.Collections.IList)typeof(Civilization.GameLogic.UI.AllianceAuthor)
+                    .GetField("mPrivModifyList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Helper.GUI.GetPanel<Civilization.GameLogic.UI.AllianceAuthor>());
+                Assert.True(game.FramesUntil(() => changes.Count == 0 && game.Tree(Author + "/Authorization/Scroll/Cell(Clone)[6]").Contains("[toggle off]"), 100), game.Tree(Author));
                 game.Frames(15);
                 game.Run("toggle " + Author + "/Authorization/Scroll/Cell(Clone)[6]/CToggle");
                 game.Run("click " + Author + "/Authorization/BtnConfirm");
