@@ -14,7 +14,7 @@ namespace Civilization.Tests.Assist
     /// leaves it. What is refused changes nothing.
     /// </summary>
     [Collection("Game")]
-    public class OfficeRulesTests
+    public class OfficeRulesTests : IDisposable
     {
         private const int Tallage = (int)HeroAssistDef.OfficerType.OT_TALLAGE;
         private const int Farming = (int)HeroAssistDef.OfficerType.OT_FARMING;
@@ -25,6 +25,17 @@ namespace Civilization.Tests.Assist
         public OfficeRulesTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>A hero that a failed test left in office leaves it, free for the tests after.</summary>
+        public void Dispose()
+        {
+            int held = HeroIn(Tallage);
+            if (held != 0)
+            {
+                Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, held, Tallage);
+                game.FramesUntil(() => HeroIn(Tallage) == 0, 60);
+            }
         }
 
         private ServerRole Role

@@ -1,4 +1,6 @@
 using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
@@ -31,6 +33,17 @@ namespace Civilization.Tests.Assist
 
         public void Dispose()
         {
+            // A hero that a failed test left in the office leaves it, free for the tests after.
+            int held = HeroIn(Tallage);
+            if (held != 0)
+            {
+                VarStore relieve = VarStore.CreateVarStore();
+                relieve.AddInt(held);
+                relieve.AddInt(Tallage);
+                relieve.AddInt((int)HeroAssistDef.AssistJobType.AJT_OFFICER);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, relieve);
+                game.FramesUntil(() => HeroIn(Tallage) == 0, 60);
+            }
             if (game.Tree("UICamera").Contains("AssistChoicePanel(Clone)"))
                 game.Run("click " + Choice + "UIFrame/btnClose");
             if (game.Tree("UICamera").Contains("AssistInteractPanel(Clone)"))
