@@ -10,7 +10,7 @@ namespace Civilization.Tests.Alliance
     /// its tasks; another activity shows the sub-panel's layout; a role in no alliance sees no figures.
     /// </summary>
     [Collection("Game")]
-    public class AllianceActivityTests
+    public class AllianceActivityTests : System.IDisposable
     {
         private const string Panel = "UICamera/AllianceActivityPanel(Clone)";
         private const string List = Panel + "/LeftArea/ActivityScroll";
@@ -21,6 +21,12 @@ namespace Civilization.Tests.Alliance
         public AllianceActivityTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private void OpenFromHud()

@@ -19,7 +19,7 @@ namespace Civilization.Tests.Alliance
     /// building list, its detail panel and the name it is given, and seen on the map.
     /// </summary>
     [Collection("Game")]
-    public class AllianceBuildTests
+    public class AllianceBuildTests : System.IDisposable
     {
         private const string Menu = "UICamera/RedeployPanel(Clone)/UI/SubGo/btns";
         private const string List = "UICamera/AllianceBuildPanel(Clone)";
@@ -34,6 +34,12 @@ namespace Civilization.Tests.Alliance
         public AllianceBuildTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         /// <summary>A free tile of the main city's area whose 3 x 3 block nothing takes, dy rows from it.</summary>

@@ -12,7 +12,7 @@ namespace Civilization.Tests.Alliance
     /// in the diplomacy panel, ends it from that alliance's panel, and declares war on it.
     /// </summary>
     [Collection("Game")]
-    public class AllianceDiplomacyTests
+    public class AllianceDiplomacyTests : System.IDisposable
     {
         private const string Diplomacy = "UICamera/AllianceDiplomacyPanel(Clone)";
         private const string Other = "UICamera/OtherAlliancePanel(Clone)";
@@ -22,6 +22,12 @@ namespace Civilization.Tests.Alliance
         public AllianceDiplomacyTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private static bool Open(string path)

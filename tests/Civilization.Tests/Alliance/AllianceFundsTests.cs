@@ -14,7 +14,7 @@ namespace Civilization.Tests.Alliance
     /// the leader spends them on a treasure hunt.
     /// </summary>
     [Collection("Game")]
-    public class AllianceFundsTests
+    public class AllianceFundsTests : System.IDisposable
     {
         private const string Donate = "UICamera/AllianceDonateBoxPanel(Clone)";
         private const string Treasure = "UICamera/TreasurePanel(Clone)";
@@ -24,6 +24,12 @@ namespace Civilization.Tests.Alliance
         public AllianceFundsTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private static bool Open(string path)

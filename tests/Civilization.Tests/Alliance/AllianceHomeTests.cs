@@ -13,7 +13,7 @@ namespace Civilization.Tests.Alliance
     /// posts given to members, the groups their holders lead, the settings and the log.
     /// </summary>
     [Collection("Game")]
-    public class AllianceHomeTests
+    public class AllianceHomeTests : System.IDisposable
     {
         public const string Button = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/CorrdButton";
         public const string Home = "UICamera/AlliancePanel(Clone)";
@@ -31,6 +31,12 @@ namespace Civilization.Tests.Alliance
         public AllianceHomeTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            Leave(game);
         }
 
         public static bool Open(string path)
@@ -60,9 +66,8 @@ namespace Civilization.Tests.Alliance
         public static ServerAlliance FoundWith(RunningGame game, string name, OtherPlayer other)
         {
             game.InGame();
-            // An alliance that an earlier test's failure left the role leading is dismissed first.
-            if (!string.IsNullOrEmpty(API.Role.GuildName))
-                Dismiss(game);
+            // An alliance that an earlier test's failure left the role in is left first.
+            Leave(game);
             Assert.True(string.IsNullOrEmpty(API.Role.GuildName), "the role is in " + API.Role.GuildName);
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(0);
@@ -92,11 +97,11 @@ namespace Civilization.Tests.Alliance
             game.Run("click " + Home + (button.Contains("/") ? "/" : "/Main/Btns/BtnGroup/") + button);
         }
 
-        /// <summary>The leader dismisses the alliance and the panels close.</summary>
-        public static void Dismiss(RunningGame game)
+        /// <summary>The leader dismisses the alliance (or, asked with 10, a member quits it) and the panels close.</summary>
+        public static void Dismiss(RunningGame game, int request = 12)
         {
             VarStore args = VarStore.CreateVarStore();
-            args.AddInt(12);
+            args.AddInt(request);
             Helper.Net.SendCustom(301, args);
             Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName), 100));
             game.Frames(10);
@@ -110,6 +115,15 @@ namespace Civilization.Tests.Alliance
             if (Open("UICamera/CreatAlliancePanel(Clone)/UI/BtnClose"))
                 game.Run("click UICamera/CreatAlliancePanel(Clone)/UI/BtnClose");
             Assert.True(game.FramesUntil(() => Open("UICamera/MainPanel(Clone)") && !Open("UICamera/CreatAlliancePanel(Clone)"), 60), game.Tree("UICamera"));
+        }
+
+        /// <summary>The role leaves the alliance it is in, if any: its leader dismisses it, a member quits.</summary>
+        public static void Leave(RunningGame game)
+        {
+            if (string.IsNullOrEmpty(API.Role.GuildName))
+                return;
+            ServerAlliance alliance = game.Server.World.FindAlliance(API.Role.GuildName);
+            Dismiss(game, alliance != null && alliance.Leader.Name != API.Role.Name ? 10 : 12);
         }
 
         [Fact]

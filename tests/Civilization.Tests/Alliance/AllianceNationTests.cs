@@ -11,7 +11,7 @@ namespace Civilization.Tests.Alliance
     /// other nation holds, and promotes it a rank.
     /// </summary>
     [Collection("Game")]
-    public class AllianceNationTests
+    public class AllianceNationTests : System.IDisposable
     {
         private const string Nation = "UICamera/AllianceBuildNation(Clone)";
 
@@ -20,6 +20,12 @@ namespace Civilization.Tests.Alliance
         public AllianceNationTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         [Fact]

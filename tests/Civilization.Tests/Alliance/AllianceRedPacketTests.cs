@@ -12,7 +12,7 @@ namespace Civilization.Tests.Alliance
     /// from the HUD's red packet button.
     /// </summary>
     [Collection("Game")]
-    public class AllianceRedPacketTests
+    public class AllianceRedPacketTests : System.IDisposable
     {
         private const string HudButton = "UICamera/MainPanel(Clone)/RightBottomPart/BtnRedPacket";
         private const string Packets = "UICamera/RedPacketPanel(Clone)";
@@ -22,6 +22,12 @@ namespace Civilization.Tests.Alliance
         public AllianceRedPacketTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private static bool Open(string path)

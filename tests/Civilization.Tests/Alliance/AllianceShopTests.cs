@@ -12,7 +12,7 @@ namespace Civilization.Tests.Alliance
     /// A nation's member buys a ware of the nation shop, from the home's shop button, for exploit.
     /// </summary>
     [Collection("Game")]
-    public class AllianceShopTests
+    public class AllianceShopTests : System.IDisposable
     {
         private const string Shop = "UICamera/CountryShopPanel(Clone)";
 
@@ -21,6 +21,12 @@ namespace Civilization.Tests.Alliance
         public AllianceShopTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         /// <summary>The test's role founds an alliance and makes it a nation on a colour.</summary>

@@ -15,7 +15,7 @@ namespace Civilization.Tests.Alliance
     /// another role whose application the leader accepts, and dismissed again by its leader.
     /// </summary>
     [Collection("Game")]
-    public class AllianceTests
+    public class AllianceTests : System.IDisposable
     {
         private const string Button = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/CorrdButton";
         private const string Create = "UICamera/CreatAlliancePanel(Clone)";
@@ -30,6 +30,12 @@ namespace Civilization.Tests.Alliance
         public AllianceTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private static bool Open(string path)
