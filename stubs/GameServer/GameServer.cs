@@ -210,7 +210,15 @@ namespace GameServerStandIn
         {
             lock (mWriteLock)
             {
-                NetMessage.Write(Stream, code, args);
+                try
+                {
+                    NetMessage.Write(Stream, code, args);
+                }
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+                {
+                    // A client that has gone hears nothing more; its own session ends as its socket
+                    // closes, not the session whose request wrote to it.
+                }
             }
         }
     }
