@@ -10,7 +10,7 @@ namespace Civilization.Tests.Alliance
     /// its tasks; another activity shows the sub-panel's layout; a role in no alliance sees no figures.
     /// </summary>
     [Collection("Game")]
-    public class AllianceActivityTests
+    public class AllianceActivityTests : System.IDisposable
     {
         private const string Panel = "UICamera/AllianceActivityPanel(Clone)";
         private const string List = Panel + "/LeftArea/ActivityScroll";
@@ -21,6 +21,12 @@ namespace Civilization.Tests.Alliance
         public AllianceActivityTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private void OpenFromHud()
@@ -50,7 +56,8 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => game.Tree(Type1 + "/UIScroll").Contains("Num \"AllianceNation101\""), 60), game.Tree(Type1));
             Assert.Contains("txtName \"Pageant\"", game.Tree(Type1 + "/AllianceName"));
             Assert.Contains("Checkmark", game.Tree(List + "/1"));
-            Assert.DoesNotContain("RedPoint", game.Tree(List + "/1"));
+            // The list's red point goes with the activity's row, which comes in its own message.
+            Assert.True(game.FramesUntil(() => !game.Tree(List + "/1").Contains("RedPoint"), 60), game.Tree(List));
 
             game.Run("click " + List + "/2/Background");
             // The second has the sub-panel's layout, with its own task list.

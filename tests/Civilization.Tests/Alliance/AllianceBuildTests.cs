@@ -19,7 +19,7 @@ namespace Civilization.Tests.Alliance
     /// building list, its detail panel and the name it is given, and seen on the map.
     /// </summary>
     [Collection("Game")]
-    public class AllianceBuildTests
+    public class AllianceBuildTests : System.IDisposable
     {
         private const string Menu = "UICamera/RedeployPanel(Clone)/UI/SubGo/btns";
         private const string List = "UICamera/AllianceBuildPanel(Clone)";
@@ -34,6 +34,12 @@ namespace Civilization.Tests.Alliance
         public AllianceBuildTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         /// <summary>A free tile of the main city's area whose 3 x 3 block nothing takes, dy rows from it.</summary>
@@ -207,7 +213,11 @@ namespace Civilization.Tests.Alliance
                 {
                     IntVector2 next = FreeBlock(game, -9);
                     Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, Build(121, next.x, next.y));
-                    game.Frames(20);
+                    // Each fort stands before the next free block is looked for.
+                    if (i < 2)
+                        Assert.True(game.FramesUntil(() => world.AllianceBuildAt(next.x, next.y) != null, 100));
+                    else
+                        game.Frames(20);
                 }
                 Assert.Equal(3, world.AllianceBuilds().Count);
                 AllianceHomeTests.Dismiss(game);
@@ -231,7 +241,10 @@ namespace Civilization.Tests.Alliance
             // the upgrade back.
             MenuButton(game, tile, 18);
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Fort + "/BtnUpgrade"), 100), game.Tree("UICamera"));
-            game.Frames(10);
+            // The details list only what the fort panel has heard the fort holds (216/2), an answer of its own.
+            System.Collections.ICollection heard = (System.Collections.ICollection)typeof(AllianceFortMainPanelService)
+                .GetField("mResDic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(API.UIService.Get<AllianceFortMainPanelService>());
+            Assert.True(game.FramesUntil(() => heard.Count > 0, 100));
             game.Click(Fort + "/BtnUpgrade");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Detail + "/CanLevel/UpgradeBtn"), 100), game.Tree("UICamera"));
             Assert.Contains("Text \"100/<color=#FF0000>0</color>UIResNotEnough\"", game.Tree(Detail + "/CanLevel/LoopScrollRect"));
@@ -246,7 +259,8 @@ namespace Civilization.Tests.Alliance
             Assert.True(game.FramesUntil(() => game.Tree(MarchTests.Chooser + "/UI/BigArmyList").Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
             game.Click(MarchTests.Chooser + "/UI/BigArmyList/Cell(Clone)/Click");
             Assert.True(game.FramesUntil(() => AllianceHomeTests.Open(Transport + "/BtnSure"), 100), game.Tree("UICamera"));
-            game.Frames(10);
+            // A row takes what is typed once the army's load and the fort's room have come, each in its own answer.
+            Assert.True(game.FramesUntil(() => game.Tree(Transport + "/Res/1/SliderTroops").Contains("0.." + world.TransportLimit(army) + "]"), 100), game.Tree(Transport));
             game.Run("type " + Transport + "/Res/1/InputField 100");
             game.Click(Transport + "/BtnSure");
             Assert.True(game.FramesUntil(() => world.Marches.Exists(m => m.Army == army), 100), game.Log);

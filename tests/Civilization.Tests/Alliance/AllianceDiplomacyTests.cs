@@ -12,7 +12,7 @@ namespace Civilization.Tests.Alliance
     /// in the diplomacy panel, ends it from that alliance's panel, and declares war on it.
     /// </summary>
     [Collection("Game")]
-    public class AllianceDiplomacyTests
+    public class AllianceDiplomacyTests : System.IDisposable
     {
         private const string Diplomacy = "UICamera/AllianceDiplomacyPanel(Clone)";
         private const string Other = "UICamera/OtherAlliancePanel(Clone)";
@@ -22,6 +22,12 @@ namespace Civilization.Tests.Alliance
         public AllianceDiplomacyTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private static bool Open(string path)
@@ -60,8 +66,8 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Diplomacy + "/Diplomacy/Scroll/Cell(Clone)/Name");
                 Assert.True(game.FramesUntil(() => Open(Other + "/Left/InRelation/BtnCancel"), 100), game.Tree("UICamera"));
                 game.Run("click " + Other + "/Left/InRelation/BtnCancel");
-                Assert.True(game.FramesUntil(() => !concord.Relations.ContainsKey(accord), 100));
-                Assert.False(accord.Relations.ContainsKey(concord));
+                // Ended on the role's side first, then on the other's.
+                Assert.True(game.FramesUntil(() => !concord.Relations.ContainsKey(accord) && !accord.Relations.ContainsKey(concord), 100));
                 Assert.True(game.FramesUntil(() => !game.Tree(Diplomacy + "/Diplomacy/Scroll").Contains("\"Accord\""), 100), game.Tree(Diplomacy));
                 game.Run("click " + Other + "/UIFrame/btnClose");
                 Assert.True(game.FramesUntil(() => !Open(Other), 60));
@@ -77,7 +83,7 @@ namespace Civilization.Tests.Alliance
                 game.Run("click " + Other + "/NonRelation/ToEnemy");
                 Assert.True(game.FramesUntil(() => Open(Other + "/ConfirmBoard/BtnConfirm"), 60), game.Tree(Other));
                 game.Run("click " + Other + "/ConfirmBoard/BtnConfirm");
-                Assert.True(game.FramesUntil(() => concord.Relations.ContainsKey(accord), 100));
+                Assert.True(game.FramesUntil(() => concord.Relations.ContainsKey(accord) && accord.Relations.ContainsKey(concord), 100));
                 Assert.Equal(2, concord.Relations[accord]);
                 Assert.Equal(2, accord.Relations[concord]);
                 if (Open(Other))

@@ -14,7 +14,7 @@ namespace Civilization.Tests.Alliance
     /// the leader spends them on a treasure hunt.
     /// </summary>
     [Collection("Game")]
-    public class AllianceFundsTests
+    public class AllianceFundsTests : System.IDisposable
     {
         private const string Donate = "UICamera/AllianceDonateBoxPanel(Clone)";
         private const string Treasure = "UICamera/TreasurePanel(Clone)";
@@ -24,6 +24,12 @@ namespace Civilization.Tests.Alliance
         public AllianceFundsTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>An alliance that a failed test left the role in stands in no later test's way.</summary>
+        public void Dispose()
+        {
+            AllianceHomeTests.Leave(game);
         }
 
         private static bool Open(string path)
@@ -86,8 +92,8 @@ namespace Civilization.Tests.Alliance
                 Assert.True(game.FramesUntil(() => game.Tree(Treasure + "/GPList/GPScroll").Contains("GuildFindTre_Name_1"), 100), game.Tree("UICamera"));
                 Assert.True(game.FramesUntil(() => game.Tree(Treasure + "/GPList/GPScroll/Cell(Clone)[0]/BtnFun").Contains("BtnFun [button]"), 100), game.Tree(Treasure));
                 game.Run("click " + Treasure + "/GPList/GPScroll/Cell(Clone)[0]/BtnFun");
-                Assert.True(game.FramesUntil(() => alliance.Orders == given - 5, 100), game.Tree(Treasure));
-                Assert.Equal(1, alliance.HuntsToday);
+                // The orders are spent first, then the hunt counted.
+                Assert.True(game.FramesUntil(() => alliance.Orders == given - 5 && alliance.HuntsToday == 1, 100), game.Tree(Treasure));
                 game.Run("click " + Treasure + "/UIFrame/btnClose");
                 Assert.True(game.FramesUntil(() => !Open(Treasure), 60));
             }

@@ -14,7 +14,7 @@ namespace Civilization.Tests.Assist
     /// leaves it. What is refused changes nothing.
     /// </summary>
     [Collection("Game")]
-    public class OfficeRulesTests
+    public class OfficeRulesTests : IDisposable
     {
         private const int Tallage = (int)HeroAssistDef.OfficerType.OT_TALLAGE;
         private const int Farming = (int)HeroAssistDef.OfficerType.OT_FARMING;
@@ -25,6 +25,17 @@ namespace Civilization.Tests.Assist
         public OfficeRulesTests(RunningGame game)
         {
             this.game = game;
+        }
+
+        /// <summary>A hero that a failed test left in office leaves it, free for the tests after.</summary>
+        public void Dispose()
+        {
+            int held = HeroIn(Tallage);
+            if (held != 0)
+            {
+                Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, held, Tallage);
+                game.FramesUntil(() => HeroIn(Tallage) == 0, 60);
+            }
         }
 
         private ServerRole Role
@@ -75,7 +86,8 @@ namespace Civilization.Tests.Assist
             Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Tallage));
 
             Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, hero.Index, Tallage);
-            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == hero.Index, 60));
+            // The office's row first, then the hero's office and state.
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == hero.Index && hero.GetInt("SumState") == (int)HeroAssistDef.SumState.SS_TAKEOFFICE, 60));
             Assert.Equal(Tallage, hero.GetInt("CurOfficer"));
             Assert.Equal((int)HeroAssistDef.SumState.SS_TAKEOFFICE, hero.GetInt("SumState"));
 
@@ -84,7 +96,7 @@ namespace Civilization.Tests.Assist
             Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Farming));
 
             Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Tallage);
-            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0 && hero.GetInt("SumState") == (int)HeroAssistDef.SumState.SS_NONE, 60));
             Assert.Equal(0, hero.GetInt("CurOfficer"));
             Assert.Equal((int)HeroAssistDef.SumState.SS_NONE, hero.GetInt("SumState"));
 

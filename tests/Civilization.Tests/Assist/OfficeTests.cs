@@ -1,4 +1,6 @@
 using System;
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
@@ -31,6 +33,17 @@ namespace Civilization.Tests.Assist
 
         public void Dispose()
         {
+            // A hero that a failed test left in the office leaves it, free for the tests after.
+            int held = HeroIn(Tallage);
+            if (held != 0)
+            {
+                VarStore relieve = VarStore.CreateVarStore();
+                relieve.AddInt(held);
+                relieve.AddInt(Tallage);
+                relieve.AddInt((int)HeroAssistDef.AssistJobType.AJT_OFFICER);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, relieve);
+                game.FramesUntil(() => HeroIn(Tallage) == 0, 60);
+            }
             if (game.Tree("UICamera").Contains("AssistChoicePanel(Clone)"))
                 game.Run("click " + Choice + "UIFrame/btnClose");
             if (game.Tree("UICamera").Contains("AssistInteractPanel(Clone)"))
@@ -110,9 +123,13 @@ namespace Civilization.Tests.Assist
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
             ServerViewObj hero = game.Server.World.HeroesOf(Role).Heroes.Find(h => h.Index == HeroIn(Tallage));
-            Assert.Equal(Tallage, hero.GetInt("CurOfficer"));
+            // The hero's office comes after the office's row.
+            Assert.True(game.FramesUntil(() => hero.GetInt("CurOfficer") == Tallage, 60));
             Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter01", 60), game.Tree(Interact + "ProfessionScroll"));
             Assert.DoesNotContain("AssistChoicePanel(Clone)", game.Tree("UICamera"));
+            // The office's list reads the hero's office as the client holds it, which comes after the office's row.
+            GeneralInfoService generals = API.DataService.Get<GeneralInfoService>();
+            Assert.True(game.FramesUntil(() => generals.GetGeneralByPos(hero.Index).CurOfficer == HeroAssistDef.OfficerType.OT_TALLAGE, 60));
 
             // The hero's portrait in the office: the office's list, where the hero may leave it.
             game.Run("click " + office + "/Head/imgHeadBg");
@@ -120,7 +137,7 @@ namespace Civilization.Tests.Assist
             heroes = game.Tree(Choice + "GPList/GPScroll");
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice03") + "/BtnFun");
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
-            Assert.Equal(0, hero.GetInt("CurOfficer"));
+            Assert.True(game.FramesUntil(() => hero.GetInt("CurOfficer") == 0, 60));
             Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter03", 60));
 
             game.Run("click " + Interact + "UIFrame/btnClose");
@@ -146,7 +163,8 @@ namespace Civilization.Tests.Assist
                 string heroes = game.Tree(Choice + "GPList/GPScroll");
                 game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(heroes, "UI_HeroGPChoice02") + "/BtnFun");
                 Assert.True(game.FramesUntil(() => HeroIn(Tallage) != 0, 60));
-                game.Frames(10);
+                // The office's cell holds the hero once the client has it, which its click reads.
+                Assert.True(game.FramesUntil(() => OfficeState() == "UI_HeroGPInter01", 60));
             }
             ServerViewObj hero = game.Server.World.HeroesOf(Role).Heroes.Find(h => h.Index == HeroIn(Tallage));
             Assert.Equal(0, hero.GetInt("AJState"));
@@ -177,7 +195,7 @@ namespace Civilization.Tests.Assist
             Assert.True(game.FramesUntil(() => game.Tree(Choice + "GPList/GPScroll").Contains("UI_HeroGPChoice03"), 60), game.Tree("UICamera"));
             string list = game.Tree(Choice + "GPList/GPScroll");
             game.Run("click " + Choice + "GPList/GPScroll/" + CellWith(list, "UI_HeroGPChoice03") + "/BtnFun");
-            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0, 60));
+            Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0 && hero.GetInt("SumState") == (int)HeroAssistDef.SumState.SS_NONE, 60));
         }
     }
 }
