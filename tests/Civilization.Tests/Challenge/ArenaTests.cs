@@ -67,7 +67,7 @@ namespace Civilization.Tests.Challenge
             ServerRole role = TrainingTests.Role(game);
             ServerArena arena = game.Server.World.ArenaOf(role);
             OpenArena(game);
-            Assert.Contains("BattleArenaPanel004", game.Tree(Arena + "/MiddleFrame/btnSignUp"));
+            Assert.True(game.FramesUntil(() => game.Tree(Arena + "/MiddleFrame/btnSignUp").Contains("BattleArenaPanel004"), 60), game.Tree(Arena + "/MiddleFrame"));
 
             game.Click(Arena + "/MiddleFrame/btnSignUp");
             Assert.True(game.FramesUntil(() => game.Tree(SignUp).Contains("Cell(Clone)"), 60), game.Tree("UICamera"));

@@ -41,7 +41,8 @@ namespace Civilization.Tests.Challenge
 
             Assert.True(game.FramesUntil(() => game.Tree(Heads).Contains("CharacterHeadItem_30030"), 300), game.Tree(Heads));
             game.Click(Heads + "/CharacterHeadItem_30030/UnLock/Name");
-            Assert.True(game.FramesUntil(() => box.Rows.Count == 1 && API.Role.BattleField_TotalOnlineTime == seconds, 60), game.Tree("UICamera"));
+            // The server sends the idle time, then fills the box's row.
+            Assert.True(game.FramesUntil(() => box.Rows.Count == 1 && box.Rows[0].GetInt(1) == cards && API.Role.BattleField_TotalOnlineTime == seconds, 60), game.Tree("UICamera"));
             Assert.Equal(cards, box.Rows[0].GetInt(1));
 
             game.Click(Panel + "/UI/Gift/BtnFightReward");

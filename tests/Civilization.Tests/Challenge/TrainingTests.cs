@@ -81,7 +81,8 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => game.Tree(Panel + "/CreatPanel/Cost/ExpReward").Contains("\"60\""), 60), game.Tree(Panel + "/CreatPanel/Cost"));
 
             game.Click(Panel + "/CreatPanel/Cost/BtnSingle");
-            Assert.True(game.FramesUntil(() => API.Role.HeroLvTrainCount == count + 1, 60));
+            // The server counts the training, then gives the hero its experience (its level last).
+            Assert.True(game.FramesUntil(() => API.Role.HeroLvTrainCount == count + 1 && (hero.GetInt("Level") - level) * 100L + hero.GetInt64("Exp") - exp == 60, 60));
             Assert.Equal(crop - 500, ServerWorld.ResourceOf(role, 1));
             long gained = (hero.GetInt("Level") - level) * 100L + hero.GetInt64("Exp") - exp;
             Assert.Equal(60, gained);

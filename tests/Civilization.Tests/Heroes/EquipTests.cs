@@ -1,4 +1,6 @@
 using System.Linq;
+using Civilization.GameLogic;
+using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -45,7 +47,13 @@ namespace Civilization.Tests.Heroes
             mGame.Run("click " + Slot);
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Equip + "/ToEquip/ItemScroll").Contains("Cell(Clone)"), 30));
             mGame.Run("click " + Equip + "/Detail/btnEquip");
-            Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 1, 60));
+            // The card shows the client's record as it opens; the row reaches it after the server.
+            HeroEquipDataService equips = API.DataService.Get<HeroEquipDataService>();
+            Assert.True(mGame.FramesUntil(() =>
+            {
+                equips.QueryHeroEquipRecordData(hero.Index);
+                return worn.Rows.Count == 1 && equips.GetEquipRecord(hero.Index).Data.Count == 1;
+            }, 60));
 
             string piece = worn.Rows[0].GetString(2);
             int at = System.Array.IndexOf(pieces, piece);

@@ -170,7 +170,8 @@ namespace Civilization.Tests.Heroes
             Equipment(0, uid, "Equip1001");
             Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 1 && held.Amount("Equip1001") == first - 1, 60));
             Equipment(0, uid, "Equip1002");
-            Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 1 && worn.Rows[0].GetString(2) == "Equip1002" && held.Amount("Equip1001") == first, 60));
+            // The old piece's row goes, it is back in the bag, then the new row comes.
+            Assert.True(mGame.FramesUntil(() => held.Amount("Equip1001") == first && worn.Rows.Count == 1 && worn.Rows[0].GetString(2) == "Equip1002", 60));
             Assert.Equal(second - 1, held.Amount("Equip1002"));
             HeroEquipDataService equips = API.DataService.Get<HeroEquipDataService>();
             Assert.True(mGame.FramesUntil(() =>

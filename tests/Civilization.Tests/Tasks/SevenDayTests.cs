@@ -65,8 +65,8 @@ namespace Civilization.Tests.Tasks
 
             mGame.Run("click " + Panel + "/UIFrame/Close");
             Assert.DoesNotContain("SevenDayTaskPanel(Clone)", mGame.Tree("UICamera"));
-            Assert.False(SevenDayBadge());
-            Assert.DoesNotContain("Effect", mGame.Tree(Button));
+            // The server's notice (409) that puts the badge out comes after its answer.
+            Assert.True(mGame.FramesUntil(() => !SevenDayBadge() && !mGame.Tree(Button).Contains("Effect"), 60), mGame.Tree(Button));
         }
     }
 }

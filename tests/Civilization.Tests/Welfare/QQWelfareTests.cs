@@ -106,7 +106,8 @@ namespace Civilization.Tests.Welfare
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/FirstCharge/BtnGet").Contains("\"UI_Activity_03\""), 60));
                 mGame.Run("click " + Panel + "/FirstCharge/BtnGet");
                 mGame.Frames(10);
-                Assert.Equal(held + 3, Held(role, "Exp1001"));
+                // The button reads the gift's mark, which the server sets before it gives the items.
+                Assert.True(mGame.FramesUntil(() => Held(role, "Exp1001") == held + 3, 30));
 
                 // The day's gift.
                 mGame.Run("toggle " + Menu + "[1]");
@@ -114,7 +115,7 @@ namespace Civilization.Tests.Welfare
                 Assert.DoesNotContain("\n  FirstCharge", mGame.Tree(Panel));
                 mGame.Click(Panel + "/DiaryGift/BtnGet");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/DiaryGift/BtnGet").Contains("\"UI_Activity_03\""), 60));
-                Assert.Equal(held + 4, Held(role, "Exp1001"));
+                Assert.True(mGame.FramesUntil(() => Held(role, "Exp1001") == held + 4, 30));
 
                 // The first level's gift; the tenth's waits for the level.
                 mGame.Run("toggle " + Menu + "[2]");
@@ -123,7 +124,7 @@ namespace Civilization.Tests.Welfare
                 Assert.Contains("BtnGet [button disabled]", mGame.Tree(rows + "[1]"));
                 mGame.Click(rows + "[0]/BtnGet");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(rows + "[0]/BtnGet").Contains("\"UI_Activity_03\""), 60), mGame.Tree(rows + "[0]"));
-                Assert.Equal(held + 6, Held(role, "Exp1001"));
+                Assert.True(mGame.FramesUntil(() => Held(role, "Exp1001") == held + 6, 30));
                 Assert.Single(role.Tables[ServerWorld.QQ_LEVEL_GIFT_REC].Rows);
 
                 mGame.Run("click " + Panel + "/UIFrame/Close");

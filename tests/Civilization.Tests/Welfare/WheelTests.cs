@@ -54,11 +54,14 @@ namespace Civilization.Tests.Welfare
 
         private void Spin()
         {
+            int at = mGame.Log.Length;
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(0);
             store.AddString(Kind.Card);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_LOTTERY, store);
-            mGame.Frames(10);
+            // The server answers every spin, a refused one too, before the test changes the role
+            // itself; with no wheel open the client notes the answer as one it has no handler for.
+            Assert.True(mGame.FramesUntil(() => mGame.Log.IndexOf("messageId = 0 not found", at, System.StringComparison.Ordinal) >= 0, 60));
         }
 
         [Fact]
