@@ -1,3 +1,5 @@
+using Civilization.Core.Helpers;
+using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.Launch;
 using Civilization.Tests.Support;
@@ -34,6 +36,7 @@ namespace Civilization.Tests.GM
         {
             bool gm = LaunchInfo.bGM;
             LaunchInfo.bGM = true;
+            int level = 0;
             try
             {
                 // The HUD weighs the switch as it comes up.
@@ -44,7 +47,7 @@ namespace Civilization.Tests.GM
                 Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("GMPanel(Clone)"), 60));
                 ServerRole role = mGame.Server.World.FindRole(RunningGame.RoleName);
                 int held = Held(role);
-                int level = role.Props["Level"].GetInt();
+                level = role.Props["Level"].GetInt();
 
                 // The menu's second group; its starter pack runs its two commands in order.
                 mGame.Click(Panel + "Left/LeftScrollRect/Cell(Clone)[1]/CButton");
@@ -75,6 +78,14 @@ namespace Civilization.Tests.GM
             finally
             {
                 LaunchInfo.bGM = gm;
+                // A failure midway still puts the role back at its level, which the tests after read.
+                if (level > 0 && API.Role.Level != level)
+                {
+                    VarStore back = VarStore.CreateVarStore();
+                    back.AddWideStr("level " + level);
+                    Helper.Net.SendCustom(NetHelper.CLIENT_CUSTOMMSG_GM, back);
+                    mGame.FramesUntil(() => API.Role.Level == level, 60);
+                }
             }
         }
             /// <summary>

@@ -49,7 +49,8 @@ namespace Civilization.Tests.Welfare
                 Assert.DoesNotContain("btnGetReward", mGame.Tree(cell + "[1]"));
 
                 mGame.Click(cell + "[0]/btnGetReward");
-                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
+                // The reward pop-up itself: the growth panel's name ends the same way.
+                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
                 Assert.True(mGame.FramesUntil(() => mGame.Tree(cell + "[0]").Contains("btnGetReward [button disabled]"), 60), mGame.Tree(cell + "[0]"));
                 Assert.Contains(first.Id, role.CapacityClaimed);
                 Assert.Equal(bag + first.Count, mGame.Server.World.HeroesOf(role).Amount(first.Item));
