@@ -90,7 +90,8 @@ namespace Civilization.Tests.Heroes
         {
             if (held.Amount("Evo1002") == 0)
                 GM("additem Evo1002 1");
-            Assert.True(mGame.FramesUntil(() => held.Amount("Evo1002") == 1, 60));
+            // The evolve panel shows the client's count of it, which comes after the server's.
+            Assert.True(mGame.FramesUntil(() => held.Amount("Evo1002") == 1 && API.DataService.Get<MaterialInfoService>().GetMaterialCardCount("Evo1002") == 1, 60));
         }
 
         [Fact]
