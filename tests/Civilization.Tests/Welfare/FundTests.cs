@@ -64,8 +64,7 @@ namespace Civilization.Tests.Welfare
                 order.Paid = true;
                 role.Orders.Add(order);
                 OpenFund();
-                // The panel opens again on the rows it had, until the server's fund data comes.
-                Assert.True(mGame.FramesUntil(() => mGame.Tree(Rows + "[0]").Contains("BtnReward [button]"), 60), mGame.Tree(Rows + "[0]"));
+                Assert.Contains("BtnReward [button]", mGame.Tree(Rows + "[0]"));
                 Assert.Contains("BtnReward [button disabled]", mGame.Tree(Rows + "[1]"));
                 mGame.Click(Rows + "[0]/BtnReward");
                 Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
