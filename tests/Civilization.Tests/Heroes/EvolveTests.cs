@@ -243,8 +243,9 @@ namespace Civilization.Tests.Heroes
             BagTests.OpenBag(mGame, 0, "Hero2002");
             mGame.Run("click " + BagTests.Bag + "/GeneralScroll/Hero2002");
             const string Soldier = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier";
-            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Contains("Learn [button]"), 60));
-            mGame.Frames(20);
+            // The card lists the troop types the server's answer brings: the learnt one too.
+            int types = held.Heroes.First(h => h.GetString("Config") == "Hero2002").Tables[ServerWorld.TROOP_TABLE].Rows.Count;
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Split("Soldier [button]").Length - 1 == types, 60), mGame.Tree(Soldier));
             mGame.Run("click " + Soldier + "/RightSoldierTypeScroll/Cell(Clone)[2]/Soldier");
             mGame.Run("click " + Soldier + "/Left/btnSoldierFun");
             const string Evo = "UICamera/HeroSoldierEvoPanel(Clone)";
