@@ -37,6 +37,7 @@ namespace Civilization.Tests.GM
             bool gm = LaunchInfo.bGM;
             LaunchInfo.bGM = true;
             int level = 0;
+            bool back = false;
             try
             {
                 // The HUD weighs the switch as it comes up.
@@ -72,6 +73,7 @@ namespace Civilization.Tests.GM
                 mGame.Run("type " + Panel + "Bottom/InputField level " + level);
                 mGame.Click(Panel + "Bottom/Execute");
                 Assert.True(mGame.FramesUntil(() => API.Role.Level == level, 60));
+                back = true;
                 mGame.Click(Panel + "Close");
                 Assert.DoesNotContain("GMPanel(Clone)", mGame.Tree("UICamera"));
             }
@@ -79,11 +81,11 @@ namespace Civilization.Tests.GM
             {
                 LaunchInfo.bGM = gm;
                 // A failure midway still puts the role back at its level, which the tests after read.
-                if (level > 0 && API.Role.Level != level)
+                if (level > 0 && !back)
                 {
-                    VarStore back = VarStore.CreateVarStore();
-                    back.AddWideStr("level " + level);
-                    Helper.Net.SendCustom(NetHelper.CLIENT_CUSTOMMSG_GM, back);
+                    VarStore command = VarStore.CreateVarStore();
+                    command.AddWideStr("level " + level);
+                    Helper.Net.SendCustom(NetHelper.CLIENT_CUSTOMMSG_GM, command);
                     mGame.FramesUntil(() => API.Role.Level == level, 60);
                 }
             }
