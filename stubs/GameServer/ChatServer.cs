@@ -3,6 +3,7 @@
 // letters from one role to another, handed on at once or kept until the addressee logs in.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Civilization.Core.Var;
@@ -254,7 +255,15 @@ namespace GameServerStandIn
         {
             lock (session)
             {
-                NetMessage.Write(session.Stream, (int)code, args);
+                try
+                {
+                    NetMessage.Write(session.Stream, (int)code, args);
+                }
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+                {
+                    // A client that has gone hears nothing more; its own session ends as its socket
+                    // closes, not the session whose message was sent on to it.
+                }
             }
         }
 

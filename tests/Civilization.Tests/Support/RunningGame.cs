@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Manager;
+using Civilization.GameLogic.Service;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -189,10 +192,13 @@ namespace Civilization.Tests.Support
             if (!((Scene == SceneManager.SceneType.MainScene || Scene == SceneManager.SceneType.MainCityScene) && API.Role.Name == RoleName))
                 EnterGame();
             // Panels that an earlier test left open over the HUD are backed out of, as a player does.
+            if (Loaded("MainPanel(Clone)"))
+            {
+                BackToHud();
+                return;
+            }
             if (!Tree("UICamera").Contains("LoadingPanel(Clone)"))
                 API.UIService.CloseAllNormalUI();
-            if (Loaded("MainPanel(Clone)"))
-                return;
             if (!FramesUntil(() => Loaded("MainPanel(Clone)"), 600))
                 throw new InvalidOperationException("the main scene's loading did not end: " + Tree("UICamera"));
             // The world's map finishes a few frames after its HUD shows.
@@ -200,6 +206,15 @@ namespace Civilization.Tests.Support
         }
 
         private const int SettleFrames = 30;
+
+        /// <summary>Backs out of the panels opened over the HUD, the HUD's own entry staying.</summary>
+        private static void BackToHud()
+        {
+            List<Type> stack = (List<Type>)typeof(UIServiceManager)
+                .GetField("mStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(API.UIService);
+            while (stack.Count > 0 && stack[stack.Count - 1] != typeof(MainPanelService))
+                API.UIService.Back();
+        }
 
         /// <summary>The loading screen gone and the panel (one of the UICamera's own) up.</summary>
         private bool Loaded(string panel)
