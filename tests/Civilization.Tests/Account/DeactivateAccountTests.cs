@@ -41,7 +41,7 @@ namespace Civilization.Tests.Account
             mGame.Run("click " + Create + "/Creat/SureAccount");
             mGame.ChooseStartRegion();
             Assert.True(mGame.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene
-                && !mGame.Tree("UICamera").Contains("LoadingPanel(Clone)") && mGame.Tree("UICamera").Contains("MainPanel(Clone)"), 600));
+                && !mGame.Tree("UICamera").Contains("LoadingPanel(Clone)") && mGame.Tree("UICamera").Contains("\n  MainPanel(Clone)"), 600));
             mGame.Frames(30);
 
             bool iPhone = LaunchInfo.bIPhone, appleId = Config.bAppleID;

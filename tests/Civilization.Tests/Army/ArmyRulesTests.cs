@@ -90,7 +90,7 @@ namespace Civilization.Tests.Army
             Assert.Equal(formed - 1, API.DataService.Get<ArmyInfoService>().GetHasGeneralCount());
 
             mGame.Run("click " + ArmyTests.Formation + "/UI/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("FormationPanel(Clone)"), 60));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  FormationPanel(Clone)"), 60));
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Civilization.Tests.Army
             Assert.True(mGame.FramesUntil(() => held.GetHasGeneralCount() == formed + 1, 60));
 
             mGame.Run("click " + Formation + "/UI/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("FormationPanel(Clone)"), 60));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  FormationPanel(Clone)"), 60));
             mGame.Run("click " + ArmyPanel + "/Close");
             OpenArmyPanel(mGame);
             string shown = mGame.Tree(ArmyPanel);

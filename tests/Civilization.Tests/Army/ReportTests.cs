@@ -57,7 +57,7 @@ namespace Civilization.Tests.Army
             mGame.Run("click " + OverView + "/UIFrame/btnClose");
             Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("BattleReportOverView(Clone)"), 60));
             mGame.Run("click " + Reports + "/UIFrame/btnClose");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("BattleReportPanel(Clone)"), 60));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  BattleReportPanel(Clone)"), 60));
         }
     }
 }

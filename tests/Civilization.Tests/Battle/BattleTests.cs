@@ -127,7 +127,7 @@ namespace Civilization.Tests.Battle
 
             game.Run("click " + OverView + "/UIFrame/btnClose");
             game.Run("click " + Reports + "/UIFrame/btnClose");
-            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("BattleReportPanel(Clone)"), 60));
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("\n  BattleReportPanel(Clone)"), 60));
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace Civilization.Tests.Challenge
 
             // Closing the chooser brings the HUD back.
             game.Click(Chooser + "/UI/BtnClose");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("\n  MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
             // The round won is offered its reward in the challenge's reward list (314/412), and
             // taken once.
             string rewards = "UICamera/HeroChallengeRewardPanel(Clone)/RewardPart/LoopVerticalScrollRect/Cell(Clone)[0]";
@@ -125,7 +125,7 @@ namespace Civilization.Tests.Challenge
 
             if (game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"))
                 game.Click(Chooser + "/UI/BtnClose");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("\n  MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
             if (game.Tree("UICamera").Contains("NewFormationChallengePanel(Clone)"))
                 game.Click(formation + "/UI/TopInfo/btnClose");
             Assert.DoesNotContain("NewFormationChallengePanel(Clone)", game.Tree("UICamera"));
@@ -183,7 +183,7 @@ namespace Civilization.Tests.Challenge
                 game.Click("UICamera/BattleDemoPanel(Clone)/BtnSure");
             if (game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"))
                 game.Click(Chooser + "/UI/BtnClose");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("\n  MainPanel(Clone)") && !game.Tree("UICamera").Contains("ChooseArmyPanel(Clone)"), 60), game.Tree("UICamera"));
 
             // The ranking (rank_challenge_list) lists the role by its armies beaten.
             if (!game.Tree("UICamera").Contains("RankChallengePanel(Clone)"))

@@ -66,7 +66,7 @@ namespace Civilization.Tests.Challenge
             // The NPC has no dialogue in place of its choice (CDialogInnerNPCKV ships with no rows).
             Assert.DoesNotContain("FileName=CDialogInnerNPCKV", game.Log);
             game.Click("UICamera/UISelPanel(Clone)/Scroll/Cell(Clone)[0]/Btn");
-            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("TrainGeneralPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("\n  TrainGeneralPanel(Clone)"), 60), game.Tree("UICamera"));
             Assert.Contains("UI_TrainGeneral_08", game.Tree(Panel + "/CreatPanel/Cost/CountTip"));
 
             // The player drags the hero's card from the list onto the training slot.
@@ -89,7 +89,7 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => game.Tree(Panel + "/CreatPanel/General/Exp").Contains("SliderLevel [slider " + ((float)hero.GetInt64("Exp") / hero.GetInt64("MaxExp")) + " "), 60), game.Tree(Panel + "/CreatPanel/General"));
 
             game.Click(Panel + "/UI/Close");
-            Assert.DoesNotContain("TrainGeneralPanel(Clone)", game.Tree("UICamera"));
+            Assert.DoesNotContain("\n  TrainGeneralPanel(Clone)", game.Tree("UICamera"));
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Civilization.Tests.City
             Helper.GUI.GetPanel<FormationPanel>().DispatchEvent(new UIEvent(FormationPanel.ADD_GENERAL, data));
             Assert.True(game.FramesUntil(() => led.GetString("ChiefUID").Length > 0, 60));
             game.Run("click " + ArmyTests.Formation + "/UI/Close");
-            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("FormationPanel(Clone)"), 60));
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("\n  FormationPanel(Clone)"), 60));
             return led;
         }
 

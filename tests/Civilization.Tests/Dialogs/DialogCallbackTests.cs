@@ -64,7 +64,7 @@ namespace Civilization.Tests.Dialogs
             Click(Box + "Bg/Close");
 
             Assert.Equal(new[] { "ok 1", "cancel 2", "ok 1" }, mCalls);
-            Assert.DoesNotContain("MessagePanel(Clone)", mGame.Tree("UICamera"));
+            Assert.DoesNotContain("\n  MessagePanel(Clone)", mGame.Tree("UICamera"));
         }
 
         private void OpenTip()

@@ -64,7 +64,7 @@ namespace Civilization.Tests.Dialogs
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("content \"ErrorCode55012\""), 60), mGame.Tree("UICamera"));
             Assert.Contains("clicked", mGame.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Close"));
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("LoginPanel(Clone)"), 300), mGame.Tree("UICamera"));
-            Assert.DoesNotContain("MessagePanel(Clone)", mGame.Tree("UICamera"));
+            Assert.DoesNotContain("\n  MessagePanel(Clone)", mGame.Tree("UICamera"));
         }
     }
 }

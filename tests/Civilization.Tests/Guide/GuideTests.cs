@@ -88,7 +88,7 @@ namespace Civilization.Tests.Guide
 
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/parent").Contains("content \"Guide2_1\""), 30));
             mGame.Run("click UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/TaskButton");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("TaskPanel(Clone)"), 30));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  TaskPanel(Clone)"), 30));
             Assert.True(mGame.FramesUntil(() => Prop("GuideStep") == 2, 60));
             Assert.Equal(2, Prop("GuideID"));
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel + "/parent").Contains("content \"Guide2_2\""), 30));
@@ -98,7 +98,7 @@ namespace Civilization.Tests.Guide
             Assert.Equal(0, Prop("GuideStep"));
             Assert.False(API.DataService.Get<GuideDataService>().HasGuide());
             mGame.Run("click UICamera/TaskPanel(Clone)/Close");
-            Assert.DoesNotContain("TaskPanel(Clone)", mGame.Tree("UICamera"));
+            Assert.DoesNotContain("\n  TaskPanel(Clone)", mGame.Tree("UICamera"));
             PlayerPrefs.SetString(SkipKey, mark);
         }
 

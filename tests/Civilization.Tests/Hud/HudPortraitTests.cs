@@ -37,7 +37,7 @@ namespace Civilization.Tests.Hud
             // The portraits of the HUD and the lord panel read PhotoItemRule.
             Assert.DoesNotContain("FileName=PhotoItemRule", game.Log);
             game.Run("click " + Lord + "/UIFrame/btnClose");
-            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("LordPanel(Clone)"), 60));
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("\n  LordPanel(Clone)"), 60));
             Assert.False(API.UIService.StateRunning<LordPanelService>());
         }
 

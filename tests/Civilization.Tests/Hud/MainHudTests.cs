@@ -34,7 +34,7 @@ namespace Civilization.Tests.Hud
 
             game.Run("click UICamera/PlayerResInfoPanel(Clone)/Bg/CloseBtn");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("PlayerResInfoPanel(Clone)"), 60));
-            Assert.Contains("MainPanel(Clone)", game.Tree("UICamera"));
+            Assert.Contains("\n  MainPanel(Clone)", game.Tree("UICamera"));
         }
     
 

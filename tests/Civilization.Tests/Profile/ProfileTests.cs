@@ -50,7 +50,7 @@ namespace Civilization.Tests.Profile
         {
             if (mGame.Tree("UICamera").Contains("ChangePortraitPanel(Clone)"))
                 mGame.Run("click " + Portrait + "/Close");
-            if (mGame.Tree("UICamera").Contains("LordPanel(Clone)"))
+            if (mGame.Tree("UICamera").Contains("\n  LordPanel(Clone)"))
                 mGame.Run("click " + Lord + "/UIFrame/btnClose");
         }
 

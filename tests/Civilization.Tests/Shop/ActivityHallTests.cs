@@ -88,7 +88,7 @@ namespace Civilization.Tests.Shop
 
             mGame.Run("click " + Reward + "/Mask");
             mGame.Run("click " + Panel + "/btnClose");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("OperationActivityPanel(Clone)") && !mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("OperationActivityPanel(Clone)") && !mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
         }
     }
 }

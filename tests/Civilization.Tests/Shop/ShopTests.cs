@@ -43,7 +43,7 @@ namespace Civilization.Tests.Shop
             int orders = role.Orders.Count;
 
             mGame.Run("click " + Hud + "/RightTopPart/Resources/Damon/Add");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ShopPanel(Clone)"), 60), mGame.Log);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  ShopPanel(Clone)"), 60), mGame.Log);
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("BuyBtn"), 10));
             string shop = mGame.Tree(Panel);
             Assert.Contains("Name \"Shop_Diamond60\"", shop);
@@ -61,7 +61,7 @@ namespace Civilization.Tests.Shop
 
             mGame.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
             mGame.Run("click " + Panel + "/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("ShopPanel(Clone)") && !mGame.Tree("UICamera").Contains("MessagePanel(Clone)"), 60), mGame.Tree("UICamera"));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  ShopPanel(Clone)") && !mGame.Tree("UICamera").Contains("\n  MessagePanel(Clone)"), 60), mGame.Tree("UICamera"));
         }
     }
 }

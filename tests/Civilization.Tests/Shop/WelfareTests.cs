@@ -46,7 +46,7 @@ namespace Civilization.Tests.Shop
             Assert.False(ServerWorld.HasPaid(Role()));
 
             mGame.Run("click " + Hud + "/RightMidPart/LayoutGroup/WelfareButton");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("WelfarePanel(Clone)"), 60), mGame.Log);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  WelfarePanel(Clone)"), 60), mGame.Log);
             string panel = mGame.Tree(Panel);
             Assert.Contains("HeroWelfare001", panel);
             // The hero tab lists no tasks: the server keeps none (HeroWelfare ships with no rows).
@@ -54,7 +54,7 @@ namespace Civilization.Tests.Shop
             Assert.False(Role().FirstChargeClaimed);
 
             mGame.Run("click " + Panel + "/UIFrame/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("WelfarePanel(Clone)"), 60));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  WelfarePanel(Clone)"), 60));
         }
 
         [Fact]

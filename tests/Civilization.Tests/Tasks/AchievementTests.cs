@@ -60,12 +60,12 @@ namespace Civilization.Tests.Tasks
         {
             foreach (string panel in new[] { "RewardPanel(Clone)/Mask", "AchievementPanel(Clone)/UI/btnClose", "LordPanel(Clone)/UIFrame/btnClose" })
             {
-                if (mGame.Tree("UICamera").Contains(panel.Substring(0, panel.IndexOf('/'))))
+                if (mGame.Tree("UICamera").Contains("\n  " + panel.Substring(0, panel.IndexOf('/'))))
                     mGame.Run("click UICamera/" + panel);
             }
             string tree = mGame.Tree("UICamera");
             Assert.DoesNotContain("AchievementPanel(Clone)", tree);
-            Assert.DoesNotContain("LordPanel(Clone)", tree);
+            Assert.DoesNotContain("\n  LordPanel(Clone)", tree);
         }
 
         [Fact]

@@ -59,7 +59,7 @@ namespace Civilization.Tests.Tasks
         private void CloseQuests()
         {
             mGame.Run("click " + Panel + "/Close");
-            Assert.DoesNotContain("TaskPanel(Clone)", mGame.Tree("UICamera"));
+            Assert.DoesNotContain("\n  TaskPanel(Clone)", mGame.Tree("UICamera"));
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Civilization.Tests.Tasks
             Assert.Null(QuestRow(1001));
             Assert.Equal(exp + 50, Prop(Role(), "PlayerExp"));
             Assert.Equal((int)TaskStatusTypes.TASK_STATUS_DOING, QuestRow(1002).GetInt(2));
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"), 60));
             mGame.Run("click UICamera/RewardPanel(Clone)/Mask");
             list = mGame.Tree(Panel);
             Assert.Contains("Task1002_Name", list);
@@ -132,9 +132,9 @@ namespace Civilization.Tests.Tasks
             Assert.DoesNotContain("FinishNormalTaskButton", chosen);
             Assert.Contains("GotoButton [button]", chosen);
             mGame.Run("click " + Panel + "/Task/GotoButton");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("LordPanel(Clone)"), 30));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  LordPanel(Clone)"), 30));
             mGame.Run("click UICamera/LordPanel(Clone)/UIFrame/btnClose");
-            Assert.DoesNotContain("LordPanel(Clone)", mGame.Tree("UICamera"));
+            Assert.DoesNotContain("\n  LordPanel(Clone)", mGame.Tree("UICamera"));
 
             mGame.Run("click " + Panel + "/LoopVerticalScrollRect/Cell(Clone)[1]/TaskPart/CImage");
             chosen = mGame.Tree(Panel + "/Task");

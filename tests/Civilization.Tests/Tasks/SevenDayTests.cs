@@ -59,7 +59,7 @@ namespace Civilization.Tests.Tasks
             mGame.Run("click " + Day + "/BtnGo");
             Assert.True(mGame.FramesUntil(() => API.Role.PlayerExp == exp + ServerWorld.SEVEN_DAY_EXP, 100));
             Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, ServerWorld.SevenDayState(role, 1));
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"), 60));
             mGame.Run("click UICamera/RewardPanel(Clone)/Mask");
             Assert.True(mGame.FramesUntil(() => !mGame.Tree(Panel).Contains("BtnGo"), 60), mGame.Tree(Panel));
 

@@ -87,7 +87,7 @@ namespace Civilization.Tests.Troops
         {
             foreach (string panel in new[] { Refill + "/UI", "UICamera/SaveArmyPanel(Clone)", ArmyTests.Formation + "/UI", ArmyTests.ArmyPanel })
             {
-                if (game.Tree("UICamera").Contains(panel.Split('/')[1]))
+                if (game.Tree("UICamera").Contains("\n  " + panel.Split('/')[1]))
                     game.Click(panel + "/Close");
             }
         }
@@ -107,7 +107,7 @@ namespace Civilization.Tests.Troops
             Assert.Contains("Num \"" + max + "/", shown);
             mGame.Click(Refill + "/UI/btnSureRecruit");
 
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("RecruitPanel(Clone)"), 100), mGame.Tree(Refill));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  RecruitPanel(Clone)"), 100), mGame.Tree(Refill));
             Assert.Equal(max, chief.GetInt("SoldierCount"));
             Assert.Equal(300 - max, mGame.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)]);
             Assert.Equal(crop - ServerWorld.REFILL_COST * max, ServerWorld.ResourceOf(role, 1));
@@ -131,7 +131,7 @@ namespace Civilization.Tests.Troops
             Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_REFILL_RESERVES), 60));
             Assert.Equal(0, chief.GetInt("SoldierCount"));
             Assert.Equal(10, mGame.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)]);
-            Assert.Contains("RecruitPanel(Clone)", mGame.Tree("UICamera"));
+            Assert.Contains("\n  RecruitPanel(Clone)", mGame.Tree("UICamera"));
             CloseAll(mGame);
         }
     }

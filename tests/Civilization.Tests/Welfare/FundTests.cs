@@ -39,7 +39,7 @@ namespace Civilization.Tests.Welfare
         private void CloseWelfare()
         {
             mGame.Run("click " + Panel + "/UIFrame/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("WelfarePanel(Clone)"), 60), mGame.Tree("UICamera"));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  WelfarePanel(Clone)"), 60), mGame.Tree("UICamera"));
         }
 
         [Fact]
@@ -67,7 +67,7 @@ namespace Civilization.Tests.Welfare
                 Assert.Contains("BtnReward [button]", mGame.Tree(Rows + "[0]"));
                 Assert.Contains("BtnReward [button disabled]", mGame.Tree(Rows + "[1]"));
                 mGame.Click(Rows + "[0]/BtnReward");
-                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
+                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
                 Assert.Contains(first.Id, role.FundsClaimed);
                 Assert.Equal(bag + first.Count, mGame.Server.World.HeroesOf(role).Amount(first.Item));
                 Assert.Equal(GetAwardState.ACT_AWARD_STATE_GOT, ServerWorld.FundState(role, first));

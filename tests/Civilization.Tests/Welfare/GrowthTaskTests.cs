@@ -61,7 +61,7 @@ namespace Civilization.Tests.Welfare
                 Assert.Contains("Text \"OtherTaskPanel001\"", mGame.Tree(Panel + "/MainPart/TaskTypeScrollRect/Cell(Clone)[0]"));
 
                 mGame.Click(list + "/Cell(Clone)[0]/BtnGo");
-                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
+                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
                 Assert.Null(role.Tables[ServerWorld.TASK_RECORD].Rows.Find(r => r.GetInt(0) == GROW_QUEST));
                 Assert.Equal(exp + ServerWorld.FindQuest(GROW_QUEST).RewardCount, Exp(role));
                 Assert.DoesNotContain("Cell(Clone)", mGame.Tree(list));

@@ -89,7 +89,7 @@ namespace Civilization.Tests.Welfare
             Assert.Contains("ResNum \"" + gained.Value.Value + "\"", shown);
 
             mGame.Run("click " + Wheel + "/RewardPanel/BtnSure");
-            if (mGame.Tree("UICamera").Contains("RewardPanel(Clone)"))
+            if (mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"))
                 mGame.Run("click UICamera/RewardPanel(Clone)/Mask");
             mGame.Run("click " + Wheel + "/UI/Bg/BtnClose");
             Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("CommonDrawRollsPanel(Clone)"), 60), mGame.Tree("UICamera"));

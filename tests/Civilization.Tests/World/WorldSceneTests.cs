@@ -33,7 +33,7 @@ namespace Civilization.Tests.World
                 game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)").Contains("CityButton"), 200);
                 game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
             }
-            Assert.True(game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && game.Tree("UICamera").Contains("MainPanel(Clone)"), 300), game.Tree("UICamera"));
+            Assert.True(game.FramesUntil(() => RunningGame.Scene == SceneManager.SceneType.MainScene && game.Tree("UICamera").Contains("\n  MainPanel(Clone)"), 300), game.Tree("UICamera"));
         }
 
         [Fact]
@@ -66,13 +66,13 @@ namespace Civilization.Tests.World
         {
             game.AtLogin();
             game.EnterGame();
-            Assert.DoesNotContain("MainPanel(Clone)", game.Tree("UICamera"));
+            Assert.DoesNotContain("\n  MainPanel(Clone)", game.Tree("UICamera"));
             game.AtLogin();
 
             game.Frames(150);
             string tree = game.Tree("UICamera");
             Assert.Contains("LoginPanel(Clone)", tree);
-            Assert.DoesNotContain("MainPanel(Clone)", tree);
+            Assert.DoesNotContain("\n  MainPanel(Clone)", tree);
         }
     }
 }

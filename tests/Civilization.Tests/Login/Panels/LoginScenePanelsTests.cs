@@ -103,7 +103,7 @@ namespace Civilization.Tests.Login.Panels
             Assert.Contains("content \"UI_Privacy03\"", tree);
             Assert.DoesNotContain("SystemWaitPanel(Clone)", tree);
             mGame.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
-            Assert.DoesNotContain("MessagePanel(Clone)", mGame.Tree("UICamera"));
+            Assert.DoesNotContain("\n  MessagePanel(Clone)", mGame.Tree("UICamera"));
 
             Toggle(Login + "Privacy/Toggle");
             Assert.Equal("1", PlayerPrefs.GetString(LoginDataManager.IsAgreeUserContractStr));

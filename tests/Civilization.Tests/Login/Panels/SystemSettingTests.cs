@@ -81,7 +81,7 @@ namespace Civilization.Tests.Login.Panels
 
             mGame.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/No");
             string tree = mGame.Tree("UICamera");
-            Assert.DoesNotContain("MessagePanel(Clone)", tree);
+            Assert.DoesNotContain("\n  MessagePanel(Clone)", tree);
             Assert.Contains("SystemSettingPanel(Clone)", tree);
             CloseSettings();
         }
