@@ -40,7 +40,7 @@ namespace Civilization.Tests.Welfare
             mGame.Run("click " + Quests + "/Close");
             mGame.Run("click " + Panel + "/Frame/Close");
             mGame.Run("click " + Growth + "/Frame/Close");
-            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("TaskPanel(Clone)") && !mGame.Tree("UICamera").Contains("GrowthRewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  TaskPanel(Clone)") && !mGame.Tree("UICamera").Contains("GrowthRewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
         }
     }
 }

@@ -70,7 +70,7 @@ namespace Civilization.Tests.Welfare
 
                 mGame.Run("click UICamera/RewardPanel(Clone)/Mask");
                 mGame.Run("click " + Panel + "/MainPart/Close");
-                Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("OtherTaskPanel(Clone)") && !mGame.Tree("UICamera").Contains("RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
+                Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("OtherTaskPanel(Clone)") && !mGame.Tree("UICamera").Contains("\n  RewardPanel(Clone)"), 60), mGame.Tree("UICamera"));
             }
             finally
             {
