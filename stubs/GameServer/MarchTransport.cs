@@ -58,8 +58,7 @@ namespace GameServerStandIn
                 cargo.Add(amount);
                 load += amount;
             }
-            // A cargo past the army's load is refused; no error code, which would send the
-            // client back to its login.
+            // A cargo past the army's load is refused.
             if (load > TransportLimit(army))
             {
                 Console.WriteLine("GameServer: transport of " + load + " past the load of " + army.GetString("UniqueID") + " refused");

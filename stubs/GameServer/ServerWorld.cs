@@ -67,7 +67,7 @@ namespace GameServerStandIn
         public const int SERVER_ID = 1;
         public const int HEARTBEAT_SECONDS = 30;
 
-        // Error codes this server answers with (NetEventCode.on_error_code).
+        // Error codes this server answers with (see SendError).
         public const int ERROR_NOT_LOGGED_IN = 1002;
         public const int ERROR_ROLE_NAME_EMPTY = 1003;
         public const int ERROR_ROLE_NAME_USED = 1004;
@@ -75,6 +75,8 @@ namespace GameServerStandIn
         public const int ERROR_ROLE_NOT_FOUND = 1006;
 
         private const int CUSTOM_HEARTBEAT = 17;
+        // The system notice that prompts a text key (TIPSTYPE_SYSFUNCTION_PROMPT_MESSAGE).
+        private const int NOTICE_PROMPT = 1;
         // The world channel (ChatTypeData.CHATROOMTYPE_WORLD).
         private const int CHANNEL_WORLD = 1;
 
@@ -276,11 +278,23 @@ namespace GameServerStandIn
             }
         }
 
+        /// <summary>
+        /// A refusal at login or role creation is the connection's error, which ends it; once the
+        /// session plays a role, it is the system prompt of the text key ErrorCode and the code,
+        /// and the player stays in the game.
+        /// </summary>
         private static void SendError(GameSession session, int code)
         {
             VarStore args = VarStore.CreateVarStore();
-            args.AddInt(code);
-            session.Send(NetEventCode.on_error_code, args);
+            if (session.Role == null)
+            {
+                args.AddInt(code);
+                session.Send(NetEventCode.on_error_code, args);
+                return;
+            }
+            args.AddInt(NOTICE_PROMPT);
+            args.AddString("ErrorCode" + code);
+            SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_SYSINFO, args);
         }
 
         /// <summary>

@@ -88,7 +88,6 @@ namespace GameServerStandIn
             int row = StyleRow(id, kind);
             if (row < 0 || HoldsStyle(session.Role, row))
                 return;
-            // Refused with no error code, which would send the client back to its login.
             if (!PayCapital(session.Role, CAPITAL_SILVER, Styles[row, 3]))
             {
                 Console.WriteLine("GameServer: " + session.Role.Name + " lacks the silver for style " + id);

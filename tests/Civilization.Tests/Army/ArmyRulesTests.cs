@@ -75,8 +75,7 @@ namespace Civilization.Tests.Army
             ServerViewObj other = armies.Armies.FirstOrDefault(a => a.GetString("ChiefUID").Length == 0);
             if (other != null)
             {
-                Send(FormationPanel.ADD_GENERAL, other.GetString("UniqueID"), leader.GetString("UniqueID"), city);
-                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_HERO_IN_ARMY), 60), mGame.Tree("UICamera"));
+                mGame.Refused(ServerWorld.ERROR_HERO_IN_ARMY, () => Send(FormationPanel.ADD_GENERAL, other.GetString("UniqueID"), leader.GetString("UniqueID"), city));
                 Assert.Equal(string.Empty, other.GetString("ChiefUID"));
                 Assert.Equal(armyUid, leader.GetString("ArmyUID"));
             }

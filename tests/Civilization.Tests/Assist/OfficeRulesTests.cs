@@ -62,11 +62,10 @@ namespace Civilization.Tests.Assist
             return HeroIn(Tallage) + "/" + HeroIn(Farming) + "/" + HeroIn(Warcraft) + "/" + hero.GetInt("CurOfficer") + "/" + hero.GetInt("SumState");
         }
 
-        private void Refused(ServerViewObj hero, Action send)
+        private void Refused(ServerViewObj hero, int code, Action send)
         {
             string before = State(hero);
-            send();
-            game.Frames(20);
+            game.Refused(code, send);
             Assert.Equal(before, State(hero));
         }
 
@@ -81,9 +80,9 @@ namespace Civilization.Tests.Assist
             Assert.Equal(0, hero.GetInt("CurOfficer"));
 
             // A closed office, a hero the role has not, and leaving an office not held.
-            Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, hero.Index, Warcraft));
-            Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, 9999, Tallage));
-            Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Tallage));
+            Refused(hero, ServerWorld.ERROR_OFFICE_NOT_OPEN, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, hero.Index, Warcraft));
+            Refused(hero, ServerWorld.ERROR_HERO_NOT_FOUND, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, 9999, Tallage));
+            Refused(hero, ServerWorld.ERROR_NOT_IN_OFFICE, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Tallage));
 
             Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, hero.Index, Tallage);
             // The office's row first, then the hero's office and state.
@@ -92,18 +91,13 @@ namespace Civilization.Tests.Assist
             Assert.Equal((int)HeroAssistDef.SumState.SS_TAKEOFFICE, hero.GetInt("SumState"));
 
             // One office a hero; the held office leaves only with its holder.
-            Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, hero.Index, Farming));
-            Refused(hero, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Farming));
+            Refused(hero, ServerWorld.ERROR_HERO_IN_OFFICE, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, hero.Index, Farming));
+            Refused(hero, ServerWorld.ERROR_NOT_IN_OFFICE, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Farming));
 
             Send(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, hero.Index, Tallage);
             Assert.True(game.FramesUntil(() => HeroIn(Tallage) == 0 && hero.GetInt("SumState") == (int)HeroAssistDef.SumState.SS_NONE, 60));
             Assert.Equal(0, hero.GetInt("CurOfficer"));
             Assert.Equal((int)HeroAssistDef.SumState.SS_NONE, hero.GetInt("SumState"));
-
-            // The refusals' error box (its close goes back to login, as after any server error)
-            // stands over no later test.
-            game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
-            game.AtLogin();
         }
     }
 }

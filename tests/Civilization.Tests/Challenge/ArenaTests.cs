@@ -174,8 +174,7 @@ namespace Civilization.Tests.Challenge
             again.AddInt(1);
             again.AddInt(2);
             again.AddInt(1);
-            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SHOP, again);
-            game.Frames(20);
+            game.Refused(ServerWorld.ERROR_SHOP_BOUGHT, () => Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SHOP, again));
             Assert.Equal(points - 10, Points(role));
             Assert.Equal(held + 1, game.Server.World.HeroesOf(role).Amount("Exp1001"));
 

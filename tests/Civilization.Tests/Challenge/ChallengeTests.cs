@@ -236,8 +236,7 @@ namespace Civilization.Tests.Challenge
             int round = before.GetInt(1);
             int fights = before.GetInt(2);
 
-            Assert.True(challenges.TryChallenge(empty.GetString("UniqueID"), ServerWorld.CHALLENGE_GENERAL, ChallengeDataService.CS_CHALLENGE_MSG.CS_CHALLENGE_MSG_CHALLENGE, game.Server.World.CityOf(TrainingTests.Role(game)).Uid));
-            game.Frames(20);
+            game.Refused(ServerWorld.ERROR_CHALLENGE_NO_HERO, () => Assert.True(challenges.TryChallenge(empty.GetString("UniqueID"), ServerWorld.CHALLENGE_GENERAL, ChallengeDataService.CS_CHALLENGE_MSG.CS_CHALLENGE_MSG_CHALLENGE, game.Server.World.CityOf(TrainingTests.Role(game)).Uid)));
             VarStore after = Challenges.Rows.Single(r => r.GetInt(0) == ServerWorld.CHALLENGE_GENERAL);
             Assert.Equal(round, after.GetInt(1));
             Assert.Equal(fights, after.GetInt(2));

@@ -59,7 +59,7 @@ namespace Civilization.Tests.City
             Assert.Equal(new[] { TechChunk, CampChunk }, City.Queue.ToArray());
             Assert.True(Timer(TechChunk) > 0 && Timer(CampChunk) > 0);
 
-            Refused(() => Building(1, TaxationType, TaxationChunk));
+            game.Refused(ServerWorld.ERROR_BUILD_QUEUE_FULL, () => Building(1, TaxationType, TaxationChunk));
             Assert.Equal(0, Timer(TaxationChunk));
             Assert.Equal(2, City.Queue.Count);
 
@@ -87,7 +87,7 @@ namespace Civilization.Tests.City
             try
             {
                 long crop = ServerWorld.ResourceOf(Role, 1);
-                Refused(() => Building(1, TechType, TechChunk));
+                game.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => Building(1, TechType, TechChunk));
                 Assert.Equal(0, Timer(TechChunk));
                 Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
             }
@@ -102,7 +102,7 @@ namespace Civilization.Tests.City
         {
             EnterCity();
             Assert.Equal(0, City.Areas[LockedArea]);
-            Refused(() => Building(1, LumberType, LumberChunk));
+            game.Refused(ServerWorld.ERROR_AREA_LOCKED, () => Building(1, LumberType, LumberChunk));
             Assert.Null(City.Find(LumberChunk));
             Assert.Empty(City.Queue);
         }
@@ -130,12 +130,12 @@ namespace Civilization.Tests.City
             long wood = ServerWorld.ResourceOf(Role, 2);
             int batch = ServerWorld.RECRUIT_BATCH_PER_LEVEL * City.Find(CampChunk).Level;
 
-            Refused(() => Reserves(1, CampType, batch + 1));
-            Refused(() => Reserves(1, CampType, 0));
+            game.Refused(ServerWorld.ERROR_RECRUIT_COUNT, () => Reserves(1, CampType, batch + 1));
+            game.Refused(ServerWorld.ERROR_RECRUIT_COUNT, () => Reserves(1, CampType, 0));
             Assert.DoesNotContain(City.Recruits, r => r.Type == CampType && r.End > 0);
 
             Reserves(1, CampType, batch);
-            Refused(() => Reserves(1, CampType, 1));
+            game.Refused(ServerWorld.ERROR_RECRUIT_BUSY, () => Reserves(1, CampType, 1));
             Assert.True(game.FramesUntil(() => City.Recruits.Exists(r => r.Type == CampType && r.End > 0), 60));
             ServerRecruit recruit = City.Recruits.Find(r => r.Type == CampType && r.End > 0);
             Assert.Equal(batch, recruit.Count);
@@ -152,7 +152,7 @@ namespace Civilization.Tests.City
         {
             EnterCity();
             int level = City.Find(TechChunk).Level;
-            Refused(() => Building(3, TechType, TechChunk, -2));
+            game.Refused(ServerWorld.ERROR_BUILD_NOT_RUNNING, () => Building(3, TechType, TechChunk, -2));
             Assert.Equal(level, City.Find(TechChunk).Level);
 
             // Level 2 takes no longer than the free finish reaches: it ends at once.
@@ -169,7 +169,7 @@ namespace Civilization.Tests.City
             Assert.True(ServerWorld.BuildSeconds(3) > ServerWorld.FREE_SPEED_UP_SECONDS);
             level = City.Find(TechChunk).Level;
             Building(1, TechType, TechChunk);
-            Refused(() => Building(3, TechType, TechChunk, -2));
+            game.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => Building(3, TechType, TechChunk, -2));
             Assert.True(Timer(TechChunk) > 0);
             Assert.Equal(level, City.Find(TechChunk).Level);
             Building(2, TechType, TechChunk);

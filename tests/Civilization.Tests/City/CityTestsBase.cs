@@ -1,8 +1,5 @@
 using System;
-using Civilization.GameLogic;
-using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Manager;
-using Civilization.Launch.Event;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -58,21 +55,6 @@ namespace Civilization.Tests.City
             int at = menu.IndexOf("Func_" + funcId + "_", StringComparison.Ordinal);
             int end = menu.IndexOfAny(new[] { '\n', '\r', ' ' }, at);
             return menu.Substring(at, end - at);
-        }
-
-        /// <summary>
-        /// A request the server refuses, sent, and frames run until its error has come back: what
-        /// the test sets back after it is then not what the request meets.
-        /// </summary>
-        protected void Refused(Action send)
-        {
-            int errors = 0;
-            OnEventDelegate counted = e => errors++;
-            API.Event.Add(EventDefine.Reserved_Message_Define_22, counted);
-            send();
-            bool refused = game.FramesUntil(() => errors > 0, 60);
-            API.Event.Remove(EventDefine.Reserved_Message_Define_22, counted);
-            Assert.True(refused);
         }
 
         protected ServerRole Role

@@ -213,7 +213,7 @@ namespace Civilization.Tests.City
             EnterCity();
             long crop = ServerWorld.ResourceOf(Role, 1);
             long wood = ServerWorld.ResourceOf(Role, 2);
-            Refused(() => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_MARKET, 3, 1, crop + 1, 2));
+            game.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_MARKET, 3, 1, crop + 1, 2));
             Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
             Assert.Equal(wood, ServerWorld.ResourceOf(Role, 2));
 
@@ -228,7 +228,7 @@ namespace Civilization.Tests.City
             try
             {
                 int taxes = Role.Tables[ServerWorld.TAXATION_REC].Rows.Count;
-                Refused(() => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, 1, 2));
+                game.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, 1, 2));
                 Assert.Equal(taxes, Role.Tables[ServerWorld.TAXATION_REC].Rows.Count);
 
                 // Within the free one's wait, the forced collection costs silver.
@@ -238,7 +238,7 @@ namespace Civilization.Tests.City
                 {
                     int forced = Role.Props["ForceCollectCount"].GetInt();
                     Assert.NotEqual(0, ServerWorld.ForceCost(Role));
-                    Refused(() => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, 2, 1));
+                    game.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => Send(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, 2, 1));
                     Assert.Equal(forced, Role.Props["ForceCollectCount"].GetInt());
                     Assert.Equal(crop, ServerWorld.ResourceOf(Role, 1));
                 }

@@ -92,7 +92,7 @@ namespace Civilization.Tests.City
             ServerViewObj empty = game.Server.World.ArmiesOf(Role).Armies.FirstOrDefault(a => a.GetString("ChiefUID").Length == 0);
             if (empty != null)
             {
-                Refused(() => SendArmy(empty));
+                game.Refused(ServerWorld.ERROR_AREA_CONDITION, () => SendArmy(empty));
                 Assert.Equal(0, city.Areas[District]);
             }
             SendArmy(army);

@@ -139,7 +139,7 @@ namespace Civilization.Tests.City
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(1);
             args.AddInt(1);
-            Refused(() => Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, args));
+            game.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, args));
             Assert.Equal(count + 1, taken.Rows.Count);
             game.Run("click " + Taxation + "Close");
             game.Frames(2);
@@ -251,7 +251,7 @@ namespace Civilization.Tests.City
             Assert.Contains("Name \"BuildName_16   " + level + " ->" + (level + 1) + "\"", panel);
             Assert.Matches("LeftTime \"[0-9:]+\"", panel);
             Assert.DoesNotContain("BuildSpeedUpHas Exist", game.Log);
-            Refused(() => game.Run("click " + SpeedUp + "TileInfo/CImageGray"));
+            game.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => game.Run("click " + SpeedUp + "TileInfo/CImageGray"));
             Assert.Equal(end, Building(TechChunk).TimerEnd);
             if (game.Tree("UICamera").Contains("BuildSpeedUpPanel"))
                 game.Run("click " + SpeedUp + "Close");

@@ -105,9 +105,8 @@ namespace Civilization.Tests.Heroes
                 other = held.Heroes.First(h => h.GetString("Config") == "Hero1002");
             }
             Assert.Equal(0, held.Amount("Up1002"));
-            StageUp(other.GetString("UniqueID"), "Up1002");
-            StageUp(other.GetString("UniqueID"), "Up1001");
-            mGame.Frames(20);
+            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => StageUp(other.GetString("UniqueID"), "Up1002"));
+            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => StageUp(other.GetString("UniqueID"), "Up1001"));
             Assert.Equal(0, other.GetInt("Stage"));
             Assert.Equal(cards - 1, held.Amount("Up1001"));
         }

@@ -51,8 +51,7 @@ namespace Civilization.Tests.Heroes
             Assert.Equal(0, ServerWorld.BondLevel(hero, 1));
 
             // Level 2 before level 1: refused.
-            Activate(hero.GetString("UniqueID"), 1, 2);
-            mGame.Frames(20);
+            mGame.Refused(ServerWorld.ERROR_BOND_CONDITION, () => Activate(hero.GetString("UniqueID"), 1, 2));
             Assert.Equal(0, ServerWorld.BondLevel(hero, 1));
 
             BagTests.OpenBag(mGame, 0, "Hero1001");

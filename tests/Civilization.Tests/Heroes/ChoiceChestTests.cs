@@ -51,9 +51,8 @@ namespace Civilization.Tests.Heroes
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<MaterialInfoService>().GetMaterialCardCount("Up1001") == cards + 1, 30));
 
             // Nothing the chest does not hold comes out of it.
-            API.DataService.Get<MaterialInfoService>().SendUseItem("Choice1001", 1, "Exp1002");
-            API.DataService.Get<MaterialInfoService>().SendUseItem("Choice1001", 1, "Hero1001");
-            mGame.Frames(20);
+            mGame.Refused(ServerWorld.ERROR_ITEM_NOT_USABLE, () => API.DataService.Get<MaterialInfoService>().SendUseItem("Choice1001", 1, "Exp1002"));
+            mGame.Refused(ServerWorld.ERROR_ITEM_NOT_USABLE, () => API.DataService.Get<MaterialInfoService>().SendUseItem("Choice1001", 1, "Hero1001"));
             Assert.Equal(chests - 1, held.Amount("Choice1001"));
             Assert.Equal(cards + 1, held.Amount("Up1001"));
             BagTests.CloseBag(mGame);

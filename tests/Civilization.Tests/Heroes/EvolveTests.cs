@@ -143,14 +143,12 @@ namespace Civilization.Tests.Heroes
             ServerViewObj hero = FirstHero1002(held);
             GiveCard(held);
             Assert.True(hero.GetInt("Stage") < hero.GetInt("Color"));
-            Evolve("Hero1002");
-            mGame.Frames(20);
+            mGame.Refused(ServerWorld.ERROR_EVOLVE_CONDITION, () => Evolve("Hero1002"));
             Assert.Equal("Hero1002", hero.GetString("Config"));
             Assert.Equal(1, held.Amount("Evo1002"));
             Raise(held, hero);
             int cards = held.Amount("Skill1002");
-            HeroRulesTests.Cultivate(2, hero.GetString("UniqueID"), 102, "Skill1002", 3);
-            mGame.Frames(20);
+            mGame.Refused(ServerWorld.ERROR_HERO_LEVEL_MAX, () => HeroRulesTests.Cultivate(2, hero.GetString("UniqueID"), 102, "Skill1002", 3));
             Assert.Equal("102:" + ServerWorld.EVOLVE_SKILL_LEVEL, hero.GetString("Skill"));
             Assert.Equal(cards, held.Amount("Skill1002"));
 
@@ -204,8 +202,7 @@ namespace Civilization.Tests.Heroes
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(12);
             args.AddString(hero.GetString("UniqueID"));
-            Helper.Net.SendCustom(302, args);
-            mGame.Frames(20);
+            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => Helper.Net.SendCustom(302, args));
             Assert.Equal(troops, hero.Tables[ServerWorld.TROOP_TABLE].Rows.Count);
         }
 

@@ -64,8 +64,7 @@ namespace Civilization.Tests.Heroes
             learn.AddString(hero.GetString("UniqueID"));
             learn.AddInt(1);
             learn.AddString("TalentBook1001");
-            Helper.Net.SendCustom(327, learn);
-            mGame.Frames(20);
+            mGame.Refused(ServerWorld.ERROR_TALENT_BOOK, () => Helper.Net.SendCustom(327, learn));
             Assert.False(mGame.Server.World.FreeTalentsOf(hero).ContainsKey(1));
             Assert.Equal(books - 1, held.Amount("TalentBook1001"));
 

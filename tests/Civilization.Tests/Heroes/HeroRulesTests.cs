@@ -44,13 +44,12 @@ namespace Civilization.Tests.Heroes
         }
 
         /// <summary>
-        /// Sends what the server refuses, and checks over some frames that nothing changed.
+        /// Sends what the server refuses, until its prompt shows, and checks that nothing changed.
         /// </summary>
-        private void Refused(System.Func<string> state, System.Action send)
+        private void Refused(System.Func<string> state, int code, System.Action send)
         {
             string before = state();
-            send();
-            mGame.Frames(20);
+            mGame.Refused(code, send);
             Assert.Equal(before, state());
         }
 
@@ -74,9 +73,9 @@ namespace Civilization.Tests.Heroes
             Assert.True(fragments >= 15);
             System.Func<string> state = () => held.Amount("Frag1002") + "/" + held.Heroes.Count;
 
-            Refused(state, () => UseItem("Frag1002", 9));
-            Refused(state, () => UseItem("Frag1002", fragments + 10));
-            Refused(state, () => UseItem("Exp1001", 1));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => UseItem("Frag1002", 9));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => UseItem("Frag1002", fragments + 10));
+            Refused(state, ServerWorld.ERROR_ITEM_NOT_USABLE, () => UseItem("Exp1001", 1));
 
             int heroes = held.Heroes.Count;
             UseItem("Frag1002", 15);
@@ -98,9 +97,9 @@ namespace Civilization.Tests.Heroes
             Assert.True(cards >= 16);
             System.Func<string> state = () => held.Amount("Exp1001") + "/" + GrowthTests.TotalExp(hero);
 
-            Refused(state, () => Cultivate(1, uid, 1, "Frag1002", 1));
-            Refused(state, () => Cultivate(1, uid, 1, "Exp1001", cards + 1));
-            Refused(state, () => Cultivate(1, "no such hero", 1, "Exp1001", 1));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => Cultivate(1, uid, 1, "Frag1002", 1));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => Cultivate(1, uid, 1, "Exp1001", cards + 1));
+            Refused(state, ServerWorld.ERROR_HERO_NOT_FOUND, () => Cultivate(1, "no such hero", 1, "Exp1001", 1));
 
             // 1600 experience: 1000 takes it from level 1 to the cap, 5; it keeps 500 of the rest.
             Cultivate(1, uid, 1, "Exp1001", 16);
@@ -109,7 +108,7 @@ namespace Civilization.Tests.Heroes
             Assert.Equal(45f + 2 * 4, hero.Props["Atk"].GetFloat());
             Assert.Equal(40f + 1 * 4, hero.Props["Policy"].GetFloat());
 
-            Refused(state, () => Cultivate(1, uid, 1, "Exp1001", 1));
+            Refused(state, ServerWorld.ERROR_HERO_LEVEL_MAX, () => Cultivate(1, uid, 1, "Exp1001", 1));
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).nLevel == ServerWorld.HERO_LEVEL_CAP, 30));
         }
 
@@ -133,7 +132,7 @@ namespace Civilization.Tests.Heroes
             Assert.True(items >= 1);
             System.Func<string> state = () => held.Amount("GradeBreakthrough1001") + "/" + hero.GetInt("BreachLevel");
 
-            Refused(state, () => Cultivate(15, uid, 0, string.Empty, 0));
+            Refused(state, ServerWorld.ERROR_HERO_LEVEL_MAX, () => Cultivate(15, uid, 0, string.Empty, 0));
             Cultivate(1, uid, 1, "Exp1001", 15);
             Assert.True(mGame.FramesUntil(() => GrowthTests.TotalExp(hero) == 1500, 60));
             Assert.Equal(ServerWorld.HERO_LEVEL_CAP, hero.GetInt("Level"));
@@ -143,7 +142,7 @@ namespace Civilization.Tests.Heroes
             Assert.True(mGame.FramesUntil(() => hero.GetInt("BreachLevel") == 10 && hero.GetInt("Level") == ServerWorld.HERO_LEVEL_CAP + 1, 60));
             Assert.Equal(items - 1, held.Amount("GradeBreakthrough1001"));
             Assert.Equal(0, hero.GetInt64("Exp"));
-            Refused(state, () => Cultivate(15, uid, 0, string.Empty, 0));
+            Refused(state, ServerWorld.ERROR_HERO_LEVEL_MAX, () => Cultivate(15, uid, 0, string.Empty, 0));
         }
 
         private static void Equipment(int sub, string hero, string piece)
@@ -180,13 +179,13 @@ namespace Civilization.Tests.Heroes
                 return equips.GetEquipRecord(hero.Index).Data.Select(e => e.EquipID).SequenceEqual(new[] { "Equip1002" });
             }, 30));
 
-            Refused(state, () => Equipment(1, uid, "Equip1001"));
-            Refused(state, () => Equipment(0, "no such hero", "Equip1001"));
-            Refused(state, () => Equipment(0, uid, "Exp1001"));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => Equipment(1, uid, "Equip1001"));
+            Refused(state, ServerWorld.ERROR_HERO_NOT_FOUND, () => Equipment(0, "no such hero", "Equip1001"));
+            Refused(state, ServerWorld.ERROR_ITEM_NOT_USABLE, () => Equipment(0, uid, "Exp1001"));
 
             Equipment(1, uid, "Equip1002");
             Assert.True(mGame.FramesUntil(() => worn.Rows.Count == 0 && held.Amount("Equip1002") == second, 60));
-            Refused(state, () => Equipment(1, uid, "Equip1002"));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => Equipment(1, uid, "Equip1002"));
             Assert.True(mGame.FramesUntil(() =>
             {
                 equips.QueryHeroEquipRecordData(hero.Index);
@@ -204,9 +203,9 @@ namespace Civilization.Tests.Heroes
             Assert.True(cards >= 3);
             System.Func<string> state = () => held.Amount("Skill1002") + "/" + held.Amount("Skill1003") + "/" + hero.GetString("Skill");
 
-            Refused(state, () => Cultivate(2, uid, 102, "Skill1003", 1));
-            Refused(state, () => Cultivate(2, uid, 102, "Skill1002", 2));
-            Refused(state, () => Cultivate(2, uid, 101, "Skill1002", 1));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => Cultivate(2, uid, 102, "Skill1003", 1));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => Cultivate(2, uid, 102, "Skill1002", 2));
+            Refused(state, ServerWorld.ERROR_SKILL_NOT_FOUND, () => Cultivate(2, uid, 101, "Skill1002", 1));
 
             Cultivate(2, uid, 102, "Skill1002", 1);
             Assert.True(mGame.FramesUntil(() => hero.GetString("Skill") == "102:2", 60));
@@ -214,7 +213,7 @@ namespace Civilization.Tests.Heroes
             Assert.True(mGame.FramesUntil(() => hero.GetString("Skill") == "102:3", 60));
             Assert.Equal(cards - 3, held.Amount("Skill1002"));
 
-            Refused(state, () => Cultivate(2, uid, 102, "Skill1002", 2));
+            Refused(state, ServerWorld.ERROR_ITEM_LACK, () => Cultivate(2, uid, 102, "Skill1002", 2));
             Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).skillLevel == 3, 30));
         }
     }

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -90,22 +91,30 @@ namespace Civilization.Tests.Heroes
             // server refuses it until that is learnt.
             mGame.Run("click " + Talents + "/TalentTree02/TalentTree02(Clone)/TalentP202/Icon");
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Talents + "/Detail").Contains("btnUpgrade [button disabled]"), 30), mGame.Tree(Talents + "/Detail"));
-            Raise(uid, 202);
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_SKILL_NOT_FOUND), 30));
+            mGame.Refused(ServerWorld.ERROR_SKILL_NOT_FOUND, () => Raise(uid, 202));
             Assert.Equal(0, ServerWorld.TalentLevel(hero, 202));
             Assert.Equal(ServerWorld.HERO_TALENT_POINTS, hero.GetInt("TalentPoint"));
             Learn(201);
             Learn(202);
             Assert.Equal(1, ServerWorld.TalentLevel(hero, 201));
             Assert.Equal(1, ServerWorld.TalentLevel(hero, 202));
-            Assert.Equal(ServerWorld.HERO_TALENT_POINTS - 2, hero.GetInt("TalentPoint"));
+            mGame.Run("toggle " + Talents + "/BtnToggles/Tree01");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Talents + "/TalentTree01").Contains("TalentP101"), 30), mGame.Tree(Talents));
+            Learn(101);
+            Assert.Equal(0, hero.GetInt("TalentPoint"));
             HeroTalentDataService talents = API.DataService.Get<HeroTalentDataService>();
             Assert.True(mGame.FramesUntil(() => talents.GetTalentTreeIDByMaxNodeCount(hero.Index) == 2, 30));
-            Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).TalentPoint == ServerWorld.HERO_TALENT_POINTS - 2, 30));
+            Assert.True(mGame.FramesUntil(() => API.DataService.Get<GeneralInfoService>().GetGeneralByUID(uid).TalentPoint == 0, 30));
 
+            // With no points left, the point's next level is refused with the prompt; the panels
+            // then close by their buttons back to the HUD, the player still in the game.
+            mGame.Refused(ServerWorld.ERROR_SKILL_NOT_FOUND, () => mGame.Run("click " + Talents + "/Detail/btnUpgrade"));
+            Assert.Equal(1, ServerWorld.TalentLevel(hero, 101));
             mGame.Run("click " + Talents + "/BtnClose");
             Assert.False(API.UIService.StateRunning<HeroTalentTreePanelService>());
             GrowthTests.CloseCard(mGame);
+            Assert.Contains("\n  MainPanel(Clone)", mGame.Tree("UICamera"));
+            Assert.NotEqual(SceneManager.SceneType.LoginScene, RunningGame.Scene);
             // The card opened again names tree 2.
             OpenCard(mGame, "TalentTreeType2");
             GrowthTests.CloseCard(mGame);

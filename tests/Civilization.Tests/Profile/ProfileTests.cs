@@ -164,8 +164,7 @@ namespace Civilization.Tests.Profile
                 Assert.Equal(2, growth.Level);
                 // The castle stands at level 1; level 3 is needed.
                 Assert.Contains("Text \"UpgradeCityPanel003     3/<color=#FF0000>1</color>\"", tree);
-                mGame.Run("click " + Upgrade + "/NextLevel/CButton");
-                mGame.Frames(20);
+                mGame.Refused(ServerWorld.ERROR_RESOURCE_LACK, () => mGame.Run("click " + Upgrade + "/NextLevel/CButton"));
                 Assert.Equal(-1, growth.UpgradeEnd);
                 Assert.Equal(crop, Res(1));
             }

@@ -6,6 +6,7 @@ using System.Threading;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
+using Civilization.Lanuch.SystemText;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -264,6 +265,29 @@ namespace Civilization.Tests.Support
             Run("click " + Create + "MapNode/Image/ProvinceInfo/ButtonSure");
             FramesUntil(() => Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 60);
             Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Yes");
+        }
+
+        /// <summary>
+        /// Something the server refuses, done in the game, until the refusal's prompt (the text
+        /// key ErrorCode and the code) rises among the system texts, one started since, not one
+        /// left from before; the player is still in the game: the scene stands and no login panel
+        /// came.
+        /// </summary>
+        public void Refused(int code, Action send)
+        {
+            SceneManager.SceneType scene = Scene;
+            float sent = Time.time;
+            send();
+            Assert.True(FramesUntil(() => Prompted("ErrorCode" + code, sent), 60), Tree("UICamera"));
+            Assert.Equal(scene, Scene);
+            Assert.DoesNotContain("\n  LoginPanel(Clone)", Tree("UICamera"));
+        }
+
+        private static bool Prompted(string key, float since)
+        {
+            GameObject tips = GameObject.Find("UICamera/SystemTipsPanel(Clone)");
+            return tips != null && Array.Exists(tips.GetComponentsInChildren<SystemTextItem>(),
+                i => i.Index >= 0 && i.Content == key && i.RunTimer <= Time.time - since);
         }
 
         /// <summary>A click that something must take, then a few frames for what it opens.</summary>

@@ -127,8 +127,7 @@ namespace Civilization.Tests.Troops
 
             // Reserves spent elsewhere meanwhile: the server refuses the refill, and nothing moves.
             mGame.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)] = 10;
-            mGame.Click(Refill + "/UI/btnSureRecruit");
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_REFILL_RESERVES), 60));
+            mGame.Refused(ServerWorld.ERROR_REFILL_RESERVES, () => mGame.Click(Refill + "/UI/btnSureRecruit"));
             Assert.Equal(0, chief.GetInt("SoldierCount"));
             Assert.Equal(10, mGame.Server.World.CityOf(role).Reserves[ServerWorld.ReserveOf(chief)]);
             Assert.Contains("\n  RecruitPanel(Clone)", mGame.Tree("UICamera"));

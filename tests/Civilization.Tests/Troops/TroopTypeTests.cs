@@ -78,8 +78,7 @@ namespace Civilization.Tests.Troops
             ask.AddInt(levelType + 1);
             ask.AddString("Soldier11");
             ask.AddInt(2);
-            Civilization.Core.Helpers.Helper.Net.SendCustom(302, ask);
-            Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ErrorCode" + ServerWorld.ERROR_ITEM_LACK), 60));
+            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => Civilization.Core.Helpers.Helper.Net.SendCustom(302, ask));
             Assert.Equal(levelType + 1, troops[0].GetInt(2));
             Assert.Equal(cards - 2, held.Amount("Soldier11"));
 

@@ -267,8 +267,7 @@ namespace Civilization.Tests.War
 
                 // A city another alliance holds takes no upgrade from the role.
                 World.HoldFamousCity(city, Holder);
-                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL, tile);
-                game.Frames(20);
+                game.Refused(ServerWorld.ERROR_FAMOUS_NOT_HELD, () => Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL, tile));
                 Assert.False(World.FamousUpgradeEnds.ContainsKey(city));
             }
             finally
