@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
@@ -149,14 +150,18 @@ namespace Civilization.Tests.Heroes
         }
 
         /// <summary>
-        /// The handbook tab lists the heroes the role has not met too; a hero's card from it shows
-        /// the troop types the hero may take, and a troop type's details open from it.
+        /// The handbook tab lists the heroes the role has not met too, and heroes alone (not the
+        /// hero table's other rows, such as the alliance's contribution); a hero's card from it
+        /// shows the troop types the hero may take, and a troop type's details open from it.
         /// </summary>
         [Fact]
         public void TheHandbookShowsEveryHeroAndItsTroopTypes()
         {
             InGame(mGame);
             OpenBag(mGame, HandBookTab, "Hero1005");
+            MatchCollection cells = Regex.Matches(mGame.Tree(Bag + "/HandBookScroll"), @"\n  (\S+) \[button\]");
+            Assert.NotEmpty(cells);
+            Assert.All(cells, cell => Assert.StartsWith("Hero", cell.Groups[1].Value));
             mGame.Run("click " + Bag + "/HandBookScroll/Hero1002");
             const string Soldier = GrowthTests.Card + "/FF/RightHeroInfo/Info/Soldier";
             Assert.True(mGame.FramesUntil(() => mGame.Tree(Soldier + "/RightSoldierTypeScroll").Split("Cell(Clone)").Length == 3, 60), mGame.Tree(Soldier));
