@@ -16,7 +16,8 @@ namespace Civilization.Tests.Heroes
     /// (HeroTalentTreePanel, which asks the server for each tree's points, 304/404), a tree a tab;
     /// a point chosen shows its detail, whose upgrade button raises it: the hero's talent points
     /// are taken on the server, and the hero's TalentTreeRec follows, so the card names the tree
-    /// the hero has put most in. A point whose point before it has not been learnt is refused.
+    /// the hero has put most in. A point whose point before it has not been learnt is refused, as
+    /// is one past the hero's points, with the prompt the player sees, the game staying.
     /// </summary>
     [Collection("Game")]
     public class TalentTests
