@@ -105,17 +105,17 @@ namespace GameServerStandIn
 
         /// <summary>
         /// The camp, beaten by the role's march, leaves the map, and a town becomes a city of the
-        /// role's (Towns.cs): the clients are sent its tile.
+        /// role's (Towns.cs): the clients are sent its tile. Returns the town taken, or null.
         /// </summary>
-        private void CampTaken(ServerRole role, BarbarianCamp camp)
+        private BarbarianCamp CampTaken(ServerRole role, BarbarianCamp camp)
         {
             if (!TakeBarbarianCamp(role, camp.X, camp.Y))
-                return;
-            if (camp.Town != null)
-                TownTaken(role, camp);
+                return null;
+            bool town = camp.Town != null && TownTaken(role, camp);
             foreach (GameSession session in mSessions)
                 if (session.Role != null)
                     SendGrids(session, camp.X, camp.Y, 1, 1);
+            return town ? camp : null;
         }
 
         private List<BarbarianCamp> BarbarianCampsIn(int left, int top, int right, int bottom)

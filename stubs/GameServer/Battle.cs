@@ -184,8 +184,8 @@ namespace GameServerStandIn
         /// <summary>
         /// The battle's end: from the engine's result json (the result, then each side's teams
         /// with their soldiers and losses), or, with none, by the larger side. The report goes to
-        /// the marching role, a winning side's soldiers left lower the city's durability (or take
-        /// the camp), and the march turns home.
+        /// the marching role, telling of a town it took; a winning side's soldiers left lower the
+        /// city's durability (or take the camp), and the march turns home.
         /// </summary>
         private void Fought(ServerBattle battle, string resultJson)
         {
@@ -198,8 +198,8 @@ namespace GameServerStandIn
                 int defenders = battle.Camp != null ? CampSoldiers(battle.Camp) : 0;
                 foreach (ServerViewObj army in battle.Defenders)
                     defenders += army.GetInt("SoldierCountMax");
-                AddBattleReport(march.Owner, march.Army, enemy, defenders, x, y);
                 result = march.Army.GetInt("SoldierCountMax") > defenders ? FIGHT_WIN : FIGHT_FAILURE;
+                AddBattleReport(march.Owner, march.Army, enemy, defenders, x, y, Taken(battle, result));
                 // The soldiers that outnumber the defenders fall on the city's walls (CityWar.cs).
                 DamageCity(x, y, march.Army.GetInt("SoldierCountMax") - defenders);
             }
@@ -219,7 +219,7 @@ namespace GameServerStandIn
                         }
                     }
                 }
-                string uid = AddBattleReport(march.Owner, march.Army, enemy, counts, result, x, y, resultJson, battle.Attack, battle.Defend);
+                string uid = AddBattleReport(march.Owner, march.Army, enemy, counts, result, x, y, resultJson, battle.Attack, battle.Defend, Taken(battle, result));
                 // A won battle's surviving soldiers fall on the city's walls (CityWar.cs).
                 if (result == FIGHT_WIN)
                     DamageCity(x, y, counts[0] - counts[1]);
@@ -228,10 +228,16 @@ namespace GameServerStandIn
             }
             foreach (ServerViewObj army in battle.Defenders)
                 SetArmy(battle.Target.Owner, army, "MoveStatus", ARMY_IDLE);
-            // A camp beaten leaves the map (Barbarians.cs).
-            if (battle.Camp != null && result == FIGHT_WIN)
-                CampTaken(march.Owner, battle.Camp);
             Return(march);
+        }
+
+        /// <summary>
+        /// A camp beaten leaves the map before the battle's report is written (Barbarians.cs):
+        /// the town it took, or null.
+        /// </summary>
+        private BarbarianCamp Taken(ServerBattle battle, int result)
+        {
+            return battle.Camp != null && result == FIGHT_WIN ? CampTaken(battle.March.Owner, battle.Camp) : null;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's server: each role's main city (its districts, plots, buildings, build
-// queue, reserves and recruits), sent as the city virtual object (106/205) and changed by the
-// building messages (104/204), the free speed-up (138), the reserves (105) and taxation (109);
-// the role's resources, taxation and research that the city reads.
+// queue, reserves and recruits) and its branch cities, sent as the city virtual object (106/205);
+// the main city changed by the building messages (104/204), the free speed-up (138), the reserves
+// (105) and taxation (109); the role's resources, taxation and research that the city reads.
 using System;
 using System.Collections.Generic;
 using Civilization.Core.Var;
@@ -97,6 +97,12 @@ namespace GameServerStandIn
         private const int RESOURCE_COLS = 11;
 
         private readonly Dictionary<ServerRole, ServerCity> mCities = new Dictionary<ServerRole, ServerCity>();
+        // The branch cities by uid, and the district and plot of a branch city's castle (the
+        // inner city's rows of city type 1, AreaInfoRec and InnerCityChunk).
+        private readonly Dictionary<string, ServerCity> mBranchCities = new Dictionary<string, ServerCity>();
+        private const int BRANCH_AREA = 4;
+        private const int BRANCH_CASTLE_CHUNK = 11;
+        private const int CASTLE = 1;
         // The timers that tell the clients when their builds and recruits end.
         private readonly HashSet<System.Threading.Timer> mCityTimers = new HashSet<System.Threading.Timer>();
 
@@ -192,6 +198,31 @@ namespace GameServerStandIn
                 }
                 IVar uid;
                 city.Uid = role.Props.TryGetValue("MainCityUID", out uid) ? uid.GetString() : role.Ident + "_city";
+                return city;
+            }
+        }
+
+        /// <summary>
+        /// The role's city of that uid: its main city, or a branch city of its city record, made on
+        /// first use with its one district and its castle at the city's level; null for a city the
+        /// role does not hold.
+        /// </summary>
+        public ServerCity CityOf(ServerRole role, string uid)
+        {
+            lock (mLock)
+            {
+                ServerCity city = CityOf(role);
+                if (uid == city.Uid)
+                    return city;
+                int row = FindRow(role, RecordNameDefine.RECORDNAME_CITY, uid);
+                if (row < 0 || mBranchCities.TryGetValue(uid, out city))
+                    return row < 0 ? null : city;
+                city = new ServerCity { Uid = uid };
+                city.Areas[BRANCH_AREA] = AREA_UNLOCKED;
+                city.Buildings.Add(new ServerBuilding { Chunk = BRANCH_CASTLE_CHUNK, Area = BRANCH_AREA, Type = CASTLE, Level = role.Tables[RecordNameDefine.RECORDNAME_CITY].Rows[row].GetInt(CITY_LEVEL) });
+                for (int type = 101; type <= 103; type++)
+                    city.Reserves[type] = 0;
+                mBranchCities.Add(uid, city);
                 return city;
             }
         }
@@ -305,14 +336,13 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// 106: 1 (or 2), the city's uid. Answers 205: 1, the uid, the object's kind, its
-        /// properties and its tables.
+        /// 106: 1 (or 2), the uid of a city of the role's (its main city or a branch city). Answers
+        /// 205: 1, the uid, the object's kind, its properties and its tables.
         /// </summary>
         private void OnCitySyn(GameSession session, VarStore args)
         {
-            ServerCity city = CityOf(session.Role);
-            string uid = args.GetString(1);
-            if (uid != city.Uid)
+            ServerCity city = CityOf(session.Role, args.GetString(1));
+            if (city == null)
             {
                 SendError(session, ERROR_CITY_NOT_FOUND);
                 return;

@@ -12,6 +12,7 @@ namespace GameServerStandIn
         // City record columns: uid, name, x, y, level, main flag.
         private const int CITY_X = 2;
         private const int CITY_Y = 3;
+        private const int CITY_LEVEL = 4;
         private const int CITY_MAIN = 5;
 
         /// <summary>

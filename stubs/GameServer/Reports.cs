@@ -63,22 +63,23 @@ namespace GameServerStandIn
         /// The same for a battle the given army fought, the larger side winning and each side
         /// losing as many as the other brought, at most its own.
         /// </summary>
-        private string AddBattleReport(ServerRole role, ServerViewObj army, string enemy, int enemySoldiers, int x, int y)
+        private string AddBattleReport(ServerRole role, ServerViewObj army, string enemy, int enemySoldiers, int x, int y, BarbarianCamp town = null)
         {
             int soldiers = army == null ? 0 : army.GetInt("SoldierCountMax");
             int result = soldiers > enemySoldiers ? FIGHT_WIN : FIGHT_FAILURE;
             int lost = Math.Min(soldiers, enemySoldiers);
             int enemyLost = Math.Min(enemySoldiers, soldiers);
             string json = "{\"result\":" + result + ",\"army\":[" + TeamResult(soldiers, lost) + "," + TeamResult(enemySoldiers, enemyLost) + "]}";
-            return AddBattleReport(role, army, enemy, new[] { soldiers, lost, enemySoldiers, enemyLost }, result, x, y, json, string.Empty, string.Empty);
+            return AddBattleReport(role, army, enemy, new[] { soldiers, lost, enemySoldiers, enemyLost }, result, x, y, json, string.Empty, string.Empty, town);
         }
 
         /// <summary>
         /// A report of a fought battle: the army's and the enemy's soldiers and losses (soldiers,
         /// lost, enemy soldiers, enemy lost), the result, the tile, and the detail the overview
-        /// and the replay read: the result json and the two sides' json.
+        /// and the replay read: the result json and the two sides' json; a town the battle took
+        /// is named, with its type and level, and the report marked as taking it.
         /// </summary>
-        private string AddBattleReport(ServerRole role, ServerViewObj army, string enemy, int[] counts, int result, int x, int y, string resultJson, string attackJson, string defendJson)
+        private string AddBattleReport(ServerRole role, ServerViewObj army, string enemy, int[] counts, int result, int x, int y, string resultJson, string attackJson, string defendJson, BarbarianCamp town = null)
         {
             {
                 ServerViewObj chief = army == null ? null : HeroesOf(role).FindHero(army.GetString("ChiefUID"));
@@ -91,7 +92,8 @@ namespace GameServerStandIn
                     chief == null ? string.Empty : chief.GetString("Config"), chief == null ? "0" : chief.GetInt("CharacterSuitID").ToString(),
                     chief == null ? "0" : chief.GetInt("Level").ToString(), "0", "0", lost.ToString(), soldiers.ToString(), "0",
                     "0", enemy, string.Empty, string.Empty, "0", "0", "0", "0", enemyLost.ToString(), enemySoldiers.ToString(), "0",
-                    "0", "0", "0", string.Empty, "0", "0", "0", uid, BATTLE_STEP.ToString(), string.Empty, string.Empty, "1", "0",
+                    "0", town == null ? "0" : ((int)TOWN_TYPE).ToString(), town == null ? "0" : town.Level.ToString(), town == null ? string.Empty : town.Town,
+                    "0", "0", "0", uid, BATTLE_STEP.ToString(), string.Empty, string.Empty, "1", "0",
                 };
                 VarStore row = VarStore.CreateVarStore();
                 row.AddInt64(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
@@ -102,7 +104,7 @@ namespace GameServerStandIn
                 row.AddShort((short)result);
                 row.AddShort(0);
                 row.AddShort(0);
-                row.AddShort(0);
+                row.AddShort((short)(town == null ? 0 : 1));
                 row.AddShort(1);
                 row.AddShort(0);
                 row.AddWideStr(string.Join("|", summary));

@@ -33,11 +33,13 @@ namespace GameServerStandIn
             return camp != null && camp.Town != null ? camp : null;
         }
 
-        /// <summary>The town taken by the role's march becomes a branch city of the role's, on its tile and by its name.</summary>
-        private void TownTaken(ServerRole role, BarbarianCamp town)
+        /// <summary>The town taken by the role's march becomes a branch city of the role's, on its tile and by its name; false when its tile takes no city.</summary>
+        private bool TownTaken(ServerRole role, BarbarianCamp town)
         {
-            if (GiveCity(role, town.Town, town.X, town.Y) != null)
-                System.Console.WriteLine("GameServer: " + role.Name + " holds the town " + town.Town);
+            if (GiveCity(role, town.Town, town.X, town.Y) == null)
+                return false;
+            System.Console.WriteLine("GameServer: " + role.Name + " holds the town " + town.Town);
+            return true;
         }
 
         /// <summary>The main city has moved onto the town's tile: the town leaves the map, and the clients are sent its tile.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
@@ -5,6 +6,7 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.Service;
+using Civilization.Tests.Army;
 using Civilization.Tests.March;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
@@ -24,6 +26,9 @@ namespace Civilization.Tests.WorldMap
     public class CityMoveTests
     {
         private const string Tips = "UICamera/CommonTpsPanel(Clone)/Root/";
+        private const string ReportButton = "UICamera/MainPanel(Clone)/RightBottomPart/LayoutGroup/ReportButton";
+        private const string Selector = "UICamera/MainPanel(Clone)/MidTopPart/Statics/ChangeCity/imgCityName";
+        private const string CityButton = "UICamera/MainPanel(Clone)/RightBottomPart/CityButton";
         private readonly RunningGame game;
 
         public CityMoveTests(RunningGame game)
@@ -110,34 +115,63 @@ namespace Civilization.Tests.WorldMap
             OpenMenu(game, town);
             Assert.True(game.FramesUntil(() => WarMenu.Button("RedeployButton11") != null, 100), game.Tree(WarMenu.Menu));
             API.UIService.Close<RedeployPanelService>();
+
+            // The march's report, from the HUD's reports, says the town was taken, and names it.
+            string uid = MarchTests.Role(game).Tables[ServerWorld.REPORT_TABLE].Rows.FindLast(r => r.GetShort(3) == town.x && r.GetShort(4) == town.y).GetString(1);
+            game.Click(ReportButton);
+            string list = ReportTests.Reports + "/ReportNode/ReportScroll";
+            Assert.True(game.FramesUntil(() => game.Tree(list).Contains("__" + uid), 100), game.Tree(list));
+            string row = list + "/" + game.Tree(list).Split('\n').First(l => l.Contains("__" + uid)).Trim();
+            Assert.Contains("zhanlingcity \"UIBattleReport_zhan\"", game.Tree(row));
+            game.Click(row + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(ReportTests.OverView + "/ScrollRect").Contains("\"UIBattleReport_zhanLingChengShi\""), 100), game.Tree(ReportTests.OverView));
+            Assert.Equal(name, API.DataService.Get<BattleReportDataService>().GetBattleReportUnitByUID(uid).GetAttackTargetName());
+            game.Click(ReportTests.OverView + "/UIFrame/btnClose");
+            game.Click(ReportTests.Reports + "/UIFrame/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("\n  BattleReportPanel(Clone)"), 60));
         }
 
         /// <summary>
-        /// In the inner city the city selector's next button switches to the branch city, and
-        /// its previous button back to the main city.
+        /// In the inner city the city selector's next button loads the branch city's scene (its
+        /// castle alone, at the city's level, the city button's branch city label, its name in the
+        /// selector), and its previous button the main city's again.
         /// </summary>
         [Fact]
         public void TheInnerCitySwitchesToTheBranchCityAndBack()
         {
             ServerWorld.WorldCity branch = BranchCity(game);
+            ServerWorld.WorldCity main = MainCity();
             Civilization.Tests.Challenge.TrainingTests.ToCity(game);
-            MainCityDataService city = API.DataService.Get<MainCityDataService>();
-            string selector = "UICamera/MainPanel(Clone)/MidTopPart/Statics/ChangeCity/imgCityName";
-            Assert.True(game.FramesUntil(() => game.Tree(selector).Contains("btnGoRightCity"), 200), game.Tree("UICamera/MainPanel(Clone)"));
-            string main = API.Role.MainCityUID;
-            for (int i = 0; i < 8 && city.strCityUID != branch.Uid; i++)
+            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_12_"), 300), game.Tree("BuildRoot"));
+            try
             {
-                game.Click(selector + "/btnGoRightCity");
-                game.FramesUntil(() => city.strCityUID != main && game.Tree(selector).Contains("btnGoRightCity"), 300);
+                SwitchTo("btnGoRightCity", branch.Name);
+                string scene = game.Tree("BuildRoot");
+                Assert.Contains("Build_1_" + branch.Level, scene);
+                Assert.DoesNotContain("Build_12_", scene);
+                Assert.Contains("\"UI_Main_Func_Out_SubCity\"", game.Tree(CityButton));
             }
-            Assert.Equal(branch.Uid, city.strCityUID);
-            Assert.Contains("\"" + branch.Name + "\"", game.Tree(selector));
-            for (int i = 0; i < 8 && city.strCityUID != main; i++)
+            finally
             {
-                game.Click(selector + "/btnGoLeftCity");
-                game.FramesUntil(() => city.strCityUID == main && game.Tree(selector).Contains("btnGoLeftCity"), 300);
+                SwitchTo("btnGoLeftCity", main.Name);
             }
-            Assert.Equal(main, city.strCityUID);
+            Assert.Contains("Build_12_", game.Tree("BuildRoot"));
+            Assert.Contains("\"UI_Main_Func_Out\"", game.Tree(CityButton));
+        }
+
+        /// <summary>
+        /// The selector's button pressed until the city of that name is shown, each city's scene
+        /// built anew before the next press.
+        /// </summary>
+        private void SwitchTo(string button, string name)
+        {
+            for (int i = 0; i < 8 && !game.Tree(Selector).Contains("\"" + name + "\""); i++)
+            {
+                UnityEngine.GameObject scene = UnityEngine.GameObject.Find("BuildRoot");
+                game.Click(Selector + "/" + button);
+                Assert.True(game.FramesUntil(() => UnityEngine.GameObject.Find("BuildRoot") != scene && game.Tree("BuildRoot").Contains("Build_") && game.Tree(Selector).Contains(button), 300), game.Log);
+            }
+            Assert.Contains("\"" + name + "\"", game.Tree(Selector));
         }
 
         /// <summary>
