@@ -51,7 +51,7 @@ namespace GameServerStandIn
 
     public partial class ServerWorld
     {
-        // Error codes of the city messages (NetEventCode.on_error_code).
+        // Error codes of the city messages (see ServerWorld.SendError).
         public const int ERROR_CITY_NOT_FOUND = 2001;
         public const int ERROR_CHUNK_NOT_BUILDABLE = 2002;
         public const int ERROR_BUILD_QUEUE_FULL = 2003;
