@@ -79,8 +79,9 @@ public class ActivityAwardLoopScrollItem : ScrollCellBase
 
     public override void Destroy()
     {
-        // Assumes Init found the PropItem child; this dereferences mPropItem without a null check.
-        mPropItem.Destroy();
+        // The PropItem child is optional, so mPropItem may be null here.
+        if (mPropItem != null)
+            mPropItem.Destroy();
         base.Destroy();
     }
 

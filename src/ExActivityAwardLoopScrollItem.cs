@@ -73,8 +73,9 @@ public class ExActivityAwardLoopScrollItem : ScrollCellBase
 
     public override void Destroy()
     {
-        // Destroy assumes Init found the PropItem child; otherwise mPropItem is null here.
-        mPropItem.Destroy();
+        // The PropItem child is optional, so mPropItem may be null here.
+        if (mPropItem != null)
+            mPropItem.Destroy();
         base.Destroy();
     }
 

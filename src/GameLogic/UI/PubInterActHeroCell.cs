@@ -57,7 +57,8 @@ namespace Civilization.GameLogic.UI
 
         public override void Destroy()
         {
-            mPropItem.Destroy();
+            if (mPropItem != null)
+                mPropItem.Destroy();
             base.Destroy();
         }
     }
