@@ -102,6 +102,7 @@ public class AutoMoveMono : MonoBehaviour
 			count += Time.deltaTime;
 			if (mContinue == AutoMoveMono.ContinueTime.ONCE && count >= roundT)
 			{
+				base.transform.localPosition = startPos + offsetPos;
 				bUpdate = false;
 			}
 		}
