@@ -390,7 +390,7 @@ namespace ClientNet
                 // The first pair only seeds the previous module and timestamp. Each later pair
                 // adds the gap since the previous timestamp to the module named by the previous
                 // pair.
-                for (int i = 0; i < m_wArg; i += 2)
+                for (int i = 0; i < m_wArg * 2; i += 2)
                 {
                     int index = args.GetInt(i + 1);
                     Int64 logTime = args.GetInt64(i + 2);
@@ -668,7 +668,7 @@ namespace ClientNet
             }
             per = (float)(m_szFpsLevel[LEVEL_TYPE.MAX_FPS_LEVEL - 1].iValue) / (float)m_allFps;
             per *= 100.0f;
-            if (per <= m_config.perFpsJudge) {
+            if (per > m_config.perFpsJudge) {
                 type = DELAY_TYPE.CLIENT_DELAY;
             }
             else {
