@@ -239,9 +239,9 @@ namespace ClientNet.VirtualObejct
             VirtualObject virtualObject = FindVirtualObject(objUID);
             if (virtualObject != null)
             {
-                // This message starts with the UID and carries no subtype slot, unlike the create
-                // and update queries.
+                // This message starts with the same subtype as the update query, followed by the UID.
                 VarStore vs = new VarStore();
+                vs.AddInt((int)C2S_SYN_DATA.CS_QUERY_CITY_APPOINT_DATA);
                 vs.AddString(objUID);
                 string[] propNames = virtualObject.GetPropsName();
                 if (propNames == null)
