@@ -84,8 +84,10 @@ namespace Civilization.Core.Asset
             {
                 return;
             }
-            foreach (AssetBundle bundle in mAllBundleCachaeDic.Values)
+            List<string> removeKeys = new List<string>();
+            foreach (KeyValuePair<string, AssetBundle> pair in mAllBundleCachaeDic)
             {
+                AssetBundle bundle = pair.Value;
                 if (bundle != null)
                 {
                     try
@@ -103,10 +105,14 @@ namespace Civilization.Core.Asset
                     { }
                 }
 
+                removeKeys.Add(pair.Key);
             }
-            // Entries of protected bundles are dropped too; those bundles stay loaded but are no
-            // longer returned by GetBundleCache.
-            mAllBundleCachaeDic.Clear();
+            // Entries of protected bundles are kept; those bundles stay loaded and are still
+            // returned by GetBundleCache.
+            foreach (string key in removeKeys)
+            {
+                mAllBundleCachaeDic.Remove(key);
+            }
         }
 
         /// <summary> 判断是否是公共的资源，存放不允许释放的特殊资源 </summary>

@@ -1151,8 +1151,8 @@ namespace Civilization.Core.Helpers
         {
             BundleHelper.mObjectsToDepends.Clear();
             BundleHelper.mDependsToTimes.Clear();
-            // This drops every reference count and cached bundle, whatever objects are still in
-            // use.
+            // This drops every reference count and every cached bundle but the common ones,
+            // whatever objects are still in use.
             BundleCache.ClearAllBundleCache();
         }
 
