@@ -445,8 +445,7 @@ namespace Civilization.Core.Helpers
         }
 
         /// <summary>
-        /// Each matching key adds strFileName, not the key, so the list holds one copy of the query
-        /// per substring match.
+        /// Each key that contains strFileName as a substring is added to the list.
         /// </summary>
         public static List<string> IsContainAssePath(string strFileName)
         {
@@ -459,7 +458,7 @@ namespace Civilization.Core.Helpers
             {
                 if (current.Contains(strFileName))
                 {
-                    list.Add(strFileName);
+                    list.Add(current);
                 }
             }
             return list;
@@ -544,7 +543,7 @@ namespace Civilization.Core.Helpers
         public static void LoadShader(string shaderName, BundleHelper.OnLoadCallBack lCallback, bool bAsync = false, LoadingInfo loadInfo = null)
         {
             // mResShaderDic is only filled in the branch where the bundle is already cached. On
-            // the first load through LoadAsset, the result is not added to the dictionary.
+            // the first load of the bundle, the result is not added to the dictionary.
             if (BundleHelper.mResShaderDic.ContainsKey(shaderName))
             {
                 lCallback(BundleHelper.mResShaderDic[shaderName], shaderName);
@@ -554,11 +553,12 @@ namespace Civilization.Core.Helpers
                 AssetBundle shaderbundle = BundleCache.GetBundleCache("shader.unity3d");
                 if (null == shaderbundle)
                 {
-                    BundleHelper.LoadAsset("shader.unity3d", delegate(UnityEngine.Object o, string strOrignFileName)
+                    BundleHelper.BundleLoadIns.LoadAB("shader.unity3d", delegate(AssetBundle ab, object[] args)
                     {
-                        shaderbundle = (o as AssetBundle);
+                        shaderbundle = ab;
                         if (null != shaderbundle)
                         {
+                            BundleCache.SetBundleCache("shader.unity3d", shaderbundle);
                             UnityEngine.Object @object = shaderbundle.LoadAsset(shaderName);
                             if (@object != null)
                             {
@@ -576,7 +576,7 @@ namespace Civilization.Core.Helpers
                             Shader o2 = Shader.Find(shaderName);
                             lCallback(o2, shaderName);
                         }
-                    }, false, null);
+                    }, null);
                 }
                 else
                 {
@@ -925,7 +925,7 @@ namespace Civilization.Core.Helpers
                                         // resultSpriteArray is only set when this callback runs
                                         // before the method returns. If it runs later, the caller
                                         // gets null, and only lCallback sees the result.
-                                        resultSpriteArray = mMainAB.LoadAllAssets<Sprite>();
+                                        resultSpriteArray = (null != mMainAB) ? mMainAB.LoadAllAssets<Sprite>() : null;
                                     }
                                 }, null);
                             }
@@ -964,7 +964,7 @@ namespace Civilization.Core.Helpers
                                     mMainAB = BundleCache.GetBundleCache(ABInfo.ABName);
                                 }
                                 BundleHelper.LoadAssetObject(strFileName, mMainAB, ABInfo, lCallback, bAsync, null);
-                                resultSpriteArray = mMainAB.LoadAllAssets<Sprite>();
+                                resultSpriteArray = (null != mMainAB) ? mMainAB.LoadAllAssets<Sprite>() : null;
                             }
                         }, new object[0]);
                     }
@@ -1238,8 +1238,8 @@ namespace Civilization.Core.Helpers
             }
             else
             {
-                // The synchronous branch ignores T and loads the asset without a type filter.
-                UnityEngine.Object @object = mMainAB.LoadAsset(abInfo.AssetName);
+                // The synchronous branch loads the asset filtered by T, like the asynchronous one.
+                UnityEngine.Object @object = mMainAB.LoadAsset<T>(abInfo.AssetName);
                 BundleHelper.PushObjects(@object, abInfo.ABName);
                 if (lCallback != null)
                 {
