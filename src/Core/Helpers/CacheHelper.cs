@@ -97,11 +97,18 @@ namespace Civilization.Core.Helpers
                 return;
             }
 
-            // The fallback destroys the object that was passed in, which may be only a component,
-            // while the cache path despawns the whole owning transform.
+            // The fallback destroys the owning GameObject, immediately in edit mode, while the
+            // cache path despawns the whole owning transform.
             if (!Application.isPlaying || mCache == null)
             {
-                UnityEngine.Object.Destroy(oAsset);
+                if (Application.isPlaying)
+                {
+                    UnityEngine.Object.Destroy(comp);
+                }
+                else
+                {
+                    UnityEngine.Object.DestroyImmediate(comp);
+                }
             }
             else
             {
@@ -160,8 +167,8 @@ namespace Civilization.Core.Helpers
             Transform t = null;
             if (!Application.isPlaying || mCache == null)
             {
-                // Position and rotation are applied only in this fallback. The cache path spawns
-                // without them, so callers may need to set the transform themselves.
+                // The fallback applies position and rotation at creation. The cache path spawns
+                // without them, so they are applied after spawning.
                 t = UnityEngine.Object.Instantiate<Transform>(prefab.transform, postion, rotation);
             }
             else
@@ -172,6 +179,8 @@ namespace Civilization.Core.Helpers
             if (t != null)
             {
                 t.SetParent(null);
+                t.position = postion;
+                t.rotation = rotation;
                 return t.gameObject;
             }
             return null;
