@@ -123,6 +123,7 @@ namespace Civilization.Core.UI
         public void Destroy()
         {
             mFiles.Clear();
+            mFileCalls.Clear();
             mVarStore = null;
 
             // The instance goes back to the pool after this, so callers must drop their reference
