@@ -598,7 +598,7 @@ namespace Civilization.Core.UI
             LogHelper.Log(API.StringHelper.StringBuilder("GUISystem.ShowPanel\t", name));
 
             // An existing panel is shown again and moved to the top of its depth band.
-            if (TryGetPanel(name, out panel))
+            if (TryGetPanel(typeof(T).ToString(), out panel))
             {
                 OnShow(panel, varStore);
 
@@ -650,6 +650,13 @@ namespace Civilization.Core.UI
 
                 if (panel != null)
                 {
+                    string name = panel.GetType().ToString();
+                    IPanel loading = null;
+                    if (mLoadingPanels.TryGetValue(name, out loading) && loading == panel)
+                    {
+                        mLoadingPanels.Remove(name);
+                    }
+
                     panel.OnHide();
                     panel.OnDestroy();
                 }
