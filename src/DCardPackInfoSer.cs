@@ -70,5 +70,6 @@ public class DCardPackInfoSer : XmlSerializer
     public override void Destroy()
     {
         mArrays = null;
+        mDic = null;
     }
 }
