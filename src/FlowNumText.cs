@@ -76,9 +76,8 @@ public class FlowNumText : EventDispatcher
             ts.from = Scale;
             ts.to = Scale * 1.2f;
 
-            // The alpha tween runs from 0 to 0, so the text stays fully transparent during the
-            // grow step.
-            float Aphla = 0.0f;
+            // The alpha tween runs from 0 to 1, so the text fades in during the grow step.
+            float Aphla = 1.0f;
             TweenAlpha ta = TweenAlpha.Begin(this.mNumText.gameObject,0.25f,Aphla, 0f);
             ta.from = 0f;
             ta.to = Aphla;
