@@ -370,17 +370,18 @@ namespace Civilization.GameLogic
         void OnApplicationQuit()
         {
             // On UWP and Windows, quitting outside the login scene is cancelled and an exit panel
-            // is shown, unless ForceQuit is set.
+            // is shown, unless ForceQuit is set or, on QQ, total play time is 15 minutes or less.
             if (LaunchInfo.bUWP)
             {
                 if (!ForceQuit)
                 {
                     if (Scene.CurSceneType != SceneManager.SceneType.LoginScene)
                     {
-                        Application.CancelQuit();
-
                         var oldTime = PlayerPrefs.GetFloat("SaveOldTime");
                         var curTime = oldTime + GameTime.Time;
+
+                        if (!LaunchInfo.bQQ || curTime > 60 * 15)
+                            Application.CancelQuit();
 
                         // 如果是qq平台 并且 在线时间大于15分钟
                         if (LaunchInfo.bQQ)
@@ -409,7 +410,8 @@ namespace Civilization.GameLogic
                             }
                         }
 
-                        return;
+                        if (!LaunchInfo.bQQ || curTime > 60 * 15)
+                            return;
                     }
                 }
             }
@@ -419,10 +421,11 @@ namespace Civilization.GameLogic
                 {
                     if (Scene.CurSceneType != SceneManager.SceneType.LoginScene)
                     {
-                        Application.CancelQuit();
-
                         var oldTime = PlayerPrefs.GetFloat("SaveOldTime");
                         var curTime = oldTime + GameTime.Time;
+
+                        if (!LaunchInfo.bQQ || curTime > 60 * 15)
+                            Application.CancelQuit();
 
                         // 如果是qq平台 并且 在线时间大于15分钟
                         if (LaunchInfo.bQQ)
@@ -451,7 +454,8 @@ namespace Civilization.GameLogic
                             }
                         }
 
-                        return;
+                        if (!LaunchInfo.bQQ || curTime > 60 * 15)
+                            return;
                     }
                 }
             }
