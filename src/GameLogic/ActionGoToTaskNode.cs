@@ -152,9 +152,8 @@ namespace Civilization.GameLogic
                 vs.AddInt((int)Civilization.Launch.Network.TaskOptType.CSApplyTask);
                 vs.AddInt(tradeHouse.TradeID);
                 vs.AddInt(mDialogTree.mDialogDataFromOuter.mTaskID);
-                // CanGetTaskArmyInfo must not be null, because its UID is read before the null
-                // check below.
-                vs.AddString(ai.strUID);
+                // An empty UID is sent when CanGetTaskArmyInfo is null.
+                vs.AddString(ai != null ? ai.strUID : string.Empty);
                 TaskMainInfo tInfo = ts.GetTaskMainInfo(mDialogTree.mDialogDataFromOuter.mTaskID);
                 if (tInfo != null && tInfo.CriteriaType == 150 && ai != null)
                 {
