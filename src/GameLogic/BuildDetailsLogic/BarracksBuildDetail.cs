@@ -30,6 +30,7 @@ namespace Civilization.GameLogic.BuildDetailsLogic
         private void OnConfigLoadHanlder(string strSerializerName, Civilization.Lanuch.Serializer.Serializer serializer, VarStore varStore)
         {
             Data.Clear();
+            mCurrentDetailList.Clear();
 
             if (serializer != null)
             {
