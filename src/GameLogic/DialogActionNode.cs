@@ -71,8 +71,7 @@ namespace Civilization.GameLogic
 
         /// <summary>
         /// Returns the first army at mPos that is in one of the three trade movement states. If
-        /// none matches, the loop still leaves cur set to the last army in the list, so the result
-        /// is not null whenever the list has any armies.
+        /// none matches, the result is null.
         /// </summary>
         public ArmyInfo CanGetTaskArmyInfo
         {
@@ -94,6 +93,7 @@ namespace Civilization.GameLogic
                             {
                                 break;
                             }
+                            cur = null;
                         }
                     }
                 }

@@ -265,8 +265,7 @@ namespace Civilization.GameLogic
                     if (findTmp != null && findTmp.Count > 0)
                     {
                         // Picks the first army at this trading post that is in one of the three
-                        // trade movement states. If none match, the loop still leaves the last
-                        // army in the list.
+                        // trade movement states. If none match, no army is picked.
                         for (int i = 0; i < findTmp.Count; i++)
                         {
                             upTradeArmyInfo = findTmp[i];
@@ -276,6 +275,7 @@ namespace Civilization.GameLogic
                             {
                                 break;
                             }
+                            upTradeArmyInfo = null;
                         }
                     }
                 }
