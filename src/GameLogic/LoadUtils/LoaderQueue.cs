@@ -71,6 +71,7 @@ namespace Civilization.GameLogic.LoadUtils
                 {
                     // An empty queue completes at once, so a listener must be attached before
                     // Start is called.
+                    isLoad = false;
                     DispatchEvent(new BubbleEvent(EventId.Loader_Complete));
                 }
             }
