@@ -16,6 +16,7 @@ namespace Civilization.GameLogic.Manager
         Coroutine coroutine = null;
         Vector3 orginalPos;
         float orginalOrthographicSize;
+        int mZoomCount = 0;
 
         public CameraManager() { ;}
 
@@ -118,6 +119,7 @@ namespace Civilization.GameLogic.Manager
             // camera is destroyed.
             mMainCamera = null;
             mMainCityCamemra = null;
+            mZoomCount = 0;
         }
 
 
@@ -175,12 +177,21 @@ namespace Civilization.GameLogic.Manager
         {
             try
             {
-                // The starting size is saved in a field that the zoom-out step goes back to.
-                orginalOrthographicSize = FightCamera.orthographicSize;
+                // The starting size, when no zoom is running, is saved in a field that the zoom-out step goes back to.
+                if (mZoomCount <= 0)
+                {
+                    mZoomCount = 0;
+                    orginalOrthographicSize = FightCamera.orthographicSize;
+                }
+                mZoomCount++;
                 API.UpdateFrame.StartCoroutine(ZoomInAndZoomOutCamera(FightCamera, zoomInTime, zoomWaitTime, zoomOutTime, zoomDist));
             }
             catch (System.Exception e)
             {
+                if (mZoomCount > 0)
+                {
+                    mZoomCount--;
+                }
                 FightCamera.orthographicSize = orginalOrthographicSize;
                 LogHelper.LogError(e.ToString());
             }
@@ -196,6 +207,10 @@ namespace Civilization.GameLogic.Manager
             float t = 0;
             if (camera == null)
             {
+                if (mZoomCount > 0)
+                {
+                    mZoomCount--;
+                }
                 yield break;
             }
             float fOrthographicSize = camera.orthographicSize;
@@ -220,9 +235,13 @@ namespace Civilization.GameLogic.Manager
             {
                 t += Time.deltaTime;
                 // The zoom goes back to orginalPos size; a second zoom started before this ends
-                // overwrites the target.
+                // keeps the same target.
                 camera.orthographicSize = Mathf.Lerp(fOrthographicSize + zoomDist, orginalOrthographicSize, t / zoomOutTime);
                 yield return null;
+            }
+            if (mZoomCount > 0)
+            {
+                mZoomCount--;
             }
         }
     }
