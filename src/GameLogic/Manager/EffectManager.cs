@@ -124,8 +124,7 @@ namespace Civilization.GameLogic.Manager
                     effectGo.transform.localPosition = effectInfo.Position;
                     effectGo.transform.localRotation = Quaternion.Euler(effectInfo.Rotation);
                     effectGo.transform.localScale = effectInfo.Scale;
-                    // Finished is sent only when a sound id is set, so effects with no sound stay
-                    // in the list.
+                    // Finished is sent after the sound when a sound id is set, and at once otherwise.
                     if (!string.IsNullOrEmpty(effectInfo.SoundId))
                     {
                         // A positive SoundTime delays both the sound and the finished event.
@@ -138,6 +137,10 @@ namespace Civilization.GameLogic.Manager
                             API.Sound.PlayUIAudio(effectInfo.SoundId);
                             DispatchEvent(new EffectEvent(EffectEvent.Effect_Play_Finished, this));
                         }
+                    }
+                    else
+                    {
+                        DispatchEvent(new EffectEvent(EffectEvent.Effect_Play_Finished, this));
                     }
                 }
             }
