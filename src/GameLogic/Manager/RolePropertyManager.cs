@@ -435,8 +435,9 @@ namespace Civilization.GameLogic.Manager
                 List<System.Action> actionList;
                 if (callGroup.TryGetValue(propertyName, out actionList))
                 {
-                    // The count is read once, so actions added during this pass do not run until
-                    // the next change.
+                    // The list is copied first, so actions added during this pass do not run until
+                    // the next change, and unbinding during this pass does not shift the indices.
+                    actionList = new List<System.Action>(actionList);
                     for (int i = 0, n = actionList.Count; i < n; i++)
                     {
                         if (actionList[i] != null)
