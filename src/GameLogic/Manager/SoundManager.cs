@@ -354,7 +354,7 @@ namespace Civilization.GameLogic.Manager
                 string bgMusic = string.Empty;
                 string amb_sound = string.Empty;
                 GetBgSoundClip(ref bgMusic, ref amb_sound);
-                if (!string.IsNullOrEmpty(amb_sound))
+                if (!string.IsNullOrEmpty(amb_sound) && serializer != null)
                 {
                     SoundsInfo sInfo = serializer.GetSoundInfo(amb_sound);
                     if (sInfo != null)
