@@ -172,6 +172,10 @@ namespace Civilization.GameLogic.Model
                         List<ArenaWinReward> tmpWin = tmpArenaGrage.Rewards;
                         for (int i = 0; i < tmpWin.Count; i++)
                         {
+                            if (tmpWin[i].RewardID == "-1")
+                            {
+                                continue;
+                            }
                             //小于 当前最大胜场 不能取
                             if (tmpWin[i].WinCount <= MaxWinCount)
                             {
