@@ -191,6 +191,8 @@ namespace Civilization.GameLogic.Model
                 var combineAwardItemDict = new Dictionary<string, AwardItemData>();
                 for (int i = 0; i < awardList.Count; i++)
                 {
+                    if (awardList[i] == null)
+                        continue;
                     if (combineAwardItemDict.ContainsKey(awardList[i].ItemID))
                     {
                         combineAwardItemDict[awardList[i].ItemID].ItemCount = combineAwardItemDict[awardList[i].ItemID].ItemCount + awardList[i].ItemCount;
