@@ -143,6 +143,7 @@ namespace Civilization.GameLogic.Net
                 if (null != list)
                 {
                     TimeWatchTools.Instance.Begin();
+                    list = new List<OnCustom>(list);
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (null != list[i])
