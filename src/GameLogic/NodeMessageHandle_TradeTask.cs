@@ -45,8 +45,7 @@ namespace Civilization.GameLogic
             if (this.mDialogTree != null && mDialogTree != null) curDialogInfo = mDialogTree.mdialogSer.GetByID(dialogID);
              
 
-            // Read before the null check below; if this army is null, the AddString call after it
-            // throws.
+            // Read before the null check below; if this army is null, no army UID is written.
             ArmyInfo dupAutionArmy = mDialogTree.mDialogDataFromOuter.CanGetTaskArmyInfo;
             if (this.mDialogTree != null && mDialogTree.mDialogDataFromOuter != null)
             {
@@ -58,7 +57,10 @@ namespace Civilization.GameLogic
                 varstoreSend.AddInt(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // The army UID is written here and again before the path, so a path request
                 // carries it twice.
-                varstoreSend.AddString(dupAutionArmy.strUID);
+                if (dupAutionArmy != null)
+                {
+                    varstoreSend.AddString(dupAutionArmy.strUID);
+                }
                 var taskmainInfo = taskDataService.GetTaskMainInfo(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // Only criteria type 150 tasks get a reach check and a path; the others send just
                 // the four fields above.
