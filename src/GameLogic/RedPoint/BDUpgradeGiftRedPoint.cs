@@ -69,8 +69,8 @@ namespace Civilization.GameLogic.RedPoint
 	    {
 	        var welfareDataService = API.DataService.Get<NWelfareDataService>();
 	        var DblueJewelfile = API.Serial.GetXmlSerializer<DBlueJewelModuleSer>(string.Empty);
-	        // If either source is missing, the previous Value is kept rather than cleared.
-	        if (DblueJewelfile == null || welfareDataService == null)
+	        // If any source is missing, the previous Value is kept rather than cleared.
+	        if (DblueJewelfile == null || welfareDataService == null || welfareDataService.mBJNoteLvRecord == null)
 	        {
 	            return;
 	        }
