@@ -47,9 +47,15 @@ namespace Civilization.GameLogic.RedPoint
 
                 if (type == BuildType.BUILD_TYPE_REDIF_ARCHER || type == BuildType.BUILD_TYPE_SUB_REDIF_ARCHER)
                 {
-                    // Either building's event sets the whole value, so the last building to report
-                    // decides it even when the other is idle.
-                    Value = (state != BuildState.Recruiting);
+                    // A recruiting building leaves the badge lit while the other building is idle.
+                    bool idle = (state != BuildState.Recruiting);
+                    if (!idle)
+                    {
+                        BuildType other = type == BuildType.BUILD_TYPE_REDIF_ARCHER ? BuildType.BUILD_TYPE_SUB_REDIF_ARCHER : BuildType.BUILD_TYPE_REDIF_ARCHER;
+                        BuildingRecruitData otherData = virtualCity.GetBuildingRecruitRecord.GetData((int)other);
+                        idle = otherData != null && otherData.RecruitEndTime == 0;
+                    }
+                    Value = idle;
                 }
             }
         }

@@ -52,9 +52,18 @@ namespace Civilization.GameLogic.RedPoint
 	            BuildState curSate = (BuildState)oEvent.data.GetInt(1);
 	            if (BuildType.BUILD_TYPE_REDIF_CAVALRY == btype || BuildType.BUILD_TYPE_SUB_REDIF_CAVALRY == btype)
 	            {
-	                // The last state event wins. If one building starts recruiting, the badge
-	                // turns off even when the other building is still idle.
-	                Value = BuildState.Recruiting != curSate;
+	                // If one building starts recruiting, the badge stays lit while the other
+	                // building is still idle.
+	                if (BuildState.Recruiting != curSate)
+	                {
+	                    Value = true;
+	                }
+	                else
+	                {
+	                    BuildType otherType = BuildType.BUILD_TYPE_REDIF_CAVALRY == btype ? BuildType.BUILD_TYPE_SUB_REDIF_CAVALRY : BuildType.BUILD_TYPE_REDIF_CAVALRY;
+	                    BuildingRecruitData otherData = this.virtualCity.GetBuildingRecruitRecord.GetData((int)otherType);
+	                    Value = otherData != null && otherData.RecruitEndTime == 0;
+	                }
 	            }
 
 	        }
