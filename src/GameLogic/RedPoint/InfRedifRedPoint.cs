@@ -47,7 +47,14 @@ namespace Civilization.GameLogic.RedPoint
 	            BuildState curSate = (BuildState)oEvent.data.GetInt(1);
 	            if (BuildType.BUILD_TYPE_REDIF_INFANTRY == btype || BuildType.BUILD_TYPE_SUB_REDIF_INFANTRY == btype)
 	            {
-	                Value = BuildState.Recruiting != curSate;
+	                bool idle = BuildState.Recruiting != curSate;
+	                if (!idle && virtualCity != null)
+	                {
+	                    BuildType other = BuildType.BUILD_TYPE_REDIF_INFANTRY == btype ? BuildType.BUILD_TYPE_SUB_REDIF_INFANTRY : BuildType.BUILD_TYPE_REDIF_INFANTRY;
+	                    Civilization.GameLogic.ServerData.BuildingRecruitData otherData = this.virtualCity.GetBuildingRecruitRecord.GetData((int)other);
+	                    idle = otherData != null && otherData.RecruitEndTime == 0;
+	                }
+	                Value = idle;
 	            }
 
 	        }
