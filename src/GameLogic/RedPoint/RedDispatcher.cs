@@ -52,6 +52,11 @@ namespace Civilization.GameLogic.RedPoint
             }
         }
 
+        void OnDestroy()
+        {
+            Destroy();
+        }
+
         void OnRedDispatchEveH(BubbleEventBase bEvent)
         {
             if (bEvent == null)
