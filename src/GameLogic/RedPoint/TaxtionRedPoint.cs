@@ -80,6 +80,16 @@ namespace Civilization.GameLogic.RedPoint
                         Helper.Timer.CreateNormalTimer(key_TaxtionRedPoint,mCostTimer,LaterFresh);
                         return;
                     }
+                    else
+                    {
+                        if (Helper.Timer.IsHaveTimer(key_TaxtionRedPoint))
+                        {
+                            Helper.Timer.DestroyTimer(key_TaxtionRedPoint);
+                        }
+                        // Rechecks once NextTaxationTime is reached.
+                        Helper.Timer.CreateNormalTimer(key_TaxtionRedPoint,
+                            (int)(API.Role.NextTaxationTime - API.GameTime.GetServerTimestamp), LaterFresh);
+                    }
                 }
                 else
                 {
