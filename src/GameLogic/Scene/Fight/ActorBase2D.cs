@@ -845,6 +845,10 @@ namespace Civilization.GameLogic.Scene.Fight
                     // the sprite flickering between directions.
                     if (API.GameTime.Time - mPrevTurnTargetTime < 0.2f)
                     {
+                        if (targetLayer == ActorLayer.Sky)
+                        {
+                            mTargetPos += new Vector3(0, 1.5f, 0);
+                        }
                         return;
                     }
 
