@@ -1057,9 +1057,9 @@ namespace Civilization.GameLogic.Scene.Fight
                 {
                     // [buffId, objectType, objectId]
                     string[] paramses = BattleUtils.ResolveBattleParam(pParams);
-                    // This only checks for at least two fields, but three are read; objectId comes
+                    // All three fields are read, so at least three are required; objectId comes
                     // from index 2.
-                    if (paramses.Length > 1)
+                    if (paramses.Length > 2)
                     {
                         string buffId = paramses[0];
                         EffectObjectType effectObjectType = (EffectObjectType)API.Tools.IntParse(paramses[1]);
