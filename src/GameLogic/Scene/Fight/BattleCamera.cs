@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.Scene.Fight
 
         /// <summary>
         /// Upper bound for the zoom. The result is clamped into [MinSize, size], so it never goes
-        /// below 2.8 or above size. For example, if aspect / camera.aspect is 1, the result is 5;
+        /// below 2.8 or above size. For example, if aspect / camera.aspect is 1, the result is size;
         /// if the product falls to 2, it is raised to 2.8.
         /// </summary>
         private float MaxSize
@@ -40,9 +40,12 @@ namespace Civilization.GameLogic.Scene.Fight
                 {
                     size = API.SceneService.Get<FightSceneService>().CameraMaxSize;
                 }
-                size = 5;
+                else
+                {
+                    size = 5;
+                }
                 float aspect = 1.7777778f;
-                float screenAspect = Screen.width / Screen.height;
+                float screenAspect = (float)Screen.width / Screen.height;
                 // Wider screens keep the wider ratio, so the 16:9 base never narrows the view.
                 aspect = aspect < screenAspect ? screenAspect : aspect;
                 float result = aspect / camera.aspect;
