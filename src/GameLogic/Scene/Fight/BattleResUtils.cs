@@ -66,8 +66,8 @@ namespace Civilization.GameLogic.Scene.Fight
         string mEffectCavalryManRun = "Effect_Cavalryman_Run_2";
     
         /// <summary>
-        /// Both dictionaries are created here, so the pool and prefab lookups never see a null map
-        /// until ClearWhenLeaveFightScene sets smokePoolDic to null.
+        /// Both dictionaries are created here, so the pool and prefab lookups never see a null map;
+        /// ClearWhenLeaveFightScene gives smokePoolDic a fresh empty map.
         /// </summary>
         public BattleResUtils()
         {
@@ -473,9 +473,9 @@ namespace Civilization.GameLogic.Scene.Fight
                     }
                 }
                 smokePoolDic.Clear();
-                // After this, PopItem, PushItem, Start and the load callback would throw on
-                // smokePoolDic, because nothing in this class recreates the dictionary.
-                smokePoolDic = null;
+                // A fresh empty map is kept so PopItem, PushItem, Start and the load callback
+                // still work in the next battle.
+                smokePoolDic = new Dictionary<string, SmokePools>();
             }
         }
 
