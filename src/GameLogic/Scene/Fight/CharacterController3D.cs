@@ -130,22 +130,23 @@ namespace Civilization.GameLogic.Scene.Fight
 
         public virtual bool Play(Vector3 cPos, Vector3 tPos, float deltaTime, string animationName = "")
         {
-            // Only records the name, so the UpdateAnimation call made later sees it as unchanged
-            // and will not cross-fade to it.
+            // Picks the requested name, keeping the current one when none is given, so the
+            // UpdateAnimation call made later can cross-fade to a new name.
+            var ani = AnimationName;
             if (!string.IsNullOrEmpty(animationName) && AnimationName != animationName)
             {
-                AnimationName = animationName;
+                ani = animationName;
             }
 
             var angle = MathTools.GetAngle(cPos, tPos);
 
-            // Moves a negative angle into 0..360, e.g. -90 becomes 270.
-            if (angle < 0)
+            // Moves an angle below -180 back into -180..180, e.g. -270 becomes 90.
+            if (angle < -180)
             {
                 angle = angle + 360;
             }
 
-            return Play(angle, deltaTime, AnimationName);
+            return Play(angle, deltaTime, ani);
         }
 
         public bool Play(float angle, float deltaTime, string ani)
@@ -262,7 +263,7 @@ namespace Civilization.GameLogic.Scene.Fight
 
         /// <summary>
         /// Expects an angle in -180..180: an angle of 0 goes to the second branch and still maps to
-        /// Right. Values from 191.25 to 360, as Play can produce, match no bucket and fall back to
+        /// Right. Values from 191.25 to 360 match no bucket and fall back to
         /// Right.
         /// </summary>
         protected GameDefine.Direction GetAnimationRunByPos(float fAngle)
