@@ -290,6 +290,7 @@ namespace Civilization.GameLogic.Scene.Fight
                     {
 
                         Destroy();
+                        return;
                     }
                 }
                 if (delayShow && gameObject != null && !gameObject.activeSelf)
