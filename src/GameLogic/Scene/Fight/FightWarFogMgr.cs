@@ -241,6 +241,10 @@ namespace Civilization.GameLogic.Scene.Fight {
             RenderTexture.ReleaseTemporary(mRenderBuffer);
             RenderTexture.ReleaseTemporary(mNextTexture);
             RenderTexture.ReleaseTemporary(mCurTexture);
+            if (mFogSpriteRender != null && mFogSpriteRender.sprite != null) {
+                UnityEngine.Object.Destroy(mFogSpriteRender.sprite.texture);
+                UnityEngine.Object.Destroy(mFogSpriteRender.sprite);
+            }
             if (mFogObj != null) {
                 UnityEngine.Object.DestroyObject(mFogObj);
             }
