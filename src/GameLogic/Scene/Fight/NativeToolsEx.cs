@@ -348,8 +348,8 @@ namespace Civilization.GameLogic.Scene.Fight
         public delegate void ProfilerEndSample();
         public delegate void DebugLogHandle(int type, string message);
         /// <summary>
-        /// Declared but never assigned. The delegates given to the native register calls are not
-        /// kept in any of these fields.
+        /// Hold the delegates given to the native register calls, so they stay alive for as long
+        /// as native code may call them.
         /// </summary>
         private static DebugLogHandle printMessageCallback;
         private delegate void BattleObjectMessageFromNative(int messageId, System.IntPtr pActor, System.IntPtr pParams);
@@ -398,32 +398,39 @@ namespace Civilization.GameLogic.Scene.Fight
             NativeTeamNotiveFuncs = new Dictionary<int, ReciveNativeMessageParamsHandler>();
             NativeTwoActorsNotiveFuncs = new Dictionary<int, ReciveNativeTwoActorsParamsHandler>();
 
+            printMessageCallback = OnNativeRequestPrintMessage;
+            actorMessageCallback = OnNativeReciveActorMessage;
+            twoActorsMessageCallback = OnNativeReciveTwoActorsMessage;
+            teamMessageCallback = OnNativeReciveTeamMessage;
             //设置打印回调
-            NativeRegisterPrintCallbackFunc(OnNativeRequestPrintMessage);
+            NativeRegisterPrintCallbackFunc(printMessageCallback);
             //设置原生发来的单个Actor的消息处理函数
-            NativeRegisterNativeMessageActorFunc(OnNativeReciveActorMessage);
+            NativeRegisterNativeMessageActorFunc(actorMessageCallback);
             //设置原生发来针对两个actor的函数
             if (LaunchInfo.bAndroid)
             {
                 // Leaves the two-actor callback unregistered on 32-bit Android, as the inner
-                // comment says registration errors there. 64-bit Android registers nothing in this
-                // branch either.
+                // comment says registration errors there. 64-bit Android registers it.
                 if(IntPtr.Size==4)
                 {
                     //32位下不添加消息，否则报错
                 }
+                else
+                {
+                    NativeRegisterNativeMessageActorFunc2(twoActorsMessageCallback);
+                }
             }
             else
             {
-                NativeRegisterNativeMessageActorFunc2(OnNativeReciveTwoActorsMessage);
+                NativeRegisterNativeMessageActorFunc2(twoActorsMessageCallback);
             }
 			//设置原生发来的单个Team的消息接口
-			NativeRegisterNativeMessageTeamFunc(OnNativeReciveTeamMessage);
+			NativeRegisterNativeMessageTeamFunc(teamMessageCallback);
         }
 
         /// <summary>
-        /// Mirrors InitNative. It skips the two-actor unregister on Android for the same reason it
-        /// was never registered there.
+        /// Mirrors InitNative. It skips the two-actor unregister on 32-bit Android for the same
+        /// reason it was never registered there.
         /// </summary>
         public static void UnInitNative()
         {
@@ -435,6 +442,10 @@ namespace Civilization.GameLogic.Scene.Fight
                 if (IntPtr.Size == 4)
                 {
                     //32位下不添加消息，否则报错
+                }
+                else
+                {
+                    NativeUnRegisterNativeMessageActorFunc2();
                 }
 
             }
