@@ -82,8 +82,7 @@ namespace Civilization.GameLogic.Scene.Fight.Phase
             {
                 useSkills[0].Execute();
 
-                // The defender list is read only when the attacker list is non-empty, and it must
-                // then be non-null.
+                // Each side's talent list is read only when it is non-null.
                 if (mattackFreeTalentList != null && mattackFreeTalentList.Count > 0)
                 {
                     for (int i = 0; i < mattackFreeTalentList.Count; i++)
@@ -100,7 +99,10 @@ namespace Civilization.GameLogic.Scene.Fight.Phase
                             break;
                         }
                     }
+                }
 
+                if (mdefenceFreeTalentList != null)
+                {
                     for (int i = 0; i < mdefenceFreeTalentList.Count; i++)
                     {
                         if (mdefenceFreeTalentList[i].teamID == useSkills[0].Team.TeamId)
