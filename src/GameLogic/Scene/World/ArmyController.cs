@@ -113,6 +113,11 @@ namespace Civilization.GameLogic.Scene.World {
             // Takes 45 degrees off the angle before cutting it into 45-degree sectors. Exact
             // borders such as 22.5 match no test and fall to Down_Right.
             float angle = MathTools.GetAngle( sPos, ePos ) - 45;
+            if( angle > 180 ) {
+                angle -= 360;
+            } else if( angle <= -180 ) {
+                angle += 360;
+            }
             if( angle<22.5&&angle>-22.5) {
                     return GameDefine.Direction.Right;
             }else if(angle>22.5&&angle<67.5) {
