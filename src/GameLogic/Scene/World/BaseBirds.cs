@@ -104,7 +104,7 @@ namespace Civilization.GameLogic.Scene.World
             GameObject game =this.birdsPools.PopItem(newBird,this.EffectSortLayer);
             game.transform.localPosition = pos;
             game.transform.localScale = Vector3.one * Scale;
-            game.transform.SetParent(gameObject.transform,true);
+            game.transform.SetParent(gameObject.transform,false);
             game.name = "Prefab";
             NonoDirData baseData = game.GetComponent<NonoDirData>();
             NoDirController controller = new NoDirController(baseData);
