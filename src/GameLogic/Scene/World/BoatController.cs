@@ -39,6 +39,7 @@ namespace Civilization.GameLogic.Scene.World {
         PrefabPools mPrefabPool;
         private MultidireData multidireData;
         private bool stopAttack = false;
+        private string playingAction;
         private List<GameObject> shootObjects;
         private Vector3 offset = new Vector3(0, 0.1f, 0);
 
@@ -117,6 +118,7 @@ namespace Civilization.GameLogic.Scene.World {
         public void Play(string animationName, GameDefine.Direction dire) {
             if(multidireData != null) {
                 direction = dire;
+                playingAction = animationName;
                 if (UpdateAnimation(multidireData.GetAnimation(animationName, direction), multidireData.GetSound(ARMY_RUN))) {
                     Play();
                 }
@@ -144,8 +146,9 @@ namespace Civilization.GameLogic.Scene.World {
                 Vector3 axis = new Vector3(0, 0, 1);
                 spriteAnimation.gameObject.transform.rotation = Quaternion.AngleAxis(angle-tp, axis);
 
-                if ( this.direction != direction ) {
+                if ( this.direction != direction || playingAction != ARMY_RUN ) {
                     this.direction = direction;
+                    playingAction = ARMY_RUN;
                     if (UpdateAnimation(multidireData.GetAnimation(ARMY_RUN, direction), multidireData.GetSound(ARMY_RUN))) {
                         Play();
                         return true;
@@ -161,8 +164,9 @@ namespace Civilization.GameLogic.Scene.World {
             if (multidireData != null) {
                 GameDefine.Direction direction = MathTools.GetAnimationNormalByPos(cPos, tPos);
                 GameDefine.Direction dire = MathTools.GetAnimationRunByPos(cPos, tPos);
-                if (this.direction != direction) {
+                if (this.direction != direction || playingAction != animationName) {
                     this.direction = direction;
+                    playingAction = animationName;
                     if (UpdateAnimation(multidireData.GetAnimation(animationName, direction), multidireData.GetSound(ARMY_RUN))) {
                         Play();
                         return;
