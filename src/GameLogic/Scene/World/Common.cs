@@ -922,7 +922,8 @@ namespace Civilization.GameLogic.Scene.World
             }
 
             // Land remote points cycle in the same way as melee points. When there are none, the
-            // call falls back to the melee points.
+            // call falls back to the melee points, or returns null when there are none of those
+            // either.
             if (remotePoints.Count > 0)
             {
                 if (remotePoints.Count > remoteIndex)
@@ -934,6 +935,10 @@ namespace Civilization.GameLogic.Scene.World
                 return remotePoints[remoteIndex++ % remotePoints.Count];
             }
 
+            if (meleePoints == null || meleePoints.Count == 0)
+            {
+                return null;
+            }
             return GetMeleePoint(currentPos, isBoat);
         }
 
