@@ -374,7 +374,7 @@ namespace Civilization.GameLogic.Scene.World
 
         public override bool Play(string animationName)
         {
-            return this.Play(animationName, JudgeAniDir(direction));
+            return this.Play(animationName, direction);
         }
 
         /// <summary>
