@@ -961,14 +961,15 @@ namespace Civilization.GameLogic.Scene.World
         }
 
         /// <summary>
-        /// The effect is removed from the map only when Release reports true. attackState is
-        /// cleared in every case.
+        /// The march's reference is released only while attackState is set, so repeated stops
+        /// release it once. The effect is removed from the map only when Release reports true.
+        /// attackState is cleared in every case.
         /// </summary>
         public void StopAttackEffect()
         {
             var marchAttackId = mMarchObj.tileId.ToString();
             ArmyFightEffect effect = WorldMapManager.Instance.GetEffect<ArmyFightEffect>(marchAttackId);
-            if (effect != null && mMarchObj != null && effect.Release())
+            if (effect != null && mMarchObj != null && mMarchObj.attackState && effect.Release())
             {
                 WorldMapManager.Instance.RemoveEffect<ArmyFightEffect>(marchAttackId);
             }
