@@ -252,7 +252,7 @@ namespace Civilization.GameLogic.Scene.World
                 marchType = MarchFlagEffect.Side.Enemy;
             }
 
-            Vector2 dst = marchInfo.endDataPos;
+            Vector2 dst = (marchInfo.points != null && marchInfo.points.Length > 0) ? marchInfo.points[marchInfo.points.Length - 1] : marchInfo.endDataPos;
             Vector2 src = marchInfo.startDataPos;
             uint coord = MathTools.SpellInt((UInt16)dst.x, (UInt16)dst.y);
             uint coord1 = MathTools.SpellInt((UInt16)src.x, (UInt16)src.y);
