@@ -881,13 +881,12 @@ namespace Civilization.GameLogic.Scene.World
                         this.armyControllers[i].SetAlpha(Mathf.Lerp(1, 0.15f, time));
                     }
                 }
-                if(time <= 0.15f)
+                if(Mathf.Lerp(1, 0.15f, time) <= 0.15f)
                 {
                     Helper.Timer.DestroyTimer(this.mDelayDestroyCrossFadeTimer);
                     return;
                 }
             }
-            Helper.Timer.DestroyTimer(this.mDelayDestroyCrossFadeTimer);
 
         }
 
