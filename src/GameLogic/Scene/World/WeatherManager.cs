@@ -133,9 +133,16 @@ namespace Civilization.GameLogic.Scene.World
             if (oAsset != null)
             {
                 gameObject = Helper.Asset.Instantiate(oAsset) as GameObject;
+                if (camera == null && API.Camera.MainCamera != null)
+                {
+                    camera = API.Camera.MainCamera.gameObject;
+                }
                 // Parenting with worldPositionStays false keeps the prefab's local offset, so the
-                // effect follows the camera captured in the constructor.
-                gameObject.transform.SetParent(camera.transform, false);
+                // effect follows the main camera.
+                if (camera != null)
+                {
+                    gameObject.transform.SetParent(camera.transform, false);
+                }
             }
         }
 
