@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.ServerData {
             var.AddObject(record);
             var.AddObject(item);
             var.AddInt(row);
-            API.Event.Send(EventDefine.Reserved_Message_Define_1, null);
+            API.Event.Send(EventDefine.Reserved_Message_Define_1, var);
         }
 
         /// <summary>
