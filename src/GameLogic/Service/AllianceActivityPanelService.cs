@@ -391,9 +391,8 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// Only guild info of type 72 is parsed. Every listed city is appended to CityData, and
-        /// CityData is never cleared, so a repeated sync duplicates the city counts used by the
-        /// rank helpers.
+        /// Only guild info of type 72 is parsed. CityData is cleared and then filled with every
+        /// listed city, so a repeated sync replaces the earlier cities used by the rank helpers.
         /// </summary>
         private void OnAllianceHandler(VarStore args)
         {
@@ -423,6 +422,7 @@ namespace Civilization.GameLogic.Service
                 // Each city takes four slots: x, y, level and a wide-string guild name. A wrong
                 // count shifts every later read.
                 int num = args.GetInt(startIdx++);
+                CityData.Clear();
                 for (int i = 0; i < num; i++)
                 {
                     int x = args.GetInt(startIdx++);
@@ -570,8 +570,12 @@ namespace Civilization.GameLogic.Service
                     CityInfo cityInfo = CityData[i];
                     if (cityInfo != null)
                     {
-                        // A city whose StateType stayed null throws here, because null cannot be a
+                        // A city whose StateType stayed null is skipped, because null cannot be a
                         // dictionary key.
+                        if (cityInfo.StateType == null)
+                        {
+                            continue;
+                        }
                         if (!cityInfoDic.ContainsKey(cityInfo.StateType))
                         {
                             List<CityInfo> cityInfoList = new List<CityInfo>();
@@ -867,7 +871,7 @@ namespace Civilization.GameLogic.Service
 
         /// <summary>
         /// Rows are bucketed by each name in strRegionName, split on '、'. A row listed under
-        /// several regions is counted in each. The lowest rank is kept, and 0 counts as lowest.
+        /// several regions is counted in each. The lowest nonzero rank is kept.
         /// </summary>
         private int GetAllianceStateRank(string guildName, int Level, ref string State)
         {
@@ -923,9 +927,9 @@ namespace Civilization.GameLogic.Service
                 }
                 else
                 {
-                    // A region where the guild is absent gives 0. That 0 beats any real rank, so a
-                    // region the guild is missing from becomes the displayed result.
-                    if (rank > rankList[i])
+                    // A region where the guild is absent gives 0. That 0 never replaces a real
+                    // rank.
+                    if (rankList[i] != 0 && (rank == 0 || rank > rankList[i]))
                     {
                         rank = rankList[i];
                         State = stateList[i];
@@ -1316,8 +1320,8 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// CityData and both rank lists only ever grow while the service lives. Destroy does not
-        /// clear them.
+        /// Both rank lists only ever grow while the service lives, and CityData is refilled on
+        /// each guild sync. Destroy does not clear them.
         /// </summary>
         private List<CityInfo> CityData = new List<CityInfo>();
         private string mwsOverloadGuild = string.Empty;
