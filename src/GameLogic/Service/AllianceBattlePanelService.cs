@@ -38,7 +38,6 @@ namespace Civilization.GameLogic.Service
                 DateTime endTime = new DateTime(1970, 1, 1).AddSeconds(now.arriveTime);
                 endTime = endTime.AddHours(System.TimeZone.CurrentTimeZone.GetUtcOffset(endTime).TotalHours);
                 DateTime stampTime = API.GameTime.GetLocalDataTime;
-                Helper.Timer.DestroyTimer(TimerName);
                 TimeSpan timeSpan = endTime - stampTime;
                 // Keeps a record only while some part of the remaining time is positive. Arrivals
                 // that are due or past are dropped before sorting.
@@ -130,6 +129,8 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 Helper.Timer.DestroyTimer(TimerName);
+                Helper.Timer.DestroyTimer(AttackTimerHandler);
+                Helper.Timer.DestroyTimer(TragetTimerHandler);
                 // Tells the server to stop pushing war updates before the callbacks are removed
                 // and the cached data is cleared.
                 Query(false, false);
