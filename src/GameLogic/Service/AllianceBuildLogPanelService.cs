@@ -174,8 +174,8 @@ namespace Civilization.GameLogic.Service
             UI.AllianceLogInfoData info = new UI.AllianceLogInfoData();
             info.eType = UI.Fort_Log_TYPE.FORT_LOG_TYPE_FINISH;
 
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime time = startTime.AddSeconds(iCount);
+            DateTime startTime = new DateTime(1970, 1, 1);
+            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(iCount));
             info.strTime = API.StringHelper.StringBuilder(time.Hour.ToString("00"), ":", time.Minute.ToString("00"), ":", time.Second.ToString("00"));
 
             if (strList.Length > 0)
@@ -196,8 +196,8 @@ namespace Civilization.GameLogic.Service
             UI.AllianceLogInfoData info = new UI.AllianceLogInfoData();
             info.eType = UI.Fort_Log_TYPE.FORT_LOG_TYPE_ATTACK;
 
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime time = startTime.AddSeconds(iCount);
+            DateTime startTime = new DateTime(1970, 1, 1);
+            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(iCount));
             info.strTime = API.StringHelper.StringBuilder(time.Hour.ToString("00"), ":", time.Minute.ToString("00"), ":", time.Second.ToString("00"));
 
             if (strList.Length > 2)
@@ -217,10 +217,10 @@ namespace Civilization.GameLogic.Service
         void SetFortLogRetreat(long iCount, string[] strList, ref DictionaryEx<string, UI.AllianceLogData> list)
         {
             UI.AllianceLogInfoData info = new UI.AllianceLogInfoData();
-            info.eType = UI.Fort_Log_TYPE.FORT_LOG_TYPE_TRANSFER;
+            info.eType = UI.Fort_Log_TYPE.FORT_LOG_TYPE_RETREAT;
 
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime time = startTime.AddSeconds(iCount);
+            DateTime startTime = new DateTime(1970, 1, 1);
+            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(iCount));
             info.strTime = API.StringHelper.StringBuilder(time.Hour.ToString("00"), ":", time.Minute.ToString("00"), ":", time.Second.ToString("00"));
 
             if (strList.Length > 0)
@@ -241,8 +241,8 @@ namespace Civilization.GameLogic.Service
             UI.AllianceLogInfoData info = new UI.AllianceLogInfoData();
             info.eType = UI.Fort_Log_TYPE.FORT_LOG_TYPE_TRANSFER;
 
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime time = startTime.AddSeconds(iCount);
+            DateTime startTime = new DateTime(1970, 1, 1);
+            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(iCount));
             info.strTime = API.StringHelper.StringBuilder(time.Hour.ToString("00"), ":", time.Minute.ToString("00"), ":", time.Second.ToString("00"));
 
             if (strList.Length > 0)
@@ -263,8 +263,8 @@ namespace Civilization.GameLogic.Service
             UI.AllianceLogInfoData info = new UI.AllianceLogInfoData();
             info.eType = UI.Fort_Log_TYPE.FORT_LOG_TYPE_CARRIAGE;
 
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime time = startTime.AddSeconds(iCount);
+            DateTime startTime = new DateTime(1970, 1, 1);
+            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(iCount));
             info.strTime = API.StringHelper.StringBuilder(time.Hour.ToString("00"), ":", time.Minute.ToString("00"), ":", time.Second.ToString("00"));
 
             // A carriage entry needs exactly 8 parts: a name followed by seven resource amounts.
@@ -295,8 +295,8 @@ namespace Civilization.GameLogic.Service
             UI.AllianceLogInfoData info = new UI.AllianceLogInfoData();
             info.eType = UI.Fort_Log_TYPE.FORT_LOG_TYPE_BUILD;
 
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime time = startTime.AddSeconds(iCount);
+            DateTime startTime = new DateTime(1970, 1, 1);
+            DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(iCount));
             info.strTime = API.StringHelper.StringBuilder(time.Hour.ToString("00"), ":", time.Minute.ToString("00"), ":", time.Second.ToString("00"));
 
             // A build entry must have exactly one part. A '|' inside the name would split it and
@@ -323,8 +323,8 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         void SetLogData(long time, ref DictionaryEx<string, UI.AllianceLogData> list, UI.AllianceLogInfoData info)
         {
-            var startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            var ocurTime = startTime.AddSeconds(time);
+            var startTime = new DateTime(1970, 1, 1);
+            var ocurTime = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddSeconds(time));
             string key = API.StringHelper.StringBuilder( ocurTime.Year, "-", ocurTime.Month, "-", ocurTime.Day);
 
             if (list.ContainsKey(key))

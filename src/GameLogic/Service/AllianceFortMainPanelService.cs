@@ -348,9 +348,7 @@ namespace Civilization.GameLogic.Service
         void SetFortLogRetreat(long iCount, string[] strList, ref DictionaryEx<string, AllianceLogData> list)
         {
             AllianceLogInfoData logInfoData = new AllianceLogInfoData();
-            // This retreat entry is tagged with the transfer log type, while its text comes from
-            // the retreat string key.
-            logInfoData.eType = Fort_Log_TYPE.FORT_LOG_TYPE_TRANSFER;
+            logInfoData.eType = Fort_Log_TYPE.FORT_LOG_TYPE_RETREAT;
             DateTime dt = API.GameTime.ConvertSecsToServerDataTime(iCount);
             logInfoData.strTime = API.StringHelper.StringBuilder(dt.Hour.ToString("00"), ":", dt.Minute.ToString("00"), ":", dt.Second.ToString("00"));
 
