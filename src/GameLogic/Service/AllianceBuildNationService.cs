@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.Service
 
 		/// <summary>
 		/// Runs whenever the role's GuildState changes, including while the panel is closed; mPanel
-		/// is null then, and the rebuild in UpdatePromoNationUI can still reach mPanel.
+		/// is null then, so the promotion view is rebuilt only while the panel is open.
 		/// </summary>
 		private void OnGuildPropertyChange()
 		{
@@ -76,9 +76,9 @@ namespace Civilization.GameLogic.Service
 			{
 				alliancePanelService.OnUpstateNation(null);
 			}
-			this.UpdatePromoNationUI(API.Role.GuildState);
 			if (this.mPanel != null)
 			{
+				this.UpdatePromoNationUI(API.Role.GuildState);
 				this.mPanel.UpdateUI(null);
 			}
 		}
@@ -474,9 +474,9 @@ namespace Civilization.GameLogic.Service
 			GuildStateConfInfo guildStateConfInfoByState = this.mGuildStateSerial.GetGuildStateConfInfoByState(num);
 			List<AllianceBuildNationService.AlliaNationCondition> list = new List<AllianceBuildNationService.AlliaNationCondition>();
 			List<AllianceBuildNationService.RewardsData> list2 = new List<AllianceBuildNationService.RewardsData>();
-			// promoData is keyed by row index, so this is the row for index guildLv; it throws if
-			// that index is absent.
-			GuildStateConfInfo guildStateConfInfo = this.promoData[guildLv];
+			// promoData is keyed by row index, so this is the row for index num - 1 (the current
+			// row at state 6); it throws if that index is absent.
+			GuildStateConfInfo guildStateConfInfo = this.promoData[num - 1];
 			if (guildStateConfInfo != null)
 			{
 				for (int i = 0; i < guildStateConfInfo.UpgradeAttckGuild.List.Count; i++)

@@ -71,6 +71,40 @@ namespace Civilization.Tests.Alliance
         }
 
         [Fact]
+        public void ANationPromotedToTheSixthRankStillShowsItsConditions()
+        {
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Summit", null);
+            AllianceHomeTests.OpenFromHome(game, "BtnCountry");
+            Assert.True(game.FramesUntil(() => game.Tree(Nation + "/BuildNation/Conditions").Contains("AllianceNation301"), 100), game.Tree("UICamera"));
+            game.Run("click " + Nation + "/BuildNation/BtnBuild");
+            string colours = Nation + "/PalettePanel/ChooseColor/ColorScroll/";
+            Assert.True(game.FramesUntil(() => Open(Nation + "/PalettePanel/ChooseColor/btnSure"), 100), game.Tree(Nation));
+            int free = System.Array.FindIndex(new[] { 0, 1, 2, 3, 4, 5, 6, 7 }, i => Open(colours + i));
+            game.Run("click " + colours + free);
+            game.Run("click " + Nation + "/PalettePanel/ChooseColor/btnSure");
+            Assert.True(game.FramesUntil(() => API.Role.GuildState == 2, 100), game.Tree(Nation));
+
+            // Each rank up to the sixth and last.
+            for (int state = 3; state <= 6; state++)
+            {
+                game.Run("click " + Nation + "/BuildNation/BtnBuild");
+                Assert.True(game.FramesUntil(() => game.Tree(AllianceHomeTests.Message).Contains("AllianceNation250"), 100), game.Tree("UICamera"));
+                game.Run("click " + AllianceHomeTests.Message + "/hideNode/Bg/Close");
+                int reached = state;
+                Assert.True(game.FramesUntil(() => API.Role.GuildState == reached, 100));
+            }
+            Assert.Equal(6, alliance.State);
+            // The last rank is shown with its own caption and its conditions, also when opened again.
+            Assert.True(game.FramesUntil(() => game.Tree(Nation + "/AllianceInfo/txtNext").Contains("AllianceNation261"), 100), game.Tree(Nation));
+            game.Run("click " + Nation + "/UIFrame/btnClose");
+            Assert.True(game.FramesUntil(() => !Open(Nation), 60));
+            AllianceHomeTests.OpenFromHome(game, "BtnCountry");
+            Assert.True(game.FramesUntil(() => game.Tree(Nation + "/BuildNation/Conditions").Contains("AllianceNation300"), 100), game.Tree(Nation));
+            game.Run("click " + Nation + "/UIFrame/btnClose");
+            AllianceHomeTests.Dismiss(game);
+        }
+
+        [Fact]
         public void OnlyTheLeaderFoundsANationAndNoTwoNationsShareAColour()
         {
             game.InGame();
