@@ -289,8 +289,8 @@ namespace Civilization.GameLogic.Service
             {
                 SetResource(lCrop, lWood, lMetal, lStone, lInfantry, lArcher, lCavalry);
             }
-            // After both sources have answered, clicking init again clamps against the previous
-            // minimum, so the shown values can fall but never rise.
+            // Clicking init again clears this flag, so the next pair of replies starts from fresh
+            // values.
             bFlag = true;
         }
 
@@ -391,6 +391,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         private void OnClickInit(BubbleEventBase bEvent)
         {
+            bFlag = false;
             QueryResUpper();
             QueryResList();
         }
