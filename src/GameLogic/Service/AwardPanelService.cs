@@ -97,7 +97,8 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         public void ShowAwardPanel(List<string> strAwardList)
         {
-            mAwardList.Clear();
+            if (mAwardList != null && mAwardList != strAwardList)
+                mAwardList.Clear();
             mAwardList = strAwardList;
             OpenPanel();
         }
@@ -266,7 +267,8 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
 
-            mPanel.RemoveEventListener(EventClose, OnCloseHandler);
+            if (mPanel != null)
+                mPanel.RemoveEventListener(EventClose, OnCloseHandler);
 
             Helper.GUI.HidePanel<AwardPanel>();
             mPanel = null;
