@@ -141,9 +141,12 @@ namespace Civilization.GameLogic.Service
             }
             else if (mode == RecordMode.CLEAR)//清空
             {
-                // Unlike the other cases, CLEAR calls the map manager without a null check.
+                // Like the other cases, CLEAR calls the map manager only when it exists.
                 mBarbarianInfoList.Clear();
-                API.Scene.WorldMapMgr.ClearAllBarbarian();
+                if (API.Scene.WorldMapMgr != null)
+                {
+                    API.Scene.WorldMapMgr.ClearAllBarbarian();
+                }
 
             }
         }
