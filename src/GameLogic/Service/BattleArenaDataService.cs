@@ -426,12 +426,15 @@ namespace Civilization.GameLogic.Service
                         if (gInfoService != null)
                         {
                             var general = gInfoService.GetCard(info.HeroID);
-                            general.InHandBook = false;
-                            general.nLevel = level;
-                            general.nColor = nColor;
-                            general.nStage = nStage;
+                            if (general != null)
+                            {
+                                general.InHandBook = false;
+                                general.nLevel = level;
+                                general.nColor = nColor;
+                                general.nStage = nStage;
 
-                            info.EnemyGeneral = general;
+                                info.EnemyGeneral = general;
+                            }
                         }
                         memberInfo = info;
                     }
