@@ -65,8 +65,9 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 Helper.GUI.HidePanel<BattleReporOverViewPanel>();
-                // Assumes Start created the panel; a start without arguments leaves it null here.
-                mOverViewPanel.RemoveEventListener((int)BattleReporOverViewPanel.PanelEventId.ClickMovie, ClickBattleMovie);
+                // Start creates the panel only with arguments; a start without them leaves it null here.
+                if (mOverViewPanel != null)
+                    mOverViewPanel.RemoveEventListener((int)BattleReporOverViewPanel.PanelEventId.ClickMovie, ClickBattleMovie);
                 return true;
             }
             return false;
