@@ -128,6 +128,10 @@ namespace Civilization.GameLogic.Service
                 // Only the region ID is read here, from position 0. The province is resolved
                 // later, in QueryBuyPass.
                 mRegionID = varStore.GetInt(0);
+                if (worldAearSer != null && mPanel == null)
+                {
+                    OpenPanel();
+                }
                 return true;
             }
             return false;
@@ -159,8 +163,11 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
-                mPanel.RemoveEventListener((int)BubbleEventType.Buy_PASS_RIGHT, BuyPassRightHandler);
+                if (mPanel != null)
+                {
+                    mPanel.RemoveEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
+                    mPanel.RemoveEventListener((int)BubbleEventType.Buy_PASS_RIGHT, BuyPassRightHandler);
+                }
                 Helper.GUI.HidePanel<BuyPassRightPanel>();
                 mPanel = null;
                 return true;
