@@ -1056,7 +1056,11 @@ namespace Civilization.GameLogic.Service
                                         ArmyInfo mArmyInfo = mArmyInfoService.GetArmyInfoByUID(mChallengeData.PlayerArmyUID);
                                         if (mArmyInfo != null && mArmyInfo.strCityUID.Equals(GetCityUID()))
                                         {
-                                            mMainCitySceneService.SceneHelper.UpdateChallengeArmy(GetChallengeConfInfo(mChallengeData.ChallengeType, mCityType).LineID, GetChallengeMarchData(mChallengeData.ChallengeType));
+                                            DChallengeConfInfo mDChallengeConfInfo = GetChallengeConfInfo(mChallengeData.ChallengeType, mCityType);
+                                            if (mDChallengeConfInfo != null)
+                                            {
+                                                mMainCitySceneService.SceneHelper.UpdateChallengeArmy(mDChallengeConfInfo.LineID, GetChallengeMarchData(mChallengeData.ChallengeType));
+                                            }
                                         }
                                     }
                                 }
