@@ -1034,6 +1034,7 @@ namespace Civilization.GameLogic.Service
                 challengeRecordData = null;
                 challengeConfInfo = null;
                 API.Role.UnBindProp("GeneralRewardStatus", OnGeneralAwardChange);
+                API.Recived.UnRegistCustomCallback((int)PacketType.CUSTOM2_SC_CHALLENGE_RESULT, OnReciveMsg);
            
                 mPanel.RemoveEventListener(EventDefine.ClosePanel, OnCloseHandler);
                 mPanel.RemoveEventListener(EventDefine.AttackClick, OnAttackHanlder);
