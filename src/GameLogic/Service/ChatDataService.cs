@@ -235,7 +235,7 @@ namespace Civilization.GameLogic.Service
                     ChatData chatdata = new ChatData(talkName, content, time, false, talkNameDesc);
 
                     if (API.ChatDataTool.FilterMailChat(chatdata))
-                        return;
+                        continue;
 
                     if (map.ContainsKey(chatdata.UID))
                     {
