@@ -80,9 +80,9 @@ namespace Civilization.GameLogic.Service
                 oEvent.data.Position = 0;
                 int index = oEvent.data.GetInt();
                 ArmyInfo army = oEvent.data.GetObject() as ArmyInfo;
-                // Assumes mArmyInfo and its army are set whenever the panel exists; only updates
-                // for this panel's army are applied.
-                if (army != null && army.strUID.Equals(mArmyInfo.army.strUID))
+                // Only updates for this panel's army are applied; a panel started without an
+                // army takes none.
+                if (army != null && mArmyInfo != null && mArmyInfo.army != null && army.strUID.Equals(mArmyInfo.army.strUID))
                 {
                     mPanel.UpdateArmyInfo(army);
                 }
@@ -259,7 +259,7 @@ namespace Civilization.GameLogic.Service
 					{
 						// SiegeRatioMul2 is stored in ten-thousandths, so 10000 means x1. Example:
 						// 200 soldiers, init 1.5, Mul2 5000 gives 200 * 1.5 * 0.5 = 150.
-						r = (int)(curGeneral.nCurSoldiers * general.SiegeRatioInit * (general.SiegeRatioMul2 / 10000.0f));
+						r = (int)(nCurSoldiers * general.SiegeRatioInit * (general.SiegeRatioMul2 / 10000.0f));
 					}
 					// Base siege is rounded up per hero before the bonus is added; the bonus
 					// itself was truncated toward zero.
@@ -269,7 +269,11 @@ namespace Civilization.GameLogic.Service
                 }
             }
             string strName = string.Empty;
-            DFormationInfo formationInfo = mFormationSer.GetFormationById(nFormationId);
+            if (mFormationSer == null)
+            {
+                mFormationSer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
+            }
+            DFormationInfo formationInfo = mFormationSer != null ? mFormationSer.GetFormationById(nFormationId) : null;
             if (formationInfo != null)
             {
                 strName = formationInfo.Name;

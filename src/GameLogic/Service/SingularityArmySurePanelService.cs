@@ -265,10 +265,10 @@ namespace Civilization.GameLogic.Service
 
                     if (Enable)
                     {
-                        // Extra siege value uses the original general's soldiers and a multiplier
-                        // in ten-thousandths; for example, 1000 soldiers × init 2 × 5000/10000
+                        // Extra siege value uses the server soldier count and a multiplier in
+                        // ten-thousandths; for example, 1000 soldiers × init 2 × 5000/10000
                         // gives 1000.
-                        nSiegeRatioAdd = (int)(gen.nCurSoldiers * gen_clone.SiegeRatioInit * (gen_clone.SiegeRatioMul2 / 10000.0f));
+                        nSiegeRatioAdd = (int)(nCurSoldier * gen_clone.SiegeRatioInit * (gen_clone.SiegeRatioMul2 / 10000.0f));
                     }
 
                     siegeRatio += (int)(Math.Ceiling((nCurSoldier * gen_clone.SiegeRatio)))+ nSiegeRatioAdd;
