@@ -142,7 +142,7 @@ namespace Civilization.GameLogic.Service
                 // scene the click does nothing.
                 if (data != null && API.Scene.CurSceneType == Manager.SceneManager.SceneType.MainScene)
                 {
-                    API.UIService.Close<ChooseArmyPanelService>();
+                    API.UIService.Close<ChooseFortPanelService>();
                     if (API.UIService.StateRunning<MainPanelService>())
                     {
                         API.UIService.Get<MainPanelService>().ShowPart();

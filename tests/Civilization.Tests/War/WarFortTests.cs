@@ -141,6 +141,36 @@ namespace Civilization.Tests.War
             }
         }
 
+        /// <summary>
+        /// The fort list opened from a rival's city: a fort's name button closes the list and
+        /// moves the map to the fort.
+        /// </summary>
+        [Fact]
+        public void AFortsNameInTheFortListClosesTheListAndGoesToTheFort()
+        {
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Lookouts", null);
+            try
+            {
+                Level(game, 20);
+                IntVector2 tile = AllianceBuildTests.FortAt(game, 6);
+                using (OtherPlayer rival = new OtherPlayer(game.Server, MarchTests.RivalAccount, MarchTests.RivalName))
+                {
+                    ServerWorld.WorldCity city = MarchTests.RivalCity(game, rival);
+                    WarMenu.Open(game, city.X, city.Y);
+                    WarMenu.Press(game, "RedeployButton41");
+                    Assert.True(game.FramesUntil(() => game.Tree(Forts).Contains("Cell(Clone)"), 100), game.Tree("UICamera"));
+                    game.Click(Forts + "/UI/FortScroll/Cell(Clone)/CityBtn");
+                    Assert.True(game.FramesUntil(() => !AllianceHomeTests.Open(Forts), 60), game.Tree("UICamera"));
+                    Assert.Equal(tile, WorldMapManager.Instance.CurDataCoord);
+                }
+                Level(game, 1);
+            }
+            finally
+            {
+                AllianceHomeTests.Dismiss(game);
+            }
+        }
+
         /// <summary>The army standing out is brought home at once and dissolved.</summary>
         internal static void Home(RunningGame game, ServerViewObj army)
         {
