@@ -309,10 +309,9 @@ namespace Civilization.GameLogic.Service
                 dimondCost = API.StringHelper.IntParse(configs[1], 0);
             }
 
-            // Only MigrateCount > moveCount is checked here, while ImmediatelyMoveCity charges
-            // from MigrateCount == moveCount on, so at exactly that count the silver check is
-            // skipped.
-            if (API.Role.MigrateCount > moveCount)
+            // The silver check runs from MigrateCount == moveCount on, the same point where
+            // ImmediatelyMoveCity starts charging.
+            if (API.Role.MigrateCount >= moveCount)
             {
                 if (API.DataService.StateRunning<CapitalService>())
                 {
