@@ -536,19 +536,22 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                // The tables loaded in Start are destroyed here, but the fields keep their
-                // references until the next loads replace them.
+                // The tables loaded in Start are destroyed here, and the fields are cleared so
+                // the next loads must all arrive again.
                 if(mRecruitingRedif!=null)
                 {
                     mRecruitingRedif.Destroy();
+                    mRecruitingRedif = null;
                 }
                 if (mCorpsCost != null)
                 {
                     mCorpsCost.Destroy();
+                    mCorpsCost = null;
                 }
                 if(resources!=null)
                 {
                     resources.Destroy();
+                    resources = null;
                 }
                 bOpenPanel = false;
                 // The listeners are removed before the panel is hidden, so a reopened panel does
