@@ -327,6 +327,7 @@ namespace Civilization.GameLogic.Service
                                         float duration = API.Tools.FloatParse(gameConfigSerializer.GetGameConfigById("FilterBroadCastDuration"), 0f);
 
                                         Helper.repeatStatement.InsertStatement(resString, duration);
+                                        break;
                                     }
                                 }
                             }
