@@ -40,7 +40,7 @@ namespace Civilization.GameLogic.Service
                 // Slot 0 holds the ID of the empty plot; it is kept for the build request.
                 mBlankID = varStore.GetInt(0);
                 // The panel and its listeners are only set up when the main-city data service is
-                // running; Stop still touches mPanel either way.
+                // running; Stop only touches mPanel when it was set.
                 if (API.DataService.StateRunning<MainCityDataService>())
                 {
                     MainCityDataService mainCity = API.DataService.Get<MainCityDataService>();
@@ -64,8 +64,11 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener((int)BaseUIPanel.PanelEventDefine.Close, OnCloseHandler);
-                mPanel.RemoveEventListener((int)ConstructPanel.EventDefine.SureConstruct, OnSureConstruct);
+                if (mPanel != null)
+                {
+                    mPanel.RemoveEventListener((int)BaseUIPanel.PanelEventDefine.Close, OnCloseHandler);
+                    mPanel.RemoveEventListener((int)ConstructPanel.EventDefine.SureConstruct, OnSureConstruct);
+                }
                 Helper.GUI.HidePanel<ConstructPanel>();
                 mPanel = null;
                 return true;
