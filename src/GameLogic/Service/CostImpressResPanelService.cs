@@ -294,7 +294,8 @@ namespace Civilization.GameLogic.Service
             {
                 API.Role.UnBindProp("ForceCollectCount", ForceSumChange);
                 API.Recived.UnRegistCustomCallback(203, OnUnLockRegionHandler);
-                mPanel.RemoveEventListener((int)BaseUIPanel.PanelEventDefine.Close, OnCloseHandler);
+                if (mPanel != null)
+                    mPanel.RemoveEventListener((int)BaseUIPanel.PanelEventDefine.Close, OnCloseHandler);
                 Helper.GUI.HidePanel<CostImpressResPanel>();
                 mPanel = null;
                 return true;
