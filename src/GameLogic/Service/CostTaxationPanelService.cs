@@ -123,6 +123,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Start(varStore))
             {
+                bGetBaseVaule = false;
                 QueryCostTax();
 
                 if (API.DataService.StateRunning<MainCityDataService>())
@@ -255,9 +256,12 @@ namespace Civilization.GameLogic.Service
                     mCostTaxationConfigSerializer.Destroy();
                     mCostTaxationConfigSerializer = null;
                 }
-                mPanel.RemoveEventListener((int)BaseUIPanel.PanelEventDefine.Close, OnCloseHandler);
-                mPanel.RemoveEventListener((int)CostTaxationPanel.EventDefine.ClickItem, OnClickItemHandler);
-                mPanel.RemoveEventListener((int)CostTaxationPanel.EventDefine.LessMoney, OnLessMoneyHanlder);
+                if (mPanel != null)
+                {
+                    mPanel.RemoveEventListener((int)BaseUIPanel.PanelEventDefine.Close, OnCloseHandler);
+                    mPanel.RemoveEventListener((int)CostTaxationPanel.EventDefine.ClickItem, OnClickItemHandler);
+                    mPanel.RemoveEventListener((int)CostTaxationPanel.EventDefine.LessMoney, OnLessMoneyHanlder);
+                }
                 Helper.GUI.HidePanel<CostTaxationPanel>();
                 API.Event.Remove(EventDefine.TaxationDecreeRecord_Change, OnTaxationDecreeChange);
                 mPanel = null;
