@@ -102,6 +102,8 @@ namespace Civilization.GameLogic.Service
                     // The panel gets a clone, so the caller's store is not shared with it.
                     VarStore tempVarStore = varStore.Clone();
 
+                    mIsNextProvince = false;
+
                     mCreatePowerPanel = Helper.GUI.ShowPanel<CreatPowerPanel>(tempVarStore);
 
                     // Only the panel listeners for 98004 and 10001 are added here; the province
