@@ -376,6 +376,11 @@ namespace Civilization.GameLogic.Service
                         }
                         if (dailyAffairsData.CanChoose == 0 && i == dailyAffairsData.HistoryDailyAffairs.Count - 1)
                         {
+                            DailyAffairsItemData itemCellData5
+                                = new DailyAffairsItemData(-1, false, GetHeadID(mNpcInfo.HeadIcon),
+                                    mNpcInfo.Name, affairsOptionInfo3.SatrtSoliloquy,
+                                    false, false, true, string.Empty);
+                            list.Add(itemCellData5);
                             AffairsOptionInfo affairsOptionInfo5 = null;
                             // Unlike the matching branch above, affairsOptionInfo3.Option is not
                             // checked for null here.
@@ -476,16 +481,19 @@ namespace Civilization.GameLogic.Service
 
            
         /// <summary>
-        /// Stop assumes the panel was opened. If Stop runs before the server reply arrives, mPanel
-        /// is still null here.
+        /// If Stop runs before the server reply arrives, mPanel is still null and its listeners
+        /// are not removed.
         /// </summary>
         public override bool Stop()
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener((int)MessageBox.eClose, OnCloseHandler);
-                mPanel.RemoveEventListener((int)MessageBox.eSuccess, OnShowHandler);
-                mPanel.RemoveEventListener((int)DailyTaskPanel.ScrollCenterEvent.OnItemCenter, OnSelectOption);
+                if (mPanel != null)
+                {
+                    mPanel.RemoveEventListener((int)MessageBox.eClose, OnCloseHandler);
+                    mPanel.RemoveEventListener((int)MessageBox.eSuccess, OnShowHandler);
+                    mPanel.RemoveEventListener((int)DailyTaskPanel.ScrollCenterEvent.OnItemCenter, OnSelectOption);
+                }
                 Helper.GUI.HidePanel<DailyTaskPanel>();
                 mPanel = null;
                 return true;
