@@ -312,14 +312,9 @@ namespace Civilization.GameLogic.Service
 
                         string content_text = API.Text.GetUIString("UI_FruitReward", API.Text.GetUIString(fruitID), sum.ToString());
                         vrq.AddString(content_text);
-                        // Cap on how many hero ids can still be present. For example, with 10
-                        // slots and i at 7, num is 4. Because of the +1, the count can be one more
-                        // than the ids actually left.
-                        int num = args.GetCount() - i + 1;
-                        // The count written can exceed the generals actually added below, because
-                        // unknown ids are skipped. ShowRewardHandler then reads past the added
-                        // objects.
-                        vrq.AddInt64(heroCount >= num ? num : heroCount);
+                        // Unknown ids are skipped, so the count is written after the generals
+                        // are collected and matches the objects that follow it.
+                        List<General> generals = new List<General>();
 
                         // Both limits apply, so a short message never reads beyond its end even
                         // when heroCount claims more ids.
@@ -328,9 +323,14 @@ namespace Civilization.GameLogic.Service
                             General general = service.GetGeneralByID(args.GetString(i++));
                             if (general != null)
                             {
-                                vrq.AddObject(general);
+                                generals.Add(general);
                             }
                         }                        
+                        vrq.AddInt64(generals.Count);
+                        for (int k = 0; k < generals.Count; k++)
+                        {
+                            vrq.AddObject(generals[k]);
+                        }
                         ShowRewardHandler(vrq);
                     }
                     break;
