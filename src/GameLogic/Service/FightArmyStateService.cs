@@ -145,6 +145,7 @@ namespace Civilization.GameLogic.Service
             long security = API.GameTime.GetServerTimestamp;
             state.fightResult = result;
             state.effectType = effectType;
+            state.bEuroStyle = bEuroStyle;
 
             MarchInfo foundMarchInfo = null;
             // Extra march data is attached only for gather or sweep marches recorded in
