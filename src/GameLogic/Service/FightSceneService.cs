@@ -238,6 +238,7 @@ namespace Civilization.GameLogic.Service
                 var sceneSerializer = API.Serial.GetXmlSerializer<DBattleTerrainTypeSer>( string.Empty );
                 if ( sceneSerializer != null )
                 {
+                    mUpgroundPath = string.Empty;
                     var terrainInfo = sceneSerializer.GetByType( ( int )mBattle.mShowSceneType );
                     if ( terrainInfo != null )
                     {
@@ -313,9 +314,9 @@ namespace Civilization.GameLogic.Service
             foreach ( var action in eachAction )
             {
                 var actionItem = action.Split( ',' );
-                // int.Parse throws on an empty or non-numeric action id, for example one left by a
-                // trailing '#'.
-                int id = int.Parse( actionItem[0] );
+                // An empty or non-numeric action id, for example one left by a trailing '#', parses
+                // to -1 and matches no action.
+                int id = API.Tools.IntParse( actionItem[0], -1 );
                 switch ( ( ActionID )id )
                 {
                     case Civilization.GameLogic.UI.ActionID.BAI_BATTLE_FLAG_TYPE:
