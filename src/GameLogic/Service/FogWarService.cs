@@ -473,8 +473,11 @@ namespace Civilization.GameLogic.Service
                         switch (info.nType)
                         {
                             case (int)FreeAreaType.PROVINCE:
-                                // curArea is not null-checked, so a camera position outside any
-                                // area would throw here.
+                                // A camera position outside any area skips the refresh.
+                                if (curArea == null)
+                                {
+                                    break;
+                                }
                                 int pid = WorldMapManager.Instance.GetRegionProvinceId(curArea.index);
                                 if (pid == info.sAreaID)
                                 {
@@ -560,8 +563,8 @@ namespace Civilization.GameLogic.Service
                         kVarStore.AddBool(false);
                         kVarStore.AddObject(info);
                         API.Event.Send(EventDefine.FogWarStateChange, kVarStore);
-                        // Pending unlocks are dropped after a lock is applied.
-                        mTempLockFogList.Clear();
+                        // The pending unlock of the locked area is dropped after a lock is applied.
+                        mTempLockFogList.Remove(info);
                     }
                 }
             }
@@ -592,6 +595,10 @@ namespace Civilization.GameLogic.Service
                         switch (info.nType)
                         {
                             case (int)FreeAreaType.PROVINCE:
+                                if (curArea == null)
+                                {
+                                    break;
+                                }
                                 int pid = WorldMapManager.Instance.GetRegionProvinceId(curArea.index);
                                 if (pid == info.sAreaID)
                                 {
@@ -737,6 +744,10 @@ namespace Civilization.GameLogic.Service
                     if (!mFogRegionList.Contains(info.sAreaID))
                     {
                         mFogRegionList.Add(info.sAreaID);
+                    }
+                    if (info.sAreaID != 63000 && !mFogRegionWithoutProvinceList.Contains(info.sAreaID))
+                    {
+                        mFogRegionWithoutProvinceList.Add(info.sAreaID);
                     }
 
                 }
