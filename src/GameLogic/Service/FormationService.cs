@@ -238,11 +238,15 @@ namespace Civilization.GameLogic.Service
                     }
                 }
             }
-            // The index is only read when a third value exists. Otherwise nArmyIndex keeps the
-            // value it had from the previous start of this service.
+            // The index is only read when a third value exists. Otherwise nArmyIndex is reset to
+            // its default of 0.
             if (varStore.GetCount() > 2)
             {
                 this.nArmyIndex = varStore.GetInt();
+            }
+            else
+            {
+                this.nArmyIndex = 0;
             }
             if (this.nArmyIndex == -1)
             {
@@ -250,10 +254,16 @@ namespace Civilization.GameLogic.Service
                 mnDataY = varStore.GetInt();
             }
             this.OpenPanel();
-            // Both loads are asynchronous. Each callback calls OpenPanel again, which only
-            // proceeds once both results are stored.
-            Helper.Asset.LoadAssetAsync(API.StringHelper.StringBuilder(new object[] { ResourceDefine.HeroItemPath, "HeroItem" }), new AssetCallback(this.OnLoadHero), null);
-            API.Serial.GetSerializerAsync<SoldierSubTypeLvSerializer>(new OnSerializerLoaded(this.OnSoldierSubTypeConfigLoad), null);
+            // Only missing results are loaded, asynchronously. Each callback calls OpenPanel
+            // again, which only proceeds once both results are stored.
+            if (this.mHeroItem == null)
+            {
+                Helper.Asset.LoadAssetAsync(API.StringHelper.StringBuilder(new object[] { ResourceDefine.HeroItemPath, "HeroItem" }), new AssetCallback(this.OnLoadHero), null);
+            }
+            if (this.mSoldierSubTypeSer == null)
+            {
+                API.Serial.GetSerializerAsync<SoldierSubTypeLvSerializer>(new OnSerializerLoaded(this.OnSoldierSubTypeConfigLoad), null);
+            }
             return true;
         }
 
