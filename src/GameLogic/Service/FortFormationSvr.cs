@@ -146,7 +146,7 @@ namespace Civilization.GameLogic.Service
             // OpenPanel is called from Start and from both async load callbacks, and it only runs
             // once the hero item prefab and the soldier subtype serializer have both arrived,
             // whichever finishes last.
-            if (mHeroItem == null || mSoldierSubTypeSer == null)
+            if (mHeroItem == null || mSoldierSubTypeSer == null || mPanel != null)
                 return;
 
             VarStore var = VarStore.CreateVarStore();
@@ -410,6 +410,7 @@ namespace Civilization.GameLogic.Service
             }
 
             Helper.GUI.HidePanel<FortFormationPanel>();
+            mPanel = null;
 
             API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnChangeGeneral);
             API.Event.Remove(EventDefine.ArmyInfoDataView_Change, OnChangeArmy);
