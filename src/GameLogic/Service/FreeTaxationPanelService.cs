@@ -237,6 +237,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener(1001, OnFreeTaxationHandler);
                 mPanel.RemoveEventListener(1002, OnUseMoneyTaxationHandler);
                 mPanel.RemoveEventListener(1003, OnGetMoreHandler);
+                mPanel.RemoveEventListener(98004, OnShowPanelHandler);
                 // A new delegate to the same instance method compares equal, so it matches the one
                 // bound earlier.
                 API.Role.UnBindProp("NextTaxationTime", new Action(OnTaxtionTimeChange));
