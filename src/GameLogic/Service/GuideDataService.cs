@@ -367,6 +367,12 @@ namespace Civilization.GameLogic.Service
 
                 API.Event.Remove(Civilization.Launch.Event.EventDefine.BuildOnClick, OnNPCClickHandler);
                 API.Event.Remove(Civilization.Launch.Event.EventDefine.OnClickTile, OnClickTileHandle);
+                API.Event.Remove(Civilization.Launch.Event.EventDefine.Fight_End, FightEnd);
+                API.Event.Remove(Civilization.Launch.Event.EventDefine.Fight_Stop, FightEnd);
+                API.Event.Remove(Civilization.Launch.Event.EventDefine.OnEffectPlayCompleteReverse, OnEffectPlayComplete);
+                API.Event.Remove(Civilization.Launch.Event.EventDefine.Scene_Switch_Result, OnChangeSceneResultHandler);
+                API.Event.Remove(Civilization.Launch.Event.EventDefine.OnInnerNpcLoadComplete, OnEffectPlayCompleteReverseByInnerNpc);
+                API.Event.Remove(Civilization.Launch.Event.EventDefine.OnInnerNpcLoadComplete, OnEffectPlayCompleteReverse);
                 API.Role.UnBindProp("GuideID", OnGuideIDChange);
                 if (mButton != null)
                 {
@@ -1239,15 +1245,16 @@ namespace Civilization.GameLogic.Service
                     tem.martixFormationPos = matrixArmy.MultiplyPoint3x4(tem.formationPos);
                     tem.gameObject.transform.position = tem.martixFormationPos + begin;
                 }
-                // The first army created for a given Pos is kept. A later CreateArmy at the same
-                // Pos does not replace the stored entry.
-                if (!guideArmyList.ContainsKey(stepInfo.Pos))
+                // The first army created for a given Pos is kept while its formation still
+                // exists. A later CreateArmy at the same Pos replaces a destroyed entry.
+                bool bReplace = !guideArmyList.ContainsKey(stepInfo.Pos) || guideArmyList[stepInfo.Pos] == null;
+                if (bReplace)
                 {
-                    guideArmyList.Add(stepInfo.Pos, formation);
+                    guideArmyList[stepInfo.Pos] = formation;
                 }
-                if (!mMarchObjList.ContainsKey(stepInfo.Pos))
+                if (bReplace || !mMarchObjList.ContainsKey(stepInfo.Pos))
                 {
-                    mMarchObjList.Add(stepInfo.Pos, armyObject);
+                    mMarchObjList[stepInfo.Pos] = armyObject;
                 }
             };
 
@@ -2071,6 +2078,7 @@ namespace Civilization.GameLogic.Service
             // another trigger.
             if (mCurGuideStepInfo.Mask)
             {
+                mButton.onClick.RemoveListener(OnSentCompleteClickGuide);
                 mButton.onClick.AddListener(OnSentCompleteClickGuide);
             }
 
@@ -2333,6 +2341,7 @@ namespace Civilization.GameLogic.Service
                 LogHelper.LogError("Button is NULL at GuideManager.OnShowDialoguePanelHandler()");
                 return;
             }
+            button.onClick.RemoveListener(OnSentCompleteDialogueGuide);
             button.onClick.AddListener(OnSentCompleteDialogueGuide);
         }
 
@@ -2357,6 +2366,11 @@ namespace Civilization.GameLogic.Service
             // it advances on the third click.
             if (nIndex >= dialogueInfo.DiaNodeInfoArr.Length)
             {
+                var button = API.UITools.GetChild<Button>(API.StringHelper.StringBuilder(mCurGuideStepInfo.PanelName, "(Clone)/", mCurGuideStepInfo.ButtonPath));
+                if (button != null)
+                {
+                    button.onClick.RemoveListener(OnSentCompleteDialogueGuide);
+                }
                 PerformGuide();
             }
         }
@@ -2444,6 +2458,12 @@ namespace Civilization.GameLogic.Service
 
             API.Event.Remove(Civilization.Launch.Event.EventDefine.BuildOnClick, OnNPCClickHandler);
             API.Event.Remove(Civilization.Launch.Event.EventDefine.OnClickTile, OnClickTileHandle);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.Fight_End, FightEnd);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.Fight_Stop, FightEnd);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.OnEffectPlayCompleteReverse, OnEffectPlayComplete);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.Scene_Switch_Result, OnChangeSceneResultHandler);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.OnInnerNpcLoadComplete, OnEffectPlayCompleteReverseByInnerNpc);
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.OnInnerNpcLoadComplete, OnEffectPlayCompleteReverse);
 
             if (mButton != null)
             {
@@ -2490,6 +2510,17 @@ namespace Civilization.GameLogic.Service
                     }
                     mMarchObjList.Clear();
                 }
+            }
+            if (guideArmyList != null)
+            {
+                foreach (KeyValuePair<Vector2, GameObject> kvs in guideArmyList)
+                {
+                    if (kvs.Value != null)
+                    {
+                        Helper.Asset.Destroy(kvs.Value);
+                    }
+                }
+                guideArmyList.Clear();
             }
         }
 
