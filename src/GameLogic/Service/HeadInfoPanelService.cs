@@ -103,7 +103,9 @@ namespace Civilization.GameLogic.Service
         {
             if (null != mBuildHeadchace)
             {
-                foreach (var varStore in mBuildHeadchace)
+                var builds = mBuildHeadchace.ToArray();
+                mBuildHeadchace.Clear();
+                foreach (var varStore in builds)
                 {
                     // The three GetObject calls must run in the same order as the AddObject calls
                     // in InitBuildHead: unit, level info, build info.
@@ -115,14 +117,15 @@ namespace Civilization.GameLogic.Service
             }
             if (null != mCharacterchace)
             {
-                foreach (var pth in mCharacterchace)
+                var characters = mCharacterchace.ToArray();
+                mCharacterchace.Clear();
+                foreach (var pth in characters)
                 {
                     if (null == pth)
                         continue;
 
                     // Only character types queued by an Init method that this switch covers are
-                    // replayed here. Battle arena, train general and ruins heads queued earlier
-                    // are not dispatched by this switch.
+                    // replayed here.
                     switch (pth.GetCharacterType())
                     {
                         case CharacterType.TaskNpc:
@@ -139,6 +142,15 @@ namespace Civilization.GameLogic.Service
                             break;
                         case CharacterType.Transfer:
                             InitTransferObjectHeadInfo((TransferObject)pth);
+                            break;
+                        case CharacterType.BattleArenaNpc:
+                            InitBattleArenaObjectHeadInfo((BattleArenaObject)pth);
+                            break;
+                        case CharacterType.TrainGeneralNpc:
+                            InitTrainGeneralObjectHeadInfo((TrainGeneralObject)pth);
+                            break;
+                        case CharacterType.RuinsBattleNpc:
+                            InitRuinsBattleObjectHeadInfo((RuinsBattleObject)pth);
                             break;
                       
                     }
