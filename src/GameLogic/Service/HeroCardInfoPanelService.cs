@@ -688,6 +688,11 @@ namespace Civilization.GameLogic.Service
                         
                         int nValue = args.GetInt();
 
+                        if (!bState)
+                        {
+                            return;
+                        }
+
                         HeroSerializer mSerializer = API.Serial.GetSerializer<HeroSerializer>();
                         if (mSerializer == null)
                         {
