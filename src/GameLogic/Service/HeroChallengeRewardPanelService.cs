@@ -249,8 +249,8 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// Stop assumes OpenPanel has run; if the query reply never came, mPanel is still null
-        /// here.
+        /// Stop does not assume OpenPanel has run; if the query reply never came, mPanel is still
+        /// null here.
         /// </summary>
         public override bool Stop()
         {
@@ -258,8 +258,11 @@ namespace Civilization.GameLogic.Service
             {
                 API.Recived.UnRegistCustomCallback((int)S2C.SC_GENERAL_CHALLENGE_OPERATION, OnReciveMsg);
                 API.Role.UnBindProp("GernalChallengLevel", OnGernalChangelLevelChange);
-                mPanel.RemoveEventListener(EventDefine.Eventdefine_CloseWindow, OnCloseHandler);
-                mPanel.RemoveEventListener(EventDefine.HeroChallengeRewardPanel_GetReward, OnGetRewardHanlder);
+                if (mPanel != null)
+                {
+                    mPanel.RemoveEventListener(EventDefine.Eventdefine_CloseWindow, OnCloseHandler);
+                    mPanel.RemoveEventListener(EventDefine.HeroChallengeRewardPanel_GetReward, OnGetRewardHanlder);
+                }
                 Helper.GUI.HidePanel<HeroChallengeRewardPanel>();
                 mPanel = null;
                 return true;
