@@ -1204,7 +1204,7 @@ namespace Civilization.GameLogic.Service
                                         {
                                             for (int i = 0; i < desc.Length; ++i)
                                             {
-                                                strDesc = API.StringHelper.StringBuilder("\n", strDesc);
+                                                strDesc = API.StringHelper.StringBuilder(strDesc, "\n", desc[i]);
                                             }
                                         }
 
