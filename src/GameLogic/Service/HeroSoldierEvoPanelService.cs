@@ -116,15 +116,15 @@ namespace Civilization.GameLogic.Service
             switch (subMsg)
             {
                 case HeroCardInfoPanelService.SC_SUB_MSG.SC_SUB_MSG_SOLDIER_EVOLUTION:
-                    // Both values must be read even though soldierLvType is not used, so the
+                    // Both values must be read even though uid is not used, so the
                     // reading stays in order.
                     int uid = args.GetInt();
                     int soldierLvType = args.GetInt();
                    DSoldierEvoSer ser = API.Serial.GetXmlSerializer<DSoldierEvoSer>(string.Empty);
                     if (ser != null)
                     {
-                        // The uid from the reply is what gets passed to GetBySoldierLvType.
-                        DSoldierEvoInfo info = ser.GetBySoldierLvType(uid);
+                        // The soldierLvType from the reply is what gets passed to GetBySoldierLvType.
+                        DSoldierEvoInfo info = ser.GetBySoldierLvType(soldierLvType);
                         if (info != null)
                         {
                             VarStore v = VarStore.CreateVarStore();
