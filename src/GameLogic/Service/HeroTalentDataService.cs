@@ -341,13 +341,13 @@ namespace Civilization.GameLogic.Service
                     {
                         case Civilization.GameLogic.ServerData.CapitalType.CAPITAL_COPPRE:
                             {
-                                // general is dereferenced here before the null check further down.
-                                bEnable = (capitalSrv.Copprer >= freeCost && general.TalentPoint > 0);
+                                // general is checked for null here as well as further down.
+                                bEnable = (capitalSrv.Copprer >= freeCost && null != general && general.TalentPoint > 0);
                             }
                             break;
                         case Civilization.GameLogic.ServerData.CapitalType.CAPITAL_SILVER:
                             {
-                                bEnable = (capitalSrv.Silver >= freeCost && general.TalentPoint > 0);
+                                bEnable = (capitalSrv.Silver >= freeCost && null != general && general.TalentPoint > 0);
                             }
                             break;
                     }
