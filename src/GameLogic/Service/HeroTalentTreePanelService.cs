@@ -389,19 +389,25 @@ namespace Civilization.GameLogic.Service
                         data1.dfreeItemInfo = dataSer.GetByID(tbookGroupID);
                         data1.showEffect = true;
                         // The panel is updated first and the red point state is queried again
-                        // before the cached slot is replaced. A slot missing from the cache is not
+                        // before the cached slot is replaced. A slot missing from the cache is
                         // added to it.
                         mPanel.OnRefreshTalentPoint(data1);
                         QueryFreeTalentState(null);
                         if (mFreeCellDataList != null)
                         {
+                            bool found = false;
                             for (int i = 0; i < mFreeCellDataList.Count; ++i)
                             {
                                 if (mFreeCellDataList[i].pointIndex == nPoint)
                                 {
                                     mFreeCellDataList[i] = data1;
+                                    found = true;
                                     break;
                                 }
+                            }
+                            if (!found)
+                            {
+                                mFreeCellDataList.Add(data1);
                             }
                         }
                         break;
@@ -434,8 +440,7 @@ namespace Civilization.GameLogic.Service
                 case SC_TALENT_BOOK_FORGET:
                     {
                         // The leading string is read only to advance the position to the slot
-                        // index. The cached slot list is not updated here, so it keeps the
-                        // forgotten book until the next query.
+                        // index. The forgotten book is removed from the cached slot list.
                         string resType = args.GetString();
                         int nPoint = args.GetInt();
                         FreeTalentPointCellData data3 = new FreeTalentPointCellData();
@@ -443,6 +448,10 @@ namespace Civilization.GameLogic.Service
                         data3.learnt = false;
                         data3.pointIndex = nPoint;
                         data3.dfreeItemInfo = null;
+                        if (mFreeCellDataList != null)
+                        {
+                            mFreeCellDataList.RemoveAll(d => d.pointIndex == nPoint);
+                        }
                         mPanel.OnRefreshTalentPoint(data3);
                         break;
                     }
