@@ -140,6 +140,8 @@ namespace Civilization.GameLogic.Service
                     {
                         mMainVirtualCityObject = service.GetVirtualCityObject();
                         mImpressResPanel = Helper.GUI.ShowPanel<ImpressResPanel>();
+                        mImpressResPanel.RemoveEventListener(UIEventType.CE_ShowEnd, OnShowPanel);
+                        mImpressResPanel.RemoveEventListener(2, OnClickGet);
 
                         mImpressResPanel.AddEventListener(UIEventType.CE_ShowEnd, OnShowPanel); //当打开界面成功显示的时候
                         // Event id 2 is the panel's collect request; the same raw id must be used
@@ -158,6 +160,8 @@ namespace Civilization.GameLogic.Service
             mImpressResPanel.InitData(mBuildType, mMainVirtualCityObject.CityBaseResRecord, mMainVirtualCityObject.GetBuildingRecord, mPercentBuildSerializer, mInnerCityBaseResAddtypeSerializer);
             // The false argument is passed through as-is to BindProp; a change to
             // ForceCollectCount is taken as a successful forced collect.
+            API.Role.UnBindProp("ForceCollectCount", ForceSumChange);
+            API.Role.UnBindProp("NextForceCollectTime", ForceCDChange);
             API.Role.BindProp("ForceCollectCount", ForceSumChange, false);
             API.Role.BindProp("NextForceCollectTime", ForceCDChange,false);
 
