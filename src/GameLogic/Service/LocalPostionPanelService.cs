@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.Service
 
         public void FreshPanel()
         {
-            if (city != null && fort != null)
+            if (mPanel != null && city != null && fort != null)
             {
                 mPanel.FreshPanle(city, fort);
             }
@@ -256,8 +256,8 @@ namespace Civilization.GameLogic.Service
                 // Sorting and refreshing also happen when the count is 0, which clears stale fort
                 // rows.
                 fort.Sort(SortByArmyCount);
-                // FreshPanel uses mPanel without a null check, so a reply after Stop could reach a
-                // null panel.
+                // FreshPanel skips the refresh when mPanel is null, so a reply after Stop does not
+                // touch the panel.
                 FreshPanel();
             }
         }
