@@ -318,13 +318,13 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// The result code is read again from index 2, which is the same slot the sub-message was
-        /// taken from in OnPlayerMsgHandler. Only SUCCESS and IN_DISK show text, and every other
+        /// The result code is read from index 3, the slot after the sub-message that was taken
+        /// from index 2 in OnPlayerMsgHandler. Only SUCCESS and IN_DISK show text, and every other
         /// value is ignored.
         /// </summary>
         private void OnNoticeChange(VarStore args)
         {
-            int index = 2;
+            int index = 3;
 
             int ret = args.GetInt(index++);
 
