@@ -515,7 +515,7 @@ namespace Civilization.GameLogic.Service
                 API.UIService.Open<WriteMailPanelService>(args.data);
             }
 
-            if (args != null)
+            else if (args != null)
             {
                 API.UIService.Open<WriteMailPanelService>(null);
             }
@@ -622,7 +622,7 @@ namespace Civilization.GameLogic.Service
                         List<ServerData.MailData> list = new List<ServerData.MailData>();
                         for (int i = 0; i < sortList.Count; i++)
                         {
-                            if(sortList[i] != null && sortList[i].eMailType == mMailType)
+                            if(sortList[i] != null && MailDataService.TurnMailType(sortList[i].eMailType) == mMailType)
                             {
                                 sortList[i].nIndex = index++;
                                 list.Add(sortList[i]);
@@ -822,6 +822,7 @@ namespace Civilization.GameLogic.Service
             {
                 MailDataService mailDataService = API.DataService.Get<MailDataService>();
                 // When the panel is first shown, it opens on the system-mail tab.
+                mMailType = MailDataService.TurnMailType(ServerData.SYETEM_MAIL_TYPE.MAIL_TYPE_SYSTEM);
                 List<ServerData.MailData> list = mailDataService.GetMailDataListByType(ServerData.SYETEM_MAIL_TYPE.MAIL_TYPE_SYSTEM);                
         
                 if (mPanel != null)
