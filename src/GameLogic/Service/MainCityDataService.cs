@@ -175,8 +175,8 @@ namespace Civilization.GameLogic.Service
             {
                 // 创建数据 记录对象，并向数据记录对象添加回调
                 mUnLockChunkRecord = new GameLogic.ServerData.UnLockChunkRecord();
-                // The change handler is attached once, at Create. Stop detaches it, and Start does
-                // not attach it again.
+                // The change handler is attached at Create. Stop detaches it, and Start attaches it
+                // again.
                 mUnLockChunkRecord.RegistCallback(this.OnUnLockChunkRecordChange);
                 return true;
             }
@@ -288,6 +288,8 @@ namespace Civilization.GameLogic.Service
                 {
                     // This pulls the unlocked chunk data that bUnLockChunk relies on. Record
                     // changes then arrive through OnUnLockChunkRecordChange.
+                    mUnLockChunkRecord.UnRegistCallback(this.OnUnLockChunkRecordChange);
+                    mUnLockChunkRecord.RegistCallback(this.OnUnLockChunkRecordChange);
                     mUnLockChunkRecord.QueryData();
                 }
                 return true;
@@ -303,6 +305,7 @@ namespace Civilization.GameLogic.Service
         {
             this.strCityUID = UID;
             this.OnCreatAciton = action;
+            HasCallBack = false;
             // OnCityObjCreate is passed as the completion handler. The action must be stored
             // before this call, so that a handler firing at once already sees it.
             bool result = API.Recived.CreateVirtualObject(strCityUID, OnCityObjCreate);
