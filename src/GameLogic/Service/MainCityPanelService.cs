@@ -27,8 +27,8 @@ namespace Civilization.GameLogic.Service
     public class MainCityPanelService : BaseService
     {
         /// <summary>
-        /// Set only when Start finds MainCityDataService running. Stop and Destroy null-check it,
-        /// but BuildingRecord_Change and BuildQueueRecord_Change call it without a check.
+        /// Set only when Start finds MainCityDataService running. Stop, Destroy,
+        /// BuildingRecord_Change and BuildQueueRecord_Change null-check it.
         /// </summary>
         private MainCityPanel mPanel;
         /// <summary>
@@ -645,7 +645,7 @@ namespace Civilization.GameLogic.Service
             int type = oEvent.data.GetInt();
             SBuildingInfo mBuildingInfo = oEvent.data.GetObject() as SBuildingInfo;
 
-            if (mBuildingInfo != null)
+            if (mBuildingInfo != null && mPanel != null)
             {
                 mPanel.UpdateItem(mBuildingInfo);
             }
@@ -674,7 +674,7 @@ namespace Civilization.GameLogic.Service
                     // event, so the panel shows current state.
                     SBuildingInfo mSBuildingInfo = mMainCityDataService.GetSBuildingInfo(buildID);
 
-                    if (mSBuildingInfo != null)
+                    if (mSBuildingInfo != null && mPanel != null)
                     {
                         mPanel.UpdateItem(mSBuildingInfo);
                     }
