@@ -697,6 +697,7 @@ namespace Civilization.GameLogic.Service
                 if (mBeAttackEffect != null)
                 {
                     mBeAttackEffect.Destroy();
+                    mBeAttackEffect = null;
                 }
                 return true;
             }
