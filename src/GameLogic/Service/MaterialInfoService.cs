@@ -450,6 +450,10 @@ namespace Civilization.GameLogic.Service
                 return null;
             }
 
+            if (mMaterialDataView == null || mMaterialDataView.Data == null)
+            {
+                return new List<MaterialCard>();
+            }
             // Reads the view directly rather than the cache, and fills config on each card it
             // keeps.
             List<MaterialCard> tempList = new List<MaterialCard>(mMaterialDataView.Data.Values);
