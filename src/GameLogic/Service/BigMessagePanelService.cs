@@ -66,6 +66,7 @@ namespace Civilization.GameLogic.Service
                 var confrContent = mCache.GetString();
                 var cancelContent = mCache.GetString();
                 var titleContent = mCache.GetString();
+                mCache.Clear();
                 ShowMsgPanel(text, type, okCall, okParams, cancelCall, cancelParams, confrContent, cancelContent, titleContent);
                 
             }

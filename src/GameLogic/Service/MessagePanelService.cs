@@ -76,6 +76,7 @@ namespace Civilization.GameLogic.Service
                 string titleContent = mCache.GetString();
                 bool showTipToggle = mCache.GetBool();
                 bool alwaysShow = mCache.GetBool();
+                mCache.Clear();
 
                 ShowMsgPanel(text, type, okCall, okParams, cancelCall, cancelParams, confrContent, cancelContent, titleContent, showTipToggle, alwaysShow);
             }
