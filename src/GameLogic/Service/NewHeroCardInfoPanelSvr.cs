@@ -238,6 +238,8 @@ namespace Civilization.GameLogic.Service
 
 				// Every listener added on creation must be removed here; adding a new panel event
 				// needs a matching remove or the handler outlives the panel.
+				if(mPanel!=null)
+				{
 				mPanel.RemoveEventListener((int)ParamEvenType.NEW_HERO_EVOLUTION_PREVIEW,OnEvoPreviewHandler);
 				mPanel.RemoveEventListener((int)ParamEvenType.NEW_HERO_ADVANCE,OnAdvanceHandler);
 				mPanel.RemoveEventListener((int)ParamEvenType.NEW_HERO_INFO_CLOSE,OnCloseHandler);
@@ -257,6 +259,7 @@ namespace Civilization.GameLogic.Service
 				mPanel.RemoveEventListener((int)ParamEvenType.SHOW_PROP_ICON,OnPropIconHandler);
 				mPanel.RemoveEventListener((int)ParamEvenType.NEW_HERI_INFO_CLICK_AJ_CARD,OnClickAJHandler);
 				mPanel.RemoveEventListener((int)ParamEvenType.SOLDIER_CHANGE_SHOW_INFO,OnShowSoldierInfoHandler);
+				}
 				Core.Helpers.Helper.GUI.HidePanel<NewHeroCardInfoPanel>();
 				mPanel = null;
 
@@ -642,6 +645,9 @@ namespace Civilization.GameLogic.Service
 					int subType  = args.GetInt();
 					bool success = args.GetInt() == 1;
 					int result   = args.GetInt();
+					if(!success){
+						break;
+					}
 
 					var serializer = API.Serial.GetSerializer<HeroSerializer>();
 					if(serializer == null){
