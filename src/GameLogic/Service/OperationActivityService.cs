@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.Service
                             {   
                                 LimitShopData data = new LimitShopData();
                                 string strItemMall = itemMallArray[i];
-                                string[] strInfo = API.StringHelper.Split(strItemMall, ';', StringSplitOptions.RemoveEmptyEntries);
+                                string[] strInfo = API.StringHelper.Split(strItemMall, ';', StringSplitOptions.None);
                                 // Only a record with exactly 16 fields fills the properties. Any
                                 // other record still adds an entry holding its defaults.
                                 if (null != strInfo && (strInfo.Length == 16))
@@ -418,6 +418,7 @@ namespace Civilization.GameLogic.Service
                                 // These menu entries are built in locally. They come before the
                                 // server's activities, so the Index values start from them.
                                 ActivityIndex index = null;
+                                mActivityMenuData.Clear();
 
                                 if (OpenDynamicFun(ACT_DYNAMIC_TYPE.ActiveTask))
                                 {
