@@ -97,9 +97,12 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
 
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanelShow);
-            mPanel.RemoveEventListener(1001, OnClickBuild);
+            if (mPanel != null)
+            {
+                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(98004, OnPanelShow);
+                mPanel.RemoveEventListener(1001, OnClickBuild);
+            }
             Helper.GUI.HidePanel<PersonalBuildPanel>();
 
             return true;
