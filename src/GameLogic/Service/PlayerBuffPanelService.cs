@@ -66,7 +66,10 @@ namespace Civilization.GameLogic.Service
             }
             // mPlayerBuffPanel is assigned only in the buff callbacks, so it is still null when
             // Stop runs before the reply arrives.
-            mPlayerBuffPanel.RemoveEventListener(98004, OnShowPanel);
+            if (mPlayerBuffPanel != null)
+            {
+                mPlayerBuffPanel.RemoveEventListener(98004, OnShowPanel);
+            }
             Helper.GUI.HidePanel<PlayerBuffPanel>();
             return true;
         }
