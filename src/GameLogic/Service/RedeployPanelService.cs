@@ -714,13 +714,13 @@ namespace Civilization.GameLogic.Service
 								{
 									cityConvertService.ImmediatelyMoveCity(this.nMoveCityPosX, this.nMoveCityPosY, true);
 								}
+								return;
 							}
 						}
 					}
 				}
-				// This runs after the branches above unless the protection dialog returned early,
-				// so a cross-region move triggers ImmediatelyMoveCity twice, first with true and
-				// then with false.
+				// This runs after the branches above unless the protection dialog or the
+				// cross-region move returned early.
 				if (API.DataService.StateRunning<CityConvertService>())
 				{
 					CityConvertService cityConvertService2 = API.DataService.Get<CityConvertService>();
