@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.Service
             // Clears the previous list before the field is replaced, so a caller must not pass the
             // same list that is stored here.
             mAwardList.Clear();
-            mAwardList = strAwardList;
+            mAwardList = strAwardList ?? new List<string>();
             OpenPanel();
         }
         //展示奖励面板
