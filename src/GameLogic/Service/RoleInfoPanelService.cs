@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.Service
             // return below, so Stop has to remove it even when no panel was opened.
             API.Recived.RegistCustomCallback(220, OnPlayerMsgHandler); 
             // With an empty or missing VarStore no panel is shown and mPanel stays null. Stop
-            // still calls RemoveEventListener on mPanel.
+            // then skips removing the panel listeners.
             if (varStore != null && varStore.GetCount() > 0)
             {
                 mType = (SourceType) varStore.GetInt(0);
@@ -371,12 +371,15 @@ namespace Civilization.GameLogic.Service
                 return false;
             API.Recived.UnRegistCustomCallback(220, OnPlayerMsgHandler);
             //移除监听
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(1001, OnSendEmailHandler);
-            mPanel.RemoveEventListener(1002, OnHeadHandler);
-            mPanel.RemoveEventListener(1003, OnClickCordHandler);
-            mPanel.RemoveEventListener(1004, OnInformHandler);
-            mPanel.RemoveEventListener(1005, OnClickGuildHandler);
+            if (mPanel != null)
+            {
+                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(1001, OnSendEmailHandler);
+                mPanel.RemoveEventListener(1002, OnHeadHandler);
+                mPanel.RemoveEventListener(1003, OnClickCordHandler);
+                mPanel.RemoveEventListener(1004, OnInformHandler);
+                mPanel.RemoveEventListener(1005, OnClickGuildHandler);
+            }
             API.Event.Remove(EventDefine.SC_GUILD_REQUEST_OTHER_GUILD_INFO, OnResponseOtherAlliance);
             // Only hides the panel so it can be shown again. Destroy is what frees it.
             Helper.GUI.HidePanel<RoleInfoPanel>();
