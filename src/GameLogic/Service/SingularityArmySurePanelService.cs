@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service
                 ArmyInfo info = oEvent.data.GetObject() as ArmyInfo;
                 // Only updates for the army shown on this screen are applied; the leading int in
                 // the event data is read to move past it.
-                if (info != null && info.strUID.Equals(mArmyInfo.army.strUID))
+                if (info != null && mArmyInfo != null && mArmyInfo.army != null && info.strUID.Equals(mArmyInfo.army.strUID))
                 {
                     mPanel.UpdateArmyInfo(info);
                 }
@@ -278,8 +278,9 @@ namespace Civilization.GameLogic.Service
             }
 
             string FormationName = string.Empty;
-            // mFormationSer is set only in ShowArmyInfo, so that must have run before this reply
-            // is handled.
+            // mFormationSer is fetched here if ShowArmyInfo has not set it before this reply.
+            if (mFormationSer == null)
+                mFormationSer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
             DFormationInfo formationInfo = mFormationSer.GetFormationById(nFormationID);
             if (formationInfo != null)
             {
