@@ -322,8 +322,8 @@ namespace Civilization.GameLogic.Service
                     }
                 }
                 varStore.AddInt(curSelect);
-                // mPanel is assigned only here. Stop and OnUpdate rely on it being set by this
-                // call.
+                // mPanel is assigned only here. Until then Stop and OnUpdate leave the panel
+                // alone.
                 mPanel = Helper.GUI.ShowPanel<SoliderSourcePanel>(varStore);
                 // The same handler is registered for 10002–10004. Stop must remove exactly this
                 // set of listeners.
@@ -521,13 +521,17 @@ namespace Civilization.GameLogic.Service
             TotalCount = 0;
             mSelectUID = string.Empty;
             dictionary.Clear();
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanleShow);
-            mPanel.RemoveEventListener(10001, OnJumToHandler);
-            mPanel.RemoveEventListener(10002, OnRedifHanlder);
-            mPanel.RemoveEventListener(10003, OnRedifHanlder);
-            mPanel.RemoveEventListener(10004, OnRedifHanlder);
-            mPanel.RemoveEventListener(10005, OnDissolveHanlder);
+            API.NextFrame.Remove(OnNextOpen);
+            if (mPanel != null)
+            {
+                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(98004, OnPanleShow);
+                mPanel.RemoveEventListener(10001, OnJumToHandler);
+                mPanel.RemoveEventListener(10002, OnRedifHanlder);
+                mPanel.RemoveEventListener(10003, OnRedifHanlder);
+                mPanel.RemoveEventListener(10004, OnRedifHanlder);
+                mPanel.RemoveEventListener(10005, OnDissolveHanlder);
+            }
             Helper.GUI.HidePanel<SoliderSourcePanel>();
             mPanel = null;
             return true;
