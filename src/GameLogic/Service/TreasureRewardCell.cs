@@ -63,6 +63,12 @@ namespace Civilization.GameLogic.Service {
 				return;
 			}
 
+			if (mPropItem != null) {
+				var xOldObject = mPropItem.gameObject;
+				mPropItem.Destroy();
+				mPropItem = null;
+				GameObject.Destroy(xOldObject);
+			}
 			var xCloneObject = GameObject.Instantiate(xGameObject);
 			var xRectTransform = xCloneObject.GetComponent<RectTransform>();
 			if (xRectTransform != null) {
