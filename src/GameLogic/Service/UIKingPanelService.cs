@@ -362,9 +362,9 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                // mPanel is dereferenced without a check, so this path expects OnPanelShow to have
-                // run since Start.
-                mPanel.RemoveEventListener((int)BubbleEventID.EventID.UI_KINGPANEL_CLOSE, OnCloseHandler);
+                // mPanel is only set once OnPanelShow has run since Start.
+                if (mPanel != null)
+                    mPanel.RemoveEventListener((int)BubbleEventID.EventID.UI_KINGPANEL_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<UIKingPanel>();
                 mPanel = null;
                 return true;
