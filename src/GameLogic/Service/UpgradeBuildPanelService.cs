@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.Service
 
         /// <summary>
         /// Castle level cap read from the world trend on Start; stays 0 when the world trend
-        /// service was not running at Create.
+        /// service is not running at Start.
         /// </summary>
         private int MaxLevleByWorldTreend;
 
@@ -50,8 +50,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                // The world trend service is fetched once here, so one started later is not seen
-                // until this service is created again.
+                // The world trend service is fetched here if running; Start fetches it again when
+                // it was not running yet.
                 if(API.DataService.StateRunning<WorldTrendDataService>())
                 {
                     worldTrend = API.DataService.Get<WorldTrendDataService>();
@@ -72,6 +72,10 @@ namespace Civilization.GameLogic.Service
                 mBuildType = varStore.GetInt();
                 mBuildID = varStore.GetInt();
                 mType = (BuildUpGrade)varStore.GetInt();
+                if(worldTrend == null && API.DataService.StateRunning<WorldTrendDataService>())
+                {
+                    worldTrend = API.DataService.Get<WorldTrendDataService>();
+                }
                 if(worldTrend != null)
                 {
                     MaxLevleByWorldTreend = worldTrend.MaxBuildLevelLimit;
@@ -316,14 +320,28 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// Reads only the type and the ID; mType and the loaded details stay as they were, so only
-        /// the panel view is refreshed.
+        /// Reads the type, the ID and the mode, reloads the details, then refreshes the panel view.
         /// </summary>
         private void FreshUpPanel(VarStore varStore)
         {
             varStore.Position = 0;
             mBuildType = varStore.GetInt();
             mBuildID = varStore.GetInt();
+            mType = (BuildUpGrade)varStore.GetInt();
+
+            if(mCurrent != null)
+            {
+                mCurrent.RemoveEventListener(10001, OnFinishInit);
+                mCurrent.Destroy();
+                mCurrent = null;
+            }
+            if(mNext != null)
+            {
+                mNext.RemoveEventListener(10001, OnFinishInit);
+                mNext.Destroy();
+                mNext = null;
+            }
+            CreatBuildDeatils();
 
             if(mPanel!= null)
             {
