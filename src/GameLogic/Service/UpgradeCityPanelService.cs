@@ -53,7 +53,10 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Start(varStore))
             {
-                mCityUID = varStore.GetString(0);
+                if (varStore != null)
+                {
+                    mCityUID = varStore.GetString(0);
+                }
 
                 // 1010 carries the full upgrade state, 1011 a new end time, and 1012 marks the
                 // upgrade as finished.
@@ -97,6 +100,8 @@ namespace Civilization.GameLogic.Service
 
                     mPanel.RemoveEventListener(98004, OnPanelShow);
 
+                    mPanel.RemoveEventListener(1001, UpgradeBtnClick);
+
                     Helper.GUI.HidePanel<UpgradeCityPanel>();
                 }
 
@@ -125,8 +130,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Reset())
             {
-                // Start is called here without a store, and the first Start reads
-                // varStore.GetString(0) directly.
+                // Start is called here without a store, so it keeps the current mCityUID.
                 Stop();
                 Start();
                 return true;
@@ -219,8 +223,7 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// Updates only the end time. The cityID is read but not compared with mCityUID, so a reply
-        /// for another city also updates this panel.
+        /// Updates only the end time, and only when the cityID matches the city shown in this panel.
         /// </summary>
         private void OnServerCustom2(VarStore args)
         {
@@ -232,7 +235,7 @@ namespace Civilization.GameLogic.Service
             //新的CD时间
             long upDateEndTime = args.GetInt64(position++);
 
-            if(mUpgradeCityPanelData != null)
+            if(mUpgradeCityPanelData != null && mUpgradeCityPanelData.cityID == cityID)
             {
                 mUpgradeCityPanelData.UpgradeTime = upDateEndTime;
                 if (mPanel != null)
@@ -248,7 +251,7 @@ namespace Civilization.GameLogic.Service
 
             string cityID = args.GetString(position++);
 
-            if(mUpgradeCityPanelData != null)
+            if(mUpgradeCityPanelData != null && mUpgradeCityPanelData.cityID == cityID)
             {
                 // Sets UpgradeTime back to -1, so the next upgrade click sends 701 again.
                 mUpgradeCityPanelData.UpgradeTime = -1;
