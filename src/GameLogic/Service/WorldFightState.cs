@@ -37,12 +37,12 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// The hash comes from the object, not from armyId, so two states that compare equal can
-        /// still land in different hash buckets of a set or dictionary.
+        /// The hash comes from armyId, so two states that compare equal land in the same hash
+        /// bucket of a set or dictionary.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return armyId != null ? armyId.GetHashCode() : 0;
         }
 
         public override string ToString()
