@@ -1237,7 +1237,12 @@ namespace Civilization.GameLogic.Service
             {
                 regionState.AreaID = areaID;
                 regionState.PlayerUID = args.GetString();
+                string oldGuildName = regionState.GuildName;
                 regionState.GuildName = args.GetWideStr();
+                if (!string.IsNullOrEmpty(oldGuildName) && oldGuildName != regionState.GuildName && this.mGuildRegionDic.ContainsKey(oldGuildName))
+                {
+                    this.mGuildRegionDic[oldGuildName].Remove(areaID);
+                }
                 // An area with neither owner becomes unowned. It is dropped from the states, but
                 // it still flows through the redraw and event below with Adscrip None.
                 if (string.IsNullOrEmpty(regionState.PlayerUID) && string.IsNullOrEmpty(regionState.GuildName))
@@ -2296,6 +2301,11 @@ namespace Civilization.GameLogic.Service
                 }
                 else
                 {
+                    string oldGuildName = mRegionStates[region.AreaID].GuildName;
+                    if (!string.IsNullOrEmpty(oldGuildName) && oldGuildName != region.GuildName && mGuildRegionDic.ContainsKey(oldGuildName))
+                    {
+                        mGuildRegionDic[oldGuildName].Remove(region.AreaID);
+                    }
                     mRegionStates[region.AreaID] = region;
                 }
                 VarStore var = VarStore.CreateVarStore();
