@@ -416,6 +416,9 @@ namespace Civilization.GameLogic.Service
 
                 API.Event.Remove(EventDefine.Reserved_Message_Define_2, OnUpdateOtherPersonalBuild);
                 API.Event.Remove(EventDefine.Reserved_Message_Define_10, OnReceiveSingularityInfo);
+                API.Event.Remove(EventDefine.Reserved_Message_Define_11, OnUpdateArmyOnGrid);
+
+                LaunchObjectEventListener.Ins.Remove(LaunchEventDefine.TileAllocate, OnTileAllocateHandler);
 
                 API.Role.UnBindProp("GuildName", OnGuildNameChange);
 
@@ -566,6 +569,12 @@ namespace Civilization.GameLogic.Service
                 API.Event.Add(EventDefine.ExtraCityRecord_Change, OnExtraCityRecordChange);
 
                 API.Event.Add(EventDefine.Reserved_Message_Define_2, OnUpdateOtherPersonalBuild);
+                API.Event.Add(EventDefine.Reserved_Message_Define_10, OnReceiveSingularityInfo);
+                API.Event.Add(EventDefine.Reserved_Message_Define_11, OnUpdateArmyOnGrid);
+                if (mShowResImed)
+                {
+                    LaunchObjectEventListener.Ins.Add(LaunchEventDefine.TileAllocate, OnTileAllocateHandler);
+                }
                 API.Role.BindProp("GuildName", OnGuildNameChange);
 
                 // 地图初始化
@@ -2353,6 +2362,11 @@ namespace Civilization.GameLogic.Service
                     if (WorldMapManager.Instance.mAllArmiesCountDic.ContainsKey(info.Coord))
                     {
                         armyCountList = WorldMapManager.Instance.mAllArmiesCountDic[info.Coord];
+                        if (armyCountList == null)
+                        {
+                            armyCountList = new List<ArmyPosBase>();
+                            WorldMapManager.Instance.mAllArmiesCountDic[info.Coord] = armyCountList;
+                        }
                     }
                     else
                     {
@@ -2748,7 +2762,7 @@ namespace Civilization.GameLogic.Service
                 // the map.
                 if (ContainsBuild(tempList, item.Value))
                 {
-                    tempList.Remove(item.Value);
+                    tempList.Remove(tempList.Find(b => ContainsBuild(new List<WorldBuildInfo> { b }, item.Value)));
                     continue;
                 }
                 if (mSaveSelfPersonalList.ContainsKey(item.Key))
