@@ -1018,6 +1018,7 @@ namespace Civilization.GameLogic.SystemSetting
             mainSceneFog = AidedService.GetInt(KeyMainSceneFog, 1) == 1;
             fightSceneLighting = AidedService.GetInt(KeyFightSceneLighting, 1) == 1;
             battleOverview45 = AidedService.GetInt(KeyBattleOverview45, 1) == 1;
+            fullScreen = AidedService.GetInt(KeyFullScreen, 0) == 1;
             // A missing key means on. Once a value is stored it is read back with a default of 0.
             if (!AidedService.HasKey(KEYWORD_INNERVIEWDISTANCE_MESSAGE)) 
             {
