@@ -44,8 +44,8 @@ namespace Civilization.GameLogic.Task
                 string level = string.Empty;
                 if (taskStr.Length == 1)
                 {
-                    // With one part, the name is the localized "Arbitrary" text and still goes
-                    // through the "Hero" replacement and name lookup below.
+                    // With one part, the name is the localized "Arbitrary" text and is shown
+                    // as is, without the "Hero" replacement and name lookup below.
                     name = API.Text.GetTaskString("Arbitrary");
                     level = taskStr[0];
                 }
@@ -58,7 +58,8 @@ namespace Civilization.GameLogic.Task
                 // description is empty.
                 if (!string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(level))
                 {
-                    return API.Text.GetTaskString(Fromat, API.Text.GetNameString(name.Replace("Hero", "HeroSuit_1")), level, taskData.CurrentProgress, taskData.TotalProgress);
+                    string shownName = taskStr.Length == 1 ? name : API.Text.GetNameString(name.Replace("Hero", "HeroSuit_1"));
+                    return API.Text.GetTaskString(Fromat, shownName, level, taskData.CurrentProgress, taskData.TotalProgress);
                 }
             }
 

@@ -39,9 +39,10 @@ namespace Civilization.GameLogic.Task {
               }
                   if(!string.IsNullOrEmpty(HeroName)  && !string.IsNullOrEmpty(LV))
                   {
-                      // Replaces "Hero" with "HeroSuit_1" in the name before lookup; this also
-                      // touches the "Arbitrary" text if it contains "Hero".
-                      HeroName = API.Text.GetNameString(HeroName.Replace("Hero","HeroSuit_1"));
+                      // Replaces "Hero" with "HeroSuit_1" in a hero key before lookup; the
+                      // "Arbitrary" text is shown as it is.
+                      if (strarr.Length == 2)
+                          HeroName = API.Text.GetNameString(HeroName.Replace("Hero","HeroSuit_1"));
                       return API.Text.GetTaskString(this.Fromat, HeroName, LV, taskData.CurrentProgress, taskData.TotalProgress);
                   }
             }
