@@ -40,11 +40,14 @@ namespace Civilization.GameLogic.Task
                 string criteriaInfo = mainInfo.CriteriaInfo;
                 if (criteriaInfo.Equals("-1"))//任意英雄
                 {
-                    // The localized "any hero" text replaces "-1" and is then looked up as a name
-                    // key like a hero reference.
+                    // The localized "any hero" text replaces "-1" and is used as it is.
                     criteriaInfo = API.Text.GetTaskString("Arbitrary");
                 }
-                return API.Text.GetTaskString(Fromat, API.Text.GetNameString(criteriaInfo.Replace("Hero", "HeroSuit_1")), taskData.CurrentProgress, taskData.TotalProgress);
+                else
+                {
+                    criteriaInfo = API.Text.GetNameString(criteriaInfo.Replace("Hero", "HeroSuit_1"));
+                }
+                return API.Text.GetTaskString(Fromat, criteriaInfo, taskData.CurrentProgress, taskData.TotalProgress);
             }
 
             return string.Empty;
