@@ -96,11 +96,11 @@ namespace Civilization.GameLogic.Tools
         {
             if (btn == null)
                 return false;
-            // This check also disables the button, even when it is not cooling down.
-            btn.interactable = false;
             float coolDtime = 0;
             if (coolBtns.TryGetValue(btn, out coolDtime))
             {
+                // This check also disables the button while it is tracked for cooldown.
+                btn.interactable = false;
                 return coolDtime > API.GameTime.Time;
             }
             return false;
@@ -131,13 +131,17 @@ namespace Civilization.GameLogic.Tools
                             if (this.coolBtnFuns.ContainsKey(item.Key))
                             {
                                 GetBtnInteractStateDel btnStateFun = this.coolBtnFuns[item.Key];
-                                // With a null callback the button is left disabled after the
+                                // With a null callback the button is simply re-enabled after the
                                 // cooldown ends.
                                 if (btnStateFun != null)
                                 {
                                     // The callback can keep the button disabled after the
                                     // cooldown, e.g. when the action is no longer allowed.
                                     item.Key.interactable = (true && btnStateFun());
+                                }
+                                else
+                                {
+                                    item.Key.interactable = true;
                                 }
                             }
                             else
