@@ -86,7 +86,7 @@ namespace Civilization.GameLogic.Tools
                 bool isInit = oEvent.data.GetBool(index++);
                 // Only the initial fog batch is handled here; single-area fog updates are ignored
                 // by this overlay.
-                if (isInit)
+                if (isInit && show)
                 {
                     FogWarService fw = API.DataService.Get<FogWarService>();
                     HashSet<UnlockFogAreaInfo> list = oEvent.data.GetObject(index++) as HashSet<UnlockFogAreaInfo>;
@@ -166,7 +166,7 @@ namespace Civilization.GameLogic.Tools
 
         private void SetState()
         {
-            if (texture != null)
+            if (texture != null && show)
             {
                 // The whole texture is reset before the cleared and tinted units are written over
                 // it, so units missing from the current data drop back to the default colour.
@@ -223,8 +223,8 @@ namespace Civilization.GameLogic.Tools
         {
             if (!show)
             {
-                SetState();
                 show = true;
+                SetState();
             }
         }
 
