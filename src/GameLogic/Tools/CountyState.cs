@@ -129,7 +129,7 @@ namespace Civilization.GameLogic.Tools
 
         private void SetState()
         {
-            if (texture != null)
+            if (texture != null && show)
             {
                 texture.SetPixels32(0, 0, 256, 256, API.MapTools.DefaultColorClear);
                 // This reads the service's full region table; the local field of the same name
@@ -162,8 +162,8 @@ namespace Civilization.GameLogic.Tools
         {
             if (!show)
             {
-                SetState();
                 show = true;
+                SetState();
             }
         }
 
