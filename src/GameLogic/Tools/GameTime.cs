@@ -238,9 +238,9 @@ namespace Civilization.GameLogic.Tools
         public long ConvertServerDataTimeToSecs(DateTime dateTime)
         {
             DateTime dtStart = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            // The offset is in seconds but is subtracted from ticks before dividing by 10000000,
-            // so the units differ.
-            return (dateTime.ToUniversalTime().Ticks - dtStart.Ticks - GetServerTimeZoneOffset()) / 10000000;
+            // The offset is in seconds, so it is subtracted after the ticks are divided by 10000000,
+            // keeping the units the same.
+            return (dateTime.ToUniversalTime().Ticks - dtStart.Ticks) / 10000000 - GetServerTimeZoneOffset();
         }
 
         public long ServerUtcTime
