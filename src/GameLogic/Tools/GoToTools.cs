@@ -479,17 +479,18 @@ namespace Civilization.GameLogic.Tools
             {
                 return false;
             }
+            bool opened = false;
             for (int i = 0; i < data.OpenPanel.Count; i++)
             {
                 // Each panel gets its own configured parameters. "CDialogPanel" is routed to the
                 // dialog lookup.
-                OpenPanel(data.OpenPanel[i], data.GetPanelParams(data.OpenPanel[i]));
+                opened |= OpenPanel(data.OpenPanel[i], data.GetPanelParams(data.OpenPanel[i]));
             }
             if (data.CDialogInnerBuildKVID > 0)
             {
-                OpenPanelByInnerBuildKVInfo(data);
+                opened |= OpenPanelByInnerBuildKVInfo(data);
             }
-            return true;
+            return opened;
         }
 
         bool OpenPanel(string panelName, VarStore var = null)
