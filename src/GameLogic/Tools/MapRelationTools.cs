@@ -392,7 +392,7 @@ namespace Civilization.GameLogic.Tools
 			}
 
 			//如果是废墟，直接敌对
-			if (eCurRelation != RegionRelationLogic.GUILD_RELATION_SELF && eCurRelation != RegionRelationLogic.GUILD_RELATION_NPC)
+			if (!string.IsNullOrEmpty(allianceName) || !string.IsNullOrEmpty(playerName) || !string.IsNullOrEmpty(playerUID))
 			{
 				if (hasInvisible)
 				{
