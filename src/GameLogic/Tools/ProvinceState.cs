@@ -18,6 +18,7 @@ namespace Civilization.GameLogic.Tools
     public class ProvinceState : BaseState
     {
         private bool show = false;
+        private HashSet<ushort> shownSubRegions = new HashSet<ushort>();
 
         public ProvinceState() : base()
         {
@@ -72,6 +73,7 @@ namespace Civilization.GameLogic.Tools
                                 // area of such a sub-region gets that colour, except area 0.
                                 if (cityColors.TryGetValue((ushort)sub.id, out color))
                                 {
+                                    shownSubRegions.Add((ushort)sub.id);
                                     List<Area> areaList = API.MapTools.GetAreaListByRegionId((ushort)sub.id);
                                     for (int k = 0; k < areaList.Count; k++)
                                     {
@@ -116,7 +118,7 @@ namespace Civilization.GameLogic.Tools
                                 // Hide touches exactly the sub-regions that Show coloured. Lake
                                 // and unknown areas go back to their fixed colours, and all other
                                 // areas become clear.
-                                if (cityColors.ContainsKey((ushort)sub.id))
+                                if (shownSubRegions.Contains((ushort)sub.id))
                                 {
                                     List<Area> areaList = API.MapTools.GetAreaListByRegionId((ushort)sub.id);
                                     for (int k = 0; k < areaList.Count; k++)
@@ -143,6 +145,7 @@ namespace Civilization.GameLogic.Tools
                         }
                         SetTextureState(unitMap.datas);
                         unitMap.Destroy();
+                        shownSubRegions.Clear();
                         show = false;
                     }
                 }
