@@ -785,8 +785,10 @@ namespace Civilization.GameLogic.Tools
                 VarStore info = VarStore.CreateVarStore();
                 info.AddString(strPath);
                 info.AddString(defFileName);
+                info.AddObject((object)null);
                 info.AddDelegate(CallBack);
                 info.AddString(fileName);
+                info.AddBool(nativeSize);
                 PrevLoadImg(API.StringHelper.StringBuilder(strPath, fileName), OnLoadReturn, info, nativeSize);
             }
         }
@@ -1324,9 +1326,8 @@ namespace Civilization.GameLogic.Tools
         {
             if (isCanShot)
             {
-                // The flag blocks a second capture until this one has written its file. It is only
-                // reset after a successful write, so an exception during the write leaves
-                // screenshots disabled.
+                // The flag blocks a second capture until this one has written its file. It is
+                // reset once the write ends, whether or not the write succeeded.
                 isCanShot = false;
                 Rect rect = new Rect(0, 0, Screen.width, Screen.height);
                 API.UpdateFrame.StartCoroutine(IEScreenShot(rect, callBack, args));
@@ -1369,14 +1370,20 @@ namespace Civilization.GameLogic.Tools
             {
                 LogHelper.LogWarning("texture.LongLength >= maxJPGByte" + texture.LongLength);
             }
-            if (!Directory.Exists(shotPath))
+            try
             {
-                Directory.CreateDirectory(shotPath);
+                if (!Directory.Exists(shotPath))
+                {
+                    Directory.CreateDirectory(shotPath);
+                }
+                // Every capture overwrites the same file name, so a callback that reads the path late
+                // sees the newest shot.
+                File.WriteAllBytes(shotFullPath, texture);
             }
-            // Every capture overwrites the same file name, so a callback that reads the path late
-            // sees the newest shot.
-            File.WriteAllBytes(shotFullPath, texture);
-            isCanShot = true;
+            finally
+            {
+                isCanShot = true;
+            }
 
             if (callBack != null)
             {
