@@ -576,6 +576,13 @@ namespace Civilization.GameLogic.UI
 			{
 				return;
 			}
+			if (mPropItem != null)
+			{
+				GameObject oldGo = mPropItem.gameObject;
+				mPropItem.Destroy();
+				mPropItem = null;
+				GameObject.Destroy(oldGo);
+			}
 			GameObject go = GameObject.Instantiate(asset) as GameObject;
 			RectTransform rectTrans = go.GetComponent<RectTransform>();
 			if (rectTrans != null)
