@@ -214,6 +214,7 @@ namespace Civilization.GameLogic.UI
         {
             int nLimitSolider = varStore.GetInt(1);
             mSoldierLvType = nLimitSolider;
+            mTargetEvoSoldierLvType = 0;
             DSoldierEvoSer soldierEvoSer = API.Serial.GetXmlSerializer<DSoldierEvoSer>();
             SoldierSubTypeLvSerializer soldierSubTypeLvSer = API.Serial.GetSerializer<SoldierSubTypeLvSerializer>();
             if (soldierSubTypeLvSer == null || soldierEvoSer == null)
@@ -388,8 +389,7 @@ namespace Civilization.GameLogic.UI
                     VarStore param3 = VarStore.CreateVarStore();
                     param3.AddInt((int)ResearchPanelService.ResType.SoldierUnlock);
                     // Zero means no evolution target was found, so the shown soldier level is used
-                    // instead. The value is never reset, so it can carry over from an earlier
-                    // soldier show.
+                    // instead. The value is reset on each soldier show.
                     if(mTargetEvoSoldierLvType != 0)
                     {
                         param3.AddInt(mTargetEvoSoldierLvType);
