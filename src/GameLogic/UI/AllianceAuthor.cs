@@ -427,6 +427,7 @@ namespace Civilization.GameLogic.UI
                 if (positions.Length > 0)
                 {
                     mPositionInfo = positions[0];
+                    mPositionRect.SelectedIndex = 0;
                 }
                 // Requests the selected rank's rights before the list is filled, so the permission
                 // panel follows the first row.
@@ -672,9 +673,9 @@ namespace Civilization.GameLogic.UI
                 {
                     return;
                 }
-                // The label is written only on the first SetData after Init. Later data on the
-                // same cell leaves it unchanged.
-                if (bInit && mName != null)
+                // The label is written on every SetData so a reused cell shows its current
+                // permission.
+                if (mName != null)
                 {
                     mName.text = API.Text.GetUIString(mPriorityInfo.Desc);
                     bInit = false;
