@@ -63,6 +63,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private string TimerName = "AllianceBattleOnTimer";
 
+        private static int sNextTimerId = 0;
+        private readonly int mTimerId = ++sNextTimerId;
+
         public AllianceBattleCell()
         { }
 
@@ -148,9 +151,9 @@ namespace Civilization.GameLogic.UI
             TurnSide(cellData.attackSide);
             mCellInfo = cellData;
 
-            // Built from both positions and both names so each row gets its own timer name; two
-            // rows with identical values would share one timer.
-            TimerName = API.StringHelper.StringBuilder("OnTimer",
+            // Built from both positions, both names and this cell's own id, so each row gets its
+            // own timer name even when two rows hold identical values.
+            TimerName = API.StringHelper.StringBuilder("OnTimer", mTimerId.ToString(),
                 cellData.defenseStartPos.ToString(),
                 cellData.attackStartPos.ToString(),
                 cellData.attackName,
