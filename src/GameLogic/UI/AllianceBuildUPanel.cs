@@ -1089,8 +1089,7 @@ namespace Civilization.GameLogic.UI
                         if (consumeInfo != null)
                         {
                             // Only resources present in the passed dictionary are listed. In
-                            // NewBuild mode the dictionary keeps its last contents, which start
-                            // empty.
+                            // NewBuild mode the dictionary is empty.
                             if (mResDic.ContainsKey(consumeInfo.ItemName))
                             {
                                 if (consumeInfo.ItemVaule > 0)
@@ -1325,6 +1324,10 @@ namespace Civilization.GameLogic.UI
                         mnAllianceLevel = varStore.GetInt(count++);
                         mnAllianceOrder = varStore.GetInt(count++);
                         mexistingBuildCount = varStore.GetInt(count++);
+                        mBuildLevel = 0;
+                        mResDic = new Dictionary<int, ResourceInfo>();
+                        mMaxLevelTxt.gameObject.SetActive(false);
+                        mCanLevelObj.SetActive(true);
 
                         // NewBuild requires a DAllianceBuildInfo in the packed data. If the cast
                         // yields null, this line throws before any view is drawn.
