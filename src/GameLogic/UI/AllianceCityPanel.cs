@@ -322,6 +322,10 @@ namespace Civilization.GameLogic.UI
         /// <param name="var"></param>
         private void UpdateScrollVe(VarStore var)
         {
+            if (mRect == null)
+            {
+                return;
+            }
             mRect.verticalNormalizedPosition = mScrollPercent;
             mRect.content.gameObject.SetActive(true);
         }
@@ -331,6 +335,10 @@ namespace Civilization.GameLogic.UI
         /// <param name="var"></param>
         private void RecovInertia(VarStore var)
         {
+            if (mRect == null)
+            {
+                return;
+            }
             mRect.inertia = true;
         }
 
