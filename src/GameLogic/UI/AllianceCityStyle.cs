@@ -43,11 +43,12 @@ namespace Civilization.GameLogic.UI
                 WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
                 if (worldTrendDataService != null)
                 {
-                    // In a peace world the method returns before the PVP check and before
-                    // SetPostion, so positioning is left to the caller or the base.
+                    // In a peace world the method positions the buttons and returns before the
+                    // PVP check.
                     if (worldTrendDataService.InPeaceWorld())
                     {
                         ShowButton(false);
+                        SetPostion();
                         return;
                     }
                 }
