@@ -365,6 +365,26 @@ namespace Civilization.GameLogic.UI
                     mTextCrop.transform.parent.gameObject.SetActive(false);
                 }
             }
+            else
+            {
+                mObjBuildInfo.SetActive(false);
+
+                if (mTextArcher != null) {
+                    mTextArcher.transform.parent.gameObject.SetActive(true);
+                }
+                if (mTextInfantry != null)
+                {
+                    mTextInfantry.transform.parent.gameObject.SetActive(true);
+                }
+                if (mTextCavalryman != null)
+                {
+                    mTextCavalryman.transform.parent.gameObject.SetActive(true);
+                }
+                if (mTextCrop != null)
+                {
+                    mTextCrop.transform.parent.gameObject.SetActive(true);
+                }
+            }
         }
 
         /// <summary>
