@@ -35,11 +35,11 @@ namespace Civilization.GameLogic.UI
                 WorldTrendDataService worldTrendDataService = API.DataService.Get<WorldTrendDataService>();
                 if (worldTrendDataService != null)
                 {
-                    // In a peace world this returns before SetPostion, and only auto garrison is
-                    // dropped from the buttons.
+                    // In a peace world only auto garrison is dropped from the buttons.
                     if (worldTrendDataService.InPeaceWorld())
                     {
                         ShowButton(false);
+                        SetPostion();
                         return;
                     }
                 }
