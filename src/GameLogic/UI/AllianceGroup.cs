@@ -175,9 +175,8 @@ namespace Civilization.GameLogic.UI
                     if(posSerializer != null)
                     {
                         var posInfo = posSerializer.GetNobilityInfoById(mMemberInfo.Nobility);
-                        // posInfo is used without a null check, so an unknown Nobility id fails
-                        // here.
-                        mNobility.text = API.Text.GetUIString(posInfo.Name);
+                        // An unknown Nobility id leaves the rank text empty.
+                        mNobility.text = posInfo != null ? API.Text.GetUIString(posInfo.Name) : string.Empty;
                     }
                 }
 

@@ -334,9 +334,8 @@ namespace Civilization.GameLogic.UI
                     if (nobilitySer != null)
                     {
                         NobilityConfInfo nobilityInfo = nobilitySer.GetNobilityInfoById(mMemberInfo.Nobility);
-                        // This assumes the nobility table has an entry for the member's Nobility
-                        // id, because nobilityInfo is used without a null check.
-                        mNobility.text = API.Text.GetUIString(nobilityInfo.Name);
+                        // An unknown Nobility id leaves the rank text empty.
+                        mNobility.text = nobilityInfo != null ? API.Text.GetUIString(nobilityInfo.Name) : string.Empty;
                     }
                 }
                 if (mTotalContri != null)
