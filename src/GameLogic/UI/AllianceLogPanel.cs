@@ -236,7 +236,7 @@ namespace Civilization.GameLogic.UI
                     {
                         case AliLogEventType.AlliaEvent:
                             // The list is copied into a new ArrayList, so the scroll view holds a
-                            // snapshot; entries added later appear only after the next tab change.
+                            // snapshot; entries added later appear only after the next refill.
                             mLogScroll.SetObjectsToFill(new System.Collections.ArrayList(mAllialogsEvent));
                             break;
                         case AliLogEventType.Member:
@@ -301,8 +301,7 @@ namespace Civilization.GameLogic.UI
             {
                 mPrioritySerial = null;
             }
-            // The tab lists are cleared only here, so each time the panel is shown while it still
-            // exists, a new response appends to the entries already stored.
+            // The tab lists are also cleared when each response arrives.
             mAllialogsEvent.Clear();
             mAllialogsMember.Clear();
             mAllialogsWar.Clear();
@@ -335,6 +334,10 @@ namespace Civilization.GameLogic.UI
 
         public void OnResponseAllianceLogs(List<AllianceLog> allianceLogs)
         {
+            mAllialogsEvent.Clear();
+            mAllialogsMember.Clear();
+            mAllialogsWar.Clear();
+            mAllialogsRelation.Clear();
             // Each tab keeps its own previous timestamp, so day headers are decided per tab; an
             // event entry never suppresses a header in the war tab. Despite their names, these
             // four hold the last tick seen for the event, member, relation and war tabs.
@@ -421,8 +424,9 @@ namespace Civilization.GameLogic.UI
                 }
 
             }
-            // This setter only refills the scroll when the value changes. If the panel is already
-            // on the event tab, a new response adds entries to the lists without redrawing them.
+            // This setter only refills the scroll when the value changes, so the stored tab is
+            // reset first to make every response redraw the event tab.
+            mTabIndex = AliLogEventType.None;
             TabIndex = AliLogEventType.AlliaEvent;
         }
 
