@@ -74,8 +74,15 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            // A fresh list on each show. Buttons made by an earlier show are not destroyed here,
-            // so they stay under mBtnsParent, and only the latest list is cleaned up in OnDestroy.
+            // A fresh list on each show. Buttons made by an earlier show are destroyed first,
+            // and the latest list is cleaned up in OnDestroy.
+            if (mButtons != null)
+            {
+                for (int i = 0; i < mButtons.Count; i++)
+                {
+                    DestroyButton(mButtons[i]);
+                }
+            }
             mButtons = new List<Button>();
             //创建按钮的方式 0：全联盟直接操作  1：组内编辑操作
             int opType = varStore.GetInt(1);
