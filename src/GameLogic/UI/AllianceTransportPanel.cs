@@ -294,6 +294,11 @@ namespace Civilization.GameLogic.UI
             // Row hiding below uses fixed indices 0-6, so it is skipped unless all seven rows
             // exist.
             if (mObjItem == null || mObjItem.Count < 7) return;
+            for (int i = 0; i < mObjItem.Count; i++)
+            {
+                mObjItem[i].Active = true;
+                mObjItem[i].OnSliderChange(0);
+            }
 
             Civilization.GameLogic.Xml.Serializer.DAllianceBuildInfo info = xml.GetByType((int)mBuildInfo.CityType);
 
