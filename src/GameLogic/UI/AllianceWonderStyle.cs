@@ -32,6 +32,7 @@ namespace Civilization.GameLogic.UI
                     if (worldTrendDataService.InPeaceWorld())
                     {
                         ShowButton(false);
+                        SetPostion();
                         return;
                     }
                 }
