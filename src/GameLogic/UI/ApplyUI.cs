@@ -61,8 +61,8 @@ namespace Civilization.GameLogic.UI
         private CButton mRefuseAll;
 
         /// <summary>
-        /// Backing list for select-all and clear-all. Only Clear touches it here, so ToggleAll acts
-        /// on this list and not on the objects handed to OnApplierList.
+        /// Backing list for select-all and clear-all. OnApplierList refills it with the ApplierInfo
+        /// objects it hands to the scroll list, so ToggleAll acts on the rows the cells show.
         /// </summary>
         private List<ApplierInfo> list = new List<ApplierInfo>();
 
@@ -336,6 +336,16 @@ namespace Civilization.GameLogic.UI
                 return;
             // The list is handed over as-is; each element is expected to be an ApplierInfo, and
             // ApplyCell.SetData leaves any other element blank.
+            list.Clear();
+            if (appliers != null)
+            {
+                foreach (object item in appliers)
+                {
+                    ApplierInfo info = item as ApplierInfo;
+                    if (info != null)
+                        list.Add(info);
+                }
+            }
             mRect.SetObjectsToFill(appliers);
             mRect.RefreshCells();
         }

@@ -167,6 +167,32 @@ namespace Civilization.Tests.Alliance
         }
 
         [Fact]
+        public void PickAllOnTheApplicantsTabTicksEveryApplicant()
+        {
+            game.InGame();
+            Found("Kiln");
+            using (OtherPlayer beta = new OtherPlayer(game.Server, "alliance-beta", "AllianceBeta"))
+            {
+                VarStore apply = VarStore.CreateVarStore();
+                apply.AddInt(3);
+                apply.AddWideStr("Kiln");
+                beta.Custom(301, apply);
+                Assert.Equal(1, beta.TakeCustom(401).GetInt(3));
+
+                OpenMembers();
+                game.Run("click " + Member + "/TabGroup/TabButtonApply");
+                Assert.True(game.FramesUntil(() => game.Tree(Member + "/Apply/Scroll").Contains("\"AllianceBeta\""), 100), game.Tree(Member));
+                Assert.Contains("[toggle off]", game.Tree(Member + "/Apply/Scroll/Cell(Clone)/Toggle"));
+                game.Run("toggle " + Member + "/Apply/ToggleGroup/PickAll");
+                game.Frames(5);
+                Assert.Contains("[toggle on]", game.Tree(Member + "/Apply/Scroll/Cell(Clone)/Toggle"));
+                game.Run("click " + Member + "/TabGroup/TabButtonMember");
+                Assert.True(game.FramesUntil(() => game.Tree(Member + "/Member/Scroll").Contains("Cell(Clone)"), 100), game.Tree(Member));
+                Dismiss();
+            }
+        }
+
+        [Fact]
         public void RoleFindsAnotherAllianceOnTheCreatePanelViewsItAppliesAndJoinsWhenAccepted()
         {
             game.InGame();
