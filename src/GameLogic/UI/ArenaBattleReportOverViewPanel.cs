@@ -494,6 +494,12 @@ namespace Civilization.GameLogic.UI
 			// Rows are stacked downward by the template text's height. For example, a height of 30
 			// puts the third row at y = -60.
 			int itemHeight = ( int )mText.rectTransform.rect.height;
+			for ( int c = mTextParent.transform.childCount - 1 ; c >= 0 ; c -- )
+			{
+				Transform old = mTextParent.transform.GetChild ( c );
+				old.gameObject.SetActive ( false );
+				Civilization.Core.Helpers.Helper.Asset.Destroy ( old.gameObject );
+			}
 			for ( int r = 0 ; r < list.Count ; r ++ )
 			{
 				CText item = CreateText ( 0 , -itemHeight*r , 20 , list[ r ] );
