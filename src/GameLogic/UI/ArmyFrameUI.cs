@@ -249,8 +249,8 @@ namespace Civilization.GameLogic.UI
                         }
                     }
 
-                    // When results are given, a hero with no matching result gets no card, which
-                    // shifts later heroes' positions in mItemList relative to heroList.
+                    // When results are given, a hero with no matching result gets no card, and an
+                    // empty slot keeps later heroes' positions in mItemList aligned with heroList.
                     if (index != -1)
                     {
                         GameObject obj = CreatGridItem(mHeroCellObj, army.heroList[i], resultList[index]);
@@ -259,6 +259,10 @@ namespace Civilization.GameLogic.UI
                         {
                             mItemList.Add(obj);
                         }
+                    }
+                    else
+                    {
+                        mItemList.Add(null);
                     }
                 }
             }
@@ -328,7 +332,7 @@ namespace Civilization.GameLogic.UI
                         }
                     }
 
-                    if (mItemList[i].gameObject != null)
+                    if (mItemList[i] != null && mItemList[i].gameObject != null)
                     {
                         Civilization.Core.Helpers.Helper.Asset.Destroy(mItemList[i].gameObject);
                     }
