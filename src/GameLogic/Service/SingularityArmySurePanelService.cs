@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service
                 ArmyInfo info = oEvent.data.GetObject() as ArmyInfo;
                 // Only updates for the army shown on this screen are applied; the leading int in
                 // the event data is read to move past it.
-                if (info != null && info.strUID.Equals(mArmyInfo.army.strUID))
+                if (info != null && mArmyInfo != null && mArmyInfo.army != null && info.strUID.Equals(mArmyInfo.army.strUID))
                 {
                     mPanel.UpdateArmyInfo(info);
                 }
@@ -265,10 +265,10 @@ namespace Civilization.GameLogic.Service
 
                     if (Enable)
                     {
-                        // Extra siege value uses the original general's soldiers and a multiplier
-                        // in ten-thousandths; for example, 1000 soldiers × init 2 × 5000/10000
+                        // Extra siege value uses the server soldier count and a multiplier in
+                        // ten-thousandths; for example, 1000 soldiers × init 2 × 5000/10000
                         // gives 1000.
-                        nSiegeRatioAdd = (int)(gen.nCurSoldiers * gen_clone.SiegeRatioInit * (gen_clone.SiegeRatioMul2 / 10000.0f));
+                        nSiegeRatioAdd = (int)(nCurSoldier * gen_clone.SiegeRatioInit * (gen_clone.SiegeRatioMul2 / 10000.0f));
                     }
 
                     siegeRatio += (int)(Math.Ceiling((nCurSoldier * gen_clone.SiegeRatio)))+ nSiegeRatioAdd;
@@ -278,8 +278,9 @@ namespace Civilization.GameLogic.Service
             }
 
             string FormationName = string.Empty;
-            // mFormationSer is set only in ShowArmyInfo, so that must have run before this reply
-            // is handled.
+            // mFormationSer is fetched here if ShowArmyInfo has not set it before this reply.
+            if (mFormationSer == null)
+                mFormationSer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
             DFormationInfo formationInfo = mFormationSer.GetFormationById(nFormationID);
             if (formationInfo != null)
             {
