@@ -30,10 +30,11 @@ namespace Civilization.GameLogic.UI
         private GameObject mObjRecruit;
         private CText mTextRecruitTime;
         /// <summary>
-        /// One fixed timer key shared by every instance, so a second card that starts a countdown
-        /// replaces the first card's timer.
+        /// Base of the timer key; each instance appends its own number, so every card keeps its own timer.
         /// </summary>
         const string mKeyTime = "ArmyGeneralInfo";
+        private static int sTimerKeyIndex;
+        private readonly string mTimerKey = mKeyTime + (sTimerKeyIndex++);
         private CText txtPosition;
         private Button mButton;
         private General mGeneral;
@@ -115,13 +116,14 @@ namespace Civilization.GameLogic.UI
             string artPath = ResourceDefine.GeneralPicPathMid;
             if (general.lRecruitTime > 0)
             {
-                // An existing timer under the shared key is destroyed first, so a card being
+                // An existing timer under this card's key is destroyed first, so a card being
                 // reused never gets two ticking countdowns.
-                if (Helper.Timer.IsHaveTimer(mKeyTime))
+                if (Helper.Timer.IsHaveTimer(mTimerKey))
                 {
-                    Helper.Timer.DestroyTimer(mKeyTime);
+                    Helper.Timer.DestroyTimer(mTimerKey);
                 }
-                Helper.Timer.CreateCountTimer(mKeyTime, general.lRecruitTime, OnRecruitTimer);
+                Helper.Timer.CreateCountTimer(mTimerKey, general.lRecruitTime, OnRecruitTimer);
+                mTextRecruitTime.gameObject.SetActive(true);
                 mObjRecruit.SetActive(true);
                 mRawImageGeneral.color = Color.grey;
             }
@@ -164,6 +166,10 @@ namespace Civilization.GameLogic.UI
             if (mButton != null)
             {
                 mButton.onClick.RemoveListener(OnClickHeroHandler);
+            }
+            if (Helper.Timer.IsHaveTimer(mTimerKey))
+            {
+                Helper.Timer.DestroyTimer(mTimerKey);
             }
             base.OnDestroy();
         }
