@@ -60,11 +60,13 @@ namespace Civilization.GameLogic.UI
 
         public override void Init()
         {
-            // Init may run again on a reused cell; the existing show item is kept.
-            if (showItem == null)
+            // Init may run again on a reused cell; the existing show item is kept, already
+            // started and listened to.
+            if (showItem != null)
             {
-                showItem = new ArmyShowItem(gameObject);
+                return;
             }
+            showItem = new ArmyShowItem(gameObject);
             if (showItem != null && !showItem.IsNull())
             {
                 showItem.OnStart();
