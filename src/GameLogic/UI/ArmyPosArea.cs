@@ -126,7 +126,7 @@ namespace Civilization.GameLogic.UI
 
             // Takes the points from the last timed one onward: 5 points and 3 times give 5 - 3 + 1
             // = 3 points, indices 2 to 4.
-            var v2Array = new Vector2[Source.data.points.Length - Source.data.times.Count + 1];
+            var v2Array = new Vector2[Source.data.points.Length - Mathf.Max(Source.data.times.Count - 1, 0)];
             var index = 0;
             for (int i = 0; i < Source.data.points.Length; i++)
             {
@@ -265,8 +265,8 @@ namespace Civilization.GameLogic.UI
         }
         
         /// <summary>
-        /// A row that is not a march counts as smaller whichever side it is on; two marches are
-        /// ordered by Distance, nearest first.
+        /// A row that is not a march counts as smaller than a march whichever side it is on; two
+        /// such rows are equal; two marches are ordered by Distance, nearest first.
         /// </summary>
         private int Sort(MainLeftArmyCellData left,MainLeftArmyCellData right)
         {
@@ -274,7 +274,7 @@ namespace Civilization.GameLogic.UI
             MarchCellData rightMarch = right as MarchCellData;
             var rn = rightMarch == null ? -1 : 1;
             var ln = leftMarch == null ? -1 : 1;
-            if (rn == -1) return -1;
+            if (rn == -1) return ln == -1 ? 0 : 1;
             if (ln == -1) return -1;
             return leftMarch.Source.Distance.CompareTo(rightMarch.Source.Distance);
         }
