@@ -232,7 +232,11 @@ namespace Civilization.GameLogic.UI
 
             // Order: heroes already in the chosen post come first. Heroes with no post come next,
             // by loyalty and then level. Heroes holding another post come last, by level.
-            if (general2.CurOfficer == mChoiceOfficeType)
+            if (general1.CurOfficer == mChoiceOfficeType && general2.CurOfficer == mChoiceOfficeType)
+            {
+                return 0;
+            }
+            else if (general2.CurOfficer == mChoiceOfficeType)
             {
                 return 1;
             }
