@@ -91,7 +91,7 @@ namespace Civilization.GameLogic.UI
                     mGeneral = varStore.GetObject(pos++) as General;
                     // The talent-bonus dictionary is optional after the hero. Without it, the
                     // property-detail button does nothing.
-                    if (varStore.GetCount() > 1)
+                    if (varStore.GetCount() > pos)
                     {//属性加成
                         mTalentProps = varStore.GetObject(pos++) as Dictionary<string, float>;
                     }
@@ -109,7 +109,7 @@ namespace Civilization.GameLogic.UI
                     break;
                 case AssistInfoPanelService.ShowType.ShowSelJobEffect:
                     mGeneral = varStore.GetObject(pos++) as General;
-                    if (varStore.GetCount() > 1)
+                    if (varStore.GetCount() > pos)
                     {//属性加成
                         mTalentProps = varStore.GetObject(pos++) as Dictionary<string, float>;
                     }
@@ -171,8 +171,10 @@ namespace Civilization.GameLogic.UI
 
                     //获取当前玩家等级的允许升级到的副职最大等级
                     int playerToOfficeLv = expInfo.GetOfficeLvMaxByPlayerLv(API.Role.Level);
-                    // The level-cap tip takes priority over the player-level tip. This method only
-                    // hides the slider and never re-shows it.
+                    // The level-cap tip takes priority over the player-level tip. The slider is
+                    // shown and the tip hidden first, and either branch below swaps them.
+                    mLvSlider.gameObject.SetActive(true);
+                    mMaxLvTips.gameObject.SetActive(false);
                     if (expInfo.IsOfficeLvLimit(currLv))
                     {//等级达到上限
                         mLvSlider.gameObject.SetActive(false);
