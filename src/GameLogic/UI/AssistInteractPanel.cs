@@ -677,8 +677,8 @@ namespace Civilization.GameLogic.UI
         {
             var generalInfoService = API.DataService.Get<GeneralInfoService>();
             var general = generalInfoService.GetGeneralByPos(mSelHeroPos);
-            // The award popup is only local display. A piece without ':' is skipped, and a key
-            // that appears twice throws from Dictionary.Add before the request is sent.
+            // The award popup is only local display. A piece without ':' is skipped, and the
+            // counts of a key that appears twice are added together.
             if (general != null && !string.IsNullOrEmpty(general.AJGiftInfo))
             {
                 var item = new Dictionary<string, int>();
@@ -693,7 +693,7 @@ namespace Civilization.GameLogic.UI
                             var rkv = kv[i].Split(':');
                             if (rkv.Length >= 2)
                             {
-                                item.Add(rkv[0], API.Tools.IntParse(rkv[1]));
+                                item[rkv[0]] = (item.ContainsKey(rkv[0]) ? item[rkv[0]] : 0) + API.Tools.IntParse(rkv[1]);
                             }
                         }
                     }
