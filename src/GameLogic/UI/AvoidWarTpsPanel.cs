@@ -96,9 +96,8 @@ namespace Civilization.GameLogic.UI
                 // The title is a text key looked up here, while the content is shown as given.
                 mTitle.text = API.Text.GetUIString(title);
                 mcontent.text = concent;
-                // Cell height is set to the content height divided by font size; 200 of text at
-                // 20pt gives 10.
-                mGridContent.cellSize = new Vector2(mGridContent.cellSize.x, mcontent.preferredHeight / mcontent.fontSize);
+                // Cell height is set to the preferred height of the content text.
+                mGridContent.cellSize = new Vector2(mGridContent.cellSize.x, mcontent.preferredHeight);
             }
             base.OnShow(varStore);
         }
