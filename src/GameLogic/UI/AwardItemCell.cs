@@ -43,8 +43,8 @@ namespace Civilization.GameLogic.UI
                     cRawImage.gameObject.SetActive(false);
                     heroImage.gameObject.SetActive(true);
                     heroImage.SetTexture(API.UITools.GetHeroPath(data.ItemName));
-                    // The count is hidden for heroes but never shown again for other types, so a
-                    // reused cell can keep it hidden.
+                    // The count is hidden for heroes and shown again for other types, so a
+                    // reused cell never keeps it hidden.
                     numText.gameObject.SetActive(false); 
                 }
                 else
@@ -52,6 +52,7 @@ namespace Civilization.GameLogic.UI
                     cRawImage.gameObject.SetActive(true);
                     heroImage.gameObject.SetActive(false);
                     API.UITools.SetRawImage(cRawImage, data.ItemResPath);
+                    numText.gameObject.SetActive(true);
                     numText.text = data.ItemCount.ToString();
                 }
                 nameText.text = API.Text.GetStringPlus(data.ItemName);
