@@ -73,6 +73,16 @@ namespace Civilization.GameLogic.UI
                 {
                     WorldTrendDataService worldTrendService = API.DataService.Get<WorldTrendDataService>();
                     WorldTrendHelper.EraIndex rankNeedTrend = GetEraIndexByGradeStage(rank.AGrade);
+                    if (mItemBtn != null)
+                    {
+                        mItemBtn.interactable = true;
+                    }
+
+                    if (mUnableMask != null)
+                    {
+                        mUnableMask.gameObject.SetActive(false);
+                    }
+
                     // The lock check takes priority over the score text. ERA_INDEX_NONE is
                     // returned when no stage row is found, and it is compared against the current
                     // age like any other era.
