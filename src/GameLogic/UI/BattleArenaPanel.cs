@@ -464,7 +464,7 @@ namespace Civilization.GameLogic.UI
                 else
                 {
                     // With no next stage, the next-tier icon falls back to the Grade6 key.
-                    var img1 = UI_BATTLEARENA_RANK + Grade.Grade6;
+                    var img1 = UI_BATTLEARENA_RANK + ((int)Grade.Grade6 - 1);
                     mImgNextStage.ChangeSprite(img1);
                 }
             }
