@@ -403,9 +403,9 @@ namespace Civilization.GameLogic.UI
 			//下一阶段
 			if (mTxtNextStage != null)
 			{
-				// Below the highest grade allowed in the current era, the next tier is gated by
+				// At or above the highest grade allowed in the current era, the next tier is gated by
 				// era, so the era name is shown instead of a score gap.
-				if (CurArenaGrade < GetMaxGradeStage())
+				if (CurArenaGrade >= GetMaxGradeStage())
 				{
 					string  trendName = API.DataService.Get<WorldTrendDataService>().GetTrendName(  GetStageByLowGrade( (Grade)((int)CurArenaGrade + 1)));
 					mTxtNextStage.text = API.Text.GetUIString("UI_BattleArenaEraLimit", trendName);

@@ -184,6 +184,22 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("ShopArenaPanel(Clone)") && !game.Tree("UICamera").Contains("CDialogPanel(Clone)"), 60), game.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// Below the highest grade the era opens, the arena's top frame tells the points still
+        /// needed for the next grade.
+        /// </summary>
+        [Fact]
+        public void BelowTheErasHighestGradeTheArenaTellsThePointsToTheNextGrade()
+        {
+            game.InGame();
+            OpenArena(game);
+            string next = Arena + "/TopFrame/txtNextStage";
+            Assert.True(game.FramesUntil(() => game.Tree(next).Contains("UI_BattleArena_03"), 60), game.Tree(next));
+            Assert.DoesNotContain("UI_BattleArenaEraLimit", game.Tree(next));
+            game.Click("UICamera/OperationActivityPanel(Clone)/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), game.Tree("UICamera"));
+        }
+
         private static int Points(ServerRole role)
         {
             IVar points;
