@@ -247,6 +247,7 @@ namespace Civilization.GameLogic.UI
             {
                 Helper.Timer.DestroyTimer(showTimer);
             }
+            mReportShowIndex = 0;
             VarStore varFight = VarStore.CreateVarStore();
             varFight.AddInt(flowID);
             Helper.Timer.CreateRepeatTimer(showTimer, 0.15f, ShowFightTimerH, varFight);
