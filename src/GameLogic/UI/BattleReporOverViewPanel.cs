@@ -1709,7 +1709,7 @@ namespace Civilization.GameLogic.UI
                         }
                     }
                 }
-                else if (mSelectUnitdata.mBrrColSubType == 1)// 攻击方没有受伤害
+                else if (mSelectUnitdata.mBrrColSubType == 1 && mBattleReport != null && mBattleReport.RightArmy != null && mBattleReport.RightArmy.heroList != null)// 攻击方没有受伤害
                 {
                     mRightCampList = new List<TeamResult>();
                     List<HeroFrame> rightArmy = mBattleReport.RightArmy.heroList;
@@ -1821,6 +1821,10 @@ namespace Civilization.GameLogic.UI
                             break;
                     }
                 }
+            }
+            if (mSelectUnitdata == null)
+            {
+                return;
             }
             // A no-fight report shows only the side given by the sub type.
             if (mSelectUnitdata.mBrrColResult == (int)FightResultType.NoFight)
