@@ -67,9 +67,9 @@ namespace Civilization.GameLogic.UI
                 nonEnemy.gameObject.SetActive(NoEnemy);
             }
 
-            // Indices 0 to 7 are read below, so a count of 7 still lets GetInt(7) run past the
-            // end. Indices 8 and 9 are read only for BT_YANWU.
-            if (varStore != null && varStore.GetCount() >= 7)
+            // Indices 0 to 7 are read below, so at least eight values are needed.
+            // Indices 8 and 9 are read only for BT_YANWU.
+            if (varStore != null && varStore.GetCount() >= 8)
             {
                 mAmount.gameObject.SetActive(false);
                 NameBg.gameObject.SetActive(false);
