@@ -236,10 +236,13 @@ namespace Civilization.GameLogic.UI
                     {
                         challengeType = (ChallengeType)int.Parse(info[1]);
                     }
-                    challengeLevel = API.Tools.IntParse(info[2], 0);
+                    if (info.Length > 2)
+                    {
+                        challengeLevel = API.Tools.IntParse(info[2], 0);
+                    }
                     break;
                 case BattleType.BT_UNLOCK:
-                    int solution = API.Tools.IntParse(info[1], 0);
+                    int solution = info.Length > 1 ? API.Tools.IntParse(info[1], 0) : 0;
                     break;
             }
         }
