@@ -68,6 +68,7 @@ namespace Civilization.GameLogic.UI
 					}
 					else
 					{
+						mExpRoot.gameObject.SetActive(true);
 						mExpNum.text = "+" + data.AddExp;
 					}
 				}
