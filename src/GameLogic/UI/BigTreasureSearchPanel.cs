@@ -64,9 +64,9 @@ namespace Civilization.GameLogic.UI
             bool bOK = true;
             string strRelics = "";
             string strGold = "";
-            // The comparisons are strict, so holding exactly the required amount counts as not
-            // enough. For example, a cost of 10 with 10 held is shown in red and disables OK.
-            if (consumeRelics < relicsNum)
+            // The comparisons are inclusive, so holding exactly the required amount counts as
+            // enough. For example, a cost of 10 with 10 held is shown in green and enables OK.
+            if (consumeRelics <= relicsNum)
             {
                 strRelics = API.Text.GetUIString("StaticsFontColorGreen", consumeRelics);
             }
@@ -75,7 +75,7 @@ namespace Civilization.GameLogic.UI
                 bOK = false;
                 strRelics = API.Text.GetUIString("StaticsFontColorRed2", consumeRelics);
             }
-            if (consumeGold < goldNum)
+            if (consumeGold <= goldNum)
             {
                 strGold = API.Text.GetUIString("StaticsFontColorGreen", API.Tools.CurrencyToString(consumeGold));
             }

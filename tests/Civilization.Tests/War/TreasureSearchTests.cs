@@ -96,6 +96,35 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
+        /// Orders that just meet a search's cost are enough: the search panel offers its OK, and
+        /// the search lays a treasure.
+        /// </summary>
+        [Fact]
+        public void ASearchWithExactlyTheOrdersItCostsIsOffered()
+        {
+            WarMenu.MainCity(game);
+            game.Server.World.SetAllianceOrders(Role, ServerWorld.TREASURE_SEARCH_ORDERS);
+            Assert.True(game.FramesUntil(() => Orders() == ServerWorld.TREASURE_SEARCH_ORDERS, 100));
+            int treasures = game.Server.World.Treasures.Count;
+
+            game.Click("UICamera/MainPanel(Clone)/RightMidPart/LayoutGroup/ActivityButton");
+            Assert.True(game.FramesUntil(() => TabCell() != null, 60), game.Tree(Hall));
+            game.Click(TabCell() + "/BtnActivity");
+            Assert.True(game.FramesUntil(() => game.Tree(Tab).Contains("Tips2 \"BigTreasure_Tips"), 60), game.Tree(Tab));
+            game.Click(Tab + "/BtnSearch");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BigTreasureSearchPanel(Clone)"), 60), game.Tree("UICamera"));
+            Assert.Contains("sure [button]", game.Tree(Search));
+            game.Click(Search + "/sure");
+
+            Assert.True(game.FramesUntil(() => game.Server.World.Treasures.Count == treasures + 1, 100));
+            Assert.True(game.FramesUntil(() => Orders() == 0, 100));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("BigTreasure_SearchResult01"), 100), game.Tree("UICamera"));
+            game.Click("UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
+            game.Click(Hall + "/btnClose");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), game.Tree("UICamera"));
+        }
+
+        /// <summary>
         /// A search without the orders it costs lays nothing and takes nothing.
         /// </summary>
         [Fact]
