@@ -153,6 +153,14 @@ namespace Civilization.GameLogic.UI
         //生成地块信息
         void SetTile()
         {
+            foreach (CText old in mTiles)
+            {
+                if (old != null)
+                {
+                    GameObject.Destroy(old.gameObject);
+                }
+            }
+            mTiles.Clear();
             // Index 0 with the current flag off builds a non-row item; only its Count, Content and
             // TileInfo are used, as one label per tile.
             BuildDetailsItemData item = new BuildDetailsItemData(false, 0, baseBuild?.GetTileVar(), baseBuild?.GetTileList());
@@ -180,7 +188,7 @@ namespace Civilization.GameLogic.UI
                 cText.gameObject.SetActive(true);
                 // Labels go under the template's parent, so positions are relative to that
                 // container.
-                cText.transform.SetParent(mTempTex.transform.parent);
+                cText.transform.SetParent(mTempTex.transform.parent, false);
                 RectTransform rect = cText.GetComponent<RectTransform>();
                 if (rect != null)
                 {
