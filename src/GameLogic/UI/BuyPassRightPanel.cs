@@ -59,6 +59,21 @@ namespace Civilization.GameLogic.UI
                 mRemark.text = API.Text.GetUIString("UIBuyPassRight05");
             }
 
+            if (Helper.Timer.IsHaveTimer(BUYPASSRIGHTTIME))
+            {
+                Helper.Timer.DestroyTimer(BUYPASSRIGHTTIME);
+            }
+
+            if (mYes != null)
+            {
+                mYes.gameObject.SetActive(true);
+            }
+
+            if (mNo != null)
+            {
+                mNo.gameObject.SetActive(true);
+            }
+
             if (mClose != null)
             {
                 mClose.gameObject.SetActive(false);
@@ -75,6 +90,21 @@ namespace Civilization.GameLogic.UI
             if (mRemark != null)
             {
                 mRemark.text = API.Text.GetUIString("UIBuyPassRight03", name);
+            }
+
+            if (Helper.Timer.IsHaveTimer(BUYPASSRIGHTTIME))
+            {
+                Helper.Timer.DestroyTimer(BUYPASSRIGHTTIME);
+            }
+
+            if (mYes != null)
+            {
+                mYes.gameObject.SetActive(true);
+            }
+
+            if (mNo != null)
+            {
+                mNo.gameObject.SetActive(true);
             }
 
             if (mClose != null)
