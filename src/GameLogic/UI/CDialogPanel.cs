@@ -598,7 +598,7 @@ namespace Civilization.GameLogic.UI
         private void OnAfterSubPanelHandler(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
             Civilization.Core.Event.PanelEvent pevent = bEvent as Civilization.Core.Event.PanelEvent;
-            if (pevent == null || pevent.panel == null)
+            if (pevent == null || pevent.panel == null || mDialogDataFromOuter == null || mDCDialogInfo == null)
             {
                 return;
             }
@@ -630,12 +630,12 @@ namespace Civilization.GameLogic.UI
             IPanel panel = oEvent.data.GetObject(1) as IPanel;
             if (!string.IsNullOrEmpty(panelName) && panel != null)
             {
-                panel.AddEventListener(98004, OnAfterSubPanelHandler);
                 string[] paths = panelName.Split(new char[] { '.' });
                 // The event gives a dotted class name. Only its last segment is compared with
                 // OpenPanel, e.g. "Civilization.GameLogic.UI.X" matches "X".
                 if (paths.Length > 0 && paths[paths.Length - 1] == mDCDialogInfo.OpenPanel)
                 {
+                    panel.AddEventListener(98004, OnAfterSubPanelHandler);
                     panel.RegisterButtonsClickFuns(mSubPanelBtnFunDic);
                 }
             }
@@ -936,6 +936,10 @@ namespace Civilization.GameLogic.UI
         public bool  UpdateUI(VarStore varStore)
         {
             int countour = 0;
+            if (varStore == null)
+            {
+                return false;
+            }
             CDialogDataFromOuter dataFromOuter = varStore.GetObject(countour++) as CDialogDataFromOuter;
             if (dataFromOuter == null)
             {
