@@ -330,7 +330,7 @@ namespace Civilization.GameLogic.UI
 
             GernalRewardItemData currentRewardData = null;
             // Dictionary order decides the pick: the first entry that is claimable, or the first
-            // unreached one with a level above mTertainID, wins, so entries are not sorted by
+            // unreached one with a level above mTenthLevel, wins, so entries are not sorted by
             // level here.
             foreach (KeyValuePair<int, GernalRewardItemData> item in rewardDic)              //找到一个可以领取的奖励
             {
@@ -340,7 +340,7 @@ namespace Civilization.GameLogic.UI
                     break;
                 }
                 else if ((item.Value.State == GernaerRewardStatus.GENERAL_REWARD_STATUS_CANNOT)
-                    && (item.Value.Level > mTertainID))        //找到"还没挑战"、且"等级大于"当前章节的
+                    && (item.Value.Level > mTenthLevel))        //找到"还没挑战"、且"等级大于"当前章节的
                 {
                     currentRewardData = item.Value;
                     break;

@@ -397,7 +397,7 @@ namespace Civilization.GameLogic.UI
                     rd = kv.Value;
                     break;
                 }
-                else if (kv.Value.State == GernaerRewardStatus.GENERAL_REWARD_STATUS_CANNOT && kv.Value.Level > mTertainID)
+                else if (kv.Value.State == GernaerRewardStatus.GENERAL_REWARD_STATUS_CANNOT && kv.Value.Level > mTenthLevel)
                 {
                     rd = kv.Value;
                     break;
