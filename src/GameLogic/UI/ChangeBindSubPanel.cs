@@ -201,11 +201,12 @@ namespace Civilization.GameLogic.UI{
             }
             if (mOneGetValidateBtn != null){
                 // The button is disabled before the request so it cannot be tapped twice while
-                // waiting; on a non-1 msgcode or a null reply it stays disabled, and only
-                // FreshOneValidateBtnState turns it back on.
+                // waiting; it is turned back on when the reply arrives, and a successful send
+                // disables it again through FreshOneValidateBtnState.
                 mOneGetValidateBtn.enabled = false;
             }
             Helper.Sdk.Aided.BindMobileChangeSendOldWithCallBack(mOnePhoneNum.text, delegate(JsonData info){
+                if (mOneGetValidateBtn != null) mOneGetValidateBtn.enabled = true;
                 if (info != null){
                     string msg = (string)info["message"];
                     int msgCode = (int)info["msgcode"];
@@ -263,11 +264,12 @@ namespace Civilization.GameLogic.UI{
                 return;
             }
             if(mTwoGetValidateBtn != null){
-                // Same rule as step 1: the button stays disabled after a failed send until a
-                // successful send starts the countdown.
+                // Same rule as step 1: the button is turned back on when the reply arrives, and a
+                // successful send disables it again by starting the countdown.
                 mTwoGetValidateBtn.enabled = false;
             }
             Helper.Sdk.Aided.BindMobileChangeSendNewWithCallBack(mTwoPhoneNum.text, delegate(JsonData info){
+                if (mTwoGetValidateBtn != null) mTwoGetValidateBtn.enabled = true;
                 if (info != null){
                     string msg = (string)info["message"];
                     int msgCode = (int)info["msgcode"];
