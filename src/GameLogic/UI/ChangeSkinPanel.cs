@@ -1137,9 +1137,9 @@ namespace Civilization.GameLogic.UI
                 int originalPrice = 0;
                 string[] prices = API.StringHelper.Split(mLastOuterStyleConfInfo.Price, ',', StringSplitOptions.RemoveEmptyEntries);
 
-                // The price at CurrentLevel is read only when a higher level price also exists.
+                // The price at CurrentLevel is read when the list has an entry for that level.
                 // Otherwise the price shown is 0.
-                if (prices != null && mLastOuterStyleConfInfo.CurrentLevel >= 1 && prices.Length > mLastOuterStyleConfInfo.CurrentLevel)
+                if (prices != null && mLastOuterStyleConfInfo.CurrentLevel >= 1 && prices.Length >= mLastOuterStyleConfInfo.CurrentLevel)
                 {
                     int price = API.StringHelper.IntParse(prices[mLastOuterStyleConfInfo.CurrentLevel - 1]);
                     originalPrice = price;
@@ -1183,7 +1183,7 @@ namespace Civilization.GameLogic.UI
                         string buffStr = string.Empty;
                         string[] buffsCount = mLastOuterStyleConfInfo.Buff.Split(',');
                         if (buffsCount != null
-                            && mLastOuterStyleConfInfo.CurrentLevel >= 1 && buffsCount.Length > mLastOuterStyleConfInfo.CurrentLevel)
+                            && mLastOuterStyleConfInfo.CurrentLevel >= 1 && buffsCount.Length >= mLastOuterStyleConfInfo.CurrentLevel)
                         {
                             buffStr = buffsCount[mLastOuterStyleConfInfo.CurrentLevel - 1];
                         }
