@@ -65,8 +65,12 @@ namespace Civilization.GameLogic.UI
             mTextGeneralName.text = API.Text.GetNameString(general.strID);
             mTextGeneralLv.text = API.Text.GetUIString("UIUnLockRegion007", general.nLevel);
 
-            // nColor is the star count; values above 5 index past the list and throw. Stars are
-            // only switched on, so a lower count after a higher one keeps the extra stars lit.
+            // nColor is the star count; values above 5 index past the list and throw. All stars
+            // are hidden first, then the first nColor are switched on.
+            for (int i = 0; i < mObjStartList.Count; i++)
+            {
+                mObjStartList[i].SetActive(false);
+            }
             for (int i = 0; i < general.nColor; i++)
             {
                 mObjStartList[i].SetActive(true);
