@@ -1738,7 +1738,7 @@ namespace Civilization.GameLogic.UI
                     {
                         //是要塞或者属于自己的时候，不需要再次确认
                         if (buildInfo.CityType == CityType.CONF_CITY_TYPE_FORT
-                            || !buildInfo.PlayerUID.Equals(API.Role.UniqueId))
+                            || buildInfo.PlayerUID.Equals(API.Role.UniqueId))
                         {
                             OnClickBtnChuZhengHandler();
                         }
@@ -1939,8 +1939,8 @@ namespace Civilization.GameLogic.UI
             }
 
             // Marches longer than an hour, which is 3600 seconds, need an extra confirmation that
-            // shows the duration. OnSureChuZheng then sends the normal payload without the
-            // training fields.
+            // shows the duration. OnSureChuZheng then sends the payload with the training
+            // fields.
             if (mArmyInfo.Timer > 3600)
             {
                 string dateString = API.Tools.ConvertSecondToDate(mArmyInfo.Timer);
@@ -2031,6 +2031,13 @@ namespace Civilization.GameLogic.UI
             visitor.AddObject(mArmyInfo);
             visitor.AddInt((int)mMarchType);
             visitor.AddInt(mAutoRecruit);
+
+            // A training march adds a 1 and the training count after the auto-recruit flag.
+            if (mMarchType == MarchType.PURPOSE_TYPE_TRAIN)
+            {
+                visitor.AddInt(1);
+                visitor.AddInt(GetTrainCount());
+            }
 
             if (mChooseLogic != null)
             {
