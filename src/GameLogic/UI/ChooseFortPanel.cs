@@ -204,11 +204,11 @@ namespace Civilization.GameLogic.UI
             // The warning text depends on whether the target is friendly (1) or hostile (2).
             if (allianceFlag >= 2)
             {
-                mWarningTxt.text = API.Text.GetUIString(API.Text.GetUIString("UI_NoneFort"));
+                mWarningTxt.text = API.Text.GetUIString("UI_NoneFort");
             }
             else
             {
-                mWarningTxt.text = API.Text.GetUIString(API.Text.GetUIString("UI_NoneFort2"));
+                mWarningTxt.text = API.Text.GetUIString("UI_NoneFort2");
             }
         }
 
