@@ -143,9 +143,14 @@ namespace Civilization.GameLogic.UI
                 rt.anchorMax = new Vector2(0, 1);
                 rt.anchorMin = new Vector2(0, 1);
                 rt.sizeDelta = new Vector2(642, 100);
-                // Offset by only the last part's height, not the sum of all earlier parts. With
-                // two earlier parts the gain part's position ignores the first one's height.
-                rt.anchoredPosition = new Vector2(321, -50 - list[list.Count - 1].GetHight());
+                // Offset by the sum of all earlier parts' heights, so the gain part sits below
+                // every part already shown.
+                float offset = 0;
+                for (int i = 0; i < list.Count; i++)
+                {
+                    offset += list[i].GetHight();
+                }
+                rt.anchoredPosition = new Vector2(321, -50 - offset);
 
                 CityGainPart.SetActive(true);
                 CityBuffPart part = new CityBuffPart(CityGainPart, CityBuffPart.PartType.GAINBUFF);
