@@ -88,9 +88,12 @@ namespace Civilization.GameLogic.UI
 
                 // Salvage gets a boat model and the other types an army model; each is made at
                 // most once per cell until ClearController resets it.
-                if (scollData.MarchType == ServerData.MarchType.PURPOSE_TYPE_SALVAGE && mBoatController == null)
+                if (scollData.MarchType == ServerData.MarchType.PURPOSE_TYPE_SALVAGE)
                 {
-                    mBoatController = API.UITools.SetBoatModelIcon(gameObject, Vector3.zero, angle, 1, action, "High");
+                    if (mBoatController == null)
+                    {
+                        mBoatController = API.UITools.SetBoatModelIcon(gameObject, Vector3.zero, angle, 1, action, "High");
+                    }
                 }
                 else if (mArmyController == null)
                 {
