@@ -868,7 +868,8 @@ namespace Civilization.GameLogic.UI
 
 									// The same visibility rule is re-applied after each draw,
 									// since cards, silver and buys may all have changed.
-									if (iBuyNum <= 0 || (leftTimes < 100 && capitalService.Silver < 5000))
+									if ((draw.CanBuy && (iBuyNum <= 0 || (leftTimes < 100 && capitalService.Silver < 5000))) ||
+										(!draw.CanBuy && leftTimes < 100))
 									{
 										if (null != mAutoGetBtn)
 										{
@@ -1073,6 +1074,12 @@ namespace Civilization.GameLogic.UI
 				if (null == prefab || null == varStore)
 				{
 					return;
+				}
+
+				if (null != mPropItem)
+				{
+					UnityEngine.Object.Destroy(mPropItem.gameObject);
+					mPropItem = null;
 				}
 
 				GameObject oCheckTargetsPanel = UnityEngine.Object.Instantiate(prefab);
