@@ -108,9 +108,9 @@ namespace Civilization.GameLogic.UI
                 // The title is a text key that is looked up, while the content is shown as given.
                 mTitle.text = API.Text.GetUIString(title);
                 mcontent.text = content;
-                // The cell height is the text's preferred height divided by its font size, e.g. a
-                // height of 96 at size 24 gives 4.
-                mGridContent.cellSize = new Vector2(mGridContent.cellSize.x, mcontent.preferredHeight / mcontent.fontSize);
+                // The cell height is the text's preferred height, so the whole content fits in the
+                // cell.
+                mGridContent.cellSize = new Vector2(mGridContent.cellSize.x, mcontent.preferredHeight);
             }
             base.OnShow(varStore);
         }
