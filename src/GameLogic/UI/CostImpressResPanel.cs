@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.UI
             // Only paid attempts apply a rate. Rates is indexed by paid attempts used, the same
             // way as ImportCostList. With a rate of 150 and preTotal[0] of 1000, the shown stock
             // is 1500. The cast to long truncates, so a force value of 7 at 150 shows as 10.
-            if(tempa >= mMaxFreeGetTime && tempa < mMaxGetTime)
+            if(tempa >= mMaxFreeGetTime && tempa < mMaxGetTime && tempa - mMaxFreeGetTime < Rates.Count)
             {
                 times = Rates[API.Role.ForceCollectSum - mMaxFreeGetTime];
             }
