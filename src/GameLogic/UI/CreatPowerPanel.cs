@@ -1751,8 +1751,8 @@ namespace Civilization.GameLogic.UI
 		/// <summary>
 		/// Applies the province-state reply from the server. Args 0..2 are skipped; index 3 holds
 		/// the count N, followed by N (provinceID, showState) pairs. Example: N=2 gives ids at 4
-		/// and 6 and states at 5 and 7. Only ids not already in mProvincePosDic are counted into
-		/// the region totals, so a repeated id updates its state without being counted twice.
+		/// and 6 and states at 5 and 7. Each id is counted once per reply into the region totals,
+		/// so a repeated id updates its state without being counted twice.
 		/// </summary>
 		public void GetProvinceState(VarStore args)
         {
@@ -1764,17 +1764,22 @@ namespace Civilization.GameLogic.UI
 
 			mRegionData.Clear ();
 			mOpenRegionData.Clear ();
+			HashSet<int> seenIds = new HashSet<int>();
 
 			for (int i = 0; i < num; ++i) {
 				tempProvinceID = args.GetInt (index++);
 				tempShowState = args.GetInt (index++);
 
-				if(!mProvincePosDic.ContainsKey(tempProvinceID))
+				if(seenIds.Add(tempProvinceID))
 				{
-					CreateRole_ProvinceInfo tempInfo = new CreateRole_ProvinceInfo();
-					tempInfo.ProvinceID = tempProvinceID;
+					CreateRole_ProvinceInfo tempInfo;
+					if (!mProvincePosDic.TryGetValue(tempProvinceID, out tempInfo))
+					{
+						tempInfo = new CreateRole_ProvinceInfo();
+						tempInfo.ProvinceID = tempProvinceID;
+						mProvincePosDic.Add(tempProvinceID, tempInfo);
+					}
 					tempInfo.mShowState = tempShowState;
-					mProvincePosDic.Add(tempProvinceID, tempInfo);
                     // The region is the thousands part of the province id, so 3012 falls in region
                     // 3. Toggle_k stands for region k+1 throughout this panel.
                     int rigionId = (tempProvinceID / 1000);
