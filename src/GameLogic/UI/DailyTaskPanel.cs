@@ -458,7 +458,7 @@ namespace Civilization.GameLogic.UI
 
                 // Player lines keep the last NPC portrait. The layout is redone in the load
                 // callback because the portrait size is only known after loading.
-                if (mNPCRawImage != null && !mCurrentAffairsItemData.Self)
+                if (mNPCRawImage != null && mCurrentAffairsItemData != null && !mCurrentAffairsItemData.Self)
                 {
                     API.UITools.SetRawImage(mNPCRawImage, 
                         ResourceDefine.CDialoguePanel_Model_Path, mCurrentAffairsItemData.Name, "default", true, OnLoadNPCImageReturn);
