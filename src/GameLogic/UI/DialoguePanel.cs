@@ -490,6 +490,7 @@ namespace Civilization.GameLogic.UI{
                 // Slot 1 can be missing or of another type, in which case the guide step is null
                 // and main panel visibility is left alone.
                 mDOldDialogueInfo = varStore.GetObject(0) as DOldDialogueInfo;
+                mnDialogIndex = 0;
                 mGuidestepInfo = varStore.GetObject(1) as GuidestepInfo;
                 GuideDataService gservice = API.DataService.Get<GuideDataService>();
                 if (gservice != null && mTextOver != null)
