@@ -60,6 +60,7 @@ namespace Civilization.GameLogic.UI
 
             effect = Activator.CreateInstance<T>();
             GameObject effectObj = GameObject.Instantiate(prefab, prefab.transform.parent);
+            effectObj.name = prefab.name;
             effect.Create(effectObj);
 
             effect.Init();
@@ -94,7 +95,7 @@ namespace Civilization.GameLogic.UI
             {
                 Vector3 screenPos = mMainCamera.WorldToScreenPoint(position3D);
                 Vector2 localPos;
-                if (mUiCamera != null &&
+                if (mUiCamera != null && mCanvas != null &&
                     RectTransformUtility.ScreenPointToLocalPointInRectangle(mCanvas.transform as RectTransform, screenPos, mCanvas.worldCamera, out localPos))
                 {
                     effect.Position2D = localPos;
