@@ -383,6 +383,12 @@ namespace Civilization.GameLogic.UI
 				mCompoundBtn.interactable = false;
 				return;
 			}
+			if(mConsumeObj != null)
+				mConsumeObj.SetActive(true);
+			if(mTopTipTxt != null)
+				mTopTipTxt.gameObject.SetActive(false);
+			if(mRightPropPanel != null)
+				mRightPropPanel.gameObject.SetActive(true);
 
 
 			List<ComEquipCellData> cellDatas = new List<ComEquipCellData>();
