@@ -310,6 +310,7 @@ namespace Civilization.GameLogic.UI
 
                 //升级相对应的条件
                 List<ResLoopScrollItemData> listRes = new List<ResLoopScrollItemData>();
+                mList = listRes;
                 if (ResDic != null && ResDic.Count > 0 && info.UpgradeCost.Count > 0)
                 {
                     II_ItemInfo costInfo = null;
@@ -413,6 +414,7 @@ namespace Civilization.GameLogic.UI
 
                 //升级相对应的条件
                 List<ResLoopScrollItemData> listRes = new List<ResLoopScrollItemData>();
+                mList = listRes;
                 if (ResDic != null && ResDic.Count > 0 && info.UpgradeCost.Count > 0)
                 {
                     II_ItemInfo costInfo = null;
@@ -563,6 +565,10 @@ namespace Civilization.GameLogic.UI
                 }
                 if (mCButtonText != null)
                     mCButtonText.text = API.Text.GetUIString("UIBuildFunc02");
+                mCButton.enabled = true;
+                Image cButtonImage = mCButton.GetComponent<Image>();
+                if (cButtonImage != null)
+                    cButtonImage.color = Color.white;
                 Civilization.Core.Helpers.Helper.Timer.DestroyTimer(mStrTimeId);
             }
             else
