@@ -73,8 +73,8 @@ namespace Civilization.GameLogic.UI
             base.OnShow(null);
 
             List<FightArmyItemData> dataList = varStore.GetObject(0) as List<FightArmyItemData>;
-            // A null or empty list leaves the cells from the previous show in place.
-            if (dataList != null && dataList.Count > 0)
+            // A null list leaves the cells from the previous show in place.
+            if (dataList != null)
             {
                 SetArmyInfo(dataList);
             }
