@@ -355,9 +355,9 @@ namespace Civilization.GameLogic.UI
             {
               #region 判断内容1
 
-              // Dialogue wins over skills: while any dialogue entry exists, even an expired one,
+              // Dialogue wins over skills: while any dialogue entry is still live,
               // skill and talent names are not shown.
-              if (dialogDic.Count == 0)
+              if (!HasLiveDialog())
               {
                 foreach (var dicItem in skillDic)
                 {
@@ -422,13 +422,10 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-              if (!active)
-              {
-                FightTeamHeadCellData data =
-                  new FightTeamHeadCellData(FightTeamHeadCellData.ShowType.ShowDead, mTeamData.heroId);
-                data.strContent = API.Text.GetUIString("FightTeamHead_GG");
-                cellDataList.Add(data);
-              }
+              FightTeamHeadCellData data =
+                new FightTeamHeadCellData(FightTeamHeadCellData.ShowType.ShowDead, mTeamData.heroId);
+              data.strContent = API.Text.GetUIString("FightTeamHead_GG");
+              cellDataList.Add(data);
               // Every Refresh at zero troops recreates the same keyed timer. Once DEAD_SHOW_TIME
               // passes, OnDestroyHandler bubbles TEAM_DEAD so the owner can remove this head.
               API.Timer.CreateNormalTimer(API.StringHelper.StringBuilder(DestroyTimerKey,mTeam.TeamId), DEAD_SHOW_TIME,
@@ -449,6 +446,18 @@ namespace Civilization.GameLogic.UI
             {
               mCamp.rectTransform.parent.GetComponent<RectTransform>().anchoredPosition = new Vector2(-82, -55);
             }
+        }
+
+        private bool HasLiveDialog()
+        {
+            foreach (var dicItem in dialogDic)
+            {
+                if (dicItem.Value - API.GameTime.Time > 0)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public void AddEventListener(int type, OnBubbleEventHandler function)
