@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.UI
             if (mGetValidate != null)
             {
                 // The button is disabled before the SDK call so it cannot be clicked twice. Only
-                // on code 1 does the countdown take over; on other results it stays disabled.
+                // on code 1 does the countdown take over; on other results it is enabled again.
                 mGetValidate.enabled = false;
             }
             /***首绑定工具GrabMobile***/
@@ -91,6 +91,7 @@ namespace Civilization.GameLogic.UI
                 // number, for example ErrorCode5.
                 API.CommonUI.ShowSystemText(API.Text.GetSysString(API.StringHelper.StringBuilder("ErrorCode", code)), SystemType.Text);
             }
+            if (code != 1 && mGetValidate != null) mGetValidate.enabled = true;
         }
         #endregion
         #region 验证按钮点击事件
