@@ -358,7 +358,7 @@ namespace Civilization.GameLogic.UI
                                 }
                             }
                             // Each call replaces the list contents with a copy of the award list.
-                            mRewardList.SetObjectsToFill(new ArrayList(mWelfareActivity.AwardContent));
+                            mRewardList.SetObjectsToFill(mWelfareActivity.AwardContent != null ? new ArrayList(mWelfareActivity.AwardContent) : new ArrayList());
                             if (mWelfareActivity.AwardContent != null &&mWelfareActivity.AwardContent.Count>0)
                             {
                                 // The first award's ItemID is treated as the hero id. It is used
