@@ -80,6 +80,7 @@ namespace Civilization.GameLogic.UI
                     // so if SetData is called again in the same frame, the newer data is used.
                     API.NextFrame.Add(1, delegate (VarStore args)
                     {
+                        if (mCampScroll == null || mFormationBGData == null || mFormationBGData.guardCellDataList == null) return;
                         mCampScroll.SetObjectsToFill(new System.Collections.ArrayList(mFormationBGData.guardCellDataList));
                         mCampScroll.RefreshCells();
                     });
