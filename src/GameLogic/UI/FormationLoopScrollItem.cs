@@ -173,6 +173,7 @@ namespace Civilization.GameLogic.UI
             if (!string.IsNullOrEmpty(mGeneral.strArmyID))
             {  // 出征中的武将状态
                 mHeroItem.SetTextGeneralState(API.Text.GetUIString("UIFormation3"));
+                mHeroItem.SetTime(0);
             }
             else if (mGeneral.lHurtTime > API.GameTime.GetServerTimestamp)
             {  // 负伤中的武将状态
