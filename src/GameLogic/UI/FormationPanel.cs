@@ -905,7 +905,7 @@ namespace Civilization.GameLogic.UI
 		/// <returns>The my general army index by general.</returns>
 		private int GetMyGeneralArmyIndexByGeneral(General general)
 		{
-			if(general.strUID .Equals(myGeneral.strUID))
+			if(myGeneral != null && general.strUID .Equals(myGeneral.strUID))
 			{
 				return 1;
 			}
