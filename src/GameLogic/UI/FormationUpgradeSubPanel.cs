@@ -178,14 +178,14 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                // On this path mUpgradeBtn is hidden, and the silver check only affects that
-                // hidden button, not mResetBtn.
+                // On this path mUpgradeBtn is hidden, and the silver check decides whether
+                // mResetBtn is interactable.
                 mSilverTxt.text = GetSilverString(formationUpSer.GetResetSilver(), ref cond);
                 materialTxt.text = string.Empty;
                 mLevelCondTxt.text = string.Empty;
                 mUpgradeBtn.gameObject.SetActive(false);
                 mResetBtn.gameObject.SetActive(true);   
-                mUpgradeBtn.interactable = cond;
+                mResetBtn.interactable = cond;
             }
         }
 
