@@ -1998,7 +1998,10 @@ namespace Civilization.GameLogic.UI
 				{
 					nI=i;
 					mArmyList[i]=info;
-					SetArmyState(info);
+					if(info.strUID.Equals(mStrArmyID))
+					{
+						SetArmyState(info);
+					}
 					break;
 				}
 			}

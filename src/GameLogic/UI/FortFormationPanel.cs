@@ -840,7 +840,7 @@ namespace Civilization.GameLogic.UI
         {
             // Main general returns 1, a subordinate returns its slot, and a general not in this
             // army returns -1.
-            if (general.strUID.Equals(myGeneral.strUID))
+            if (myGeneral != null && general.strUID.Equals(myGeneral.strUID))
             {
                 return 1;
             }
@@ -1796,7 +1796,10 @@ namespace Civilization.GameLogic.UI
                 {
                     infoIndex = i;
                     mArmyList[i] = info;
-                    SetArmyState(info);
+                    if (info.strUID.Equals(mStrArmyID))
+                    {
+                        SetArmyState(info);
+                    }
                     break;
                 }
             }
