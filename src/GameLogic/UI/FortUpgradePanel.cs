@@ -245,11 +245,10 @@ namespace Civilization.GameLogic.UI
                 }
                 if (mNeedTimer != null)
                 {
-                    // Formats the remaining seconds as a time of day on the zero date, so only
-                    // spans under 24 hours show correctly; 90061 seconds (1 day, 1 h, 1 min, 1 s)
-                    // reads "01:01:01", and the day is dropped.
-                    DateTime temp = new DateTime().AddSeconds(time);
-                    mNeedTimer.text = API.StringHelper.StringBuilder(temp.Hour.ToString("00"), ":", temp.Minute.ToString("00"), ":", temp.Second.ToString("00"));
+                    // Formats the remaining seconds as total hours, minutes and seconds, so spans
+                    // of a day or more show their full hour count.
+                    TimeSpan temp = TimeSpan.FromSeconds(time);
+                    mNeedTimer.text = API.StringHelper.StringBuilder(((long)temp.TotalHours).ToString("00"), ":", temp.Minutes.ToString("00"), ":", temp.Seconds.ToString("00"));
 
                     // The countdown starts only when the timer label exists, so without that label
                     // UpGrading stays true but nothing ever resets it to false.
@@ -367,6 +366,8 @@ namespace Civilization.GameLogic.UI
                     Temp.Add(mItemData);
                 }
 
+                mList = Temp;
+
                 if (mLoopScrollRect != null)
                 {
                     mLoopScrollRect.ClearCells(false);
@@ -394,13 +395,18 @@ namespace Civilization.GameLogic.UI
                 // The keys 0, 1 and 2 added in InitLevelUpInfo must match the
                 // BUILDING_LEVEL_UP_EFFECT values used here and in ShowNextFortInfo, or these
                 // indexers throw KeyNotFoundException.
+                if (!mLevelUpData.ContainsKey((int)BUILDING_LEVEL_UP_EFFECT.LevelTips))
+                {
+                    BuildLevelUpEffect tips = new BuildLevelUpEffect();
+                    tips.IsBuffDes = true;
+                    mLevelUpData.Add((int)BUILDING_LEVEL_UP_EFFECT.LevelTips, tips);
+                }
                 mLevelUpData[(int)BUILDING_LEVEL_UP_EFFECT.LevelTips].PropName = API.Text.GetUIString(info.LevelDesc);
             }
             else
             {
-                // With no level description the tips row is removed from the dictionary and is not
-                // added back until OnStart runs InitLevelUpInfo again, so later levels that do
-                // have a description find no row at that key and the indexer throws.
+                // With no level description the tips row is removed from the dictionary; it is
+                // added back when a later level has a description.
                 mLevelUpData.Remove((int)BUILDING_LEVEL_UP_EFFECT.LevelTips);
             }
 
@@ -483,8 +489,8 @@ namespace Civilization.GameLogic.UI
                 UpGrading = true;
                 if (mNeedTimer != null)
                 {
-                    DateTime temp = new DateTime().AddSeconds(iCount);
-                    mNeedTimer.text = API.StringHelper.StringBuilder(temp.Hour.ToString("00"), ":", temp.Minute.ToString("00"), ":", temp.Second.ToString("00"));
+                    TimeSpan temp = TimeSpan.FromSeconds(iCount);
+                    mNeedTimer.text = API.StringHelper.StringBuilder(((long)temp.TotalHours).ToString("00"), ":", temp.Minutes.ToString("00"), ":", temp.Seconds.ToString("00"));
                 }
             }
         }
