@@ -199,7 +199,7 @@ namespace Civilization.GameLogic.UI
             // world position. This way it outlives the cell being recycled.
             go.transform.SetParent(talentPointCell.transform);
             go.transform.localPosition = Vector3.zero;
-            mUpgradeEffect.transform.localScale = Vector3.one;
+            go.transform.localScale = Vector3.one;
             go.transform.SetParent(transform);
             go.SetActive(true);
             mUpgradeEffectList.Add(go);
