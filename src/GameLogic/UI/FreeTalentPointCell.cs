@@ -135,6 +135,7 @@ namespace Civilization.GameLogic.UI
                     // comparison.
                     if (mCellData.heroLv >= mCellData.needHeroLv)
                     {
+                        mRawIcon.gameObject.SetActive(true);
                         API.UITools.SetRawImage(mRawIcon, Define.ResourceDefine.HeroTalentTreeIconPath, "plus");
                     }
 
