@@ -236,16 +236,14 @@ namespace Civilization.GameLogic.UI
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
-            // Only non-left buttons forward OnEndDrag to the list, so a normal left-button or
-            // touch drag never ends the list's drag here.
-            if (anotherScrollRect != null && eventData.button != PointerEventData.InputButton.Left)
+            // Every drag end is forwarded to the list, so its own drag state ends here too.
+            if (anotherScrollRect != null)
             {
                 anotherScrollRect.OnEndDrag(eventData);
             }
             if(m_dragDir == 0)
             {
-                if (selfRectTrans.anchoredPosition.x < -45 &&
-                selfRectTrans.anchoredPosition.x != -92)
+                if (selfRectTrans.anchoredPosition.x < -45)
                 {
                     mNeedTween = true;
                     mIsStrength = true;
