@@ -282,7 +282,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            else if(mNameInput.text == "ATTACKQUICKLY")
+            else if(Debug.isDebugBuild && mNameInput.text == "ATTACKQUICKLY")
             {
                 API.Setting.QuickAttack = true;
                 return;

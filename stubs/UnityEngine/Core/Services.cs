@@ -197,6 +197,8 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void Break() { }
+        /// <summary>The Player stands in for a release build.</summary>
+        public static bool isDebugBuild => false;
     }
 
     public static class StackTraceUtility
