@@ -224,14 +224,14 @@ namespace Civilization.GameLogic.UI
                     }
                     if (mGeneralExpScroll != null)
                     {
-                        // Only the hidden state is set here; when there is experience, the area
-                        // stays as the prefab left it.
+                        // The area is hidden without experience and shown when there is some.
                         if (mRewardInfo.generalExpList == null || mRewardInfo.generalExpList.Count<1)
                         {
                             mGeneralExpScroll.transform.parent.gameObject.SetActive(false);
                         }
                         else
                         {
+                            mGeneralExpScroll.transform.parent.gameObject.SetActive(true);
                             mGeneralExpScroll.ClearCells();
                             mGeneralExpScroll.SetObjectsToFill(new ArrayList(mRewardInfo.generalExpList));
                             mGeneralExpScroll.RefreshCells();
