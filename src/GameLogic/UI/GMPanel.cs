@@ -641,7 +641,7 @@ namespace Civilization.GameLogic.UI
         private bool OnCustomPathCommand(string value)
         {
             string[] gParam = value.Split(' ');
-            if (gParam.Length >= 4)
+            if (gParam.Length >= 6)
             {
                 Vector2 center = API.StringHelper.ParseVector2(gParam[1]);
                 IntVector2 centerPos = new IntVector2(center.x, center.y);
@@ -687,7 +687,7 @@ namespace Civilization.GameLogic.UI
         {
 
             string[] gParam = value.Split(' ');
-            if (gParam.Length >= 4)
+            if (gParam.Length >= 6)
             {
                 int count = API.StringHelper.IntParse(gParam[1]);
                 Vector2 center = API.StringHelper.ParseVector2(gParam[2]);
@@ -713,7 +713,7 @@ namespace Civilization.GameLogic.UI
                 List<Vector2> posList = GetAreas(centerPos, count, area.index);
                 Vector2 selfPos = new Vector2(centerPos.x, centerPos.y);
 
-                for (int i = 0; i < count; i++)
+                for (int i = 0; i < count && i < posList.Count; i++)
                 {
 
                     ArmyTest armyTest = new ArmyTest(posList[i], selfPos, spactime, (int)speedRange.x, (int)speedRange.y, interval, lineColor, marchStyleArr, boatStyleArr);
