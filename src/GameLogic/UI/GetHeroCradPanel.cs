@@ -217,6 +217,10 @@ namespace Civilization.GameLogic.UI
                     break;
                 case HeroCardSouce.EquipCompound:
                     // Equipment compounds skip the artwork and show the old card directly.
+                    if (mOldObj != null)
+                    {
+                        mOldObj.SetActive(true);
+                    }
                     mOldEffectWatcher.gameObject.SetActive(true);
                     mGeneral = varStore.GetObject(1) as General;
                     mHeroCardPhoto.InitData(mGeneral, HeroCardPhoto.Type.EQUIP, false);
