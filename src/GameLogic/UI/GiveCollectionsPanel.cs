@@ -91,6 +91,11 @@ private Civilization.GameLogic.Xml.Serializer.DMedalGiftCostInfo mGiftCostInfo;
             base.OnShow();
             if(varStore==null)return;
             sendItemID = varStore.GetString(0);
+            mSelfriendData = null;
+            if (mGive_Frien_FriendsScrollRect != null)
+            {
+                mGive_Frien_FriendsScrollRect.SelectedIndex = -1;
+            }
             DMedalGiftCostSer giftCostSer = API.Serial.GetXmlSerializer<DMedalGiftCostSer>(string.Empty);
             GeneralInfoService tpsData = API.DataService.Get<GeneralInfoService>();
             if(tpsData==null || giftCostSer==null) return;
