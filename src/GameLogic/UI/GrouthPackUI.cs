@@ -327,6 +327,7 @@ namespace Civilization.GameLogic.UI
                 if (mWelfareParams != null && mWelfareParams.GrouthReward != null)
                 {
                     int def = 0;
+                    bool defFound = false;
                     // Only as many packs as there are tab labels (two) are processed; any extra
                     // rewards get no tab.
                     int count = mWelfareParams.GrouthReward.Count < mToogleTxt.Length ? mWelfareParams.GrouthReward.Count : mToogleTxt.Length;
@@ -355,10 +356,10 @@ namespace Civilization.GameLogic.UI
                         }
                         // The first claimable pack becomes the default tab. If none is claimable,
                         // def stays 0 and the first tab opens.
-                        if (mWelfareParams.GrouthReward[i].statusOK == true)
+                        if (!defFound && mWelfareParams.GrouthReward[i].statusOK == true)
                         {
                             def = i;
-                            break;
+                            defFound = true;
                         }
                     }
                     // def only comes from the loop index, so this clamp applies when count is 0;
