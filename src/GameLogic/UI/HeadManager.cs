@@ -161,9 +161,9 @@ namespace Civilization.GameLogic.UI
         public void Add(BaseHead head)
         {
 
-            // Only labels already in the live list are checked, so adding the same id twice before
-            // the next Update queues it twice.
-            if (!Contains(head.uniqueId))
+            // Both the live list and the add queue are checked, so an id is queued at most once
+            // before the next Update.
+            if (!Contains(head.uniqueId) && !mAddList.Exists(h => h.uniqueId == head.uniqueId))
             {
                 mAddList.Add(head); 
             }
