@@ -90,7 +90,7 @@ namespace Civilization.GameLogic.UI
                 mSodierType.ChangeSprite(spriteStr);
             }
             // Star images are only added, never removed. When a recycled cell shows a hero with
-            // fewer stars, the extra children from the earlier hero stay in place.
+            // fewer stars, the extra children from the earlier hero are hidden.
             if (mLayout != null && mStar != null)
             {
                 int num = mItem.nColor;
@@ -101,6 +101,10 @@ namespace Civilization.GameLogic.UI
                     {
                         CreatStarItem(mStar.gameObject, mLayout.transform);
                     }
+                }
+                for (int i = 0; i < mLayout.transform.childCount; i++)
+                {
+                    mLayout.transform.GetChild(i).gameObject.SetActive(i < num);
                 }
             }
         }
