@@ -159,6 +159,8 @@ namespace Civilization.GameLogic.UI
                     mAfterHeroItem.SetData(ntestGeneral);
                 }
 
+                mMaterialId = null;
+                mMatCount = 0;
                 if (HeroManager.Instance != null)
                 {
                     Civilization.Lanuch.Serializer.HeroInfo expendHero = HeroManager.Instance.GetHeroUpMatByHeroId(mGeneral.strID);
@@ -183,8 +185,8 @@ namespace Civilization.GameLogic.UI
                         mMaterialId = expendHero.ID;
                         mExpendName.text = API.StringHelper.StringBuilder(API.Text.GetNameString("HeroSuit_" + expendHero.CharacterSuitID), heroEvoName);
                         // mMatCount is cached for the confirm handler, which refuses to dispatch
-                        // when it is 0. If no material hero is found, it keeps the value from an
-                        // earlier update.
+                        // when it is 0. If no material hero is found, it stays at the 0 set
+                        // above.
                         mMatCount = API.DataService.Get<MaterialInfoService>().GetMaterialCardCount(expendHero.ID);
 
                         if (mMatCount > 0)
