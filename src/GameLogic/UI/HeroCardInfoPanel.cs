@@ -502,6 +502,7 @@ namespace Civilization.GameLogic.UI
                 }
             }
 
+            nCurGeneralIndex = -2;
             if (varStore.GetCount() > 1)
             {
                 mFromType = (HeroCardPhoto.Type)varStore.GetInt(1);
@@ -1811,9 +1812,15 @@ namespace Civilization.GameLogic.UI
             {
                 SetSoldierState(mGeneral.nSoldierLvType);
                 // The remembered slot index is reused after a rebuild. If the new soldier list is
-                // shorter than that index, mSoldiers[index] throws, so the list must keep at least
-                // that many entries.
-                SetCurSoldierInfo(mSetCurSoldierInfoiIndex, mSoldiers[mSetCurSoldierInfoiIndex].type);
+                // shorter than that index, the first slot is used instead.
+                if (mSetCurSoldierInfoiIndex >= mSoldiers.Length)
+                {
+                    mSetCurSoldierInfoiIndex = 0;
+                }
+                if (mSoldiers.Length > mSetCurSoldierInfoiIndex)
+                {
+                    SetCurSoldierInfo(mSetCurSoldierInfoiIndex, mSoldiers[mSetCurSoldierInfoiIndex].type);
+                }
 
             }
         }
@@ -2085,10 +2092,9 @@ namespace Civilization.GameLogic.UI
             bool find = false;
             for (int i = 0; i < listTemp.Count; i++)
             {
-                // An entry counts as a duplicate only when both point ID and value match. A new
-                // value for the same point is appended as a second entry.
-                if (listTemp[i].nPointID == pointData.nPointID &&
-                    listTemp[i].nPointValue == pointData.nPointValue)
+                // An entry with the same point ID is replaced by the new data, so each point is
+                // stored once.
+                if (listTemp[i].nPointID == pointData.nPointID)
                 {
                     listTemp[i] = pointData;
                     find = true;
@@ -2166,11 +2172,12 @@ namespace Civilization.GameLogic.UI
                 }
             }
 
-            // Existing prop values are overwritten or added, but keys absent from the new total
-            // are kept. Props from earlier talents therefore remain until the panel is rebuilt.
+            // The props are rebuilt from the new total, so keys from earlier talents or heroes
+            // are not kept.
             if (mTalentProps != null)
             {
                 Dictionary<string, float> tempProps = CollectProps(effectAndMultiDic);
+                mTalentProps = new Dictionary<string, float>();
                 foreach (var temp in tempProps)
                 {
                     if (mTalentProps.ContainsKey(temp.Key))
