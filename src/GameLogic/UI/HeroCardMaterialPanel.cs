@@ -89,6 +89,13 @@ namespace Civilization.GameLogic.UI
             GameObject go = oAsset as GameObject;
             if (go != null)
             {
+                if (mHeroCardPhoto != null)
+                {
+                    GameObject oldGo = mHeroCardPhoto.gameObject;
+                    mHeroCardPhoto.Destory();
+                    Object.Destroy(oldGo);
+                    mHeroCardPhoto = null;
+                }
                 GameObject myGo = Helper.Asset.Instantiate(go) as GameObject;
                 // The copy is parented under "card" and its local transform is reset, so it sits
                 // at the rotate helper's origin whatever the prefab stored.
