@@ -234,13 +234,18 @@ namespace Civilization.GameLogic.UI
                 types.Add(HeroManager.Card_Type.ITEMTYPE_EQUIPMENT);
                 List<MaterialCard> matlist = API.DataService.Get<MaterialInfoService>()
                     .GetMaterialCardsByCardType(types);
-                // An empty inventory shows the none tip and hides the detail, but nothing here
-                // shows them again once items appear.
+                // An empty inventory shows the none tip and hides the detail; once items appear
+                // the tip is hidden and the detail shown again.
                 if (matlist == null || matlist.Count < 1)
                 {
                     mNoneTip.gameObject.SetActive(true);
                     mRightDetailObj.gameObject.SetActive(false);
 
+                }
+                else
+                {
+                    mNoneTip.gameObject.SetActive(false);
+                    mRightDetailObj.gameObject.SetActive(true);
                 }
 
                 if (matlist != null && heroCountDic != null)
