@@ -307,6 +307,7 @@ namespace Civilization.GameLogic.UI
                     DispatchEvent(new UIEvent(99001, null));
                     return;
                 }
+                this.mSoldiers = null;
                 if (!UpdateUI())
                 {
                     DispatchEvent(new UIEvent(99001, null));
@@ -321,7 +322,7 @@ namespace Civilization.GameLogic.UI
             if (generalInfoSvr != null && this.mEvoInfo != null)
             {
                 this.mBeforeGeneral = generalInfoSvr.GetGeneralByID(this.mEvoInfo.HeroID);
-                // Soldier data is requested only once per panel; SetSoldierInfo stores the reply
+                // Soldier data is requested only once per show; SetSoldierInfo stores the reply
                 // and calls UpdateUI again, so this check keeps that second pass from sending
                 // another request.
                 if (this.mSoldiers == null)
