@@ -1241,6 +1241,7 @@ namespace Civilization.GameLogic.UI
             else
             {
                 LogHelper.LogWarning("HeroCardInfoPanel::InitHeroCardInfo general is null.");
+                return;
             }
             RefreshSoldierTypeScroll();
             FreshTalentTreeType(general);
