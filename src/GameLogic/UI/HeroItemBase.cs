@@ -102,7 +102,8 @@ namespace Civilization.GameLogic.UI
         protected CText mTextTime;
         protected CText mAmount;
         /// <summary>
-        /// The countdown timer is keyed by the army ID set in OnShow. Every timer call on this card
+        /// The countdown timer is keyed by the army ID set in OnShow together with this card's
+        /// identity. Every timer call on this card
         /// goes through this key, so a new countdown always replaces the previous one.
         /// </summary>
         string strTimeKeyListRecruit;  //征兵时间计时器key
@@ -182,7 +183,11 @@ namespace Civilization.GameLogic.UI
                 LogHelper.LogError("General is NULL!");
                 return;
 			}
-            strTimeKeyListRecruit = mGeneral.strArmyID;
+            if (!string.IsNullOrEmpty(strTimeKeyListRecruit) && Helper.Timer.IsHaveTimer(strTimeKeyListRecruit))
+            {
+                Helper.Timer.DestroyTimer(strTimeKeyListRecruit);
+            }
+            strTimeKeyListRecruit = mGeneral.strArmyID + "_" + System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
             bool isNeedRank = true;
             // A handbook entry shows its portrait only once the player has gained that hero, and
             // only while GeneralInfoService is running. Otherwise isNeedRank stays true and the
