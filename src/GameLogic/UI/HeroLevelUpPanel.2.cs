@@ -443,9 +443,10 @@ namespace Civilization.GameLogic.UI
 			}
 			CardexpInfo cardexpInfo = mCardExpSerializer.GetCardexpInfo(CardExpId);
 			// GetHeroLeveUP gives the experience still needed to go from the current level to the
-			// cap. If it is not positive, or the cards needed come out negative, the previous
-			// slider max is left as it was.
+			// cap. If it is not positive, or the cards needed come out negative, the slider max
+			// stays at zero.
 			long leveUP = mHeroLevelSerializer.GetHeroLeveUP(nCurMaxLevel, mGeneral.nLevel);
+			mAmountSlider.maxValue = (nCurCardAmoutMax = 0);
 			if (leveUP > 0)
 			{
 				// Rounded up so that the last card fills the cap. For example, 1000 needed, 200

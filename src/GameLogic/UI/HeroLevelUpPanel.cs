@@ -400,15 +400,16 @@ namespace Civilization.GameLogic.UI
             {
                 CardexpInfo cardInfo = mCardExpSerializer.GetCardexpInfo(CardExpId);
                 long exp = mHeroLevelSerializer.GetHeroLeveUP(nCurMaxLevel, mGeneral.nLevel);
-                // When exp is 0 or less, the maximum is left as it was.
+                // When exp is 0 or less, the maximum stays at zero.
+                mAmountSlider.maxValue = nCurCardAmoutMax = 0;
                 if (exp > 0)
                 {
                     // The number of cards needed to reach the target experience is rounded up. For
                     // example, a target of 1000, a current lExp of 250 and 200 exp per card gives
                     // ceil(750 / 200) = 4.
                     int limit = Mathf.CeilToInt((float)(exp - mGeneral.lExp) / cardInfo.Exp);
-                    // A negative limit means the hero is already past the target. The slider then
-                    // keeps whatever maximum it had before.
+                    // A negative limit means the hero is already past the target. The slider
+                    // maximum then stays at zero.
                     if (limit < 0)
                     {
                         return;

@@ -584,14 +584,15 @@ namespace Civilization.GameLogic.UI
             }
 
             CardexpInfo curExpInfo = mCardExpSerializer.GetCardexpInfo(CardExpId);
-            // breakUpCost is read as total experience to the cap; when it is 0 or below, the old
-            // maximum stays.
+            // breakUpCost is read as total experience to the cap; when it is 0 or below, the
+            // maximum stays at zero.
             long breakUpCost = mHeroLevelSerializer.GetHeroLeveUP(nCurMaxLevel, mGeneral.nLevel);
+            mAmountSlider.maxValue = nCurCardAmoutMax = 0;
 
             if (breakUpCost > 0)
             {
                 // Cards are rounded up so the cap can be reached. Example: (5000 - 1200) / 1000 =
-                // 3.8, giving 4 cards. A negative result leaves the maximum unchanged.
+                // 3.8, giving 4 cards. A negative result leaves the maximum at zero.
                 int nNeedCard = Mathf.CeilToInt((float)(breakUpCost - mGeneral.lExp) / curExpInfo.Exp);
                 if (nNeedCard < 0)
                     return;
