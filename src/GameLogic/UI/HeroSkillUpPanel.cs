@@ -147,8 +147,8 @@ namespace Civilization.GameLogic.UI
 
                 PlayHeroSkillLevelUp();
 
-                // Repeats the max level check from OnInit; OnInit never re-enables the consume
-                // block, so once hidden it stays hidden while the panel lives.
+                // Repeats the max level check from OnInit; OnInit shows the consume block
+                // again whenever the skill is below the max level.
                 if (mLevel == mMaxLevel)
                 {
                     mConsume.SetActive(false);
@@ -207,6 +207,11 @@ namespace Civilization.GameLogic.UI
             {
                 mConsume.SetActive(false);
                 mMaxLevelTips.text = API.Text.GetUIString("HeroSkillUpPanel_MaxLevel");
+            }
+            else
+            {
+                mConsume.SetActive(true);
+                mMaxLevelTips.text = string.Empty;
             }
 
             var skillInfoSerializer = API.Serial.GetSerializer<SkillInfoSerializer>();
