@@ -135,9 +135,8 @@ namespace Civilization.GameLogic.UI
                     mAttack.text = API.Text.GetUIString("HeroSoldierUnLockPanel_Attack", soldierInfo.SubAttack);
                     mDefend.text = API.Text.GetUIString("HeroSoldierUnLockPanel_Defend", soldierInfo.SubDef);
                     mSpeed.text = API.Text.GetUIString("HeroSoldierUnLockPanel_Speed", soldierInfo.SubSpeed);
-                    // The soldier type is looked up by the row's ID here, while the name and icon
-                    // use SubType.
-                    GameDefine.SoldierType soldierType = (GameDefine.SoldierType)DSerMgr.Ins.SubSoldierTypeInfoSer.GetSoldierType(soldierInfo.ID);
+                    // The soldier type is looked up by SubType, as the name and icon are.
+                    GameDefine.SoldierType soldierType = (GameDefine.SoldierType)DSerMgr.Ins.SubSoldierTypeInfoSer.GetSoldierType(soldierInfo.SubType);
                     // Only infantry, rider and archer set attack speed and distance; any other
                     // type keeps the previous texts.
                     if (soldierType == GameDefine.SoldierType.SOLDIER_TYPE_FOOTMAN || soldierType == GameDefine.SoldierType.SOLDIER_TYPE_RIDER)
@@ -161,11 +160,14 @@ namespace Civilization.GameLogic.UI
                     HeroSerializer heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
                     if (heroSerializer != null)
                     {
-                        // With no unlock material the consume block is hidden and the counts keep
-                        // their earlier values, so the unlock check uses whatever was stored last.
+                        // With no unlock material the consume block is hidden and the counts are
+                        // cleared, so the unlock check needs no material.
                         if (string.IsNullOrEmpty(soldierInfo.UnlockConsume))
                         {
                             mConsume.gameObject.SetActive(false);
+                            MaxMatCount = 0;
+                            HaveMatCount = 0;
+                            MatHeroCardId = soldierInfo.UnlockConsume;
 
                         }
                         else
