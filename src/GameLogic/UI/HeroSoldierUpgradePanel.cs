@@ -247,8 +247,8 @@ namespace Civilization.GameLogic.UI
             var showUpgrade = true;
 
             SoldierLvTypeInfo soldierInfo = null;
-            // With no next-level row, the stats, costs and mSoldierInfo are left as they were, and
-            // only the level hint below is updated.
+            // With no next-level row, the stats and costs are left as they were, mSoldierInfo is
+            // set to the current type, the button is disabled, and only the level hint is updated.
             if (soliderSubTypeLvSerializer.GetNextLvSoldier(mSoldierLvType, ref soldierInfo))
             {
                 SetSoldierInfo(info, soldierInfo);
@@ -319,6 +319,8 @@ namespace Civilization.GameLogic.UI
             else
             {
                 LogHelper.LogError("HeroSoldierUpgradePanel::OnShow not found next level soldier info!");
+                mSoldierInfo = info;
+                showUpgrade = false;
             }
 
             // 士兵升级限制提示
