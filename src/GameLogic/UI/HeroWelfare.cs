@@ -81,8 +81,8 @@ namespace Civilization.GameLogic.UI
 
             Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_WELFARE, openFormStore);
 
-            // Registered on every Open but removed only in OnDestroy, so each reopen adds the
-            // callback again.
+            // Registered on every Open and removed only in OnDestroy; RegistCallback skips a
+            // callback that is already registered, so a reopen keeps a single one.
             mHeroWelfareRecord.RegistCallback(OnHeroWelfareRecordChange);
             mHeroWelfareRecord.QueryData();
 
@@ -173,8 +173,9 @@ namespace Civilization.GameLogic.UI
             mBtn = GetChild<CButton>("BtnGo");
             if (mBtn != null)
             {
-                // Added on every Open but cleared only in OnDestroy, so each reopen adds another
-                // click listener.
+                // Removed before adding on every Open, so reopening keeps a single click
+                // listener; OnDestroy clears it.
+                mBtn.onClick.RemoveListener(BtnOnClick);
                 mBtn.onClick.AddListener(BtnOnClick);
             }
         }
@@ -365,6 +366,11 @@ namespace Civilization.GameLogic.UI
                               // The insert runs only when no entry is found, so the value inserted
                               // is always null; the list can then hold null rows.
                               mHeroWelfareInfoList.Insert(row, heroWelf);
+                          }
+                          else if (heroWelf != null)
+                          {
+                              heroWelf.Process = item.Progress;
+                              heroWelf.mHeroWelfareState = item.mHeroWelfareState;
                           }
 
                          if (mLoopVerticalScrollRect != null)
