@@ -629,6 +629,9 @@ namespace Civilization.GameLogic.UI {
             // cooldown; 2 for a free use still cooling down, with a countdown; 3 for a paid import
             // with its price.
             int allleftTimes = mMaxGetTime - fhadTimes;
+            if (Helper.Timer.IsHaveTimer(mTimeKeyName)) {
+                Helper.Timer.DestroyTimer(mTimeKeyName);
+            }
             if (allleftTimes <= 0) {
                 ShowRightBtn(4);
             } else {

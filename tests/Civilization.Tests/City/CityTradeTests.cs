@@ -67,6 +67,40 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain("ImpressResPanel", game.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// A new role's two free forced collections, the second taken at once for silver within the
+        /// first one's wait: the next one is an import, and stays one when that wait has run out.
+        /// </summary>
+        [Fact]
+        public void AfterTheLastFreeCollectionTheWaitsEndOffersNoFreeOne()
+        {
+            game.EnterGame("collector", "collector-pw", "Collector");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)/RightBottomPart").Contains("CityButton") && !game.Tree("UICamera").Contains("LoadingPanel(Clone)"), 600));
+            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_12_"), 300), game.Tree(""));
+            ServerRole role = game.Server.World.FindAccount("collector").Roles[0];
+            string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 16) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Impress + "FF").Contains("SureButton"), 30), game.Tree("UICamera"));
+
+            game.Run("click " + Impress + "FF/SureButton");
+            Assert.True(game.FramesUntil(() => role.Props["ForceCollectCount"].GetInt() == 1 && game.Tree(Impress + "FF").Contains("NowButton"), 60));
+            game.Run("click " + Impress + "FF/NowButton");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
+            game.Run("click " + Yes);
+            Assert.True(game.FramesUntil(() => role.Props["ForceCollectCount"].GetInt() == ServerWorld.FORCE_FREE && game.Tree(Impress + "FF").Contains("ImportButton"), 60));
+
+            // The first one's wait runs out, its countdown ticking once a second.
+            for (int i = 0; i < ServerWorld.FORCE_WAIT_SECONDS + 5; i++)
+                game.Host.Frame(1.5f);
+            game.Frames(2);
+            string buttons = game.Tree(Impress + "FF");
+            Assert.Contains("ImportButton", buttons);
+            Assert.DoesNotContain("SureButton", buttons);
+            game.Run("click " + Impress + "Frame/btnClose");
+            game.Frames(2);
+        }
+
         [Fact]
         public void TaxationAtOnceForSilverWhileTheFreeOneWaits()
         {
