@@ -209,7 +209,12 @@ namespace Civilization.GameLogic.UI
             {
                 // The source item id is the first entry of the show arguments. Without arguments
                 // the previous id is used.
-                mSourceItemID = varStore.GetString(0);
+                string newSourceItemID = varStore.GetString(0);
+                if (newSourceItemID != mSourceItemID)
+                {
+                    mTargetMatCard = null;
+                }
+                mSourceItemID = newSourceItemID;
             }
             UpdateUI();
         }
@@ -363,6 +368,10 @@ namespace Civilization.GameLogic.UI
                         UpdateTargetItem(finalitems[0]);
                         mSmallItemScroll.SelectedIndex = 0;
                     }
+                    else if (mTargetMatCard != null)
+                    {
+                        UpdateTargetItem();
+                    }
                     mSmallItemScroll.RefreshCells();
 
                     mSmallItemScroll.gameObject.SetActive(true);
@@ -378,6 +387,10 @@ namespace Civilization.GameLogic.UI
                     {
                         UpdateTargetItem(finalitems[0]);
                         mItemScroll.SelectedIndex = 0;
+                    }
+                    else if (mTargetMatCard != null)
+                    {
+                        UpdateTargetItem();
                     }
                     mItemScroll.RefreshCells();
 
@@ -897,6 +910,7 @@ namespace Civilization.GameLogic.UI
         {
             private PropItemBase mPropItemBase;
             private MaterialCard mData;
+            private bool mPropItemLoading;
 
             public override void Init()
             {
@@ -916,8 +930,9 @@ namespace Civilization.GameLogic.UI
                 // calls load nothing more but also update nothing.
                 if (mPropItemBase == null)
                 {
-                    if (mData != null)
+                    if (mData != null && !mPropItemLoading)
                     {
+                        mPropItemLoading = true;
                         GameObject itemPos = GetChild("ItemPos");
                         API.CommonUI.DynamicLoadPropItem(itemPos, mData, OnClickItem, OnLoadedPropItem);
 
@@ -948,6 +963,7 @@ namespace Civilization.GameLogic.UI
 
             void OnLoadedPropItem(GameObject go)
             {
+                mPropItemLoading = false;
                 if (go == null)
                 {
                     return;
