@@ -261,9 +261,8 @@ namespace Civilization.GameLogic.UI
 				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp013"), Civilization.Lanuch.SystemText.SystemType.Text);
 				return;
 			}
-			// The cost is re-parsed from the label, which holds "cost/owned"; the comparison
-			// against owned crops depends on how IntParse handles that text.
-			long num = API.StringHelper.IntParse(mTxtCapitalAmount.text);
+			// The cost is cards times the per-card capital, the same value shown as "cost/owned".
+			long num = (long)CardAmount * mCardExpInfo.CapitalNum;
 			long num2 = 0L;
 			if (API.DataService.StateRunning<ResourceInfoService>())
 			{

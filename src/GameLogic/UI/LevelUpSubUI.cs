@@ -389,9 +389,8 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            // The cost is parsed back from the displayed text, and the text is "cost/owned".
-            // Whether the currency formatting and "/" survive IntParse depends on that helper.
-            long needUseMax = API.StringHelper.IntParse(this.mTxtCapitalAmount.text);
+            // The cost is cards times the per-card capital, the same value shown as "cost/owned".
+            long needUseMax = (long)CardAmount * mCardExpInfo.CapitalNum;
             long cropShow = 0;
 
             if (API.DataService.StateRunning<ResourceInfoService>())
