@@ -473,11 +473,18 @@ namespace Civilization.GameLogic.UI
                                 if (list.ContainsKey(item.Key) && list[item.Key] != null)
                                 {
                                     stateLst = list[item.Key];
-                                    // The count written is stateLst.Count, but null states are
-                                    // skipped below. A list holding nulls writes fewer records
-                                    // than its count, which puts NewLoadRegionDataFile out of step
-                                    // with the data.
-                                    wr.Write(stateLst.Count);
+                                    // The count written is the number of non-null states, because
+                                    // null states are skipped below. This keeps
+                                    // NewLoadRegionDataFile in step with the data.
+                                    int validCount = 0;
+                                    for (int i = 0; i < stateLst.Count; i++)
+                                    {
+                                        if (stateLst[i] != null)
+                                        {
+                                            validCount++;
+                                        }
+                                    }
+                                    wr.Write(validCount);
                                     for (int i = 0; i < stateLst.Count; i++)
                                     {
                                         regionState = stateLst[i];
