@@ -167,11 +167,11 @@ namespace Civilization.GameLogic.UI
                 int id = keysList[i];
                 ClientActivityReward reward = rewardDic[id];
                 // Ids with no local activity definition are skipped, which leaves no gap in Index
-                // because i counts keys, not added rows.
+                // because Index counts added rows, not keys.
                 ClientActivityItem item = ActivityItemDataModel.GetLoginActivityItem(id);
                 if (item != null)
                 {
-                    item.Index = i;
+                    item.Index = list.Count;
                     if (reward != null)
                     {
                         item.State = reward.State;
