@@ -488,7 +488,7 @@ namespace Civilization.GameLogic.UI
                     for (lengthIndex = 0; lengthIndex < input.Length; ++lengthIndex)
                     {
                         // ConvertToUtf32 throws on a lone surrogate. For a valid pair it reads the
-                        // pair, but the loop still advances one char at a time.
+                        // pair, and the loop then steps past the low surrogate.
                         charCode = char.ConvertToUtf32(input, lengthIndex);
 
                         if (charCode >= kgb2312IdeographsStart && charCode <= kgb2312IdeographsEnd)
@@ -507,6 +507,11 @@ namespace Civilization.GameLogic.UI
                                 "…");
                             break;
                         }
+
+                        if (charCode > 0xFFFF)
+                        {
+                            ++lengthIndex;
+                        }
                     }
                 }
 
@@ -516,7 +521,8 @@ namespace Civilization.GameLogic.UI
             #region DemiseTimer
             private void OnDemiseTimer(VarStore store)
             {
-                if (mPosition != null)
+                if (mPosition != null && mMemberInfo != null
+                    && mMemberInfo.DemiseTime > 0 && mMemberInfo.PositionID == 1)
                 {
                     int delegateSaveTime = store.GetInt(0);
                     long beginTime = store.GetInt64(1);
