@@ -452,6 +452,8 @@ namespace Civilization.GameLogic.UI
                 {
                     // No list for this source, so the arrows are disabled here.
                     // SetHeroSwitchBtnColor reaches the same state when mGeneralList is null.
+                    mGeneralList = null;
+                    mnCurGeneralIndex = -2;
                     mLeftHeroBtn.interactable = mRightHeroBtn.interactable = false;
                 }
                 UpdateGeneral(curGeneral);
@@ -853,17 +855,19 @@ namespace Civilization.GameLogic.UI
             if (mHeroEffectAsset != null)
             {
                 Helper.Asset.UnLoadAsset(mHeroEffectAsset);
+                mHeroEffectAsset = null;
             }
             if (mHeroEffectGo != null)
             {
                 Helper.Asset.Destroy(mHeroEffectGo);
+                mHeroEffectGo = null;
             }
         }
 
         /// <summary>
         /// Keeps one effect instance on the hero art. The effect is not reloaded when the current
         /// instance's name already contains the configured EffectName. When switching to another
-        /// effect, the old one is not unloaded first.
+        /// effect, the old one is unloaded first.
         /// </summary>
         private void UpdateHeroEffect()
         {
@@ -891,6 +895,7 @@ namespace Civilization.GameLogic.UI
 
             string path = API.StringHelper.StringBuilder(Civilization.GameLogic.Define.ResourceDefine.EffectsUIPath, effectInfo.EffectName);
 
+            UnloadHeroPanelEffect();
             mHeroEffectAsset = Helper.Asset.LoadAsset(path, null) as GameObject;
             mHeroEffectGo = Helper.Asset.Instantiate(mHeroEffectAsset, Vector3.zero, Quaternion.identity) as GameObject;
             // Parented to the art transform, so the effect follows the art's move and scale during
