@@ -71,7 +71,8 @@ namespace Civilization.GameLogic.UI
                 {
                     //当前选中的
                     mSelFormationInfo = mAllFormationInfoList[value];
-                    ShowFormationInfo(mSelFormationInfo);
+                    if (mSelFormationInfo != null)
+                        ShowFormationInfo(mSelFormationInfo);
                     if (mSelFormationInfo != null)
                     {
                         if (mFormationShow != null)
