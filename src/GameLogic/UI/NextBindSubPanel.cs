@@ -107,11 +107,15 @@ namespace Civilization.GameLogic.UI
             if (mGetValidateBtn != null)
             {
                 // The button is disabled before the SDK call. Only code 1 starts the countdown
-                // that enables it again; other results leave it disabled.
+                // that enables it again; other results enable it at once.
                 mGetValidateBtn.enabled = false;
             }
             /***二绑定工具SmsBinding***/
             int code = Civilization.Core.Helpers.Helper.Sdk.Aided.RepeatPhoneNumberBindingSendWith(mPhoneNum.text);
+            if (code != 1 && mGetValidateBtn != null)
+            {
+                mGetValidateBtn.enabled = true;
+            }
             if (code == 1)
             {
                 FreshValidateBtnState();
