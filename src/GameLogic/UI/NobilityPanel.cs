@@ -104,6 +104,7 @@ namespace Civilization.GameLogic.UI
         public override void OnShow(VarStore varStore = null)
         {
             base.OnShow();
+            this.nSerialAmount = 0;
             API.Serial.GetSerializerAsync<NobilityConfSerializer>(OnSerializerLoaded);
             API.Serial.GetSerializerAsync<BufferSerializer>(OnSerializerLoaded);
             API.Serial.GetSerializerAsync<EffectTypeSerializer>(OnSerializerLoaded);
@@ -245,6 +246,10 @@ namespace Civilization.GameLogic.UI
                 // Slot i shows rank nNobilityStart + i, so the dictionary key is the rank id.
                 // Example: start 3 gives ranks 3 to 10 in slots 0 to 7.
                 int nobilityId = i + nNobilityStart;
+                if (mNobilityDic.ContainsKey(nobilityId))
+                {
+                    continue;
+                }
                 string strName = API.StringHelper.StringBuilder("Nobility/Nobility", i);
                 var go = GetChild(strName);
                 if (go != null)
@@ -337,9 +342,12 @@ namespace Civilization.GameLogic.UI
 
         private void OnInitNobilityUpgrade()
         {
-            var go = GetChild("Upgrade");
-            mNobilityUpgradeUI = new NobilityUpgradeUI(go);
-            mNobilityUpgradeUI.AddEventListener(ON_SEND_NOBILITY_MSG, OnSendMsgNobility);
+            if (mNobilityUpgradeUI == null)
+            {
+                var go = GetChild("Upgrade");
+                mNobilityUpgradeUI = new NobilityUpgradeUI(go);
+                mNobilityUpgradeUI.AddEventListener(ON_SEND_NOBILITY_MSG, OnSendMsgNobility);
+            }
             VarStore store = VarStore.CreateVarStore();
             store.AddObject(mBuffSerial);
             store.AddObject(mEffectTypeSerial);
@@ -348,6 +356,10 @@ namespace Civilization.GameLogic.UI
 
         private void OnInitHonourNobilityUpgrade()
         {
+            if (mHonourNobilityUpgradeUI != null)
+            {
+                return;
+            }
             var go = GetChild("HonorUp");
             mHonourNobilityUpgradeUI = new HonourNobilityUpgradeUI(go);
             mHonourNobilityUpgradeUI.AddEventListener(ON_SEND_NOBILITY_MSG, OnSendMsgNobility);
@@ -494,6 +506,7 @@ namespace Civilization.GameLogic.UI
             mHonourNobilityId = HonourNobilityId;
             // After an honorary rank up, move the selection on and close the honour popup.
             OnSelectNobility(HonourNobilityId + 1);
+            SetCurrentHonourNobility(HonourNobilityId);
             mHonourNobilityUpgradeUI.OnSetData(HonourNobilityId);
             OnInitCurrentBoard(API.Role.Nobility, HonourNobilityId);
         }
