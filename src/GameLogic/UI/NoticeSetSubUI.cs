@@ -180,12 +180,18 @@ namespace Civilization.GameLogic.UI
         public void OnBubbleEventHandler(BubbleEventBase bEvent)
         {
             BubbleEvent be = bEvent as BubbleEvent;
-            // Only events carrying data trigger a redraw. RefreshCells redraws existing rows and
-            // does not change the row count.
+            // Only events carrying data trigger a redraw. The rows are taken again from the
+            // service's list, so topics added since the screen opened come in too.
             if (be!=null&&be.data!=null)
             {
                 if (mScroll!=null)
                 {
+                    NoticeDataService nds = API.DataService.Get<NoticeDataService>();
+                    List<NoticeData> data = nds!=null ? nds.GetNoticaData() : null;
+                    if (data!=null)
+                    {
+                        mScroll.SetObjectsToFill(new System.Collections.ArrayList(data));
+                    }
                     mScroll.RefreshCells();
                 }
             }
