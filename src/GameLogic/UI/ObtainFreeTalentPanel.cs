@@ -161,11 +161,11 @@ namespace Civilization.GameLogic.UI
             if (dFreeTalentItemSer == null || dSoldiersubSer == null || talentSer == null || soldierSubTypeLvSer == null || dSoldierEvoSer == null)
                 return;
 
-            // Always a one-element array; GetByID may still put null in it, and the array null
-            // check never catches that.
+            // Always a one-element array; GetByID may put null in it, which the element null
+            // check below catches.
             DFreeTalentItemInfo[] itemInfo = { dFreeTalentItemSer.GetByID(talentID) };
 
-            if (itemInfo == null)
+            if (itemInfo[0] == null)
                 return;
 
             for (int i = 0; i < itemInfo.Length; i++)
