@@ -655,6 +655,11 @@ namespace Civilization.GameLogic.UI
                         }
                         // Entries past index 6 are refilled so the loop scroll brings the chosen
                         // item into view.
+                        if (mActivityMenu != null)
+                        {
+                            mActivityMenu.SelectedIndex = aIndex.Index;
+                            mActivityMenu.RefreshCells();
+                        }
                         SelectActivity(aIndex, aIndex.Index > 6);
                     }
                 });
