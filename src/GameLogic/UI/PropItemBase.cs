@@ -496,6 +496,11 @@ namespace Civilization.GameLogic.UI
             }
 
             ShowFrame(bShowFrame);
+
+            if (mDataObj is DSuperItemInfo && mObjCount <= 0 && numText != null)
+            {
+                numText.gameObject.SetActive(false);
+            }
         }
 
         public void SetData(MaterialCard materialCard)
@@ -1164,9 +1169,9 @@ namespace Civilization.GameLogic.UI
                     break;
                 default:
                     {
-                        // The raw image is loaded but left hidden here. Only the item background,
-                        // if there is one, becomes visible, through the load callback.
-                        cRawImage.gameObject.SetActive(false);
+                        // The raw image shows the item icon. The item background, if there is
+                        // one, becomes visible through the load callback.
+                        cRawImage.gameObject.SetActive(true);
                         API.UITools.SetRawImage(cRawImage, itemResPath);
                         string strBg = API.UITools.GetItemBackground(itemID);
                         if (!string.IsNullOrEmpty(strBg))
