@@ -713,7 +713,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void SayGoodbye(int favor, CARD_MISS_TYPE missType, PubRecuitCard card, List<PubInterChat> pubinterChat)
         {
-            if (missType != CARD_MISS_TYPE.NONE)
+            if (missType != CARD_MISS_TYPE.NONE && card != null)
             {
                 API.UIService.Get<PubInterActPanelService>().DeletePubChatFile(card.strConfig);
             }
@@ -726,7 +726,7 @@ namespace Civilization.GameLogic.UI
                 {
                     Helper.Timer.DestroyTimer("OnShowFullChat");
                 }
-                List<PubInterChat> newPubInterChat = pubinterChat;
+                List<PubInterChat> newPubInterChat = pubinterChat ?? new List<PubInterChat>();
                 string name = API.Text.GetNameString(API.StringHelper.StringBuilder("HeroSuit_", mGeneral.nCharacterSuitID));
                 string InterType = string.Empty;
                 bool bIsHeroCard = (mCardInfo.heroInfo.ItemType == (int)ItemType.Hero);
@@ -781,8 +781,11 @@ namespace Civilization.GameLogic.UI
                 mLastInterAct.nBotGap = 1;
                 // The former last line loses its bottom gap and the new parting line takes it,
                 // because the gap only belongs under the final bubble.
-                newPubInterChat[newPubInterChat.Count - 1].nBotGap = 0;
-                DelayAddChatToEnd(newPubInterChat[newPubInterChat.Count - 1], UnityEngine.Random.Range(1f, 1.5f), "OnShowFullChat");
+                if (newPubInterChat.Count > 0)
+                {
+                    newPubInterChat[newPubInterChat.Count - 1].nBotGap = 0;
+                    DelayAddChatToEnd(newPubInterChat[newPubInterChat.Count - 1], UnityEngine.Random.Range(1f, 1.5f), "OnShowFullChat");
+                }
                 newPubInterChat.Add(mLastInterAct);
                 // The parting line uses its own timer name so it does not cancel the reveal just
                 // scheduled under "OnShowFullChat". It appears about 2 seconds later, after that
