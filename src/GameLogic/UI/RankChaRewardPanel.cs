@@ -30,10 +30,9 @@ public class RankChaRewardPanel : IPanel
     public override void OnShow(VarStore varStore = null)
     {
         base.OnShow();
-        // The list is sized from Count before the null check below, so a null result would fail
-        // here first.
+        // The list is sized from Count, or left empty when there is no result.
         List<DRankChallengeRewardInfo> rankRewardData = DSerMgr.Ins.DRankChaRewardSer.GetByDifficultID((int)GameLogic.Xml.Serializer.ChallengeDifficultID.General);   
-        List<RankChaRewardData> data = new List<RankChaRewardData>(rankRewardData.Count);
+        List<RankChaRewardData> data = new List<RankChaRewardData>(rankRewardData != null ? rankRewardData.Count : 0);
 
         if (rankRewardData != null && rankRewardData.Count > 0)
         {
@@ -59,12 +58,12 @@ public class RankChaRewardPanel : IPanel
                     int startNum = 0;
                     if (i == 0)
                     {
-                        startNum = 1;
+                        startNum = 0;
                     }
                     else
                     {
                         // A tier starts just after the previous tier's bound. The first tier uses
-                        // 1, so a first bound of 3 gives the range 2–3. Later bounds are taken as
+                        // 0, so a first bound of 3 gives the range 1–3. Later bounds are taken as
                         // rising.
                         startNum = rankRewardData[i - 1].ConditionNum;
                     }
