@@ -1278,6 +1278,32 @@ namespace Civilization.GameLogic.UI
             mAllianceRank_Exploit.Init();
             mAllianceRank_UniteScore.Init();
 
+            mPersonalList_Nobility.Clear();
+            mPersonalList_Level.Clear();
+            mPersonalList_ConquerScore.Clear();
+            mPersonalList_Exploit.Clear();
+            mPersonalList_GridAmount.Clear();
+            mPersonalList_Treasure.Clear();
+            mPersonalList_UniteScore.Clear();
+
+            mAllianceList_Union.Clear();
+            mAllianceList_City.Clear();
+            mAllianceList_Exploit.Clear();
+            mAllianceList_UniteScore.Clear();
+
+            mQueryPage_Personal_Nobility = 0;
+            mQueryPage_Personal_Level = 0;
+            mQueryPage_Personal_ConquerScore = 0;
+            mQueryPage_Personal_Exploit = 0;
+            mQueryPage_Personal_GirdAmount = 0;
+            mQueryPage_Personal_Treasure = 0;
+            mQueryPage_Personal_UniteScore = 0;
+
+            mQueryPage_Alliance_Union = 0;
+            mQueryPage_Alliance_City = 0;
+            mQueryPage_Alliance_Exploit = 0;
+            mQueryPage_Alliance_UniteScore = 0;
+
             // With no argument, or an empty store, type is 0 and the personal tab opens. Any other
             // value opens the guild tab. Both branches then select Nobility and Union as the
             // active categories.
@@ -1558,6 +1584,48 @@ namespace Civilization.GameLogic.UI
             {
                 mAllianceRank_Exploit.Destroy();
                 mAllianceRank_Exploit = null;
+            }
+
+            if (mPersonalRank_Nobility != null)
+            {
+                mPersonalRank_Nobility.Destroy();
+                mPersonalRank_Nobility = null;
+            }
+
+            if (mPersonalRank_Level != null)
+            {
+                mPersonalRank_Level.Destroy();
+                mPersonalRank_Level = null;
+            }
+
+            if (mPersonalRank_ConquerScore != null)
+            {
+                mPersonalRank_ConquerScore.Destroy();
+                mPersonalRank_ConquerScore = null;
+            }
+
+            if (mPersonalRank_Exploit != null)
+            {
+                mPersonalRank_Exploit.Destroy();
+                mPersonalRank_Exploit = null;
+            }
+
+            if (mPersonalRank_GridAmount != null)
+            {
+                mPersonalRank_GridAmount.Destroy();
+                mPersonalRank_GridAmount = null;
+            }
+
+            if (mPersonalRank_Treasure != null)
+            {
+                mPersonalRank_Treasure.Destroy();
+                mPersonalRank_Treasure = null;
+            }
+
+            if (mPersonalRank_UniteScore != null)
+            {
+                mPersonalRank_UniteScore.Destroy();
+                mPersonalRank_UniteScore = null;
             }
 
             base.OnDestroy();
