@@ -88,6 +88,10 @@ namespace Civilization.GameLogic.UI
         }
         public void GetRedifCost(ref long Infantry, ref long Archer, ref long Cavalry)
         {
+            if (mGeneral == null || mCurrentRecruitCtn <= 0)
+            {
+                return;
+            }
             // The general's nSoldier is one lower than the matching RedifType value, hence the +1
             // here and in OnRedifChang.
             if ((mGeneral.nSoldier + 1) == (int)RedifType.RedifInfantry)
@@ -182,7 +186,7 @@ namespace Civilization.GameLogic.UI
                 // The returned limit is taken from the stocks as given and then has the count
                 // already chosen here added back. This keeps the current pick inside the new
                 // maximum.
-                mMaxCanRecruit = GetMaxCanRedifCount(mGeneral.nSoldierLvType) + mCurrentRecruitCtn;
+                mMaxCanRecruit = Mathf.Min(GetMaxCanRedifCount(mGeneral.nSoldierLvType) + mCurrentRecruitCtn, Mathf.Max(0, mGeneral.nMaxSoldiers - mGeneral.nCurSoldiers));
                 OnCurrentVauleChange();
             }
         }
@@ -350,7 +354,7 @@ namespace Civilization.GameLogic.UI
             if (mGeneral != null)
             {
                 // Same add-back of this slot's own count as in OnRedifChang.
-                mMaxCanRecruit = GetMaxCanRedifCount(mGeneral.nSoldierLvType) + mCurrentRecruitCtn;
+                mMaxCanRecruit = Mathf.Min(GetMaxCanRedifCount(mGeneral.nSoldierLvType) + mCurrentRecruitCtn, Mathf.Max(0, mGeneral.nMaxSoldiers - mGeneral.nCurSoldiers));
                 OnCurrentVauleChange();
             }
         }
