@@ -3161,7 +3161,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
             RuinsBattleDataService ruinsService = API.DataService.Get<RuinsBattleDataService>();
-            if (ruinsService.InvisiblePosInfo(mnDatax, mnDatay))
+            if (ruinsService != null && ruinsService.InvisiblePosInfo(mnDatax, mnDatay))
             {
                 API.CommonUI.ShowSystemText(API.Text.GetUIString("UI_IslandForbidden"), SystemType.Text, false);
                 return;
