@@ -159,6 +159,8 @@ namespace Civilization.GameLogic.UI
 
         public override void Hide()
         {
+            API.Recived.UnRegistCustomCallback(201, OnQueryDeclareHandler);
+
             base.Hide();
         }
     }
