@@ -60,6 +60,10 @@ namespace Civilization.GameLogic.UI
 
                 // The timer name depends only on the option ID, so a recycled row showing the same
                 // option reuses and replaces the same timer.
+                if (Helper.Timer.IsHaveTimer(mTimer))
+                {
+                    Helper.Timer.DestroyTimer(mTimer);
+                }
                 mTimer = API.StringHelper.StringBuilder(CDTimerHandler, info.ID);
 
                 if (mName != null)
