@@ -492,8 +492,8 @@ namespace Civilization.GameLogic.UI
         private bool LeftDifRight(ResType fLeft, ResType fRight)
         {
             // Passes whenever the types differ, or when either side has not been chosen yet. It
-            // only blocks picking the same resource on both sides once both are set.
-            if (fLeft != fRight || mLeftChooseType == ResType.None || mRightChooseType == ResType.None)
+            // blocks picking the resource already chosen on the other side.
+            if (fLeft != fRight || fLeft == ResType.None || fRight == ResType.None)
             {
                 return true;
             }

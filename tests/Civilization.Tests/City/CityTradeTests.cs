@@ -161,6 +161,27 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain("ResTradePanel", game.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// The market's resource exchange: the crop chosen to give cannot be chosen to take as
+        /// well; the player is told so and nothing is chosen to take.
+        /// </summary>
+        [Fact]
+        public void TheResourceGivenCannotBeTakenAsWell()
+        {
+            EnterCity();
+            string menu = TapBuilding("Build_13_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 15) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(ResTrade + "ResSelecetion").Contains("TabFood"), 30), game.Tree("UICamera"));
+            game.Run("click " + ResTrade + "ResSelecetion/OriTab/TabFood");
+            Assert.Contains("imgSelected", game.Tree(ResTrade + "ResSelecetion/OriTab/TabFood"));
+            game.Run("click " + ResTrade + "ResSelecetion/DesTab/TabFood");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("ui_resTrade_cannotSame"), 30), game.Tree("UICamera"));
+            Assert.DoesNotContain("imgSelected", game.Tree(ResTrade + "ResSelecetion/DesTab"));
+            game.Run("click UICamera/ResTradePanel(Clone)/btnClose");
+            game.Frames(2);
+            Assert.DoesNotContain("ResTradePanel", game.Tree("UICamera"));
+        }
+
         private const string Market = "UICamera/MarketPanel(Clone)/";
 
         /// <summary>
