@@ -42,8 +42,7 @@ namespace Civilization.GameLogic.UI
             ((UnityEngine.Events.UnityEvent)mBtnRetreat.onClick).AddListener(OnClickRetreat);
 
             mBtnCancelAuto = this.GetChild<UnityEngine.UI.Button>("CancelAutoBtn");
-            // CancelAutoBtn is optional in the prefab. The auto-state switch in SetData still
-            // dereferences it without a null check.
+            // CancelAutoBtn is optional in the prefab, so every use of it is null-checked.
             if (mBtnCancelAuto != null)
             {
                 ((UnityEngine.Events.UnityEvent)mBtnCancelAuto.onClick).AddListener(OnClickCancelAuto);
@@ -186,8 +185,7 @@ namespace Civilization.GameLogic.UI
                 // Coordinates are shown in minimap space, while clicks navigate with the raw data
                 // coordinates.
                 IntVector2 minimapPos = Civilization.GameLogic.Scene.World.WorldMapManager.Instance.DataCoordToMiniMap((int)data.verStartPos.x, (int)data.verStartPos.y);
-                // A null service shows the real coordinates. The destination check below calls
-                // service before its null test, so a null service throws there.
+                // A null service shows the real coordinates, here and for the destination below.
                 if (service != null && service.InvisiblePosInfo(minimapPos.x, minimapPos.y))
                 {
                     mTextStartPosRetreat.text = "" + API.Text.GetUIString("UI_QuestionMask") + "," + API.Text.GetUIString("UI_QuestionMask");
@@ -200,7 +198,7 @@ namespace Civilization.GameLogic.UI
 
             IntVector2 minimapEndPos = Civilization.GameLogic.Scene.World.WorldMapManager.Instance.DataCoordToMiniMap((int)data.verEndPos.x, (int)data.verEndPos.y);
 
-            bool invisibleState = service.InvisiblePosInfo(minimapEndPos.x, minimapEndPos.y);
+            bool invisibleState = service != null && service.InvisiblePosInfo(minimapEndPos.x, minimapEndPos.y);
             // By default the button shows only for other players' armies whose destination is
             // visible. For own armies the block below replaces this value.
             mBtnRetreat.gameObject.SetActive(!invisibleState && data.relation != GameLogic.ServerData.MarchInfo.Relation.REL_TYPE_MINE);
@@ -297,27 +295,27 @@ namespace Civilization.GameLogic.UI
                                 {
                                     mAutoStateTxt.text = API.Text.GetUIString("UIRedeploy59");
                                     mAutoStateGo.gameObject.SetActive(true);
-                                    mBtnCancelAuto.gameObject.SetActive(true);
+                                    if (mBtnCancelAuto != null) mBtnCancelAuto.gameObject.SetActive(true);
                                     mBtnRetreat.gameObject.SetActive(false);
                                 };break;
                             case GameLogic.ServerData.AutoArmyState.AS_SWEEP:
                                 {
                                     mAutoStateTxt.text = API.Text.GetUIString("UI_AutoSaoDang");
                                     mAutoStateGo.gameObject.SetActive(true);
-                                    mBtnCancelAuto.gameObject.SetActive(true);
+                                    if (mBtnCancelAuto != null) mBtnCancelAuto.gameObject.SetActive(true);
                                     mBtnRetreat.gameObject.SetActive(false);
                                 };break;
                             case GameLogic.ServerData.AutoArmyState.AS_FIGHT:
                                 {
                                     mAutoStateTxt.text = API.Text.GetUIString("UI_AutoExpedition");
                                     mAutoStateGo.gameObject.SetActive(true);
-                                    mBtnCancelAuto.gameObject.SetActive(true);
+                                    if (mBtnCancelAuto != null) mBtnCancelAuto.gameObject.SetActive(true);
                                     mBtnRetreat.gameObject.SetActive(false);
                                 };break;
                             default:
                                 {
                                     mAutoStateGo.gameObject.SetActive(false);
-                                    mBtnCancelAuto.gameObject.SetActive(false);
+                                    if (mBtnCancelAuto != null) mBtnCancelAuto.gameObject.SetActive(false);
                                 };break;
                         }
                     }
