@@ -94,18 +94,18 @@ namespace Civilization.GameLogic.UI
         public override void Open(VarStore store = null)
         {
             base.Open(store);
+            RuinsBattleDataService openDataService = API.DataService.Get<RuinsBattleDataService>();
+            if (openDataService != null)
+            {
+                // Opening the panel asks to clear the red point.
+                openDataService.RequestCancelRedPoint();
+            }
             UpdateUI();
         }
 
         private void UpdateUI()
         {
             RuinsBattleDataService dataService = API.DataService.Get<RuinsBattleDataService>();
-            if (dataService != null)
-            {
-                // Every refresh, including one triggered by a task-record event, asks to clear the
-                // red point.
-                dataService.RequestCancelRedPoint();
-            }
 
             DEraRegionSer eraRegionSer = API.Serial.GetXmlSerializer<DEraRegionSer>();
             if (eraRegionSer != null)
