@@ -261,11 +261,11 @@ namespace Civilization.GameLogic.UI
             bool isRealSuccess = false;
             if (curGeneral != null)
             {
-                // isRealSuccess is true when the hero falls short on any check: a resource bonus
-                // below ResProp, a troop rank that fails the era rule, or a level under the era
-                // Level. It stays false with no hero selected, and it drives the first "conform"
+                // isRealSuccess is true when the hero passes every check: every resource bonus
+                // at ResProp or above, a troop rank that passes the era rule, and a level at the
+                // era Level or above. It stays false with no hero selected, and it drives the first "conform"
                 // row and the train button.
-                isRealSuccess = !PropSuc || !isSoldierSuccess || curGeneral.nLevel < heroLv;
+                isRealSuccess = PropSuc && isSoldierSuccess && curGeneral.nLevel >= heroLv;
             }
 
             mPropSuccessTxt.text = isRealSuccess ? API.Text.GetUIString("UI_Common_Conform") : API.Text.GetUIString("UI_Common_Unconform");
