@@ -562,7 +562,10 @@ namespace Civilization.GameLogic.UI
 
         private void LoadingTimer(VarStore var)
         {
+            mLoadingArmyUID = string.Empty;
+            mLoadingCustomFormationRecData = null;
             SetLoadingShowState(false);
+            FreshPanel();
             Helper.Timer.DestroyTimer(mLoadingTimer);
         }
 
