@@ -214,7 +214,7 @@ namespace Civilization.GameLogic.UI
 
             mArmyRedPointObj = this.GetChild("ArmyActivityBtn/RedPoint");
             mChallengeRedPointObj = this.GetChild("HeroActivityBtn/RedPoint");
-            mSevenLoginEffect = this.GetChild("SevenActivityBtn/RedPoint");
+            mSevenLoginEffect = this.GetChild("UIFrame/SevenActivityBtn/RedPoint");
             API.Event.Add(Civilization.Launch.Event.EventDefine.OnRedPointChange, OnRedPointChange);
             bool bResult = false;
             API.RedPoint.GetRedResult(RedPointType.RED_TYPE_TROOPSREDPOINT, ref bResult);
