@@ -176,7 +176,7 @@ namespace Civilization.GameLogic.UI
                 {
                     return -1;
                 }
-                return 1;
+                return xMoneyCost < yMoneyCost ? 1 : 0;
             }
             else
             {
