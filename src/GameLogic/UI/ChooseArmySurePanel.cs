@@ -223,15 +223,30 @@ namespace Civilization.GameLogic.UI
 
             GameObject genrelRoot = GetChild("UI/SurePanel/GeneralList");
 
+            if (mArmyGeneralInfo != null)
+            {
+                for (int i = 0; i < mArmyGeneralInfo.Count; i++)
+                {
+                    ChooseArmySureItem oldItem = mArmyGeneralInfo[i];
+                    if (oldItem != null)
+                    {
+                        oldItem.RemoveEventListener(10001, OnClickHeroHandler);
+                        oldItem.OnDestroy();
+                        if (pools != null)
+                        {
+                            pools.PushItem(oldItem.mRoot);
+                        }
+                    }
+                }
+            }
             mArmyGeneralInfo = new List<ChooseArmySureItem>();
 
             if (genrelRoot != null && pools != null)
             {
                 float nCount = 0;
 
-                // There are always five hero slots, popped from the shared pool. OnDestroy pushes
-                // them back, so a show must be paired with a destroy or the items stay out of the
-                // pool.
+                // There are always five hero slots, popped from the shared pool. The next show
+                // and OnDestroy push them back.
                 int max = 5;
 
                 for (int i = 0; i < max; i++)

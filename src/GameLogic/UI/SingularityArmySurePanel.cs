@@ -126,6 +126,23 @@ namespace Civilization.GameLogic.UI
             // 5个将领
             PrefabPools csPool = API.GlobalPool.PopPool("ChooseArmySureItem");
             GameObject listGo = GetChild("UI/SurePanel/GeneralList");
+            if (mArmyGeneralInfo != null)
+            {
+                for (int i = 0; i < mArmyGeneralInfo.Count; i++)
+                {
+                    ChooseArmySureItem oldItem = mArmyGeneralInfo[i];
+                    if (oldItem != null)
+                    {
+                        oldItem.RemoveEventListener(10001,
+                            OnClickHeroHandler);
+                        oldItem.OnDestroy();
+                        if (csPool != null)
+                        {
+                            csPool.PushItem(oldItem.mRoot);
+                        }
+                    }
+                }
+            }
             mArmyGeneralInfo = new List<ChooseArmySureItem>();
             if (listGo != null && csPool != null)
             {
