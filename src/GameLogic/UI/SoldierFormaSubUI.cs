@@ -177,6 +177,7 @@ namespace Civilization.GameLogic.UI
         {
             mSoldierModle = null;
             mParent = null;
+            battleMode = string.Empty;
             ClearSoldiers();
         }
 
