@@ -92,7 +92,12 @@ namespace Civilization.GameLogic.UI
                         if (!LaunchInfo.bInternet)
                         {
                             Helper.Sdk.Aided.DestructionRole(panel.num, panel.name, API.Role.Account, Config.gameId, Config.serverId, "1", API.Role.Name, "1", delegate (JsonData info) {
-                                // The callback indexes info without a null check.
+                                // A null reply shows DeactivateAccountPanel031.
+                                if (info == null)
+                                {
+                                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel031"), Civilization.Lanuch.SystemText.SystemType.Text, false);
+                                    return;
+                                }
                                 string message = info["message"].ToString();
                                 string s = info["msgcode"].ToString();
                                 if (API.StringHelper.IntParse(s, 0) == 1)
@@ -109,6 +114,11 @@ namespace Civilization.GameLogic.UI
                         else
                         {
                             Helper.Sdk.Aided.DestructionRoleAccount(str2, Config.gameId, Config.serverId, "1", API.Role.Name, "1", panel.name, delegate (JsonData info) {
+                                if (info == null)
+                                {
+                                    API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel031"), Civilization.Lanuch.SystemText.SystemType.Text, false);
+                                    return;
+                                }
                                 string message = info["message"].ToString();
                                 string s = info["msgcode"].ToString();
                                 if (API.StringHelper.IntParse(s, 0) == 1)
