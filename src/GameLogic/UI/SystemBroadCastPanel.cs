@@ -142,10 +142,11 @@ namespace Civilization.GameLogic.UI
             // Start and end are both placed half of (1024 + text width) from the centre, so the
             // strip enters fully off one side and leaves fully off the other. For a 376-wide text:
             // start x = 700, end x = -700.
-            start = new UnityEngine.Vector3((1024 + mText.preferredWidth) / 2, 0, 0);
-            end = new UnityEngine.Vector3(-(1024 + mText.preferredWidth) / 2, 0, 0);
+            UnityEngine.UI.Extends.CText moveText = broadCast.Priority == 0 ? mText2 : mText;
+            start = new UnityEngine.Vector3((1024 + moveText.preferredWidth) / 2, 0, 0);
+            end = new UnityEngine.Vector3(-(1024 + moveText.preferredWidth) / 2, 0, 0);
 
-            mText.transform.localPosition = start;
+            moveText.transform.localPosition = start;
             if (broadCast.Priority != 0)
             {
                 // Only non-zero priority gets a timer from its length, at 100 units per second
@@ -166,6 +167,7 @@ namespace Civilization.GameLogic.UI
                     t += UnityEngine.Time.deltaTime;
                     if (mBroadCast.Priority == 0)
                     {
+                        mText2.transform.localPosition = UnityEngine.Vector3.Lerp(start, end, t / mBroadCast.Timer);
                     }
                     else
                     {
