@@ -1193,6 +1193,7 @@ namespace Civilization.GameLogic.UI
                 mSliderBattleAlert.value = API.Setting.BattleAlert;
                 mTextBattleAlertLimit.text = API.StringHelper.StringBuilder(API.Setting.BattleAlertLimit , "%");
                 mTextBattleAlertLow.text = API.StringHelper.StringBuilder(API.Setting.BattleAlertLow  , "%" );
+                mSliderBattleAlert.onValueChanged.RemoveListener(OnBattleAlertSliderHandler);
                 mSliderBattleAlert.onValueChanged.AddListener(OnBattleAlertSliderHandler);
                 mTextBattleAlertTitle.text = API.StringHelper.StringBuilder(API.Text.GetUIString("UI_SystemSetting_29")  , "(", API.Setting.BattleAlert  , "%)");
             }
