@@ -168,10 +168,14 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         public void Reset()
         {
+            PointPropSerializer p_Service = API.Serial.GetSerializer<PointPropSerializer>();
             foreach (int pointID in TalentPoints.Keys)//初始天赋点个数
             {
+                List<PointPropInfo> infos = p_Service.GetPointPropInfoByID(pointID);
+                if (infos == null || infos.Count == 0)
+                    continue;
                 TalentPointCell mtpc = TalentPoints[pointID];
-                if (mtpc.mPointPropInfo == null) return;
+                if (mtpc.mPointPropInfo == null) continue;
                 string desc = "";
                 desc += API.Text.GetUIString("HeroTalentTree015", 0, mtpc.mPointPropInfo.MaxLevel);
                 mtpc.SetValue(0, desc);
