@@ -146,9 +146,8 @@ namespace Civilization.GameLogic.UI
             BufferInfo bi = API.Buff.GetBufferInfo(cbi.BuffID);
             if (bi != null)
             {
-                // BuffDes is added as it is, with no GetBuffString call, unlike the text in
-                // AddBuffDes.
-                strValue.Add(new TipsInfo(bi.BuffDes, TipsInfoType.ClimateDesc));
+                // BuffDes is localized with GetBuffString, like the text in AddBuffDes.
+                strValue.Add(new TipsInfo(API.Text.GetBuffString(bi.BuffDes), TipsInfoType.ClimateDesc));
             }
             TerrainBuffSerializer ts = API.Serial.GetSerializer<TerrainBuffSerializer>();
             TerrainBuffInfo tbi = ts.GetTerrainBuffInfo((int)area.layer);

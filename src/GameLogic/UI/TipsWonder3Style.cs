@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.UI
             BufferInfo climateBufferInfo = API.Buff.GetBufferInfo(climateInfo.BuffID);
             if (climateBufferInfo != null)
             {
-                strValue.Add(new TipsInfo(climateBufferInfo.BuffDes, TipsInfoType.ClimateDesc));
+                strValue.Add(new TipsInfo(API.Text.GetBuffString(climateBufferInfo.BuffDes), TipsInfoType.ClimateDesc));
             }
             //地形
             TerrainBuffSerializer terrainSer = API.Serial.GetSerializer<TerrainBuffSerializer>();
