@@ -23,7 +23,7 @@ namespace Civilization.GameLogic.UI
 		private string RedStar = "UI_CardInfo_UpgradeStar";
 		private string mTweenAlphaTimer = string.Empty;
 		private const string UnLockName = "unlock";
-		public General mGeneral { get; private set; }
+		public General mGeneral { get; set; }
 		private Button mButton;
 		private CRawImage mRawIconImage;
 		private CRawImage mRawFullImage;

@@ -591,6 +591,7 @@ namespace Civilization.GameLogic.UI
 
                 if (null != mHeroItem)
                 {
+                    mHeroItem.mGeneral = null;
                     mHeroItem.gameObject.SetActive(false);
                 }
             }
