@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.UI
 				mIsAttack = varStore.GetBool(0);
 				// The alliance name and position are only replaced when this branch runs;
 				// otherwise the values from an earlier show are kept and sent.
-				if (varStore.GetCount() > 2)
+				if (varStore.GetCount() > 3)
 				{
 					mAllianceName = varStore.GetString(1);
 					mposX = varStore.GetInt(2);
