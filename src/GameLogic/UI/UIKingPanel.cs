@@ -53,10 +53,8 @@ namespace Civilization.GameLogic.UI
         private void UpdateContent(string str)
         {
             mcontent.text = str;
-            // The height is scaled by lineSpacing divided by fontSize. For example,
-            // preferredHeight 600, fontSize 30 and lineSpacing 1.2 give 24. A zero fontSize would
-            // divide by zero.
-            float height = mcontent.preferredHeight / mcontent.fontSize * mcontent.lineSpacing;
+            // The height is the preferred height of the text, which already includes line spacing.
+            float height = mcontent.preferredHeight;
             mGridContent.cellSize = new Vector2(mGridContent.cellSize.x, height);
             // Bottom padding is set to the same value as the cell height, cast to whole pixels.
             mGridContent.padding.bottom = (int)height;
