@@ -81,8 +81,12 @@ namespace  Civilization.GameLogic.UI
                 mBuildIcon.gameObject.SetActive(upgradeData.IsBuild);
 
             }
-            // These lines run even when the data is null or not UpgradeItemCellData, and the cast
-            // throws on any other type.
+            // These lines are skipped when the data is null, and the cast throws on any type other
+            // than UpgradeItemCellData.
+            if (upgradeData == null)
+            {
+                return;
+            }
             mText.text = upgradeData.mCondition;
             // Only SATISFY rows are shown in colour; every other state is grey.
             mState.SetGray(!(upgradeData.State == UPGRADEITEM_STATE.SATISFY));
