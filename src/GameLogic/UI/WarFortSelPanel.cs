@@ -130,8 +130,8 @@ namespace Civilization.GameLogic.UI
             if (effctiveCD > 0 && effectBeginTime > 0)
             {
                 // Remaining seconds = begin + CD - server now; e.g. begin 1000, CD 300, now 1100
-                // gives 200. A finished cooldown goes negative and no timer starts.
-                nCD = (int)(effectBeginTime + effctiveCD - API.GameTime.GetServerTimestamp);
+                // gives 200. A finished cooldown counts as zero and no timer starts.
+                nCD = Mathf.Max(0, (int)(effectBeginTime + effctiveCD - API.GameTime.GetServerTimestamp));
             }
             // Rows are assumed to be sorted by LimitLevel ascending. A header row is inserted each
             // time the level rises, so an unsorted table would skip headers for lower levels.

@@ -94,6 +94,49 @@ namespace Civilization.Tests.War
         }
 
         /// <summary>
+        /// A fort whose fort and warning effects were set longer ago than their cooldowns: the
+        /// leader picks each effect again from its list.
+        /// </summary>
+        [Fact]
+        public void TheFortsEffectsArePickedAgainOnceTheirCooldownsAreOver()
+        {
+            ServerWorld world = game.Server.World;
+            ServerAlliance alliance = AllianceHomeTests.FoundWith(game, "Keepers", null);
+            try
+            {
+                alliance.Orders = 2;
+                Level(game, 20);
+                IntVector2 tile = AllianceBuildTests.FortAt(game, 12);
+                ServerWarEffects effects = world.WarEffectsOf(world.AllianceBuildAt(tile.x, tile.y));
+                long over = ServerWorld.Now() - 7200 - 60;
+                effects.FortEffect = 1;
+                effects.FortEffectSet = over;
+                effects.WarnEffect = 1;
+                effects.WarnEffectSet = over;
+
+                AllianceBuildTests.MenuButton(game, tile, 45);
+                Assert.True(game.FramesUntil(() => game.Tree(FortSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
+                game.Click(FortSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
+                Assert.True(game.FramesUntil(() => effects.FortEffectSet > over, 100), game.Tree(FortSel));
+                Assert.Equal(1, alliance.Orders);
+                Assert.False(AllianceHomeTests.Open(FortSel));
+
+                AllianceBuildTests.MenuButton(game, tile, 46);
+                Assert.True(game.FramesUntil(() => game.Tree(WarnSel).Contains("UI_WarSelPanel06"), 100), game.Tree("UICamera"));
+                game.Click(WarnSel + "/CondScroll/Cell(Clone)[1]/Detail/BtnSel");
+                Assert.True(game.FramesUntil(() => effects.WarnEffectSet > over, 100), game.Tree(WarnSel));
+                Assert.Equal(0, alliance.Orders);
+                Assert.False(AllianceHomeTests.Open(WarnSel));
+
+                Level(game, 1);
+            }
+            finally
+            {
+                AllianceHomeTests.Dismiss(game);
+            }
+        }
+
+        /// <summary>
         /// The army conscripted into a level 2 fort near a rival's city marches from the fort on
         /// the city, from the city's attack button, the fort chosen from the list and confirmed.
         /// </summary>
