@@ -319,8 +319,8 @@ namespace Civilization.GameLogic.UI
                 nameTxt.text = API.Text.GetUIString(mData.warnWarnEffect.Name);
                 contentTxt.text = API.Text.GetUIString(mData.warnWarnEffect.Desc);
 
-                // Needs CDTime exactly 0 and building level at least LimitLevel.
-                mSelBtn.interactable = mData.CDTime == 0 && mData.buildLevel >= mData.warnWarnEffect.LimitLevel;
+                // Needs CDTime of 0 or less and building level at least LimitLevel.
+                mSelBtn.interactable = mData.CDTime <= 0 && mData.buildLevel >= mData.warnWarnEffect.LimitLevel;
                 if (mData.buildLevel >= mData.warnWarnEffect.LimitLevel)      //满足建筑条件
                 {
                     sellBtnTxt.text = API.StringHelper.StringBuilder(mData.warnWarnEffect.Consume.ToString()
