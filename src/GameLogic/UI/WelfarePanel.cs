@@ -432,6 +432,7 @@ namespace Civilization.GameLogic.UI
             {
                 mCloseBtn.onClick.RemoveListener(OnCloseBtnClick);
             }
+            API.Event.Remove(Civilization.Launch.Event.EventDefine.Reserved_Message_Define_9, OnScreenChanged);
             // The cells are cleared before the click listener is removed.
             if (mActivityMenu != null)
             {
