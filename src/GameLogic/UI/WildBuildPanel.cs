@@ -106,6 +106,7 @@ namespace Civilization.GameLogic.UI
         private string mImgFrameHandler = "WildBuildPanel_ImgFrameHandler";
         private int mImgFrameIndex = 0;
         private List<NGUIAtlasSpriteExtractor.SpriteEntry> mSpriteEntryList;
+        private NGUIAtlasSpriteExtractor.SpriteEntry mImgEntry;
 
         public override void OnShow(VarStore varStore = null)
         {
@@ -173,6 +174,11 @@ namespace Civilization.GameLogic.UI
                     if (entry != null)
                     {
                         headIcon.texture = entry.tex;
+                        if (mImgEntry != null && mImgEntry != entry)
+                        {
+                            mImgEntry.Release();
+                        }
+                        mImgEntry = entry;
                         // Scales the texture to fit a 300x300 box while keeping its aspect ratio,
                         // using the smaller factor. For example, 600x300 gives factors 0.5 and
                         // 1.0, so it is drawn at 300x150.
@@ -492,6 +498,15 @@ namespace Civilization.GameLogic.UI
             {
                 Helper.Timer.DestroyTimer(mImgFrameHandler);
             }
+            if (Helper.Timer.IsHaveTimer(SoldierFreshTimerEvent))
+            {
+                Helper.Timer.DestroyTimer(SoldierFreshTimerEvent);
+            }
+            if (mImgEntry != null)
+            {
+                mImgEntry.Release();
+                mImgEntry = null;
+            }
             if(mSpriteEntryList != null)
             {
                 for (int i = 0; i < mSpriteEntryList.Count; i++)
@@ -768,6 +783,10 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
+                if (Helper.Timer.IsHaveTimer(SoldierFreshTimerEvent))
+                {
+                    Helper.Timer.DestroyTimer(SoldierFreshTimerEvent);
+                }
                 mRefreshTimeText.transform.parent.gameObject.SetActive(false);
             }
             if (mBelongToText != null)
