@@ -1154,11 +1154,10 @@ namespace Civilization.GameLogic.UI
 			Vector2 tagPos;
 
 			//主城坐标
-			IntVector2 center = WorldMapManager.Instance.DataCoordToMiniMap(WorldMapManager.Instance.CurDataCoord.x, WorldMapManager.Instance.CurDataCoord.y);
+			IntVector2 center = mMapCenter;
 			IntVector2 home = WorldMapManager.Instance.DataCoordToMiniMap(API.Role.MainCityPos.x,API.Role.MainCityPos.y);
 
-			// This uses the current world position and not mMapCenter. Both come from CurDataCoord
-			// when the panel opens.
+			// This uses mMapCenter, the centre the map fragments are placed around.
 			tagPos.x = (home.x - center.x) * API.MapTools.Scale;
 			tagPos.y = -(home.y - center.y) * API.MapTools.Scale;
 
