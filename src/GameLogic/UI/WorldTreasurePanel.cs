@@ -58,7 +58,7 @@ namespace Civilization.GameLogic.UI
         private string mShareTileLv;
         /// <summary>
         /// Cleared by ShowReward when no fountain stamina claims are left today. SureChuZheng then
-        /// refuses to march and shows a tip instead. Nothing shown sets it back to true.
+        /// refuses to march and shows a tip instead. OnShow sets it back to true for each tile.
         /// </summary>
         private bool mbChuzheng = true;
 
@@ -131,6 +131,7 @@ namespace Civilization.GameLogic.UI
             mnDatay = varStore.GetInt();
 
             mntreasureResID = varStore.GetInt();
+            mbChuzheng = true;
             // An ID below 100 means the caller did not yet know the treasure type, so rewards wait
             // for OnRefreshContentEvent. Attack stays disabled until then so SureChuZheng cannot
             // run with empty troop and limit data.
@@ -390,6 +391,8 @@ namespace Civilization.GameLogic.UI
 
                 // Army hero details are needed before choosing an army for this kind of tile. The
                 // query disables Attack until the replies come in.
+                rewardScroll.SetObjectsToFill(new ArrayList());
+                mAttackTipText.text = string.Empty;
                 QueryAllArmyInfo();
                 return;
             }
