@@ -148,9 +148,8 @@ namespace Civilization.GameLogic.UI
                 datas.Add(data);
             }
 
-            // This hides only the text itself, while the other two layouts toggle its grandparent
-            // node.
-            mArmyText.gameObject.SetActive(false);
+            // This hides the army text's grandparent node, as the other two layouts toggle it.
+            mArmyText.transform.parent.parent.gameObject.SetActive(false);
             rewardScroll.gameObject.SetActive(true);
             // Cells are cleared first so an empty dictionary leaves an empty list rather than
             // stale rows.
