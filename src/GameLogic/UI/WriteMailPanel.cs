@@ -233,6 +233,8 @@ namespace Civilization.GameLogic.UI
             // The draft loads before the caller's data, so a Role or MailPanel caller overwrites
             // the drafted recipient, and SharePos text is appended after the drafted content.
             this.LoadDraft();
+            // Only this showing's caller sets a recipient UID.
+            this.mAddresseeUID = string.Empty;
 
             // Caller data needs at least two entries; index 0 is a FromType value and the rest
             // depend on it.
@@ -247,6 +249,7 @@ namespace Civilization.GameLogic.UI
                     case (int)FromType.Role:
                         this.mInputRecipients.text = varStore.GetWideStr(1);
                         this.mAddresseeUID = varStore.GetString(2);
+                        this.mCurAddressee = null;
                         this.mEChooseType = eChooseType.Friend;
                         break;
                     case (int)FromType.MailPanel:
@@ -258,6 +261,7 @@ namespace Civilization.GameLogic.UI
                             // it back on when it is shown again.
                             this.mInputRecipients.enabled = false;
                             this.mAddresseeUID = varStore.GetString(2);
+                            this.mCurAddressee = null;
                         }
                         break;
                 }
@@ -724,7 +728,7 @@ namespace Civilization.GameLogic.UI
                         varStore.AddWideStr(mInputRecipients.text);
                         content = API.UITools.GetEmojiText(content);
                         varStore.AddWideStr(content);
-                        if (this.mCurAddressee != null)
+                        if (this.mCurAddressee != null && this.mCurAddressee.strName == this.mInputRecipients.text)
                         {
                             varStore.AddString(this.mCurAddressee.strPlayerUID);
                         }
