@@ -29,6 +29,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 		{
 			if (mArrays == null) { mArrays = new DChallengeConfInfo[iMaxRows]; }
 			mArrays[iRow] = new DChallengeConfInfo(table);
+			mList = null;
 		}
 
 		public override bool DataIsEmpty() { return mArrays == null; }
@@ -36,6 +37,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 		public override void Destroy()
 		{
 			mArrays = null;
+			mList = null;
 			base.Destroy();
 		}
 
@@ -43,7 +45,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             get
             {
-                // Filled once, from whatever mArrays holds at the first read. Later reads return
+                // Filled from whatever mArrays holds at the first read after loading. Later reads return
                 // that same list, including any null slots it copied.
                 if (mList == null)
                 {
