@@ -130,6 +130,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
 
             mArrays = null;
+            bInit = false;
 
             base.Destroy();
         }
