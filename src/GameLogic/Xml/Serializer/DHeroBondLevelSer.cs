@@ -132,7 +132,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i].ID == id)
+                if (mArrays[i] != null && mArrays[i].ID == id)
                 {
                     return mArrays[i];
                 }
@@ -154,7 +154,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             for (int i = 0; i < mArrays.Length; i++)
             {
                 tempInfo = mArrays[i];
-                if (tempInfo.BondID == bondID && !tempDic.ContainsKey(tempInfo.Level))
+                if (tempInfo != null && tempInfo.BondID == bondID && !tempDic.ContainsKey(tempInfo.Level))
                 {
                     tempDic.Add(tempInfo.Level, tempInfo);
                 }
@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i].Level == level)
+                if (mArrays[i] != null && mArrays[i].Level == level)
                 {
                     return mArrays[i];
                 }
@@ -246,7 +246,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i].PackID == packid)
+                if (mArrays[i] != null && mArrays[i].PackID == packid)
                 {
                     return mArrays[i];
                 }
