@@ -168,15 +168,15 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             if (AssistPLevelToOLevelArr == null)
                 return 0;
-            if(playerLv >= AssistPLevelToOLevelArr[AssistPLevelToOLevelArr.Length-1].OfficerLevel)
+            if(playerLv >= AssistPLevelToOLevelArr[AssistPLevelToOLevelArr.Length-1].PlayerLevel)
             {
                 return int.MaxValue;
             }
 
-            // The last row is never looked at in the loop. For example, with rows (5,10) and
+            // The loop looks at every row, the last one included. For example, with rows (5,10) and
             // (8,20) and a player level of 6, the loop reaches PlayerLevel 8, which is above 6,
             // and returns 20-1=19.
-            for (int i = 0; i < AssistPLevelToOLevelArr.Length -1; i++)
+            for (int i = 0; i < AssistPLevelToOLevelArr.Length; i++)
             {
                 if (AssistPLevelToOLevelArr[i].PlayerLevel == playerLv)
                 {
