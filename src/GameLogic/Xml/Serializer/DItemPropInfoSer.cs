@@ -83,7 +83,7 @@ namespace Civilization.GameLogic.Xml.Serializer
             if (false == bInit)
                 Init();
             DItemPropInfo item = null;
-            if (dictionary.TryGetValue(strConfigID, out item))
+            if (dictionary != null && dictionary.TryGetValue(strConfigID, out item))
                 return item;
             return null;
         }
@@ -96,7 +96,7 @@ namespace Civilization.GameLogic.Xml.Serializer
         {
             if (false == bInit)
                 Init();
-            if (dictionary.TryGetValue(strConfigID, out itemConfig) && null != itemConfig)
+            if (dictionary != null && dictionary.TryGetValue(strConfigID, out itemConfig) && null != itemConfig)
                 return true;
             return false;
         }
