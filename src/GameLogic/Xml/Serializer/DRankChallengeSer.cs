@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -93,7 +94,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
             for( int i = 0; i < mArrays.Length; ++i )
             {
-                if( mArrays[i].SoldierNo == soldierno )
+                if( mArrays[i].SoldierNo == soldierno || ( mArrays[i].SoldierNo != null && soldierno != null && mArrays[i].SoldierNo.SequenceEqual(soldierno) ) )
                 {
                     return mArrays[i];
                 }
