@@ -129,6 +129,11 @@ namespace Civilization.GameLogic.Xml.Serializer
                 Init();
             }
 
+            if (dictionary == null)
+            {
+                return null;
+            }
+
             // Dictionary enumeration order is not defined, so when several entries match, which
             // one comes back is not fixed.
             foreach (KeyValuePair<string, DSuperItemInfo> pair in dictionary)
@@ -147,6 +152,11 @@ namespace Civilization.GameLogic.Xml.Serializer
             if (!bInit || dictionary == null)
             {
                 Init();
+            }
+
+            if (dictionary == null)
+            {
+                return null;
             }
 
             foreach (KeyValuePair<string, DSuperItemInfo> pair in dictionary)
@@ -168,6 +178,10 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
 
             List<DSuperItemInfo> infoList = new List<DSuperItemInfo>();
+            if (dictionary == null)
+            {
+                return infoList;
+            }
             foreach (KeyValuePair<string, DSuperItemInfo> pair in dictionary)
             {
                 if (pair.Value.CharacterSuitID == suitId)
@@ -185,7 +199,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 Init();
             }
 
-            if (dictionary.TryGetValue(strConfigID, out superItemInfo) && superItemInfo != null)
+            if (dictionary != null && dictionary.TryGetValue(strConfigID, out superItemInfo) && superItemInfo != null)
             {
                 return true;
             }
