@@ -204,9 +204,9 @@ namespace Civilization.GameLogic.Xml.Serializer
             {
                 Color = false;
             }
-            // This key has no leading '@', unlike every other lookup in this file. Whatever
+            // This key has a leading '@', like every other lookup in this file. Whatever
             // GetValue returns for it decides between the parsed color and white.
-            var fromColor = table.GetValue("FromColor");
+            var fromColor = table.GetValue("@FromColor");
             if (!string.IsNullOrEmpty(fromColor))
             {
                 FromColor = Lanuch.Utils.LaunchUtils.ColorParse(fromColor);
