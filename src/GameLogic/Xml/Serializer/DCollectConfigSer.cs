@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using Civilization.Lanuch.XML;
 using Civilization.Lanuch.Serializer;
 
@@ -93,7 +94,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 			if (mArrays == null) { return null; }
 			for (int i = 0; i < mArrays.Length; ++i)
 			{
-				if (mArrays[i].ExpBase == expbase) { return mArrays[i]; }
+				if (mArrays[i].ExpBase == expbase || (mArrays[i].ExpBase != null && expbase != null && mArrays[i].ExpBase.SequenceEqual(expbase))) { return mArrays[i]; }
 			}
 			return null;
 		}

@@ -1,6 +1,7 @@
 using Civilization.Lanuch.XML;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -107,7 +108,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
             for (int i = 0; i < mArrays.Length; ++i)
             {
-                if (mArrays[i].ItemTypeRelation == itemtyperelation)
+                if (mArrays[i].ItemTypeRelation == itemtyperelation || (mArrays[i].ItemTypeRelation != null && itemtyperelation != null && mArrays[i].ItemTypeRelation.SequenceEqual(itemtyperelation)))
                     return mArrays[i];
             }
             return null;

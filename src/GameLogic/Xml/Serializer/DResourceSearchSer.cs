@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Civilization.GameLogic.Xml.Serializer
@@ -147,7 +148,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
             for( int i = 0; i < mArrays.Length; ++i )
             {
-                if( mArrays[i].LevelRange == levelrange )
+                if( mArrays[i].LevelRange == levelrange || ( mArrays[i].LevelRange != null && levelrange != null && mArrays[i].LevelRange.SequenceEqual(levelrange) ) )
                 {
                     return mArrays[i];
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using static Civilization.GameLogic.API;
 using Civilization.Lanuch.XML;
@@ -140,7 +141,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 			}
 			for (int i = 0; i < mArrays.Length; i++)
 			{
-				if (mArrays[i].Skills == skills)
+				if (mArrays[i].Skills == skills || (mArrays[i].Skills != null && skills != null && mArrays[i].Skills.SequenceEqual(skills)))
 					return mArrays[i];
 			}
 
