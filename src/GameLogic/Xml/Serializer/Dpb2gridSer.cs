@@ -70,12 +70,32 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (mArrays[i].GridInfo == gridinfo)
+                if (SameGrid(mArrays[i].GridInfo, gridinfo))
                 {
                     return mArrays[i];
                 }
             }
             return null;
+        }
+
+        private static bool SameGrid(IList<int> a, IList<int> b)
+        {
+            if (ReferenceEquals(a, b))
+            {
+                return true;
+            }
+            if (a == null || b == null || a.Count != b.Count)
+            {
+                return false;
+            }
+            for (int j = 0; j < a.Count; j++)
+            {
+                if (a[j] != b[j])
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
     }
