@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
             // BlueImgArray is built from the same comma list as Img, so the two stay the same
             // length.
-            this.BlueImgArray = mImg.Split(',');
+            this.BlueImgArray = mImg != null ? mImg.Split(',') : new string[0];
             string redImgStr = table.GetValue("@RedImg");
             // A missing RedImg gives an empty array rather than null, so callers can read Length
             // without a null check.
