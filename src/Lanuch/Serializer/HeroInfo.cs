@@ -148,9 +148,9 @@ namespace Civilization.Lanuch.Serializer
         public string ImgAvatarSprite { get { return _ImgAvatarSprite; } }
         public string ImgCardSprite { get { return _ImgCardSprite; } }
         /// <summary>
-        /// This getter reads _ImgCardSprite, so it gives the same value as ImgCardSprite.
+        /// This getter reads _ImgRecruitSprite, the serialized recruit sprite.
         /// </summary>
-        public string ImgRecruitSprite { get { return _ImgCardSprite; } }
+        public string ImgRecruitSprite { get { return _ImgRecruitSprite; } }
         public string ImgReportSprite { get { return _ImgReportSprite; } }
         public string Desc { get { return _Desc; } }
         public int UsingType { get { return _UsingType; } }
