@@ -58,7 +58,7 @@ namespace Civilization.Lanuch.Serializer
                 {
                     nLevelUPExp += mArrays[i].Exp;
                 }
-                if (nLevelUPExp >= nExp)
+                if (mArrays[i].ID >= level && nLevelUPExp >= nExp)
                 {
                     return mArrays[i];
                 }
