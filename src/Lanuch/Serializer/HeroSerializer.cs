@@ -206,9 +206,14 @@ namespace Civilization.Lanuch.Serializer
                     mTypeValueDic[info.ItemType].Add(info);
                 }
             }
-            // Only types that have rows are keys, so any other type throws KeyNotFoundException.
-            // The list returned is the cached one, so changing it changes later results.
-            return mTypeValueDic[type];
+            // Only types that have rows are keys, so any other type gets a new empty list.
+            // The list returned for a known type is the cached one, so changing it changes later results.
+            List<HeroInfo> typeLst = null;
+            if (!mTypeValueDic.TryGetValue(type, out typeLst))
+            {
+                return new List<HeroInfo>();
+            }
+            return typeLst;
         }
 
         public override void Destroy()
