@@ -905,7 +905,7 @@ namespace Civilization.GameLogic.UI
 		/// <returns>The my general army index by general.</returns>
 		private int GetMyGeneralArmyIndexByGeneral(General general)
 		{
-			if(general.strUID .Equals(myGeneral.strUID))
+			if(myGeneral != null && general.strUID .Equals(myGeneral.strUID))
 			{
 				return 1;
 			}
@@ -1998,7 +1998,10 @@ namespace Civilization.GameLogic.UI
 				{
 					nI=i;
 					mArmyList[i]=info;
-					SetArmyState(info);
+					if(info.strUID.Equals(mStrArmyID))
+					{
+						SetArmyState(info);
+					}
 					break;
 				}
 			}

@@ -261,9 +261,8 @@ namespace Civilization.GameLogic.UI
 				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp013"), Civilization.Lanuch.SystemText.SystemType.Text);
 				return;
 			}
-			// The cost is re-parsed from the label, which holds "cost/owned"; the comparison
-			// against owned crops depends on how IntParse handles that text.
-			long num = API.StringHelper.IntParse(mTxtCapitalAmount.text);
+			// The cost is cards times the per-card capital, the same value shown as "cost/owned".
+			long num = (long)CardAmount * mCardExpInfo.CapitalNum;
 			long num2 = 0L;
 			if (API.DataService.StateRunning<ResourceInfoService>())
 			{
@@ -443,9 +442,10 @@ namespace Civilization.GameLogic.UI
 			}
 			CardexpInfo cardexpInfo = mCardExpSerializer.GetCardexpInfo(CardExpId);
 			// GetHeroLeveUP gives the experience still needed to go from the current level to the
-			// cap. If it is not positive, or the cards needed come out negative, the previous
-			// slider max is left as it was.
+			// cap. If it is not positive, or the cards needed come out negative, the slider max
+			// stays at zero.
 			long leveUP = mHeroLevelSerializer.GetHeroLeveUP(nCurMaxLevel, mGeneral.nLevel);
+			mAmountSlider.maxValue = (nCurCardAmoutMax = 0);
 			if (leveUP > 0)
 			{
 				// Rounded up so that the last card fills the cap. For example, 1000 needed, 200

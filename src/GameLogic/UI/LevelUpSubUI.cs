@@ -389,9 +389,8 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            // The cost is parsed back from the displayed text, and the text is "cost/owned".
-            // Whether the currency formatting and "/" survive IntParse depends on that helper.
-            long needUseMax = API.StringHelper.IntParse(this.mTxtCapitalAmount.text);
+            // The cost is cards times the per-card capital, the same value shown as "cost/owned".
+            long needUseMax = (long)CardAmount * mCardExpInfo.CapitalNum;
             long cropShow = 0;
 
             if (API.DataService.StateRunning<ResourceInfoService>())
@@ -584,14 +583,15 @@ namespace Civilization.GameLogic.UI
             }
 
             CardexpInfo curExpInfo = mCardExpSerializer.GetCardexpInfo(CardExpId);
-            // breakUpCost is read as total experience to the cap; when it is 0 or below, the old
-            // maximum stays.
+            // breakUpCost is read as total experience to the cap; when it is 0 or below, the
+            // maximum stays at zero.
             long breakUpCost = mHeroLevelSerializer.GetHeroLeveUP(nCurMaxLevel, mGeneral.nLevel);
+            mAmountSlider.maxValue = nCurCardAmoutMax = 0;
 
             if (breakUpCost > 0)
             {
                 // Cards are rounded up so the cap can be reached. Example: (5000 - 1200) / 1000 =
-                // 3.8, giving 4 cards. A negative result leaves the maximum unchanged.
+                // 3.8, giving 4 cards. A negative result leaves the maximum at zero.
                 int nNeedCard = Mathf.CeilToInt((float)(breakUpCost - mGeneral.lExp) / curExpInfo.Exp);
                 if (nNeedCard < 0)
                     return;

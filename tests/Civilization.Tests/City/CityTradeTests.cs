@@ -67,6 +67,40 @@ namespace Civilization.Tests.City
             Assert.DoesNotContain("ImpressResPanel", game.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// A new role's two free forced collections, the second taken at once for silver within the
+        /// first one's wait: the next one is an import, and stays one when that wait has run out.
+        /// </summary>
+        [Fact]
+        public void AfterTheLastFreeCollectionTheWaitsEndOffersNoFreeOne()
+        {
+            game.EnterGame("collector", "collector-pw", "Collector");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MainPanel(Clone)/RightBottomPart").Contains("CityButton") && !game.Tree("UICamera").Contains("LoadingPanel(Clone)"), 600));
+            game.Run("click UICamera/MainPanel(Clone)/RightBottomPart/CityButton");
+            Assert.True(game.FramesUntil(() => game.Tree("BuildRoot").Contains("Build_12_"), 300), game.Tree(""));
+            ServerRole role = game.Server.World.FindAccount("collector").Roles[0];
+            string menu = TapBuilding("Build_12_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 16) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(Impress + "FF").Contains("SureButton"), 30), game.Tree("UICamera"));
+
+            game.Run("click " + Impress + "FF/SureButton");
+            Assert.True(game.FramesUntil(() => role.Props["ForceCollectCount"].GetInt() == 1 && game.Tree(Impress + "FF").Contains("NowButton"), 60));
+            game.Run("click " + Impress + "FF/NowButton");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera/MessagePanel(Clone)").Contains("Yes"), 30));
+            game.Run("click " + Yes);
+            Assert.True(game.FramesUntil(() => role.Props["ForceCollectCount"].GetInt() == ServerWorld.FORCE_FREE && game.Tree(Impress + "FF").Contains("ImportButton"), 60));
+
+            // The first one's wait runs out, its countdown ticking once a second.
+            for (int i = 0; i < ServerWorld.FORCE_WAIT_SECONDS + 5; i++)
+                game.Host.Frame(1.5f);
+            game.Frames(2);
+            string buttons = game.Tree(Impress + "FF");
+            Assert.Contains("ImportButton", buttons);
+            Assert.DoesNotContain("SureButton", buttons);
+            game.Run("click " + Impress + "Frame/btnClose");
+            game.Frames(2);
+        }
+
         [Fact]
         public void TaxationAtOnceForSilverWhileTheFreeOneWaits()
         {
@@ -122,6 +156,27 @@ namespace Civilization.Tests.City
             Assert.True(game.FramesUntil(() => ServerWorld.ResourceOf(Role, 2) == wood + gain, 60), game.Tree("UICamera"));
             Assert.Equal(crop - 100, ServerWorld.ResourceOf(Role, 1));
             Assert.True(game.FramesUntil(() => game.Tree(ResTrade + "ResSelecetion/OriTab/TabWood").Contains("\"" + (wood + gain) + "\""), 30));
+            game.Run("click UICamera/ResTradePanel(Clone)/btnClose");
+            game.Frames(2);
+            Assert.DoesNotContain("ResTradePanel", game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// The market's resource exchange: the crop chosen to give cannot be chosen to take as
+        /// well; the player is told so and nothing is chosen to take.
+        /// </summary>
+        [Fact]
+        public void TheResourceGivenCannotBeTakenAsWell()
+        {
+            EnterCity();
+            string menu = TapBuilding("Build_13_1");
+            game.Run("click " + BuildFunc + FuncPath(menu, 15) + "/Bg");
+            Assert.True(game.FramesUntil(() => game.Tree(ResTrade + "ResSelecetion").Contains("TabFood"), 30), game.Tree("UICamera"));
+            game.Run("click " + ResTrade + "ResSelecetion/OriTab/TabFood");
+            Assert.Contains("imgSelected", game.Tree(ResTrade + "ResSelecetion/OriTab/TabFood"));
+            game.Run("click " + ResTrade + "ResSelecetion/DesTab/TabFood");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("ui_resTrade_cannotSame"), 30), game.Tree("UICamera"));
+            Assert.DoesNotContain("imgSelected", game.Tree(ResTrade + "ResSelecetion/DesTab"));
             game.Run("click UICamera/ResTradePanel(Clone)/btnClose");
             game.Frames(2);
             Assert.DoesNotContain("ResTradePanel", game.Tree("UICamera"));
