@@ -59,20 +59,7 @@ namespace Civilization.GameLogic.UI
                 mRemark.text = API.Text.GetUIString("UIBuyPassRight05");
             }
 
-            if (Helper.Timer.IsHaveTimer(BUYPASSRIGHTTIME))
-            {
-                Helper.Timer.DestroyTimer(BUYPASSRIGHTTIME);
-            }
-
-            if (mYes != null)
-            {
-                mYes.gameObject.SetActive(true);
-            }
-
-            if (mNo != null)
-            {
-                mNo.gameObject.SetActive(true);
-            }
+            ShowChoices();
 
             if (mClose != null)
             {
@@ -92,6 +79,19 @@ namespace Civilization.GameLogic.UI
                 mRemark.text = API.Text.GetUIString("UIBuyPassRight03", name);
             }
 
+            ShowChoices();
+
+            if (mClose != null)
+            {
+                mClose.gameObject.SetActive(false);
+            }
+        }
+
+        /// <summary>
+        /// A prompt stops the countdown of ShowBuyInfo and shows both choice buttons again.
+        /// </summary>
+        private void ShowChoices()
+        {
             if (Helper.Timer.IsHaveTimer(BUYPASSRIGHTTIME))
             {
                 Helper.Timer.DestroyTimer(BUYPASSRIGHTTIME);
@@ -105,11 +105,6 @@ namespace Civilization.GameLogic.UI
             if (mNo != null)
             {
                 mNo.gameObject.SetActive(true);
-            }
-
-            if (mClose != null)
-            {
-                mClose.gameObject.SetActive(false);
             }
         }
 

@@ -1,6 +1,7 @@
 using Civilization.Lanuch.XML;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -70,32 +71,12 @@ namespace Civilization.GameLogic.Xml.Serializer
             }
             for (int i = 0; i < mArrays.Length; i++)
             {
-                if (SameGrid(mArrays[i].GridInfo, gridinfo))
+                if (mArrays[i].GridInfo == gridinfo || (mArrays[i].GridInfo != null && gridinfo != null && mArrays[i].GridInfo.SequenceEqual(gridinfo)))
                 {
                     return mArrays[i];
                 }
             }
             return null;
-        }
-
-        private static bool SameGrid(IList<int> a, IList<int> b)
-        {
-            if (ReferenceEquals(a, b))
-            {
-                return true;
-            }
-            if (a == null || b == null || a.Count != b.Count)
-            {
-                return false;
-            }
-            for (int j = 0; j < a.Count; j++)
-            {
-                if (a[j] != b[j])
-                {
-                    return false;
-                }
-            }
-            return true;
         }
 
     }
