@@ -98,7 +98,7 @@ namespace Civilization.Lanuch.Serializer
             int count = 0;
             if (arrays != null && arrays.Length > 0)
             {
-                count = arrays.Length * Soliders;
+                count = Soliders;
             }
 
             return count;
