@@ -17,17 +17,6 @@ namespace Civilization.Lanuch.Utils
 
         public override void Destroy() {
             base.Destroy();
-            if (gameObject != null)
-            {
-                if (prefabPools != null)
-                {
-                    prefabPools.PushItem(gameObject);
-                }
-                else
-                {
-                    Destroy(gameObject);
-                }
-            }
         }
 
         /// <summary>
