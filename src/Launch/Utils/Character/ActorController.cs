@@ -43,8 +43,7 @@ namespace Civilization.Launch.Utils.Character
 
 
         /// <summary>
-        /// Null when the data component is not a MultidireData; the Play overloads taking a name or
-        /// positions check this, but Play(Direction) does not.
+        /// Null when the data component is not a MultidireData; every Play overload checks this.
         /// </summary>
         protected MultidireData multidireCharacter;
 
@@ -115,7 +114,7 @@ namespace Civilization.Launch.Utils.Character
                 AnimationName = animationName;
                 if (multidireCharacter != null)
                 {
-                    if (!UpdateAnimation(multidireCharacter.GetAnimation(animationName, direction), multidireCharacter.GetSound(animationName)))
+                    if (!UpdateAnimation(multidireCharacter.GetAnimation(animationName, JudgeAniDir()), multidireCharacter.GetSound(animationName)))
                     {
                         LogHelper.LogWarning("UpdateAnimation failed. ", multidireCharacter.name, " direction = ", direction, " animationName = ", AnimationName);
                     }
@@ -182,13 +181,12 @@ namespace Civilization.Launch.Utils.Character
         {
             var angle = MathTools.GetAngle(cPos, tPos);
             // Turns smaller than 10 degrees are ignored, e.g. 42 after 35 keeps the old facing.
-            // Only a passing angle is stored, so a slow drift is measured from the last accepted
-            // angle.
+            // Only a passing angle whose facing is applied is stored, so a slow drift is measured
+            // from the last accepted angle.
             if (Mathf.Abs(angle - mPrevAngle) < 10)
             {
                 return false;
             }
-            mPrevAngle = angle;
 
             var dir = GameDefine.Direction.NULL;
 
@@ -227,9 +225,15 @@ namespace Civilization.Launch.Utils.Character
 
             if (dir != GameDefine.Direction.NULL)
             {
-                return Play(dir);
+                var played = Play(dir);
+                if (direction == dir)
+                {
+                    mPrevAngle = angle;
+                }
+                return played;
             }
 
+            mPrevAngle = angle;
             return false;
         }
 
@@ -287,6 +291,11 @@ namespace Civilization.Launch.Utils.Character
                 // Runs after the facing is stored so the lookup and the flip use the new
                 // direction.
                 var dir =JudgeAniDir();
+
+                if (multidireCharacter == null)
+                {
+                    return false;
+                }
 
                 if (!UpdateAnimation(multidireCharacter.GetAnimation(AnimationName, dir), multidireCharacter.GetSound(AnimationName)))
                 {
