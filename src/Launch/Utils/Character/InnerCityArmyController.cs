@@ -95,7 +95,7 @@ namespace Civilization.Launch.Utils.Character
             if (AnimationName != animationName)
             {
                 AnimationName = animationName;
-                if (UpdateAnimation(multidireCharacter.GetAnimation(animationName, direction), multidireCharacter.GetSound(animationName)))
+                if (UpdateAnimation(multidireCharacter.GetAnimation(animationName, JudgeAniDir(direction)), multidireCharacter.GetSound(animationName)))
                 {
                     Play();
                     return true;
@@ -122,7 +122,7 @@ namespace Civilization.Launch.Utils.Character
             if (AnimationName != animationName)
             {
                 AnimationName = animationName;
-                if (!UpdateAnimation(multidireCharacter.GetAnimation(animationName, direction), multidireCharacter.GetSound(animationName)))
+                if (!UpdateAnimation(multidireCharacter.GetAnimation(animationName, JudgeAniDir(direction)), multidireCharacter.GetSound(animationName)))
                 {
                     LogHelper.LogWarning("UpdateAnimation failed. ", multidireCharacter.name, " direction = ", direction, " animationName = ", AnimationName);
                 }
