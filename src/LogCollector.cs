@@ -16,6 +16,7 @@ public class LogCollector : MonoBehaviour
 {
     StringBuilder moblieInfo = new StringBuilder();
     string[] mfileInfo;
+    int[] sentLength;
     string urls;
     string version;
     string projectName;
@@ -262,6 +263,7 @@ public class LogCollector : MonoBehaviour
         }
 
         mfileInfo = new string[maxCount];
+        sentLength = new int[maxCount];
         // FileLead needs mfileInfo allocated with maxCount slots first.
         FileLead();
         // Uploads any LogBefore.txt left from a pre-login session or an earlier run.
@@ -561,9 +563,12 @@ public class LogCollector : MonoBehaviour
         json["crashPackage"] = crashPackage;
         form.AddField("params", json.ToJson());
 
+        sentLength[index] = 0;
         try
         {
-            form.AddBinaryData("file", CompressHelper.compress(mFileText(index)), "Log.zip", "UTF-8");
+            byte[] data = mFileText(index);
+            form.AddBinaryData("file", CompressHelper.compress(data), "Log.zip", "UTF-8");
+            sentLength[index] = data.Length;
 
         }
         catch (Exception e)
@@ -579,15 +584,27 @@ public class LogCollector : MonoBehaviour
     {
         WWW www = new WWW(url, form);
         yield return www;
-        // Only a successful response deletes the file and frees its slot. On failure the file
-        // stays on disk for a later retry.
+        // Only a successful response removes the uploaded bytes, and frees the slot once nothing
+        // is left. On failure the file stays on disk for a later retry.
         if (www.error == null)
         {
+            byte[] rest = null;
             if (File.Exists( mfileInfo[index] ))
             {
-                File.Delete(mfileInfo[index]);
+                byte[] all = File.ReadAllBytes(mfileInfo[index]);
+                if (all.Length > sentLength[index])
+                {
+                    rest = new byte[all.Length - sentLength[index]];
+                    Array.Copy(all, sentLength[index], rest, 0, rest.Length);
+                    File.WriteAllBytes(mfileInfo[index], rest);
+                }
+                else
+                {
+                    File.Delete(mfileInfo[index]);
+                }
             }
-            mfileInfo[index] = string.Empty;
+            if (rest == null)
+                mfileInfo[index] = string.Empty;
             yield return true;
         }
         else
