@@ -31,7 +31,7 @@ namespace Civilization.Logic.InnerCity
             if (transform != null)
             {
                 // Only these two script names get a model; any other leaves innerArmyObject null
-                // and the collider and Play steps below would fail.
+                // and the collider and Play steps below are skipped.
                 if (npcInfo.Script.Equals("FormationNpc") || npcInfo.Script.Equals("TranferNpc"))
                 {
                     innerArmyObject = new InnerFormationObject();
@@ -43,7 +43,7 @@ namespace Civilization.Logic.InnerCity
                     mModel = innerArmyObject.gameObject;
                 }
                 //替换以前的collider模型
-                if (mCollider != null && mModel != null)
+                if (mCollider != null && mModel != null && innerArmyObject != null)
                 {
                     TextureToMesh txMesh = mModel.AddComponent<TextureToMesh>();
                     //通过四个定点大村mesh替换碰撞体
@@ -60,7 +60,10 @@ namespace Civilization.Logic.InnerCity
                         mCollider.sharedMesh = txMesh.ToMesh();
                     }
                 }
-                innerArmyObject.Play(GameDefine.Direction.Down_Left);
+                if (innerArmyObject != null)
+                {
+                    innerArmyObject.Play(GameDefine.Direction.Down_Left);
+                }
                 //将模型放到根节点
                 if (mModel != null)
                 {
