@@ -164,26 +164,38 @@ namespace Civilization.Logic.InnerCity
             if (mBuildType == BuildType.BUILD_TYPE_FARMLAND || mBuildType == BuildType.BUILD_TYPE_SUB_FARMLAND)
             {
                 PrefabPools prefabPools = API.GlobalPool.PopPool("Farm");
-                prefabPools.PushItem(mModel);
+                ReturnModel(prefabPools);
             }
             else if (mBuildType == BuildType.BUILD_TYPE_Mill || mBuildType == BuildType.BUILD_TYPE_SUB_Mill)
             {
                 PrefabPools prefabPools = API.GlobalPool.PopPool("LumberYard");
-                prefabPools.PushItem(mModel);
+                ReturnModel(prefabPools);
             }
             else if (mBuildType == BuildType.BUILD_TYPE_METAL || mBuildType == BuildType.BUILD_TYPE_SUB_METAL)
             {
                 PrefabPools prefabPools = API.GlobalPool.PopPool("MiningField");
-                prefabPools.PushItem(mModel);
+                ReturnModel(prefabPools);
             }
             else if (mBuildType == BuildType.BUILD_TYPE_STONE || mBuildType == BuildType.BUILD_TYPE_SUB_STONE)
             {
                 PrefabPools prefabPools = API.GlobalPool.PopPool("Quarry");
-                prefabPools.PushItem(mModel);
+                ReturnModel(prefabPools);
             }
             else
             {
                 API.CityPool.PushItem(strModelPath, mModel);
+            }
+        }
+
+        private void ReturnModel(PrefabPools prefabPools)
+        {
+            if (prefabPools != null)
+            {
+                prefabPools.PushItem(mModel);
+            }
+            else if (mModel != null)
+            {
+                GameObject.Destroy(mModel);
             }
         }
 
