@@ -346,12 +346,13 @@ namespace Civilization.Logic.InnerCity
             }
         }
         /// <summary>
-        /// Assumes the "TaskNpc" bucket exists; the indexer throws when no task NPC has been
-        /// created yet. Only the first NPC with that job holding that task ID is cleared.
+        /// Does nothing when no "TaskNpc" bucket exists yet. Only the first NPC with that job
+        /// holding that task ID is cleared.
         /// </summary>
         private void RemoveTask(int Npcjob, int DailyAffairsID)
         {
-            DictionaryEx<int, PathingObject> obj = Npclist["TaskNpc"];
+            DictionaryEx<int, PathingObject> obj = null;
+            Npclist.TryGetValue("TaskNpc", out obj);
             if (obj != null && obj.Count > 0)
             {
                 TaskObject taskObj = null;
@@ -531,8 +532,8 @@ namespace Civilization.Logic.InnerCity
         }
 
         /// <summary>
-        /// Destroys the object but leaves its entry in Npclist, so GetPathingObject can still
-        /// return the destroyed object and a later create for this ID is treated as a duplicate.
+        /// Destroys the object and removes its entry from Npclist, so a later create for this ID
+        /// builds it again.
         /// </summary>
         public void RemoveNpcObject(int NpcID)
         {
@@ -554,6 +555,7 @@ namespace Civilization.Logic.InnerCity
                                     obj.OnRemove();
                                     Helper.Asset.Destroy(obj.gameObject);
                                 }
+                                npclist.Remove(NpcID);
                             }
                         }                        
                     }
@@ -1340,18 +1342,16 @@ namespace Civilization.Logic.InnerCity
                 // The reverse branch also scales ForwardTime, not a separate back time, so both
                 // directions take the same duration.
                 float rate = ((float)areaLineInfo.ForwardTime * 1f / 1000f);             //因为配表是毫秒 
-                // Here segments are visited in walking order while times are subtracted from
-                // DueTime. Time therefore ends up descending and is copied in that order, so
-                // Times[0] is DueTime and not the earliest point. The in-progress lookup in
-                // UpdateInnerCityArmy only matches when Times ascends.
-                for (int i = 0; i < PathDis.Count; i++)
+                // Segments are visited from last to first while times are subtracted from
+                // DueTime, then time is reversed so Times ascends in walking order like Paths.
+                for (int i = PathDis.Count - 1; i > -1; i--)
                 {
                     long loderTime = (long)(PathDis[i] / AllDis * rate);
                     from = from - loderTime;
                     time.Add(from);
                 }
 
-                for (int i = 0; i < time.Count; i++)
+                for (int i = time.Count - 1; i > -1; i--)
                 {
                     Times.Add(time[i]);
                 }
@@ -1729,9 +1729,8 @@ namespace Civilization.Logic.InnerCity
                 List<long> time = new List<long>();
                 long from = StartTime;
                 time.Add(from);
-                // Both branches spread ForwardTime over the segments. In the return state the
-                // callers compute EndTime from BackTime instead, so the animation and EndTime
-                // agree only when the two configured times are equal.
+                // This branch spreads ForwardTime over the segments. In the return state the
+                // reverse branch uses BackTime, matching the EndTime the callers compute.
                 float rate = ((float)areaLineInfo.ForwardTime);             //因为配表是毫秒 
                 for (int i = 0; i < PathDis.Count; i++)
                 {
@@ -1763,7 +1762,7 @@ namespace Civilization.Logic.InnerCity
                 List<long> time = new List<long>();
                 time.Add(StartTime);
                 long from = StartTime;
-                float rate = ((float)areaLineInfo.ForwardTime);             //因为配表是毫秒 
+                float rate = ((float)(lineData.ChallengeState == ChallengeState.CHALLENGE_RETURN ? areaLineInfo.BackTime : areaLineInfo.ForwardTime));             //因为配表是毫秒 
                 for (int i = 0; i < PathDis.Count; i++)
                 {
                     long loderTime = (long)(PathDis[i] / AllDis * rate);
@@ -2084,15 +2083,15 @@ namespace Civilization.Logic.InnerCity
         }
 
         /// <summary>
-        /// Mirrors OnArmychange for transfer armies. On ADD the stored object is the whole
-        /// TransferArmyRecord taken from the event.
+        /// Mirrors OnArmychange for transfer armies. On ADD the stored object is the
+        /// TransferArmyData entry taken from the event.
         /// </summary>
         void OnTranferArmyChange(ObjectEvent oEvent)
         {
             if (oEvent != null && oEvent.data != null && oEvent.data.GetCount() > 0)
             {
                 RecordMode rmType = (RecordMode)oEvent.data.GetInt(0);
-                TransferArmyRecord record = oEvent.data.GetObject(1) as TransferArmyRecord;
+                TransferArmyData record = oEvent.data.GetObject(1) as TransferArmyData;
                 if (rmType == RecordMode.ADD)
                 {
                     if (record != null)
