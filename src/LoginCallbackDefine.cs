@@ -341,8 +341,8 @@ public class LoginService : IPlatformService
 		
 		if (LaunchInfo.bAndroid && isDelegateNotEmpty(onLoginHandler))
 		{
-            // GetAndroidStr may return null. Only this success path checks for null; the fail and
-            // cancel paths below index the result directly.
+            // GetAndroidStr may return null. This success path skips the callback on null; the fail and
+            // cancel paths below report empty strings instead.
             string[] str_lst = GetAndroidStr(data);
 		    // The Android payload must split into at least three parts: account, password and
 		    // login string.
@@ -361,7 +361,10 @@ public class LoginService : IPlatformService
 		if (LaunchInfo.bAndroid && isDelegateNotEmpty(onLoginHandler))
 		{
 			string[] str_lst = GetAndroidStr(data);
-			onLoginHandler("1", str_lst[0], str_lst[1], str_lst[2]);
+			if (str_lst == null)
+				onLoginHandler("1", string.Empty, string.Empty, string.Empty);
+			else
+				onLoginHandler("1", str_lst[0], str_lst[1], str_lst[2]);
 		}
 	}
 
@@ -375,7 +378,10 @@ public class LoginService : IPlatformService
 		if (LaunchInfo.bAndroid && isDelegateNotEmpty(onLoginHandler))
 		{
 			string[] str_lst = GetAndroidStr(data);
-			onLoginHandler("0", str_lst[0], str_lst[1], str_lst[2]);
+			if (str_lst == null)
+				onLoginHandler("0", string.Empty, string.Empty, string.Empty);
+			else
+				onLoginHandler("0", str_lst[0], str_lst[1], str_lst[2]);
 		}
 	}
 
