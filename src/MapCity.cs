@@ -109,9 +109,14 @@ public class MapCity
 
     public static MapCity Get(ushort p_Index)
     {
-        if (m_CityMap.ContainsKey(p_Index))
+        TileMap tileMap = TileMap.list[0];
+        Area area = tileMap.mapData.GetAreaByIndex(p_Index);
+        if (area == null)
+            return null;
+        uint cityKey = (uint)(area.center.y * 99999 + area.center.x);
+        if (m_CityMap.ContainsKey(cityKey))
         {
-            return m_CityMap[p_Index];
+            return m_CityMap[cityKey];
         }
         return null;
     }
@@ -319,6 +324,12 @@ public class MapCity
         needGenWall = false;
         buildType = MapBuildType.None;
         mResPair = null;
+        if (invisibleCallback && invisibleTile != null)
+        {
+            invisibleTile.onInvisibleHandler -= OnTileInvisible;
+        }
+        invisibleCallback = false;
+        invisibleTile = null;
     }
 
     private void FreeAllUISprites()
@@ -351,6 +362,7 @@ public class MapCity
         }
     }
     private bool invisibleCallback = false;
+    private Tile invisibleTile = null;
     private void OnTileInvisible(Tile tile)
     {
         if (onReleased != null)
@@ -477,6 +489,7 @@ public class MapCity
         {
             tile.onInvisibleHandler += OnTileInvisible;
             invisibleCallback = true;
+            invisibleTile = tile;
         }
 
         byte tmp = 0;
@@ -511,6 +524,12 @@ public class MapCity
                     {
 
                         FreeUISprites(sprite);
+                        if (mBuildDisplays != null)
+                        {
+                            int freedIndex = Array.IndexOf(mBuildDisplays, sprite);
+                            if (freedIndex >= 0)
+                                mBuildDisplays[freedIndex] = null;
+                        }
                     }
                 }
             }
@@ -553,7 +572,7 @@ public class MapCity
                 else
                 {
                     if (mBuildDisplays[index].atlas == retAtlas)
-                        return;
+                        mBuildDisplays[index].atlas = null;
                     mBuildDisplays[index].transform.parent = root.transform;
 
                     mBuildDisplays[index].spriteName = string.Empty;
