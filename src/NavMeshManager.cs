@@ -14,6 +14,8 @@ public class NavMeshManager
 
     private Dictionary<ushort, NavMeshDataInstance> navMeshDataMap = new Dictionary<ushort, NavMeshDataInstance>();
 
+    private Dictionary<NavMeshDataInstance, NavMeshLinkInstance> pointLinkMap = new Dictionary<NavMeshDataInstance, NavMeshLinkInstance>();
+
     private static NavMeshBuildSettings defaultBuildSettings = NavMesh.GetSettingsByID(0);
     /// <summary>
     /// A shared scratch list that AddSite clears before each build, so AddSite must not run on two
@@ -158,8 +160,8 @@ public class NavMeshManager
     }
 
     /// <summary>
-    /// The link made here is never stored or returned. DeConnectPoint2Point removes only the mesh
-    /// data, so the link remains.
+    /// The link made here is stored against the returned mesh data, so DeConnectPoint2Point removes
+    /// both the mesh data and the link.
     /// </summary>
     public NavMeshDataInstance ConnectPoint2Point(IntVector2 start, IntVector2 end)
     {
@@ -187,12 +189,19 @@ public class NavMeshManager
         Bounds bounds = new Bounds(new Vector3(0, 0 , 0), new Vector3(1000000, 1000, 1000000));
         NavMeshData data = NavMeshBuilder.BuildNavMeshData(NavMeshManager.defaultBuildSettings,sources,bounds, Vector3.zero, Quaternion.identity);
         NavMeshDataInstance instanceData = NavMesh.AddNavMeshData(data);
+        this.pointLinkMap[instanceData] = instance;
 
         return instanceData;
     }
 
     public void DeConnectPoint2Point(NavMeshDataInstance navMeshDataIns)
     {
+        NavMeshLinkInstance link;
+        if (this.pointLinkMap.TryGetValue(navMeshDataIns, out link))
+        {
+            NavMesh.RemoveLink(link);
+            this.pointLinkMap.Remove(navMeshDataIns);
+        }
         NavMesh.RemoveNavMeshData(navMeshDataIns);            
     }
 
