@@ -363,7 +363,7 @@ public class SkyActor2D : ActorBase2D
                         actorController.SetSpeed(BattleSpeed / (time / 1000));
                     }
                     // A dead unit keeps its death pose while it still sinks.
-                    if(actorController.AnimationName != "Death")
+                    if(actorController != null && actorController.AnimationName != "Death")
                         actorController.Play("Land");
                     ballonLandSecond = API.GameTime.Time;
                     SetEffectsLayerHandler();
