@@ -14,9 +14,9 @@ public class TestT : MonoBehaviour
     {
         // The arrays are collected again on every enable, so children added since the last enable
         // are included.
-        particleSysArr = gameObject.GetComponentsInChildren<ParticleSystem>();
-        ncCurAniArr = gameObject.GetComponentsInChildren<NcCurveAnimation>();
-        ncUvAniArr = gameObject.GetComponentsInChildren<NcUvAnimation>();
+        particleSysArr = gameObject.GetComponentsInChildren<ParticleSystem>(true);
+        ncCurAniArr = gameObject.GetComponentsInChildren<NcCurveAnimation>(true);
+        ncUvAniArr = gameObject.GetComponentsInChildren<NcUvAnimation>(true);
 
         // GetComponentsInChildren returns an empty array rather than null, so these loops simply
         // run zero times when nothing matches.
