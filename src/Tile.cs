@@ -361,13 +361,14 @@ public class Tile
     }
 
     /// <summary>
-    /// This recomputes border corners for every allocated tile, visible or not.
+    /// This recomputes border corners for every allocated tile that is visible.
     /// </summary>
     public static void RepaintLine()
     {
         foreach (var pair in allocateTiles)
         {
-            pair.Value.UpdateLine();
+            if (pair.Value.Visible)
+                pair.Value.UpdateLine();
         }
     }
 
@@ -724,7 +725,7 @@ public class Tile
             innerCorners.Add(dir, sprit);
         }
 
-        if (area.lineAtlas != null)
+        if (area != null && area.lineAtlas != null)
         {
             sprit.atlas = area.lineAtlas;
         }
@@ -796,7 +797,7 @@ public class Tile
             cornerBlocks.Add(name, sprit);
         }
 
-        if (area.lineAtlas != null)
+        if (area != null && area.lineAtlas != null)
         {
             sprit.atlas = area.lineAtlas;
         }
@@ -1294,7 +1295,8 @@ public class Tile
         if (!mVisible) return;
         mVisible = false;
         map.RemoveInVisibleArea(areaID);
-        area.visiblePoints.Remove(key);
+        if (area != null)
+            area.visiblePoints.Remove(key);
         int count = 0;
 
         // The handler runs before any display is freed, so listeners can still reach this tile's
