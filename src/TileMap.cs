@@ -1861,7 +1861,7 @@ void Start()
                         if (mPrevMouseNotMoveTime > 0.3f && null != SetMouseStopMovingHandler)
                         {
                             mPrevMouseNotMoveTime = 0.0f;
-                            if (mPrevMovingQueryTilePos.x != dataX && mPrevMovingQueryTilePos.y != dataY)
+                            if (mPrevMovingQueryTilePos.x != dataX || mPrevMovingQueryTilePos.y != dataY)
                             {
                                 mPrevMovingQueryTilePos = new Vector3(dataX, dataY);
                                 SetMouseStopMovingHandler(dataX, dataY);
