@@ -196,7 +196,8 @@ public static class TranslationDataManager
 			default:
 				TranslationDataManager.SetTranslateState(chatContentKey, TranslationDataManager.TranslationState.TranslatedFailure);
 				break;
-		}	
+		}
+		Civilization.GameLogic.API.Event.Send(Civilization.Launch.Event.EventDefine.Reserved_Message_Define_24, null);
 	}
 
 	/// <summary>
