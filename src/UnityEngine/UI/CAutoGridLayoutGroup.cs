@@ -152,6 +152,10 @@ namespace UnityEngine.UI
 								{
 									float w = Setwitdh1 - base.padding.left - base.padding.right;
 									int l = rectTransform.childCount;
+									if (l == 0)
+									{
+										break;
+									}
 									float w1 = w / l * constraintCount - base.spacing.x;
 									base.cellSize = new Vector2(w1, base.cellSize.y);
 									base.constraint = Constraint.FixedRowCount;
