@@ -27,13 +27,15 @@ namespace UnityEngine.UI.Extends
 
         public override void OnPointerDown(PointerEventData eventData)
         {
-            if(onPress != null){
+            base.OnPointerDown(eventData);
+            if(onPress != null && IsActive() && IsInteractable()){
                 onPress.Invoke(true);
             }
         }
 
         public override void OnPointerUp(PointerEventData eventData)
         {
+            base.OnPointerUp(eventData);
             if(onPress != null){
                 onPress.Invoke(false);
             }
