@@ -54,6 +54,7 @@ public class VideoPlayerHelper : MonoBehaviour
             mStartFrameCount = Time.frameCount;
             vPlayer.clip = videoClip;
             vPlayer.prepareCompleted += Prepared;
+            vPlayer.loopPointReached += EndReached;
             vPlayer.Prepare();
             // Each call adds another back listener and another prepare handler, so the helper is
             // meant to be initialised once.
@@ -97,8 +98,9 @@ public class VideoPlayerHelper : MonoBehaviour
             {
                 SetUIActive(true);
             }
-            // End of playback is judged by the frame index reaching frameCount. Reaching it calls
-            // mComplete and then clears it, so the callback runs only once.
+            // A non-looping clip stops on its last frame, so its natural end comes through
+            // EndReached; this check covers a frame index at or past frameCount while playing.
+            // Either way mComplete is called and then cleared, so the callback runs only once.
             if (vPlayer.frame >= (long)vPlayer.frameCount)
             {
                 Debug.LogWarning("vPlayer.frame :" + vPlayer.frame + "  vPlayer.frameCount:" + vPlayer.frameCount);
@@ -130,6 +132,19 @@ public class VideoPlayerHelper : MonoBehaviour
     void RemovePlayComplete()
     {
         mComplete = null;
+    }
+
+    void EndReached(VideoPlayer player)
+    {
+        if (player.isLooping)
+        {
+            return;
+        }
+        if (mComplete != null)
+        {
+            mComplete(mVar);
+        }
+        OnDestroy();
     }
 
     void OnClickBack()

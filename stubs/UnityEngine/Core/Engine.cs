@@ -16,6 +16,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> s_Async = new List<AsyncOperation>();
         static readonly List<Animation> s_Animations = new List<Animation>();
+        static readonly List<Video.VideoPlayer> s_Videos = new List<Video.VideoPlayer>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static int s_Suspend;
         internal static int frameCount;
@@ -25,7 +26,7 @@ namespace UnityEngine
 
         // ---- frames
 
-        /// <summary>Runs one frame of dt seconds: Start, FixedUpdate, Update, Invoke, coroutines, animation events, LateUpdate, OnGUI, end of frame, Destroy.</summary>
+        /// <summary>Runs one frame of dt seconds: video ends, Start, FixedUpdate, Update, Invoke, coroutines, animation events, LateUpdate, OnGUI, end of frame, Destroy.</summary>
         internal static void Tick(float dt)
         {
             // While a web request is out, a frame lasts its dt of real time as in Unity, so that the
@@ -37,6 +38,7 @@ namespace UnityEngine
             Time.Advance(dt);
             Canvas.DriveRoots();
             foreach (var op in s_Async.ToArray()) if (op.m_ReadyFrame <= frameCount) { s_Async.Remove(op); op.Finish(); }
+            foreach (var v in s_Videos.ToArray()) if (!v.Advance()) s_Videos.Remove(v);
 
             foreach (var mb in s_Behaviours.ToArray())
                 if (!mb.m_Started && Live(mb) && mb.m_Enabled && mb.gameObject.activeInHierarchy) { mb.m_Started = true; Call(mb, "Start"); }
@@ -325,6 +327,7 @@ namespace UnityEngine
         }
 
         internal static void AnimationPlaying(Animation a) { if (!s_Animations.Contains(a)) s_Animations.Add(a); }
+        internal static void VideoPlaying(Video.VideoPlayer v) { if (!s_Videos.Contains(v)) s_Videos.Add(v); }
 
         // ---- async operations
 

@@ -285,7 +285,8 @@ namespace UnityEngine.Video
         public uint height { get; internal set; }
     }
 
-    /// <summary>No video decoding: a prepared clip "plays" through its frames in frame time and shows a blank texture.</summary>
+    /// <summary>No video decoding: a prepared clip "plays" through its frames in frame time and shows a blank texture. At the end of
+    /// its frames a looping clip starts over and any other stops; both raise loopPointReached. A clip of no frames has no known end.</summary>
     public sealed class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
@@ -303,6 +304,8 @@ namespace UnityEngine.Video
 
         public event EventHandler prepareCompleted;
         public event EventHandler started;
+        public event EventHandler loopPointReached;
+        [field: SerializeField] public bool isLooping { get; set; }
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
         public ulong frameCount { get { return clip != null ? clip.frameCount : 0; } }
         public double frameRate { get { return clip != null ? clip.frameRate : 0; } }
@@ -320,7 +323,20 @@ namespace UnityEngine.Video
         {
             if (!m_Prepared) Prepare();
             m_Playing = true; m_Paused = false; m_Start = Time.time;
+            Engine.VideoPlaying(this);
             started?.Invoke(this);
+        }
+
+        /// <summary>Runs each frame while playing; false once it has stopped.</summary>
+        internal bool Advance()
+        {
+            if (!m_Playing || m_Destroyed) return false;
+            if (m_Paused || frameCount == 0 || frame < (long)frameCount) return true;
+            if (isLooping) m_Start = Time.time;
+            else m_Playing = false;
+            try { loopPointReached?.Invoke(this); }
+            catch (Exception e) { Debug.LogException(e); }
+            return m_Playing;
         }
         public void Pause() { m_Paused = true; }
         public void Stop() { m_Playing = false; m_Paused = false; m_Prepared = false; }
