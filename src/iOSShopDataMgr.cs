@@ -56,8 +56,9 @@ public class iOSShopDataMgr : ShopDataManager
         {
             return;
         }
-        // Requests are throttled to one every 5 seconds of real time. A retry that arrives too
-        // soon is dropped and not queued.
+        // Requests are throttled to one every 5 seconds of real time. A request that arrives too
+        // soon is dropped and not queued; a retry from the product callback for missing prices is
+        // let through.
         if (Time.realtimeSinceStartup - lastRequestAppDataTimer < 5f)
         {
             return;
@@ -134,6 +135,10 @@ public class iOSShopDataMgr : ShopDataManager
         // At most 10 requests in total, counting the first one. The counter is never reset here.
         if (RequestDataFromiOSCount < 10)
         {
+            if (dictionary.Count > 0)
+            {
+                lastRequestAppDataTimer = Time.realtimeSinceStartup - 5f;
+            }
             RequestProductData(dictionary);
         }
     }
