@@ -129,7 +129,7 @@ namespace Civilization.Tests.Alliance
                 Buy(buyer, 9600003);
                 Assert.Equal(new[] { 9, 4, 3 }, Stock(buyer));
                 Assert.Equal(2, bought.Rows.Count);
-                Assert.Equal(1000 - 100 - 300, (int)role.Props["ExploitCur"].GetInt());
+                Assert.Equal(1000 - 100 - 300, role.Props["ExploitCur"].GetInt());
                 Assert.Equal(12, AllianceHomeTests.Ask(buyer, 12).GetInt(2));
             }
         }

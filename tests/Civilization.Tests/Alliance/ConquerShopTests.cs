@@ -103,8 +103,8 @@ namespace Civilization.Tests.Alliance
                 Served(buyer);
                 Assert.Single(bought.Rows);
                 Assert.Equal(1, bought.Rows[0].GetInt(1));
-                Assert.Equal(50, (int)role.Props["ExploitCur"].GetInt());
-                Assert.Equal(1, (int)role.Props["CS_CurBuyCount"].GetInt());
+                Assert.Equal(50, role.Props["ExploitCur"].GetInt());
+                Assert.Equal(1, role.Props["CS_CurBuyCount"].GetInt());
             }
         }
     }
