@@ -1,5 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -76,7 +77,7 @@ namespace Civilization.Tests.Alliance
                 VarStore view = VarStore.CreateVarStore();
                 view.AddInt(43);
                 view.AddWideStr("Accord");
-                Civilization.Core.Helpers.Helper.Net.SendCustom(301, view);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, view);
                 Assert.True(game.FramesUntil(() => Open(Other + "/Left/InRelation/BtnSetting"), 100), game.Tree("UICamera"));
                 game.Run("click " + Other + "/Left/InRelation/BtnSetting");
                 Assert.True(game.FramesUntil(() => Open(Other + "/NonRelation/ToEnemy"), 60), game.Tree(Other));
@@ -117,7 +118,7 @@ namespace Civilization.Tests.Alliance
                 setting.AddInt(66);
                 setting.AddInt(0);
                 setting.AddInt(1);
-                closed.Custom(301, setting);
+                closed.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, setting);
                 ServerAlliance hermit = game.Server.World.FindAlliance("Hermit");
                 ServerAlliance league = game.Server.World.FindAlliance("League");
                 Assert.True(game.FramesUntil(() => hermit.CloseDiplomacy == 1, 100));

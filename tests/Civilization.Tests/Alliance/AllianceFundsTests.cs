@@ -111,7 +111,7 @@ namespace Civilization.Tests.Alliance
             use.AddString(ServerWorld.ALLIANCE_ORDER_ITEM);
             use.AddInt(amount);
             use.AddString(string.Empty);
-            player.Custom(558, use);
+            player.Custom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER, use);
         }
 
         [Fact]
@@ -138,16 +138,16 @@ namespace Civilization.Tests.Alliance
                 Assert.Equal(0, bag.Amount(ServerWorld.ALLIANCE_ORDER_ITEM));
 
                 // A member without the right to manage the buildings hunts nothing.
-                member.Custom(334, Hunt(1));
-                member.Custom(335, VarStore.CreateVarStore());
-                VarStore data = member.TakeCustom(423);
+                member.Custom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_FIND_GUILDTRE, Hunt(1));
+                member.Custom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_UPDATE_GUILDTRE_DATA, VarStore.CreateVarStore());
+                VarStore data = member.TakeCustom(Civilization.GameLogic.Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD_TRE_DATA);
                 Assert.Equal(new[] { 0, held }, new[] { data.GetInt(4), data.GetInt(8) });
                 // The leader hunts the first; then not the third, dearer than the orders left.
-                leader.Custom(334, Hunt(1));
-                Assert.Equal(new[] { 1, 1, held - 5 }, Counts(leader.TakeCustom(424)));
-                leader.Custom(334, Hunt(3));
-                leader.Custom(335, VarStore.CreateVarStore());
-                Assert.Equal(held - 5, leader.TakeCustom(423).GetInt(8));
+                leader.Custom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_FIND_GUILDTRE, Hunt(1));
+                Assert.Equal(new[] { 1, 1, held - 5 }, Counts(leader.TakeCustom(Civilization.GameLogic.Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD_TRE_DAYANDWEEK_COUNTCHANGE)));
+                leader.Custom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_FIND_GUILDTRE, Hunt(3));
+                leader.Custom(Civilization.GameLogic.Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_UPDATE_GUILDTRE_DATA, VarStore.CreateVarStore());
+                Assert.Equal(held - 5, leader.TakeCustom(Civilization.GameLogic.Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD_TRE_DATA).GetInt(8));
                 Assert.Equal(held - 5, alliance.Orders);
                 Assert.Equal(1, alliance.HuntsToday);
                 Assert.Equal(new[] { 12, 1 }, new[] { AllianceHomeTests.Ask(leader, 12).GetInt(2), 1 });

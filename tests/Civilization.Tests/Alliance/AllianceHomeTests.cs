@@ -1,6 +1,7 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -55,8 +56,8 @@ namespace Civilization.Tests.Alliance
                 else
                     args.AddWideStr((string)value);
             }
-            player.Custom(301, args);
-            return player.TakeCustom(401);
+            player.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
+            return player.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD);
         }
 
         /// <summary>
@@ -73,7 +74,7 @@ namespace Civilization.Tests.Alliance
             args.AddInt(0);
             args.AddWideStr(name);
             args.AddWideStr(name.Substring(0, 3));
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
             Assert.True(game.FramesUntil(() => API.Role.GuildName == name, 100));
             ServerAlliance alliance = game.Server.World.FindAlliance(name);
             if (other != null)
@@ -82,7 +83,7 @@ namespace Civilization.Tests.Alliance
                 VarStore accept = VarStore.CreateVarStore();
                 accept.AddInt(5);
                 accept.AddWideStr(other.Name);
-                Helper.Net.SendCustom(301, accept);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, accept);
                 Assert.True(game.FramesUntil(() => alliance.Members.Count == 2, 100));
             }
             return alliance;
@@ -102,7 +103,7 @@ namespace Civilization.Tests.Alliance
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(request);
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
             Assert.True(game.FramesUntil(() => string.IsNullOrEmpty(API.Role.GuildName), 100));
             game.Frames(10);
             foreach (string panel in new[] { Manager, Assign, Group, Member, Author, Setting, Log, Home })
@@ -202,7 +203,7 @@ namespace Civilization.Tests.Alliance
                     VarStore accept = VarStore.CreateVarStore();
                     accept.AddInt(5);
                     accept.AddWideStr(recruit.Name);
-                    Helper.Net.SendCustom(301, accept);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, accept);
                     Assert.True(game.FramesUntil(() => alliance.Members.Count == 3, 100));
                     Assert.Equal(1, Ask(other, 18, recruit.Name).GetInt(3));
                     Assert.Equal("2;;0", game.Server.World.FindRole(recruit.Name).Props["GroupName"].GetWideStr());
@@ -283,7 +284,7 @@ namespace Civilization.Tests.Alliance
                 setting.AddInt(66);
                 setting.AddInt(10);
                 setting.AddInt(1);
-                leader.Custom(301, setting);
+                leader.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, setting);
                 Assert.True(game.FramesUntil(() => alliance.ApplyLevel == 10, 100));
                 Assert.Equal(new[] { 2, 0 }, Result(Ask(low, 3, "Keep")));
                 Assert.Equal(1, alliance.CloseDiplomacy);

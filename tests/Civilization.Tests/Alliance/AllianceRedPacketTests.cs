@@ -1,5 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -97,8 +98,8 @@ namespace Civilization.Tests.Alliance
             VarStore claim = VarStore.CreateVarStore();
             claim.AddInt(65);
             claim.AddString(id);
-            player.Custom(301, claim);
-            return player.TakeCustom(401);
+            player.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, claim);
+            return player.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD);
         }
     }
 }

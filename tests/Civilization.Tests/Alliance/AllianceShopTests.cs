@@ -1,6 +1,7 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -38,7 +39,7 @@ namespace Civilization.Tests.Alliance
                 VarStore args = VarStore.CreateVarStore();
                 foreach (int value in ask)
                     args.AddInt(value);
-                Helper.Net.SendCustom(301, args);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
             }
             Assert.True(game.FramesUntil(() => API.Role.GuildState == 2, 100));
             return alliance;
@@ -90,7 +91,7 @@ namespace Civilization.Tests.Alliance
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(69);
             args.AddInt(award);
-            player.Custom(301, args);
+            player.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
 
         [Fact]
@@ -118,13 +119,13 @@ namespace Civilization.Tests.Alliance
 
                 game.Server.World.SetExploit(role, 1000);
                 Buy(buyer, 9600001);
-                Assert.Equal(83, buyer.TakeCustom(401).GetInt(2));
-                Assert.Equal(85, buyer.TakeCustom(401).GetInt(2));
+                Assert.Equal(83, buyer.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD).GetInt(2));
+                Assert.Equal(85, buyer.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD).GetInt(2));
                 Buy(buyer, 9600001);
                 Assert.Equal(new[] { 9, 5, 3 }, Stock(buyer));
                 Buy(buyer, 9600002);
-                Assert.Equal(83, buyer.TakeCustom(401).GetInt(2));
-                Assert.Equal(85, buyer.TakeCustom(401).GetInt(2));
+                Assert.Equal(83, buyer.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD).GetInt(2));
+                Assert.Equal(85, buyer.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD).GetInt(2));
                 // Two a day, and the third ware asks for a week in the alliance besides.
                 Buy(buyer, 9600003);
                 Assert.Equal(new[] { 9, 4, 3 }, Stock(buyer));

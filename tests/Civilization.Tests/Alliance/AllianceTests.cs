@@ -1,6 +1,7 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Social;
@@ -55,7 +56,7 @@ namespace Civilization.Tests.Alliance
             args.AddInt(sub);
             foreach (string value in values)
                 args.AddWideStr(value);
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
 
         /// <summary>
@@ -142,8 +143,8 @@ namespace Civilization.Tests.Alliance
                 VarStore apply = VarStore.CreateVarStore();
                 apply.AddInt(3);
                 apply.AddWideStr("Hearth");
-                beta.Custom(301, apply);
-                VarStore applied = beta.TakeCustom(401);
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, apply);
+                VarStore applied = beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD);
                 Assert.Equal(1, applied.GetInt(3));
                 ServerAlliance alliance = game.Server.World.FindAlliance("Hearth");
                 Assert.Contains(other, alliance.Applicants);
@@ -176,8 +177,8 @@ namespace Civilization.Tests.Alliance
                 VarStore apply = VarStore.CreateVarStore();
                 apply.AddInt(3);
                 apply.AddWideStr("Kiln");
-                beta.Custom(301, apply);
-                Assert.Equal(1, beta.TakeCustom(401).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, apply);
+                Assert.Equal(1, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD).GetInt(3));
 
                 OpenMembers();
                 game.Run("click " + Member + "/TabGroup/TabButtonApply");
@@ -203,8 +204,8 @@ namespace Civilization.Tests.Alliance
                 found.AddInt(0);
                 found.AddWideStr("Outpost");
                 found.AddWideStr("OUT");
-                beta.Custom(301, found);
-                Assert.Equal(1, beta.TakeCustom(401).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, found);
+                Assert.Equal(1, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD).GetInt(3));
                 ServerAlliance alliance = game.Server.World.FindAlliance("Outpost");
 
                 Social.Hud.Click(game, Button);
@@ -239,8 +240,8 @@ namespace Civilization.Tests.Alliance
                 VarStore accept = VarStore.CreateVarStore();
                 accept.AddInt(5);
                 accept.AddWideStr(API.Role.Name);
-                beta.Custom(301, accept);
-                VarStore accepted = beta.TakeCustom(401);
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, accept);
+                VarStore accepted = beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD);
                 Assert.Equal(new[] { 4, 1 }, new[] { accepted.GetInt(2), accepted.GetInt(3) });
                 Assert.True(game.FramesUntil(() => !Open(Create) && game.Tree(Home + "/Main/Title").Contains("\"Outpost\""), 100), game.Tree("UICamera"));
                 Assert.Equal("Outpost", API.Role.GuildName);
@@ -265,8 +266,8 @@ namespace Civilization.Tests.Alliance
 
                 VarStore dismiss = VarStore.CreateVarStore();
                 dismiss.AddInt(12);
-                beta.Custom(301, dismiss);
-                VarStore dismissed = beta.TakeCustom(401);
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, dismiss);
+                VarStore dismissed = beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD);
                 Assert.Equal(new[] { 12, 1 }, new[] { dismissed.GetInt(2), dismissed.GetInt(3) });
             }
         }
@@ -278,8 +279,8 @@ namespace Civilization.Tests.Alliance
             args.AddInt(sub);
             foreach (string value in values)
                 args.AddWideStr(value);
-            player.Custom(301, args);
-            VarStore answer = player.TakeCustom(401);
+            player.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
+            VarStore answer = player.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD);
             return new[] { answer.GetInt(2), answer.GetInt(3) };
         }
 

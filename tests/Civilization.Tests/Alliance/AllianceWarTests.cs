@@ -73,16 +73,16 @@ namespace Civilization.Tests.Alliance
                     add.AddString(guard.GetString("UniqueID"));
                     add.AddInt(1);
                     add.AddString(world.HeroesOf(rivalRole).Heroes[0].GetString("UniqueID"));
-                    rival.Custom(201, add);
-                    rival.TakeCustom(301);
+                    rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+                    rival.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT);
                 }
                 string guardUid = guard.GetString("UniqueID");
                 int x = role.MainCityX + 4, y = role.MainCityY - 4;
                 try
                 {
-                    rival.Custom(101, March(guardUid, MarchType.PURPOSE_TYPE_Defend, from.X, from.Y, x, y));
+                    rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, March(guardUid, MarchType.PURPOSE_TYPE_Defend, from.X, from.Y, x, y));
                     Assert.True(game.FramesUntil(() => world.StandingArmies(rivalRole).Contains(guardUid), 2400));
-                    Helper.Net.SendCustom(101, March(army.GetString("UniqueID"), MarchType.PURPOSE_TYPE_FIGHT, role.MainCityX, role.MainCityY, x, y));
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, March(army.GetString("UniqueID"), MarchType.PURPOSE_TYPE_FIGHT, role.MainCityX, role.MainCityY, x, y));
                     ArmyPosRecordService standing = API.DataService.Get<ArmyPosRecordService>();
                     Assert.True(game.FramesUntil(() => standing.ArmyDatas.Exists(a => a.strArmyUID == army.GetString("UniqueID") && a.State == ArmyStateOnGrid.GRID_STATUS_BATTLE), 2400), game.Log);
 
@@ -100,9 +100,9 @@ namespace Civilization.Tests.Alliance
                         home.AddInt(WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW);
                         home.AddString(uid);
                         if (uid == guardUid && world.StandingArmies(rivalRole).Contains(uid))
-                            rival.Custom(101, home);
+                            rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
                         else if (uid != guardUid && world.StandingArmies(role).Contains(uid))
-                            Helper.Net.SendCustom(101, home);
+                            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
                     }
                     Assert.True(game.FramesUntil(() => MarchTests.AllHome(game) && !world.StandingArmies(rivalRole).Contains(guardUid), 2400), game.Log);
                     if (AllianceHomeTests.Open(Panel))
@@ -161,7 +161,7 @@ namespace Civilization.Tests.Alliance
                 VarStore home = VarStore.CreateVarStore();
                 home.AddInt(WorldSceneService.CS_SUB_MSG_WITHDRAW_NOW);
                 home.AddString(guard.GetString("UniqueID"));
-                rival.Custom(101, home);
+                rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, home);
                 Assert.True(game.FramesUntil(() => !world.StandingArmies(world.FindRole(MarchTests.RivalName)).Contains(guard.GetString("UniqueID")), 100));
 
                 // A challenge of the army no longer there is refused.
@@ -169,7 +169,7 @@ namespace Civilization.Tests.Alliance
                 challenge.AddInt((int)AllianceWarPanelService.CS_SUB_MSG.CS_SUB_MSG_CHALLENGE);
                 challenge.AddString(army.GetString("UniqueID"));
                 challenge.AddString(guard.GetString("UniqueID"));
-                Helper.Net.SendCustom(108, challenge);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_QUEUE, challenge);
                 game.Frames(10);
                 Assert.Equal(reports, role.Tables[ServerWorld.REPORT_TABLE].Rows.Count);
                 Assert.Contains(army.GetString("UniqueID"), world.StandingArmies(role));

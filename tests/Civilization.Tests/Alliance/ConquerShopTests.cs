@@ -1,5 +1,6 @@
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Social;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -71,7 +72,7 @@ namespace Civilization.Tests.Alliance
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(ware);
-            player.Custom(333, args);
+            player.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CSSHOP_BUY, args);
         }
 
         /// <summary>Waits for the server to have served what the player sent before: an answered request.</summary>
@@ -79,8 +80,8 @@ namespace Civilization.Tests.Alliance
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(7);
-            player.Custom(101, args);
-            player.TakeCustom(201);
+            player.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, args);
+            player.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_MAP);
         }
 
         [Fact]
@@ -97,7 +98,7 @@ namespace Civilization.Tests.Alliance
                 Assert.Empty(bought.Rows);
                 game.Server.World.SetExploit(role, 100);
                 Buy(buyer, 1);
-                Assert.Equal(1, buyer.TakeCustom(316).GetInt(2));
+                Assert.Equal(1, buyer.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CSSHOP_BUY_SUCCEED).GetInt(2));
                 Buy(buyer, 1);
                 Buy(buyer, 9);
                 Served(buyer);

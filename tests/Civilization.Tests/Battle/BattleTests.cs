@@ -1,6 +1,7 @@
 using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
@@ -80,9 +81,9 @@ namespace Civilization.Tests.Battle
                 else
                     form.AddString((string)arg);
             }
-            rival.Custom(201, form);
+            rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, form);
             if ((int)args[0] == 1)
-                rival.TakeCustom(301);
+                rival.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT);
         }
 
         /// <summary>The reports list from the HUD, and the overview of the report.</summary>
@@ -187,8 +188,8 @@ namespace Civilization.Tests.Battle
                     add.AddString(army.GetString("UniqueID"));
                     add.AddInt(1);
                     add.AddString(game.Server.World.HeroesOf(rivalRole).Heroes[0].GetString("UniqueID"));
-                    rival.Custom(201, add);
-                    rival.TakeCustom(301);
+                    rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, add);
+                    rival.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT);
                 }
                 int reports = rivalRole.Tables.ContainsKey(ServerWorld.REPORT_TABLE) ? rivalRole.Tables[ServerWorld.REPORT_TABLE].Rows.Count : 0;
                 Assert.False(API.Role.AlertFlag);
@@ -203,7 +204,7 @@ namespace Civilization.Tests.Battle
                 march.AddInt(from.Y);
                 march.AddInt(home.X);
                 march.AddInt(home.Y);
-                rival.Custom(101, march);
+                rival.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, march);
 
                 MarchingRecordService marches = API.DataService.Get<MarchingRecordService>();
                 Assert.True(game.FramesUntil(() => API.Role.AlertFlag && marches.OtherArmy.Count == 1, 100));

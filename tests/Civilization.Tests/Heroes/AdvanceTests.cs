@@ -2,6 +2,7 @@ using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -37,7 +38,7 @@ namespace Civilization.Tests.Heroes
             args.AddString(hero);
             args.AddString(card);
             args.AddInt(1);
-            Helper.Net.SendCustom(302, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, args);
         }
 
         private void OpenAdvance()

@@ -2,6 +2,7 @@ using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -34,7 +35,7 @@ namespace Civilization.Tests.Heroes
             args.AddString(hero);
             args.AddInt(bond);
             args.AddInt(level);
-            Helper.Net.SendCustom(142, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BOND, args);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -39,7 +40,7 @@ namespace Civilization.Tests.Heroes
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(0);
             args.AddString(config);
-            Helper.Net.SendCustom(317, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EVOLUTION, args);
         }
 
         /// <summary>
@@ -202,7 +203,7 @@ namespace Civilization.Tests.Heroes
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(12);
             args.AddString(hero.GetString("UniqueID"));
-            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => Helper.Net.SendCustom(302, args));
+            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, args));
             Assert.Equal(troops, hero.Tables[ServerWorld.TROOP_TABLE].Rows.Count);
         }
 
@@ -232,7 +233,7 @@ namespace Civilization.Tests.Heroes
                     args.AddInt(5);
                     args.AddString(hero.GetString("UniqueID"));
                     args.AddInt(1300 + level);
-                    Helper.Net.SendCustom(302, args);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, args);
                     Assert.True(mGame.FramesUntil(() => troops.Exists(t => t.GetInt(2) == 1301 + level), 60));
                 }
             }

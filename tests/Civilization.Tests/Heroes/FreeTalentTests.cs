@@ -2,6 +2,7 @@ using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -64,7 +65,7 @@ namespace Civilization.Tests.Heroes
             learn.AddString(hero.GetString("UniqueID"));
             learn.AddInt(1);
             learn.AddString("TalentBook1001");
-            mGame.Refused(ServerWorld.ERROR_TALENT_BOOK, () => Helper.Net.SendCustom(327, learn));
+            mGame.Refused(ServerWorld.ERROR_TALENT_BOOK, () => Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, learn));
             Assert.False(mGame.Server.World.FreeTalentsOf(hero).ContainsKey(1));
             Assert.Equal(books - 1, held.Amount("TalentBook1001"));
 

@@ -2,6 +2,7 @@ using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -39,7 +40,7 @@ namespace Civilization.Tests.Heroes
                 args.AddString(hero.GetString("UniqueID"));
                 args.AddString("Up1001");
                 args.AddInt(1);
-                Helper.Net.SendCustom(302, args);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, args);
                 Assert.True(mGame.FramesUntil(() => hero.GetInt("Stage") == 1, 60));
             }
             int stage = hero.GetInt("Stage");

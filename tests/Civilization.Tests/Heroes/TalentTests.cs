@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
@@ -39,7 +40,7 @@ namespace Civilization.Tests.Heroes
             args.AddString(hero);
             args.AddInt(point / 100);
             args.AddInt(point);
-            Helper.Net.SendCustom(304, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, args);
         }
 
         private static void OpenCard(RunningGame game, string shows)

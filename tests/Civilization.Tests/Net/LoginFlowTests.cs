@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using ClientNet;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Net;
 using Fm_ChatNet;
 using GameServerStandIn;
@@ -164,10 +165,10 @@ namespace Civilization.Tests.Net
             VarStore ask = VarStore.CreateVarStore();
             ask.AddInt(0);
             ask.AddUTF8Str("{}");
-            Assert.True(mSender.Custom(111, ask));
+            Assert.True(mSender.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, ask));
             VarStore login = WaitFor(NetEventCode.on_custom);
             VarStore room = WaitFor(NetEventCode.on_custom);
-            Assert.Equal(208, login.GetInt(1));
+            Assert.Equal(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM, login.GetInt(1));
             Assert.Equal(0, login.GetInt(2));
             Assert.Equal(1, room.GetInt(2));
 

@@ -50,7 +50,7 @@ namespace Civilization.Tests.Profile
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(0);
             args.AddString(medal);
-            Helper.Net.SendCustom(348, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL, args);
         }
 
         /// <summary>
@@ -182,13 +182,13 @@ namespace Civilization.Tests.Profile
                 donate.AddInt(3);
                 donate.AddString("Medal1001");
                 donate.AddInt(2);
-                Helper.Net.SendCustom(558, donate);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER, donate);
                 VarStore give = VarStore.CreateVarStore();
                 give.AddInt(2);
                 give.AddString("Medal1001");
                 give.AddString(stranger.Uid);
                 give.AddInt(1);
-                Helper.Net.SendCustom(348, give);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL, give);
                 mGame.Frames(20);
                 Assert.Equal(new[] { 2, held }, new[] { heroes.Amount("Medal1001"), theirs.Amount("Medal1001") });
             }
@@ -210,12 +210,12 @@ namespace Civilization.Tests.Profile
                 VarStore ask = VarStore.CreateVarStore();
                 ask.AddInt(2);
                 ask.AddWideStr(API.Role.Name);
-                friend.Custom(313, ask);
+                friend.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, ask);
                 Assert.True(mGame.FramesUntil(() => role.Tables[RecordNameDefine.RECORDNAME_APPLYFRIENDS].Rows.Exists(r => r.GetWideStr(1) == friend.Name), 100));
                 VarStore confirm = VarStore.CreateVarStore();
                 confirm.AddInt(3);
                 confirm.AddWideStr(friend.Name);
-                Helper.Net.SendCustom(313, confirm);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, confirm);
                 Assert.True(mGame.FramesUntil(() => API.DataService.Get<FriendsDataService>().FriendsData.Exists(f => f.playerName == friend.Name), 100));
 
                 long silver = ServerWorld.CapitalOf(role, ServerWorld.CAPITAL_SILVER);
@@ -241,12 +241,12 @@ namespace Civilization.Tests.Profile
                 back.AddString("Medal1001");
                 back.AddString(role.Ident.ToString());
                 back.AddInt(1);
-                friend.Custom(348, back);
+                friend.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL, back);
                 Assert.True(mGame.FramesUntil(() => API.DataService.Get<MaterialInfoService>().GetMaterialCard("Medal1001")?.nAmount == 2, 60));
                 VarStore end = VarStore.CreateVarStore();
                 end.AddInt(5);
                 end.AddWideStr(friend.Name);
-                Helper.Net.SendCustom(313, end);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, end);
                 Assert.True(mGame.FramesUntil(() => !API.DataService.Get<FriendsDataService>().FriendsData.Exists(f => f.playerName == friend.Name), 100));
             }
         }

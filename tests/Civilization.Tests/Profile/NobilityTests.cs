@@ -1,6 +1,7 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -36,7 +37,7 @@ namespace Civilization.Tests.Profile
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(0);
             args.AddInt(rank);
-            Helper.Net.SendCustom(308, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_NOBILITY, args);
         }
 
         [Fact]

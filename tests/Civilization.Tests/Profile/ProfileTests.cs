@@ -2,6 +2,7 @@ using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using Civilization.Tests.War;
@@ -90,7 +91,7 @@ namespace Civilization.Tests.Profile
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(1);
             args.AddInt(99);
-            Helper.Net.SendCustom(557, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SET_PHOTO, args);
             mGame.Frames(20);
             Assert.Equal(before, ServerPhoto());
             Assert.Equal(before, API.Role.RoleIconID);
@@ -153,7 +154,7 @@ namespace Civilization.Tests.Profile
             city.AddString(API.Role.MainCityUID);
             try
             {
-                Helper.Net.SendCustom(701, city);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL, city);
                 Assert.True(mGame.FramesUntil(() => growth.UpgradeEnd > 0, 60));
                 long crop = Res(1);
                 growth.UpgradeEnd = ServerWorld.Now() - 1;
@@ -224,7 +225,7 @@ namespace Civilization.Tests.Profile
                 args.AddInt(1);
                 args.AddString(request[0]);
                 args.AddWideStr(request[1]);
-                Helper.Net.SendCustom(122, args);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SUBCITY_NAME_CHANGE, args);
             }
             mGame.Frames(20);
             Assert.Equal(before, ServerCityName(API.Role.MainCityUID));
@@ -276,7 +277,7 @@ namespace Civilization.Tests.Profile
                 VarStore args = VarStore.CreateVarStore();
                 args.AddInt(2);
                 args.AddInt(frame);
-                Helper.Net.SendCustom(316, args);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HEAD_FRAME, args);
             }
             mGame.Frames(20);
             Assert.Equal(before, ServerFrame());

@@ -1,6 +1,7 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -34,7 +35,7 @@ namespace Civilization.Tests.Shop
             VarStore store = VarStore.CreateVarStore();
             store.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_GET_AWARD);
             store.AddInt(ServerWorld.FIRST_CHARGE_REWARD);
-            Helper.Net.SendCustom(128, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, store);
             mGame.Frames(10);
         }
 

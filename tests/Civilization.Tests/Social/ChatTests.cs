@@ -1,6 +1,7 @@
 using System.Linq;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -70,11 +71,11 @@ namespace Civilization.Tests.Social
                 ServerRole role = game.Server.World.FindRole("TalkBeta");
                 for (int i = Prop(role, "WorldChatCount"); i < ServerWorld.WORLD_CHAT_FREE; i++)
                 {
-                    beta.Custom(111, Ask(2));
-                    Assert.Equal(6, beta.TakeCustom(208).GetInt(2));
+                    beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, Ask(2));
+                    Assert.Equal(6, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM).GetInt(2));
                 }
-                beta.Custom(111, Ask(2));
-                Assert.Equal(7, beta.TakeCustom(208).GetInt(2));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, Ask(2));
+                Assert.Equal(7, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM).GetInt(2));
                 Assert.Equal(ServerWorld.WORLD_CHAT_FREE, Prop(role, "WorldChatCount"));
             }
         }

@@ -50,7 +50,7 @@ namespace Civilization.Tests.Social
                 VarStore confirm = VarStore.CreateVarStore();
                 confirm.AddInt(3);
                 confirm.AddWideStr(API.Role.Name);
-                beta.Custom(313, confirm);
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, confirm);
                 Assert.True(game.FramesUntil(() => { beta.Pump(); return game.Tree("UICamera/FriendsPanel(Clone)/Friends/FriendsScrollRect").Contains("txtPlayerName \"FriendBeta\""); }, 200));
                 Assert.True(Holds(alpha, RecordNameDefine.RECORDNAME_FRIENDS, "FriendBeta"));
                 Assert.True(Holds(other, RecordNameDefine.RECORDNAME_FRIENDS, API.Role.Name));
@@ -80,31 +80,31 @@ namespace Civilization.Tests.Social
             {
                 ServerRole b = game.Server.World.FindRole("BlockBeta");
                 ServerRole g = game.Server.World.FindRole("BlockGamma");
-                beta.Custom(313, Friend(2, "BlockGamma"));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, Friend(2, "BlockGamma"));
                 // A confirm needs a request from that role: BlockBeta confirms nothing of its own.
-                beta.Custom(313, Friend(3, "BlockGamma"));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, Friend(3, "BlockGamma"));
                 Assert.True(game.FramesUntil(() => Holds(g, RecordNameDefine.RECORDNAME_APPLYFRIENDS, "BlockBeta"), 100));
                 Assert.False(Holds(b, RecordNameDefine.RECORDNAME_FRIENDS, "BlockGamma"));
-                gamma.Custom(313, Friend(3, "BlockBeta"));
+                gamma.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, Friend(3, "BlockBeta"));
                 Assert.True(game.FramesUntil(() => Holds(b, RecordNameDefine.RECORDNAME_FRIENDS, "BlockGamma"), 100));
                 Assert.True(Holds(g, RecordNameDefine.RECORDNAME_FRIENDS, "BlockBeta"));
 
-                gamma.Custom(313, Friend(6, "BlockBeta"));
+                gamma.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, Friend(6, "BlockBeta"));
                 Assert.True(game.FramesUntil(() => Holds(g, RecordNameDefine.RECORDNAME_BLACKLIST, "BlockBeta"), 100));
                 Assert.False(Holds(g, RecordNameDefine.RECORDNAME_FRIENDS, "BlockBeta"));
                 Assert.False(Holds(b, RecordNameDefine.RECORDNAME_FRIENDS, "BlockGamma"));
 
                 VarStore ask = Friend(13, "BlockGamma");
                 ask.AddString(string.Empty);
-                beta.Custom(313, Friend(2, "BlockGamma"));
-                beta.Custom(313, ask);
-                Assert.Equal(0, beta.TakeCustom(413).GetInt(2));
-                gamma.Custom(313, Friend(7, "BlockBeta"));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, Friend(2, "BlockGamma"));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, ask);
+                Assert.Equal(0, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_FRIEND).GetInt(2));
+                gamma.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, Friend(7, "BlockBeta"));
                 Assert.True(game.FramesUntil(() => !Holds(g, RecordNameDefine.RECORDNAME_BLACKLIST, "BlockBeta"), 100));
                 Assert.False(Holds(g, RecordNameDefine.RECORDNAME_APPLYFRIENDS, "BlockBeta"));
 
-                beta.Custom(313, ask);
-                VarStore open = beta.TakeCustom(413);
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, ask);
+                VarStore open = beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_FRIEND);
                 Assert.Equal(1, open.GetInt(2));
                 Assert.Equal(g.Ident.ToString(), open.GetString(4));
             }

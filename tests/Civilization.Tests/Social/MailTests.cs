@@ -94,26 +94,26 @@ namespace Civilization.Tests.Social
                 string gift = game.Server.World.PostMail(role, 1, "board", "gift", "take it", "1001,1");
                 string unread = game.Server.World.PostMail(role, 1, "board", "later", "read me", string.Empty);
 
-                beta.Custom(305, MailRequest(1, gift));
-                VarStore refused = beta.TakeCustom(405);
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, MailRequest(1, gift));
+                VarStore refused = beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL);
                 Assert.Equal(1, refused.GetInt(2));
                 Assert.Equal(2, refused.GetInt(3));
                 Assert.True(Row(role, gift) >= 0);
 
-                beta.Custom(305, MailRequest(3, gift));
-                Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
-                beta.Custom(305, MailRequest(3, gift));
-                Assert.Equal(0, beta.TakeCustom(405).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, MailRequest(3, gift));
+                Assert.Equal(1, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, MailRequest(3, gift));
+                Assert.Equal(0, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL).GetInt(3));
 
-                beta.Custom(305, MailRequest(5, gift));
-                Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
-                beta.Custom(305, MailRequest(2, null));
-                Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, MailRequest(5, gift));
+                Assert.Equal(1, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, MailRequest(2, null));
+                Assert.Equal(1, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL).GetInt(3));
                 Assert.True(Row(role, gift) < 0);
                 Assert.True(Row(role, unread) >= 0);
 
-                beta.Custom(305, MailRequest(1, "no-such-mail"));
-                Assert.Equal(4, beta.TakeCustom(405).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, MailRequest(1, "no-such-mail"));
+                Assert.Equal(4, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL).GetInt(3));
             }
         }
     
@@ -129,16 +129,16 @@ namespace Civilization.Tests.Social
                 VarStore mass = VarStore.CreateVarStore();
                 mass.AddInt(6);
                 mass.AddWideStr("rally at noon");
-                beta.Custom(305, mass);
-                Assert.Equal(0, beta.TakeCustom(405).GetInt(3));
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, mass);
+                Assert.Equal(0, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL).GetInt(3));
 
                 sender.SetProp("GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, "Herons");
                 member.SetProp("GuildName", VAR_TYPE.VAR_TYPE_WIDESTR, "Herons");
                 try
                 {
                     int before = sender.Tables[RecordNameDefine.RECORDNAME_MAILRECORD].Rows.Count;
-                    beta.Custom(305, mass);
-                    Assert.Equal(1, beta.TakeCustom(405).GetInt(3));
+                    beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, mass);
+                    Assert.Equal(1, beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL).GetInt(3));
                     VarStore mail = member.Tables[RecordNameDefine.RECORDNAME_MAILRECORD].Rows.Last();
                     Assert.Equal(2, mail.GetInt(1));
                     Assert.Equal("GuildBeta", mail.GetWideStr(2));

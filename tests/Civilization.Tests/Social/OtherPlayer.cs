@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using ClientNet;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using Fm_ChatNet;
 using GameServerStandIn;
 using Xunit;
@@ -85,9 +86,9 @@ namespace Civilization.Tests.Social
             VarStore login = VarStore.CreateVarStore();
             login.AddInt(0);
             login.AddUTF8Str(mInfo);
-            Assert.True(mSender.Custom(111, login));
-            string loginStr = TakeCustom(208).GetString(3);
-            string roomKey = TakeCustom(208).GetString(4);
+            Assert.True(mSender.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, login));
+            string loginStr = TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM).GetString(3);
+            string roomKey = TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM).GetString(4);
             mChat.SetLoginStr(loginStr);
             Until(() => mChatIn);
             VarStore enter = VarStore.CreateVarStore();
@@ -102,7 +103,7 @@ namespace Civilization.Tests.Social
         /// </summary>
         public void EnterRoom(int channel)
         {
-            VarStore key = TakeCustom(208);
+            VarStore key = TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM);
             Assert.Equal(1, key.GetInt(2));
             Assert.Equal(channel, key.GetInt(3));
             VarStore enter = VarStore.CreateVarStore();

@@ -1,6 +1,7 @@
 using System.Linq;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Chat;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -94,16 +95,16 @@ namespace Civilization.Tests.Social
                 report.AddInt(1);
                 report.AddWideStr("text");
                 report.AddWideStr(string.Empty);
-                beta.Custom(125, report);
+                beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, report);
                 foreach (string name in new[] { "NobodyAtAll", API.Role.Name })
                 {
                     Civilization.Core.Var.VarStore ask = Civilization.Core.Var.VarStore.CreateVarStore();
                     ask.AddInt(2);
                     ask.AddWideStr(name);
-                    beta.Custom(125, ask);
+                    beta.Custom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, ask);
                 }
                 // Only the known name is answered: the first profile to come is the player's.
-                Civilization.Core.Var.VarStore profile = beta.TakeCustom(220);
+                Civilization.Core.Var.VarStore profile = beta.TakeCustom(ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER);
                 Assert.Equal(2, profile.GetInt(2));
                 Assert.Equal(API.Role.Name, profile.GetWideStr(4));
                 Assert.Equal(reports, game.Server.World.Reports.Count);

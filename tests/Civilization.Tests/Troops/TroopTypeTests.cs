@@ -1,4 +1,5 @@
 using System.Linq;
+using Civilization.GameLogic.Define;
 using Civilization.Tests.Heroes;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -78,7 +79,7 @@ namespace Civilization.Tests.Troops
             ask.AddInt(levelType + 1);
             ask.AddString("Soldier11");
             ask.AddInt(2);
-            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => Civilization.Core.Helpers.Helper.Net.SendCustom(302, ask));
+            mGame.Refused(ServerWorld.ERROR_ITEM_LACK, () => Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, ask));
             Assert.Equal(levelType + 1, troops[0].GetInt(2));
             Assert.Equal(cards - 2, held.Amount("Soldier11"));
 
