@@ -11,7 +11,7 @@ namespace GameServerStandIn
     {
         // The role's table of the activities running (AllianceActivityRecord): the activity, when
         // it ends, 1 while the role has not looked at it.
-        public const string DYNAMIC_ACTIVITY_REC = "DynamicActivityRec";
+        public const string DYNAMIC_ACTIVITY_REC = RecordNameDefine.DYNAMICACTIVITYREC;
         // 301's request of the alliance's figures (AllianceActivityPanelService), and 401's answer.
         private const int GUILD_ACTIVITY_FIGURES = 57;
         private const int GUILD_ACTIVITY_FIGURES_RESULT = 72;

@@ -38,7 +38,7 @@ namespace GameServerStandIn
         private const int GUILD_SHOP_WARES_RESULT = 80;
         private const int GUILD_BUY_SHOP_WARES_SUCCE = 83;
         private const int GUILD_NATION_SHOP_UNITINFO = 85;
-        public const string NATION_SHOP_REC = "nation_shop_buy_rec";
+        public const string NATION_SHOP_REC = RecordNameDefine.NATION_SHOP_BUY_REC;
         public const int NATION_SHOP_BUYS_A_DAY = 2;
 
         // The wares of Config/ExtendsXml/NationShopData.xml, their awards of Reward.xml, and each's stock a day.

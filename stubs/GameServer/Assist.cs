@@ -35,7 +35,7 @@ namespace GameServerStandIn
             { 1, 2, 100, 200 },
             { 2, 2, 50, 100 },
         };
-        private const string EVENT_REC = "EventRec";
+        private const string EVENT_REC = ItemRecordNameDef.AssistEventRec;
         private const int AJ_NONE = 0;
         private const int AJ_ACCEPT = 1;
         private const int AJ_OVER_WAITGIFT = 2;

@@ -19,7 +19,7 @@ namespace GameServerStandIn
         };
 
         // A hero's assistant skills: a row per skill, its id and level.
-        public const string ASSIST_SKILL_REC = "AssistSkillRec";
+        public const string ASSIST_SKILL_REC = ItemRecordNameDef.AssistSkillRec;
         // The skills of each career (Config/ExtendsXml/AJSkill.xml): job, skill; a hero taking the
         // career holds them at level 1.
         public static readonly int[,] CareerSkills =

@@ -9,7 +9,7 @@ namespace GameServerStandIn
     public partial class ServerWorld
     {
         // A hero's bonds: a row per bond it has activated, the bond and its level.
-        public const string BOND_TABLE = "bond_rec";
+        public const string BOND_TABLE = ItemRecordNameDef.HeroBondRec;
         public const int ERROR_BOND_CONDITION = 3006;
 
         // The levels of each bond (Config/ExtendsXml/HeroBondLevel.xml): the heroes it takes, and

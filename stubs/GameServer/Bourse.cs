@@ -40,12 +40,12 @@ namespace GameServerStandIn
         public const int BOURSE_DAILY = 3;
         private const int SHIPYARD_TYPE = 55;
 
-        public const string TRADE_TASK_REC = "trade_house_task_rec";
+        public const string TRADE_TASK_REC = RecordNameDefine.PLAYER_TRADE_HOUSE_DATA_REC;
         // trade_house_task_rec's columns (TradeHouseTaskData), and the other trade records.
         private const int TRADE_TASK_COLS = 19;
         private const int TASK_COL_STATE = 4;
-        public const string EXCHANGE_REC = "trade_house_exchange_rec";
-        private static readonly string[] TradeRecords = { EXCHANGE_REC, "trade_house_player_exchange_rec", "trade_house_new_task_uid_rec" };
+        public const string EXCHANGE_REC = RecordNameDefine.TRADE_HOUSE_EXCHANGE_REC;
+        private static readonly string[] TradeRecords = { EXCHANGE_REC, RecordNameDefine.TRADE_HOUSE_PLAYER_EXCHANGE_REC, RecordNameDefine.TRADE_HOUSE_NEW_TASK_UID_REC };
         private static readonly int[] TradeRecordCols = { 2, 3, 3 };
 
         private const int BOURSE_QUERY = (int)Civilization.GameLogic.Service.SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_QUERY_INFO;

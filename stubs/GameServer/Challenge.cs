@@ -38,7 +38,7 @@ namespace GameServerStandIn
         private const int FORMATION_NEW_EXP = 30;
         // challenge_rec_new (NewFormationChallengeRecord): type, fights today, fights a day,
         // difficulty, armies, armies left, army, NPC army, start time, state, army type, cleared.
-        public const string FORMATION_NEW_REC = "challenge_rec_new";
+        public const string FORMATION_NEW_REC = RecordNameDefine.RECORDNAME_NEW_CHALLENGE_REC;
         private const int FORMATION_NEW_COL_COUNT = 1;
         private const int FORMATION_NEW_COL_TOTAL = 2;
         private const int FORMATION_NEW_COL_DIFFICULTY = 3;
@@ -52,12 +52,12 @@ namespace GameServerStandIn
         // the rank service ranks the roles (rank_challenge_list). challenge_rec_rank
         // (RankChallengeRecord): challenge_rec_new's columns, then city type and NPC group.
         public const int CHALLENGE_FORMATION_RANK = 5;
-        public const string RANK_REC = "challenge_rec_rank";
-        private const string RANK_REWARD_REC = "rank_reward_rec";
+        public const string RANK_REC = RecordNameDefine.RECORDNAME_RANK_CHALLENGE_REC;
+        private const string RANK_REWARD_REC = RecordNameDefine.RECORDNAME_RANK_CHA_REWARD_REC;
         private const int RANK_DIFFICULTY = 50;
         private const int RANK_NPC_GROUP = 1;
         // challenge_rec (ChallengeRecord): type, round, fights today, army, start time, state.
-        public const string CHALLENGE_REC = "challenge_rec";
+        public const string CHALLENGE_REC = RecordNameDefine.RECORDNAME_CHALLENGE_REC;
         private const int CHALLENGE_COL_ROUND = 1;
         private const int CHALLENGE_COL_COUNT = 2;
         // 309's sub-messages (ChallengeDataService.CS_CHALLENGE_MSG) and 408's (SC_CHALLENGE_MSG).
@@ -88,7 +88,7 @@ namespace GameServerStandIn
         public const int IDLE_SECONDS = 60;
         private const int IDLE_MAX_SECONDS = 8 * 3600;
         public const string IDLE_ITEM = "Exp1001";
-        public const string IDLE_ITEM_REC = "BattleField_Item_Rec";
+        public const string IDLE_ITEM_REC = RecordNameDefine.BATTLEFIELD_ITEM_REC;
         public readonly Dictionary<ServerRole, long> IdleSince = new Dictionary<ServerRole, long>();
         // The rounds whose reward (314) the role has taken.
         private readonly Dictionary<ServerRole, HashSet<int>> mRoundRewards = new Dictionary<ServerRole, HashSet<int>>();

@@ -93,7 +93,7 @@ namespace GameServerStandIn
 
         // The role's resources (crop, wood, metal, stone: rows of its resource_rec) at its making.
         private static readonly long[] StartResources = { 5000, 5000, 2500, 2500 };
-        public const string RESOURCE_REC = "resource_rec";
+        public const string RESOURCE_REC = RecordNameDefine.RECORDNAME_RESOURCE;
         private const int RESOURCE_COLS = 11;
 
         private readonly Dictionary<ServerRole, ServerCity> mCities = new Dictionary<ServerRole, ServerCity>();
@@ -111,10 +111,10 @@ namespace GameServerStandIn
         public const int TAX_MAX_COUNT = 3;
         public const int TAX_WAIT_SECONDS = 600;
         public const int TAX_PER_LEVEL = 100;
-        public const string TAXATION_REC = "TaxationGetRec";
+        public const string TAXATION_REC = RecordNameDefine.RECORDNAME_TAXATIONGETRECORD;
         // The role's copper and silver (player_capital_rec: type, text key, amount), and the silver
         // a collection at once costs (game config FreeCostMoney).
-        public const string CAPITAL_REC = "player_capital_rec";
+        public const string CAPITAL_REC = RecordNameDefine.RECORDNAME_PLAYER_CAPITAL_REC;
         public const int CAPITAL_SILVER = 2;
         public const long START_SILVER = 1000;
         public const long START_COPPER = 5000;
@@ -356,17 +356,17 @@ namespace GameServerStandIn
             answer.AddString(MARKET_REFRESH);
             answer.AddInt(city.MarketRefresh);
             answer.AddInt(10);
-            AddTable(answer, "UnlockAreaRec", 2, AreaRows(city));
-            AddTable(answer, "BuildingIndexRec", 9, BuildingRows(city));
-            AddTable(answer, "BuildingQueueRec", 1, QueueRows(city));
-            AddTable(answer, "BuildingRecruitRec", 5, city.Recruits.ConvertAll(RecruitRow));
-            AddTable(answer, "city_resource_rec", 4, ResourceRows(city));
-            AddTable(answer, "MarketRec", 2, MarketRows(city));
+            AddTable(answer, RecordNameDefine.RECORDNAME_UNLOCK_AREA, 2, AreaRows(city));
+            AddTable(answer, RecordNameDefine.RECORDNAME_BUILD_CONSTRUCT_AND_UPGRADE, 9, BuildingRows(city));
+            AddTable(answer, RecordNameDefine.RECORDNAME_BUILD_QUEUE, 1, QueueRows(city));
+            AddTable(answer, RecordNameDefine.BUILDING_RECRUIT_RECORD, 5, city.Recruits.ConvertAll(RecruitRow));
+            AddTable(answer, RecordNameDefine.RECORDNAME_CITY_RESOURCE_REC, 4, ResourceRows(city));
+            AddTable(answer, RecordNameDefine.RECORDNAME_MARKETRECORD, 2, MarketRows(city));
             // The city's routes and armies: none here.
-            AddTable(answer, "UnlockLineRec", 1, new List<VarStore>());
-            AddTable(answer, "city_army_rec", 1, new List<VarStore>());
-            AddTable(answer, "transfer_army_rec", 1, new List<VarStore>());
-            AddTable(answer, "city_base_res_rec", 4, BaseResRows(city));
+            AddTable(answer, RecordNameDefine.RECORDNAME_UNLOCKLINEREC, 1, new List<VarStore>());
+            AddTable(answer, RecordNameDefine.RECORDNAME_CITY_ARMY_REC, 1, new List<VarStore>());
+            AddTable(answer, RecordNameDefine.RECORDNAME_TRANSFER_ARMY_REC, 1, new List<VarStore>());
+            AddTable(answer, RecordNameDefine.RECORDNAME_CITY_Base_REC, 4, BaseResRows(city));
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CITY_SYN, answer);
         }
 
@@ -486,7 +486,7 @@ namespace GameServerStandIn
 
         private static void SendBuilding(GameSession session, ServerCity city, ServerBuilding b)
         {
-            SendCityTable(session, city, "BuildingIndexRec", RECOP_SET_ROW, city.Buildings.IndexOf(b), BuildingRow(b));
+            SendCityTable(session, city, RecordNameDefine.RECORDNAME_BUILD_CONSTRUCT_AND_UPGRADE, RECOP_SET_ROW, city.Buildings.IndexOf(b), BuildingRow(b));
         }
 
         /// <summary>
@@ -506,7 +506,7 @@ namespace GameServerStandIn
                 return;
             VarStore row = VarStore.CreateVarStore();
             row.AddInt(chunk);
-            SendCityTable(session, city, "BuildingQueueRec", RECOP_REMOVE_ROW, -1, row);
+            SendCityTable(session, city, RecordNameDefine.RECORDNAME_BUILD_QUEUE, RECOP_REMOVE_ROW, -1, row);
         }
 
         /// <summary>
@@ -659,7 +659,7 @@ namespace GameServerStandIn
                 // A new building stands at level 0 until its build ends.
                 b = new ServerBuilding { Chunk = chunk, Area = CityPlots[plot, 1], Type = type, Level = 0, TimerEnd = end };
                 city.Buildings.Add(b);
-                SendCityTable(session, city, "BuildingIndexRec", RECOP_ADD_ROW, city.Buildings.Count - 1, BuildingRow(b));
+                SendCityTable(session, city, RecordNameDefine.RECORDNAME_BUILD_CONSTRUCT_AND_UPGRADE, RECOP_ADD_ROW, city.Buildings.Count - 1, BuildingRow(b));
                 VarStore start = VarStore.CreateVarStore();
                 start.AddInt(1);
                 start.AddInt(chunk);
@@ -674,7 +674,7 @@ namespace GameServerStandIn
             SettleAt(session, city, end);
             VarStore queueRow = VarStore.CreateVarStore();
             queueRow.AddInt(chunk);
-            SendCityTable(session, city, "BuildingQueueRec", RECOP_ADD_ROW, city.Queue.Count - 1, queueRow);
+            SendCityTable(session, city, RecordNameDefine.RECORDNAME_BUILD_QUEUE, RECOP_ADD_ROW, city.Queue.Count - 1, queueRow);
             SendBuilding(session, city, b);
         }
 
@@ -777,7 +777,7 @@ namespace GameServerStandIn
             VarStore values = VarStore.CreateVarStore();
             values.AddInt(area);
             values.AddInt(AREA_UNLOCKED);
-            SendCityTable(session, city, "UnlockAreaRec", RECOP_SET_ROW, row, values);
+            SendCityTable(session, city, RecordNameDefine.RECORDNAME_UNLOCK_AREA, RECOP_SET_ROW, row, values);
         }
 
         /// <summary>
@@ -857,10 +857,10 @@ namespace GameServerStandIn
             r.End = 0;
             if (session == null)
                 return;
-            SendCityTable(session, city, "BuildingRecruitRec", RECOP_SET_ROW, city.Recruits.IndexOf(r), RecruitRow(r));
+            SendCityTable(session, city, RecordNameDefine.BUILDING_RECRUIT_RECORD, RECOP_SET_ROW, city.Recruits.IndexOf(r), RecruitRow(r));
             List<VarStore> rows = ResourceRows(city);
             for (int i = 0; i < rows.Count; i++)
-                SendCityTable(session, city, "city_resource_rec", RECOP_SET_ROW, i, rows[i]);
+                SendCityTable(session, city, RecordNameDefine.RECORDNAME_CITY_RESOURCE_REC, RECOP_SET_ROW, i, rows[i]);
         }
 
         /// <summary>
@@ -938,7 +938,7 @@ namespace GameServerStandIn
             recruit.Start = Now();
             recruit.End = recruit.Start + RECRUIT_SECONDS * count;
             SettleAt(session, city, recruit.End);
-            SendCityTable(session, city, "BuildingRecruitRec", first ? RECOP_ADD_ROW : RECOP_SET_ROW, city.Recruits.IndexOf(recruit), RecruitRow(recruit));
+            SendCityTable(session, city, RecordNameDefine.BUILDING_RECRUIT_RECORD, first ? RECOP_ADD_ROW : RECOP_SET_ROW, city.Recruits.IndexOf(recruit), RecruitRow(recruit));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace GameServerStandIn
         private const int MEDAL_GIVE = 2;
         // The role's medals: a row each, its config, source, suit, whether it is shown and when it
         // last grew (PlayerMedalData).
-        public const string MEDAL_TABLE = "player_medal_rec";
+        public const string MEDAL_TABLE = RecordNameDefine.RECORDNAME_MEDALS;
         private const int MEDAL_SHOWN_COL = 3;
         // How many medals a lord shows at once (its MedalMax).
         private const int MEDALS_SHOWN_MAX = 1;

@@ -89,7 +89,7 @@ namespace GameServerStandIn
         // wears: a row per piece, its slot, its type and the item.
         private const int EQUIP_ADD = 0;
         private const int EQUIP_REMOVE = 1;
-        private const string EQUIPMENT_TABLE = "equipment_rec";
+        private const string EQUIPMENT_TABLE = ItemRecordNameDef.HeroEquipRec;
         // 232's first value when fragments made a hero (GeneralInfoService).
         private const int FRAGMENT_COMBINED = 0;
 

@@ -12,7 +12,7 @@ namespace GameServerStandIn
     public partial class ServerWorld
     {
         public const string LAND_TABLE = RecordNameDefine.RECORDNAME_PLAYER_GRID;
-        public const string PERSONAL_BUILD_TABLE = "PersonalBuildingRec";
+        public const string PERSONAL_BUILD_TABLE = RecordNameDefine.PERSONAL_BUILD;
         // player_grid_rec: x, y, city type, attackable, owned since, resource type, output, added
         // output, added percent, abandon time, level, (unread), cooldown end.
         private const int LAND_COLS = 13;

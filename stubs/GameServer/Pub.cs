@@ -10,8 +10,8 @@ namespace GameServerStandIn
 {
     public partial class ServerWorld
     {
-        public const string PUB_RECRUIT_REC = "PubRecruitRec";
-        public const string PUB_FAVOR_REC = "PubFavorRec";
+        public const string PUB_RECRUIT_REC = RecordNameDefine.RECORDNAME_PUBRECRUIT_RECORD;
+        public const string PUB_FAVOR_REC = RecordNameDefine.RECORDNAME_PUBFAVORREC_RECORD;
         public const int PUB_POOL_SIZE = 2;
         public const int PUB_REFRESH_COST = 20;
         public const int ERROR_PUB = 2201;
@@ -41,7 +41,7 @@ namespace GameServerStandIn
         // cool-down).
         private const short PUB_CARD_PACK = 1;
         private static readonly string[] PubPackHeroes = { "Hero1001", "Hero1002", "Hero1003", "Hero1004", "Hero1005" };
-        public const string PUB_CARD_PACK_REC = "pub_cardpack_refresh_rec";
+        public const string PUB_CARD_PACK_REC = RecordNameDefine.RECORDNAME_PUB_CARDPACK_REFRESH_RECORD;
 
         partial void ServePub();
 

@@ -9,10 +9,10 @@ namespace GameServerStandIn
 {
     public partial class ServerWorld
     {
-        public const string REGION_VERSION_TABLE = "region_version_rec";
+        public const string REGION_VERSION_TABLE = RecordNameDefine.RECORDNAME_REGIONVERSION;
         // The areas whose fog has lifted for the role: the kind (1 a province with its areas, 2
         // one area) and the province or area.
-        public const string FOG_TABLE = "unlock_fog_rec";
+        public const string FOG_TABLE = RecordNameDefine.RECORDNAME_UNLOCKFOG_AREA;
         // 202's sub-messages: an area's holder changed; the relations between alliances.
         private const int SC_UPDATE_REGION = 2;
         private const int SC_INIT_RELATION = 5;

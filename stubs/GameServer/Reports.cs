@@ -26,7 +26,7 @@ namespace GameServerStandIn
     {
         // The role's personal reports (RecordNameDefine.REPORT_PERSONALL): time, uid, then shorts
         // (side, x, y, result, read, collected, occupy, entries, flow) and the two sides' summary.
-        public const string REPORT_TABLE = "ReportPersonallyRec";
+        public const string REPORT_TABLE = RecordNameDefine.REPORT_PERSONALL;
         private const int REPORT_COLS = 12;
         private const int REPORT_READ_COL = 6;
         // FightResultType and 210's sub-messages (CS_SUB_MSG_REPORT) and 310's (SCSubMsgReport).

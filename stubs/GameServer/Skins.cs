@@ -16,7 +16,7 @@ namespace GameServerStandIn
         private static readonly Dictionary<int, int> StyleBuyKinds = new Dictionary<int, int> { { 2, 2 }, { 3, 3 }, { 5, 4 }, { 6, 5 } };
         // The role property that holds the style in use of each kind (STYLE_TYPE 1-5).
         private static readonly string[] StyleProps = { null, "InnerCityStyle", "OuterCityStyle", "WarStyle", "BoatStyle", "MarchStyle" };
-        public const string STYLE_REC = "style_rec_new";
+        public const string STYLE_REC = RecordNameDefine.STYLE_RECORD;
 
         // The styles of Config/ExtendsXml/StyleConf.xml: id, kind (Type), whether every role holds
         // it (ObtainMode 1), its silver price (Price at its Level) and that level.

@@ -23,7 +23,7 @@ namespace GameServerStandIn
         // Each book's colour (its mColor in Config/Xml/Hero.json).
         private static readonly Dictionary<string, int> TalentBookColours = new Dictionary<string, int> { { "TalentBook1001", 3 } };
         // A hero's talents: a row per point it has put in, its tree, point, level and a note.
-        public const string TALENT_TABLE = "TalentTreeRec";
+        public const string TALENT_TABLE = ItemRecordNameDef.TalentTreeRec;
         // The points a new hero has to put in its trees.
         public const int HERO_TALENT_POINTS = 3;
 

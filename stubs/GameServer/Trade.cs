@@ -233,7 +233,7 @@ namespace GameServerStandIn
             int got = MarketGoods[goods, 2];
             SetResource(session, got, ResourceOf(session.Role, got) + MarketGoods[goods, 3]);
             city.Market[slot][1] = 1;
-            SendCityTable(session, city, "MarketRec", RECOP_SET_ROW, slot, MarketRow(city.Market[slot]));
+            SendCityTable(session, city, RecordNameDefine.RECORDNAME_MARKETRECORD, RECOP_SET_ROW, slot, MarketRow(city.Market[slot]));
             VarStore answer = VarStore.CreateVarStore();
             answer.AddInt(TRADE_SUB_BUY);
             answer.AddInt(slot);
@@ -267,7 +267,7 @@ namespace GameServerStandIn
             change.AddInt(city.MarketRefresh);
             SendCustom(session, ServerMsgDefine.SERVER_CUSTOMMSG_CITY_SYN, change);
             for (int i = 0; i < city.Market.Count; i++)
-                SendCityTable(session, city, "MarketRec", RECOP_SET_ROW, i, MarketRow(city.Market[i]));
+                SendCityTable(session, city, RecordNameDefine.RECORDNAME_MARKETRECORD, RECOP_SET_ROW, i, MarketRow(city.Market[i]));
         }
     }
 }

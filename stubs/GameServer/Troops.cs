@@ -30,7 +30,7 @@ namespace GameServerStandIn
         private const int LINEUP_SAVE = 1;
         private const int LINEUP_DELETE = 2;
         private const int LINEUP_LOAD = 3;
-        public const string LINEUP_TABLE = "CustomFormationRec";
+        public const string LINEUP_TABLE = RecordNameDefine.CUSTOMFORMATIONREC;
         private const int LINEUP_HEROES = 5;
 
         private int mNextLineup = 1;
@@ -212,7 +212,7 @@ namespace GameServerStandIn
                 city.Reserves[reserve.Key] -= reserve.Value;
             List<VarStore> rows = ResourceRows(city);
             for (int i = 0; i < rows.Count; i++)
-                SendCityTable(session, city, "city_resource_rec", RECOP_SET_ROW, i, rows[i]);
+                SendCityTable(session, city, RecordNameDefine.RECORDNAME_CITY_RESOURCE_REC, RECOP_SET_ROW, i, rows[i]);
             foreach (KeyValuePair<ServerViewObj, int> add in adds)
                 ChangeViewProp(session, DataViewNameDefine.VIEWPORT_HERO, add.Key, "SoldierCount", VAR_TYPE.VAR_TYPE_INT, add.Key.GetInt("SoldierCount") + add.Value);
             ChangeViewProp(session, DataViewNameDefine.VIEWPORT_ARMY, army, "TotalCount", VAR_TYPE.VAR_TYPE_INT, army.GetInt("TotalCount") + (int)soldiers);
@@ -222,7 +222,7 @@ namespace GameServerStandIn
         // 302's troop sub-messages (NewHeroCardInfoPanelSvr.CS_SUB_MSG) and a hero's table of troop
         // types: type, sub-type, level type, level (Config/Xml/SoldierSubTypeLv.json), all open.
         private const int TROOP_QUERY = 6;
-        public const string TROOP_TABLE = "soldier_type_rec";
+        public const string TROOP_TABLE = ItemRecordNameDef.HeroSoldierTypeRec;
         private const int TROOP_OPEN = 2;
         private const int TROOP_LEVEL_UP = 5;
         private const int TROOP_CHANGE = 4;

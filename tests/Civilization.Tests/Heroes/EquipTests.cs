@@ -1,5 +1,6 @@
 using System.Linq;
 using Civilization.GameLogic;
+using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Support;
 using GameServerStandIn;
@@ -37,7 +38,7 @@ namespace Civilization.Tests.Heroes
         {
             ServerHeroes held = BagTests.InGame(mGame);
             ServerViewObj hero = held.Heroes.First(h => h.GetString("Config") == "Hero1001");
-            ServerTable worn = hero.Tables["equipment_rec"];
+            ServerTable worn = hero.Tables[ItemRecordNameDef.HeroEquipRec];
             Assert.Empty(worn.Rows);
             string[] pieces = { "Equip1001", "Equip1002" };
             int[] inBag = pieces.Select(held.Amount).ToArray();

@@ -160,7 +160,7 @@ namespace Civilization.Tests.Heroes
             ServerHeroes held = BagTests.InGame(mGame);
             ServerViewObj hero = NewHero(held);
             string uid = hero.GetString("UniqueID");
-            ServerTable worn = hero.Tables["equipment_rec"];
+            ServerTable worn = hero.Tables[ItemRecordNameDef.HeroEquipRec];
             int first = held.Amount("Equip1001");
             int second = held.Amount("Equip1002");
             Assert.True(first >= 1 && second >= 1);

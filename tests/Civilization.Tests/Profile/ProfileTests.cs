@@ -181,7 +181,7 @@ namespace Civilization.Tests.Profile
 
         private string ServerCityName(string uid)
         {
-            return Role().Tables["city_rec"].Rows.Find(r => r.GetString(0) == uid).GetWideStr(1);
+            return Role().Tables[RecordNameDefine.RECORDNAME_CITY].Rows.Find(r => r.GetString(0) == uid).GetWideStr(1);
         }
 
         private string ClientCityName(string uid)
