@@ -84,7 +84,7 @@ namespace Civilization.GameLogic
                     // handled by OnTradeMsgHandler.
                     valueArr.AddInt(10);
                     valueArr.AddInt(tradeBaseInfo.TradeID);
-                    Helper.Net.SendCustom((int)C2S.C2S_TRADE, valueArr);
+                    Helper.Net.SendCustom(C2S.C2S_TRADE, valueArr);
 
                      mState = CDialogNodeState.Wait;
                     break;

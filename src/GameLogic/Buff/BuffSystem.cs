@@ -195,12 +195,12 @@ namespace Civilization.GameLogic.Buff
 
         private void RegistCallback()
         {
-            API.Recived.RegistCustomCallback((int)CustomType.CT_BUFFSYN, OnBuffSyn);
+            API.Recived.RegistCustomCallback(CustomType.CT_BUFFSYN, OnBuffSyn);
         }
 
         private void UnRegistCallback()
         {
-            API.Recived.UnRegistCustomCallback((int)CustomType.CT_BUFFSYN, OnBuffSyn);
+            API.Recived.UnRegistCustomCallback(CustomType.CT_BUFFSYN, OnBuffSyn);
         }
 
         private void OnBuffSyn(VarStore varStore)

@@ -245,7 +245,7 @@ namespace Civilization.GameLogic.Manager
             Serializer load = Helper.Asset.LoadSerializer(FilePath);
             if (load != null)
             {
-                return load as Serializer;
+                return load;
             }
             return null;
         }

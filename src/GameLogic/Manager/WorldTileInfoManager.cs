@@ -209,7 +209,7 @@ namespace Civilization.GameLogic.Manager
             TileInfo tileInfo = GetTileInfo(coord);
             if (tileInfo != null)
             {
-                return (TileState)tileInfo.State;
+                return tileInfo.State;
             }
             return TileState.GRID_STATUS_NULL;
         }

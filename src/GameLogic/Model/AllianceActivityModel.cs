@@ -107,7 +107,7 @@ namespace Civilization.GameLogic.Model
                     {
                         // This subtracts elapsed time from CurAgeDay directly, so both must be in
                         // the same unit; for example 100 minus 30 gives 70.
-                        allianceActivityData.MaxLeftTime = (long)(worldTrendService.CurAgeDay - timeProgress);
+                        allianceActivityData.MaxLeftTime = worldTrendService.CurAgeDay - timeProgress;
                         string activityTypeStr = worldTrendInfo.AllianceActivity;
                         if (!String.IsNullOrEmpty(activityTypeStr))
                         {

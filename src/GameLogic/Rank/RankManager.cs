@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Rank
         /// </summary>
         public void on_rank(VarStore args)
         {
-            int argIndex = (int)3;
+            int argIndex = 3;
             int customID = args.GetInt(argIndex++);
             string rankName = args.GetString(argIndex++);
             int loopIndex = args.GetInt(argIndex++);

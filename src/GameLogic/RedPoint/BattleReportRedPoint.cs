@@ -32,7 +32,7 @@ namespace Civilization.GameLogic.RedPoint
 			// The trailing true appears to run the handler once on bind, but that depends on
 			// BindProp.
 			API.Role.BindProp("BattleReportUnreadNums", OnReportAmountChange, true);
-			API.Recived.RegistCustomCallback((int)SC_MAINID.SC_MAINID_REPORT, OnReportHandler);
+			API.Recived.RegistCustomCallback(SC_MAINID.SC_MAINID_REPORT, OnReportHandler);
 
 			return true;
 		}
@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.RedPoint
 		/// </summary>
 		public override void Destroy()
 		{
-			API.Recived.UnRegistCustomCallback((int)SC_MAINID.SC_MAINID_REPORT, OnReportHandler);
+			API.Recived.UnRegistCustomCallback(SC_MAINID.SC_MAINID_REPORT, OnReportHandler);
 			API.Role.UnBindProp("BattleReportUnreadNums", OnReportAmountChange);
 		}
 

@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.RedPoint
 
         }
 
-        private Service.RuinsBattleDataService mRuinsBattleDataService { get { return API.DataService.Get<Service.RuinsBattleDataService>() as Service.RuinsBattleDataService; } }
+        private Service.RuinsBattleDataService mRuinsBattleDataService { get { return API.DataService.Get<Service.RuinsBattleDataService>(); } }
 
         public override bool Init()
         {
@@ -69,7 +69,7 @@ namespace Civilization.GameLogic.RedPoint
             // With no trend service the era stays NONE, so the check passes only if the required
             // era is not above NONE.
             WorldTrendHelper.EraIndex cur_eraidx = WorldTrendHelper.EraIndex.ERA_INDEX_NONE;
-            Service.WorldTrendDataService  mWorldTrendDataService = API.DataService.Get<Service.WorldTrendDataService>() as Service.WorldTrendDataService;
+            Service.WorldTrendDataService  mWorldTrendDataService = API.DataService.Get<Service.WorldTrendDataService>();
             if(mWorldTrendDataService != null)
             {
                 cur_eraidx = mWorldTrendDataService.CurAgeId;
@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.RedPoint
         //判断服务器的红点状态
         bool RedPointStateFromSvr()
         {
-            Service.RedPointDataService mRedPointDataService = API.DataService.Get<Service.RedPointDataService>() as Service.RedPointDataService;
+            Service.RedPointDataService mRedPointDataService = API.DataService.Get<Service.RedPointDataService>();
             if (mRedPointDataService != null && mRedPointDataService.mRedPointRecord != null)
             {
                 return mRedPointDataService.mRedPointRecord.GetRedFlag(9);

@@ -142,13 +142,13 @@ namespace Civilization.GameLogic.ServerData
                     num = this.Crop;
                     break;
                 case ResType.RESOURCE_TYPE_WOOD:
-                    num = (int)this.Wood;
+                    num = this.Wood;
                     break;
                 case ResType.RESOURCE_TYPE_METAL:
-                    num = (int)this.Metal;
+                    num = this.Metal;
                     break;
                 case ResType.RESOURCE_TYPE_STONE:
-                    num = (int)this.Stone;
+                    num = this.Stone;
                     break;
             }
             return num;

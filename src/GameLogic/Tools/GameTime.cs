@@ -200,7 +200,7 @@ namespace Civilization.GameLogic.Tools
             get
             {
                 DateTime dateTime = GetLocalDataTime;
-                return (int)(dateTime.Hour * 3600 + dateTime.Minute * 60 + dateTime.Second);
+                return dateTime.Hour * 3600 + dateTime.Minute * 60 + dateTime.Second;
             }
         }
 

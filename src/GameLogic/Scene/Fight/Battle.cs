@@ -1067,7 +1067,7 @@ namespace Civilization.GameLogic.Scene.Fight
                         actor.AddBuff(buffId);
                         BattleData.Ins.SetActorAddBuff(actor, buffId);
                         // 播放BUFF Add
-                        Civilization.GameLogic.Xml.Serializer.DBattleEffectInfo effectInfo =  InsBattleRes.GetEffect((string)(buffId + "_Add"));
+                        Civilization.GameLogic.Xml.Serializer.DBattleEffectInfo effectInfo =  InsBattleRes.GetEffect(buffId + "_Add");
                         if (effectInfo != null) {
                             if (effectObjectType == EffectObjectType.OBJECT_TYPE_ACTOR)
                             {

@@ -199,7 +199,7 @@ namespace Civilization.GameLogic.Scene.Fight
                 {
                     // SetEffectGo does nothing while parent is null, so Create must have run
                     // before Load.
-                    gameObject = (GameObject)mEffectPrefabPools.PopItem();
+                    gameObject = mEffectPrefabPools.PopItem();
                     SetEffectGo(gameObject);
                 }
             }

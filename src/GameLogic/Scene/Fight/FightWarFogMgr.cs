@@ -160,8 +160,8 @@ namespace Civilization.GameLogic.Scene.Fight {
                     // Lights a box 13 tiles wide and 9 tall around the unit. The loop may run one
                     // past the last column or row, but TileIndex returns -1 there, so those cells
                     // are skipped.
-                    for (int x = (rootTileIndex.x - ActorViewXLength) < 0 ? (int)(0) : rootTileIndex.x - ActorViewXLength; x <= rootTileIndex.x + ActorViewXLength && x <= mTileXLength; x++) {
-                        for (int y = (rootTileIndex.y - ActorViewYLength) < 0 ? (int)(0) : rootTileIndex.y - ActorViewYLength; y <= rootTileIndex.y + ActorViewYLength && y <= mTileYLength; y++) {
+                    for (int x = (rootTileIndex.x - ActorViewXLength) < 0 ? 0 : rootTileIndex.x - ActorViewXLength; x <= rootTileIndex.x + ActorViewXLength && x <= mTileXLength; x++) {
+                        for (int y = (rootTileIndex.y - ActorViewYLength) < 0 ? 0 : rootTileIndex.y - ActorViewYLength; y <= rootTileIndex.y + ActorViewYLength && y <= mTileYLength; y++) {
                             // The four corner tiles are skipped, which rounds the box a little.
                             if ((x == rootTileIndex.x - ActorViewXLength || x == rootTileIndex.x + ActorViewXLength) &&
                                 (y == rootTileIndex.y - ActorViewYLength || y == rootTileIndex.y + ActorViewYLength)) {

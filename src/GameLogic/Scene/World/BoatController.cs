@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.Scene.World {
             // methods do nothing.
             mPrefabPool = API.GlobalPool.PopPool(GlobalPoolManager.GetBoatName(boatStyle, boatLv));
             if (mPrefabPool != null) {
-                subGameObject = mPrefabPool.PopItem() as GameObject;
+                subGameObject = mPrefabPool.PopItem();
                 if (subGameObject != null && parent != null) {
                     gameObject = new GameObject();
                     gameObject.transform.SetParent(parent.transform, false);

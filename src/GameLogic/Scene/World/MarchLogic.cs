@@ -535,7 +535,7 @@ namespace Civilization.GameLogic.Scene.World
         {
             if (oEvent == null || oEvent.data == null || oEvent.data.GetCount() == 0)
                 return;
-            VarStore varStore = (VarStore)oEvent.data;
+            VarStore varStore = oEvent.data;
 
             Service.WorldFightState worldFightState = varStore.GetObject(0) as Service.WorldFightState;
             if (worldFightState != null)

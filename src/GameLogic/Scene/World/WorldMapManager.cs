@@ -411,7 +411,7 @@ namespace Civilization.GameLogic.Scene.World
                 return;
             }
             // A singularity site opens its panel on the site's building.
-            WorldBuildInfo site = WorldBuild != null ? WorldBuild.GetBuildInfo((ushort)tileInfo.ServerX, (ushort)tileInfo.ServerY) : null;
+            WorldBuildInfo site = WorldBuild != null ? WorldBuild.GetBuildInfo(tileInfo.ServerX, tileInfo.ServerY) : null;
             if (tileInfo.CityType == CityType.CONF_CITY_TYPE_PERSONAL_SINGULARITY && site != null)
             {
                 VarStore store = VarStore.CreateVarStore();
@@ -997,7 +997,7 @@ namespace Civilization.GameLogic.Scene.World
             {
                 return string.Empty;
             }
-            return GetSubRegionName(regionClass, regionClass.GetAreaParent((ushort)GetAreaId(x, y)));
+            return GetSubRegionName(regionClass, regionClass.GetAreaParent(GetAreaId(x, y)));
         }
 
         private static string GetSubRegionName(RegionClass regionClass, int subRegionId)

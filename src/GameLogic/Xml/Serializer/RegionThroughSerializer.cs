@@ -58,7 +58,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                     RegionThroughInfo info = null;
                     for (int i = 0; i < mArrays.Length; i++)
                     {
-                        info = mArrays[i] as RegionThroughInfo;
+                        info = mArrays[i];
                         if (null != info && !dictionary.ContainsKey(info.RegionID))
                         {
                             dictionary.Add(info.RegionID, info);

@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 TaskMainInfo info = null;
                 for (int i = 0; i < mArrays.Length; i++)
                 {
-                    info = mArrays[i] as TaskMainInfo;
+                    info = mArrays[i];
                     if (null != info && !dictionary.ContainsKey(info.TaskID))
                     {
                         dictionary.Add(info.TaskID, info);

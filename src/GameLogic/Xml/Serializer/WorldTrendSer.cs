@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 WorldTrendInfoExt info = null;
                 for (; i < mArrays.Length; i++)
                 {
-                    info = mArrays[i] as WorldTrendInfoExt;
+                    info = mArrays[i];
                     if (null != info)
                     {
                         dictionary.Add(info.EraIndex, info);
