@@ -7,6 +7,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic
 {
@@ -20,7 +21,7 @@ namespace Civilization.GameLogic
         {
             // Every instance registers for message 239 and unregisters only in Destroy. A node
             // that is never destroyed keeps receiving replies.
-            API.Recived.RegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
         }
 
         public override CDialogNodeState DoAction(int dialogID, ref CDialogNode nextDialogNode)
@@ -229,7 +230,7 @@ namespace Civilization.GameLogic
         {
             // Unregisters before clearing the base fields, so that late replies cannot reach a
             // node whose tree is gone.
-            API.Recived.UnRegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
 
             base.Destroy();
         }

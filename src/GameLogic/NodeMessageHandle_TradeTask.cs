@@ -7,6 +7,7 @@ using Civilization.Core.Var;
 using System.Collections.Generic;
 using Civilization.Lanuch.SystemText;
 using static Civilization.GameLogic.Service.SearborneTradeDataService;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic
 {
@@ -20,7 +21,7 @@ namespace Civilization.GameLogic
         {
             // Every instance registers its own handler for message 239, so Destroy must unregister
             // it or replies keep reaching a dead node.
-            API.Recived.RegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
         }
         public override CDialogNodeState DoAction(int dialogID, ref CDialogNode nextDialogNode)
         {
@@ -117,7 +118,7 @@ namespace Civilization.GameLogic
                 }
                 // Wait tells the tree to hold this node until the server reply drives
                 // DoAcceptTaskSucess.
-                Civilization.Core.Helpers.Helper.Net.SendCustom(140, varstoreSend);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE, varstoreSend);
 
                 mState = CDialogNodeState.Wait;
             }
@@ -222,7 +223,7 @@ namespace Civilization.GameLogic
 
         public override void Destroy()
         {
-            API.Recived.UnRegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
             base.Destroy();
         }
     }
@@ -235,7 +236,7 @@ namespace Civilization.GameLogic
     {
         public ActionSubmitTaskNode(CDialogTree dialogTree, int dialogID) : base(dialogTree, dialogID)
         {
-            API.Recived.RegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
         }
 
         public override CDialogNodeState DoAction(int dialogID, ref CDialogNode nextDialogNode)
@@ -292,7 +293,7 @@ namespace Civilization.GameLogic
                 {
                     varstoreSend.AddString(upTradeArmyInfo.strUID);
                 }
-                Civilization.Core.Helpers.Helper.Net.SendCustom(140, varstoreSend);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE, varstoreSend);
                 mState = CDialogNodeState.Wait;
             }
             return mState;
@@ -338,7 +339,7 @@ namespace Civilization.GameLogic
 
         public override void Destroy()
         {
-            API.Recived.UnRegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
             base.Destroy();
         }
     }

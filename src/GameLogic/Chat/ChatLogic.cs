@@ -11,6 +11,7 @@ using Civilization.GameLogic.UI;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.Chat
 {
@@ -82,7 +83,7 @@ namespace Civilization.GameLogic.Chat
             ChatHistoryDataManager.Init();
             TranslationDataManager.Init();
             //注册GameProxyServer的消息回调()
-            API.Recived.RegistCustomCallback(208, OnGameServerChatMsg);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM, OnGameServerChatMsg);
 
             //注册ChatServer回调
             ChatNet.RegisterLoginChat(LoginSuccessRecv);
@@ -135,7 +136,7 @@ namespace Civilization.GameLogic.Chat
             API.Event.Remove(EventDefine.ConnetChatServer, OnConnetChatServer);
             UnBindRole();
             //反注册GameProxyServer的消息回调()
-            API.Recived.UnRegistCustomCallback(208, OnGameServerChatMsg);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_CHATROOM, OnGameServerChatMsg);
             UnRegistCallback();
             if (ChatNet != null)
             {
@@ -164,7 +165,7 @@ namespace Civilization.GameLogic.Chat
             loginInfo.AddInt(0);//os
             // Slot 0 is the os value, sent as 0. The role's extra data follows as UTF-8.
             loginInfo.AddUTF8Str(RoleInfo.ExtraData);
-            bool sucess = Core.Helpers.Helper.Net.SendCustom(111, loginInfo);
+            bool sucess = Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, loginInfo);
             LogHelper.Log("Clinet Connect To GameServer ! result= " + sucess);
 
             TryGetChatRoomKey();
@@ -255,7 +256,7 @@ namespace Civilization.GameLogic.Chat
                 varStore.AddString(string.Empty);
                 varStore.AddWideStr(string.Empty);
                 varStore.AddWideStr(content);
-                Core.Helpers.Helper.Net.SendCustom(111, varStore);
+                Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);
             }
             else
             {
@@ -282,7 +283,7 @@ namespace Civilization.GameLogic.Chat
             { return; }
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(4);
-            Core.Helpers.Helper.Net.SendCustom(111, varStore);
+            Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);
             tmpContinetContent = content;
         }
 
@@ -312,7 +313,7 @@ namespace Civilization.GameLogic.Chat
                 // Request 2 asks the game server whether world chat is allowed, and the answer
                 // arrives as sub-message 6 or 7.
                 varStore.AddInt(2);
-                Core.Helpers.Helper.Net.SendCustom(111, varStore);
+                Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);
                 tmpWolrdContent = content;
                 tmpWorldNeedFilter = needFilter;
             }
@@ -327,7 +328,7 @@ namespace Civilization.GameLogic.Chat
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(10);
-            Core.Helpers.Helper.Net.SendCustom(111, varStore);
+            Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);
         }
 
         /// <summary>
@@ -442,7 +443,7 @@ namespace Civilization.GameLogic.Chat
                 // for that uid.
                 varStore.AddInt(0);
 
-                Core.Helpers.Helper.Net.SendCustom(111, varStore);
+                Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);
             }
             else if (action != null)
             {
@@ -880,7 +881,7 @@ namespace Civilization.GameLogic.Chat
                 {
                     VarStore varStore = VarStore.CreateVarStore();
                     varStore.AddInt(3);
-                    Core.Helpers.Helper.Net.SendCustom(111, varStore);
+                    Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);
                     LogHelper.LogWarning("SignalMsgChatRecv===    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);");
                 }
                 if (args.GetCount() >= 6)
@@ -981,7 +982,7 @@ namespace Civilization.GameLogic.Chat
                 varStore.AddString(Uid);
                 varStore.AddWideStr(name);
                 varStore.AddWideStr(content);
-                Core.Helpers.Helper.Net.SendCustom(111, varStore);
+                Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHAT_ROOM, varStore);
             }
             else
             {

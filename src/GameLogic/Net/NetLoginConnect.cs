@@ -10,6 +10,7 @@ using Civilization.Core.Helpers;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
 using Civilization.Launch.Helpers;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.Net
 {
@@ -54,20 +55,20 @@ namespace Civilization.GameLogic.Net
 
         public void RegistCallback()
         {
-            Helper.Net.RegistRecvCallBack(33, on_queue);
-            Helper.Net.RegistRecvCallBack(7, on_charger_validstring);
-            Helper.Net.RegistRecvCallBack(17, on_error_code);
-            Helper.Net.RegistRecvCallBack(25, on_login_succeed);
-            Helper.Net.RegistRecvCallBack(49, on_set_encode);
-            Helper.Net.RegistRecvCallBack(48, on_server_msg_version);
-            Helper.Net.RegistRecvCallBack(16, on_entry_scene);
-            Helper.Net.RegistRecvCallBack(18, on_exit_scene);
-            Helper.Net.RegistRecvCallBack(42, on_scene_property);
-            Helper.Net.RegistRecvCallBack(2, on_add_object);
-            Helper.Net.RegistRecvCallBack(29, on_msg_tracert);
-            Helper.Net.RegistRecvCallBack(53, on_terminate);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_queue, on_queue);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_charge_validstring, on_charger_validstring);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_error_code, on_error_code);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_login_succeed, on_login_succeed);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_set_encode, on_set_encode);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_server_msg_version, on_server_msg_version);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_entry_scene, on_entry_scene);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_exit_scene, on_exit_scene);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_scene_property, on_scene_property);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_add_object, on_add_object);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_msg_tracert, on_msg_tracert);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_terminate, on_terminate);
 
-            API.Recived.RegistCustomCallback(427, OnGamePayCallBack);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_QQ_PRO, OnGamePayCallBack);
         }
 
         /// <summary>
@@ -87,20 +88,20 @@ namespace Civilization.GameLogic.Net
 
         public void UnRegistCallback()
         {
-            Helper.Net.UnRegistRecvCallBack(33);
-            Helper.Net.UnRegistRecvCallBack(7);
-            Helper.Net.UnRegistRecvCallBack(17);
-            Helper.Net.UnRegistRecvCallBack(25);
-            Helper.Net.UnRegistRecvCallBack(49);
-            Helper.Net.UnRegistRecvCallBack(48);
-            Helper.Net.UnRegistRecvCallBack(16);
-            Helper.Net.UnRegistRecvCallBack(18);
-            Helper.Net.UnRegistRecvCallBack(42);
-            Helper.Net.UnRegistRecvCallBack(2);
-            Helper.Net.UnRegistRecvCallBack(29);
-            Helper.Net.UnRegistRecvCallBack(53);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_queue);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_charge_validstring);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_error_code);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_login_succeed);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_set_encode);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_server_msg_version);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_entry_scene);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_exit_scene);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_scene_property);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_add_object);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_msg_tracert);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_terminate);
 
-            API.Recived.UnRegistCustomCallback(427, OnGamePayCallBack);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_QQ_PRO, OnGamePayCallBack);
         }
 
         /// <summary>
@@ -157,7 +158,7 @@ namespace Civilization.GameLogic.Net
                     varstore.AddString(string.Empty);
                 }
 
-                Helper.Net.SendCustom(349, varstore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH, varstore);
                 LogHelper.LogWarning("Submit Language Finished");
 
                 LogHelper.Log("添加全局初始化数据请放在下方");
@@ -209,7 +210,7 @@ namespace Civilization.GameLogic.Net
                     varstoreQQ.AddString(Helper.mQQMsgHelper.openID);
                     varstoreQQ.AddString(Helper.mQQMsgHelper.openKey);
                     varstoreQQ.AddString(Helper.mQQMsgHelper.pfkey);
-                    Helper.Net.SendCustom(600, varstoreQQ);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, varstoreQQ);
                 }
 
                 if (LaunchInfo.bUWP)
@@ -224,7 +225,7 @@ namespace Civilization.GameLogic.Net
                     if (API.Role.IsMainCityExist || API.Role.SubCityCount != 0 || API.Role.ExtraCityCount != 0)
                     {
                         VarStore var = VarStore.CreateVarStore();
-                        Helper.Net.SendCustom(20, null);
+                        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CONTINUE_ON_READY, null);
 
                         VarStore platformVarStore = VarStore.CreateVarStore();
                         platformVarStore.AddInt(PlatformInfo.GetCurPlatform());
@@ -310,7 +311,7 @@ namespace Civilization.GameLogic.Net
 
                 Helper.Net.ClientReady();
 
-                Helper.Net.SendCustom(20, null);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CONTINUE_ON_READY, null);
 
                 mSnailAccount = API.Role.Account;
                 GameNetData.SnailAccount = mSnailAccount;

@@ -6,6 +6,7 @@ using Civilization.Core.Var;
 using Civilization.Launch.Helpers;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Define;
+using ClientNet;
 
 namespace Civilization.GameLogic.Net
 {
@@ -39,7 +40,7 @@ namespace Civilization.GameLogic.Net
 
         public void Init()
         {
-            Helper.Net.RegistRecvCallBack(14, OnRecivedHandler);
+            Helper.Net.RegistRecvCallBack(NetEventCode.on_custom, OnRecivedHandler);
             mTable = new TableSystem();
             mTable.RegistCallback(this);
             mVirtualObj = new VirtualObjectSystem();
@@ -62,7 +63,7 @@ namespace Civilization.GameLogic.Net
         {
             mTable.UnRegistCallback(this);
             mVirtualObj.UnRegistCallback(this);
-            Helper.Net.UnRegistRecvCallBack(14);
+            Helper.Net.UnRegistRecvCallBack(NetEventCode.on_custom);
             mCustoms.Clear();
             mTable.Clear();
             mVirtualObj.Destroy();

@@ -4,6 +4,7 @@ using Civilization.Core.Timer;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.RedPoint;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.RedPoint
 {
@@ -20,7 +21,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override bool Init()
         {
-            API.Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, OnRedPointChangeHanlder);
             // Polls every 0.1 seconds rather than waiting for a panel event, so the dot clears
             // within a tenth of a second of the panel showing.
             Helper.Timer.CreateRepeatTimer(strTimerKey, 0.1f, RepeatGetPanel, null);

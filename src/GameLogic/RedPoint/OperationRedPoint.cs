@@ -1,6 +1,7 @@
 using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.RedPoint
 {
@@ -27,9 +28,9 @@ namespace Civilization.GameLogic.RedPoint
         public override bool Init()
         {
             // 福利界面
-            API.Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, OnRedPointChangeHanlder);
             // 活动界面
-            API.Recived.RegistCustomCallback(215, OnActivityEventHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_ACTIVITY, OnActivityEventHandler);
 
             // 子红点 7天 擂台 体力 突袭 公民广场
             this.CombinedSubRedPoint(new RedPointType[] { RedPointType.RED_TYPE_LOGIN_ACTIVITY, RedPointType.RED_TYPE_BATTLEARENA,
@@ -100,7 +101,7 @@ namespace Civilization.GameLogic.RedPoint
         public override void Destroy()
         {
             API.Recived.UnRegistCustomCallback((int)MsgID.Msg_ID_BUBBLE_CHANGE, OnRedPointChangeHanlder);
-            API.Recived.UnRegistCustomCallback(215, OnActivityEventHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_ACTIVITY, OnActivityEventHandler);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.RedPoint
             RedPointDataService redPointService = API.DataService.Get<RedPointDataService>();
             if (redPointService != null) {
                 // 总红点分发注册
-                redPointService.AddEventListener(123456, OnRedDispatchEveH);
+                redPointService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
                 FreshRedPoint();
             }
         }
@@ -80,7 +80,7 @@ namespace Civilization.GameLogic.RedPoint
             RedPointDataService redPointService = API.DataService.Get<RedPointDataService>();
             if (redPointService != null) {
                 // 总红点分发注销
-                redPointService.RemoveEventListener(123456, OnRedDispatchEveH);
+                redPointService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
             base.Destroy();
         }

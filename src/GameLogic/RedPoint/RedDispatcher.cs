@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.RedPoint
                 return;
 
            RedPointDataService redPointService = API.DataService.Get<RedPointDataService>();
-           redPointService.AddEventListener(123456, OnRedDispatchEveH);
+           redPointService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
 
             if (relationList != null && (null != redPointService.mRedPointRecord))
             {
@@ -137,7 +137,7 @@ namespace Civilization.GameLogic.RedPoint
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService redPointService = API.DataService.Get<RedPointDataService>();
-                redPointService.RemoveEventListener(123456, OnRedDispatchEveH);
+                redPointService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
             if (null != this.eventDispatcher)

@@ -149,8 +149,8 @@ namespace Civilization.GameLogic.RedPoint
                 // 10001 carries on/off changes and 10002 carries count changes; both must be
                 // removed with the same handlers in UnRegisterRedPoint and
                 // UnRegisterInnerCityRedPoint.
-                baseRedPoint.AddEventListener(10001, OnRedPointChangeHandler);
-                baseRedPoint.AddEventListener(10002, OnRedPointNumChangeHandler);
+                baseRedPoint.AddEventListener(RedPointDefine.OnRedPointChange, OnRedPointChangeHandler);
+                baseRedPoint.AddEventListener(RedPointDefine.OnRedPointNumChange, OnRedPointNumChangeHandler);
                 RedPoints.Add(baseRedPoint.PointType, baseRedPoint);
             }
         }
@@ -164,8 +164,8 @@ namespace Civilization.GameLogic.RedPoint
                 BaseRedPoint baseRedPoint = RedPoints[mRedPointType];
                 if (baseRedPoint != null)
                 {
-                    baseRedPoint.RemoveEventListener(10001, OnRedPointChangeHandler);
-                    baseRedPoint.RemoveEventListener(10002, OnRedPointNumChangeHandler);
+                    baseRedPoint.RemoveEventListener(RedPointDefine.OnRedPointChange, OnRedPointChangeHandler);
+                    baseRedPoint.RemoveEventListener(RedPointDefine.OnRedPointNumChange, OnRedPointNumChangeHandler);
                     baseRedPoint.Destroy();
                 }
                 // The entry is removed even when the stored source is null.
@@ -487,8 +487,8 @@ namespace Civilization.GameLogic.RedPoint
 
             if (mBaseRedPoint != null)
             {
-                mBaseRedPoint.RemoveEventListener(10001, OnRedPointChangeHandler);
-                mBaseRedPoint.RemoveEventListener(10002, OnRedPointNumChangeHandler);
+                mBaseRedPoint.RemoveEventListener(RedPointDefine.OnRedPointChange, OnRedPointChangeHandler);
+                mBaseRedPoint.RemoveEventListener(RedPointDefine.OnRedPointNumChange, OnRedPointNumChangeHandler);
                 mBaseRedPoint.Destroy();
                 mBaseRedPoint = null;
 

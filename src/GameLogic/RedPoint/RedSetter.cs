@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Civilization.GameLogic.Task;
 using UnityEngine.SceneManagement;
+using Civilization.GameLogic.Define;
 namespace Civilization.GameLogic.RedPoint
 {
     /// <summary>
@@ -67,7 +68,7 @@ namespace Civilization.GameLogic.RedPoint
                 return;
             }
             RedPointDataService redPointDataService = API.DataService.Get<RedPointDataService>();
-            redPointDataService.AddEventListener(123456, OnRedDispatchEveH);
+            redPointDataService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             UpdateRedPointState();
             if (removeRedBtn != null)
             {
@@ -123,7 +124,7 @@ namespace Civilization.GameLogic.RedPoint
                     // nothing.
                     VarStore mVarStore = VarStore.CreateVarStore();
                     mVarStore.AddInt(redList[i]);
-                    Helper.Net.SendCustom(343, mVarStore);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE, mVarStore);
                 }
             }
         }
@@ -176,7 +177,7 @@ namespace Civilization.GameLogic.RedPoint
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService redPointDataService = API.DataService.Get<RedPointDataService>();
-                redPointDataService.RemoveEventListener(123456, OnRedDispatchEveH);
+                redPointDataService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
             if (eventDispatcher != null)

@@ -1,5 +1,6 @@
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.RedPoint
 {
@@ -12,7 +13,7 @@ namespace Civilization.GameLogic.RedPoint
         }
         public override bool Init()
         {
-            API.Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, OnRedPointChangeHanlder);
             return true;
         }
 
@@ -39,7 +40,7 @@ namespace Civilization.GameLogic.RedPoint
         public override void Destroy()
         {
             // Must unregister the same handler on 409 or the callback outlives this badge.
-            API.Recived.UnRegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, OnRedPointChangeHanlder);
         }
     }
 }

@@ -1,5 +1,6 @@
 using Civilization.Launch.Event;
 using Civilization.GameLogic.UI;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.RedPoint
 {
@@ -12,7 +13,7 @@ namespace Civilization.GameLogic.RedPoint
         }
         public override bool Init()
         {
-            API.Recived.RegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, OnRedPointChangeHanlder);
             return true;
         }
 
@@ -38,7 +39,7 @@ namespace Civilization.GameLogic.RedPoint
         public override void Destroy()
         {
             // Unregister the handler added in Init so no callback fires after destroy.
-            API.Recived.UnRegistCustomCallback(409, OnRedPointChangeHanlder);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_NEW_NOTIFY, OnRedPointChangeHanlder);
         }
     }
 }

@@ -1930,7 +1930,7 @@ namespace Civilization.GameLogic.Tools
                                 param.AddInt(innerBuildType);
                                 param.AddInt(buildID);
                                 param.AddString(GetCityUID());
-                                Helper.Net.SendCustom(104, param);
+                                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, param);
                             }, null);
                         };
                         varRewardDialog = VarStore.CreateVarStore();

@@ -7,6 +7,7 @@ using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Define;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.Scene.World
 {
@@ -156,7 +157,7 @@ namespace Civilization.GameLogic.Scene.World
                     else
                     {
                         //参数，部队列表个数 ，具体行军路线
-                        Helper.Net.SendCustom(101, varStore1);
+                        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore1);
                     }
                 }
                 else
