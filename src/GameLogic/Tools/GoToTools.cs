@@ -233,7 +233,7 @@ namespace Civilization.GameLogic.Tools
                     {
                         // Each call adds one more listener for event 100001 on the dialog service.
                         // Nothing here removes it, so repeated guides stack handlers.
-                        service.AddEventListener(100001, delegate (BubbleEventBase bEvent)
+                        service.AddEventListener(DispatchEventDefine.SERVER_STATE_CHANGE, delegate (BubbleEventBase bEvent)
                         {
                             if (bEvent == null)
                             {

@@ -160,7 +160,7 @@ namespace Civilization.GameLogic.Scene.Fight
             {
                 // The pool already exists, so the load-finished event 96002 is raised right away
                 // and listeners see the same event on both paths.
-                DispatchEvent(new BubbleEvent(96002, null));
+                DispatchEvent(new BubbleEvent(DispatchEventDefine.PROGRESSEVENT_COMPLETE, null));
             }
         }
 
@@ -205,7 +205,7 @@ namespace Civilization.GameLogic.Scene.Fight
             }
             // Raised even when the asset failed to load, so listeners never wait forever, but the
             // pool may then be absent and PopSmokeItem returns null.
-            DispatchEvent(new BubbleEvent(96002, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.PROGRESSEVENT_COMPLETE, null));
         }
 
         /// <summary>

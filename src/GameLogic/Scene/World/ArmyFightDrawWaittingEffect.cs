@@ -34,9 +34,9 @@ namespace Civilization.GameLogic.Scene.World
             else
             {
                 if (!fightPool.Loaded)
-                    fightPool.AddEventListener(10001, OnPoolCreateComplete);
+                    fightPool.AddEventListener(AutoPrefabEvent.POOL_CREATE_COMPLETE, OnPoolCreateComplete);
                 if (!armyfightPool.Loaded)
-                    armyfightPool.AddEventListener(10001, OnPoolCreateComplete);
+                    armyfightPool.AddEventListener(AutoPrefabEvent.POOL_CREATE_COMPLETE, OnPoolCreateComplete);
             }
         }
 
@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Scene.World
                 }
                 // The listener is removed from whichever pool fired, even if the other pool is
                 // still loading.
-                e.pool.RemoveEventListener(10001, OnPoolCreateComplete);
+                e.pool.RemoveEventListener(AutoPrefabEvent.POOL_CREATE_COMPLETE, OnPoolCreateComplete);
             }
         }
 

@@ -26,7 +26,7 @@ namespace Civilization.GameLogic.Scene.World
             }
             else
             {
-                fightPool.AddEventListener(10001, OnPoolCreateComplete);
+                fightPool.AddEventListener(AutoPrefabEvent.POOL_CREATE_COMPLETE, OnPoolCreateComplete);
             }
         }
 
@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.Scene.World
             if (e != null)
             {
                 Actived();
-                fightPool.RemoveEventListener(10001, OnPoolCreateComplete);
+                fightPool.RemoveEventListener(AutoPrefabEvent.POOL_CREATE_COMPLETE, OnPoolCreateComplete);
             }
         }
 

@@ -651,7 +651,7 @@ namespace Civilization.GameLogic.Scene.World
                     LayerSetting.TypeEnum layerType = GetNeardTileIndex(angle);
                     if (layerType != LayerSetting.TypeEnum.Lake && layerType != LayerSetting.TypeEnum.River && layerType != LayerSetting.TypeEnum.Null)
                     {
-                        point.AddEventListener(1001, OnPopMeleeArmyPointHandler);
+                        point.AddEventListener(Serializer.ArmyPoint.POP_EVENT, OnPopMeleeArmyPointHandler);
                         meleePoints.Add(point);
                     }
                     else
@@ -661,7 +661,7 @@ namespace Civilization.GameLogic.Scene.World
 
                     continue;
                 }
-                point.AddEventListener(1001, OnPopMeleeArmyPointHandler);
+                point.AddEventListener(Serializer.ArmyPoint.POP_EVENT, OnPopMeleeArmyPointHandler);
                 meleePoints.Add(point);
             }
             for (int index = 0; index < remotes.Count; index++)//边缘点判定时水陆区分，保证边缘点的属于resTile有范围的图上
@@ -684,7 +684,7 @@ namespace Civilization.GameLogic.Scene.World
                 if (layerType == LayerSetting.TypeEnum.Lake || layerType == LayerSetting.TypeEnum.River || layerType == LayerSetting.TypeEnum.Null)
                 {
                     remoteBoatPoints.Add(point);
-                    point.AddEventListener(1001, OnPopRemoteBoatPointHandler);
+                    point.AddEventListener(Serializer.ArmyPoint.POP_EVENT, OnPopRemoteBoatPointHandler);
                     continue;
                 }
                 else if (layerType == LayerSetting.TypeEnum.None)
@@ -692,7 +692,7 @@ namespace Civilization.GameLogic.Scene.World
                     continue;
                 }//大于0的是地表，都可驻扎
                 remotePoints.Add(point);
-                point.AddEventListener(1001, OnPopRemoteArmyPointHandler);
+                point.AddEventListener(Serializer.ArmyPoint.POP_EVENT, OnPopRemoteArmyPointHandler);
             }
         }
 

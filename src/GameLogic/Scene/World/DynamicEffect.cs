@@ -111,7 +111,7 @@ namespace Civilization.GameLogic.Scene.World
 
         protected override void Dead()
         {
-            DispatchEvent(new EffectEvent(1001, this));
+            DispatchEvent(new EffectEvent(EffectEvent.WORLDMAP_EFFECT_DEAD, this));
         }
     }
 
@@ -236,7 +236,7 @@ namespace Civilization.GameLogic.Scene.World
                 {
                     dynamicEffect.SetParent(effectRoot);
                 }
-                dynamicEffect.AddEventListener(1001, OnEffectDeadHandler);
+                dynamicEffect.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnEffectDeadHandler);
                 curMapEffects.Add(dynamicEffect);
             }
         }
@@ -250,7 +250,7 @@ namespace Civilization.GameLogic.Scene.World
             {
                 if (curMapEffects[i] is T && curMapEffects[i].EqualsId(effectId))
                 {
-                    curMapEffects[i].RemoveEventListener(1001, OnEffectDeadHandler);
+                    curMapEffects[i].RemoveEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnEffectDeadHandler);
                     curMapEffects[i].Destroy();
                     curMapEffects.RemoveAt(i);
                     return;
@@ -262,7 +262,7 @@ namespace Civilization.GameLogic.Scene.World
         {
             if (curMapEffects.Contains(dynamicEffect))
             {
-                dynamicEffect.RemoveEventListener(1001, OnEffectDeadHandler);
+                dynamicEffect.RemoveEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnEffectDeadHandler);
                 curMapEffects.Remove(dynamicEffect);
                 dynamicEffect.Destroy();
             }

@@ -15,9 +15,9 @@ namespace Civilization.GameLogic.Scene.World
         /// One event object per kind is reused for every dispatch. A listener that keeps the data
         /// must copy the fields before the next update overwrites them.
         /// </summary>
-        private WorldMarchPathsEvent updateEvent = new WorldMarchPathsEvent(890001);
+        private WorldMarchPathsEvent updateEvent = new WorldMarchPathsEvent(DispatchEventDefine.WorldMarchPathsEvent_Update);
 
-        private WorldMarchPathsEvent finishedEvent = new WorldMarchPathsEvent(890002);
+        private WorldMarchPathsEvent finishedEvent = new WorldMarchPathsEvent(DispatchEventDefine.WorldMarchPathsEvent_Finished);
 
         private EventDispatcher eventDispatcher = new EventDispatcher();
 
