@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.ServerData
 
     public  class AllianceActivityRecord : Record<AllianceActivity>
     {
-        public AllianceActivityRecord() : base("DynamicActivityRec")
+        public AllianceActivityRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.DYNAMICACTIVITYREC)
         {
         }
 

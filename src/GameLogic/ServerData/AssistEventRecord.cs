@@ -48,12 +48,12 @@ namespace Civilization.GameLogic.ServerData {
         /// <summary>
         /// The parameterless form always uses serial 1.
         /// </summary>
-        public AssistEventRecord():base(1, 1, "EventRec")
+        public AssistEventRecord():base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, 1, Civilization.GameLogic.Define.ItemRecordNameDef.AssistEventRec)
         {
         
         }
 
-        public AssistEventRecord(int serial) : base(1, serial, "EventRec") {
+        public AssistEventRecord(int serial) : base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, serial, Civilization.GameLogic.Define.ItemRecordNameDef.AssistEventRec) {
 
         }
 

@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.ServerData
         /// <summary>
         /// Skill table "AssistSkillRec" of the object with the given serial.
         /// </summary>
-        public AssistSkillRecord(int serial) : base(1, serial, "AssistSkillRec")
+        public AssistSkillRecord(int serial) : base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, serial, Civilization.GameLogic.Define.ItemRecordNameDef.AssistSkillRec)
         {
         }
 

@@ -90,7 +90,7 @@ namespace Civilization.GameLogic.ServerData
     public class BuildingRecruitRecord : VirtualObjectRecord<BuildingRecruitData>
     {
         public BuildingRecruitRecord()
-            : base("BuildingRecruitRec")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.BUILDING_RECRUIT_RECORD)
         {
 
         }

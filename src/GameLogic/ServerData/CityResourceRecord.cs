@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.ServerData {
             private set;
         }
 
-        public CityResourceRecord() : base("city_resource_rec") {
+        public CityResourceRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_CITY_RESOURCE_REC) {
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.ServerData
     public class CityBaseResourceRecord : VirtualObjectRecord<CitybaseResInfo>
     {
         public CityBaseResourceRecord()
-            : base("city_base_res_rec")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_CITY_Base_REC)
         {
 
         }

@@ -31,7 +31,7 @@ namespace Civilization.GameLogic.ServerData
     public class CityArmyRecord : VirtualObjectRecord<CityArmyData>
     {
         public CityArmyRecord()
-            : base("city_army_rec")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_CITY_ARMY_REC)
         {
 
         }

@@ -42,7 +42,7 @@ namespace Civilization.GameLogic.ServerData {
         /// <summary>
         /// Bond table "bond_rec" of the object with the given serial.
         /// </summary>
-        public HeroBondRecord(int serial) : base(1, serial, "bond_rec") {
+        public HeroBondRecord(int serial) : base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, serial, Civilization.GameLogic.Define.ItemRecordNameDef.HeroBondRec) {
         }
 
         protected override void ReadItemData(int row, HeroBondRecordInfo item, VarStore varStore) {

@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.ServerData {
         /// <summary>
         /// Equipment table "equipment_rec" of the object with the given serial.
         /// </summary>
-        public HeroEquipRecord(int serial) : base(1, serial, "equipment_rec") {
+        public HeroEquipRecord(int serial) : base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, serial, Civilization.GameLogic.Define.ItemRecordNameDef.HeroEquipRec) {
         }
 
         protected override void ReadItemData(int row, HeroEquipRecordInfo item, VarStore varStore) {

@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.ServerData
         /// <summary>
         /// Talent book table "TalentBookRec" of the object with the given serial.
         /// </summary>
-        public HeroFreeTalentTreeRecord(int serial) : base(1, serial, "TalentBookRec")
+        public HeroFreeTalentTreeRecord(int serial) : base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, serial, Civilization.GameLogic.Define.ItemRecordNameDef.FreeTalentTreeRec)
         {
         }
 

@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.ServerData {
         /// <summary>
         /// Troop type table "soldier_type_rec" of the object with the given serial.
         /// </summary>
-        public HeroSoldiersRecord(int serial) : base(1, serial, "soldier_type_rec") {
+        public HeroSoldiersRecord(int serial) : base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, serial, Civilization.GameLogic.Define.ItemRecordNameDef.HeroSoldierTypeRec) {
         }
 
         protected override void ReadItemData(int row, HeroSoldiersRecordInfo item, VarStore varStore) {

@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.ServerData {
         /// <summary>
         /// Talent tree table "TalentTreeRec" of the object with the given serial.
         /// </summary>
-        public HeroTalentTreeRecord(int serial) : base(1, serial, "TalentTreeRec") {
+        public HeroTalentTreeRecord(int serial) : base(Civilization.GameLogic.Define.DataViewNameDefine.VIEWPORT_HERO, serial, Civilization.GameLogic.Define.ItemRecordNameDef.TalentTreeRec) {
         }
 
         protected override void ReadItemData(int row, HeroTalentTreeRecordInfo item, VarStore varStore) {

@@ -21,7 +21,7 @@ namespace Civilization.GameLogic.ServerData {
     }
 
     public class InnerCityBuildQueueRecord : VirtualObjectRecord<BuildQueueData> {
-        public InnerCityBuildQueueRecord() : base("BuildingQueueRec") {
+        public InnerCityBuildQueueRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_BUILD_QUEUE) {
         }
 
         /// <summary>

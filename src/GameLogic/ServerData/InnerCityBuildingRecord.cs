@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class InnerCityBuildingRecord : VirtualObjectRecord<SBuildingInfo>
     {
-        public InnerCityBuildingRecord() : base("BuildingIndexRec")
+        public InnerCityBuildingRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_BUILD_CONSTRUCT_AND_UPGRADE)
         {
         }
 

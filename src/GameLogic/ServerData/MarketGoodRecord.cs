@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.ServerData {
 
 
     public class MarketGoodRecord : VirtualObjectRecord<MarketData> {
-        public MarketGoodRecord() : base("MarketRec") {
+        public MarketGoodRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_MARKETRECORD) {
         }
 
         protected override void ReadItemData(int row, MarketData item, VarStore varStore) {

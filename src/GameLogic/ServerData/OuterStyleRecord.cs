@@ -19,7 +19,7 @@ namespace Civilization.GameLogic.ServerData {
     /// index 0 and 1.
     /// </summary>
     public class OuterStyleRecord : Record<OuterStyle> {
-        public OuterStyleRecord() : base("style_rec_new") {
+        public OuterStyleRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.STYLE_RECORD) {
         }
 
         protected override void ReadItemData(int row, OuterStyle item, VarStore varStore) {

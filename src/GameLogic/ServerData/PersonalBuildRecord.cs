@@ -5,7 +5,7 @@ namespace Civilization.GameLogic.ServerData
 {
     public class PersonalBuildRecord : Record<PersonalBuildRecordData>
     {
-        public PersonalBuildRecord() : base("PersonalBuildingRec")
+        public PersonalBuildRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.PERSONAL_BUILD)
         {
         }
 

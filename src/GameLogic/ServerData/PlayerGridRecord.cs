@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class PlayerGridRecord : Record<PlayerGridInfo>
     {
-        public PlayerGridRecord() : base("player_grid_rec")
+        public PlayerGridRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_PLAYER_GRID)
         {
 
         }

@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class PlayerMedalRecord : Record<PlayerMedalData>
     {
-        public PlayerMedalRecord() : base("player_medal_rec")
+        public PlayerMedalRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_MEDALS)
         {
 
         }

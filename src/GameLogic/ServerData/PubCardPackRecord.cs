@@ -70,7 +70,7 @@ namespace Civilization.GameLogic.ServerData
     public class PubCardPackRecord : Record<PubCardPack>
     {
         public PubCardPackRecord()
-            : base("pub_cardpack_refresh_rec")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_PUB_CARDPACK_REFRESH_RECORD)
         {
         }
 

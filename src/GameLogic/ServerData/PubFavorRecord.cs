@@ -30,7 +30,7 @@ namespace Civilization.GameLogic.ServerData
 		/// </summary>
 		public static int FavorMaxNum = API.StringHelper.IntParse(API.Text.GetGameConfigString("FavorTotal"), 0);
 
-        public PubFavorRecord() : base("PubFavorRec")
+        public PubFavorRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_PUBFAVORREC_RECORD)
         {
             // Data is queried as soon as the table is built, so rows already held by the server
             // are present before any callback.

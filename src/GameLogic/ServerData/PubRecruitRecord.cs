@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.ServerData
 /// </summary>
 	public class PubRecuitRecord : Record<PubRecuitCard>
 	{
-		public PubRecuitRecord() : base("PubRecruitRec")
+		public PubRecuitRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_PUBRECRUIT_RECORD)
 		{
 
 		}

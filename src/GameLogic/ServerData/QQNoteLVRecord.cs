@@ -30,7 +30,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class QQNoteLVRecord : Record<QQNoteLVData>
     {
-        public QQNoteLVRecord(): base("BJ_NoteLevelRecForQQ")
+        public QQNoteLVRecord(): base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_BJ_NoteLevelRecForQQ)
         {
             
         }

@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.ServerData
     // 排行VO记录 
     public class RankChalRewardRecord : Record<RankChalRewardData>
     {
-        public RankChalRewardRecord() : base("rank_reward_rec")
+        public RankChalRewardRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_RANK_CHA_REWARD_REC)
         {
 
         }

@@ -136,7 +136,7 @@ namespace Civilization.GameLogic.ServerData
 	// 排行VO记录 
 	public class RankChallengeRecord : Record<RankChallengeData>
 	{		
-		public RankChallengeRecord():base("challenge_rec_rank")
+		public RankChallengeRecord():base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_RANK_CHALLENGE_REC)
 		{ 
 
 		}

@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.ServerData
         /// </summary>
         private const int UNIT_TYPE_MAXBIT = 64;
 
-        public RedPointRecord() : base("red_note_rec")
+        public RedPointRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_Red_Point)
         {
 
         }

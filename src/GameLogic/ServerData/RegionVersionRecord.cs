@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.ServerData
     public class RegionVersionRecord : Record<RegionVersionData>
     {
         public RegionVersionRecord()
-            : base("region_version_rec")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_REGIONVERSION)
         {
 
         }

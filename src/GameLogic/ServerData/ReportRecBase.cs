@@ -278,7 +278,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class ReportPersonallyRec : ReportRecBase
     {
-        public ReportPersonallyRec() : base("ReportPersonallyRec")
+        public ReportPersonallyRec() : base(Civilization.GameLogic.Define.RecordNameDefine.REPORT_PERSONALL)
         {
         }
         protected override void ReadItemData(int row, BaseReportData item, VarStore varStore)
@@ -292,7 +292,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class ReportCollectRec : ReportRecBase
     {
-        public ReportCollectRec() : base("ReportFavoritesRec")
+        public ReportCollectRec() : base(Civilization.GameLogic.Define.RecordNameDefine.REPORT_FAVORITES)
         {
         }
         protected override void ReadItemData(int row, BaseReportData item, VarStore varStore)
@@ -306,7 +306,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class ReportOverlayRec : ReportRecBase
     {
-        public ReportOverlayRec() : base("ReportOverlayRec")
+        public ReportOverlayRec() : base(Civilization.GameLogic.Define.RecordNameDefine.REPORT_OVERLAY)
         {
         }
         protected override void ReadItemData(int row, BaseReportData item, VarStore varStore)

@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.ServerData
 	/// </summary>
 	public class ResourceRecord : Record<ResourceInfo>
 	{
-		public ResourceRecord():base("resource_rec")
+		public ResourceRecord():base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_RESOURCE)
 		{
 
 		}

@@ -27,7 +27,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class ScieTechChooseRecord : Record<ScieTechChooseData>
     {
-        public ScieTechChooseRecord() : base("ScieTechInvestRec")
+        public ScieTechChooseRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_SCIETECHINVESTREC)
         {
         }
 
@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.ServerData
         /// This reads the same table name as the choose and invest records, taking only the first
         /// int of each row.
         /// </summary>
-        public ScieTechFinishRecord() : base("ScieTechInvestRec")
+        public ScieTechFinishRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_SCIETECHINVESTREC)
         {
         }
 
@@ -112,7 +112,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class ScieTechInvestRecord : Record<ScieTechInvestData>
     {
-        public ScieTechInvestRecord() : base("ScieTechInvestRec")
+        public ScieTechInvestRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_SCIETECHINVESTREC)
         {
         }
 

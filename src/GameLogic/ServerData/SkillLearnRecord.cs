@@ -24,7 +24,7 @@ namespace Civilization.GameLogic.ServerData
 	}
 	public class SkillLearnRecord : Record<SkillLearn>
 	{
-		public SkillLearnRecord() : base("skill_learn_rec")
+		public SkillLearnRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_SKILL_LEARN)
 		{
 
 		}

@@ -13,7 +13,7 @@ namespace Civilization.GameLogic.ServerData
     public class SkillStorageRecord : Record<SkillStorage>
     {
         public SkillStorageRecord()
-            : base("skill_storage_rec")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_SKILL_STORAGE)
         {
         }
 

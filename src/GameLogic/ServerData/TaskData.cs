@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.ServerData
     public class TaskRecord : Record<TaskData>
     {
         public TaskRecord()
-            : base("TaskRecord")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_TASKRECORD)
         {
         }
 

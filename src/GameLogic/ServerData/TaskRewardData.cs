@@ -20,7 +20,7 @@ namespace Civilization.GameLogic.ServerData
     public class TaskRewardRecord : Record<TaskRewardData>
     {
         public TaskRewardRecord()
-            : base("TaskRewardRecord")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_TASKREWARDRECORD)
         {
         }
 

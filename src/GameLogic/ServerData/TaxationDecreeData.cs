@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class TaxationDecreeRecord : Record<TaxationDecreeData>
     {
-        public TaxationDecreeRecord() : base("TaxationDecreeRec")
+        public TaxationDecreeRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_TAXATIONDECREEREC)
         {
         }
 

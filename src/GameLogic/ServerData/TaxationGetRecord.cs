@@ -27,7 +27,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class TaxationGetRecord : Record<TaxationData>
     {
-        public TaxationGetRecord() : base("TaxationGetRec")
+        public TaxationGetRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_TAXATIONGETRECORD)
         {
         }
 

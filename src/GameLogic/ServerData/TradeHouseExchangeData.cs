@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class TradeHouseExchangeRecord : Record<TradeHouseExchangeData>
     {
-        public TradeHouseExchangeRecord() : base("trade_house_exchange_rec")
+        public TradeHouseExchangeRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.TRADE_HOUSE_EXCHANGE_REC)
         {
         }
 

@@ -30,7 +30,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class TradeHousePlayerExchangedRecord : Record<TradeHousePlayerExchangedData>
     {
-        public TradeHousePlayerExchangedRecord() : base("trade_house_player_exchange_rec")
+        public TradeHousePlayerExchangedRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.TRADE_HOUSE_PLAYER_EXCHANGE_REC)
         {
         }
 

@@ -144,7 +144,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class TradeHouseTaskRecord : Record<TradeHouseTaskData>
     {
-        public TradeHouseTaskRecord() : base("trade_house_task_rec")
+        public TradeHouseTaskRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.PLAYER_TRADE_HOUSE_DATA_REC)
         {
         }
 

@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class TradeHouseNewTaskUIDRec : Record<TradeHouseNewTaskUID>
     {
-        public TradeHouseNewTaskUIDRec() : base("trade_house_new_task_uid_rec")
+        public TradeHouseNewTaskUIDRec() : base(Civilization.GameLogic.Define.RecordNameDefine.TRADE_HOUSE_NEW_TASK_UID_REC)
         {
         }
 

@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.ServerData {
     public class TransferArmyRecord : VirtualObjectRecord<TransferArmyData> {
 
 
-        public TransferArmyRecord() : base("transfer_army_rec") {
+        public TransferArmyRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_TRANSFER_ARMY_REC) {
             
         }
 

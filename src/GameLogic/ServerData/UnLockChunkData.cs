@@ -26,7 +26,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class UnLockChunkRecord : Record<UnLockChunkData>
     {
-        public UnLockChunkRecord() : base("UnlockChunkRec")
+        public UnLockChunkRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_UNLOCK_CHUNK)
         {}
 
         protected override void ReadItemData(int row, UnLockChunkData item, VarStore varStore)

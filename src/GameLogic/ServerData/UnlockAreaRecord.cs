@@ -30,7 +30,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class UnlockAreaRecord : VirtualObjectRecord<UnLockData>
     {
-        public UnlockAreaRecord() : base("UnlockAreaRec")
+        public UnlockAreaRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_UNLOCK_AREA)
         {
         }
 

@@ -24,7 +24,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class UnlockExpeditionAreaRecord : Record<UnlockExpeditionAreaInfo>
     {
-        public UnlockExpeditionAreaRecord() : base("unlock_explore_rec")
+        public UnlockExpeditionAreaRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_UNLOCKEXPLORE_AREA)
         {
 
         }

@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class UnlockFogAreaRecord : Record<UnlockFogAreaInfo>
     {
-        public UnlockFogAreaRecord() : base("unlock_fog_rec")
+        public UnlockFogAreaRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_UNLOCKFOG_AREA)
         {
         }
 

@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class UnlockLineRecord : VirtualObjectRecord<UnlockLineData>
     {
-        public UnlockLineRecord() : base("UnlockLineRec")
+        public UnlockLineRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_UNLOCKLINEREC)
         {
         }
 

@@ -16,7 +16,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class UnlockViewRecord : Record<UnlockViewInfo>
     {
-        public UnlockViewRecord() : base("unlock_view_region_rec")
+        public UnlockViewRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_UNLOCKVIEW_AREA)
         {
         }
 

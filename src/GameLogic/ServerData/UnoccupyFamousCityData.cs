@@ -30,7 +30,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class UnoccupyFamousCityRecord : Record<UnoccupyFamousCityData>
     {
-        public UnoccupyFamousCityRecord() : base("camp_neutral_region")
+        public UnoccupyFamousCityRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.UNOCCUPY_FAMOUSCITY)
         {
         }
 

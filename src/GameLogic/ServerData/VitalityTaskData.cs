@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.ServerData
     /// </summary>
     public class VitalityTaskRecord : Record<VitalityTaskData>
     {
-        public VitalityTaskRecord() : base("DailyVitalityRec")
+        public VitalityTaskRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_VITALITYTASK)
         {
         }
 

@@ -17,7 +17,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class WarStratagemRecord : Record<WarStratagemRecordData>
     {
-	    public WarStratagemRecord ():base("WarStratagemRec")
+	    public WarStratagemRecord ():base(Civilization.GameLogic.Define.RecordNameDefine.WAR_STRATAGEM_REC)
         {
         }
 

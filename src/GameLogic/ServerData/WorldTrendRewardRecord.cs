@@ -15,7 +15,7 @@ namespace Civilization.GameLogic.ServerData
 
     public class WorldTrendRewardRecord : Record<WorldTrendRewardData>
     {
-	    public WorldTrendRewardRecord ():base("WorldTrendRewardRec")
+	    public WorldTrendRewardRecord ():base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_WorldTrendRewardRec)
         {
         }
 
