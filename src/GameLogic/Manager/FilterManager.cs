@@ -173,7 +173,7 @@ namespace Civilization.GameLogic.Manager
         // 获取配置最大长度
         private int GetMaxLength()
         {
-            int value = API.StringHelper.IntParse(API.Text.GetGameConfigString("CreateRoleNameMax"), 16);
+            int value = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.CreateRoleNameMax), 16);
 
             return value;
         }

@@ -6,6 +6,7 @@ using Civilization.GameLogic;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using ClientNet.VirtualObejct;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.RedPoint
 {
@@ -34,8 +35,8 @@ namespace Civilization.GameLogic.RedPoint
             taxationDecreeRecord.QueryData();
             // Both config values fall back to 0 when missing or unparsable; a free limit of 0
             // skips the free-collection branch and goes straight to the decree check.
-            mMaxFreeCount =API.StringHelper.IntParse(API.Text.GetGameConfigString("MaxFreeCount"),0);
-            mCostTimer = API.StringHelper.IntParse(API.Text.GetGameConfigString("FreeCostTime"),0);
+            mMaxFreeCount =API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.MaxFreeCount),0);
+            mCostTimer = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.FreeCostTime),0);
             API.Role.BindProp("NextTaxationTime", UpdateVaule);
             // Callbacks are registered after QueryData has been called; the UpdateVaule at the end
             // covers any data already present.

@@ -4,6 +4,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.ServerData;
 using UnityEngine.EventSystems;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.RedPoint
 {
@@ -28,7 +29,7 @@ namespace Civilization.GameLogic.RedPoint
 
         public override bool Init()
         {
-            var vaule = API.Text.GetGameConfigString("TreasureAcivityCost");
+            var vaule = API.Text.GetGameConfigString(GameConfigDefine.TreasureAcivityCost);
             if (!string.IsNullOrEmpty(vaule))
             {
                 var data = API.StringHelper.Split(vaule, ',', StringSplitOptions.RemoveEmptyEntries);
@@ -38,7 +39,7 @@ namespace Civilization.GameLogic.RedPoint
                 {
                     mCapitalType = (CapitalType) API.StringHelper.IntParse(data[0], 0);
                     CostVaule = API.StringHelper.IntParse(data[1], 0);
-                    var vauleTimes = API.Text.GetGameConfigString("TreasureActivityTime");
+                    var vauleTimes = API.Text.GetGameConfigString(GameConfigDefine.TreasureActivityTime);
                     if (!string.IsNullOrEmpty(vauleTimes))
                     {
                         // The window config is two numbers separated by ':', start first and end

@@ -1,5 +1,6 @@
 using Civilization.Core.Net;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.ServerData
 {
@@ -28,7 +29,7 @@ namespace Civilization.GameLogic.ServerData
 		/// <summary>
 		/// 携带武将好感度最大累计 
 		/// </summary>
-		public static int FavorMaxNum = API.StringHelper.IntParse(API.Text.GetGameConfigString("FavorTotal"), 0);
+		public static int FavorMaxNum = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.FavorTotal), 0);
 
         public PubFavorRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_PUBFAVORREC_RECORD)
         {

@@ -332,7 +332,7 @@ namespace Civilization.GameLogic.Scene.World
         {
             // The cap on shown marches comes from game config; a missing or unparsable value gives
             // 0, which hides every march except the player's own.
-            WorldMap_March_Max = API.StringHelper.IntParse(API.Text.GetGameConfigString("WorldMap_March_Max"), 0);
+            WorldMap_March_Max = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.WorldMap_March_Max), 0);
             mDrawEffects = new Dictionary<uint, bool>();
             mAttackManager = new MarchAttackManager();
             mMarchPatch = new GameObject("MarchPatch");

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.Xml.Serializer
 {
@@ -179,7 +180,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
             // The login window comes from the SevenDayTime game config. A value that parses as 0
             // falls back to 7.
-            int time = API.StringHelper.IntParse(API.Text.GetGameConfigString("SevenDayTime"), 0);
+            int time = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.SevenDayTime), 0);
             if (time == 0)
                 time = 7;
 
