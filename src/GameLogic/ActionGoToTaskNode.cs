@@ -55,7 +55,7 @@ namespace Civilization.GameLogic
                     }
 
                     // For type 150, CriteriaInfo holds the target trade ID as text.
-                    if (tInfo.CriteriaType == 150)
+                    if (tInfo.CriteriaType == (int)TaskCriteriaTypes.TASK_CRITERIA_TRADE_TALK_TASK_A)
                     {
                         int tradeid = API.Tools.IntParse(tInfo.CriteriaInfo);
                         DTradeHouseBaseDataInfo instance = xmlSer2.GetByTradeID(tradeid);
@@ -155,7 +155,7 @@ namespace Civilization.GameLogic
                 // An empty UID is sent when CanGetTaskArmyInfo is null.
                 vs.AddString(ai != null ? ai.strUID : string.Empty);
                 TaskMainInfo tInfo = ts.GetTaskMainInfo(mDialogTree.mDialogDataFromOuter.mTaskID);
-                if (tInfo != null && tInfo.CriteriaType == 150 && ai != null)
+                if (tInfo != null && tInfo.CriteriaType == (int)TaskCriteriaTypes.TASK_CRITERIA_TRADE_TALK_TASK_A && ai != null)
                 {
                     int tradeid = API.Tools.IntParse(tInfo.CriteriaInfo);
                     DTradeHouseBaseDataInfo instance = xmlSer2.GetByTradeID(tradeid);

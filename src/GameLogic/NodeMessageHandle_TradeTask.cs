@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using Civilization.Lanuch.SystemText;
 using static Civilization.GameLogic.Service.SearborneTradeDataService;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Task;
 
 namespace Civilization.GameLogic
 {
@@ -65,7 +66,7 @@ namespace Civilization.GameLogic
                 var taskmainInfo = taskDataService.GetTaskMainInfo(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // Only criteria type 150 tasks get a reach check and a path; the others send just
                 // the four fields above.
-                if (taskmainInfo != null && taskmainInfo.CriteriaType == 150 && dupAutionArmy != null)
+                if (taskmainInfo != null && taskmainInfo.CriteriaType == (int)TaskCriteriaTypes.TASK_CRITERIA_TRADE_TALK_TASK_A && dupAutionArmy != null)
                 {
                     int dstTrade = API.Tools.IntParse(taskmainInfo.CriteriaInfo, 0);
                     var tradeDstInfo = tradeSer.GetByTradeID(dstTrade);

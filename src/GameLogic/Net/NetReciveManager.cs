@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.Net
             }
             else
             {
-                if (iCustomCmd == 213)
+                if (iCustomCmd == ServerMsgDefine.SERVER_CUSTOMMSG_WORLD_TREND)
                 {
                     LogHelper.Log("WorldTrendDataService not found callback");
                 }
