@@ -83,7 +83,7 @@ namespace Civilization.GameLogic
                     VarStore valueArr = VarStore.CreateVarStore();
                     // Sub-command 10 plus the trade id goes to the trade channel. The answer is
                     // handled by OnTradeMsgHandler.
-                    valueArr.AddInt(10);
+                    valueArr.AddInt((int)SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_GET_NEW_TASK_ID);
                     valueArr.AddInt(tradeBaseInfo.TradeID);
                     Helper.Net.SendCustom(C2S.C2S_TRADE, valueArr);
 

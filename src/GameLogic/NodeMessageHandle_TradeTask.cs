@@ -54,7 +54,7 @@ namespace Civilization.GameLogic
                 var varstoreSend = VarStore.CreateVarStore();
                 // Sub-command 11 asks to accept a task; the server answers on message 239 with the
                 // accept sub-message.
-                varstoreSend.AddInt(11);
+                varstoreSend.AddInt((int)SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_ACCEPT_NEW_TASK_ID);
                 varstoreSend.AddInt(tradeBaseInfo.TradeID);
                 varstoreSend.AddInt(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // The army UID is written here and again before the path, so a path request
@@ -285,7 +285,7 @@ namespace Civilization.GameLogic
                 }
                 // Sub-command 12 asks to submit a task; the server answers on message 239 with the
                 // save sub-message.
-                varstoreSend.AddInt(12);
+                varstoreSend.AddInt((int)SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_SAVE_NEW_TASK_ID);
                 varstoreSend.AddInt(tradeBaseInfo.TradeID);
                 varstoreSend.AddInt(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // If no army was found, the UID field is left out, so the message is one string
