@@ -55,6 +55,6 @@ namespace Civilization.GameLogic
         public const int VIEW_TASK_DIALOG = 9;
         public const int EVENT_DIALOG_CHANGE = 10;
         // The fight's head panel shown: the show every panel raises (IPanel.OnShow).
-        public const int EVENT_TEAMHEAD_SHOW = 98004;
+        public const int EVENT_TEAMHEAD_SHOW = DispatchEventDefine.PANELEVENT_SHOW;
     }
 }
