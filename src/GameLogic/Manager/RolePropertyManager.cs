@@ -1794,9 +1794,9 @@ namespace Civilization.GameLogic.Manager
                     if (val != 0)
                         return val;
                     //兼容以前的
-                    int val1 = 0;
-                    mRoleObj.QueryPropInt(EXPLOITTOTAL, ref val1);
-                    return val1;
+                    int intVal = 0;
+                    mRoleObj.QueryPropInt(EXPLOITTOTAL, ref intVal);
+                    return intVal;
                 }
                 return 0;
             }

@@ -140,14 +140,14 @@ namespace Civilization.GameLogic.Manager
                 T serial = Activator.CreateInstance(typeof(T)) as T;
                 if (serial != null)
                 {
-                    Type t1 = serial.GetType();
-                    PropertyInfo propertyInfo = t1.GetProperty("FileName");
+                    Type serialType = serial.GetType();
+                    PropertyInfo propertyInfo = serialType.GetProperty("FileName");
                     if (propertyInfo != null)
                     {
                         // Throws if the property returns null.
                         FileName = propertyInfo.GetValue(serial, null).ToString();
                     }
-                    t1 = null;
+                    serialType = null;
                     propertyInfo = null;
                     serial = null;
                 }
@@ -320,13 +320,13 @@ namespace Civilization.GameLogic.Manager
                 T serial = Activator.CreateInstance(typeof(T)) as T;
                 if (serial != null)
                 {
-                    Type t1 = serial.GetType();
-                    PropertyInfo propertyInfo = t1.GetProperty("FileName");
+                    Type serialType = serial.GetType();
+                    PropertyInfo propertyInfo = serialType.GetProperty("FileName");
                     if (propertyInfo != null)
                     {
                         FileName = propertyInfo.GetValue(serial, null).ToString();
                     }
-                    t1 = null;
+                    serialType = null;
                     propertyInfo = null;
                     serial = null;
                 }

@@ -331,10 +331,10 @@ namespace Civilization.GameLogic.Manager
                     // alone.
                     if (_STATE == PLAYBACK_STATE.PLAYING)
                     {
-                        RESULT result1 = audioSource.setPaused(true);
-                        if (result1 != FMOD.RESULT.OK)
+                        RESULT pauseResult = audioSource.setPaused(true);
+                        if (pauseResult != FMOD.RESULT.OK)
                         {
-                            LogHelper.LogWarning("SoundManager::Resume setPaused failed. Result = ", result1);
+                            LogHelper.LogWarning("SoundManager::Resume setPaused failed. Result = ", pauseResult);
                         }
                     }
                 }

@@ -53,10 +53,10 @@ namespace Civilization.GameLogic.RedPoint
 			var.AddBool(Value);
 			API.Event.Send(EventDefine.OnRedPointChange, var);
 
-			VarStore var2 = VarStore.CreateVarStore();
+			VarStore request = VarStore.CreateVarStore();
 			// After every alliance update, asks the server to resend the building red points.
-			var2.AddInt(9);//请求建筑红点更新
-			Helper.Net.SendCustom((int)Custom_Command.CM_ASK_SHOW_REDPOINT, var2);
+			request.AddInt(9);//请求建筑红点更新
+			Helper.Net.SendCustom((int)Custom_Command.CM_ASK_SHOW_REDPOINT, request);
 		}
 
 		public override void Destroy()

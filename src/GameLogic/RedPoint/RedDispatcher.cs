@@ -71,11 +71,11 @@ namespace Civilization.GameLogic.RedPoint
                 // set. Later duplicates of the same index are left as they are.
                 foreach (var item in redE.showDic)
                 {
-                    foreach (var item2 in relationList)
+                    foreach (var relation in relationList)
                     {
-                        if (item2.go != null && item2.index == item.Key)
+                        if (relation.go != null && relation.index == item.Key)
                         {
-                            item2.go.SetActive(item.Value);
+                            relation.go.SetActive(item.Value);
                             break;
                         }
                     }

@@ -89,12 +89,12 @@ namespace Civilization.GameLogic.Scene.Fight
 
         public override void LoadModel(float modelHeight = 0f)
         {
-            string str = string.Empty;
-            string str2 = string.Empty;
-            Battle.InsBattleRes.GetSoldierModel(base.mSubSoliderType, ref str, ref str2);
+            string euroModel = string.Empty;
+            string asiaModel = string.Empty;
+            Battle.InsBattleRes.GetSoldierModel(base.mSubSoliderType, ref euroModel, ref asiaModel);
             // Loading stops only when both names are empty; with one empty, that side may get an
             // empty name.
-            if (string.IsNullOrEmpty(str) && string.IsNullOrEmpty(str2))
+            if (string.IsNullOrEmpty(euroModel) && string.IsNullOrEmpty(asiaModel))
             {
                 LogHelper.LogError(new object[] { API.StringHelper.StringBuilder(new object[] { "Loaded model ", base.mSubSoliderType.ToString(), " failure!" }) });
             }
@@ -102,13 +102,13 @@ namespace Civilization.GameLogic.Scene.Fight
             {
                 // The inner city style picks which of the two model names is used, and blue and
                 // red sides take them the opposite way round.
-                string modelName = (API.Role.InnerCityStyle == 1) ? str2 : str;
+                string modelName = (API.Role.InnerCityStyle == 1) ? asiaModel : euroModel;
                 this.LoadSoldier(API.StringHelper.StringBuilder(new object[] { modelName, "_Blue" }), modelHeight);
             }
             else if (base.showDirection == Direction.Right_Red)
             {
-                string str4 = (API.Role.InnerCityStyle == 1) ? str : str2;
-                this.LoadSoldier(API.StringHelper.StringBuilder(new object[] { str4, "_Red" }), modelHeight);
+                string modelName = (API.Role.InnerCityStyle == 1) ? euroModel : asiaModel;
+                this.LoadSoldier(API.StringHelper.StringBuilder(new object[] { modelName, "_Red" }), modelHeight);
             }
             // Only every fourth actor id carries a flag, so a unit shows a few flags rather than
             // one per soldier; ids 0, 4 and 8 get one, ids 1 to 3 do not.
@@ -124,13 +124,13 @@ namespace Civilization.GameLogic.Scene.Fight
             if (this.mShadowObj == null)
             {
                 string key = "ActorShadow";
-                Civilization.Core.Pools.Pools obj3 = null;
+                Civilization.Core.Pools.Pools shadowPools = null;
                 this.mShadowPrefabPools = null;
                 // Pools are shared by key, so the first actor builds the pool from a new instance
                 // and later actors reuse it.
-                if (Civilization.Core.Helpers.Helper.Pool.TryGetPools(key, out obj3))
+                if (Civilization.Core.Helpers.Helper.Pool.TryGetPools(key, out shadowPools))
                 {
-                    this.mShadowPrefabPools = obj3 as PrefabPools;
+                    this.mShadowPrefabPools = shadowPools as PrefabPools;
                 }
                 else
                 {
@@ -164,13 +164,13 @@ namespace Civilization.GameLogic.Scene.Fight
             if (this.mShadowObj != null)
             {
                 string key = "ActorShadow";
-                Civilization.Core.Pools.Pools obj2 = null;
+                Civilization.Core.Pools.Pools shadowPools = null;
                 this.mShadowPrefabPools = null;
                 // The shadow is only handed back if its pool still exists; otherwise the reference
                 // is kept.
-                if (Civilization.Core.Helpers.Helper.Pool.TryGetPools(key, out obj2))
+                if (Civilization.Core.Helpers.Helper.Pool.TryGetPools(key, out shadowPools))
                 {
-                    this.mShadowPrefabPools = obj2 as PrefabPools;
+                    this.mShadowPrefabPools = shadowPools as PrefabPools;
                     this.mShadowPrefabPools.PushItem(this.mShadowObj);
                     this.mShadowObj = null;
                 }
@@ -839,12 +839,12 @@ namespace Civilization.GameLogic.Scene.Fight
                 // The converted position is worked out but the effect is placed at the parent's
                 // origin, which already follows the actor.
                 BattleUtils.TransformShowPos(base.mPosition.position, this.directionCoefficient, ref zero);
-                GameObject obj2 = Civilization.Core.Helpers.Helper.Asset.Instantiate(oAsset) as GameObject;
+                GameObject effectObj = Civilization.Core.Helpers.Helper.Asset.Instantiate(oAsset) as GameObject;
                 if (this.parentObj != null)
                 {
-                    obj2.transform.SetParent(this.parentObj.transform, false);
-                    obj2.transform.localPosition = Vector3.zero;
-                    obj2.gameObject.SetActive(true);
+                    effectObj.transform.SetParent(this.parentObj.transform, false);
+                    effectObj.transform.localPosition = Vector3.zero;
+                    effectObj.gameObject.SetActive(true);
                 }
             }
         }
@@ -1005,11 +1005,11 @@ namespace Civilization.GameLogic.Scene.Fight
                 if (strArray.Length >= 2)
                 {
                     string key = strArray[0];
-                    Civilization.Core.Pools.Pools obj3 = null;
+                    Civilization.Core.Pools.Pools cachedPools = null;
                     PrefabPools pools = null;
-                    if (Civilization.Core.Helpers.Helper.Pool.TryGetPools(key, out obj3))
+                    if (Civilization.Core.Helpers.Helper.Pool.TryGetPools(key, out cachedPools))
                     {
-                        pools = obj3 as PrefabPools;
+                        pools = cachedPools as PrefabPools;
                     }
                     else
                     {
@@ -1036,7 +1036,7 @@ namespace Civilization.GameLogic.Scene.Fight
                                 // The offset is rotated by the controller angle about the z axis,
                                 // so spawn points turn with the facing; an offset of (1,0,0) at 90
                                 // degrees lands one unit above the show position.
-                                Vector3 vector2 = base.mShowPos + (Quaternion.AngleAxis(angle, new Vector3(0f, 0f, 1f)) * vector);
+                                Vector3 spawnPos = base.mShowPos + (Quaternion.AngleAxis(angle, new Vector3(0f, 0f, 1f)) * vector);
                                 // Projectiles are taken out to the scene root so they keep flying
                                 // after the actor moves or is destroyed.
                                 meObj.transform.SetParent(null, false);
@@ -1048,7 +1048,7 @@ namespace Civilization.GameLogic.Scene.Fight
                                     // when it finishes.
                                     component.prefabPools = pools;
                                     component.actorId = base.ActorId;
-                                    component.initPos = vector2;
+                                    component.initPos = spawnPos;
                                     component.targetPos = base.TargetPos;
                                     component.Reset();
                                     meObj.SetActive(true);

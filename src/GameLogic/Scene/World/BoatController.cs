@@ -268,8 +268,8 @@ namespace Civilization.GameLogic.Scene.World {
                                 if (obj != null) {
                                     for (int i = 1; i < values.Length; i++) {
                                         Vector3 pos = API.StringHelper.ParseVector3(values[i]);
-                                        GameObject obj2 =GameObject.Instantiate<GameObject>(obj, sPos, Quaternion.identity);
-                                        if (obj2 != null) {
+                                        GameObject projectile =GameObject.Instantiate<GameObject>(obj, sPos, Quaternion.identity);
+                                        if (projectile != null) {
                                             float tp = 0;
                                             // Only the eight main facings turn the projectile; the
                                             // in-between ones are treated as Right (0 degrees).
@@ -304,14 +304,14 @@ namespace Civilization.GameLogic.Scene.World {
                                             // the start point, so the projectile leaves from the
                                             // matching side of the boat.
                                             Vector3 offset = sPos + Quaternion.AngleAxis(tp, new Vector3(0, 0, 1)) * pos;
-                                            obj2.transform.SetParent(null, false);
-                                            obj2.transform.localRotation = Quaternion.Euler(0, 0, tp);
-                                            ShootWorldMapGravity shootWorldMapGravity = obj2.GetComponent<ShootWorldMapGravity>();
+                                            projectile.transform.SetParent(null, false);
+                                            projectile.transform.localRotation = Quaternion.Euler(0, 0, tp);
+                                            ShootWorldMapGravity shootWorldMapGravity = projectile.GetComponent<ShootWorldMapGravity>();
                                             shootWorldMapGravity.Init(offset, aPos, null, null);
                                             // The shared list lets Destroy remove projectiles
                                             // still in flight.
                                             shootWorldMapGravity.SetPool(shootObjects);
-                                            obj2.SetActive(true);
+                                            projectile.SetActive(true);
                                         }
                                     }
                                 }

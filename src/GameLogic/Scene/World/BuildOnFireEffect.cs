@@ -11,9 +11,9 @@ namespace Civilization.GameLogic.Scene.World
         UnityEngine.GameObject mEffect;
         UnityEngine.Vector3 mScaleVector;
 
-        public BuildOnFireEffect(string id, UnityEngine.Vector3 vector3) : base(id, -1)
+        public BuildOnFireEffect(string id, UnityEngine.Vector3 scale) : base(id, -1)
         {
-            mScaleVector = vector3;
+            mScaleVector = scale;
             mBuildOnFirePool = Helper.Pool.Create<BuildOnFirePool>("BuildOnFirePool");
             if (mBuildOnFirePool.Loaded)
             {

@@ -132,17 +132,17 @@ namespace Civilization.GameLogic.Xml.Serializer
                     // novice list. A null novice list gives GuildFight.
                     if (list != null)
                     {
-                        bool flag = false;
-                        for (int num = 0; num < infoByRegion.AncientID.Count; num++)
+                        bool isNovice = false;
+                        for (int i = 0; i < infoByRegion.AncientID.Count; i++)
                         {
-                            if (list.Contains(infoByRegion.AncientID[num]))
+                            if (list.Contains(infoByRegion.AncientID[i]))
                             {
                                 landType.Add(Civilization.GameLogic.Scene.World.LandType.NewPlayer);
-                                flag = true;
+                                isNovice = true;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!isNovice)
                         {
                             landType.Add(Civilization.GameLogic.Scene.World.LandType.GuildFight);
                         }
@@ -180,9 +180,9 @@ namespace Civilization.GameLogic.Xml.Serializer
                         // Each AncientID is cast straight to LandType, so these values must match
                         // the enum. AncientID [2,3] gives (LandType)2 and (LandType)3. An empty
                         // list adds nothing.
-                        for (int num2 = 0; num2 < infoByRegion.AncientID.Count; num2++)
+                        for (int i = 0; i < infoByRegion.AncientID.Count; i++)
                         {
-                            landType.Add((Civilization.GameLogic.Scene.World.LandType) infoByRegion.AncientID[num2]);
+                            landType.Add((Civilization.GameLogic.Scene.World.LandType) infoByRegion.AncientID[i]);
                         }
                     }
                 }
@@ -193,29 +193,29 @@ namespace Civilization.GameLogic.Xml.Serializer
                 // Without the novice list, this branch adds nothing.
                 if ((infoByRegion != null) && (list != null))
                 {
-                    bool flag2 = false;
+                    bool landAdded = false;
                     if (infoByRegion.AncientID.Count > 0)
                     {
                         // Adds one entry per AncientID, so duplicates are possible. AncientID
                         // [2,7] with novice list [2] gives (LandType)2, then Neutral. An ID
                         // outside the list adds nothing when the region also lists 0.
-                        for (int num4 = 0; num4 < infoByRegion.AncientID.Count; num4++)
+                        for (int i = 0; i < infoByRegion.AncientID.Count; i++)
                         {
-                            if (list.Contains(infoByRegion.AncientID[num4]))
+                            if (list.Contains(infoByRegion.AncientID[i]))
                             {
-                                landType.Add((Civilization.GameLogic.Scene.World.LandType) infoByRegion.AncientID[num4]);
-                                flag2 = true;
+                                landType.Add((Civilization.GameLogic.Scene.World.LandType) infoByRegion.AncientID[i]);
+                                landAdded = true;
                             }
                             else if (!infoByRegion.AncientID.Contains(0))
                             {
                                 landType.Add(Civilization.GameLogic.Scene.World.LandType.Neutral);
-                                flag2 = true;
+                                landAdded = true;
                             }
                         }
                     }
                     // Reached only when no ID added an entry, for example AncientID [0] when 0 is
                     // not in the novice list.
-                    if (!flag2 && infoByRegion.AncientID.Contains(0))
+                    if (!landAdded && infoByRegion.AncientID.Contains(0))
                     {
                         if (infoByRegion.NewLand.Contains(1))
                         {
