@@ -70,11 +70,11 @@ namespace Civilization.GameLogic
                             }
                             else
                             {
-                                VarStore vStore2 = VarStore.CreateVarStore();
-                                vStore2.AddInt(instance.PosX);
-                                vStore2.AddInt(instance.PosZ);
-                                vStore2.AddBool(true);
-                                API.Event.Send(Civilization.Launch.Event.EventDefine.WorldMap_GotoPos, vStore2);
+                                VarStore gotoArgs = VarStore.CreateVarStore();
+                                gotoArgs.AddInt(instance.PosX);
+                                gotoArgs.AddInt(instance.PosZ);
+                                gotoArgs.AddBool(true);
+                                API.Event.Send(Civilization.Launch.Event.EventDefine.WorldMap_GotoPos, gotoArgs);
                             }
 
                             optionName = "GoToSucessful";

@@ -215,17 +215,17 @@ namespace Civilization.GameLogic.Tools
                 if (chunkInfo != null && chunkInfo.BuildTypeList != null && chunkInfo.BuildTypeList.Count > 0)
                 {
                     //升级
-                    VarStore br2 = VarStore.CreateVarStore();
+                    VarStore upgradeArgs = VarStore.CreateVarStore();
                     // The chunk's first allowed building type is the one offered. The upgrade
                     // panel reads type, chunk and 0 in that order.
-                    br2.AddInt(chunkInfo.BuildTypeList[0]);
-                    br2.AddInt(chunkInfo.ChunkID);
-                    br2.AddInt(0);
+                    upgradeArgs.AddInt(chunkInfo.BuildTypeList[0]);
+                    upgradeArgs.AddInt(chunkInfo.ChunkID);
+                    upgradeArgs.AddInt(0);
                     // The upgrade panel opens only when no dialogue was configured for this
                     // building and construct action.
-                    if (!API.UITools.OnShowDialogue(br2, chunkInfo.BuildTypeList[0], 0, 0, DCDialogInnerBuildKVInfo.EnumFunType.Construct))
+                    if (!API.UITools.OnShowDialogue(upgradeArgs, chunkInfo.BuildTypeList[0], 0, 0, DCDialogInnerBuildKVInfo.EnumFunType.Construct))
                     {
-                        API.UIService.Open<UpgradeBuildPanelService>(br2);
+                        API.UIService.Open<UpgradeBuildPanelService>(upgradeArgs);
                     }
 
                     CDialogPanelService service = API.UIService.Get<CDialogPanelService>();

@@ -44,7 +44,7 @@ namespace Civilization.GameLogic.Scene.World
                 int fromX = armyItem.army.nReturnX;
                 int fromY = armyItem.army.nReturnY;
 
-                VarStore varStore1 = VarStore.CreateVarStore();
+                VarStore request = VarStore.CreateVarStore();
 
                 switch (MarchT)
                 {
@@ -54,11 +54,11 @@ namespace Civilization.GameLogic.Scene.World
                         List<long> list = varStore.GetObject(index++) as List<long>;
                         // Transport payload: army uid, id count, then each id as a 64-bit value.
                         // It carries no leading 3 and no march type, unlike the other branches.
-                        varStore1.AddString(armyItem.army.strUID);
-                        varStore1.AddInt(list.Count);
+                        request.AddString(armyItem.army.strUID);
+                        request.AddInt(list.Count);
                         for (int s = 0; s < list.Count; s++)
                         {
-                            varStore1.AddInt64(list[s]);
+                            request.AddInt64(list[s]);
                         }
                         break;
                     case MarchType.PURPOSE_TYPE_TRAIN:
@@ -68,18 +68,18 @@ namespace Civilization.GameLogic.Scene.World
                         int trainTime = varStore.GetInt(index++);
                         // The leading 3 is written identically for train and every other march
                         // type, ahead of uid, march type and count.
-                        varStore1.AddInt(3);
-                        varStore1.AddString(armyItem.army.strUID);
-                        varStore1.AddInt((int)MarchT);
-                        varStore1.AddInt(armyCount);
-                        varStore1.AddInt(trainType);
-                        varStore1.AddInt(trainTime);
+                        request.AddInt(3);
+                        request.AddString(armyItem.army.strUID);
+                        request.AddInt((int)MarchT);
+                        request.AddInt(armyCount);
+                        request.AddInt(trainType);
+                        request.AddInt(trainTime);
                         break;
                     default:
-                        varStore1.AddInt(3);
-                        varStore1.AddString(armyItem.army.strUID);
-                        varStore1.AddInt((int)MarchT);
-                        varStore1.AddInt(armyCount);
+                        request.AddInt(3);
+                        request.AddString(armyItem.army.strUID);
+                        request.AddInt((int)MarchT);
+                        request.AddInt(armyCount);
                         break;
                 }
 
@@ -131,12 +131,12 @@ namespace Civilization.GameLogic.Scene.World
                     }
                     // The path is sent as a coordinate count (two per tile) followed by x,y pairs.
                     // For example, 3 tiles are written as 6 then x0,y0,x1,y1,x2,y2.
-                    varStore1.AddInt(armyItem.areaList.Count * 2);
+                    request.AddInt(armyItem.areaList.Count * 2);
                     for (int i = 0; i < armyItem.areaList.Count; i++)
                     {
                         IntVector2 itemTile = armyItem.areaList[i];
-                        varStore1.AddInt(itemTile.x);
-                        varStore1.AddInt(itemTile.y);
+                        request.AddInt(itemTile.x);
+                        request.AddInt(itemTile.y);
                     }
 
                     // Transports go through the transport service and only while it is running.
@@ -150,14 +150,14 @@ namespace Civilization.GameLogic.Scene.World
                                 API.DataService.Get<Service.MarchTransPortService>();
                             if (MarchTransPortDataService != null)
                             {
-                                MarchTransPortDataService.TransPort(varStore1);
+                                MarchTransPortDataService.TransPort(request);
                             }
                         }
                     }
                     else
                     {
                         //参数，部队列表个数 ，具体行军路线
-                        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore1);
+                        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, request);
                     }
                 }
                 else

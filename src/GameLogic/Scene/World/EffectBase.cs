@@ -42,9 +42,9 @@ namespace Civilization.GameLogic.Scene.World
                 }
                 // Counts as visible up to half a viewport beyond each edge, x and y in (-0.5,
                 // 1.5), so sprites are in place before they scroll into view.
-                Vector3 vec2 = this.camera.WorldToViewportPoint(position);
-                bool bo = (vec2.x > -0.5f) && (vec2.x < 1.5f) && (vec2.y > -0.5f) && (vec2.y < 1.5f);
-                return bo;
+                Vector3 viewportPos = this.camera.WorldToViewportPoint(position);
+                bool isVisible = (viewportPos.x > -0.5f) && (viewportPos.x < 1.5f) && (viewportPos.y > -0.5f) && (viewportPos.y < 1.5f);
+                return isVisible;
             }
             return false;
         }

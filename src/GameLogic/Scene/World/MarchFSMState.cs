@@ -187,12 +187,12 @@ namespace Civilization.GameLogic.Scene.World
                     if (Vector3.Distance(dir, mMarchObj.m_endPos) < AttackAnimationDistance)
                     {
                         var layerType = IsInWaterWhenAttack();
-                        var layerType2 = IsInWaterWhenMove(dir, dest);
-                        if (layerType == MarchLayerType.WATER || layerType2 == MarchLayerType.WATER)
+                        var moveLayerType = IsInWaterWhenMove(dir, dest);
+                        if (layerType == MarchLayerType.WATER || moveLayerType == MarchLayerType.WATER)
                         {
                             mFsmMgr.TranslateState(MarchFSMType.BOAT_ATTACK, args);
                         }
-                        else if (layerType == MarchLayerType.GROUND || layerType2 == MarchLayerType.GROUND)
+                        else if (layerType == MarchLayerType.GROUND || moveLayerType == MarchLayerType.GROUND)
                         {
                             mFsmMgr.TranslateState(MarchFSMType.ARMY_ATTACK, args);
                         }
@@ -293,12 +293,12 @@ namespace Civilization.GameLogic.Scene.World
                         // Water takes precedence: if either check reports water, the sea attack is
                         // used, even when the other reports ground.
                         var layerType = IsInWaterWhenAttack();
-                        var layerType2 = IsInWaterWhenMove(dir, dest);
-                        if (layerType == MarchLayerType.WATER || layerType2 == MarchLayerType.WATER)
+                        var moveLayerType = IsInWaterWhenMove(dir, dest);
+                        if (layerType == MarchLayerType.WATER || moveLayerType == MarchLayerType.WATER)
                         {
                             mFsmMgr.TranslateState(MarchFSMType.BOAT_ATTACK, args);
                         }
-                        else if (layerType == MarchLayerType.GROUND || layerType2 == MarchLayerType.GROUND)
+                        else if (layerType == MarchLayerType.GROUND || moveLayerType == MarchLayerType.GROUND)
                         {
                             mFsmMgr.TranslateState(MarchFSMType.ARMY_ATTACK, args);
                         }
@@ -369,8 +369,8 @@ namespace Civilization.GameLogic.Scene.World
         /// </summary>
         protected bool SetMoveSpeed(Vector3 from, Vector3 to)
         {
-            bool ret1 = false;
-            bool ret2 = false;
+            bool armySpeedSet = false;
+            bool styleSpeedSet = false;
             if (mMarchObj != null)
             {
                 float fCityBuffValue = 0;
@@ -427,7 +427,7 @@ namespace Civilization.GameLogic.Scene.World
                         }
                     }
 
-                    ret1 = true;
+                    armySpeedSet = true;
                 }
                 if (mMarchObj.spControllers != null)
                 {
@@ -437,13 +437,13 @@ namespace Civilization.GameLogic.Scene.World
                         speed *= mMarchObj.data.moveSpeed / 85.0f;
                     }
                     mMarchObj.spControllers.SetSpeed(speed);
-                    ret2 = true;
+                    styleSpeedSet = true;
                 }
             }
 
             // Both flags must be set, so a march without a style controller reports false even
             // when its troops got a speed.
-            return ret1 && ret2;
+            return armySpeedSet && styleSpeedSet;
         }
     }
 
@@ -612,12 +612,12 @@ namespace Civilization.GameLogic.Scene.World
                     if (Vector3.Distance(dir, endPos) <= AttackAnimationDistance)
                     {
                         var layerType = IsInWaterWhenAttack();
-                        var layerType2 = IsInWaterWhenMove(dir, dest);
-                        if (layerType == MarchLayerType.WATER || layerType2 == MarchLayerType.WATER)
+                        var moveLayerType = IsInWaterWhenMove(dir, dest);
+                        if (layerType == MarchLayerType.WATER || moveLayerType == MarchLayerType.WATER)
                         {
                             mFsmMgr.TranslateState(MarchFSMType.BOAT_ATTACK, args);
                         }
-                        else if (layerType == MarchLayerType.GROUND || layerType2 == MarchLayerType.GROUND)
+                        else if (layerType == MarchLayerType.GROUND || moveLayerType == MarchLayerType.GROUND)
                         {
                             mFsmMgr.TranslateState(MarchFSMType.ARMY_ATTACK, args);
                         }

@@ -702,7 +702,7 @@ namespace Civilization.GameLogic.Scene.World
         {
             if (API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
             {
-                Vector3 vec3 = Vector3.zero;
+                Vector3 centerTile = Vector3.zero;
                 Ray ray = API.Camera.MainCamera.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 0));
                 RaycastHit hit;
                 if (Physics.Raycast(ray, out hit))
@@ -711,10 +711,10 @@ namespace Civilization.GameLogic.Scene.World
                     Vector3 tilePos = WorldMapManager.Instance.TileMap.WorldPos2TilePos(realPos);
                     if (tilePos != Vector3.zero)
                     {
-                        vec3 = tilePos;
-                        mPrevTilePosByRaycast = vec3;
+                        centerTile = tilePos;
+                        mPrevTilePosByRaycast = centerTile;
                         // The range is 6500 in both directions around the centre tile.
-                        WorldMapManager.Instance.QueryRangArmiesInfo((int)vec3.x, (int)vec3.y, 6500, 6500);
+                        WorldMapManager.Instance.QueryRangArmiesInfo((int)centerTile.x, (int)centerTile.y, 6500, 6500);
                     }
                 }
             }
