@@ -383,20 +383,17 @@ namespace Civilization.GameLogic.Chat
 
         public BattleReprotChatData ToChatData(string json)
         {
-            BattleReprotChatData retData = LitJson.JsonMapper.ToObject<BattleReprotChatData>(json);
-            return retData;
+            return LitJson.JsonMapper.ToObject<BattleReprotChatData>(json);
         }
 
         public string ToJson(GiftChatData data)
         {
-            string result = LitJson.JsonMapper.ToJson(data);
-            return result;
+            return LitJson.JsonMapper.ToJson(data);
         }
 
         public GiftChatData ToGiftChatData(string json)
         {
-            GiftChatData retData = LitJson.JsonMapper.ToObject<GiftChatData>(json);
-            return retData;
+            return LitJson.JsonMapper.ToObject<GiftChatData>(json);
         }
 
         #endregion

@@ -29,8 +29,7 @@ namespace Civilization.GameLogic.RedPoint
         {
             get
             {
-                BattleArenaDataService service = API.DataService.Get<BattleArenaDataService>();
-                return service;
+                return API.DataService.Get<BattleArenaDataService>();
             }
         }
 

@@ -18,8 +18,7 @@ namespace Civilization.GameLogic.RedPoint
         {
             get
             {
-                var dataService = API.DataService.Get<BattleArenaDataService>();
-                return dataService;
+                return API.DataService.Get<BattleArenaDataService>();
             }
         }
 

@@ -300,8 +300,7 @@ namespace Civilization.GameLogic.Xml.Serializer
 
         public DCDialogInfo Clone()
         {
-            DCDialogInfo I = new DCDialogInfo(this);
-            return I;
+            return new DCDialogInfo(this);
         }
 
         public DCDialogInfo(XMLNode table)
