@@ -7,6 +7,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Event;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic
 {
@@ -20,7 +21,7 @@ namespace Civilization.GameLogic
         {
             // Every instance registers for message 239 and unregisters only in Destroy. A node
             // that is never destroyed keeps receiving replies.
-            API.Recived.RegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
         }
 
         public override CDialogNodeState DoAction(int dialogID, ref CDialogNode nextDialogNode)
@@ -82,9 +83,9 @@ namespace Civilization.GameLogic
                     VarStore valueArr = VarStore.CreateVarStore();
                     // Sub-command 10 plus the trade id goes to the trade channel. The answer is
                     // handled by OnTradeMsgHandler.
-                    valueArr.AddInt(10);
+                    valueArr.AddInt((int)SearborneTradeDataService.SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_GET_NEW_TASK_ID);
                     valueArr.AddInt(tradeBaseInfo.TradeID);
-                    Helper.Net.SendCustom((int)C2S.C2S_TRADE, valueArr);
+                    Helper.Net.SendCustom(C2S.C2S_TRADE, valueArr);
 
                      mState = CDialogNodeState.Wait;
                     break;
@@ -229,7 +230,7 @@ namespace Civilization.GameLogic
         {
             // Unregisters before clearing the base fields, so that late replies cannot reach a
             // node whose tree is gone.
-            API.Recived.UnRegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
 
             base.Destroy();
         }

@@ -7,6 +7,8 @@ using Civilization.Core.Var;
 using System.Collections.Generic;
 using Civilization.Lanuch.SystemText;
 using static Civilization.GameLogic.Service.SearborneTradeDataService;
+using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Task;
 
 namespace Civilization.GameLogic
 {
@@ -20,7 +22,7 @@ namespace Civilization.GameLogic
         {
             // Every instance registers its own handler for message 239, so Destroy must unregister
             // it or replies keep reaching a dead node.
-            API.Recived.RegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
         }
         public override CDialogNodeState DoAction(int dialogID, ref CDialogNode nextDialogNode)
         {
@@ -52,7 +54,7 @@ namespace Civilization.GameLogic
                 var varstoreSend = VarStore.CreateVarStore();
                 // Sub-command 11 asks to accept a task; the server answers on message 239 with the
                 // accept sub-message.
-                varstoreSend.AddInt(11);
+                varstoreSend.AddInt((int)SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_ACCEPT_NEW_TASK_ID);
                 varstoreSend.AddInt(tradeBaseInfo.TradeID);
                 varstoreSend.AddInt(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // The army UID is written here and again before the path, so a path request
@@ -64,7 +66,7 @@ namespace Civilization.GameLogic
                 var taskmainInfo = taskDataService.GetTaskMainInfo(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // Only criteria type 150 tasks get a reach check and a path; the others send just
                 // the four fields above.
-                if (taskmainInfo != null && taskmainInfo.CriteriaType == 150 && dupAutionArmy != null)
+                if (taskmainInfo != null && taskmainInfo.CriteriaType == (int)TaskCriteriaTypes.TASK_CRITERIA_TRADE_TALK_TASK_A && dupAutionArmy != null)
                 {
                     int dstTrade = API.Tools.IntParse(taskmainInfo.CriteriaInfo, 0);
                     var tradeDstInfo = tradeSer.GetByTradeID(dstTrade);
@@ -117,7 +119,7 @@ namespace Civilization.GameLogic
                 }
                 // Wait tells the tree to hold this node until the server reply drives
                 // DoAcceptTaskSucess.
-                Civilization.Core.Helpers.Helper.Net.SendCustom(140, varstoreSend);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE, varstoreSend);
 
                 mState = CDialogNodeState.Wait;
             }
@@ -222,7 +224,7 @@ namespace Civilization.GameLogic
 
         public override void Destroy()
         {
-            API.Recived.UnRegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
             base.Destroy();
         }
     }
@@ -235,7 +237,7 @@ namespace Civilization.GameLogic
     {
         public ActionSubmitTaskNode(CDialogTree dialogTree, int dialogID) : base(dialogTree, dialogID)
         {
-            API.Recived.RegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
         }
 
         public override CDialogNodeState DoAction(int dialogID, ref CDialogNode nextDialogNode)
@@ -283,7 +285,7 @@ namespace Civilization.GameLogic
                 }
                 // Sub-command 12 asks to submit a task; the server answers on message 239 with the
                 // save sub-message.
-                varstoreSend.AddInt(12);
+                varstoreSend.AddInt((int)SeaborneTradeC2S.CS_TRADE_HOUSE_SUB_MSG_SAVE_NEW_TASK_ID);
                 varstoreSend.AddInt(tradeBaseInfo.TradeID);
                 varstoreSend.AddInt(mDialogTree.mDialogDataFromOuter.mTaskID);
                 // If no army was found, the UID field is left out, so the message is one string
@@ -292,7 +294,7 @@ namespace Civilization.GameLogic
                 {
                     varstoreSend.AddString(upTradeArmyInfo.strUID);
                 }
-                Civilization.Core.Helpers.Helper.Net.SendCustom(140, varstoreSend);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_TRADE_HOUSE, varstoreSend);
                 mState = CDialogNodeState.Wait;
             }
             return mState;
@@ -338,7 +340,7 @@ namespace Civilization.GameLogic
 
         public override void Destroy()
         {
-            API.Recived.UnRegistCustomCallback(239, OnTradeMsgHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TRADE_HOUSE, OnTradeMsgHandler);
             base.Destroy();
         }
     }

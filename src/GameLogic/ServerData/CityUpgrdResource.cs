@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.ServerData
     public class CityBaseResourceRecord : VirtualObjectRecord<CitybaseResInfo>
     {
         public CityBaseResourceRecord()
-            : base("city_base_res_rec")
+            : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_CITY_Base_REC)
         {
 
         }
@@ -142,13 +142,13 @@ namespace Civilization.GameLogic.ServerData
                     num = this.Crop;
                     break;
                 case ResType.RESOURCE_TYPE_WOOD:
-                    num = (int)this.Wood;
+                    num = this.Wood;
                     break;
                 case ResType.RESOURCE_TYPE_METAL:
-                    num = (int)this.Metal;
+                    num = this.Metal;
                     break;
                 case ResType.RESOURCE_TYPE_STONE:
-                    num = (int)this.Stone;
+                    num = this.Stone;
                     break;
             }
             return num;

@@ -1,5 +1,6 @@
 using Civilization.Core.Net;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.ServerData
 {
@@ -28,9 +29,9 @@ namespace Civilization.GameLogic.ServerData
 		/// <summary>
 		/// 携带武将好感度最大累计 
 		/// </summary>
-		public static int FavorMaxNum = API.StringHelper.IntParse(API.Text.GetGameConfigString("FavorTotal"), 0);
+		public static int FavorMaxNum = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.FavorTotal), 0);
 
-        public PubFavorRecord() : base("PubFavorRec")
+        public PubFavorRecord() : base(Civilization.GameLogic.Define.RecordNameDefine.RECORDNAME_PUBFAVORREC_RECORD)
         {
             // Data is queried as soon as the table is built, so rows already held by the server
             // are present before any callback.
