@@ -583,7 +583,7 @@ namespace Civilization.GameLogic.UI
 				mPropItem = null;
 				GameObject.Destroy(oldGo);
 			}
-			GameObject go = GameObject.Instantiate(asset) as GameObject;
+			GameObject go = GameObject.Instantiate(asset);
 			RectTransform rectTrans = go.GetComponent<RectTransform>();
 			if (rectTrans != null)
 			{

@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.UI
             
              if (mCellBtn != null)
             {
-                (mCellBtn as Button).onClick.AddListener(OnCellClick);
+                mCellBtn.onClick.AddListener(OnCellClick);
             }
 
             mName = GetChild<CText>("BtnActivity/Text");
@@ -105,7 +105,7 @@ namespace Civilization.GameLogic.UI
         {
             if (mCellBtn != null)
             {
-                (mCellBtn as Button).onClick.RemoveListener(OnCellClick);
+                mCellBtn.onClick.RemoveListener(OnCellClick);
                 mCellBtn = null;
             }
 

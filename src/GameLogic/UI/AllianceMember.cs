@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.UI
                 QueryMemberList();
             }
            
-            OnClickTabCallBack((int)TAB_MEMBER);
+            OnClickTabCallBack(TAB_MEMBER);
         }
 
         void OnClickBtnGroupHandler()
@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.UI
                 mSortToogle.gameObject.SetActive(false);//排序栏为成员界面独有
             }
             QueryGroupList();
-            OnClickTabCallBack((int)TAB_GROUP);
+            OnClickTabCallBack(TAB_GROUP);
         }
 
         void OnClickBtnApplyHandler()
@@ -313,7 +313,7 @@ namespace Civilization.GameLogic.UI
                 mSortToogle.gameObject.SetActive(false);//排序栏为成员界面独有
             }
             QueryApplyList();
-            OnClickTabCallBack((int)TAB_APPLY);
+            OnClickTabCallBack(TAB_APPLY);
         }
 
         /// <summary>
@@ -500,9 +500,9 @@ namespace Civilization.GameLogic.UI
         CToggleGroup mSortToogle;
         CToggleGroup mMainSortToogle;
 
-        private const int TAB_MEMBER = (int)0;
-        private const int TAB_GROUP = (int)1;
-        private const int TAB_APPLY = (int)2;
+        private const int TAB_MEMBER = 0;
+        private const int TAB_GROUP = 1;
+        private const int TAB_APPLY = 2;
 
         public const int ON_CLICK_GROUP_NAME = 2001;
         public const int ON_CLICK_NAME = 2002;

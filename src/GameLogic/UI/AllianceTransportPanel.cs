@@ -214,7 +214,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnClose()
         {
-            DispatchEvent(new UIEvent((int)UIEventType.UIEVENT_TYPE_CLOSE, null));
+            DispatchEvent(new UIEvent(UIEventType.UIEVENT_TYPE_CLOSE, null));
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace Civilization.GameLogic.UI
             // The choose-army logic is destroyed right after sending, so the panel must be shown
             // again with a new logic before another send.
             logic.Destroy();
-            DispatchEvent(new UIEvent((int)UIEventType.UIEVENT_TYPE_CLOSE, null));
+            DispatchEvent(new UIEvent(UIEventType.UIEVENT_TYPE_CLOSE, null));
         }
 
         /// <summary>

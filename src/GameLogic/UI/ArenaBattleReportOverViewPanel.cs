@@ -403,7 +403,7 @@ namespace Civilization.GameLogic.UI
 				// region id. int.Parse throws if that field is not an integer.
 				string[] additionalInfoList = mArenaBattleReportItemDetailData.BattleReportItem.mAdditional_info.Split(',');
 				
-				switch ((BattleType)mArenaBattleReportItemDetailData.BattleReportItem.mBattleType)
+				switch (mArenaBattleReportItemDetailData.BattleReportItem.mBattleType)
 				{
 				case BattleType.BT_YANWU:
 				{

@@ -638,7 +638,7 @@ namespace Civilization.GameLogic.UI
                 {
                     // Returns true only when the icon exists and the count is exactly zero; a
                     // missing icon is never reported as grey.
-                    mIcon.SetGray(nowNums == (int)0);
+                    mIcon.SetGray(nowNums == 0);
 
                     if (nowNums == 0)
                     {

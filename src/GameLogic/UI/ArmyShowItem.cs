@@ -411,7 +411,7 @@ namespace Civilization.GameLogic.UI
             if (null != mItem && null != mItem.army && API.Scene.CurSceneType == Manager.SceneManager.SceneType.MainScene)
             {
                 API.UIService.Close<ArmyPanelService>();
-                Scene.World.WorldMapManager.Instance.OnWorldMapGotoPos((int)mItem.army.nReturnX, (int)mItem.army.nReturnY, true,false);
+                Scene.World.WorldMapManager.Instance.OnWorldMapGotoPos(mItem.army.nReturnX, mItem.army.nReturnY, true,false);
             }
         }
 

@@ -124,11 +124,11 @@ namespace Civilization.GameLogic.UI
             // hero holding any post sends the fire event.
             if (mData.General.CurOfficer != HeroAssistDef.OfficerType.OT_NONE)
             {//任命中时
-                DispatchEvent(new UIEvent((int)(AssistChoicePanel.ON_CLICK_FIRE), vs));
+                DispatchEvent(new UIEvent(AssistChoicePanel.ON_CLICK_FIRE, vs));
             }
             else
             {//未任命时
-                DispatchEvent(new UIEvent((int)(AssistChoicePanel.ON_CLICK_HIRE), vs));
+                DispatchEvent(new UIEvent(AssistChoicePanel.ON_CLICK_HIRE, vs));
             }
         }
 

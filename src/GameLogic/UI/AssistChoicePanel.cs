@@ -323,7 +323,7 @@ namespace Civilization.GameLogic.UI
         /// <summary> 关闭按钮被点击 </summary>
         void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent((int)UIEventType.UserClose));
+            DispatchEvent(new UIEvent(UIEventType.UserClose));
         }
         #endregion
     }

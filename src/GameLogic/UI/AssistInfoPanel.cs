@@ -288,7 +288,7 @@ namespace Civilization.GameLogic.UI
         }
         void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent((int)UIEventType.UserClose));
+            DispatchEvent(new UIEvent(UIEventType.UserClose));
         }
         void OnClickTurn()
         {

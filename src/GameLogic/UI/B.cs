@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.UI
         public override void OnShow(VarStore varStore = null)
         {
             base.OnShow();
-            DispatchEvent(new UIEvent((int)AFTER_SHOW_PANEL));
+            DispatchEvent(new UIEvent(AFTER_SHOW_PANEL));
         }
 
         public override void OnHide()

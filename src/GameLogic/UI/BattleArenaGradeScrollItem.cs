@@ -86,7 +86,7 @@ namespace Civilization.GameLogic.UI
                     // The lock check takes priority over the score text. ERA_INDEX_NONE is
                     // returned when no stage row is found, and it is compared against the current
                     // age like any other era.
-                    if (worldTrendService != null && rankNeedTrend > (WorldTrendHelper.EraIndex)worldTrendService.CurAgeId)
+                    if (worldTrendService != null && rankNeedTrend > worldTrendService.CurAgeId)
                     {
                         mScoreNeedTxt.text = API.Text.GetUIString("UI_BattleArenaEraLimit2", API.DataService.Get<WorldTrendDataService>().GetTrendName((int)rankNeedTrend));
                         if (mItemBtn != null)

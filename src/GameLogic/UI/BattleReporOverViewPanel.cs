@@ -1265,7 +1265,7 @@ namespace Civilization.GameLogic.UI
                 // additions is split on ','. For drills index 1 is the challenge type, and for
                 // unlocks index 0 is the area id. A non-numeric entry throws.
                 string[] additions = mSelectUnitdata.mAdditional_info.Split(',');
-                switch ((BattleType)mSelectUnitdata.mBattleType)
+                switch (mSelectUnitdata.mBattleType)
                 {
                     case BattleType.BT_YANWU:
 
@@ -1418,7 +1418,7 @@ namespace Civilization.GameLogic.UI
                 BattleReprotChatData chatData = new BattleReprotChatData();
                 chatData.SenderUID = API.Role.UniqueId;
                 chatData.BattleUID = mSelectUnitdata.mstrBrrColUid;
-                chatData.BattleType = (int)mSelectUnitdata.mBrrSourceType;
+                chatData.BattleType = mSelectUnitdata.mBrrSourceType;
                 chatData.BattleSubType = mSelectUnitdata.mBrrColSubType;
                 chatData.Result = mSelectUnitdata.mBrrColResult;
                 chatData.D = mSelectUnitdata.mBattleDeltaTime;

@@ -373,7 +373,7 @@ namespace Civilization.GameLogic.UI
                     if (mBattleReport != null && mBattleReport.LeftArmy != null && mBattleReport.LeftArmy.heroList != null)
                     {
                         mLeftCampList = new List<TeamResult>();
-                        List<HeroFrame> list = mBattleReport.LeftArmy.heroList as List<HeroFrame>;
+                        List<HeroFrame> list = mBattleReport.LeftArmy.heroList;
                         for (int i = 0; i < list.Count; i++)
                         {
                             TeamResult team = new TeamResult();
@@ -388,7 +388,7 @@ namespace Civilization.GameLogic.UI
                     // In this branch mBattleReport and its right army are used without the null
                     // checks the SubType 0 branch performs.
                     mRightCampList = new List<TeamResult>();
-                    List<HeroFrame> list = mBattleReport.RightArmy.heroList as List<HeroFrame>;
+                    List<HeroFrame> list = mBattleReport.RightArmy.heroList;
                     for (int i = 0; i < list.Count; i++)
                     {
                         TeamResult team = new TeamResult();
@@ -465,7 +465,7 @@ namespace Civilization.GameLogic.UI
                 // side matches, the scroll rect is left unchanged.
                 if (mBattleReport.LeftArmy != null && mBattleReport.LeftArmy.playerName != null && mBattleReport.LeftArmy.playerName.Equals(API.Role.Name))
                 {
-                    List<HeroFrame> heros = mBattleReport.LeftArmy.heroList as List<HeroFrame>;
+                    List<HeroFrame> heros = mBattleReport.LeftArmy.heroList;
                     List<BattleResultItemCellData> listData = new List<BattleResultItemCellData>();
                     if (heros != null && heros.Count > 0 && mLeftCampList != null && mLeftCampList.Count > 0)
                     {
@@ -494,7 +494,7 @@ namespace Civilization.GameLogic.UI
                 }
                 else if (mBattleReport.RightArmy != null && mBattleReport.RightArmy.playerName != null && mBattleReport.RightArmy.playerName.Equals(API.Role.Name))
                 {
-                    List<HeroFrame> heros = mBattleReport.RightArmy.heroList as List<HeroFrame>;
+                    List<HeroFrame> heros = mBattleReport.RightArmy.heroList;
                     List<BattleResultItemCellData> listData = new List<BattleResultItemCellData>();
                     if (heros != null && heros.Count > 0)
                     {
@@ -661,8 +661,8 @@ namespace Civilization.GameLogic.UI
             {
                 for (int j = 0; j < heroList.Count - i - 1; j++)
                 {
-                    HeroFrame T = (HeroFrame)heroList[j];
-                    HeroFrame P = (HeroFrame)heroList[j + 1];
+                    HeroFrame T = heroList[j];
+                    HeroFrame P = heroList[j + 1];
                     if (heroList[j].mIndex < heroList[j + 1].mIndex)
                     {
                         T.Swap(ref P);

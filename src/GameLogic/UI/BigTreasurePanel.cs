@@ -617,7 +617,7 @@ namespace Civilization.GameLogic.UI
                 {
                     nCustomIndex = API.DataService.Get<Service.CollectPosService>().GetIndex(mnDatax, mnDatay);
                 }
-                var.AddInt((int) CustomType.e_Custom_Collect_Pos_Del);
+                var.AddInt(CustomType.e_Custom_Collect_Pos_Del);
                 var.AddInt(nCustomIndex);
                 var.AddInt(mnDatax);
                 var.AddInt(mnDatay);

@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.UI
 
         public void UpdateUI()
         {
-            DTradeHouseBaseDataSer tBaseDataSer = (DTradeHouseBaseDataSer)API.Serial.GetXmlSerializer<DTradeHouseBaseDataSer>();
+            DTradeHouseBaseDataSer tBaseDataSer = API.Serial.GetXmlSerializer<DTradeHouseBaseDataSer>();
             SearborneTradeDataService service = API.DataService.Get<SearborneTradeDataService>();
             if (tBaseDataSer != null && service != null && service.tradeHouseTaskRecord != null)
             {

@@ -53,10 +53,10 @@ namespace Civilization.GameLogic.UI
         }
         public override void OnStart()
         {
-            mClose = GetChild<Button>("Close") as Button;
+            mClose = GetChild<Button>("Close");
             mClose.onClick.AddListener(OnClickCloseHandler);
-            mName = GetChild<CText>("Name") as CText;
-            mDescribe = GetChild<CText>("Describe") as CText;
+            mName = GetChild<CText>("Name");
+            mDescribe = GetChild<CText>("Describe");
             loopVertical= GetChild<LoopVerticalScrollRect>("MoreDeatails/LoopVerticalScrollRect");
             loopVertical.SetCellClass<BuildDetailsItemCell>();
             mTempTex = GetChild<CText>("MoreDeatails/Tiles/CText");

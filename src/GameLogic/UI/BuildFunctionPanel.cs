@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.UI
             mMainCamera = API.Camera.MainCityCamera;
             mTempItem = GetChild("Root/Item");
             mTempItem.gameObject.SetActive(false);
-            mClose = GetChild<Button>("BG") as Button;
+            mClose = GetChild<Button>("BG");
             mClose.onClick.AddListener(OnClose);
             mRoot = GetChild<RectTransform>("Root");
             // LookAtBuild is added to Root at runtime and removed in OnDestroy.

@@ -264,7 +264,7 @@ namespace Civilization.GameLogic.UI
             if(oEvent != null && oEvent.data.GetCount() > 0)
             {
                 RedPointType redPointType = (RedPointType)oEvent.data.GetInt(0);
-                bool isRead = (bool)oEvent.data.GetBool(1);
+                bool isRead = oEvent.data.GetBool(1);
                 // Each red-point type updates only markers of the matching character type. For
                 // Challenge markers the NPC's config must also hold the matching ChallengeType.
                 // Types not listed have no effect.

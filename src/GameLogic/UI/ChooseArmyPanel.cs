@@ -859,7 +859,7 @@ namespace Civilization.GameLogic.UI
                         var serializer = API.Serial.GetSerializer<ResourcesBlockSerializer>();
                         if (serializer != null)
                         {
-                            var resInfo = serializer.GetRessourceInfo((int)tile.resId, (int)tile.resLevel);
+                            var resInfo = serializer.GetRessourceInfo(tile.resId, tile.resLevel);
                             if (resInfo != null)
                             {
                                 name = API.StringHelper.StringBuilder(

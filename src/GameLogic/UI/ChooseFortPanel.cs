@@ -170,7 +170,7 @@ namespace Civilization.GameLogic.UI
             {
                 // A null entry or a different item type makes castData null, and the field reads
                 // that follow throw.
-                castData = fortInfoList[i] as FortItemCellData;
+                castData = fortInfoList[i];
                 // 如果是要塞
                 if (castData.nFortType == 1)
                 {

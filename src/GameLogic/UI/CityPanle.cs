@@ -189,7 +189,7 @@ namespace Civilization.GameLogic.UI
                     {
                         // If the old main city position is hidden by the ruins battle, the
                         // question-mark text replaces its name in every message below.
-                        if (ruinsDataService.InvisiblePosInfo((int)API.Role.OldMainCityPos.x, (int)API.Role.OldMainCityPos.y))
+                        if (ruinsDataService.InvisiblePosInfo(API.Role.OldMainCityPos.x, API.Role.OldMainCityPos.y))
                         {
                             sMoveCityName = API.Text.GetUIString("UI_QuestionMask");
                         }

@@ -738,7 +738,7 @@ namespace Civilization.GameLogic.UI
                 {
                     // The enum priority is passed on as an int, together with the configured
                     // repeat count and timer.
-                    BroadCastInfo info = new BroadCastInfo(strcontext, (int)broadCastInfo.Priority, broadCastInfo.Count, broadCastInfo.Timer);
+                    BroadCastInfo info = new BroadCastInfo(strcontext, broadCastInfo.Priority, broadCastInfo.Count, broadCastInfo.Timer);
                     SystemBroadCast.PlayBroadCast(info);
                 }
             }

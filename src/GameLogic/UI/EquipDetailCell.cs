@@ -170,7 +170,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnBeginDragEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnBeginDragEventID, e.data);
                 DispatchEvent(newE);
             }
         }
@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnEndDragEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnEndDragEventID, e.data);
                 DispatchEvent(newE);
             }
         }
@@ -188,7 +188,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnDragEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnDragEventID, e.data);
                 DispatchEvent(newE);
             }
         }
@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnScrollEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnScrollEventID, e.data);
                 DispatchEvent(newE);
             }
         }

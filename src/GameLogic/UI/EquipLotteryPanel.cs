@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.UI
             if (@event.data == null || @event.data.GetCount() == 0)
                 return;
 
-            DTradeHouseDiamondSer tDaimondSer = (DTradeHouseDiamondSer)API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
+            DTradeHouseDiamondSer tDaimondSer = API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
             EquipLotteryCellData cellData = @event.data.GetObject() as EquipLotteryCellData;
             SearborneTradeDataService service = API.DataService.Get<SearborneTradeDataService>();
             if (service != null && tDaimondSer != null)
@@ -163,7 +163,7 @@ namespace Civilization.GameLogic.UI
         List<EquipLotteryCellData> GetEquipLotteryDataList()
         {
             List<EquipLotteryCellData> cellDataList = new List<EquipLotteryCellData>();
-            DTradeHouseDiamondSer tDaimondSer = (DTradeHouseDiamondSer)API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
+            DTradeHouseDiamondSer tDaimondSer = API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
             SearborneTradeDataService service = API.DataService.Get<SearborneTradeDataService>();
             if (service != null && tDaimondSer != null && tDaimondSer.Arrays != null)
             {
@@ -215,7 +215,7 @@ namespace Civilization.GameLogic.UI
 
         public void UpdateUI()
         {
-            DTradeHouseDiamondSer tDaimondSer = (DTradeHouseDiamondSer)API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
+            DTradeHouseDiamondSer tDaimondSer = API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
             SearborneTradeDataService service = API.DataService.Get<SearborneTradeDataService>();
             if (service != null && tDaimondSer != null && tDaimondSer.Arrays != null)
             {
@@ -404,7 +404,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickPreview()
         {
-            DTradeHouseBaseDataSer tBaseDataSer = (DTradeHouseBaseDataSer)API.Serial.GetXmlSerializer<DTradeHouseBaseDataSer>();
+            DTradeHouseBaseDataSer tBaseDataSer = API.Serial.GetXmlSerializer<DTradeHouseBaseDataSer>();
             if (tBaseDataSer == null) { return; }
             DTradeHouseBaseDataInfo dTradeData = tBaseDataSer.GetByTradeID(mTradeID);
             if (dTradeData == null) { return; }

@@ -255,7 +255,7 @@ namespace Civilization.GameLogic.UI
 
         private void ShowUpgradeLevelByMiracle()
         {
-            DMiracleUpgradeInfo info = DSerMgr.Ins.GetMiracleUpgradeInfo((int)mbuilInfo.Level);
+            DMiracleUpgradeInfo info = DSerMgr.Ins.GetMiracleUpgradeInfo(mbuilInfo.Level);
             if (info == null)
             {
                 // When no table entry exists for this level, the method returns before any list is
@@ -332,7 +332,7 @@ namespace Civilization.GameLogic.UI
                 // The era requirement row is always appended last, even when there are no resource
                 // rows. With an empty ResDic it is the only row.
                 ResLoopScrollItemData timeItem = new ResLoopScrollItemData();
-                timeItem.SetEraLimt((int)info.Era);
+                timeItem.SetEraLimt(info.Era);
                 listRes.Add(timeItem);
                 if (mLoopScrollRect != null)
                 {
@@ -345,7 +345,7 @@ namespace Civilization.GameLogic.UI
 
         private void ShowUpgradeLevel()
         {
-            DFamousUpgradeInfo info = DSerMgr.Ins.GetFamousUpgradeInfo((int)mbuilInfo.Level);
+            DFamousUpgradeInfo info = DSerMgr.Ins.GetFamousUpgradeInfo(mbuilInfo.Level);
             if (info == null)
             {
                 // When no table entry exists for this level, the method returns before any list is
@@ -434,7 +434,7 @@ namespace Civilization.GameLogic.UI
                 // The era requirement row is always appended last, even when there are no resource
                 // rows. With an empty ResDic it is the only row.
                 ResLoopScrollItemData timeItem = new ResLoopScrollItemData();
-                timeItem.SetEraLimt((int)info.Era);
+                timeItem.SetEraLimt(info.Era);
                 listRes.Add(timeItem);
                 if (mLoopScrollRect != null)
                 {
@@ -452,7 +452,7 @@ namespace Civilization.GameLogic.UI
             {
                 // Reads the NPC table at the current level. When no entry exists, the Current
                 // values keep what an earlier call set.
-                DCityNpcRandomInfo dCurCityNpcInfo = DSerMgr.Ins.GetCityNpcRandInfo((int)mbuilInfo.CityType, (int)mbuilInfo.Level);
+                DCityNpcRandomInfo dCurCityNpcInfo = DSerMgr.Ins.GetCityNpcRandInfo((int)mbuilInfo.CityType, mbuilInfo.Level);
                 if (dCurCityNpcInfo != null)
                 {
                     mLevelUpData[0].Current = dCurCityNpcInfo.SoldierLevel.ToString();

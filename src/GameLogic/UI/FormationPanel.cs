@@ -964,7 +964,7 @@ namespace Civilization.GameLogic.UI
 			
 			VarStore vars=VarStore.CreateVarStore();
 			vars.AddString(mStrCityID);
-			DispatchEvent(new BubbleEvent((int)OPEN_SAVEFORMATION,vars));
+			DispatchEvent(new BubbleEvent(OPEN_SAVEFORMATION,vars));
 		}
 		private void OnClickSaveFormation()
 		{

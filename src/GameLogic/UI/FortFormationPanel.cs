@@ -2167,7 +2167,7 @@ namespace Civilization.GameLogic.UI
                 // The create-panel hero card is a copy of the shared hero prefab, placed at the
                 // container's origin with no scale or rotation and kept hidden until a general is
                 // chosen.
-                GameObject child = GameObject.Instantiate(mObjHeroItem) as GameObject;
+                GameObject child = GameObject.Instantiate(mObjHeroItem);
                 child.transform.SetParent(mHeroItemParentCreat);
                 child.transform.localScale = Vector3.one;
                 child.transform.localPosition = Vector3.zero;

@@ -269,7 +269,7 @@ namespace Civilization.GameLogic.UI
 
         private void ShowUpgradeLevel(int nLevel)
         {
-            GuidBuildLevelConfInfo curConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo((int)nType, (int)nLevel);
+            GuidBuildLevelConfInfo curConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo(nType, nLevel);
             if (curConfig == null)
             {
                 LogHelper.LogWarning("FortConfigInfo is NULL at FortUpgradePanel.ShowUpgradeLevel() Level = " + nLevel + ",type = " + nType);
@@ -280,7 +280,7 @@ namespace Civilization.GameLogic.UI
             // At the top level this lookup can return null. ShowNextFortInfo then skips
             // everything, so the cost list and the next-level values keep whatever the last shown
             // level left in them.
-            GuidBuildLevelConfInfo nextConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo((int)nType, (int)(nLevel + 1));
+            GuidBuildLevelConfInfo nextConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo(nType, nLevel + 1);
 
             ShowNextFortInfo(nextConfig);
 
@@ -350,7 +350,7 @@ namespace Civilization.GameLogic.UI
                         if (data != null && ResDic.ContainsKey(data.ItemName) && data.ItemVaule > 0)
                         {
                             ResLoopScrollItemData mNext = new ResLoopScrollItemData();
-                            mNext.SetResCellData((int)data.ItemName, data.ItemVaule, ResDic[data.ItemName].lNum);
+                            mNext.SetResCellData(data.ItemName, data.ItemVaule, ResDic[data.ItemName].lNum);
 
                             Temp.Add(mNext);
                         }
@@ -638,12 +638,12 @@ namespace Civilization.GameLogic.UI
                     if ((int)world.CurAgeId >= limtEra)
                     {
                         State = UPGRADEITEM_STATE.SATISFY;
-                        mCondition = world.GetTrendName((int)limtEra);
+                        mCondition = world.GetTrendName(limtEra);
                     }
                     else
                     {
                         State = UPGRADEITEM_STATE.GET_MORE;
-                        mCondition = API.StringHelper.SetColor(world.GetTrendName((int)limtEra), "FF0000");
+                        mCondition = API.StringHelper.SetColor(world.GetTrendName(limtEra), "FF0000");
                     }
                 }
             }
