@@ -291,7 +291,7 @@ namespace Civilization.GameLogic.UI
                 newStore.AddInt(1);
                 newStore.AddInt(coordX);
                 newStore.AddInt(coordY);
-                Helper.Net.SendCustom(303, newStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, newStore);
                 AlliancePanelService allianceService = API.UIService.Get<AlliancePanelService>();
                 if (allianceService != null)
                 {

@@ -5,6 +5,7 @@ using Civilization.Core.Net;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
+using Civilization.GameLogic.Define;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
@@ -129,7 +130,7 @@ namespace Civilization.GameLogic.UI
             {
                 var str = VarStore.CreateVarStore();
                 str.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_INFO);
-                Helper.Net.SendCustom(301, str);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, str);
             }
         }
 

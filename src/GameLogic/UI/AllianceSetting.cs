@@ -121,7 +121,7 @@ namespace Civilization.GameLogic.UI
             aVar.AddInt(66);
             aVar.AddInt(mPlayerApplyToggle.isOn ? (int)mPlayerApplySlider.value : 0);
             aVar.AddInt(mDiplomacyToggle.isOn ? 1 : 0);
-            Helper.Net.SendCustom(301, aVar);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, aVar);
         }
 
         public override void OnHide()

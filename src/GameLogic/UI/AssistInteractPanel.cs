@@ -705,7 +705,7 @@ namespace Civilization.GameLogic.UI
             // with no reward can still be cleared.
             var msgBody_0 = VarStore.CreateVarStore();
             msgBody_0.AddInt(mSelHeroPos);
-            Helper.Net.SendCustom(709, msgBody_0);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_DRAW_AJEVENT_GIFT, msgBody_0);
         }
 
         private void OnSelectAssistInter(BubbleEventBase bEvent)
@@ -716,7 +716,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
             // The cell payload goes to the server as message 708 unchanged.
-            Helper.Net.SendCustom(708, uiEvent.data);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PROC_EVENT, uiEvent.data);
         }
 
         private void OnObtainGift(BubbleEventBase bEvent)
@@ -728,7 +728,7 @@ namespace Civilization.GameLogic.UI
             }
             var heroPos = uiEvent.data.GetInt(0);
             // Sends the cell payload as 709 unchanged. heroPos is read but not used.
-            Helper.Net.SendCustom(709, uiEvent.data);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_DRAW_AJEVENT_GIFT, uiEvent.data);
         }
 
         public override void OnHide()

@@ -275,7 +275,7 @@ namespace Civilization.GameLogic.UI
             // Each claim maps to a fixed custom request id: 721 for first purchase, 722 for diary,
             // 723 for luxury diary, 724 for annual and 725 for level. None of them send data
             // except the level claim.
-            Civilization.Core.Helpers.Helper.Net.SendCustom(721); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_NEW_HAND_DRAW); 
         }
 
         private void OnObtainDiaryRewardHandler(BubbleEventBase b)
@@ -284,7 +284,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Civilization.Core.Helpers.Helper.Net.SendCustom(722); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_EVERYDAY_GIFT); 
         }
 
         private void OnObtainDiaryLuxuryRewardHandler(BubbleEventBase b)
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Civilization.Core.Helpers.Helper.Net.SendCustom(723); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_LUXURY_GIFT); 
         }
 
         private void OnObtainAnnualRewardHandler(BubbleEventBase b)
@@ -302,7 +302,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Civilization.Core.Helpers.Helper.Net.SendCustom(724); 
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_YEARCARD_GIFT); 
         }
 
         private void OnObtainLevelRewardHandler(BubbleEventBase b)
@@ -318,7 +318,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Civilization.Core.Helpers.Helper.Net.SendCustom(725, e.data);
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_LEVEL_GIFT, e.data);
         }
 
         public override void OnShow(VarStore varStore = null)

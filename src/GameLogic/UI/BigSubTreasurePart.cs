@@ -4,6 +4,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
+using Civilization.GameLogic.Define;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -55,7 +56,7 @@ namespace Civilization.GameLogic.UI
         private void Ask()
         {
             VarStore varStore = VarStore.CreateVarStore();
-            Core.Helpers.Helper.Net.SendCustom(322, varStore);
+            Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_BIGT_COUNT, varStore);
         }
         public override void Open(VarStore store)
         {

@@ -1,6 +1,7 @@
 using Civilization.Core.Helpers;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 using UnityEngine.UI.Extends;
 using UnityEngine;
 
@@ -81,7 +82,7 @@ namespace Civilization.GameLogic.UI
                     VarStore store = VarStore.CreateVarStore();
                     store.AddInt(10);
                     store.AddWideStr(mInput.text);
-                    Helper.Net.SendCustom(600, store);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, store);
                 }
             }
         }

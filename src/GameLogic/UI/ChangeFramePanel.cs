@@ -7,6 +7,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
+using Civilization.GameLogic.Define;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -299,7 +300,7 @@ namespace Civilization.GameLogic.UI
             // equip, 0 in OnClickBuy for buy.
             varStore.AddInt(2);
             varStore.AddInt(mSelHeadFrameData.headFrameInfo.ID);
-            Helper.Net.SendCustom(316, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HEAD_FRAME, varStore);
         }
         private void OnClickBuy()
         {
@@ -310,7 +311,7 @@ namespace Civilization.GameLogic.UI
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(0);
             varStore.AddInt(mSelHeadFrameData.headFrameInfo.ID);
-            Helper.Net.SendCustom(316, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HEAD_FRAME, varStore);
         }
 
         private void OnClickCloseHandler()

@@ -1347,7 +1347,7 @@ namespace Civilization.GameLogic.UI
                             varStore.AddInt(4);
                             varStore.AddInt(mStyleConfInfoId);
                             varStore.AddInt((int)TabIndex);
-                            Helper.Net.SendCustom(315, varStore);
+                            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_STYLE, varStore);
                         });
                     }
                 }
@@ -1433,7 +1433,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnSureReset(VarStore var)
         {
-            Helper.Net.SendCustom(315, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_STYLE, var);
         }
 
         private void SetScollDisclick(bool hasRay)

@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(7);
-            Helper.Net.SendCustom(301, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, store);
         }
 
         public override void OnShow(VarStore varStore = null)

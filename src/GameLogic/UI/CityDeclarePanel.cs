@@ -1,6 +1,7 @@
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
+using Civilization.GameLogic.Define;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI.Extends;
@@ -115,7 +116,7 @@ namespace Civilization.GameLogic.UI
             store.AddInt(mdeclareEnum == CityDeclareEnum.OK ? 23 : 24);
             store.AddInt(mnDatax);
             store.AddInt(mnDatay);
-            Helper.Net.SendCustom(101, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, store);
             // The panel closes right after sending, without waiting for the server reply.
             API.UIService.Close<GameLogic.Service.CityDeclarePanelSvr>();
         }

@@ -6,6 +6,7 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
+using Civilization.GameLogic.Define;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -368,7 +369,7 @@ namespace Civilization.GameLogic.UI
             {
                 API.DataService.Get<CityInfoService>().EnableMoveToMainCityWhenChange = true;
             }
-            Helper.Net.SendCustom(123, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, store);
         }
 
         private void OnMsgBoxSureReborn(VarStore store)
@@ -377,7 +378,7 @@ namespace Civilization.GameLogic.UI
             {
                 API.DataService.Get<CityInfoService>().EnableMoveToMainCityWhenChange = true;
             }
-            Helper.Net.SendCustom(123, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, store);
         }
 
 

@@ -367,14 +367,14 @@ namespace Civilization.GameLogic.UI
                 {
                     // This send has no dialog. It happens only when there is no import cost and
                     // the cooldown has passed.
-                    Helper.Net.SendCustom(103, uVarStore);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, uVarStore);
                 }
             }                       
         }
 
         private void OnSureCost(VarStore var)
         {
-            Helper.Net.SendCustom(103, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, var);
         }
 
 

@@ -312,7 +312,7 @@ namespace Civilization.GameLogic.UI
 				VarStore temp2 = VarStore.CreateVarStore();
 				temp2.AddInt(3);
 				temp2.AddInt(0);
-				Helper.Net.SendCustom(556, temp2);
+				Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, temp2);
 			}, null, null, null, string.Empty, string.Empty, string.Empty, false, false);
         }
 
@@ -324,7 +324,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore tempStore = VarStore.CreateVarStore();
             tempStore.AddInt(11);
-            Helper.Net.SendCustom(123, tempStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, tempStore);
         }
 
         void OnClickCloseNewWorld()
@@ -1399,7 +1399,7 @@ namespace Civilization.GameLogic.UI
                 {
                     VarStore varStore = VarStore.CreateVarStore();
                     varStore.AddInt(0);
-                    Helper.Net.SendCustom(556, varStore);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, varStore);
 					mClickState = ClickState.clicknow;
                 }else
 				{

@@ -9,6 +9,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
+using Civilization.GameLogic.Define;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -131,7 +132,7 @@ namespace Civilization.GameLogic.UI
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(this.mnDatax);
             varStore.AddInt(this.mnDatay);
-            Helper.Net.SendCustom(0x146, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CATAPULT_INFO, varStore);
         }
 
         /// <summary>

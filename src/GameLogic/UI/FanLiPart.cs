@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.UI
         {
             var store = VarStore.CreateVarStore();
             store.AddInt((int)GLOBAL_EAI_SUB.REQUEST_GLOBAL_EAI_GIFT);
-            Helper.Net.SendCustom(602, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_REQUEST_GIFT, store);
 
         }
 
@@ -191,7 +191,7 @@ namespace Civilization.GameLogic.UI
         {
             var store = VarStore.CreateVarStore();
             store.AddInt((int)GLOBAL_EAI_SUB.GET_GLOBAL_EAI_GIFT);
-            Helper.Net.SendCustom(602, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_REQUEST_GIFT, store);
         }
     }
 }

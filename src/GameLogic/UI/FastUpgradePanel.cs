@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Service;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -174,7 +175,7 @@ namespace Civilization.GameLogic.UI
             // Asks the server for the current purchase state; the answer arrives through OnCustom
             // on channel 238.
             args.AddInt((int)SPEED_UPGRADE_CS_QUERY.SPEED_UPGRADE_CS_QUERY_BUY);
-            Helper.Net.SendCustom(138, args);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SPEED_UPGRADE, args);
 
             PaymentConfigData paymentConfigData = Helper.shopHelper.GetPaymentConfigData(FastUpgradeItem);
             if (paymentConfigData!=null)

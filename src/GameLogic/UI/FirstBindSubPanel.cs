@@ -1,6 +1,7 @@
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.Define;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -121,7 +122,7 @@ namespace Civilization.GameLogic.UI
                 // Custom message 137 with value 1 reports the successful bind to the server.
                 data.AddInt(1);
                 //发送协议
-                Civilization.Core.Helpers.Helper.Net.SendCustom(137, data);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PHONE_BIND, data);
                 
                 API.CommonUI.ShowSystemText(API.Text.GetUIString("BindPhonePanel016"), SystemType.Text, false);
                 //关闭界面

@@ -740,7 +740,7 @@ namespace Civilization.GameLogic.UI
             varstore.AddInt(mRepatriatePosX);
             varstore.AddInt(mRepatriatePosY);
             varstore.AddString(mStrArmyID);
-            Helper.Net.SendCustom(119, varstore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, varstore);
         }
 
 		private void OnClickArmyInfo(BubbleEventBase bEvent)
@@ -994,7 +994,7 @@ namespace Civilization.GameLogic.UI
 			vars.AddInt(1);//设计商店是1，个人为2
 			vars.AddWideStr(name);
 			vars.AddString(mStrArmyID);
-			Helper.Net.SendCustom(345,vars);
+			Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM,vars);
 			
 			if (mObjSaveFormation != null)
 			{

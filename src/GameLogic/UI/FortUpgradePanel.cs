@@ -15,6 +15,7 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -917,7 +918,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnSureApply(VarStore store)
         {
-            Helper.Net.SendCustom(301, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, store);
         }
 
         private void OnClickLeader()
@@ -934,7 +935,7 @@ namespace Civilization.GameLogic.UI
             // Action 43 on the same message 301 asks for alliance details by guild name.
             parm.AddInt(43);
             parm.AddWideStr(mItem.strGuildName);
-            Helper.Net.SendCustom(301, parm);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, parm);
         }
 
         public override void Destroy()

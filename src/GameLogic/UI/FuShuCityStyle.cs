@@ -9,6 +9,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.UI;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch.Serializer;
+using Civilization.GameLogic.Define;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
@@ -112,7 +113,7 @@ namespace Civilization.GameLogic.UI
             varStore.AddInt(25);
             varStore.AddInt(this.mnDatax);
             varStore.AddInt(this.mnDatay);
-            Helper.Net.SendCustom(0x65, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
         }
 
         /// <summary>

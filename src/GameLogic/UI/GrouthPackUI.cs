@@ -312,7 +312,7 @@ namespace Civilization.GameLogic.UI
         public override void Open(VarStore store)
         {
             base.Open(store);
-            Helper.Net.SendCustom(342, null);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_OPENUI_SUPER_WELFARE, null);
 
             // This listener is added on every Open and removed only in OnDestroy, so repeated
             // opens add duplicate handlers.

@@ -11,6 +11,7 @@ using Civilization.Launch;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
+using Civilization.GameLogic.Define;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -283,7 +284,7 @@ namespace Civilization.GameLogic.UI
             VarStore varstore = VarStore.CreateVarStore();
             varstore.AddInt(1);
             // The 1 is the only argument sent with message 143.
-            Helper.Net.SendCustom(143, varstore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_FIELD, varstore);
         }
 
         /// <summary>
