@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // Closing is left to whoever handles UI event 99001. The panel does not hide itself.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

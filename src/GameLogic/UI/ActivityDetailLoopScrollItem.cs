@@ -44,10 +44,10 @@ namespace Civilization.GameLogic.UI
                 // Events 90001–90004 come from the inner scroll rect; each is re-raised under this
                 // class's 2000x ID so a horizontal list does not swallow vertical drags meant for
                 // the outer list.
-                mScrollRect.AddEventListener(90001, OnBeginDragEvent);
-                mScrollRect.AddEventListener(90002, OnEndDragEvent);
-                mScrollRect.AddEventListener(90003, OnDragEvent);
-                mScrollRect.AddEventListener(90004, OnScrollEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             }
 
             mGetBtn = GetChild<CButton>("BtnGo");
@@ -212,10 +212,10 @@ namespace Civilization.GameLogic.UI
                 // half-destroyed row.
                 mScrollRect.ClearCells(false);
 
-                mScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-                mScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-                mScrollRect.RemoveEventListener(90003, OnDragEvent);
-                mScrollRect.RemoveEventListener(90004, OnScrollEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
 
                 mScrollRect = null;
             }

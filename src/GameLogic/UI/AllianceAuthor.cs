@@ -555,7 +555,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the close request handled outside this panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnDelete()

@@ -169,7 +169,7 @@ namespace Civilization.GameLogic.UI
         {
             // The close button only raises event 99001; closing the panel is left to whoever
             // handles that event.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnShow(VarStore varStore = null)

@@ -9,6 +9,7 @@ using Civilization.GameLogic.Define;
 using Civilization.Lanuch.Utils;
 using System.Collections.Generic;
 using Civilization.GameLogic.Service;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -83,7 +84,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // The close is reported to the owner by event; this panel does not hide itself.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

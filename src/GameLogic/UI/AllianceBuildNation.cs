@@ -222,7 +222,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
         public void OnClickPaletteBtnCloseHandler()
         {

@@ -338,7 +338,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new Core.Event.UIEvent(99001));
+            DispatchEvent(new Core.Event.UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
         /// <summary>
         /// Reading starts from position 0 and expects X then Y as the first two ints. A null

@@ -700,7 +700,7 @@ namespace Civilization.GameLogic.UI
             DispatchEvent(uiEvent);
             // Dispatched after the build request so the panel closes once the request is raised.
             // 99001 is the same close event the close button sends.
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnCloseSureHandler()
@@ -710,12 +710,12 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

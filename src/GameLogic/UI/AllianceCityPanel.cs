@@ -313,7 +313,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the event this panel dispatches to ask to be closed.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

@@ -285,7 +285,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the close event the panel's owner listens for.
-            UIEvent theEvent = new UIEvent(99001);
+            UIEvent theEvent = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE);
             DispatchEvent(theEvent);
         }
 

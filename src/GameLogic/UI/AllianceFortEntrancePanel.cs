@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.UI
 		/// </summary>
 		private void OnClickBtnCloseHandler ()
 		{
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
         private void OnClickCloseExtendHandler()

@@ -417,7 +417,7 @@ namespace Civilization.GameLogic.UI
 
         public void Close()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 		public override void OnDestroy ()
 		{

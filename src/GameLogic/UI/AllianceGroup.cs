@@ -474,7 +474,7 @@ namespace Civilization.GameLogic.UI
         void OnClickBtnCloseHandler()
         {
             // 99001 asks the owner to close this panel.
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         /// <summary>

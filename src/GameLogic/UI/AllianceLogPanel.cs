@@ -10,6 +10,7 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Scene.World;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -320,7 +321,7 @@ namespace Civilization.GameLogic.UI
         {
             // The panel does not close itself; it raises UI event 99001 and leaves closing to
             // whoever handles it.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnRequestAllianceLogs()

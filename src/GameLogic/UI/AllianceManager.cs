@@ -9,6 +9,7 @@ using UnityEngine.Events;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Helpers;
 using Civilization.Lanuch.Serializer;
+using Civilization.Launch.Event;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI
@@ -280,7 +281,7 @@ namespace Civilization.GameLogic.UI
         {
             // The close event is 99001 with no payload. Both the shade and the close button route
             // here.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickIdentityUpHandler()

@@ -10,6 +10,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Define;
+using Civilization.Launch.Event;
 
 
 namespace Civilization.GameLogic.UI
@@ -270,7 +271,7 @@ namespace Civilization.GameLogic.UI
         void OnClickBtnCloseHandler()
         {
             // 99001 is the close event id the parent expects.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnClickBtnMemberHandler()

@@ -16,6 +16,7 @@ using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.GameFuncSwitch;
 using Civilization.GameLogic.RedPoint;
 using Civilization.GameLogic;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -1152,7 +1153,7 @@ namespace Civilization.GameLogic.UI
         void OnClickBtnCloseHandler()
         {
             // Close goes out under the fixed id 99001 instead of one of the constants above.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnClickBtnDomainHandler()

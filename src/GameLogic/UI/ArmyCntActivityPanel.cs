@@ -473,7 +473,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close event handled by the owner of this panel; the panel does not
             // close itself.
-            BubbleEvent bEvent = new BubbleEvent(99001, null);
+            BubbleEvent bEvent = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             DispatchEvent(bEvent);
         }
 

@@ -821,7 +821,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close request passed up to the owner of the panel. This handler does
             // not hide the panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

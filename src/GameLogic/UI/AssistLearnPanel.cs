@@ -279,7 +279,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         void OnClickCloseHandler()
         {
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 

@@ -140,7 +140,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseBtnHandler()
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         #endregion 按钮事件

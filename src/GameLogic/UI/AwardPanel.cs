@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections;
 using Civilization.Core.Event;
 using Civilization.Lanuch.Serializer;
+using Civilization.Launch.Event;
 
 
 namespace Civilization.GameLogic.UI
@@ -37,7 +38,7 @@ namespace Civilization.GameLogic.UI
         }
         void OnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         /// <summary>

@@ -57,10 +57,10 @@ namespace Civilization.GameLogic.UI
             mNormalScrollRect.SetCellClass<PropItemCellClass>();
             // The inner strip raises 90001 to 90004 for its drag and scroll input. The handlers
             // below re-raise them as 20003 to 20006 so the parent list can scroll.
-            mNormalScrollRect.AddEventListener(90001, OnBeginDragEvent);
-            mNormalScrollRect.AddEventListener(90002, OnEndDragEvent);
-            mNormalScrollRect.AddEventListener(90003, OnDragEvent);
-            mNormalScrollRect.AddEventListener(90004, OnScrollEvent);
+            mNormalScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            mNormalScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            mNormalScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            mNormalScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             // Claim events from nested item cells pass through unchanged.
             mNormalScrollRect.AddEventListener(20002, OnObtainDiaryReward);
             mIconImg = GetChild<CImage>("Diamond");
@@ -170,10 +170,10 @@ namespace Civilization.GameLogic.UI
             if (mNormalScrollRect!=null)
             {
                 mNormalScrollRect.ClearCells();
-                mNormalScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-                mNormalScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-                mNormalScrollRect.RemoveEventListener(90003, OnDragEvent);
-                mNormalScrollRect.RemoveEventListener(90004, OnScrollEvent);
+                mNormalScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mNormalScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mNormalScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mNormalScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 mNormalScrollRect.RemoveEventListener(20002, OnObtainDiaryReward);
                 mNormalScrollRect = null;
             }

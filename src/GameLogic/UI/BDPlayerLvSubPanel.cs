@@ -312,10 +312,10 @@ namespace Civilization.GameLogic.UI
 
             // The inner list raises 90001 to 90004 for begin drag, end drag, drag and scroll. Each
             // is re-raised under this class's 2000x IDs so the parent can forward it.
-            mScrollRect.AddEventListener(90001, OnBeginDragEvent);
-            mScrollRect.AddEventListener(90002, OnEndDragEvent);
-            mScrollRect.AddEventListener(90003, OnDragEvent);
-            mScrollRect.AddEventListener(90004, OnScrollEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
 
             //等级
             lvImg = GetChild<CImage>("txt/imgLvl");
@@ -417,10 +417,10 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 mScrollRect.ClearCells(false);
-                mScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-                mScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-                mScrollRect.RemoveEventListener(90003, OnDragEvent);
-                mScrollRect.RemoveEventListener(90004, OnScrollEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 mScrollRect = null;
             }
             

@@ -233,7 +233,7 @@ namespace Civilization.GameLogic.UI
         private void CloseBtnClick()
         {
             // 99001 is the close request that this panel bubbles to its listeners.
-            BubbleEvent evt = new BubbleEvent(99001, null);
+            BubbleEvent evt = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             DispatchEvent(evt);
         }
     }

@@ -523,7 +523,7 @@ namespace Civilization.GameLogic.UI
 		
 		private void OnCloseBtnClick()
 		{
-			BubbleEvent evt = new BubbleEvent(99001,null);
+			BubbleEvent evt = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE,null);
 			DispatchEvent(evt);
 		}
 		

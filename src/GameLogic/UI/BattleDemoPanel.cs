@@ -18,6 +18,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -107,7 +108,7 @@ namespace Civilization.GameLogic.UI
         {
             if (canClose == true)
             {
-                UIEvent uiEvent = new UIEvent(99001, null);
+                UIEvent uiEvent = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(uiEvent);
             }
         }

@@ -12,6 +12,7 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Timer;
 using Civilization.Core.Interface;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -142,7 +143,7 @@ namespace Civilization.GameLogic.UI
         {
             // Event 99001 closes the panel without changing scene. The next-stage path uses it
             // because the challenge request takes over the flow.
-            UIEvent evt = new UIEvent(99001, null);
+            UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             DispatchEvent(evt);
         }
 

@@ -4,6 +4,7 @@ using UnityEngine.UI.Extends;
 using Civilization.Core.Interface;
 using Civilization.Core.Event;
 using Civilization.Core.Var;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -72,7 +73,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close event that the hosting service handles; the panel does not hide
             // itself.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickEnsure()

@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.UI
         void OnClosePanel()
         {
             // 99001 is the close request this panel raises; the panel does not hide itself.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         void OnClickItem(BubbleEventBase bEvent)
         {

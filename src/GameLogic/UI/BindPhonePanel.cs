@@ -130,7 +130,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseBtnHandler()
         {
             // 99001 asks the hosting service to close this panel.
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public void SetPanelState(PanelState state, VarStore varStore)

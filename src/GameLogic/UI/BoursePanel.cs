@@ -376,7 +376,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseHandler()
         {
             // Close is requested through a UI event rather than by closing the service directly.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickTipHandler()

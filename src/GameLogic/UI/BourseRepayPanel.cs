@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.UI.Extends;
 using UnityEngine.UI;
 using Civilization.Core.Var;
+using Civilization.Launch.Event;
 
 /// <summary>
 /// 商会赎身  任务NPC
@@ -219,7 +220,7 @@ namespace Civilization.GameLogic.UI
         //关闭事件
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         //放弃赎身

@@ -3,6 +3,7 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Buff;
+using Civilization.Launch.Event;
 using UnityEngine.UI.Extends;
 
 namespace Civilization.GameLogic.UI
@@ -43,7 +44,7 @@ namespace Civilization.GameLogic.UI
         {
             // Closing is signalled with event 99001, and the listener is expected to hide the
             // panel.
-            DispatchEvent(new UIEvent(99001));           
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));           
         }
 
         private void OnToggleGroupHandler(CToggle arg0)

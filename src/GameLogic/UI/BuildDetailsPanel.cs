@@ -239,7 +239,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new BubbleEvent(99001));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
     }
 }

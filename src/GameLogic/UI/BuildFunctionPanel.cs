@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClose()
         {
-            DispatchEvent(new BubbleEvent(99001));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         public override void OnShow(VarStore varstore)

@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the event this panel raises to ask for closing; the timer and "over" paths
             // raise it too.
-            DispatchEvent(new BubbleEvent(99001, null));            
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));            
         }
         private void BindCallBack()
         {
@@ -517,7 +517,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnSureOver(VarStore varstore)
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         private void OnSureClick( VarStore varstore)
         {
@@ -550,7 +550,7 @@ namespace Civilization.GameLogic.UI
             {
                 mCostTime.text = string.Empty;
                 mSlider.value=1f;
-                DispatchEvent(new BubbleEvent(99001, null));
+                DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
             }
         }
         public override void OnHide()

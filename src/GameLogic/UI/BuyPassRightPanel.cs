@@ -9,6 +9,7 @@ using Civilization.GameLogic.Event;
 using Civilization.Core.Timer;
 using Civilization.Core.Helpers;
 using Civilization.Launch.Delegate;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -203,7 +204,7 @@ namespace Civilization.GameLogic.UI
         {
             // The close button, the No button and the Close button all send the same event id,
             // 99001; only Yes sends BUYPASSRIGHT.
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         private void OnClickYesHandler()
@@ -213,12 +214,12 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickNoHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
     }
 }

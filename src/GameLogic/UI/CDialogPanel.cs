@@ -206,7 +206,7 @@ namespace Civilization.GameLogic.UI
                 var.AddInt(mDCDialogInfo.ID);
             }
            
-            DispatchEvent(new UIEvent(99001, var));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, var));
             
         }
 

@@ -621,7 +621,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickMaskHandler()
         {
             // 99001 is raised by both the mask and the close button.
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         private void OnClickAttackHandler()

@@ -316,7 +316,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnHide()

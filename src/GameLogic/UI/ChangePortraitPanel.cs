@@ -380,7 +380,7 @@ namespace Civilization.GameLogic.UI
         }
         void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
     }

@@ -1544,7 +1544,7 @@ namespace Civilization.GameLogic.UI
         void OnClickClose()
         {
             // Close is requested through UI event 99001 and is not handled directly by the panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
     }

@@ -605,7 +605,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

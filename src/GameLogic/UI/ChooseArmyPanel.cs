@@ -984,7 +984,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close request for this panel. Both the close button and the background
             // mask raise it.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnHide()

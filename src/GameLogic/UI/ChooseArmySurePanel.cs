@@ -1621,7 +1621,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the close event id. The owner of the event handles the close itself.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnNotCloseCAPToggleHandler(CToggle toggle)

@@ -10,6 +10,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.Core.Helpers;
+using Civilization.Launch.Event;
 using System;
 
 namespace Civilization.GameLogic.UI
@@ -224,7 +225,7 @@ namespace Civilization.GameLogic.UI
             // The march event is sent before 99001. The close button sends only 99001, so it
             // appears to be the close request.
             DispatchEvent(new UIEvent(OnClickFunHandler, varStore));
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
 
@@ -255,7 +256,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnDestroy()

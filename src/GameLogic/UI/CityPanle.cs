@@ -418,7 +418,7 @@ namespace Civilization.GameLogic.UI
         void OnClickBtnCloseHandler()
         {
             // 99001 is the close event that both panels send up to their owner.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

@@ -183,7 +183,7 @@ namespace Civilization.GameLogic.UI
            
             // Closing is requested by a bubbled event with code 99001 rather than by hiding the
             // panel directly. UIKingPanel uses the same code.
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
 

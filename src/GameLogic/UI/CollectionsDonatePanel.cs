@@ -6,6 +6,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
+using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
@@ -246,7 +247,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseHandler()
         {
             // Close, cancel, mask and a confirmed donation all dispatch the same event.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

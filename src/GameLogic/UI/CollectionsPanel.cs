@@ -636,7 +636,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseHandler()
         {
             // 99001 is the panel's close event id sent to its owner.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
+using Civilization.Launch.Event;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -67,7 +68,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close event shared with CommonTpsPanel; both the Sure button and the
             // backdrop mask close the panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
 

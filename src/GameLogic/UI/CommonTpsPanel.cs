@@ -146,7 +146,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseBtnHandler()
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnClick()
         {
             // 99001 is the close request that the parent is expected to handle.
-            BubbleEvent evLvlChange = new BubbleEvent(99001);
+            BubbleEvent evLvlChange = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE);
             DispatchEvent(evLvlChange);
         }
 

@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseHandler()
         {
             // 99001 is the shared close request, also used by CostTaxationPanel.
-            DispatchEvent(new Civilization.Launch.Event.BubbleEvent(99001, null));
+            DispatchEvent(new Civilization.Launch.Event.BubbleEvent(Civilization.Launch.Event.DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickSureButtonHandler()

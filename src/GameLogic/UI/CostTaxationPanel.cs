@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         void OnClickCloseHandler()
         {
-            DispatchEvent(new Civilization.Launch.Event.BubbleEvent(99001, null));
+            DispatchEvent(new Civilization.Launch.Event.BubbleEvent(Civilization.Launch.Event.DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
     }

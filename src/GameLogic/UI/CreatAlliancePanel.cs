@@ -15,6 +15,7 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core.Timer;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -422,7 +423,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnHide()

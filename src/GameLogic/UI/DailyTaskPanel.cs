@@ -777,7 +777,7 @@ namespace Civilization.GameLogic.UI
         void OnClickCloseHandlerHandler()
         {
             // Close is forwarded as an event, and the panel does not hide itself.
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public void OnDesBtn()

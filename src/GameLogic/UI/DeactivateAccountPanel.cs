@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.UI
             {
                 API.Setting.BackToLogin();
             }
-            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(99001, null);
+            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             base.DispatchEvent(bEvent);
         }
 
@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.UI
             }
             else
             {
-                Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(99001, null);
+                Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 base.DispatchEvent(bEvent);
                 API.Setting.BackToLogin();
             }
@@ -173,7 +173,7 @@ namespace Civilization.GameLogic.UI
 
         private void StepCancel(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
-            Civilization.Launch.Event.BubbleEvent cancelEvent = new Civilization.Launch.Event.BubbleEvent(99001, null);
+            Civilization.Launch.Event.BubbleEvent cancelEvent = new Civilization.Launch.Event.BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             base.DispatchEvent(cancelEvent);
         }
     }

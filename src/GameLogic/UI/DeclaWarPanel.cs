@@ -7,6 +7,7 @@ namespace Civilization.GameLogic.UI
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.Xml.Serializer;
+    using Civilization.Launch.Event;
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;
@@ -39,7 +40,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            base.DispatchEvent(new UIEvent(99001, null));
+            base.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>
@@ -50,7 +51,7 @@ namespace Civilization.GameLogic.UI
         {
             base.DispatchEvent(new UIEvent(0x7d3, null));
             this.OnSendStratagem();
-            base.DispatchEvent(new UIEvent(99001, null));
+            base.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickStratagem()

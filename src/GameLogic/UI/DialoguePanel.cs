@@ -467,7 +467,7 @@ namespace Civilization.GameLogic.UI{
             // The event carries the dialogue ID, so a listener can tell which scene ended.
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(mDOldDialogueInfo.ID);
-            DispatchEvent(new UIEvent(99001, varStore));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, varStore));
         }
 
         /// <summary>

@@ -672,7 +672,7 @@ namespace Civilization.GameLogic.UI
 		private void OnClickCloseHandler()
 		{
 			// Event id the parent handles as the close request for this panel.
-			DispatchEvent(new UIEvent(99001, null));
+			DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
 		private void OnClickCompoundHandler()

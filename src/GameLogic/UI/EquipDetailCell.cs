@@ -46,10 +46,10 @@ namespace Civilization.GameLogic.UI
                 // and re-raised as this row's own events.
                 mHeroRect.SetCellClass<PubInterActHeroCell>();
                 //拖动监听
-                mHeroRect.AddEventListener(90001, OnBeginDragEvent);
-                mHeroRect.AddEventListener(90002, OnEndDragEvent);
-                mHeroRect.AddEventListener(90003, OnDragEvent);
-                mHeroRect.AddEventListener(90004, OnScrollEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 // A hero click from the strip uses the same id, 20007, that HeroEquipPanel listens
                 // for on its detail scroll.
                 mHeroRect.AddEventListener(20007, OnClickHero);

@@ -389,7 +389,7 @@ namespace Civilization.GameLogic.UI
         //关闭事件
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         //商店

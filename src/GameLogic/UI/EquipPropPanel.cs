@@ -11,6 +11,7 @@ using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Service;
+using Civilization.Launch.Event;
 /// <summary>
 /// 装备属性
 /// </summary>
@@ -179,7 +180,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

@@ -5,6 +5,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Scene.Fight;
 using Civilization.GameLogic.Xml.Serializer;
+using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
@@ -209,7 +210,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClosePanel()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         public override void OnHide()

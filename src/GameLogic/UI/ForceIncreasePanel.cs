@@ -80,7 +80,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClosePanel()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnCloseIncreaseWay()

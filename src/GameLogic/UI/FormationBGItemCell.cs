@@ -106,10 +106,10 @@ namespace Civilization.GameLogic.UI
             mCampScroll.SetCellClass<FormationCampItemCell>();
             // Bubbled ids 90001 to 90004 are begin drag, end drag, drag and scroll. Each is
             // forwarded to the outer scroll.
-            mCampScroll.AddEventListener(90001, this.OnBeginDragEvent);
-            mCampScroll.AddEventListener(90002, this.OnEndDragEvent);
-            mCampScroll.AddEventListener(90003, this.OnDragEvent);
-            mCampScroll.AddEventListener(90004, this.OnScrollEvent);
+            mCampScroll.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, this.OnBeginDragEvent);
+            mCampScroll.AddEventListener(LoopScrollRect.END_DRAG_EVENT, this.OnEndDragEvent);
+            mCampScroll.AddEventListener(LoopScrollRect.DRAG_EVENT, this.OnDragEvent);
+            mCampScroll.AddEventListener(LoopScrollRect.SCROLL_EVENT, this.OnScrollEvent);
             // The Canvas on CampScroll lets SetData give the camp list its own sorting order.
             mCampCanvas = this.GetChild<Canvas>("CampScroll");
 
@@ -119,10 +119,10 @@ namespace Civilization.GameLogic.UI
         {
             if (mCampScroll != null)
             {
-                mCampScroll.RemoveEventListener(90001, this.OnBeginDragEvent);
-                mCampScroll.RemoveEventListener(90002, this.OnEndDragEvent);
-                mCampScroll.RemoveEventListener(90003, this.OnDragEvent);
-                mCampScroll.RemoveEventListener(90004, this.OnScrollEvent);
+                mCampScroll.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, this.OnBeginDragEvent);
+                mCampScroll.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, this.OnEndDragEvent);
+                mCampScroll.RemoveEventListener(LoopScrollRect.DRAG_EVENT, this.OnDragEvent);
+                mCampScroll.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, this.OnScrollEvent);
                 // ClearCells runs before the reference is dropped, so the pooled camp cells are
                 // released while still reachable.
                 mCampScroll.ClearCells(false);
@@ -143,7 +143,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
 

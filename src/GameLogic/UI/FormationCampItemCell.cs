@@ -383,7 +383,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
     }
 }

@@ -155,7 +155,7 @@ namespace Civilization.GameLogic.UI
         {
             // Bubbles the close request upward; the parent is expected to handle id 99001 and hide
             // the panel.
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         //是否可以升级 
@@ -541,7 +541,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
     }

@@ -378,7 +378,7 @@ namespace Civilization.GameLogic.UI
         #region On BtnClick
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new BubbleEvent(99001));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         private void OnClickFreeButtonHandler()

@@ -112,12 +112,12 @@ namespace Civilization.GameLogic.UI
         {
             // Both the card front and the background raise event 99001, so either click ends the
             // display the same way.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnClickBg()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnShow(VarStore varStore = null)

@@ -150,7 +150,7 @@ private Civilization.GameLogic.Xml.Serializer.DMedalGiftCostInfo mGiftCostInfo;
         private void OnClickCloseHandler()
         {
             // 99001 is the close event; the same id is used by AvoidWarTpsPanel.
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

@@ -209,7 +209,7 @@ namespace Civilization.GameLogic.UI
 			if (varStore == null || varStore.GetCount() == 0)
 			{
 				LogHelper.LogError("VarStore is NULL at GuidePanel.OnShow()");
-				DispatchEvent(new UIEvent(99001, null));
+				DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 				return;
 			}
 			mImageHole.color = mColorShow;
@@ -222,7 +222,7 @@ namespace Civilization.GameLogic.UI
 			if (mGuideStepInfo == null)
 			{
 				LogHelper.LogError("mGuideStepInfo is NULL at GuidePanel.OnShow()");
-				DispatchEvent(new UIEvent(99001, null));
+				DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 				return;
 			}
 			if (varStore.GetCount() > 1)
