@@ -120,7 +120,7 @@ namespace Civilization.GameLogic.UI
                 mAllianceActivityMainScroll.SetCellClass<AllianceActivityScrollItem>();
                 // Cells in the event list raise 20001 with the clicked index. OnBtnClick marks the
                 // selection and passes the event on.
-                mAllianceActivityMainScroll.AddEventListener(20001, OnBtnClick);
+                mAllianceActivityMainScroll.AddEventListener(AllianceActivityScrollItem.OnMenuItemClickEvent, OnBtnClick);
             }
 
             mTitleTimeTxt = GetChild<CText>("OldPanel/TopArea/BtnShowTime/Timer");
@@ -140,20 +140,20 @@ namespace Civilization.GameLogic.UI
                 // that starts on a cell is forwarded back to the scrolls through events 20003 to
                 // 20006, so the list still scrolls.
                 mAllianceActivityTaskScroll.SetCellClass<AllianceActivityTaskScrollItem>();
-                mAllianceActivityTaskScroll.AddEventListener(20003, OnBeginDragEvent);
-                mAllianceActivityTaskScroll.AddEventListener(20004, OnEndDragEvent);
-                mAllianceActivityTaskScroll.AddEventListener(20005, OnDragEvent);
-                mAllianceActivityTaskScroll.AddEventListener(20006, OnScrollEvent);
+                mAllianceActivityTaskScroll.AddEventListener(AllianceActivityTaskScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mAllianceActivityTaskScroll.AddEventListener(AllianceActivityTaskScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mAllianceActivityTaskScroll.AddEventListener(AllianceActivityTaskScrollItem.OnDragEventID, OnDragEvent);
+                mAllianceActivityTaskScroll.AddEventListener(AllianceActivityTaskScrollItem.OnScrollEventID, OnScrollEvent);
             }
 
             mAllianceActivityTaskScroll3 = GetChild<LoopVerticalScrollRect>("OldPanel/BottomArea/Type4/RewardScroll");
             if (mAllianceActivityTaskScroll3 != null)
             {
                 mAllianceActivityTaskScroll3.SetCellClass<AllianceActivityTaskScrollItem>();
-                mAllianceActivityTaskScroll3.AddEventListener(20003, OnBeginDragEvent);
-                mAllianceActivityTaskScroll3.AddEventListener(20004, OnEndDragEvent);
-                mAllianceActivityTaskScroll3.AddEventListener(20005, OnDragEvent);
-                mAllianceActivityTaskScroll3.AddEventListener(20006, OnScrollEvent);
+                mAllianceActivityTaskScroll3.AddEventListener(AllianceActivityTaskScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mAllianceActivityTaskScroll3.AddEventListener(AllianceActivityTaskScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mAllianceActivityTaskScroll3.AddEventListener(AllianceActivityTaskScrollItem.OnDragEventID, OnDragEvent);
+                mAllianceActivityTaskScroll3.AddEventListener(AllianceActivityTaskScrollItem.OnScrollEventID, OnScrollEvent);
             }
 
             mDesContent = GetChild<CText>("OldPanel/BottomArea/Type3/ScrollView/Viewport/Content");
@@ -218,10 +218,10 @@ namespace Civilization.GameLogic.UI
             if (mAllianceActivityTaskScroll2 != null)
             {
                 mAllianceActivityTaskScroll2.SetCellClass<AllianceActivityTaskScrollItem>();
-                mAllianceActivityTaskScroll2.AddEventListener(20003, OnBeginDragEvent);
-                mAllianceActivityTaskScroll2.AddEventListener(20004, OnEndDragEvent);
-                mAllianceActivityTaskScroll2.AddEventListener(20005, OnDragEvent);
-                mAllianceActivityTaskScroll2.AddEventListener(20006, OnScrollEvent);
+                mAllianceActivityTaskScroll2.AddEventListener(AllianceActivityTaskScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mAllianceActivityTaskScroll2.AddEventListener(AllianceActivityTaskScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mAllianceActivityTaskScroll2.AddEventListener(AllianceActivityTaskScrollItem.OnDragEventID, OnDragEvent);
+                mAllianceActivityTaskScroll2.AddEventListener(AllianceActivityTaskScrollItem.OnScrollEventID, OnScrollEvent);
             }
 
             mBtnShowTime = GetChild("OldPanel/TopArea/BtnShowTime");
@@ -319,7 +319,7 @@ namespace Civilization.GameLogic.UI
         public override void OnDestroy() {
             if (mAllianceActivityMainScroll != null)
             {
-                mAllianceActivityMainScroll.RemoveEventListener(20001, OnBtnClick);
+                mAllianceActivityMainScroll.RemoveEventListener(AllianceActivityScrollItem.OnMenuItemClickEvent, OnBtnClick);
                 mAllianceActivityMainScroll = null;
             }
             mTimeTxt = null;
@@ -332,19 +332,19 @@ namespace Civilization.GameLogic.UI
 
             if(mAllianceActivityTaskScroll != null)
             {
-                mAllianceActivityTaskScroll.RemoveEventListener(20003, OnBeginDragEvent);
-                mAllianceActivityTaskScroll.RemoveEventListener(20004, OnEndDragEvent);
-                mAllianceActivityTaskScroll.RemoveEventListener(20005, OnDragEvent);
-                mAllianceActivityTaskScroll.RemoveEventListener(20006, OnScrollEvent);
+                mAllianceActivityTaskScroll.RemoveEventListener(AllianceActivityTaskScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mAllianceActivityTaskScroll.RemoveEventListener(AllianceActivityTaskScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mAllianceActivityTaskScroll.RemoveEventListener(AllianceActivityTaskScrollItem.OnDragEventID, OnDragEvent);
+                mAllianceActivityTaskScroll.RemoveEventListener(AllianceActivityTaskScrollItem.OnScrollEventID, OnScrollEvent);
                 mAllianceActivityTaskScroll = null;
             }
 
             if(mAllianceActivityTaskScroll3 != null)
             {
-                mAllianceActivityTaskScroll3.RemoveEventListener(20003, OnBeginDragEvent);
-                mAllianceActivityTaskScroll3.RemoveEventListener(20004, OnEndDragEvent);
-                mAllianceActivityTaskScroll3.RemoveEventListener(20005, OnDragEvent);
-                mAllianceActivityTaskScroll3.RemoveEventListener(20006, OnScrollEvent);
+                mAllianceActivityTaskScroll3.RemoveEventListener(AllianceActivityTaskScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mAllianceActivityTaskScroll3.RemoveEventListener(AllianceActivityTaskScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mAllianceActivityTaskScroll3.RemoveEventListener(AllianceActivityTaskScrollItem.OnDragEventID, OnDragEvent);
+                mAllianceActivityTaskScroll3.RemoveEventListener(AllianceActivityTaskScrollItem.OnScrollEventID, OnScrollEvent);
                 mAllianceActivityTaskScroll3 = null;
             }
 
@@ -385,10 +385,10 @@ namespace Civilization.GameLogic.UI
             mType2 = null;
             if(mAllianceActivityTaskScroll2 != null)
             {
-                mAllianceActivityTaskScroll2.RemoveEventListener(20003, OnBeginDragEvent);
-                mAllianceActivityTaskScroll2.RemoveEventListener(20004, OnEndDragEvent);
-                mAllianceActivityTaskScroll2.RemoveEventListener(20005, OnDragEvent);
-                mAllianceActivityTaskScroll2.RemoveEventListener(20006, OnScrollEvent);
+                mAllianceActivityTaskScroll2.RemoveEventListener(AllianceActivityTaskScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mAllianceActivityTaskScroll2.RemoveEventListener(AllianceActivityTaskScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mAllianceActivityTaskScroll2.RemoveEventListener(AllianceActivityTaskScrollItem.OnDragEventID, OnDragEvent);
+                mAllianceActivityTaskScroll2.RemoveEventListener(AllianceActivityTaskScrollItem.OnScrollEventID, OnScrollEvent);
                 mAllianceActivityTaskScroll2 = null;
             }
             mBtnShowTime = null;
@@ -534,7 +534,7 @@ namespace Civilization.GameLogic.UI
                 // lets the owner load the task data for that event.
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddInt(selectIndex);
-                BubbleEvent bEvent = new BubbleEvent(20001, varStore);
+                BubbleEvent bEvent = new BubbleEvent(AllianceActivityScrollItem.OnMenuItemClickEvent, varStore);
                 DispatchEvent(bEvent);
             }
 
@@ -1773,7 +1773,7 @@ namespace Civilization.GameLogic.UI
 
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(index);
-            BubbleEvent bEvent = new BubbleEvent(20001, varStore);
+            BubbleEvent bEvent = new BubbleEvent(AllianceActivityScrollItem.OnMenuItemClickEvent, varStore);
             DispatchEvent(bEvent);
         }
     }

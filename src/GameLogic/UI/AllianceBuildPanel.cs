@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.UI
             mScrollRectAllianceBuilds.SetCellClass<AllianceBuildLoopScrollItem>();
             // 2001 is the bubble event that list cells raise on selection. The same id is
             // re-dispatched upward once the building can be built.
-            mScrollRectAllianceBuilds.AddEventListener(2001, OnSelectedBuild);
+            mScrollRectAllianceBuilds.AddEventListener(AllianceBuildLoopScrollItem.AllianceBuildPanel_ChooseBuild, OnSelectedBuild);
             // Dragging the list stops the world map from panning under it. Panning is restored
             // when the drag ends.
             mScrollRectAllianceBuilds.OnBeginDragEvent.AddListener(OnScrollRectBeginDragCallBack);
@@ -407,7 +407,7 @@ namespace Civilization.GameLogic.UI
             {
                 mScrollRectAllianceBuilds.OnBeginDragEvent.RemoveListener(OnScrollRectBeginDragCallBack);
                 mScrollRectAllianceBuilds.OnEndDragEvent.RemoveListener(OnScrollRectEndDragCallBack);
-                mScrollRectAllianceBuilds.RemoveEventListener(2001, OnSelectedBuild);
+                mScrollRectAllianceBuilds.RemoveEventListener(AllianceBuildLoopScrollItem.AllianceBuildPanel_ChooseBuild, OnSelectedBuild);
                 mScrollRectAllianceBuilds = null;
             }
             if (mBtnShowBuildClose != null)

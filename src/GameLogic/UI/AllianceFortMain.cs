@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.UI
             mScrollRectArmy = GetChild<LoopScrollRect>("Army/LoopVerticalScrollRect");
             mScrollRectArmy.SetCellClass<ChooseRepatriateArmyLoopScrollItem>();
             mScrollRectArmy.SelectedIndex = 0;
-            mScrollRectArmy.AddEventListener(2001, OnClickGeneral);
+            mScrollRectArmy.AddEventListener(ChooseRepatriateArmyLoopScrollItem.Repatriate_ChooseArmy, OnClickGeneral);
 
             mBtnLog = GetChild<Button>("BtnLog");
             mBtnLog.onClick.AddListener(OnClickLog);

@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.UI
                 showItem.OnStart();
                 // 10001 is the child item's own click id. It must match the id that Destroy
                 // removes.
-                showItem.AddEventListener(10001, OnArmyClickHandler);
+                showItem.AddEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
             }
         }
 
@@ -141,7 +141,7 @@ namespace Civilization.GameLogic.UI
 
             if (showItem != null && !showItem.IsNull())
             {
-                showItem.RemoveEventListener(10001, OnArmyClickHandler);
+                showItem.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
                 showItem.OnDestroy();
             }
 

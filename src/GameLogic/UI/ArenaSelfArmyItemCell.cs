@@ -32,7 +32,7 @@ namespace Civilization.GameLogic.UI
             {
                 showItem.OnStart();
                 // 10001 is the child item's click id and must match the one removed in Destroy.
-                showItem.AddEventListener(10001, OnArmyClickHandler);
+                showItem.AddEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
             }
         }
 
@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.UI
         {
             if (showItem != null && !showItem.IsNull())
             {
-                showItem.RemoveEventListener(10001, OnArmyClickHandler);
+                showItem.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
                 showItem.OnDestroy();
             }
             base.Destroy();

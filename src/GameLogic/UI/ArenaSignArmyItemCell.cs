@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.UI
             if (showItem != null && !showItem.IsNull())
             {
                 showItem.OnStart();
-                showItem.AddEventListener(10001, OnArmyClickHandler);
+                showItem.AddEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
             }
         }
 
@@ -119,7 +119,7 @@ namespace Civilization.GameLogic.UI
         {
             if (showItem != null && !showItem.IsNull())
             {
-                showItem.RemoveEventListener(10001, OnArmyClickHandler);
+                showItem.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
                 showItem.OnDestroy();
             }
 

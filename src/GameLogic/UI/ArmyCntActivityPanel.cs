@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.UI
                 // Row items raise event 20001 when their button is pressed; GetBtnClick forwards
                 // it as GETARMYACTIVITYAWARD. OnDestroy removes the same id, so both places must
                 // change together.
-                mScrollRect.AddEventListener(20001, GetBtnClick);
+                mScrollRect.AddEventListener(ClientActivityLoopScrollItem.GETBUTTONCLICK, GetBtnClick);
             }
             
             mCountDesc = GetChild<CText>("UIFrame/CountDesc");
@@ -440,7 +440,7 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 mScrollRect.ClearCells();
-                mScrollRect.RemoveEventListener(20001, GetBtnClick);
+                mScrollRect.RemoveEventListener(ClientActivityLoopScrollItem.GETBUTTONCLICK, GetBtnClick);
                 mScrollRect = null;
             }
             

@@ -70,8 +70,8 @@ namespace Civilization.GameLogic.UI
             if (showItem != null && !showItem.IsNull())
             {
                 showItem.OnStart();
-                showItem.AddEventListener(10001, OnArmyClickHandler);
-                showItem.AddEventListener(20001, OnClickDissolveHandler);
+                showItem.AddEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
+                showItem.AddEventListener(ArmyShowItem.OnClickDissolveEventID, OnClickDissolveHandler);
             }
         }
 
@@ -90,7 +90,7 @@ namespace Civilization.GameLogic.UI
                 {
                     aVar.AddInt(cellData.index);
                 }
-                DispatchEvent(new UIEvent(100002, aVar));
+                DispatchEvent(new UIEvent(ArmyPanel.QUERYARMYINFO, aVar));
             }
         }
 
@@ -102,7 +102,7 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore aVar = VarStore.CreateVarStore();
                 aVar.AddObject(cellData);
-                DispatchEvent(new UIEvent(100005, aVar));
+                DispatchEvent(new UIEvent(ArmyPanel.DISSOLVEARMY, aVar));
             }
         }
 
@@ -132,8 +132,8 @@ namespace Civilization.GameLogic.UI
         {
             if (showItem != null && !showItem.IsNull())
             {
-                showItem.RemoveEventListener(10001, OnArmyClickHandler);
-                showItem.RemoveEventListener(20001, OnClickDissolveHandler);
+                showItem.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnArmyClickHandler);
+                showItem.RemoveEventListener(ArmyShowItem.OnClickDissolveEventID, OnClickDissolveHandler);
                 showItem.OnDestroy();
             }
             base.Destroy();

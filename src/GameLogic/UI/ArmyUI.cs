@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.UI
             mRect.SelectedIndex = 0;
             // Cells bubble event 2001 on selection; OnDestroy removes this same listener, so both
             // ids must stay in step.
-            mRect.AddEventListener(2001, OnSelectedArmy);
+            mRect.AddEventListener(ChooseRepatriateArmyLoopScrollItem.Repatriate_ChooseArmy, OnSelectedArmy);
 
             //设置面板
             var go = API.UITools.GetChild( "SetSub", mGo);
@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.UI
         {
             if(mRect != null)
             {
-                mRect.RemoveEventListener(2001, OnSelectedArmy);
+                mRect.RemoveEventListener(ChooseRepatriateArmyLoopScrollItem.Repatriate_ChooseArmy, OnSelectedArmy);
                 mRect.ClearCells(false);
                 mRect = null;
             }

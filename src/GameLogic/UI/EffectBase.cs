@@ -80,7 +80,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         virtual protected void OnPlayFinished()
         {
-            DispatchEvent(new BubbleEvent(94008, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.BATTLE_EVENT_EFFECT_FINISHED, null));
         }
 
         public virtual void Clear()

@@ -75,11 +75,11 @@ namespace Civilization.GameLogic.UI
           // removal.
           team.AddEventListener(TEAM_DEAD, OnTeamUseSkillHandler);
           //给队伍注册使用免费天赋显示方法
-          team.AddEventListener(1010, OnTeamUseFreeTalentHandler);
+          team.AddEventListener(Team.TEAM_EVENT_USE_FREETALENT, OnTeamUseFreeTalentHandler);
           //给队伍注册添加收集
-          team.AddEventListener(1002, OnTeamAddSkillHandler);
+          team.AddEventListener(Team.TEAM_EVENT_ADD_SKILL_EFFECT, OnTeamAddSkillHandler);
           //给队伍注册移除收集
-          team.AddEventListener(1003, OnTeamRemoveSkillHandler);
+          team.AddEventListener(Team.TEAM_EVENT_REMOVE_SKILL_EFFECT, OnTeamRemoveSkillHandler);
           // Refresh must run before the first active assignment so that CurSoldierCount is seeded.
           // Otherwise the first HurtSoldierCount would equal the full troop count.
           Refresh();
@@ -188,9 +188,9 @@ namespace Civilization.GameLogic.UI
             Civilization.Core.Helpers.Helper.Asset.Destroy(this.gameObject);
             API.Timer.DestroyTimer(API.StringHelper.StringBuilder(DestroyTimerKey, mTeam.TeamId));
             mTeam.RemoveEventListener(TEAM_DEAD, OnTeamUseSkillHandler);
-            mTeam.RemoveEventListener(1010, OnTeamUseFreeTalentHandler);
-            mTeam.RemoveEventListener(1002, OnTeamAddSkillHandler);
-            mTeam.RemoveEventListener(1003, OnTeamRemoveSkillHandler);
+            mTeam.RemoveEventListener(Team.TEAM_EVENT_USE_FREETALENT, OnTeamUseFreeTalentHandler);
+            mTeam.RemoveEventListener(Team.TEAM_EVENT_ADD_SKILL_EFFECT, OnTeamAddSkillHandler);
+            mTeam.RemoveEventListener(Team.TEAM_EVENT_REMOVE_SKILL_EFFECT, OnTeamRemoveSkillHandler);
             //头像释放
             if (mHeroBtn != null)
             {

@@ -147,8 +147,8 @@ namespace Civilization.GameLogic.UI
                 FightTeamHead teamHead = new FightTeamHead(Canvas, cellObj, team, teamData);
                 // 1001 reports the team's death and 2001 a click on its hero. The death handler
                 // drops the head from both lists.
-                teamHead.AddEventListener(1001, OnTeamDeadHandler);
-                teamHead.AddEventListener(2001, OnClickHeroHandler);
+                teamHead.AddEventListener(FightTeamHead.TEAM_DEAD, OnTeamDeadHandler);
+                teamHead.AddEventListener(FightTeamHead.ON_CLICK_HERO, OnClickHeroHandler);
                 headManager.Add(teamHead);
                 mTeamHeads.Add(teamHead);
                 teamHead.SetActive(API.Setting.ShowBattleNameState);
@@ -175,7 +175,7 @@ namespace Civilization.GameLogic.UI
             {
                 // 94008 is the finished event. Its handler returns the effect to the pool, so
                 // listeners are not stacked on reuse.
-                effect.AddEventListener(94008, OnEffectFinishedHandler);
+                effect.AddEventListener(DispatchEventDefine.BATTLE_EVENT_EFFECT_FINISHED, OnEffectFinishedHandler);
                 effect.Play(varStore);
             }
         }
@@ -279,7 +279,7 @@ namespace Civilization.GameLogic.UI
                         EffectBase effect = effectManager.PopEffect<HurtEffect>(mHurt, head.postion3D);
                         if (effect != null)
                         {
-                            effect.AddEventListener(94008, OnEffectFinishedHandler);
+                            effect.AddEventListener(DispatchEventDefine.BATTLE_EVENT_EFFECT_FINISHED, OnEffectFinishedHandler);
                             VarStore vars = VarStore.CreateVarStore();
                             vars.AddString(head.HurtSoldierCount.ToString());
                             vars.AddInt(head.showDirection);
