@@ -504,7 +504,7 @@ namespace Civilization.GameLogic.UI
             varStore.AddInt(index);
             varStore.AddInt(null == mcellData.General ? -1 : mcellData.General.objIndex);
             varStore.AddBool(isClick);
-            DispatchEvent(new UIEvent(1001, varStore));
+            DispatchEvent(new UIEvent(AssistInteractPanel.OFFICER_CHOICE, varStore));
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddInt(-1);
                 varStore.AddInt((int)mcellData.ChoiceOfficerType);
                 varStore.AddInt(index);
-                DispatchEvent(new UIEvent(1002, varStore));
+                DispatchEvent(new UIEvent(AssistInteractPanel.ON_INTERACT, varStore));
 
                 OnSelectItem();
             }
@@ -529,7 +529,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddInt(mcellData.General.objIndex);
                 varStore.AddInt((int)mcellData.ChoiceOfficerType);
                 varStore.AddInt(index);
-                DispatchEvent(new UIEvent(1002, varStore));
+                DispatchEvent(new UIEvent(AssistInteractPanel.ON_INTERACT, varStore));
             }
         }
 

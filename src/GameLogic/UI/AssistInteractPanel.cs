@@ -106,8 +106,8 @@ namespace Civilization.GameLogic.UI
             // 1234 and 1235 are raised by the event list cells. 1235 goes to the overload of
             // OnObtainGift that takes an event, while the claim button below uses the overload
             // with no parameters.
-            mInteractScroll.AddEventListener(1234, OnSelectAssistInter);
-            mInteractScroll.AddEventListener(1235, OnObtainGift);
+            mInteractScroll.AddEventListener(AssistInterCell.ONCLICK_ASSISTINTER, OnSelectAssistInter);
+            mInteractScroll.AddEventListener(AssistInterCell.ONCLICK_OBTAIN_GIFT, OnObtainGift);
 
             mSilverBtn = GetChild<Button>("Capital/Silver/Add (4)");
             if (mSilverBtn != null)

@@ -185,7 +185,7 @@ namespace Civilization.GameLogic.UI
             // The row data goes with event 20002, so the receiver can tell which level's gift was
             // claimed.
             vs.AddObject(mData);
-            var bEvent = new BubbleEvent(20002, vs);
+            var bEvent = new BubbleEvent(BDWelfarePanel.ObtainDiaryReward, vs);
             DispatchEvent(bEvent);
         }
     }

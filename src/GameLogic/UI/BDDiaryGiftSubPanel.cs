@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.UI
                 mNormalScroll.AddEventListener(BDDiaryGiftCell.OnScrollEventID, OnScrollEvent);
                 // Claim requests raised by a cell's button (event 20002) are forwarded upward
                 // unchanged; the handler that grants the gift sits above this panel.
-                mNormalScroll.AddEventListener(20002, DispaScrollEvent);
+                mNormalScroll.AddEventListener(BDWelfarePanel.ObtainDiaryReward, DispaScrollEvent);
             }
             mAnnualScroll = GetChild<LoopHorizontalScrollRect>("AnnualGift/Item/ItemScroll");
             if (mAnnualScroll != null)
@@ -282,25 +282,25 @@ namespace Civilization.GameLogic.UI
 
         private void OnOpenBlueDiamondWeb()
         {
-            DispatchEvent(new BubbleEvent(10003, null));
+            DispatchEvent(new BubbleEvent(BDWelfarePanel.OpenBlueDiamondWeb, null));
         }
 
         private void OnClickUnlockDiamond()
         {
-            DispatchEvent(new BubbleEvent(15000, null));
+            DispatchEvent(new BubbleEvent(BDWelfarePanel.UnlockNormalBlueDiamond, null));
         }
         private void OnClickUnlockAnnualDiamond()
         {
-            DispatchEvent(new BubbleEvent(15001, null));
+            DispatchEvent(new BubbleEvent(BDWelfarePanel.UnlockAnnualBlueDiamond, null));
         }
 
         private void OnClickGetLuxuryReward()
         {
-            DispatchEvent(new BubbleEvent(20003, null));
+            DispatchEvent(new BubbleEvent(BDWelfarePanel.ObtainDiaryLuxuryReward, null));
         }
         private void OnClickGetAnnualReward()
         {
-            DispatchEvent(new BubbleEvent(20004, null));
+            DispatchEvent(new BubbleEvent(BDWelfarePanel.ObtainAnnualReward, null));
         }
         public void OnBeginDragEvent(BubbleEventBase bEvent)
         {

@@ -179,16 +179,16 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickUnlockDiamond()
         {
-            DispatchEvent(new Launch.Event.BubbleEvent(15000, null));
+            DispatchEvent(new Launch.Event.BubbleEvent(BDWelfarePanel.UnlockNormalBlueDiamond, null));
         }
         private void OnClickUnlockAnnualDiamond()
         {
-            DispatchEvent(new Launch.Event.BubbleEvent(15001, null));
+            DispatchEvent(new Launch.Event.BubbleEvent(BDWelfarePanel.UnlockAnnualBlueDiamond, null));
         }
 
         private void OnOpenBlueDiamondWeb()
         {
-            DispatchEvent(new Launch.Event.BubbleEvent(10003, null));
+            DispatchEvent(new Launch.Event.BubbleEvent(BDWelfarePanel.OpenBlueDiamondWeb, null));
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickObtainReward()
         {
-            DispatchEvent(new Launch.Event.BubbleEvent(20001, null));
+            DispatchEvent(new Launch.Event.BubbleEvent(BDWelfarePanel.ObtainNewPlayerReward, null));
         }
     }
 }

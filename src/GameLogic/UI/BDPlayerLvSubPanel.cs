@@ -129,11 +129,11 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickUnlockDiamond()
         {
-            DispatchEvent(new Launch.Event.BubbleEvent(15000, null));
+            DispatchEvent(new Launch.Event.BubbleEvent(BDWelfarePanel.UnlockNormalBlueDiamond, null));
         }
         private void OnClickUnlockAnnualDiamond()
         {
-            DispatchEvent(new Launch.Event.BubbleEvent(15001, null));
+            DispatchEvent(new Launch.Event.BubbleEvent(BDWelfarePanel.UnlockAnnualBlueDiamond, null));
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnOpenBlueDiamondWeb()
         {
-            DispatchEvent(new Launch.Event.BubbleEvent(10003, null));
+            DispatchEvent(new Launch.Event.BubbleEvent(BDWelfarePanel.OpenBlueDiamondWeb, null));
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace Civilization.GameLogic.UI
             mMenuScroll = GetChild<LoopVerticalScrollRect>("UIFrame/LoopVerticalScrollRect");
             // Event 2001 is raised by a menu cell when it is picked, and it carries the cell data
             // at slot 0.
-            mMenuScroll.AddEventListener(2001, OnActivityMenu);
+            mMenuScroll.AddEventListener(BDWelfareMenuScroll.AVTIVITYMENUCLICK, OnActivityMenu);
 
             // 关闭按钮
             mCloseBtn = GetChild<CButton>("UIFrame/Close");

@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.UI
                 mArenaPlayerDataScrollRect.SetPageItemNum(20);
                 mArenaPlayerDataScrollRect.SetNewEndDelegate(DragNewEndItem);
                 mArenaPlayerDataScrollRect.SetNewStartDelegate(DragNewStartItem);
-                mArenaPlayerDataScrollRect.AddEventListener(2001, ItemHeadClick);
+                mArenaPlayerDataScrollRect.AddEventListener(BattleArenaScrollItem.BattleArenaScrollItemHeadClickEvent, ItemHeadClick);
             }
 
             if (mGetRewardBtn != null)
@@ -281,7 +281,7 @@ namespace Civilization.GameLogic.UI
 
             if (mArenaPlayerDataScrollRect != null)
             {
-                mArenaPlayerDataScrollRect.RemoveEventListener(2001, ItemHeadClick);
+                mArenaPlayerDataScrollRect.RemoveEventListener(BattleArenaScrollItem.BattleArenaScrollItemHeadClickEvent, ItemHeadClick);
                 mArenaPlayerDataScrollRect = null;
             }
             if (mSignUpBtn != null)

@@ -82,7 +82,7 @@ namespace Civilization.GameLogic.UI
             {
                 mArmyScrollRect.SetCellClass<ArenaSignArmyItemCell>();
                 // 2001 is the cell event forwarded unchanged to this panel's listeners.
-                mArmyScrollRect.AddEventListener(2001, OnChooseArmyHandler);
+                mArmyScrollRect.AddEventListener(ArenaSignArmyItemCell.ARMYCLICKEVENT, OnChooseArmyHandler);
             }
 
             // This looks up the same "BtnAdjust" child as mAdjustBtn, and the click listener is
@@ -174,7 +174,7 @@ namespace Civilization.GameLogic.UI
 
             if (mArmyScrollRect != null)
             {
-                mArmyScrollRect.RemoveEventListener(2001, OnChooseArmyHandler);
+                mArmyScrollRect.RemoveEventListener(ArenaSignArmyItemCell.ARMYCLICKEVENT, OnChooseArmyHandler);
                 mArmyScrollRect = null;
             }
 

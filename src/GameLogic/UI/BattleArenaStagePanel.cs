@@ -75,14 +75,14 @@ namespace Civilization.GameLogic.UI
                 // DragNewEndItem.
                 mBattleArenaStageScrollRect.SetPageItemNum(10);
                 mBattleArenaStageScrollRect.SetNewEndDelegate(DragNewEndItem);
-                mBattleArenaStageScrollRect.AddEventListener(20003, ItemHeadClick);
+                mBattleArenaStageScrollRect.AddEventListener(BattleArenaStageScrollItem.BattleArenaStageScrollItemHeadClickEvent, ItemHeadClick);
             }
 
             mStageInfoScrollRect = GetChild<LoopVerticalScrollRect>("BottomInfo/BottomRightFrame/Scroll");
             if (mStageInfoScrollRect != null)
             {
                 mStageInfoScrollRect.SetCellClass<BattleArenaGradeScrollItem>();
-                mStageInfoScrollRect.AddEventListener(20001, BattleArenaGradeScrollItemOnClick);
+                mStageInfoScrollRect.AddEventListener(BattleArenaGradeScrollItem.BattleArenaGradeScrollItemOnClick, BattleArenaGradeScrollItemOnClick);
             }
             mMyStageBtn = GetChild<CButton>("BottomInfo/BottomRightFrame/btnMyStage");
 
@@ -146,13 +146,13 @@ namespace Civilization.GameLogic.UI
 
             if (mBattleArenaStageScrollRect != null)
             {
-                mBattleArenaStageScrollRect.RemoveEventListener(20003, ItemHeadClick);
+                mBattleArenaStageScrollRect.RemoveEventListener(BattleArenaStageScrollItem.BattleArenaStageScrollItemHeadClickEvent, ItemHeadClick);
                 mBattleArenaStageScrollRect = null;
             }
 
             if (mStageInfoScrollRect != null)
             {
-                mStageInfoScrollRect.RemoveEventListener(20001, BattleArenaGradeScrollItemOnClick);
+                mStageInfoScrollRect.RemoveEventListener(BattleArenaGradeScrollItem.BattleArenaGradeScrollItemOnClick, BattleArenaGradeScrollItemOnClick);
                 mStageInfoScrollRect = null;
             }
 

@@ -97,7 +97,7 @@ namespace Civilization.GameLogic.UI
 				mEnemyScroll.SetCellClass<ArenaEnemyArmyItemCell>();
 				// 2002 is the selection event from enemy cells and 2001 the one from own-army
 				// cells; Destroy removes the same pairs.
-				mEnemyScroll.AddEventListener(2002,OnChooseEnemyArmy);
+				mEnemyScroll.AddEventListener(ArenaEnemyArmyItemCell.ARMYCLICKEVENT,OnChooseEnemyArmy);
 			}
 			
 			mEnemyArmy = GetChild("AemySelect/EnemyArmy");
@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.UI
 			if(mSelfScroll!=null)
 			{
 				mSelfScroll.SetCellClass<ArenaSelfArmyItemCell>();
-				mSelfScroll.AddEventListener(2001,OnChooseSelfArmy);
+				mSelfScroll.AddEventListener(ArenaSelfArmyItemCell.ARMYCLICKEVENT,OnChooseSelfArmy);
 			}
 			
 			
@@ -228,7 +228,7 @@ namespace Civilization.GameLogic.UI
 		public override void Destroy(){
 			if(mEnemyScroll!=null)
 			{
-				mEnemyScroll.RemoveEventListener(2002,OnChooseEnemyArmy);
+				mEnemyScroll.RemoveEventListener(ArenaEnemyArmyItemCell.ARMYCLICKEVENT,OnChooseEnemyArmy);
 				mEnemyScroll = null;
 			}
 			
@@ -236,7 +236,7 @@ namespace Civilization.GameLogic.UI
 			mSelfArmy = null;
 			if(mSelfScroll!=null)
 			{
-				mSelfScroll.RemoveEventListener(2001,OnChooseSelfArmy);
+				mSelfScroll.RemoveEventListener(ArenaSelfArmyItemCell.ARMYCLICKEVENT,OnChooseSelfArmy);
 				mSelfScroll = null;
 			}
 			
