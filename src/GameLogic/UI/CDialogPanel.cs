@@ -635,7 +635,7 @@ namespace Civilization.GameLogic.UI
                 // OpenPanel, e.g. "Civilization.GameLogic.UI.X" matches "X".
                 if (paths.Length > 0 && paths[paths.Length - 1] == mDCDialogInfo.OpenPanel)
                 {
-                    panel.AddEventListener(98004, OnAfterSubPanelHandler);
+                    panel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnAfterSubPanelHandler);
                     panel.RegisterButtonsClickFuns(mSubPanelBtnFunDic);
                 }
             }
@@ -712,7 +712,7 @@ namespace Civilization.GameLogic.UI
             {
                 // Add choice(选项)点击事件.
                 subUI.RemoveEventListeners();
-                subUI.AddEventListener(1277, OnClickChosen);
+                subUI.AddEventListener(ChatChosenScrollCell.ON_CLICK_ITEM, OnClickChosen);
                 subUI.mUIType = uiType;
             }
             

@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.UI
             mHeadSrollRect = GetChild<LoopVerticalScrollRect>("TopScrollRect");
             mHeadSrollRect.SetCellClass<HeadFrameCell>();
             // Event 1001 is raised by a HeadFrameCell when a frame is picked in the list.
-            mHeadSrollRect.AddEventListener(1001, OnSelHeadFrameHandler);
+            mHeadSrollRect.AddEventListener(HeadFrameCell.Select, OnSelHeadFrameHandler);
 
             mDescText = GetChild<CText>("Right/Desc");
             mBtnUse = GetChild<CButton>("Right/BtnChange");
@@ -330,7 +330,7 @@ namespace Civilization.GameLogic.UI
             if (mHeadSrollRect != null)
             {
                 mHeadSrollRect.ClearCells();
-                mHeadSrollRect.RemoveEventListener(1001, OnSelHeadFrameHandler);
+                mHeadSrollRect.RemoveEventListener(HeadFrameCell.Select, OnSelHeadFrameHandler);
                 mHeadSrollRect = null;
             }
             if (mClose != null)

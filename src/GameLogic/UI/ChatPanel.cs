@@ -181,7 +181,7 @@ namespace Civilization.GameLogic.UI
             // class and the item, share and translation listeners on that rect.
             mEmojiPanel = new EmojiSubPanel(GetChild("EmojiPanel"), true);
             mEmojiPanel.OnStart();
-            mEmojiPanel.AddEventListener(10001, OnEmojiClickHandler);
+            mEmojiPanel.AddEventListener(EmojiSubPanel.EMOJI_CLICK, OnEmojiClickHandler);
 
             Bind();
 
@@ -297,7 +297,7 @@ namespace Civilization.GameLogic.UI
 
             if (mEmojiPanel != null)
             {
-                mEmojiPanel.RemoveEventListener(10001, OnEmojiClickHandler);
+                mEmojiPanel.RemoveEventListener(EmojiSubPanel.EMOJI_CLICK, OnEmojiClickHandler);
                 mEmojiPanel.OnDestroy();
                 mEmojiPanel = null;
             }

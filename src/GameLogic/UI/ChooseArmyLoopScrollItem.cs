@@ -180,7 +180,7 @@ namespace Civilization.GameLogic.UI
 
             if (mchooseArmyItem != null && !mchooseArmyItem.IsNull())
             {
-                mchooseArmyItem.AddEventListener(11001, OnClickArmyItemHanlder);
+                mchooseArmyItem.AddEventListener(ChooseArmyItem.ArmyItemOnClick, OnClickArmyItemHanlder);
                 mchooseArmyItem.OnStart();
             }
 
@@ -203,7 +203,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The listener is removed with the same id and handler it was added with in Init,
                 // so a reused cell does not fire twice.
-                mchooseArmyItem.RemoveEventListener(11001, OnClickArmyItemHanlder);
+                mchooseArmyItem.RemoveEventListener(ChooseArmyItem.ArmyItemOnClick, OnClickArmyItemHanlder);
                 mchooseArmyItem.Destroy();
             }
 

@@ -95,7 +95,7 @@ namespace Civilization.GameLogic.UI
                 mArmyListScrollRect.SelectedIndex = 0;
                 // A cell click arrives as event 2001 and carries the clicked ArmyItem at index 0
                 // of its data.
-                mArmyListScrollRect.AddEventListener(2001, OnSelectedArmy);
+                mArmyListScrollRect.AddEventListener(ChooseArmyLoopScrollItem.ChooseArmyPanel_ChooseArmy, OnSelectedArmy);
             }
 
             mObjChoosenArmyFlag = GetChild("UI/ChoosenArmyFlag");

@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.UI
                     ChooseArmySureItem oldItem = mArmyGeneralInfo[i];
                     if (oldItem != null)
                     {
-                        oldItem.RemoveEventListener(10001, OnClickHeroHandler);
+                        oldItem.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnClickHeroHandler);
                         oldItem.OnDestroy();
                         if (pools != null)
                         {
@@ -262,7 +262,7 @@ namespace Civilization.GameLogic.UI
 
                     ChooseArmySureItem item = new ChooseArmySureItem(root);
                     item.OnStart();
-                    item.AddEventListener(10001, OnClickHeroHandler);
+                    item.AddEventListener(HeroItemBase.HeroItemOnClick, OnClickHeroHandler);
                     mArmyGeneralInfo.Add(item);
 
                     if (item.mGeneral != null)
@@ -2099,7 +2099,7 @@ namespace Civilization.GameLogic.UI
 
                     if (item != null)
                     {
-                        item.RemoveEventListener(10001, OnClickHeroHandler);
+                        item.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnClickHeroHandler);
                         item.OnDestroy();
 
                         if (pools != null)

@@ -247,8 +247,8 @@ namespace Civilization.GameLogic.UI
             }
             if (this.mMenu != null)
             {
-                this.mMenu.RemoveEventListener(0x2712, new OnBubbleEventHandler(this.MenuItemClickEvent));
-                this.mMenu.RemoveEventListener(0x2711, new OnBubbleEventHandler(this.MenuLoopScrollItemClickEvent));
+                this.mMenu.RemoveEventListener(MenuLoopScrollItem.MenuLoopMenuItemClickEvent, new OnBubbleEventHandler(this.MenuItemClickEvent));
+                this.mMenu.RemoveEventListener(MenuLoopScrollItem.MenuLoopScrollItemClickEvent, new OnBubbleEventHandler(this.MenuLoopScrollItemClickEvent));
                 this.mMenu = null;
             }
             this.mServerGrid = null;
@@ -273,7 +273,7 @@ namespace Civilization.GameLogic.UI
             {
                 this.mServerGrid.SetCellClass<ChooseServerLoopScrollItem>();
                 // 0x7d1 is the event raised when a server cell is clicked.
-                this.mServerGrid.AddEventListener(0x7d1, new OnBubbleEventHandler(this.OnSelectoticServerGridItem));
+                this.mServerGrid.AddEventListener(ChooseServerLoopScrollItem.ChooseServerPanel_ServerItem, new OnBubbleEventHandler(this.OnSelectoticServerGridItem));
             }
             this.mMenu = this.GetChild<LoopVerticalScrollRect>("UI/Menu");
             if (this.mMenu != null)
@@ -281,8 +281,8 @@ namespace Civilization.GameLogic.UI
                 this.mMenu.SetCellClass<MenuLoopScrollItem>();
                 // 0x2712 carries menu and sub-item indices; 0x2711 carries only the row index for
                 // highlighting.
-                this.mMenu.AddEventListener(0x2712, new OnBubbleEventHandler(this.MenuItemClickEvent));
-                this.mMenu.AddEventListener(0x2711, new OnBubbleEventHandler(this.MenuLoopScrollItemClickEvent));
+                this.mMenu.AddEventListener(MenuLoopScrollItem.MenuLoopMenuItemClickEvent, new OnBubbleEventHandler(this.MenuItemClickEvent));
+                this.mMenu.AddEventListener(MenuLoopScrollItem.MenuLoopScrollItemClickEvent, new OnBubbleEventHandler(this.MenuLoopScrollItemClickEvent));
             }
             try
             {

@@ -106,8 +106,8 @@ namespace Civilization.GameLogic.UI
             if (mVerticalScrollRect != null)
             {
                 mVerticalScrollRect.SetCellClass<CityItemCell>();
-                mVerticalScrollRect.AddEventListener(10001, OnJumpToHandler);
-                mVerticalScrollRect.AddEventListener(10002, OnSetMainCityHandler);
+                mVerticalScrollRect.AddEventListener(CityItemCell.JumpTo, OnJumpToHandler);
+                mVerticalScrollRect.AddEventListener(CityItemCell.SetMainCity, OnSetMainCityHandler);
             }
             // The wander button is shown only when API.Role.WorldType is above 1; the service
             // fetched below is not used in this method.
@@ -402,8 +402,8 @@ namespace Civilization.GameLogic.UI
             }
             if (mVerticalScrollRect != null)
             {
-                mVerticalScrollRect.RemoveEventListener(10001, OnJumpToHandler);
-                mVerticalScrollRect.RemoveEventListener(10002, OnSetMainCityHandler);
+                mVerticalScrollRect.RemoveEventListener(CityItemCell.JumpTo, OnJumpToHandler);
+                mVerticalScrollRect.RemoveEventListener(CityItemCell.SetMainCity, OnSetMainCityHandler);
                 mVerticalScrollRect.ClearCells(false);
                 mVerticalScrollRect = null;
             }

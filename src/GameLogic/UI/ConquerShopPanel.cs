@@ -73,12 +73,12 @@ namespace Civilization.GameLogic.UI
             {
                 mLoopVerticalScrollRect1.SetCellClass<ConquerShopLoopScrollItem>();
                 // 20001 is ConquerShopLoopScrollItem.GETBUTTONCLICK, bubbled from the cells.
-                mLoopVerticalScrollRect1.AddEventListener(20001, GetBtnClick);
+                mLoopVerticalScrollRect1.AddEventListener(ConquerShopLoopScrollItem.GETBUTTONCLICK, GetBtnClick);
             }
 
             mConfirmPurchasePanel = new ConquerShopConfirmPurchaseSubUI(GetChild("UI/ConfirmPurchasePanel"));
             // 10001 is ConquerShopConfirmPurchaseSubUI.OnSurePurchase.
-            mConfirmPurchasePanel.AddEventListener(10001, OnSurePurchaseHandler);
+            mConfirmPurchasePanel.AddEventListener(ConquerShopConfirmPurchaseSubUI.OnSurePurchase, OnSurePurchaseHandler);
             // Hidden at start; it is shown only through GetBtnClick.
             mConfirmPurchasePanel.Active = false;
 
@@ -168,7 +168,7 @@ namespace Civilization.GameLogic.UI
         {
             if (mConfirmPurchasePanel != null)
             {
-                mConfirmPurchasePanel.RemoveEventListener(10001, OnSurePurchaseHandler);
+                mConfirmPurchasePanel.RemoveEventListener(ConquerShopConfirmPurchaseSubUI.OnSurePurchase, OnSurePurchaseHandler);
                 mConfirmPurchasePanel.OnDestroy();
             }
 

@@ -46,18 +46,18 @@ namespace Civilization.GameLogic.UI
             item1.OnStart();
             // 20001 is an option click and 20002 a shortage of money; both are passed up unchanged
             // to the panel's listeners.
-            item1.AddEventListener(20001, OnClickItemHandler);
-            item1.AddEventListener(20002,OnLessMoneyHandler);
+            item1.AddEventListener(TaxationItem.OnClickTaxation, OnClickItemHandler);
+            item1.AddEventListener(TaxationItem.LessMenoy,OnLessMoneyHandler);
             dictionary.Add(1, item1);
             TaxationItem item2 = new TaxationItem(GetChild("FF/Items/Item2"), 2);
             item2.OnStart();
-            item2.AddEventListener(20001, OnClickItemHandler);
-            item2.AddEventListener(20002, OnLessMoneyHandler);
+            item2.AddEventListener(TaxationItem.OnClickTaxation, OnClickItemHandler);
+            item2.AddEventListener(TaxationItem.LessMenoy, OnLessMoneyHandler);
             dictionary.Add(2, item2);
             TaxationItem item3 = new TaxationItem(GetChild("FF/Items/Item3"), 3);
             item3.OnStart();
-            item3.AddEventListener(20001, OnClickItemHandler);
-            item3.AddEventListener(20002, OnLessMoneyHandler);
+            item3.AddEventListener(TaxationItem.OnClickTaxation, OnClickItemHandler);
+            item3.AddEventListener(TaxationItem.LessMenoy, OnLessMoneyHandler);
             dictionary.Add(3, item3);
             // A single effect object is reused for every reward, so a second reward during a
             // flight moves the one in flight.
@@ -137,7 +137,7 @@ namespace Civilization.GameLogic.UI
                 mEffect.transform.localScale = Vector3.one;
                 mEffect.gameObject.SetActive(true);
                 // Registered on every play and removed only when the flight ends.
-                flyEffect.AddEventListener(10001,OnFlyFinish);
+                flyEffect.AddEventListener(FlyEffect.OnFlyFinish,OnFlyFinish);
                 // 0.5f is passed with the copy and target.
                 flyEffect.CopyItem(mEffect.gameObject,TergetPosition(),0.5f);
                 API.Sound.PlayUIAudio("UI_Taxation");
@@ -157,7 +157,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnFlyFinish(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
-            flyEffect.RemoveEventListener(10001,OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish,OnFlyFinish);
             // Hides the effect so the next PlayEffect starts from a hidden, reset object.
             mEffect.gameObject.SetActive(false);
         }
@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.UI
                 foreach (KeyValuePair<int,TaxationItem> keyValuePair in dictionary)
                 {
                     // Only the 20001 listener is removed here; the 20002 one stays on the item.
-                    keyValuePair.Value.RemoveEventListener(20001, OnClickItemHandler);
+                    keyValuePair.Value.RemoveEventListener(TaxationItem.OnClickTaxation, OnClickItemHandler);
                     keyValuePair.Value.Destroy();
                 }
             }

@@ -186,7 +186,7 @@ namespace Civilization.GameLogic.UI
             #region chose
             mChosenScroll = GetChild<LoopVerticalScrollRect>("FF/DialogArea/Dialog/ChosenScroll");
             mChosenScroll.SetCellClass<ChatChosenScrollCell>();
-            this.mChosenScroll.AddEventListener(1277, OnClickChosen);
+            this.mChosenScroll.AddEventListener(ChatChosenScrollCell.ON_CLICK_ITEM, OnClickChosen);
             mChosenGridLayoutGroup = GetChild<CAutoGridLayoutGroup>("FF/DialogArea/Dialog/ChosenScroll/Content");
             #endregion
 
