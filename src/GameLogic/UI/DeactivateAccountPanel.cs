@@ -122,29 +122,29 @@ namespace Civilization.GameLogic.UI
         {
             GameObject go = base.GetChild("Step1");
             ISubUI item = new StepUI1(go);
-            item.AddEventListener(0x4e21, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
+            item.AddEventListener(StepUI1.StepUI1Event1, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
             this.subUIArr.Add(item);
             go = base.GetChild("Step2");
             item = new StepUI2(go);
-            item.AddEventListener(0x4e21, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
+            item.AddEventListener(StepUI2.StepUI2Event1, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
             this.subUIArr.Add(item);
             go = base.GetChild("Step3");
             item = new StepUI3(go);
-            item.AddEventListener(0x4e21, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
+            item.AddEventListener(StepUI3.StepUI3Event1, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
             this.subUIArr.Add(item);
             go = base.GetChild("Step4");
             item = new StepUI4(go);
             // Only step 4 carries data, so it gets its own handler.
-            item.AddEventListener(0x4e21, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack4));
+            item.AddEventListener(StepUI4.StepUI4Event1, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack4));
             this.subUIArr.Add(item);
             go = base.GetChild("Step5");
             item = new StepUI5(go);
-            item.AddEventListener(0x4e21, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
-            item.AddEventListener(0x4e22, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepCancel));
+            item.AddEventListener(StepUI5.StepUI5Event1, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
+            item.AddEventListener(StepUI5.StepUI5Event2, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepCancel));
             this.subUIArr.Add(item);
             go = base.GetChild("Step6");
             item = new StepUI6(go);
-            item.AddEventListener(0x4e21, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
+            item.AddEventListener(StepUI6.StepUI6Event1, new Civilization.Launch.Delegate.OnBubbleEventHandler(this.StepBack1));
             this.subUIArr.Add(item);
             this.mCloseBtn = base.GetChild<CButton>("btnClose");
             if (this.mCloseBtn != null)

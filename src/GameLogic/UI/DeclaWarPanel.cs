@@ -49,7 +49,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickDecla()
         {
-            base.DispatchEvent(new UIEvent(0x7d3, null));
+            base.DispatchEvent(new UIEvent(DECLA_WAR, null));
             this.OnSendStratagem();
             base.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
@@ -107,7 +107,7 @@ namespace Civilization.GameLogic.UI
                 store.AddInt(this.mStratageminfo.RandType);
                 store.AddInt(this.mStratageminfo.ID);
             }
-            base.DispatchEvent(new UIEvent(0x7d4, store));
+            base.DispatchEvent(new UIEvent(STRATAGEM, store));
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -116,7 +116,7 @@ namespace Civilization.GameLogic.UI
             // Every opening resets to the random stratagem, so an earlier pick does not carry
             // over.
             this.SetRandomStratagem();
-            base.DispatchEvent(new UIEvent(0x7d2, null));
+            base.DispatchEvent(new UIEvent(AFTER_SHOW_PANEL, null));
         }
 
         public override void OnStart()

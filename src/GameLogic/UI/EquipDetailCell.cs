@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.UI
                 mHeroRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 // A hero click from the strip uses the same id, 20007, that HeroEquipPanel listens
                 // for on its detail scroll.
-                mHeroRect.AddEventListener(20007, OnClickHero);
+                mHeroRect.AddEventListener(PubInterActHeroCell.OnClickPropItemID, OnClickHero);
             }
         }
 

@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.UI
                 // With keyEvent on, event 95003 fires at frame 3 rather than at the end, so the
                 // reward appears while the box is still opening.
                 mBoxAni.keyIndex = 3;
-                mBoxAni.AddEventListener(95003, AnimationFinishedHandler);
+                mBoxAni.AddEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_KEY, AnimationFinishedHandler);
 
                 var atlas = AtlasManager.Instance.GetAtlas("TreasureBox");
                 if (null != atlas)

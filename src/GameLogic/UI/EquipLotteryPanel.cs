@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.UI
             mScrollRect.SetCellClass<EquipLotteryCell>();
             // Event 12344 is the one raised by the scroll cells when a slot is chosen. It must
             // match the removal in OnDestroy.
-            mScrollRect.AddEventListener(12344, OnObtainRewardHandler);
+            mScrollRect.AddEventListener(EquipLotteryCell.ON_CLICK_ITEM, OnObtainRewardHandler);
 
             mTipTxt = GetChild<CText>("Tip");
             mHasSilverTxt = GetChild<CText>("Area/Silver/Text");
@@ -348,7 +348,7 @@ namespace Civilization.GameLogic.UI
             }
             if (null != mScrollRect)
             {
-                mScrollRect.RemoveEventListener(12344, OnObtainRewardHandler);
+                mScrollRect.RemoveEventListener(EquipLotteryCell.ON_CLICK_ITEM, OnObtainRewardHandler);
                 mScrollRect.ClearCells();
             }
             if (null != mOnClickAdd)

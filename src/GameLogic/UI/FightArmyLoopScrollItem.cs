@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.UI
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(this.GetData());
             // Literal 2001 must stay equal to ChooseArmyPanel_ChooseArmy.
-            BubbleEvent bubbleEvent = new BubbleEvent(2001, varStore);
+            BubbleEvent bubbleEvent = new BubbleEvent(ChooseArmyPanel_ChooseArmy, varStore);
 
             this.DispatchEvent(bubbleEvent);
         }

@@ -138,7 +138,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBG()
         {
-            DispatchEvent(new UIEvent(20001));
+            DispatchEvent(new UIEvent(NewFormationChallengePanel.ClickFormationScrollBG));
         }
 
         private void OnClickClose()

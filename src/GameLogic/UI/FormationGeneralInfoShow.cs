@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.UI
             if (generalDragHandler != null)
             {
                 generalDragHandler.Logic = logic;
-                generalDragHandler.Logic.AddEventListener(1101, OnCreatDropCallBack);
+                generalDragHandler.Logic.AddEventListener(GeneralCardDragLogic.DROP_GENERAL, OnCreatDropCallBack);
             }
         }
 
@@ -115,8 +115,8 @@ namespace Civilization.GameLogic.UI
             {
                 mHeroDrag = hero.AddComponent<DragHandler>();
                 mHeroDrag.Logic = logic;
-                mHeroDrag.Logic.AddEventListener(1102, ChangeGeneral);
-                mHeroDrag.Logic.AddEventListener(1101, OnCreatDropCallBack);
+                mHeroDrag.Logic.AddEventListener(GeneralCardDragLogic.DROP_SCROLLL, ChangeGeneral);
+                mHeroDrag.Logic.AddEventListener(GeneralCardDragLogic.DROP_GENERAL, OnCreatDropCallBack);
                 logic.bCanDrag = false;
                 hero.AddComponent<GeneralDropHandler>();
             }

@@ -241,8 +241,8 @@ namespace Civilization.GameLogic.UI
             // as the top list, so a dropped card goes back to that list.
             generalDragHandler.Logic = new GeneralCardDragLogic(cHorizontalCardLayoutGroup.PrefabPool, cHorizontalCardLayoutGroup);
             // 1101 and 1102 are the drop and remove events raised by the drag logic.
-            generalDragHandler.Logic.AddEventListener(1101, OnGeneralDropCallBack);
-            generalDragHandler.Logic.AddEventListener(1102, ChangeGeneral);
+            generalDragHandler.Logic.AddEventListener(GeneralCardDragLogic.DROP_GENERAL, OnGeneralDropCallBack);
+            generalDragHandler.Logic.AddEventListener(GeneralCardDragLogic.DROP_SCROLLL, ChangeGeneral);
             //中间展示阵型
             GameObject midFormation = GetChild("UI/ShowPanel/FormationShow");
             if (midFormation != null)
@@ -326,7 +326,7 @@ namespace Civilization.GameLogic.UI
             mGridFormation.SetCellClass<CreatArmyLoopScrollItem>();
             mGridFormation.SelectedIndex = 0;
             // 2001 is raised by a create-panel formation cell when it is picked.
-            mGridFormation.AddEventListener(2001, OnSelectedFormation);
+            mGridFormation.AddEventListener(CreatArmyLoopScrollItem.FormationPanel_ChooseFormation, OnSelectedFormation);
             GameObject midFormation2 = GetChild("UI/CreatPanel/GeneralInfo/FormationShow");
             if (midFormation2 != null)
             {
@@ -2287,14 +2287,14 @@ namespace Civilization.GameLogic.UI
             }
             if (mGridFormation != null)
             {
-                mGridFormation.RemoveEventListener(2001, OnSelectedFormation);
+                mGridFormation.RemoveEventListener(CreatArmyLoopScrollItem.FormationPanel_ChooseFormation, OnSelectedFormation);
                 mGridFormation = null;
             }
             if (generalDragHandler != null)
             {
                 if (generalDragHandler.Logic != null)
                 {
-                    generalDragHandler.Logic.RemoveEventListener(1101, OnGeneralDropCallBack);
+                    generalDragHandler.Logic.RemoveEventListener(GeneralCardDragLogic.DROP_GENERAL, OnGeneralDropCallBack);
                     generalDragHandler.Logic = null;
                 }
                 generalDragHandler = null;

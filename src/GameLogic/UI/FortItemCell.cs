@@ -281,7 +281,7 @@ namespace Civilization.GameLogic.UI
             VarStore var = VarStore.CreateVarStore();
             var.AddObject(this.m_data);
 
-            DispatchEvent(new UIEvent(1002, var));
+            DispatchEvent(new UIEvent(ChooseFortPanel.OnClickFortCityEvent, var));
         }
         /// <summary>
         /// Sends event 1001 with this cell's data when the fort frame is clicked.
@@ -291,7 +291,7 @@ namespace Civilization.GameLogic.UI
             VarStore var = VarStore.CreateVarStore();
             var.AddObject(this.m_data);
 
-            DispatchEvent(new UIEvent(1001, var));
+            DispatchEvent(new UIEvent(ChooseFortPanel.OnClickFortItemEvent, var));
         }
         /// <summary>
         /// Listeners are removed before the button references are cleared, so a pooled cell does

@@ -172,7 +172,7 @@ namespace Civilization.GameLogic.UI
                 mEffect.gameObject.SetActive(true);
                 // The listener is added on every play and removed in OnFlyFinish. A second play
                 // before the first finishes adds it again.
-                flyEffect.AddEventListener(10001, OnFlyFinish);
+                flyEffect.AddEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
 
                 flyEffect.CopyItem(mEffect.gameObject, TergetPosition(), 0.5f);
 
@@ -196,7 +196,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnFlyFinish(BubbleEventBase bEvent)
         {
-            flyEffect.RemoveEventListener(10001, OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             mEffect.gameObject.SetActive(false);
         }
 

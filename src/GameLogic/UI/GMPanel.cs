@@ -56,11 +56,11 @@ namespace Civilization.GameLogic.UI
 
             mRightScrollRect = this.GetChild<LoopVerticalScrollRect>("Right/RightScrollRect");
             mRightScrollRect.SetCellClass<GMRightScrollCell>();
-            mRightScrollRect.AddEventListener(1001, OnRightScrollEexcute);
+            mRightScrollRect.AddEventListener(GMRightScrollCell.GMRightScrollExecute, OnRightScrollEexcute);
 
             mLeftScrollRect = this.GetChild<LoopVerticalScrollRect>("Left/LeftScrollRect");
             mLeftScrollRect.SetCellClass<GMLeftScrollCell>();
-            mLeftScrollRect.AddEventListener(1001, OnSelectGMTypeHandler);
+            mLeftScrollRect.AddEventListener(GMLeftScrollCell.SelectedEvent, OnSelectGMTypeHandler);
 
             mMiddleScrollRect = this.GetChild<LoopVerticalScrollRect>("Middle/MiddleScrollRect");
             mMiddleScrollRect.SetCellClass<GMMiddleScrollCell>();
@@ -144,8 +144,8 @@ namespace Civilization.GameLogic.UI
             }
 
             // These two are not null-checked, so OnStart must have run before destroy.
-            mLeftScrollRect.RemoveEventListener(1001, OnSelectGMTypeHandler);
-            mRightScrollRect.RemoveEventListener(1001, OnRightScrollEexcute);
+            mLeftScrollRect.RemoveEventListener(GMLeftScrollCell.SelectedEvent, OnSelectGMTypeHandler);
+            mRightScrollRect.RemoveEventListener(GMRightScrollCell.GMRightScrollExecute, OnRightScrollEexcute);
         }
 
         private void InitMidScrollContent()

@@ -50,7 +50,7 @@ private Civilization.GameLogic.Xml.Serializer.DMedalGiftCostInfo mGiftCostInfo;
             {
                 mGive_Frien_FriendsScrollRect.SetCellClass<GiveCollectionsPanel.Give_Frien_FriendsScrollRectCellClass>();
                 // 12345 matches ON_CLICK_ITEM raised by the friend cell when a friend is picked.
-                mGive_Frien_FriendsScrollRect.AddEventListener(12345, OnClickGive_Frien_FriendsScrollRectCellClassHandler);
+                mGive_Frien_FriendsScrollRect.AddEventListener(GiveCollectionsPanel.Give_Frien_FriendsScrollRectCellClass.ON_CLICK_ITEM, OnClickGive_Frien_FriendsScrollRectCellClassHandler);
             }
 
             mGive_Cost_Amount = GetChild<CText>("Give/Cost/Amount");
@@ -167,7 +167,7 @@ private Civilization.GameLogic.Xml.Serializer.DMedalGiftCostInfo mGiftCostInfo;
             if (mGive_Frien_FriendsScrollRect != null)
             {
                 mGive_Frien_FriendsScrollRect.ClearCells();
-                mGive_Frien_FriendsScrollRect.RemoveEventListener(12345, OnClickGive_Frien_FriendsScrollRectCellClassHandler);
+                mGive_Frien_FriendsScrollRect.RemoveEventListener(GiveCollectionsPanel.Give_Frien_FriendsScrollRectCellClass.ON_CLICK_ITEM, OnClickGive_Frien_FriendsScrollRectCellClassHandler);
                 mGive_Frien_FriendsScrollRect = null;
             }
 

@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore bubbleroleinfo = VarStore.CreateVarStore();
                 bubbleroleinfo.AddString(mHeroInfo.ID);
-                BubbleEvent evt = new BubbleEvent(10008, bubbleroleinfo);
+                BubbleEvent evt = new BubbleEvent(WelfarePanel.OnClickHeroBtn, bubbleroleinfo);
 
                 DispatchEvent(evt);
             }
@@ -381,7 +381,7 @@ namespace Civilization.GameLogic.UI
             // argument 1 is sent up instead of showing content.
             VarStore getdata = VarStore.CreateVarStore();
             getdata.AddInt(1);
-            BubbleEvent evt = new BubbleEvent(11000, getdata);
+            BubbleEvent evt = new BubbleEvent(WelfarePanel.OnCloseSubWindowEvent, getdata);
             DispatchEvent(evt);
         }
 
