@@ -58,20 +58,20 @@ namespace Civilization.GameLogic.UI
             BubbleEvent event2 = bEvent as BubbleEvent;
             if ((event2 != null) && (event2.data != null))
             {
-                int @int = event2.data.GetInt(0);
-                int num2 = event2.data.GetInt(1);
-                if ((this.mMenuData != null) && (this.mMenuData.Count > @int))
+                int menuIndex = event2.data.GetInt(0);
+                int itemIndex = event2.data.GetInt(1);
+                if ((this.mMenuData != null) && (this.mMenuData.Count > menuIndex))
                 {
-                    MenuType type = this.mMenuData[@int];
+                    MenuType type = this.mMenuData[menuIndex];
                     if (type != null)
                     {
                         // Datas is empty unless the row's Selected flag is set, so a page click on
                         // an unselected category finds no item.
                         if (type.mMenuLevel == MenuLevel.Level2)
                         {
-                            if ((type.Datas != null) && (type.Datas.Count > num2))
+                            if ((type.Datas != null) && (type.Datas.Count > itemIndex))
                             {
-                                ServerItem item = type.Datas[num2];
+                                ServerItem item = type.Datas[itemIndex];
                                 if (item != null)
                                 {
                                     List<object> list = new List<object>();
@@ -81,16 +81,16 @@ namespace Civilization.GameLogic.UI
                                     }
                                     // Page p covers server numbers p*15+1 through p*15+15, e.g.
                                     // page 2 shows numbers 31 to 45.
-                                    int num3 = item.Page * 15;
-                                    int num4 = num3 + 15;
+                                    int pageStart = item.Page * 15;
+                                    int pageEnd = pageStart + 15;
                                     for (int i = 0; i < this.mServerDatas[type.Title].Count; i++)
                                     {
-                                        ServerInfo info2 = this.mServerDatas[type.Title][i];
+                                        ServerInfo serverInfo = this.mServerDatas[type.Title][i];
                                         // Servers numbered 0 appear only on the first page,
                                         // alongside numbers 1 to 15.
-                                        if ((((info2 != null) && (info2.No <= num4)) && (info2.No > num3)) || ((num3 == 0) && (info2.No == 0)))
+                                        if ((((serverInfo != null) && (serverInfo.No <= pageEnd)) && (serverInfo.No > pageStart)) || ((pageStart == 0) && (serverInfo.No == 0)))
                                         {
-                                            list.Add(info2);
+                                            list.Add(serverInfo);
                                         }
                                     }
                                     // Shows the highest server number first.
@@ -103,7 +103,7 @@ namespace Civilization.GameLogic.UI
                         }
                         else if (type.mMenuLevel == MenuLevel.Level1)
                         {
-                            List<object> list7 = new List<object>();
+                            List<object> recommendList = new List<object>();
                             using (Dictionary<string, List<ServerInfo>>.Enumerator enumerator = this.mServerDatas.GetEnumerator())
                             {
                                 while (enumerator.MoveNext())
@@ -111,19 +111,19 @@ namespace Civilization.GameLogic.UI
                                     KeyValuePair<string, List<ServerInfo>> current = enumerator.Current;
                                     for (int j = 0; j < this.mServerDatas[current.Key].Count; j++)
                                     {
-                                        ServerInfo info3 = this.mServerDatas[current.Key][j];
-                                        if (info3 != null)
+                                        ServerInfo serverInfo = this.mServerDatas[current.Key][j];
+                                        if (serverInfo != null)
                                         {
                                             // New servers go to the front and recommended ones to
                                             // the back; a server that is both is listed once, at
                                             // the front.
-                                            if ((info3.NewService == ServerStyle.NewServer) && !list7.Contains(info3))
+                                            if ((serverInfo.NewService == ServerStyle.NewServer) && !recommendList.Contains(serverInfo))
                                             {
-                                                list7.Insert(0, info3);
+                                                recommendList.Insert(0, serverInfo);
                                             }
-                                            if ((info3.Recommend == ServerStyle.Recommend) && !list7.Contains(info3))
+                                            if ((serverInfo.Recommend == ServerStyle.Recommend) && !recommendList.Contains(serverInfo))
                                             {
-                                                list7.Add(info3);
+                                                recommendList.Add(serverInfo);
                                             }
                                         }
                                     }
@@ -131,16 +131,16 @@ namespace Civilization.GameLogic.UI
                             }
                             // If nothing is new or recommended, the grid keeps whatever it showed
                             // before.
-                            if (list7.Count > 0)
+                            if (recommendList.Count > 0)
                             {
                                 this.mServerGrid.ClearCells(false);
-                                this.mServerGrid.SetObjectsToFill(new ArrayList(list7));
+                                this.mServerGrid.SetObjectsToFill(new ArrayList(recommendList));
                                 this.mServerGrid.RefreshCells();
                             }
                         }
                         else if (type.mMenuLevel == MenuLevel.Level0)
                         {
-                            List<object> list2 = new List<object>();
+                            List<object> recentList = new List<object>();
                             // Keeps the order of LastSvrIDList; an ID with a stored name matches
                             // only a server whose name still equals it.
                             for (int k = 0; k < LoginDataManager.Instance.LastSvrIDList.Count; k++)
@@ -152,25 +152,25 @@ namespace Civilization.GameLogic.UI
                                         KeyValuePair<string, List<ServerInfo>> pair2 = enumerator2.Current;
                                         for (int m = 0; m < this.mServerDatas[pair2.Key].Count; m++)
                                         {
-                                            ServerInfo info4 = this.mServerDatas[pair2.Key][m];
-                                            if (info4.ID == LoginDataManager.Instance.LastSvrIDList[k])
+                                            ServerInfo serverInfo = this.mServerDatas[pair2.Key][m];
+                                            if (serverInfo.ID == LoginDataManager.Instance.LastSvrIDList[k])
                                             {
-                                                if (!LoginDataManager.Instance.LastSvrIDDic.ContainsKey(info4.ID))
+                                                if (!LoginDataManager.Instance.LastSvrIDDic.ContainsKey(serverInfo.ID))
                                                 {
-                                                    if (!list2.Contains(info4))
+                                                    if (!recentList.Contains(serverInfo))
                                                     {
-                                                        list2.Add(info4);
+                                                        recentList.Add(serverInfo);
                                                     }
                                                     // The break leaves only the current category; the
                                                     // Contains check stops a match in a later category
                                                     // from adding the same server twice.
                                                     break;
                                                 }
-                                                if (LoginDataManager.Instance.LastSvrIDDic[info4.ID] == info4.Name)
+                                                if (LoginDataManager.Instance.LastSvrIDDic[serverInfo.ID] == serverInfo.Name)
                                                 {
-                                                    if (!list2.Contains(info4))
+                                                    if (!recentList.Contains(serverInfo))
                                                     {
-                                                        list2.Add(info4);
+                                                        recentList.Add(serverInfo);
                                                     }
                                                     break;
                                                 }
@@ -180,7 +180,7 @@ namespace Civilization.GameLogic.UI
                                 }
                             }
                             this.mServerGrid.ClearCells(false);
-                            this.mServerGrid.SetObjectsToFill(new ArrayList(list2));
+                            this.mServerGrid.SetObjectsToFill(new ArrayList(recentList));
                             this.mServerGrid.RefreshCells();
                         }
                     }
@@ -197,10 +197,10 @@ namespace Civilization.GameLogic.UI
             BubbleEvent event2 = bEvent as BubbleEvent;
             if ((event2 != null) && (event2.data != null))
             {
-                int @int = event2.data.GetInt(0);
-                if ((this.mMenu != null) && (this.mMenu.SelectedIndex != @int))
+                int rowIndex = event2.data.GetInt(0);
+                if ((this.mMenu != null) && (this.mMenu.SelectedIndex != rowIndex))
                 {
-                    this.mMenu.SelectedIndex = @int;
+                    this.mMenu.SelectedIndex = rowIndex;
                     this.mMenu.RefreshCells();
                 }
             }
@@ -218,16 +218,16 @@ namespace Civilization.GameLogic.UI
         private void OnSelectoticServerGridItem(BubbleEventBase bEvent)
         {
             BubbleEvent event2 = bEvent as BubbleEvent;
-            ServerInfo object2 = event2.data.GetObject(0) as ServerInfo;
-            if (object2 != null)
+            ServerInfo serverInfo = event2.data.GetObject(0) as ServerInfo;
+            if (serverInfo != null)
             {
                 VarStore varStore = VarStore.CreateVarStore();
-                varStore.AddWideStr(object2.Name);
-                varStore.AddString(object2.IP);
-                varStore.AddString(object2.ID);
-                varStore.AddInt(object2.Port);
-                varStore.AddInt((int) object2.NewService);
-                varStore.AddInt((int) object2.State);
+                varStore.AddWideStr(serverInfo.Name);
+                varStore.AddString(serverInfo.IP);
+                varStore.AddString(serverInfo.ID);
+                varStore.AddInt(serverInfo.Port);
+                varStore.AddInt((int) serverInfo.NewService);
+                varStore.AddInt((int) serverInfo.State);
                 // The panel closes before the event is sent, so listeners run after it is gone.
                 API.UIService.Close<ChooseServerPanelService>();
                 API.Event.Send(Civilization.Launch.Event.EventDefine.Choose_Server, varStore);
@@ -286,10 +286,10 @@ namespace Civilization.GameLogic.UI
             }
             try
             {
-                GameObject obj2 = GameObject.Find("EntryGuide");
-                if (obj2 != null)
+                GameObject entryGuide = GameObject.Find("EntryGuide");
+                if (entryGuide != null)
                 {
-                    UnityEngine.Object.Destroy(obj2);
+                    UnityEngine.Object.Destroy(entryGuide);
                 }
                 else
                 {
@@ -347,16 +347,16 @@ namespace Civilization.GameLogic.UI
                             bool flag = false;
                             for (int i = 0; i < listByChannel.Count; i++)
                             {
-                                DServerKindInfo info2 = listByChannel[i];
-                                if ((info2 != null) && !string.IsNullOrEmpty(info2.Tag))
+                                DServerKindInfo kindInfo = listByChannel[i];
+                                if ((kindInfo != null) && !string.IsNullOrEmpty(kindInfo.Tag))
                                 {
                                     // On Steam the kind named uilogin_honour is never used as a
                                     // category.
-                                    if (LaunchInfo.bSteam && info2.Name.Equals("uilogin_honour"))
+                                    if (LaunchInfo.bSteam && kindInfo.Name.Equals("uilogin_honour"))
                                     {
                                         continue;
                                     }
-                                    string[] strArray = info2.Tag.Split(new char[] { ';' });
+                                    string[] strArray = kindInfo.Tag.Split(new char[] { ';' });
                                     if ((strArray != null) && (strArray.Length > 0))
                                     {
                                         for (int j = 0; j < strArray.Length; j++)
@@ -368,16 +368,16 @@ namespace Civilization.GameLogic.UI
                                             // into several categories.
                                             if (!string.IsNullOrEmpty(info.Name) && info.Name.Contains(str))
                                             {
-                                                string uIString = API.Text.GetUIString(info2.Name);
+                                                string uIString = API.Text.GetUIString(kindInfo.Name);
                                                 if (this.mServerDatas.ContainsKey(uIString))
                                                 {
                                                     this.mServerDatas[uIString].Add(info);
                                                 }
                                                 else
                                                 {
-                                                    List<ServerInfo> list3 = new List<ServerInfo>();
-                                                    list3.Add(info);
-                                                    this.mServerDatas.Add(uIString, list3);
+                                                    List<ServerInfo> serverList = new List<ServerInfo>();
+                                                    serverList.Add(info);
+                                                    this.mServerDatas.Add(uIString, serverList);
                                                 }
                                                 flag = true;
                                                 break;
@@ -404,31 +404,31 @@ namespace Civilization.GameLogic.UI
                         bool flag = false;
                         for (int i = 0; i < listByChannel.Count; i++)
                         {
-                            DServerKindInfo info3 = listByChannel[i];
-                            if ((info3 != null) && !string.IsNullOrEmpty(info3.Tag))
+                            DServerKindInfo kindInfo = listByChannel[i];
+                            if ((kindInfo != null) && !string.IsNullOrEmpty(kindInfo.Tag))
                             {
-                                if (LaunchInfo.bSteam && info3.Name.Equals("uilogin_honour"))
+                                if (LaunchInfo.bSteam && kindInfo.Name.Equals("uilogin_honour"))
                                 {
                                     continue;
                                 }
-                                string[] strArray2 = info3.Tag.Split(new char[] { ';' });
+                                string[] strArray2 = kindInfo.Tag.Split(new char[] { ';' });
                                 if ((strArray2 != null) && (strArray2.Length > 0))
                                 {
                                     for (int j = 0; j < strArray2.Length; j++)
                                     {
-                                        string str2 = strArray2[j];
-                                        if (!string.IsNullOrEmpty(info.Name) && info.Name.Contains(str2))
+                                        string tag = strArray2[j];
+                                        if (!string.IsNullOrEmpty(info.Name) && info.Name.Contains(tag))
                                         {
-                                            string str3 = API.Text.GetUIString(info3.Name);
-                                            if (this.mServerDatas.ContainsKey(str3))
+                                            string title = API.Text.GetUIString(kindInfo.Name);
+                                            if (this.mServerDatas.ContainsKey(title))
                                             {
-                                                this.mServerDatas[str3].Add(info);
+                                                this.mServerDatas[title].Add(info);
                                             }
                                             else
                                             {
-                                                List<ServerInfo> list5 = new List<ServerInfo>();
-                                                list5.Add(info);
-                                                this.mServerDatas.Add(str3, list5);
+                                                List<ServerInfo> serverList = new List<ServerInfo>();
+                                                serverList.Add(info);
+                                                this.mServerDatas.Add(title, serverList);
                                             }
                                             flag = true;
                                             break;
@@ -448,16 +448,16 @@ namespace Civilization.GameLogic.UI
             // is listed under "All".
             if (this.mServerDatas.Count > 0)
             {
-                string str4 = API.Text.GetUIString("uilogin_Other");
-                if (this.mServerDatas.ContainsKey(str4))
+                string otherTitle = API.Text.GetUIString("uilogin_Other");
+                if (this.mServerDatas.ContainsKey(otherTitle))
                 {
                     // Replaces, rather than merges with, a tagged category whose localized title
                     // is the same text.
-                    this.mServerDatas[str4] = list;
+                    this.mServerDatas[otherTitle] = list;
                 }
                 else
                 {
-                    this.mServerDatas.Add(str4, list);
+                    this.mServerDatas.Add(otherTitle, list);
                 }
             }
             else
@@ -474,52 +474,52 @@ namespace Civilization.GameLogic.UI
             }
             foreach (KeyValuePair<string, List<ServerInfo>> pair2 in this.mServerDatas)
             {
-                List<ServerItem> list6 = new List<ServerItem>();
-                int num0 = 0;
+                List<ServerItem> pageItems = new List<ServerItem>();
+                int maxNo = 0;
                 for (int i = 0; i < pair2.Value.Count; i++)
                 {
-                    ServerInfo info4 = pair2.Value[i];
-                    if ((info4 != null) && (num0 < info4.No))
+                    ServerInfo serverInfo = pair2.Value[i];
+                    if ((serverInfo != null) && (maxNo < serverInfo.No))
                     {
-                        num0 = info4.No;
+                        maxNo = serverInfo.No;
                     }
                 }
                 // A category whose servers are all numbered 0 or lower gets no menu row.
-                if (num0 > 0)
+                if (maxNo > 0)
                 {
                     // Page count from the highest number, e.g. 31 gives ceil(31/15) = 3; the loop
                     // then tries pages 0 to 3.
-                    float f = ((float) num0) / 15f;
-                    int num2 = Mathf.CeilToInt(f);
-                    int num3 = 0;
-                    for (int j = 0; j < (num2 + 1); j++)
+                    float f = ((float) maxNo) / 15f;
+                    int pageCount = Mathf.CeilToInt(f);
+                    int pageStart = 0;
+                    for (int j = 0; j < (pageCount + 1); j++)
                     {
-                        num3 = j * 15;
+                        pageStart = j * 15;
                         ServerItem item = new ServerItem {
                             Page = j,
-                            Text = API.Text.GetUIString("UI340003", new object[] { num3 + 1, num3 + 15 })
+                            Text = API.Text.GetUIString("UI340003", new object[] { pageStart + 1, pageStart + 15 })
                         };
-                        bool flag2 = false;
+                        bool hasServer = false;
                         for (int k = 0; k < pair2.Value.Count; k++)
                         {
-                            ServerInfo info5 = pair2.Value[k];
+                            ServerInfo serverInfo = pair2.Value[k];
                             // A page is listed only if some server's number falls in it; number 0
                             // alone never creates a page.
-                            if (((info5 != null) && ((num3 + 1) <= info5.No)) && (info5.No <= (num3 + 15)))
+                            if (((serverInfo != null) && ((pageStart + 1) <= serverInfo.No)) && (serverInfo.No <= (pageStart + 15)))
                             {
-                                flag2 = true;
+                                hasServer = true;
                             }
                         }
-                        if (flag2)
+                        if (hasServer)
                         {
                             // Pages are inserted at the front, so the highest page appears first.
-                            list6.Insert(0, item);
+                            pageItems.Insert(0, item);
                         }
                     }
                     MenuType type3 = new MenuType {
                         mMenuLevel = MenuLevel.Level2,
                         Title = pair2.Key,
-                        Datas = list6
+                        Datas = pageItems
                     };
                     this.mMenuData.Add(type3);
                 }
