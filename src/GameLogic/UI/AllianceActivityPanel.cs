@@ -251,12 +251,12 @@ namespace Civilization.GameLogic.UI
             mDetailInfo = GetChild<CText>("OldPanel/BottomArea/Type4/Bottom2/DetailInfo");
 
             //subui
-            GameObject obj1 = GetChild("SubPanel1");
-            if(obj1 != null)
+            GameObject subPanelObj = GetChild("SubPanel1");
+            if(subPanelObj != null)
             {
                 // The sub-view is created only when a SubPanel1 child exists. Every later use
                 // checks for null, so event types 7 and 8 then just hide OldPanel.
-                mAllianceActivityPanelSubPanel1 = new AllianceActivityPanelSubPanel1(obj1);
+                mAllianceActivityPanelSubPanel1 = new AllianceActivityPanelSubPanel1(subPanelObj);
             }
 
             mAllianceActivityRecord = new AllianceActivityRecord();

@@ -360,18 +360,18 @@ namespace Civilization.GameLogic.UI
 							if (heroInfo != null)
 							{
 								string heroName = API.Text.GetNameString( API.StringHelper.StringBuilder("HeroSuit_" , heroInfo.CharacterSuitID) );
-								string str1 = string.Empty;
+								string expText = string.Empty;
 								// Picks the level-up message when NewLevel differs from Level, so
 								// the line can also carry the new level.
 								if ( heroframe.Level == heroframe.NewLevel )
 								{
-									str1 = API.Text.GetUIString ( "BattleReportExp" , heroName, heroframe.Exp );
+									expText = API.Text.GetUIString ( "BattleReportExp" , heroName, heroframe.Exp );
 								}
 								else
 								{
-									str1 = API.Text.GetUIString ( "BattleReportExpLvUp" , heroName, heroframe.Exp, heroframe.NewLevel );
+									expText = API.Text.GetUIString ( "BattleReportExpLvUp" , heroName, heroframe.Exp, heroframe.NewLevel );
 								}
-								list.Add( str1 );
+								list.Add( expText );
 							}
 						}
 					}
@@ -393,8 +393,8 @@ namespace Civilization.GameLogic.UI
 				list.Add ( str );
 				// The contribution shown is integer division of alliance experience by 10. For
 				// example, 95 gives 9.
-				string str1 = API.Text.GetUIString ( "BattleReportContribution" , mArenaBattleReportItemDetailData.BattleReportInfo.LeftArmy.alliaEXP/10 );
-				list.Add ( str1 );
+				string contributionText = API.Text.GetUIString ( "BattleReportContribution" , mArenaBattleReportItemDetailData.BattleReportInfo.LeftArmy.alliaEXP/10 );
+				list.Add ( contributionText );
 			}
 			if (mArenaBattleReportItemDetailData.BattleReportItem != null)
 			{

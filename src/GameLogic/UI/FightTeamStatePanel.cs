@@ -127,8 +127,8 @@ namespace Civilization.GameLogic.UI
         
         public override void OnStart()
         {
-            GameObject obj0 = GetChild("PropItem");
-            mPropItem= obj0.AddComponent<PropItemBase>();
+            GameObject propItemObj = GetChild("PropItem");
+            mPropItem= propItemObj.AddComponent<PropItemBase>();
             mPropItem.Init(null);
 
             mHeroName = GetChild<CText>("HeroName/Value");

@@ -1005,21 +1005,21 @@ namespace Civilization.GameLogic.UI
 		// 获取要保存的阵型提交给服务器的字符串
 		private string GetSaveFormationString(string name)
 		{
-			string str1 = string.Empty;
+			string subordinateText = string.Empty;
 			for (int i = 0; i < mySubordinates.Count; i++)
 			{
 				if (i < mySubordinates.Count - 1)
 				{
-					str1 += API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID,",");
+					subordinateText += API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID,",");
 				}
 				else
 				{
-					str1 +=API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID);
+					subordinateText +=API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID);
 				}
 			}
 			// Builds a string such as "Name,12,1:h1,2:h3,4:h5": name, formation ID, then
 			// slot:configID pairs with the leading general always at slot 1.
-			return API.StringHelper.StringBuilder(name, ",", mCurFormation.ID, ",","1:", myGeneral.strID, ",",str1);
+			return API.StringHelper.StringBuilder(name, ",", mCurFormation.ID, ",","1:", myGeneral.strID, ",",subordinateText);
 		}
 		private bool bHasHero(string heroId)
 		{
