@@ -217,17 +217,17 @@ namespace Civilization.GameLogic.UI
                         // matches the panels opened for them in OnHeadIconClickHandler.
                         if (mBankID == 22)
                         {
-                            bool val1 = false;
-                            GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.HERO_ASSIST;
-                            API.RedPoint.GetRedResult(val2, ref val1);
-                            mIconRoot.gameObject.SetActive(val1);
+                            bool isRed = false;
+                            GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.HERO_ASSIST;
+                            API.RedPoint.GetRedResult(redType, ref isRed);
+                            mIconRoot.gameObject.SetActive(isRed);
                         }
                         else if (mBankID == 55)
                         {
-                            bool val1 = false;
-                            GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_RANK_SEABORNETRADE;
-                            API.RedPoint.GetRedResult(val2, ref val1);
-                            mIconRoot.gameObject.SetActive(val1);
+                            bool isRed = false;
+                            GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_RANK_SEABORNETRADE;
+                            API.RedPoint.GetRedResult(redType, ref isRed);
+                            mIconRoot.gameObject.SetActive(isRed);
                         }
                     }
                     else
@@ -238,10 +238,10 @@ namespace Civilization.GameLogic.UI
                             {
                                 case 55:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_RANK_SEABORNETRADE;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_RANK_SEABORNETRADE;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 // Each pair of type codes, for example 2 and 102, shares one
@@ -249,55 +249,55 @@ namespace Civilization.GameLogic.UI
                                 case 2:
                                 case 102:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_INFREDIF;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_INFREDIF;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 case 3:
                                 case 103:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_CAVREDIF;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_CAVREDIF;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 case 4:
                                 case 104:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.ED_TYPE_ARCREDIF;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.ED_TYPE_ARCREDIF;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 case 6:
                                 case 106:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_PUB;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_PUB;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 case 12:
                                 case 112:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_TAXTION;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_TAXTION;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 case 13:
                                 case 113:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_TRADE;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_TRADE;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 // Type 8 and types 9 to 11 share the FORCERES red point. Type 8
@@ -305,10 +305,10 @@ namespace Civilization.GameLogic.UI
                                 // counted.
                                 case 8:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        if (val1)
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        if (isRed)
                                         {
                                             int i = API.RedPoint.GetRedNum(GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES);
 
@@ -319,7 +319,7 @@ namespace Civilization.GameLogic.UI
                                                 API.UITools.AdjustRectEnclosure(img, 48);
                                             }
                                         }
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                                 // Types 9 to 11 show the notice only when two or more FORCERES red
@@ -329,18 +329,18 @@ namespace Civilization.GameLogic.UI
                                 case 10:
                                 case 11:
                                     {
-                                        bool val1 = false;
-                                        GameLogic.RedPoint.RedPointType val2 = GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES;
-                                        API.RedPoint.GetRedResult(val2, ref val1);
-                                        if (val1)
+                                        bool isRed = false;
+                                        GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES;
+                                        API.RedPoint.GetRedResult(redType, ref isRed);
+                                        if (isRed)
                                         {
                                             int i = API.RedPoint.GetRedNum(GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES);
                                             if (i < 2)
                                             {
-                                                val1 = false;
+                                                isRed = false;
                                             }
                                         }
-                                        mIconRoot.gameObject.SetActive(val1);
+                                        mIconRoot.gameObject.SetActive(isRed);
                                         break;
                                     }
                             }
@@ -363,7 +363,7 @@ namespace Civilization.GameLogic.UI
                 if (oEvent.data.GetCount() > 0)
                 {
                     GameLogic.RedPoint.RedPointType serverType = (GameLogic.RedPoint.RedPointType)oEvent.data.GetInt(0);
-                    bool val1 = oEvent.data.GetBool(1);
+                    bool isRed = oEvent.data.GetBool(1);
 
                     if (API.DataService.StateRunning<Service.MainCityDataService>())
                     {
@@ -377,10 +377,10 @@ namespace Civilization.GameLogic.UI
                                 // again, and the icon sprite is refreshed to match the gift state.
                                 if (mBankID == 22)
                                 {
-                                    bool val2 = false;
-                                    GameLogic.RedPoint.RedPointType val3 = GameLogic.RedPoint.RedPointType.HERO_ASSIST;
-                                    API.RedPoint.GetRedResult(val3, ref val2);
-                                    mIconRoot.gameObject.SetActive(val2);
+                                    bool assistIsRed = false;
+                                    GameLogic.RedPoint.RedPointType redType = GameLogic.RedPoint.RedPointType.HERO_ASSIST;
+                                    API.RedPoint.GetRedResult(redType, ref assistIsRed);
+                                    mIconRoot.gameObject.SetActive(assistIsRed);
 
                                     SetAssistIconSpecialist();
                                 }
@@ -392,49 +392,49 @@ namespace Civilization.GameLogic.UI
                                     case GameLogic.RedPoint.RedPointType.RED_TYPE_RANK_SEABORNETRADE:
                                         if (serverInfo.mBuildType == 55)
                                         {
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                     case GameLogic.RedPoint.RedPointType.RED_TYPE_PUB:
                                         if (serverInfo.mBuildType == 6 || serverInfo.mBuildType == 106)
                                         {
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                     case GameLogic.RedPoint.RedPointType.RED_TYPE_TRADE:
                                         if (serverInfo.mBuildType == 13 || serverInfo.mBuildType == 113)
                                         {
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                     case GameLogic.RedPoint.RedPointType.RED_TYPE_INFREDIF:
                                         if (serverInfo.mBuildType == 2 || serverInfo.mBuildType == 102)
                                         {
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                     case GameLogic.RedPoint.RedPointType.RED_TYPE_CAVREDIF:
                                         if (serverInfo.mBuildType == 3 || serverInfo.mBuildType == 103)
                                         {
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                     case GameLogic.RedPoint.RedPointType.ED_TYPE_ARCREDIF:
                                         if (serverInfo.mBuildType == 4 || serverInfo.mBuildType == 104)
                                         {
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                     case GameLogic.RedPoint.RedPointType.RED_TYPE_TAXTION:
                                         if (serverInfo.mBuildType == 12 || serverInfo.mBuildType == 112)
                                         {
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                     case GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES:
                                         if (serverInfo.mBuildType == 8)
                                         {
-                                            if (val1)
+                                            if (isRed)
                                             {
                                                 int i = API.RedPoint.GetRedNum(GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES);
                                                 if (i == 1)
@@ -444,19 +444,19 @@ namespace Civilization.GameLogic.UI
                                                     API.UITools.AdjustRectEnclosure(img, 48);
                                                 }
                                             }
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         else if (serverInfo.mBuildType == 9 || serverInfo.mBuildType == 10 || serverInfo.mBuildType == 11)
                                         {
-                                            if (val1)
+                                            if (isRed)
                                             {
                                                 int i = API.RedPoint.GetRedNum(GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES);
                                                 if (i < 2)
                                                 {
-                                                    val1 = false;
+                                                    isRed = false;
                                                 }
                                             }
-                                            mIconRoot.SetActive(val1);
+                                            mIconRoot.SetActive(isRed);
                                         }
                                         break;
                                 }
@@ -798,12 +798,12 @@ namespace Civilization.GameLogic.UI
                 mBankID = varstore.GetInt(3);
                 mState = (BuildState)varstore.GetInt(4);
                 long mEndTimer = varstore.GetInt64(5);
-                bool val1 = varstore.GetBool(6);
+                bool canLevelUp = varstore.GetBool(6);
                 InitIcon();
                 OnBuildStateSet();
                 timerKey = API.StringHelper.StringBuilder("TIME_ITME_HEAD_", mBankID);
                 Show(name, mBuildLevel, mEndTimer, time);
-                UpdateCanLevelUp(val1);
+                UpdateCanLevelUp(canLevelUp);
                 OnBuildStateChange();
                 InitRedPoint();
             }
@@ -883,7 +883,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else
                     {
-                        int val1 = 0;
+                        int funcId = 0;
                         bool iscommerceoffice = false;
                         switch (serverInfo.mBuildType)
                         {
@@ -893,41 +893,41 @@ namespace Civilization.GameLogic.UI
                             case 102:
                             case 103:
                             case 104:
-                                val1 = 5;
+                                funcId = 5;
                                 break;
                             case 6:
                             case 106:
-                                val1 = 6;
+                                funcId = 6;
                                 break;
                             case 13:
                             case 113:
-                                val1 = 9;
+                                funcId = 9;
                                 break;
                             case 12:
                             case 112:
-                                val1 = 8;
+                                funcId = 8;
                                 break;
                             case 8:
-                                val1 = 16;
+                                funcId = 16;
                                 iscommerceoffice = true;
                                 break;
                             case 9:
                             case 10:
                             case 11:
-                                val1 = 16;
+                                funcId = 16;
                                 break;
                             case 55:
-                                val1 = 20;
+                                funcId = 20;
                                 break;
                         }
 
-                        Lanuch.Serializer.InnerCityStateDisplayInfo displayInfo = mainCityService.GetInnerCityStateDisplayInfo(serverInfo.mBuildType, val1);
+                        Lanuch.Serializer.InnerCityStateDisplayInfo displayInfo = mainCityService.GetInnerCityStateDisplayInfo(serverInfo.mBuildType, funcId);
                         if (displayInfo != null)
                         {
                             CImage img = mIcon.GetComponent<CImage>();
                             // Types 9 to 11 also map to 16, so the flag is what limits the export
                             // icon to type 8.
-                            if (val1 == 16 && iscommerceoffice)
+                            if (funcId == 16 && iscommerceoffice)
                             {
                                 int i = API.RedPoint.GetRedNum(GameLogic.RedPoint.RedPointType.RED_TYPE_FORCERES);
 
