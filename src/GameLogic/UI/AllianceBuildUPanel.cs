@@ -1246,8 +1246,7 @@ namespace Civilization.GameLogic.UI
             uint resId = (uint)((int)RESOURCE_CLASS.RESCLASS_CITY + cityType);
             uint combinId = API.MapTools.GetCombinResID(resId, 1, 0);
 
-            ResIDMaperPair maperPair = ResIDMaper.Get().GetResoucePairWithSubReginID(combinId, id, 0);
-            return maperPair;
+            return ResIDMaper.Get().GetResoucePairWithSubReginID(combinId, id, 0);
         }
 
         #region

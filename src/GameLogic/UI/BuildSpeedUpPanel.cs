@@ -211,8 +211,7 @@ namespace Civilization.GameLogic.UI
             }
             // ID -1 marks the instant-finish entry; FreshFirst and the click handler look for that
             // ID.
-            BuildSpeedUpInfo Info=new BuildSpeedUpInfo(-1, mInt, API.Text.GetUIString("UIImmediately"), API.Text.GetUIString("UIImmediatelyDes",mInt), 1);
-            return Info;
+            return new BuildSpeedUpInfo(-1, mInt, API.Text.GetUIString("UIImmediately"), API.Text.GetUIString("UIImmediatelyDes",mInt), 1);
         }
         private BuildSpeedUpInfo AddBuildSpeedCard(string mConfigID, int Count)
         {

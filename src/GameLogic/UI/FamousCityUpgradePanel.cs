@@ -548,8 +548,7 @@ namespace Civilization.GameLogic.UI
             int region = m_Map.GetRegionClass().GetAreaParent(center.area.index);
             uint iBase = 10000 + (uint)build.CityType;
             uint iResID = API.MapTools.GetCombinResID(iBase, 1, 0);
-            ResIDMaperPair info = ResIDMaper.Get().GetResoucePairWithSubReginID(iResID, region);
-            return info;
+            return ResIDMaper.Get().GetResoucePairWithSubReginID(iResID, region);
         }
 
         private void OnUpgradeTimer(int iCount, VarStore varStore)

@@ -327,8 +327,7 @@ namespace Civilization.GameLogic.UI
 
 		Vector2 GetTranUIPos(Vector3 mVecRecordPoint)
 		{
-			Vector2 mVecPoint = CoordinateHelp.UIPostionToLocalPointInRectangle(Canvas.transform as RectTransform, Canvas, mVecRecordPoint);
-			return mVecPoint;
+			return CoordinateHelp.UIPostionToLocalPointInRectangle(Canvas.transform as RectTransform, Canvas, mVecRecordPoint);
 		}
 
 		void Init()
