@@ -291,7 +291,7 @@ namespace Civilization.GameLogic.UI
                 newStore.AddInt(1);
                 newStore.AddInt(coordX);
                 newStore.AddInt(coordY);
-                Helper.Net.SendCustom(303, newStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, newStore);
                 AlliancePanelService allianceService = API.UIService.Get<AlliancePanelService>();
                 if (allianceService != null)
                 {
@@ -313,7 +313,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the event this panel dispatches to ask to be closed.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

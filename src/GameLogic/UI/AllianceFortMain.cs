@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.UI
             mScrollRectArmy = GetChild<LoopScrollRect>("Army/LoopVerticalScrollRect");
             mScrollRectArmy.SetCellClass<ChooseRepatriateArmyLoopScrollItem>();
             mScrollRectArmy.SelectedIndex = 0;
-            mScrollRectArmy.AddEventListener(2001, OnClickGeneral);
+            mScrollRectArmy.AddEventListener(ChooseRepatriateArmyLoopScrollItem.Repatriate_ChooseArmy, OnClickGeneral);
 
             mBtnLog = GetChild<Button>("BtnLog");
             mBtnLog.onClick.AddListener(OnClickLog);
@@ -417,7 +417,7 @@ namespace Civilization.GameLogic.UI
 
         public void Close()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 		public override void OnDestroy ()
 		{

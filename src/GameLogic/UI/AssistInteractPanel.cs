@@ -106,8 +106,8 @@ namespace Civilization.GameLogic.UI
             // 1234 and 1235 are raised by the event list cells. 1235 goes to the overload of
             // OnObtainGift that takes an event, while the claim button below uses the overload
             // with no parameters.
-            mInteractScroll.AddEventListener(1234, OnSelectAssistInter);
-            mInteractScroll.AddEventListener(1235, OnObtainGift);
+            mInteractScroll.AddEventListener(AssistInterCell.ONCLICK_ASSISTINTER, OnSelectAssistInter);
+            mInteractScroll.AddEventListener(AssistInterCell.ONCLICK_OBTAIN_GIFT, OnObtainGift);
 
             mSilverBtn = GetChild<Button>("Capital/Silver/Add (4)");
             if (mSilverBtn != null)
@@ -705,7 +705,7 @@ namespace Civilization.GameLogic.UI
             // with no reward can still be cleared.
             var msgBody_0 = VarStore.CreateVarStore();
             msgBody_0.AddInt(mSelHeroPos);
-            Helper.Net.SendCustom(709, msgBody_0);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_DRAW_AJEVENT_GIFT, msgBody_0);
         }
 
         private void OnSelectAssistInter(BubbleEventBase bEvent)
@@ -716,7 +716,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
             // The cell payload goes to the server as message 708 unchanged.
-            Helper.Net.SendCustom(708, uiEvent.data);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PROC_EVENT, uiEvent.data);
         }
 
         private void OnObtainGift(BubbleEventBase bEvent)
@@ -728,7 +728,7 @@ namespace Civilization.GameLogic.UI
             }
             var heroPos = uiEvent.data.GetInt(0);
             // Sends the cell payload as 709 unchanged. heroPos is read but not used.
-            Helper.Net.SendCustom(709, uiEvent.data);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_DRAW_AJEVENT_GIFT, uiEvent.data);
         }
 
         public override void OnHide()
@@ -821,7 +821,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close request passed up to the owner of the panel. This handler does
             // not hide the panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

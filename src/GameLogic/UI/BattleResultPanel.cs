@@ -12,6 +12,7 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Define;
 using Civilization.Core.Timer;
 using Civilization.Core.Interface;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -142,7 +143,7 @@ namespace Civilization.GameLogic.UI
         {
             // Event 99001 closes the panel without changing scene. The next-stage path uses it
             // because the challenge request takes over the flow.
-            UIEvent evt = new UIEvent(99001, null);
+            UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             DispatchEvent(evt);
         }
 
@@ -373,7 +374,7 @@ namespace Civilization.GameLogic.UI
                     if (mBattleReport != null && mBattleReport.LeftArmy != null && mBattleReport.LeftArmy.heroList != null)
                     {
                         mLeftCampList = new List<TeamResult>();
-                        List<HeroFrame> list = mBattleReport.LeftArmy.heroList as List<HeroFrame>;
+                        List<HeroFrame> list = mBattleReport.LeftArmy.heroList;
                         for (int i = 0; i < list.Count; i++)
                         {
                             TeamResult team = new TeamResult();
@@ -388,7 +389,7 @@ namespace Civilization.GameLogic.UI
                     // In this branch mBattleReport and its right army are used without the null
                     // checks the SubType 0 branch performs.
                     mRightCampList = new List<TeamResult>();
-                    List<HeroFrame> list = mBattleReport.RightArmy.heroList as List<HeroFrame>;
+                    List<HeroFrame> list = mBattleReport.RightArmy.heroList;
                     for (int i = 0; i < list.Count; i++)
                     {
                         TeamResult team = new TeamResult();
@@ -465,7 +466,7 @@ namespace Civilization.GameLogic.UI
                 // side matches, the scroll rect is left unchanged.
                 if (mBattleReport.LeftArmy != null && mBattleReport.LeftArmy.playerName != null && mBattleReport.LeftArmy.playerName.Equals(API.Role.Name))
                 {
-                    List<HeroFrame> heros = mBattleReport.LeftArmy.heroList as List<HeroFrame>;
+                    List<HeroFrame> heros = mBattleReport.LeftArmy.heroList;
                     List<BattleResultItemCellData> listData = new List<BattleResultItemCellData>();
                     if (heros != null && heros.Count > 0 && mLeftCampList != null && mLeftCampList.Count > 0)
                     {
@@ -494,7 +495,7 @@ namespace Civilization.GameLogic.UI
                 }
                 else if (mBattleReport.RightArmy != null && mBattleReport.RightArmy.playerName != null && mBattleReport.RightArmy.playerName.Equals(API.Role.Name))
                 {
-                    List<HeroFrame> heros = mBattleReport.RightArmy.heroList as List<HeroFrame>;
+                    List<HeroFrame> heros = mBattleReport.RightArmy.heroList;
                     List<BattleResultItemCellData> listData = new List<BattleResultItemCellData>();
                     if (heros != null && heros.Count > 0)
                     {
@@ -661,8 +662,8 @@ namespace Civilization.GameLogic.UI
             {
                 for (int j = 0; j < heroList.Count - i - 1; j++)
                 {
-                    HeroFrame T = (HeroFrame)heroList[j];
-                    HeroFrame P = (HeroFrame)heroList[j + 1];
+                    HeroFrame T = heroList[j];
+                    HeroFrame P = heroList[j + 1];
                     if (heroList[j].mIndex < heroList[j + 1].mIndex)
                     {
                         T.Swap(ref P);

@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the event this panel raises to ask for closing; the timer and "over" paths
             // raise it too.
-            DispatchEvent(new BubbleEvent(99001, null));            
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));            
         }
         private void BindCallBack()
         {
@@ -211,8 +211,7 @@ namespace Civilization.GameLogic.UI
             }
             // ID -1 marks the instant-finish entry; FreshFirst and the click handler look for that
             // ID.
-            BuildSpeedUpInfo Info=new BuildSpeedUpInfo(-1, mInt, API.Text.GetUIString("UIImmediately"), API.Text.GetUIString("UIImmediatelyDes",mInt), 1);
-            return Info;
+            return new BuildSpeedUpInfo(-1, mInt, API.Text.GetUIString("UIImmediately"), API.Text.GetUIString("UIImmediatelyDes",mInt), 1);
         }
         private BuildSpeedUpInfo AddBuildSpeedCard(string mConfigID, int Count)
         {
@@ -517,7 +516,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnSureOver(VarStore varstore)
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         private void OnSureClick( VarStore varstore)
         {
@@ -550,7 +549,7 @@ namespace Civilization.GameLogic.UI
             {
                 mCostTime.text = string.Empty;
                 mSlider.value=1f;
-                DispatchEvent(new BubbleEvent(99001, null));
+                DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
             }
         }
         public override void OnHide()

@@ -7,6 +7,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch;
 using Civilization.Launch.Event;
 using Civilization.Lanuch.Serializer;
+using Civilization.GameLogic.Define;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -47,7 +48,7 @@ namespace Civilization.GameLogic.UI
             mHeadSrollRect = GetChild<LoopVerticalScrollRect>("TopScrollRect");
             mHeadSrollRect.SetCellClass<HeadFrameCell>();
             // Event 1001 is raised by a HeadFrameCell when a frame is picked in the list.
-            mHeadSrollRect.AddEventListener(1001, OnSelHeadFrameHandler);
+            mHeadSrollRect.AddEventListener(HeadFrameCell.Select, OnSelHeadFrameHandler);
 
             mDescText = GetChild<CText>("Right/Desc");
             mBtnUse = GetChild<CButton>("Right/BtnChange");
@@ -299,7 +300,7 @@ namespace Civilization.GameLogic.UI
             // equip, 0 in OnClickBuy for buy.
             varStore.AddInt(2);
             varStore.AddInt(mSelHeadFrameData.headFrameInfo.ID);
-            Helper.Net.SendCustom(316, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HEAD_FRAME, varStore);
         }
         private void OnClickBuy()
         {
@@ -310,12 +311,12 @@ namespace Civilization.GameLogic.UI
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(0);
             varStore.AddInt(mSelHeadFrameData.headFrameInfo.ID);
-            Helper.Net.SendCustom(316, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HEAD_FRAME, varStore);
         }
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnHide()
@@ -329,7 +330,7 @@ namespace Civilization.GameLogic.UI
             if (mHeadSrollRect != null)
             {
                 mHeadSrollRect.ClearCells();
-                mHeadSrollRect.RemoveEventListener(1001, OnSelHeadFrameHandler);
+                mHeadSrollRect.RemoveEventListener(HeadFrameCell.Select, OnSelHeadFrameHandler);
                 mHeadSrollRect = null;
             }
             if (mClose != null)

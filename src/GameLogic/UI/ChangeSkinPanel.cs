@@ -1347,7 +1347,7 @@ namespace Civilization.GameLogic.UI
                             varStore.AddInt(4);
                             varStore.AddInt(mStyleConfInfoId);
                             varStore.AddInt((int)TabIndex);
-                            Helper.Net.SendCustom(315, varStore);
+                            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_STYLE, varStore);
                         });
                     }
                 }
@@ -1433,7 +1433,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnSureReset(VarStore var)
         {
-            Helper.Net.SendCustom(315, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_STYLE, var);
         }
 
         private void SetScollDisclick(bool hasRay)
@@ -1544,7 +1544,7 @@ namespace Civilization.GameLogic.UI
         void OnClickClose()
         {
             // Close is requested through UI event 99001 and is not handled directly by the panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
     }

@@ -95,7 +95,7 @@ namespace Civilization.GameLogic.UI
                 mArmyListScrollRect.SelectedIndex = 0;
                 // A cell click arrives as event 2001 and carries the clicked ArmyItem at index 0
                 // of its data.
-                mArmyListScrollRect.AddEventListener(2001, OnSelectedArmy);
+                mArmyListScrollRect.AddEventListener(ChooseArmyLoopScrollItem.ChooseArmyPanel_ChooseArmy, OnSelectedArmy);
             }
 
             mObjChoosenArmyFlag = GetChild("UI/ChoosenArmyFlag");
@@ -859,7 +859,7 @@ namespace Civilization.GameLogic.UI
                         var serializer = API.Serial.GetSerializer<ResourcesBlockSerializer>();
                         if (serializer != null)
                         {
-                            var resInfo = serializer.GetRessourceInfo((int)tile.resId, (int)tile.resLevel);
+                            var resInfo = serializer.GetRessourceInfo(tile.resId, tile.resLevel);
                             if (resInfo != null)
                             {
                                 name = API.StringHelper.StringBuilder(
@@ -984,7 +984,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close request for this panel. Both the close button and the background
             // mask raise it.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnHide()

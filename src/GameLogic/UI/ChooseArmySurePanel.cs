@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.UI
                     ChooseArmySureItem oldItem = mArmyGeneralInfo[i];
                     if (oldItem != null)
                     {
-                        oldItem.RemoveEventListener(10001, OnClickHeroHandler);
+                        oldItem.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnClickHeroHandler);
                         oldItem.OnDestroy();
                         if (pools != null)
                         {
@@ -262,7 +262,7 @@ namespace Civilization.GameLogic.UI
 
                     ChooseArmySureItem item = new ChooseArmySureItem(root);
                     item.OnStart();
-                    item.AddEventListener(10001, OnClickHeroHandler);
+                    item.AddEventListener(HeroItemBase.HeroItemOnClick, OnClickHeroHandler);
                     mArmyGeneralInfo.Add(item);
 
                     if (item.mGeneral != null)
@@ -1621,7 +1621,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the close event id. The owner of the event handles the close itself.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnNotCloseCAPToggleHandler(CToggle toggle)
@@ -2099,7 +2099,7 @@ namespace Civilization.GameLogic.UI
 
                     if (item != null)
                     {
-                        item.RemoveEventListener(10001, OnClickHeroHandler);
+                        item.RemoveEventListener(HeroItemBase.HeroItemOnClick, OnClickHeroHandler);
                         item.OnDestroy();
 
                         if (pools != null)

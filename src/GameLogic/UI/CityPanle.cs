@@ -6,6 +6,7 @@ using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
+using Civilization.GameLogic.Define;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -105,8 +106,8 @@ namespace Civilization.GameLogic.UI
             if (mVerticalScrollRect != null)
             {
                 mVerticalScrollRect.SetCellClass<CityItemCell>();
-                mVerticalScrollRect.AddEventListener(10001, OnJumpToHandler);
-                mVerticalScrollRect.AddEventListener(10002, OnSetMainCityHandler);
+                mVerticalScrollRect.AddEventListener(CityItemCell.JumpTo, OnJumpToHandler);
+                mVerticalScrollRect.AddEventListener(CityItemCell.SetMainCity, OnSetMainCityHandler);
             }
             // The wander button is shown only when API.Role.WorldType is above 1; the service
             // fetched below is not used in this method.
@@ -189,7 +190,7 @@ namespace Civilization.GameLogic.UI
                     {
                         // If the old main city position is hidden by the ruins battle, the
                         // question-mark text replaces its name in every message below.
-                        if (ruinsDataService.InvisiblePosInfo((int)API.Role.OldMainCityPos.x, (int)API.Role.OldMainCityPos.y))
+                        if (ruinsDataService.InvisiblePosInfo(API.Role.OldMainCityPos.x, API.Role.OldMainCityPos.y))
                         {
                             sMoveCityName = API.Text.GetUIString("UI_QuestionMask");
                         }
@@ -368,7 +369,7 @@ namespace Civilization.GameLogic.UI
             {
                 API.DataService.Get<CityInfoService>().EnableMoveToMainCityWhenChange = true;
             }
-            Helper.Net.SendCustom(123, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, store);
         }
 
         private void OnMsgBoxSureReborn(VarStore store)
@@ -377,7 +378,7 @@ namespace Civilization.GameLogic.UI
             {
                 API.DataService.Get<CityInfoService>().EnableMoveToMainCityWhenChange = true;
             }
-            Helper.Net.SendCustom(123, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, store);
         }
 
 
@@ -401,8 +402,8 @@ namespace Civilization.GameLogic.UI
             }
             if (mVerticalScrollRect != null)
             {
-                mVerticalScrollRect.RemoveEventListener(10001, OnJumpToHandler);
-                mVerticalScrollRect.RemoveEventListener(10002, OnSetMainCityHandler);
+                mVerticalScrollRect.RemoveEventListener(CityItemCell.JumpTo, OnJumpToHandler);
+                mVerticalScrollRect.RemoveEventListener(CityItemCell.SetMainCity, OnSetMainCityHandler);
                 mVerticalScrollRect.ClearCells(false);
                 mVerticalScrollRect = null;
             }
@@ -417,7 +418,7 @@ namespace Civilization.GameLogic.UI
         void OnClickBtnCloseHandler()
         {
             // 99001 is the close event that both panels send up to their owner.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

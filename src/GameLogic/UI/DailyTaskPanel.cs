@@ -186,7 +186,7 @@ namespace Civilization.GameLogic.UI
             #region chose
             mChosenScroll = GetChild<LoopVerticalScrollRect>("FF/DialogArea/Dialog/ChosenScroll");
             mChosenScroll.SetCellClass<ChatChosenScrollCell>();
-            this.mChosenScroll.AddEventListener(1277, OnClickChosen);
+            this.mChosenScroll.AddEventListener(ChatChosenScrollCell.ON_CLICK_ITEM, OnClickChosen);
             mChosenGridLayoutGroup = GetChild<CAutoGridLayoutGroup>("FF/DialogArea/Dialog/ChosenScroll/Content");
             #endregion
 
@@ -777,7 +777,7 @@ namespace Civilization.GameLogic.UI
         void OnClickCloseHandlerHandler()
         {
             // Close is forwarded as an event, and the panel does not hide itself.
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public void OnDesBtn()

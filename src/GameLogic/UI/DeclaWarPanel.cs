@@ -7,6 +7,7 @@ namespace Civilization.GameLogic.UI
     using Civilization.GameLogic.Define;
     using Civilization.GameLogic.Service;
     using Civilization.GameLogic.Xml.Serializer;
+    using Civilization.Launch.Event;
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;
@@ -39,7 +40,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            base.DispatchEvent(new UIEvent(99001, null));
+            base.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>
@@ -48,9 +49,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickDecla()
         {
-            base.DispatchEvent(new UIEvent(0x7d3, null));
+            base.DispatchEvent(new UIEvent(DECLA_WAR, null));
             this.OnSendStratagem();
-            base.DispatchEvent(new UIEvent(99001, null));
+            base.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickStratagem()
@@ -106,7 +107,7 @@ namespace Civilization.GameLogic.UI
                 store.AddInt(this.mStratageminfo.RandType);
                 store.AddInt(this.mStratageminfo.ID);
             }
-            base.DispatchEvent(new UIEvent(0x7d4, store));
+            base.DispatchEvent(new UIEvent(STRATAGEM, store));
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -115,7 +116,7 @@ namespace Civilization.GameLogic.UI
             // Every opening resets to the random stratagem, so an earlier pick does not carry
             // over.
             this.SetRandomStratagem();
-            base.DispatchEvent(new UIEvent(0x7d2, null));
+            base.DispatchEvent(new UIEvent(AFTER_SHOW_PANEL, null));
         }
 
         public override void OnStart()

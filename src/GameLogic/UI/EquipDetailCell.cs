@@ -46,13 +46,13 @@ namespace Civilization.GameLogic.UI
                 // and re-raised as this row's own events.
                 mHeroRect.SetCellClass<PubInterActHeroCell>();
                 //拖动监听
-                mHeroRect.AddEventListener(90001, OnBeginDragEvent);
-                mHeroRect.AddEventListener(90002, OnEndDragEvent);
-                mHeroRect.AddEventListener(90003, OnDragEvent);
-                mHeroRect.AddEventListener(90004, OnScrollEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 // A hero click from the strip uses the same id, 20007, that HeroEquipPanel listens
                 // for on its detail scroll.
-                mHeroRect.AddEventListener(20007, OnClickHero);
+                mHeroRect.AddEventListener(PubInterActHeroCell.OnClickPropItemID, OnClickHero);
             }
         }
 
@@ -170,7 +170,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnBeginDragEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnBeginDragEventID, e.data);
                 DispatchEvent(newE);
             }
         }
@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnEndDragEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnEndDragEventID, e.data);
                 DispatchEvent(newE);
             }
         }
@@ -188,7 +188,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnDragEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnDragEventID, e.data);
                 DispatchEvent(newE);
             }
         }
@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.UI
             BubbleEvent e = bEvent as BubbleEvent;
             if(e != null && e.data != null)
             {
-                BubbleEvent newE = new BubbleEvent((int)OnScrollEventID, e.data);
+                BubbleEvent newE = new BubbleEvent(OnScrollEventID, e.data);
                 DispatchEvent(newE);
             }
         }

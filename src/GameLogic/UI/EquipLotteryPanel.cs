@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.UI
             mScrollRect.SetCellClass<EquipLotteryCell>();
             // Event 12344 is the one raised by the scroll cells when a slot is chosen. It must
             // match the removal in OnDestroy.
-            mScrollRect.AddEventListener(12344, OnObtainRewardHandler);
+            mScrollRect.AddEventListener(EquipLotteryCell.ON_CLICK_ITEM, OnObtainRewardHandler);
 
             mTipTxt = GetChild<CText>("Tip");
             mHasSilverTxt = GetChild<CText>("Area/Silver/Text");
@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.UI
             if (@event.data == null || @event.data.GetCount() == 0)
                 return;
 
-            DTradeHouseDiamondSer tDaimondSer = (DTradeHouseDiamondSer)API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
+            DTradeHouseDiamondSer tDaimondSer = API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
             EquipLotteryCellData cellData = @event.data.GetObject() as EquipLotteryCellData;
             SearborneTradeDataService service = API.DataService.Get<SearborneTradeDataService>();
             if (service != null && tDaimondSer != null)
@@ -163,7 +163,7 @@ namespace Civilization.GameLogic.UI
         List<EquipLotteryCellData> GetEquipLotteryDataList()
         {
             List<EquipLotteryCellData> cellDataList = new List<EquipLotteryCellData>();
-            DTradeHouseDiamondSer tDaimondSer = (DTradeHouseDiamondSer)API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
+            DTradeHouseDiamondSer tDaimondSer = API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
             SearborneTradeDataService service = API.DataService.Get<SearborneTradeDataService>();
             if (service != null && tDaimondSer != null && tDaimondSer.Arrays != null)
             {
@@ -215,7 +215,7 @@ namespace Civilization.GameLogic.UI
 
         public void UpdateUI()
         {
-            DTradeHouseDiamondSer tDaimondSer = (DTradeHouseDiamondSer)API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
+            DTradeHouseDiamondSer tDaimondSer = API.Serial.GetXmlSerializer<DTradeHouseDiamondSer>();
             SearborneTradeDataService service = API.DataService.Get<SearborneTradeDataService>();
             if (service != null && tDaimondSer != null && tDaimondSer.Arrays != null)
             {
@@ -348,7 +348,7 @@ namespace Civilization.GameLogic.UI
             }
             if (null != mScrollRect)
             {
-                mScrollRect.RemoveEventListener(12344, OnObtainRewardHandler);
+                mScrollRect.RemoveEventListener(EquipLotteryCell.ON_CLICK_ITEM, OnObtainRewardHandler);
                 mScrollRect.ClearCells();
             }
             if (null != mOnClickAdd)
@@ -389,7 +389,7 @@ namespace Civilization.GameLogic.UI
         //关闭事件
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         //商店
@@ -404,7 +404,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickPreview()
         {
-            DTradeHouseBaseDataSer tBaseDataSer = (DTradeHouseBaseDataSer)API.Serial.GetXmlSerializer<DTradeHouseBaseDataSer>();
+            DTradeHouseBaseDataSer tBaseDataSer = API.Serial.GetXmlSerializer<DTradeHouseBaseDataSer>();
             if (tBaseDataSer == null) { return; }
             DTradeHouseBaseDataInfo dTradeData = tBaseDataSer.GetByTradeID(mTradeID);
             if (dTradeData == null) { return; }

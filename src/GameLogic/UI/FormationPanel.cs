@@ -740,7 +740,7 @@ namespace Civilization.GameLogic.UI
             varstore.AddInt(mRepatriatePosX);
             varstore.AddInt(mRepatriatePosY);
             varstore.AddString(mStrArmyID);
-            Helper.Net.SendCustom(119, varstore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, varstore);
         }
 
 		private void OnClickArmyInfo(BubbleEventBase bEvent)
@@ -964,7 +964,7 @@ namespace Civilization.GameLogic.UI
 			
 			VarStore vars=VarStore.CreateVarStore();
 			vars.AddString(mStrCityID);
-			DispatchEvent(new BubbleEvent((int)OPEN_SAVEFORMATION,vars));
+			DispatchEvent(new BubbleEvent(OPEN_SAVEFORMATION,vars));
 		}
 		private void OnClickSaveFormation()
 		{
@@ -994,7 +994,7 @@ namespace Civilization.GameLogic.UI
 			vars.AddInt(1);//设计商店是1，个人为2
 			vars.AddWideStr(name);
 			vars.AddString(mStrArmyID);
-			Helper.Net.SendCustom(345,vars);
+			Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM,vars);
 			
 			if (mObjSaveFormation != null)
 			{
@@ -1005,21 +1005,21 @@ namespace Civilization.GameLogic.UI
 		// 获取要保存的阵型提交给服务器的字符串
 		private string GetSaveFormationString(string name)
 		{
-			string str1 = string.Empty;
+			string subordinateText = string.Empty;
 			for (int i = 0; i < mySubordinates.Count; i++)
 			{
 				if (i < mySubordinates.Count - 1)
 				{
-					str1 += API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID,",");
+					subordinateText += API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID,",");
 				}
 				else
 				{
-					str1 +=API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID);
+					subordinateText +=API.StringHelper.StringBuilder( mySubordinates[i].nArmyIndex,":", mySubordinates[i].strID);
 				}
 			}
 			// Builds a string such as "Name,12,1:h1,2:h3,4:h5": name, formation ID, then
 			// slot:configID pairs with the leading general always at slot 1.
-			return API.StringHelper.StringBuilder(name, ",", mCurFormation.ID, ",","1:", myGeneral.strID, ",",str1);
+			return API.StringHelper.StringBuilder(name, ",", mCurFormation.ID, ",","1:", myGeneral.strID, ",",subordinateText);
 		}
 		private bool bHasHero(string heroId)
 		{

@@ -15,6 +15,7 @@ using UnityEngine.UI.Extends;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Scene;
 using Civilization.GameLogic.Scene.World;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -154,7 +155,7 @@ namespace Civilization.GameLogic.UI
         {
             // Bubbles the close request upward; the parent is expected to handle id 99001 and hide
             // the panel.
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         //是否可以升级 
@@ -269,7 +270,7 @@ namespace Civilization.GameLogic.UI
 
         private void ShowUpgradeLevel(int nLevel)
         {
-            GuidBuildLevelConfInfo curConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo((int)nType, (int)nLevel);
+            GuidBuildLevelConfInfo curConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo(nType, nLevel);
             if (curConfig == null)
             {
                 LogHelper.LogWarning("FortConfigInfo is NULL at FortUpgradePanel.ShowUpgradeLevel() Level = " + nLevel + ",type = " + nType);
@@ -280,7 +281,7 @@ namespace Civilization.GameLogic.UI
             // At the top level this lookup can return null. ShowNextFortInfo then skips
             // everything, so the cost list and the next-level values keep whatever the last shown
             // level left in them.
-            GuidBuildLevelConfInfo nextConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo((int)nType, (int)(nLevel + 1));
+            GuidBuildLevelConfInfo nextConfig = LevelConfSerializer.GetGuidBuildLevelConfInfo(nType, nLevel + 1);
 
             ShowNextFortInfo(nextConfig);
 
@@ -350,7 +351,7 @@ namespace Civilization.GameLogic.UI
                         if (data != null && ResDic.ContainsKey(data.ItemName) && data.ItemVaule > 0)
                         {
                             ResLoopScrollItemData mNext = new ResLoopScrollItemData();
-                            mNext.SetResCellData((int)data.ItemName, data.ItemVaule, ResDic[data.ItemName].lNum);
+                            mNext.SetResCellData(data.ItemName, data.ItemVaule, ResDic[data.ItemName].lNum);
 
                             Temp.Add(mNext);
                         }
@@ -540,7 +541,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
     }
@@ -638,12 +639,12 @@ namespace Civilization.GameLogic.UI
                     if ((int)world.CurAgeId >= limtEra)
                     {
                         State = UPGRADEITEM_STATE.SATISFY;
-                        mCondition = world.GetTrendName((int)limtEra);
+                        mCondition = world.GetTrendName(limtEra);
                     }
                     else
                     {
                         State = UPGRADEITEM_STATE.GET_MORE;
-                        mCondition = API.StringHelper.SetColor(world.GetTrendName((int)limtEra), "FF0000");
+                        mCondition = API.StringHelper.SetColor(world.GetTrendName(limtEra), "FF0000");
                     }
                 }
             }
@@ -917,7 +918,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnSureApply(VarStore store)
         {
-            Helper.Net.SendCustom(301, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, store);
         }
 
         private void OnClickLeader()
@@ -934,7 +935,7 @@ namespace Civilization.GameLogic.UI
             // Action 43 on the same message 301 asks for alliance details by guild name.
             parm.AddInt(43);
             parm.AddWideStr(mItem.strGuildName);
-            Helper.Net.SendCustom(301, parm);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, parm);
         }
 
         public override void Destroy()

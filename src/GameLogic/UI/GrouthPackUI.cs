@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore bubbleroleinfo = VarStore.CreateVarStore();
                 bubbleroleinfo.AddString(mHeroInfo.ID);
-                BubbleEvent evt = new BubbleEvent(10008, bubbleroleinfo);
+                BubbleEvent evt = new BubbleEvent(WelfarePanel.OnClickHeroBtn, bubbleroleinfo);
 
                 DispatchEvent(evt);
             }
@@ -312,7 +312,7 @@ namespace Civilization.GameLogic.UI
         public override void Open(VarStore store)
         {
             base.Open(store);
-            Helper.Net.SendCustom(342, null);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_OPENUI_SUPER_WELFARE, null);
 
             // This listener is added on every Open and removed only in OnDestroy, so repeated
             // opens add duplicate handlers.
@@ -381,7 +381,7 @@ namespace Civilization.GameLogic.UI
             // argument 1 is sent up instead of showing content.
             VarStore getdata = VarStore.CreateVarStore();
             getdata.AddInt(1);
-            BubbleEvent evt = new BubbleEvent(11000, getdata);
+            BubbleEvent evt = new BubbleEvent(WelfarePanel.OnCloseSubWindowEvent, getdata);
             DispatchEvent(evt);
         }
 
