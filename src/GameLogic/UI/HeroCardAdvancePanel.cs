@@ -213,7 +213,7 @@ namespace Civilization.GameLogic.UI
             // The after-stage is capped at the hero's color. When nStage already equals or exceeds
             // nColor, nextStage equals nowStage, so the stat delta (nextStage - nowStage) is zero
             // and the after values repeat the before values.
-            int nextStage = mGeneral.nStage >= (int)mGeneral.nColor ? mGeneral.nStage : mGeneral.nStage + 1;
+            int nextStage = mGeneral.nStage >= mGeneral.nColor ? mGeneral.nStage : mGeneral.nStage + 1;
 
             Civilization.Lanuch.Serializer.HeroSerializer heroSer = API.Serial.GetSerializer<Civilization.Lanuch.Serializer.HeroSerializer>();
             Civilization.Lanuch.Serializer.HeroPointSerializer heroPointSer = API.Serial.GetSerializer<Civilization.Lanuch.Serializer.HeroPointSerializer>();

@@ -181,7 +181,7 @@ namespace Civilization.GameLogic.UI
             // info panel when clicked.
             if (mBeforeHeroItem == null && mBeforeHeroItemGo != null)
             {
-                GameObject go = GameObject.Instantiate(obj) as GameObject;
+                GameObject go = GameObject.Instantiate(obj);
                 RectTransform trans = go.GetComponent<RectTransform>();
                 if (trans != null)
                 {
@@ -194,7 +194,7 @@ namespace Civilization.GameLogic.UI
             }
             if (mAfterHeroItem == null && mAfterHeroItemGo != null)
             {
-                GameObject goAfter = GameObject.Instantiate(obj) as GameObject;
+                GameObject goAfter = GameObject.Instantiate(obj);
                 RectTransform transAfter = goAfter.GetComponent<RectTransform>();
                 if (transAfter != null)
                 {

@@ -269,7 +269,7 @@ namespace Civilization.GameLogic.UI
 				ResourceInfoService resourceInfoService = API.DataService.Get<ResourceInfoService>();
 				if (resourceInfoService != null)
 				{
-					num2 = (long)resourceInfoService.Crop;
+					num2 = resourceInfoService.Crop;
 				}
 			}
 			if (num > num2)
@@ -413,7 +413,7 @@ namespace Civilization.GameLogic.UI
 				ResourceInfoService resourceInfoService = API.DataService.Get<ResourceInfoService>();
 				if (resourceInfoService != null)
 				{
-					num = (long)resourceInfoService.Crop;
+					num = resourceInfoService.Crop;
 				}
 			}
 			long num2 = 0L;

@@ -180,7 +180,7 @@ namespace Civilization.GameLogic.UI
             // The lock state holds only in the illustrated view, for a soldier color above 3 and a
             // hero color of at least 5. In that state the acquire button gives way to the switch
             // button.
-            bool isLockState = (mSoldierInfo.Color > 3 && mFromType == HeroCardPhoto.Type.ILLUSTRATED && mGeneral != null && (int)mGeneral.nColor >= 5);
+            bool isLockState = (mSoldierInfo.Color > 3 && mFromType == HeroCardPhoto.Type.ILLUSTRATED && mGeneral != null && mGeneral.nColor >= 5);
             mBtnAcquir.gameObject.SetActive(!isLockState);
             mSwitchBtn.gameObject.SetActive(isLockState);
 
@@ -232,14 +232,14 @@ namespace Civilization.GameLogic.UI
 			Dictionary<int, int> effectAndMultiDic = new Dictionary<int, int>();
 			foreach (var oneData in serverData)
 			{
-				var propInfoList = pointPropSer.GetPointPropInfoByID((int)oneData.nPointID);
+				var propInfoList = pointPropSer.GetPointPropInfoByID(oneData.nPointID);
 				if (propInfoList == null || propInfoList.Count == 0)
 					continue;
 				for (int i = 0; i < propInfoList.Count; i ++)
 				{
 					// Only the entry whose level equals the point's server value counts. Entries
 					// for other levels of the same point are ignored.
-					if (propInfoList[i].PointID == (int)oneData.nPointID && oneData.nPointValue == propInfoList[i].CurLevel)
+					if (propInfoList[i].PointID == oneData.nPointID && oneData.nPointValue == propInfoList[i].CurLevel)
 					{
 						if (effectAndMultiDic.ContainsKey(propInfoList[i].Effect))
 						{

@@ -77,7 +77,7 @@ namespace Civilization.GameLogic.UI
                     itemObj = mList[i];
                     if (itemObj != null)
                     {
-                        itemObj.RemoveEventListener((int)MailFlyItem.OnFinishFly, OnFinishFly);
+                        itemObj.RemoveEventListener(MailFlyItem.OnFinishFly, OnFinishFly);
                         itemObj.Destroy();
                     }
                 }
@@ -104,7 +104,7 @@ namespace Civilization.GameLogic.UI
             tempItem.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
             MailFlyItem item = new MailFlyItem(tempItem, count);
             item.Init();
-            item.AddEventListener((int)MailFlyItem.OnFinishFly, OnFinishFly);
+            item.AddEventListener(MailFlyItem.OnFinishFly, OnFinishFly);
             mList.Add(item);
         }
 

@@ -583,8 +583,8 @@ namespace Civilization.GameLogic.UI {
         /// <returns></returns>
         private int GetSbuildBuffValueAdd(SBuildingInfo fBuildStoneInfo) {
             if (fBuildStoneInfo != null) {
-                int buildId = (int)fBuildStoneInfo.mBuildType;
-                int tLevel = (int)fBuildStoneInfo.mBuildLevel;
+                int buildId = fBuildStoneInfo.mBuildType;
+                int tLevel = fBuildStoneInfo.mBuildLevel;
                 int result = mPercentBuildSerializer.GetPercent(buildId, tLevel); 
                 return result;
             }

@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.UI
             if (mLoopHorizontalScrollRect != null)
             {
                 mLoopHorizontalScrollRect.SetCellClass<JoinCountryScrollCell>();
-                mLoopHorizontalScrollRect.AddEventListener((int)BubbleEventType.BUBBLE_WIND_OPENCOUNTRY, OnConfirmBubbleEventHandler);
+                mLoopHorizontalScrollRect.AddEventListener(BubbleEventType.BUBBLE_WIND_OPENCOUNTRY, OnConfirmBubbleEventHandler);
             }
             mLoopHorizontalScrollRectTransform = this.GetChild<RectTransform>("CountryScroll");
             mHorizontalLayoutGroup = this.GetChild<HorizontalLayoutGroup>("CountryScroll/Content");
@@ -335,18 +335,18 @@ namespace Civilization.GameLogic.UI
                             // int. The order of these two values is what the SET_POSITION message
                             // reads.
                             VarStore sData = VarStore.CreateVarStore();
-                            sData.AddInt((int)2);
+                            sData.AddInt(2);
                             sData.AddInt(API.StringHelper.IntParse(mCountryOpenData.CountryID));
-                            Helper.Net.SendCustom((int)Msg.MsgCustomOp.G2C_REGIONBATTLE_SET_POSITION, sData);
+                            Helper.Net.SendCustom(Msg.MsgCustomOp.G2C_REGIONBATTLE_SET_POSITION, sData);
                         }
                         );
                 }
                 else
                 {
                     VarStore sData = VarStore.CreateVarStore();
-                    sData.AddInt((int)2);
+                    sData.AddInt(2);
                     sData.AddInt(API.StringHelper.IntParse(mCountryOpenData.CountryID));
-                    Helper.Net.SendCustom((int)Msg.MsgCustomOp.G2C_REGIONBATTLE_SET_POSITION, sData);
+                    Helper.Net.SendCustom(Msg.MsgCustomOp.G2C_REGIONBATTLE_SET_POSITION, sData);
                 }
 
             }

@@ -813,12 +813,12 @@ namespace Civilization.GameLogic.UI
                 // shown instead of the earned one.
                 if (API.Role.Nobility >= API.Role.HonourNobility)
                 {
-                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById((int)API.Role.Nobility);
+                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById(API.Role.Nobility);
                     mNobility.text = API.Text.GetUIString(nobilityConfigInfo.Name);
                 }
                 else
                 {
-                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById((int)API.Role.HonourNobility);
+                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById(API.Role.HonourNobility);
                     mNobility.text = API.Text.GetUIString(nobilityConfigInfo.HonourName);
                 }
 
@@ -828,7 +828,7 @@ namespace Civilization.GameLogic.UI
                 // attack-city, exploit and city-count requirements are all met shows the upgrade
                 // button, so from nobility 10 and up the loop never runs and the button stays
                 // hidden.
-                for (int i = (int)API.Role.Nobility + 1; i < 11; i++)
+                for (int i = API.Role.Nobility + 1; i < 11; i++)
                 {
                     nobilityConfigInfoNext = nobilityConfigService.GetNobilityInfoById(i);
 

@@ -461,7 +461,7 @@ namespace Civilization.GameLogic.UI
 
             for (int i = 0; i < mPartFatherList.Count; i++)
             {
-                if (i == (int)7)
+                if (i == 7)
                     mPartFatherList[i].gameObject.SetActive(partType);
             }
         }

@@ -86,7 +86,7 @@ namespace Civilization.GameLogic.UI
             formationScroll.SetCellClass<FormationCellClass>();
             // Cell clicks come back through the scroll as SEL_FORMATION events carrying the
             // formation, its switch info and the cell index.
-            formationScroll.AddEventListener((int)FormationCellClass.SEL_FORMATION, OnClickFormation);
+            formationScroll.AddEventListener(FormationCellClass.SEL_FORMATION, OnClickFormation);
 
             mCloseBtn = API.UITools.GetChild<Button>("BtnClose", mGo);
             mCloseBtn.onClick.AddListener(OnClickClose);
@@ -132,7 +132,7 @@ namespace Civilization.GameLogic.UI
             param.AddObject(formationInfo);
             // The selection is re-dispatched before validation, so the parent panel hears about it
             // even when formationInfo is null.
-            DispatchEvent(new UIEvent((int)FormationCellClass.SEL_FORMATION, param));
+            DispatchEvent(new UIEvent(FormationCellClass.SEL_FORMATION, param));
             // Starts true and is only ever lowered by the helpers; any unmet material, silver or
             // level requirement disables the button.
             bool cond = true;

@@ -176,7 +176,7 @@ namespace Civilization.GameLogic.UI
 				VarStore data = VarStore.CreateVarStore();
 				data.AddObject(mPlayerMedalData);
 
-				UIEvent uiEvent = new UIEvent((int)ON_CLICK_ITEM, data);
+				UIEvent uiEvent = new UIEvent(ON_CLICK_ITEM, data);
 				DispatchEvent(uiEvent);
 			}
 		}
@@ -301,7 +301,7 @@ namespace Civilization.GameLogic.UI
 
             mMedalScrollRect = GetChild<LoopVerticalScrollRect>("Main/PlayerCollections/ItemScroll");
             mMedalScrollRect.SetCellClass<MedalItemCellClass>();
-            mMedalScrollRect.AddEventListener((int)MedalItemCellClass.ON_CLICK_ITEM, OnClickMedalItemCellClassHandler);
+            mMedalScrollRect.AddEventListener(MedalItemCellClass.ON_CLICK_ITEM, OnClickMedalItemCellClassHandler);
 
 
             mBtnTranslationAno = GetChild<Button>("Main/Notice/Translation");
@@ -359,7 +359,7 @@ namespace Civilization.GameLogic.UI
             if (mMedalScrollRect != null)
             {
                 mMedalScrollRect.ClearCells(false);
-                mMedalScrollRect.RemoveEventListener((int)MedalItemCellClass.ON_CLICK_ITEM, OnClickMedalItemCellClassHandler);
+                mMedalScrollRect.RemoveEventListener(MedalItemCellClass.ON_CLICK_ITEM, OnClickMedalItemCellClassHandler);
                 mMedalScrollRect = null;
             }
 

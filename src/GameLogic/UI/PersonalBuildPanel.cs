@@ -58,7 +58,7 @@ namespace Civilization.GameLogic.UI
 
             this.mBuildScrollRect = this.GetChild<LoopVerticalScrollRect>("UI/ShowList/ScrollRect");
             this.mBuildScrollRect.SetCellClass<PersonalBuildScrollItem>();
-            this.mBuildScrollRect.AddEventListener((int)PersonalBuildScrollItem.PersonalBuildPanel_ChooseBuild, this.OnSelectedBuild);
+            this.mBuildScrollRect.AddEventListener(PersonalBuildScrollItem.PersonalBuildPanel_ChooseBuild, this.OnSelectedBuild);
 
             this.mBuildScrollRect.OnBeginDragEvent.AddListener(this.OnScrollRectBeginDragCallBack);
             this.mBuildScrollRect.OnEndDragEvent.AddListener(this.OnScrollRectEndDragCallBack);
@@ -438,7 +438,7 @@ namespace Civilization.GameLogic.UI
             {
                 this.mBuildScrollRect.OnBeginDragEvent.RemoveListener(this.OnScrollRectBeginDragCallBack);
                 this.mBuildScrollRect.OnEndDragEvent.RemoveListener(this.OnScrollRectEndDragCallBack);
-                this.mBuildScrollRect.RemoveEventListener((int)PersonalBuildScrollItem.PersonalBuildPanel_ChooseBuild, this.OnSelectedBuild);
+                this.mBuildScrollRect.RemoveEventListener(PersonalBuildScrollItem.PersonalBuildPanel_ChooseBuild, this.OnSelectedBuild);
                 mBuildScrollRect = null;
             }
 

@@ -681,14 +681,14 @@ namespace Civilization.GameLogic.UI
                         {
                             // One extra slot per AdvLevel role levels. For example, level 25 with
                             // AdvLevel 10 gives 2.
-                            levelValue = (int)Mathf.FloorToInt(API.Role.Level / resInfo.AdvLevel);
+                            levelValue = Mathf.FloorToInt(API.Role.Level / resInfo.AdvLevel);
                         }
                         int nobilityValue = 0;
                         if (resInfo.AdvNobility != 0)
                         {
                             // One extra slot per AdvNobility ranks above 2. For example, rank 8
                             // with AdvNobility 3 gives 2. A result below zero is clamped to 0.
-                            nobilityValue = (int)Mathf.FloorToInt((API.Role.Nobility - 2) / resInfo.AdvNobility);
+                            nobilityValue = Mathf.FloorToInt((API.Role.Nobility - 2) / resInfo.AdvNobility);
                             nobilityValue = (nobilityValue < 0) ? 0 : nobilityValue;
                         }
                         //当前最大X类建筑物数量

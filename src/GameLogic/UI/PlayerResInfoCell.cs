@@ -255,14 +255,14 @@ namespace Civilization.GameLogic.UI
             else if ((mTempLandresInfo.mAbandonTime > 0))
             {
                 SetShowStyle(3);
-                long num = (long)(mTempLandresInfo.mAbandonTime - API.GameTime.GetServerTimestamp);
+                long num = mTempLandresInfo.mAbandonTime - API.GameTime.GetServerTimestamp;
                 ShowTime(num);
                 Helper.Timer.CreateCountTimer(mTimeKeyName, num, OnTimer, null, false);
             }
             else if ((mTempLandresInfo.mDelayedTime > 0))
             {
                 SetShowStyle(1);
-                long num = (long)(mTempLandresInfo.mDelayedTime - API.GameTime.GetServerTimestamp);
+                long num = mTempLandresInfo.mDelayedTime - API.GameTime.GetServerTimestamp;
                 ShowTime(num);
                 Helper.Timer.CreateCountTimer(mTimeKeyName, num, OnTimer, null, false);
             }
@@ -418,7 +418,7 @@ namespace Civilization.GameLogic.UI
             VarStore clickVar = VarStore.CreateVarStore();
             clickVar.AddInt(landResInfo.mCoordX);
             clickVar.AddInt(landResInfo.mCoordY);
-            BubbleEvent bubbleEvent = new BubbleEvent((int)PlayerInfoHelper.CLICK_Coord_Item, clickVar);
+            BubbleEvent bubbleEvent = new BubbleEvent(PlayerInfoHelper.CLICK_Coord_Item, clickVar);
             DispatchEvent(bubbleEvent);
         }
 
@@ -479,7 +479,7 @@ namespace Civilization.GameLogic.UI
             // stays 0 when no area is found.
             if (tile != null)
             {
-                level = (int)tile.resLevel;
+                level = tile.resLevel;
                 terrainType = (int)tile.GetTerrainType();
             }
             Area area = WorldMapManager.Instance.GetArea(landResInfo.mCoordX, landResInfo.mCoordY);

@@ -1034,7 +1034,7 @@ namespace Civilization.GameLogic.UI
                     }
                 }
 
-                int type = (int)interInfo.InterActOpType;
+                int type = interInfo.InterActOpType;
                 // A money-for-money interaction in START state turns each of its sub-interactions
                 // into its own action button. Each button is marked affordable or not against the
                 // matching currency.
@@ -1234,7 +1234,7 @@ namespace Civilization.GameLogic.UI
                 // Op type 4 adds an NPC line picked by Range(1, 5), which gives 1 to 4. It shares
                 // slot i of randomDic with the task pick, so whichever runs first fixes the
                 // number.
-                if ((int)interInfo.InterActOpType == 4)
+                if (interInfo.InterActOpType == 4)
                 {
                     int randomCapital = UnityEngine.Random.Range(1, 5);
 

@@ -213,7 +213,7 @@ namespace Civilization.GameLogic.UI
 				
 				ShowReadState((unit.mBrrColIsRead == 1));
 				
-				ShowFightResult((int)unit.mBrrColResult);
+				ShowFightResult(unit.mBrrColResult);
 				
 				ShowCityResult(unit);
 				
@@ -436,7 +436,7 @@ namespace Civilization.GameLogic.UI
 				bool mIsInvisiblePos = false;
 				
 				RuinsBattleDataService service = API.DataService.Get<RuinsBattleDataService>();
-				if (service != null && service.InvisiblePosInfo((int)unit.mBrrColPosX, (int)unit.mBrrColPosY))
+				if (service != null && service.InvisiblePosInfo(unit.mBrrColPosX, unit.mBrrColPosY))
 				{
 					mIsInvisiblePos = true;
 				}

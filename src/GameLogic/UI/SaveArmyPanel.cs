@@ -68,7 +68,7 @@ namespace Civilization.GameLogic.UI
             }
             loopVertical = GetChild<LoopVerticalScrollRect>("LoopVerticalScrollRect");
             loopVertical.SetCellClass<ArmyItemCell>();
-            loopVertical.AddEventListener((int)UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
+            loopVertical.AddEventListener(UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
             mTextFormationInfo = GetChild<CText>("Formation");
 
             mLoadingAlphaTween = GetChild<TweenAlpha>("Loading");
@@ -373,7 +373,7 @@ namespace Civilization.GameLogic.UI
 
             if (loopVertical != null)
             {
-                loopVertical.RemoveEventListener((int)UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
+                loopVertical.RemoveEventListener(UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
                 loopVertical.ClearCells();
             }
 
@@ -424,7 +424,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClosePanle()
         {
-            DispatchEvent(new UIEvent((int)UIEventDefine.UIEVENT_ARMYFOMATION_CLOSESAVEARMYPANEL, null));
+            DispatchEvent(new UIEvent(UIEventDefine.UIEVENT_ARMYFOMATION_CLOSESAVEARMYPANEL, null));
         }
 
         private void OnDeleteArmy(CToggle toggle)

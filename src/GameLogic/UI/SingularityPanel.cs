@@ -255,7 +255,7 @@ namespace Civilization.GameLogic.UI
             int p = 2;
 
             FormationService.SC_SUB_MSG nSubCmd = (FormationService.SC_SUB_MSG)args.GetInt(p++);
-            switch ((FormationService.SC_SUB_MSG)nSubCmd)
+            switch (nSubCmd)
             {
                 case FormationService.SC_SUB_MSG.SC_SUB_MSG_ARMY_ARMY_HEROS:
                     {

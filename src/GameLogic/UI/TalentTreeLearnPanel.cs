@@ -72,10 +72,10 @@ namespace Civilization.GameLogic.UI
 
             mDetailScroll = GetChild<LoopVerticalScrollRect>("Detail/ContentScroll");
             mDetailScroll.SetCellClass<TalentLearnDetailCell>();
-            mDetailScroll.AddEventListener((int)BubbleEventID.DetailScrollBeginDrag,    OnBeginDragEvent);
-            mDetailScroll.AddEventListener((int)BubbleEventID.DetailScrollEndDrag,      OnEndDragEvent);
-            mDetailScroll.AddEventListener((int)BubbleEventID.DetailScrollDrag,         OnDragEvent);
-            mDetailScroll.AddEventListener((int)BubbleEventID.DetailScrollScroll,       OnScrollEvent);
+            mDetailScroll.AddEventListener(BubbleEventID.DetailScrollBeginDrag,    OnBeginDragEvent);
+            mDetailScroll.AddEventListener(BubbleEventID.DetailScrollEndDrag,      OnEndDragEvent);
+            mDetailScroll.AddEventListener(BubbleEventID.DetailScrollDrag,         OnDragEvent);
+            mDetailScroll.AddEventListener(BubbleEventID.DetailScrollScroll,       OnScrollEvent);
 
             mIconScroll = GetChild<LoopVerticalScrollRect>("ToLearn/IconScroll");
             mIconScroll.SetCellClass<FreeTalentPointCell>();

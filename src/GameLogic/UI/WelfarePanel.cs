@@ -562,7 +562,7 @@ namespace Civilization.GameLogic.UI
             var evt = bEvent as BubbleEvent;
             if (evt != null && evt.data != null)
             {
-                var selectIndex = (int)evt.data.GetInt(0);
+                var selectIndex = evt.data.GetInt(0);
                 var welfareIndex = evt.data.GetObject(1) as WelfareIndex;
                 if (welfareIndex != null && mActivityMenu != null)
                 {

@@ -1094,8 +1094,8 @@ namespace Civilization.GameLogic.UI
 			mMapPos.x = miniMapCoord.x;
 			mMapPos.y = miniMapCoord.y;
 
-			pixels.x = (int)miniMapCoord.x;
-			pixels.y = (int)miniMapCoord.y;
+			pixels.x = miniMapCoord.x;
+			pixels.y = miniMapCoord.y;
 		}
 
         private void GoToMainCity()

@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.UI
 
         void Ask()
         {
-            var ser = API.DataService.Get<PersonalBuildDataService>()  as PersonalBuildDataService;
+            var ser = API.DataService.Get<PersonalBuildDataService>();
             if (ser != null)
             {
                 ser.QueryWorldSingularitySeed();
@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.UI
 
         void SetItem()
         {
-            var type = API.Serial.GetXmlSerializer<DBigTreasureTypeSer>() as DBigTreasureTypeSer;
+            var type = API.Serial.GetXmlSerializer<DBigTreasureTypeSer>();
             if (loopVerticalScrollRect != null && type != null )
             {
                 List<SingulairtySeedScrollItemData> mAllAwardInfo = new List<SingulairtySeedScrollItemData>();

@@ -242,7 +242,7 @@ namespace Civilization.GameLogic.UI
             // level in bits 8-15, climate in the low 8 bits. For example, ID 3, level 2 and
             // climate 1 give 0x00030201. Each field is masked, so a level above 255 or a climate
             // above 255 loses its high bits and can collide with another key.
-            UInt32 resKey = (UInt32)((((uint)ti.SmallTreasureResID) << 16) & 0xFFFF0000)
+            UInt32 resKey = ((((uint)ti.SmallTreasureResID) << 16) & 0xFFFF0000)
                 | ((((uint)ti.SmallTreasureLevel) << 8) & 0xFF00)
                 | (((uint)tile.resClimate) & 0xFF);
 
@@ -807,7 +807,7 @@ namespace Civilization.GameLogic.UI
             vars.AddBool(true);
             vars.AddInt(mnDatax);
             vars.AddInt(mnDatay);
-            vars.AddInt((int)mnTroops);
+            vars.AddInt(mnTroops);
             vars.AddInt(mLevel);
             vars.AddObject( new ArmyForbidden(null, null) );
             ChooseArmyLogicWorldMap logic = new ChooseArmyLogicWorldMap(vars);

@@ -169,8 +169,8 @@ namespace Civilization.GameLogic.UI
             // Reads from here on use the store's own cursor, which starts at the index passed in.
             varStore.Position = p;
             BigTreasureRewardData data = varStore.GetObject() as BigTreasureRewardData;
-            DBigTreasureSerializer bigTreasureSerializer = API.Serial.GetXmlSerializer<DBigTreasureSerializer>() as DBigTreasureSerializer;
-            DBigTreasureTypeSer bigTreasureTypeSer = API.Serial.GetXmlSerializer<DBigTreasureTypeSer>() as DBigTreasureTypeSer;
+            DBigTreasureSerializer bigTreasureSerializer = API.Serial.GetXmlSerializer<DBigTreasureSerializer>();
+            DBigTreasureTypeSer bigTreasureTypeSer = API.Serial.GetXmlSerializer<DBigTreasureTypeSer>();
             HeroSerializer heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
             DynamicResHeroSerializer dynamicResHeroSerializer = API.Serial.GetSerializer<DynamicResHeroSerializer>();
             ResourcesBlockSerializer resouceBlockSerializer = API.Serial.GetSerializer<ResourcesBlockSerializer>();

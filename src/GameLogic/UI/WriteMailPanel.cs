@@ -913,7 +913,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(GetData());
-            DispatchEvent(new BubbleEvent((int)WriteMailPanel.CLICKCHOOSEFRIEND, varStore));
+            DispatchEvent(new BubbleEvent(WriteMailPanel.CLICKCHOOSEFRIEND, varStore));
         }
 
         public override void SetData(object value)
