@@ -866,7 +866,7 @@ namespace Civilization.GameLogic.UI
             // arrives through SetSoldierInfo.
             vsCallBack.AddInt((int)Service.HeroCardInfoPanelService.CS_SUB_MSG.CS_SUB_MSG_REQUEST_SOLDIER_TYPE);
             vsCallBack.AddString(general.strUID);
-            Helper.Net.SendCustom(302, vsCallBack);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, vsCallBack);
 
         }
     }

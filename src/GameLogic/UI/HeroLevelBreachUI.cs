@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.GameLogic.Net;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -161,7 +162,7 @@ namespace Civilization.GameLogic.UI
                     store.AddInt(15);
                     store.AddString(mGeneral.strUID);
 
-                    Helper.Net.SendCustom(302, store);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, store);
                 }
 
             }

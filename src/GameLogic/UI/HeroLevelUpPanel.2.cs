@@ -17,6 +17,7 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -285,7 +286,7 @@ namespace Civilization.GameLogic.UI
 			varStore.AddInt(mCardExpInfo.CapitalType);
 			varStore.AddString(mCardExpInfo.ExpCard);
 			varStore.AddInt(CardAmount);
-			Helper.Net.SendCustom(302, varStore);
+			Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, varStore);
 		}
 
 		private void OnClickPromwayHandler()
@@ -715,7 +716,7 @@ namespace Civilization.GameLogic.UI
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(15);
 				varStore.AddString(mGeneral.strUID);
-				Helper.Net.SendCustom(302, varStore);
+				Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, varStore);
 			}
 		}
 	}

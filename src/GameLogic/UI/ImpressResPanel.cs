@@ -16,6 +16,7 @@ using Civilization.Launch.Delegate;
 using Civilization.Core.UI;
 using Civilization.Launch.Event;
 using Civilization.Logic.InnerCity;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI {
     public partial class ImpressResPanel : FFBasePanel {
@@ -300,7 +301,7 @@ namespace Civilization.GameLogic.UI {
                             );
                     return;
                 }
-                Helper.Net.SendCustom(103, dataStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, dataStore);
             }
         }
         /// <summary>
@@ -308,7 +309,7 @@ namespace Civilization.GameLogic.UI {
         /// GetSameFunc.
         /// </summary>
         private void OnSureCost(VarStore var) {
-            Helper.Net.SendCustom(103, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, var);
         }
         /// <summary>
         /// 通用初始化函数

@@ -9,6 +9,7 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -257,7 +258,7 @@ namespace Civilization.GameLogic.UI
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddInt(mExchangeItemData.Row);
                 // Sends the row index, not the exchange id, as custom message 331.
-                Helper.Net.SendCustom(331, varStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_EXCHANGE, varStore);
             }
         }
     }

@@ -11,6 +11,7 @@ using Civilization.GameLogic.Event;
 using Civilization.Launch.Event;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -419,7 +420,7 @@ namespace Civilization.GameLogic.UI
             store.AddInt(mCardExpInfo.CapitalType);
             store.AddString(mCardExpInfo.ExpCard);
             store.AddInt(CardAmount);
-            Helper.Net.SendCustom(302, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, store);
         }
 
         private void OnAmountSliderValue(float value)

@@ -407,7 +407,7 @@ namespace Civilization.GameLogic.UI
             DispatchEvent(new UIEvent(ON_CLICK_SHOW_SKIN, null));
             VarStore vs = VarStore.CreateVarStore();
             vs.AddInt(8);
-            Helper.Net.SendCustom(343, vs);                       
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE, vs);                       
         }    
 
 

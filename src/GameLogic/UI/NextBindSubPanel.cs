@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.SystemText;
 using Civilization.Core.Timer;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -203,7 +204,7 @@ namespace Civilization.GameLogic.UI
                 // flow.
                 data.AddInt(1);
                 //发送协议
-                Civilization.Core.Helpers.Helper.Net.SendCustom(137, data);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PHONE_BIND, data);
                 API.CommonUI.ShowSystemText(API.Text.GetUIString("BindPhonePanel017"), SystemType.Text, false);
                 //关闭界面
                 API.UIService.Close<Service.BindPhonePanelService>();

@@ -8,6 +8,7 @@ using Civilization.Launch.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -60,7 +61,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddInt(2);
                 varStore.AddInt(mNoticeData.NoticeID);
                 varStore.AddInt(toggle.isOn ? 0 : 1);
-                Helper.Net.SendCustom(349, varStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH, varStore);
             }
         }
         
@@ -233,7 +234,7 @@ namespace Civilization.GameLogic.UI
                 store.AddInt((int) CtlPushSet.INFO);
                 
                 store.AddString(Helper.Sdk.Login.UWPPushToken);
-                Helper.Net.SendCustom(349, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH, store);
             }
             else
             {

@@ -873,7 +873,7 @@ namespace Civilization.GameLogic.UI
             // existing note. The second int says which activity was opened.
             varStore.AddInt(2);  // 2表示打开活动按钮ID
             varStore.AddInt(aIndex.ActivityID);
-            Helper.Net.SendCustom(344, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CANCEL_NEWNOTIFY, varStore);
 
         }
 

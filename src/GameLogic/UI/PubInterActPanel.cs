@@ -123,7 +123,7 @@ namespace Civilization.GameLogic.UI
                 {
                     varStore.AddInt(3);
                 }
-                Helper.Net.SendCustom(107, varStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUB, varStore);
             }
 
             public override void ClearData()

@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnSureRecuit(VarStore varStore)
         {
-            Helper.Net.SendCustom(107, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUB, varStore);
             OnCloseHandler();
         }
 

@@ -132,7 +132,7 @@ namespace Civilization.GameLogic.UI
                 return;
             }
             // The first-purchase claim needs no payload, so the request body is null.
-            Helper.Net.SendCustom(726, null);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_NEW_HAND_DRAW_FORQQ, null);
         }
 
         private void QQDiaryRewardEventHandler(BubbleEventBase b)
@@ -141,7 +141,7 @@ namespace Civilization.GameLogic.UI
             {
                 return;
             }
-            Helper.Net.SendCustom(727, null);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_NEW_EVERYDAY_FORQQ, null);
         }
 
         private void QQPlayerLevelRewardEventHandler(BubbleEventBase b)
@@ -155,7 +155,7 @@ namespace Civilization.GameLogic.UI
             var b2 = b as BubbleEvent;
             if (b2 != null && b2.data != null)
             {
-                Helper.Net.SendCustom(728, b2.data);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BJ_LEVEL_DRAW_FORQQ, b2.data);
             }
         }
 

@@ -2309,7 +2309,7 @@ namespace Civilization.GameLogic.UI
             commandVar.AddInt(PersonalBuildDataService.CS_PSBUILDING_DISTORY);
             commandVar.AddInt(this.mnDatax);
             commandVar.AddInt(this.mnDatay);
-            Helper.Net.SendCustom(332, commandVar);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, commandVar);
         }
 
         //取消个人建筑拆除
@@ -2319,7 +2319,7 @@ namespace Civilization.GameLogic.UI
             commandVar.AddInt(PersonalBuildDataService.CS_PSBUILDING_CANCEL_DESTORY);
             commandVar.AddInt(this.mnDatax);
             commandVar.AddInt(this.mnDatay);
-            Helper.Net.SendCustom(332, commandVar);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, commandVar);
         }
 
         //取消放弃格子
@@ -3133,7 +3133,7 @@ namespace Civilization.GameLogic.UI
                 var.AddInt(nIndex);
                 var.AddInt(mnDatax);
                 var.AddInt(mnDatay);
-                Helper.Net.SendCustom(102, var);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_REGION, var);
                 API.UIService.Close<RedeployPanelService>();
             }
             else

@@ -10,6 +10,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -755,7 +756,7 @@ namespace Civilization.GameLogic.UI
 					varStore.AddInt(isAttack ? 1 : 0);
 					// Request 327 carries x, y and the attack flag as 1 or 0. The answer arrives
 					// through the 430 callback registered in Create.
-					Helper.Net.SendCustom(327, varStore);
+					Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_WAR_FORT_INFO, varStore);
 			}
 
 			/// <summary>

@@ -10,6 +10,7 @@ using Civilization.GameLogic.Manager;
 using Civilization.Core.Var;
 using Civilization.Core.Helpers;
 using Civilization.GameLogic.Net;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -97,7 +98,7 @@ namespace Civilization.GameLogic.UI
                             VarStore sendArgs = VarStore.CreateVarStore();
                             sendArgs.AddWideStr(mTempCreateName);
                             // Sent only from the OK callback, so cancelling the box sends nothing.
-                            Helper.Net.SendCustom(603, sendArgs);
+                            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHANGE_NAME, sendArgs);
                         };
                         API.CommonUI.ShowMsgBox(msg, MessageBoxType.OK, callBack);
                         break;

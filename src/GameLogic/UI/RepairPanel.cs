@@ -6,6 +6,7 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -109,7 +110,7 @@ namespace Civilization.GameLogic.UI
                         {
                             VarStore store = VarStore.CreateVarStore();
                             store.AddInt((int)NetProtolType.RedeployAll);
-                            Helper.Net.SendCustom(201, store);
+                            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
                         });
                     }
                     // Closing happens right after the message box opens, without waiting for the

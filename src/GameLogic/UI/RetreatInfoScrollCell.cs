@@ -1,5 +1,6 @@
 using UnityEngine;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -88,7 +89,7 @@ namespace Civilization.GameLogic.UI
             Civilization.Core.Var.VarStore vars = Civilization.Core.Var.VarStore.CreateVarStore();
             vars.AddInt(50);
             vars.AddString(this.data.strArmyUID);
-            Civilization.Core.Helpers.Helper.Net.SendCustom(101, vars);
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, vars);
         }
         void OnClickRetreat()
         {

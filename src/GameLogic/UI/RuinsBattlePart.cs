@@ -18,6 +18,7 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
+using Civilization.GameLogic.Define;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -324,7 +325,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(5);
-            Helper.Net.SendCustom(133, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_RUINS, varStore);
         }
 
         private void OnRuinsBattleScrollItemBtnClick(BubbleEventBase bEvent)

@@ -14,6 +14,7 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using UnityEngine.UI.Extends;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -585,7 +586,7 @@ namespace Civilization.GameLogic.UI
                     data.AddInt(2);
                     data.AddString(formationRecData.UID);
                     //删除队列
-                    Helper.Net.SendCustom(345, data);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM, data);
                 }
             }
         }

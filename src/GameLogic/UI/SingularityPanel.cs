@@ -180,7 +180,7 @@ namespace Civilization.GameLogic.UI
             vs.AddInt((int)ARMY_FORMATION_CATEGORY.ARMY_FORMATION_CATEGORY_GENERAL);//查询武将
             vs.AddString(strArmyId);
 
-            Civilization.Core.Helpers.Helper.Net.SendCustom(201, vs);
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, vs);
         }
 
 
@@ -347,7 +347,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddInt(mWorldBuildInfo.ServerX);//X坐标
                 varStore.AddInt(mWorldBuildInfo.ServerY);//Y坐标
 
-                Civilization.Core.Helpers.Helper.Net.SendCustom(102, varStore);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_REGION, varStore);
             }
             else
             {

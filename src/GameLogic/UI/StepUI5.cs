@@ -13,6 +13,7 @@ namespace Civilization.GameLogic.UI
     using UnityEngine.Events;
     using UnityEngine.UI.Extends;
     using UnityEngine.UI.Extensions;
+    using Civilization.GameLogic.Define;
 
     /// <summary>
     /// Step 5 of the wizard: confirms through Apple sign-in, sends the delete request over the
@@ -168,7 +169,7 @@ namespace Civilization.GameLogic.UI
                         store.AddString(val["loginStr"].ToString());
                         store.AddString(val["appleToken"].ToString());
                         store.AddInt(1);
-                        Helper.Net.SendCustom(600, store);
+                        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, store);
                     }
                     else
                     {

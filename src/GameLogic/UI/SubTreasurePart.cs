@@ -255,7 +255,7 @@ namespace Civilization.GameLogic.UI
             }
             VarStore sendArgs = VarStore.CreateVarStore();
             sendArgs.AddInt((int)C2S_RESET.CS_SUB_MSG_RESET);
-            Helper.Net.SendCustom(134, sendArgs);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER_RES, sendArgs);
         }
 
         private void OnFreeFreshHandler()//免费刷新
@@ -263,7 +263,7 @@ namespace Civilization.GameLogic.UI
 
             VarStore sendArgs = VarStore.CreateVarStore();
             sendArgs.AddInt((int)C2S_RESET.CS_SUB_MSG_FREE_RESET);
-            Helper.Net.SendCustom(134, sendArgs);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER_RES, sendArgs);
         }
 
         public override void Open(VarStore store = null)

@@ -564,7 +564,7 @@ namespace Civilization.GameLogic.UI
                         {
                             VarStore send = VarStore.CreateVarStore();
                             send.AddInt(17);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(201, send);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, send);
                             API.UIService.Close<Service.RepairPanelService>();
                             API.UIService.Close<Service.SystemSettingPanelService>();
                         });
@@ -582,7 +582,7 @@ namespace Civilization.GameLogic.UI
                             }
                             VarStore send = VarStore.CreateVarStore();
                             send.AddInt(8);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(123, send);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, send);
                             API.UIService.Close<Service.RepairPanelService>();
                             API.UIService.Close<Service.SystemSettingPanelService>();
                         });

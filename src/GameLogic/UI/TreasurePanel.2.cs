@@ -122,7 +122,7 @@ namespace Civilization.GameLogic.UI
             API.Recived.RegistCustomCallback(423, OnDataBack);
             API.Recived.RegistCustomCallback(424, OnCountChange);
 
-            Helper.Net.SendCustom(335);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_UPDATE_GUILDTRE_DATA);
 
             // Draws once with all counts at zero until the server replies. The zero maximums keep
             // the limit texts white, but rows show Type4 because 0 >= 0.

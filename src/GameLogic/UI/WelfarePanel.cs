@@ -489,7 +489,7 @@ namespace Civilization.GameLogic.UI
                         {
                             var paramVar = VarStore.CreateVarStore();
                             paramVar.AddInt((int) welfareIndex.RedNoteType);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(343, paramVar);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE, paramVar);
                         }
                     }
                 }
@@ -586,7 +586,7 @@ namespace Civilization.GameLogic.UI
                         {
                             var paramVar = VarStore.CreateVarStore();
                             paramVar.AddInt((int) welfareIndex.RedNoteType);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(343, paramVar);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE, paramVar);
                         }
                     }
                 }
