@@ -59,10 +59,10 @@ namespace Civilization.GameLogic.UI
             this.mScrollRect.SetCellClass<ExActivityAwardLoopScrollItem>();
             // Drag and scroll events from the inner scroll are re-dispatched under this cell's own
             // ids so the outer list can react to drags that start on an inner item.
-            this.mScrollRect.AddEventListener(90001, OnBeginDragEvent);
-            this.mScrollRect.AddEventListener(90002, OnEndDragEvent);
-            this.mScrollRect.AddEventListener(90003, OnDragEvent);
-            this.mScrollRect.AddEventListener(90004, OnScrollEvent);
+            this.mScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            this.mScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            this.mScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            this.mScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             var needProp = this.GetChild("PropItem");
             if (needProp != null)
             {
@@ -235,10 +235,10 @@ namespace Civilization.GameLogic.UI
                 // Cells are cleared before listeners go so no inner cell fires into a destroyed
                 // row.
                 mScrollRect.ClearCells(false);
-                mScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-                mScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-                mScrollRect.RemoveEventListener(90003, OnDragEvent);
-                mScrollRect.RemoveEventListener(90004, OnScrollEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 mScrollRect = null;
             }
             if (mPropItem != null)

@@ -507,10 +507,10 @@ namespace Civilization.GameLogic.UI
                     mHeroScrollRect.SetCellClass<IllustraHeroCell>();
                     // Drag and scroll events from the hero list arrive under these IDs and are
                     // re-sent under this cell's own IDs, which the outer panel listens for.
-                    mHeroScrollRect.AddEventListener(90001, OnBeginDragEvent);
-                    mHeroScrollRect.AddEventListener(90002, OnEndDragEvent);
-                    mHeroScrollRect.AddEventListener(90003, OnDragEvent);
-                    mHeroScrollRect.AddEventListener(90004, OnScrollEvent);
+                    mHeroScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                    mHeroScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                    mHeroScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                    mHeroScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 }
                 mCurrentBondGo = GetChild("Layout/CurrentBond");
                 mNextBondGo = GetChild("Layout/NextBond");

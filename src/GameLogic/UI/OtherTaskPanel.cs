@@ -106,10 +106,10 @@ namespace Civilization.GameLogic.UI
             loopHorizontal.SetCellClass<ActivityAwardLoopScrollItem>();
             // 90001-90004 and 1001 are the award strip's own event IDs; they must match the
             // removals in Destroy.
-            loopHorizontal.AddEventListener(90001, OnBeginDragEvent);
-            loopHorizontal.AddEventListener(90002, OnEndDragEvent);
-            loopHorizontal.AddEventListener(90003, OnDragEvent);
-            loopHorizontal.AddEventListener(90004, OnScrollEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             loopHorizontal.AddEventListener(1001, OnClickHandler);
 
             BtnTex = GetChild<CText>("BtnGo/Text");
@@ -185,10 +185,10 @@ namespace Civilization.GameLogic.UI
             }
             if (loopHorizontal != null)
             {
-                loopHorizontal.RemoveEventListener(90001, OnBeginDragEvent);
-                loopHorizontal.RemoveEventListener(90002, OnEndDragEvent);
-                loopHorizontal.RemoveEventListener(90003, OnDragEvent);
-                loopHorizontal.RemoveEventListener(90004, OnScrollEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 loopHorizontal.RemoveEventListener(1001, OnClickHandler);
                 loopHorizontal = null;
             }

@@ -59,10 +59,10 @@ namespace Civilization.GameLogic.UI
                 mScrollRect.SetCellClass<ChallAwardItem>();
                 // The inner scroll raises 90001-90004; each is re-dispatched under this row's own
                 // ID so the outer list can react, for example to hand the drag over.
-                mScrollRect.AddEventListener(90001, OnBeginDragEvent);
-                mScrollRect.AddEventListener(90002, OnEndDragEvent);
-                mScrollRect.AddEventListener(90003, OnDragEvent);
-                mScrollRect.AddEventListener(90004, OnScrollEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             }
         }
         public override void SetData(object value)
@@ -171,10 +171,10 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 mScrollRect.ClearCells();
-                mScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-                mScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-                mScrollRect.RemoveEventListener(90003, OnDragEvent);
-                mScrollRect.RemoveEventListener(90004, OnScrollEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 mScrollRect = null;
             }
             base.Destroy();

@@ -55,10 +55,10 @@ namespace Civilization.GameLogic.UI
             loopHorizontal.SetCellClass<TaskAwardItem>();
             // 90001 to 90004 are the strip's begin-drag, end-drag, drag and scroll event ids,
             // paired one to one with the handlers below and with the removals in Destroy.
-            loopHorizontal.AddEventListener(90001, OnBeginDragEvent);
-            loopHorizontal.AddEventListener(90002, OnEndDragEvent);
-            loopHorizontal.AddEventListener(90003, OnDragEvent);
-            loopHorizontal.AddEventListener(90004, OnScrollEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            loopHorizontal.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             BtnTex = GetChild<CText>("BtnGo/Text");
         }
         /// <summary>
@@ -178,10 +178,10 @@ namespace Civilization.GameLogic.UI
             }
             if (loopHorizontal != null)
             {
-                loopHorizontal.RemoveEventListener(90001, OnBeginDragEvent);
-                loopHorizontal.RemoveEventListener(90002, OnEndDragEvent);
-                loopHorizontal.RemoveEventListener(90003, OnDragEvent);
-                loopHorizontal.RemoveEventListener(90004, OnScrollEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                loopHorizontal.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             }
             base.Destroy();
         }

@@ -113,10 +113,10 @@ namespace Civilization.GameLogic.UI
             {
                 mHeroRect.SetCellClass<PubInterActHeroCell>();
                 // Inner scroll events 90001–90004 are re-raised as 20003–20006 in the same order.
-                mHeroRect.AddEventListener(90001, OnBeginDragEvent);
-                mHeroRect.AddEventListener(90002, OnEndDragEvent);
-                mHeroRect.AddEventListener(90003, OnDragEvent);
-                mHeroRect.AddEventListener(90004, OnScrollEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mHeroRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             }
         }
 

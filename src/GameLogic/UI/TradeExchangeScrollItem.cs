@@ -89,10 +89,10 @@ namespace Civilization.GameLogic.UI
             // 90001 to 90004 are the inner scroll's drag and scroll event IDs. Each is
             // re-dispatched under this cell's own ID so the outer list can forward drags. Destroy
             // removes the same four IDs, so the two sets must be kept in step.
-            mScrollRect.AddEventListener(90001, OnBeginDragEvent);
-            mScrollRect.AddEventListener(90002, OnEndDragEvent);
-            mScrollRect.AddEventListener(90003, OnDragEvent);
-            mScrollRect.AddEventListener(90004, OnScrollEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
 
             var propItemObj = GetChild("PropItem");
             if (propItemObj != null)
@@ -356,10 +356,10 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 mScrollRect.ClearCells(false);
-                mScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-                mScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-                mScrollRect.RemoveEventListener(90003, OnDragEvent);
-                mScrollRect.RemoveEventListener(90004, OnScrollEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
                 mScrollRect = null;
             }
 

@@ -9,6 +9,7 @@ using Civilization.GameLogic.Service;
 using Civilization.Lanuch.Serializer;
 using Civilization.Core;
 using Civilization.Core.UI;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -92,7 +93,7 @@ namespace Civilization.GameLogic.UI
                     // fetched once Open returns. Event 90005 then closes the panel.
                     ArenaBattleReportOverViewPanelService service = API.UIService.Get<ArenaBattleReportOverViewPanelService>();
                     if (service != null)
-                        service.AddEventListener(90005, ArenaBattleReportOverViewPanelClose);                   
+                        service.AddEventListener(DispatchEventDefine.ArenaBattleReportOverViewPanelCloseEvent, ArenaBattleReportOverViewPanelClose);                   
                 
                 }
             }

@@ -52,10 +52,10 @@ namespace Civilization.GameLogic.UI
 
             mScrollRect.SetCellClass<PropItemCellClass>();
 
-            mScrollRect.AddEventListener(90001, OnBeginDragEvent);
-            mScrollRect.AddEventListener(90002, OnEndDragEvent);
-            mScrollRect.AddEventListener(90003, OnDragEvent);
-            mScrollRect.AddEventListener(90004, OnScrollEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
         }
 
         public override void SetData(object value)
@@ -186,10 +186,10 @@ namespace Civilization.GameLogic.UI
             {
                 mScrollRect.ClearCells(false);
 
-                mScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-                mScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-                mScrollRect.RemoveEventListener(90003, OnDragEvent);
-                mScrollRect.RemoveEventListener(90004, OnScrollEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+                mScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
 
                 mScrollRect = null;
             }
