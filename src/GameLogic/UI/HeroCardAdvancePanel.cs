@@ -10,6 +10,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch;
+using Civilization.Launch.Event;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -105,12 +106,12 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnBackHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnCannelHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnShow(VarStore varStore = null)

@@ -1155,7 +1155,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent((int)EventType.CLOSE, null));
         }
 
         private void OnCardFrontClickHandler()
@@ -1315,7 +1315,7 @@ namespace Civilization.GameLogic.UI
                 API.UIService.Open<HeroEvoPanelService>(data);
                 // Event 99001 is also sent by the close button, so this closes the panel once the
                 // evolution panel has opened.
-                DispatchEvent(new UIEvent(99001, null));
+                DispatchEvent(new UIEvent((int)EventType.CLOSE, null));
             }
         }
 

@@ -8,6 +8,7 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.ServerData;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -130,7 +131,7 @@ namespace Civilization.GameLogic.UI
         {
             // Other screens react to background clicks through event id 99001, so changing it
             // breaks their handlers.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

@@ -551,7 +551,7 @@ namespace Civilization.GameLogic.UI
         void OnClickCloseHandler()
         {
             // Closing is requested by dispatching UIEvent 99001; the panel does not close itself.
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
     }

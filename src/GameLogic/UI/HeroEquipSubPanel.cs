@@ -15,6 +15,7 @@ using Civilization.GameLogic.Event;
 using Civilization.GameLogic.Service;
 
 using Civilization.GameLogic.Xml.Serializer;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -194,7 +195,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close request this panel sends to its owner. The compound and take-off
             // handlers also reuse it to dismiss the panel.
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickCompoundHandler()

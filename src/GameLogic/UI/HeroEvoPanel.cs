@@ -15,6 +15,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -304,13 +305,13 @@ namespace Civilization.GameLogic.UI
                 // rather than show empty cards.
                 if (this.mEvoInfo == null)
                 {
-                    DispatchEvent(new UIEvent(99001, null));
+                    DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
                     return;
                 }
                 this.mSoldiers = null;
                 if (!UpdateUI())
                 {
-                    DispatchEvent(new UIEvent(99001, null));
+                    DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
                     return;
                 }
             }
@@ -838,7 +839,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickEvoHeroHandler()

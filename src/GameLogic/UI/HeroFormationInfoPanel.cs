@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close event this panel raises; the sub-panel's close, switch and reset
             // all end up here too.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnClickUpgrade()

@@ -355,7 +355,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The close listener is removed before the sub-panel is destroyed, so no callback
                 // reaches this panel afterwards.
-                mHeroUpSubUI.RemoveEventListener(99001, OnHeroUpPanelCloseHandler);
+                mHeroUpSubUI.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnHeroUpPanelCloseHandler);
                 mHeroUpSubUI.OnDestroy();
                 mHeroUpSubUI = null;
             }
@@ -1482,7 +1482,7 @@ namespace Civilization.GameLogic.UI
                 {
                     GameObject goHeroUpSubUI = GetChild("NewHeroUpPanel");
                     mHeroUpSubUI = new NewHeroUpPanel(goHeroUpSubUI, UIDeep);
-                    mHeroUpSubUI.AddEventListener(99001, OnHeroUpPanelCloseHandler);
+                    mHeroUpSubUI.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnHeroUpPanelCloseHandler);
                 }
                 if (mHeroUpSubUI != null)
                 {

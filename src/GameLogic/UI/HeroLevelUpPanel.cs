@@ -644,7 +644,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnMinusHandler()

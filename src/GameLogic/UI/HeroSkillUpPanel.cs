@@ -13,6 +13,7 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -387,7 +388,7 @@ namespace Civilization.GameLogic.UI
         protected void OnClickBtnCloseHandler()
         {
             // 99001 is the close event shared by the close button and the background mask.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnGetWayHandler() {

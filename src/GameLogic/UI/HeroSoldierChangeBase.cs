@@ -6,6 +6,7 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.Lanuch.Serializer;
 using Civilization.GameLogic.ServerData;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -159,7 +160,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

@@ -12,6 +12,7 @@ using Civilization.Lanuch.SystemText;
 using Civilization.GameLogic.ServerData;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Xml.Serializer;
+using Civilization.Launch.Event;
 using static Civilization.GameLogic.Service.HeroSoldierEvoPanelService;
 
 namespace Civilization.GameLogic.UI
@@ -524,7 +525,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the close event. The close button and the mask both dispatch it.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         protected void SetSoldierInfo(SoldierLvTypeInfo currentInfo, SoldierLvTypeInfo switchInfo)

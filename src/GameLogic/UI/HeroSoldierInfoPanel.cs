@@ -375,7 +375,7 @@ namespace Civilization.GameLogic.UI
 
 		void OnClickBtnCloseHandler()
 		{
-			DispatchEvent(new UIEvent(99001, null));
+			DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
 		void OnClickSwitchSoldier()
@@ -394,7 +394,7 @@ namespace Civilization.GameLogic.UI
                 API.UIService.Get<NewHeroCardInfoPanelSvr>().toSwitchSoldierInfo = mSoldierInfo;
             API.UIService.Open<SoldierLearnPanelService>(varStore);
             
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
         void OnClickAcquir()

@@ -12,6 +12,7 @@ using Civilization.GameLogic.View;
 using Civilization.Core.Interface;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Var;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -256,7 +257,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the close event shared with the other panels in this file set.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

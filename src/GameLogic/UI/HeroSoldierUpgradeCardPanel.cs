@@ -12,6 +12,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.View;
 using Civilization.Launch.Define;
 using Civilization.Core.Var;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -97,7 +98,7 @@ namespace Civilization.GameLogic.UI
         #region 事件响应代码
         protected void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Civilization.Lanuch.Serializer;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.Launch.Event;
 using Object = UnityEngine.Object;
 
 namespace Civilization.GameLogic.UI
@@ -553,7 +554,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // Both the close button and the mask send this same close event.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         #region SoldierAttr

@@ -9,6 +9,7 @@ using UnityEngine.UI.Extends;
 using System;
 using Civilization.GameLogic.Xml.Serializer;
 using System.Linq;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -1019,7 +1020,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new Core.Event.UIEvent(99001));
+            DispatchEvent(new Core.Event.UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         /// <summary>

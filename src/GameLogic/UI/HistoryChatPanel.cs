@@ -5,6 +5,7 @@ using Civilization.Core.Interface;
 using Civilization.Core.Var;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -59,7 +60,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnDestroy()

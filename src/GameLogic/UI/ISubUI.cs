@@ -144,7 +144,7 @@ namespace Civilization.GameLogic.UI
         {
             Status = StatusEnum.Stoped;
             DispatchStateChanged();
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
             if (adm != null && EnableFadeOut)
             {
                     adm.from = 1;

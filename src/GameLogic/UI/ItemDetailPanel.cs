@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.UI
             // event the close buttons send, rather than showing an empty text.
             if (string.IsNullOrEmpty(desc))
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
             }
             else
             {
@@ -290,7 +290,7 @@ namespace Civilization.GameLogic.UI
             {
                 // The sub-view's close event is routed to this panel's cancel, so any sub-view
                 // button that raises 99001 closes the whole panel.
-                iSubUI.AddEventListener(99001, OnClickCancel);
+                iSubUI.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnClickCancel);
             }
             return iSubUI;
         }
@@ -406,12 +406,12 @@ namespace Civilization.GameLogic.UI
         }
         private void OnClickCancel()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         private void OnClickOk()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         public class ItemSubUIBase : ISubUI
@@ -581,16 +581,16 @@ namespace Civilization.GameLogic.UI
             /// </summary>
             protected virtual void OnClickRight()
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
             }
             protected virtual void OnClickMiddle()
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
                 
             }
             protected virtual void OnClickLeft()
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
                 
             }
 
@@ -665,7 +665,7 @@ namespace Civilization.GameLogic.UI
 
             protected override void OnClickLeft()
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
             }
         }
 
@@ -689,7 +689,7 @@ namespace Civilization.GameLogic.UI
             }
             protected override void OnClickLeft()
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
             }
 
             public override void Open(VarStore store)

@@ -239,7 +239,7 @@ namespace Civilization.GameLogic.UI
                 // Every sub view closes by dispatching event 99001, and this listener turns that
                 // into the panel's own 99001 dispatch, so closing from a sub view and closing from
                 // the mask end the same way.
-                subUI.AddEventListener(99001, OnClickClose);
+                subUI.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnClickClose);
             }
             return subUI;
         }
@@ -268,7 +268,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            UIEvent evt = new UIEvent(99001, null);
+            UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             DispatchEvent(evt);
         }
 
@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.UI
             }
             private void OnClickClose()
             {
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
 
@@ -581,7 +581,7 @@ namespace Civilization.GameLogic.UI
                         mService.SendUseItem(mMaterialCard.strID, 1, string.Empty);
                     }
 
-                    UIEvent evt = new UIEvent(99001, null);
+                    UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                     DispatchEvent(evt);
                 }
             }
@@ -606,7 +606,7 @@ namespace Civilization.GameLogic.UI
                 
                 // The close event fires even when the draw table is missing, so the popup closes
                 // without opening the draw panel.
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);   
             }
 
@@ -616,7 +616,7 @@ namespace Civilization.GameLogic.UI
                 {
                     return;
                 }
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
 
@@ -630,7 +630,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddObject(mMaterialCard);
                 API.UIService.Open<HeroEvoPanelService>(varStore);
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);   
             }
 
@@ -640,7 +640,7 @@ namespace Civilization.GameLogic.UI
                     return;
                 API.UIService.Open<STrainGeneralPanelService>();
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
 
@@ -786,7 +786,7 @@ namespace Civilization.GameLogic.UI
             }
             protected override void OnClickLeft()
             {
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
         }
@@ -830,7 +830,7 @@ namespace Civilization.GameLogic.UI
                     mService.SendUseItem(mMaterialCard.strID, (int)mNumSlider.value, string.Empty);
                 }
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
         }
@@ -856,7 +856,7 @@ namespace Civilization.GameLogic.UI
                     mService.SendUseItem(mMaterialCard.strID, 10, string.Empty);
                 }
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
 
@@ -967,7 +967,7 @@ namespace Civilization.GameLogic.UI
                     API.UIService.Open<CollectionsPanelService>(varStore);
                 }
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
         }
@@ -1019,7 +1019,7 @@ namespace Civilization.GameLogic.UI
                     API.UIService.Open<EquipCompoundPanelService>(varStore);
                 }
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
 
@@ -1148,7 +1148,7 @@ namespace Civilization.GameLogic.UI
                     service.SendEquipRemoveMsg(mHeroUsing.strUID, mMaterialCard.strID);
                 }
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
         }
@@ -1244,7 +1244,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddBool(false);
                 API.UIService.Open<EquipCompoundPanelService>(varStore);
 
-                UIEvent evt = new UIEvent(99001, null);
+                UIEvent evt = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
                 DispatchEvent(evt);
             }
         }

@@ -145,7 +145,7 @@ namespace Civilization.GameLogic.UI
 
         void OnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnShow(VarStore varStore = null)

@@ -111,7 +111,7 @@ namespace Civilization.GameLogic.UI
         private void CloseBtnClick()
         {
             // Closing is left to the listener of event 99001; the panel does not hide itself.
-            BubbleEvent clickEvent = new BubbleEvent(99001, null);
+            BubbleEvent clickEvent = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             this.DispatchEvent(clickEvent);
         }
 

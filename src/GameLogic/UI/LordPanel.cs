@@ -618,7 +618,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
 			// The close button raises event 99001 instead of one of the panel's own constants.
-			DispatchEvent(new UIEvent(99001, null));
+			DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
         private void OnClickBtnRankHandler()

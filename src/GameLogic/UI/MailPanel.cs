@@ -1406,7 +1406,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public string GetHeadIconByHeadID(int headID) {

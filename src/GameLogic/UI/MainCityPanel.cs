@@ -82,7 +82,7 @@ namespace Civilization.GameLogic.UI
         {
             // Event 99001 is raised before the scene switch so listeners can react while the panel
             // still exists.
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
             VarStore varstore = VarStore.CreateVarStore();
             // The switch payload is a leading 2 followed by the main city's x and y; receivers
             // read it in this order.

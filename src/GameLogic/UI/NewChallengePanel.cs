@@ -497,7 +497,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the shared code both the mask and the close button raise to close the
             // panel.
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         private void OnClickAttackHandler()

@@ -820,7 +820,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickMaskHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private long mLastClickFightingTime = 0;

@@ -1285,7 +1285,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is sent in place of a named constant. The owning service must handle this id
             // to close the panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickHeroAdvanceHandler()

@@ -9,6 +9,7 @@ using Civilization.Core.Event;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Define;
+using Civilization.Launch.Event;
 
 
 namespace Civilization.GameLogic.UI
@@ -298,7 +299,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
             // 99001 is the close request the panel dispatches for its owner to handle.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

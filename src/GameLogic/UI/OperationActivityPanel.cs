@@ -561,7 +561,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseBtn()
         {
-            UIEvent lUIEvent = new UIEvent(99001, null);
+            UIEvent lUIEvent = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             DispatchEvent(lUIEvent);
         }
 

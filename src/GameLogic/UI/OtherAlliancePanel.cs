@@ -276,7 +276,7 @@ namespace Civilization.GameLogic.UI
 				OnAllianceInfo(mAllianceInfo);
 			}
 			else
-				DispatchEvent(new UIEvent(99001, null));
+				DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
 		public override void OnHide()
@@ -381,7 +381,7 @@ namespace Civilization.GameLogic.UI
 
 		private void OnClickBtnCloseHandler()
 		{
-			DispatchEvent(new UIEvent(99001, null));
+			DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
 		private void OnAllianceInfo(OtherAlliancePanelService.AllianceInfo allianceInfo)

@@ -471,7 +471,7 @@ namespace Civilization.GameLogic.UI
         void OnClickCloseHandler()
         {
             //关闭
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

@@ -289,7 +289,7 @@ namespace Civilization.GameLogic.UI
                     DispatchEvent(new UIEvent(CLICK_BUILDINGPEROSNAL, VarStoreData));
                     // Sends the same event as the close handler, so the panel closes once the
                     // request has been dispatched.
-                    DispatchEvent(new BubbleEvent(99001, null));
+                    DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
                 }
                 else
                 {
@@ -336,7 +336,7 @@ namespace Civilization.GameLogic.UI
             VarStoreData.AddInt(mBuildType);
 
             DispatchEvent(new UIEvent(CLICK_BUILDINGPEROSNAL, VarStoreData));
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnCloseSureHandler()
@@ -349,7 +349,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>
@@ -1426,7 +1426,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new Civilization.Core.Event.UIEvent(99001, null));
+            DispatchEvent(new Civilization.Core.Event.UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
     }

@@ -85,7 +85,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickClose()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         //可能会动态改变

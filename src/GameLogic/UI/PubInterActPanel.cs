@@ -1561,7 +1561,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickInterActHandler(BubbleEventBase bEvent)
@@ -1644,7 +1644,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickStopInterHandler(BubbleEventBase bEvent)
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void LoadHeroCardPhoto()

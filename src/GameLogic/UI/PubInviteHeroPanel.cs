@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.UI
 
         void OnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>

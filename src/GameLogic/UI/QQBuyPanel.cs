@@ -69,7 +69,7 @@ namespace Civilization.GameLogic.UI
         {
             // Event 99001 is the close request that every close and "No" button in these dialogs
             // sends up the bubble chain.
-            BubbleEvent bEvent = new BubbleEvent(99001, null);
+            BubbleEvent bEvent = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             this.DispatchEvent(bEvent);
         }
     }

@@ -531,7 +531,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnCloseBtnClick()
         {
-            BubbleEvent bEvent = new BubbleEvent(99001, null);
+            BubbleEvent bEvent = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             this.DispatchEvent(bEvent);
         }
 

@@ -71,7 +71,7 @@ namespace Civilization.GameLogic.UI
         private void OnClosePanel()
         {
             // Close requests bubble up as event 99001 instead of the panel closing itself.
-            BubbleEvent bEvent = new BubbleEvent(99001, null);
+            BubbleEvent bEvent = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             this.DispatchEvent(bEvent);
         }
 

@@ -4,6 +4,7 @@ using Civilization.Core.Var;
 using Civilization.Core.Event;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI.Extends;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI {
 /// <summary>
@@ -113,7 +114,7 @@ public class RankChaRewardPanel : IPanel
 
     void OnCloseHandler()
     {
-        DispatchEvent(new UIEvent(99001));
+        DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
     }
 }
 }

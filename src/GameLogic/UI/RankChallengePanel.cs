@@ -17,6 +17,7 @@ using Civilization.Lanuch.SystemText;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -313,7 +314,7 @@ namespace Civilization.GameLogic.UI
                 {
                     #region 未开启提示
                     API.CommonUI.ShowSystemText(API.Text.GetSysString("RankChallengeUnopened"), SystemType.Text);
-                    DispatchEvent(new UIEvent(99001));
+                    DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
                     return;
                     #endregion
                 }
@@ -638,7 +639,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         /// <summary>

@@ -1365,7 +1365,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickClose()
         {
             // 99001 is the event id sent to the owner to close the panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnHide()

@@ -183,7 +183,7 @@ namespace Civilization.GameLogic.UI
 
         void ClosePanelHandler()
         {
-            DispatchEvent(new BubbleEvent(99001));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         void OnRedifHandler()

@@ -15,6 +15,7 @@ namespace Civilization.GameLogic.UI
 	using Define;
 	using Launch.Delegate;
 	using GameLogic;
+	using Civilization.Launch.Event;
 
 	/// <summary>
 	/// Panel listing gift packets in a recycling scroll list; cells bubble their claim requests up
@@ -58,7 +59,7 @@ namespace Civilization.GameLogic.UI
 		{
 			// 99001 is dispatched as the close request; the mask and the close button share this
 			// path.
-			DispatchEvent(new UIEvent(99001, null));
+			DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 		public override void OnShow(VarStore varStore = null)
 		{

@@ -9,6 +9,7 @@ using Civilization.GameLogic.Net;
 using Civilization.GameLogic.Manager;
 using UnityEngine.UI.Extends;
 using Civilization.Lanuch.SystemText;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -120,7 +121,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
     }
 }

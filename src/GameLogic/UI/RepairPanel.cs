@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.UI
         {
             // Closing is requested by dispatching event 99001 rather than by closing the panel
             // here.
-            var e = new BubbleEvent(99001, null);
+            var e = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             this.DispatchEvent(e);
         }
     }

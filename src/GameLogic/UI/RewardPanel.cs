@@ -40,7 +40,7 @@ namespace Civilization.GameLogic.UI
         }
         void OnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace Civilization.GameLogic.UI
 					else
 					{
 						// Nothing to show, so the panel asks to close straight away.
-						DispatchEvent(new UIEvent(99001));
+						DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
 					}
 				}
             }
@@ -159,7 +159,7 @@ namespace Civilization.GameLogic.UI
             // finish.
             if(mList.Count<1)
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
             }
             else
             { 
@@ -195,7 +195,7 @@ namespace Civilization.GameLogic.UI
             count++;
             if (count == mList.Count)
             {
-                DispatchEvent(new UIEvent(99001));
+                DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
             }
         }
 

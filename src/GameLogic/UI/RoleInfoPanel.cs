@@ -439,7 +439,7 @@ namespace Civilization.GameLogic.UI
 		}
 		void OnClickCloseHandler()
 		{
-			DispatchEvent(new Launch.Event.BubbleEvent(99001, null));
+			DispatchEvent(new Launch.Event.BubbleEvent(Launch.Event.DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
 		void OnClickAddFriendHandler()

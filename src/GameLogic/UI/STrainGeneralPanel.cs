@@ -377,7 +377,7 @@ namespace Civilization.GameLogic.UI
         }
         private void OnCloseBtnClick()
         {
-            BubbleEvent eve = new BubbleEvent(99001, null);
+            BubbleEvent eve = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
 
             DispatchEvent(eve);
         }

@@ -191,7 +191,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseHandler()
         {
             // 99001 is the same close event the exchange panel raises.
-            var eve = new UIEvent(99001, null);
+            var eve = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             DispatchEvent(eve);
         }
 

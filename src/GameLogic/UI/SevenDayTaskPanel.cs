@@ -819,7 +819,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseHandler()
         {
             // 99001 is the close request handled by the owner of this panel.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent((int)SevenDayTaskPanelEvent.Close, null));
         }
 
         /// <summary>

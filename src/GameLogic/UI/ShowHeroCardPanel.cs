@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.UI.Extends;
+using Civilization.Launch.Event;
 
 
 
@@ -68,11 +69,11 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnCardFrontClickHandler()
         {
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         private void OnClickBg()
         {
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         /// <summary>
         /// A store must be passed, because slot 0 (the hero id) is read without a check. Slot 1 is

@@ -17,6 +17,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Net;
 using System.Text;
 using System;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -326,7 +327,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public void OnClickCollect()

@@ -217,7 +217,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseBtnHandler()
         {
             // 99001 is also the id ISubUI.Close dispatches.
-            DispatchEvent(new BubbleEvent(99001));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
     }
 }

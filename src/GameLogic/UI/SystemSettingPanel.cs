@@ -1596,7 +1596,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnRepairHandler()
@@ -1611,7 +1611,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnLogOutHandler()
         {
 
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
             API.Setting.BackToLogin();
             
         }

@@ -331,7 +331,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickCloseHandler()
         {
             // 99001 is the close event id expected by the panel's listener.
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         private void OnClickFinishButtonHandler()
         {

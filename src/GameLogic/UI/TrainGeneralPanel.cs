@@ -365,7 +365,7 @@ namespace Civilization.GameLogic.UI
         private void OnCloseBtnClick()
         {
             // 99001 is the close event that the listener handles.
-            var evt = new BubbleEvent(99001);
+            var evt = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE);
             DispatchEvent(evt);
         }
 

@@ -71,7 +71,7 @@ namespace Civilization.GameLogic.UI
                 mClose.onClick.AddListener(() =>
                 {
                     // 99001 is the bubble event this panel raises to ask for its own closing.
-                    DispatchEvent(new Launch.Event.BubbleEvent(99001));
+                    DispatchEvent(new Launch.Event.BubbleEvent(Launch.Event.DispatchEventDefine.UIEVENT_CLOSE));
                 });
             }
 

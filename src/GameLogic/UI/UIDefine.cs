@@ -114,7 +114,7 @@ namespace Civilization.GameLogic.UI
 		}
 		private void OnClickClose()
 		{
-			UIEvent e = new UIEvent(99001, null);
+			UIEvent e = new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
 			DispatchEvent(e);
 		}
 

@@ -91,7 +91,7 @@ namespace Civilization.GameLogic.UI
         {
             // 99001 is the close request this panel bubbles up. The upgrade panel uses the same id
             // for closing.
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 
         }
 

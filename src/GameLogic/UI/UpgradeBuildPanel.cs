@@ -549,7 +549,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickCloseHandler()
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnClickCButtonHandler()

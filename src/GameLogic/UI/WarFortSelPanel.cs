@@ -224,7 +224,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            DispatchEvent(new UIEvent(99001));   //CLOSE事件
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));   //CLOSE事件
         }
 
         public override void OnDestroy()

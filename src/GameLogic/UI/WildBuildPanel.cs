@@ -563,7 +563,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent((int)WildBuildEvent.CLOSE, null));
         }
 
         public void OnClickCollect()

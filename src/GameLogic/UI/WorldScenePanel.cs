@@ -355,7 +355,7 @@ namespace Civilization.GameLogic.UI
 
         void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent((int)PCEvent.CLOSE, null));
         }
     }
 }

@@ -18,6 +18,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -735,7 +736,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler( )
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
 

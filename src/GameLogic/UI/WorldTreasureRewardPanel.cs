@@ -23,6 +23,7 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Utils;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Service;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -426,7 +427,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
     }
 }

@@ -86,7 +86,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickClose()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnDestroy()

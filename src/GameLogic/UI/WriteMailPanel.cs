@@ -629,7 +629,7 @@ namespace Civilization.GameLogic.UI
         {
             // Closing always saves what is typed as the draft, including an empty text.
             this.SaveDraftMail(this.mInputContent.text);
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         void OnClickBtnSendHandler()
