@@ -341,13 +341,13 @@ namespace Civilization.GameLogic.UI
             mHavingGeneralHeroFilterSubPanel = new HeroFilterSubPanel(genrealTogglesRoot, Deep);
             // Both hero filter sub-panels report filter changes under event id 17462. OnDestroy
             // removes them with the same id and handler.
-            mHavingGeneralHeroFilterSubPanel.AddEventListener(17462, OnGeneralTogglesNotify);
+            mHavingGeneralHeroFilterSubPanel.AddEventListener(HeroFilterSubPanel.ON_CLICK_FILTER, OnGeneralTogglesNotify);
             #endregion
 
             #region c page
             GameObject handtogglesRoot = GetChild("HandBookScroll/Toggles");
             mHandBookHeroFilterSubPanel = new HeroFilterSubPanel(handtogglesRoot, Deep);
-            mHandBookHeroFilterSubPanel.AddEventListener(17462, OnHandBookTogglesNotify);
+            mHandBookHeroFilterSubPanel.AddEventListener(HeroFilterSubPanel.ON_CLICK_FILTER, OnHandBookTogglesNotify);
             #endregion
 
             #region b page
@@ -475,12 +475,12 @@ namespace Civilization.GameLogic.UI
 
             if(mHavingGeneralHeroFilterSubPanel!=null)
             {
-                mHavingGeneralHeroFilterSubPanel.RemoveEventListener(17462, OnGeneralTogglesNotify);
+                mHavingGeneralHeroFilterSubPanel.RemoveEventListener(HeroFilterSubPanel.ON_CLICK_FILTER, OnGeneralTogglesNotify);
                 mHavingGeneralHeroFilterSubPanel = null;
             }
             if(mHandBookHeroFilterSubPanel!=null)
             {
-                mHandBookHeroFilterSubPanel.RemoveEventListener(17462, OnHandBookTogglesNotify);
+                mHandBookHeroFilterSubPanel.RemoveEventListener(HeroFilterSubPanel.ON_CLICK_FILTER, OnHandBookTogglesNotify);
                 mHandBookHeroFilterSubPanel = null;
             }
 

@@ -180,7 +180,7 @@ namespace Civilization.GameLogic.UI
 				HeroLevelUpPanel.CardExpSubUI cardExpSubUI = new HeroLevelUpPanel.CardExpSubUI(child);
 				// 1001 is the event the card toggles raise when selected; the handler switches
 				// CardExpId to that card's id.
-				cardExpSubUI.AddEventListener(1001, OnCardExpToggleOn);
+				cardExpSubUI.AddEventListener(HeroLevelUpPanel.CardExpSubUI.TOGGLE_ON, OnCardExpToggleOn);
 				mCardsPool.Add(i, cardExpSubUI);
 			}
 			API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
@@ -244,7 +244,7 @@ namespace Civilization.GameLogic.UI
 				{
 					// This registers the toggle listener again rather than removing it, just
 					// before the card sub-UI is destroyed.
-					value.AddEventListener(1001, OnCardExpToggleOn);
+					value.AddEventListener(HeroLevelUpPanel.CardExpSubUI.TOGGLE_ON, OnCardExpToggleOn);
 					value.OnDestroy();
 				}
 			}

@@ -81,7 +81,7 @@ namespace Civilization.GameLogic.UI
             // Listener 10002 is registered only if the buff service is running. OnDestroy removes
             // it under the same check.
             if (API.DataService.StateRunning<HeroBuffDataSvr>())
-	            API.DataService.Get<HeroBuffDataSvr>().AddEventListener(10002, OnRecFreeTalentBookInfo);
+	            API.DataService.Get<HeroBuffDataSvr>().AddEventListener(HeroBuffDataSvr.OnRecTalentBookBuffEventId, OnRecFreeTalentBookInfo);
 
 			if (mHeroCardPhoto == null)
 			{
@@ -352,7 +352,7 @@ namespace Civilization.GameLogic.UI
                 mEvoBtn = null;
             }
             if (API.DataService.StateRunning<HeroBuffDataSvr>())
-	            API.DataService.Get<HeroBuffDataSvr>().RemoveEventListener(10002, OnRecFreeTalentBookInfo);
+	            API.DataService.Get<HeroBuffDataSvr>().RemoveEventListener(HeroBuffDataSvr.OnRecTalentBookBuffEventId, OnRecFreeTalentBookInfo);
             
             if (mProps != null)
             {

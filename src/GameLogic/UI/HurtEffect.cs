@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(this);
-            DispatchEvent(new BubbleEvent(94008, varStore));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.BATTLE_EVENT_EFFECT_FINISHED, varStore));
         }
 
         public override Vector2 Position2D

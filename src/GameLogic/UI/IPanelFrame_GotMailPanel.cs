@@ -193,12 +193,12 @@ namespace Civilization.GameLogic.UI
         {
             // The listener is removed when the flight ends, so Fly can be called again without
             // adding a second one.
-            flyEffect.AddEventListener(10001, OnFlyFinish);
+            flyEffect.AddEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             flyEffect.CopyItem(mItem, GetTargetPos(), 10);
         }
         private void OnFlyFinish(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
-            flyEffect.RemoveEventListener(10001, OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             // Hides the item before telling the panel, which may close at once.
             mItem.SetActive(false);
             DispatchEvent(new UIEvent(OnFinishFly, null));

@@ -363,7 +363,7 @@ namespace Civilization.GameLogic.UI {
             
             // The finish listener is added on every play and removed in OnFlyFinish. A play that
             // starts before the last one finishes adds it again.
-            flyEffect.AddEventListener(10001, OnFlyFinish);
+            flyEffect.AddEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             flyEffect.CopyItem(mEffect.gameObject, TergetPosition(ResType), 0.5f);
             API.Sound.PlayUIAudio("UI_Produce");
         }
@@ -436,7 +436,7 @@ namespace Civilization.GameLogic.UI {
         }
 
         private void OnFlyFinish(BubbleEventBase bEvent) {
-            flyEffect.RemoveEventListener(10001, OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             mEffect.gameObject.SetActive(false);
         }
 

@@ -290,7 +290,7 @@ namespace Civilization.GameLogic.UI
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService rDataService = API.DataService.Get<RedPointDataService>();
-                rDataService.AddEventListener(123456, OnRedDispatchEveH);
+                rDataService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
             API.Event.Add(EventDefine.OnRedPointChange, OnRedPointChange);
@@ -565,7 +565,7 @@ namespace Civilization.GameLogic.UI
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService rDataService = API.DataService.Get<RedPointDataService>();
-                rDataService.RemoveEventListener(123456, OnRedDispatchEveH);
+                rDataService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
             mBtnNobilityUp = null;
             mHeadIcon = null;

@@ -213,7 +213,7 @@ namespace Civilization.GameLogic.UI
             mBtnEmoji.onClick.AddListener(OnClickEmojiHanlder);
             mEmojiPanel = new EmojiSubPanel(GetChild("chat/EmojiPanel"), true);
             mEmojiPanel.OnStart();
-            mEmojiPanel.AddEventListener(10001, OnEmojiClickHandler);
+            mEmojiPanel.AddEventListener(EmojiSubPanel.EMOJI_CLICK, OnEmojiClickHandler);
 
             mBtnTranslationAno = GetChild<Button>("Content/Translation");
             if (mBtnTranslationAno != null)
@@ -1304,7 +1304,7 @@ namespace Civilization.GameLogic.UI
                 mBtnEmoji = null;
             }
             if (mEmojiPanel != null) {
-                mEmojiPanel.RemoveEventListener(10001, OnEmojiClickHandler);
+                mEmojiPanel.RemoveEventListener(EmojiSubPanel.EMOJI_CLICK, OnEmojiClickHandler);
                 mEmojiPanel.OnDestroy();
                 mEmojiPanel = null;
             }

@@ -50,15 +50,15 @@ namespace Civilization.GameLogic.UI
             queue1.OnStart();
             // Events 1001 and 1002 from each queue are passed up unchanged through this panel's
             // own DispatchEvent.
-            queue1.AddEventListener(1001, OnClickFreeSpeedUp);
-            queue1.AddEventListener(1002, OnLocalHanlder);
+            queue1.AddEventListener(BuildQueue.FreeSpeedUp, OnClickFreeSpeedUp);
+            queue1.AddEventListener(BuildQueue.LocalPosition, OnLocalHanlder);
             mBuildQueueDic.Add(1,queue1);
             
             mBuildItem2 = GetChild("Item/worldnode/Item2");
             BuildQueue queue2 = new BuildQueue(mBuildItem2,2);
             queue2.OnStart();
-            queue2.AddEventListener(1001, OnClickFreeSpeedUp);
-            queue2.AddEventListener(1002, OnLocalHanlder);
+            queue2.AddEventListener(BuildQueue.FreeSpeedUp, OnClickFreeSpeedUp);
+            queue2.AddEventListener(BuildQueue.LocalPosition, OnLocalHanlder);
             mBuildQueueDic.Add(2,queue2);
 
             mCityName = GetChild<CText>("CityName/CityNameTex");
@@ -232,7 +232,7 @@ namespace Civilization.GameLogic.UI
                 BuildQueue queue = mBuildQueueDic.GetValue(i);
                 if (queue != null)
                 {
-                    queue.RemoveEventListener(1001, OnClickFreeSpeedUp);
+                    queue.RemoveEventListener(BuildQueue.FreeSpeedUp, OnClickFreeSpeedUp);
                     queue.OnDestroy();
                 }
             }

@@ -801,7 +801,7 @@ namespace Civilization.GameLogic.UI
             // not move the items already in flight.
             item.flyTarget = GetFlyTarget();
             item.Init();
-            item.AddEventListener(100002, OnFinishFly);
+            item.AddEventListener(RewardItem.OnFinishFly, OnFinishFly);
             mFlyRewardItemList.Add(item);
         }
 

@@ -107,7 +107,7 @@ namespace Civilization.GameLogic.UI
                     NoticeDataService nds = API.DataService.Get<NoticeDataService>();
                     if (nds!=null)
                     {
-                        nds.AddEventListener(1001,OnBubbleEventHandler);
+                        nds.AddEventListener(NoticeDataService.NoticeDataServiceUpdateEvent,OnBubbleEventHandler);
 
                         List<NoticeData> data = nds.GetNoticaData();
                         if (data!=null)
@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.UI
                 NoticeDataService nds = API.DataService.Get<NoticeDataService>();
                 if (nds!=null)
                 {
-                    nds.RemoveEventListener(1001,OnBubbleEventHandler);
+                    nds.RemoveEventListener(NoticeDataService.NoticeDataServiceUpdateEvent,OnBubbleEventHandler);
                 }
             }
 

@@ -328,7 +328,7 @@ namespace Civilization.GameLogic.UI
                 OnPlayerInfo(varStore.GetObject(1) as OtherLordPanelService.PlayerInfo);
             }
 
-            DispatchEvent(new PanelEvent(98004, this, null));
+            DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_SHOW, this, null));
         }
 
         public override void OnHide()

@@ -322,7 +322,7 @@ namespace Civilization.GameLogic.UI
             RedPointDataService mRedPointService = API.DataService.Get<RedPointDataService>();
             if (mRedPointService != null)
             {
-                mRedPointService.AddEventListener(123456, OnRedDispatchEveH);
+                mRedPointService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
         }
 
@@ -506,7 +506,7 @@ namespace Civilization.GameLogic.UI
             RedPointDataService mRedPointService = API.DataService.Get<RedPointDataService>();
             if (mRedPointService != null)
             {
-                mRedPointService.RemoveEventListener(123456, OnRedDispatchEveH);
+                mRedPointService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
             API.Event.Remove(EventDefine.OnRedPointChange, OnRedPointChange);

@@ -624,7 +624,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnFlyFinish(BubbleEventBase bEvent)
         {
-            flyEffect.RemoveEventListener(10001, OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
         }
 
         /// <summary>

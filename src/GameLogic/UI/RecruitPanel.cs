@@ -266,7 +266,7 @@ namespace Civilization.GameLogic.UI
                     mainItem.OnStart();
                     // 1000 is the event id items raise when their recruit count changes; OnDestroy
                     // removes the same id.
-                    mainItem.AddEventListener(1000, OnCountChange);
+                    mainItem.AddEventListener(RecruitItem.OnRecruitCountChange, OnCountChange);
                     mRecruitItemList.Add(mainItem);
                 }
             }
@@ -788,7 +788,7 @@ namespace Civilization.GameLogic.UI
                     item = mRecruitItemList[i];
                     if (item != null)
                     {
-                        item.RemoveEventListener(1000, OnCountChange);
+                        item.RemoveEventListener(RecruitItem.OnRecruitCountChange, OnCountChange);
                         item.OnDestroy();
                     }
                 }

@@ -76,8 +76,8 @@ namespace Civilization.GameLogic.UI
                 // Drag logic shares the card list's prefab pool. Event 1101 fires on a drop onto a
                 // panel target and 1102 on a drop back onto the scroll list.
                 generalDragHandler.Logic = new GeneralCardDragLogic(cHorizontalCardLayoutGroup.PrefabPool,cHorizontalCardLayoutGroup);
-                generalDragHandler.Logic.AddEventListener(1101, OnGeneralDropCallBack);
-                generalDragHandler.Logic.AddEventListener(1102, OnScrollDropCallBack);
+                generalDragHandler.Logic.AddEventListener(GeneralCardDragLogic.DROP_GENERAL, OnGeneralDropCallBack);
+                generalDragHandler.Logic.AddEventListener(GeneralCardDragLogic.DROP_SCROLLL, OnScrollDropCallBack);
             }
             if (mHeroItem == null)
             {
@@ -131,7 +131,7 @@ namespace Civilization.GameLogic.UI
             // Filter toggle changes arrive as event 17462 with a HeroFilterClass and rebuild the
             // card list.
             mHavingGeneralHeroFilterSubPanel = new HeroFilterSubPanel(tagetGameObject, Deep);
-            mHavingGeneralHeroFilterSubPanel.AddEventListener(17462, OnGeneralTogglesNotify);
+            mHavingGeneralHeroFilterSubPanel.AddEventListener(HeroFilterSubPanel.ON_CLICK_FILTER, OnGeneralTogglesNotify);
         }
 
 
@@ -294,7 +294,7 @@ namespace Civilization.GameLogic.UI
             }
             if(mHavingGeneralHeroFilterSubPanel != null)
             {
-                mHavingGeneralHeroFilterSubPanel.RemoveEventListener(17462, OnGeneralTogglesNotify);
+                mHavingGeneralHeroFilterSubPanel.RemoveEventListener(HeroFilterSubPanel.ON_CLICK_FILTER, OnGeneralTogglesNotify);
                 mHavingGeneralHeroFilterSubPanel = null;
             }
             if (cHorizontalCardLayoutGroup != null)
@@ -306,8 +306,8 @@ namespace Civilization.GameLogic.UI
             {
                 if(generalDragHandler.Logic != null)
                 {
-                    generalDragHandler.Logic.RemoveEventListener(1101, OnGeneralDropCallBack);
-                    generalDragHandler.Logic.RemoveEventListener(1102, OnScrollDropCallBack);
+                    generalDragHandler.Logic.RemoveEventListener(GeneralCardDragLogic.DROP_GENERAL, OnGeneralDropCallBack);
+                    generalDragHandler.Logic.RemoveEventListener(GeneralCardDragLogic.DROP_SCROLLL, OnScrollDropCallBack);
                     generalDragHandler.Logic = null;
                 }
                 generalDragHandler = null;

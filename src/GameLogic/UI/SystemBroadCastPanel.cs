@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.UI
             // Both listeners are added on every call, so PlayBroadCast should get each
             // BroadCastInfo only once.
             broadCast.AddEventListener(OnFinish, OnFinishHandler);
-            broadCast.AddEventListener(10002, OnPlayAgainHandler);
+            broadCast.AddEventListener(BroadCastInfo.OnPlayAgain, OnPlayAgainHandler);
 
             Moving(broadCast);
         }

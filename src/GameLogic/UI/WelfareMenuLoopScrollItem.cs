@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.UI
             {
                 // Subscribed in Init and removed in Destroy with the same ID, 123456, so both
                 // calls must keep matching values.
-                rDataService.AddEventListener(123456, OnRedDispatchEveH);
+                rDataService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
             API.Event.Add(EventDefine.OnRedPointChange, OnRedPointChange);
@@ -105,7 +105,7 @@ namespace Civilization.GameLogic.UI
             RedPointDataService rDataService = API.DataService.Get<RedPointDataService>();
             if (rDataService != null)
             {
-                rDataService.RemoveEventListener(123456, OnRedDispatchEveH);
+                rDataService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
 
