@@ -88,7 +88,7 @@ namespace Civilization.GameLogic.UI
             mLoopVerticalScrollRect.SetCellClass<GernalRewardItemCell>();
             // Reward claim events (20001) from the cells are passed up through OnGetRewardHandler,
             // so listeners of this panel receive them. The listener is removed in OnDestroy.
-            mLoopVerticalScrollRect.AddEventListener(20001, OnGetRewardHandler);
+            mLoopVerticalScrollRect.AddEventListener(GernalRewardItemCell.GETREWARD, OnGetRewardHandler);
 
             msevenBG = GetChild<CRawImage>("UIFrame/CBgRawImage");
             if (msevenBG != null)
@@ -513,7 +513,7 @@ namespace Civilization.GameLogic.UI
 
             if (mLoopVerticalScrollRect != null)
             {
-                mLoopVerticalScrollRect.RemoveEventListener(20001, OnGetRewardHandler);
+                mLoopVerticalScrollRect.RemoveEventListener(GernalRewardItemCell.GETREWARD, OnGetRewardHandler);
                 // The cells are cleared before the reference is dropped, so no cell keeps showing
                 // data from this panel after it is destroyed.
                 mLoopVerticalScrollRect.ClearCells(false);

@@ -1462,7 +1462,7 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore vArgs = VarStore.CreateVarStore();
                 vArgs.AddObject(mGeneral);
-                DispatchEvent(new UIEvent(1025, vArgs));
+                DispatchEvent(new UIEvent(NewHeroCardInfoPanel.HERO_LEGEND, vArgs));
             }
         }
         /// <summary>
@@ -1474,7 +1474,7 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore vArgs = VarStore.CreateVarStore();
                 vArgs.AddObject(mGeneral);
-                DispatchEvent(new UIEvent(1010, vArgs));
+                DispatchEvent(new UIEvent(NewHeroCardInfoPanel.LEVEL_UP, vArgs));
                 // The level-up sub-panel is created the first time it is needed. Its close event
                 // 99001 shows the info area again, and that area is hidden just below while the
                 // sub-panel is open.
@@ -1508,7 +1508,7 @@ namespace Civilization.GameLogic.UI
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
             vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Atk);
-            DispatchEvent(new UIEvent(1013, vArgs));
+            DispatchEvent(new UIEvent(NewHeroCardInfoPanel.CLICK_HERO_PROP_ICON, vArgs));
             #endregion
         }
 
@@ -1522,7 +1522,7 @@ namespace Civilization.GameLogic.UI
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
             vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Def);
-            DispatchEvent(new UIEvent(1013, vArgs));
+            DispatchEvent(new UIEvent(NewHeroCardInfoPanel.CLICK_HERO_PROP_ICON, vArgs));
             #endregion
         }
 
@@ -1536,7 +1536,7 @@ namespace Civilization.GameLogic.UI
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
             vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Develop);
-            DispatchEvent(new UIEvent(1013, vArgs));
+            DispatchEvent(new UIEvent(NewHeroCardInfoPanel.CLICK_HERO_PROP_ICON, vArgs));
             #endregion
         }
 
@@ -1550,7 +1550,7 @@ namespace Civilization.GameLogic.UI
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
             vArgs.AddInt((int)HeroPropDetailService.PropDetailType.Policy);
-            DispatchEvent(new UIEvent(1013, vArgs));
+            DispatchEvent(new UIEvent(NewHeroCardInfoPanel.CLICK_HERO_PROP_ICON, vArgs));
             #endregion
         }
 
@@ -1581,13 +1581,13 @@ namespace Civilization.GameLogic.UI
                 {
                     vArgs.AddObject(mGeneral);
                     vArgs.AddInt(mSelSoldier.type);
-                    DispatchEvent(new UIEvent(1020, vArgs));//兵种进阶
+                    DispatchEvent(new UIEvent(NewHeroCardInfoPanel.SOLDIER_EVO, vArgs));//兵种进阶
                     return;
                 }
             }
             vArgs.AddObject(mGeneral);
             vArgs.AddInt(mSelSoldier.type);
-            DispatchEvent(new UIEvent(1005, vArgs));//兵种升级
+            DispatchEvent(new UIEvent(NewHeroCardInfoPanel.SOLDIER_UPGRADE, vArgs));//兵种升级
         }
 
         private void OnClickSoldierObtainSourceHandler()
@@ -1613,7 +1613,7 @@ namespace Civilization.GameLogic.UI
             VarStore vArgs = VarStore.CreateVarStore();
             vArgs.AddObject(mGeneral);
             vArgs.AddInt(mSelSoldier.type);
-            DispatchEvent(new UIEvent(1006, vArgs));
+            DispatchEvent(new UIEvent(NewHeroCardInfoPanel.SOLDIER_CHANGE, vArgs));
         }
 
         private void OnClickSoliderDetailHandler()
@@ -1626,7 +1626,7 @@ namespace Civilization.GameLogic.UI
             vArgs.AddInt(mSelSoldier.type);
             vArgs.AddObject(mGeneral);
             vArgs.AddInt((int)mFromType);
-            DispatchEvent(new UIEvent(1009, vArgs));
+            DispatchEvent(new UIEvent(NewHeroCardInfoPanel.SOLDIER_SHOWINFO, vArgs));
         }
 
         private void OnClickBtnTalentHandler()
@@ -1640,7 +1640,7 @@ namespace Civilization.GameLogic.UI
                 {
                     vArgs.AddInt(htDataService.GetTalentTreeIDByMaxNodeCount(mGeneral.objIndex));
                 }
-                DispatchEvent(new UIEvent(1011, vArgs));
+                DispatchEvent(new UIEvent(NewHeroCardInfoPanel.TALENTTREE, vArgs));
             }
         }
 
@@ -1655,13 +1655,13 @@ namespace Civilization.GameLogic.UI
                     VarStore vArgs = VarStore.CreateVarStore();
                     vArgs.AddObject(mGeneral);
                     vArgs.AddInt((int)mFromType);
-                    DispatchEvent(new UIEvent(1004, vArgs));
+                    DispatchEvent(new UIEvent(NewHeroCardInfoPanel.SKILL_UP, vArgs));
                 }
                 else if(mGeneral.InGeneralData)
                 {
                     VarStore vArgs = VarStore.CreateVarStore();
                     vArgs.AddObject(mGeneral);
-                    DispatchEvent(new UIEvent(1004, vArgs));
+                    DispatchEvent(new UIEvent(NewHeroCardInfoPanel.SKILL_UP, vArgs));
                 }
             }
             else

@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.UI
 
             mGeneralAll = this.GetChild<LoopScrollRect>("GeneralAll");
             mGeneralAll.SetCellClass<HeroAdvanceCell>();
-            mGeneralAll.AddEventListener(2001, this.OnDargHeroCardHandler);
+            mGeneralAll.AddEventListener(HeroAdvanceCell.HeroBoardPanel_DragItem, this.OnDargHeroCardHandler);
 
 
             mGeneralScrollDrop = mGeneralAll.GetComponent<UGUISnailDrop>();

@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.UI
                 mScroll.SetCellClass<WelfareScrollItem>();
                 // Event 20001 comes from the reward cells and is forwarded upward by
                 // GetRewardBtnClick.
-                mScroll.AddEventListener(20001, GetRewardBtnClick);
+                mScroll.AddEventListener(WelfareScrollItem.GetRewardBtnClickEvent, GetRewardBtnClick);
             }
             mBg = GetChild<CRawImage>("TitleBg");
             if (mBg != null)
@@ -211,7 +211,7 @@ namespace Civilization.GameLogic.UI
             if (mScroll != null)
             {
                 mScroll.ClearCells(false);
-                mScroll.RemoveEventListener(20001, GetRewardBtnClick);
+                mScroll.RemoveEventListener(WelfareScrollItem.GetRewardBtnClickEvent, GetRewardBtnClick);
                 mScroll = null;
             }
 

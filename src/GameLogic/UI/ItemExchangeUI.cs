@@ -72,14 +72,14 @@ namespace Civilization.GameLogic.UI
                 mScroll.SetCellClass<ItemExchangeScrollItem>();
                 // Event 2007 is bubbled up by an entry's button and carries the entry's
                 // ExchangeItemData, which opens the reward preview.
-                mScroll.AddEventListener(2007, OnBubbleEventHandler);  //监听按钮事件
+                mScroll.AddEventListener(ItemExchangeScrollItem.OnExchangeEventID, OnBubbleEventHandler);  //监听按钮事件
 
                 // Drag and scroll events 20003 to 20006 bubble up from the cells and are passed
                 // back into this scroll so dragging over a cell still scrolls the list.
-                mScroll.AddEventListener(20003, OnBeginDragEvent);
-                mScroll.AddEventListener(20004, OnEndDragEvent);
-                mScroll.AddEventListener(20005, OnDragEvent);
-                mScroll.AddEventListener(20006, OnScrollEvent);
+                mScroll.AddEventListener(ItemExchangeScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mScroll.AddEventListener(ItemExchangeScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mScroll.AddEventListener(ItemExchangeScrollItem.OnDragEventID, OnDragEvent);
+                mScroll.AddEventListener(ItemExchangeScrollItem.OnScrollEventID, OnScrollEvent);
 
                 // The list is copied into a new ArrayList, so the scroll holds a snapshot; a later
                 // add or remove needs a fresh SetObjectsToFill, as OnRecordChange does.
@@ -190,12 +190,12 @@ namespace Civilization.GameLogic.UI
             if(mScroll != null)
             {
                 mScroll.ClearCells();
-                mScroll.RemoveEventListener(2007, OnBubbleEventHandler);
+                mScroll.RemoveEventListener(ItemExchangeScrollItem.OnExchangeEventID, OnBubbleEventHandler);
 
-                mScroll.RemoveEventListener(20003, OnBeginDragEvent);
-                mScroll.RemoveEventListener(20004, OnEndDragEvent);
-                mScroll.RemoveEventListener(20005, OnDragEvent);
-                mScroll.RemoveEventListener(20006, OnScrollEvent);
+                mScroll.RemoveEventListener(ItemExchangeScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mScroll.RemoveEventListener(ItemExchangeScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mScroll.RemoveEventListener(ItemExchangeScrollItem.OnDragEventID, OnDragEvent);
+                mScroll.RemoveEventListener(ItemExchangeScrollItem.OnScrollEventID, OnScrollEvent);
 
                 mScroll = null;
             }

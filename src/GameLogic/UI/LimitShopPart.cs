@@ -42,8 +42,8 @@ namespace Civilization.GameLogic.UI
             {
                 this.mLoopVerticalScrollRect.SetCellClass<OperateActivityLoopScrollItem>();
                 // Cell events 20001 and 20002 are bubbled up; 20002 also opens the reward preview.
-                this.mLoopVerticalScrollRect.AddEventListener(20001,BuyBtnClick);
-                this.mLoopVerticalScrollRect.AddEventListener(20002,IconBtnClick);
+                this.mLoopVerticalScrollRect.AddEventListener(OperateActivityLoopScrollItem.OperateActivityLoopScrollItemBuyClick,BuyBtnClick);
+                this.mLoopVerticalScrollRect.AddEventListener(OperateActivityLoopScrollItem.OperateActivityLoopScrollItemIconClick,IconBtnClick);
             }
 
             mRewardReview = GetChild("RewardReview");
@@ -82,8 +82,8 @@ namespace Civilization.GameLogic.UI
         {
             if (this.mLoopVerticalScrollRect != null)
             {
-                this.mLoopVerticalScrollRect.RemoveEventListener(20001,BuyBtnClick);
-                this.mLoopVerticalScrollRect.RemoveEventListener(20002,IconBtnClick);
+                this.mLoopVerticalScrollRect.RemoveEventListener(OperateActivityLoopScrollItem.OperateActivityLoopScrollItemBuyClick,BuyBtnClick);
+                this.mLoopVerticalScrollRect.RemoveEventListener(OperateActivityLoopScrollItem.OperateActivityLoopScrollItemIconClick,IconBtnClick);
                 this.mLoopVerticalScrollRect.ClearCells(false);
                 this.mLoopVerticalScrollRect = null;
             }

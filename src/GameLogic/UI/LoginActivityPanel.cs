@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 this.mScrollRect.SetCellClass<ClientActivityLoopScrollItem>();
-                this.mScrollRect.AddEventListener(20001, GetBtnClick);
+                this.mScrollRect.AddEventListener(ClientActivityLoopScrollItem.GETBUTTONCLICK, GetBtnClick);
             }
 
             mCountDesc = GetChild<CText>("UIFrame/CountDesc");
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 mScrollRect.ClearCells(false);
-                this.mScrollRect.RemoveEventListener(20001, GetBtnClick);
+                this.mScrollRect.RemoveEventListener(ClientActivityLoopScrollItem.GETBUTTONCLICK, GetBtnClick);
                 this.mScrollRect = null;
             }
 

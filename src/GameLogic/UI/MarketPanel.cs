@@ -210,7 +210,7 @@ namespace Civilization.GameLogic.UI
             {
                 mLoopVerticalScrollRect.SetCellClass<GoodItemCell>();
                 mLoopVerticalScrollRect.SelectedIndex = 0;
-                mLoopVerticalScrollRect.AddEventListener(20001, OnBuyItemHandler);
+                mLoopVerticalScrollRect.AddEventListener(GoodItemCell.OnBuyItem, OnBuyItemHandler);
             }
         }
 
@@ -240,7 +240,7 @@ namespace Civilization.GameLogic.UI
         {
             if (mLoopVerticalScrollRect != null)
             {
-                mLoopVerticalScrollRect.RemoveEventListener(20001, OnBuyItemHandler);
+                mLoopVerticalScrollRect.RemoveEventListener(GoodItemCell.OnBuyItem, OnBuyItemHandler);
                 mLoopVerticalScrollRect = null;
             }
         }

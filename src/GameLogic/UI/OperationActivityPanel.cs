@@ -134,18 +134,18 @@ namespace Civilization.GameLogic.UI
             if(mActivityMenu != null)
             {
                 mActivityMenu.SetCellClass<ActivityMenuLoopScrollItem>();
-                mActivityMenu.AddEventListener(2001, OnMenuEventHandler);
+                mActivityMenu.AddEventListener(ActivityMenuLoopScrollItem.AVTIVITYMENUCLICK, OnMenuEventHandler);
             }
 
             mActivityAward = GetChild<LoopVerticalScrollRect>("RightTop/RightScroll");
             if(mActivityAward != null)
             {
                 mActivityAward.SetCellClass<ActivityDetailLoopScrollItem>();
-                mActivityAward.AddEventListener(20002, OnActivityAwardGetHandler);
-                mActivityAward.AddEventListener(20003, OnBeginDragEvent);
-                mActivityAward.AddEventListener(20004, OnEndDragEvent);
-                mActivityAward.AddEventListener(20005, OnDragEvent);
-                mActivityAward.AddEventListener(20006, OnScrollEvent);
+                mActivityAward.AddEventListener(ActivityDetailLoopScrollItem.ACTIVITYAWARDBTNCLICK, OnActivityAwardGetHandler);
+                mActivityAward.AddEventListener(ActivityDetailLoopScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mActivityAward.AddEventListener(ActivityDetailLoopScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mActivityAward.AddEventListener(ActivityDetailLoopScrollItem.OnDragEventID, OnDragEvent);
+                mActivityAward.AddEventListener(ActivityDetailLoopScrollItem.OnScrollEventID, OnScrollEvent);
             }
 
             mBackGroud = GetChild<CRawImage>("RightTop/RightTopArea/Icon");
@@ -300,8 +300,8 @@ namespace Civilization.GameLogic.UI
             if (mLimitShopPartObj != null)
             {
                 mLimitShopPart = new LimitShopPart(mLimitShopPartObj);
-                mLimitShopPart.AddEventListener(20001, BuyBtnClick);
-                mLimitShopPart.AddEventListener(20002, IconBtnClick);
+                mLimitShopPart.AddEventListener(OperateActivityLoopScrollItem.OperateActivityLoopScrollItemBuyClick, BuyBtnClick);
+                mLimitShopPart.AddEventListener(OperateActivityLoopScrollItem.OperateActivityLoopScrollItemIconClick, IconBtnClick);
                 mSubParts.Add(ACT_DYNAMIC_TYPE.OperationActivity, mLimitShopPart);
                 mSubPartObjs.Add(ACT_DYNAMIC_TYPE.OperationActivity, mLimitShopPartObj);
             }
@@ -435,18 +435,18 @@ namespace Civilization.GameLogic.UI
             if (mActivityMenu != null)
             {
                 mActivityMenu.ClearCells();
-                mActivityMenu.RemoveEventListener(2001, OnMenuEventHandler);
+                mActivityMenu.RemoveEventListener(ActivityMenuLoopScrollItem.AVTIVITYMENUCLICK, OnMenuEventHandler);
                 mActivityMenu = null;
             }
 
             if (mActivityAward != null)
             {
                 mActivityAward.ClearCells();
-                mActivityAward.RemoveEventListener(20002, OnActivityAwardGetHandler);
-                mActivityAward.RemoveEventListener(20003, OnBeginDragEvent);
-                mActivityAward.RemoveEventListener(20004, OnEndDragEvent);
-                mActivityAward.RemoveEventListener(20005, OnDragEvent);
-                mActivityAward.RemoveEventListener(20006, OnScrollEvent);
+                mActivityAward.RemoveEventListener(ActivityDetailLoopScrollItem.ACTIVITYAWARDBTNCLICK, OnActivityAwardGetHandler);
+                mActivityAward.RemoveEventListener(ActivityDetailLoopScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mActivityAward.RemoveEventListener(ActivityDetailLoopScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mActivityAward.RemoveEventListener(ActivityDetailLoopScrollItem.OnDragEventID, OnDragEvent);
+                mActivityAward.RemoveEventListener(ActivityDetailLoopScrollItem.OnScrollEventID, OnScrollEvent);
                 mActivityAward = null;
             }
 

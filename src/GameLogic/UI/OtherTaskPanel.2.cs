@@ -91,15 +91,15 @@ namespace Civilization.GameLogic.UI
                 mTaskScrollRect.SetCellClass<TaskScrollRectCell>();
                 // Drag and scroll events from the cells are passed back to the list through these
                 // handlers, so dragging on a cell still scrolls the list.
-                mTaskScrollRect.AddEventListener(20003, OnBeginDragEvent);//滑动部分
-                mTaskScrollRect.AddEventListener(20004, OnEndDragEvent);//滑动部分
-                mTaskScrollRect.AddEventListener(20005, OnDragEvent);//滑动部分
-                mTaskScrollRect.AddEventListener(20006, OnScrollEvent);//滑动部分
+                mTaskScrollRect.AddEventListener(TaskScrollRectCell.OnBeginDragEventID, OnBeginDragEvent);//滑动部分
+                mTaskScrollRect.AddEventListener(TaskScrollRectCell.OnEndDragEventID, OnEndDragEvent);//滑动部分
+                mTaskScrollRect.AddEventListener(TaskScrollRectCell.OnDragEventID, OnDragEvent);//滑动部分
+                mTaskScrollRect.AddEventListener(TaskScrollRectCell.OnScrollEventID, OnScrollEvent);//滑动部分
 
                 // Cell events 20001 and 20002 are sent on to the panel's owner as ONSUBMIT and
                 // ONSHOWAWARDHERO.
-                mTaskScrollRect.AddEventListener(20001, OnSubmitTask);//提交 领取 更改数据 丢弃 展示英雄 要返回给Panel的事件
-                mTaskScrollRect.AddEventListener(20002, ShowHeoItem);//查看英雄 
+                mTaskScrollRect.AddEventListener(TaskScrollRectCell.OnClickTaskItem, OnSubmitTask);//提交 领取 更改数据 丢弃 展示英雄 要返回给Panel的事件
+                mTaskScrollRect.AddEventListener(TaskScrollRectCell.ShowHeoItem, ShowHeoItem);//查看英雄 
 
             }
             mTips = GetChild("MainPart/Tips");
@@ -305,13 +305,13 @@ namespace Civilization.GameLogic.UI
 
             if (mTaskScrollRect != null)
             {
-                mTaskScrollRect.RemoveEventListener(20003, OnBeginDragEvent);
-                mTaskScrollRect.RemoveEventListener(20004, OnEndDragEvent);
-                mTaskScrollRect.RemoveEventListener(20005, OnDragEvent);
-                mTaskScrollRect.RemoveEventListener(20006, OnScrollEvent);
+                mTaskScrollRect.RemoveEventListener(TaskScrollRectCell.OnBeginDragEventID, OnBeginDragEvent);
+                mTaskScrollRect.RemoveEventListener(TaskScrollRectCell.OnEndDragEventID, OnEndDragEvent);
+                mTaskScrollRect.RemoveEventListener(TaskScrollRectCell.OnDragEventID, OnDragEvent);
+                mTaskScrollRect.RemoveEventListener(TaskScrollRectCell.OnScrollEventID, OnScrollEvent);
 
-                mTaskScrollRect.RemoveEventListener(20001, OnSubmitTask);//提交 领取 更改数据 丢弃 展示英雄 要返回给Panel的事件
-                mTaskScrollRect.RemoveEventListener(20002, ShowHeoItem);//查看英雄 
+                mTaskScrollRect.RemoveEventListener(TaskScrollRectCell.OnClickTaskItem, OnSubmitTask);//提交 领取 更改数据 丢弃 展示英雄 要返回给Panel的事件
+                mTaskScrollRect.RemoveEventListener(TaskScrollRectCell.ShowHeoItem, ShowHeoItem);//查看英雄 
                 mTaskScrollRect = null;
             }
 

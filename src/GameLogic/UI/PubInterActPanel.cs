@@ -351,7 +351,7 @@ namespace Civilization.GameLogic.UI
             if (mHeroRect != null)
             {
                 mHeroRect.SetCellClass<PubInterActHeroCell>();
-                mHeroRect.AddEventListener(20007, OnClickHero);
+                mHeroRect.AddEventListener(PubInterActHeroCell.OnClickPropItemID, OnClickHero);
             }
 
             mFavorNum = GetChild<CText>("Actions/Favor/FavorSlider/FavorNum");

@@ -128,7 +128,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         void OnClickObtainReward()
         {
-            DispatchEvent(new BubbleEvent(30000, null));
+            DispatchEvent(new BubbleEvent(QQWelfarePanel.QQNewHandDrawEvent, null));
         }
     }
 }

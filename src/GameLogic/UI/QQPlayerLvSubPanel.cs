@@ -42,7 +42,7 @@ namespace Civilization.GameLogic.UI
                 mScroll.AddEventListener(QQLvCell.OnDragEventID, OnDragEvent);
                 mScroll.AddEventListener(QQLvCell.OnScrollEventID, OnScrollEvent);
                 // 30002 is the cell's claim click; it is passed on unchanged to the parent.
-                mScroll.AddEventListener(30002, DispaScrollEvent);
+                mScroll.AddEventListener(QQWelfarePanel.QQPlayerLevelRewardEvent, DispaScrollEvent);
             }
             mBg = GetChild<CRawImage>("Bg/BgImg");
             if (mBg != null)
@@ -116,7 +116,7 @@ namespace Civilization.GameLogic.UI
                 mScroll.RemoveEventListener(QQLvCell.OnEndDragEventID, OnEndDragEvent);
                 mScroll.RemoveEventListener(QQLvCell.OnDragEventID, OnDragEvent);
                 mScroll.RemoveEventListener(QQLvCell.OnScrollEventID, OnScrollEvent);
-                mScroll.RemoveEventListener(30002, DispaScrollEvent);
+                mScroll.RemoveEventListener(QQWelfarePanel.QQPlayerLevelRewardEvent, DispaScrollEvent);
                 mScroll = null;
             }
             var welfareData = API.DataService.Get<NWelfareDataService>();

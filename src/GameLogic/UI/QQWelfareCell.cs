@@ -161,7 +161,7 @@ namespace Civilization.GameLogic.UI
         {
             var varStore = VarStore.CreateVarStore();
             varStore.AddInt(mData.playerLv);
-            BubbleEvent evt = new BubbleEvent(30002, varStore);
+            BubbleEvent evt = new BubbleEvent(QQWelfarePanel.QQPlayerLevelRewardEvent, varStore);
             DispatchEvent(evt);
         }
     }

@@ -130,7 +130,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         void OnClickGetReward ()
         {
-            BubbleEvent evt = new BubbleEvent(30001, null);
+            BubbleEvent evt = new BubbleEvent(QQWelfarePanel.QQDiaryRewardEvent, null);
             DispatchEvent(evt);
         }
         /// <summary>

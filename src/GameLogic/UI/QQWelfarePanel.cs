@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.UI
             }
             mMenuScroll = GetChild<LoopVerticalScrollRect>("UIFrame/LoopVerticalScrollRect");
             // 2001 is the bubble event raised by the menu cells when one is chosen.
-            mMenuScroll.AddEventListener(2001, OnActivityMenu);
+            mMenuScroll.AddEventListener(QQWelfareMenuScroll.AVTIVITYMENUCLICK, OnActivityMenu);
             mCloseBtn = GetChild<CButton>("UIFrame/Close");
             mCloseBtn.onClick.AddListener(OnCloseBtnClick);
             mMenuToggleGroup = GetChild<CToggleGroup>("UIFrame/LoopVerticalScrollRect/Content");

@@ -194,28 +194,28 @@ namespace Civilization.GameLogic.UI
             mAllianceScroll_UniteScore.SetPageItemNum(QUERY_AMOUNT);
             mAllianceScroll_UniteScore.OnEndDragEvent.AddListener(DragNewEndItemAlliance);
             mAllianceScroll_UniteScore.SetCellClass<AllianceLoopScrollItem>();
-            mAllianceScroll_UniteScore.AddEventListener(3001, OnSelectedAlliance);
+            mAllianceScroll_UniteScore.AddEventListener(AllianceLoopScrollItem.ChooseAllianceLoopScrol_ChooseAlliance, OnSelectedAlliance);
             mAllianceScroll_UniteScore.SelectedIndex = 0;
 
             mAllianceScroll_Union = GetChild(typeof(LoopScrollRect), "UI/Alliance/AllianceScroll_Union") as LoopScrollRect;
             mAllianceScroll_Union.SetPageItemNum(QUERY_AMOUNT);
             mAllianceScroll_Union.OnEndDragEvent.AddListener(DragNewEndItemAlliance);
             mAllianceScroll_Union.SetCellClass<AllianceLoopScrollItem>();
-            mAllianceScroll_Union.AddEventListener(3001, OnSelectedAlliance);
+            mAllianceScroll_Union.AddEventListener(AllianceLoopScrollItem.ChooseAllianceLoopScrol_ChooseAlliance, OnSelectedAlliance);
             mAllianceScroll_Union.SelectedIndex = 0;
 
             mAllianceScroll_City = GetChild(typeof(LoopScrollRect), "UI/Alliance/AllianceScroll_City") as LoopScrollRect;
             mAllianceScroll_City.SetPageItemNum(QUERY_AMOUNT);
             mAllianceScroll_City.OnEndDragEvent.AddListener(DragNewEndItemAlliance);
             mAllianceScroll_City.SetCellClass<AllianceLoopScrollItem>();
-            mAllianceScroll_City.AddEventListener(3001, OnSelectedAlliance);
+            mAllianceScroll_City.AddEventListener(AllianceLoopScrollItem.ChooseAllianceLoopScrol_ChooseAlliance, OnSelectedAlliance);
             mAllianceScroll_City.SelectedIndex = 0;
 
             mAllianceScroll_Exploit = GetChild(typeof(LoopScrollRect), "UI/Alliance/AllianceScroll_Exploit") as LoopScrollRect;
             mAllianceScroll_Exploit.SetPageItemNum(QUERY_AMOUNT);
             mAllianceScroll_Exploit.OnEndDragEvent.AddListener(DragNewEndItemAlliance);
             mAllianceScroll_Exploit.SetCellClass<AllianceLoopScrollItem>();
-            mAllianceScroll_Exploit.AddEventListener(3001, OnSelectedAlliance);
+            mAllianceScroll_Exploit.AddEventListener(AllianceLoopScrollItem.ChooseAllianceLoopScrol_ChooseAlliance, OnSelectedAlliance);
             mAllianceScroll_Exploit.SelectedIndex = 0;
 
             mBtnList = new List<Button>();
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.UI
             mPersonalScroll_Nobility.OnEndDragEvent.AddListener(DragNewEndItemPersonal);
             mPersonalScroll_Nobility.SetCellClass<PersonalLoopScrollItem>();
             mPersonalScroll_Nobility.SelectedIndex = 0;
-            mPersonalScroll_Nobility.AddEventListener(2001, OnSelectedPersonal);
+            mPersonalScroll_Nobility.AddEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
 
             // Maps each personal category to its scroll so that highlighting can show one scroll
             // and hide the rest. The keys must cover every key later put into mImagePersonalDic.
@@ -305,7 +305,7 @@ namespace Civilization.GameLogic.UI
             mPersonalScroll_Level.OnEndDragEvent.AddListener(DragNewEndItemPersonal);
             mPersonalScroll_Level.SetCellClass<PersonalLoopScrollItem>();
             mPersonalScroll_Level.SelectedIndex = 0;
-            mPersonalScroll_Level.AddEventListener(2001, OnSelectedPersonal);
+            mPersonalScroll_Level.AddEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
 
             mLoopScrollPersonalDic.Add(PersonalRankType.Level, mPersonalScroll_Level);
 
@@ -314,7 +314,7 @@ namespace Civilization.GameLogic.UI
             mPersonalScroll_ConquerScore.OnEndDragEvent.AddListener(DragNewEndItemPersonal);
             mPersonalScroll_ConquerScore.SetCellClass<PersonalLoopScrollItem>();
             mPersonalScroll_ConquerScore.SelectedIndex = 0;
-            mPersonalScroll_ConquerScore.AddEventListener(2001, OnSelectedPersonal);
+            mPersonalScroll_ConquerScore.AddEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
 
             mLoopScrollPersonalDic.Add(PersonalRankType.ConquerScore, mPersonalScroll_ConquerScore);
 
@@ -323,7 +323,7 @@ namespace Civilization.GameLogic.UI
             mPersonalScroll_Exploit.OnEndDragEvent.AddListener(DragNewEndItemPersonal);
             mPersonalScroll_Exploit.SetCellClass<PersonalLoopScrollItem>();
             mPersonalScroll_Exploit.SelectedIndex = 0;
-            mPersonalScroll_Exploit.AddEventListener(2001, OnSelectedPersonal);
+            mPersonalScroll_Exploit.AddEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
 
             mLoopScrollPersonalDic.Add(PersonalRankType.Exploit, mPersonalScroll_Exploit);
 
@@ -332,7 +332,7 @@ namespace Civilization.GameLogic.UI
             mPersonalScroll_GridAmount.OnEndDragEvent.AddListener(DragNewEndItemPersonal);
             mPersonalScroll_GridAmount.SetCellClass<PersonalLoopScrollItem>();
             mPersonalScroll_GridAmount.SelectedIndex = 0;
-            mPersonalScroll_GridAmount.AddEventListener(2001, OnSelectedPersonal);
+            mPersonalScroll_GridAmount.AddEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
 
             mLoopScrollPersonalDic.Add(PersonalRankType.GridAmount, mPersonalScroll_GridAmount);
 
@@ -341,7 +341,7 @@ namespace Civilization.GameLogic.UI
             mPersonalScroll_UniteScore.OnEndDragEvent.AddListener(DragNewEndItemPersonal);
             mPersonalScroll_UniteScore.SetCellClass<PersonalLoopScrollItem>();
             mPersonalScroll_UniteScore.SelectedIndex = 0;
-            mPersonalScroll_UniteScore.AddEventListener(2001, OnSelectedPersonal);
+            mPersonalScroll_UniteScore.AddEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
 
             mLoopScrollPersonalDic.Add(PersonalRankType.UniteScore, mPersonalScroll_UniteScore);
 
@@ -350,7 +350,7 @@ namespace Civilization.GameLogic.UI
             mPersonalScroll_Treasure.OnEndDragEvent.AddListener(DragNewEndItemPersonal);
             mPersonalScroll_Treasure.SetCellClass<PersonalLoopScrollItem>();
             mPersonalScroll_Treasure.SelectedIndex = 0;
-            mPersonalScroll_Treasure.AddEventListener(2001, OnSelectedPersonal);
+            mPersonalScroll_Treasure.AddEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
 
             mLoopScrollPersonalDic.Add(PersonalRankType.Treasure, mPersonalScroll_Treasure);
 
@@ -1430,63 +1430,63 @@ namespace Civilization.GameLogic.UI
             if (mAllianceScroll_Union != null)
             {
                 mAllianceScroll_Union.ClearCells(false);
-                mAllianceScroll_Union.RemoveEventListener(3001, OnSelectedAlliance);
+                mAllianceScroll_Union.RemoveEventListener(AllianceLoopScrollItem.ChooseAllianceLoopScrol_ChooseAlliance, OnSelectedAlliance);
                 mAllianceScroll_Union = null;
             }
 
             if (mAllianceScroll_Exploit != null)
             {
                 mAllianceScroll_Exploit.ClearCells(false);
-                mAllianceScroll_Exploit.RemoveEventListener(3001, OnSelectedAlliance);
+                mAllianceScroll_Exploit.RemoveEventListener(AllianceLoopScrollItem.ChooseAllianceLoopScrol_ChooseAlliance, OnSelectedAlliance);
                 mAllianceScroll_Exploit = null;
             }
 
             if (mAllianceScroll_City != null)
             {
                 mAllianceScroll_City.ClearCells(false);
-                mAllianceScroll_City.RemoveEventListener(3001, OnSelectedAlliance);
+                mAllianceScroll_City.RemoveEventListener(AllianceLoopScrollItem.ChooseAllianceLoopScrol_ChooseAlliance, OnSelectedAlliance);
                 mAllianceScroll_City = null;
             }
 
             if (mPersonalScroll_Nobility != null)
             {
                 mPersonalScroll_Nobility.ClearCells(false);
-                mPersonalScroll_Nobility.RemoveEventListener(2001, OnSelectedPersonal);
+                mPersonalScroll_Nobility.RemoveEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
                 mPersonalScroll_Nobility = null;
             }
 
             if (mPersonalScroll_Level != null)
             {
                 mPersonalScroll_Level.ClearCells(false);
-                mPersonalScroll_Level.RemoveEventListener(2001, OnSelectedPersonal);
+                mPersonalScroll_Level.RemoveEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
                 mPersonalScroll_Level = null;
             }
 
             if (mPersonalScroll_ConquerScore != null)
             {
                 mPersonalScroll_ConquerScore.ClearCells(false);
-                mPersonalScroll_ConquerScore.RemoveEventListener(2001, OnSelectedPersonal);
+                mPersonalScroll_ConquerScore.RemoveEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
                 mPersonalScroll_ConquerScore = null;
             }
 
             if (mPersonalScroll_Exploit != null)
             {
                 mPersonalScroll_Exploit.ClearCells(false);
-                mPersonalScroll_Exploit.RemoveEventListener(2001, OnSelectedPersonal);
+                mPersonalScroll_Exploit.RemoveEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
                 mPersonalScroll_Exploit = null;
             }
 
             if (mPersonalScroll_GridAmount != null)
             {
                 mPersonalScroll_GridAmount.ClearCells(false);
-                mPersonalScroll_GridAmount.RemoveEventListener(2001, OnSelectedPersonal);
+                mPersonalScroll_GridAmount.RemoveEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
                 mPersonalScroll_GridAmount = null;
             }
 
             if (mPersonalScroll_UniteScore != null)
             {
                 mPersonalScroll_UniteScore.ClearCells(false);
-                mPersonalScroll_UniteScore.RemoveEventListener(2001, OnSelectedPersonal);
+                mPersonalScroll_UniteScore.RemoveEventListener(PersonalLoopScrollItem.ChoosePersonalLoopScrol_ChoosePersonal, OnSelectedPersonal);
                 mPersonalScroll_UniteScore = null;
             }
 

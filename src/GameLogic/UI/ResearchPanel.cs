@@ -177,7 +177,7 @@ namespace Civilization.GameLogic.UI
 			if (null != mLoopVerticalScrollRect)
 			{
 				mLoopVerticalScrollRect.SetCellClass<ResearchScrollItem>();
-				mLoopVerticalScrollRect.AddEventListener(20001, ResearchScrollItemOnClick);
+				mLoopVerticalScrollRect.AddEventListener(ResearchScrollItem.ResearchScrollItemOnClickEvent, ResearchScrollItemOnClick);
 			}
 			GameObject resSubPanel = GetChild("UI/List");
 			if (null != resSubPanel)
@@ -187,8 +187,8 @@ namespace Civilization.GameLogic.UI
 				mResearchPanelSubView.Close();
 				// The go-button and page-request events from the sub view are forwarded upward
 				// unchanged.
-				mResearchPanelSubView.AddEventListener(20002, ResearchSubViewScrollItemGoBtnClick);
-				mResearchPanelSubView.AddEventListener(30009, RequestNewPageData);
+				mResearchPanelSubView.AddEventListener(ResearchSubViewScrollItem.ResearchSubViewScrollItemGoBtnClickEvent, ResearchSubViewScrollItemGoBtnClick);
+				mResearchPanelSubView.AddEventListener(ResearchPanelSubView.RequestNewPageDataEvent, RequestNewPageData);
 				mResearchPanelSubView.AddEventListener(ShowSelecteSubPanelEvent, ShowSelecteSubPanelHandler);
 			}
 
@@ -335,7 +335,7 @@ namespace Civilization.GameLogic.UI
 			
 			if(null!= mLoopVerticalScrollRect)
 			{
-				mLoopVerticalScrollRect.RemoveEventListener(20001, ResearchScrollItemOnClick);
+				mLoopVerticalScrollRect.RemoveEventListener(ResearchScrollItem.ResearchScrollItemOnClickEvent, ResearchScrollItemOnClick);
 				mLoopVerticalScrollRect = null;
 			}
 
@@ -733,7 +733,7 @@ namespace Civilization.GameLogic.UI
 				// A synthetic click with the scroll item's event id runs the same selection path
 				// as a real click. It updates mResourceSearchInfo, the level text and SelResType.
 				// With empty data the count check skips it, and the previous info is kept.
-				BubbleEvent eventObj = new BubbleEvent(20001, varStore); 
+				BubbleEvent eventObj = new BubbleEvent(ResearchScrollItem.ResearchScrollItemOnClickEvent, varStore); 
 				ResearchScrollItemOnClick(eventObj);
 				
 				// -1 is passed when no level can be read from the current info.

@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.UI
             if (mRuinsScrollRect != null)
             {
                 mRuinsScrollRect.SetCellClass<RuinsBattleScrollItem>();
-                mRuinsScrollRect.AddEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                mRuinsScrollRect.AddEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
             }
 
             mTodayTaskRewardScroll = this.GetChild<LoopHorizontalScrollRect>("Reward/TodayReward/AwardScroll");
@@ -271,7 +271,7 @@ namespace Civilization.GameLogic.UI
 
             if (mRuinsScrollRect != null)
             {
-                mRuinsScrollRect.RemoveEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                mRuinsScrollRect.RemoveEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
                 mRuinsScrollRect.ClearCells();
                 mRuinsScrollRect = null;
             }

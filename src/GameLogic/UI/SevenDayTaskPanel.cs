@@ -123,10 +123,10 @@ namespace Civilization.GameLogic.UI
             if (this.mLoopVerticalScrollRect != null)
             {
                 mLoopVerticalScrollRect.SetCellClass<SevenItemCell>();
-                mLoopVerticalScrollRect.AddEventListener(20003, OnBeginDragEvent);
-                mLoopVerticalScrollRect.AddEventListener(20004, OnEndDragEvent);
-                mLoopVerticalScrollRect.AddEventListener(20005, OnDragEvent);
-                mLoopVerticalScrollRect.AddEventListener(20006, OnScrollEvent);
+                mLoopVerticalScrollRect.AddEventListener(SevenItemCell.OnBeginDragEventID, OnBeginDragEvent);
+                mLoopVerticalScrollRect.AddEventListener(SevenItemCell.OnEndDragEventID, OnEndDragEvent);
+                mLoopVerticalScrollRect.AddEventListener(SevenItemCell.OnDragEventID, OnDragEvent);
+                mLoopVerticalScrollRect.AddEventListener(SevenItemCell.OnScrollEventID, OnScrollEvent);
                 mLoopVerticalScrollRect.AddEventListener(ONSUBMIT, OnSubmitTask);
                 mLoopVerticalScrollRect.AddEventListener(ONSELECT, ShowHeoItem);
             }
@@ -783,10 +783,10 @@ namespace Civilization.GameLogic.UI
             {
                 this.mLoopVerticalScrollRect.RemoveEventListener(ONSUBMIT, OnSubmitTask);
                 this.mLoopVerticalScrollRect.RemoveEventListener(ONSELECT, ShowHeoItem);
-                this.mLoopVerticalScrollRect.RemoveEventListener(20003, OnBeginDragEvent);
-                this.mLoopVerticalScrollRect.RemoveEventListener(20004, OnEndDragEvent);
-                this.mLoopVerticalScrollRect.RemoveEventListener(20005, OnDragEvent);
-                this.mLoopVerticalScrollRect.RemoveEventListener(20006, OnScrollEvent);
+                this.mLoopVerticalScrollRect.RemoveEventListener(SevenItemCell.OnBeginDragEventID, OnBeginDragEvent);
+                this.mLoopVerticalScrollRect.RemoveEventListener(SevenItemCell.OnEndDragEventID, OnEndDragEvent);
+                this.mLoopVerticalScrollRect.RemoveEventListener(SevenItemCell.OnDragEventID, OnDragEvent);
+                this.mLoopVerticalScrollRect.RemoveEventListener(SevenItemCell.OnScrollEventID, OnScrollEvent);
                 mLoopVerticalScrollRect.ClearCells();
             }
 

@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.UI
             {
                 // Matches the AddEventListener in SetData; without it a reused cell would gain one
                 // more listener on every SetData and dispatch ShowHeoItem repeatedly.
-                loopHorizontal.RemoveEventListener(1001, OnClickHandler);
+                loopHorizontal.RemoveEventListener(TaskAwardItem.ClickHeroHead, OnClickHandler);
                 loopHorizontal.ClearCells();
             }
             base.ClearData();
@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.UI
             base.SetData(value);
             // Added on every SetData and removed only in ClearData, so the two calls must stay
             // paired for the cell to hold exactly one listener.
-            loopHorizontal.AddEventListener(1001, OnClickHandler);
+            loopHorizontal.AddEventListener(TaskAwardItem.ClickHeroHead, OnClickHandler);
             SenvenDayInfo data = value as SenvenDayInfo;
             if (data != null)
             {

@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.UI
             if (mGoodsScroll != null)
             {
                 mGoodsScroll.SetCellClass<GoodItemCell>();
-                mGoodsScroll.AddEventListener(20001, OnClickGoods);
+                mGoodsScroll.AddEventListener(GoodItemCell.OnBuyItem, OnClickGoods);
             }
             mConfirmPanel = new ConfirmPurchasePanel(GetChild("ConfirmPurchasePanel"));
             mConfirmPanel.AddEventListener(ConfirmPurchasePanel.OnSurePurchase, OnSurePurchase);
@@ -163,7 +163,7 @@ namespace Civilization.GameLogic.UI
             if (mGoodsScroll != null)
             {
                 mGoodsScroll.ClearCells();
-                mGoodsScroll.RemoveEventListener(20001, OnClickGoods);
+                mGoodsScroll.RemoveEventListener(GoodItemCell.OnBuyItem, OnClickGoods);
                 mGoodsScroll = null;
             }
             if (mConfirmPanel != null)

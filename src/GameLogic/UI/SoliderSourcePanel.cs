@@ -74,11 +74,11 @@ namespace Civilization.GameLogic.UI
             loopScrollRect.SetCellClass<SoliderSourceCellItem>();
             // Cells dispatch these ids on the scroll. Each handler re-dispatches the same event so
             // the panel's owner receives it under the same id.
-            loopScrollRect.AddEventListener(10001,OnJumpToHanlder);
-            loopScrollRect.AddEventListener(10002,OnRedifInfHanlder);
-            loopScrollRect.AddEventListener(10003, OnRedifCavHanlder);
-            loopScrollRect.AddEventListener(10004, OnRedifArcHanlder);
-            loopScrollRect.AddEventListener(10005, OnDissolveHanlder);
+            loopScrollRect.AddEventListener(SoliderSourceCellItem.JUMPTO,OnJumpToHanlder);
+            loopScrollRect.AddEventListener(SoliderSourceCellItem.REDIFINF,OnRedifInfHanlder);
+            loopScrollRect.AddEventListener(SoliderSourceCellItem.REDIFCAV, OnRedifCavHanlder);
+            loopScrollRect.AddEventListener(SoliderSourceCellItem.REDIFARC, OnRedifArcHanlder);
+            loopScrollRect.AddEventListener(SoliderSourceCellItem.DISSOLVE, OnDissolveHanlder);
         }
 
         private void OnClickCropHandler()
@@ -196,11 +196,11 @@ namespace Civilization.GameLogic.UI
 
             if (loopScrollRect!=null)
             {
-                loopScrollRect.RemoveEventListener(10001,OnJumpToHanlder);
-                loopScrollRect.RemoveEventListener(10002,OnRedifInfHanlder);
-                loopScrollRect.RemoveEventListener(10003, OnRedifCavHanlder);
-                loopScrollRect.RemoveEventListener(10004, OnRedifArcHanlder);
-                loopScrollRect.RemoveEventListener(10005, OnDissolveHanlder);
+                loopScrollRect.RemoveEventListener(SoliderSourceCellItem.JUMPTO,OnJumpToHanlder);
+                loopScrollRect.RemoveEventListener(SoliderSourceCellItem.REDIFINF,OnRedifInfHanlder);
+                loopScrollRect.RemoveEventListener(SoliderSourceCellItem.REDIFCAV, OnRedifCavHanlder);
+                loopScrollRect.RemoveEventListener(SoliderSourceCellItem.REDIFARC, OnRedifArcHanlder);
+                loopScrollRect.RemoveEventListener(SoliderSourceCellItem.DISSOLVE, OnDissolveHanlder);
                 loopScrollRect.ClearCells(false);
                 loopScrollRect = null;
             }

@@ -57,13 +57,13 @@ namespace Civilization.GameLogic.UI
             if (null != mScroll)
             {
                 mScroll.SetCellClass<TradeExchangeScrollItem>();
-                mScroll.AddEventListener(2007, OnBubbleEventHandler);
+                mScroll.AddEventListener(TradeExchangeScrollItem.OnExchangeEventID, OnBubbleEventHandler);
                 // Events 20003 to 20006 are handed to the scroll so dragging over a cell still
                 // scrolls the list.
-                mScroll.AddEventListener(20003, OnBeginDragEvent);
-                mScroll.AddEventListener(20004, OnEndDragEvent);
-                mScroll.AddEventListener(20005, OnDragEvent);
-                mScroll.AddEventListener(20006, OnScrollEvent);
+                mScroll.AddEventListener(TradeExchangeScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mScroll.AddEventListener(TradeExchangeScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mScroll.AddEventListener(TradeExchangeScrollItem.OnDragEventID, OnDragEvent);
+                mScroll.AddEventListener(TradeExchangeScrollItem.OnScrollEventID, OnScrollEvent);
             }
 
             // Rebuilds the count text whenever the role's exchange count changes; it is unbound in
@@ -111,11 +111,11 @@ namespace Civilization.GameLogic.UI
             if (null != mScroll)
             {
                 mScroll.ClearCells(false);
-                mScroll.RemoveEventListener(2007, OnBubbleEventHandler);
-                mScroll.RemoveEventListener(20003, OnBeginDragEvent);
-                mScroll.RemoveEventListener(20004, OnEndDragEvent);
-                mScroll.RemoveEventListener(20005, OnDragEvent);
-                mScroll.RemoveEventListener(20006, OnScrollEvent);
+                mScroll.RemoveEventListener(TradeExchangeScrollItem.OnExchangeEventID, OnBubbleEventHandler);
+                mScroll.RemoveEventListener(TradeExchangeScrollItem.OnBeginDragEventID, OnBeginDragEvent);
+                mScroll.RemoveEventListener(TradeExchangeScrollItem.OnEndDragEventID, OnEndDragEvent);
+                mScroll.RemoveEventListener(TradeExchangeScrollItem.OnDragEventID, OnDragEvent);
+                mScroll.RemoveEventListener(TradeExchangeScrollItem.OnScrollEventID, OnScrollEvent);
                 mScroll = null;
             }
 

@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.UI
             mScroll.SetCellClass<UISelCellClass>();
             // 1001 must equal UISelCellClass.ON_CLICK_SCROLL_ITEM, which each cell raises after
             // running its action.
-            mScroll.AddEventListener(1001, OnClickScrollItem);
+            mScroll.AddEventListener(UISelCellClass.ON_CLICK_SCROLL_ITEM, OnClickScrollItem);
 
             mBtnClose = GetChild<CButton>("btnClose");
             mBtnClose.onClick.AddListener(OnClickClose);

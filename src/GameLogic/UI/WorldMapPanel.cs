@@ -141,8 +141,8 @@ namespace Civilization.GameLogic.UI
 				// 12345 and 12346 are the event IDs for clicks on a result's position or name. The
 				// position click closes the panel and travels there. The name click only moves the
 				// map view.
-				mSearchScrollRect.AddEventListener(12345, OnClickSearchItemPosHandler);
-				mSearchScrollRect.AddEventListener(12346, OnClickSearchItemNameHandler);
+				mSearchScrollRect.AddEventListener(WorldMapSearchCell.ON_CLICK_POS, OnClickSearchItemPosHandler);
+				mSearchScrollRect.AddEventListener(WorldMapSearchCell.ON_CLICK_NAME, OnClickSearchItemNameHandler);
 			}
 
 			//input field
