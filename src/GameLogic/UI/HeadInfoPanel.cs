@@ -527,7 +527,7 @@ namespace Civilization.GameLogic.UI
                         var mStore = VarStore.CreateVarStore();
                         mStore.AddInt((int)build.GetBuildType());
                         mStore.AddInt(mBlackID);
-                        DispatchEvent(new BubbleEvent(1001, mStore));
+                        DispatchEvent(new BubbleEvent((int)HeadInfoEvent.ClickFreeSpeedUp, mStore));
                     }
                 }
 

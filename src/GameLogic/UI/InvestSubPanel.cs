@@ -329,7 +329,7 @@ namespace Civilization.GameLogic.UI
             // Event 10007 carries the plan code: 3 for the first plan, 4 for the second.
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(3);
-            BubbleEvent bEevent = new BubbleEvent(10007, store);
+            BubbleEvent bEevent = new BubbleEvent(WelfarePanel.OnInvestBuyEvent, store);
             DispatchEvent(bEevent);
         }
 
@@ -337,7 +337,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(4);
-            BubbleEvent bEevent = new BubbleEvent(10007, store);
+            BubbleEvent bEevent = new BubbleEvent(WelfarePanel.OnInvestBuyEvent, store);
             DispatchEvent(bEevent);
         }
 

@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.UI
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(base.index);
             varStore.AddObject(base.GetData());
-            BubbleEvent event2 = new BubbleEvent(0x4e21, varStore);
+            BubbleEvent event2 = new BubbleEvent(JoinCountryScrollCellConfirmEvent, varStore);
             base.DispatchEvent(event2);
         }
 

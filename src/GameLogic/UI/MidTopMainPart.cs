@@ -649,7 +649,7 @@ namespace Civilization.GameLogic.UI
         {
             // Raises bubble event 304 for a parent to handle; this bar does not open the land
             // panel itself.
-            BubbleEvent eventData = new BubbleEvent(304, null);
+            BubbleEvent eventData = new BubbleEvent(MainPanel.CLICK_LandInfo, null);
             DispatchEvent(eventData);
         }
 

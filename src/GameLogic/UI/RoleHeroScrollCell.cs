@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(this.mData);
-            BubbleEvent event2 = new BubbleEvent(0x2712, varStore);
+            BubbleEvent event2 = new BubbleEvent(CreatPowerPanel.SelectHeroEvent, varStore);
             base.DispatchEvent(event2);
         }
 

@@ -4,6 +4,7 @@ using Civilization.Launch;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -75,7 +76,7 @@ namespace Civilization.GameLogic.UI
             }
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(data);
-            DispatchEvent(new UIEvent(10001, varStore));
+            DispatchEvent(new UIEvent((int)EventDefine.ClickSubview, varStore));
         }
 
         public override void Destroy()

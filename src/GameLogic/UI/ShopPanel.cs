@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.UI
 
             loopVertical = GetChild<LoopVerticalScrollRect>("LoopVerticalScrollRect");
             loopVertical.SetCellClass<ShopItemCell>();
-            loopVertical.AddEventListener(10001, OnShopItemClcikHandler);
+            loopVertical.AddEventListener((int)EventDefine.ClickSubview, OnShopItemClcikHandler);
             mLoopVerticalRT = GetChild<RectTransform>("LoopVerticalScrollRect");
 
             // The VIP buttons live under this node, so hiding it outside QQ builds hides both
@@ -205,7 +205,7 @@ namespace Civilization.GameLogic.UI
 
             if (loopVertical != null)
             {
-                loopVertical.RemoveEventListener(10001, OnShopItemClcikHandler);
+                loopVertical.RemoveEventListener((int)EventDefine.ClickSubview, OnShopItemClcikHandler);
                 loopVertical.ClearCells(false);
                 loopVertical = null;
             }

@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.UI
                         VarStore store = VarStore.CreateVarStore();
                         store.AddString(string.Empty);
                         store.AddString(string.Empty);
-                        Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4E21, store);
+                        Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI4Event1, store);
                         base.DispatchEvent(bEvent);
                     }
                     else
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.UI
                                 VarStore store = VarStore.CreateVarStore();
                                 store.AddString(this.mNameInput.text);
                                 store.AddString(this.mNumInput.text);
-                                Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4E21, store);
+                                Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI4Event1, store);
                                 base.DispatchEvent(bEvent);
                             }
                             else
@@ -129,7 +129,7 @@ namespace Civilization.GameLogic.UI
                     VarStore store = VarStore.CreateVarStore();
                     store.AddString(this.mCodeInput.text);
                     store.AddString(string.Empty);
-                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4E21, store);
+                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI4Event1, store);
                     base.DispatchEvent(bEvent);
                 }
             }

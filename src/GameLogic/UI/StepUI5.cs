@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.UI
 
         private void CancelBtnClick()
         {
-            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e22, null);
+            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI5Event2, null);
             base.DispatchEvent(bEvent);
         }
 
@@ -103,7 +103,7 @@ namespace Civilization.GameLogic.UI
                                 string s = info["msgcode"].ToString();
                                 if (API.StringHelper.IntParse(s, 0) == 1)
                                 {
-                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e21, null);
+                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI5Event1, null);
                                     base.DispatchEvent(bEvent);
                                 }
                                 else
@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.UI
                                 string s = info["msgcode"].ToString();
                                 if (API.StringHelper.IntParse(s, 0) == 1)
                                 {
-                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e21, null);
+                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI5Event1, null);
                                     base.DispatchEvent(bEvent);
                                 }
                                 else

@@ -19,7 +19,7 @@ namespace Civilization.GameLogic.UI
 
         private void NextBtnClick()
         {
-            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e21, null);
+            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI6Event1, null);
             base.DispatchEvent(bEvent);
         }
 
