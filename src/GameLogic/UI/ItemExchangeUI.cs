@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.UI
             }
 
             // This callback is registered here but OnDestroy never unregisters it.
-            API.Recived.RegistCustomCallback(314, OnCustom);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_EXCHANGE_SUCCEED, OnCustom);
 
             //奖励预览界面
             mRewardReview = GetChild("RewardReview");

@@ -7,6 +7,7 @@ using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Network.Protos;
+using Civilization.GameLogic.Define;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -46,7 +47,7 @@ namespace Civilization.GameLogic.UI
 
             // The declare reply arrives asynchronously on the shared custom channel, so the
             // handler must be registered before QueryDeclare can send the request.
-            API.Recived.RegistCustomCallback(201, OnQueryDeclareHandler); //宣告城市消息回调
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnQueryDeclareHandler); //宣告城市消息回调
 
             // The auto-garrison button defaults to shown. It is hidden only when the world trend
             // service is running and reports peace; if the service is not running, the button
@@ -159,7 +160,7 @@ namespace Civilization.GameLogic.UI
 
         public override void Hide()
         {
-            API.Recived.UnRegistCustomCallback(201, OnQueryDeclareHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnQueryDeclareHandler);
 
             base.Hide();
         }
@@ -244,7 +245,7 @@ namespace Civilization.GameLogic.UI
             // This uses the same custom message id as the declare query. The handler tells them
             // apart by the operation type at index 2 and reacts only to the abandon and unabandon
             // values.
-            API.Recived.RegistCustomCallback(201, OnChangeAbandonButton);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnChangeAbandonButton);
 
             if (API.DataService.StateRunning<Civilization.GameLogic.Service.WorldTrendDataService>())
             {
@@ -379,7 +380,7 @@ namespace Civilization.GameLogic.UI
 
             // The callback is unregistered on hide so a later abandon reply does not update a
             // button on a panel that is no longer shown.
-            API.Recived.UnRegistCustomCallback(201, OnChangeAbandonButton);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnChangeAbandonButton);
 
             base.Hide();
         }

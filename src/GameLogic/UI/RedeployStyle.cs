@@ -675,7 +675,7 @@ namespace Civilization.GameLogic.UI
 			public virtual void Create(VarStore varStore)
 			{
 					//注册领主已处于交战状态
-					API.Recived.RegistCustomCallback(430, OnHasWarFortHandler);
+					API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT_INFO, OnHasWarFortHandler);
 					if (varStore != null)
 					{
 							mTileInfo = varStore.GetObject(0) as TileInfo;
@@ -809,7 +809,7 @@ namespace Civilization.GameLogic.UI
 			{
 					DestroyAllButton();
 					//注销领主已处于交战状态
-					API.Recived.UnRegistCustomCallback(430, OnHasWarFortHandler);
+					API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT_INFO, OnHasWarFortHandler);
 			}
 
 			protected bool DestroyButton(RedeployButtonStyle style)

@@ -103,7 +103,7 @@ namespace Civilization.GameLogic.UI
 
             // Army replies for message 301 arrive here. They answer the 201 requests sent by
             // QueryArmyInfo.
-            API.Recived.RegistCustomCallback(301, OnArmyHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -320,7 +320,7 @@ namespace Civilization.GameLogic.UI
 
             // This undoes the callback registration for message 301 made in OnStart. Without it,
             // replies would still reach this panel after it is destroyed.
-            API.Recived.UnRegistCustomCallback(301, OnArmyHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
 
             base.OnDestroy();
         }

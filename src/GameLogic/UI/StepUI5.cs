@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.UI
         {
             // Unregister before teardown so a late reply on channel 500 cannot reach a destroyed
             // step.
-            API.Recived.UnRegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PAY, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
             if (this.mNextBtn != null)
             {
                 this.mNextBtn.onClick.RemoveListener(new UnityAction(this.NextBtnClick));
@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.UI
                 this.mContent.text = API.Text.GetUIString("DeactivateAccountPanel010");
                 this.mContent.onHrefClick.AddListener(new UnityAction<string>(this.OnHrefClick));
             }
-            API.Recived.RegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PAY, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
         }
     }
 }

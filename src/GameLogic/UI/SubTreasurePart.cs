@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.UI
             }
 
             SetItem();
-            API.Recived.RegistCustomCallback(229, OnPlayerResHanlder);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PLAYER_RES, OnPlayerResHanlder);
             // Refresh success arrives as a change to this property, so button state is recomputed
             // from it.
             API.Role.BindProp("PlayerResCount",OnResCountChange, false);
@@ -319,7 +319,7 @@ namespace Civilization.GameLogic.UI
 
         public override void OnDestroy()
         {
-            API.Recived.UnRegistCustomCallback(229, OnPlayerResHanlder);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PLAYER_RES, OnPlayerResHanlder);
             API.Role.UnBindProp("PlayerResCount", OnResCountChange);
 
             if (mFreeBtn != null)

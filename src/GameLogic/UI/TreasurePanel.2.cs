@@ -119,8 +119,8 @@ namespace Civilization.GameLogic.UI
 
             // Register both handlers before sending request 335, so the reply can't arrive with no
             // handler.
-            API.Recived.RegistCustomCallback(423, OnDataBack);
-            API.Recived.RegistCustomCallback(424, OnCountChange);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD_TRE_DATA, OnDataBack);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD_TRE_DAYANDWEEK_COUNTCHANGE, OnCountChange);
 
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_UPDATE_GUILDTRE_DATA);
 
@@ -311,8 +311,8 @@ namespace Civilization.GameLogic.UI
         {
             // Must match the registrations in OnStart, or later 423 and 424 messages would still
             // reach this destroyed panel.
-            API.Recived.UnRegistCustomCallback(423, OnDataBack);
-            API.Recived.UnRegistCustomCallback(424, OnCountChange);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD_TRE_DATA, OnDataBack);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_GUILD_TRE_DAYANDWEEK_COUNTCHANGE, OnCountChange);
 
             mBg = null;
             mMask = null;

@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.UI
             loopVerticalScrollRect = GetChild<LoopVerticalScrollRect>("LoopVerticalScrollRect");
             loopVerticalScrollRect.SetCellClass<SingulairtySeedScrollItem>();
             // Custom message 315 carries personal build data; only sub key 7 is handled here.
-            API.Recived.RegistCustomCallback(315, OnReceivePersonalBuild);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
         }
 
         void Ask()
@@ -135,7 +135,7 @@ namespace Civilization.GameLogic.UI
         }
         public override void OnDestroy()
         {
-            API.Recived.UnRegistCustomCallback(315, OnReceivePersonalBuild);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
             if(mSearchBtn != null)
             {
                 mSearchBtn.onClick.RemoveListener(OnClickSearch);
