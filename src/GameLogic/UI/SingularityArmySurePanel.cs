@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.UI
                     ChooseArmySureItem oldItem = mArmyGeneralInfo[i];
                     if (oldItem != null)
                     {
-                        oldItem.RemoveEventListener(10001,
+                        oldItem.RemoveEventListener(HeroItemBase.HeroItemOnClick,
                             OnClickHeroHandler);
                         oldItem.OnDestroy();
                         if (csPool != null)
@@ -159,7 +159,7 @@ namespace Civilization.GameLogic.UI
                     item.name = i.ToString();
                     ChooseArmySureItem selectItem = new ChooseArmySureItem(item);
                     selectItem.OnStart();
-                    selectItem.AddEventListener(10001,
+                    selectItem.AddEventListener(HeroItemBase.HeroItemOnClick,
                         OnClickHeroHandler);
                     mArmyGeneralInfo.Add(selectItem);
                     if (selectItem.mGeneral != null)
@@ -776,7 +776,7 @@ namespace Civilization.GameLogic.UI
                     item = mArmyGeneralInfo[i];
                     if (item != null)
                     {
-                        item.RemoveEventListener(10001,
+                        item.RemoveEventListener(HeroItemBase.HeroItemOnClick,
                             OnClickHeroHandler);
                         item.OnDestroy();
                         if (spiritPool != null)

@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.UI
 
         public void OnDestroy()
         {
-            RemoveEventListener(2001, OnClickTalentPointCallBack);
+            RemoveEventListener(TalentPointCell.ON_CLICK, OnClickTalentPointCallBack);
             m_EventDispatcher.Destroy();
         }
 
@@ -88,7 +88,7 @@ namespace Civilization.GameLogic.UI
 
             // The listener is registered before the empty check, so OnDestroy always has a
             // matching registration to remove.
-            AddEventListener(2001, OnClickTalentPointCallBack);
+            AddEventListener(TalentPointCell.ON_CLICK, OnClickTalentPointCallBack);
 
             if (TalentPoints.Count < 1)
                 return;

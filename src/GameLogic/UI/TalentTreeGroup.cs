@@ -68,8 +68,8 @@ namespace Civilization.GameLogic.UI
                     TalentPoints.Add(TalentPointsList[i].PointID, TalentPointsList[i]);
                 }
             } 
-            AddEventListener(2001, OnClickTalentPointCallBack);
-            AddEventListener(2002, OnPointValueChangeCallBack);
+            AddEventListener(TalentPointCell.ON_CLICK, OnClickTalentPointCallBack);
+            AddEventListener(TalentPointCell.ON_POINTS_CHANGE, OnPointValueChangeCallBack);
             if (TalentPoints.Count < 1)
                 return;
             var pointPropSerial = API.Serial.GetSerializer<PointPropSerializer>();
@@ -174,8 +174,8 @@ namespace Civilization.GameLogic.UI
         public void Destroy()
         {
             // The listeners are removed before the dispatcher is destroyed.
-            RemoveEventListener(2001, OnClickTalentPointCallBack);
-            RemoveEventListener(2002, OnPointValueChangeCallBack);
+            RemoveEventListener(TalentPointCell.ON_CLICK, OnClickTalentPointCallBack);
+            RemoveEventListener(TalentPointCell.ON_POINTS_CHANGE, OnPointValueChangeCallBack);
             m_EventDispatcher.Destroy();
             if (mTalentTreeInfos != null)
                 mTalentTreeInfos.Clear();
