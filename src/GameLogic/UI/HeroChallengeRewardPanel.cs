@@ -167,40 +167,40 @@ namespace Civilization.GameLogic.UI
             {
                 mArmyRedPointObj.SetActive(result);
             }
-            bool result1 = false;
-            API.RedPoint.GetRedResult(RedPointType.RED_TYPE_CHALLENGEREDPOINT, ref result1);
+            bool challengeResult = false;
+            API.RedPoint.GetRedResult(RedPointType.RED_TYPE_CHALLENGEREDPOINT, ref challengeResult);
             if (mChallengeRedPointObj != null)
             {
-                mChallengeRedPointObj.SetActive(result1);
+                mChallengeRedPointObj.SetActive(challengeResult);
             }
 
-            bool result2 = false;
-            API.RedPoint.GetRedResult(RedPointType.RED_TYPE_SENVENLOGIN, ref result2);
+            bool sevenLoginResult = false;
+            API.RedPoint.GetRedResult(RedPointType.RED_TYPE_SENVENLOGIN, ref sevenLoginResult);
             // The seven-day login dot is on when either the red point system or TaskDataService
             // reports it. The service is asked only when the first result is false, and only while
             // it is running.
-            if (result2 == false)
+            if (sevenLoginResult == false)
             {
                 if (API.DataService.StateRunning<TaskDataService>())
                 {
                     TaskDataService taskDataService = API.DataService.Get<TaskDataService>();
                     if (taskDataService != null)
                     {
-                        result2 = taskDataService.GetSevenLoginRedPoint();
+                        sevenLoginResult = taskDataService.GetSevenLoginRedPoint();
                     }
                 }
             }
             if (mSevenLoginEffect != null)
             {
-                mSevenLoginEffect.SetActive(result2);
+                mSevenLoginEffect.SetActive(sevenLoginResult);
             }
 
 
-            bool result3 = false;
-            API.RedPoint.GetRedResult(RedPointType.RED_TYPE_OTHER_TASK, ref result3);
+            bool otherTaskResult = false;
+            API.RedPoint.GetRedResult(RedPointType.RED_TYPE_OTHER_TASK, ref otherTaskResult);
             if (mOtherTaskBtnRedPointObj != null)
             {
-                mOtherTaskBtnRedPointObj.SetActive(result3);
+                mOtherTaskBtnRedPointObj.SetActive(otherTaskResult);
             }
 
             SevenDayTime = API.StringHelper.IntParse(API.Text.GetGameConfigString("SevenDayTime"));

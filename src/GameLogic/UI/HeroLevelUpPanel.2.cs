@@ -263,17 +263,17 @@ namespace Civilization.GameLogic.UI
 				return;
 			}
 			// The cost is cards times the per-card capital, the same value shown as "cost/owned".
-			long num = (long)CardAmount * mCardExpInfo.CapitalNum;
-			long num2 = 0L;
+			long cost = (long)CardAmount * mCardExpInfo.CapitalNum;
+			long ownedCrop = 0L;
 			if (API.DataService.StateRunning<ResourceInfoService>())
 			{
 				ResourceInfoService resourceInfoService = API.DataService.Get<ResourceInfoService>();
 				if (resourceInfoService != null)
 				{
-					num2 = resourceInfoService.Crop;
+					ownedCrop = resourceInfoService.Crop;
 				}
 			}
-			if (num > num2)
+			if (cost > ownedCrop)
 			{
 				API.CommonUI.ShowMsgBox(API.Text.GetUIString("UIRecruit048"), MessageBoxType.OK, null, null, null, null, string.Empty, string.Empty, string.Empty, false);
 				return;
@@ -301,33 +301,33 @@ namespace Civilization.GameLogic.UI
 
 		private void OnClickBtnMinusHandler()
 		{
-			int num = CardAmount;
-			num--;
+			int amount = CardAmount;
+			amount--;
 			// The count cannot go below zero; moving the slider raises its value-changed event,
 			// which updates CardAmount.
-			if (num < 0)
+			if (amount < 0)
 			{
 				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp014"), Civilization.Lanuch.SystemText.SystemType.Text);
 			}
 			else
 			{
-				mAmountSlider.value = num;
+				mAmountSlider.value = amount;
 			}
 		}
 
 		private void OnClickBtnAddHandler()
 		{
-			int num = CardAmount;
-			num++;
+			int amount = CardAmount;
+			amount++;
 			// The count cannot pass nCurCardAmoutMax, which is the smaller of the cards held and
 			// the cards needed to reach the cap.
-			if (num > nCurCardAmoutMax)
+			if (amount > nCurCardAmoutMax)
 			{
 				API.CommonUI.ShowSystemText(API.Text.GetUIString("UIHeroLevelUp015"), Civilization.Lanuch.SystemText.SystemType.Text);
 			}
 			else
 			{
-				mAmountSlider.value = num;
+				mAmountSlider.value = amount;
 			}
 		}
 
@@ -408,37 +408,37 @@ namespace Civilization.GameLogic.UI
 		{
 			mAmountSlider.interactable = nCurCardAmoutMax != 0;
 			mTxtCardAmount.text = cardamount.ToString();
-			long num = 0L;
+			long ownedCrop = 0L;
 			if (API.DataService.StateRunning<ResourceInfoService>())
 			{
 				ResourceInfoService resourceInfoService = API.DataService.Get<ResourceInfoService>();
 				if (resourceInfoService != null)
 				{
-					num = resourceInfoService.Crop;
+					ownedCrop = resourceInfoService.Crop;
 				}
 			}
-			long num2 = 0L;
+			long cost = 0L;
 			if (mCardExpInfo != null)
 			{
 				// Crop cost equals cards times the per-card capital; it shows red when it exceeds
 				// the crops held.
-				num2 = cardamount * mCardExpInfo.CapitalNum;
+				cost = cardamount * mCardExpInfo.CapitalNum;
 			}
-			mTxtCapitalAmount.color = ((num2 > num) ? Color.red : Color.green);
-			mTxtCapitalAmount.text = API.StringHelper.StringBuilder(API.Tools.CurrencyToString(num2), "/", API.Tools.CurrencyToString(num));
+			mTxtCapitalAmount.color = ((cost > ownedCrop) ? Color.red : Color.green);
+			mTxtCapitalAmount.text = API.StringHelper.StringBuilder(API.Tools.CurrencyToString(cost), "/", API.Tools.CurrencyToString(ownedCrop));
 		}
 
 		private void SetAmoutSliderMaxValue()
 		{
-			int num = 0;
+			int cardCount = 0;
 			if (API.DataService.StateRunning<MaterialInfoService>())
 			{
-				num = API.DataService.Get<MaterialInfoService>().GetMaterialCardCount(CardExpId);
+				cardCount = API.DataService.Get<MaterialInfoService>().GetMaterialCardCount(CardExpId);
 			}
 			// With no cards held, the cap is zero and no level math is needed.
-			if (num == 0)
+			if (cardCount == 0)
 			{
-				mAmountSlider.maxValue = (nCurCardAmoutMax = num);
+				mAmountSlider.maxValue = (nCurCardAmoutMax = cardCount);
 				return;
 			}
 			CardexpInfo cardexpInfo = mCardExpSerializer.GetCardexpInfo(CardExpId);
@@ -455,8 +455,8 @@ namespace Civilization.GameLogic.UI
 				if (value >= 0)
 				{
 					Slider slider = mAmountSlider;
-					int num2 = ((num < value) ? num : value);
-					int num3 = (this.nCurCardAmoutMax = num2);
+					int maxAmount = ((cardCount < value) ? cardCount : value);
+					int num3 = (this.nCurCardAmoutMax = maxAmount);
 					slider.maxValue = num3;
 				}
 			}
@@ -468,7 +468,7 @@ namespace Civilization.GameLogic.UI
 			{
 				return;
 			}
-			bool flag = false;
+			bool hasPreselected = false;
 			if (mCardExpSerializer != null)
 			{
 				for (int i = 0; i < ExpCardPool.Length; i++)
@@ -486,16 +486,16 @@ namespace Civilization.GameLogic.UI
 					VarStore varStore = VarStore.CreateVarStore();
 					varStore.AddString(cardexpInfo.ExpCard);
 					varStore.AddInt(cardexpInfo.Exp);
-					int num = 0;
+					int cardCount = 0;
 					if (API.DataService.StateRunning<MaterialInfoService>())
 					{
-						num = API.DataService.Get<MaterialInfoService>().GetMaterialCardCount(cardexpInfo.ExpCard);
+						cardCount = API.DataService.Get<MaterialInfoService>().GetMaterialCardCount(cardexpInfo.ExpCard);
 					}
-					varStore.AddInt(num);
+					varStore.AddInt(cardCount);
 					// Only the first held card type, in pool order, is sent as preselected.
-					if (!flag && num > 0)
+					if (!hasPreselected && cardCount > 0)
 					{
-						flag = true;
+						hasPreselected = true;
 						varStore.AddBool(value: true);
 					}
 					else
@@ -539,14 +539,14 @@ namespace Civilization.GameLogic.UI
 				// Type 5 marks a hero info change; only updates for the shown hero are handled.
 				if (@int == 5 && general.strUID.Equals(mGeneral.strUID))
 				{
-					bool flag = false;
+					bool expChanged = false;
 					if (general.lExp != mGeneral.lExp)
 					{
-						flag = true;
+						expChanged = true;
 					}
 					if (general.lMaxExp != mGeneral.lMaxExp)
 					{
-						flag = true;
+						expChanged = true;
 					}
 					// A change of level is ignored here, so the refresh and effect run only on
 					// experience changes within the same level.
@@ -554,7 +554,7 @@ namespace Civilization.GameLogic.UI
 					{
 						return;
 					}
-					if (flag)
+					if (expChanged)
 					{
 						UpdateHeroLevel();
 						PlayEffect();
@@ -654,19 +654,19 @@ namespace Civilization.GameLogic.UI
 					}
 					string breakItemID = xmlSerializer.GetBreakItemID(mGeneral.BreachLevel);
 					int breakAmount = xmlSerializer.GetBreakAmount(mGeneral.BreachLevel);
-					int num = 0;
+					int heldAmount = 0;
 					if (!string.IsNullOrEmpty(breakItemID))
 					{
 						MaterialInfoService materialInfoService = API.DataService.Get<MaterialInfoService>();
 						if (materialInfoService != null)
 						{
-							num = materialInfoService.GetMaterialCardCount(breakItemID);
+							heldAmount = materialInfoService.GetMaterialCardCount(breakItemID);
 						}
 					}
 					if (mAmount != null)
 					{
 						// The required amount is shown in red when the player holds less than it.
-						if (breakAmount > num)
+						if (breakAmount > heldAmount)
 						{
 							mAmount.color = Color.red;
 						}
@@ -697,18 +697,18 @@ namespace Civilization.GameLogic.UI
 			{
 				string breakItemID = xmlSerializer.GetBreakItemID(mGeneral.BreachLevel);
 				int breakAmount = xmlSerializer.GetBreakAmount(mGeneral.BreachLevel);
-				int num = 0;
+				int heldAmount = 0;
 				if (!string.IsNullOrEmpty(breakItemID))
 				{
 					MaterialInfoService materialInfoService = API.DataService.Get<MaterialInfoService>();
 					if (materialInfoService != null)
 					{
-						num = materialInfoService.GetMaterialCardCount(breakItemID);
+						heldAmount = materialInfoService.GetMaterialCardCount(breakItemID);
 					}
 				}
 				// The same check is repeated at click time because holdings may change after the
 				// panel opens.
-				if (breakAmount > num)
+				if (breakAmount > heldAmount)
 				{
 					API.CommonUI.ShowSystemText(API.Text.GetSysString("personal_building_msg_21"), Civilization.Lanuch.SystemText.SystemType.Text);
 					return;

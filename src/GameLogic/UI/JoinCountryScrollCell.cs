@@ -73,16 +73,16 @@ namespace Civilization.GameLogic.UI
         {
             if (this.mCountryOpenData != null)
             {
-                float num = ((float) Screen.width) / ((float) Screen.height);
+                float screenRatio = ((float) Screen.width) / ((float) Screen.height);
                 // Width in a 720-high reference, clamped to at least 1280; e.g. a 16:9 screen
                 // gives 1280, split among 4 countries is 320 each.
-                float num2 = (((float) Screen.width) / ((float) Screen.height)) * 720f;
-                num2 = Mathf.Clamp(num2, 1280f, num2);
+                float totalWidth = (((float) Screen.width) / ((float) Screen.height)) * 720f;
+                totalWidth = Mathf.Clamp(totalWidth, 1280f, totalWidth);
                 // A CountryCount of zero gives an infinite width.
-                float f = num2 / ((float) this.mCountryOpenData.CountryCount);
+                float cellWidth = totalWidth / ((float) this.mCountryOpenData.CountryCount);
                 if (this.mthisRectTrans != null)
                 {
-                    this.mthisRectTrans.sizeDelta = new Vector2(f, this.mthisRectTrans.sizeDelta.y);
+                    this.mthisRectTrans.sizeDelta = new Vector2(cellWidth, this.mthisRectTrans.sizeDelta.y);
                 }
                 if (this.mCountryOpenData != null)
                 {
@@ -91,7 +91,7 @@ namespace Civilization.GameLogic.UI
                         string filePath = string.Empty;
                         // Background variant "2" is used with more than two countries on screens
                         // no wider than 3:1; otherwise variant "1".
-                        if ((this.mCountryOpenData.CountryCount > 2) && (num <= 3f))
+                        if ((this.mCountryOpenData.CountryCount > 2) && (screenRatio <= 3f))
                         {
                             filePath = API.StringHelper.StringBuilder(new object[] { this.mCountryOpenData.BgImageStr, "2" });
                         }

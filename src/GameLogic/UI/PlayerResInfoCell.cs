@@ -237,16 +237,16 @@ namespace Civilization.GameLogic.UI
                 SetShowStyle(5);
                 // Remaining seconds equal the absolute server timestamp minus the current server
                 // time. For example, 1000 minus 940 gives 60.
-                long num = mTempLandresInfo.mFinishTime - API.GameTime.GetServerTimestamp;
-                ShowTime(num);
-                Helper.Timer.CreateCountTimer(mTimeKeyName, num, OnTimer, null, false);
+                long remainSeconds = mTempLandresInfo.mFinishTime - API.GameTime.GetServerTimestamp;
+                ShowTime(remainSeconds);
+                Helper.Timer.CreateCountTimer(mTimeKeyName, remainSeconds, OnTimer, null, false);
             }
             else if ((mTempLandresInfo.mUpradeTime > 0))
             {
                 SetShowStyle(4);
-                long num = mTempLandresInfo.mUpradeTime - API.GameTime.GetServerTimestamp;
-                ShowTime(num);
-                Helper.Timer.CreateCountTimer(mTimeKeyName, num, OnTimer, null, false);
+                long remainSeconds = mTempLandresInfo.mUpradeTime - API.GameTime.GetServerTimestamp;
+                ShowTime(remainSeconds);
+                Helper.Timer.CreateCountTimer(mTimeKeyName, remainSeconds, OnTimer, null, false);
             }
             else if (mTempLandresInfo.mInfoType == PlayerInfoHelper.LandInfoType.Other && mTempLandresInfo.mResName != "Res_15" && mTempLandresInfo.mResName != API.Text.GetUIString("Res_15"))
             {
@@ -255,16 +255,16 @@ namespace Civilization.GameLogic.UI
             else if ((mTempLandresInfo.mAbandonTime > 0))
             {
                 SetShowStyle(3);
-                long num = mTempLandresInfo.mAbandonTime - API.GameTime.GetServerTimestamp;
-                ShowTime(num);
-                Helper.Timer.CreateCountTimer(mTimeKeyName, num, OnTimer, null, false);
+                long remainSeconds = mTempLandresInfo.mAbandonTime - API.GameTime.GetServerTimestamp;
+                ShowTime(remainSeconds);
+                Helper.Timer.CreateCountTimer(mTimeKeyName, remainSeconds, OnTimer, null, false);
             }
             else if ((mTempLandresInfo.mDelayedTime > 0))
             {
                 SetShowStyle(1);
-                long num = mTempLandresInfo.mDelayedTime - API.GameTime.GetServerTimestamp;
-                ShowTime(num);
-                Helper.Timer.CreateCountTimer(mTimeKeyName, num, OnTimer, null, false);
+                long remainSeconds = mTempLandresInfo.mDelayedTime - API.GameTime.GetServerTimestamp;
+                ShowTime(remainSeconds);
+                Helper.Timer.CreateCountTimer(mTimeKeyName, remainSeconds, OnTimer, null, false);
             }
             else if (mTempLandresInfo.mbCanUpgrade)
             { SetShowStyle(6); }

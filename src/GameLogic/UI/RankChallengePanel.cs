@@ -700,18 +700,18 @@ namespace Civilization.GameLogic.UI
             {
                 for (int i = 0; i < item.Count; i++)
                 {
-                    RankChallengeInfo_Rank info1 = item[i] as RankChallengeInfo_Rank;
+                    RankChallengeInfo_Rank newInfo = item[i] as RankChallengeInfo_Rank;
 
-                    if (info1 != null && info1.RankChallengeVecNum > 0)
+                    if (newInfo != null && newInfo.RankChallengeVecNum > 0)
                     {
                         bool isExist = false;
                         for (int j = 0; j < mDataList_Challenge.Count; j++)
                         {
-                            RankChallengeInfo_Rank info2 = mDataList_Challenge[j] as RankChallengeInfo_Rank;
+                            RankChallengeInfo_Rank existingInfo = mDataList_Challenge[j] as RankChallengeInfo_Rank;
 
-                            if (info2 != null)
+                            if (existingInfo != null)
                             {
-                                if (info2.Name == info1.Name)
+                                if (existingInfo.Name == newInfo.Name)
                                 {
                                     isExist = true;
                                     break;
@@ -723,9 +723,9 @@ namespace Civilization.GameLogic.UI
                             mDataList_Challenge.Add(item[i]);
                         }
 
-                        if (info1.Name == API.Role.Name)//是自己
+                        if (newInfo.Name == API.Role.Name)//是自己
                         {
-                            ShowSelfRank(info1.nRankID);
+                            ShowSelfRank(newInfo.nRankID);
                         }
                     }
                 }

@@ -208,22 +208,22 @@ namespace Civilization.GameLogic.UI
 
             mGameobjReportTip = API.UITools.GetChild("ReportTip", fFatherNodeTrans.gameObject);
             mGameobjReportTip.SetActive(false);
-            GameObject obj = API.UITools.GetChild("ReportTip/LeftHero", fFatherNodeTrans.gameObject);
-            GameObject obj2 = API.UITools.GetChild("ReportTip/RightHero", fFatherNodeTrans.gameObject);
-            if (obj != null)
+            GameObject leftHeroObj = API.UITools.GetChild("ReportTip/LeftHero", fFatherNodeTrans.gameObject);
+            GameObject rightHeroObj = API.UITools.GetChild("ReportTip/RightHero", fFatherNodeTrans.gameObject);
+            if (leftHeroObj != null)
             {
-                mLeftHero = obj.GetComponent<PropItemBase>();
+                mLeftHero = leftHeroObj.GetComponent<PropItemBase>();
                 if (mLeftHero == null)
                 {
-                    mLeftHero = obj.AddComponent<PropItemBase>();
+                    mLeftHero = leftHeroObj.AddComponent<PropItemBase>();
                 }
             }
-            if (obj2 != null)
+            if (rightHeroObj != null)
             {
-                mRightHero = obj2.GetComponent<PropItemBase>();
+                mRightHero = rightHeroObj.GetComponent<PropItemBase>();
                 if (mRightHero == null)
                 {
-                    mRightHero = obj2.AddComponent<PropItemBase>();
+                    mRightHero = rightHeroObj.AddComponent<PropItemBase>();
                 }
             }
             mlbNumTxt = API.UITools.GetChild<NumText>("ReportTip/NumText", fFatherNodeTrans.gameObject);
@@ -345,8 +345,8 @@ namespace Civilization.GameLogic.UI
             API.RedPoint.GetRedResult(RedPointType.RED_TYPE_GUILD, ref bGuildResult);
             mGuildRedPoint.SetActive(bGuildResult);
 
-            int num = API.RedPoint.GetRedNum(RedPointType.RED_TYPE_BATTLEREPORT);
-            SetBattleNum(num);
+            int battleReportNum = API.RedPoint.GetRedNum(RedPointType.RED_TYPE_BATTLEREPORT);
+            SetBattleNum(battleReportNum);
 
             bool bBattleResult = false;
             API.RedPoint.GetRedResult(RedPointType.RED_TYPE_BATTLEREPORT, ref bBattleResult);

@@ -45,15 +45,15 @@ namespace Civilization.GameLogic.UI
                 this.mGetBtn.interactable = true;
                 if (info != null)
                 {
-                    string str = info["message"].ToString();
-                    string str2 = info["msgcode"].ToString();
+                    string message = info["message"].ToString();
+                    string msgCode = info["msgcode"].ToString();
                     // The msgcode is compared as a string here, so "01" would not count as
                     // success, whereas NextBtnClick parses it as an int.
-                    if (str2 == "1")
+                    if (msgCode == "1")
                     {
                         API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel035"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                     }
-                    else if (str2 == "13125")
+                    else if (msgCode == "13125")
                     {
                         API.CommonUI.ShowSystemText(API.Text.GetUIString("DeactivateAccountPanel036"), Civilization.Lanuch.SystemText.SystemType.Text, false);
                         VarStore store = VarStore.CreateVarStore();
@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.UI
                     }
                     else
                     {
-                        API.CommonUI.ShowSystemText(str, Civilization.Lanuch.SystemText.SystemType.Text, false);
+                        API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text, false);
                     }
                 }
             });
@@ -90,11 +90,11 @@ namespace Civilization.GameLogic.UI
                     Helper.Sdk.Aided.MatchingRole(this.mNumInput.text, this.mNameInput.text, API.Role.Account, delegate (JsonData info) {
                         if (info != null)
                         {
-                            string str = info["message"].ToString();
-                            string str2 = info["msgcode"].ToString();
+                            string message = info["message"].ToString();
+                            string msgCode = info["msgcode"].ToString();
                             // A non-numeric msgcode parses to 0 and is treated as failure, so the
                             // server message is shown.
-                            if (API.StringHelper.IntParse(str2, 0) == 1)
+                            if (API.StringHelper.IntParse(msgCode, 0) == 1)
                             {
                                 // Slot 0 is read as the panel's name and slot 1 as its num;
                                 // StepUI5 later passes them to DestructionRole.
@@ -106,7 +106,7 @@ namespace Civilization.GameLogic.UI
                             }
                             else
                             {
-                                API.CommonUI.ShowSystemText(str, Civilization.Lanuch.SystemText.SystemType.Text, false);
+                                API.CommonUI.ShowSystemText(message, Civilization.Lanuch.SystemText.SystemType.Text, false);
                             }
                         }
                     });

@@ -78,10 +78,10 @@ namespace Civilization.GameLogic.UI
                 string str3 = args.GetUTF8Str(num++);
                 int num2 = args.GetInt(num++);
                 str = args.GetString(num++);
-                int num3 = args.GetInt(num++);
+                int result = args.GetInt(num++);
                 // The last field is the server result; any value other than 1 shows
                 // DeactivateAccountPanel031.
-                if (num3 == 1)
+                if (result == 1)
                 {
                     DeactivateAccountPanel panel = Helper.GUI.GetPanel<DeactivateAccountPanel>();
                     if (panel != null)
