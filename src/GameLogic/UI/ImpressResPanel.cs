@@ -586,8 +586,7 @@ namespace Civilization.GameLogic.UI {
             if (fBuildStoneInfo != null) {
                 int buildId = fBuildStoneInfo.mBuildType;
                 int tLevel = fBuildStoneInfo.mBuildLevel;
-                int result = mPercentBuildSerializer.GetPercent(buildId, tLevel); 
-                return result;
+                return mPercentBuildSerializer.GetPercent(buildId, tLevel);
             }
             return 0;
         }

@@ -900,8 +900,7 @@ namespace Civilization.GameLogic.UI
             // The full resource id is 10000 plus the city type. For example, type 12 gives 10012.
             uint uFullResID = (uint)(10000 + cityType);
             uint resID = API.MapTools.GetCombinResID(uFullResID, 1, 0);
-            ResIDMaperPair ret = ResIDMaper.Get().GetResoucePairWithSubReginID(resID, subID, 0);
-            return ret;
+            return ResIDMaper.Get().GetResoucePairWithSubReginID(resID, subID, 0);
         }
         /// <summary>
         /// 升级计时器
