@@ -10,6 +10,7 @@ using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Lanuch;
+using Civilization.Launch.Event;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -105,12 +106,12 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnBackHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnCannelHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -213,7 +214,7 @@ namespace Civilization.GameLogic.UI
             // The after-stage is capped at the hero's color. When nStage already equals or exceeds
             // nColor, nextStage equals nowStage, so the stat delta (nextStage - nowStage) is zero
             // and the after values repeat the before values.
-            int nextStage = mGeneral.nStage >= (int)mGeneral.nColor ? mGeneral.nStage : mGeneral.nStage + 1;
+            int nextStage = mGeneral.nStage >= mGeneral.nColor ? mGeneral.nStage : mGeneral.nStage + 1;
 
             Civilization.Lanuch.Serializer.HeroSerializer heroSer = API.Serial.GetSerializer<Civilization.Lanuch.Serializer.HeroSerializer>();
             Civilization.Lanuch.Serializer.HeroPointSerializer heroPointSer = API.Serial.GetSerializer<Civilization.Lanuch.Serializer.HeroPointSerializer>();

@@ -15,6 +15,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.Launch.Delegate;
 using Civilization.Launch.Helpers;
 using Civilization.Lanuch.Serializer;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -181,7 +182,7 @@ namespace Civilization.GameLogic.UI
             // info panel when clicked.
             if (mBeforeHeroItem == null && mBeforeHeroItemGo != null)
             {
-                GameObject go = GameObject.Instantiate(obj) as GameObject;
+                GameObject go = GameObject.Instantiate(obj);
                 RectTransform trans = go.GetComponent<RectTransform>();
                 if (trans != null)
                 {
@@ -194,7 +195,7 @@ namespace Civilization.GameLogic.UI
             }
             if (mAfterHeroItem == null && mAfterHeroItemGo != null)
             {
-                GameObject goAfter = GameObject.Instantiate(obj) as GameObject;
+                GameObject goAfter = GameObject.Instantiate(obj);
                 RectTransform transAfter = goAfter.GetComponent<RectTransform>();
                 if (transAfter != null)
                 {
@@ -304,13 +305,13 @@ namespace Civilization.GameLogic.UI
                 // rather than show empty cards.
                 if (this.mEvoInfo == null)
                 {
-                    DispatchEvent(new UIEvent(99001, null));
+                    DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
                     return;
                 }
                 this.mSoldiers = null;
                 if (!UpdateUI())
                 {
-                    DispatchEvent(new UIEvent(99001, null));
+                    DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
                     return;
                 }
             }
@@ -838,7 +839,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickEvoHeroHandler()
@@ -866,7 +867,7 @@ namespace Civilization.GameLogic.UI
             // arrives through SetSoldierInfo.
             vsCallBack.AddInt((int)Service.HeroCardInfoPanelService.CS_SUB_MSG.CS_SUB_MSG_REQUEST_SOLDIER_TYPE);
             vsCallBack.AddString(general.strUID);
-            Helper.Net.SendCustom(302, vsCallBack);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, vsCallBack);
 
         }
     }

@@ -16,6 +16,7 @@ using Civilization.Launch.Delegate;
 using Civilization.Core.UI;
 using Civilization.Launch.Event;
 using Civilization.Logic.InnerCity;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI {
     public partial class ImpressResPanel : FFBasePanel {
@@ -300,7 +301,7 @@ namespace Civilization.GameLogic.UI {
                             );
                     return;
                 }
-                Helper.Net.SendCustom(103, dataStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, dataStore);
             }
         }
         /// <summary>
@@ -308,7 +309,7 @@ namespace Civilization.GameLogic.UI {
         /// GetSameFunc.
         /// </summary>
         private void OnSureCost(VarStore var) {
-            Helper.Net.SendCustom(103, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_AREA_UNLOCK, var);
         }
         /// <summary>
         /// 通用初始化函数
@@ -362,7 +363,7 @@ namespace Civilization.GameLogic.UI {
             
             // The finish listener is added on every play and removed in OnFlyFinish. A play that
             // starts before the last one finishes adds it again.
-            flyEffect.AddEventListener(10001, OnFlyFinish);
+            flyEffect.AddEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             flyEffect.CopyItem(mEffect.gameObject, TergetPosition(ResType), 0.5f);
             API.Sound.PlayUIAudio("UI_Produce");
         }
@@ -435,7 +436,7 @@ namespace Civilization.GameLogic.UI {
         }
 
         private void OnFlyFinish(BubbleEventBase bEvent) {
-            flyEffect.RemoveEventListener(10001, OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
             mEffect.gameObject.SetActive(false);
         }
 
@@ -583,10 +584,9 @@ namespace Civilization.GameLogic.UI {
         /// <returns></returns>
         private int GetSbuildBuffValueAdd(SBuildingInfo fBuildStoneInfo) {
             if (fBuildStoneInfo != null) {
-                int buildId = (int)fBuildStoneInfo.mBuildType;
-                int tLevel = (int)fBuildStoneInfo.mBuildLevel;
-                int result = mPercentBuildSerializer.GetPercent(buildId, tLevel); 
-                return result;
+                int buildId = fBuildStoneInfo.mBuildType;
+                int tLevel = fBuildStoneInfo.mBuildLevel;
+                return mPercentBuildSerializer.GetPercent(buildId, tLevel);
             }
             return 0;
         }

@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 this.mScrollRect.SetCellClass<ClientActivityLoopScrollItem>();
-                this.mScrollRect.AddEventListener(20001, GetBtnClick);
+                this.mScrollRect.AddEventListener(ClientActivityLoopScrollItem.GETBUTTONCLICK, GetBtnClick);
             }
 
             mCountDesc = GetChild<CText>("UIFrame/CountDesc");
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.UI
             if (mScrollRect != null)
             {
                 mScrollRect.ClearCells(false);
-                this.mScrollRect.RemoveEventListener(20001, GetBtnClick);
+                this.mScrollRect.RemoveEventListener(ClientActivityLoopScrollItem.GETBUTTONCLICK, GetBtnClick);
                 this.mScrollRect = null;
             }
 
@@ -111,7 +111,7 @@ namespace Civilization.GameLogic.UI
         private void CloseBtnClick()
         {
             // Closing is left to the listener of event 99001; the panel does not hide itself.
-            BubbleEvent clickEvent = new BubbleEvent(99001, null);
+            BubbleEvent clickEvent = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             this.DispatchEvent(clickEvent);
         }
 

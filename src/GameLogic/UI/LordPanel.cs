@@ -290,7 +290,7 @@ namespace Civilization.GameLogic.UI
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService rDataService = API.DataService.Get<RedPointDataService>();
-                rDataService.AddEventListener(123456, OnRedDispatchEveH);
+                rDataService.AddEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
 
             API.Event.Add(EventDefine.OnRedPointChange, OnRedPointChange);
@@ -407,7 +407,7 @@ namespace Civilization.GameLogic.UI
             DispatchEvent(new UIEvent(ON_CLICK_SHOW_SKIN, null));
             VarStore vs = VarStore.CreateVarStore();
             vs.AddInt(8);
-            Helper.Net.SendCustom(343, vs);                       
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE, vs);                       
         }    
 
 
@@ -565,7 +565,7 @@ namespace Civilization.GameLogic.UI
             if (API.DataService.StateRunning<RedPointDataService>())
             {
                 RedPointDataService rDataService = API.DataService.Get<RedPointDataService>();
-                rDataService.RemoveEventListener(123456, OnRedDispatchEveH);
+                rDataService.RemoveEventListener(RedPointDataService.RedDispatcherE, OnRedDispatchEveH);
             }
             mBtnNobilityUp = null;
             mHeadIcon = null;
@@ -618,7 +618,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnCloseHandler()
         {
 			// The close button raises event 99001 instead of one of the panel's own constants.
-			DispatchEvent(new UIEvent(99001, null));
+			DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
 		}
 
         private void OnClickBtnRankHandler()
@@ -813,12 +813,12 @@ namespace Civilization.GameLogic.UI
                 // shown instead of the earned one.
                 if (API.Role.Nobility >= API.Role.HonourNobility)
                 {
-                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById((int)API.Role.Nobility);
+                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById(API.Role.Nobility);
                     mNobility.text = API.Text.GetUIString(nobilityConfigInfo.Name);
                 }
                 else
                 {
-                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById((int)API.Role.HonourNobility);
+                    NobilityConfInfo nobilityConfigInfo = nobilityConfigService.GetNobilityInfoById(API.Role.HonourNobility);
                     mNobility.text = API.Text.GetUIString(nobilityConfigInfo.HonourName);
                 }
 
@@ -828,7 +828,7 @@ namespace Civilization.GameLogic.UI
                 // attack-city, exploit and city-count requirements are all met shows the upgrade
                 // button, so from nobility 10 and up the loop never runs and the button stays
                 // hidden.
-                for (int i = (int)API.Role.Nobility + 1; i < 11; i++)
+                for (int i = API.Role.Nobility + 1; i < 11; i++)
                 {
                     nobilityConfigInfoNext = nobilityConfigService.GetNobilityInfoById(i);
 

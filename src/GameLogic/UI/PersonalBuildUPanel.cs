@@ -289,7 +289,7 @@ namespace Civilization.GameLogic.UI
                     DispatchEvent(new UIEvent(CLICK_BUILDINGPEROSNAL, VarStoreData));
                     // Sends the same event as the close handler, so the panel closes once the
                     // request has been dispatched.
-                    DispatchEvent(new BubbleEvent(99001, null));
+                    DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
                 }
                 else
                 {
@@ -336,7 +336,7 @@ namespace Civilization.GameLogic.UI
             VarStoreData.AddInt(mBuildType);
 
             DispatchEvent(new UIEvent(CLICK_BUILDINGPEROSNAL, VarStoreData));
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnCloseSureHandler()
@@ -349,7 +349,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickCloseHandler()
         {
-            DispatchEvent(new BubbleEvent(99001, null));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         /// <summary>
@@ -681,14 +681,14 @@ namespace Civilization.GameLogic.UI
                         {
                             // One extra slot per AdvLevel role levels. For example, level 25 with
                             // AdvLevel 10 gives 2.
-                            levelValue = (int)Mathf.FloorToInt(API.Role.Level / resInfo.AdvLevel);
+                            levelValue = Mathf.FloorToInt(API.Role.Level / resInfo.AdvLevel);
                         }
                         int nobilityValue = 0;
                         if (resInfo.AdvNobility != 0)
                         {
                             // One extra slot per AdvNobility ranks above 2. For example, rank 8
                             // with AdvNobility 3 gives 2. A result below zero is clamped to 0.
-                            nobilityValue = (int)Mathf.FloorToInt((API.Role.Nobility - 2) / resInfo.AdvNobility);
+                            nobilityValue = Mathf.FloorToInt((API.Role.Nobility - 2) / resInfo.AdvNobility);
                             nobilityValue = (nobilityValue < 0) ? 0 : nobilityValue;
                         }
                         //当前最大X类建筑物数量
@@ -900,8 +900,7 @@ namespace Civilization.GameLogic.UI
             // The full resource id is 10000 plus the city type. For example, type 12 gives 10012.
             uint uFullResID = (uint)(10000 + cityType);
             uint resID = API.MapTools.GetCombinResID(uFullResID, 1, 0);
-            ResIDMaperPair ret = ResIDMaper.Get().GetResoucePairWithSubReginID(resID, subID, 0);
-            return ret;
+            return ResIDMaper.Get().GetResoucePairWithSubReginID(resID, subID, 0);
         }
         /// <summary>
         /// 升级计时器
@@ -1426,7 +1425,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new Civilization.Core.Event.UIEvent(99001, null));
+            DispatchEvent(new Civilization.Core.Event.UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
     }

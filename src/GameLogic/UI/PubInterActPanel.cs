@@ -123,7 +123,7 @@ namespace Civilization.GameLogic.UI
                 {
                     varStore.AddInt(3);
                 }
-                Helper.Net.SendCustom(107, varStore);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUB, varStore);
             }
 
             public override void ClearData()
@@ -351,7 +351,7 @@ namespace Civilization.GameLogic.UI
             if (mHeroRect != null)
             {
                 mHeroRect.SetCellClass<PubInterActHeroCell>();
-                mHeroRect.AddEventListener(20007, OnClickHero);
+                mHeroRect.AddEventListener(PubInterActHeroCell.OnClickPropItemID, OnClickHero);
             }
 
             mFavorNum = GetChild<CText>("Actions/Favor/FavorSlider/FavorNum");
@@ -624,7 +624,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnFlyFinish(BubbleEventBase bEvent)
         {
-            flyEffect.RemoveEventListener(10001, OnFlyFinish);
+            flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinish);
         }
 
         /// <summary>
@@ -1034,7 +1034,7 @@ namespace Civilization.GameLogic.UI
                     }
                 }
 
-                int type = (int)interInfo.InterActOpType;
+                int type = interInfo.InterActOpType;
                 // A money-for-money interaction in START state turns each of its sub-interactions
                 // into its own action button. Each button is marked affordable or not against the
                 // matching currency.
@@ -1234,7 +1234,7 @@ namespace Civilization.GameLogic.UI
                 // Op type 4 adds an NPC line picked by Range(1, 5), which gives 1 to 4. It shares
                 // slot i of randomDic with the task pick, so whichever runs first fixes the
                 // number.
-                if ((int)interInfo.InterActOpType == 4)
+                if (interInfo.InterActOpType == 4)
                 {
                     int randomCapital = UnityEngine.Random.Range(1, 5);
 
@@ -1561,7 +1561,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickInterActHandler(BubbleEventBase bEvent)
@@ -1644,7 +1644,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickStopInterHandler(BubbleEventBase bEvent)
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void LoadHeroCardPhoto()

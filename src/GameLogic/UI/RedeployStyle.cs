@@ -10,6 +10,7 @@ using Civilization.GameLogic.Service;
 using Civilization.GameLogic.Manager;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -674,7 +675,7 @@ namespace Civilization.GameLogic.UI
 			public virtual void Create(VarStore varStore)
 			{
 					//注册领主已处于交战状态
-					API.Recived.RegistCustomCallback(430, OnHasWarFortHandler);
+					API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT_INFO, OnHasWarFortHandler);
 					if (varStore != null)
 					{
 							mTileInfo = varStore.GetObject(0) as TileInfo;
@@ -755,7 +756,7 @@ namespace Civilization.GameLogic.UI
 					varStore.AddInt(isAttack ? 1 : 0);
 					// Request 327 carries x, y and the attack flag as 1 or 0. The answer arrives
 					// through the 430 callback registered in Create.
-					Helper.Net.SendCustom(327, varStore);
+					Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_WAR_FORT_INFO, varStore);
 			}
 
 			/// <summary>
@@ -808,7 +809,7 @@ namespace Civilization.GameLogic.UI
 			{
 					DestroyAllButton();
 					//注销领主已处于交战状态
-					API.Recived.UnRegistCustomCallback(430, OnHasWarFortHandler);
+					API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT_INFO, OnHasWarFortHandler);
 			}
 
 			protected bool DestroyButton(RedeployButtonStyle style)

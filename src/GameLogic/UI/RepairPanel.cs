@@ -6,6 +6,7 @@ using Civilization.Launch.Event;
 using Civilization.GameLogic.Xml.Serializer;
 using UnityEngine.UI;
 using UnityEngine.UI.Extends;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -109,7 +110,7 @@ namespace Civilization.GameLogic.UI
                         {
                             VarStore store = VarStore.CreateVarStore();
                             store.AddInt((int)NetProtolType.RedeployAll);
-                            Helper.Net.SendCustom(201, store);
+                            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
                         });
                     }
                     // Closing happens right after the message box opens, without waiting for the
@@ -124,7 +125,7 @@ namespace Civilization.GameLogic.UI
         {
             // Closing is requested by dispatching event 99001 rather than by closing the panel
             // here.
-            var e = new BubbleEvent(99001, null);
+            var e = new BubbleEvent(DispatchEventDefine.UIEVENT_CLOSE, null);
             this.DispatchEvent(e);
         }
     }

@@ -18,6 +18,7 @@ using Civilization.Launch.Delegate;
 using Civilization.Launch.Event;
 using Civilization.GameLogic.Delegate;
 using Civilization.GameLogic.Event;
+using Civilization.GameLogic.Define;
 namespace Civilization.GameLogic.UI
 {
     /// <summary>
@@ -49,7 +50,7 @@ namespace Civilization.GameLogic.UI
             if (mRuinsScrollRect != null)
             {
                 mRuinsScrollRect.SetCellClass<RuinsBattleScrollItem>();
-                mRuinsScrollRect.AddEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                mRuinsScrollRect.AddEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
             }
 
             mTodayTaskRewardScroll = this.GetChild<LoopHorizontalScrollRect>("Reward/TodayReward/AwardScroll");
@@ -270,7 +271,7 @@ namespace Civilization.GameLogic.UI
 
             if (mRuinsScrollRect != null)
             {
-                mRuinsScrollRect.RemoveEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                mRuinsScrollRect.RemoveEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
                 mRuinsScrollRect.ClearCells();
                 mRuinsScrollRect = null;
             }
@@ -324,7 +325,7 @@ namespace Civilization.GameLogic.UI
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(5);
-            Helper.Net.SendCustom(133, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_RUINS, varStore);
         }
 
         private void OnRuinsBattleScrollItemBtnClick(BubbleEventBase bEvent)

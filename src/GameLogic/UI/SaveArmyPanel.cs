@@ -14,6 +14,7 @@ using Civilization.Launch.Event;
 using Civilization.Launch.Helpers;
 using UnityEngine;
 using UnityEngine.UI.Extends;
+using Civilization.GameLogic.Define;
 
 namespace Civilization.GameLogic.UI
 {
@@ -68,7 +69,7 @@ namespace Civilization.GameLogic.UI
             }
             loopVertical = GetChild<LoopVerticalScrollRect>("LoopVerticalScrollRect");
             loopVertical.SetCellClass<ArmyItemCell>();
-            loopVertical.AddEventListener((int)UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
+            loopVertical.AddEventListener(UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
             mTextFormationInfo = GetChild<CText>("Formation");
 
             mLoadingAlphaTween = GetChild<TweenAlpha>("Loading");
@@ -373,7 +374,7 @@ namespace Civilization.GameLogic.UI
 
             if (loopVertical != null)
             {
-                loopVertical.RemoveEventListener((int)UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
+                loopVertical.RemoveEventListener(UIEventDefine.UIEVENT_ARMYFOMATION_QUERYARMYINFO, QueryArmyInfoHandler);
                 loopVertical.ClearCells();
             }
 
@@ -424,7 +425,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClosePanle()
         {
-            DispatchEvent(new UIEvent((int)UIEventDefine.UIEVENT_ARMYFOMATION_CLOSESAVEARMYPANEL, null));
+            DispatchEvent(new UIEvent(UIEventDefine.UIEVENT_ARMYFOMATION_CLOSESAVEARMYPANEL, null));
         }
 
         private void OnDeleteArmy(CToggle toggle)
@@ -585,7 +586,7 @@ namespace Civilization.GameLogic.UI
                     data.AddInt(2);
                     data.AddString(formationRecData.UID);
                     //删除队列
-                    Helper.Net.SendCustom(345, data);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM, data);
                 }
             }
         }

@@ -17,6 +17,7 @@ using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Net;
 using System.Text;
 using System;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -102,7 +103,7 @@ namespace Civilization.GameLogic.UI
 
             // Army replies for message 301 arrive here. They answer the 201 requests sent by
             // QueryArmyInfo.
-            API.Recived.RegistCustomCallback(301, OnArmyHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -180,7 +181,7 @@ namespace Civilization.GameLogic.UI
             vs.AddInt((int)ARMY_FORMATION_CATEGORY.ARMY_FORMATION_CATEGORY_GENERAL);//查询武将
             vs.AddString(strArmyId);
 
-            Civilization.Core.Helpers.Helper.Net.SendCustom(201, vs);
+            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, vs);
         }
 
 
@@ -255,7 +256,7 @@ namespace Civilization.GameLogic.UI
             int p = 2;
 
             FormationService.SC_SUB_MSG nSubCmd = (FormationService.SC_SUB_MSG)args.GetInt(p++);
-            switch ((FormationService.SC_SUB_MSG)nSubCmd)
+            switch (nSubCmd)
             {
                 case FormationService.SC_SUB_MSG.SC_SUB_MSG_ARMY_ARMY_HEROS:
                     {
@@ -319,14 +320,14 @@ namespace Civilization.GameLogic.UI
 
             // This undoes the callback registration for message 301 made in OnStart. Without it,
             // replies would still reach this panel after it is destroyed.
-            API.Recived.UnRegistCustomCallback(301, OnArmyHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
 
             base.OnDestroy();
         }
 
         void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         public void OnClickCollect()
@@ -347,7 +348,7 @@ namespace Civilization.GameLogic.UI
                 varStore.AddInt(mWorldBuildInfo.ServerX);//X坐标
                 varStore.AddInt(mWorldBuildInfo.ServerY);//Y坐标
 
-                Civilization.Core.Helpers.Helper.Net.SendCustom(102, varStore);
+                Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_REGION, varStore);
             }
             else
             {

@@ -13,6 +13,7 @@ namespace Civilization.GameLogic.UI
     using UnityEngine.Events;
     using UnityEngine.UI.Extends;
     using UnityEngine.UI.Extensions;
+    using Civilization.GameLogic.Define;
 
     /// <summary>
     /// Step 5 of the wizard: confirms through Apple sign-in, sends the delete request over the
@@ -36,7 +37,7 @@ namespace Civilization.GameLogic.UI
 
         private void CancelBtnClick()
         {
-            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e22, null);
+            Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI5Event2, null);
             base.DispatchEvent(bEvent);
         }
 
@@ -44,7 +45,7 @@ namespace Civilization.GameLogic.UI
         {
             // Unregister before teardown so a late reply on channel 500 cannot reach a destroyed
             // step.
-            API.Recived.UnRegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PAY, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
             if (this.mNextBtn != null)
             {
                 this.mNextBtn.onClick.RemoveListener(new UnityAction(this.NextBtnClick));
@@ -77,10 +78,10 @@ namespace Civilization.GameLogic.UI
                 string str3 = args.GetUTF8Str(num++);
                 int num2 = args.GetInt(num++);
                 str = args.GetString(num++);
-                int num3 = args.GetInt(num++);
+                int result = args.GetInt(num++);
                 // The last field is the server result; any value other than 1 shows
                 // DeactivateAccountPanel031.
-                if (num3 == 1)
+                if (result == 1)
                 {
                     DeactivateAccountPanel panel = Helper.GUI.GetPanel<DeactivateAccountPanel>();
                     if (panel != null)
@@ -102,7 +103,7 @@ namespace Civilization.GameLogic.UI
                                 string s = info["msgcode"].ToString();
                                 if (API.StringHelper.IntParse(s, 0) == 1)
                                 {
-                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e21, null);
+                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI5Event1, null);
                                     base.DispatchEvent(bEvent);
                                 }
                                 else
@@ -123,7 +124,7 @@ namespace Civilization.GameLogic.UI
                                 string s = info["msgcode"].ToString();
                                 if (API.StringHelper.IntParse(s, 0) == 1)
                                 {
-                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(0x4e21, null);
+                                    Civilization.Launch.Event.BubbleEvent bEvent = new Civilization.Launch.Event.BubbleEvent(StepUI5Event1, null);
                                     base.DispatchEvent(bEvent);
                                 }
                                 else
@@ -168,7 +169,7 @@ namespace Civilization.GameLogic.UI
                         store.AddString(val["loginStr"].ToString());
                         store.AddString(val["appleToken"].ToString());
                         store.AddInt(1);
-                        Helper.Net.SendCustom(600, store);
+                        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, store);
                     }
                     else
                     {
@@ -196,7 +197,7 @@ namespace Civilization.GameLogic.UI
                 this.mContent.text = API.Text.GetUIString("DeactivateAccountPanel010");
                 this.mContent.onHrefClick.AddListener(new UnityAction<string>(this.OnHrefClick));
             }
-            API.Recived.RegistCustomCallback(500, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PAY, new NetReciveManager.OnCustom(this.OnGamePayCallBack));
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.UI
             }
 
             SetItem();
-            API.Recived.RegistCustomCallback(229, OnPlayerResHanlder);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PLAYER_RES, OnPlayerResHanlder);
             // Refresh success arrives as a change to this property, so button state is recomputed
             // from it.
             API.Role.BindProp("PlayerResCount",OnResCountChange, false);
@@ -255,7 +255,7 @@ namespace Civilization.GameLogic.UI
             }
             VarStore sendArgs = VarStore.CreateVarStore();
             sendArgs.AddInt((int)C2S_RESET.CS_SUB_MSG_RESET);
-            Helper.Net.SendCustom(134, sendArgs);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER_RES, sendArgs);
         }
 
         private void OnFreeFreshHandler()//免费刷新
@@ -263,7 +263,7 @@ namespace Civilization.GameLogic.UI
 
             VarStore sendArgs = VarStore.CreateVarStore();
             sendArgs.AddInt((int)C2S_RESET.CS_SUB_MSG_FREE_RESET);
-            Helper.Net.SendCustom(134, sendArgs);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER_RES, sendArgs);
         }
 
         public override void Open(VarStore store = null)
@@ -319,7 +319,7 @@ namespace Civilization.GameLogic.UI
 
         public override void OnDestroy()
         {
-            API.Recived.UnRegistCustomCallback(229, OnPlayerResHanlder);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_PLAYER_RES, OnPlayerResHanlder);
             API.Role.UnBindProp("PlayerResCount", OnResCountChange);
 
             if (mFreeBtn != null)

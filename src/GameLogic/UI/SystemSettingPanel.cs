@@ -564,7 +564,7 @@ namespace Civilization.GameLogic.UI
                         {
                             VarStore send = VarStore.CreateVarStore();
                             send.AddInt(17);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(201, send);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, send);
                             API.UIService.Close<Service.RepairPanelService>();
                             API.UIService.Close<Service.SystemSettingPanelService>();
                         });
@@ -582,7 +582,7 @@ namespace Civilization.GameLogic.UI
                             }
                             VarStore send = VarStore.CreateVarStore();
                             send.AddInt(8);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(123, send);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, send);
                             API.UIService.Close<Service.RepairPanelService>();
                             API.UIService.Close<Service.SystemSettingPanelService>();
                         });
@@ -1596,7 +1596,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
 
         private void OnClickBtnRepairHandler()
@@ -1611,7 +1611,7 @@ namespace Civilization.GameLogic.UI
         private void OnClickBtnLogOutHandler()
         {
 
-            this.DispatchEvent(new UIEvent(99001, null));
+            this.DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
             API.Setting.BackToLogin();
             
         }

@@ -489,7 +489,7 @@ namespace Civilization.GameLogic.UI
                         {
                             var paramVar = VarStore.CreateVarStore();
                             paramVar.AddInt((int) welfareIndex.RedNoteType);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(343, paramVar);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE, paramVar);
                         }
                     }
                 }
@@ -562,7 +562,7 @@ namespace Civilization.GameLogic.UI
             var evt = bEvent as BubbleEvent;
             if (evt != null && evt.data != null)
             {
-                var selectIndex = (int)evt.data.GetInt(0);
+                var selectIndex = evt.data.GetInt(0);
                 var welfareIndex = evt.data.GetObject(1) as WelfareIndex;
                 if (welfareIndex != null && mActivityMenu != null)
                 {
@@ -586,7 +586,7 @@ namespace Civilization.GameLogic.UI
                         {
                             var paramVar = VarStore.CreateVarStore();
                             paramVar.AddInt((int) welfareIndex.RedNoteType);
-                            Civilization.Core.Helpers.Helper.Net.SendCustom(343, paramVar);
+                            Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_ASK_DEL_REDNOTE, paramVar);
                         }
                     }
                 }

@@ -18,6 +18,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Lanuch;
 using Civilization.Lanuch.Serializer;
 using Civilization.Lanuch.Utils;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -242,7 +243,7 @@ namespace Civilization.GameLogic.UI
             // level in bits 8-15, climate in the low 8 bits. For example, ID 3, level 2 and
             // climate 1 give 0x00030201. Each field is masked, so a level above 255 or a climate
             // above 255 loses its high bits and can collide with another key.
-            UInt32 resKey = (UInt32)((((uint)ti.SmallTreasureResID) << 16) & 0xFFFF0000)
+            UInt32 resKey = ((((uint)ti.SmallTreasureResID) << 16) & 0xFFFF0000)
                 | ((((uint)ti.SmallTreasureLevel) << 8) & 0xFF00)
                 | (((uint)tile.resClimate) & 0xFF);
 
@@ -735,7 +736,7 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickBtnCloseHandler( )
         {
-            DispatchEvent(new UIEvent(99001, null));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE, null));
         }
         #endregion
 
@@ -807,7 +808,7 @@ namespace Civilization.GameLogic.UI
             vars.AddBool(true);
             vars.AddInt(mnDatax);
             vars.AddInt(mnDatay);
-            vars.AddInt((int)mnTroops);
+            vars.AddInt(mnTroops);
             vars.AddInt(mLevel);
             vars.AddObject( new ArmyForbidden(null, null) );
             ChooseArmyLogicWorldMap logic = new ChooseArmyLogicWorldMap(vars);

@@ -23,6 +23,7 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Utils;
 using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Service;
+using Civilization.Launch.Event;
 
 namespace Civilization.GameLogic.UI
 {
@@ -169,8 +170,8 @@ namespace Civilization.GameLogic.UI
             // Reads from here on use the store's own cursor, which starts at the index passed in.
             varStore.Position = p;
             BigTreasureRewardData data = varStore.GetObject() as BigTreasureRewardData;
-            DBigTreasureSerializer bigTreasureSerializer = API.Serial.GetXmlSerializer<DBigTreasureSerializer>() as DBigTreasureSerializer;
-            DBigTreasureTypeSer bigTreasureTypeSer = API.Serial.GetXmlSerializer<DBigTreasureTypeSer>() as DBigTreasureTypeSer;
+            DBigTreasureSerializer bigTreasureSerializer = API.Serial.GetXmlSerializer<DBigTreasureSerializer>();
+            DBigTreasureTypeSer bigTreasureTypeSer = API.Serial.GetXmlSerializer<DBigTreasureTypeSer>();
             HeroSerializer heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
             DynamicResHeroSerializer dynamicResHeroSerializer = API.Serial.GetSerializer<DynamicResHeroSerializer>();
             ResourcesBlockSerializer resouceBlockSerializer = API.Serial.GetSerializer<ResourcesBlockSerializer>();
@@ -426,7 +427,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnClickBtnCloseHandler()
         {
-            DispatchEvent(new UIEvent(99001));
+            DispatchEvent(new UIEvent(DispatchEventDefine.UIEVENT_CLOSE));
         }
     }
 }
