@@ -201,15 +201,15 @@ public class MapCity
             {
                 mapType = (int)buildType;
             }
-            uint strId = uint.Parse(string.Format("{0}", 10000 + (int)mapType));
+            uint strId = uint.Parse(string.Format("{0}", 10000 + mapType));
             uint subId = 0 ;
             int lv = level & 0x001F;
-            uint m_Id = (uint)((strId << 16) & 0xFFFF0000) + (uint)((lv << 8) & 0xFF00) + (subId & 0xFF);
+            uint m_Id = ((strId << 16) & 0xFFFF0000) + (uint)((lv << 8) & 0xFF00) + (subId & 0xFF);
             bool isHasMaper = ResIDMaper.Get().HasMaperPair(m_Id);
             if (!isHasMaper && level != 1)
             {
                 //default lv1 
-                m_Id = (uint)((strId << 16) & 0xFFFF0000) + (uint)(0x100 & 0xFF00) + (subId & 0xFF);
+                m_Id = ((strId << 16) & 0xFFFF0000) + (uint)(0x100 & 0xFF00) + (subId & 0xFF);
                 isHasMaper = ResIDMaper.Get().HasMaperPair(m_Id);
             }
             if (isHasMaper)
@@ -449,7 +449,7 @@ public class MapCity
         }
 
         uint m_Id = 0;
-        m_Id = (uint)((strId << 16) & 0xFFFF0000) + (uint)((lv << 8) & 0xFF00) + (subId & 0xFF);
+        m_Id = ((strId << 16) & 0xFFFF0000) + (uint)((lv << 8) & 0xFF00) + (subId & 0xFF);
 
         ResIDMaperPair tmpPair = null;
         if (customStyleID < 0)
@@ -464,7 +464,7 @@ public class MapCity
         if (tmpPair == null)
         {
             subId = 0;
-            m_Id = (uint)((strId << 16) & 0xFFFF0000) + (uint)((0x100) & 0xFF00) + (subId & 0xFF);
+            m_Id = ((strId << 16) & 0xFFFF0000) + (uint)((0x100) & 0xFF00) + (subId & 0xFF);
             if (customStyleID < 0)
             {
                 tmpPair = ResIDMaper.Get().GetResoucePairWithSubReginID(m_Id, subRegionID, m_SubType);

@@ -546,7 +546,7 @@ public class ShopDataManager
                     // A price already cached from the store for this ProductID takes precedence
                     // over the configured text, so prices fetched from the store survive a
                     // reparse.
-                    string strPrice = (string)Helper.shopHelper.GetShowPriceFromCache(payInfo.ProductID);
+                    string strPrice = Helper.shopHelper.GetShowPriceFromCache(payInfo.ProductID);
                     if (!string.IsNullOrEmpty(strPrice))
                     {
                         payInfo.ShowPrice = strPrice;

@@ -159,7 +159,7 @@ public class WorldTrendHelper
             {
                 // Defaults: the era counts as past and its reward state as unknown until server
                 // data overrides them.
-                this.mAgeID = (int)info.EraIndex;
+                this.mAgeID = info.EraIndex;
                 this.mConfigInfo = info;
                 this.mAgeState = AgeState.History;
                 this.mAwardState = TrendAwardState.None;

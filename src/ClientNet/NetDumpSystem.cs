@@ -590,7 +590,7 @@ namespace ClientNet
             szXml += "\t\t<trace_time>" + m_allDelayTime.all_delay_times + "</trace_time>\n";
             // Share of the total round-trip time spent on the network. Example: 130 of 180 ms
             // gives 72.
-            szXml += "\t\t<trace_net_scale>" + ((uint)(100 * (uint)m_allDelayTime.all_net_times / m_allDelayTime.all_delay_times)) + "</trace_net_scale>\n";
+            szXml += "\t\t<trace_net_scale>" + (100 * m_allDelayTime.all_net_times / m_allDelayTime.all_delay_times) + "</trace_net_scale>\n";
             szXml += "\t\t<per_msg_timeout>" + m_all_out_time + "</per_msg_timeout>\n";
             szXml += "\t\t<net_info>" + GetDataList(m_szNetLevel, LEVEL_TYPE.MAX_NET_LEVEL) + "</net_info>\n";
             szXml += "\t\t<server_info>" + GetDataList(m_szServerLevel, LEVEL_TYPE.MAX_SERVER_LEVEL) + "</server_info>\n";

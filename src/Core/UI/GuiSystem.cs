@@ -453,8 +453,8 @@ namespace Civilization.Core.UI
                 // A panel already loaded or loading under this type name is never loaded twice.
                 if (!mGuiPanels.ContainsKey(name) && !mLoadingPanels.ContainsKey(name))
                 {
-                    panel.AddEventListener((int)UIEvent.UIEvent_Load_Complete, OnPanelLoadComplete);
-                    panel.AddEventListener((int)UIEvent.UIEvent_Load_Error, OnPanelLoadError);
+                    panel.AddEventListener(UIEvent.UIEvent_Load_Complete, OnPanelLoadComplete);
+                    panel.AddEventListener(UIEvent.UIEvent_Load_Error, OnPanelLoadError);
 
                     mLoadingPanels.Add(name, panel);
 
@@ -513,8 +513,8 @@ namespace Civilization.Core.UI
                         {
                             mGuiPanels.Add(name, panel);
 
-                            panel.RemoveEventListener((int)UIEvent.UIEvent_Load_Complete, OnPanelLoadComplete);
-                            panel.RemoveEventListener((int)UIEvent.UIEvent_Load_Error, OnPanelLoadError);
+                            panel.RemoveEventListener(UIEvent.UIEvent_Load_Complete, OnPanelLoadComplete);
+                            panel.RemoveEventListener(UIEvent.UIEvent_Load_Error, OnPanelLoadError);
 
                             // The band value the panel was created with is turned into a concrete
                             // depth here; values that match no case leave Deep unchanged.

@@ -31,7 +31,7 @@ namespace Civilization.Lanuch.Utils
                 if (explosionObj != null)
                 {
                     // The explosion is a new instance each time and is not pooled.
-                    shootPrefab = Instantiate(explosionObj, this.transform.localPosition, Quaternion.identity)as GameObject;
+                    shootPrefab = Instantiate(explosionObj, this.transform.localPosition, Quaternion.identity);
                     shootPrefab.SetActive(true);
 
                 }

@@ -94,7 +94,7 @@ namespace Civilization.Lanuch.Utils
                 if (explosionObj != null)
                 {
                     //爆炸预设体
-                    GameObject shootPrefab = Instantiate(explosionObj, transform.localPosition, Quaternion.identity) as GameObject;
+                    GameObject shootPrefab = Instantiate(explosionObj, transform.localPosition, Quaternion.identity);
                     shootPrefab.SetActive(true);
                 }
                 if (onDestroyHandler != null)

@@ -127,7 +127,7 @@ namespace Civilization.Logic.InnerCity
             {
                 VarStore varstore = VarStore.CreateVarStore();
                 varstore.AddInt((int)mBuildType);
-                varstore.AddInt((int)0);
+                varstore.AddInt(0);
 
                 API.Event.Send(EventDefine.OnBuildState_Change, varstore);
             }
@@ -137,7 +137,7 @@ namespace Civilization.Logic.InnerCity
                 {
                     VarStore varstore = VarStore.CreateVarStore();
                     varstore.AddInt((int)mBuildType);
-                    varstore.AddInt((int)1);
+                    varstore.AddInt(1);
 
                     API.Event.Send(EventDefine.OnBuildState_Change, varstore);
                 }
@@ -148,7 +148,7 @@ namespace Civilization.Logic.InnerCity
                 {
                     VarStore varstore = VarStore.CreateVarStore();
                     varstore.AddInt((int)mBuildType);
-                    varstore.AddInt((int)2);
+                    varstore.AddInt(2);
 
                     API.Event.Send(EventDefine.OnBuildState_Change, varstore);
                 }
@@ -231,7 +231,7 @@ namespace Civilization.Logic.InnerCity
             // The payload is read in order, so rewind before reading; other listeners may have
             // read the same store already.
             oEvent.data.Position = 0;
-            int eventid = (int)oEvent.data.GetInt();
+            int eventid = oEvent.data.GetInt();
             // Only event ids 1 and 3 carry a building record; other ids are ignored.
             if (eventid == 1 || eventid == 3)
             {
@@ -260,7 +260,7 @@ namespace Civilization.Logic.InnerCity
                 return;
             }
             oEvent.data.Position = 0;
-            int eventid = (int)oEvent.data.GetInt();
+            int eventid = oEvent.data.GetInt();
             if (eventid == 1 || eventid == 3)
             {
                 BuildingRecruitData redifRecord = oEvent.data.GetObject() as BuildingRecruitData;

@@ -97,7 +97,7 @@ namespace Civilization.Logic.InnerCity
                 return;
             }
             oEvent.data.Position = 0;
-            int eventid = (int)oEvent.data.GetInt();
+            int eventid = oEvent.data.GetInt();
 
             UnLockData sUnLockArea = oEvent.data.GetObject() as UnLockData;
 
@@ -159,15 +159,15 @@ namespace Civilization.Logic.InnerCity
                 if (innerCityChunkInfo.UnlockDefault == 0)
                 {
                     VarStore varstore = VarStore.CreateVarStore();
-                    varstore.AddInt((int)innerCityChunkInfo.ChunkID);
+                    varstore.AddInt(innerCityChunkInfo.ChunkID);
                     API.Event.Send(EventDefine.CreatChunk, varstore);
                 }
             }
             else
             {
                 VarStore varstore = VarStore.CreateVarStore();
-                varstore.AddInt((int)innerCityChunkInfo.ChunkID);
-                varstore.AddInt((int)innerCityChunkInfo.UnlockDefault);
+                varstore.AddInt(innerCityChunkInfo.ChunkID);
+                varstore.AddInt(innerCityChunkInfo.UnlockDefault);
                 API.Event.Send(EventDefine.CreatBuild, varstore);
             }
         }
@@ -272,7 +272,7 @@ namespace Civilization.Logic.InnerCity
                         if (mainCitySceneService != null)
                         {
                             VarStore varstore = VarStore.CreateVarStore();
-                            varstore.AddInt((int)GetRegionID());
+                            varstore.AddInt(GetRegionID());
                             // The army NPC gets the region id so it knows its region.
                             mainCitySceneService.SceneHelper.CreatNpcObject(mArmyID, varstore);
                         }

@@ -101,7 +101,7 @@ namespace UnityEngine.UI
 
 						if ((childAlignment == TextAnchor.MiddleCenter || mod < ChildCount) && AutoExpand)
 						{
-							float addSpace = NotInUse / (int)(modNum + 1);
+							float addSpace = NotInUse / (modNum + 1);
 							base.spacing = new Vector2(addSpace, base.spacing.y);
 							base.padding.left = (int)addSpace;
 							base.padding.right = (int)addSpace;
