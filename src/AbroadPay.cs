@@ -5,6 +5,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
 using UnityEngine;
+using Civilization.GameLogic.Define;
 using API = Civilization.GameLogic.API;
 
 public class AbroadPay : AndroidPay
@@ -60,7 +61,7 @@ public class AbroadPay : AndroidPay
 			envArg.AddInt(0);
 			envArg.AddString(data.Name);
 			envArg.AddString(Config.payCallBackURL);
-			Helper.Net.SendCustom(600, envArg);
+			Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, envArg);
 		}
 	}
 }

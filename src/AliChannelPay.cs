@@ -7,6 +7,7 @@ using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.Define;
 using API = Civilization.GameLogic.API;
 
 
@@ -64,6 +65,6 @@ public class AliChannelPay : AndroidPay
         vs.AddInt(4);
         vs.AddString(data.Name);
         vs.AddString(Config.payCallBackURL);
-        Helper.Net.SendCustom(600, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, vs);
     }
 }

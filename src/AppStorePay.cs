@@ -6,6 +6,7 @@ using Civilization.Launch.Utils;
 using Civilization.Lanuch.SystemText;
 using System.Collections.Generic;
 using UnityEngine;
+using Civilization.GameLogic.Define;
 using API = Civilization.GameLogic.API;
 
 public class AppStorePay : BasePay 
@@ -34,7 +35,7 @@ public class AppStorePay : BasePay
 		VarStore envArg = VarStore.CreateVarStore();
 		envArg.AddInt(7);
 		envArg.AddString(data.ID);
-		Helper.Net.SendCustom(600, envArg);
+		Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, envArg);
 		return GamePay.PayResult.SUCCESS;
 	}
 
@@ -100,7 +101,7 @@ public class AppStorePay : BasePay
 				envArg.AddInt(0);
 				envArg.AddString(data.Name);
 				envArg.AddString(Config.payCallBackURL);
-				Helper.Net.SendCustom(600, envArg);
+				Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, envArg);
 			}
 			else 
 			{

@@ -5,6 +5,7 @@ using Civilization.Core.Helpers;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using Civilization.GameLogic.Net;
+using Civilization.GameLogic.Define;
 
 
 
@@ -66,7 +67,7 @@ public abstract class BasePay
         vs.AddInt(8);
         vs.AddString(Config.strDeviceCid);
         vs.AddString(Config.strDeviceIDFA);
-        Helper.Net.SendCustom(600, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, vs);
     }
     /// 消耗华为Point
 

@@ -5,6 +5,7 @@ using Civilization.Launch;
 using Civilization.Launch.Utils;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.Define;
 using API = Civilization.GameLogic.API;
 
 /// <summary>
@@ -43,6 +44,6 @@ public class CommonChannelPay : AndroidPay
         vs.AddInt(0);
         vs.AddString(data.Name);
         vs.AddString(Config.payCallBackURL);
-        Helper.Net.SendCustom(600, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, vs);
     }
 }

@@ -12,6 +12,7 @@ using Civilization.Launch.Utils;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using UnityEngine;
+using Civilization.GameLogic.Define;
 
 /// <summary>
 /// Callback names that the native SDKs send back to Unity. RegisterHandler routes each name to a
@@ -302,7 +303,7 @@ public class LoginService : IPlatformService
         // Reads the token back through Helper.Sdk.Login, which has to be this same instance for
         // the value just stored to be the one sent.
         varStore.AddString(Helper.Sdk.Login.UWPPushToken);
-        Helper.Net.SendCustom(349, varStore);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PUSH, varStore);
 
 
         Civilization.GameLogic.API.Event.Send(EventDefine.NoticeToken, null);

@@ -10,6 +10,7 @@ using Civilization.Launch.Utils;
 using Civilization.Launch.Helpers;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.Define;
 using API = Civilization.GameLogic.API;
 
 
@@ -63,7 +64,7 @@ public class MeiZuChannelPay : AndroidPay
         vs.AddString(Config.payCallBackURL);
         vs.AddString(app_uid);
         vs.AddString(msgSign);
-        Helper.Net.SendCustom(600, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, vs);
     }
 
     /// <summary>

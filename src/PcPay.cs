@@ -11,6 +11,7 @@ using LitJson;
 using UnityEngine;
 using API = Civilization.GameLogic.API;
 using System.Web;
+using Civilization.GameLogic.Define;
 
 /// <summary>
 /// PC web checkout. It creates an order through a signed HTTP call, registers it with the game
@@ -122,7 +123,7 @@ public class PcPay : BasePay
             store.AddString(data.Name);
             store.AddString(param2);
             store.AddString(Config.payCallBackURL);
-            Helper.Net.SendCustom(600, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, store);
         }
     }
 

@@ -8,6 +8,7 @@ using Civilization.Launch.Helpers;
 using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.Define;
 
 
 public class SharkChannelPay : AndroidPay
@@ -46,7 +47,7 @@ public class SharkChannelPay : AndroidPay
         vs.AddString(Config.payCallBackURL);
         vs.AddString(param2);
 
-        Helper.Net.SendCustom(600, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, vs);
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using Civilization.Launch.Helpers;
 using API = Civilization.GameLogic.API;
 using Civilization.GameLogic.Net;
 using Civilization.Lanuch.SystemText;
+using Civilization.GameLogic.Define;
 
 
 public class UCChannelPay : AndroidPay
@@ -113,6 +114,6 @@ public class UCChannelPay : AndroidPay
         vs.AddInt(4);
         vs.AddString(data.Name);
         vs.AddString(Config.payCallBackURL);
-        Helper.Net.SendCustom(600, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, vs);
     }
 }

@@ -23,6 +23,7 @@ using Civilization.GameLogic.Event;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.GameFuncSwitch;
+using Civilization.GameLogic.Define;
 
 /// <summary>
 /// 活力值之部分滚动条
@@ -516,7 +517,7 @@ public class VitalityPartScoll : ScrollCellBase
                                                     varBuild.AddInt(buildInfo.mChunkID);
                                                     varBuild.AddInt(-2);
                                                     varBuild.AddString(API.Role.MainCityUID);
-                                                    Civilization.Core.Helpers.Helper.Net.SendCustom(104, varBuild);
+                                                    Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, varBuild);
                                                     API.NextFrame.Add(10, delegate (VarStore cccccccc)
                                                     {
                                                         OpenInnerCityFunUI(varChunkID, varParams);

@@ -5,6 +5,7 @@ using Civilization.Launch;
 using Civilization.Launch.Helpers;
 using Civilization.Launch.Utils;
 using UnityEngine;
+using Civilization.GameLogic.Define;
 using API = Civilization.GameLogic.API;
 
 /// <summary>
@@ -42,7 +43,7 @@ public class VivoChannelPay : AndroidPay
                 store.AddInt(1);
                 store.AddString(data.Name);
                 store.AddString(Config.payCallBackURL);
-                Helper.Net.SendCustom(600, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, store);
             }
         }
     }

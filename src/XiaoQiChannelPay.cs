@@ -8,6 +8,7 @@ using Civilization.Launch.Helpers;
 using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
 using UnityEngine;
+using Civilization.GameLogic.Define;
 
 public class XiaoQiChannelPay : AndroidPay
 {
@@ -42,7 +43,7 @@ public class XiaoQiChannelPay : AndroidPay
                 API.StringHelper.ResolveMoreLanguage(Language.LanguageVersion, ref data.Name);
                 store.AddString(data.Name);
                 store.AddString(Config.payCallBackURL);
-                Helper.Net.SendCustom(600, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, store);
             }
         }
     }

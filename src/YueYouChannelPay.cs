@@ -10,6 +10,7 @@ using Civilization.Launch.Language;
 using Civilization.Launch.Utils;
 using LitJson;
 using UnityEngine;
+using Civilization.GameLogic.Define;
 
 public class YueYouChannelPay : AndroidPay
 {
@@ -40,7 +41,7 @@ public class YueYouChannelPay : AndroidPay
                 store.AddInt(0);
                 store.AddString(data.Name);
                 store.AddString(Config.payCallBackURL);
-                Helper.Net.SendCustom(600, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, store);
             }
         }
     }

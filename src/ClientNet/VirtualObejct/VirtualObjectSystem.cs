@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Net;
 using Civilization.Launch.Helpers;
+using Civilization.GameLogic.Define;
 
 namespace ClientNet.VirtualObejct
 {
@@ -110,7 +111,7 @@ namespace ClientNet.VirtualObejct
             VarStore vs = new VarStore();
             vs.AddInt((int)C2S_SYN_DATA.CS_QUERY_CITY_DATA);
             vs.AddString(objUID);
-            return Helper.Net.SendCustom(106, vs);
+            return Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN, vs);
         }
 
         /// <summary>
@@ -226,7 +227,7 @@ namespace ClientNet.VirtualObejct
                 {
                     vs.AddInt(0);
                 }
-                return Helper.Net.SendCustom(106, vs);
+                return Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN, vs);
             }
             return true;
         }
@@ -274,7 +275,7 @@ namespace ClientNet.VirtualObejct
                 {
                     vs.AddString(tableNames[i]);
                 }
-                return Helper.Net.SendCustom(106, vs);
+                return Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_SYN, vs);
             }
 
             return false;
