@@ -77,10 +77,10 @@ public class AllianceActivityTaskScrollItem : ScrollCellBase
         if (mScrollRect != null)
         {
             mScrollRect.SetCellClass<ActivityAwardLoopScrollItem>();
-            mScrollRect.AddEventListener(90001, OnBeginDragEvent);
-            mScrollRect.AddEventListener(90002, OnEndDragEvent);
-            mScrollRect.AddEventListener(90003, OnDragEvent);
-            mScrollRect.AddEventListener(90004, OnScrollEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            mScrollRect.AddEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
         }
     }
 
@@ -284,10 +284,10 @@ public class AllianceActivityTaskScrollItem : ScrollCellBase
             // Cells are cleared and listeners removed before the reference is dropped, so the
             // inner list keeps no calls into this destroyed cell.
             mScrollRect.ClearCells();
-            mScrollRect.RemoveEventListener(90001, OnBeginDragEvent);
-            mScrollRect.RemoveEventListener(90002, OnEndDragEvent);
-            mScrollRect.RemoveEventListener(90003, OnDragEvent);
-            mScrollRect.RemoveEventListener(90004, OnScrollEvent);
+            mScrollRect.RemoveEventListener(LoopScrollRect.BEGIN_DRAG_EVENT, OnBeginDragEvent);
+            mScrollRect.RemoveEventListener(LoopScrollRect.END_DRAG_EVENT, OnEndDragEvent);
+            mScrollRect.RemoveEventListener(LoopScrollRect.DRAG_EVENT, OnDragEvent);
+            mScrollRect.RemoveEventListener(LoopScrollRect.SCROLL_EVENT, OnScrollEvent);
             mScrollRect = null;
         }
 

@@ -76,8 +76,8 @@ public class CloudLoadingService : Civilization.GameLogic.Service.BaseService
                 enterCity = new EnterCityEffect(obj);
                 enterCity.Init();
                 // Events 10001 and 10002 mark the end of the forward and reverse cloud animations.
-                enterCity.AddEventListener(10001, OnEffectPlayCompleteForward);
-                enterCity.AddEventListener(10002, OnEffectPlayCompleteReverse);
+                enterCity.AddEventListener(EnterCityEffect.OnEffectPlayCompleteForward, OnEffectPlayCompleteForward);
+                enterCity.AddEventListener(EnterCityEffect.OnEffectPlayCompleteReverse, OnEffectPlayCompleteReverse);
                
             }
         }

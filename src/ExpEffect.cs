@@ -152,7 +152,7 @@ public class ExpEffect
         // second popup that starts before the first lands can register a second listener.
         scale.SetOnFinished(delegate()
         {
-            flyEffect.AddEventListener(10001, OnFlyFinishHandler);
+            flyEffect.AddEventListener(FlyEffect.OnFlyFinish, OnFlyFinishHandler);
             ResetEfect(mEffect);
             flyEffect.CopyItem(mRoot, GetTargetPos(iconIndex), 0.5f);
         });
@@ -256,7 +256,7 @@ public class ExpEffect
     /// </summary>
     void OnFlyFinishHandler(BubbleEventBase bEvent)
     {
-        flyEffect.RemoveEventListener(10001, OnFlyFinishHandler);
+        flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinishHandler);
         mRoot.transform.localPosition = Vector3.zero;
         mRoot.transform.localScale = Vector3.one;
         mRoot.SetActive(false);

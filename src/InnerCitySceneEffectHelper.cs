@@ -167,7 +167,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
                 SingleCloudInner data = new SingleCloudInner(API.StringHelper.StringBuilder("SingleCloud", curMapEffects.Count), coludSinglePools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
                 // Event 1001 is treated as the effect's end; the handler removes it from the list
                 // and destroys it.
-                data.AddEventListener(1001, OnColudDeadHandler);
+                data.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
 
                 curMapEffects.Add(data);
                 data.SetLocalPosition(pos);
@@ -178,7 +178,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
             if (Check<BaseCloud>(pos))
             {
                 SingleCloudInner data = new SingleCloudInner(API.StringHelper.StringBuilder("MultiCloud", curMapEffects.Count), coludMulitPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
-                data.AddEventListener(1001, OnColudDeadHandler);
+                data.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
 
                 curMapEffects.Add(data);
                 data.SetLocalPosition(pos);
@@ -200,7 +200,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
                 if (Check<WhiteBirds>(pos))
                 {
                     WhiteBirds data = new WhiteBirds(API.StringHelper.StringBuilder("WhiteBird", curMapEffects.Count), whiteBirdPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
-                    data.AddEventListener(1001, OnColudDeadHandler);
+                    data.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
 
                     curMapEffects.Add(data);
                     data.SetLocalPosition(pos);
@@ -210,7 +210,7 @@ public class InnerCitySceneEffectHelper: EventDispatcher
             {if (Check<BlackBirds>(pos))
                 {
                     BlackBirds data = new BlackBirds(API.StringHelper.StringBuilder("BlackBirds", curMapEffects.Count), blackBirdPools, mEffectRoot, Vector3.one, Vector3.zero, "Highest", "MainCity", true);
-                    data.AddEventListener(1001, OnColudDeadHandler);
+                    data.AddEventListener(EffectEvent.WORLDMAP_EFFECT_DEAD, OnColudDeadHandler);
 
                     curMapEffects.Add(data);
 

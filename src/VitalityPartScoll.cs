@@ -480,7 +480,7 @@ public class VitalityPartScoll : ScrollCellBase
                                     // 100001 is the event the dialog panel bubbles. Only a payload
                                     // whose first string contains "CDialogPanel" and whose second
                                     // int is 0 triggers the follow-up below.
-                                    svr.AddEventListener(100001, delegate (BubbleEventBase bEvent)
+                                    svr.AddEventListener(DispatchEventDefine.SERVER_STATE_CHANGE, delegate (BubbleEventBase bEvent)
                                     {
                                         if (bEvent == null)
                                         {

@@ -228,9 +228,9 @@ namespace Civilization.Core.Interface
 							// Pooled instances had their listeners removed in OnDestroy, so the
 							// buttons are wired again here.
 							RegisterBtnFun();
-							if (HasEventListener(98001))
+							if (HasEventListener(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE))
 							{
-								DispatchEvent(new PanelEvent(98001, this, varStore));
+								DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE, this, varStore));
 							}
 						}
 						else
@@ -250,9 +250,9 @@ namespace Civilization.Core.Interface
 			}
 			else
 			{
-				if (HasEventListener(98001))
+				if (HasEventListener(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE))
 				{
-					DispatchEvent(new PanelEvent(98001, this, varStore));
+					DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE, this, varStore));
 				}
 			}
 		}
@@ -328,12 +328,12 @@ namespace Civilization.Core.Interface
 			Object oAsset = Helper.Asset.LoadAsset(API.StringHelper.StringBuilder(ResourceDefine.UIPath, PrefabID));
 			if (oAsset != null)
 			{
-				if (HasEventListener(98001))
+				if (HasEventListener(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE))
 				{
 					GameObject oPrefab = Object.Instantiate(oAsset) as GameObject;
 					SetPrefab(oPrefab);
 					RegisterBtnFun();
-					DispatchEvent(new PanelEvent(98001, this, varStore));
+					DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE, this, varStore));
 				}
 			}
 		}
@@ -345,12 +345,12 @@ namespace Civilization.Core.Interface
 			// logs an error.
 			if (oPrefab != null)
 			{
-				if (HasEventListener(98001))
+				if (HasEventListener(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE))
 				{
 					GameObject oInstaniatePrefab = Helper.Asset.Instantiate(oPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 					SetPrefab(oInstaniatePrefab);
 					RegisterBtnFun();
-					DispatchEvent(new PanelEvent(98001, this, varStore));
+					DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE, this, varStore));
 				}
 				else
 				{
@@ -359,18 +359,18 @@ namespace Civilization.Core.Interface
 			}
 			else
 			{
-				if(HasEventListener(98002))
+				if(HasEventListener(DispatchEventDefine.PANELEVENT_LOAD_ERROR))
 				{
-					DispatchEvent(new PanelEvent(98002, this, null));
+					DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_LOAD_ERROR, this, null));
 				}
 			}
 		}
 
 		public virtual void OnStart()
 		{
-			if(HasEventListener(98003))
+			if(HasEventListener(DispatchEventDefine.PANELEVENT_START))
 			{
-				DispatchEvent(new PanelEvent(98003, this, null));
+				DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_START, this, null));
 			}
 			// Subscribes to screen changes. OnDestroy removes the same subscription, so OnStart
 			// and OnDestroy must stay paired.
@@ -385,9 +385,9 @@ namespace Civilization.Core.Interface
 			{
 				moPrefab.SetActive(true);
 			}
-			if(HasEventListener(98004))
+			if(HasEventListener(DispatchEventDefine.PANELEVENT_SHOW))
 			{
-				DispatchEvent(new PanelEvent(98004, this, null));
+				DispatchEvent(new PanelEvent(DispatchEventDefine.PANELEVENT_SHOW, this, null));
 			}
 
 			// The tween is configured only when it is first added. A tween found already on a

@@ -140,22 +140,22 @@ namespace Civilization.Launch.Utils
             // Each event object is made once and reused for every dispatch.
             if (eventKey == null)
             {
-                eventKey = new BubbleEvent(95003, null);
+                eventKey = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_KEY, null);
             }
 
             if (pauseEvent == null)
             {
-                pauseEvent = new BubbleEvent(95002, null);
+                pauseEvent = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_PAUSE, null);
             }
 
             if (soundEvent == null)
             {
-                soundEvent = new BubbleEvent(95004, null);
+                soundEvent = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_SOUND, null);
             }
 
             if (finishedEvent == null)
             {
-                finishedEvent = new BubbleEvent(95001, null);
+                finishedEvent = new BubbleEvent(DispatchEventDefine.SPRITE_ANIMATION_EVENT_FINISHED, null);
             }
 
         }

@@ -85,10 +85,10 @@ namespace Civilization.Launch.Utils.Character
 
 			// These ids must stay identical to the ones removed in Destroy, or listeners remain
 			// attached.
-			spriteAnimation.AddEventListener(95001, OnAnimationHandler);
-			spriteAnimation.AddEventListener(95002, OnAnimationHandler);
-			spriteAnimation.AddEventListener(95003, OnAnimationKeyHandler);
-			spriteAnimation.AddEventListener(95004, OnAnimationSoundHandler);
+			spriteAnimation.AddEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_FINISHED, OnAnimationHandler);
+			spriteAnimation.AddEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_PAUSE, OnAnimationHandler);
+			spriteAnimation.AddEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_KEY, OnAnimationKeyHandler);
+			spriteAnimation.AddEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_SOUND, OnAnimationSoundHandler);
 		}
 
 		/// <summary>
@@ -146,10 +146,10 @@ namespace Civilization.Launch.Utils.Character
 			// Only the listeners are detached. The spriteAnimation reference is kept.
 			if (spriteAnimation != null)
 			{
-				spriteAnimation.RemoveEventListener(95001, OnAnimationHandler);
-				spriteAnimation.RemoveEventListener(95002, OnAnimationHandler);
-				spriteAnimation.RemoveEventListener(95003, OnAnimationKeyHandler);
-				spriteAnimation.RemoveEventListener(95004, OnAnimationSoundHandler);
+				spriteAnimation.RemoveEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_FINISHED, OnAnimationHandler);
+				spriteAnimation.RemoveEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_PAUSE, OnAnimationHandler);
+				spriteAnimation.RemoveEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_KEY, OnAnimationKeyHandler);
+				spriteAnimation.RemoveEventListener(DispatchEventDefine.SPRITE_ANIMATION_EVENT_SOUND, OnAnimationSoundHandler);
 			}
 		}
 
