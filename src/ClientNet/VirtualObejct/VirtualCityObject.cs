@@ -8,6 +8,7 @@ using Civilization.Core.Net;
 using System;
 using Civilization.Launch.Delegate;
 using Civilization.Core.Var;
+using Civilization.GameLogic.Define;
 
 namespace ClientNet.VirtualObejct
 {
@@ -86,16 +87,16 @@ namespace ClientNet.VirtualObejct
         {
             // Registration only maps a name to a type. Fields and callbacks are bound later in
             // Create.
-            RegisterRecord("UnlockAreaRec", typeof(UnlockAreaRecord));
-            RegisterRecord("BuildingIndexRec", typeof(InnerCityBuildingRecord));
-            RegisterRecord("BuildingQueueRec", typeof(InnerCityBuildQueueRecord));
-            RegisterRecord("BuildingRecruitRec", typeof(BuildingRecruitRecord));
-            RegisterRecord("city_resource_rec", typeof(CityResourceRecord));
-            RegisterRecord("MarketRec", typeof(MarketGoodRecord));
-            RegisterRecord("UnlockLineRec", typeof(UnlockLineRecord));
-            RegisterRecord("city_army_rec", typeof(CityArmyRecord));
-            RegisterRecord("transfer_army_rec", typeof(TransferArmyRecord));
-            RegisterRecord("city_base_res_rec", typeof(CityBaseResourceRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_UNLOCK_AREA, typeof(UnlockAreaRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_BUILD_CONSTRUCT_AND_UPGRADE, typeof(InnerCityBuildingRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_BUILD_QUEUE, typeof(InnerCityBuildQueueRecord));
+            RegisterRecord(RecordNameDefine.BUILDING_RECRUIT_RECORD, typeof(BuildingRecruitRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_CITY_RESOURCE_REC, typeof(CityResourceRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_MARKETRECORD, typeof(MarketGoodRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_UNLOCKLINEREC, typeof(UnlockLineRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_CITY_ARMY_REC, typeof(CityArmyRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_TRANSFER_ARMY_REC, typeof(TransferArmyRecord));
+            RegisterRecord(RecordNameDefine.RECORDNAME_CITY_Base_REC, typeof(CityBaseResourceRecord));
         }
 
         //据点属性
@@ -423,59 +424,59 @@ namespace ClientNet.VirtualObejct
         protected override void Create()
         {
             //解锁区域
-            mUnlockAreaRecord = FindRecord("UnlockAreaRec") as UnlockAreaRecord;
+            mUnlockAreaRecord = FindRecord(RecordNameDefine.RECORDNAME_UNLOCK_AREA) as UnlockAreaRecord;
             if (mUnlockAreaRecord != null)
             {
                 mUnlockAreaRecord.RegistCallback(OnUnLockAreaRecordChange);
             }
             //建造索引记录集
-            mCityBuildingRecord = FindRecord("BuildingIndexRec") as InnerCityBuildingRecord;
+            mCityBuildingRecord = FindRecord(RecordNameDefine.RECORDNAME_BUILD_CONSTRUCT_AND_UPGRADE) as InnerCityBuildingRecord;
             if (mCityBuildingRecord != null)
             {
                 mCityBuildingRecord.RegistCallback(OnCityBuildingRecordChange);
             }
 
-            mCityBuildQueueRecord = FindRecord("BuildingQueueRec") as InnerCityBuildQueueRecord;
+            mCityBuildQueueRecord = FindRecord(RecordNameDefine.RECORDNAME_BUILD_QUEUE) as InnerCityBuildQueueRecord;
             if (mCityBuildQueueRecord != null)
             {
                 mCityBuildQueueRecord.RegistCallback(OnCityBuildQueueRecordChange);
             }
 
             //招募队列记录集
-            mBuildingRecruitRecord = FindRecord("BuildingRecruitRec") as BuildingRecruitRecord;
+            mBuildingRecruitRecord = FindRecord(RecordNameDefine.BUILDING_RECRUIT_RECORD) as BuildingRecruitRecord;
             if (mBuildingRecruitRecord != null)
             {
                 mBuildingRecruitRecord.RegistCallback(OnBuildingRecruitRecordChange);
             }
 
             //资源记录
-            mCityResourceRecord = FindRecord("city_resource_rec") as CityResourceRecord;
-            mMarketGoodRecord = FindRecord("MarketRec") as MarketGoodRecord;
+            mCityResourceRecord = FindRecord(RecordNameDefine.RECORDNAME_CITY_RESOURCE_REC) as CityResourceRecord;
+            mMarketGoodRecord = FindRecord(RecordNameDefine.RECORDNAME_MARKETRECORD) as MarketGoodRecord;
             if (mMarketGoodRecord != null)
             {
                 //市场商品记录集
                 mMarketGoodRecord.RegistCallback(OnMarketGoodRecord);
             }
             // 解锁路线
-            mUnlockLineRecord = FindRecord("UnlockLineRec") as UnlockLineRecord;
+            mUnlockLineRecord = FindRecord(RecordNameDefine.RECORDNAME_UNLOCKLINEREC) as UnlockLineRecord;
             if (mUnlockLineRecord != null)
             {
                 mUnlockLineRecord.RegistCallback(OnUnlockLineRecord);
             }
             // 战报
-            mcityArmyRecord = FindRecord("city_army_rec") as CityArmyRecord;
+            mcityArmyRecord = FindRecord(RecordNameDefine.RECORDNAME_CITY_ARMY_REC) as CityArmyRecord;
             if (mcityArmyRecord != null)
             {
                 mcityArmyRecord.RegistCallback(OnCityArmyRecordChange);
             }
             //战争迷雾战报  
-            mtransferArmyRecord = FindRecord("transfer_army_rec") as TransferArmyRecord;
+            mtransferArmyRecord = FindRecord(RecordNameDefine.RECORDNAME_TRANSFER_ARMY_REC) as TransferArmyRecord;
             if (mtransferArmyRecord != null)
             {
                 mtransferArmyRecord.RegistCallback(OnTranferArmyRecordChange);
             }
 
-            mCityBaseResourceRecord = FindRecord("city_base_res_rec") as CityBaseResourceRecord;
+            mCityBaseResourceRecord = FindRecord(RecordNameDefine.RECORDNAME_CITY_Base_REC) as CityBaseResourceRecord;
 
             if (mCityBaseResourceRecord != null)
             {
