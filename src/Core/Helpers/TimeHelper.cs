@@ -75,7 +75,7 @@ namespace Civilization.Core.Helpers
 		{
 			if (m_Timer != null)
 			{
-				return m_Timer.CreateLogicTimer(strTimerName, (byte)1, fDuration, onEvent, varStore);
+				return m_Timer.CreateLogicTimer(strTimerName, (byte)TimerMode.ONCE, fDuration, onEvent, varStore);
 			}
 
 			return false;
@@ -88,7 +88,7 @@ namespace Civilization.Core.Helpers
 		{
 			if (m_Timer != null)
 			{
-				return m_Timer.CreateLogicTimer(strTimerName, (byte)1, fDuration, iCount, onEvent, varStore);
+				return m_Timer.CreateLogicTimer(strTimerName, (byte)TimerMode.ONCE, fDuration, iCount, onEvent, varStore);
 			}
 
 			return false;
@@ -98,7 +98,7 @@ namespace Civilization.Core.Helpers
 		{
 			if (m_Timer != null)
 			{
-				return m_Timer.CreateLogicTimer(strTimerName, (byte)2, fDuration, onEvent, varStore);
+				return m_Timer.CreateLogicTimer(strTimerName, (byte)TimerMode.LOOP, fDuration, onEvent, varStore);
 			}
 
 			return false;
@@ -131,7 +131,7 @@ namespace Civilization.Core.Helpers
 		{
 			if (m_Timer != null)
 			{
-				return m_Timer.CreateLogicTimer(strTimerName, (byte)3, fDuration, onEvent, varStore, runImmediately);
+				return m_Timer.CreateLogicTimer(strTimerName, (byte)TimerMode.LOOP_COUNT, fDuration, onEvent, varStore, runImmediately);
 			}
 
 			return false;

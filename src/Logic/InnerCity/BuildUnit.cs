@@ -127,7 +127,7 @@ namespace Civilization.Logic.InnerCity
             {
                 VarStore varstore = VarStore.CreateVarStore();
                 varstore.AddInt((int)mBuildType);
-                varstore.AddInt(0);
+                varstore.AddInt((int)BuildState.None);
 
                 API.Event.Send(EventDefine.OnBuildState_Change, varstore);
             }
@@ -137,7 +137,7 @@ namespace Civilization.Logic.InnerCity
                 {
                     VarStore varstore = VarStore.CreateVarStore();
                     varstore.AddInt((int)mBuildType);
-                    varstore.AddInt(1);
+                    varstore.AddInt((int)BuildState.Upgrading);
 
                     API.Event.Send(EventDefine.OnBuildState_Change, varstore);
                 }
@@ -148,7 +148,7 @@ namespace Civilization.Logic.InnerCity
                 {
                     VarStore varstore = VarStore.CreateVarStore();
                     varstore.AddInt((int)mBuildType);
-                    varstore.AddInt(2);
+                    varstore.AddInt((int)BuildState.Recruiting);
 
                     API.Event.Send(EventDefine.OnBuildState_Change, varstore);
                 }
