@@ -231,22 +231,22 @@ public class AidedService : IPlatformService
     /// </summary>
     public static bool CheckAppVersion(string localversion, string remoteversion)
     { 
-        string[] arr1 = API.StringHelper.Split(localversion, '.', StringSplitOptions.RemoveEmptyEntries);
-        string[] arr2 = API.StringHelper.Split(remoteversion, '.', StringSplitOptions.RemoveEmptyEntries);
-        int maxLength = Mathf.Max(arr1.Length, arr2.Length);
+        string[] localParts = API.StringHelper.Split(localversion, '.', StringSplitOptions.RemoveEmptyEntries);
+        string[] remoteParts = API.StringHelper.Split(remoteversion, '.', StringSplitOptions.RemoveEmptyEntries);
+        int maxLength = Mathf.Max(localParts.Length, remoteParts.Length);
 
         // The loop walks the longer array so that trailing fields on either side still count. For
         // example, "1.2" against "1.2.1" gives true.
         for (int i = 0; i < maxLength; i++)
         {
-            int num1 = i < arr1.Length ? API.StringHelper.IntParse(arr1[i], 0) : 0;
-            int num2 = i < arr2.Length ? API.StringHelper.IntParse(arr2[i], 0) : 0;
+            int localNumber = i < localParts.Length ? API.StringHelper.IntParse(localParts[i], 0) : 0;
+            int remoteNumber = i < remoteParts.Length ? API.StringHelper.IntParse(remoteParts[i], 0) : 0;
 
-            if (num2 > num1)
+            if (remoteNumber > localNumber)
             {
                 return true;
             }
-            else if(num2 < num1)
+            else if(remoteNumber < localNumber)
             { 
                 return false;
             }

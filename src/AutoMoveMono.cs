@@ -84,21 +84,21 @@ public class AutoMoveMono : MonoBehaviour
 	{
 		if (bUpdate && null != gameObject && gameObject.activeSelf && gameObject.activeInHierarchy)
 		{
-			float num = count - (float)((int)(count / roundT)) * roundT;
-			float num2 = 0f;
-			if (num <= startWait)
+			float timeInRound = count - (float)((int)(count / roundT)) * roundT;
+			float progress = 0f;
+			if (timeInRound <= startWait)
 			{
-				num2 = 0f;
+				progress = 0f;
 			}
-			else if (num > startWait && num < startWait + moveTime)
+			else if (timeInRound > startWait && timeInRound < startWait + moveTime)
 			{
-				num2 = (num - startWait) / moveTime;
+				progress = (timeInRound - startWait) / moveTime;
 			}
-			else if (num >= startWait + moveTime)
+			else if (timeInRound >= startWait + moveTime)
 			{
-				num2 = 1f;
+				progress = 1f;
 			}
-			base.transform.localPosition = startPos + offsetPos * num2;
+			base.transform.localPosition = startPos + offsetPos * progress;
 			count += Time.deltaTime;
 			if (mContinue == AutoMoveMono.ContinueTime.ONCE && count >= roundT)
 			{

@@ -160,7 +160,7 @@ public class ExpEffect
 
 
     ///获取点的界面坐标
-    bool GetTilePosition(int TileX, int TileY, ref Vector3 vector3)
+    bool GetTilePosition(int TileX, int TileY, ref Vector3 uiPosition)
     {
         if (API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
         {
@@ -174,7 +174,7 @@ public class ExpEffect
                 // returns true when it fails, and the position is left unchanged.
                 if (RectTransformUtility.ScreenPointToLocalPointInRectangle(mCanvas.transform as RectTransform, screenPoint, mCanvas.worldCamera, out localPoint))
                 {
-                    vector3 = localPoint;
+                    uiPosition = localPoint;
                 }
                 return true;
             }
@@ -182,7 +182,7 @@ public class ExpEffect
         return false;
     }
     ///获取建筑物界面的坐标
-    bool GetBuildPosition(int BuildID, ref Vector3 vector3)
+    bool GetBuildPosition(int BuildID, ref Vector3 uiPosition)
     {
         if (API.Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
         {
@@ -199,7 +199,7 @@ public class ExpEffect
                         Vector2 localPoint;
                         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(mCanvas.transform as RectTransform, screenPoint, mCanvas.worldCamera, out localPoint))
                         {
-                            vector3 = localPoint;
+                            uiPosition = localPoint;
                         }
                         return true;
                     }
@@ -210,7 +210,7 @@ public class ExpEffect
     }
 
     ///获取解锁区域中npc的坐标
-    bool GetUnLockPosition(int mNpcID, ref Vector3 vector3)
+    bool GetUnLockPosition(int mNpcID, ref Vector3 uiPosition)
     {
         if (API.Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
         {
@@ -227,7 +227,7 @@ public class ExpEffect
                         Vector2 localPoint;
                         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(mCanvas.transform as RectTransform, screenPoint, mCanvas.worldCamera, out localPoint))
                         {
-                            vector3 = localPoint;
+                            uiPosition = localPoint;
                         }
                         return true;
                     }

@@ -198,16 +198,16 @@ namespace Civilization.Core.Helpers
             {
                 return;
             }
-            int num = allAssetBundles.Length;
+            int bundleCount = allAssetBundles.Length;
             // Every bundle listed in the manifest is deleted before the manifest file and the two
             // config files. The order matters because the manifest is the only list of bundle
             // names.
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < bundleCount; i++)
             {
                 if (!string.IsNullOrEmpty(allAssetBundles[i]))
                 {
-                    string assetbundletPath2 = LaunchInfo.GetAssetbundletPath(allAssetBundles[i]);
-                    BundleHelper.DeleteFile(assetbundletPath2);
+                    string bundlePath = LaunchInfo.GetAssetbundletPath(allAssetBundles[i]);
+                    BundleHelper.DeleteFile(bundlePath);
                 }
             }
             // The manifest file is deleted last, so that a failure earlier in this method leaves
@@ -330,8 +330,8 @@ namespace Civilization.Core.Helpers
                     resABInfoDic.Clear();
                     // Anything before the first '<', such as a byte-order mark, is dropped before
                     // parsing.
-                    int num = xml.IndexOf('<');
-                    if (num < 0)
+                    int xmlStart = xml.IndexOf('<');
+                    if (xmlStart < 0)
                     {
                         LogHelper.LogWarning(new object[]
                         {
@@ -341,10 +341,10 @@ namespace Civilization.Core.Helpers
                     }
                     else
                     {
-                        string text = xml.Substring(num);
-                        text = text.Trim();
+                        string xmlText = xml.Substring(xmlStart);
+                        xmlText = xmlText.Trim();
                         XMLParser xMLParser = new XMLParser();
-                        XMLNode xMLNode = xMLParser.Parse(text);
+                        XMLNode xMLNode = xMLParser.Parse(xmlText);
                         XMLNodeList xMLNodeList = (XMLNodeList)xMLNode["Assets"];
                         XMLNode node = xMLNode.GetNode(API.StringHelper.StringBuilder(new object[]
                         {
@@ -352,65 +352,65 @@ namespace Civilization.Core.Helpers
                             ">",
                             0
                         }));
-                        string text2 = string.Empty;
+                        string versionText = string.Empty;
                         if (null != node)
                         {
-                            text2 = node.GetValue("@Version");
-                            if (!string.IsNullOrEmpty(text2))
+                            versionText = node.GetValue("@Version");
+                            if (!string.IsNullOrEmpty(versionText))
                             {
                                 // mVersion keeps its previous value when the Version attribute is
                                 // absent, because it is only replaced when the text is non-empty.
-                                BundleHelper.mVersion = new System.Version(text2);
+                                BundleHelper.mVersion = new System.Version(versionText);
                             }
                         }
                         LogHelper.LogWarning(new object[]
                         {
                             "BundleHelper Version = ",
-                            text2
+                            versionText
                         });
                         for (int i = 0; i < xMLNodeList.Count; i++)
                         {
-                            XMLNode xMLNode2 = xMLNodeList[i] as XMLNode;
-                            if (!(null == xMLNode2))
+                            XMLNode groupNode = xMLNodeList[i] as XMLNode;
+                            if (!(null == groupNode))
                             {
-                                XMLNodeList nodeList = xMLNode2.GetNodeList("Assets");
+                                XMLNodeList nodeList = groupNode.GetNodeList("Assets");
                                 if (nodeList != null)
                                 {
                                     for (int j = 0; j < nodeList.Count; j++)
                                     {
-                                        XMLNode xMLNode3 = nodeList[j] as XMLNode;
-                                        if (null != xMLNode3)
+                                        XMLNode assetNode = nodeList[j] as XMLNode;
+                                        if (null != assetNode)
                                         {
                                             BundleHelper.AssetBundleInfo assetBundleInfo = new BundleHelper.AssetBundleInfo();
-                                            assetBundleInfo.AssetName = xMLNode3.GetValue("@Asset");
+                                            assetBundleInfo.AssetName = assetNode.GetValue("@Asset");
                                             // Bundle names are lower-cased here, and dependency
                                             // names are passed on as the manifest gives them.
-                                            assetBundleInfo.ABName = xMLNode3.GetValue("@BName").ToLower();
-                                            string text3 = assetBundleInfo.AssetName;
+                                            assetBundleInfo.ABName = assetNode.GetValue("@BName").ToLower();
+                                            string assetKey = assetBundleInfo.AssetName;
                                             // The key is the asset path with the
                                             // "Assets/Resources/" prefix and the extension
                                             // removed. For example, "Assets/Resources/UI/Icon.png"
                                             // becomes "UI/Icon". A path without a '.' makes
                                             // LastIndexOf return -1, so Remove throws and the
                                             // whole parse fails.
-                                            text3 = text3.Replace("Assets/Resources/", string.Empty);
-                                            int num2 = text3.LastIndexOf('.');
-                                            text3 = text3.Remove(num2, text3.Length - num2);
-                                            if (!string.IsNullOrEmpty(text3))
+                                            assetKey = assetKey.Replace("Assets/Resources/", string.Empty);
+                                            int dotIndex = assetKey.LastIndexOf('.');
+                                            assetKey = assetKey.Remove(dotIndex, assetKey.Length - dotIndex);
+                                            if (!string.IsNullOrEmpty(assetKey))
                                             {
                                                 // For duplicate keys the later entry wins, and a
                                                 // warning is logged.
-                                                if (resABInfoDic.ContainsKey(text3))
+                                                if (resABInfoDic.ContainsKey(assetKey))
                                                 {
-                                                    resABInfoDic[text3] = assetBundleInfo;
+                                                    resABInfoDic[assetKey] = assetBundleInfo;
                                                     LogHelper.LogWarning(new object[]
                                                     {
-                                                        "AssetbundleInfo key repeat!!!" + text3
+                                                        "AssetbundleInfo key repeat!!!" + assetKey
                                                     });
                                                 }
                                                 else
                                                 {
-                                                    resABInfoDic.Add(text3, assetBundleInfo);
+                                                    resABInfoDic.Add(assetKey, assetBundleInfo);
                                                 }
                                             }
                                         }
@@ -1050,16 +1050,16 @@ namespace Civilization.Core.Helpers
                 string[] allDependencies = BundleHelper.mABManifest.GetAllDependencies(assetBundleInfo.ABName);
                 if (allDependencies != null && allDependencies.Length > 0)
                 {
-                    int num = allDependencies.Length;
-                    for (int i = 0; i < num; i++)
+                    int dependencyCount = allDependencies.Length;
+                    for (int i = 0; i < dependencyCount; i++)
                     {
-                        string text = allDependencies[i];
+                        string dependency = allDependencies[i];
                         // HadBundleCache is used here, while the asynchronous paths test
                         // GetBundleCache for null. Only missing bundles are loaded.
-                        if (!BundleCache.HadBundleCache(text))
+                        if (!BundleCache.HadBundleCache(dependency))
                         {
-                            AssetBundle ab = BundleHelper.BundleLoadIns.LoadAB(text);
-                            BundleCache.SetBundleCache(text, ab);
+                            AssetBundle ab = BundleHelper.BundleLoadIns.LoadAB(dependency);
+                            BundleCache.SetBundleCache(dependency, ab);
                         }
                     }
                 }
@@ -1126,19 +1126,19 @@ namespace Civilization.Core.Helpers
             }
             if (BundleHelper.mObjectsToDepends.ContainsKey(oAsset))
             {
-                string text = BundleHelper.mObjectsToDepends[oAsset];
-                if (BundleHelper.mDependsToTimes.ContainsKey(text))
+                string dependName = BundleHelper.mObjectsToDepends[oAsset];
+                if (BundleHelper.mDependsToTimes.ContainsKey(dependName))
                 {
                     // A count of 1 means this object holds the last reference, so the bundle is
                     // dropped from BundleCache. Any higher count is only decremented.
-                    if (BundleHelper.mDependsToTimes[text] == 1)
+                    if (BundleHelper.mDependsToTimes[dependName] == 1)
                     {
-                        BundleHelper.mDependsToTimes.Remove(text);
-                        BundleCache.ClearBundleCache(text);
+                        BundleHelper.mDependsToTimes.Remove(dependName);
+                        BundleCache.ClearBundleCache(dependName);
                     }
                     else
                     {
-                        BundleHelper.mDependsToTimes[text]--;
+                        BundleHelper.mDependsToTimes[dependName]--;
                     }
                 }
                 // The mapping is removed even when the bundle had no count entry, so releasing the
