@@ -116,9 +116,9 @@ public class ExpEffect
         }
         // If the source value is unknown, no coordinates are consumed. The amount is then read
         // from the wrong slot.
-        int num = args.GetInt(i++);
+        int expAmount = args.GetInt(i++);
 
-        if (num <= 0)
+        if (expAmount <= 0)
         {
             LogHelper.LogWarning("Add Exp is zero !");
             return;
@@ -131,7 +131,7 @@ public class ExpEffect
 
         if (mExpNum != null)
         {
-            mExpNum.Num = num;
+            mExpNum.Num = expAmount;
             mTxtTitle.text = API.Text.GetUIString("UI_EXP");
             // The number is placed 25 units right of the title's measured width, so it follows the
             // localized text length.

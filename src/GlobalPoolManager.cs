@@ -143,12 +143,12 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 			{
 				// An out-of-range level falls back to the first image rather than throwing, so any
 				// level still resolves to a configured name.
-				int num = level;
-				if (num < 0 || num >= dataByID.BlueImgArray.Length)
+				int imageIndex = level;
+				if (imageIndex < 0 || imageIndex >= dataByID.BlueImgArray.Length)
 				{
-					num = 0;
+					imageIndex = 0;
 				}
-				return dataByID.BlueImgArray[num];
+				return dataByID.BlueImgArray[imageIndex];
 			}
 		}
 		if (boatType == 200 || boatType == 0)
@@ -177,12 +177,12 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 			StyleConfInfo dataByID = xmlSerializer.GetDataByID(marchType, STYLE_TYPE.STYLE_TYPE_MARCHFLAG);
 			if (dataByID != null && dataByID.ImgArray != null && dataByID.ImgArray.Length > 0)
 			{
-				int num = level;
-				if (num < 0 || num >= dataByID.ImgArray.Length)
+				int imageIndex = level;
+				if (imageIndex < 0 || imageIndex >= dataByID.ImgArray.Length)
 				{
-					num = 0;
+					imageIndex = 0;
 				}
-				return dataByID.ImgArray[num];
+				return dataByID.ImgArray[imageIndex];
 			}
 		}
 		return string.Empty;
@@ -372,7 +372,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 		{
 			return;
 		}
-		bool flag = true;
+		bool canUnload = true;
 		if (RawImgPools != null && RawImgPools.ContainsKey(name))
 		{
 			List<RawImage> list = RawImgPools[name];
@@ -380,20 +380,20 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 			{
 				// Iterates backwards so RemoveAt does not shift the entries that are still to be
 				// visited.
-				for (int num = list.Count - 1; num >= 0; num--)
+				for (int index = list.Count - 1; index >= 0; index--)
 				{
-					if (list[num] == null)
+					if (list[index] == null)
 					{
-						list.RemoveAt(num);
+						list.RemoveAt(index);
 					}
-					else if (list[num] != null && list[num].texture != null && name.Contains(list[num].texture.name))
+					else if (list[index] != null && list[index].texture != null && name.Contains(list[index].texture.name))
 					{
-						flag = false;
+						canUnload = false;
 					}
 				}
 			}
 		}
-		if (flag)
+		if (canUnload)
 		{
 			Helper.Asset.UnLoadAsset(ImgPools[name]);
 			ImgPools.Remove(name);

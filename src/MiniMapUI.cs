@@ -401,11 +401,11 @@ public class MiniMapUI:ISubUI
         //对比出游峡碎片
         for (int i = 0; i < mapFragments.Count; i++)
         {
-            var num = mapFragments[i];
+            var fragmentNumber = mapFragments[i];
             bool isHave = false;
             for (int j = 0; j < mFragmentNumbersOld.Count; j++)
             {
-                if (mFragmentNumbersOld[j] == num)
+                if (mFragmentNumbersOld[j] == fragmentNumber)
                 {
                     isHave = true;
                     break;
@@ -414,7 +414,7 @@ public class MiniMapUI:ISubUI
 
             if (!isHave)
             {
-                freshMapFragments.Add(num);
+                freshMapFragments.Add(fragmentNumber);
             }
         }
 
@@ -433,11 +433,11 @@ public class MiniMapUI:ISubUI
         //对比出游峡碎片
         for (int i = 0; i < mFragmentNumbersOld.Count; i++)
         {
-            var num = mFragmentNumbersOld[i];
+            var fragmentNumber = mFragmentNumbersOld[i];
             bool isHave = false;
             for (int j = 0; j < mapFragments.Count; j++)
             {
-                if (mapFragments[j] == num)
+                if (mapFragments[j] == fragmentNumber)
                 {
                     isHave = true;
                     break;
@@ -446,7 +446,7 @@ public class MiniMapUI:ISubUI
 
             if (!isHave)
             {
-                outMapFragments.Add(num);
+                outMapFragments.Add(fragmentNumber);
             }
         }
 
