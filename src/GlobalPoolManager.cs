@@ -558,8 +558,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 		GameObject gameObject = Helper.Asset.LoadAsset(path) as GameObject;
 		if (gameObject != null)
 		{
-			GameObject gameObject2 = Helper.Asset.Instantiate(gameObject) as GameObject;
-			return gameObject2;
+			return Helper.Asset.Instantiate(gameObject) as GameObject;
 		}
 		return null;
 	}
@@ -571,8 +570,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 	{
 		if (CreateState)
 		{
-			PrefabPools result = Helper.Pool.PopPool<PrefabPools>(strPoolName);
-			return result;
+			return Helper.Pool.PopPool<PrefabPools>(strPoolName);
 		}
 		return null;
 	}
@@ -581,8 +579,7 @@ public class GlobalPoolManager : IDestroy, IEventDispatcher
 	{
 		if (CreateState)
 		{
-			EffectObjectPool result = Helper.Pool.PopPool<EffectObjectPool>(strPoolName);
-			return result;
+			return Helper.Pool.PopPool<EffectObjectPool>(strPoolName);
 		}
 		return null;
 	}
