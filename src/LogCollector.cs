@@ -422,8 +422,7 @@ public class LogCollector : MonoBehaviour
 
     private string  FilePath(int index)
     {
-        string fpath = path + "/" + getFileName(index);
-        return fpath;
+        return path + "/" + getFileName(index);
     }
     
     /// <summary>

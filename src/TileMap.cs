@@ -692,8 +692,7 @@ void Start()
     public System.Collections.Generic.List<Area> RequestPath(ushort sourceIndex, ushort targetIndex, bool isTrade = false)
     {
 
-        System.Collections.Generic.List<Area> list = PathManager.CalculatePath(mapData.GetAreaByIndex(sourceIndex), mapData.GetAreaByIndex(targetIndex), isTrade);
-        return list;
+        return PathManager.CalculatePath(mapData.GetAreaByIndex(sourceIndex), mapData.GetAreaByIndex(targetIndex), isTrade);
     }
     /// <summary>
     /// Returns the centres of the areas on the path, in path order, or an empty list.
@@ -995,8 +994,7 @@ void Start()
     }
     public Texture2D GetResTexture(string name)
     {
-        Texture2D resTexture = Civilization.Launch.Utils.DelegateProxy.Instance.OnLoadAsset(Civilization.Lanuch.Utils.LaunchUtils.StringBuilder(Civilization.Launch.Define.TileMapResDefine.TileMapRes, name), null) as Texture2D;
-        return resTexture;
+        return Civilization.Launch.Utils.DelegateProxy.Instance.OnLoadAsset(Civilization.Lanuch.Utils.LaunchUtils.StringBuilder(Civilization.Launch.Define.TileMapResDefine.TileMapRes, name), null) as Texture2D;
     }
 
     public void ForceUpdate()

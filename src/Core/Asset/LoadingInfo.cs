@@ -35,8 +35,7 @@ namespace Civilization.Core.Asset
                 mLoadInfos.RemoveAt(0);
                 return loadInfo;
             }
-            LoadingInfo newLoadInfo = new LoadingInfo();
-            return newLoadInfo;
+            return new LoadingInfo();
         }
 
         private static void CollectInfo(LoadingInfo loadInfo)

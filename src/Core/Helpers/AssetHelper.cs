@@ -64,8 +64,7 @@ namespace Civilization.Core.Helpers
         {
             if (mAsset != null)
             {
-                UnityEngine.Object oAsset = mAsset.LoadAsset(strFileName, varStore);
-                return oAsset;
+                return mAsset.LoadAsset(strFileName, varStore);
             }
             return null;
         }
@@ -84,8 +83,7 @@ namespace Civilization.Core.Helpers
         {
             if (mAsset != null)
             {
-                Sprite[] oAsset = mAsset.LoadAllSpriteAsset(strFilePath, varStore);
-                return oAsset;
+                return mAsset.LoadAllSpriteAsset(strFilePath, varStore);
             }
             return null;
         }
@@ -104,8 +102,7 @@ namespace Civilization.Core.Helpers
         {
             if (mAsset != null)
             {
-                T oAsset = mAsset.LoadAsset<T>(strFileName, varStore);
-                return oAsset;
+                return mAsset.LoadAsset<T>(strFileName, varStore);
             }
             return null;
         }

@@ -505,8 +505,7 @@ namespace Civilization.Core.Interface
 					return null;
 				}
 			}
-			Component cReturn = oTransform.gameObject.GetComponent(cType);
-			return cReturn;
+			return oTransform.gameObject.GetComponent(cType);
 		}
 		
 		public GameObject GetChild(string strName)

@@ -248,8 +248,7 @@ namespace Civilization.Logic.InnerCity
         {
             if (npcSerializer != null)
             {
-                NpcInfo npcInfo =  npcSerializer.GetNpcInfo(npcID);
-                return npcInfo;
+                return npcSerializer.GetNpcInfo(npcID);
             }
             return null;
         }
