@@ -26,6 +26,8 @@ using API = Civilization.GameLogic.API;
 
 using System.Collections.Generic;
 
+using Civilization.Core.Net;
+
 namespace Civilization.Logic.InnerCity
 {
     /// <summary>
@@ -233,7 +235,7 @@ namespace Civilization.Logic.InnerCity
             oEvent.data.Position = 0;
             int eventid = oEvent.data.GetInt();
             // Only event ids 1 and 3 carry a building record; other ids are ignored.
-            if (eventid == 1 || eventid == 3)
+            if (eventid == (int)RecordMode.ADD || eventid == (int)RecordMode.UPDATE)
             {
                 SBuildingInfo sBuildingInfo = oEvent.data.GetObject() as SBuildingInfo;
 
@@ -261,7 +263,7 @@ namespace Civilization.Logic.InnerCity
             }
             oEvent.data.Position = 0;
             int eventid = oEvent.data.GetInt();
-            if (eventid == 1 || eventid == 3)
+            if (eventid == (int)RecordMode.ADD || eventid == (int)RecordMode.UPDATE)
             {
                 BuildingRecruitData redifRecord = oEvent.data.GetObject() as BuildingRecruitData;
 
