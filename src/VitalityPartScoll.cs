@@ -497,7 +497,7 @@ public class VitalityPartScoll : ScrollCellBase
                                         be.data.Position = 0;
                                         string pname = be.data.GetString(0);
                                         int type = be.data.GetInt(1);
-                                        if (pname.Contains("CDialogPanel") && type == 0)
+                                        if (pname.Contains("CDialogPanel") && type == BaseService.PANEL_STATUS.NONE)
                                         {
                                             API.UIService.Hide<OperationActivityService>(null);
                                             // The follow-ups are spread over later frames (6, then
