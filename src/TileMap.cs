@@ -489,8 +489,8 @@ void Start()
     public static int ComputeTileSize()
     {
         float cosval = Mathf.Cos(45f * Mathf.Deg2Rad);
-        float val = cosval * tileTexSize;
-        return (int)val;
+        float tileSize = cosval * tileTexSize;
+        return (int)tileSize;
     }
     public MapConnectElementBase GetConnectElement(int index)
     {
@@ -1457,9 +1457,9 @@ void Start()
     {
         pos.x -= 0.5f; pos.y -= 0.5f;
 
-        float val = 0.7071f;
+        float scale = 0.7071f;
         Matrix4x4 matri = new Matrix4x4();
-        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, 45), new Vector3(val, val, 1));
+        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, 45), new Vector3(scale, scale, 1));
         pos = matri.MultiplyPoint(pos);
 
         pos.x += 0.5f; pos.y += 0.5f;
@@ -1477,9 +1477,9 @@ void Start()
 
         // √2 scaling with a -45° turn maps the unit map square so its corners touch the minimap's
         // edges.
-        float val = 1.414227f;
+        float scale = 1.414227f;
         Matrix4x4 matri = new Matrix4x4();
-        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, -45), new Vector3(val, val, 1));
+        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, -45), new Vector3(scale, scale, 1));
         pos = matri.MultiplyPoint(pos);
 
         pos.x += 0.5f; pos.y += 0.5f;
