@@ -370,7 +370,6 @@ public class LogCollector : MonoBehaviour
 
     public void WriteErrorText(string outPut)
     {
-        string str = outPut;
         try
         {
             // The file is opened in Append mode, so it is created if missing. The stream is not
@@ -380,11 +379,11 @@ public class LogCollector : MonoBehaviour
             if (writeLength == 0)
             {
 
-                log = moblieInfo.ToString() + "\n" + str;
+                log = moblieInfo.ToString() + "\n" + outPut;
             }
             else
             {
-               log = str;
+               log = outPut;
             }
             Byte[] outInfo = System.Text.Encoding.UTF8.GetBytes(log);
             writeLength += outInfo.Length;
@@ -634,13 +633,12 @@ public class LogCollector : MonoBehaviour
     }
     public void WriteLoginErrorText(string outPut)
     {
-        string str = outPut;
         try
         {
             // FileMode.Create truncates the file, so LogBefore.txt only ever holds the last
             // record.
             FileStream l = new System.IO.FileStream(path+pathBefore, FileMode.Create);
-            Byte[] outInfo = System.Text.Encoding.UTF8.GetBytes(str);
+            Byte[] outInfo = System.Text.Encoding.UTF8.GetBytes(outPut);
             l.Write(outInfo, 0, outInfo.Length);
             l.Close();
         }
