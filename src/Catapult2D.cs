@@ -239,10 +239,10 @@ public class Catapult2D : ActorBase2D
                         }
                         else
                         {
-                           ShootStone stone2 = shootStone as ShootStone;
-                           if (stone2 != null)
+                           ShootStone stoneShooter = shootStone as ShootStone;
+                           if (stoneShooter != null)
                            {
-                               stone2.explosionObj = Civilization.GameLogic.Scene.Fight.Battle.InsBattleRes.GetPrefab(stone2.explosion);
+                               stoneShooter.explosionObj = Civilization.GameLogic.Scene.Fight.Battle.InsBattleRes.GetPrefab(stoneShooter.explosion);
                            }
                         }
                         if (shootStone != null)

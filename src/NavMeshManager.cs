@@ -153,8 +153,8 @@ public class NavMeshManager
                 }
             }
                                        
-            NavMeshDataInstance instance3 = this.navMeshDataMap[area.index];
-            NavMesh.RemoveNavMeshData(instance3);            
+            NavMeshDataInstance meshInstance = this.navMeshDataMap[area.index];
+            NavMesh.RemoveNavMeshData(meshInstance);            
             this.navMeshDataMap.Remove(area.index);
         }
     }

@@ -573,8 +573,8 @@ namespace Civilization.Core.Helpers
                         {
                             // If the shader bundle cannot be loaded, Shader.Find is used to look
                             // for the shader among those already available to the player.
-                            Shader o2 = Shader.Find(shaderName);
-                            lCallback(o2, shaderName);
+                            Shader foundShader = Shader.Find(shaderName);
+                            lCallback(foundShader, shaderName);
                         }
                     }, null);
                 }

@@ -41,9 +41,9 @@ namespace Civilization.Logic.InnerCity.AI
                     if(Vector3.Distance(pathing.transform.position, mPosition) < 0.1f)
                     {
                         isTrigger = true;
-                        VarStore varStore1 = VarStore.CreateVarStore();
-                        varStore1.AddInt(ConditionID);
-                        DispatchEvent(new BubbleEvent(TriggerCondition, varStore1));
+                        VarStore triggerData = VarStore.CreateVarStore();
+                        triggerData.AddInt(ConditionID);
+                        DispatchEvent(new BubbleEvent(TriggerCondition, triggerData));
                     }
                     // Polls every frame from here on until Destroy removes it.
                     API.UpdateFrame.Add(this, OnUpdate);
@@ -60,9 +60,9 @@ namespace Civilization.Logic.InnerCity.AI
                 if (Vector3.Distance(pathing.transform.position, mPosition) < 0.1f)
                 {
                     isTrigger = true;
-                    VarStore varStore1 = VarStore.CreateVarStore();
-                    varStore1.AddInt(ConditionID);
-                    DispatchEvent(new BubbleEvent(TriggerCondition, varStore1));
+                    VarStore triggerData = VarStore.CreateVarStore();
+                    triggerData.AddInt(ConditionID);
+                    DispatchEvent(new BubbleEvent(TriggerCondition, triggerData));
                 }
                 else
                 {

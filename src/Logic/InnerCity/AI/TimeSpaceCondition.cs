@@ -53,9 +53,9 @@ namespace Civilization.Logic.InnerCity.AI
                     // Reset before dispatching, so a listener calling Condition during this tick
                     // sees false.
                     mSetTime = 0;
-                    VarStore varStore1 = VarStore.CreateVarStore();
-                    varStore1.AddInt(ConditionID);
-                    DispatchEvent(new BubbleEvent(TriggerCondition, varStore1));
+                    VarStore triggerData = VarStore.CreateVarStore();
+                    triggerData.AddInt(ConditionID);
+                    DispatchEvent(new BubbleEvent(TriggerCondition, triggerData));
                 }
             }
         }
