@@ -512,7 +512,7 @@ public class VitalityPartScoll : ScrollCellBase
                                                 if (buildInfo != null && buildInfo.mBuildLevel <= 1)
                                                 {
                                                     VarStore varBuild = VarStore.CreateVarStore();
-                                                    varBuild.AddInt(3); //加速时，不提示了，如果是升级，则显示加速UI
+                                                    varBuild.AddInt((int)BuildOperteType.CS_BUILD_QUICK); //加速时，不提示了，如果是升级，则显示加速UI
                                                     varBuild.AddInt(buildInfo.mBuildType);
                                                     varBuild.AddInt(buildInfo.mChunkID);
                                                     varBuild.AddInt(-2);
