@@ -116,9 +116,9 @@ public class ExpEffect
         }
         // If the source value is unknown, no coordinates are consumed. The amount is then read
         // from the wrong slot.
-        int num = args.GetInt(i++);
+        int expAmount = args.GetInt(i++);
 
-        if (num <= 0)
+        if (expAmount <= 0)
         {
             LogHelper.LogWarning("Add Exp is zero !");
             return;
@@ -131,7 +131,7 @@ public class ExpEffect
 
         if (mExpNum != null)
         {
-            mExpNum.Num = num;
+            mExpNum.Num = expAmount;
             mTxtTitle.text = API.Text.GetUIString("UI_EXP");
             // The number is placed 25 units right of the title's measured width, so it follows the
             // localized text length.
@@ -152,7 +152,7 @@ public class ExpEffect
         // second popup that starts before the first lands can register a second listener.
         scale.SetOnFinished(delegate()
         {
-            flyEffect.AddEventListener(10001, OnFlyFinishHandler);
+            flyEffect.AddEventListener(FlyEffect.OnFlyFinish, OnFlyFinishHandler);
             ResetEfect(mEffect);
             flyEffect.CopyItem(mRoot, GetTargetPos(iconIndex), 0.5f);
         });
@@ -160,7 +160,7 @@ public class ExpEffect
 
 
     ///获取点的界面坐标
-    bool GetTilePosition(int TileX, int TileY, ref Vector3 vector3)
+    bool GetTilePosition(int TileX, int TileY, ref Vector3 uiPosition)
     {
         if (API.Scene.CurSceneType == SceneManager.SceneType.MainScene)
         {
@@ -174,7 +174,7 @@ public class ExpEffect
                 // returns true when it fails, and the position is left unchanged.
                 if (RectTransformUtility.ScreenPointToLocalPointInRectangle(mCanvas.transform as RectTransform, screenPoint, mCanvas.worldCamera, out localPoint))
                 {
-                    vector3 = localPoint;
+                    uiPosition = localPoint;
                 }
                 return true;
             }
@@ -182,7 +182,7 @@ public class ExpEffect
         return false;
     }
     ///获取建筑物界面的坐标
-    bool GetBuildPosition(int BuildID, ref Vector3 vector3)
+    bool GetBuildPosition(int BuildID, ref Vector3 uiPosition)
     {
         if (API.Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
         {
@@ -199,7 +199,7 @@ public class ExpEffect
                         Vector2 localPoint;
                         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(mCanvas.transform as RectTransform, screenPoint, mCanvas.worldCamera, out localPoint))
                         {
-                            vector3 = localPoint;
+                            uiPosition = localPoint;
                         }
                         return true;
                     }
@@ -210,7 +210,7 @@ public class ExpEffect
     }
 
     ///获取解锁区域中npc的坐标
-    bool GetUnLockPosition(int mNpcID, ref Vector3 vector3)
+    bool GetUnLockPosition(int mNpcID, ref Vector3 uiPosition)
     {
         if (API.Scene.CurSceneType == SceneManager.SceneType.MainCityScene)
         {
@@ -227,7 +227,7 @@ public class ExpEffect
                         Vector2 localPoint;
                         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(mCanvas.transform as RectTransform, screenPoint, mCanvas.worldCamera, out localPoint))
                         {
-                            vector3 = localPoint;
+                            uiPosition = localPoint;
                         }
                         return true;
                     }
@@ -256,7 +256,7 @@ public class ExpEffect
     /// </summary>
     void OnFlyFinishHandler(BubbleEventBase bEvent)
     {
-        flyEffect.RemoveEventListener(10001, OnFlyFinishHandler);
+        flyEffect.RemoveEventListener(FlyEffect.OnFlyFinish, OnFlyFinishHandler);
         mRoot.transform.localPosition = Vector3.zero;
         mRoot.transform.localScale = Vector3.one;
         mRoot.SetActive(false);

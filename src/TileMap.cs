@@ -489,8 +489,8 @@ void Start()
     public static int ComputeTileSize()
     {
         float cosval = Mathf.Cos(45f * Mathf.Deg2Rad);
-        float val = cosval * tileTexSize;
-        return (int)val;
+        float tileSize = cosval * tileTexSize;
+        return (int)tileSize;
     }
     public MapConnectElementBase GetConnectElement(int index)
     {
@@ -692,8 +692,7 @@ void Start()
     public System.Collections.Generic.List<Area> RequestPath(ushort sourceIndex, ushort targetIndex, bool isTrade = false)
     {
 
-        System.Collections.Generic.List<Area> list = PathManager.CalculatePath(mapData.GetAreaByIndex(sourceIndex), mapData.GetAreaByIndex(targetIndex), isTrade);
-        return list;
+        return PathManager.CalculatePath(mapData.GetAreaByIndex(sourceIndex), mapData.GetAreaByIndex(targetIndex), isTrade);
     }
     /// <summary>
     /// Returns the centres of the areas on the path, in path order, or an empty list.
@@ -995,8 +994,7 @@ void Start()
     }
     public Texture2D GetResTexture(string name)
     {
-        Texture2D resTexture = Civilization.Launch.Utils.DelegateProxy.Instance.OnLoadAsset(Civilization.Lanuch.Utils.LaunchUtils.StringBuilder(Civilization.Launch.Define.TileMapResDefine.TileMapRes, name), null) as Texture2D;
-        return resTexture;
+        return Civilization.Launch.Utils.DelegateProxy.Instance.OnLoadAsset(Civilization.Lanuch.Utils.LaunchUtils.StringBuilder(Civilization.Launch.Define.TileMapResDefine.TileMapRes, name), null) as Texture2D;
     }
 
     public void ForceUpdate()
@@ -1459,9 +1457,9 @@ void Start()
     {
         pos.x -= 0.5f; pos.y -= 0.5f;
 
-        float val = 0.7071f;
+        float scale = 0.7071f;
         Matrix4x4 matri = new Matrix4x4();
-        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, 45), new Vector3(val, val, 1));
+        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, 45), new Vector3(scale, scale, 1));
         pos = matri.MultiplyPoint(pos);
 
         pos.x += 0.5f; pos.y += 0.5f;
@@ -1479,9 +1477,9 @@ void Start()
 
         // √2 scaling with a -45° turn maps the unit map square so its corners touch the minimap's
         // edges.
-        float val = 1.414227f;
+        float scale = 1.414227f;
         Matrix4x4 matri = new Matrix4x4();
-        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, -45), new Vector3(val, val, 1));
+        matri.SetTRS(Vector3.zero, Quaternion.Euler(0, 0, -45), new Vector3(scale, scale, 1));
         pos = matri.MultiplyPoint(pos);
 
         pos.x += 0.5f; pos.y += 0.5f;

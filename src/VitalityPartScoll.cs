@@ -23,6 +23,7 @@ using Civilization.GameLogic.Event;
 using Civilization.Launch.Event;
 using Civilization.Launch.Delegate;
 using Civilization.GameLogic.GameFuncSwitch;
+using Civilization.GameLogic.Define;
 
 /// <summary>
 /// 活力值之部分滚动条
@@ -479,7 +480,7 @@ public class VitalityPartScoll : ScrollCellBase
                                     // 100001 is the event the dialog panel bubbles. Only a payload
                                     // whose first string contains "CDialogPanel" and whose second
                                     // int is 0 triggers the follow-up below.
-                                    svr.AddEventListener(100001, delegate (BubbleEventBase bEvent)
+                                    svr.AddEventListener(DispatchEventDefine.SERVER_STATE_CHANGE, delegate (BubbleEventBase bEvent)
                                     {
                                         if (bEvent == null)
                                         {
@@ -496,7 +497,7 @@ public class VitalityPartScoll : ScrollCellBase
                                         be.data.Position = 0;
                                         string pname = be.data.GetString(0);
                                         int type = be.data.GetInt(1);
-                                        if (pname.Contains("CDialogPanel") && type == 0)
+                                        if (pname.Contains("CDialogPanel") && type == BaseService.PANEL_STATUS.NONE)
                                         {
                                             API.UIService.Hide<OperationActivityService>(null);
                                             // The follow-ups are spread over later frames (6, then
@@ -511,12 +512,12 @@ public class VitalityPartScoll : ScrollCellBase
                                                 if (buildInfo != null && buildInfo.mBuildLevel <= 1)
                                                 {
                                                     VarStore varBuild = VarStore.CreateVarStore();
-                                                    varBuild.AddInt(3); //加速时，不提示了，如果是升级，则显示加速UI
+                                                    varBuild.AddInt((int)BuildOperteType.CS_BUILD_QUICK); //加速时，不提示了，如果是升级，则显示加速UI
                                                     varBuild.AddInt(buildInfo.mBuildType);
                                                     varBuild.AddInt(buildInfo.mChunkID);
                                                     varBuild.AddInt(-2);
                                                     varBuild.AddString(API.Role.MainCityUID);
-                                                    Civilization.Core.Helpers.Helper.Net.SendCustom(104, varBuild);
+                                                    Civilization.Core.Helpers.Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, varBuild);
                                                     API.NextFrame.Add(10, delegate (VarStore cccccccc)
                                                     {
                                                         OpenInnerCityFunUI(varChunkID, varParams);

@@ -26,6 +26,8 @@ using API = Civilization.GameLogic.API;
 
 using System.Collections.Generic;
 
+using Civilization.Core.Net;
+
 namespace Civilization.Logic.InnerCity
 {
     /// <summary>
@@ -127,7 +129,7 @@ namespace Civilization.Logic.InnerCity
             {
                 VarStore varstore = VarStore.CreateVarStore();
                 varstore.AddInt((int)mBuildType);
-                varstore.AddInt((int)0);
+                varstore.AddInt((int)BuildState.None);
 
                 API.Event.Send(EventDefine.OnBuildState_Change, varstore);
             }
@@ -137,7 +139,7 @@ namespace Civilization.Logic.InnerCity
                 {
                     VarStore varstore = VarStore.CreateVarStore();
                     varstore.AddInt((int)mBuildType);
-                    varstore.AddInt((int)1);
+                    varstore.AddInt((int)BuildState.Upgrading);
 
                     API.Event.Send(EventDefine.OnBuildState_Change, varstore);
                 }
@@ -148,7 +150,7 @@ namespace Civilization.Logic.InnerCity
                 {
                     VarStore varstore = VarStore.CreateVarStore();
                     varstore.AddInt((int)mBuildType);
-                    varstore.AddInt((int)2);
+                    varstore.AddInt((int)BuildState.Recruiting);
 
                     API.Event.Send(EventDefine.OnBuildState_Change, varstore);
                 }
@@ -231,9 +233,9 @@ namespace Civilization.Logic.InnerCity
             // The payload is read in order, so rewind before reading; other listeners may have
             // read the same store already.
             oEvent.data.Position = 0;
-            int eventid = (int)oEvent.data.GetInt();
+            int eventid = oEvent.data.GetInt();
             // Only event ids 1 and 3 carry a building record; other ids are ignored.
-            if (eventid == 1 || eventid == 3)
+            if (eventid == (int)RecordMode.ADD || eventid == (int)RecordMode.UPDATE)
             {
                 SBuildingInfo sBuildingInfo = oEvent.data.GetObject() as SBuildingInfo;
 
@@ -260,8 +262,8 @@ namespace Civilization.Logic.InnerCity
                 return;
             }
             oEvent.data.Position = 0;
-            int eventid = (int)oEvent.data.GetInt();
-            if (eventid == 1 || eventid == 3)
+            int eventid = oEvent.data.GetInt();
+            if (eventid == (int)RecordMode.ADD || eventid == (int)RecordMode.UPDATE)
             {
                 BuildingRecruitData redifRecord = oEvent.data.GetObject() as BuildingRecruitData;
 
