@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.Service
                 API.Event.Add(EventDefine.SC_GUILD_RESPONSE_ASSIGN_POS_INFO, this.OnPositionCombineInfos);
                 mPanel.AddEventListener(1001, OnSendCustomMsgAlliance);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPositionConfSerial = API.Serial.GetSerializer<PositionConfSerializer>() as PositionConfSerializer;
+                mPositionConfSerial = API.Serial.GetSerializer<PositionConfSerializer>();
                 return true;
             }
             return false;

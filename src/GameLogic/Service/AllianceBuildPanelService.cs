@@ -103,7 +103,7 @@ namespace Civilization.GameLogic.Service
                 int nTilePosY = 0;
                 // Converts data coordinates to tile coordinates; terrain is read from the tile,
                 // not from the data grid.
-                TileMap.list[0].GetTileCoordByData((int)nDataPosX, (int)nDataPosY, ref nTilePosX, ref nTilePosY);
+                TileMap.list[0].GetTileCoordByData(nDataPosX, nDataPosY, ref nTilePosX, ref nTilePosY);
                 Tile tempTile = Tile.Get(nTilePosX, nTilePosY);
                 bool isShowInSea = false;
 
@@ -282,8 +282,8 @@ namespace Civilization.GameLogic.Service
                 varStore.AddInt(0);
                 varStore.AddWideStr(name);
                 varStore.AddInt(type);
-                varStore.AddInt((int)nDataPosX);
-                varStore.AddInt((int)nDataPosY);
+                varStore.AddInt(nDataPosX);
+                varStore.AddInt(nDataPosY);
 
                 Helper.Net.SendCustom(303, varStore);
             }
@@ -291,7 +291,7 @@ namespace Civilization.GameLogic.Service
 
         private void OnAllianceInfo(ObjectEvent oEvent)
         {
-            VarStore response = oEvent.data as VarStore;
+            VarStore response = oEvent.data;
             if (response == null)
                 return;
 

@@ -166,7 +166,7 @@ namespace Civilization.GameLogic.Service
                     outInt.AddInt(1);
                     outInt.AddInt(mnDataX);
                     outInt.AddInt(mnDataY);
-                    outInt.AddInt((int)mnType);
+                    outInt.AddInt(mnType);
                     outInt.AddInt(mnLevel);
                     outInt.AddInt64(mUpgradeTime);
                     outInt.AddObject(mResDic);
@@ -530,7 +530,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The fort name is processed only when a panel exists to show it.
                 fortName = API.ChatDataTool.ProcessBuildName(fortName);
-                mPanel.ShowArmyList(fortName, (int)iCount, (int)num, list, zyID);
+                mPanel.ShowArmyList(fortName, iCount, num, list, zyID);
             }
         }
 

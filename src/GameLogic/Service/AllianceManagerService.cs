@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service {
         private void OnSendCustomMsgAlliance(BubbleEventBase bEvent) {
             UIEvent uiEvent = bEvent as UIEvent;
             if (null != uiEvent) {
-                Helper.Net.SendCustom((int)UITypeDefine.kAllianceUI, uiEvent.data);
+                Helper.Net.SendCustom(UITypeDefine.kAllianceUI, uiEvent.data);
             }
         }
 

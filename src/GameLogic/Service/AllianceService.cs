@@ -1311,7 +1311,7 @@ namespace Civilization.GameLogic.Service
             //军团状态0未加入1自由人2军团无国家状态3军团有国家状态
             int iPointAllicanceStatus = 0;
             string allianceText = string.Empty;
-            iPointAllicanceStatus = (int)API.DataService.Get<AllianceService>().State;
+            iPointAllicanceStatus = API.DataService.Get<AllianceService>().State;
             return API.Text.GetUIString(API.StringHelper.StringBuilder(UIString, allianceText));
         }
         #region 发送请求军团信息消息
@@ -1367,7 +1367,7 @@ namespace Civilization.GameLogic.Service
                 return;
             }
 
-            VarStore args = oEvent.data as VarStore;
+            VarStore args = oEvent.data;
             if (args == null) return;
             // Payload starts at 3 because slots 0 to 2 hold the header and sub-command. The read
             // order and types below must match the server field order exactly. One wrong read
@@ -1454,7 +1454,7 @@ namespace Civilization.GameLogic.Service
         {
             if (mClrSeri == null)
             {
-                mClrSeri = API.Serial.GetSerializer<NationColorSerializer>() as NationColorSerializer;
+                mClrSeri = API.Serial.GetSerializer<NationColorSerializer>();
                 if (mClrSeri != null)
                 {
                     mClrSeri.Init();

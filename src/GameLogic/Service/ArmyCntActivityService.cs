@@ -45,12 +45,12 @@ namespace Civilization.GameLogic.Service
         {
             // The callback is registered before the request is sent so the reply cannot arrive
             // with no handler.
-            API.Recived.RegistCustomCallback((int)CustomMessageId.SC_CUSTOM_MESSAGE_ACTIVITY_REWARD, OnServerCustomArmyReward);
+            API.Recived.RegistCustomCallback(CustomMessageId.SC_CUSTOM_MESSAGE_ACTIVITY_REWARD, OnServerCustomArmyReward);
 
             // 发送请求.
             VarStore requestData = VarStore.CreateVarStore();
             requestData.AddInt((int)CS_ARMY_REWARD.CS_ARMY_REWARD_LIST);
-            Helper.Net.SendCustom((int)CustomMessageId.CS_CUSTOM_MESSAGE_ACTIVITY_REWARD, requestData);
+            Helper.Net.SendCustom(CustomMessageId.CS_CUSTOM_MESSAGE_ACTIVITY_REWARD, requestData);
             return base.Start(varStore);
         }
         public override bool Stop()
@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.Service
                 Helper.GUI.HidePanel<ArmyCntActivityPanel>();
             }
 
-            API.Recived.UnRegistCustomCallback((int)CustomMessageId.SC_CUSTOM_MESSAGE_ACTIVITY_REWARD, OnServerCustomArmyReward);
+            API.Recived.UnRegistCustomCallback(CustomMessageId.SC_CUSTOM_MESSAGE_ACTIVITY_REWARD, OnServerCustomArmyReward);
             return base.Stop();
         }
 
@@ -137,7 +137,7 @@ namespace Civilization.GameLogic.Service
                     VarStore data = VarStore.CreateVarStore();
                     data.AddInt((int)CS_ARMY_REWARD.CS_ARMY_REWARD_GET);
                     data.AddInt(item.ClientActivityID);
-                    Helper.Net.SendCustom((int)CustomMessageId.CS_CUSTOM_MESSAGE_ACTIVITY_REWARD, data);
+                    Helper.Net.SendCustom(CustomMessageId.CS_CUSTOM_MESSAGE_ACTIVITY_REWARD, data);
                 }
             }
         }

@@ -773,7 +773,7 @@ namespace Civilization.GameLogic.Service
             store.AddInt(4);
             store.AddString(strArmyId);
             int val = 0;
-            store.AddInt((int) val);
+            store.AddInt(val);
             for (int j = 0; j < list.Count; j++)
             {
                 Civilization.GameLogic.ServerData.General general = list[j];

@@ -95,7 +95,7 @@ namespace Civilization.GameLogic.Service
             // Status events can arrive before the panel exists; until then
             // UpdateBattleArenaPanelState does nothing, and the Show event reloads the state from
             // the role.
-            mBattleArenaPanel = Civilization.Core.Helpers.Helper.GUI.ShowPanel<Civilization.GameLogic.UI.BattleArenaPanel>() as Civilization.GameLogic.UI.BattleArenaPanel;
+            mBattleArenaPanel = Civilization.Core.Helpers.Helper.GUI.ShowPanel<Civilization.GameLogic.UI.BattleArenaPanel>();
 
             if (mBattleArenaPanel != null)
             {

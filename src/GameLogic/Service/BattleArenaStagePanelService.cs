@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.Service
                 panelVarStore.AddObject(grades);
             }
 
-            mBattleArenaStagePanel = Civilization.Core.Helpers.Helper.GUI.ShowPanel<Civilization.GameLogic.UI.BattleArenaStagePanel>(panelVarStore) as Civilization.GameLogic.UI.BattleArenaStagePanel;
+            mBattleArenaStagePanel = Civilization.Core.Helpers.Helper.GUI.ShowPanel<Civilization.GameLogic.UI.BattleArenaStagePanel>(panelVarStore);
 
             if (mBattleArenaStagePanel != null)
             {

@@ -70,7 +70,7 @@ namespace Civilization.GameLogic.Service
 
         private void OnSwitchScene(ObjectEvent oEvent)
         {
-            VarStore varStore = oEvent.data as VarStore;
+            VarStore varStore = oEvent.data;
             if (varStore != null)
             {
                 SceneManager.SceneType sceneType = (SceneManager.SceneType)varStore.GetInt(0);

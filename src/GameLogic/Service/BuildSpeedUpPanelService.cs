@@ -61,10 +61,10 @@ namespace Civilization.GameLogic.Service
                 }
                 mPanel = Helper.GUI.ShowPanel<BuildSpeedUpPanel>(_panelVarStore);
 
-                mPanel.AddEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
-                mPanel.AddEventListener((int)BubbleEventType.SPEEDUP_BY_ITEM, OnItemSpeedClick);
-                mPanel.AddEventListener((int)BubbleEventType.SPEEDUP_FREE, OnFreeSpeedUpHandler);
-                mPanel.AddEventListener((int)BubbleEventType.SPEEDUP_USE_CARD, OnUseCardHandler);
+                mPanel.AddEventListener(BubbleEventType.CLOSE_PANEL, OnCloseHandler);
+                mPanel.AddEventListener(BubbleEventType.SPEEDUP_BY_ITEM, OnItemSpeedClick);
+                mPanel.AddEventListener(BubbleEventType.SPEEDUP_FREE, OnFreeSpeedUpHandler);
+                mPanel.AddEventListener(BubbleEventType.SPEEDUP_USE_CARD, OnUseCardHandler);
 
                 API.Recived.RegistCustomCallback(NetReciveManager.SC_MSG.SC_INNER_CITY_BUILD_SPEED_UP, OnReciveBuildSpeedUpMsg);
                 return true;
@@ -261,10 +261,10 @@ namespace Civilization.GameLogic.Service
                 API.Recived.UnRegistCustomCallback(NetReciveManager.SC_MSG.SC_INNER_CITY_BUILD_SPEED_UP, OnReciveBuildSpeedUpMsg);
                 mBuildID = 0;
                 mBuildType = 0;
-                mPanel.RemoveEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
-                mPanel.RemoveEventListener((int)BubbleEventType.SPEEDUP_FREE, OnFreeSpeedUpHandler);
-                mPanel.RemoveEventListener((int)BubbleEventType.SPEEDUP_BY_ITEM, OnItemSpeedClick);
-                mPanel.RemoveEventListener((int)BubbleEventType.SPEEDUP_USE_CARD, OnUseCardHandler);
+                mPanel.RemoveEventListener(BubbleEventType.CLOSE_PANEL, OnCloseHandler);
+                mPanel.RemoveEventListener(BubbleEventType.SPEEDUP_FREE, OnFreeSpeedUpHandler);
+                mPanel.RemoveEventListener(BubbleEventType.SPEEDUP_BY_ITEM, OnItemSpeedClick);
+                mPanel.RemoveEventListener(BubbleEventType.SPEEDUP_USE_CARD, OnUseCardHandler);
                 Helper.GUI.HidePanel<BuildSpeedUpPanel>();
                 mPanel = null;
                 return true;

@@ -72,8 +72,8 @@ namespace Civilization.GameLogic.Service
         {
             mPanel = Helper.GUI.ShowPanel<BuyPassRightPanel>();
 
-            mPanel.AddEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
-            mPanel.AddEventListener((int)BubbleEventType.Buy_PASS_RIGHT, BuyPassRightHandler);
+            mPanel.AddEventListener(BubbleEventType.CLOSE_PANEL, OnCloseHandler);
+            mPanel.AddEventListener(BubbleEventType.Buy_PASS_RIGHT, BuyPassRightHandler);
 
             QueryBuyPass();
         }
@@ -165,8 +165,8 @@ namespace Civilization.GameLogic.Service
             {
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
-                    mPanel.RemoveEventListener((int)BubbleEventType.Buy_PASS_RIGHT, BuyPassRightHandler);
+                    mPanel.RemoveEventListener(BubbleEventType.CLOSE_PANEL, OnCloseHandler);
+                    mPanel.RemoveEventListener(BubbleEventType.Buy_PASS_RIGHT, BuyPassRightHandler);
                 }
                 Helper.GUI.HidePanel<BuyPassRightPanel>();
                 mPanel = null;

@@ -44,8 +44,8 @@ namespace Civilization.GameLogic.Service
             {
                 // Start's var store is passed unchanged to the panel as its content.
                 mPanel = Helper.GUI.ShowPanel<CDialogPanel>(varStore);
-                mPanel.AddEventListener((int)BubbleEventType.VIEW_TASK_DIALOG, OnOverDia);
-                mPanel.AddEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
+                mPanel.AddEventListener(BubbleEventType.VIEW_TASK_DIALOG, OnOverDia);
+                mPanel.AddEventListener(BubbleEventType.CLOSE_PANEL, OnCloseHandler);
                 return true;
             }
             return false;
@@ -61,8 +61,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener((int)BubbleEventType.CLOSE_PANEL, OnCloseHandler);
-                mPanel.RemoveEventListener((int)BubbleEventType.VIEW_TASK_DIALOG, OnOverDia);
+                mPanel.RemoveEventListener(BubbleEventType.CLOSE_PANEL, OnCloseHandler);
+                mPanel.RemoveEventListener(BubbleEventType.VIEW_TASK_DIALOG, OnOverDia);
                 Helper.GUI.HidePanel<CDialogPanel>();
                 mPanel = null;
                 return true;

@@ -193,7 +193,7 @@ namespace Civilization.GameLogic.Service
             }
             // The server answers both big-reward queries and reward claims through this one packet
             // type; OnReciveMsg tells them apart by the action field.
-            API.Recived.RegistCustomCallback((int)PacketType.CUSTOM2_SC_CHALLENGE_RESULT, OnReciveMsg);
+            API.Recived.RegistCustomCallback(PacketType.CUSTOM2_SC_CHALLENGE_RESULT, OnReciveMsg);
             // The first int in the start store is the challenge kind (1 formation, 2 famous
             // general, 3 elite). It must be set before InitData, which looks up the record and
             // config by this kind.
@@ -261,7 +261,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)AwardType.GeneralChallenge);
-            Helper.Net.SendCustom((int)PacketType.CUSTOM2_SC_CHALLENGE_QUERY_BIG_REWARD, varStore);
+            Helper.Net.SendCustom(PacketType.CUSTOM2_SC_CHALLENGE_QUERY_BIG_REWARD, varStore);
         }
 
         private void OnClickRankHandler(BubbleEventBase bEvent)
@@ -791,7 +791,7 @@ namespace Civilization.GameLogic.Service
                     varStore.AddInt((int)HeroChallengeRewardPanelService.C2S_GERNAL_CHANLLENG.CS_CHALLENGE_MSG_GET_REWARD);
                     varStore.AddInt(index);
                     varStore.AddInt(level);
-                    Helper.Net.SendCustom((int)PacketType.CUSTOM2_SC_CHALLENGE_QUERY_BIG_REWARD, varStore);
+                    Helper.Net.SendCustom(PacketType.CUSTOM2_SC_CHALLENGE_QUERY_BIG_REWARD, varStore);
                     // A re-query 0.1 s after the claim refreshes the reward statuses. It does not
                     // wait for the claim reply.
                     Helper.Timer.CreateNormalTimer("DelayQueryReward", 0.1f, DelayQueryReward, null);
@@ -1034,7 +1034,7 @@ namespace Civilization.GameLogic.Service
                 challengeRecordData = null;
                 challengeConfInfo = null;
                 API.Role.UnBindProp("GeneralRewardStatus", OnGeneralAwardChange);
-                API.Recived.UnRegistCustomCallback((int)PacketType.CUSTOM2_SC_CHALLENGE_RESULT, OnReciveMsg);
+                API.Recived.UnRegistCustomCallback(PacketType.CUSTOM2_SC_CHALLENGE_RESULT, OnReciveMsg);
            
                 mPanel.RemoveEventListener(EventDefine.ClosePanel, OnCloseHandler);
                 mPanel.RemoveEventListener(EventDefine.AttackClick, OnAttackHanlder);

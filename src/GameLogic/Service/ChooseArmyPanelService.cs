@@ -112,7 +112,7 @@ namespace Civilization.GameLogic.Service
                 CityArmyIsFull = true;
                 // Entries left over after whole triples are ignored; for example, 2 + 7 entries
                 // give 2 cities.
-                int citys = ((int)(args.GetCount() - idx)) / 3;
+                int citys = (args.GetCount() - idx) / 3;
 
                 while (citys > 0)
                 {

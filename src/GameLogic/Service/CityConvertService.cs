@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.Service
             store.AddInt((int)C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION_RUINS);
             store.AddInt(x);
             store.AddInt(y);
-            Helper.Net.SendCustom((int)NetMsgDefine.CM_CHANGE_CITY, store);
+            Helper.Net.SendCustom(NetMsgDefine.CM_CHANGE_CITY, store);
 
             // The city list is closed at once, without waiting for the server reply.
             API.UIService.Close<CityPanleService>();
@@ -269,14 +269,14 @@ namespace Civilization.GameLogic.Service
                 }
                 else
                 {
-                    Helper.Net.SendCustom((int)NetMsgDefine.CM_CHANGE_CITY, store);
+                    Helper.Net.SendCustom(NetMsgDefine.CM_CHANGE_CITY, store);
                 }
             }
         }
 
         private void OnSureCost(VarStore var)
         {
-            Helper.Net.SendCustom((int)NetMsgDefine.CM_CHANGE_CITY, var);
+            Helper.Net.SendCustom(NetMsgDefine.CM_CHANGE_CITY, var);
         }
 
         public void OnShowOccupation(string cityName, string effect, string regionName)
@@ -407,7 +407,7 @@ namespace Civilization.GameLogic.Service
             VarStore store = VarStore.CreateVarStore();
             store.AddInt((int)C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_MIGRATION);
             store.AddString(UID);
-            Helper.Net.SendCustom((int)NetMsgDefine.CM_CHANGE_CITY, store);
+            Helper.Net.SendCustom(NetMsgDefine.CM_CHANGE_CITY, store);
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace Civilization.GameLogic.Service
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_SETTINGS1);
             varStore.AddInt(Index);
-            Helper.Net.SendCustom((int)NetMsgDefine.CM_CHANGE_CITY, varStore);
+            Helper.Net.SendCustom(NetMsgDefine.CM_CHANGE_CITY, varStore);
         }
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace Civilization.GameLogic.Service
             store.AddInt((int)C2S_CONVERTCITY_MSG.CS_SUB_MSG_MAIN_PORST1);
             store.AddInt(varStore.GetInt(0));
             store.AddString(varStore.GetString(1));
-            Helper.Net.SendCustom((int)NetMsgDefine.CM_CHANGE_CITY, store);
+            Helper.Net.SendCustom(NetMsgDefine.CM_CHANGE_CITY, store);
         }
 
         public override bool Reset()

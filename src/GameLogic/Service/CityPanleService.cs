@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
 
                 // The SM_CHANGE_CITY reply is handled only while this panel runs, because Stop
                 // unregisters it.
-                API.Recived.RegistCustomCallback((int)NetMsgDefine.SM_CHANGE_CITY, OnMigrateHandler);
+                API.Recived.RegistCustomCallback(NetMsgDefine.SM_CHANGE_CITY, OnMigrateHandler);
                 API.Role.BindProp("LostCityReason", OnPropChange);
                 API.Event.Add(EventDefine.CityRecord_Change, OnCityRecordChange);
                 API.Event.Add(EventDefine.ExtraCityRecord_Change, OnCityRecordChange);
@@ -258,7 +258,7 @@ namespace Civilization.GameLogic.Service
                 API.Event.Remove(EventDefine.CityRecord_Change, OnCityRecordChange);
                 API.Event.Remove(EventDefine.ExtraCityRecord_Change, OnCityRecordChange);
                 API.Role.UnBindProp("LostCityReason", OnPropChange);
-                API.Recived.UnRegistCustomCallback((int)NetMsgDefine.SM_CHANGE_CITY, OnMigrateHandler);
+                API.Recived.UnRegistCustomCallback(NetMsgDefine.SM_CHANGE_CITY, OnMigrateHandler);
 
                 Helper.GUI.HidePanel<CityPanle>();
                 mPanel = null;

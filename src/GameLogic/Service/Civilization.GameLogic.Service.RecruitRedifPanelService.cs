@@ -207,8 +207,8 @@ namespace Civilization.GameLogic.Service
                         RecruitingredifInfo buildInfo = mRecruitingRedif.GetRecruitingredifInfo(mBuildType, GetBuildLevel());
                         if (buildInfo != null)
                         {
-                            varStore.AddInt((int)buildInfo.TrainingNum);
-                            varStore.AddInt((int)buildInfo.RecruitPerMin);
+                            varStore.AddInt(buildInfo.TrainingNum);
+                            varStore.AddInt(buildInfo.RecruitPerMin);
                         }
                         else
                         {

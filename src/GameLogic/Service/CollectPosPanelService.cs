@@ -89,9 +89,9 @@ namespace Civilization.GameLogic.Service
 
                 mPanel.AddEventListener(UIEventDefine.UI_SHOW_FADE_ANIM_FINISH, OnPanelShow);
                 mPanel.AddEventListener(UIEventDefine.BUBBLE_OFF_COMMONSAVE01, OnCloseHandler);
-                mPanel.AddEventListener((int)UIEventDefine.BUBBLE_OFF_COLLECT_GOTO, OnGotoHandler);
-                mPanel.AddEventListener((int)UIEventDefine.BUBBLE_OFF_COLLECT_SHARE, OnShareHandler);
-                mPanel.AddEventListener((int)UIEventDefine.BUBBLE_OFF_COLLECT_DELETE, OnDeleteHandler);
+                mPanel.AddEventListener(UIEventDefine.BUBBLE_OFF_COLLECT_GOTO, OnGotoHandler);
+                mPanel.AddEventListener(UIEventDefine.BUBBLE_OFF_COLLECT_SHARE, OnShareHandler);
+                mPanel.AddEventListener(UIEventDefine.BUBBLE_OFF_COLLECT_DELETE, OnDeleteHandler);
                 // Registered after the panel exists, because the region reply handler calls
                 // mPanel.OnRefreshCollect.
                 API.Recived.RegistCustomCallback((int)NetCommand.SC_RECV_MSG_WORLD_REGION_INFO, OnReciveWorldRegion);

@@ -58,7 +58,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = API.GUI.ShowPanel<CollectPosSubPanel>(varStore);
 
                 mPanel.AddEventListener(UIEventDefine.BUBBLE_OFF_COMMONSAVE01, OnCloseHandler);
-                mPanel.AddEventListener((int)UIEventDefine.BUBBLE_OFF_COLLECT_SUB, OnClickCollect);
+                mPanel.AddEventListener(UIEventDefine.BUBBLE_OFF_COLLECT_SUB, OnClickCollect);
 
                 return true;
             }
@@ -75,7 +75,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener(UIEventDefine.BUBBLE_OFF_COMMONSAVE01, OnCloseHandler);
-                mPanel.RemoveEventListener((int)UIEventDefine.BUBBLE_OFF_COLLECT_SUB, OnClickCollect);
+                mPanel.RemoveEventListener(UIEventDefine.BUBBLE_OFF_COLLECT_SUB, OnClickCollect);
                 API.GUI.HidePanel<CollectPosSubPanel>();
                 mPanel = null;
 

@@ -75,8 +75,8 @@ namespace Civilization.GameLogic.Service
                mDrawRollsPanel = API.GUI.ShowPanel<CommonDrawRollsPanel>(varStore);
                 if (mDrawRollsPanel != null)
                 {
-                    mDrawRollsPanel.AddEventListener((int)UIEventDefine.BUBBLE_OFF_COMMONTITLEFUNC01, OnClickCloseBtn);
-                    mDrawRollsPanel.AddEventListener((int)UIEventDefine.DRAWROLLS_EVENT_GETREWARD, OnGetReward);
+                    mDrawRollsPanel.AddEventListener(UIEventDefine.BUBBLE_OFF_COMMONTITLEFUNC01, OnClickCloseBtn);
+                    mDrawRollsPanel.AddEventListener(UIEventDefine.DRAWROLLS_EVENT_GETREWARD, OnGetReward);
                 }
 
                 return true;
@@ -108,8 +108,8 @@ namespace Civilization.GameLogic.Service
 
                 if (mDrawRollsPanel != null)
                 {
-                    mDrawRollsPanel.RemoveEventListener((int)UIEventDefine.BUBBLE_OFF_COMMONTITLEFUNC01, OnClickCloseBtn);
-                    mDrawRollsPanel.RemoveEventListener((int)UIEventDefine.DRAWROLLS_EVENT_GETREWARD, OnGetReward);
+                    mDrawRollsPanel.RemoveEventListener(UIEventDefine.BUBBLE_OFF_COMMONTITLEFUNC01, OnClickCloseBtn);
+                    mDrawRollsPanel.RemoveEventListener(UIEventDefine.DRAWROLLS_EVENT_GETREWARD, OnGetReward);
                     API.GUI.DestroyPanel<CommonDrawRollsPanel>();
                     mDrawRollsPanel = null;
                 }

@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.Service{
                 }
                 // Every alliance reply arrives on this one channel, so ShopDataBack must ignore
                 // sub-messages it does not handle.
-                API.Recived.RegistCustomCallback((int)CustomIndex.RESID_ALLIANCE_INFO_BACK, ShopDataBack);
+                API.Recived.RegistCustomCallback(CustomIndex.RESID_ALLIANCE_INFO_BACK, ShopDataBack);
                 //加载外城商店开放信息子静态表
                 DShopWaresUnlockSer mDShopWaresUnlockSer = API.Serial.GetXmlSerializer<DShopWaresUnlockSer>();
                 if (mDShopWaresUnlockSer != null) {
@@ -90,7 +90,7 @@ namespace Civilization.GameLogic.Service{
                     Helper.GUI.HidePanel<CountryShopPanel>();
                 }
 
-                API.Recived.UnRegistCustomCallback((int)CustomIndex.RESID_ALLIANCE_INFO_BACK, ShopDataBack);
+                API.Recived.UnRegistCustomCallback(CustomIndex.RESID_ALLIANCE_INFO_BACK, ShopDataBack);
                 API.Role.UnBindProp("ExploitCur", OnExpolitChange);
 
                 return true;
@@ -184,7 +184,7 @@ namespace Civilization.GameLogic.Service{
             // the server's state at opening time.
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_SHOP_WARES);
-            Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+            Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
 
             if (mCountryShopPanel != null) {
                 mCountryShopPanel.FreshExploit(API.Role.ExploitCur);
@@ -205,7 +205,7 @@ namespace Civilization.GameLogic.Service{
                     // purchase success or a single-ware update.
                     varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_BUY_SHOP_WARES);
                     varStore.AddInt(cItem.ShopID);
-                    Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+                    Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
                 }
             }
         }
@@ -344,7 +344,7 @@ namespace Civilization.GameLogic.Service{
                     // The push notice carries no ware data, so the full list is requested again.
                     VarStore varStore = VarStore.CreateVarStore();
                     varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_SHOP_WARES);
-                    Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+                    Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
                     break;
 
                 case AllianceService.SC_SUB_MSG.SC_GUILD_NATION_SHOP_UNITINFO:

@@ -31,7 +31,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The reply callback is tied to Create and Destroy, not to Start and Stop, so
                 // replies are handled even when the panel is hidden.
-                API.Recived.RegistCustomCallback((int)CustomIndex.RESID_ALLIANCE_INFO_BACK, OnAllianceHandler);
+                API.Recived.RegistCustomCallback(CustomIndex.RESID_ALLIANCE_INFO_BACK, OnAllianceHandler);
                 return true;
             }
             return false;
@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.Service
             if (base.Destroy())
             {
                 Helper.GUI.DestroyPanel<CreatAlliancePanel>();               
-                API.Recived.UnRegistCustomCallback((int)CustomIndex.RESID_ALLIANCE_INFO_BACK, OnAllianceHandler);
+                API.Recived.UnRegistCustomCallback(CustomIndex.RESID_ALLIANCE_INFO_BACK, OnAllianceHandler);
                 return true;
             }
             return false;
@@ -148,7 +148,7 @@ namespace Civilization.GameLogic.Service
 
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_INFO);
-            Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+            Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
         }
         
         private void OnClickBtnCloseHandler(BubbleEventBase bEvent)
@@ -175,7 +175,7 @@ namespace Civilization.GameLogic.Service
                 varStore.AddWideStr(leagueName);
                 varStore.AddWideStr(shortName);
 
-                Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+                Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
             }
         }
 
@@ -302,7 +302,7 @@ namespace Civilization.GameLogic.Service
                 varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_GUILDLIST);
                 varStore.AddInt(page);
 
-                Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+                Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
             }
         }
 
@@ -316,7 +316,7 @@ namespace Civilization.GameLogic.Service
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_GUILD);
                 varStore.AddWideStr(strGuildName);
-                Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+                Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
             }
         }
 
@@ -332,7 +332,7 @@ namespace Civilization.GameLogic.Service
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_APPLY_GUILD);
                 varStore.AddWideStr(allianceData.strGuildName);
-                Helper.Net.SendCustom((int)CustomIndex.RESID_ALLIANCE_ACTION, varStore);
+                Helper.Net.SendCustom(CustomIndex.RESID_ALLIANCE_ACTION, varStore);
             }
         }
 

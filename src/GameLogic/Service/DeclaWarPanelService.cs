@@ -173,7 +173,7 @@ namespace Civilization.GameLogic.Service
         {
             // The local conditions are filled in first. OnResponseDeclaWarInfo later overwrites
             // NoInvincible with the server's value.
-            SetCondValue(DeclaCond.BeKingdom, API.Role.GuildState >= (int)KeyConst.GUILD_CAPITAL);
+            SetCondValue(DeclaCond.BeKingdom, API.Role.GuildState >= KeyConst.GUILD_CAPITAL);
 
             WorldBuildInfo tmpWorldBuildInfo = WorldMapManager.Instance.WorldBuild.GetBuildInfo((ushort)mCordX, (ushort)mCordY);
             // The coordinates are cast to ushort. Values outside 0..65535 wrap and look up a

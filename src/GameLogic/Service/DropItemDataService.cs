@@ -445,7 +445,7 @@ namespace Civilization.GameLogic.Service
                 return;
             }
             // The panel is given a clone, so the caller's store is left unchanged by this call.
-            API.UIService.Open<CommonRewardPanelService>((VarStore)var.Clone());
+            API.UIService.Open<CommonRewardPanelService>(var.Clone());
             UnityEngine.GameObject effobj = API.CityPool.PopItem("Effect_UI_TaskFinush_2");
             if (effobj != null)
             {

@@ -343,7 +343,7 @@ namespace Civilization.GameLogic.Service
                 }
                 // The block-check reply comes through this callback, so AddFriend has no effect
                 // until Start has run.
-                API.Recived.RegistCustomCallback((int)GameMessageID.C2M_FRIEND_MSG, OnFriendMsg);
+                API.Recived.RegistCustomCallback(GameMessageID.C2M_FRIEND_MSG, OnFriendMsg);
                 return true;
             }
             return false;
@@ -375,7 +375,7 @@ namespace Civilization.GameLogic.Service
                     mBlackListRecord.Clear();
                     mBlackListRecord.UnRegistCallback(OnBlacklistRecordChange);
                 }
-                API.Recived.UnRegistCustomCallback((int)GameMessageID.C2M_FRIEND_MSG, OnFriendMsg);
+                API.Recived.UnRegistCustomCallback(GameMessageID.C2M_FRIEND_MSG, OnFriendMsg);
                 return true;
             }
             return false;

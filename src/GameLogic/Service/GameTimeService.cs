@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Service
         {
             if(base.Start(varStore))
             {
-                API.Recived.RegistCustomCallback((int)GameMessageID.C2M_SERVER_TIME, On_Server_Time);
+                API.Recived.RegistCustomCallback(GameMessageID.C2M_SERVER_TIME, On_Server_Time);
                 
                 // Sends one request at once so the first correction does not wait 20 seconds for
                 // the repeating timer.
@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                API.Recived.UnRegistCustomCallback((int)GameMessageID.C2M_SERVER_TIME, On_Server_Time);
+                API.Recived.UnRegistCustomCallback(GameMessageID.C2M_SERVER_TIME, On_Server_Time);
                 // Only the repeating timer is destroyed here; a pending retry timer under
                 // GemeTimeAgainKey can still fire after Stop.
                 Helper.Timer.DestroyTimer(GameTimeKey);

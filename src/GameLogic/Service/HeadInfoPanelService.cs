@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.Service
                 API.Event.Add(EventDefine.BuildingRecord_Change, BuildingRecord_Change);
 			    API.Event.Add(EventDefine.BuildingRecruitRecord_Change, BuildingRecruitRecord_Change);
                 API.Event.Add(EventDefine.UnLockAreaRecord_Change, UnLockAreaRecord_Change);
-                API.Recived.RegistCustomCallback((int)SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
+                API.Recived.RegistCustomCallback(SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
                 return true;
 			}
 			return false;
@@ -183,7 +183,7 @@ namespace Civilization.GameLogic.Service
                         var buildonclick = VarStore.CreateVarStore();
                         buildonclick.AddInt(4);
                         buildonclick.AddInt((int)mType);
-                        buildonclick.AddInt((int)mID);
+                        buildonclick.AddInt(mID);
                         API.Event.Send(EventDefine.BuildOnClick, buildonclick);
                     }
 
@@ -843,7 +843,7 @@ namespace Civilization.GameLogic.Service
                                     var _mBuildingScene = API.SceneService.Get<MainCitySceneService>();
                                     if (null != _mBuildingScene && _mBuildingScene.buildingHelper != null)
                                     {
-                                        var io = _mBuildingScene.buildingHelper.GetBuildUnit((int)_sBuildInfo.mChunkID);
+                                        var io = _mBuildingScene.buildingHelper.GetBuildUnit(_sBuildInfo.mChunkID);
                                         if (null != io)
                                         {
                                             InnerCityBuildInfo BuildInfo = _mainCityService.GetBuildInfo(_sBuildInfo.mBuildType);
@@ -900,7 +900,7 @@ namespace Civilization.GameLogic.Service
                             if (null != _mBuildingScene && _mBuildingScene.buildingHelper != null)
                             {
 
-                                var io = _mBuildingScene.buildingHelper.GetBuildUnit((int)sdata.mChunkID);
+                                var io = _mBuildingScene.buildingHelper.GetBuildUnit(sdata.mChunkID);
                                 if (null != io)
                                 {
                                     InnerCityBuildInfo BuildInfo = _mainCityService.GetBuildInfo(sdata.mBuildType);
@@ -1040,7 +1040,7 @@ namespace Civilization.GameLogic.Service
 			    API.Event.Remove(EventDefine.BuildingRecord_Change, BuildingRecord_Change);
 			    API.Event.Remove(EventDefine.BuildingRecruitRecord_Change, BuildingRecruitRecord_Change);
                 API.Event.Remove(EventDefine.UnLockAreaRecord_Change, UnLockAreaRecord_Change);
-                API.Recived.UnRegistCustomCallback((int)SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
+                API.Recived.UnRegistCustomCallback(SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
 				if (null != mPanel)
 				{
 					mPanel.RemoveEventListener((int)HeadInfoPanel.HeadInfoEvent.Quit, OnCloseHandler);

@@ -194,7 +194,7 @@ namespace Civilization.GameLogic.Service
                         }
                     }
 
-                    mPanel = Helper.GUI.ShowPanel<HeroCardInfoPanel>(varStore) as HeroCardInfoPanel;
+                    mPanel = Helper.GUI.ShowPanel<HeroCardInfoPanel>(varStore);
 
                     mPanel.AddEventListener((int)HeroCardInfoPanel.EventType.CLOSE, OnCloseHandler);
                     // The raw id 98001 is the panel's load-complete event. The listener is removed

@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Registered before the query is sent so that the reply cannot arrive while no
                 // handler is listening.
-                API.Recived.RegistCustomCallback((int)S2C.SC_GENERAL_CHALLENGE_OPERATION, OnReciveMsg);
+                API.Recived.RegistCustomCallback(S2C.SC_GENERAL_CHALLENGE_OPERATION, OnReciveMsg);
                 QueryAwardItem();
                 return true;
             }
@@ -104,7 +104,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore vs = VarStore.CreateVarStore();
             vs.AddInt((int)C2S_GERNAL_CHANLLENG.CS_CHALLENGE_MSG_QUERY_REWARD);
-            Helper.Net.SendCustom((int)C2S.CS_GENERAL_CHALLENGE_OPERATION, vs);
+            Helper.Net.SendCustom(C2S.CS_GENERAL_CHALLENGE_OPERATION, vs);
         }
 
         void OnReciveMsg(VarStore varStore)
@@ -199,7 +199,7 @@ namespace Civilization.GameLogic.Service
                         vs.AddInt((int)C2S_GERNAL_CHANLLENG.CS_CHALLENGE_MSG_GET_REWARD);
                         vs.AddInt(Index);
                         vs.AddInt(Level);
-                        Helper.Net.SendCustom((int)C2S.CS_GENERAL_CHALLENGE_OPERATION, vs);
+                        Helper.Net.SendCustom(C2S.CS_GENERAL_CHALLENGE_OPERATION, vs);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                API.Recived.UnRegistCustomCallback((int)S2C.SC_GENERAL_CHALLENGE_OPERATION, OnReciveMsg);
+                API.Recived.UnRegistCustomCallback(S2C.SC_GENERAL_CHALLENGE_OPERATION, OnReciveMsg);
                 API.Role.UnBindProp("GernalChallengLevel", OnGernalChangelLevelChange);
                 if (mPanel != null)
                 {

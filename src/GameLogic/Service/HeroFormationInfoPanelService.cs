@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.Service
                     newVs.AddInt((int)C2S_General.CG_CHANGE_FORMATION);
                     newVs.AddString(mGeneral.strUID);
                     newVs.AddInt(index);
-                    Helper.Net.SendCustom((int)C2S.CS_GENERAE_OPERATION, newVs);
+                    Helper.Net.SendCustom(C2S.CS_GENERAE_OPERATION, newVs);
                 }
             }
 
@@ -135,7 +135,7 @@ namespace Civilization.GameLogic.Service
                     newVs.AddInt((int)C2S_General.CG_RESET_FORMATION);
                     newVs.AddString(mGeneral.strUID);
                     newVs.AddInt(index);
-                    Helper.Net.SendCustom((int)C2S.CS_GENERAE_OPERATION, newVs);
+                    Helper.Net.SendCustom(C2S.CS_GENERAE_OPERATION, newVs);
                 }
             }
         }

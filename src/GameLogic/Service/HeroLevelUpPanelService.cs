@@ -126,7 +126,7 @@ namespace Civilization.GameLogic.Service
                 // The panel's event data follows the operation code unchanged, so the panel
                 // decides what the server receives.
                 vs.Append(eAddStar.data);
-                Helper.Net.SendCustom((int)C2S.CS_GENERAE_OPERATION, vs);
+                Helper.Net.SendCustom(C2S.CS_GENERAE_OPERATION, vs);
             }
         }
 

@@ -587,7 +587,7 @@ namespace Civilization.GameLogic.Service
                                         tVarStore.AddString(tDInfo.OpenDateNotice); //4开启时间限制提示文本
                                         tVarStore.AddInt((int)tDInfo.OpenEra); //5开启所需时代
                                         tVarStore.AddString(tDInfo.EraNotice); //6时代限制提示文本
-                                        tVarStore.AddInt((int)tDInfo.OpenCastleLv); //7开启所需华表等级
+                                        tVarStore.AddInt(tDInfo.OpenCastleLv); //7开启所需华表等级
                                         tVarStore.AddString(tDInfo.CastleNotice); //8华表限制提示文本
                                         tService.SceneHelper.CreatNpcObject(tDInfo.NpcID, tVarStore);
                                     }

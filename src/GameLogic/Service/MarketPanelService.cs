@@ -443,11 +443,11 @@ namespace Civilization.GameLogic.Service
             // switch to the world is needed.
             if (API.Scene.CurSceneType == Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
             {
-                WorldMapManager.Instance.OnWorldMapGotoPos((int)API.Role.MainCityPos.x, (int)API.Role.MainCityPos.y, true);
+                WorldMapManager.Instance.OnWorldMapGotoPos(API.Role.MainCityPos.x, API.Role.MainCityPos.y, true);
             }
             else
             {
-                API.CommonUI.GotoWorldScene((int)API.Role.MainCityPos.x, (int)API.Role.MainCityPos.y);
+                API.CommonUI.GotoWorldScene(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
             }
         }
 

@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (_heroSerializer == null)
                 {
-                    _heroSerializer = API.Serial.GetSerializer<HeroSerializer>() as HeroSerializer;
+                    _heroSerializer = API.Serial.GetSerializer<HeroSerializer>();
                 }
                 return _heroSerializer;
             }
@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (_heroLevelSerializer == null)
                 {
-                    _heroLevelSerializer = API.Serial.GetSerializer<HeroLevelSerializer>() as HeroLevelSerializer;
+                    _heroLevelSerializer = API.Serial.GetSerializer<HeroLevelSerializer>();
                 }
                 return _heroLevelSerializer;
             }

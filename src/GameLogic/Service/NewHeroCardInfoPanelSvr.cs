@@ -179,7 +179,7 @@ namespace Civilization.GameLogic.Service
 				}
 				else
 				{
-					mPanel = Core.Helpers.Helper.GUI.ShowPanel<NewHeroCardInfoPanel>(varStore) as NewHeroCardInfoPanel;
+					mPanel = Core.Helpers.Helper.GUI.ShowPanel<NewHeroCardInfoPanel>(varStore);
 					mPanel.AddEventListener((int)ParamEvenType.NEW_HERO_INFO_CLOSE,OnCloseHandler);
 					mPanel.AddEventListener((int)ParamEvenType.NEW_HERO_INFO_LOAD_COMPLETE,OnLoadPanelComplete);
 					mPanel.AddEventListener((int)ParamEvenType.NEW_HERO_ADVANCE,OnAdvanceHandler);
@@ -430,7 +430,7 @@ namespace Civilization.GameLogic.Service
 		//武将数据改动
 		private void OnGeneralInfoChange(ObjectEvent oEvent)
 		{
-			Civilization.Core.Var.VarStore data = (Civilization.Core.Var.VarStore)oEvent.data;
+			Civilization.Core.Var.VarStore data = oEvent.data;
 			if(data!=null && mGeneral!=null)
 			{
 				Civilization.Core.Net.ViewMode vMode  =  (Civilization.Core.Net.ViewMode)data.GetInt(0);
@@ -454,7 +454,7 @@ namespace Civilization.GameLogic.Service
 		//材料改动
 		private void OnMaterialInfoDataChange(ObjectEvent oEvent)
 		{
-			Civilization.Core.Var.VarStore data = (Civilization.Core.Var.VarStore)oEvent.data;
+			Civilization.Core.Var.VarStore data = oEvent.data;
 
 			if(data != null && mGeneral!=null)
 			{

@@ -544,7 +544,7 @@ namespace Civilization.GameLogic.Service
                                 bNeedCheckInternet = true;
                             }
                             // 测试编号
-                            if (((int)API.Role.ClientType != 0 || bNeedCheckInternet) && index.ActivityID == 999)
+                            if ((API.Role.ClientType != 0 || bNeedCheckInternet) && index.ActivityID == 999)
                             {
                                 continue;
                             }
@@ -552,8 +552,8 @@ namespace Civilization.GameLogic.Service
                             // 微信2.0跟小72.1功能: (针对发正式版
                             if (index.ActivityID < 900 && index.ActivityID > 500)
                             {                              
-                                if (((int)API.Role.ClientType == 0 ||
-                                    (int)API.Role.ClientType == 2 ||
+                                if ((API.Role.ClientType == 0 ||
+                                    API.Role.ClientType == 2 ||
                                     bNeedCheckInternet) ||
                                     (Launch.LaunchInfo.bSteam && index.ActivityID != 999))
                                 {

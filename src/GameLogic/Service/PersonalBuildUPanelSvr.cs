@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.Service
                             if (bInArea == false)
                                 return false;
 
-                            LayerSetting.TypeEnum type = (LayerSetting.TypeEnum)tile.GetTerrainType();
+                            LayerSetting.TypeEnum type = tile.GetTerrainType();
                             //3.地块是否特殊地块，是，返回false;
                             if (!LayerSetting.IsWalkableLayer(type))
                                 return false;

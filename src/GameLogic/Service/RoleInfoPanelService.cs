@@ -300,13 +300,13 @@ namespace Civilization.GameLogic.Service
             // can query it itself.
             if (mPlayerInfo != null)
             {
-                args.AddInt((int)0);
+                args.AddInt(0);
                 args.AddObject(mPlayerInfo);
                 
             }
             else
             {
-                args.AddInt((int)1);
+                args.AddInt(1);
                 args.AddString(mPlayerName);
             }
             API.UIService.Open<OtherLordPanelService>(args);

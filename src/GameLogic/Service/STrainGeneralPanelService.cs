@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.Service {
             {
                 // The cast can yield null; every listener registration and later use of the panel
                 // is guarded against that.
-                mSTrainGeneralPanel = Helper.GUI.ShowPanel<STrainGeneralPanel>(null) as STrainGeneralPanel;
+                mSTrainGeneralPanel = Helper.GUI.ShowPanel<STrainGeneralPanel>(null);
                 if (mSTrainGeneralPanel != null)
                 {
                     mSTrainGeneralPanel.AddEventListener((int)EventID.CLOSE_PANEL_UI, OnPanelClose);

@@ -548,7 +548,7 @@ namespace Civilization.GameLogic.Service
                                         // SendReceiveTaskData checks the path with a fixed speed.
                                         // If the path is unreachable (a time below 1), the handler
                                         // returns silently, and the panels stay open.
-                                        int remainTime = FighterHelper.Instance.GetReachTime((IntVector2)srcPos, destPos, MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST, armyInfo.Speed, ref leftLength, ref path);
+                                        int remainTime = FighterHelper.Instance.GetReachTime(srcPos, destPos, MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST, armyInfo.Speed, ref leftLength, ref path);
                                         if(remainTime < 1)
                                         {
                                             return;
@@ -675,7 +675,7 @@ namespace Civilization.GameLogic.Service
             const float SEABORNE_SPEED_DEFAULT = 100;   //固定运商船速度
             // Reachability is tested at a fixed ship speed of 100. If no path exists, a message is
             // shown and the request is never sent.
-            int remainTime = FighterHelper.Instance.GetReachTime((IntVector2)srcPos, destPos, MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST, SEABORNE_SPEED_DEFAULT, ref leftLength, ref path);
+            int remainTime = FighterHelper.Instance.GetReachTime(srcPos, destPos, MarchType.PURPOSE_TYPE_TRADE_SRC_TO_DST, SEABORNE_SPEED_DEFAULT, ref leftLength, ref path);
             if (remainTime < 1)
             {
                 API.CommonUI.ShowSystemText(API.Text.GetUIString("ChooseArmyPanel_PathBlock"), SystemType.Text, false);

@@ -32,7 +32,7 @@ namespace Civilization.GameLogic.Service {
 
         public override bool Start(VarStore varStore = null) {
             if (base.Start(varStore)) {
-                mPanel = Helper.GUI.ShowPanel<SystemSettingPanel>(varStore) as SystemSettingPanel;
+                mPanel = Helper.GUI.ShowPanel<SystemSettingPanel>(varStore);
                 mPanel.AddEventListener((int)EventID.CLOSE_PANEL_UI, OnCloseHandler);
                 mPanel.AddEventListener((int)EventID.REPAIR_BUTTON, OnRepairHandler);
                 mPanel.AddEventListener((int)EventID.REPLAY_SWITCHKIT, OnReplayKitSwitchHandler);

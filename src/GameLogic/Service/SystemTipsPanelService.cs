@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Start(varStore))
             {
-                mPanel = Helper.GUI.ShowPanelHighest<SystemTipsPanel>(varStore, true) as SystemTipsPanel;
+                mPanel = Helper.GUI.ShowPanelHighest<SystemTipsPanel>(varStore, true);
                 mPanel.AddEventListener((int)EventID.SYSTEMTIPS_OPENED, OnPanelShowHandler);
                 mPanel.AddEventListener((int)EventID.SYSTEMTIPS_DONE, PlayNextHandler);
                 // Raises the panel one sort level above the highest layer it was shown on, then

@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Service
                 // The varStore passed to Start goes straight to the panel.
                 mPanel = Helper.GUI.ShowPanel<TechnologyPanel>(varStore);
                 //为科技界面注册事件
-                mPanel.AddEventListener((int)UIEventDefine.CLOSE_VIEW, OnCloseHandler);
+                mPanel.AddEventListener(UIEventDefine.CLOSE_VIEW, OnCloseHandler);
 				return true;
 			}
 			return false;
@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
 			{
                 // mPanel is used without a null check. Stop therefore relies on Start having run
                 // and having returned a panel.
-                mPanel.RemoveEventListener((int)UIEventDefine.CLOSE_VIEW, OnCloseHandler);
+                mPanel.RemoveEventListener(UIEventDefine.CLOSE_VIEW, OnCloseHandler);
                 Helper.GUI.HidePanel<TechnologyPanel>();
                 mPanel = null;
 				return true;

@@ -49,10 +49,10 @@ namespace Civilization.GameLogic.Service
                 }
                 mPanel = Helper.GUI.ShowPanel<TradeExchangePanel>(varStore);
                 //为面板注册事件
-                mPanel.AddEventListener((int)UIEventDefine.CLOSE_VIEW, OnCloseHandler);
+                mPanel.AddEventListener(UIEventDefine.CLOSE_VIEW, OnCloseHandler);
                 // Polling starts after the panel reports that it has been shown, not in Start
                 // itself.
-                mPanel.AddEventListener((int)UIEventDefine.ON_SHOW_VIEW_AFTER, OnAfterShowHandler);
+                mPanel.AddEventListener(UIEventDefine.ON_SHOW_VIEW_AFTER, OnAfterShowHandler);
 				return true;
 			}
 			return false;
@@ -63,9 +63,9 @@ namespace Civilization.GameLogic.Service
 			if (base.Stop())
 			{
                 //为面板移除事件
-                mPanel.RemoveEventListener((int)UIEventDefine.ON_SHOW_VIEW_AFTER, OnAfterShowHandler);
+                mPanel.RemoveEventListener(UIEventDefine.ON_SHOW_VIEW_AFTER, OnAfterShowHandler);
                 // Stop leaves the polling timer running. Only Destroy removes it.
-                mPanel.RemoveEventListener((int)UIEventDefine.CLOSE_VIEW, OnCloseHandler);
+                mPanel.RemoveEventListener(UIEventDefine.CLOSE_VIEW, OnCloseHandler);
                 Helper.GUI.HidePanel<TradeExchangePanel>();
 				return true;
 			}

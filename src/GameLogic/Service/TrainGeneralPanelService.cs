@@ -61,11 +61,11 @@ namespace Civilization.GameLogic.Service
                 mTrainGeneralPanel = Helper.GUI.ShowPanel<TrainGeneralPanel>();
                 if (mTrainGeneralPanel != null)
                 {
-                    mTrainGeneralPanel.AddEventListener((int)UIEventDefine.CLOSE_VIEW, OnPanelClose);//关闭面板监听
-                    mTrainGeneralPanel.AddEventListener((int)UIEventDefine.SelectGeneralBack, OnSelectGeneralBack);
-                    mTrainGeneralPanel.AddEventListener((int)UIEventDefine.OnTrainGeneralPanelOnShow, OnTrainGeneralPanelOnShow);
-                    mTrainGeneralPanel.AddEventListener((int)UIEventDefine.OnSingleBtnClick, OnSingleBtnClick);
-                    mTrainGeneralPanel.AddEventListener((int)UIEventDefine.OnContinueBtnClick, ContinueBtnClick);
+                    mTrainGeneralPanel.AddEventListener(UIEventDefine.CLOSE_VIEW, OnPanelClose);//关闭面板监听
+                    mTrainGeneralPanel.AddEventListener(UIEventDefine.SelectGeneralBack, OnSelectGeneralBack);
+                    mTrainGeneralPanel.AddEventListener(UIEventDefine.OnTrainGeneralPanelOnShow, OnTrainGeneralPanelOnShow);
+                    mTrainGeneralPanel.AddEventListener(UIEventDefine.OnSingleBtnClick, OnSingleBtnClick);
+                    mTrainGeneralPanel.AddEventListener(UIEventDefine.OnContinueBtnClick, ContinueBtnClick);
                 }
                 // Network and global event handlers are added even if the panel is null. Stop
                 // removes them unconditionally, so every add has a matching remove.
@@ -83,11 +83,11 @@ namespace Civilization.GameLogic.Service
 			{
                 if (mTrainGeneralPanel != null)
                 {
-                    mTrainGeneralPanel.RemoveEventListener((int)UIEventDefine.CLOSE_VIEW, OnPanelClose);//关闭面板监听
-                    mTrainGeneralPanel.RemoveEventListener((int)UIEventDefine.SelectGeneralBack, OnSelectGeneralBack);
-                    mTrainGeneralPanel.RemoveEventListener((int)UIEventDefine.OnTrainGeneralPanelOnShow, OnTrainGeneralPanelOnShow);
-                    mTrainGeneralPanel.RemoveEventListener((int)UIEventDefine.OnSingleBtnClick, OnSingleBtnClick);
-                    mTrainGeneralPanel.RemoveEventListener((int)UIEventDefine.OnContinueBtnClick, ContinueBtnClick);
+                    mTrainGeneralPanel.RemoveEventListener(UIEventDefine.CLOSE_VIEW, OnPanelClose);//关闭面板监听
+                    mTrainGeneralPanel.RemoveEventListener(UIEventDefine.SelectGeneralBack, OnSelectGeneralBack);
+                    mTrainGeneralPanel.RemoveEventListener(UIEventDefine.OnTrainGeneralPanelOnShow, OnTrainGeneralPanelOnShow);
+                    mTrainGeneralPanel.RemoveEventListener(UIEventDefine.OnSingleBtnClick, OnSingleBtnClick);
+                    mTrainGeneralPanel.RemoveEventListener(UIEventDefine.OnContinueBtnClick, ContinueBtnClick);
                     Helper.GUI.HidePanel<TrainGeneralPanel>();
                 }  
                 API.Recived.UnRegistCustomCallback((int)SC_MSG.HERO, OnHeroCardInfoHandler);

@@ -118,7 +118,7 @@ namespace Civilization.GameLogic.Service
 			vs.AddInt (29);
 			vs.AddInt(mBuildInfo.ServerX);
             vs.AddInt(mBuildInfo.ServerY);
-			Helper.Net.SendCustom ((Int32)(Msg.CS_MAIN_MSG_ID.CS_MSG_QUERY_CUSTOM_START), vs);
+			Helper.Net.SendCustom (Msg.CS_MAIN_MSG_ID.CS_MSG_QUERY_CUSTOM_START, vs);
 		}
 
 		private void OnSceneHandler (VarStore args)

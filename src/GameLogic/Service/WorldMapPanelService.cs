@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
 				VarStore vs = VarStore.CreateVarStore();
 				vs.AddInt((Int32)(CustomString.CustomMsgWorldMap.INIT_MARCH_INFO));
 				// Asks the server for the initial march info as soon as the panel is shown.
-				Helper.Net.SendCustom((Int32)(Msg.CS_MAIN_MSG_ID.CS_MSG_CUSTOM_START), vs);
+				Helper.Net.SendCustom(Msg.CS_MAIN_MSG_ID.CS_MSG_CUSTOM_START, vs);
 				return true;
 			}
 			return false;

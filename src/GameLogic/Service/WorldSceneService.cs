@@ -1515,7 +1515,7 @@ namespace Civilization.GameLogic.Service
                 // is forced to SELF before the TileInfo below is built from it.
                 if (perBuildData != null)
                 {
-                    PersonalBuildRecordData recordData = perBuildData.GetPersonalData((ushort)x, (ushort)y);
+                    PersonalBuildRecordData recordData = perBuildData.GetPersonalData(x, y);
                     if (recordData != null)
                     {
                         ads = TileAds.GRID_BELONG_SELF;
@@ -2924,7 +2924,7 @@ namespace Civilization.GameLogic.Service
         private void OnClickArmyMarch(int armyNo, int dataX, int dataY, int eventType)
         {
             VarStore var = VarStore.CreateVarStore();
-            var.AddInt((int)CS_SUB_MSG_MARCH);
+            var.AddInt(CS_SUB_MSG_MARCH);
             var.AddInt(armyNo);
             var.AddInt(dataX);
             var.AddInt(dataY);
@@ -3050,7 +3050,7 @@ namespace Civilization.GameLogic.Service
                 RefreshWorldSceneItemTypeData(ref worldSceneSubDataList, WorldSceneItemType.AbandonBuild, tileInfo.Coord, (buildInfo.lAbandonTime - API.GameTime.GetServerTimestamp > 0));
 
                 //资源田被占领剩余倒计时
-                RefreshWorldSceneItemTypeData(ref worldSceneSubDataList, (WorldSceneItemType)WorldSceneItemType.OccupyBuildTime, tileInfo.Coord, (buildInfo.lOccupyEndTime - API.GameTime.GetServerTimestamp > 0));
+                RefreshWorldSceneItemTypeData(ref worldSceneSubDataList, WorldSceneItemType.OccupyBuildTime, tileInfo.Coord, (buildInfo.lOccupyEndTime - API.GameTime.GetServerTimestamp > 0));
             }
         }
         #endregion
