@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
 			if (evt != null && evt.data != null)
 			{	
                 // The click payload is forwarded as it is under opcode 312.
-                Helper.Net.SendCustom(312, evt.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_RECEIVE_AWARD, evt.data);
 			}
 		}
 		

@@ -117,7 +117,7 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel = Helper.GUI.ShowPanel<AllianceBattlePanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 mPanel.AddEventListener(98004, OnAfterShowHandler);
                 return true;
             }
@@ -136,7 +136,7 @@ namespace Civilization.GameLogic.Service
                 Query(false, false);
                 mPanel.RemoveEventListener(98004, OnAfterShowHandler);
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 Helper.GUI.HidePanel<AllianceBattlePanel>();
                 mPanel = null;
                 if (mAttackBattleDatas != null)

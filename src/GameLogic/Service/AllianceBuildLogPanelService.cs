@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Custom message 216 carries union sub-messages. Only the log reply is handled
                 // here; every other subtype is ignored.
-                API.Recived.RegistCustomCallback(216, this.OnUnionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, this.OnUnionHandler);
                 return true;
             }
         }
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.Service
             store.AddInt(nDataX);
             store.AddInt(nDataY);
 
-            Helper.Net.SendCustom(119, store);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, store);
         }
 
 
@@ -370,7 +370,7 @@ namespace Civilization.GameLogic.Service
 
                 // Removes the 216 handler registered in Create. Without this, a destroyed service
                 // would keep receiving replies.
-                API.Recived.UnRegistCustomCallback(216, this.OnUnionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, this.OnUnionHandler);
 
 
                 return true;

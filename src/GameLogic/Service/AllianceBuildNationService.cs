@@ -58,7 +58,7 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Create())
 			{
-				API.Recived.RegistCustomCallback(401, new NetReciveManager.OnCustom(this.OnAllianceHandler));
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, new NetReciveManager.OnCustom(this.OnAllianceHandler));
 				API.Role.BindProp("GuildState", new Action(this.OnGuildPropertyChange), false);
 				return true;
 			}
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Destroy())
 			{
 				Helper.GUI.DestroyPanel<AllianceBuildNation>();
-				API.Recived.UnRegistCustomCallback(401, new NetReciveManager.OnCustom(this.OnAllianceHandler));
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, new NetReciveManager.OnCustom(this.OnAllianceHandler));
 				this.promoData.Clear();
 				this.mGuildStateSerial = null;
 				return true;
@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.Service
 			VarStore varStore = VarStore.CreateVarStore();
 			varStore.AddInt(51);
 			varStore.AddInt(this.mClrData.id);
-			Helper.Net.SendCustom(301, varStore);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 		}
 
 		private void SendPromote()
@@ -201,7 +201,7 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(47);
-				Helper.Net.SendCustom(301, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 			}
 			else
 			{
@@ -209,7 +209,7 @@ namespace Civilization.GameLogic.Service
 				varStore2.AddInt(49);
 				// Requests the next state, e.g. state 3 asks for 4.
 				varStore2.AddInt(API.Role.GuildState + 1);
-				Helper.Net.SendCustom(301, varStore2);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore2);
 			}
 		}
 
@@ -223,13 +223,13 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(46);
-				Helper.Net.SendCustom(301, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 			}
 			else
 			{
 				VarStore varStore2 = VarStore.CreateVarStore();
 				varStore2.AddInt(48);
-				Helper.Net.SendCustom(301, varStore2);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore2);
 			}
 		}
 
@@ -658,7 +658,7 @@ namespace Civilization.GameLogic.Service
 				this.SendPromote();
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(7);
-				Helper.Net.SendCustom(301, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 			}
 		}
 

@@ -285,7 +285,7 @@ namespace Civilization.GameLogic.Service
                 varStore.AddInt(nDataPosX);
                 varStore.AddInt(nDataPosY);
 
-                Helper.Net.SendCustom(303, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, varStore);
             }
         }
 
@@ -308,7 +308,7 @@ namespace Civilization.GameLogic.Service
             // Sub-command 7 on request 301 asks for alliance info; the reply arrives as
             // SC_GUILD_GUILD_INFO.
             varStore.AddInt(7);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         private void QueryCityInfos()
@@ -316,7 +316,7 @@ namespace Civilization.GameLogic.Service
             VarStore varStore = VarStore.CreateVarStore();
             // Sub-command 40 on request 301 asks for the alliance city list.
             varStore.AddInt(40);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         private void OnResponseCityList(ObjectEvent oEvent)

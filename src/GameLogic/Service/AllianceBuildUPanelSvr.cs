@@ -75,7 +75,7 @@ namespace Civilization.GameLogic.Service
 
             // The panel's event data is forwarded as the request 303 body unchanged, so the panel
             // must build it in the server's layout.
-            Helper.Net.SendCustom(303, data.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, data.data);
             // Both panels close after sending, so the player returns to the map rather than the
             // build list.
             API.UIService.Close<AllianceBuildUPanelSvr>();
@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.Service
             }
 
             // Request 332 carries the upgrade with the panel's data forwarded as is.
-            Helper.Net.SendCustom(332, data.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, data.data);
             API.UIService.Close<AllianceBuildUPanelSvr>();
             API.UIService.Close<AllianceBuildPanelService>();
 

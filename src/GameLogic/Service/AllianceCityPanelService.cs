@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
             if(null!= evt)
             {
                 // The panel supplies the full request 301 body, including the sub-command.
-                Helper.Net.SendCustom(301, evt.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, evt.data);
             }
         }
     }

@@ -85,8 +85,8 @@ namespace Civilization.GameLogic.Service
                 // Replies arrive on channel 216 for union queries and 403 for fort level info, but
                 // requests go out on 119 and 303. These numbers come in pairs and must change
                 // together.
-                API.Recived.RegistCustomCallback(216, OnUnionHandler);
-                API.Recived.RegistCustomCallback(403, OnFortHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
                 // This guild info listener is added here and is not removed in Destroy.
                 API.Event.Add(EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo);
                 return true;
@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_LOG_REC);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(119, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, outInt);
 
         }
 
@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_ARMIES);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(119, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, outInt);
 
         }
 
@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_RES);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(119, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, outInt);
         }
 
         void OnOpenLog(BubbleEventBase bEvent)
@@ -145,7 +145,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_FORT_CANCEL_LEVELUP);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(303, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, outInt);
         }
 
 
@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_FORT_LEVEL_INFO);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(303, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, outInt);
         }
 
         void OnFortHandler(VarStore args)
@@ -600,8 +600,8 @@ namespace Civilization.GameLogic.Service
                 // Both network callbacks are registered in Create, so they are only dropped on
                 // Destroy and not on Stop. Replies that arrive while the screen is hidden are
                 // still parsed; the panel checks only guard against a null panel.
-                API.Recived.UnRegistCustomCallback(216, OnUnionHandler);
-                API.Recived.UnRegistCustomCallback(403, OnFortHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
                 mPanel = null;
                 Helper.GUI.DestroyPanel<AllianceFortMain>();
                 return true;
@@ -623,7 +623,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(7);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         void OnAllianceInfo(ObjectEvent oEvent)

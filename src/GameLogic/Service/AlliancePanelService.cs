@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_POS_INFO);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 		void OnCloseHandler(BubbleEventBase bEvent)
 		{
@@ -288,7 +288,7 @@ namespace Civilization.GameLogic.Service
 			if( uiEvent != null )
 			{
                 // The panel's event data is forwarded as the message body unchanged.
-                Helper.Net.SendCustom(301, uiEvent.data);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, uiEvent.data);
 			}
 		}
 		void OnNoticeResult(ObjectEvent oEvent)
@@ -348,7 +348,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_INFO);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         //---查询城池信息
@@ -356,13 +356,13 @@ namespace Civilization.GameLogic.Service
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_REQUEST_GUILD_CITY_INFO);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
         void QueryGridInfos()
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)AllianceService.CS_SUB_MSG.CS_GUILD_QUERY_GUILD_GRID);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         void OnAlliancePosition(ObjectEvent oEvent)

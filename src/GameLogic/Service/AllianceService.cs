@@ -522,7 +522,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 //注册换回回调函数 treelist
-                API.Recived.RegistCustomCallback(401, OnAllianceHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
                 //收到军团信息回包
                 API.Event.Add(EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo);
 
@@ -575,7 +575,7 @@ namespace Civilization.GameLogic.Service
 
                 API.Event.Remove(EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo);
                 //解除协议回调函数
-                API.Recived.UnRegistCustomCallback(401, OnAllianceHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
                 API.Role.UnBindProp("GuildName", OnGuildNameChange);
                 return true;
             }
@@ -1167,7 +1167,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt((int)CS_SUB_MSG.CS_GUILD_STATE_CHOOSED_COLOUR);
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
 
         /// <summary>
@@ -1323,7 +1323,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt((int)CS_SUB_MSG.CS_GUILD_GUILD_INFO); //军团消息
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
         #endregion
         /// <summary>

@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.Service
                 // The handler for message 216 stays registered from Create to Destroy, not Start
                 // to Stop. Replies that arrive while the panel is hidden still reach
                 // OnUnionHandler, and SetResource then skips the panel because mPanel is null.
-                API.Recived.RegistCustomCallback(216, OnUnionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
                 return true;
             }
             return false;
@@ -97,7 +97,7 @@ namespace Civilization.GameLogic.Service
             param.AddInt(5);
             param.AddInt(nDatax);
             param.AddInt(nDatay);
-            Helper.Net.SendCustom(119, param);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, param);
         }
 
         private General GetGeneral(string p)
@@ -448,7 +448,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(216, OnUnionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
                 Helper.GUI.DestroyPanel<AllianceTransportPanel>();
                 return true;
             }

@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                API.Recived.RegistCustomCallback(207, OnBattleQueueHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_QUEUE, OnBattleQueueHandler);
                 return true;
             }
             return false;
@@ -122,7 +122,7 @@ namespace Civilization.GameLogic.Service
             param.AddInt(armyPos.nCurPosY);
             param.AddInt(armyPos.nReturnX);
             param.AddInt(armyPos.nReturnY);
-            Helper.Net.SendCustom(101, param);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, param);
             API.UIService.Close<AllianceWarPanelService>();
         }
 
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
                 VarStore param = VarStore.CreateVarStore();
                 param.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_RANDOM_TARGET);
                 param.AddString(mArmyInfo.Source.strArmyUID);
-                Helper.Net.SendCustom(108, param);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_QUEUE, param);
             }
         }
 
@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.Service
                 param.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_CHALLENGE);
                 param.AddString(mArmyInfo.Source.strArmyUID);
                 param.AddString(data.strArmyInfoUID);
-                Helper.Net.SendCustom(108, param);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_QUEUE, param);
             }
             // The screen closes after a selection, even when the event is not a UIEvent and
             // nothing was sent.
@@ -191,7 +191,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(207, OnBattleQueueHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_QUEUE, OnBattleQueueHandler);
                 Helper.GUI.DestroyPanel<AllianceWarPanel>();
                 return true;
             }

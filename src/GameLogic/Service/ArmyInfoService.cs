@@ -796,7 +796,7 @@ namespace Civilization.GameLogic.Service
                     return;
                 }
             }
-            Helper.Net.SendCustom(0xc9, store);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
         }
 
         /// <summary>

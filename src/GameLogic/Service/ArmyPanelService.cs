@@ -207,8 +207,8 @@ namespace Civilization.GameLogic.Service
 				mPanel.AddEventListener(100005, new OnBubbleEventHandler(DissolveArmyHandler));
 				mPanel.AddEventListener(100003, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
 				mPanel.AddEventListener(100004, new OnBubbleEventHandler(OnShowForceIncrease));
-				API.Recived.RegistCustomCallback(301, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
-				API.Recived.RegistCustomCallback(204, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
 				mPanel.AddEventListener(98004, new OnBubbleEventHandler(OnShowPanel));
 				API.Event.Add(EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(OnArmyViewChange));
 				// The property name here must match the one in Stop's UnBindProp, or the binding
@@ -394,7 +394,7 @@ namespace Civilization.GameLogic.Service
 			msg.AddString(cellData.CityUID);
 			msg.AddString(cellData.army.strUID);
 			msg.AddInt(1);
-			Helper.Net.SendCustom(201, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, msg);
 		}
 
 		private void OnForceDissolveArmy(VarStore var)
@@ -412,7 +412,7 @@ namespace Civilization.GameLogic.Service
 			// Forced dissolve to 201 with sub-id 15 needs only the army UID.
 			msg.AddInt(15);
 			msg.AddString(cellData.army.strUID);
-			Helper.Net.SendCustom(201, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, msg);
 		}
 
 		/// <summary>
@@ -579,7 +579,7 @@ namespace Civilization.GameLogic.Service
 		{
 			VarStore msg = VarStore.CreateVarStore();
 			msg.AddInt(3);
-			Helper.Net.SendCustom(105, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, msg);
 		}
 
 		/// <summary>
@@ -589,7 +589,7 @@ namespace Civilization.GameLogic.Service
 		{
 			VarStore msg = VarStore.CreateVarStore();
 			msg.AddInt(14);
-			Helper.Net.SendCustom(201, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, msg);
 		}
 
 		/// <summary>
@@ -620,8 +620,8 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Destroy())
 			{
-				API.Recived.UnRegistCustomCallback(301, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
-				API.Recived.UnRegistCustomCallback(204, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
 				Helper.GUI.DestroyPanel<ArmyPanel>();
 				return true;
 			}

@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.Service
 				msg.AddInt(general.objIndex);
 				msg.AddInt((int)mChoiceOfficeType);
 				msg.AddInt((int)general.AssistJob);
-				Helper.Net.SendCustom(706, msg);
+				Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, msg);
 				if (API.UIService.StateRunning<AssistInteractPanelService>())
 				{
 					API.UIService.Get<AssistInteractPanelService>().RefreshSelect(general.objIndex);
@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
 			{
 				API.UIService.Get<AssistInteractPanelService>().RefreshSelect(-1);
 			}
-			Helper.Net.SendCustom(707, var);
+			Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, var);
 			API.UIService.Close<AssistChoicePanelService>();
 		}
 

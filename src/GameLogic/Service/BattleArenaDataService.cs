@@ -81,8 +81,8 @@ namespace Civilization.GameLogic.Service
 
                 // Replies 226 and 227 are routed to the challenge and report handlers. Stop
                 // unregisters the same pairs.
-                API.Recived.RegistCustomCallback(226, OnArenaChallengeCustom);
-                API.Recived.RegistCustomCallback(227, OnArenaReportCustom);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARENA_CHALLENGE, OnArenaChallengeCustom);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARENA_REPORT, OnArenaReportCustom);
 
                 API.Event.Add(EventDefine.MainCitySceneServiceLoadCompleteEvent, MainCitySceneServiceLoadComplete);
                 
@@ -101,8 +101,8 @@ namespace Civilization.GameLogic.Service
                 API.Role.UnBindProp("ArenaTomorrowStatus", OnArenaTomorrowStatusPropChange);
 
 
-                API.Recived.UnRegistCustomCallback(226, OnArenaChallengeCustom);
-                API.Recived.UnRegistCustomCallback(227, OnArenaReportCustom);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARENA_CHALLENGE, OnArenaChallengeCustom);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARENA_REPORT, OnArenaReportCustom);
 
                 API.Event.Remove(EventDefine.MainCitySceneServiceLoadCompleteEvent, MainCitySceneServiceLoadComplete);
                 
@@ -1028,7 +1028,7 @@ namespace Civilization.GameLogic.Service
             mVarStore.AddInt(mode);
             mVarStore.AddInt(offset);
             mVarStore.AddInt(pageTotalNum);
-            Helper.Net.SendCustom(131, mVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARENA_CHALLENGE, mVarStore);
         }
 
         /// <summary>
@@ -1049,14 +1049,14 @@ namespace Civilization.GameLogic.Service
             for (int i = 0; i < strUIDs.Count; ++i)
                 mVarStore.AddString(strUIDs[i]);
 
-            Helper.Net.SendCustom(131, mVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARENA_CHALLENGE, mVarStore);
         }
 
         public void RequestBattleArenaStartPanelData()
         {
             VarStore mVarStore = VarStore.CreateVarStore();
             mVarStore.AddInt(1);
-            Helper.Net.SendCustom(131, mVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARENA_CHALLENGE, mVarStore);
         }
 
         public BattleTimeState GetCurrArenaBattleTimeState(ref long stateLeftTime,ref long tommorwStateLeftTime)
@@ -1129,7 +1129,7 @@ namespace Civilization.GameLogic.Service
             mVarStore.AddInt(2);
             mVarStore.AddInt(enemyArmyID);
             mVarStore.AddInt(selfArmyID);
-            Helper.Net.SendCustom(131, mVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARENA_CHALLENGE, mVarStore);
         }
 
         public void RequestBattleArenaReportDetail(BattleReportUnit battleReportUnit, string playerID = "")
@@ -1144,7 +1144,7 @@ namespace Civilization.GameLogic.Service
             mVarStore.AddInt(battleReportUnit.mBrrSourceType);
             mVarStore.AddString(battleReportUnit.mstrBrrColUid);
             mVarStore.AddString(playerID);
-            Helper.Net.SendCustom(132, mVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARENA_REPORT, mVarStore);
         }
 
         public void RequestBattleArenaReportList(int startIndex,int num)
@@ -1157,14 +1157,14 @@ namespace Civilization.GameLogic.Service
             mVarStore.AddInt(0);
             mVarStore.AddInt(startIndex);
             mVarStore.AddInt(num);
-            Helper.Net.SendCustom(132, mVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARENA_REPORT, mVarStore);
         }
 
         public void RequestBattleArenaGetReward()
         {
             VarStore mVarStore = VarStore.CreateVarStore();
             mVarStore.AddInt(4);
-            Helper.Net.SendCustom(131, mVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARENA_CHALLENGE, mVarStore);
         }
 
         private long GetDateTimeStrSeconds(string timeStr)

@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Incoming messages with id 305 carry server tasks. Outgoing status messages use
                 // id 205.
-                API.Recived.RegistCustomCallback(305, OnReciveComputerTask);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CLIENTFIGHT, OnReciveComputerTask);
 
                 LogHelper.LogWarning("Battle Native Version = ", NativeToolsEx.Version);
                 SendServerFree();
@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.Service
             }
 
             API.Event.Remove(Launch.Event.EventDefine.Scene_Switch, OnSwitchScene);
-            API.Recived.UnRegistCustomCallback(305, OnReciveComputerTask);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CLIENTFIGHT, OnReciveComputerTask);
             return false;
         }
         
@@ -136,7 +136,7 @@ namespace Civilization.GameLogic.Service
             varStore.AddInt((int)CS_BATTLE.CS_BATTLE_FREE);
             // The native version is sent with the free status, next to the sub-command.
             varStore.AddString(NativeToolsEx.Version);
-            Helper.Net.SendCustom(205, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CLIENTFIGHT, varStore);
             LogHelper.LogWarning("BattleComputerService::SendServerFree");
         }
 
@@ -145,7 +145,7 @@ namespace Civilization.GameLogic.Service
             state = false;
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_BATTLE.CS_BATTLE_BUSY);
-            Helper.Net.SendCustom(205, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CLIENTFIGHT, varStore);
             LogHelper.LogWarning("BattleComputerService::SendServerBusy");
         }
 
@@ -201,7 +201,7 @@ namespace Civilization.GameLogic.Service
                     computer.Destroy();
                     VarStore response = VarStore.CreateVarStore();
                     response.AddInt((int)CS_BATTLE.CS_BATTLE_RESET);
-                    Helper.Net.SendCustom(205, response);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CLIENTFIGHT, response);
                 }
             }
             catch (System.Exception exception)
@@ -229,7 +229,7 @@ namespace Civilization.GameLogic.Service
                         response.AddInt(1);
                         response.AddUniqueID(computer.battleManagerId);
                         response.AddString(computer.resultJson);
-                        Helper.Net.SendCustom(205, response);
+                        Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CLIENTFIGHT, response);
 
                         LogHelper.LogWarning("BattleComputerService::OnComputerComplete battleManagerId = ", computer.battleManagerId, " step = ", computer.step, " time = ", computer.executeTime);
                     }

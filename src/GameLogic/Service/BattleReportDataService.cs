@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.Service
 
                 // Server report messages arrive under message id 310; all requests are sent under
                 // 210.
-                API.Recived.RegistCustomCallback(310, OnReportHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_REPORT, OnReportHandler);
 
                 return true;
             }
@@ -236,7 +236,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(310, OnReportHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_REPORT, OnReportHandler);
 
                 if (reportPersonallyRecord != null)
                 {
@@ -740,7 +740,7 @@ namespace Civilization.GameLogic.Service
             arg.AddInt(startIndex);
             arg.AddInt(queryAmount);
 
-            Helper.Net.SendCustom(210, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_QUERY_BATTLE_REPORT, arg);
         }
 
         public bool SendRequstReportDetail(string battleUID)
@@ -805,7 +805,7 @@ namespace Civilization.GameLogic.Service
                 arg.AddString(reportUnit.mstrBrrColUid);
             }
 
-            Helper.Net.SendCustom(210, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_QUERY_BATTLE_REPORT, arg);
 
             return true;
         }
@@ -819,7 +819,7 @@ namespace Civilization.GameLogic.Service
 
             mQueryUID = battleUID;
 
-            Helper.Net.SendCustom(210, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_QUERY_BATTLE_REPORT, arg);
             return true;
         }
 
@@ -827,7 +827,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore arg = VarStore.CreateVarStore();
             arg.AddInt((int)CS_SUB_MSG_REPORT.CS_REPORT_REQ_ALL_READ);
-            Helper.Net.SendCustom(210, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_QUERY_BATTLE_REPORT, arg);
         }
 
         public void SendReportCollect(BattleReportUnit reportUnit)
@@ -851,7 +851,7 @@ namespace Civilization.GameLogic.Service
                 arg.AddWideStr(reportUnit.mPlayerName);
             }
 
-            Helper.Net.SendCustom(210, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_QUERY_BATTLE_REPORT, arg);
         }
 
         private void SendQuerySubReport(BattleReportUnit unit)
@@ -870,7 +870,7 @@ namespace Civilization.GameLogic.Service
             arg.AddInt(unit.mBrrSourceType == (int)ReportType.SILVER_STLORAGE_REPORT_TYPE_TREASURE ? 0 : unit.mBrrSourceType);
             arg.AddString(unit.mstrBrrColUid);
 
-            Helper.Net.SendCustom(210, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_QUERY_BATTLE_REPORT, arg);
         }
 
         /// <summary>

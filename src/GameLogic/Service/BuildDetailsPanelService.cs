@@ -120,7 +120,7 @@ namespace Civilization.GameLogic.Service
             mVs.AddInt(mBuildType);
             mVs.AddInt(mBuildID);
             mVs.AddString(GetCityUID());
-            Helper.Net.SendCustom(104, mVs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, mVs);
         }
 
         private string GetCityUID()
@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.Service
             mVs.AddInt(2);
             mVs.AddInt(mBuildType);
             mVs.AddString(GetCityUID());
-            Helper.Net.SendCustom(105, mVs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, mVs);
         }
 
         public override bool Stop()

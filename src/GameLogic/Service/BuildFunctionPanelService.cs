@@ -208,7 +208,7 @@ namespace Civilization.GameLogic.Service
         private void OnSureCancleRecruitRedif(VarStore varStore)
         {
             // Custom message 105 carries the cancel-recruit store built in CancleRecruitRedif.
-            Helper.Net.SendCustom(105, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, varStore);
         }
 
         private void OnCanleSpeedUp(VarStore varstore)
@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.Service
 
         private void OnSureCanleUpGrade(VarStore var)
         {
-            Helper.Net.SendCustom(104, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, var);
         }
 
         private void OnIncrease(VarStore varstore)

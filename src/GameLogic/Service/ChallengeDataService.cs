@@ -251,8 +251,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Start(varStore))
             {
-                API.Recived.RegistCustomCallback(408, OnChallengeMsg);
-                API.Recived.RegistCustomCallback(411, OnInnerCityFightHanlder);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, OnChallengeMsg);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_INNER_FIGHT, OnInnerCityFightHanlder);
 
                 API.RedPoint.RegisterInnerCityRedPoint(RedPoint.RedPointType.RED_TYPE_CGFOMATION, null);
                 API.RedPoint.RegisterInnerCityRedPoint(RedPoint.RedPointType.RED_TYPE_CGGENERAL, null);
@@ -299,8 +299,8 @@ namespace Civilization.GameLogic.Service
                 API.RedPoint.UnRegisterInnerCityRedPoint(RedPoint.RedPointType.RED_TYPE_NEW_FOMATION);
                 API.RedPoint.UnRegisterInnerCityRedPoint(RedPoint.RedPointType.RED_TYPE_RANK_FOMATION);
 
-                API.Recived.UnRegistCustomCallback(408, OnChallengeMsg);
-                API.Recived.UnRegistCustomCallback(411, OnInnerCityFightHanlder);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CHALLENGE, OnChallengeMsg);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_INNER_FIGHT, OnInnerCityFightHanlder);
 
                 API.Event.Remove(Launch.Event.EventDefine.MainCitySceneServiceLoadCompleteEvent, MainCitySceneServiceLoadComplete);
                 API.Event.Remove(Launch.Event.EventDefine.Reserved_Message_Define_8, OnBattleDetailChange);
@@ -623,7 +623,7 @@ namespace Civilization.GameLogic.Service
                 mNewChallengeVarStore.AddInt((int)CS_CHALLENGE_MSG.CS_CHALLENGE_MSG_JUMP_OVER);
                 mNewChallengeVarStore.AddString(battleUnitUid);
                 mNewChallengeVarStore.AddInt(canPlay ? 1 : 2);
-                Helper.Net.SendCustom(310, mNewChallengeVarStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DELAY_BT_REWARD, mNewChallengeVarStore);
             }
         }
 
@@ -1373,7 +1373,7 @@ namespace Civilization.GameLogic.Service
             s.AddString(ArmyUID);
             s.AddString(cityUID);
 
-            return Helper.Net.SendCustom(309, s);
+            return Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CHALLENGE, s);
         }
 
         /// <summary>
@@ -1385,7 +1385,7 @@ namespace Civilization.GameLogic.Service
             s.AddInt((int)CS_CHALLENGE_MSG.CS_CHALLENGE_MSG_JUMP_OVER);
             s.AddInt(ChallengeType);
 
-            return Helper.Net.SendCustom(309, s);
+            return Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CHALLENGE, s);
         }
 
         DFormationChallengeNewSer m_newFormationSerializer = null;

@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Service
             mPanel.AddEventListener(1002, OnSureChangeSetPhotoHandler);
             // The reply handler is registered only while the panel is started and removed in Stop,
             // so replies after Stop show nothing.
-            API.Recived.RegistCustomCallback(1006, OnRecivedSetPhotoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, OnRecivedSetPhotoHandler);
             return true;
         }
 
@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
                 return false;
             // Handlers are removed before the panel is hidden and mPanel cleared, since
             // RemoveEventListener needs the panel reference.
-            API.Recived.UnRegistCustomCallback(1006, OnRecivedSetPhotoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, OnRecivedSetPhotoHandler);
             mPanel.RemoveEventListener(1002, OnSureChangeSetPhotoHandler);
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             Helper.GUI.HidePanel<ChangePortraitPanel>();
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_PLAYER_SET_PHOTO);
             varStore.AddInt(portraitGeneral.headId);
-            Helper.Net.SendCustom(557, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SET_PHOTO, varStore);
         }
 
         /// <summary>

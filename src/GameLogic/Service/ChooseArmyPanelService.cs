@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The callback for reply 301 is registered before the query is sent, so the reply
                 // cannot arrive without a handler. It stays registered until Destroy.
-                API.Recived.RegistCustomCallback(301, OnCityArmyCountHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnCityArmyCountHandler);
                 mCityArmyList = new DictionaryEx<string, ArmyInfo>();
                 QueryCityCanArmyCount();
                 return true;
@@ -89,14 +89,14 @@ namespace Civilization.GameLogic.Service
         {
             VarStore vs = VarStore.CreateVarStore();
             vs.AddInt((int)BUFF_CALC_TYPE.BUFF_CALC_MARCH_SPEED);
-            Helper.Net.SendCustom(124, vs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MARCH, vs);
         }
         //当打开出征面板时请求当前所在城市的最大/当前行军队列数目
         private void QueryCityCanArmyCount()
         {
             VarStore vs = VarStore.CreateVarStore();
             vs.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_QUERY_CREATE_ARMIES_COUNT);
-            Helper.Net.SendCustom(201, vs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, vs);
         }
         //收到当前所在城市的最大/当前行军队列数目
         private void OnCityArmyCountHandler(VarStore args)
@@ -455,7 +455,7 @@ namespace Civilization.GameLogic.Service
                 vs.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_QUERY_ARMIES_COUNT);
                 vs.AddInt(army);
                 vs.AddInt(hero);
-                Helper.Net.SendCustom(101, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, vs);
             }
         }
 
@@ -678,7 +678,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The panel and the army list are released only here, so Stop followed by Start
                 // reuses them.
-                API.Recived.UnRegistCustomCallback(301, OnCityArmyCountHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnCityArmyCountHandler);
                 mCityArmyList.Clear();
                 mCityArmyList = null;
                 Helper.GUI.DestroyPanel<ChooseArmyPanel>();

@@ -58,9 +58,9 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Create())
 			{
-                API.Recived.RegistCustomCallback(301, OnArmyHandler);
-                API.Recived.RegistCustomCallback(201, OnSceneHandler);
-				API.Recived.RegistCustomCallback(401, OnAllianceHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
 				return true;
 			}
 			return false;
@@ -394,7 +394,7 @@ namespace Civilization.GameLogic.Service
 		{
 			VarStore args = VarStore.CreateVarStore();
 			args.AddInt(56);
-			Helper.Net.SendCustom(301, args);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
 		}
 
         private void OnClickRecruit(BubbleEventBase bEvent)
@@ -514,7 +514,7 @@ namespace Civilization.GameLogic.Service
 			args.AddInt(12);
 			args.AddInt(mnDataX);
 			args.AddInt(mnDataY);
-			Helper.Net.SendCustom(101, args);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, args);
 		}
 		private void QueryArmyCount(BubbleEventBase bEvent)
 		{
@@ -529,7 +529,7 @@ namespace Civilization.GameLogic.Service
 				args.AddInt(5);
 				args.AddInt(x);
 				args.AddInt(y);
-				Helper.Net.SendCustom(101, args);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, args);
 			}
 		}
 
@@ -636,9 +636,9 @@ namespace Civilization.GameLogic.Service
 			{
 				// The three channel callbacks live from Create to Destroy, so replies can arrive
 				// while the panel is hidden; handlers check mPanel.
-				API.Recived.UnRegistCustomCallback(301, OnArmyHandler);
-				API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
-				API.Recived.UnRegistCustomCallback(401, OnAllianceHandler);
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
 				Helper.GUI.DestroyPanel<ChooseArmySurePanel>();
 				mPanel = null;
 				return true;

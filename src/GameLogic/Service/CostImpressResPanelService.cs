@@ -255,7 +255,7 @@ namespace Civilization.GameLogic.Service
                 // A change in ForceCollectCount is taken as a successful collect, so a success
                 // text shows and the panel is refreshed.
                 API.Role.BindProp("ForceCollectCount", ForceSumChange, false);
-                API.Recived.RegistCustomCallback(203, OnUnLockRegionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_AREA_UNLOCK, OnUnLockRegionHandler);
                 return true;
             }
             return false;
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 API.Role.UnBindProp("ForceCollectCount", ForceSumChange);
-                API.Recived.UnRegistCustomCallback(203, OnUnLockRegionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_AREA_UNLOCK, OnUnLockRegionHandler);
                 if (mPanel != null)
                     mPanel.RemoveEventListener((int)BaseUIPanel.PanelEventDefine.Close, OnCloseHandler);
                 Helper.GUI.HidePanel<CostImpressResPanel>();

@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The server reply and the decree record are wired up in Create, not Start, so
                 // they stay active between openings until Destroy.
-                API.Recived.RegistCustomCallback(204, OnReciveBuildRecruitMsg);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, OnReciveBuildRecruitMsg);
                 taxationDecreeRecord = new TaxationDecreeRecord();
                 taxationDecreeRecord.QueryData();
                 taxationDecreeRecord.RegistCallback(OnTaxationDecreeChange);
@@ -227,7 +227,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore save = VarStore.CreateVarStore();
             save.AddInt((int)NetMsg_Custom.NET_CUSTOM_GET_COST_TAX);
-            Helper.Net.SendCustom(109, save);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, save);
         }
 
         private void OnClickItemHandler(BubbleEventBase bEvent)
@@ -242,7 +242,7 @@ namespace Civilization.GameLogic.Service
                 // is left to the server.
                 save.AddInt((int)NetMsg_Custom.NET_CUSTOM_COLLECT_COST_TAX);
                 save.AddInt(taxationId);
-                Helper.Net.SendCustom(109, save);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TAXATION, save);
             }
         }
 
@@ -278,7 +278,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(204, OnReciveBuildRecruitMsg);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, OnReciveBuildRecruitMsg);
                 if (taxationDecreeRecord != null)
                 {
                     taxationDecreeRecord.UnRegistCallback(OnTaxationDecreeChange);

@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.Service
 
                     mCreatePowerPanel.AddEventListener(10001, SelectArea);
 
-                    API.Recived.RegistCustomCallback(235, OnMigrateHandler);
+                    API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MIGRATE, OnMigrateHandler);
 
                     API.Event.Add(EventDefine.Reserved_Message_Define_9, RefreshCurrentUI);
 
@@ -127,11 +127,11 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop() == true)
             {
-                API.Recived.UnRegistCustomCallback(235, OnMigrateHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MIGRATE, OnMigrateHandler);
 
                 // Removed even if OnShowPanel never ran, so that Stop tears down the same set of
                 // hooks either way.
-                API.Recived.UnRegistCustomCallback(1004, OnReciveProvinceInfo);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE, OnReciveProvinceInfo);
 
                 mCreatePowerPanel.RemoveEventListener(1, OnRequestProvinceState);
                 mCreatePowerPanel.RemoveEventListener(2, OnRequestChooseID);
@@ -190,7 +190,7 @@ namespace Civilization.GameLogic.Service
             mCreatePowerPanel.AddEventListener(2, OnRequestChooseID);
             mCreatePowerPanel.AddEventListener(3, OnVargantRequest);
 
-            API.Recived.RegistCustomCallback(1004, OnReciveProvinceInfo);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE, OnReciveProvinceInfo);
         }
         /// <summary>
         /// Migration notice: the server id and region id are read from index 2 onward, after the
@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore sendVarStore = VarStore.CreateVarStore();
             sendVarStore.AddInt((int)CS_CreateRole.CS_SUB_MSG_REQUEST_REGIION_INFO);
-            Helper.Net.SendCustom(556, sendVarStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, sendVarStore);
         }
 
         void OnRequestChooseID(BubbleEventBase bEvent)
@@ -251,21 +251,21 @@ namespace Civilization.GameLogic.Service
                     VarStore sendVarStore = VarStore.CreateVarStore();
                     sendVarStore.AddInt(3);
                     sendVarStore.AddInt(provinceIndex);
-                    Helper.Net.SendCustom(123, sendVarStore);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, sendVarStore);
                 }
                 else if (createSceneType == SceneManager.CreateSceneType.CityMove)
                 {
                     VarStore sendVarStore = VarStore.CreateVarStore();
                     sendVarStore.AddInt(3);
                     sendVarStore.AddInt(provinceIndex);
-                    Helper.Net.SendCustom(123, sendVarStore);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, sendVarStore);
                 }
                 else
                 {
                     VarStore sendVarStore = VarStore.CreateVarStore();
                     sendVarStore.AddInt((int)CS_CreateRole.CS_SUB_MSG_SET_BORN_AREA);
                     sendVarStore.AddInt(provinceIndex);
-                    Helper.Net.SendCustom(556, sendVarStore);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, sendVarStore);
                 }
             }
 
@@ -281,7 +281,7 @@ namespace Civilization.GameLogic.Service
             if (evt != null)
             {
                 VarStore varStore = evt.data;
-                Helper.Net.SendCustom(123, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, varStore);
             }
         }
 
@@ -320,7 +320,7 @@ namespace Civilization.GameLogic.Service
                         VarStore varStore = VarStore.CreateVarStore();
                         varStore.AddInt(2);
                         API.Event.Send(EventDefine.Scene_Switch, varStore);
-                        Helper.Net.SendCustom(20, null);
+                        Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CONTINUE_ON_READY, null);
                         Helper.Sdk.TrackChannel.ChannelTrackCreateRole(API.Role.Name, API.Role.UniqueId, Config.serverId, Config.serverName, API.Role.RoleCreateTime.ToString());
                         break;
                         case ChooseProvinceResult.CREATE_ROLE_FAILED_CROWDED:

@@ -118,7 +118,7 @@ namespace Civilization.GameLogic.Service
 
                 // Replies for the declaration info arrive on custom channel 401 rather than as an
                 // event. Stop must unregister exactly this id and handler.
-                API.Recived.RegistCustomCallback(401, OnResponseDeclaWarInfo);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnResponseDeclaWarInfo);
 
                 return true;
             }
@@ -134,7 +134,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Everything added in Start is removed here. A leftover handler would fire after
                 // mPanel is set to null.
-                API.Recived.UnRegistCustomCallback(401, OnResponseDeclaWarInfo);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnResponseDeclaWarInfo);
 
                 API.Event.Remove(EventDefine.SC_GUILD_REQUEST_OTHER_GUILD_INFO, OnResponseOtherAlliance);
                 API.Event.Remove(EventDefine.SC_GUILD_REQUEST_GUILD_CITY_INFO, OnResponseCityList);

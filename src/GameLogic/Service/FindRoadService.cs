@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                API.Recived.RegistCustomCallback(221, OnRecivedMarchHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GM_MARCH, OnRecivedMarchHandler);
                 return true;
             }
             return false;
@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.Service
             {
                 VarStore kvarStore = VarStore.CreateVarStore();
                 kvarStore.AddInt((int)CS_MARCH.CS_SUB_MSG_SET_PATH_HELPER);
-                Helper.Net.SendCustom(127, kvarStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GM_MARCH, kvarStore);
 
                 
                 VarStore kvarStore0 = VarStore.CreateVarStore();
@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.RegistCustomCallback(221, OnRecivedMarchHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GM_MARCH, OnRecivedMarchHandler);
                 return true;
             }
             return false;
@@ -174,7 +174,7 @@ namespace Civilization.GameLogic.Service
                     kvarStore1.AddString("FindRoadService::FindRoad Failed !");
                 }
                 API.Event.Send(EventDefine.GM_Command, kvarStore1);
-                Helper.Net.SendCustom(127, kvarStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GM_MARCH, kvarStore);
             }
             catch(System.Exception)
             {
@@ -183,7 +183,7 @@ namespace Civilization.GameLogic.Service
                 VarStore kvarStore1 = VarStore.CreateVarStore();
                 kvarStore.AddInt(0);
                 API.Event.Send(EventDefine.GM_Command, kvarStore1);
-                Helper.Net.SendCustom(127, kvarStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GM_MARCH, kvarStore);
             }
         }
     }

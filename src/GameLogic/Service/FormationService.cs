@@ -79,8 +79,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                API.Recived.RegistCustomCallback(301, new NetReciveManager.OnCustom(this.OnArmyHandler));
-                API.Recived.RegistCustomCallback(216, new NetReciveManager.OnCustom(this.OnUnionHandler));
+                API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(this.OnArmyHandler));
+                API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_UNION, new NetReciveManager.OnCustom(this.OnUnionHandler));
                 this.QueryCityCanArmyCount();
                 return true;
             }
@@ -134,7 +134,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(14);
-            Helper.Net.SendCustom(201, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
         }
 
         private void OnLoadHero(UnityEngine.Object oAsset, string strFileName, VarStore varStore)
@@ -332,7 +332,7 @@ namespace Civilization.GameLogic.Service
                 // from the event data.
                 store.AddInt(15);
                 store.AddString(this.strArmyId);
-                Helper.Net.SendCustom(201, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -364,7 +364,7 @@ namespace Civilization.GameLogic.Service
                 store.AddString(this.strCityId);
                 store.AddString(this.strArmyId);
                 store.AddInt(num);
-                Helper.Net.SendCustom(201, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -396,7 +396,7 @@ namespace Civilization.GameLogic.Service
                 {
                     store.AddInt(chapterId);
                 }
-                Helper.Net.SendCustom(201, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -416,7 +416,7 @@ namespace Civilization.GameLogic.Service
                 store.AddString(this.strCityId);
                 store.AddString(this.strArmyId);
                 store.AddInt(p);
-                Helper.Net.SendCustom(201, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -475,7 +475,7 @@ namespace Civilization.GameLogic.Service
                 store.AddString(generalUID);
                 store.AddString(cityUid);
                 store.AddString(armyUid);
-                Helper.Net.SendCustom(345, store);		//自动上阵
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM, store);		//自动上阵
                 ArmyInfoService armyInfoService = API.DataService.Get<ArmyInfoService>();
                 if (customFormationRecData.heroList != null && armyInfoService != null)
                 {
@@ -516,7 +516,7 @@ namespace Civilization.GameLogic.Service
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(7);
             store.AddString(this.strCityId);		//城市UID
-            Helper.Net.SendCustom(201, store);			//查询
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);			//查询
         }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace Civilization.GameLogic.Service
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(7);
             store.AddString(this.strArmyId);
-            Helper.Net.SendCustom(201, store);			//查询
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);			//查询
         }
 
         /// <summary>
@@ -940,8 +940,8 @@ namespace Civilization.GameLogic.Service
                     this.mSoldierSubTypeSer.Destroy();
                     this.mSoldierSubTypeSer = null;
                 }
-                API.Recived.UnRegistCustomCallback(216, new NetReciveManager.OnCustom(this.OnUnionHandler));
-                API.Recived.UnRegistCustomCallback(301, new NetReciveManager.OnCustom(this.OnArmyHandler));
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_UNION, new NetReciveManager.OnCustom(this.OnUnionHandler));
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(this.OnArmyHandler));
                 Helper.GUI.DestroyPanel<FormationPanel>();
                 return true;
             }

@@ -31,8 +31,8 @@ namespace Civilization.GameLogic.Service
 
             // Reply channels for army messages and union messages stay registered for the life of
             // the service.
-            API.Recived.RegistCustomCallback(301, OnArmyHandler);
-            API.Recived.RegistCustomCallback(216, OnUnionHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
+            API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
 
             return true;
         }
@@ -194,7 +194,7 @@ namespace Civilization.GameLogic.Service
                     var.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_FIRE_ARMY_FORCED);
                     var.AddString(mStrArmyID);
 
-                    Helper.Net.SendCustom(201, var);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
                 }
             }
         }
@@ -283,7 +283,7 @@ namespace Civilization.GameLogic.Service
                 var.AddString(strCityUID);//5265 修改为将领所在军队的cityUID 而不是布阵界面的cityUID
                 var.AddString(strArmyUID);
 
-                Helper.Net.SendCustom(345, var);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM, var);
             }
         }
         /// <summary>
@@ -440,8 +440,8 @@ namespace Civilization.GameLogic.Service
             }
 
             // Callbacks are removed in Destroy, not Stop, matching their registration in Create.
-            API.Recived.UnRegistCustomCallback(216, OnUnionHandler);
-            API.Recived.UnRegistCustomCallback(301, OnArmyHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
+            API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
             Helper.GUI.DestroyPanel<FortFormationPanel>();
 
             return true;
@@ -508,7 +508,7 @@ namespace Civilization.GameLogic.Service
             var.AddInt(4);
             var.AddInt(mnDataX);
             var.AddInt(mnDataY);
-            Helper.Net.SendCustom(119, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, var);
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace Civilization.GameLogic.Service
                     var.AddString(mStrCityID);
                     var.AddString(mStrArmyID);
                     var.AddInt(nFormation);
-                    Helper.Net.SendCustom(201, var);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
                 }
             }
         }
@@ -565,7 +565,7 @@ namespace Civilization.GameLogic.Service
                     {
                         var.AddInt(nSwapIndex);
                     }
-                    Helper.Net.SendCustom(201, var);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
                 }
             }
         }
@@ -590,7 +590,7 @@ namespace Civilization.GameLogic.Service
                     var.AddString(mStrCityID);
                     var.AddString(mStrArmyID);
                     var.AddInt(nIndex);
-                    Helper.Net.SendCustom(201, var);
+                    Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
                 }
             }
         }
@@ -602,7 +602,7 @@ namespace Civilization.GameLogic.Service
             var.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_ARMY_ARMY_HEROS);
             var.AddString(mStrCityID);
 
-            Helper.Net.SendCustom(201, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace Civilization.GameLogic.Service
 
             var.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_ARMY_ARMY_HEROS);
             var.AddString(mStrArmyID);
-            Helper.Net.SendCustom(201, var);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
         }
 
         private void OnArmyHandler(VarStore args)

@@ -36,8 +36,8 @@ namespace Civilization.GameLogic.Service
             {
                 // Handlers stay registered for the life of the service, across Start and Stop, and
                 // are removed only in Destroy.
-                API.Recived.RegistCustomCallback(403, OnFortHandler);
-                API.Recived.RegistCustomCallback(216, OnUnionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
                 return true;
             }
             return false;
@@ -81,7 +81,7 @@ namespace Civilization.GameLogic.Service
             var.AddInt(5);
             var.AddInt(nDataX);
             var.AddInt(nDataY);
-            Helper.Net.SendCustom(119, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, var);
         }
 
         void QueryFortLevelInfo()
@@ -231,8 +231,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(403, OnFortHandler);
-                API.Recived.UnRegistCustomCallback(216, OnUnionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
                 Helper.GUI.DestroyPanel<FortUpgradePanel>();
                 return true;
             }

@@ -1654,11 +1654,11 @@ namespace Civilization.GameLogic.Service
 
                 // The message ids registered here must match the ones unregistered in Stop.
                 // Otherwise the handlers stay bound after the service stops.
-                API.Recived.RegistCustomCallback(232, OnFragmentCombiHandler);
+                API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CARD_FRAGMENT, OnFragmentCombiHandler);
 
-                API.Recived.RegistCustomCallback(233, OnHeroEvoHandler);
+                API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_HERO_EVOLUTION, OnHeroEvoHandler);
 
-                API.Recived.RegistCustomCallback(32, OnMessageCallBack);
+                API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ITEM_INFO, OnMessageCallBack);
 
                 return true;
             }
@@ -1702,11 +1702,11 @@ namespace Civilization.GameLogic.Service
                     mSoldierSubTypeDic = null;
                 }
 
-                API.Recived.UnRegistCustomCallback(232, OnFragmentCombiHandler);
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CARD_FRAGMENT, OnFragmentCombiHandler);
 
-                API.Recived.UnRegistCustomCallback(233, OnHeroEvoHandler);
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_HERO_EVOLUTION, OnHeroEvoHandler);
 
-                API.Recived.UnRegistCustomCallback(32, OnMessageCallBack);
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ITEM_INFO, OnMessageCallBack);
 
                 return true;
             }

@@ -272,7 +272,7 @@ namespace Civilization.GameLogic.Service
             vs.AddInt(bondID);
             vs.AddInt(bondLv);
 
-            Helper.Net.SendCustom(142, vs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BOND, vs);
         }
 
         public enum BondActiveState

@@ -43,7 +43,7 @@ namespace Civilization.GameLogic.Service
 
             // Must stay paired with the unregister in Stop; Reset calls Stop then Start so the
             // handler is never registered twice.
-            API.Recived.RegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
 
             return true;
         }
@@ -53,7 +53,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop() == false)
                 return false;
 
-            API.Recived.UnRegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
 
             return true;
 
@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.Service
             VarStore query = VarStore.CreateVarStore();
             query.AddInt(1);
             query.AddString(generalUID);
-            Helper.Net.SendCustom(327, query);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, query);
 
         }
 

@@ -119,7 +119,7 @@ namespace Civilization.GameLogic.Service
 
                     // Message 302 carries the advancement request; the panel's store is destroyed
                     // after being appended, so it must not be reused.
-                    Helper.Net.SendCustom(302, item);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, item);
                     data.Destroy();
                 }
 			}

@@ -352,7 +352,7 @@ namespace Civilization.GameLogic.Service
             var.AddString(heroUID);
             var.AddString(itemID);
 
-            Helper.Net.SendCustom(346, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT, var);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace Civilization.GameLogic.Service
             var.AddInt((int)HeroEquipC2S.CS_SUB_MSG_EQUIPMENT_REMOVE);
             var.AddString(heroUID);
             var.AddString(itemID);
-            Helper.Net.SendCustom(346, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EQUIPMENT, var);
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace Civilization.GameLogic.Service
             var.AddInt((int)HeroEquipComoundC2S.CS_SUB_MSG_EQUIPMENT_COMPOSE);
             var.AddInt(comID);
             var.AddString(targetEquipID);
-            Helper.Net.SendCustom(347, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_EQUIPMENT_MERGE, var);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace Civilization.GameLogic.Service
             var.AddString(targetEquipID);
             var.AddString(targetHeroUID);
             var.AddString(srcEquipID);
-            Helper.Net.SendCustom(347, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_EQUIPMENT_MERGE, var);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
                 API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
                 // 402 is the server message that HeroCardInfoPanelService's sub-messages also
                 // decode; this panel only reacts to the unlocked soldier list.
-                API.Recived.RegistCustomCallback(402, OnHeroCardInfoHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
 
                 return true;
             }
@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener((int)E_ButtonEvents.EvoHero, SendEvoHero);
                 mPanel.RemoveEventListener(1444, OnGetWayHandler);
-                API.Recived.UnRegistCustomCallback(402, OnHeroCardInfoHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
 
                 Helper.GUI.HidePanel<HeroEvoPanel>();
                 mPanel = null;
@@ -196,7 +196,7 @@ namespace Civilization.GameLogic.Service
                 // The request body is the sub-message index followed by the hero id; the server
                 // reads it in that order.
                 varStore.AddString(id);
-                Helper.Net.SendCustom(317, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EVOLUTION, varStore);
             }
         }
 

@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
                 this.OnNextFrameExecute(null);
                 // Replies for message 402 are shared by several hero panels. The handler below
                 // reacts only to the skill-up sub-message.
-                API.Recived.RegistCustomCallback(402, OnHeroCardInfoHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
                 API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
                 return true;
             }
@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener((int)HeroSkillUpPanel.ButtonType.GET_WAY, OnGetWayHandler);
                 Helper.GUI.HidePanel<HeroSkillUpPanel>();
                 mPanel = null;
-                API.Recived.UnRegistCustomCallback(402, OnHeroCardInfoHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
                 API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
                 // A refresh queued by OnGeneralInfoChange could still fire after the panel is
                 // gone. Removing it here stops it from running against a null mPanel.

@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.Service
                 mGeneral = varStore.GetObject(0) as General;
                 soldierType = varStore.GetInt(1);
                 mPanel = Helper.GUI.ShowPanelHigh<HeroSoldierEvoPanel>(varStore, true);
-                API.Recived.RegistCustomCallback(402, OnHeroCardInfoHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
                 API.Recived.RegistCustomCallback((int)GS2C.TalentTreeRsp, OnTalentTreeInfoHandler);
                 mPanel.AddEventListener(EventDefine.CLOSED, OnCloseHandler);
                 mPanel.AddEventListener((int)HeroSoldierEvoPanel.ButtonType.SOLIDER_EVO, OnSoldierEvoHandler);
@@ -96,7 +96,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                API.Recived.UnRegistCustomCallback(402, OnHeroCardInfoHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
                 API.Recived.UnRegistCustomCallback((int)GS2C.TalentTreeRsp, OnTalentTreeInfoHandler);
                 mPanel.RemoveEventListener(EventDefine.CLOSED, OnCloseHandler);
                 mPanel.RemoveEventListener((int)HeroSoldierEvoPanel.ButtonType.SOLIDER_EVO, OnSoldierEvoHandler);

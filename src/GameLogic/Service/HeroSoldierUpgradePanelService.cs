@@ -77,8 +77,8 @@ namespace Civilization.GameLogic.Service
             mPanel = Helper.GUI.ShowPanel<HeroSoldierUpgradePanel>(varStore);
             // Every registration in Start has a matching removal in Stop, so a new listener must
             // be removed there too or it keeps firing after the panel is hidden.
-            API.Recived.RegistCustomCallback(402, OnHeroCardInfoHandler);
-            API.Recived.RegistCustomCallback(404, OnTalentTreeInfoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
             mPanel.AddEventListener(99001, OnCloseHandler);
             mPanel.AddEventListener(1001, OnSoldierUpgradeHandler);
             mPanel.AddEventListener(1011, OnQueryInfo);
@@ -98,11 +98,11 @@ namespace Civilization.GameLogic.Service
             {
                 return false;
             }
-            API.Recived.UnRegistCustomCallback(404, OnTalentTreeInfoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             mPanel.RemoveEventListener(1001, OnSoldierUpgradeHandler);
             mPanel.RemoveEventListener(1011, OnQueryInfo);
-            API.Recived.UnRegistCustomCallback(402, OnHeroCardInfoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
             API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
             Helper.GUI.HidePanel<HeroSoldierUpgradePanel>();
             // Clearing the panel reference lets the server callbacks below skip UI work if a reply
@@ -214,7 +214,7 @@ namespace Civilization.GameLogic.Service
                 // values in e.data must match what the server expects after that header.
                 vs.AddInt(5);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(302, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, vs);
             }
 
             
@@ -228,7 +228,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_SUB_MSG_QUERY_TREE_INFO);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(304, vs);//去询问服务器相应英雄 分配的技能点信息，后续相应
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, vs);//去询问服务器相应英雄 分配的技能点信息，后续相应
             }
         }
         void OnTalentTreeInfoHandler(VarStore args)

@@ -113,8 +113,8 @@ namespace Civilization.GameLogic.Service
             mPanel.AddEventListener(1112, OnForgotFreeTalentPoint);//忘记天赋点
             // Replies on 421 carry free talent book sub messages, and replies on 404 carry tree
             // point sub messages.
-            API.Recived.RegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
-            API.Recived.RegistCustomCallback(404, OnTalentTreeInfoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
             API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
 
             return true;
@@ -127,8 +127,8 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
             API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
-            API.Recived.UnRegistCustomCallback(404, OnTalentTreeInfoHandler);
-            API.Recived.UnRegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
             // Stop removes the 1112 listener twice; a maintainer should keep this list in step
             // with the registrations in Start.
             mPanel.RemoveEventListener(1012, OnClickReset);
@@ -257,7 +257,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_SUB_MSG_LEVEL_UP_POINT);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(304, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, vs);
             }
         }
 
@@ -270,7 +270,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_SUB_MSG_CLEAR_ALL_TREE);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(304, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, vs);
             }
         }
 
@@ -282,7 +282,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_SUB_MSG_QUERY_TREE_INFO);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(304, vs);//去询问服务器相应英雄 分配的技能点信息，后续相应
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, vs);//去询问服务器相应英雄 分配的技能点信息，后续相应
             }
         }
 
@@ -299,7 +299,7 @@ namespace Civilization.GameLogic.Service
             VarStore vs = VarStore.CreateVarStore();
             vs.AddInt(CS_TALENT_BOOK_HERO_CAN_LEARN_QUERY);
             vs.AddString(mGeneral.strUID);
-            Helper.Net.SendCustom(327, vs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, vs);
         }
 
         void OnClickFreeTalentItem(BubbleEventBase bEvent)
@@ -348,7 +348,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_TALENT_BOOK_QUERY);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(327, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, vs);
             }
         }
 
@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_TALENT_BOOK_FORGET);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(327, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, vs);
             }
         }
 

@@ -39,7 +39,7 @@ namespace Civilization.GameLogic.Service
                 // The 301 callback is registered once in Create and removed only in Destroy, so it
                 // stays active between Stop and Start. The handler checks mPanel for null for that
                 // reason.
-                API.Recived.RegistCustomCallback(301, OnCityArmyCountHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnCityArmyCountHandler);
                 return true;
             }
             return false;
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
 
                 // The 220 callback exists only while the panel is started. The handler still
                 // returns early if the panel is gone.
-                API.Recived.RegistCustomCallback(220, OnPlayerMsgHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
 
                 // The army count is requested on every Start, and the answer arrives through the
                 // 301 callback.
@@ -142,7 +142,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener(1010, OnClickSkin);
                 mPanel.RemoveEventListener(1011, OnClickMedal);
 
-                API.Recived.UnRegistCustomCallback(220, OnPlayerMsgHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
                 Helper.GUI.HidePanel<LordPanel>();
                 mPanel = null;
                 return true;
@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
             {
                 API.DataService.Close<LordDataService>();
                 Helper.GUI.DestroyPanel<LordPanel>();
-                API.Recived.UnRegistCustomCallback(301, OnCityArmyCountHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnCityArmyCountHandler);
                 return true;
             }
             return false;
@@ -181,7 +181,7 @@ namespace Civilization.GameLogic.Service
 			UIEvent evt = bEvent as UIEvent;
 			if (evt != null)
 			{
-				Helper.Net.SendCustom(125, evt.data);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, evt.data);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore var = VarStore.CreateVarStore();
             var.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_QUERY_CREATE_ARMIES_COUNT);
-            Helper.Net.SendCustom(201, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
         }
 
         /// <summary>

@@ -381,7 +381,7 @@ namespace Civilization.GameLogic.Service
             if (mPanel != null)
             {
                 //注册响应
-                API.Recived.RegistCustomCallback(405, OnMailHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL, OnMailHandler);
                 //事件响应
                 API.Event.Add(Launch.Event.EventDefine.MailRecord_Change, OnChangeMail);
     
@@ -530,7 +530,7 @@ namespace Civilization.GameLogic.Service
             // through OnMailHandler.
             Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
             varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_PICK_ALL);
-            Core.Helpers.Helper.Net.SendCustom(305, varStore);
+            Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
         }
 
         /// <summary>
@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.Service
                 Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                 varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_PICK);
                 varStore.AddString(strUid);
-                Core.Helpers.Helper.Net.SendCustom(305, varStore);
+                Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             }
         }
 
@@ -557,7 +557,7 @@ namespace Civilization.GameLogic.Service
         {
             Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
             varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_DELETE_ALL);
-            Core.Helpers.Helper.Net.SendCustom(305, varStore);
+            Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             // The locally received serials are cleared right away, without waiting for the server
             // reply.
             if(API.DataService.StateRunning<MailDataService>())
@@ -580,7 +580,7 @@ namespace Civilization.GameLogic.Service
                 Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                 varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_DELETE);
                 varStore.AddString(strUid);
-                Core.Helpers.Helper.Net.SendCustom(305, varStore);
+                Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             }
         }
 
@@ -660,7 +660,7 @@ namespace Civilization.GameLogic.Service
                 Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                 varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_READ);
                 varStore.AddString(strUid);
-                Core.Helpers.Helper.Net.SendCustom(305, varStore);
+                Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             }
         }
 
@@ -873,7 +873,7 @@ namespace Civilization.GameLogic.Service
             {
                 Core.Helpers.Helper.GUI.DestroyPanel<UI.MailPanel>();
                 // The 405 reply callback is only removed here, on Destroy, and not on Stop.
-                API.Recived.UnRegistCustomCallback(405, OnMailHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL, OnMailHandler);
                 return true;
             }
             return false;

@@ -135,9 +135,9 @@ namespace Civilization.GameLogic.Service
                 API.Event.Add(EventDefine.CapitalRecord_Change, OnCapitalChange);
                 // Custom callbacks are keyed by message id: 311 is battle reports, 312 is resource
                 // battle rewards, and 223 is login rewards.
-                API.Recived.RegistCustomCallback(311, OnReportHandler);
-                API.Recived.RegistCustomCallback(312, OnRscReportHandler);
-                API.Recived.RegistCustomCallback(223, OnLoginRewardHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_RESULT, OnReportHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_RES_BATTLE_RESULT, OnRscReportHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnLoginRewardHandler);
                 
                 API.Event.Add(Civilization.Launch.Event.EventDefine.OnTaskRecordChange, OnChangeTask);
                 API.Event.Add(EventDefine.Reserved_Message_Define_0, OnBattleAlertClrChange);
@@ -660,7 +660,7 @@ namespace Civilization.GameLogic.Service
                 }
                 API.Role.UnBindProp("Prestige", OnPrestigeChange);
                 API.Role.UnBindProp("IsInRuins", GetShowTask);
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 // Resetting this makes the next OnPanelShow bind Prestige and IsInRuins again.
                 isFirstHandlerShow = true;
                 API.Event.Remove(EventDefine.March_Create, OnMarchChangeHandler);
@@ -683,9 +683,9 @@ namespace Civilization.GameLogic.Service
                 API.Role.UnBindProp("MainCityPos", OnMainCityPosChange);
                 API.Role.UnBindProp("GuildAttacted", OnGuildAttacted);
                 API.Role.UnBindProp("PlayerNobility", OnNoBilityChange);
-                API.Recived.UnRegistCustomCallback(311, OnReportHandler);
-                API.Recived.UnRegistCustomCallback(312, OnRscReportHandler);
-                API.Recived.UnRegistCustomCallback(223, OnLoginRewardHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_RESULT, OnReportHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_RES_BATTLE_RESULT, OnRscReportHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnLoginRewardHandler);
                 Helper.GUI.DestroyPanel<MainPanel>();
                 mPanel = null;
                 bSecretMsgFlag = false;
@@ -832,7 +832,7 @@ namespace Civilization.GameLogic.Service
         }
         private void OnClickAmericaTreasureSure(VarStore var)
         {
-            API.Net.SendCustom(336);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_TRANSFER_WW);
         }
         private void OnClickOceaniaTreasure(BubbleEventBase bEvent)
         {
@@ -858,20 +858,20 @@ namespace Civilization.GameLogic.Service
         }
         private void OnClickOceaniaTreasureSure(VarStore var)
         {
-            API.Net.SendCustom(337);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_TRANSFER_TP);
         }
         private void OnClickIslandBattleSure(VarStore var)
         {
             // Sends message 123 with sub-type 10 once the island entry is confirmed.
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(10);
-            API.Net.SendCustom(123, store);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, store);
         }
         private void OnClickIslandBattleGiveUp(VarStore var)
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(1);
-            API.Net.SendCustom(139, store);
+            API.Net.SendCustom(Define.ClientMsgDefine.ISLAND_MSG.CLIENT_CUSTOMMSG_ISLAND_SURVIVE, store);
         }
         private void ClickArmyCntActivity(BubbleEventBase bEvent)
         {
@@ -1152,7 +1152,7 @@ namespace Civilization.GameLogic.Service
                             VarStore newStore = VarStore.CreateVarStore();
                             newStore.AddInt((int)ALLIANCE.ALLIANCE_AID);
                             newStore.AddString(data.strArmyUID);
-                            API.Net.SendCustom(101, newStore);
+                            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, newStore);
                         }
                         else
                         {
@@ -1164,7 +1164,7 @@ namespace Civilization.GameLogic.Service
                             newStore.AddInt((int)data.verEndPos.y);
                             newStore.AddInt((int)data.verStartPos.x);
                             newStore.AddInt((int)data.verStartPos.y);
-                            API.Net.SendCustom(101, newStore);
+                            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, newStore);
                         }
                     }
                     else
@@ -1330,7 +1330,7 @@ namespace Civilization.GameLogic.Service
 
                 if (mblIsFirstEnterScene)
                 {
-                    API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                    API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                     SendMapVersionRequest();
                     mblIsFirstEnterScene = false;
                 }
@@ -1665,7 +1665,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt((int)ALLIANCE.ALLIANCE_VERSION_REQ);
-            API.Net.SendCustom(101, store);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, store);
         }
 
         public void ForcedUpdateMiniMap()

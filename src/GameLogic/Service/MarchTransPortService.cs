@@ -97,7 +97,7 @@ namespace Civilization.GameLogic.Service
 		{
 			if ( base.Start(varStore) )
 			{
-				API.Recived.RegistCustomCallback( 406, OnReceiveMsgHandler );
+				API.Recived.RegistCustomCallback( Define.ServerMsgDefine.SERVER_CUSTOMMSG_TRANSPORT, OnReceiveMsgHandler );
 				return true;
 			}
 			return false;
@@ -111,7 +111,7 @@ namespace Civilization.GameLogic.Service
 				// Stop or Reset never hears back.
 				callback.Clear();
 				
-				API.Recived.UnRegistCustomCallback( 406, OnReceiveMsgHandler );
+				API.Recived.UnRegistCustomCallback( Define.ServerMsgDefine.SERVER_CUSTOMMSG_TRANSPORT, OnReceiveMsgHandler );
 				return true;
 			}
 			return false;
@@ -159,7 +159,7 @@ namespace Civilization.GameLogic.Service
 			VarStore data = VarStore.CreateVarStore();
 			data.AddInt( (int) C2S_MARCHTRANS_SUB.CS_SUB_QUERY_TRANSPORT_LIMIT );
 			data.AddString( strArmyUID );
-			Helper.Net.SendCustom( 307, data );
+			Helper.Net.SendCustom( Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TRANSPORT, data );
 		}
 		
 		public void TransPort(VarStore varStore)
@@ -176,7 +176,7 @@ namespace Civilization.GameLogic.Service
 				data.AddVar(varStore.GetVar(i));
 			}
 			
-			Helper.Net.SendCustom( 307, data );
+			Helper.Net.SendCustom( Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TRANSPORT, data );
 		}
 	}
 }

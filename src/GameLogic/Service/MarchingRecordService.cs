@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
 				mMyMarchRecord = new MyMarchingRecord();
 				mOtherMarchRecord = new OtherMarchingRecord();
 				// 查询行军
-				API.Recived.RegistCustomCallback( 225, OnQueryMarchHandler );
+				API.Recived.RegistCustomCallback( Define.ServerMsgDefine.SERVER_CUSTOMMSG_MARCH, OnQueryMarchHandler );
 
 				return true;
 			}
@@ -390,7 +390,7 @@ namespace Civilization.GameLogic.Service
 			vs2.AddString( info.uniqueId );
 			vs2.AddString( info.playerId );
 			
-			Helper.Net.SendCustom(124, vs2);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MARCH, vs2);
 		}
 
 		public override bool Start(VarStore varStore = null)
@@ -464,7 +464,7 @@ namespace Civilization.GameLogic.Service
 				mOtherMarchRecord.Destory();
 				mOtherMarchRecord = null;
 
-				API.Recived.UnRegistCustomCallback( 225, OnQueryMarchHandler );
+				API.Recived.UnRegistCustomCallback( Define.ServerMsgDefine.SERVER_CUSTOMMSG_MARCH, OnQueryMarchHandler );
 
 				return true;
 			}

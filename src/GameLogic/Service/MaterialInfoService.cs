@@ -617,7 +617,7 @@ namespace Civilization.GameLogic.Service
             vars.AddInt(amount);
             // Use and donate share custom message 558 and differ only in the leading sub-message
             // code.
-            API.Net.SendCustom(558, vars);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER, vars);
         }
 
         public void SendUseItem(string matID, int amount = 1, string targetID = "")
@@ -627,7 +627,7 @@ namespace Civilization.GameLogic.Service
             vars.AddString(matID);
             vars.AddInt(amount);
             vars.AddString(targetID);
-            API.Net.SendCustom(558, vars);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER, vars);
         }
     }
 }

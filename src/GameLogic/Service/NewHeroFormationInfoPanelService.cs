@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
                     data.AddInt((int)EnumFormationData.CS_Fomation_Msg_Switch_Use_Fomation);
                     data.AddString(mGeneral.strUID);
                     data.AddInt(formationID);
-                    Helper.Net.SendCustom(302, data);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, data);
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace Civilization.GameLogic.Service
                     data.AddInt((int)EnumFormationData.CS_Fomation_Msg_Upgrade_Fomation);
                     data.AddString(mGeneral.strUID);
                     data.AddInt(formationID);
-                    Helper.Net.SendCustom(302, data);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, data);
                 }
             }
         }

@@ -147,7 +147,7 @@ namespace Civilization.GameLogic.Service
             UIEvent uiEvent = bEvent as UIEvent;
             if (uiEvent !=null)
             {
-                Helper.Net.SendCustom(308, uiEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_NOBILITY, uiEvent.data);
             }
         }
 

@@ -113,7 +113,7 @@ namespace Civilization.GameLogic.Service
             }
 			// 注册协议
 			API.Recived.RegistCustomCallback (
-				215,
+				Define.ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_ACTIVITY,
 				OnActivityEventHandler
 				);
             // OnUpdateHandler relies on this to count time toward its 60-second tick.
@@ -141,10 +141,10 @@ namespace Civilization.GameLogic.Service
                 Helper.GUI.HidePanel<OperationActivityPanel>();
             }
             // 取消注册协议
-            API.Recived.UnRegistCustomCallback(215, OnActivityEventHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_DYNAMIC_ACTIVITY, OnActivityEventHandler);
             API.UpdateFrame.Remove(this);
             // This runs even when OnShowHandler never registered the listener.
-            API.Recived.UnRegistCustomCallback(500, OnGamePayCallBack);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PAY, OnGamePayCallBack);
             return base.Stop();
         }
 
@@ -195,7 +195,7 @@ namespace Civilization.GameLogic.Service
                     vs.AddString("1");
                     vs.AddInt(data.ID);
                     vs.AddInt(1);
-                    Helper.Net.SendCustom(600, vs);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, vs);
                 }
             }
         }
@@ -299,15 +299,15 @@ namespace Civilization.GameLogic.Service
             // CS_DYNAMIC_ACT_LIST is code 0. The second int is sent as 0.
             vs.AddInt(0);
             vs.AddInt(0);
-            Helper.Net.SendCustom(118, vs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, vs);
 
             // Registered each time the panel is shown. Stop removes it.
-            API.Recived.RegistCustomCallback(500, OnGamePayCallBack);           
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PAY, OnGamePayCallBack);           
 
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(14);
             varStore.AddString("1");
-            Helper.Net.SendCustom(600, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, varStore);
 
         }
 
@@ -332,7 +332,7 @@ namespace Civilization.GameLogic.Service
                     VarStore varStore = VarStore.CreateVarStore();
                     varStore.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_INFO);
                     varStore.AddInt(actIndex.ActivityID);
-                    Helper.Net.SendCustom(118, varStore);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore);
 
 
                     // 请求奖励阶段详情消息包
@@ -340,7 +340,7 @@ namespace Civilization.GameLogic.Service
                     // Reward tiers come back separately, as SC_DYNAMIC_ACT_SUB_INFO.
                     varStore1.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
                     varStore1.AddInt(actIndex.ActivityID);
-                    Helper.Net.SendCustom(118, varStore1);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore1);
                 }
             }
         }
@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.Service
                     vs.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_GET_AWARD);
                     vs.AddInt(selectAward.ActivityID);
                     vs.AddInt(selectAward.AwardID);
-                    Helper.Net.SendCustom(118, vs);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, vs);
                 }
             }
         }
@@ -562,13 +562,13 @@ namespace Civilization.GameLogic.Service
                                     VarStore varStore = VarStore.CreateVarStore();
                                     varStore.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_INFO);
                                     varStore.AddInt(index.ActivityID);
-                                    Helper.Net.SendCustom(118, varStore);
+                                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore);
 
                                     // 请求奖励阶段详情
                                     VarStore varStore1 = VarStore.CreateVarStore();
                                     varStore1.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
                                     varStore1.AddInt(index.ActivityID);
-                                    Helper.Net.SendCustom(118, varStore1);
+                                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore1);
                                 }
                             }
                             // 微信2.0跟小72.1功能: (针对发正式版
@@ -579,7 +579,7 @@ namespace Civilization.GameLogic.Service
                                 VarStore varStore = VarStore.CreateVarStore();
                                 varStore.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_INFO);
                                 varStore.AddInt(index.ActivityID);
-                                Helper.Net.SendCustom(118, varStore);
+                                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore);
                             }
                             // 推荐给好友功能:    特殊ID显示
                             else
@@ -589,13 +589,13 @@ namespace Civilization.GameLogic.Service
                                 VarStore varStore = VarStore.CreateVarStore();
                                 varStore.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_INFO);
                                 varStore.AddInt(index.ActivityID);
-                                Helper.Net.SendCustom(118, varStore);
+                                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore);
 
                                 // 请求奖励阶段详情
                                 VarStore varStore1 = VarStore.CreateVarStore();
                                 varStore1.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
                                 varStore1.AddInt(index.ActivityID);
-                                Helper.Net.SendCustom(118, varStore1);
+                                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore1);
                             }
                         }
 

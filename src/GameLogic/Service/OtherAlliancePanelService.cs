@@ -151,7 +151,7 @@ namespace Civilization.GameLogic.Service
                 //	  VarStore:	    int	查看成员详细信息
                 //										wstring	联盟id
                 //										int	前端表格控件返回的
-                Helper.Net.SendCustom(301, uiEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, uiEvent.data);
             }
         }
 
@@ -217,7 +217,7 @@ namespace Civilization.GameLogic.Service
                 // apply request.
                 store.AddInt(3);
                 store.AddWideStr(allianceId);
-                Helper.Net.SendCustom(301, store);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, store);
             }
         }
 

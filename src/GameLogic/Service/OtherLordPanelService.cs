@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
             mPanel.AddEventListener(99001, OnCloseHandler);
             mPanel.AddEventListener(98004, OnPanelShow);
             // Unregistered in Stop; the 98004 listener is not removed there.
-            API.Recived.RegistCustomCallback(220, OnPlayerMsgHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
 
             return true;
         }
@@ -107,7 +107,7 @@ namespace Civilization.GameLogic.Service
             }
 
             API.DataService.Close<LordDataService>();
-            API.Recived.UnRegistCustomCallback(220, OnPlayerMsgHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             Helper.GUI.HidePanel<OtherLordPanel>();
             mPanel = null;
@@ -177,7 +177,7 @@ namespace Civilization.GameLogic.Service
             store.AddInt(2);
             store.AddWideStr(playerName);
 
-            Helper.Net.SendCustom(125, store);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, store);
         }
 
         private void OnPlayerInfo(VarStore args)

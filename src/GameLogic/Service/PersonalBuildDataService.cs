@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.Service
                 }
                 // Start adds these listeners and Stop removes them; running Start twice without
                 // Stop would register them twice.
-                API.Recived.RegistCustomCallback(315, OnReceivePersonalBuild);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
                 WorldMapManager.Instance.AddEventListener(1007, OnQueryRangOtherPersonalBuildInfo);
                 
                 return true;
@@ -148,7 +148,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 WorldMapManager.Instance.RemoveEventListener(1007, OnQueryRangOtherPersonalBuildInfo);
-                API.Recived.UnRegistCustomCallback(315, OnReceivePersonalBuild);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
                 if (perBuildRecord != null)
                 {
                     perBuildRecord.Clear();
@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore vars = VarStore.CreateVarStore();
             vars.AddInt(CS_PSBUILDING_QUERY_SEED);
-            API.Net.SendCustom(332, vars);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, vars);
         }
         #endregion
 
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The request payload comes from the world map event unchanged, on the same
                 // message 332 used for the seed query.
-                API.Net.SendCustom(332, be.data);
+                API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, be.data);
             }
         }
         #endregion

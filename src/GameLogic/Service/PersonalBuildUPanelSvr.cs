@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
             UIEvent evt = bEvent as UIEvent;
             if (evt == null || evt.data == null)
                 return;
-            Helper.Net.SendCustom(332, evt.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, evt.data);
             API.UIService.Close<PersonalBuildUPanelSvr>();
             API.UIService.Close<PersonalBuildPanelSvr>();
         }
@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.Service
             BubbleEvent evt = bEvent as BubbleEvent;
             if (evt == null || evt.data == null)
                 return;
-            Helper.Net.SendCustom(332, evt.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, evt.data);
             API.UIService.Close<PersonalBuildUPanelSvr>();
             API.UIService.Close<PersonalBuildPanelSvr>();
         }

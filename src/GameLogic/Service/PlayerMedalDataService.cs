@@ -120,7 +120,7 @@ namespace Civilization.GameLogic.Service
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(0);
             store.AddString(medalID);
-            Core.Helpers.Helper.Net.SendCustom(348, store);
+            Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL, store);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace Civilization.GameLogic.Service
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(1);
             store.AddString(medalID);
-            Helper.Net.SendCustom(348, store);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL, store);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
             store.AddString(medalID);
             store.AddString(playerUID);
             store.AddInt(amount);
-            Core.Helpers.Helper.Net.SendCustom(348, store);
+            Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL, store);
         }
         #endregion
     }

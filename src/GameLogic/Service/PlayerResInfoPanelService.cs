@@ -77,7 +77,7 @@ namespace Civilization.GameLogic.Service
                     mPlayerResPanel.AddEventListener(7, ClickCancelDropPersonalBuildEvent);
                     // Server replies on custom id 201 go to OnSceneHandler until Stop unregisters
                     // them.
-                    API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                    API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                     PersonalBuildDataService pService = API.DataService.Get<PersonalBuildDataService>();
                     if(pService != null)
                     {
@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.Service
                 mPlayerResPanel.RemoveEventListener(4, ClickAbandonEvent);
                 mPlayerResPanel.RemoveEventListener(6, ClickGobackEvent);
                 mPlayerResPanel.RemoveEventListener(7, ClickCancelDropPersonalBuildEvent);
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
 
                 Helper.GUI.HidePanel<PlayerResInfoPanel>();
                 
@@ -225,7 +225,7 @@ namespace Civilization.GameLogic.Service
                         store.AddInt(10);
                     store.AddInt(uiEvent.data.GetInt(0));
                     store.AddInt(uiEvent.data.GetInt(1));
-                    Helper.Net.SendCustom(101, store);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, store);
                 }
             }
         }
@@ -248,7 +248,7 @@ namespace Civilization.GameLogic.Service
                         store.AddInt(11);
                     store.AddInt(uiEvent.data.GetInt(0));
                     store.AddInt(uiEvent.data.GetInt(1));
-                    Helper.Net.SendCustom(101, store);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, store);
                 }
             }
         }
@@ -266,7 +266,7 @@ namespace Civilization.GameLogic.Service
                     store.AddInt(6);
                     store.AddInt(uiEvent.data.GetInt(0));
                     store.AddInt(uiEvent.data.GetInt(1));
-                    Helper.Net.SendCustom(332, store);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, store);
                 }
             }
         }

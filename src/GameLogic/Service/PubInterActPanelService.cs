@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener(1002, OnClickCheck);
                 mPanel.AddEventListener(1001, OnSendCustomMsgPub);
                 mPanel.AddEventListener(1003, OnClickSolderHandler);
-                API.Recived.RegistCustomCallback(206, OnPubMsgHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PUB, OnPubMsgHandler);
                 return true;
             }
             return false;
@@ -152,7 +152,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                API.Recived.UnRegistCustomCallback(206, OnPubMsgHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PUB, OnPubMsgHandler);
                 mPanel.RemoveEventListener(1002, OnClickCheck);
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener(1001, OnSendCustomMsgPub);
@@ -390,7 +390,7 @@ namespace Civilization.GameLogic.Service
             UIEvent uEvent = bEvent as UIEvent;
             if (null != uEvent)
             {
-                Helper.Net.SendCustom(107, uEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PUB, uEvent.data);
             }
         }
 

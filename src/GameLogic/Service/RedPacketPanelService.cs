@@ -49,7 +49,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Registered in Create and removed only in Destroy, so server replies on channel
                 // 401 still reach this service between Stop and a later Start.
-                API.Recived.RegistCustomCallback(401, OnAllianceHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
                 return true;
             }
             return false;
@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.Service
             // the list.
             msg.AddInt(65);
             msg.AddString(sGiftUid);
-            Helper.Net.SendCustom(301, msg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, msg);
         }
 
         /// <summary>
@@ -317,14 +317,14 @@ namespace Civilization.GameLogic.Service
             msg.AddInt(begion); //开始位置
             // Start sends 0 and 50 here.
             msg.AddInt(end); //总共位置
-            Helper.Net.SendCustom(301, msg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, msg);
         }
         public override bool Destroy()
         {
             if (base.Destroy())
             {
                 // Pairs with the registration in Create.
-                API.Recived.UnRegistCustomCallback(401, OnAllianceHandler);    
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);    
                 Helper.GUI.DestroyPanel<RedPacketPanel>();
                 return true;
             }

@@ -23,7 +23,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                API.Recived.RegistCustomCallback(310, OnReportHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_REPORT, OnReportHandler);
                 return true;
             }
             return false;
@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(310, OnReportHandler);    
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_REPORT, OnReportHandler);    
                 return true;
             }
             return false;

@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
 			// Registered on every Start and removed in Stop. Each handler added here must have a
 			// matching RemoveEventListener in Stop with the same id, or it stays attached to the
 			// panel.
-			API.Recived.RegistCustomCallback(217, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
+			API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SUBCITY_NAME_CHANGE, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
 			// The panel is shown before listeners are added, because AddEventListener needs mPanel
 			// and would fail if it were null.
 			this.mPanel = Helper.GUI.ShowPanelLowest<RedeployPanel>(varStore, true);
@@ -204,7 +204,7 @@ namespace Civilization.GameLogic.Service
 				this.mPanel.RemoveEventListener(1039, new OnBubbleEventHandler(this.OnClickPersonalBuildInfo));
 				this.mPanel = null;
 			}
-			API.Recived.UnRegistCustomCallback(217, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
+			API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SUBCITY_NAME_CHANGE, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
 			Helper.GUI.HidePanel<RedeployPanel>();
 			// After hiding the panel, the selected tile's map highlight is reset. The tile's
 			// server coordinates are then broadcast so other listeners can react to the selection
@@ -386,7 +386,7 @@ namespace Civilization.GameLogic.Service
 
 		private void OnSureAssembly(VarStore var)
 		{
-			Helper.Net.SendCustom(301, var);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, var);
 		}
 
 		private void OnClickCancelAvoidEvent(BubbleEventBase bEvent)
@@ -456,12 +456,12 @@ namespace Civilization.GameLogic.Service
 
 		private void OnSureConver(VarStore var)
 		{
-			Helper.Net.SendCustom(101, var);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, var);
 		}
 
 		private void OnAllSureConver(VarStore var)
 		{
-			Helper.Net.SendCustom(101, var);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, var);
 		}
 
 		private void OnClickCancelQueryAvoidStateEvent(BubbleEventBase bEvent)
@@ -477,7 +477,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(15);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -494,7 +494,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(11);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -511,7 +511,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(10);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -528,7 +528,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(9);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(8);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -574,7 +574,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(1);
 				varStore.AddInt(@int);
 				varStore.AddInt(int2);
-				Helper.Net.SendCustom(303, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, varStore);
 			}
 		}
 
@@ -588,7 +588,7 @@ namespace Civilization.GameLogic.Service
 				// Sub-command 0 on message 122 carries the new name taken from index 0.
 				varStore.AddInt(0);
 				varStore.AddString(@string);
-				Helper.Net.SendCustom(122, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SUBCITY_NAME_CHANGE, varStore);
 			}
 		}
 
@@ -742,7 +742,7 @@ namespace Civilization.GameLogic.Service
 			varStore.AddInt(5);
 			varStore.AddInt(@int);
 			varStore.AddInt(int2);
-			Helper.Net.SendCustom(123, varStore);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, varStore);
 		}
 
 		private void OnCityStateHandler(BubbleEventBase bEvent)

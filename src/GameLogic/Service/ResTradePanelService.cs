@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Undoes what OnShowPanel registered. This pairing assumes OnShowPanel ran once
                 // before Stop.
-                API.Recived.UnRegistCustomCallback(218, OnMarketReg);//注销交易结果返回监听回调
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MARKET, OnMarketReg);//注销交易结果返回监听回调
                 mResRecord.UnRegistCallback(OnResRescordChange);
                 mResRecord.Clear();
                 mResTradePanel.RemoveEventListener(1, SureTrade);
@@ -162,7 +162,7 @@ namespace Civilization.GameLogic.Service
             // MarketExchange changes refresh both the exchange ratio and the level at which
             // trading opens.
             API.Role.BindProp("MarketExchange", OnMarketExchaneChange);
-            API.Recived.RegistCustomCallback(218, OnMarketReg);//监听交易成功返回
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MARKET, OnMarketReg);//监听交易成功返回
         }
 
         void OnMarketExchaneChange()
@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.Service
                         varStore.AddInt(p.data.GetInt(2));
 
                         //交易请求
-                        Helper.Net.SendCustom(110, varStore);
+                        Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MARKET, varStore);
                     }
                 }
             }

@@ -112,7 +112,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Registered on every Start and removed on every Stop, unlike the other services,
                 // which register in Create.
-                API.Recived.RegistCustomCallback(201, OnGridListBack);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnGridListBack);
                 ResearchPanel panel = Helper.GUI.ShowPanel<ResearchPanel>(varStore);
                 if (panel != null)
                 {
@@ -161,7 +161,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                API.Recived.UnRegistCustomCallback(201, OnGridListBack);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnGridListBack);
                 if (mResearchPanel != null)
                 {
                     mResearchPanel.RemoveEventListener(ResearchPanel.researchPanelOnShow, ResearchPanelOnShow); //界面显示

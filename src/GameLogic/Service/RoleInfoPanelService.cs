@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.Service
 
             // Replies of custom type 220 arrive here. The callback is registered before the early
             // return below, so Stop has to remove it even when no panel was opened.
-            API.Recived.RegistCustomCallback(220, OnPlayerMsgHandler); 
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler); 
             // With an empty or missing VarStore no panel is shown and mPanel stays null. Stop
             // then skips removing the panel listeners.
             if (varStore != null && varStore.GetCount() > 0)
@@ -175,7 +175,7 @@ namespace Civilization.GameLogic.Service
               
                 // Passes the clicked guild's data straight to request 301. The answer comes back
                 // through OnResponseOtherAlliance.
-                Helper.Net.SendCustom(301, bubbleEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, bubbleEvent.data);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Civilization.GameLogic.Service
             // 2 carries this same value.
             args.AddInt(2);
             args.AddWideStr(mPlayerName);
-            Helper.Net.SendCustom(125, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, args);
         }
         private void OnPlayerMsgHandler(VarStore args)
         {
@@ -369,7 +369,7 @@ namespace Civilization.GameLogic.Service
         {
             if (!base.Stop())
                 return false;
-            API.Recived.UnRegistCustomCallback(220, OnPlayerMsgHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
             //移除监听
             if (mPanel != null)
             {

@@ -139,8 +139,8 @@ namespace Civilization.GameLogic.Service {
 
     public override bool Create() {
       if (base.Create()) {
-        API.Recived.RegistCustomCallback(422, OnDataHandler);
-        API.Recived.RegistCustomCallback(428, OnIslandSCHandler);
+        API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_SCITY_WAR, OnDataHandler);
+        API.Recived.RegistCustomCallback(ServerMsgDefine.ISLAND_MSG.SERVER_CUSTOMMSG_ISLAND_SERVIVE, OnIslandSCHandler);
 
         Helper.Timer.CreateRepeatTimer("RuinsBattleDataService", 1.0f
           , OnUpdateTimerEvent, null);
@@ -159,19 +159,19 @@ namespace Civilization.GameLogic.Service {
       if (base.Start(varStore)) {
         VarStore vs = VarStore.CreateVarStore();
         vs.AddInt((int)S2CSW_QUERY.S2CSW_QUERY);
-        Helper.Net.SendCustom(328, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SCITY_WAR, vs);
 
         vs = VarStore.CreateVarStore();
         vs.AddInt((int)S2CSW_QUERY.S2CSW_QUERY_PLAYER_POINT);
-        Helper.Net.SendCustom(328, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SCITY_WAR, vs);
 
         vs = VarStore.CreateVarStore();
         vs.AddInt((int)S2CSW_QUERY.S2CSW_QUERY_PLAYER_POINT_2);
-        Helper.Net.SendCustom(328, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SCITY_WAR, vs);
 
         vs = VarStore.CreateVarStore();
         vs.AddInt((int)S2CSW_QUERY.S2CSW_QUERY_DECL);
-        Helper.Net.SendCustom(328, vs);
+        Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_SCITY_WAR, vs);
 
         if (mExploitRecord != null) {
           mExploitRecord.QueryData();
@@ -208,8 +208,8 @@ namespace Civilization.GameLogic.Service {
 
     public override bool Destroy() {
       if (base.Destroy()) {
-        API.Recived.UnRegistCustomCallback(422, OnDataHandler);
-        API.Recived.UnRegistCustomCallback(428, OnIslandSCHandler);
+        API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_SCITY_WAR, OnDataHandler);
+        API.Recived.UnRegistCustomCallback(ServerMsgDefine.ISLAND_MSG.SERVER_CUSTOMMSG_ISLAND_SERVIVE, OnIslandSCHandler);
         Helper.Timer.DestroyTimer("RuinsBattleDataService");
         if (mExploitRecord != null) {
           mExploitRecord.Destory();
@@ -237,7 +237,7 @@ namespace Civilization.GameLogic.Service {
     private void OnQueryIslandState() {
       VarStore vs = VarStore.CreateVarStore();
       vs.AddInt(0);
-      Helper.Net.SendCustom(139, vs);
+      Helper.Net.SendCustom(ClientMsgDefine.ISLAND_MSG.CLIENT_CUSTOMMSG_ISLAND_SURVIVE, vs);
     }
 
     // SC空岛相关消息
@@ -341,7 +341,7 @@ namespace Civilization.GameLogic.Service {
     public void RequestCancelRedPoint() {
       VarStore vs = VarStore.CreateVarStore();
       vs.AddInt(2);
-      Helper.Net.SendCustom(133, vs);
+      Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_RUINS, vs);
     }
 
     /// <summary>

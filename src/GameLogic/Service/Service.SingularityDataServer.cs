@@ -109,7 +109,7 @@ namespace Civilization.GameLogic.Service
 
             // Incoming custom message 240 carries both reply kinds, and the sub-type field chooses
             // the branch.
-            API.Recived.RegistCustomCallback(240, OnSingularityMsgHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SINGULARITY, OnSingularityMsgHandler);
 
             return true;
         }
@@ -118,7 +118,7 @@ namespace Civilization.GameLogic.Service
         {
             if (!base.Stop())
                 return false;
-            API.Recived.UnRegistCustomCallback(240, OnSingularityMsgHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SINGULARITY, OnSingularityMsgHandler);
             return true;
         }
 
@@ -235,7 +235,7 @@ namespace Civilization.GameLogic.Service
             arg.AddInt((int)SingularityC2S.CS_SINGULARITY_SUB_MSG_QUERY_INFO);
             arg.AddInt(x);
             arg.AddInt(y);
-            Helper.Net.SendCustom(141, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SINGULARITY, arg);
         }
 
         public void SendQuerySingularityArmy(int x, int y)
@@ -244,7 +244,7 @@ namespace Civilization.GameLogic.Service
             arg.AddInt((int)SingularityC2S.CS_SINGULARITY_SUB_MSG_SINGULARTY_ARMY_STUDY);
             arg.AddInt(x);
             arg.AddInt(y);
-            Helper.Net.SendCustom(141, arg);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SINGULARITY, arg);
         }
 
         public SingularityInfo SetSingularityInfo(int x, int y, SingularityInfo singularityInfo)

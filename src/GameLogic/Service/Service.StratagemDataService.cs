@@ -88,7 +88,7 @@ namespace Civilization.GameLogic.Service
                 mStratagemRecord.RegistCallback(this.OnStratagemRecordChange);
                 // Registered only when the record exists. Stop never removes this handler, so
                 // repeated Reset calls can register it again.
-                API.Recived.RegistCustomCallback(414, OnStratagem);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_STRATAGEM, OnStratagem);
             }
 
             return true;
@@ -126,7 +126,7 @@ namespace Civilization.GameLogic.Service
             varStore.AddInt(2);//查询
             varStore.AddInt(x);
             varStore.AddInt(y);
-            Helper.Net.SendCustom(321, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_STRATAGEM, varStore);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Start(varStore))
             {
-                API.Recived.RegistCustomCallback(223, OnServerCustomLoginReward);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);
                 QuerySevenActive();
                 return true;
             }
@@ -124,7 +124,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(2);//查询
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
         }
 
 
@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.Service
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(3);//领取
             varStore.AddInt(day);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
         }
 
         private void OnServerCustomLoginReward(VarStore args)
@@ -552,7 +552,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The reply callback is unregistered before the panel goes away, so a late server
                 // reply cannot touch a hidden panel.
-                API.Recived.UnRegistCustomCallback(223, OnServerCustomLoginReward);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);
                 if (mPanel != null)
                 {
                     mPanel.RemoveEventListener((uint)SevenDayTaskPanel.SevenDayTaskPanelEvent.Select, OnSelectHanlder);

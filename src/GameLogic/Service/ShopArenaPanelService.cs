@@ -81,7 +81,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener((uint)ShopArenaPanel.ShopArenaPanelEvent.Buy, BuyItemHanlder);
                 mPanel.AddEventListener((uint)ShopArenaPanel.ShopArenaPanelEvent.Fresh, OnFreshHanlder);
                 API.Event.Add(EventDefine.OnIntergralChange, OnIntergralChange);
-                API.Recived.RegistCustomCallback(501, OnShopReciveHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SHOP, OnShopReciveHandler);
                 return true;
             }
             return false;
@@ -134,7 +134,7 @@ namespace Civilization.GameLogic.Service
             // when the integral change event arrives.
             args.AddInt(2);
             args.AddInt((int)ShopType.SHOP_TYPE_ARENA);
-            Helper.Net.SendCustom(601, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SHOP, args);
         }
 
         private void BuyItemHanlder(BubbleEventBase bEvent)
@@ -152,7 +152,7 @@ namespace Civilization.GameLogic.Service
                         args.AddInt((int)ShopType.SHOP_TYPE_ARENA);
                         // The item is identified by its config Index, not by its row in the list.
                         args.AddInt(itemInfo.Index);
-                        Helper.Net.SendCustom(601, args);
+                        Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SHOP, args);
                     }
                 }
             }
@@ -331,7 +331,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                API.Recived.UnRegistCustomCallback(501, OnShopReciveHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SHOP, OnShopReciveHandler);
                 API.Event.Remove(EventDefine.OnIntergralChange, OnIntergralChange);
                 // mPanel is used without a null check here; Start assigns it before any listener
                 // is added.

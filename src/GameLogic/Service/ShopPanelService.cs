@@ -73,13 +73,13 @@ namespace Civilization.GameLogic.Service
                 chargeRecord.RegistCallback(OnChargeRecordChange);
 
                 //===  read card state
-                API.Recived.RegistCustomCallback(500, OnGamePayCallBack);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PAY, OnGamePayCallBack);
                 VarStore arg = VarStore.CreateVarStore();
                 arg.AddInt(15);
                 arg.AddString("1");
                 // Asks the server for card state; the reply arrives on message 500 and is handled
                 // by OnGamePayCallBack.
-                Helper.Net.SendCustom(600, arg);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PAY, arg);
                 return true;
             }
 
@@ -307,7 +307,7 @@ namespace Civilization.GameLogic.Service
                 Helper.GUI.HidePanel<ShopPanel>();
                 mPanel = null;
                 chargeRecord.Clear();
-                API.Recived.UnRegistCustomCallback(500, OnGamePayCallBack);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PAY, OnGamePayCallBack);
                 return true;
             }
             return false;

@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.Service
                 // unchanged after the subcommand.
                 vPara.AddInt(12);
                 vPara.Append(evt.data);
-                Helper.Net.SendCustom(302, vPara);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, vPara);
 				
 				// About 0.3 s later a subcommand 6 request is sent with the first string of the
 				// same event data. The timer keeps evt.data, so that string must still be at index
@@ -127,7 +127,7 @@ namespace Civilization.GameLogic.Service
 			VarStore vPara = VarStore.CreateVarStore();
 			vPara.AddInt(6);
 			vPara.AddString(pVar.GetString(0));
-			Helper.Net.SendCustom(302, vPara);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, vPara);
 		}
 		
 		//点击切换
@@ -140,7 +140,7 @@ namespace Civilization.GameLogic.Service
 				VarStore vPara = VarStore.CreateVarStore();
                 vPara.AddInt(13);
                 vPara.Append(evt.data);
-                Helper.Net.SendCustom(302, vPara);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_CULTIVATE, vPara);
 			}
 
 			API.UIService.Close<SoldierLearnPanelService>();

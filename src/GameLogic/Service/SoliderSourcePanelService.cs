@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.Service
         }
         private void OnDissolve(VarStore varStore)
         {
-            Helper.Net.SendCustom(105, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, varStore);
         }
         /// <summary>
         /// Event data layout: build type, build ID, city UID, virtual city object. Only the count

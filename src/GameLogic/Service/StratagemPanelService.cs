@@ -116,7 +116,7 @@ namespace Civilization.GameLogic.Service
 					// sends 1 followed by 0.
 					vPara.AddInt(0);
 					vPara.AddInt(evt.data.GetInt(0));
-					Helper.Net.SendCustom(321, vPara);
+					Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_STRATAGEM, vPara);
 				}
 				API.UIService.Close<StratagemPanelService>();
 	
@@ -148,7 +148,7 @@ namespace Civilization.GameLogic.Service
 					vPara.AddInt(evt.data.GetInt(3)); 
 					vPara.AddInt(1);
 					vPara.AddInt(0);
-					Helper.Net.SendCustom(321, vPara);
+					Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_STRATAGEM, vPara);
 
 				}
 				API.UIService.Close<StratagemPanelService>();

@@ -56,7 +56,7 @@ namespace Civilization.GameLogic.Service
 
 				// Callback 421 is shared with TalentTreePreviewPanelService. Each service
 				// unregisters in Stop, so replies reach only the panel that is currently started.
-				API.Recived.RegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
                 return true;
             }
             return false;
@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.Service
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
                 // mPanel is set to null right after this. Unregistering first keeps a late 421
                 // reply from reaching OnFreeTalentTreeInfoHandler while mPanel is null.
-                API.Recived.UnRegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
 
                 Helper.GUI.HidePanel<TalentTreeLearnPanel>();
 				mPanel = null;
@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.Service
 
 				varStore.AddInt (talentPointIndex);
 				varStore.Append (uiEvent.data);
-				Helper.Net.SendCustom (327, varStore);
+				Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 
 				// The panel closes as soon as the request is sent, without waiting for a reply. On
 				// failure, nothing here reports it back to the player.
@@ -152,7 +152,7 @@ namespace Civilization.GameLogic.Service
 					// on 421 under case 4.
 					varStore.AddInt (4);
 					varStore.AddString (freeTalentPointCell.mCellData.dfreeItemInfo.ID);
-					Helper.Net.SendCustom (327, varStore);
+					Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 				}
 			}
 		}
@@ -167,7 +167,7 @@ namespace Civilization.GameLogic.Service
 			VarStore varStore = VarStore.CreateVarStore ();
 			// Sub-command 3 asks for the learnt talent counts. The reply is handled under case 3.
 			varStore.AddInt (3);
-			Helper.Net.SendCustom (327, varStore);
+			Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 		}
 
 		void OnFreeTalentTreeInfoHandler(VarStore args)

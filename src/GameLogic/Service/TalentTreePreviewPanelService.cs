@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
 
 				// This callback is shared with the learn service. It is unregistered in Stop so
 				// that the two never both receive a reply.
-				API.Recived.RegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
                 return true;
             }
             return false;
@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.Service
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
 				// Unregister before mPanel is cleared. Otherwise a reply arriving later would call
 				// methods on null.
-				API.Recived.UnRegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
 
                 Helper.GUI.HidePanel<TalentTreePreviewPanel>();
 				mPanel = null;
@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.Service
 					VarStore varStore = VarStore.CreateVarStore ();
 					varStore.AddInt (4);
 					varStore.AddString (freeTalentPointCell.mCellData.dfreeItemInfo.ID);
-					Helper.Net.SendCustom (327, varStore);
+					Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 				}
 			}
 		}
@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.Service
 			// Sub-command 3 asks for the learnt talent counts. The reply is handled in case 3 of
 			// OnFreeTalentTreeInfoHandler.
 			varStore.AddInt (3);
-			Helper.Net.SendCustom (327, varStore);
+			Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 		}
 
 		void OnFreeTalentTreeInfoHandler(VarStore args)

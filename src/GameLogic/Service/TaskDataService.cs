@@ -77,8 +77,8 @@ namespace Civilization.GameLogic.Service
                 vitalityTaskRecord.QueryData();
                 vitalityTaskRecord.RegistCallback(OnVitalityTaskRecordChange);
 
-                API.Recived.RegistCustomCallback (210, OnReciveTaskMsg);
-				API.Recived.RegistCustomCallback (212, OnDailyAffairsMsg);
+                API.Recived.RegistCustomCallback (ServerMsgDefine.SERVER_CUSTOMMSG_TASK_MSG, OnReciveTaskMsg);
+				API.Recived.RegistCustomCallback (ServerMsgDefine.SERVER_CUSTOMMSG_DAILY_AFFAIRS, OnDailyAffairsMsg);
 
 				return true;
 			}
@@ -132,8 +132,8 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Destroy ())
 			{
-                API.Recived.UnRegistCustomCallback(210, OnReciveTaskMsg);
-                API.Recived.UnRegistCustomCallback(212, OnDailyAffairsMsg);
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_TASK_MSG, OnReciveTaskMsg);
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_DAILY_AFFAIRS, OnDailyAffairsMsg);
 
                 if (taskRecord != null)
                 {

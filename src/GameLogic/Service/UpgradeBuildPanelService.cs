@@ -415,7 +415,7 @@ namespace Civilization.GameLogic.Service
                             msgData.AddInt(mBuildID);
                             msgData.AddString(GetCityUID());
 
-                            Helper.Net.SendCustom(104, msgData);
+                            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, msgData);
                         }
                         else
                         {
@@ -444,7 +444,7 @@ namespace Civilization.GameLogic.Service
                                             msgData.AddInt(mBuildID);
                                             msgData.AddString(GetCityUID());
 
-                                            Helper.Net.SendCustom(104, msgData);
+                                            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, msgData);
                                         }
                                     }
                                     else

@@ -60,11 +60,11 @@ namespace Civilization.GameLogic.Service
 
                 // 1010 carries the full upgrade state, 1011 a new end time, and 1012 marks the
                 // upgrade as finished.
-                API.Recived.RegistCustomCallback(1010, OnServerCustom);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CCG_CITYINFO, OnServerCustom);
 
-                API.Recived.RegistCustomCallback(1011, OnServerCustom2);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CCG_UPLEVEL_REC, OnServerCustom2);
 
-                API.Recived.RegistCustomCallback(1012, OnServerCustom3);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CCG_CANCEL_UPLEVEL, OnServerCustom3);
 
                 mPanel = Helper.GUI.ShowPanel<UpgradeCityPanel>();
 
@@ -88,11 +88,11 @@ namespace Civilization.GameLogic.Service
         {
             if(base.Stop())
             {
-                API.Recived.UnRegistCustomCallback(1010, OnServerCustom);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CCG_CITYINFO, OnServerCustom);
 
-                API.Recived.UnRegistCustomCallback(1011, OnServerCustom2);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CCG_UPLEVEL_REC, OnServerCustom2);
 
-                API.Recived.UnRegistCustomCallback(1012, OnServerCustom3);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CCG_CANCEL_UPLEVEL, OnServerCustom3);
 
                 if (mPanel != null)
                 {
@@ -153,7 +153,7 @@ namespace Civilization.GameLogic.Service
 
             data.AddString(mCityUID);
 
-            Helper.Net.SendCustom(703, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CCG_ASK_INFO, data);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace Civilization.GameLogic.Service
 
                 data.AddString(mCityUID);
 
-                Helper.Net.SendCustom(702, data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CANCEL_UPLEVEL, data);
             }
             else
             {
@@ -176,7 +176,7 @@ namespace Civilization.GameLogic.Service
 
                 data.AddString(mCityUID);
 
-                Helper.Net.SendCustom(701, data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ASK_CCG_UPLEVEL, data);
 
                 
             }

@@ -49,7 +49,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 mPanel.AddEventListener(2002, OnAfterShow);
                 mPanel.AddEventListener(2003, OnSetlWarWarnItem);
-                API.Recived.RegistCustomCallback(417, OnRecWarFortInfoHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT, OnRecWarFortInfoHandler);
                 return true;
             }
             return false;
@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener(2002, OnAfterShow);
                 mPanel.RemoveEventListener(2003, OnSetlWarWarnItem);
-                API.Recived.UnRegistCustomCallback(417, OnRecWarFortInfoHandler); 
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT, OnRecWarFortInfoHandler); 
                 Helper.GUI.HidePanel<WarFortSelPanel>();
 
                 mPanel = null;
@@ -86,7 +86,7 @@ namespace Civilization.GameLogic.Service
             data.AddInt(1);
             data.AddInt(mFortPosX);
             data.AddInt(mFortPosY);
-            Helper.Net.SendCustom(325, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_FORT_EFFECT, data);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.Service
             data.AddInt(mWarFortId);//战争要塞id
             data.AddInt(mFortPosX);
             data.AddInt(mFortPosY);
-            Helper.Net.SendCustom(325, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_FORT_EFFECT, data);
 
             // The panel closes right after sending, so the 417 reply is no longer received here.
             API.UIService.Close<WarFortSelPanelService>();

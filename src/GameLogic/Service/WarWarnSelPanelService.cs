@@ -49,7 +49,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 mPanel.AddEventListener(2002, OnAfterShow);
                 mPanel.AddEventListener(2003, OnSetlWarWarnItem);
-                API.Recived.RegistCustomCallback(416, OnRecWarWarnInfoHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);
                 return true;
             }
             return false;
@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener(2002, OnAfterShow);
                 mPanel.RemoveEventListener(2003, OnSetlWarWarnItem);
-                API.Recived.UnRegistCustomCallback(416, OnRecWarWarnInfoHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);
                 Helper.GUI.HidePanel<WarWarnSelPanel>();
 
                 mPanel = null;
@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.Service
             data.AddInt(1);
             data.AddInt(mFortPosX);
             data.AddInt(mFortPosY);
-            Helper.Net.SendCustom(323, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_WARN_EFFECT, data);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.Service
             data.AddInt(mWarWarnId);//要选择的战争预警类型
             data.AddInt(mFortPosX);
             data.AddInt(mFortPosY);
-            Helper.Net.SendCustom(323, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_WARN_EFFECT, data);
 
             // The panel closes right after sending the selection, without waiting for the server's
             // reply.

@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.Service
                 }
                 // The reply handler is registered before the panel listeners, so replies that come
                 // while the panel is opening are still handled. Stop removes exactly the same set.
-                API.Recived.RegistCustomCallback(223, OnServerCustomLoginReward);// 登录奖励
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);// 登录奖励
                 if (mWelfarePanel != null)
                 {
                     mWelfarePanel.AddEventListener(10001, ChooseSubPanel);
@@ -87,7 +87,7 @@ namespace Civilization.GameLogic.Service
                 // Clearing the chosen tab makes the next opening pick its default tab again,
                 // unless one is passed in.
                 mChooseToggleIndex = WelfarePanel.SubPanel.None;
-                API.Recived.UnRegistCustomCallback(223, OnServerCustomLoginReward);// 登录奖励
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);// 登录奖励
                 if (mWelfarePanel != null)
                 {
                     mWelfarePanel.RemoveEventListener(10001, ChooseSubPanel);
@@ -222,7 +222,7 @@ namespace Civilization.GameLogic.Service
                 // top-up button. The ID is taken from the event.
                 varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_GET_AWARD); // 首充领取
                 varStore.AddInt(ID);
-                Helper.Net.SendCustom(128, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
             }
         }
         #endregion
@@ -249,7 +249,7 @@ namespace Civilization.GameLogic.Service
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_GET_AWARD); // 首充领取
                 varStore.AddInt(ID);
-                Helper.Net.SendCustom(128, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
             }
         }
         /// <summary>
@@ -293,19 +293,19 @@ namespace Civilization.GameLogic.Service
             // and rebuilds the menu on its own.
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_REWARD_DATA);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
 
             varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_WEEK_AWARD_);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
 
             varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_MONTH_AWARD_);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
 
             varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_SUPER_WELFARE_DATA);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
         }
 
         private void DelaySetChooseToggleIndex(VarStore var) {
@@ -800,7 +800,7 @@ namespace Civilization.GameLogic.Service
                         // menu, so the per-item states match the server after a purchase.
                         VarStore vs = VarStore.CreateVarStore();
                         vs.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_REWARD_DATA);
-                        Helper.Net.SendCustom(128, vs);  
+                        Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, vs);  
                     }
                     break;
             }

@@ -262,10 +262,10 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 this.mbLoadRegionFinished = false;
-                API.Recived.RegistCustomCallback(1300, new NetReciveManager.OnCustom(this.OnNewReciveWorldRegionInfo));
-                API.Recived.RegistCustomCallback(202, new NetReciveManager.OnCustom(this.OnReciveWorldRegion));
-                API.Recived.RegistCustomCallback(225, new NetReciveManager.OnCustom(this.OnReciveWorldMarch));
-                API.Recived.RegistCustomCallback(401, new NetReciveManager.OnCustom(this.OnReciveGuild));
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_REGION, new NetReciveManager.OnCustom(this.OnNewReciveWorldRegionInfo));
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_REGION, new NetReciveManager.OnCustom(this.OnReciveWorldRegion));
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MARCH, new NetReciveManager.OnCustom(this.OnReciveWorldMarch));
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, new NetReciveManager.OnCustom(this.OnReciveGuild));
                 WorldMapManager.Instance.AddEventListener(1006, new OnBubbleEventHandler(this.MapViewComplete));
                 API.Event.Add(EventDefine.OnWorldTrendChange, new OnEventDelegate(this.OnWorldTrendRecChange));
                 API.NextFrame.Add(1, new OnNextEnterFrameDelegate(delegate (VarStore b)
@@ -471,7 +471,7 @@ namespace Civilization.GameLogic.Service
             VarStore args = VarStore.CreateVarStore();
             LogHelper.Log(API.StringHelper.StringBuilder("QueryProvince nProvince = ", nProvince, ",index = ", mQueryRegionIndex));
             args.AddInt(nProvince);
-            Helper.Net.SendCustom(1300, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_NEW_REGION, args);
         }
 
         /// <summary>
@@ -676,7 +676,7 @@ namespace Civilization.GameLogic.Service
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(58);
             args.AddWideStr(allianceName);
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
 
         private void QueryGuildRelation()
@@ -687,7 +687,7 @@ namespace Civilization.GameLogic.Service
             }
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(62);
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
 
         void QueryPassInfo()
@@ -695,7 +695,7 @@ namespace Civilization.GameLogic.Service
             LogHelper.LogWarning("query pass info");
             VarStore args = VarStore.CreateVarStore();
             args.AddInt(2);
-            Helper.Net.SendCustom(124, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MARCH, args);
         }
 
         private void MapViewComplete(BubbleEventBase bEvent)
@@ -881,10 +881,10 @@ namespace Civilization.GameLogic.Service
                     this.mRegionVersionRecord.UnRegistCallback(new DelegateFunction<RegionVersionData>(this.OnRegionVersionRecordChange));
                     this.mRegionVersionRecord.Clear();
                 }
-                API.Recived.UnRegistCustomCallback(1300, new NetReciveManager.OnCustom(this.OnNewReciveWorldRegionInfo));
-                API.Recived.UnRegistCustomCallback(202, new NetReciveManager.OnCustom(this.OnReciveWorldRegion));
-                API.Recived.UnRegistCustomCallback(225, new NetReciveManager.OnCustom(this.OnReciveWorldMarch));
-                API.Recived.UnRegistCustomCallback(401, new NetReciveManager.OnCustom(this.OnReciveGuild));
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_REGION, new NetReciveManager.OnCustom(this.OnNewReciveWorldRegionInfo));
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_REGION, new NetReciveManager.OnCustom(this.OnReciveWorldRegion));
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MARCH, new NetReciveManager.OnCustom(this.OnReciveWorldMarch));
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, new NetReciveManager.OnCustom(this.OnReciveGuild));
                 API.Event.Remove(EventDefine.OnWorldTrendChange, new OnEventDelegate(this.OnWorldTrendRecChange));
                 return true;
             }

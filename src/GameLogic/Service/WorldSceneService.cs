@@ -229,15 +229,15 @@ namespace Civilization.GameLogic.Service
                 }
 
                 //High Mode
-                API.Recived.RegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
-                API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 //alliance fort
                 API.Recived.RegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
                 //big treasure
-                API.Recived.RegistCustomCallback(236, OnBigTreasureCallBack);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
                 //grid
-                API.Recived.RegistCustomCallback(1200, OnNewMapGridsHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
                 API.Event.Add(EventDefine.WorldMap_GotoPos, OnWorldMapGotoPosHandler);
                 API.Event.Add(EventDefine.WorldMap_GotoCityByPos, OnWorldMapGotoMainCityHandler);
                 API.Event.Add(EventDefine.March_GotoPos, OnMarchGotoPosHandler);
@@ -424,10 +424,10 @@ namespace Civilization.GameLogic.Service
 
                 API.Recived.UnRegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
 
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
-                API.Recived.UnRegistCustomCallback(1200, OnNewMapGridsHandler);
-                API.Recived.UnRegistCustomCallback(236, OnBigTreasureCallBack);
-                API.Recived.UnRegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
                 // 清除监听事件
                 WorldMapManager.Instance.RemoveEventListener((int)TileMap.WorldMapEvent.WORLD_MAP_INIT_FINISHED, TileMapInitFinished);
@@ -538,10 +538,10 @@ namespace Civilization.GameLogic.Service
                 API.Role.UnBindProp("GuildName", OnGuildNameChange);
 
                 API.Recived.UnRegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
-                API.Recived.UnRegistCustomCallback(1200, OnNewMapGridsHandler);
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
-                API.Recived.UnRegistCustomCallback(236, OnBigTreasureCallBack);
-                API.Recived.UnRegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
                 // 行軍對象
                 if (mWorldMarch != null)
@@ -552,15 +552,15 @@ namespace Civilization.GameLogic.Service
 
                 #region world map logic message
 
-                API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 // 查询、主城消息
-                API.Recived.RegistCustomCallback(1200, OnNewMapGridsHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
                 // 盟地、PVP戰斗狀態列表
                 API.Recived.RegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
                 // 宝箱查询回包
-                API.Recived.RegistCustomCallback(236, OnBigTreasureCallBack);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
                 // High Mode
-                API.Recived.RegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
                 API.Event.Add(EventDefine.WorldMap_GotoPos, OnWorldMapGotoPosHandler);
                 API.Event.Add(EventDefine.WorldMap_GotoCityByPos, OnWorldMapGotoMainCityHandler);

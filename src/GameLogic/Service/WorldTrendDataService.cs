@@ -132,7 +132,7 @@ namespace Civilization.GameLogic.Service
                 mWorldTrendRewardRecord.QueryData();
                 // The reply arrives on custom channel 213; the handler must be registered before
                 // QueryTrendInfo sends request 116 so the first reply is not missed.
-                API.Recived.RegistCustomCallback(213, OnServerHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WORLD_TREND, OnServerHandler);
 
 
                 Init();
@@ -153,7 +153,7 @@ namespace Civilization.GameLogic.Service
             VarStore varStore = VarStore.CreateVarStore();
             // The single int 1 is the request payload for the trend query.
             varStore.AddInt(1);
-            bool suc = Core.Helpers.Helper.Net.SendCustom(116, varStore);
+            bool suc = Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WORLD_TREND, varStore);
 
             bool cbb = API.Recived.ContainsCustomCallBack(213);
             
@@ -288,7 +288,7 @@ namespace Civilization.GameLogic.Service
                 MaxPlayerLevelLimit = 0;
                 CurCityNums = 0;
 
-                API.Recived.UnRegistCustomCallback(213, OnServerHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WORLD_TREND, OnServerHandler);
 
                 if (mWorldTrendRewardRecord != null)
                 {

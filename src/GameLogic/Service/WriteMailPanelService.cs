@@ -163,7 +163,7 @@ namespace Civilization.GameLogic.Service
                 varStore.AddInt((int)channel.chatTypeData);
             }
             varStore.AddWideStr(content);
-            Helper.Net.SendCustom(305, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             API.UIService.Close<WriteMailPanelService>();
         }
 
