@@ -65,7 +65,7 @@ namespace Civilization.GameLogic.Service
 				// The list is built on show event 98004, not in Start, and the update subscription
 				// is added at the same time.
 				mPanel.AddEventListener(98004, OnPanelShow);
-				mPanel.AddEventListener (1001, OnClickAchievement);
+				mPanel.AddEventListener (AchievementPanel.CLICK_ACHIEVEMENT, OnClickAchievement);
                 return true;
             }
 

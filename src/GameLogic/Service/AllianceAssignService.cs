@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Service
                 // Listeners are added after the panel is shown so that mPanel is set before any
                 // reply can reach OnPositionCombineInfos.
                 API.Event.Add(EventDefine.SC_GUILD_RESPONSE_ASSIGN_POS_INFO, this.OnPositionCombineInfos);
-                mPanel.AddEventListener(1001, OnSendCustomMsgAlliance);
+                mPanel.AddEventListener(AllianceAssign.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 mPositionConfSerial = API.Serial.GetSerializer<PositionConfSerializer>();
                 return true;
@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
                 // Stop removes exactly what Start added, using the same keys and handlers;
                 // otherwise a later reply would reach a panel that is gone.
                 API.Event.Remove(EventDefine.SC_GUILD_RESPONSE_ASSIGN_POS_INFO, this.OnPositionCombineInfos);
-                mPanel.RemoveEventListener(1001, OnSendCustomMsgAlliance);
+                mPanel.RemoveEventListener(AllianceAssign.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 Helper.GUI.HidePanel<AllianceAssign>();
                 mPanel = null;

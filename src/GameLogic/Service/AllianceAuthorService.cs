@@ -31,7 +31,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 // Both panels send through the same guild sub-message type; the UI event data
                 // decides which server action runs.
-                mPanel.AddEventListener(2001, OnSendCustomMsgAlliance);
+                mPanel.AddEventListener(AllianceAuthor.ON_SEND_CUSMSG, OnSendCustomMsgAlliance);
 
                 API.Event.Add(EventDefine.SC_GUILD_RESPONSE_POS_INFO, this.OnResponsePosInfo);
                 API.Event.Add(EventDefine.SC_GUILD_RESPONSE_POS_RIGHT, this.OnResponsePosRight);
@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.Service
 
                 // Panel listeners are removed before the panel is hidden and mPanel is cleared,
                 // because mPanel is still used here.
-                mPanel.RemoveEventListener(2001, OnSendCustomMsgAlliance);
+                mPanel.RemoveEventListener(AllianceAuthor.ON_SEND_CUSMSG, OnSendCustomMsgAlliance);
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 Helper.GUI.HidePanel<AllianceAuthor>();
                 mPanel = null;

@@ -90,9 +90,9 @@ namespace Civilization.GameLogic.Service
 				this.OnSyncLoadConfig();
 				this.mPanel = Helper.GUI.ShowPanel<AllianceBuildNation>(varStore);
 				this.mPanel.AddEventListener(99001, new OnBubbleEventHandler(this.OnCloseHandler));
-				this.mPanel.AddEventListener(1001, new OnBubbleEventHandler(this.OnClickBuildHandler));
-				this.mPanel.AddEventListener(1003, new OnBubbleEventHandler(this.OnAfterShowPanel));
-				this.mPanel.AddEventListener(1010, new OnBubbleEventHandler(this.OnConfirmClr));
+				this.mPanel.AddEventListener(AllianceBuildNation.ON_CLICK_BUILD, new OnBubbleEventHandler(this.OnClickBuildHandler));
+				this.mPanel.AddEventListener(AllianceBuildNation.AFTER_SHOW_PANEL, new OnBubbleEventHandler(this.OnAfterShowPanel));
+				this.mPanel.AddEventListener(AllianceBuildNation.ON_CHOOSE_CONFIRM_CLR, new OnBubbleEventHandler(this.OnConfirmClr));
 				return true;
 			}
 			return false;
@@ -133,9 +133,9 @@ namespace Civilization.GameLogic.Service
 			if (base.Stop())
 			{
 				this.mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(this.OnCloseHandler));
-				this.mPanel.RemoveEventListener(1001, new OnBubbleEventHandler(this.OnClickBuildHandler));
-				this.mPanel.RemoveEventListener(1003, new OnBubbleEventHandler(this.OnAfterShowPanel));
-				this.mPanel.RemoveEventListener(1010, new OnBubbleEventHandler(this.OnConfirmClr));
+				this.mPanel.RemoveEventListener(AllianceBuildNation.ON_CLICK_BUILD, new OnBubbleEventHandler(this.OnClickBuildHandler));
+				this.mPanel.RemoveEventListener(AllianceBuildNation.AFTER_SHOW_PANEL, new OnBubbleEventHandler(this.OnAfterShowPanel));
+				this.mPanel.RemoveEventListener(AllianceBuildNation.ON_CHOOSE_CONFIRM_CLR, new OnBubbleEventHandler(this.OnConfirmClr));
 				Helper.GUI.HidePanel<AllianceBuildNation>();
 				this.mPanel = null;
 				this.promoData.Clear();

@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.Service
                 nDataPosY = varStore.GetInt();
                 mPanel.AddEventListener(98004, OnPanelShow);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, QueryCreatBuild);
+                mPanel.AddEventListener(AllianceBuildPanel.CLICK_BUILD, QueryCreatBuild);
                 mPanel.AddEventListener(2001, OnSelectedBuild);
 
                 // Both replies come through the global event bus, so they must be removed in Stop
@@ -433,7 +433,7 @@ namespace Civilization.GameLogic.Service
             // mPanel is used without a null check; Stop assumes Start found the panel.
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             mPanel.RemoveEventListener(98004, OnPanelShow);
-            mPanel.RemoveEventListener(1001, QueryCreatBuild);
+            mPanel.RemoveEventListener(AllianceBuildPanel.CLICK_BUILD, QueryCreatBuild);
             mPanel.RemoveEventListener(2001, OnSelectedBuild);
 
             API.Event.Remove( EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo );

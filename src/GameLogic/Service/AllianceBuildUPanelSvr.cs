@@ -45,8 +45,8 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel.AddEventListener(98004, OnPanelShow);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1003, OnClickBuild);
-                mPanel.AddEventListener(1001, OnClickUpgrade);
+                mPanel.AddEventListener(AllianceBuildUPanel.CLICK_BUILDING_ALLIANCE, OnClickBuild);
+                mPanel.AddEventListener(AllianceBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             }
 
             return true;
@@ -189,8 +189,8 @@ namespace Civilization.GameLogic.Service
             // mPanel is used without a null check, so Stop assumes Start found the panel.
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             mPanel.RemoveEventListener(98004, OnPanelShow);
-            mPanel.RemoveEventListener(1003, OnClickBuild);
-            mPanel.RemoveEventListener(1001, OnClickUpgrade);
+            mPanel.RemoveEventListener(AllianceBuildUPanel.CLICK_BUILDING_ALLIANCE, OnClickBuild);
+            mPanel.RemoveEventListener(AllianceBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
 
             Helper.GUI.HidePanel<AllianceBuildUPanel>();
 

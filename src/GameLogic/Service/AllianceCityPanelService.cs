@@ -48,8 +48,8 @@ namespace Civilization.GameLogic.Service
             mPanel = Helper.GUI.ShowPanel<AllianceCityPanel>( varStore );
 
             mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener( 1001, OnSendCustomMsgAlliance );
-            mPanel.AddEventListener(2003, OnClickMainPos);
+            mPanel.AddEventListener( AllianceCityPanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance );
+            mPanel.AddEventListener(AllianceCityPanel.ON_CLICK_MAINPOS, OnClickMainPos);
 
             return true;
         }
@@ -60,8 +60,8 @@ namespace Civilization.GameLogic.Service
                 return false;
 
             mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(1001, OnSendCustomMsgAlliance);
-            mPanel.RemoveEventListener(2003, OnClickMainPos);
+            mPanel.RemoveEventListener(AllianceCityPanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
+            mPanel.RemoveEventListener(AllianceCityPanel.ON_CLICK_MAINPOS, OnClickMainPos);
 
             Helper.GUI.HidePanel<AllianceCityPanel>();
 

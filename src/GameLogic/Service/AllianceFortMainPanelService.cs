@@ -548,13 +548,13 @@ namespace Civilization.GameLogic.Service
                 mResDic.Clear();
                 mPanel = Helper.GUI.ShowPanel<AllianceFortMain>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1002, QueryArmyList);
-                mPanel.AddEventListener(1001, QueryResList);
-                mPanel.AddEventListener(1003, QueryLogList);
-                mPanel.AddEventListener(1004, OnOpenLog);
-                mPanel.AddEventListener(1005, OnClickUpgrade);
-                mPanel.AddEventListener(1007, OnClickCancelUpgrade);
-                mPanel.AddEventListener(1006, QueryFortLevelInfo);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYARMY, QueryArmyList);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYRES, QueryResList);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYLOG, QueryLogList);
+                mPanel.AddEventListener(AllianceFortMain.OPEN_LOG, OnOpenLog);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_UPGRADE, OnClickUpgrade);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_CANCELUPGRADE, OnClickCancelUpgrade);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_SHOWUPGRADE, QueryFortLevelInfo);
                 // Alliance level and order are requested on each open. The reply arrives through
                 // the guild info event registered in Create.
                 QueryAllianceInfo();
@@ -570,13 +570,13 @@ namespace Civilization.GameLogic.Service
                 // Each listener added in Start is removed here, so reopening the screen does not
                 // attach the handlers twice.
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1002, QueryArmyList);
-                mPanel.RemoveEventListener(1001, QueryResList);
-                mPanel.RemoveEventListener(1003, QueryLogList);
-                mPanel.RemoveEventListener(1004, OnOpenLog);
-                mPanel.RemoveEventListener(1005, OnClickUpgrade);
-                mPanel.RemoveEventListener(1006, QueryFortLevelInfo);
-                mPanel.RemoveEventListener(1007, OnClickCancelUpgrade);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYARMY, QueryArmyList);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYRES, QueryResList);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYLOG, QueryLogList);
+                mPanel.RemoveEventListener(AllianceFortMain.OPEN_LOG, OnOpenLog);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_UPGRADE, OnClickUpgrade);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_SHOWUPGRADE, QueryFortLevelInfo);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_CANCELUPGRADE, OnClickCancelUpgrade);
                 Helper.GUI.HidePanel<AllianceFortMain>();
                 return true;
             }

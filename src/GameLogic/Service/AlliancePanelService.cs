@@ -79,22 +79,22 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<AlliancePanel>(varStore);
 				
 				mPanel.AddEventListener(99001, OnCloseHandler);					
-				mPanel.AddEventListener(1003, OnClickAuthor);
-				mPanel.AddEventListener(1002, OnClickMember);
-			    mPanel.AddEventListener(1004, OnClickLog);
-                mPanel.AddEventListener(1005, OnClickCity);
-                mPanel.AddEventListener(1006, OnClickDiplomacy);
-                mPanel.AddEventListener(1007, OnClickNation);
-                mPanel.AddEventListener(1011, OnClickAlliBattle);
-                mPanel.AddEventListener(1001, OnSendCustomMsgAlliance);
-                mPanel.AddEventListener(1008, OnQueryAlliancePosition);
-                mPanel.AddEventListener(1010, OnClickFrameBG);
-                mPanel.AddEventListener(1012, OnOpenShopPanelHandler);
-                mPanel.AddEventListener(1013, OnOpenSettingPanelHandler);
+				mPanel.AddEventListener(AlliancePanel.ON_CLICK_AUTHOR, OnClickAuthor);
+				mPanel.AddEventListener(AlliancePanel.ON_CLICK_MEMBER, OnClickMember);
+			    mPanel.AddEventListener(AlliancePanel.ON_CLICK_LOG, OnClickLog);
+                mPanel.AddEventListener(AlliancePanel.ON_CLICK_CITY, OnClickCity);
+                mPanel.AddEventListener(AlliancePanel.ON_CLICK_DIPLOMACY, OnClickDiplomacy);
+                mPanel.AddEventListener(AlliancePanel.ON_CLICK_NATION, OnClickNation);
+                mPanel.AddEventListener(AlliancePanel.ON_CLICK_ALLI_BATTLE, OnClickAlliBattle);
+                mPanel.AddEventListener(AlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
+                mPanel.AddEventListener(AlliancePanel.ON_QUERY_ALLIANCE_POSITION, OnQueryAlliancePosition);
+                mPanel.AddEventListener(AlliancePanel.ON_CLICK_FRAMEBG, OnClickFrameBG);
+                mPanel.AddEventListener(AlliancePanel.ON_CLICK_SHOP, OnOpenShopPanelHandler);
+                mPanel.AddEventListener(AlliancePanel.ON_CLICK_SETTING, OnOpenSettingPanelHandler);
 
                 // Data requests wait for the panel's after-show event instead of running in Start,
                 // so replies arrive only once the panel exists to receive them.
-                mPanel.AddEventListener(2002, OnAfterShow);
+                mPanel.AddEventListener(AlliancePanel.AFTER_SHOW_PANEL, OnAfterShow);
 				
 				API.Event.Add(EventDefine.SC_GUILD_RESPONSE_POS_INFO,	OnAlliancePosition);
                 API.Event.Add(EventDefine.SC_GUILD_NOTICE_RESULT, OnNoticeResult);
@@ -125,21 +125,21 @@ namespace Civilization.GameLogic.Service
                 API.Event.Remove(EventDefine.SC_GUILD_REQUEST_GUILD_CITY_INFO, OnResponseCityList);
 			    API.Event.Remove(EventDefine.SC_GUILD_QUERY_GRID, OnResponseGridList);
 
-                mPanel.RemoveEventListener(2002, OnAfterShow);
+                mPanel.RemoveEventListener(AlliancePanel.AFTER_SHOW_PANEL, OnAfterShow);
 
-                mPanel.RemoveEventListener(1011, OnClickAlliBattle);
-                mPanel.RemoveEventListener(1007, OnClickNation);
-			    mPanel.RemoveEventListener(1004, OnClickLog);
-			    mPanel.RemoveEventListener(1003, OnClickAuthor);
-                mPanel.RemoveEventListener(1002, OnClickMember);
-                mPanel.RemoveEventListener(1005, OnClickCity);
-                mPanel.RemoveEventListener(1006, OnClickDiplomacy);
-				mPanel.RemoveEventListener(1001, OnSendCustomMsgAlliance);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_ALLI_BATTLE, OnClickAlliBattle);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_NATION, OnClickNation);
+			    mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_LOG, OnClickLog);
+			    mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_AUTHOR, OnClickAuthor);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_MEMBER, OnClickMember);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_CITY, OnClickCity);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_DIPLOMACY, OnClickDiplomacy);
+				mPanel.RemoveEventListener(AlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
 			    mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1008, OnQueryAlliancePosition);
-                mPanel.RemoveEventListener(1010, OnClickFrameBG);
-                mPanel.RemoveEventListener(1012, OnOpenShopPanelHandler);
-                mPanel.RemoveEventListener(1013, OnOpenSettingPanelHandler);
+                mPanel.RemoveEventListener(AlliancePanel.ON_QUERY_ALLIANCE_POSITION, OnQueryAlliancePosition);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_FRAMEBG, OnClickFrameBG);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_SHOP, OnOpenShopPanelHandler);
+                mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_SETTING, OnOpenSettingPanelHandler);
 
                 Helper.GUI.HidePanel<AlliancePanel>();
 				mPanel = null;

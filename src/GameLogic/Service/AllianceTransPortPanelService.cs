@@ -79,8 +79,8 @@ namespace Civilization.GameLogic.Service
                 varStore.AddObject(GetGeneral(mArmyInfo.army.generalUID));
                 mPanel = Helper.GUI.ShowPanel<AllianceTransportPanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnClickSure);
-                mPanel.AddEventListener(1002, OnClickInit);
+                mPanel.AddEventListener(AllianceTransportPanel.CLICK_SURE, OnClickSure);
+                mPanel.AddEventListener(AllianceTransportPanel.CLICK_INIT, OnClickInit);
 
                 return true;
             }
@@ -434,9 +434,9 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(1001, OnClickSure);
+                mPanel.RemoveEventListener(AllianceTransportPanel.CLICK_SURE, OnClickSure);
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1002, OnClickInit);
+                mPanel.RemoveEventListener(AllianceTransportPanel.CLICK_INIT, OnClickInit);
                 Helper.GUI.HidePanel<AllianceTransportPanel>();
                 mPanel = null;
                 return true;

@@ -93,10 +93,10 @@ namespace Civilization.GameLogic.Service
                 mArmyInfo = varStore.GetObject(0) as ArmyPosCellData;
                 mPanel = Helper.GUI.ShowPanel<AllianceWarPanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnChangeArmy);
-                mPanel.AddEventListener(1002, OnSelecteArmy);
+                mPanel.AddEventListener(AllianceWarPanel.CLICK_CHANGEARMY, OnChangeArmy);
+                mPanel.AddEventListener(AllianceWarPanel.CLICK_SELECTEARMY, OnSelecteArmy);
                 mPanel.AddEventListener(98004, OnChangeArmy);
-                mPanel.AddEventListener(1003, OnRetreat);
+                mPanel.AddEventListener(AllianceWarPanel.CLICK_RETREAT, OnRetreat);
                 return true;
             }
             return false;
@@ -176,10 +176,10 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnChangeArmy);
-                mPanel.RemoveEventListener(1002, OnSelecteArmy);
+                mPanel.RemoveEventListener(AllianceWarPanel.CLICK_CHANGEARMY, OnChangeArmy);
+                mPanel.RemoveEventListener(AllianceWarPanel.CLICK_SELECTEARMY, OnSelecteArmy);
                 mPanel.RemoveEventListener(98004, OnChangeArmy);
-                mPanel.RemoveEventListener(1003, OnRetreat);
+                mPanel.RemoveEventListener(AllianceWarPanel.CLICK_RETREAT, OnRetreat);
                 Helper.GUI.HidePanel<AllianceWarPanel>();
                 mPanel = null;
                 return true;

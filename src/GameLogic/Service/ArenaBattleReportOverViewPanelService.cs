@@ -66,10 +66,10 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<ArenaBattleReportOverViewPanel>((VarStore)null);
                 if (mPanel != null)
                 {
-                    mPanel.AddEventListener(10001, ClickMovieBtn);
-                    mPanel.AddEventListener(10002, OnPanelShow);
-                    mPanel.AddEventListener(10003, OnClickCloseBtn);
-                    mPanel.AddEventListener(10004, OnClickShareBtn);
+                    mPanel.AddEventListener(ArenaBattleReportOverViewPanel.CLICK_MOVIE_BTN, ClickMovieBtn);
+                    mPanel.AddEventListener(ArenaBattleReportOverViewPanel.OnArenaBattleReportOverViewPanelShow, OnPanelShow);
+                    mPanel.AddEventListener(ArenaBattleReportOverViewPanel.OnClickCloseBtnEvent, OnClickCloseBtn);
+                    mPanel.AddEventListener(ArenaBattleReportOverViewPanel.OnClickShareBtnEvent, OnClickShareBtn);
                 }
                 // The detail-data listener is tied to Start and Stop, so detail replies that
                 // arrive after Stop are not applied.
@@ -85,10 +85,10 @@ namespace Civilization.GameLogic.Service
             {
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(10001, ClickMovieBtn);
-                    mPanel.RemoveEventListener(10002, OnPanelShow);
-                    mPanel.RemoveEventListener(10003, OnClickCloseBtn);
-                    mPanel.RemoveEventListener(10004, OnClickShareBtn);
+                    mPanel.RemoveEventListener(ArenaBattleReportOverViewPanel.CLICK_MOVIE_BTN, ClickMovieBtn);
+                    mPanel.RemoveEventListener(ArenaBattleReportOverViewPanel.OnArenaBattleReportOverViewPanelShow, OnPanelShow);
+                    mPanel.RemoveEventListener(ArenaBattleReportOverViewPanel.OnClickCloseBtnEvent, OnClickCloseBtn);
+                    mPanel.RemoveEventListener(ArenaBattleReportOverViewPanel.OnClickShareBtnEvent, OnClickShareBtn);
                     Helper.GUI.DestroyPanel<ArenaBattleReportOverViewPanel>();
                     mPanel = null;
                 }

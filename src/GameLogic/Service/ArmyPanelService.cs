@@ -202,11 +202,11 @@ namespace Civilization.GameLogic.Service
 				VarStore topInfo = GetTopInfo();
 				mPanel = Helper.GUI.ShowPanel<ArmyPanel>(topInfo);
 				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.AddEventListener(100001, new OnBubbleEventHandler(CreatArmyHandler));
-				mPanel.AddEventListener(100002, new OnBubbleEventHandler(QueryArmyInfoHandler));
-				mPanel.AddEventListener(100005, new OnBubbleEventHandler(DissolveArmyHandler));
-				mPanel.AddEventListener(100003, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
-				mPanel.AddEventListener(100004, new OnBubbleEventHandler(OnShowForceIncrease));
+				mPanel.AddEventListener(ArmyPanel.CREATARMY, new OnBubbleEventHandler(CreatArmyHandler));
+				mPanel.AddEventListener(ArmyPanel.QUERYARMYINFO, new OnBubbleEventHandler(QueryArmyInfoHandler));
+				mPanel.AddEventListener(ArmyPanel.DISSOLVEARMY, new OnBubbleEventHandler(DissolveArmyHandler));
+				mPanel.AddEventListener(ArmyPanel.SHOWREDIFSOURCE, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
+				mPanel.AddEventListener(ArmyPanel.SHOWFORCEINCREASE, new OnBubbleEventHandler(OnShowForceIncrease));
 				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
 				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
 				mPanel.AddEventListener(98004, new OnBubbleEventHandler(OnShowPanel));
@@ -601,12 +601,12 @@ namespace Civilization.GameLogic.Service
 			if (base.Stop())
 			{
 				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.RemoveEventListener(100001, new OnBubbleEventHandler(CreatArmyHandler));
-				mPanel.RemoveEventListener(100002, new OnBubbleEventHandler(QueryArmyInfoHandler));
-				mPanel.RemoveEventListener(100005, new OnBubbleEventHandler(DissolveArmyHandler));
+				mPanel.RemoveEventListener(ArmyPanel.CREATARMY, new OnBubbleEventHandler(CreatArmyHandler));
+				mPanel.RemoveEventListener(ArmyPanel.QUERYARMYINFO, new OnBubbleEventHandler(QueryArmyInfoHandler));
+				mPanel.RemoveEventListener(ArmyPanel.DISSOLVEARMY, new OnBubbleEventHandler(DissolveArmyHandler));
 				mPanel.RemoveEventListener(98004, new OnBubbleEventHandler(OnShowPanel));
-				mPanel.RemoveEventListener(100003, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
-				mPanel.RemoveEventListener(100004, new OnBubbleEventHandler(OnShowForceIncrease));
+				mPanel.RemoveEventListener(ArmyPanel.SHOWREDIFSOURCE, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
+				mPanel.RemoveEventListener(ArmyPanel.SHOWFORCEINCREASE, new OnBubbleEventHandler(OnShowForceIncrease));
 				API.Event.Remove(EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(OnArmyViewChange));
 				API.Role.UnBindProp("CreateArmyMaxCounts", new Action(OnArmyMaxCountChange));
 				Helper.GUI.HidePanel<ArmyPanel>();

@@ -39,9 +39,9 @@ namespace Civilization.GameLogic.Service
 			{
 				mPanel = Helper.GUI.ShowPanel<AssistChoicePanel>(varStore);
 				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.AddEventListener(1000, new OnBubbleEventHandler(OnAfterShowPanel));
-				mPanel.AddEventListener(2001, new OnBubbleEventHandler(OnClickHire));
-				mPanel.AddEventListener(2002, new OnBubbleEventHandler(OnClickFire));
+				mPanel.AddEventListener(AssistChoicePanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
+				mPanel.AddEventListener(AssistChoicePanel.ON_CLICK_HIRE, new OnBubbleEventHandler(OnClickHire));
+				mPanel.AddEventListener(AssistChoicePanel.ON_CLICK_FIRE, new OnBubbleEventHandler(OnClickFire));
 				mChoiceOfficeType = (HeroAssistDef.OfficerType)varStore.GetInt(0);
 				return true;
 			}
@@ -53,9 +53,9 @@ namespace Civilization.GameLogic.Service
 			if (base.Stop())
 			{
 				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.RemoveEventListener(1000, new OnBubbleEventHandler(OnAfterShowPanel));
-				mPanel.RemoveEventListener(2001, new OnBubbleEventHandler(OnClickHire));
-				mPanel.RemoveEventListener(2002, new OnBubbleEventHandler(OnClickFire));
+				mPanel.RemoveEventListener(AssistChoicePanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
+				mPanel.RemoveEventListener(AssistChoicePanel.ON_CLICK_HIRE, new OnBubbleEventHandler(OnClickHire));
+				mPanel.RemoveEventListener(AssistChoicePanel.ON_CLICK_FIRE, new OnBubbleEventHandler(OnClickFire));
 				Helper.GUI.HidePanel<AssistChoicePanel>();
 				mPanel = null;
 				return true;

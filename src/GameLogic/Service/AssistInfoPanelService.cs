@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.Service
 				}
 				mPanel = Helper.GUI.ShowPanel<AssistInfoPanel>(varStore);
 				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.AddEventListener(1000, new OnBubbleEventHandler(OnAfterShowPanel));
+				mPanel.AddEventListener(AssistInfoPanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
 				return true;
 			}
 			return false;

@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
 				}
 				mPanel = Helper.GUI.ShowPanel<AssistInteractPanel>(varStore);
 				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.AddEventListener(1000, new OnBubbleEventHandler(OnAfterShowPanel));
+				mPanel.AddEventListener(AssistInteractPanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
 				if (varStore != null && varStore.GetCount() >= 1)
 				{
 					mGeneral = varStore.GetObject(0) as General;

@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (mWelfarePanel != null)
                 {
-                    mWelfarePanel.AddEventListener(10001, OnClosePanel);
+                    mWelfarePanel.AddEventListener(BDWelfarePanel.ClosePanelEvent, OnClosePanel);
                 }
                 return true;
             }
@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.Service
                 if (mWelfarePanel != null)
                 {
                     // The close listener is removed only here, together with the panel.
-                    mWelfarePanel.RemoveEventListener(10001, OnClosePanel);
+                    mWelfarePanel.RemoveEventListener(BDWelfarePanel.ClosePanelEvent, OnClosePanel);
                     Helper.GUI.DestroyPanel<BDWelfarePanel>();
                     mWelfarePanel = null;
                 }

@@ -59,13 +59,13 @@ namespace Civilization.GameLogic.Service
                 {
                     // These numeric ids must match the ones the panel raises; Stop removes exactly
                     // this set, so add or remove ids in both places.
-                    mBattleArenaStartPanel.AddEventListener(10001, OnStartBattleArena);
+                    mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.BattleArenaStartBtnClick, OnStartBattleArena);
                     mBattleArenaStartPanel.AddEventListener(2001, OnChooseSelfArmy);
                     mBattleArenaStartPanel.AddEventListener(2002, OnChooseEnemyArmy);
                     mBattleArenaStartPanel.AddEventListener(99001, OnCloseBtnClick);
-                    mBattleArenaStartPanel.AddEventListener(10002, BattleArenaStartPanelShow);
-                    mBattleArenaStartPanel.AddEventListener(10003, OnStageDesBtnClick);
-                    mBattleArenaStartPanel.AddEventListener(10004, OnReportBtnClick);
+                    mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.BattleArenaStartPanelShow, BattleArenaStartPanelShow);
+                    mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.OnStageDesBtnClickEvent, OnStageDesBtnClick);
+                    mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.OnReportBtnClickEvent, OnReportBtnClick);
                 }
                 return true;
             }
@@ -83,13 +83,13 @@ namespace Civilization.GameLogic.Service
                 API.Event.Remove(Civilization.Launch.Event.EventDefine.BattleArenaStartResult, OnBattleArenaStartResult);
                 if (mBattleArenaStartPanel != null)
                 {
-                    mBattleArenaStartPanel.RemoveEventListener(10001, OnStartBattleArena);
+                    mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.BattleArenaStartBtnClick, OnStartBattleArena);
                     mBattleArenaStartPanel.RemoveEventListener(2001, OnChooseSelfArmy);
                     mBattleArenaStartPanel.RemoveEventListener(2002, OnChooseEnemyArmy);
                     mBattleArenaStartPanel.RemoveEventListener(99001, OnCloseBtnClick);
-                    mBattleArenaStartPanel.RemoveEventListener(10002, BattleArenaStartPanelShow);
-                    mBattleArenaStartPanel.RemoveEventListener(10003, OnStageDesBtnClick);
-                    mBattleArenaStartPanel.RemoveEventListener(10004, OnReportBtnClick);
+                    mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.BattleArenaStartPanelShow, BattleArenaStartPanelShow);
+                    mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.OnStageDesBtnClickEvent, OnStageDesBtnClick);
+                    mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.OnReportBtnClickEvent, OnReportBtnClick);
 
                     // The panel is destroyed, not hidden, so a later Start builds a fresh panel
                     // with no chosen armies shown.

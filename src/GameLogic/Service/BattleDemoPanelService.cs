@@ -82,7 +82,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 // Event 1234 is this panel's after-show signal. The handler is empty, but it is
                 // removed again in Stop to keep the pairs matched.
-                mPanel.AddEventListener(1234, OnAfterShow);
+                mPanel.AddEventListener(BattleDemoPanel.AFTER_SHOW_PANEL, OnAfterShow);
                 return true;
             }
 
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1234, OnAfterShow);
+                mPanel.RemoveEventListener(BattleDemoPanel.AFTER_SHOW_PANEL, OnAfterShow);
 
                 Helper.GUI.HidePanel<BattleDemoPanel>();
                 mPanel = null;

@@ -44,7 +44,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 // This panel signals after-show with event 2000, not the 1234 used by the battle
                 // panel. The handler is empty, but Stop removes it again.
-                mPanel.AddEventListener(2000, OnAfterShow);
+                mPanel.AddEventListener(BigTreasureSearchPanel.ShowedEventID, OnAfterShow);
                 return true;
             }
 
@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.Service
                 // Stop assumes Start stored mPanel. Both listeners are removed before hiding, so a
                 // hidden panel holds no handlers of this service.
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(2000, OnAfterShow);
+                mPanel.RemoveEventListener(BigTreasureSearchPanel.ShowedEventID, OnAfterShow);
 
                 Helper.GUI.HidePanel<BigTreasureSearchPanel>();
                 mPanel = null;

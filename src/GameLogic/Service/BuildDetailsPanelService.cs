@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.Service
                                             vs.AddInt(_build.GetLevel());
                                             mPanel = Helper.GUI.ShowPanel<BuildDetailsPanel>(vs);
                                             mPanel.AddEventListener(99001, OnCloseHandler);
-                                            mPanel.AddEventListener(10003, OnCanleHanlder);
+                                            mPanel.AddEventListener(BuildDetailsPanel.CanleBuild, OnCanleHanlder);
                                         }
                                     }
                                 }
@@ -151,7 +151,7 @@ namespace Civilization.GameLogic.Service
                 if (mPanel != null)
                 {
                     mPanel.RemoveEventListener(99001, OnCloseHandler);
-                    mPanel.RemoveEventListener(10003, OnCanleHanlder);
+                    mPanel.RemoveEventListener(BuildDetailsPanel.CanleBuild, OnCanleHanlder);
                 }
                 Helper.GUI.HidePanel<BuildDetailsPanel>();
                 mPanel = null;

@@ -542,7 +542,7 @@ namespace Civilization.GameLogic.Service
                         // through mPanel, which assumes Start reached this point.
                         mPanel = Helper.GUI.ShowPanelLow<BuildFunctionPanel>(store, true);
                         mPanel.AddEventListener(99001, OnCloseHandler);
-                        mPanel.AddEventListener(1001, OnSpeedUpHandler);
+                        mPanel.AddEventListener(BuildFunctionPanel.OnClickItemFunc, OnSpeedUpHandler);
                         return true;
                     }
                 }
@@ -685,7 +685,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSpeedUpHandler);
+                mPanel.RemoveEventListener(BuildFunctionPanel.OnClickItemFunc, OnSpeedUpHandler);
                 mBuildType = 0;
                 mBuildID = 0;
                 Helper.GUI.HidePanel<BuildFunctionPanel>();

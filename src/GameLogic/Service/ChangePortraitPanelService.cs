@@ -33,7 +33,7 @@ namespace Civilization.GameLogic.Service
             mPanel = Helper.GUI.ShowPanel<ChangePortraitPanel>(varStore);
             mPanel.AddEventListener(99001, OnCloseHandler);
 
-            mPanel.AddEventListener(1002, OnSureChangeSetPhotoHandler);
+            mPanel.AddEventListener(ChangePortraitPanel.SureChangeSetPhoto, OnSureChangeSetPhotoHandler);
             // The reply handler is registered only while the panel is started and removed in Stop,
             // so replies after Stop show nothing.
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, OnRecivedSetPhotoHandler);
@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
             // Handlers are removed before the panel is hidden and mPanel cleared, since
             // RemoveEventListener needs the panel reference.
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, OnRecivedSetPhotoHandler);
-            mPanel.RemoveEventListener(1002, OnSureChangeSetPhotoHandler);
+            mPanel.RemoveEventListener(ChangePortraitPanel.SureChangeSetPhoto, OnSureChangeSetPhotoHandler);
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             Helper.GUI.HidePanel<ChangePortraitPanel>();
             mPanel = null;

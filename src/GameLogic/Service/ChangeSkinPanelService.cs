@@ -51,9 +51,9 @@ namespace Civilization.GameLogic.Service
                 // Event ids 1000, 1001 and 2000 are plain numbers shared with ChangeSkinPanel;
                 // Stop removes the same ids, so any renumbering must change both places.
                 mPanel.AddEventListener((int)InnerUIEvent.CLOSE, OnCloseHandler);
-                mPanel.AddEventListener(1000, OnBuyItem);
-                mPanel.AddEventListener(1001, OnUseItem);
-                mPanel.AddEventListener(2000, ClickInnerCity);
+                mPanel.AddEventListener(ChangeSkinPanel.BUY_EVENT, OnBuyItem);
+                mPanel.AddEventListener(ChangeSkinPanel.USE_EVENT, OnUseItem);
+                mPanel.AddEventListener(ChangeSkinPanel.CLICK_INNER_CITY, ClickInnerCity);
                 // The query is sent before the callback is registered, so an update that arrives
                 // synchronously during QueryData would not reach the panel.
                 mOuterStyleRecord.QueryData();
@@ -83,10 +83,10 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(1000, OnBuyItem);
-                mPanel.RemoveEventListener(1001, OnUseItem);
+                mPanel.RemoveEventListener(ChangeSkinPanel.BUY_EVENT, OnBuyItem);
+                mPanel.RemoveEventListener(ChangeSkinPanel.USE_EVENT, OnUseItem);
                 mPanel.RemoveEventListener((int)InnerUIEvent.CLOSE, OnCloseHandler);
-                mPanel.RemoveEventListener(2000, ClickInnerCity);
+                mPanel.RemoveEventListener(ChangeSkinPanel.CLICK_INNER_CITY, ClickInnerCity);
                 // The record is cleared but kept on Stop so a later Start can query it again; only
                 // Destroy releases it.
                 if (mOuterStyleRecord!=null)

@@ -120,13 +120,13 @@ namespace Civilization.GameLogic.Service
                 // Each listener added here must be removed in Stop with the same id and handler,
                 // or they pile up when the panel is reopened.
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnSwithChatHandler);
-                mPanel.AddEventListener(1002, OnSendMsgHandler);
-                mPanel.AddEventListener(1003, OnClickItemHandler);
-                mPanel.AddEventListener(1004, OnSharePointHandler);
+                mPanel.AddEventListener(ChatPanel.ONSWITHCHAT, OnSwithChatHandler);
+                mPanel.AddEventListener(ChatPanel.SENDMSG, OnSendMsgHandler);
+                mPanel.AddEventListener(ChatPanel.ONCLICKITEM, OnClickItemHandler);
+                mPanel.AddEventListener(ChatPanel.OnSHAREPOINT, OnSharePointHandler);
                 mPanel.AddEventListener(98004, OnPanelShowHandler);
 
-                mPanel.AddEventListener(1005, OnClickYuyinHandler);
+                mPanel.AddEventListener(ChatPanel.ONCLICKYUYIN, OnClickYuyinHandler);
 
                 // The ContinetChatCount binding also updates the area count, because SetWorldCount
                 // chooses what to show from the current channel.
@@ -734,12 +734,12 @@ namespace Civilization.GameLogic.Service
                 // mPanel is used without a null check, so Stop relies on Start having shown the
                 // panel.
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSwithChatHandler);
-                mPanel.RemoveEventListener(1002, OnSendMsgHandler);
-                mPanel.RemoveEventListener(1003, OnClickItemHandler);
-                mPanel.RemoveEventListener(1004, OnSharePointHandler);
+                mPanel.RemoveEventListener(ChatPanel.ONSWITHCHAT, OnSwithChatHandler);
+                mPanel.RemoveEventListener(ChatPanel.SENDMSG, OnSendMsgHandler);
+                mPanel.RemoveEventListener(ChatPanel.ONCLICKITEM, OnClickItemHandler);
+                mPanel.RemoveEventListener(ChatPanel.OnSHAREPOINT, OnSharePointHandler);
                 mPanel.RemoveEventListener(98004, OnPanelShowHandler);
-                mPanel.RemoveEventListener(1005, OnClickYuyinHandler);
+                mPanel.RemoveEventListener(ChatPanel.ONCLICKYUYIN, OnClickYuyinHandler);
                 API.Role.UnBindProp("WorldChatCount", OnWorldCountChange);
                 API.Role.UnBindProp("ContinetChatCount", OnWorldCountChange);
                 API.Role.UnBindProp("GuildName", OnPropertyChange);

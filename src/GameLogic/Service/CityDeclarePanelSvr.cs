@@ -30,7 +30,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener((int)InnerUIEvent.CLOSE, OnCloseHandler);
                 // Event 2000 is bound to an empty handler; Stop removes the same id, so the two
                 // must stay paired.
-                mPanel.AddEventListener(2000, OnAfterShow);
+                mPanel.AddEventListener(CityDeclarePanel.ShowedEventID, OnAfterShow);
                 return true;
             }
             return false;
@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener((int)InnerUIEvent.CLOSE, OnCloseHandler);
-                mPanel.RemoveEventListener(2000, OnAfterShow);
+                mPanel.RemoveEventListener(CityDeclarePanel.ShowedEventID, OnAfterShow);
 
                 Helper.GUI.HidePanel<CityDeclarePanel>();
                 // The panel reference is dropped after hiding so nothing touches it between Stop

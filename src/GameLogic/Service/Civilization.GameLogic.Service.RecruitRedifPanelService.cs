@@ -253,7 +253,7 @@ namespace Civilization.GameLogic.Service
                         mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                         // Event 1000 is the recruit button. It must be removed in Stop together
                         // with the close listener.
-                        mPanel.AddEventListener(1000, OnRecruitRedif);
+                        mPanel.AddEventListener(RecruitRedifPanel.RECRUIT_REDIF, OnRecruitRedif);
 
                     }
                 }
@@ -559,7 +559,7 @@ namespace Civilization.GameLogic.Service
                 if (mPanel != null)
                 {
                     mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
-                    mPanel.RemoveEventListener(1000, OnRecruitRedif);
+                    mPanel.RemoveEventListener(RecruitRedifPanel.RECRUIT_REDIF, OnRecruitRedif);
                 }
                 Helper.GUI.HidePanel<RecruitRedifPanel>();
                 mPanel = null;

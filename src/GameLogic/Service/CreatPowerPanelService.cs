@@ -111,7 +111,7 @@ namespace Civilization.GameLogic.Service
                     // OnShowPanel.
                     mCreatePowerPanel.AddEventListener(98004, OnShowPanel);
 
-                    mCreatePowerPanel.AddEventListener(10001, SelectArea);
+                    mCreatePowerPanel.AddEventListener(CreatPowerPanel.SelectArenaEvent, SelectArea);
 
                     API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MIGRATE, OnMigrateHandler);
 
@@ -133,11 +133,11 @@ namespace Civilization.GameLogic.Service
                 // hooks either way.
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE, OnReciveProvinceInfo);
 
-                mCreatePowerPanel.RemoveEventListener(1, OnRequestProvinceState);
-                mCreatePowerPanel.RemoveEventListener(2, OnRequestChooseID);
-                mCreatePowerPanel.RemoveEventListener(3, OnVargantRequest);
+                mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SEND_PROVINCE_STATE_REQUEST, OnRequestProvinceState);
+                mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SEND_PROVINCE_CHOOSE_REQUEST, OnRequestChooseID);
+                mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SEND_VARGANT_REQUEST, OnVargantRequest);
                 mCreatePowerPanel.RemoveEventListener(98004, OnShowPanel);
-                mCreatePowerPanel.RemoveEventListener(10001, SelectArea);
+                mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SelectArenaEvent, SelectArea);
                 API.Event.Remove(EventDefine.Reserved_Message_Define_9, RefreshCurrentUI);
                 
                 Helper.GUI.HidePanel<CreatPowerPanel>();
@@ -186,9 +186,9 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         void OnShowPanel(BubbleEventBase bEvent)
         {
-            mCreatePowerPanel.AddEventListener(1, OnRequestProvinceState);
-            mCreatePowerPanel.AddEventListener(2, OnRequestChooseID);
-            mCreatePowerPanel.AddEventListener(3, OnVargantRequest);
+            mCreatePowerPanel.AddEventListener(CreatPowerPanel.SEND_PROVINCE_STATE_REQUEST, OnRequestProvinceState);
+            mCreatePowerPanel.AddEventListener(CreatPowerPanel.SEND_PROVINCE_CHOOSE_REQUEST, OnRequestChooseID);
+            mCreatePowerPanel.AddEventListener(CreatPowerPanel.SEND_VARGANT_REQUEST, OnVargantRequest);
 
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CREATE_ROLE, OnReciveProvinceInfo);
         }

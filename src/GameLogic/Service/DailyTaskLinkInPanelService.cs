@@ -46,8 +46,8 @@ namespace Civilization.GameLogic.Service
                 mDailyTaskLinkInPanel = Core.Helpers.Helper.GUI.ShowPanel<DailyTaskLinkInPanel>(null);
                 if (mDailyTaskLinkInPanel != null)
                 {
-                    mDailyTaskLinkInPanel.AddEventListener(10002, OnPanelGoBtn);
-                    mDailyTaskLinkInPanel.AddEventListener(10001, OnPanelCloseBtn);
+                    mDailyTaskLinkInPanel.AddEventListener(DailyTaskLinkInPanel.OnGoBtnClickEvent, OnPanelGoBtn);
+                    mDailyTaskLinkInPanel.AddEventListener(DailyTaskLinkInPanel.OnPanelCloseEvent, OnPanelCloseBtn);
                 }
                 return true;
             }
@@ -61,8 +61,8 @@ namespace Civilization.GameLogic.Service
             {
                 if (mDailyTaskLinkInPanel != null)
                 {
-                    mDailyTaskLinkInPanel.RemoveEventListener(10002, OnPanelGoBtn);
-                    mDailyTaskLinkInPanel.RemoveEventListener(10001, OnPanelCloseBtn);
+                    mDailyTaskLinkInPanel.RemoveEventListener(DailyTaskLinkInPanel.OnGoBtnClickEvent, OnPanelGoBtn);
+                    mDailyTaskLinkInPanel.RemoveEventListener(DailyTaskLinkInPanel.OnPanelCloseEvent, OnPanelCloseBtn);
                     // The panel is destroyed, not hidden, so each Start builds a new one.
                     Core.Helpers.Helper.GUI.DestroyPanel<DailyTaskLinkInPanel>();
                     // Cleared so a second Stop does not remove listeners from a destroyed panel.

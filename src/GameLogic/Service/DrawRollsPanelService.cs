@@ -51,9 +51,9 @@ namespace Civilization.GameLogic.Service
                 {
                     // 10001 and 10002 are the panel's close and spin event IDs, judging by the
                     // handlers bound to them.
-                    mDrawRollsPanel.AddEventListener(10001,
+                    mDrawRollsPanel.AddEventListener(DrawRollsPanel.DrawRollsPanelOnClickEvent,
                         OnClickCloseBtn);
-                    mDrawRollsPanel.AddEventListener(10002, OnGetReward);
+                    mDrawRollsPanel.AddEventListener(DrawRollsPanel.DrawRollsPanelOnGetRewardEvent, OnGetReward);
                 }
                 return true;
             }
@@ -79,9 +79,9 @@ namespace Civilization.GameLogic.Service
 
                 if (mDrawRollsPanel != null)
                 {
-                    mDrawRollsPanel.RemoveEventListener(10001,
+                    mDrawRollsPanel.RemoveEventListener(DrawRollsPanel.DrawRollsPanelOnClickEvent,
                         OnClickCloseBtn);
-                    mDrawRollsPanel.RemoveEventListener(10002, OnGetReward);
+                    mDrawRollsPanel.RemoveEventListener(DrawRollsPanel.DrawRollsPanelOnGetRewardEvent, OnGetReward);
                     Helper.GUI.DestroyPanel<DrawRollsPanel>();
                     mDrawRollsPanel = null;
                 }

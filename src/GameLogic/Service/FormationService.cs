@@ -294,16 +294,16 @@ namespace Civilization.GameLogic.Service
             if (this.panel != null)
             {
                 this.panel.AddEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
-                this.panel.AddEventListener(0x3e9, new OnBubbleEventHandler(this.OnShowHeroInfo));
-                this.panel.AddEventListener(0x3eb, new OnBubbleEventHandler(this.SendAddGeneral));
-                this.panel.AddEventListener(0x3ec, new OnBubbleEventHandler(this.SendChangeGeneral));
-                this.panel.AddEventListener(0x3ed, new OnBubbleEventHandler(this.SendFormation));
-                this.panel.AddEventListener(0x3ee, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
+                this.panel.AddEventListener(FormationPanel.SHOW_HERO_INFO, new OnBubbleEventHandler(this.OnShowHeroInfo));
+                this.panel.AddEventListener(FormationPanel.ADD_GENERAL, new OnBubbleEventHandler(this.SendAddGeneral));
+                this.panel.AddEventListener(FormationPanel.CHANGE_GENERAL, new OnBubbleEventHandler(this.SendChangeGeneral));
+                this.panel.AddEventListener(FormationPanel.CHANGE_FORMATION, new OnBubbleEventHandler(this.SendFormation));
+                this.panel.AddEventListener(FormationPanel.QUERY_ARMYHERO, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
                 this.panel.AddEventListener(0x17fa1, new OnBubbleEventHandler(this.OnClickPanel));
-                this.panel.AddEventListener(0x3f6, new OnBubbleEventHandler(this.QueryCityCount));
-                this.panel.AddEventListener(0x3f7, new OnBubbleEventHandler(this.DissolveArmy));
-                this.panel.AddEventListener(0x3f8, new OnBubbleEventHandler(this.OpenSaveFormation));
-                this.panel.AddEventListener(0x3fc, new OnBubbleEventHandler(this.OnSelectCity));
+                this.panel.AddEventListener(FormationPanel.QUERY_CITY_COUNT, new OnBubbleEventHandler(this.QueryCityCount));
+                this.panel.AddEventListener(FormationPanel.DISSOLVE_ARMY, new OnBubbleEventHandler(this.DissolveArmy));
+                this.panel.AddEventListener(FormationPanel.OPEN_SAVEFORMATION, new OnBubbleEventHandler(this.OpenSaveFormation));
+                this.panel.AddEventListener(FormationPanel.SELECT_CITY, new OnBubbleEventHandler(this.OnSelectCity));
             }
         }
 
@@ -898,16 +898,16 @@ namespace Civilization.GameLogic.Service
                 if (this.panel != null)
                 {
                     this.panel.RemoveEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
-                    this.panel.RemoveEventListener(0x3e9, new OnBubbleEventHandler(this.OnShowHeroInfo));
-                    this.panel.RemoveEventListener(0x3eb, new OnBubbleEventHandler(this.SendAddGeneral));
-                    this.panel.RemoveEventListener(0x3ec, new OnBubbleEventHandler(this.SendChangeGeneral));
-                    this.panel.RemoveEventListener(0x3ed, new OnBubbleEventHandler(this.SendFormation));
-                    this.panel.RemoveEventListener(0x3ee, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
+                    this.panel.RemoveEventListener(FormationPanel.SHOW_HERO_INFO, new OnBubbleEventHandler(this.OnShowHeroInfo));
+                    this.panel.RemoveEventListener(FormationPanel.ADD_GENERAL, new OnBubbleEventHandler(this.SendAddGeneral));
+                    this.panel.RemoveEventListener(FormationPanel.CHANGE_GENERAL, new OnBubbleEventHandler(this.SendChangeGeneral));
+                    this.panel.RemoveEventListener(FormationPanel.CHANGE_FORMATION, new OnBubbleEventHandler(this.SendFormation));
+                    this.panel.RemoveEventListener(FormationPanel.QUERY_ARMYHERO, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
                     this.panel.RemoveEventListener(0x17fa1, new OnBubbleEventHandler(this.OnClickPanel));
-                    this.panel.RemoveEventListener(0x3f6, new OnBubbleEventHandler(this.QueryCityCount));
-                    this.panel.RemoveEventListener(0x3f7, new OnBubbleEventHandler(this.DissolveArmy));
-                    this.panel.RemoveEventListener(0x3f8, new OnBubbleEventHandler(this.OpenSaveFormation));
-                    this.panel.RemoveEventListener(0x3fc, new OnBubbleEventHandler(this.OnSelectCity));
+                    this.panel.RemoveEventListener(FormationPanel.QUERY_CITY_COUNT, new OnBubbleEventHandler(this.QueryCityCount));
+                    this.panel.RemoveEventListener(FormationPanel.DISSOLVE_ARMY, new OnBubbleEventHandler(this.DissolveArmy));
+                    this.panel.RemoveEventListener(FormationPanel.OPEN_SAVEFORMATION, new OnBubbleEventHandler(this.OpenSaveFormation));
+                    this.panel.RemoveEventListener(FormationPanel.SELECT_CITY, new OnBubbleEventHandler(this.OnSelectCity));
                 }
                 API.Event.Remove(Civilization.Launch.Event.EventDefine.GeneralInfoDataView_Change, new OnEventDelegate(this.OnChangeGeneral));
                 API.Event.Remove(Civilization.Launch.Event.EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(this.OnChangeArmy));

@@ -166,13 +166,13 @@ namespace Civilization.GameLogic.Service
             if (mPanel != null)
             {
                 mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(1001, OnShowHeroInfo);
-                mPanel.AddEventListener(1003, SendAddGeneral);
-                mPanel.AddEventListener(1004, SendChangeGeneral);
-                mPanel.AddEventListener(1005, SendFormation);
-                mPanel.AddEventListener(1006, QueryArmyGeneralInfo);
+                mPanel.AddEventListener(FortFormationPanel.SHOW_HERO_INFO, OnShowHeroInfo);
+                mPanel.AddEventListener(FortFormationPanel.ADD_GENERAL, SendAddGeneral);
+                mPanel.AddEventListener(FortFormationPanel.CHANGE_GENERAL, SendChangeGeneral);
+                mPanel.AddEventListener(FortFormationPanel.CHANGE_FORMATION, SendFormation);
+                mPanel.AddEventListener(FortFormationPanel.QUERY_ARMYHERO, QueryArmyGeneralInfo);
                 mPanel.AddEventListener(99001, OnClickPanel);
-                mPanel.AddEventListener(1015, DissolveArmy);
+                mPanel.AddEventListener(FortFormationPanel.DISSOLVE_ARMY, DissolveArmy);
             }
         }
 
@@ -400,13 +400,13 @@ namespace Civilization.GameLogic.Service
             if (mPanel != null)
             {
                 mPanel.RemoveEventListener(98004, OnPanelShow);
-                mPanel.RemoveEventListener(1001, OnShowHeroInfo);
-                mPanel.RemoveEventListener(1003, SendAddGeneral);
-                mPanel.RemoveEventListener(1004, SendChangeGeneral);
-                mPanel.RemoveEventListener(1005, SendFormation);
-                mPanel.RemoveEventListener(1006, QueryArmyGeneralInfo);
+                mPanel.RemoveEventListener(FortFormationPanel.SHOW_HERO_INFO, OnShowHeroInfo);
+                mPanel.RemoveEventListener(FortFormationPanel.ADD_GENERAL, SendAddGeneral);
+                mPanel.RemoveEventListener(FortFormationPanel.CHANGE_GENERAL, SendChangeGeneral);
+                mPanel.RemoveEventListener(FortFormationPanel.CHANGE_FORMATION, SendFormation);
+                mPanel.RemoveEventListener(FortFormationPanel.QUERY_ARMYHERO, QueryArmyGeneralInfo);
                 mPanel.RemoveEventListener(99001, OnClickPanel);
-                mPanel.RemoveEventListener(1015, DissolveArmy);
+                mPanel.RemoveEventListener(FortFormationPanel.DISSOLVE_ARMY, DissolveArmy);
             }
 
             Helper.GUI.HidePanel<FortFormationPanel>();

@@ -189,8 +189,8 @@ namespace Civilization.GameLogic.Service
                 // Listeners are added on every successful open; if both replies came again without
                 // a Stop, handlers would be registered twice.
                 mPanel.AddEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnUpgrade);
-                mPanel.AddEventListener(1002, CancleUpgrade);
+                mPanel.AddEventListener(FortUpgradePanel.CLICK_UPGRADE, OnUpgrade);
+                mPanel.AddEventListener(FortUpgradePanel.CLICK_CANCELUPGRADE, CancleUpgrade);
             }
         }
 
@@ -217,8 +217,8 @@ namespace Civilization.GameLogic.Service
                 if (mPanel != null)
                 {
                     this.mPanel.RemoveEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-                    mPanel.RemoveEventListener(1001, OnUpgrade);
-                    mPanel.RemoveEventListener(1002, CancleUpgrade);
+                    mPanel.RemoveEventListener(FortUpgradePanel.CLICK_UPGRADE, OnUpgrade);
+                    mPanel.RemoveEventListener(FortUpgradePanel.CLICK_CANCELUPGRADE, CancleUpgrade);
                 }
                 Helper.GUI.HidePanel<FortUpgradePanel>();
                 mPanel = null;

@@ -88,9 +88,9 @@ namespace Civilization.GameLogic.Service
             local.AddObject(GetList());
             mPanel = Helper.GUI.ShowPanel<FreeTaxationPanel>(local);
             mPanel.AddEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-            mPanel.AddEventListener(1001, OnFreeTaxationHandler);
-            mPanel.AddEventListener(1002, OnUseMoneyTaxationHandler);
-            mPanel.AddEventListener(1003, OnGetMoreHandler);
+            mPanel.AddEventListener(FreeTaxationPanel.FreeTaxation, OnFreeTaxationHandler);
+            mPanel.AddEventListener(FreeTaxationPanel.UseMoneyTaxation, OnUseMoneyTaxationHandler);
+            mPanel.AddEventListener(FreeTaxationPanel.GetMore, OnGetMoreHandler);
             mPanel.AddEventListener(98004, OnShowPanelHandler);
         }
 
@@ -234,9 +234,9 @@ namespace Civilization.GameLogic.Service
                 mCostTimer = 0;
                 mMaxFreeCount = 0;
                 this.mPanel.RemoveEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnFreeTaxationHandler);
-                mPanel.RemoveEventListener(1002, OnUseMoneyTaxationHandler);
-                mPanel.RemoveEventListener(1003, OnGetMoreHandler);
+                mPanel.RemoveEventListener(FreeTaxationPanel.FreeTaxation, OnFreeTaxationHandler);
+                mPanel.RemoveEventListener(FreeTaxationPanel.UseMoneyTaxation, OnUseMoneyTaxationHandler);
+                mPanel.RemoveEventListener(FreeTaxationPanel.GetMore, OnGetMoreHandler);
                 mPanel.RemoveEventListener(98004, OnShowPanelHandler);
                 // A new delegate to the same instance method compares equal, so it matches the one
                 // bound earlier.

@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
                 // Every listener and callback added here has a matching removal in Stop; keep the
                 // two lists in step, or handlers on a closed panel keep firing.
                 mPanel.AddEventListener((int)E_ButtonEvents.EvoHero, SendEvoHero);
-                mPanel.AddEventListener(1444, OnGetWayHandler);
+                mPanel.AddEventListener(HeroEvoPanel.GET_WAY, OnGetWayHandler);
 
                 API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
                 // 402 is the server message that HeroCardInfoPanelService's sub-messages also
@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.Service
 
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener((int)E_ButtonEvents.EvoHero, SendEvoHero);
-                mPanel.RemoveEventListener(1444, OnGetWayHandler);
+                mPanel.RemoveEventListener(HeroEvoPanel.GET_WAY, OnGetWayHandler);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
 
                 Helper.GUI.HidePanel<HeroEvoPanel>();

@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 // Event 1000 fires once the panel is shown, so the breakdown is built only after
                 // the panel exists.
-                mPanel.AddEventListener(1000, OnAfterShowPanel);
+                mPanel.AddEventListener(HeroPropDetail.AFTER_SHOW_PANEL, OnAfterShowPanel);
 
                 // The caller passes the general at index 0, the stat kind at index 1 and,
                 // optionally, talent bonuses at index 2; with fewer than two entries the panel

@@ -43,7 +43,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<HeroSoldierUpgradeCardPanel>(varStore);
                 mPanel.AddEventListener(EventDefine.CLOSED, OnCloseHandler);
                 // 2001 is the panel's confirm event. Stop must remove the same id.
-                mPanel.AddEventListener(2001, OnClickSureHandler);
+                mPanel.AddEventListener(HeroSoldierUpgradeCardPanel.CLICK_SURE, OnClickSureHandler);
                 // Cards are filled in right away instead of waiting for a change event.
                 this.OnNextFrameExecute(null);
                 API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener(EventDefine.CLOSED, OnCloseHandler);
-                mPanel.RemoveEventListener(2001, OnClickSureHandler);
+                mPanel.RemoveEventListener(HeroSoldierUpgradeCardPanel.CLICK_SURE, OnClickSureHandler);
                 Helper.GUI.HidePanel<HeroSoldierUpgradeCardPanel>();
                 mPanel = null;
                 API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);

@@ -80,8 +80,8 @@ namespace Civilization.GameLogic.Service
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
             mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener(1001, OnSoldierUpgradeHandler);
-            mPanel.AddEventListener(1011, OnQueryInfo);
+            mPanel.AddEventListener(HeroSoldierUpgradePanel.SOLDIER_UPGRADE, OnSoldierUpgradeHandler);
+            mPanel.AddEventListener(HeroSoldierUpgradePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
             API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
 
             return true;
@@ -100,8 +100,8 @@ namespace Civilization.GameLogic.Service
             }
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
             mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(1001, OnSoldierUpgradeHandler);
-            mPanel.RemoveEventListener(1011, OnQueryInfo);
+            mPanel.RemoveEventListener(HeroSoldierUpgradePanel.SOLDIER_UPGRADE, OnSoldierUpgradeHandler);
+            mPanel.RemoveEventListener(HeroSoldierUpgradePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
             API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
             Helper.GUI.HidePanel<HeroSoldierUpgradePanel>();

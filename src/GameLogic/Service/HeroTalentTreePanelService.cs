@@ -100,17 +100,17 @@ namespace Civilization.GameLogic.Service
             // Shown through the high layer variant; varStore must hold the general at slot 0.
             mPanel = Helper.GUI.ShowPanelHigh<HeroTalentTreePanel>(varStore, true);
             mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener(1001, OnLoadTalentTree01);
-            mPanel.AddEventListener(1002, OnLoadTalentTree02);
-            mPanel.AddEventListener(1003, OnLoadTalentTree03);
-            mPanel.AddEventListener(1004, OnLoadTalentTree04);
-            mPanel.AddEventListener(1012, OnClickReset);
-            mPanel.AddEventListener(1011, OnQueryInfo);
-            mPanel.AddEventListener(1010, OnClickUpGrade);
-            mPanel.AddEventListener(1013, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
-            mPanel.AddEventListener(1109, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
-            mPanel.AddEventListener(1111, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
-            mPanel.AddEventListener(1112, OnForgotFreeTalentPoint);//忘记天赋点
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE01_LOADCOMPLETE, OnLoadTalentTree01);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE02_LOADCOMPLETE, OnLoadTalentTree02);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE03_LOADCOMPLETE, OnLoadTalentTree03);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE04_LOADCOMPLETE, OnLoadTalentTree04);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_CLEAR_TREE, OnClickReset);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_CLICK_UPGRADE, OnClickUpGrade);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TALENT_REDPOINT, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_CLICK_FREE_TALENT_ITEM, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TREE_INFO, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_FORGET_FREE_TREE, OnForgotFreeTalentPoint);//忘记天赋点
             // Replies on 421 carry free talent book sub messages, and replies on 404 carry tree
             // point sub messages.
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
@@ -131,18 +131,18 @@ namespace Civilization.GameLogic.Service
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
             // Stop removes the 1112 listener twice; a maintainer should keep this list in step
             // with the registrations in Start.
-            mPanel.RemoveEventListener(1012, OnClickReset);
-            mPanel.RemoveEventListener(1011, OnQueryInfo);
-            mPanel.RemoveEventListener(1010, OnClickUpGrade);
-            mPanel.RemoveEventListener(1013, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
-            mPanel.RemoveEventListener(1112, OnForgotFreeTalentPoint);//忘记天赋点
-            mPanel.RemoveEventListener(1109, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
-            mPanel.RemoveEventListener(1111, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
-            mPanel.RemoveEventListener(1112, OnForgotFreeTalentPoint);//忘记天赋点
-            mPanel.RemoveEventListener(1001, OnLoadTalentTree01);
-            mPanel.RemoveEventListener(1002, OnLoadTalentTree02);
-            mPanel.RemoveEventListener(1003, OnLoadTalentTree03);
-            mPanel.RemoveEventListener(1004, OnLoadTalentTree04);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_CLEAR_TREE, OnClickReset);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_CLICK_UPGRADE, OnClickUpGrade);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TALENT_REDPOINT, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_FORGET_FREE_TREE, OnForgotFreeTalentPoint);//忘记天赋点
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_CLICK_FREE_TALENT_ITEM, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TREE_INFO, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_FORGET_FREE_TREE, OnForgotFreeTalentPoint);//忘记天赋点
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE01_LOADCOMPLETE, OnLoadTalentTree01);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE02_LOADCOMPLETE, OnLoadTalentTree02);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE03_LOADCOMPLETE, OnLoadTalentTree03);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE04_LOADCOMPLETE, OnLoadTalentTree04);
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             Helper.GUI.HidePanel<HeroTalentTreePanel>();
             mPanel = null;

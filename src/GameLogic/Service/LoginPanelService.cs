@@ -62,9 +62,9 @@ namespace Civilization.GameLogic.Service
                 // The 10001, 10002 and 10004 listeners attached here must match the removals in
                 // Stop, or a restarted service would handle each click twice.
                 panel = Helper.GUI.ShowPanelLow<LoginPanel>(varStore);
-                panel.AddEventListener(10001, OnSystemClick);
-                panel.AddEventListener(10002, ClickNotice);
-                panel.AddEventListener(10004, OnClickEnterGame);
+                panel.AddEventListener(LoginPanel.OnClickSysSetting, OnSystemClick);
+                panel.AddEventListener(LoginPanel.OnClickNotice, ClickNotice);
+                panel.AddEventListener(LoginPanel.OnClientEnterGame, OnClickEnterGame);
 
                 API.Event.Add(EventDefine.ApplicationPause_Change, OnApplicationHandler);
                 if (!string.IsNullOrEmpty(Config.strShowAppAdUrl))
@@ -404,9 +404,9 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                panel.RemoveEventListener(10001, OnSystemClick);
-                panel.RemoveEventListener(10002, ClickNotice);
-                panel.RemoveEventListener(10004, OnClickEnterGame);
+                panel.RemoveEventListener(LoginPanel.OnClickSysSetting, OnSystemClick);
+                panel.RemoveEventListener(LoginPanel.OnClickNotice, ClickNotice);
+                panel.RemoveEventListener(LoginPanel.OnClientEnterGame, OnClickEnterGame);
                 API.Event.Remove(EventDefine.ApplicationPause_Change, OnApplicationHandler);
                 // The refresh timer may still be running from a resume. It is destroyed here so
                 // that it does not outlive the login screen.

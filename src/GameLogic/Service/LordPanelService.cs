@@ -55,18 +55,18 @@ namespace Civilization.GameLogic.Service
                 API.DataService.Open<LordDataService>(var);
                 mPanel = Helper.GUI.ShowPanel<LordPanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-				mPanel.AddEventListener(1001, OnSendCustomMsgPlayer);
+				mPanel.AddEventListener(LordPanel.ON_SEND_CSMSG_PLAYER, OnSendCustomMsgPlayer);
 
-				mPanel.AddEventListener(1002, OnOpenNobilityPanel);
-				mPanel.AddEventListener(1003, OnClickPlayerState);
-				mPanel.AddEventListener(1004, OnClickDomain);
-				mPanel.AddEventListener(1005, OnClickRank);
-				mPanel.AddEventListener(1006, OnClickAchievement);
-				mPanel.AddEventListener(1007, OnClickSystemSetttingHanlder);
-                mPanel.AddEventListener(1008, OnClickFriends);
-                mPanel.AddEventListener(1009, OnClickPortraitHandler);
-                mPanel.AddEventListener(1010, OnClickSkin);
-                mPanel.AddEventListener(1011,OnClickMedal);
+				mPanel.AddEventListener(LordPanel.ON_OPEN_NOBILITY, OnOpenNobilityPanel);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_PLAYER_STATE, OnClickPlayerState);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_DOMAIN, OnClickDomain);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_RANK, OnClickRank);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_ACHIEVEMENT, OnClickAchievement);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_SYSTEMSETTING, OnClickSystemSetttingHanlder);
+                mPanel.AddEventListener(LordPanel.ON_OPEN_FRIENDS, OnClickFriends);
+                mPanel.AddEventListener(LordPanel.ON_CLICK_SHOW_PORTRAIT, OnClickPortraitHandler);
+                mPanel.AddEventListener(LordPanel.ON_CLICK_SHOW_SKIN, OnClickSkin);
+                mPanel.AddEventListener(LordPanel.ON_CLICK_MEDAL,OnClickMedal);
 
 				// Each binding here needs a matching UnBindProp in Stop, using the same property
 				// name and handler. Both territory properties share one handler, and so do both
@@ -129,18 +129,18 @@ namespace Civilization.GameLogic.Service
 
                 API.Role.UnBindProp("PlayerNotice", OnNoticeChange);
 
-                mPanel.RemoveEventListener(1002, OnOpenNobilityPanel);
+                mPanel.RemoveEventListener(LordPanel.ON_OPEN_NOBILITY, OnOpenNobilityPanel);
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSendCustomMsgPlayer);
-                mPanel.RemoveEventListener(1003, OnClickPlayerState);
-                mPanel.RemoveEventListener(1004, OnClickDomain);
-                mPanel.RemoveEventListener(1005, OnClickRank);
-                mPanel.RemoveEventListener(1006, OnClickAchievement);
-                mPanel.RemoveEventListener(1007, OnClickSystemSetttingHanlder);
-                mPanel.RemoveEventListener(1008, OnClickFriends);
-                mPanel.RemoveEventListener(1009, OnClickPortraitHandler);
-                mPanel.RemoveEventListener(1010, OnClickSkin);
-                mPanel.RemoveEventListener(1011, OnClickMedal);
+                mPanel.RemoveEventListener(LordPanel.ON_SEND_CSMSG_PLAYER, OnSendCustomMsgPlayer);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_PLAYER_STATE, OnClickPlayerState);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_DOMAIN, OnClickDomain);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_RANK, OnClickRank);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_ACHIEVEMENT, OnClickAchievement);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_SYSTEMSETTING, OnClickSystemSetttingHanlder);
+                mPanel.RemoveEventListener(LordPanel.ON_OPEN_FRIENDS, OnClickFriends);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_SHOW_PORTRAIT, OnClickPortraitHandler);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_SHOW_SKIN, OnClickSkin);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_MEDAL, OnClickMedal);
 
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
                 Helper.GUI.HidePanel<LordPanel>();

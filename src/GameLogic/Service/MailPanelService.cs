@@ -388,20 +388,20 @@ namespace Civilization.GameLogic.Service
                 //窗口响应
                 mPanel.AddEventListener(98004, OnPanelShow);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1013, OnClickMailTime);
-                mPanel.AddEventListener(1002, OnOpenMailByType);
-                mPanel.AddEventListener(1003, QueryMailData);
-                mPanel.AddEventListener(1004, DeleteMail);
-                mPanel.AddEventListener(1014, DeletePlayerMail);
-                mPanel.AddEventListener(1007, DeleteMailAll);
-                mPanel.AddEventListener(1005, ReceiveMail);
-                mPanel.AddEventListener(1006, ReceiveMailAll);
-                mPanel.AddEventListener(1008, OpenWriteMail);
-                mPanel.AddEventListener(1009, QueryChat);
+                mPanel.AddEventListener(UI.MailPanel.OPEN_MAIL_TIME, OnClickMailTime);
+                mPanel.AddEventListener(UI.MailPanel.OPEN_MAILTYPE, OnOpenMailByType);
+                mPanel.AddEventListener(UI.MailPanel.QUERY_MAILDATA, QueryMailData);
+                mPanel.AddEventListener(UI.MailPanel.DELETE_MAIL, DeleteMail);
+                mPanel.AddEventListener(UI.MailPanel.DELETE_PLAYER_MAIL, DeletePlayerMail);
+                mPanel.AddEventListener(UI.MailPanel.DELETE_ALLMAIL, DeleteMailAll);
+                mPanel.AddEventListener(UI.MailPanel.RECEIVE_MAIL, ReceiveMail);
+                mPanel.AddEventListener(UI.MailPanel.RECEIVE_ALLMAIL, ReceiveMailAll);
+                mPanel.AddEventListener(UI.MailPanel.OPEN_WRITEMAIL, OpenWriteMail);
+                mPanel.AddEventListener(UI.MailPanel.QUERY_CHAT, QueryChat);
 
-                mPanel.AddEventListener(1010, SendSecretMsg);
-                mPanel.AddEventListener(1011, OnClickItemHandler);
-                mPanel.AddEventListener(1012, OnClickPosHandler);
+                mPanel.AddEventListener(UI.MailPanel.SEND_SECRETMSG, SendSecretMsg);
+                mPanel.AddEventListener(UI.MailPanel.ONCLICKITEM, OnClickItemHandler);
+                mPanel.AddEventListener(UI.MailPanel.ONCLICKPOS, OnClickPosHandler);
             }
         }
 
@@ -840,19 +840,19 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener(98004, OnPanelShow);
-                mPanel.RemoveEventListener(1013, OnClickMailTime);
-                mPanel.RemoveEventListener(1002, OnOpenMailByType);
-                mPanel.RemoveEventListener(1003, QueryMailData);
-                mPanel.RemoveEventListener(1014, DeletePlayerMail);
-                mPanel.RemoveEventListener(1004, DeleteMail);
-                mPanel.RemoveEventListener(1007, DeleteMailAll);
-                mPanel.RemoveEventListener(1005, ReceiveMail);
-                mPanel.RemoveEventListener(1006, ReceiveMailAll);
-                mPanel.RemoveEventListener(1008, OpenWriteMail);
-                mPanel.RemoveEventListener(1009, QueryChat);
+                mPanel.RemoveEventListener(UI.MailPanel.OPEN_MAIL_TIME, OnClickMailTime);
+                mPanel.RemoveEventListener(UI.MailPanel.OPEN_MAILTYPE, OnOpenMailByType);
+                mPanel.RemoveEventListener(UI.MailPanel.QUERY_MAILDATA, QueryMailData);
+                mPanel.RemoveEventListener(UI.MailPanel.DELETE_PLAYER_MAIL, DeletePlayerMail);
+                mPanel.RemoveEventListener(UI.MailPanel.DELETE_MAIL, DeleteMail);
+                mPanel.RemoveEventListener(UI.MailPanel.DELETE_ALLMAIL, DeleteMailAll);
+                mPanel.RemoveEventListener(UI.MailPanel.RECEIVE_MAIL, ReceiveMail);
+                mPanel.RemoveEventListener(UI.MailPanel.RECEIVE_ALLMAIL, ReceiveMailAll);
+                mPanel.RemoveEventListener(UI.MailPanel.OPEN_WRITEMAIL, OpenWriteMail);
+                mPanel.RemoveEventListener(UI.MailPanel.QUERY_CHAT, QueryChat);
 
-                mPanel.RemoveEventListener(1010, SendSecretMsg);
-                mPanel.RemoveEventListener(1011, OnClickItemHandler);
+                mPanel.RemoveEventListener(UI.MailPanel.SEND_SECRETMSG, SendSecretMsg);
+                mPanel.RemoveEventListener(UI.MailPanel.ONCLICKITEM, OnClickItemHandler);
 
                 API.Event.Remove(Launch.Event.EventDefine.MailRecord_Change, OnChangeMail);
 

@@ -870,7 +870,7 @@ namespace Civilization.GameLogic.Service
         private void OnClickIslandBattleGiveUp(VarStore var)
         {
             VarStore store = VarStore.CreateVarStore();
-            store.AddInt(1);
+            store.AddInt(Define.ClientMsgDefine.ISLAND_MSG.CS_IS_SUB_MSG_GIVE_UP);
             API.Net.SendCustom(Define.ClientMsgDefine.ISLAND_MSG.CLIENT_CUSTOMMSG_ISLAND_SURVIVE, store);
         }
         private void ClickArmyCntActivity(BubbleEventBase bEvent)

@@ -159,8 +159,8 @@ namespace Civilization.GameLogic.Service
 
                     mPanel = Helper.GUI.ShowPanel<MarketPanel>(store);
                     mPanel.AddEventListener(99001, OnCloseHandler);
-                    mPanel.AddEventListener(10001, OnBuyItemHandler);
-                    mPanel.AddEventListener(10002, OnFreshItemHandler);
+                    mPanel.AddEventListener(MarketPanel.OnBuyItem, OnBuyItemHandler);
+                    mPanel.AddEventListener(MarketPanel.OnFreshItem, OnFreshItemHandler);
 
                     // Both the event and the property binding are added only once the panel
                     // exists, and Stop removes both.
@@ -465,8 +465,8 @@ namespace Civilization.GameLogic.Service
                 if (mPanel != null)
                 {
                     mPanel.RemoveEventListener(99001, OnCloseHandler);
-                    mPanel.RemoveEventListener(10001, OnBuyItemHandler);
-                    mPanel.RemoveEventListener(10002, OnFreshItemHandler);
+                    mPanel.RemoveEventListener(MarketPanel.OnBuyItem, OnBuyItemHandler);
+                    mPanel.RemoveEventListener(MarketPanel.OnFreshItem, OnFreshItemHandler);
 
                     Helper.GUI.HidePanel<MarketPanel>();
                     mPanel = null;

@@ -39,7 +39,7 @@ namespace Civilization.GameLogic.Service
                 // for event 2000 so the reply finds a live panel.
                 this.mPanel = Helper.GUI.ShowPanel<ObtainFreeTalentPanel>(varStore);
                 this.mPanel.AddEventListener(EventDefine.ObtainTalentPanelEventClose, OnCloseHandler);
-                this.mPanel.AddEventListener(2000, OnAfterShow);
+                this.mPanel.AddEventListener(ObtainFreeTalentPanel.ShowedEventID, OnAfterShow);
                 // Registered here and unregistered in Stop, so tree-info replies are only handled
                 // while this service is running.
                 API.Recived.RegistCustomCallback((ushort)NetCustomCMD.SPO_C_TALENT_TREE_INFO, OnFreeTalentTreeInfoHandler);
@@ -97,7 +97,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 this.mPanel.RemoveEventListener(EventDefine.ObtainTalentPanelEventClose, OnCloseHandler);
-                this.mPanel.RemoveEventListener(2000, OnAfterShow);
+                this.mPanel.RemoveEventListener(ObtainFreeTalentPanel.ShowedEventID, OnAfterShow);
                 API.Recived.UnRegistCustomCallback((ushort)NetCustomCMD.SPO_C_TALENT_TREE_INFO, OnFreeTalentTreeInfoHandler);
                 // Listeners and the network callback are removed before the panel is hidden, so no
                 // handler runs against a hidden panel.

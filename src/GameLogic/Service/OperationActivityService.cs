@@ -104,8 +104,8 @@ namespace Civilization.GameLogic.Service
                 // Requests go out only after the panel is shown, so replies always find a live
                 // panel to fill.
                 mPanel.AddEventListener(98004, OnShowHandler); // 界面显示后，判断是否有选中活动列表   
-                mPanel.AddEventListener(10001, OnShowActivityDetailInfo);
-                mPanel.AddEventListener(10002, OnGetActivityAward); // 领取奖励
+                mPanel.AddEventListener(OperationActivityPanel.SHOWACTIVITYDETAILINFO, OnShowActivityDetailInfo);
+                mPanel.AddEventListener(OperationActivityPanel.GETACTIVITYAWARD, OnGetActivityAward); // 领取奖励
 
                 mPanel.AddEventListener(20001, BuyBtnClick); // 购买
                 mPanel.AddEventListener(20002, IconBtnClick); // 关联图标                
@@ -132,8 +132,8 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener(98004, OnShowHandler);
-                mPanel.RemoveEventListener(10001, OnShowActivityDetailInfo);
-                mPanel.RemoveEventListener(10002, OnGetActivityAward);
+                mPanel.RemoveEventListener(OperationActivityPanel.SHOWACTIVITYDETAILINFO, OnShowActivityDetailInfo);
+                mPanel.RemoveEventListener(OperationActivityPanel.GETACTIVITYAWARD, OnGetActivityAward);
 
                 mPanel.RemoveEventListener(20001, BuyBtnClick);
                 mPanel.RemoveEventListener(20002, IconBtnClick);  

@@ -79,9 +79,9 @@ namespace Civilization.GameLogic.Service
             // listeners and the three server events, so any new registration here needs a matching
             // removal there.
             mPanel = Helper.GUI.ShowPanel<OtherAlliancePanel>(varStore);
-            mPanel.AddEventListener(1001, OnSendCustomMsgAlliance);
+            mPanel.AddEventListener(OtherAlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
             mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener(1002, OnSendApplyAlliance);
+            mPanel.AddEventListener(OtherAlliancePanel.SEND_APPLY_ALLIANCE, OnSendApplyAlliance);
 
             //接受联盟外交操作结果
             API.Event.Add(EventDefine.SC_GUILD_REQUEST_RELATION_RESULT, OnOperateConfrim);
@@ -107,9 +107,9 @@ namespace Civilization.GameLogic.Service
             API.Event.Remove(EventDefine.SC_GUILD_CANCEL_REQUEST_RELATION, OnCancelCallBack);
             API.Event.Remove(EventDefine.SC_GUILD_CANCEL_RELATION_RESULT, OnCancelCallBack);
             API.Event.Remove(EventDefine.SC_GUILD_REQUEST_RELATION_RESULT, OnOperateConfrim);
-            mPanel.RemoveEventListener(1001, OnSendCustomMsgAlliance);
+            mPanel.RemoveEventListener(OtherAlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
             mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(1002, OnSendApplyAlliance);
+            mPanel.RemoveEventListener(OtherAlliancePanel.SEND_APPLY_ALLIANCE, OnSendApplyAlliance);
             Helper.GUI.HidePanel<OtherAlliancePanel>();
             // Cleared so server callbacks arriving after close see a null panel and return early.
             mPanel = null;

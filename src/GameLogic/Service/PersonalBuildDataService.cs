@@ -68,7 +68,7 @@ namespace Civilization.GameLogic.Service
                 // Start adds these listeners and Stop removes them; running Start twice without
                 // Stop would register them twice.
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
-                WorldMapManager.Instance.AddEventListener(1007, OnQueryRangOtherPersonalBuildInfo);
+                WorldMapManager.Instance.AddEventListener(WorldMapManager.EVENT_QUERY_RANGE_PERSONAL_BUILD, OnQueryRangOtherPersonalBuildInfo);
                 
                 return true;
             }
@@ -147,7 +147,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                WorldMapManager.Instance.RemoveEventListener(1007, OnQueryRangOtherPersonalBuildInfo);
+                WorldMapManager.Instance.RemoveEventListener(WorldMapManager.EVENT_QUERY_RANGE_PERSONAL_BUILD, OnQueryRangOtherPersonalBuildInfo);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
                 if (perBuildRecord != null)
                 {

@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Service
 
                 mPanel.AddEventListener(98004, OnPanelShow);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnClickBuild);
+                mPanel.AddEventListener(PersonalBuildPanel.CLICK_BUILD, OnClickBuild);
             }
 
             return true;
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener(98004, OnPanelShow);
-                mPanel.RemoveEventListener(1001, OnClickBuild);
+                mPanel.RemoveEventListener(PersonalBuildPanel.CLICK_BUILD, OnClickBuild);
             }
             Helper.GUI.HidePanel<PersonalBuildPanel>();
 

@@ -58,8 +58,8 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel.AddEventListener(98004, OnPanelShow);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1003, OnClickBuild);
-                mPanel.AddEventListener(1001, OnClickUpgrade);
+                mPanel.AddEventListener(PersonalBuildUPanel.CLICK_BUILDINGPEROSNAL, OnClickBuild);
+                mPanel.AddEventListener(PersonalBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             }
             return true;
         }
@@ -172,8 +172,8 @@ namespace Civilization.GameLogic.Service
 
             mPanel.RemoveEventListener(99001, OnCloseHandler);
             mPanel.RemoveEventListener(98004, OnPanelShow);
-            mPanel.RemoveEventListener(1003, OnClickBuild);
-            mPanel.RemoveEventListener(1001, OnClickUpgrade);
+            mPanel.RemoveEventListener(PersonalBuildUPanel.CLICK_BUILDINGPEROSNAL, OnClickBuild);
+            mPanel.RemoveEventListener(PersonalBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             Helper.GUI.HidePanel<PersonalBuildUPanel>();
 
             return true;

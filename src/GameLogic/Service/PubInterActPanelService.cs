@@ -130,9 +130,9 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel = Helper.GUI.ShowPanel<PubInterActPanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1002, OnClickCheck);
-                mPanel.AddEventListener(1001, OnSendCustomMsgPub);
-                mPanel.AddEventListener(1003, OnClickSolderHandler);
+                mPanel.AddEventListener(PubInterActPanel.ON_CLICK_CHECK, OnClickCheck);
+                mPanel.AddEventListener(PubInterActPanel.ON_CLICK_INTERACT, OnSendCustomMsgPub);
+                mPanel.AddEventListener(PubInterActPanel.ON_CLICK_SOLDIER, OnClickSolderHandler);
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PUB, OnPubMsgHandler);
                 return true;
             }
@@ -153,10 +153,10 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PUB, OnPubMsgHandler);
-                mPanel.RemoveEventListener(1002, OnClickCheck);
+                mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_CHECK, OnClickCheck);
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSendCustomMsgPub);
-                mPanel.RemoveEventListener(1003, OnClickSolderHandler);
+                mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_INTERACT, OnSendCustomMsgPub);
+                mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_SOLDIER, OnClickSolderHandler);
                 Helper.GUI.HidePanel<PubInterActPanel>();
                 mPanel = null;
                 return true;

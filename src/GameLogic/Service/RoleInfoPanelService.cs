@@ -142,11 +142,11 @@ namespace Civilization.GameLogic.Service
                 // step with RoleInfoPanel.
                 mPanel = Helper.GUI.ShowPanel<RoleInfoPanel>(GetPanelVar());
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnSendEmailHandler);
-                mPanel.AddEventListener(1002, OnHeadHandler);
-                mPanel.AddEventListener(1003, OnClickCordHandler);
-                mPanel.AddEventListener(1004, OnInformHandler);
-                mPanel.AddEventListener(1005, OnClickGuildHandler);
+                mPanel.AddEventListener(RoleInfoPanel.SENDEMAIL, OnSendEmailHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_HEAD, OnHeadHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_CORD, OnClickCordHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_INFORM, OnInformHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_GUILD, OnClickGuildHandler);
                 mPanel.AddEventListener(98004, OnPanelShow);
                 
                 API.Event.Add(EventDefine.SC_GUILD_REQUEST_OTHER_GUILD_INFO, OnResponseOtherAlliance);
@@ -374,11 +374,11 @@ namespace Civilization.GameLogic.Service
             if (mPanel != null)
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSendEmailHandler);
-                mPanel.RemoveEventListener(1002, OnHeadHandler);
-                mPanel.RemoveEventListener(1003, OnClickCordHandler);
-                mPanel.RemoveEventListener(1004, OnInformHandler);
-                mPanel.RemoveEventListener(1005, OnClickGuildHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.SENDEMAIL, OnSendEmailHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_HEAD, OnHeadHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_CORD, OnClickCordHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_INFORM, OnInformHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_GUILD, OnClickGuildHandler);
             }
             API.Event.Remove(EventDefine.SC_GUILD_REQUEST_OTHER_GUILD_INFO, OnResponseOtherAlliance);
             // Only hides the panel so it can be shown again. Destroy is what frees it.

@@ -236,7 +236,7 @@ namespace Civilization.GameLogic.Service {
 
     private void OnQueryIslandState() {
       VarStore vs = VarStore.CreateVarStore();
-      vs.AddInt(0);
+      vs.AddInt(ClientMsgDefine.ISLAND_MSG.CS_IS_SUB_MSG_QUERY);
       Helper.Net.SendCustom(ClientMsgDefine.ISLAND_MSG.CLIENT_CUSTOMMSG_ISLAND_SURVIVE, vs);
     }
 
@@ -245,7 +245,7 @@ namespace Civilization.GameLogic.Service {
       // Only sub-message 0 is handled. Other values leave the cached island state unchanged.
       int index = 2;
       int subMsg = args.GetInt(index++);
-      if (subMsg == 0) {    // 查询空岛状态
+      if (subMsg == ISLAND_MSG.SC_IS_SUB_MSG_QUERY) {    // 查询空岛状态
         mIslandSurviveState = (ISLAND_MSG.IsLandSurviveState)args.GetInt(index++);
         mIslandPlayerState = (ISLAND_MSG.IsLandSurvivePlayerState)args.GetInt(index++);
         mIsLandDestroyCity = args.GetInt(index++);

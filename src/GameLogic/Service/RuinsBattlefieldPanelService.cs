@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
                 mRuinsBattlefieldPanel = Helper.GUI.ShowPanel<RuinsBattlefieldPanel>(aVar);
                 if(mRuinsBattlefieldPanel!=null)
                 {
-                    mRuinsBattlefieldPanel.AddEventListener(10001, OnCloseBtnClick);
+                    mRuinsBattlefieldPanel.AddEventListener(RuinsBattlefieldPanel.RuinsBattlefieldPanelCloseEvent, OnCloseBtnClick);
                     mRuinsBattlefieldPanel.AddEventListener(20001, OnRuinsBattleScrollItemBtnClick);
                 }
             }
@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.Service
 
             if (mRuinsBattlefieldPanel != null)
             {
-                mRuinsBattlefieldPanel.RemoveEventListener(10001, OnCloseBtnClick);
+                mRuinsBattlefieldPanel.RemoveEventListener(RuinsBattlefieldPanel.RuinsBattlefieldPanelCloseEvent, OnCloseBtnClick);
                 mRuinsBattlefieldPanel.RemoveEventListener(20001, OnRuinsBattleScrollItemBtnClick);
                 Helper.GUI.DestroyPanel<RuinsBattlefieldPanel>();
 

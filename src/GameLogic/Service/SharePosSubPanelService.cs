@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.Service
 				// type, so the listeners added here must be removed there.
 				mPanel = Helper.GUI.ShowPanelHigh<SharePosSubPanel>(varStore,true);
 				mPanel.AddEventListener(99001, OnCloseHandler);
-				mPanel.AddEventListener(1008, OnShareHandler);
+				mPanel.AddEventListener(SharePosSubPanel.CLICK_SHARE, OnShareHandler);
 				return true;
 			}
 
@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
 				// Listeners are removed before the panel is hidden and the reference cleared.
 				// After mPanel is nulled they can no longer be detached.
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
-				mPanel.RemoveEventListener(1008, OnShareHandler);
+				mPanel.RemoveEventListener(SharePosSubPanel.CLICK_SHARE, OnShareHandler);
 				Helper.GUI.HidePanel<SharePosSubPanel>();
 				mPanel = null;
 				return true;

@@ -53,8 +53,8 @@ namespace Civilization.GameLogic.Service
 				}	
 				mPanel = Helper.GUI.ShowPanel<SoldierLearnPanel>(varStore);
 				mPanel.AddEventListener(99001, OnCloseHandler);
-				mPanel.AddEventListener(1001, OnClickLearnHandler);
-				mPanel.AddEventListener(1002, OnClickSwitchHandler);
+				mPanel.AddEventListener(SoldierLearnPanel.OnClickLearnH, OnClickLearnHandler);
+				mPanel.AddEventListener(SoldierLearnPanel.OnClickSwitchH, OnClickSwitchHandler);
 				return true;
 			}
 
@@ -65,8 +65,8 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(1001, OnClickLearnHandler);
-				mPanel.RemoveEventListener(1002, OnClickSwitchHandler);
+				mPanel.RemoveEventListener(SoldierLearnPanel.OnClickLearnH, OnClickLearnHandler);
+				mPanel.RemoveEventListener(SoldierLearnPanel.OnClickSwitchH, OnClickSwitchHandler);
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
 				Helper.GUI.HidePanel<SoldierLearnPanel>();
 				mPanel = null;

@@ -40,8 +40,8 @@ namespace Civilization.GameLogic.Service
 			{
 				mPanel = Helper.GUI.ShowPanel<StratagemPanel>(varStore);
 				mPanel.AddEventListener(99001, OnCloseHandler);
-				mPanel.AddEventListener(1001, OnClickItemOk);
-				mPanel.AddEventListener(1002, OnClickRandom);
+				mPanel.AddEventListener(StratagemPanel.CLICK_ITEM_OK, OnClickItemOk);
+				mPanel.AddEventListener(StratagemPanel.CLICK_ITEM_RANDOM, OnClickRandom);
 
 				return true;
 			}
@@ -53,9 +53,9 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(1001, OnClickItemOk);
+				mPanel.RemoveEventListener(StratagemPanel.CLICK_ITEM_OK, OnClickItemOk);
 
-				mPanel.RemoveEventListener(1002, OnClickRandom);
+				mPanel.RemoveEventListener(StratagemPanel.CLICK_ITEM_RANDOM, OnClickRandom);
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
 				Helper.GUI.HidePanel<StratagemPanel>();
 				mPanel = null;

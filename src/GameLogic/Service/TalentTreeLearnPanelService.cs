@@ -49,10 +49,10 @@ namespace Civilization.GameLogic.Service
 
 				// Every listener added here has a matching removal in Stop. If a registration is
 				// added without one, handlers pile up after the panel reopens.
-				mPanel.AddEventListener(1110, OnClickLearnTalentPoint);
+				mPanel.AddEventListener(TalentTreeLearnPanel.ON_CLICK_FREE_LEARN, OnClickLearnTalentPoint);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(2000, OnAfterShow);
-				mPanel.AddEventListener(2001, OnClickTalentItemHandler);
+                mPanel.AddEventListener(TalentTreeLearnPanel.ShowedEventID, OnAfterShow);
+				mPanel.AddEventListener(TalentTreeLearnPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
 
 				// Callback 421 is shared with TalentTreePreviewPanelService. Each service
 				// unregisters in Stop, so replies reach only the panel that is currently started.
@@ -68,11 +68,11 @@ namespace Civilization.GameLogic.Service
             {
                 // The removals use the same ids and delegates as Start, so the panel can be shown
                 // again without getting duplicate handlers.
-                mPanel.RemoveEventListener(1110, OnClickLearnTalentPoint);
+                mPanel.RemoveEventListener(TalentTreeLearnPanel.ON_CLICK_FREE_LEARN, OnClickLearnTalentPoint);
          
-				mPanel.RemoveEventListener(2000, OnAfterShow);
+				mPanel.RemoveEventListener(TalentTreeLearnPanel.ShowedEventID, OnAfterShow);
 				//Free Talent Point
-				mPanel.RemoveEventListener(2001, OnClickTalentItemHandler);
+				mPanel.RemoveEventListener(TalentTreeLearnPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
                 // mPanel is set to null right after this. Unregistering first keeps a late 421
                 // reply from reaching OnFreeTalentTreeInfoHandler while mPanel is null.

@@ -42,8 +42,8 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanelHigh<TalentTreePreviewPanel>(varStore, true);
 
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(2000, OnAfterShow);
-				mPanel.AddEventListener(2001, OnClickTalentItemHandler);
+                mPanel.AddEventListener(TalentTreePreviewPanel.ShowedEventID, OnAfterShow);
+				mPanel.AddEventListener(TalentTreePreviewPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
 
 				// This callback is shared with the learn service. It is unregistered in Stop so
 				// that the two never both receive a reply.
@@ -58,8 +58,8 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                
-				mPanel.RemoveEventListener(2000, OnAfterShow);
-				mPanel.RemoveEventListener(2001, OnClickTalentItemHandler);
+				mPanel.RemoveEventListener(TalentTreePreviewPanel.ShowedEventID, OnAfterShow);
+				mPanel.RemoveEventListener(TalentTreePreviewPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
 				// Unregister before mPanel is cleared. Otherwise a reply arriving later would call
 				// methods on null.

@@ -37,14 +37,14 @@ namespace Civilization.GameLogic.Service
                 mTaskMainRewardPanel = Helper.GUI.ShowPanel<TaskMainRewardPanel>(null);
                 if (mTaskMainRewardPanel != null)
                 {
-                    mTaskMainRewardPanel.AddEventListener(10001, OnTaskClick1);
-                    mTaskMainRewardPanel.AddEventListener(10002, OnTaskClick2);
-                    mTaskMainRewardPanel.AddEventListener(10003, OnTaskClick3);
-                    mTaskMainRewardPanel.AddEventListener(10004, OnTaskClick4);
-                    mTaskMainRewardPanel.AddEventListener(10005, OnTaskClick5);
-                    mTaskMainRewardPanel.AddEventListener(10006, OnTaskClick6);
-                    mTaskMainRewardPanel.AddEventListener(10007, OnClickGoToBtn);
-                    mTaskMainRewardPanel.AddEventListener(10008, OnClickCloseBtn); 
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OntTaskClickEvent1, OnTaskClick1);
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OntTaskClickEvent2, OnTaskClick2);
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OntTaskClickEvent3, OnTaskClick3);
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OntTaskClickEvent4, OnTaskClick4);
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OntTaskClickEvent5, OnTaskClick5);
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OntTaskClickEvent6, OnTaskClick6);
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OnClickGoToBtnEvent, OnClickGoToBtn);
+                    mTaskMainRewardPanel.AddEventListener(TaskMainRewardPanel.OnClickCloseBtnEvent, OnClickCloseBtn); 
                 }
                 return true;
             }
@@ -61,14 +61,14 @@ namespace Civilization.GameLogic.Service
                 // added.
                 if (mTaskMainRewardPanel != null)
                 {
-                    mTaskMainRewardPanel.RemoveEventListener(10001, OnTaskClick1);
-                    mTaskMainRewardPanel.RemoveEventListener(10002, OnTaskClick2);
-                    mTaskMainRewardPanel.RemoveEventListener(10003, OnTaskClick3);
-                    mTaskMainRewardPanel.RemoveEventListener(10004, OnTaskClick4);
-                    mTaskMainRewardPanel.RemoveEventListener(10005, OnTaskClick5);
-                    mTaskMainRewardPanel.RemoveEventListener(10006, OnTaskClick6);
-                    mTaskMainRewardPanel.RemoveEventListener(10007, OnClickGoToBtn);
-                    mTaskMainRewardPanel.RemoveEventListener(10008, OnClickCloseBtn);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OntTaskClickEvent1, OnTaskClick1);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OntTaskClickEvent2, OnTaskClick2);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OntTaskClickEvent3, OnTaskClick3);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OntTaskClickEvent4, OnTaskClick4);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OntTaskClickEvent5, OnTaskClick5);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OntTaskClickEvent6, OnTaskClick6);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OnClickGoToBtnEvent, OnClickGoToBtn);
+                    mTaskMainRewardPanel.RemoveEventListener(TaskMainRewardPanel.OnClickCloseBtnEvent, OnClickCloseBtn);
 
                     // The panel is hidden but the field is kept. Destroy relies on the non-null
                     // field to decide whether to destroy the panel.

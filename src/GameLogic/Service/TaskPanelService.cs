@@ -60,11 +60,11 @@ namespace Civilization.GameLogic.Service
 
                 mPanel.AddEventListener(99001, OnCloseHandler);
                 mPanel.AddEventListener(98004, OnPanelShowHandler);
-                mPanel.AddEventListener(10001, OnClickTaskItemHandler);
-                mPanel.AddEventListener(10002, OnFinishTaskHandler);
-                mPanel.AddEventListener(10003, OnLocationTaskHandler);
-                mPanel.AddEventListener(10004, OnExChangeTask);
-                mPanel.AddEventListener(10005, OnShowHeoItem);
+                mPanel.AddEventListener(TaskPanel.OnClickTaskItem, OnClickTaskItemHandler);
+                mPanel.AddEventListener(TaskPanel.FinishTask, OnFinishTaskHandler);
+                mPanel.AddEventListener(TaskPanel.LocationTask, OnLocationTaskHandler);
+                mPanel.AddEventListener(TaskPanel.ExChangeTask, OnExChangeTask);
+                mPanel.AddEventListener(TaskPanel.ShowHeoItem, OnShowHeoItem);
                 // A change to the task record rebuilds the list. This global listener must be
                 // removed in Stop, or it will fire on a stopped panel.
                 API.Event.Add(EventDefine.OnTaskRecordChange, OnTaskRecordChange);
@@ -325,11 +325,11 @@ namespace Civilization.GameLogic.Service
                 CurrentTaskID = 0;
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
                 mPanel.RemoveEventListener(98004, OnPanelShowHandler);
-                mPanel.RemoveEventListener(10001, OnClickTaskItemHandler);
-                mPanel.RemoveEventListener(10002, OnFinishTaskHandler);
-                mPanel.RemoveEventListener(10003, OnLocationTaskHandler); 
-                mPanel.RemoveEventListener(10004, OnExChangeTask);
-                mPanel.RemoveEventListener(10005, OnShowHeoItem);
+                mPanel.RemoveEventListener(TaskPanel.OnClickTaskItem, OnClickTaskItemHandler);
+                mPanel.RemoveEventListener(TaskPanel.FinishTask, OnFinishTaskHandler);
+                mPanel.RemoveEventListener(TaskPanel.LocationTask, OnLocationTaskHandler); 
+                mPanel.RemoveEventListener(TaskPanel.ExChangeTask, OnExChangeTask);
+                mPanel.RemoveEventListener(TaskPanel.ShowHeoItem, OnShowHeoItem);
 
                 API.Event.Remove(EventDefine.OnTaskRecordChange, OnTaskRecordChange);
                 Helper.GUI.HidePanel<TaskPanel>();

@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.Service
 				mPanel = Helper.GUI.ShowPanel<ThrowToneTipsPanel>(varStore);
 				mPanel.AddEventListener(99001, OnCloseHandler);
 				// Event 2000 has an empty handler but is still registered, and Stop removes it.
-				mPanel.AddEventListener(2000, OnAfterShow);
+				mPanel.AddEventListener(ThrowToneTipsPanel.ShowedEventID, OnAfterShow);
 				return true;
 			}
 
@@ -56,7 +56,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Stop())
 			{
 				mPanel.RemoveEventListener(99001, OnCloseHandler);
-				mPanel.RemoveEventListener(2000, OnAfterShow);
+				mPanel.RemoveEventListener(ThrowToneTipsPanel.ShowedEventID, OnAfterShow);
 				Helper.GUI.HidePanel<ThrowToneTipsPanel>();
 				mPanel = null;
 				return true;

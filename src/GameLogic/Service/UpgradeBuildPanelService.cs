@@ -95,11 +95,11 @@ namespace Civilization.GameLogic.Service
 
                 mPanel.AddEventListener(99001, OnCloseHandler);
 
-                mPanel.AddEventListener(1001, OnClickUpgradeBuild);
+                mPanel.AddEventListener(UpgradeBuildPanel.ClickUpgradeBuild_Self, OnClickUpgradeBuild);
 
-                mPanel.AddEventListener(1002, OnClickSpeedUpOther);
+                mPanel.AddEventListener(UpgradeBuildPanel.DoSpeedUp_Other, OnClickSpeedUpOther);
 
-                mPanel.AddEventListener(1003, OnClickUpgradeOther);
+                mPanel.AddEventListener(UpgradeBuildPanel.DoUpgrade_Other, OnClickUpgradeOther);
 
                 mPanel.AddEventListener(98004,OnPanelShowHanlder);
                 return true;
@@ -135,7 +135,7 @@ namespace Civilization.GameLogic.Service
                             mCurrent = mainCityData.detailFactory.Create(sBuildInfo.mBuildType, sBuildInfo.mBuildLevel);
                             if (mCurrent != null)
                             {
-                                mCurrent.AddEventListener(10001, OnFinishInit);
+                                mCurrent.AddEventListener(BaseBuildDetail.OnFinishInit, OnFinishInit);
                             }
                             else
                             {
@@ -144,7 +144,7 @@ namespace Civilization.GameLogic.Service
                             mNext = mainCityData.detailFactory.Create(sBuildInfo.mBuildType, sBuildInfo.mBuildLevel + 1);
                             if (mNext != null)
                             {
-                                mNext.AddEventListener(10001, OnFinishInit);
+                                mNext.AddEventListener(BaseBuildDetail.OnFinishInit, OnFinishInit);
                             }
                             else
                             {
@@ -163,7 +163,7 @@ namespace Civilization.GameLogic.Service
                         mNext = mainCityData.detailFactory.Create(mBuildType, 1);
                         if(mNext != null)
                         {
-                            mNext.AddEventListener(10001, OnFinishInit);
+                            mNext.AddEventListener(BaseBuildDetail.OnFinishInit, OnFinishInit);
                         }
                         else
                         {
@@ -331,13 +331,13 @@ namespace Civilization.GameLogic.Service
 
             if(mCurrent != null)
             {
-                mCurrent.RemoveEventListener(10001, OnFinishInit);
+                mCurrent.RemoveEventListener(BaseBuildDetail.OnFinishInit, OnFinishInit);
                 mCurrent.Destroy();
                 mCurrent = null;
             }
             if(mNext != null)
             {
-                mNext.RemoveEventListener(10001, OnFinishInit);
+                mNext.RemoveEventListener(BaseBuildDetail.OnFinishInit, OnFinishInit);
                 mNext.Destroy();
                 mNext = null;
             }
@@ -501,13 +501,13 @@ namespace Civilization.GameLogic.Service
             {
                 if(mCurrent != null)
                 {
-                    mCurrent.RemoveEventListener(10001, OnFinishInit);
+                    mCurrent.RemoveEventListener(BaseBuildDetail.OnFinishInit, OnFinishInit);
                     mCurrent.Destroy();
                 }
 
                 if(mNext != null)
                 {
-                    mNext.RemoveEventListener(10001, OnFinishInit);
+                    mNext.RemoveEventListener(BaseBuildDetail.OnFinishInit, OnFinishInit);
                     mNext.Destroy();
                 }
 
@@ -518,12 +518,12 @@ namespace Civilization.GameLogic.Service
                 {
                     mPanel.RemoveEventListener(99001, OnCloseHandler);
 
-                    mPanel.RemoveEventListener(1001, OnClickUpgradeBuild);
+                    mPanel.RemoveEventListener(UpgradeBuildPanel.ClickUpgradeBuild_Self, OnClickUpgradeBuild);
 
 
-                    mPanel.RemoveEventListener(1002, OnClickSpeedUpOther);
+                    mPanel.RemoveEventListener(UpgradeBuildPanel.DoSpeedUp_Other, OnClickSpeedUpOther);
 
-                    mPanel.RemoveEventListener(1003, OnClickUpgradeOther);
+                    mPanel.RemoveEventListener(UpgradeBuildPanel.DoUpgrade_Other, OnClickUpgradeOther);
 
                     mPanel.RemoveEventListener(98004, OnPanelShowHanlder);
                 }

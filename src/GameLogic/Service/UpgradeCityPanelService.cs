@@ -74,7 +74,7 @@ namespace Civilization.GameLogic.Service
 
                     mPanel.AddEventListener(98004, OnPanelShow);
 
-                    mPanel.AddEventListener(1001, UpgradeBtnClick);
+                    mPanel.AddEventListener(UpgradeCityPanel.UpgradeCityPanelUpgradeEvent, UpgradeBtnClick);
                 }
         
 
@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service
 
                     mPanel.RemoveEventListener(98004, OnPanelShow);
 
-                    mPanel.RemoveEventListener(1001, UpgradeBtnClick);
+                    mPanel.RemoveEventListener(UpgradeCityPanel.UpgradeCityPanelUpgradeEvent, UpgradeBtnClick);
 
                     Helper.GUI.HidePanel<UpgradeCityPanel>();
                 }

@@ -47,8 +47,8 @@ namespace Civilization.GameLogic.Service
                 mFortPosY = varStore.GetInt(1);
                 mPanel = Helper.GUI.ShowPanel<WarFortSelPanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(2002, OnAfterShow);
-                mPanel.AddEventListener(2003, OnSetlWarWarnItem);
+                mPanel.AddEventListener(WarFortSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
+                mPanel.AddEventListener(WarFortSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT, OnRecWarFortInfoHandler);
                 return true;
             }
@@ -61,8 +61,8 @@ namespace Civilization.GameLogic.Service
             {
                 // mPanel is used without a null check; Start always sets it before returning true.
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(2002, OnAfterShow);
-                mPanel.RemoveEventListener(2003, OnSetlWarWarnItem);
+                mPanel.RemoveEventListener(WarFortSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
+                mPanel.RemoveEventListener(WarFortSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT, OnRecWarFortInfoHandler); 
                 Helper.GUI.HidePanel<WarFortSelPanel>();
 

@@ -47,8 +47,8 @@ namespace Civilization.GameLogic.Service
                 mFortPosY = varStore.GetInt(1);
                 mPanel = Helper.GUI.ShowPanel<WarWarnSelPanel>(varStore);
                 mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(2002, OnAfterShow);
-                mPanel.AddEventListener(2003, OnSetlWarWarnItem);
+                mPanel.AddEventListener(WarWarnSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
+                mPanel.AddEventListener(WarWarnSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);
                 return true;
             }
@@ -60,8 +60,8 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(2002, OnAfterShow);
-                mPanel.RemoveEventListener(2003, OnSetlWarWarnItem);
+                mPanel.RemoveEventListener(WarWarnSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
+                mPanel.RemoveEventListener(WarWarnSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);
                 Helper.GUI.HidePanel<WarWarnSelPanel>();
 

@@ -62,17 +62,17 @@ namespace Civilization.GameLogic.Service
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);// 登录奖励
                 if (mWelfarePanel != null)
                 {
-                    mWelfarePanel.AddEventListener(10001, ChooseSubPanel);
-                    mWelfarePanel.AddEventListener(10002, OnClosePanel);
-                    mWelfarePanel.AddEventListener(10005, OnPanelShow);
+                    mWelfarePanel.AddEventListener(WelfarePanel.ChooseWelfareSubPanelEvent, ChooseSubPanel);
+                    mWelfarePanel.AddEventListener(WelfarePanel.ClosePanelEvent, OnClosePanel);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnWelfarePanelNextFrameShow, OnPanelShow);
 
-                    mWelfarePanel.AddEventListener(10003, OnFirstChargeGetReward);
-                    mWelfarePanel.AddEventListener(10004, OnFirstChargeGoTo);
+                    mWelfarePanel.AddEventListener(WelfarePanel.FirstChargeGetReward, OnFirstChargeGetReward);
+                    mWelfarePanel.AddEventListener(WelfarePanel.FirstChargeGoTo, OnFirstChargeGoTo);
 
-                    mWelfarePanel.AddEventListener(10006, OnFoundationBuy);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnFoundationBuyEvent, OnFoundationBuy);
                     mWelfarePanel.AddEventListener(20001, GetRewardBtnClick);//领取活动奖励
-                    mWelfarePanel.AddEventListener(10007, OnInvestBuy);
-                    mWelfarePanel.AddEventListener(10008, OnClickHero);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnInvestBuyEvent, OnInvestBuy);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnClickHeroBtn, OnClickHero);
                     mWelfarePanel.AddEventListener(20002, ActivityAwardLoopScrollItemClick);
                 }
                 return true;
@@ -90,17 +90,17 @@ namespace Civilization.GameLogic.Service
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);// 登录奖励
                 if (mWelfarePanel != null)
                 {
-                    mWelfarePanel.RemoveEventListener(10001, ChooseSubPanel);
-                    mWelfarePanel.RemoveEventListener(10002, OnClosePanel);
-                    mWelfarePanel.RemoveEventListener(10005, OnPanelShow);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.ChooseWelfareSubPanelEvent, ChooseSubPanel);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.ClosePanelEvent, OnClosePanel);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnWelfarePanelNextFrameShow, OnPanelShow);
 
-                    mWelfarePanel.RemoveEventListener(10003, OnFirstChargeGetReward);
-                    mWelfarePanel.RemoveEventListener(10004, OnFirstChargeGoTo);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.FirstChargeGetReward, OnFirstChargeGetReward);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.FirstChargeGoTo, OnFirstChargeGoTo);
 
-                    mWelfarePanel.RemoveEventListener(10006, OnFoundationBuy);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnFoundationBuyEvent, OnFoundationBuy);
                     mWelfarePanel.RemoveEventListener(20001, GetRewardBtnClick);//领取活动奖励
-                    mWelfarePanel.RemoveEventListener(10007, OnInvestBuy);
-                    mWelfarePanel.RemoveEventListener(10008, OnClickHero);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnInvestBuyEvent, OnInvestBuy);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnClickHeroBtn, OnClickHero);
                     mWelfarePanel.RemoveEventListener(20002, ActivityAwardLoopScrollItemClick);
                 }
                 return true;

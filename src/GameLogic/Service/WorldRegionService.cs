@@ -266,7 +266,7 @@ namespace Civilization.GameLogic.Service
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_REGION, new NetReciveManager.OnCustom(this.OnReciveWorldRegion));
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MARCH, new NetReciveManager.OnCustom(this.OnReciveWorldMarch));
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, new NetReciveManager.OnCustom(this.OnReciveGuild));
-                WorldMapManager.Instance.AddEventListener(1006, new OnBubbleEventHandler(this.MapViewComplete));
+                WorldMapManager.Instance.AddEventListener(WorldMapManager.EVENT_VIEW_COMPLETE, new OnBubbleEventHandler(this.MapViewComplete));
                 API.Event.Add(EventDefine.OnWorldTrendChange, new OnEventDelegate(this.OnWorldTrendRecChange));
                 API.NextFrame.Add(1, new OnNextEnterFrameDelegate(delegate (VarStore b)
                 {
@@ -702,7 +702,7 @@ namespace Civilization.GameLogic.Service
         {
             // The listener is removed, so relations and pass info are asked for only on the first
             // completed map view.
-            WorldMapManager.Instance.RemoveEventListener(1006, new OnBubbleEventHandler(this.MapViewComplete));
+            WorldMapManager.Instance.RemoveEventListener(WorldMapManager.EVENT_VIEW_COMPLETE, new OnBubbleEventHandler(this.MapViewComplete));
             this.QueryGuildRelation();
             this.QueryRegionPathInfo();
             this.QueryUnoccupyFamousCityData();
@@ -875,7 +875,7 @@ namespace Civilization.GameLogic.Service
                 this.mLocalProvinceList.Clear();
                 API.Role.UnBindProp("GuildName", this.OnGuildChanged);
                 API.Role.UnBindProp("IsInRuins", this.IsInRuins);
-                WorldMapManager.Instance.RemoveEventListener(1006, new OnBubbleEventHandler(this.MapViewComplete));
+                WorldMapManager.Instance.RemoveEventListener(WorldMapManager.EVENT_VIEW_COMPLETE, new OnBubbleEventHandler(this.MapViewComplete));
                 if (this.mRegionVersionRecord != null)
                 {
                     this.mRegionVersionRecord.UnRegistCallback(new DelegateFunction<RegionVersionData>(this.OnRegionVersionRecordChange));
