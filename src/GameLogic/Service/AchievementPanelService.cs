@@ -61,10 +61,10 @@ namespace Civilization.GameLogic.Service
             {
 
 				mPanel = Helper.GUI.ShowPanel<AchievementPanel>(varStore);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				// The list is built on show event 98004, not in Start, and the update subscription
 				// is added at the same time.
-				mPanel.AddEventListener(98004, OnPanelShow);
+				mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
 				mPanel.AddEventListener (AchievementPanel.CLICK_ACHIEVEMENT, OnClickAchievement);
                 return true;
             }
@@ -186,8 +186,8 @@ namespace Civilization.GameLogic.Service
 				// unlike the other services.
 				if (mPanel!=null)
 				{
-					mPanel.RemoveEventListener(99001,OnCloseHandler);
-					mPanel.RemoveEventListener(98004, OnPanelShow);
+					mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE,OnCloseHandler);
+					mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
 					// Unsubscribing here matches the subscription in OnPanelShow. A second show
 					// without Stop would add the handler again.
 					API.Event.Remove(Civilization.Launch.Event.EventDefine.OnAchievementUpdate, OnAchievementUpdateHanlder);

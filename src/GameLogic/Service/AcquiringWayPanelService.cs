@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Start(varStore))
 			{
 				mPanel = Helper.GUI.ShowPanelHigh<AcquiringWayPanel>(varStore,true);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				return true;
 			}
 
@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				Helper.GUI.HidePanel<AcquiringWayPanel>();
 				mPanel = null;
 				return true;

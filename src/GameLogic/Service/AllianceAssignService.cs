@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.Service
                 // reply can reach OnPositionCombineInfos.
                 API.Event.Add(EventDefine.SC_GUILD_RESPONSE_ASSIGN_POS_INFO, this.OnPositionCombineInfos);
                 mPanel.AddEventListener(AllianceAssign.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPositionConfSerial = API.Serial.GetSerializer<PositionConfSerializer>();
                 return true;
             }
@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Service
                 // otherwise a later reply would reach a panel that is gone.
                 API.Event.Remove(EventDefine.SC_GUILD_RESPONSE_ASSIGN_POS_INFO, this.OnPositionCombineInfos);
                 mPanel.RemoveEventListener(AllianceAssign.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<AllianceAssign>();
                 mPanel = null;
                 if(mPositionConfSerial != null) {

@@ -28,7 +28,7 @@ namespace Civilization.GameLogic.Service
         {
             if( base.Start(varStore) ) {
                 mPanel = Helper.GUI.ShowPanel<AllianceAuthor>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // Both panels send through the same guild sub-message type; the UI event data
                 // decides which server action runs.
                 mPanel.AddEventListener(AllianceAuthor.ON_SEND_CUSMSG, OnSendCustomMsgAlliance);
@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
                 // Panel listeners are removed before the panel is hidden and mPanel is cleared,
                 // because mPanel is still used here.
                 mPanel.RemoveEventListener(AllianceAuthor.ON_SEND_CUSMSG, OnSendCustomMsgAlliance);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<AllianceAuthor>();
                 mPanel = null;
                 return true;

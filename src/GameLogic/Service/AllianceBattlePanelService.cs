@@ -116,9 +116,9 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<AllianceBattlePanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
-                mPanel.AddEventListener(98004, OnAfterShowHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnAfterShowHandler);
                 return true;
             }
             return false;
@@ -134,8 +134,8 @@ namespace Civilization.GameLogic.Service
                 // Tells the server to stop pushing war updates before the callbacks are removed
                 // and the cached data is cleared.
                 Query(false, false);
-                mPanel.RemoveEventListener(98004, OnAfterShowHandler);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnAfterShowHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 Helper.GUI.HidePanel<AllianceBattlePanel>();
                 mPanel = null;

@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<UI.AllianceBuildLogPanel>(varStore);
                 // Event 99001 from the panel closes this service through the UI service. The
                 // listener is removed in Stop.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
 
                 // The request is sent after the panel is shown, so the reply always has an mPanel
@@ -350,7 +350,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Unregisters the close listener before hiding the panel, then clears mPanel so
                 // late log replies are ignored.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<UI.AllianceBuildLogPanel>();
                 mPanel = null;
                 return true;

@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.Service
 			{
 				this.OnSyncLoadConfig();
 				this.mPanel = Helper.GUI.ShowPanel<AllianceBuildNation>(varStore);
-				this.mPanel.AddEventListener(99001, new OnBubbleEventHandler(this.OnCloseHandler));
+				this.mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(this.OnCloseHandler));
 				this.mPanel.AddEventListener(AllianceBuildNation.ON_CLICK_BUILD, new OnBubbleEventHandler(this.OnClickBuildHandler));
 				this.mPanel.AddEventListener(AllianceBuildNation.AFTER_SHOW_PANEL, new OnBubbleEventHandler(this.OnAfterShowPanel));
 				this.mPanel.AddEventListener(AllianceBuildNation.ON_CHOOSE_CONFIRM_CLR, new OnBubbleEventHandler(this.OnConfirmClr));
@@ -132,7 +132,7 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				this.mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(this.OnCloseHandler));
+				this.mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(this.OnCloseHandler));
 				this.mPanel.RemoveEventListener(AllianceBuildNation.ON_CLICK_BUILD, new OnBubbleEventHandler(this.OnClickBuildHandler));
 				this.mPanel.RemoveEventListener(AllianceBuildNation.AFTER_SHOW_PANEL, new OnBubbleEventHandler(this.OnAfterShowPanel));
 				this.mPanel.RemoveEventListener(AllianceBuildNation.ON_CHOOSE_CONFIRM_CLR, new OnBubbleEventHandler(this.OnConfirmClr));

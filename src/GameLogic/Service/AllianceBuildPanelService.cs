@@ -70,8 +70,8 @@ namespace Civilization.GameLogic.Service
                 varStore.Position = 0;
                 nDataPosX = varStore.GetInt();
                 nDataPosY = varStore.GetInt();
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(AllianceBuildPanel.CLICK_BUILD, QueryCreatBuild);
                 mPanel.AddEventListener(2001, OnSelectedBuild);
 
@@ -431,8 +431,8 @@ namespace Civilization.GameLogic.Service
                 return false;
 
             // mPanel is used without a null check; Stop assumes Start found the panel.
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanelShow);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
             mPanel.RemoveEventListener(AllianceBuildPanel.CLICK_BUILD, QueryCreatBuild);
             mPanel.RemoveEventListener(2001, OnSelectedBuild);
 

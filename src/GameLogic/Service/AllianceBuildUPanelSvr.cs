@@ -43,8 +43,8 @@ namespace Civilization.GameLogic.Service
             mPanel = Helper.GUI.ShowPanel<AllianceBuildUPanel>( varStore );
             if (null != mPanel)
             {
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(AllianceBuildUPanel.CLICK_BUILDING_ALLIANCE, OnClickBuild);
                 mPanel.AddEventListener(AllianceBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             }
@@ -187,8 +187,8 @@ namespace Civilization.GameLogic.Service
                 return false;
 
             // mPanel is used without a null check, so Stop assumes Start found the panel.
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanelShow);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
             mPanel.RemoveEventListener(AllianceBuildUPanel.CLICK_BUILDING_ALLIANCE, OnClickBuild);
             mPanel.RemoveEventListener(AllianceBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
 

@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
 
             mPanel = Helper.GUI.ShowPanel<AllianceCityPanel>( varStore );
 
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.AddEventListener( AllianceCityPanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance );
             mPanel.AddEventListener(AllianceCityPanel.ON_CLICK_MAINPOS, OnClickMainPos);
 
@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.Service
             if (!base.Stop())
                 return false;
 
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.RemoveEventListener(AllianceCityPanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
             mPanel.RemoveEventListener(AllianceCityPanel.ON_CLICK_MAINPOS, OnClickMainPos);
 

@@ -547,7 +547,7 @@ namespace Civilization.GameLogic.Service
                 // reply arrives.
                 mResDic.Clear();
                 mPanel = Helper.GUI.ShowPanel<AllianceFortMain>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYARMY, QueryArmyList);
                 mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYRES, QueryResList);
                 mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYLOG, QueryLogList);
@@ -569,7 +569,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Each listener added in Start is removed here, so reopening the screen does not
                 // attach the handlers twice.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYARMY, QueryArmyList);
                 mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYRES, QueryResList);
                 mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYLOG, QueryLogList);

@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
 			{
                 mPanel = Helper.GUI.ShowPanel<AlliancePanel>(varStore);
 				
-				mPanel.AddEventListener(99001, OnCloseHandler);					
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);					
 				mPanel.AddEventListener(AlliancePanel.ON_CLICK_AUTHOR, OnClickAuthor);
 				mPanel.AddEventListener(AlliancePanel.ON_CLICK_MEMBER, OnClickMember);
 			    mPanel.AddEventListener(AlliancePanel.ON_CLICK_LOG, OnClickLog);
@@ -135,7 +135,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_CITY, OnClickCity);
                 mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_DIPLOMACY, OnClickDiplomacy);
 				mPanel.RemoveEventListener(AlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
-			    mPanel.RemoveEventListener(99001, OnCloseHandler);
+			    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(AlliancePanel.ON_QUERY_ALLIANCE_POSITION, OnQueryAlliancePosition);
                 mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_FRAMEBG, OnClickFrameBG);
                 mPanel.RemoveEventListener(AlliancePanel.ON_CLICK_SHOP, OnOpenShopPanelHandler);

@@ -42,7 +42,7 @@ namespace Civilization.GameLogic.Service
                 // The panel is shown only after the base state check passes. A second Start
                 // therefore cannot show it twice.
                 mPanel = Helper.GUI.ShowPanel<AllianceSetting>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 return true;
             }
 
@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Stop assumes Start stored mPanel. Base.Stop also passes when Status is outside
                 // 0, 1 and 2.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<AllianceSetting>();
                 mPanel = null;
                 return true;

@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
 
                 varStore.AddObject(GetGeneral(mArmyInfo.army.generalUID));
                 mPanel = Helper.GUI.ShowPanel<AllianceTransportPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(AllianceTransportPanel.CLICK_SURE, OnClickSure);
                 mPanel.AddEventListener(AllianceTransportPanel.CLICK_INIT, OnClickInit);
 
@@ -435,7 +435,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 mPanel.RemoveEventListener(AllianceTransportPanel.CLICK_SURE, OnClickSure);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(AllianceTransportPanel.CLICK_INIT, OnClickInit);
                 Helper.GUI.HidePanel<AllianceTransportPanel>();
                 mPanel = null;

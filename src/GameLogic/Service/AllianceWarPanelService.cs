@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.Service
                 // Start expects a non-null varStore with the army cell data at slot 0.
                 mArmyInfo = varStore.GetObject(0) as ArmyPosCellData;
                 mPanel = Helper.GUI.ShowPanel<AllianceWarPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(AllianceWarPanel.CLICK_CHANGEARMY, OnChangeArmy);
                 mPanel.AddEventListener(AllianceWarPanel.CLICK_SELECTEARMY, OnSelecteArmy);
                 mPanel.AddEventListener(98004, OnChangeArmy);
@@ -175,7 +175,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(AllianceWarPanel.CLICK_CHANGEARMY, OnChangeArmy);
                 mPanel.RemoveEventListener(AllianceWarPanel.CLICK_SELECTEARMY, OnSelecteArmy);
                 mPanel.RemoveEventListener(98004, OnChangeArmy);

@@ -171,7 +171,7 @@ namespace Civilization.GameLogic.Service
         private void OnClickCloseBtn(BubbleEventBase bEvent)
         {
             // Close is passed upward as event 90005 instead of closing the service here.
-            BubbleEvent evt = new BubbleEvent(90005, null);
+            BubbleEvent evt = new BubbleEvent(DispatchEventDefine.ArenaBattleReportOverViewPanelCloseEvent, null);
             DispatchEvent(evt);
 
         }

@@ -201,7 +201,7 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore topInfo = GetTopInfo();
 				mPanel = Helper.GUI.ShowPanel<ArmyPanel>(topInfo);
-				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				mPanel.AddEventListener(ArmyPanel.CREATARMY, new OnBubbleEventHandler(CreatArmyHandler));
 				mPanel.AddEventListener(ArmyPanel.QUERYARMYINFO, new OnBubbleEventHandler(QueryArmyInfoHandler));
 				mPanel.AddEventListener(ArmyPanel.DISSOLVEARMY, new OnBubbleEventHandler(DissolveArmyHandler));
@@ -209,7 +209,7 @@ namespace Civilization.GameLogic.Service
 				mPanel.AddEventListener(ArmyPanel.SHOWFORCEINCREASE, new OnBubbleEventHandler(OnShowForceIncrease));
 				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
 				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
-				mPanel.AddEventListener(98004, new OnBubbleEventHandler(OnShowPanel));
+				mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(OnShowPanel));
 				API.Event.Add(EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(OnArmyViewChange));
 				// The property name here must match the one in Stop's UnBindProp, or the binding
 				// is never removed.
@@ -600,11 +600,11 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				mPanel.RemoveEventListener(ArmyPanel.CREATARMY, new OnBubbleEventHandler(CreatArmyHandler));
 				mPanel.RemoveEventListener(ArmyPanel.QUERYARMYINFO, new OnBubbleEventHandler(QueryArmyInfoHandler));
 				mPanel.RemoveEventListener(ArmyPanel.DISSOLVEARMY, new OnBubbleEventHandler(DissolveArmyHandler));
-				mPanel.RemoveEventListener(98004, new OnBubbleEventHandler(OnShowPanel));
+				mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(OnShowPanel));
 				mPanel.RemoveEventListener(ArmyPanel.SHOWREDIFSOURCE, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
 				mPanel.RemoveEventListener(ArmyPanel.SHOWFORCEINCREASE, new OnBubbleEventHandler(OnShowForceIncrease));
 				API.Event.Remove(EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(OnArmyViewChange));

@@ -38,7 +38,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Start(varStore))
 			{
 				mPanel = Helper.GUI.ShowPanel<AssistChoicePanel>(varStore);
-				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				mPanel.AddEventListener(AssistChoicePanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
 				mPanel.AddEventListener(AssistChoicePanel.ON_CLICK_HIRE, new OnBubbleEventHandler(OnClickHire));
 				mPanel.AddEventListener(AssistChoicePanel.ON_CLICK_FIRE, new OnBubbleEventHandler(OnClickFire));
@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				mPanel.RemoveEventListener(AssistChoicePanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
 				mPanel.RemoveEventListener(AssistChoicePanel.ON_CLICK_HIRE, new OnBubbleEventHandler(OnClickHire));
 				mPanel.RemoveEventListener(AssistChoicePanel.ON_CLICK_FIRE, new OnBubbleEventHandler(OnClickFire));

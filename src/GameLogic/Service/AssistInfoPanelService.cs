@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Service
 					assistDataService.QueryHeroAJRecordData(mGeneral.objIndex);
 				}
 				mPanel = Helper.GUI.ShowPanel<AssistInfoPanel>(varStore);
-				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				mPanel.AddEventListener(AssistInfoPanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
 				return true;
 			}
@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.Service
 			{
 				// Only the close listener is removed. The 1000 listener added in Start is left
 				// attached.
-				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				Helper.GUI.HidePanel<AssistInfoPanel>();
 				mPanel = null;
 				return true;

@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
 					assistDataService.QueryAllHeroAJRecordData();
 				}
 				mPanel = Helper.GUI.ShowPanel<AssistInteractPanel>(varStore);
-				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				mPanel.AddEventListener(AssistInteractPanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
 				if (varStore != null && varStore.GetCount() >= 1)
 				{
@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Stop())
 			{
 				// Only the close listener is removed. The 1000 listener stays registered.
-				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
 				Helper.GUI.HidePanel<AssistInteractPanel>();
 				mPanel = null;
 				return true;

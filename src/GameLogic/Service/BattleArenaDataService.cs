@@ -689,7 +689,7 @@ namespace Civilization.GameLogic.Service
                     var bbInfoService = API.UIService.Get<ArenaBattleReportOverViewPanelService>();
                     if (bbInfoService != null)
                     {
-                        bbInfoService.AddEventListener(90005, ArenaBattleReportOverViewPanelClose);
+                        bbInfoService.AddEventListener(DispatchEventDefine.ArenaBattleReportOverViewPanelCloseEvent, ArenaBattleReportOverViewPanelClose);
                     }
 
                     if (mArenaBattleCustomData != null)

@@ -62,7 +62,7 @@ namespace Civilization.GameLogic.Service
                     mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.BattleArenaStartBtnClick, OnStartBattleArena);
                     mBattleArenaStartPanel.AddEventListener(2001, OnChooseSelfArmy);
                     mBattleArenaStartPanel.AddEventListener(2002, OnChooseEnemyArmy);
-                    mBattleArenaStartPanel.AddEventListener(99001, OnCloseBtnClick);
+                    mBattleArenaStartPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseBtnClick);
                     mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.BattleArenaStartPanelShow, BattleArenaStartPanelShow);
                     mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.OnStageDesBtnClickEvent, OnStageDesBtnClick);
                     mBattleArenaStartPanel.AddEventListener(BattleArenaStartPanel.OnReportBtnClickEvent, OnReportBtnClick);
@@ -86,7 +86,7 @@ namespace Civilization.GameLogic.Service
                     mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.BattleArenaStartBtnClick, OnStartBattleArena);
                     mBattleArenaStartPanel.RemoveEventListener(2001, OnChooseSelfArmy);
                     mBattleArenaStartPanel.RemoveEventListener(2002, OnChooseEnemyArmy);
-                    mBattleArenaStartPanel.RemoveEventListener(99001, OnCloseBtnClick);
+                    mBattleArenaStartPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseBtnClick);
                     mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.BattleArenaStartPanelShow, BattleArenaStartPanelShow);
                     mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.OnStageDesBtnClickEvent, OnStageDesBtnClick);
                     mBattleArenaStartPanel.RemoveEventListener(BattleArenaStartPanel.OnReportBtnClickEvent, OnReportBtnClick);

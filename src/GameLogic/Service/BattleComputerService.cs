@@ -188,7 +188,7 @@ namespace Civilization.GameLogic.Service
                 Computer computer = new Computer(randomSeed, logicSeed, mode, battleManagerId);
                 // 91001 is the completion event the pool raises. This listener sends the result
                 // and destroys the Computer.
-                computer.AddEventListener(91001, OnComputerComplete);
+                computer.AddEventListener(DispatchEventDefine.THREAD_JOB_COMPLETE, OnComputerComplete);
                 if (computer.Load(data, fileName))
                 {
                     API.ThreadPools.Push(computer);

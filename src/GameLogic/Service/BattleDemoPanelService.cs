@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.Service
                 // The rank and normal layouts are both shown through the BattleDemoPanel type, and
                 // both are hidden and destroyed by that type too.
                 mPanel = Helper.GUI.ShowPanelHigher<BattleDemoPanel>(varStore, true, panelName);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // Event 1234 is this panel's after-show signal. The handler is empty, but it is
                 // removed again in Stop to keep the pairs matched.
                 mPanel.AddEventListener(BattleDemoPanel.AFTER_SHOW_PANEL, OnAfterShow);
@@ -93,7 +93,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(BattleDemoPanel.AFTER_SHOW_PANEL, OnAfterShow);
 
                 Helper.GUI.HidePanel<BattleDemoPanel>();

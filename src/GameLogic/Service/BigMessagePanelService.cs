@@ -40,8 +40,8 @@ namespace Civilization.GameLogic.Service
             {
                 // Shown at the highest layer so the dialog sits above other panels.
                 mPanel = Helper.GUI.ShowPanelHighest<BigMessagePanel>(varStore, true);
-                mPanel.AddEventListener(98003, OnPaneStartHandler);
-                mPanel.AddEventListener(99001, OnPanelCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_START, OnPaneStartHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnPanelCloseHandler);
                 return true;
             }
             return false;
@@ -87,8 +87,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(98003, OnPaneStartHandler);
-                mPanel.RemoveEventListener(99001, OnPanelCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_START, OnPaneStartHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnPanelCloseHandler);
                 Helper.GUI.DestroyPanel<BigMessagePanel>();
                 mPanel = null;
                 // Cleared so a restarted panel caches messages until it reports ready again.

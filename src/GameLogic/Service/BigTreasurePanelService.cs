@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
                 mnDatay = varStore.GetInt();
 
                 mPanel = Helper.GUI.ShowPanel<BigTreasurePanel>(varStore);
-                mPanel.AddEventListener(99001,OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE,OnCloseHandler);
 
                 return true;
             }
@@ -57,7 +57,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<BigTreasurePanel>();
                 mPanel = null;
 

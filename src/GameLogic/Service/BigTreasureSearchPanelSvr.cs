@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<BigTreasureSearchPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // This panel signals after-show with event 2000, not the 1234 used by the battle
                 // panel. The handler is empty, but Stop removes it again.
                 mPanel.AddEventListener(BigTreasureSearchPanel.ShowedEventID, OnAfterShow);
@@ -61,7 +61,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Stop assumes Start stored mPanel. Both listeners are removed before hiding, so a
                 // hidden panel holds no handlers of this service.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(BigTreasureSearchPanel.ShowedEventID, OnAfterShow);
 
                 Helper.GUI.HidePanel<BigTreasureSearchPanel>();

@@ -55,8 +55,8 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanelHigh<BillboardPanel>(varStore,true);
                 // The list is filled when the panel reports it is shown and again on every item
                 // click.
-                mPanel.AddEventListener(98004,PanleOnShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW,PanleOnShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(10001, OnClickItem);
                 return true;
             }
@@ -147,8 +147,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, PanleOnShow);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, PanleOnShow);
                 mPanel.RemoveEventListener(10001, OnClickItem);
                 Helper.GUI.HidePanel<BillboardPanel>();
                 mPanel = null;

@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Service
 
                 // Whatever store the caller passes, including null, goes straight to the panel.
                 mPanel = Helper.GUI.ShowPanel<BindPhonePanel>(varStore);
-                mPanel.AddEventListener(99001,OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE,OnCloseHandler);
                 return true;
             }
             return false;
@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Listener removal comes before hiding and clearing the reference, so a late close
                 // event cannot reach a stopped service.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<BindPhonePanel>();
                 mPanel = null;
 

@@ -56,7 +56,7 @@ namespace Civilization.GameLogic.Service
                 }
 
                 mPanel = Helper.GUI.ShowPanel<BoursePanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 return true;
             }
             return false;
@@ -66,7 +66,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<BoursePanel>();
                 mPanel = null;
 

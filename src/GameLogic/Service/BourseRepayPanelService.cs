@@ -42,7 +42,7 @@ namespace Civilization.GameLogic.Service
                 // The panel is shown only after the base state check passes, so a second Start
                 // does not show it twice.
                 mPanel = Helper.GUI.ShowPanel<BourseRepayPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 return true;
             }
 
@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Stop assumes Start stored mPanel. The listener is removed before the panel is
                 // hidden.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<BourseRepayPanel>();
                 mPanel = null;
                 return true;

@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The store is passed through unchanged to the panel.
                 mPanel = Helper.GUI.ShowPanel<BuffTestPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 return true;
             }
@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Unhooks before hiding so the handler does not keep the service alive through the
                 // panel.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<BuffTestPanel>();
                 mPanel = null;
 

@@ -71,7 +71,7 @@ namespace Civilization.GameLogic.Service
                                             vs.AddObject(service.detailFactory.Create(mBuildType, _build.GetLevel()));
                                             vs.AddInt(_build.GetLevel());
                                             mPanel = Helper.GUI.ShowPanel<BuildDetailsPanel>(vs);
-                                            mPanel.AddEventListener(99001, OnCloseHandler);
+                                            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                                             mPanel.AddEventListener(BuildDetailsPanel.CanleBuild, OnCanleHanlder);
                                         }
                                     }
@@ -150,7 +150,7 @@ namespace Civilization.GameLogic.Service
                 // it exists. Hiding still runs.
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener(BuildDetailsPanel.CanleBuild, OnCanleHanlder);
                 }
                 Helper.GUI.HidePanel<BuildDetailsPanel>();

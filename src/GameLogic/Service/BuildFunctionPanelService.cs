@@ -541,7 +541,7 @@ namespace Civilization.GameLogic.Service
                         // The listeners are attached only on the success path. Stop removes them
                         // through mPanel, which assumes Start reached this point.
                         mPanel = Helper.GUI.ShowPanelLow<BuildFunctionPanel>(store, true);
-                        mPanel.AddEventListener(99001, OnCloseHandler);
+                        mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                         mPanel.AddEventListener(BuildFunctionPanel.OnClickItemFunc, OnSpeedUpHandler);
                         return true;
                     }
@@ -684,7 +684,7 @@ namespace Civilization.GameLogic.Service
             // Start can show it again. Destroy releases it.
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(BuildFunctionPanel.OnClickItemFunc, OnSpeedUpHandler);
                 mBuildType = 0;
                 mBuildID = 0;

@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.Service
             if (!base.Start(varStore))
                 return false;
             mPanel = Helper.GUI.ShowPanel<ChangeFramePanel>(varStore);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
             mHeadFrameRecord = new HeadFrameRecord();
             // Always true right after construction; the callback is registered before QueryData so
@@ -51,7 +51,7 @@ namespace Civilization.GameLogic.Service
         {
             if (!base.Stop())
                 return false;
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             Helper.GUI.HidePanel<ChangeFramePanel>();
             mPanel = null;
             return true;

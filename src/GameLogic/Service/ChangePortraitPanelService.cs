@@ -31,7 +31,7 @@ namespace Civilization.GameLogic.Service
             if (!base.Start(varStore))
                 return false;
             mPanel = Helper.GUI.ShowPanel<ChangePortraitPanel>(varStore);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
             mPanel.AddEventListener(ChangePortraitPanel.SureChangeSetPhoto, OnSureChangeSetPhotoHandler);
             // The reply handler is registered only while the panel is started and removed in Stop,
@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
             // RemoveEventListener needs the panel reference.
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, OnRecivedSetPhotoHandler);
             mPanel.RemoveEventListener(ChangePortraitPanel.SureChangeSetPhoto, OnSureChangeSetPhotoHandler);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             Helper.GUI.HidePanel<ChangePortraitPanel>();
             mPanel = null;
             return true;

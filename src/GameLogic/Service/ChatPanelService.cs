@@ -119,12 +119,12 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<ChatPanel>(vars);
                 // Each listener added here must be removed in Stop with the same id and handler,
                 // or they pile up when the panel is reopened.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(ChatPanel.ONSWITHCHAT, OnSwithChatHandler);
                 mPanel.AddEventListener(ChatPanel.SENDMSG, OnSendMsgHandler);
                 mPanel.AddEventListener(ChatPanel.ONCLICKITEM, OnClickItemHandler);
                 mPanel.AddEventListener(ChatPanel.OnSHAREPOINT, OnSharePointHandler);
-                mPanel.AddEventListener(98004, OnPanelShowHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
 
                 mPanel.AddEventListener(ChatPanel.ONCLICKYUYIN, OnClickYuyinHandler);
 
@@ -733,12 +733,12 @@ namespace Civilization.GameLogic.Service
                 mCurChatChannel = ChatTypeData.CHATROOMTYPE_INVALID;
                 // mPanel is used without a null check, so Stop relies on Start having shown the
                 // panel.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(ChatPanel.ONSWITHCHAT, OnSwithChatHandler);
                 mPanel.RemoveEventListener(ChatPanel.SENDMSG, OnSendMsgHandler);
                 mPanel.RemoveEventListener(ChatPanel.ONCLICKITEM, OnClickItemHandler);
                 mPanel.RemoveEventListener(ChatPanel.OnSHAREPOINT, OnSharePointHandler);
-                mPanel.RemoveEventListener(98004, OnPanelShowHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
                 mPanel.RemoveEventListener(ChatPanel.ONCLICKYUYIN, OnClickYuyinHandler);
                 API.Role.UnBindProp("WorldChatCount", OnWorldCountChange);
                 API.Role.UnBindProp("ContinetChatCount", OnWorldCountChange);

@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
                 // the panel is cached rather than rebuilt on each open.
                 mPanel = Helper.GUI.ShowPanelHigher<CommonTpsPanel>(varStore);
                 // Event 99001 is raised by the panel to close without running either callback.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener((int)CommonTpsPanel.EventDefine.SureHandler, OnSureHanlder);
                 mPanel.AddEventListener((int)CommonTpsPanel.EventDefine.CancelHandler, OnCancelHanlder);
                 return true;
@@ -98,7 +98,7 @@ namespace Civilization.GameLogic.Service
                     CancelParams.Destroy();
                     CancelParams = null;
                 }
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener((int)CommonTpsPanel.EventDefine.SureHandler, OnSureHanlder);
                 mPanel.RemoveEventListener((int)CommonTpsPanel.EventDefine.CancelHandler, OnCancelHanlder);
                 Helper.GUI.HidePanel<CommonTpsPanel>();

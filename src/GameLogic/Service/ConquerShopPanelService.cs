@@ -38,8 +38,8 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<ConquerShopPanel>(varStore);
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(ConquerShopPanel.OnGetShopItemClickEvent, OnBuyHandler);
                 API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_CSSHOP_BUY_SUCCEED, OnBuySucceed);
                 mRecord.RegistCallback(OnRecordChange);
@@ -58,8 +58,8 @@ namespace Civilization.GameLogic.Service
                 API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_CSSHOP_BUY_SUCCEED, OnBuySucceed);
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(98004, OnPanelShow);
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener(ConquerShopPanel.OnGetShopItemClickEvent, OnBuyHandler);
                     Helper.GUI.HidePanel<ConquerShopPanel>();
                     mPanel = null;

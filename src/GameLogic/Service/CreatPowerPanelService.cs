@@ -109,7 +109,7 @@ namespace Civilization.GameLogic.Service
                     // Only the panel listeners for 98004 and 10001 are added here; the province
                     // request, choose and 123 listeners and the 1004 callback are added in
                     // OnShowPanel.
-                    mCreatePowerPanel.AddEventListener(98004, OnShowPanel);
+                    mCreatePowerPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
 
                     mCreatePowerPanel.AddEventListener(CreatPowerPanel.SelectArenaEvent, SelectArea);
 
@@ -136,7 +136,7 @@ namespace Civilization.GameLogic.Service
                 mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SEND_PROVINCE_STATE_REQUEST, OnRequestProvinceState);
                 mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SEND_PROVINCE_CHOOSE_REQUEST, OnRequestChooseID);
                 mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SEND_VARGANT_REQUEST, OnVargantRequest);
-                mCreatePowerPanel.RemoveEventListener(98004, OnShowPanel);
+                mCreatePowerPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
                 mCreatePowerPanel.RemoveEventListener(CreatPowerPanel.SelectArenaEvent, SelectArea);
                 API.Event.Remove(EventDefine.Reserved_Message_Define_9, RefreshCurrentUI);
                 

@@ -31,7 +31,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<DeactivateAccountPanel>(varStore);
                 // Event 99001 from the panel closes the service, which in turn runs Stop and hides
                 // the panel.
-                mPanel.AddEventListener(99001,OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE,OnCloseHandler);
                 return true;
             }
             return false;
@@ -43,7 +43,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Stop must pair with Start: mPanel is set only there, and is null again after
                 // this.
-                mPanel.RemoveEventListener(99001,OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE,OnCloseHandler);
                 Helper.GUI.HidePanel<DeactivateAccountPanel>();
                 mPanel = null;
                 return true;

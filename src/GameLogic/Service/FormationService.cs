@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.Service
             this.panel = Helper.GUI.ShowPanel<FormationPanel>(varStore);
             if (this.panel != null)
             {
-                this.panel.AddEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
+                this.panel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnPanelShow));
                 this.panel.AddEventListener(FormationPanel.SHOW_HERO_INFO, new OnBubbleEventHandler(this.OnShowHeroInfo));
                 this.panel.AddEventListener(FormationPanel.ADD_GENERAL, new OnBubbleEventHandler(this.SendAddGeneral));
                 this.panel.AddEventListener(FormationPanel.CHANGE_GENERAL, new OnBubbleEventHandler(this.SendChangeGeneral));
@@ -897,7 +897,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (this.panel != null)
                 {
-                    this.panel.RemoveEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
+                    this.panel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnPanelShow));
                     this.panel.RemoveEventListener(FormationPanel.SHOW_HERO_INFO, new OnBubbleEventHandler(this.OnShowHeroInfo));
                     this.panel.RemoveEventListener(FormationPanel.ADD_GENERAL, new OnBubbleEventHandler(this.SendAddGeneral));
                     this.panel.RemoveEventListener(FormationPanel.CHANGE_GENERAL, new OnBubbleEventHandler(this.SendChangeGeneral));

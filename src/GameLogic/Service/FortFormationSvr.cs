@@ -165,7 +165,7 @@ namespace Civilization.GameLogic.Service
             mPanel = Helper.GUI.ShowPanel<FortFormationPanel>(var);
             if (mPanel != null)
             {
-                mPanel.AddEventListener(98004, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
                 mPanel.AddEventListener(FortFormationPanel.SHOW_HERO_INFO, OnShowHeroInfo);
                 mPanel.AddEventListener(FortFormationPanel.ADD_GENERAL, SendAddGeneral);
                 mPanel.AddEventListener(FortFormationPanel.CHANGE_GENERAL, SendChangeGeneral);
@@ -399,7 +399,7 @@ namespace Civilization.GameLogic.Service
 
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(98004, OnPanelShow);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
                 mPanel.RemoveEventListener(FortFormationPanel.SHOW_HERO_INFO, OnShowHeroInfo);
                 mPanel.RemoveEventListener(FortFormationPanel.ADD_GENERAL, SendAddGeneral);
                 mPanel.RemoveEventListener(FortFormationPanel.CHANGE_GENERAL, SendChangeGeneral);

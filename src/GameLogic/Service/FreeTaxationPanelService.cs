@@ -91,7 +91,7 @@ namespace Civilization.GameLogic.Service
             mPanel.AddEventListener(FreeTaxationPanel.FreeTaxation, OnFreeTaxationHandler);
             mPanel.AddEventListener(FreeTaxationPanel.UseMoneyTaxation, OnUseMoneyTaxationHandler);
             mPanel.AddEventListener(FreeTaxationPanel.GetMore, OnGetMoreHandler);
-            mPanel.AddEventListener(98004, OnShowPanelHandler);
+            mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanelHandler);
         }
 
         List<FreeTaxationData> GetList()
@@ -237,7 +237,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener(FreeTaxationPanel.FreeTaxation, OnFreeTaxationHandler);
                 mPanel.RemoveEventListener(FreeTaxationPanel.UseMoneyTaxation, OnUseMoneyTaxationHandler);
                 mPanel.RemoveEventListener(FreeTaxationPanel.GetMore, OnGetMoreHandler);
-                mPanel.RemoveEventListener(98004, OnShowPanelHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanelHandler);
                 // A new delegate to the same instance method compares equal, so it matches the one
                 // bound earlier.
                 API.Role.UnBindProp("NextTaxationTime", new Action(OnTaxtionTimeChange));

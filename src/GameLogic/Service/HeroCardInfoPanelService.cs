@@ -199,7 +199,7 @@ namespace Civilization.GameLogic.Service
                     mPanel.AddEventListener((int)HeroCardInfoPanel.EventType.CLOSE, OnCloseHandler);
                     // The raw id 98001 is the panel's load-complete event. The listener is removed
                     // in Stop with the same literal, so both places must change together.
-                    mPanel.AddEventListener(98001, OnLoadPanelComplete);
+                    mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE, OnLoadPanelComplete);
 
                     mPanel.AddEventListener((int)HeroCardInfoPanel.EventType.ON_ADVANCE, OnAdvanceHandler);
                     mPanel.AddEventListener((int)HeroCardInfoPanel.EventType.ON_PREVIEW, OnEvoPreviewHandler);
@@ -274,7 +274,7 @@ namespace Civilization.GameLogic.Service
                 mPanel.RemoveEventListener((int)HeroCardInfoPanel.EventType.ON_PREVIEW, OnEvoPreviewHandler);
                 mPanel.RemoveEventListener((int)HeroCardInfoPanel.EventType.ON_ADVANCE, OnAdvanceHandler);
                 mPanel.RemoveEventListener((int)HeroCardInfoPanel.EventType.CLOSE, OnCloseHandler);
-                mPanel.RemoveEventListener(98001, OnLoadPanelComplete);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_LOAD_COMPLETE, OnLoadPanelComplete);
 
                 mPanel.RemoveEventListener((int)HeroCardInfoPanel.EventType.ON_LEVEL_UP, OnLevelUpHandler);
                 mPanel.RemoveEventListener((int)HeroCardInfoPanel.EventType.ON_TALENT_TREE, OnTalentTreeHandler);

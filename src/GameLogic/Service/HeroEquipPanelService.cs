@@ -44,7 +44,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<HeroEquipPanel>(varStore);
                 // 99001 is the close event every panel here raises; the handler routes it through
                 // the UI service so Stop runs and the panel is unhooked.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
 
                 return true;
@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Unhook before hiding so a close event raised while hiding can't call back into a
                 // service that is shutting down.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 Helper.GUI.HidePanel<HeroEquipPanel>();
                 mPanel = null;

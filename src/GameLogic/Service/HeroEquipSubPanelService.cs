@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Service
                 // The sub panel is shown through ShowPanelHigh, so it sits above the main
                 // equipment panel opened by HeroEquipPanelService.
                 mPanel = Helper.GUI.ShowPanelHigh<HeroEquipSubPanel>(varStore, true);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 return true;
             }
 
@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop() == true)
             {
                 // Stop assumes Start ran and set mPanel; it does no null check before unhooking.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 Helper.GUI.HidePanel<HeroEquipSubPanel>();
                 mPanel = null;

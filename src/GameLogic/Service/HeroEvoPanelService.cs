@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore) == true)
             {
                 mPanel = Helper.GUI.ShowPanel<HeroEvoPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // Every listener and callback added here has a matching removal in Stop; keep the
                 // two lists in step, or handlers on a closed panel keep firing.
                 mPanel.AddEventListener((int)E_ButtonEvents.EvoHero, SendEvoHero);
@@ -71,7 +71,7 @@ namespace Civilization.GameLogic.Service
                 // because those two outlive the panel.
                 API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
 
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener((int)E_ButtonEvents.EvoHero, SendEvoHero);
                 mPanel.RemoveEventListener(HeroEvoPanel.GET_WAY, OnGetWayHandler);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);

@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.Service
             if ( base.Start(varStore) == true)
             {
                 mPanel = Helper.GUI.ShowPanel<HeroPropDetail>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // Event 1000 fires once the panel is shown, so the breakdown is built only after
                 // the panel exists.
                 mPanel.AddEventListener(HeroPropDetail.AFTER_SHOW_PANEL, OnAfterShowPanel);
@@ -85,7 +85,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Only the close listener is removed; the listener for event 1000 added in Start
                 // stays on the panel.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 Helper.GUI.HidePanel<HeroPropDetail>();
                 mPanel = null;

@@ -79,7 +79,7 @@ namespace Civilization.GameLogic.Service
             // be removed there too or it keeps firing after the panel is hidden.
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.AddEventListener(HeroSoldierUpgradePanel.SOLDIER_UPGRADE, OnSoldierUpgradeHandler);
             mPanel.AddEventListener(HeroSoldierUpgradePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
             API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.RemoveEventListener(HeroSoldierUpgradePanel.SOLDIER_UPGRADE, OnSoldierUpgradeHandler);
             mPanel.RemoveEventListener(HeroSoldierUpgradePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);

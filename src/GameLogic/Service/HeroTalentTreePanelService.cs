@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.Service
             mGeneral = varStore.GetObject(0) as General;
             // Shown through the high layer variant; varStore must hold the general at slot 0.
             mPanel = Helper.GUI.ShowPanelHigh<HeroTalentTreePanel>(varStore, true);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE01_LOADCOMPLETE, OnLoadTalentTree01);
             mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE02_LOADCOMPLETE, OnLoadTalentTree02);
             mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE03_LOADCOMPLETE, OnLoadTalentTree03);
@@ -143,7 +143,7 @@ namespace Civilization.GameLogic.Service
             mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE02_LOADCOMPLETE, OnLoadTalentTree02);
             mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE03_LOADCOMPLETE, OnLoadTalentTree03);
             mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE04_LOADCOMPLETE, OnLoadTalentTree04);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             Helper.GUI.HidePanel<HeroTalentTreePanel>();
             mPanel = null;
             return true;

@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Service
                 // store holding the general.
                 mGeneral = varStore.GetObject(0) as General;
                 mPanel = Helper.GUI.ShowPanel<HeroUpPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 return true;
             }
@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop() == true)
             {
                 // Stop assumes Start set mPanel and does not check it for null.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 Helper.GUI.HidePanel<HeroUpPanel>();
                 mPanel = null;

@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.Service
             }
              
             mPanel = Helper.GUI.ShowPanel<HistoryChatPanel>(vars);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             return true;
         }
 
@@ -138,7 +138,7 @@ namespace Civilization.GameLogic.Service
             }
 
             // Assumes Start succeeded, because mPanel is dereferenced without a null check.
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
             Helper.GUI.HidePanel<HistoryChatPanel>();
             mPanel = null;

@@ -42,7 +42,7 @@ namespace Civilization.GameLogic.Service
 
                 mPanel = Helper.GUI.ShowPanel<ItemChoicePanel>(varStore);
                 // Only the close event is wired here; the choice itself is handled by the panel.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 return true;
             }
@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop() == true)
             {
                 // Stop has no null check; it relies on Start having shown the panel.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 Helper.GUI.HidePanel<ItemChoicePanel>();
                 mPanel = null;

@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<ItemDetailPanel>(varStore);
                 // Only the close event is wired; the details come from the store passed to the
                 // panel.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 return true;
             }
@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop() == true)
             {
                 // Stop relies on Start having set mPanel.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 Helper.GUI.HidePanel<ItemDetailPanel>();
                 mPanel = null;

@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.Service
                 }
 
                 mPanel = Helper.GUI.ShowPanel<ItemUsePanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener((int)E_ButtonEvents.Use, OnUseItem);
 
                 return true;
@@ -80,7 +80,7 @@ namespace Civilization.GameLogic.Service
                 // unhook or hide.
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener((int)E_ButtonEvents.Use, OnUseItem);
 
                     Helper.GUI.HidePanel<ItemUsePanel>();

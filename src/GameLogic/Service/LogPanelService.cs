@@ -31,7 +31,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<LogPanel>(varStore);
                 // Only the close event is wired here; the log content comes from the store passed
                 // to the panel.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 return true;
             }
@@ -44,7 +44,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop() == true)
             {
                 // Stop relies on Start having set mPanel and does not check it for null.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<LogPanel>();
                 mPanel = null;
 

@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanelHighest<LogTipPanel>(varStore);
-                mPanel.AddEventListener(98003, OnPaneStartHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_START, OnPaneStartHandler);
                 return true;
             }
             return false;
@@ -75,10 +75,10 @@ namespace Civilization.GameLogic.Service
         {
             if(base.Stop())
             {
-                mPanel.RemoveEventListener(98003,OnPaneStartHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_START,OnPaneStartHandler);
                 // No 99001 listener is ever added here, so removing it has no counterpart in
                 // Start.
-                mPanel.RemoveEventListener(99001, OnPanelCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnPanelCloseHandler);
                 Helper.GUI.DestroyPanel<LogTipPanel>();
                 mPanel = null;
                 // Cleared so that a restarted service waits for a fresh 98003 before it shows.

@@ -54,7 +54,7 @@ namespace Civilization.GameLogic.Service
                 var.AddString(API.Role.UniqueId);
                 API.DataService.Open<LordDataService>(var);
                 mPanel = Helper.GUI.ShowPanel<LordPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				mPanel.AddEventListener(LordPanel.ON_SEND_CSMSG_PLAYER, OnSendCustomMsgPlayer);
 
 				mPanel.AddEventListener(LordPanel.ON_OPEN_NOBILITY, OnOpenNobilityPanel);
@@ -130,7 +130,7 @@ namespace Civilization.GameLogic.Service
                 API.Role.UnBindProp("PlayerNotice", OnNoticeChange);
 
                 mPanel.RemoveEventListener(LordPanel.ON_OPEN_NOBILITY, OnOpenNobilityPanel);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(LordPanel.ON_SEND_CSMSG_PLAYER, OnSendCustomMsgPlayer);
                 mPanel.RemoveEventListener(LordPanel.ON_CLICK_PLAYER_STATE, OnClickPlayerState);
                 mPanel.RemoveEventListener(LordPanel.ON_CLICK_DOMAIN, OnClickDomain);

@@ -386,8 +386,8 @@ namespace Civilization.GameLogic.Service
                 API.Event.Add(Launch.Event.EventDefine.MailRecord_Change, OnChangeMail);
     
                 //窗口响应
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(Launch.Event.DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(Launch.Event.DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(UI.MailPanel.OPEN_MAIL_TIME, OnClickMailTime);
                 mPanel.AddEventListener(UI.MailPanel.OPEN_MAILTYPE, OnOpenMailByType);
                 mPanel.AddEventListener(UI.MailPanel.QUERY_MAILDATA, QueryMailData);
@@ -838,8 +838,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnPanelShow);
+                mPanel.RemoveEventListener(Launch.Event.DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(Launch.Event.DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
                 mPanel.RemoveEventListener(UI.MailPanel.OPEN_MAIL_TIME, OnClickMailTime);
                 mPanel.RemoveEventListener(UI.MailPanel.OPEN_MAILTYPE, OnOpenMailByType);
                 mPanel.RemoveEventListener(UI.MailPanel.QUERY_MAILDATA, QueryMailData);

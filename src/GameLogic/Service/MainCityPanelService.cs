@@ -120,7 +120,7 @@ namespace Civilization.GameLogic.Service
                         // Panel event codes map to handlers: 99001 is close, 1001 is the free
                         // speed-up button and 1002 is the locate-building button. Stop must remove
                         // exactly these three.
-                        mPanel.AddEventListener(99001, OnCloseHandler);
+                        mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                         mPanel.AddEventListener(1001, OnClickFreeSpeedUp);
                         mPanel.AddEventListener(1002, OnLocalHanlder);
                     }
@@ -292,7 +292,7 @@ namespace Civilization.GameLogic.Service
 
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener(1001, OnClickFreeSpeedUp);
                     mPanel.RemoveEventListener(1002, OnLocalHanlder);
                 }

@@ -158,7 +158,7 @@ namespace Civilization.GameLogic.Service
                     store.AddObject(cacheList);
 
                     mPanel = Helper.GUI.ShowPanel<MarketPanel>(store);
-                    mPanel.AddEventListener(99001, OnCloseHandler);
+                    mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.AddEventListener(MarketPanel.OnBuyItem, OnBuyItemHandler);
                     mPanel.AddEventListener(MarketPanel.OnFreshItem, OnFreshItemHandler);
 
@@ -464,7 +464,7 @@ namespace Civilization.GameLogic.Service
                 API.Event.Remove(EventDefine.MarketGoodRecord_Change, OnMarketGoodRecordChangeHandler);
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener(MarketPanel.OnBuyItem, OnBuyItemHandler);
                     mPanel.RemoveEventListener(MarketPanel.OnFreshItem, OnFreshItemHandler);
 

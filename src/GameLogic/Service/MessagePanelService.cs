@@ -47,8 +47,8 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanelHighest<MessagePanel>(varStore,true);
                 // Event 98003 marks the panel as ready; until it fires, calls are cached rather
                 // than shown.
-                mPanel.AddEventListener(98003, OnPaneStartHandler);
-                mPanel.AddEventListener(99001, OnPanelCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_START, OnPaneStartHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnPanelCloseHandler);
                 return true;
             }
             return false;
@@ -97,8 +97,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(98003, OnPaneStartHandler);
-                mPanel.RemoveEventListener(99001, OnPanelCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_START, OnPaneStartHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnPanelCloseHandler);
                 Helper.GUI.DestroyPanel<MessagePanel>();
                 mPanel = null;
                 bstart = false;

@@ -122,7 +122,7 @@ namespace Civilization.GameLogic.Service
         private void OpenPanel(VarStore varStore = null)
         {
             mPanel = Helper.GUI.ShowPanel<NewChallengePanel>(varStore);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.AddEventListener((int)NewChallengePanel.BUTTON_CALLBACK_EVENT.START_ATTACK, OnAttackHanlder);
             mPanel.AddEventListener((int)NewChallengePanel.BUTTON_CALLBACK_EVENT.CLICK_FORMATION, OnClickFormationHanlder);
             mPanel.AddEventListener((int)NewChallengePanel.BUTTON_CALLBACK_EVENT.MORE_HERO, OnClickHeroHandler);
@@ -399,7 +399,7 @@ namespace Civilization.GameLogic.Service
             {
                 mChallengeType = 0;
                 // Stop assumes Start succeeded; mPanel is not null-checked here.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener((int)NewChallengePanel.BUTTON_CALLBACK_EVENT.START_ATTACK, OnAttackHanlder);
                 mPanel.RemoveEventListener((int)NewChallengePanel.BUTTON_CALLBACK_EVENT.CLICK_FORMATION, OnClickFormationHanlder);
                 mPanel.RemoveEventListener((int)NewChallengePanel.BUTTON_CALLBACK_EVENT.MORE_HERO, OnClickHeroHandler);

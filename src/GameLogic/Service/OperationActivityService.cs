@@ -100,10 +100,10 @@ namespace Civilization.GameLogic.Service
 
             if (mPanel != null)
             {
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // Requests go out only after the panel is shown, so replies always find a live
                 // panel to fill.
-                mPanel.AddEventListener(98004, OnShowHandler); // 界面显示后，判断是否有选中活动列表   
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowHandler); // 界面显示后，判断是否有选中活动列表   
                 mPanel.AddEventListener(OperationActivityPanel.SHOWACTIVITYDETAILINFO, OnShowActivityDetailInfo);
                 mPanel.AddEventListener(OperationActivityPanel.GETACTIVITYAWARD, OnGetActivityAward); // 领取奖励
 
@@ -130,8 +130,8 @@ namespace Civilization.GameLogic.Service
             // 关闭板子
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnShowHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowHandler);
                 mPanel.RemoveEventListener(OperationActivityPanel.SHOWACTIVITYDETAILINFO, OnShowActivityDetailInfo);
                 mPanel.RemoveEventListener(OperationActivityPanel.GETACTIVITYAWARD, OnGetActivityAward);
 

@@ -80,7 +80,7 @@ namespace Civilization.GameLogic.Service
             // removal there.
             mPanel = Helper.GUI.ShowPanel<OtherAlliancePanel>(varStore);
             mPanel.AddEventListener(OtherAlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.AddEventListener(OtherAlliancePanel.SEND_APPLY_ALLIANCE, OnSendApplyAlliance);
 
             //接受联盟外交操作结果
@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.Service
             API.Event.Remove(EventDefine.SC_GUILD_CANCEL_RELATION_RESULT, OnCancelCallBack);
             API.Event.Remove(EventDefine.SC_GUILD_REQUEST_RELATION_RESULT, OnOperateConfrim);
             mPanel.RemoveEventListener(OtherAlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             mPanel.RemoveEventListener(OtherAlliancePanel.SEND_APPLY_ALLIANCE, OnSendApplyAlliance);
             Helper.GUI.HidePanel<OtherAlliancePanel>();
             // Cleared so server callbacks arriving after close see a null panel and return early.

@@ -91,8 +91,8 @@ namespace Civilization.GameLogic.Service
             }
 
             mPanel = Helper.GUI.ShowPanel<OtherLordPanel>(varStore);
-            mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener(98004, OnPanelShow);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
             // Unregistered in Stop; the 98004 listener is not removed there.
             API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
 
@@ -108,7 +108,7 @@ namespace Civilization.GameLogic.Service
 
             API.DataService.Close<LordDataService>();
             API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             Helper.GUI.HidePanel<OtherLordPanel>();
             mPanel = null;
 

@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
                 {
                     this.mPanel.AddEventListener(EventDefine.OtherTaskPanelEventClose, OnCloseHandler);
                     this.mPanel.AddEventListener(EventDefine.OtherTaskPanelEventSelect, OnSelectHandler);
-                    this.mPanel.AddEventListener(98004, OnShowHandler);
+                    this.mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowHandler);
                     this.mPanel.AddEventListener(EventDefine.OtherTaskPanelEventSubmit, OnSubmitTask);
                 }
 
@@ -106,7 +106,7 @@ namespace Civilization.GameLogic.Service
             {
                 this.mPanel.RemoveEventListener(EventDefine.OtherTaskPanelEventClose, OnCloseHandler);
                 this.mPanel.RemoveEventListener(EventDefine.OtherTaskPanelEventSelect, OnSelectHandler);
-                this.mPanel.RemoveEventListener(98004, OnShowHandler);
+                this.mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowHandler);
                 mPanel.RemoveEventListener(EventDefine.OtherTaskPanelEventSubmit, OnSubmitTask);
                 Helper.GUI.HidePanel<OtherTaskPanel>();
                 this.mPanel = null;

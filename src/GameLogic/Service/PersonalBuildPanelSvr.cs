@@ -49,8 +49,8 @@ namespace Civilization.GameLogic.Service
                 nDataPosX = varStore.GetInt();
                 nDataPosY = varStore.GetInt();
 
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(PersonalBuildPanel.CLICK_BUILD, OnClickBuild);
             }
 
@@ -99,8 +99,8 @@ namespace Civilization.GameLogic.Service
 
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnPanelShow);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
                 mPanel.RemoveEventListener(PersonalBuildPanel.CLICK_BUILD, OnClickBuild);
             }
             Helper.GUI.HidePanel<PersonalBuildPanel>();

@@ -56,8 +56,8 @@ namespace Civilization.GameLogic.Service
             // buttons do nothing.
             if (mPanel != null && mBuildSer != null)
             {
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(PersonalBuildUPanel.CLICK_BUILDINGPEROSNAL, OnClickBuild);
                 mPanel.AddEventListener(PersonalBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             }
@@ -170,8 +170,8 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
 
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanelShow);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
             mPanel.RemoveEventListener(PersonalBuildUPanel.CLICK_BUILDINGPEROSNAL, OnClickBuild);
             mPanel.RemoveEventListener(PersonalBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             Helper.GUI.HidePanel<PersonalBuildUPanel>();

@@ -68,7 +68,7 @@ namespace Civilization.GameLogic.Service
             // Stop runs before the reply arrives.
             if (mPlayerBuffPanel != null)
             {
-                mPlayerBuffPanel.RemoveEventListener(98004, OnShowPanel);
+                mPlayerBuffPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
             }
             Helper.GUI.HidePanel<PlayerBuffPanel>();
             return true;
@@ -173,14 +173,14 @@ namespace Civilization.GameLogic.Service
             // the loaded config for naming entries.
             mPlayerBuffPanel = Helper.GUI.ShowPanel<PlayerBuffPanel>(null);
             mPlayerBuffPanel.InitListData(obj.mBuffList, tempSerializer);
-            mPlayerBuffPanel.AddEventListener(98004, OnShowPanel);
+            mPlayerBuffPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
         }
 
         private void RoleBuffInfoCallBack(string strUID, BuffObject obj)
         {
             mPlayerBuffPanel = Helper.GUI.ShowPanel<PlayerBuffPanel>(null);
             mPlayerBuffPanel.InitListData(obj.mBuffList, tempSerializer);
-            mPlayerBuffPanel.AddEventListener(98004, OnShowPanel);
+            mPlayerBuffPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
         }
 
         private void OnShowPanel(BubbleEventBase bEvent)

@@ -70,7 +70,7 @@ namespace Civilization.GameLogic.Service
 
                     // Each event id added here must have a matching RemoveEventListener in Stop,
                     // or handlers stay attached to the panel after it is hidden.
-                    mPlayerResPanel.AddEventListener(98004, OnShowPanel);
+                    mPlayerResPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
                     mPlayerResPanel.AddEventListener(2, ClickCoordEvent);
                     mPlayerResPanel.AddEventListener(4, ClickAbandonEvent);
                     mPlayerResPanel.AddEventListener(6, ClickGobackEvent);
@@ -119,7 +119,7 @@ namespace Civilization.GameLogic.Service
                     }
                 }
 
-                mPlayerResPanel.RemoveEventListener(98004, OnShowPanel);
+                mPlayerResPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
                 mPlayerResPanel.RemoveEventListener(2, ClickCoordEvent);
                 mPlayerResPanel.RemoveEventListener(4, ClickAbandonEvent);
                 mPlayerResPanel.RemoveEventListener(6, ClickGobackEvent);

@@ -32,7 +32,7 @@ namespace Civilization.GameLogic.Service
                 // panel uses ShowPanelHigher.
                 API.UIService.Close<BattleDemoPanelService>();
                 mPanel = Helper.GUI.ShowPanelHigher<PropRewardPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 return true;
             }
             return false;
@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<PropRewardPanel>();
                 // Cleared so that nothing holds on to the hidden panel after Stop.
                 mPanel = null;

@@ -129,7 +129,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<PubInterActPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(PubInterActPanel.ON_CLICK_CHECK, OnClickCheck);
                 mPanel.AddEventListener(PubInterActPanel.ON_CLICK_INTERACT, OnSendCustomMsgPub);
                 mPanel.AddEventListener(PubInterActPanel.ON_CLICK_SOLDIER, OnClickSolderHandler);
@@ -154,7 +154,7 @@ namespace Civilization.GameLogic.Service
             {
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PUB, OnPubMsgHandler);
                 mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_CHECK, OnClickCheck);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_INTERACT, OnSendCustomMsgPub);
                 mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_SOLDIER, OnClickSolderHandler);
                 Helper.GUI.HidePanel<PubInterActPanel>();

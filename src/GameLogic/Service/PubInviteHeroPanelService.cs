@@ -35,7 +35,7 @@ namespace Civilization.GameLogic.Service
                 this.mPanel = Helper.GUI.ShowPanel<PubInviteHeroPanel>(varStore);
 
                 this.mPanel.AddEventListener(EventDefine.PubInviteHeroPanelEventClose, OnCloseHandler);
-                this.mPanel.AddEventListener(98004, OnAfterShowHandler);
+                this.mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnAfterShowHandler);
                 return true;
             }
             return false;
@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 API.Recived.UnRegistCustomCallback((ushort)NetCustomCMD.SPO_PUB_MSG, OnPubMsgHandler);
-                this.mPanel.RemoveEventListener(98004, OnAfterShowHandler);
+                this.mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnAfterShowHandler);
                 this.mPanel.RemoveEventListener(EventDefine.PubInviteHeroPanelEventClose, OnCloseHandler);
                 Helper.GUI.HidePanel<PubInviteHeroPanel>();
                 this.mPanel = null;

@@ -40,7 +40,7 @@ namespace Civilization.GameLogic.Service
                 this.mPanel.AddEventListener(EventDefine.QQBuyPanelEventClose, OnCloseHandler);
                 // The link is opened when the panel reports it is shown, so it waits until the
                 // panel can display it.
-                this.mPanel.AddEventListener(98004, OnShowHandler);
+                this.mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowHandler);
                 if (varStore != null)
                 {
                     this.mUrl = varStore.GetString();
@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 this.mPanel.RemoveEventListener(EventDefine.QQBuyPanelEventClose, OnCloseHandler);
-                this.mPanel.RemoveEventListener(98004, OnShowHandler);
+                this.mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowHandler);
                 Helper.GUI.HidePanel<QQBuyPanel>();
                 this.mPanel = null;
                 return true;

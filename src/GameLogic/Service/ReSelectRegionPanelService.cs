@@ -48,7 +48,7 @@ namespace Civilization.GameLogic.Service
 
                 // Event 99001 is the close request; the same ids are removed again in Stop, so
                 // both places must stay in step.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(Civilization.GameLogic.UI.ReSelectRegionPanel.OnSelectReadly, OnReSelectRegionHandler);
                 return true;
             }
@@ -95,7 +95,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Assumes Start succeeded and set mPanel; if it did not, these calls hit a null
                 // reference.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(Civilization.GameLogic.UI.ReSelectRegionPanel.OnSelectReadly, OnReSelectRegionHandler);
                 API.GUI.HidePanel<Civilization.GameLogic.UI.ReSelectRegionPanel>();
                 mPanel = null;

@@ -98,7 +98,7 @@ namespace Civilization.GameLogic.Service
 			// The panel is shown before listeners are added, because AddEventListener needs mPanel
 			// and would fail if it were null.
 			this.mPanel = Helper.GUI.ShowPanelLowest<RedeployPanel>(varStore, true);
-			this.mPanel.AddEventListener(98004, new OnBubbleEventHandler(this.OnShowPanelHandler));
+			this.mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnShowPanelHandler));
 			this.mPanel.AddEventListener(RedeployPanel.CLICK_DUIWU, new OnBubbleEventHandler(this.OnClickDuiWu));
 			this.mPanel.AddEventListener(RedeployPanel.CLICK_CHUZHEN, new OnBubbleEventHandler(this.OnClickChuZheng));
 			this.mPanel.AddEventListener(RedeployPanel.CLICK_DIAODONG, new OnBubbleEventHandler(this.OnClickDiaoDong));
@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
 			}
 			if (this.mPanel != null)
 			{
-				this.mPanel.RemoveEventListener(98004, new OnBubbleEventHandler(this.OnShowPanelHandler));
+				this.mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnShowPanelHandler));
 				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CHUZHEN, new OnBubbleEventHandler(this.OnClickChuZheng));
 				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_DIAODONG, new OnBubbleEventHandler(this.OnClickDiaoDong));
 				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_DUIWU, new OnBubbleEventHandler(this.OnClickDuiWu));

@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.Service
                 mResRecord.UnRegistCallback(OnResRescordChange);
                 mResRecord.Clear();
                 mResTradePanel.RemoveEventListener(1, SureTrade);
-                mResTradePanel.RemoveEventListener(98004,OnShowPanel);
+                mResTradePanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW,OnShowPanel);
                 API.Role.UnBindProp("MarketExchange", OnMarketExchaneChange);
                 API.GUI.HidePanel<ResTradePanel>();
                 return true;
@@ -106,7 +106,7 @@ namespace Civilization.GameLogic.Service
                 mResTradePanel = API.GUI.ShowPanel<ResTradePanel>();
                 // Event 98004 is when the panel is actually shown; the record callbacks, trade
                 // button and server listeners are wired up only then.
-                mResTradePanel.AddEventListener(98004, OnShowPanel);
+                mResTradePanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
             }
         }
 

@@ -106,7 +106,7 @@ namespace Civilization.GameLogic.Service
                 varStore.AddObject(list[i]);
             }
             this.mPanel = API.GUI.ShowPanelHigher<RewardPanel>(varStore);
-            this.mPanel.AddEventListener(99001, OnCloseHandler);
+            this.mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
         }
 
         //展示奖励面板
@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.Service
                     varStore.AddObject(list[i]);
                 }
                 this.mPanel = API.GUI.ShowPanelHigher<RewardPanel>(varStore);
-                this.mPanel.AddEventListener(99001, OnCloseHandler);
+                this.mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
             }
         }
@@ -147,7 +147,7 @@ namespace Civilization.GameLogic.Service
                 varStore.AddInt((int)RewardType.ItemStr);
                 varStore.AddObject(itemDic);
                 this.mPanel = API.GUI.ShowPanelHigher<RewardPanel>(varStore);
-                this.mPanel.AddEventListener(99001, OnCloseHandler);
+                this.mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
             }
         }
@@ -334,7 +334,7 @@ namespace Civilization.GameLogic.Service
 
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel = null;
                 }
                 // Hides AwardPanel, not the RewardPanel type that is shown, so the window's own

@@ -141,13 +141,13 @@ namespace Civilization.GameLogic.Service
                 // The order in GetPanelVar is the order the panel reads back, so it must stay in
                 // step with RoleInfoPanel.
                 mPanel = Helper.GUI.ShowPanel<RoleInfoPanel>(GetPanelVar());
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(RoleInfoPanel.SENDEMAIL, OnSendEmailHandler);
                 mPanel.AddEventListener(RoleInfoPanel.CLICK_HEAD, OnHeadHandler);
                 mPanel.AddEventListener(RoleInfoPanel.CLICK_CORD, OnClickCordHandler);
                 mPanel.AddEventListener(RoleInfoPanel.CLICK_INFORM, OnInformHandler);
                 mPanel.AddEventListener(RoleInfoPanel.CLICK_GUILD, OnClickGuildHandler);
-                mPanel.AddEventListener(98004, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
                 
                 API.Event.Add(EventDefine.SC_GUILD_REQUEST_OTHER_GUILD_INFO, OnResponseOtherAlliance);
                 // The request goes out after the listeners are attached, so a reply that arrives
@@ -373,7 +373,7 @@ namespace Civilization.GameLogic.Service
             //移除监听
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(RoleInfoPanel.SENDEMAIL, OnSendEmailHandler);
                 mPanel.RemoveEventListener(RoleInfoPanel.CLICK_HEAD, OnHeadHandler);
                 mPanel.RemoveEventListener(RoleInfoPanel.CLICK_CORD, OnClickCordHandler);

@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Service
             // The same VarStore is forwarded, so the caller's layout must match what SaveArmyPanel
             // reads.
             mPanel = Helper.GUI.ShowPanel<SaveArmyPanel>(varStore);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             return true;
         }
 
@@ -45,7 +45,7 @@ namespace Civilization.GameLogic.Service
             if (!base.Stop())
                 return false;
 
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             // Hidden here and only destroyed in Destroy, so reopening reuses the panel.
             Helper.GUI.HidePanel<SaveArmyPanel>();
             mPanel = null;

@@ -47,8 +47,8 @@ namespace Civilization.GameLogic.Service
             // The panel opens without waiting for the query. UpdateUI is how fresh data reaches it
             // later.
             mPanel = Helper.GUI.ShowPanel<SeaborneTradePanel>(varStore);
-            mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener(98004, OnAfterShowHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnAfterShowHandler);
             return true;
         }
 
@@ -56,8 +56,8 @@ namespace Civilization.GameLogic.Service
         {
             if (!base.Stop())
                 return false;
-            mPanel.RemoveEventListener(98004, OnAfterShowHandler);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnAfterShowHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             Helper.GUI.HidePanel<SeaborneTradePanel>();
             mPanel = null;
             return true;

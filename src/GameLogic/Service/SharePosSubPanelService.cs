@@ -63,7 +63,7 @@ namespace Civilization.GameLogic.Service
 				// Shown through ShowPanelHigh, unlike most panels here. Stop hides the panel by
 				// type, so the listeners added here must be removed there.
 				mPanel = Helper.GUI.ShowPanelHigh<SharePosSubPanel>(varStore,true);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				mPanel.AddEventListener(SharePosSubPanel.CLICK_SHARE, OnShareHandler);
 				return true;
 			}
@@ -77,7 +77,7 @@ namespace Civilization.GameLogic.Service
 			{
 				// Listeners are removed before the panel is hidden and the reference cleared.
 				// After mPanel is nulled they can no longer be detached.
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				mPanel.RemoveEventListener(SharePosSubPanel.CLICK_SHARE, OnShareHandler);
 				Helper.GUI.HidePanel<SharePosSubPanel>();
 				mPanel = null;

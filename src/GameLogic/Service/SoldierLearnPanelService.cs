@@ -52,7 +52,7 @@ namespace Civilization.GameLogic.Service
 					heroSoldierDataServ.QueryAllHeroSoldiersRecordData(true);
 				}	
 				mPanel = Helper.GUI.ShowPanel<SoldierLearnPanel>(varStore);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				mPanel.AddEventListener(SoldierLearnPanel.OnClickLearnH, OnClickLearnHandler);
 				mPanel.AddEventListener(SoldierLearnPanel.OnClickSwitchH, OnClickSwitchHandler);
 				return true;
@@ -67,7 +67,7 @@ namespace Civilization.GameLogic.Service
 			{
 				mPanel.RemoveEventListener(SoldierLearnPanel.OnClickLearnH, OnClickLearnHandler);
 				mPanel.RemoveEventListener(SoldierLearnPanel.OnClickSwitchH, OnClickSwitchHandler);
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				Helper.GUI.HidePanel<SoldierLearnPanel>();
 				mPanel = null;
 				return true;

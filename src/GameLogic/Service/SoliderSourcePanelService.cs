@@ -327,8 +327,8 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<SoliderSourcePanel>(varStore);
                 // The same handler is registered for 10002–10004. Stop must remove exactly this
                 // set of listeners.
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(98004, OnPanleShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanleShow);
                 mPanel.AddEventListener(10001, OnJumToHandler);
                 mPanel.AddEventListener(10002, OnRedifHanlder);
                 mPanel.AddEventListener(10003, OnRedifHanlder);
@@ -524,8 +524,8 @@ namespace Civilization.GameLogic.Service
             API.NextFrame.Remove(OnNextOpen);
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnPanleShow);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanleShow);
                 mPanel.RemoveEventListener(10001, OnJumToHandler);
                 mPanel.RemoveEventListener(10002, OnRedifHanlder);
                 mPanel.RemoveEventListener(10003, OnRedifHanlder);

@@ -39,7 +39,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Start(varStore))
 			{
 				mPanel = Helper.GUI.ShowPanel<StratagemPanel>(varStore);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				mPanel.AddEventListener(StratagemPanel.CLICK_ITEM_OK, OnClickItemOk);
 				mPanel.AddEventListener(StratagemPanel.CLICK_ITEM_RANDOM, OnClickRandom);
 
@@ -56,7 +56,7 @@ namespace Civilization.GameLogic.Service
 				mPanel.RemoveEventListener(StratagemPanel.CLICK_ITEM_OK, OnClickItemOk);
 
 				mPanel.RemoveEventListener(StratagemPanel.CLICK_ITEM_RANDOM, OnClickRandom);
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				Helper.GUI.HidePanel<StratagemPanel>();
 				mPanel = null;
 				return true;

@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
 				// Every listener added here has a matching removal in Stop. If a registration is
 				// added without one, handlers pile up after the panel reopens.
 				mPanel.AddEventListener(TalentTreeLearnPanel.ON_CLICK_FREE_LEARN, OnClickLearnTalentPoint);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(TalentTreeLearnPanel.ShowedEventID, OnAfterShow);
 				mPanel.AddEventListener(TalentTreeLearnPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
 
@@ -73,7 +73,7 @@ namespace Civilization.GameLogic.Service
 				mPanel.RemoveEventListener(TalentTreeLearnPanel.ShowedEventID, OnAfterShow);
 				//Free Talent Point
 				mPanel.RemoveEventListener(TalentTreeLearnPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // mPanel is set to null right after this. Unregistering first keeps a late 421
                 // reply from reaching OnFreeTalentTreeInfoHandler while mPanel is null.
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);

@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service
                 // store.
                 mPanel = Helper.GUI.ShowPanelHigh<TalentTreePreviewPanel>(varStore, true);
 
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(TalentTreePreviewPanel.ShowedEventID, OnAfterShow);
 				mPanel.AddEventListener(TalentTreePreviewPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
 
@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.Service
                
 				mPanel.RemoveEventListener(TalentTreePreviewPanel.ShowedEventID, OnAfterShow);
 				mPanel.RemoveEventListener(TalentTreePreviewPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				// Unregister before mPanel is cleared. Otherwise a reply arriving later would call
 				// methods on null.
 				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);

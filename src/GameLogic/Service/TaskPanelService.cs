@@ -58,8 +58,8 @@ namespace Civilization.GameLogic.Service
                 CurrentTaskID = varStore.GetInt(0);
                 mPanel = Helper.GUI.ShowPanel<TaskPanel>(varStore);
 
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(98004, OnPanelShowHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
                 mPanel.AddEventListener(TaskPanel.OnClickTaskItem, OnClickTaskItemHandler);
                 mPanel.AddEventListener(TaskPanel.FinishTask, OnFinishTaskHandler);
                 mPanel.AddEventListener(TaskPanel.LocationTask, OnLocationTaskHandler);
@@ -323,8 +323,8 @@ namespace Civilization.GameLogic.Service
                 // Resetting the task ID means the next Start's store fully decides what gets
                 // selected.
                 CurrentTaskID = 0;
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnPanelShowHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
                 mPanel.RemoveEventListener(TaskPanel.OnClickTaskItem, OnClickTaskItemHandler);
                 mPanel.RemoveEventListener(TaskPanel.FinishTask, OnFinishTaskHandler);
                 mPanel.RemoveEventListener(TaskPanel.LocationTask, OnLocationTaskHandler); 

@@ -36,7 +36,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Start(varStore))
 			{
 				mPanel = Helper.GUI.ShowPanel<ThrowToneTipsPanel>(varStore);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				// Event 2000 has an empty handler but is still registered, and Stop removes it.
 				mPanel.AddEventListener(ThrowToneTipsPanel.ShowedEventID, OnAfterShow);
 				return true;
@@ -55,7 +55,7 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				mPanel.RemoveEventListener(ThrowToneTipsPanel.ShowedEventID, OnAfterShow);
 				Helper.GUI.HidePanel<ThrowToneTipsPanel>();
 				mPanel = null;

@@ -34,7 +34,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Start(varStore))
 			{
 				mPanel = Helper.GUI.ShowPanel<TreasurePanel>(varStore);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				
 				return true;
 			}
@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Stop())
 			{
 				// The listener is removed before hiding, while mPanel is still set.
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				Helper.GUI.HidePanel<TreasurePanel>();
 				mPanel = null;
 				return true;

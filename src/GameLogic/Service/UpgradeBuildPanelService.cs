@@ -93,7 +93,7 @@ namespace Civilization.GameLogic.Service
 
                 mPanel = Helper.GUI.ShowPanel<UpgradeBuildPanel>(varStore);
 
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                 mPanel.AddEventListener(UpgradeBuildPanel.ClickUpgradeBuild_Self, OnClickUpgradeBuild);
 
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.Service
 
                 mPanel.AddEventListener(UpgradeBuildPanel.DoUpgrade_Other, OnClickUpgradeOther);
 
-                mPanel.AddEventListener(98004,OnPanelShowHanlder);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW,OnPanelShowHanlder);
                 return true;
             }
 
@@ -516,7 +516,7 @@ namespace Civilization.GameLogic.Service
 
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
                     mPanel.RemoveEventListener(UpgradeBuildPanel.ClickUpgradeBuild_Self, OnClickUpgradeBuild);
 
@@ -525,7 +525,7 @@ namespace Civilization.GameLogic.Service
 
                     mPanel.RemoveEventListener(UpgradeBuildPanel.DoUpgrade_Other, OnClickUpgradeOther);
 
-                    mPanel.RemoveEventListener(98004, OnPanelShowHanlder);
+                    mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHanlder);
                 }
 
                 Helper.GUI.HidePanel<UpgradeBuildPanel>();

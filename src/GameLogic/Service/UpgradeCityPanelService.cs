@@ -70,9 +70,9 @@ namespace Civilization.GameLogic.Service
 
                 if(mPanel != null)
                 {
-                    mPanel.AddEventListener(99001, CloseBtnClick);
+                    mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, CloseBtnClick);
 
-                    mPanel.AddEventListener(98004, OnPanelShow);
+                    mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
 
                     mPanel.AddEventListener(UpgradeCityPanel.UpgradeCityPanelUpgradeEvent, UpgradeBtnClick);
                 }
@@ -96,9 +96,9 @@ namespace Civilization.GameLogic.Service
 
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, CloseBtnClick);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, CloseBtnClick);
 
-                    mPanel.RemoveEventListener(98004, OnPanelShow);
+                    mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
 
                     mPanel.RemoveEventListener(UpgradeCityPanel.UpgradeCityPanelUpgradeEvent, UpgradeBtnClick);
 

@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
                 mFortPosX = varStore.GetInt(0);
                 mFortPosY = varStore.GetInt(1);
                 mPanel = Helper.GUI.ShowPanel<WarFortSelPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(WarFortSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
                 mPanel.AddEventListener(WarFortSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT, OnRecWarFortInfoHandler);
@@ -60,7 +60,7 @@ namespace Civilization.GameLogic.Service
             if (base.Stop())
             {
                 // mPanel is used without a null check; Start always sets it before returning true.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(WarFortSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
                 mPanel.RemoveEventListener(WarFortSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_FORT, OnRecWarFortInfoHandler); 

@@ -46,7 +46,7 @@ namespace Civilization.GameLogic.Service
                 mFortPosX = varStore.GetInt(0);
                 mFortPosY = varStore.GetInt(1);
                 mPanel = Helper.GUI.ShowPanel<WarWarnSelPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(WarWarnSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
                 mPanel.AddEventListener(WarWarnSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);
@@ -59,7 +59,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(WarWarnSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
                 mPanel.RemoveEventListener(WarWarnSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
                 API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);

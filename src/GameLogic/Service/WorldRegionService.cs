@@ -748,7 +748,7 @@ namespace Civilization.GameLogic.Service
             this.mLoaderQueue.Add(new ResLoader(this.strLineYellow));
             this.mLoaderQueue.Add(new ResLoader(this.strLineGreen));
             this.mLoaderQueue.Add(new ResLoader(this.strLineGray));
-            this.mLoaderQueue.AddEventListener(96002, new OnBubbleEventHandler(this.OnLoadLineAtlasComplete));
+            this.mLoaderQueue.AddEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, new OnBubbleEventHandler(this.OnLoadLineAtlasComplete));
             this.mLoaderQueue.Start();
         }
 

@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.Service
                 mLoaderQueue.Add(sceneLoader);
                 // 96002 is the queue-complete event. The world map is created only after the scene
                 // asset loads.
-                mLoaderQueue.AddEventListener(96002, OnLoaderQueueComplete);
+                mLoaderQueue.AddEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoaderQueueComplete);
                 mLoaderQueue.Start();
 
                 SendChangeSceneResult(true);
@@ -406,7 +406,7 @@ namespace Civilization.GameLogic.Service
                 API.CommonUI.StopLoading();
                 mPrevLoadQueueVal = 0;
                 // A scene left before its load completed does not build its map afterwards.
-                mLoaderQueue.RemoveEventListener(96002, OnLoaderQueueComplete);
+                mLoaderQueue.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoaderQueueComplete);
 
                 API.Event.Remove(EventDefine.WorldMap_GotoPos, OnWorldMapGotoPosHandler);
                 API.Event.Remove(EventDefine.WorldMap_GotoCityByPos, OnWorldMapGotoMainCityHandler);
@@ -674,7 +674,7 @@ namespace Civilization.GameLogic.Service
             LogHelper.LogWarning(" 流程日志： WorldSceneService  OnScene LoaderQueue Complete");
             SetProgress();
 
-            mLoaderQueue.RemoveEventListener(96002, OnLoaderQueueComplete);
+            mLoaderQueue.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoaderQueueComplete);
             //添加地图事件
             CreateWorldMap();
             // 删除加载队列

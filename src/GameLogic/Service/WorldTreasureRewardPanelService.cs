@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
             if (mPanel == null)
             {
                 mPanel = Helper.GUI.ShowPanel<WorldTreasureRewardPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             }
             else
             {
@@ -126,7 +126,7 @@ namespace Civilization.GameLogic.Service
         {
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<WorldTreasureRewardPanel>();
                 mPanel = null;
             }

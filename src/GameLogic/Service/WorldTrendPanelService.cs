@@ -28,9 +28,9 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<WorldTrendPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(WorldTrendPanel.CLICK_RECEIVE, OnReceiveHandler);
-                mPanel.AddEventListener(98003, OnPanelStartHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_START, OnPanelStartHandler);
                 BuildCellList();
                 mPanel.SetTrendList(mCellList);
                 return true;
@@ -44,9 +44,9 @@ namespace Civilization.GameLogic.Service
             {
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener(WorldTrendPanel.CLICK_RECEIVE, OnReceiveHandler);
-                    mPanel.RemoveEventListener(98003, OnPanelStartHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_START, OnPanelStartHandler);
                     Helper.GUI.HidePanel<WorldTrendPanel>();
                     mPanel = null;
                 }

@@ -26,7 +26,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<WriteMailPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(WriteMailPanel.QUERYALLFRIEND, OnQueryFriends);
                 mPanel.AddEventListener(WriteMailPanel.QUERYALLCONTACT, OnQueryContacts);
                 mPanel.AddEventListener(WriteMailPanel.SEND_PERSON_MAIL, OnSendPersonMail);
@@ -42,7 +42,7 @@ namespace Civilization.GameLogic.Service
             {
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel.RemoveEventListener(WriteMailPanel.QUERYALLFRIEND, OnQueryFriends);
                     mPanel.RemoveEventListener(WriteMailPanel.QUERYALLCONTACT, OnQueryContacts);
                     mPanel.RemoveEventListener(WriteMailPanel.SEND_PERSON_MAIL, OnSendPersonMail);
