@@ -277,59 +277,59 @@ namespace Civilization.GameLogic.Service
 			// Founding always checks against the state-2 config row, i.e. the first nation rank.
 			GuildStateConfInfo guildStateConfInfoByState = this.mGuildStateSerial.GetGuildStateConfInfoByState(2);
 			List<AllianceBuildNationService.AlliaNationCondition> list = new List<AllianceBuildNationService.AlliaNationCondition>();
-			List<AllianceBuildNationService.RewardsData> list2 = new List<AllianceBuildNationService.RewardsData>();
+			List<AllianceBuildNationService.RewardsData> rewardList = new List<AllianceBuildNationService.RewardsData>();
 			// The build button is enabled only if every listed condition is achieved; a single
 			// false pair disables it, and an empty payload leaves it enabled.
-			bool flag = true;
+			bool allAchieved = true;
 			// Payload is a flat run of (condition id, achieved flag) pairs, so p advances by 2; an
 			// odd trailing slot would make GetInt(p + 1) read past the end.
 			while (p < args.GetCount())
 			{
-				bool flag2 = args.GetInt(p + 1) > 0;
+				bool achieved = args.GetInt(p + 1) > 0;
 				switch ((AllianceService.BuildNationCondition)args.GetInt(p))
 				{
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_S_CITY:
 					list.Add(new AllianceBuildNationService.AlliaNationCondition
 					{
-						achived = flag2,
+						achived = achieved,
 						condition = API.Text.GetUIString("AllianceNation301", new object[]
 						{
 							allianceService.GuildTitleName,
 							guildStateConfInfoByState.UpgradeFamousCityCount
 						})
 					});
-					if (!flag2)
+					if (!achieved)
 					{
-						flag = flag2;
+						allAchieved = achieved;
 					}
 					break;
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_LEVEL:
 					list.Add(new AllianceBuildNationService.AlliaNationCondition
 					{
-						achived = flag2,
+						achived = achieved,
 						condition = API.Text.GetUIString("AllianceNation304", new object[]
 						{
 							allianceService.GuildTitleName,
 							guildStateConfInfoByState.GuildLevel
 						})
 					});
-					if (!flag2)
+					if (!achieved)
 					{
-						flag = flag2;
+						allAchieved = achieved;
 					}
 					break;
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_OPERA:
 					list.Add(new AllianceBuildNationService.AlliaNationCondition
 					{
-						achived = flag2,
+						achived = achieved,
 						condition = API.Text.GetUIString("AllianceNation300", new object[]
 						{
 							wds.GetTrendName(guildStateConfInfoByState.OpenEra)
 						})
 					});
-					if (!flag2)
+					if (!achieved)
 					{
-						flag = flag2;
+						allAchieved = achieved;
 					}
 					break;
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_LEVEL_COUNT:
@@ -339,16 +339,16 @@ namespace Civilization.GameLogic.Service
 					{
 						list.Add(new AllianceBuildNationService.AlliaNationCondition
 						{
-							achived = flag2,
+							achived = achieved,
 							condition = API.Text.GetUIString("AllianceNation305", new object[]
 							{
 								guildStateConfInfoByState.FamousLevelLimit.ItemName,
 								guildStateConfInfoByState.FamousLevelLimit.ItemVaule
 							})
 						});
-						if (!flag2)
+						if (!achieved)
 						{
-							flag = flag2;
+							allAchieved = achieved;
 						}
 					}
 					break;
@@ -385,13 +385,13 @@ namespace Civilization.GameLogic.Service
 						rewardsData.c1 = API.Text.GetUIString(array[i]);
 						rewardsData.c2 = API.Text.GetUIString(array2[i]);
 						rewardsData.c3 = API.Text.GetUIString(array3[i]);
-						list2.Add(rewardsData);
+						rewardList.Add(rewardsData);
 					}
 				}
 			}
 			this.mPanel.DisplayCondtions(list);
-			this.mPanel.DisplayRewards(list2);
-			this.mPanel.EnableBuildBtn(flag);
+			this.mPanel.DisplayRewards(rewardList);
+			this.mPanel.EnableBuildBtn(allAchieved);
 		}
 
 		public string GetBuildNationIcon(GuildLevel guildLevel)
@@ -473,7 +473,7 @@ namespace Civilization.GameLogic.Service
 			}
 			GuildStateConfInfo guildStateConfInfoByState = this.mGuildStateSerial.GetGuildStateConfInfoByState(num);
 			List<AllianceBuildNationService.AlliaNationCondition> list = new List<AllianceBuildNationService.AlliaNationCondition>();
-			List<AllianceBuildNationService.RewardsData> list2 = new List<AllianceBuildNationService.RewardsData>();
+			List<AllianceBuildNationService.RewardsData> rewardList = new List<AllianceBuildNationService.RewardsData>();
 			// promoData is keyed by row index, so this is the row for index num - 1 (the current
 			// row at state 6); it throws if that index is absent.
 			GuildStateConfInfo guildStateConfInfo = this.promoData[num - 1];
@@ -622,11 +622,11 @@ namespace Civilization.GameLogic.Service
 						rewardsData.c1 = API.Text.GetUIString(array[j]);
 						rewardsData.c2 = API.Text.GetUIString(array2[j]);
 						rewardsData.c3 = API.Text.GetUIString(array3[j]);
-						list2.Add(rewardsData);
+						rewardList.Add(rewardsData);
 					}
 				}
 				this.mPanel.DisplayCondtions(list);
-				this.mPanel.DisplayRewards(list2);
+				this.mPanel.DisplayRewards(rewardList);
 			}
 		}
 

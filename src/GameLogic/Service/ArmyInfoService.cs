@@ -68,8 +68,8 @@ namespace Civilization.GameLogic.Service
             {
                 if (pair.Value != null)
                 {
-                    int num2 = WorldMapManager.Instance.GetAreaId(pair.Value.nCurPosX, pair.Value.nCurPosY);
-                    if (areaId == num2)
+                    int armyAreaId = WorldMapManager.Instance.GetAreaId(pair.Value.nCurPosX, pair.Value.nCurPosY);
+                    if (areaId == armyAreaId)
                     {
                         list.Add(pair.Value);
                     }
@@ -98,8 +98,8 @@ namespace Civilization.GameLogic.Service
                 {
                     if (other.Value != null)
                     {
-                        int num2 = WorldMapManager.Instance.GetAreaId(other.Value.nCurPosX, other.Value.nCurPosY);
-                        if (areaId == num2)
+                        int otherAreaId = WorldMapManager.Instance.GetAreaId(other.Value.nCurPosX, other.Value.nCurPosY);
+                        if (areaId == otherAreaId)
                         {
                             list.Add(other.Value);
                         }
@@ -227,8 +227,8 @@ namespace Civilization.GameLogic.Service
         {
             nStamina = nMinStaminaLimit = 0;
             ArmyInfoService service = API.DataService.Get<ArmyInfoService>();
-            GeneralInfoService service2 = API.DataService.Get<GeneralInfoService>();
-            if ((service != null) && (service2 != null))
+            GeneralInfoService generalService = API.DataService.Get<GeneralInfoService>();
+            if ((service != null) && (generalService != null))
             {
                 List<Civilization.GameLogic.ServerData.General> generalsByArmy = service.GetGeneralsByArmy(strArmyUID);
                 this.GetArmyStamina(generalsByArmy, ref nStamina, ref nMinStaminaLimit);
@@ -287,34 +287,34 @@ namespace Civilization.GameLogic.Service
             }
             List<IntVector2> list = new List<IntVector2>();
             IntVector2 item = new IntVector2(x, y);
-            float num = 0f;
+            float distance = 0f;
             foreach (KeyValuePair<int, Civilization.GameLogic.ServerData.ArmyInfo> pair in this.mArmyDataView.Data)
             {
                 if (!string.IsNullOrEmpty(pair.Value.generalUID))
                 {
-                    IntVector2 vector2 = new IntVector2(pair.Value.nReturnX, pair.Value.nReturnY);
+                    IntVector2 returnPos = new IntVector2(pair.Value.nReturnX, pair.Value.nReturnY);
                     // Distance is measured from the army's return point (nReturnX/nReturnY), not
                     // its current position. Example: return (10,10) to target (70,90) is
                     // sqrt(60²+80²) = 100, which is not greater than 100, so that army alone does
                     // not short-circuit the check.
-                    num = Vector2.Distance(new Vector2((float) vector2.x, (float) vector2.y), new Vector2((float) item.x, (float) item.y));
-                    if (num > 100f)
+                    distance = Vector2.Distance(new Vector2((float) returnPos.x, (float) returnPos.y), new Vector2((float) item.x, (float) item.y));
+                    if (distance > 100f)
                     {
                         // Any army whose return point is more than 100 map units from the target
                         // counts as able to attack, with no pathfinding at all; only when every
                         // point lies within 100 units does the path search below run.
                         return true;
                     }
-                    if (!list.Contains(vector2))
+                    if (!list.Contains(returnPos))
                     {
-                        list.Add(vector2);
+                        list.Add(returnPos);
                     }
                 }
             }
             // The main city is always tested as a starting point, even when no army has a general,
             // so a player with only empty armies can still reach a target from home.
-            num = Vector2.Distance(new Vector2((float) API.Role.MainCityPos.x, (float) API.Role.MainCityPos.y), new Vector2((float) item.x, (float) item.y));
-            if (num > 100f)
+            distance = Vector2.Distance(new Vector2((float) API.Role.MainCityPos.x, (float) API.Role.MainCityPos.y), new Vector2((float) item.x, (float) item.y));
+            if (distance > 100f)
             {
                 return true;
             }
@@ -337,15 +337,15 @@ namespace Civilization.GameLogic.Service
 
         public long GetCurrentSoldierCount()
         {
-            long num = 0L;
+            long soldierCount = 0L;
             foreach (KeyValuePair<int, Civilization.GameLogic.ServerData.ArmyInfo> pair in this.mArmyDataView.Data)
             {
                 if ((pair.Value != null) && !string.IsNullOrEmpty(pair.Value.generalUID))
                 {
-                    num += pair.Value.nSoldiers;
+                    soldierCount += pair.Value.nSoldiers;
                 }
             }
-            return num;
+            return soldierCount;
         }
 
         public List<Civilization.GameLogic.ServerData.ArmyInfo> GetCityArmys(string CityUID)
@@ -367,18 +367,18 @@ namespace Civilization.GameLogic.Service
 
         public int GetCityArmyCount(string CityUID)
         {
-            int num = 0;
+            int count = 0;
             if ((this.mArmyDataView != null) && (this.mArmyDataView.Data != null))
             {
                 foreach (KeyValuePair<int, Civilization.GameLogic.ServerData.ArmyInfo> pair in this.mArmyDataView.Data)
                 {
                     if (pair.Value.strCityUID.Equals(CityUID) && !string.IsNullOrEmpty(pair.Value.generalUID))
                     {
-                        num++;
+                        count++;
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         public Civilization.GameLogic.ServerData.ArmyInfo GetEmptyArmy()
@@ -410,7 +410,7 @@ namespace Civilization.GameLogic.Service
 
         public int GetFortArmyCount(int PosX, int PosY)
         {
-            int num = 0;
+            int count = 0;
             if ((this.mArmyDataView != null) && (this.mArmyDataView.Data != null))
             {
                 foreach (KeyValuePair<int, Civilization.GameLogic.ServerData.ArmyInfo> pair in this.mArmyDataView.Data)
@@ -419,11 +419,11 @@ namespace Civilization.GameLogic.Service
                     // fort, matched by their return point rather than their current position.
                     if ((!string.IsNullOrEmpty(pair.Value.generalUID) && ((pair.Value.ArmyPos == ARMY_POS.GUILD_BARRACKS) || (pair.Value.ArmyPos == ARMY_POS.GUILD_FORT))) && (pair.Value.nReturnX.Equals(PosX) && pair.Value.nReturnY.Equals(PosY)))
                     {
-                        num++;
+                        count++;
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         public List<Civilization.GameLogic.ServerData.ArmyInfo> GetFreeArmy()
@@ -465,15 +465,15 @@ namespace Civilization.GameLogic.Service
 
         public int GetHasGeneralCount()
         {
-            int num = 0;
+            int count = 0;
             foreach (KeyValuePair<int, Civilization.GameLogic.ServerData.ArmyInfo> pair in this.mArmyDataView.Data)
             {
                 if ((pair.Value != null) && !string.IsNullOrEmpty(pair.Value.generalUID))
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -484,16 +484,16 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         public int GetMaxMaxSoldiers(string ArmyUID, int attackPosX, int attackPosY, ref int SiegeRatio, ref float nStamina, ref int nMinStaminaLimit)
         {
-            bool flag = false;
+            bool hasSiegeBonus = false;
             TileInfo info = WorldMapManager.Instance.WorldTile.GetTileInfo((ushort) attackPosX, (ushort) attackPosY);
             // The extra siege bonus applies only to tiles that are not our own, our alliance's or
             // no one's, and only when the region service reports bGoTchroughS for the target.
             if ((((info != null) && (info.Adscription != TileAds.GRID_BELONG_ALLIANCE)) && ((info.Adscription != TileAds.GRID_BELONG_SELF) && (info.Adscription != TileAds.GRID_BELONG_NULL))) && (API.DataService.StateRunning<WorldRegionService>() && API.DataService.Get<WorldRegionService>().bGoTchroughS(attackPosX, attackPosY)))
             {
-                flag = true;
+                hasSiegeBonus = true;
             }
-            int num = 0;
-            float num2 = -1f;
+            int maxSoldiers = 0;
+            float minStamina = -1f;
             nMinStaminaLimit = 200;
             if (API.DataService.StateRunning<GeneralInfoService>())
             {
@@ -504,26 +504,26 @@ namespace Civilization.GameLogic.Service
                     general = service.GetGenerals[i];
                     if ((general != null) && (!string.IsNullOrEmpty(general.strArmyID) && general.strArmyID.Equals(ArmyUID)))
                     {
-                        num += general.nMaxSoldiers;
-                        int num4 = 0;
-                        if (flag)
+                        maxSoldiers += general.nMaxSoldiers;
+                        int siegeBonus = 0;
+                        if (hasSiegeBonus)
                         {
                             // SiegeRatioMul2 is scaled by 1/10000. Example: 1000 soldiers ×
                             // SiegeRatioInit 2 × (5000/10000) gives a bonus of 1000, truncated to
                             // an int.
-                            num4 = (int) ((general.nCurSoldiers * general.SiegeRatioInit) * (general.SiegeRatioMul2 / 10000f));
+                            siegeBonus = (int) ((general.nCurSoldiers * general.SiegeRatioInit) * (general.SiegeRatioMul2 / 10000f));
                         }
                         // Rounded up per general, so each general with a fractional product adds
                         // at least 1 to the total.
                         SiegeRatio += (int) Math.Ceiling((double) (general.nCurSoldiers * general.SiegeRatio));
-                        SiegeRatio += num4;
-                        if (num2 == -1f)
+                        SiegeRatio += siegeBonus;
+                        if (minStamina == -1f)
                         {
-                            num2 = general.nStamina;
+                            minStamina = general.nStamina;
                         }
-                        else if (general.nStamina < num2)
+                        else if (general.nStamina < minStamina)
                         {
-                            num2 = general.nStamina;
+                            minStamina = general.nStamina;
                         }
                         if (general.nMaxStamina < nMinStaminaLimit)
                         {
@@ -532,8 +532,8 @@ namespace Civilization.GameLogic.Service
                     }
                 }
             }
-            nStamina = num2;
-            return num;
+            nStamina = minStamina;
+            return maxSoldiers;
         }
 
         /// <summary>
@@ -601,13 +601,13 @@ namespace Civilization.GameLogic.Service
             {
                 return false;
             }
-            PropTopLimitInfo info2 = serializer3.Get((int) service.CurAgeId);
-            if (info2 == null)
+            PropTopLimitInfo topLimitInfo = serializer3.Get((int) service.CurAgeId);
+            if (topLimitInfo == null)
             {
                 LogHelper.LogError(new object[] { "PropTopLimitInfo is nil! " });
                 return false;
             }
-            int propLimit = info2.PropLimit;
+            int propLimit = topLimitInfo.PropLimit;
             string resProp = resourceInfoByType.ResProp;
             ResType none = ResType.None;
             if (tile != null)
@@ -625,10 +625,10 @@ namespace Civilization.GameLogic.Service
                         {
                             if (xmlSerializer != null)
                             {
-                                PropLimitByLevelInfo info5 = xmlSerializer.GetPropLimitByLevelInfoByLevel(resourcesBlock.ResLevel);
-                                if (info5 != null)
+                                PropLimitByLevelInfo levelLimitInfo = xmlSerializer.GetPropLimitByLevelInfoByLevel(resourcesBlock.ResLevel);
+                                if (levelLimitInfo != null)
                                 {
-                                    propLimit = info5.PropLimit;
+                                    propLimit = levelLimitInfo.PropLimit;
                                 }
                             }
                         }
@@ -739,10 +739,10 @@ namespace Civilization.GameLogic.Service
         public void SendRecruitTroopsToFull(string cityUID, string strArmyId, List<string> strGeneralList)
         {
             GeneralInfoService service = API.DataService.Get<GeneralInfoService>();
-            ResourceInfoService service2 = API.DataService.Get<ResourceInfoService>();
-            CityInfoService service3 = API.DataService.Get<CityInfoService>();
+            ResourceInfoService resourceService = API.DataService.Get<ResourceInfoService>();
+            CityInfoService cityService = API.DataService.Get<CityInfoService>();
             CorpsCostSerializer serializer = API.Serial.GetSerializer<CorpsCostSerializer>();
-            if (((null == serializer) || (service2 == null)) || (service3 == null))
+            if (((null == serializer) || (resourceService == null)) || (cityService == null))
             {
                 return;
             }
@@ -784,14 +784,14 @@ namespace Civilization.GameLogic.Service
                     store.AddInt(general.nMaxSoldiers);
                 }
             }
-            if (((service2.Wood < mwood) || (service2.Crop < mcrop)) || ((service2.Metal < mmetal) || (service2.Stone < mstone)))
+            if (((resourceService.Wood < mwood) || (resourceService.Crop < mcrop)) || ((resourceService.Metal < mmetal) || (resourceService.Stone < mstone)))
             {
                 return;
             }
-            if ((service3.mCityVODic != null) && service3.mCityVODic.ContainsKey(cityUID))
+            if ((cityService.mCityVODic != null) && cityService.mCityVODic.ContainsKey(cityUID))
             {
-                VirtualCityObject obj2 = service3.mCityVODic[cityUID];
-                if ((obj2 != null) && ((obj2.RedifInfantry < footmanRedif) || (obj2.RedifCavalry < cavalryRedif) || (obj2.RedifArcher < archerRedif)))
+                VirtualCityObject cityObject = cityService.mCityVODic[cityUID];
+                if ((cityObject != null) && ((cityObject.RedifInfantry < footmanRedif) || (cityObject.RedifCavalry < cavalryRedif) || (cityObject.RedifArcher < archerRedif)))
                 {
                     return;
                 }
@@ -828,12 +828,12 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
             List<Civilization.GameLogic.ServerData.General> generalsByArmy = this.GetGeneralsByArmy(armyUID);
-            DResMaxLevelInfo info3 = xmlSerializer.GetByResTypeAndResLv(info.SmallTreasureResID, info.SmallTreasureLevel);
-            if (info3 != null)
+            DResMaxLevelInfo maxLevelInfo = xmlSerializer.GetByResTypeAndResLv(info.SmallTreasureResID, info.SmallTreasureLevel);
+            if (maxLevelInfo != null)
             {
                 if ((generalsByArmy != null) && (generalsByArmy.Count > 0))
                 {
-                    bool flag = false;
+                    bool canGainExp = false;
                     for (int j = 0; j < generalsByArmy.Count; j++)
                     {
                         // A general below its breach level can still gain experience. At the
@@ -846,18 +846,18 @@ namespace Civilization.GameLogic.Service
                             {
                                 if (generalsByArmy[j].lExp < (generalsByArmy[j].lMaxExp - 5L))
                                 {
-                                    flag = true;
+                                    canGainExp = true;
                                     break;
                                 }
                             }
                             else
                             {
-                                flag = true;
+                                canGainExp = true;
                                 break;
                             }
                         }
                     }
-                    if (!flag)
+                    if (!canGainExp)
                     {
                         return true;
                     }
@@ -866,7 +866,7 @@ namespace Civilization.GameLogic.Service
                 {
                     for (int k = 0; k < generalsByArmy.Count; k++)
                     {
-                        if (generalsByArmy[k].nLevel < info3.MaxLevel)
+                        if (generalsByArmy[k].nLevel < maxLevelInfo.MaxLevel)
                         {
                             return false;
                         }

@@ -139,14 +139,14 @@ namespace Civilization.GameLogic.Service
 
         private void OnLoadHero(UnityEngine.Object oAsset, string strFileName, VarStore varStore)
         {
-            GameObject obj2 = oAsset as GameObject;
-            if (obj2 == null)
+            GameObject heroItem = oAsset as GameObject;
+            if (heroItem == null)
             {
                 LogHelper.LogError(new object[] { "HeroItem is NULL" });
             }
             else
             {
-                this.mHeroItem = obj2;
+                this.mHeroItem = heroItem;
                 this.OpenPanel();
             }
         }
@@ -358,12 +358,12 @@ namespace Civilization.GameLogic.Service
             UIEvent event2 = bEvent as UIEvent;
             if ((event2 != null) && (event2.data != null))
             {
-                int num = event2.data.GetInt(0);
+                int formation = event2.data.GetInt(0);
                 VarStore store = VarStore.CreateVarStore();
                 store.AddInt(8);
                 store.AddString(this.strCityId);
                 store.AddString(this.strArmyId);
-                store.AddInt(num);
+                store.AddInt(formation);
                 Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
@@ -581,14 +581,14 @@ namespace Civilization.GameLogic.Service
                     while (count > index)
                     {
                         string cityUid = args.GetString(p++);
-                        int num = args.GetInt(p++);
-                        int num5 = args.GetInt(p++);
+                        int curCount = args.GetInt(p++);
+                        int maxCount = args.GetInt(p++);
                         City data = cityInfoService.GetCityByUID(cityUid);
                         // Cities the local CityInfoService doesn't know are dropped. Their triple
                         // is still consumed and index still advances, so the slots stay aligned.
                         if (data != null)
                         {
-                            CityArmyInfo info = new CityArmyInfo(index, cityUid, data.strName, num, num5, data.nMainCity, data.Level);
+                            CityArmyInfo info = new CityArmyInfo(index, cityUid, data.strName, curCount, maxCount, data.nMainCity, data.Level);
                             if (info.IsMainCity)
                             {
                                 mainCityArmyInfo = info;
@@ -673,10 +673,10 @@ namespace Civilization.GameLogic.Service
             // The first int is read only to advance the position. The second is the army maximum
             // shown by the panel.
             int num = args.GetInt(p++);
-            int num2 = args.GetInt(p++);
+            int armyMax = args.GetInt(p++);
             if (this.panel != null)
             {
-                this.panel.SetArmyMax(num2);
+                this.panel.SetArmyMax(armyMax);
             }
         }
 
@@ -776,11 +776,11 @@ namespace Civilization.GameLogic.Service
         {
             int num = args.GetInt(p++);
             int iFormation = args.GetInt(p++);
-            int num3 = args.GetInt(p++);
+            int generalCount = args.GetInt(p++);
             List<General> generals = new List<General>();
             // Each hero record is five slots: UID, recruit time (Int64), current soldiers, army
             // index, and one slot that is skipped. The p++ keeps the next record aligned.
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < generalCount; i++)
             {
                 string uid = args.GetString(p++);
                 long lRecruitTime = args.GetInt64(p++);
@@ -847,16 +847,16 @@ namespace Civilization.GameLogic.Service
                 LogHelper.LogError(new object[] { "list data has null!!!!!" });
                 return 0;
             }
-            int num = general2.nColor.CompareTo(general1.nColor);
-            if (num == 0)
+            int result = general2.nColor.CompareTo(general1.nColor);
+            if (result == 0)
             {
-                num = general2.nLevel.CompareTo(general1.nLevel);
-                if (num == 0)
+                result = general2.nLevel.CompareTo(general1.nLevel);
+                if (result == 0)
                 { 
-                    num = 0;
+                    result = 0;
                 }
             }
-            return num;
+            return result;
         }
 
         private void OnRemoveGeneral(int p, VarStore args)
@@ -864,8 +864,8 @@ namespace Civilization.GameLogic.Service
             // Layout: count followed by that many hero UIDs. A count of 0 still triggers the panel
             // update and the count query.
             List<string> removeUids = new List<string>();
-            int num = args.GetInt(p++);
-            for (int i = 0; i < num; i++)
+            int removeCount = args.GetInt(p++);
+            for (int i = 0; i < removeCount; i++)
             {
                 removeUids.Add(args.GetString(p++));
             }
