@@ -421,9 +421,9 @@ namespace Civilization.GameLogic.Service
 
                 // Each city takes four slots: x, y, level and a wide-string guild name. A wrong
                 // count shifts every later read.
-                int num = args.GetInt(startIdx++);
+                int cityCount = args.GetInt(startIdx++);
                 CityData.Clear();
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < cityCount; i++)
                 {
                     int x = args.GetInt(startIdx++);
                     int y = args.GetInt(startIdx++);
@@ -485,7 +485,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         private int GetCityNum(string guildName)
         {
-            int num = 0;
+            int cityCount = 0;
             if (CityData != null)
             {
                 for (int i = 0; i < CityData.Count; i++)
@@ -493,12 +493,12 @@ namespace Civilization.GameLogic.Service
                     CityInfo cityInfo = CityData[i];
                     if (cityInfo != null && cityInfo.GuildName.Equals(guildName))
                     {
-                        num++;
+                        cityCount++;
                     }
                 }
             }
 
-            return num;
+            return cityCount;
         }
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         private int GetLevelCityNum(string guildName, int Level)
         {
-            int num = 0;
+            int cityCount = 0;
             Dictionary<string, List<CityInfo>> cityInfoDic = new Dictionary<string, List<CityInfo>>();
             if (CityData != null)
             {
@@ -711,14 +711,14 @@ namespace Civilization.GameLogic.Service
                             CityInfo cityInfo = cityInfoList[i];
                             if (cityInfo != null && cityInfo.Level >= Level)
                             {
-                                num++;
+                                cityCount++;
                             }
                         }
                     }
                 }
             }
 
-            return num;
+            return cityCount;
         }
 
         /// <summary>
@@ -752,7 +752,7 @@ namespace Civilization.GameLogic.Service
                 if (cityInfoDic.ContainsKey(guildName))
                 {
                     rank = 1;
-                    int num = 0;
+                    int cityCount = 0;
                     // This calls the single-argument overload, which returns the exploit value,
                     // not a rank. It is 0 when the guild is missing from the exploit list.
                     long exploit = GetAllianceExploitRank(guildName);
@@ -765,7 +765,7 @@ namespace Civilization.GameLogic.Service
                             CityInfo cityInfo = cityInfoList[i];
                             if (cityInfo != null && cityInfo.Level >= Level)
                             {
-                                num++;
+                                cityCount++;
                             }
                         }
                     }
@@ -788,11 +788,11 @@ namespace Civilization.GameLogic.Service
                                         }
                                     }
                                 }
-                                if (myOwnLevel > num)
+                                if (myOwnLevel > cityCount)
                                 {
                                     rank++;
                                 }
-                                else if (myOwnLevel == num)
+                                else if (myOwnLevel == cityCount)
                                 {
                                     long tempExploit = GetAllianceExploitRank(item.Key);
                                     if (tempExploit > exploit)

@@ -504,8 +504,8 @@ namespace Civilization.GameLogic.Service
                         varStore.AddInt(index);
                         InitArmy(npcArmyconfInfo, varStore);
                         varStore.AddBool(false);
-                        bool flag = API.Role.GeneralRewardStatus;
-                        varStore.AddBool(flag);
+                        bool rewardStatus = API.Role.GeneralRewardStatus;
+                        varStore.AddBool(rewardStatus);
                         varStore.AddObject(mRewardDic);
 
                     }

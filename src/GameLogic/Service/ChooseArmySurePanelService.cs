@@ -132,10 +132,10 @@ namespace Civilization.GameLogic.Service
 
         void OnArmyCount(int p, VarStore args)
         {
-            int num = args.GetInt(p++);
+            int armyCount = args.GetInt(p++);
             if (mPanel != null)
             {
-                mPanel.OnChuZheng(num);
+                mPanel.OnChuZheng(armyCount);
             }
         }
 		private void OnArmyHandler(VarStore args)
@@ -286,8 +286,8 @@ namespace Civilization.GameLogic.Service
 
 		private void ShowArmyInfo(string armyUID)
 		{
-			long num = 0;
-			long num2 = 0;
+			long weight = 0;
+			long attackCity = 0;
 			int staminaMini = int.MaxValue;
 			string armyName = string.Empty;
 			GeneralInfoService gs = API.DataService.Get<GeneralInfoService>();
@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.Service
 			}
 			// num and num2 are filled by reference with the carry and siege totals that the panel
 			// shows.
-			mGeneralList = gs.GetGeneralByArmyUID(armyUID, mnDataX,mnDataY, ref num, ref num2, RealArmy);
+			mGeneralList = gs.GetGeneralByArmyUID(armyUID, mnDataX,mnDataY, ref weight, ref attackCity, RealArmy);
 			mFormationSer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
 			DFormationInfo formationInfo = mFormationSer.GetFormationById(armyInfo.nFormationID);
 			//城内侦查 圣地侦查 和出征需求一致匹配最小体力
@@ -317,7 +317,7 @@ namespace Civilization.GameLogic.Service
 			}
 			if (mPanel != null)
 			{
-				mPanel.ShowArmyInfo(armyName , num, num2, staminaMini, mGeneralList, formationInfo);
+				mPanel.ShowArmyInfo(armyName , weight, attackCity, staminaMini, mGeneralList, formationInfo);
             }
 		}
 
@@ -548,8 +548,8 @@ namespace Civilization.GameLogic.Service
 			UIEvent evt = bEvent as UIEvent;
 			if (evt != null)
 			{
-				int num = evt.data.GetInt(0);
-				DAllianceBuildInfo buildInfo = buildSer.GetByType(num);
+				int buildType = evt.data.GetInt(0);
+				DAllianceBuildInfo buildInfo = buildSer.GetByType(buildType);
 				if (buildInfo != null)
 				{
 					mPanel.SetBuildInfo(buildInfo);

@@ -580,11 +580,11 @@ namespace Civilization.GameLogic.Service
                 AddBuildHeadInfo(unit.transform, unit, BuildInfo.BuildName, Info.Level, state, mEndTimer, timer);
             else
             {
-                VarStore obj = VarStore.CreateVarStore();
-                obj.AddObject(unit);
-                obj.AddObject(Info);
-                obj.AddObject(BuildInfo);
-                mBuildHeadchace.Add(obj);
+                VarStore cachedInfo = VarStore.CreateVarStore();
+                cachedInfo.AddObject(unit);
+                cachedInfo.AddObject(Info);
+                cachedInfo.AddObject(BuildInfo);
+                mBuildHeadchace.Add(cachedInfo);
             }
         }
 
@@ -597,7 +597,7 @@ namespace Civilization.GameLogic.Service
         {
             if (null == unit || null == Info || null == BuildInfo || null == mData || null == sBuildingInfo) return null;
 
-            VarStore obj = VarStore.CreateVarStore();
+            VarStore buildState = VarStore.CreateVarStore();
             if (API.DataService.StateRunning<MainCityDataService>())
             {
                 var _mainCityService = API.DataService.Get<MainCityDataService>();
@@ -623,12 +623,12 @@ namespace Civilization.GameLogic.Service
                         mEndTimer = mData.TotalTime;
                     }
 
-                    obj.AddInt((int)state);
-                    obj.AddInt64(timer);
-                    obj.AddInt64(mEndTimer);
+                    buildState.AddInt((int)state);
+                    buildState.AddInt64(timer);
+                    buildState.AddInt64(mEndTimer);
                 }
             }
-            return obj;
+            return buildState;
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace Civilization.GameLogic.Service
             // The result holds exactly three entries: state, remaining timer and total time. It is
             // left empty when the city data service is not running, so callers test for a count of
             // 3 and otherwise fall back to None and zeros.
-            VarStore obj = VarStore.CreateVarStore();
+            VarStore buildState = VarStore.CreateVarStore();
             if (API.DataService.StateRunning<MainCityDataService>())
             {
                 var _mainCityService = API.DataService.Get<MainCityDataService>();
@@ -727,12 +727,12 @@ namespace Civilization.GameLogic.Service
                         }
                     }
 
-                    obj.AddInt((int)state);
-                    obj.AddInt64(timer);
-                    obj.AddInt64(mEndTimer);
+                    buildState.AddInt((int)state);
+                    buildState.AddInt64(timer);
+                    buildState.AddInt64(mEndTimer);
                 }
             }
-            return obj;
+            return buildState;
         }
 
         /// <summary>
@@ -742,7 +742,7 @@ namespace Civilization.GameLogic.Service
         VarStore CheckBuildState(BuildUnit unit, InnercityLevelupInfo Info, InnerCityBuildInfo BuildInfo, SBuildingInfo sBuildingInfo)
         {
             if (null == unit || null == Info || null == BuildInfo || null == sBuildingInfo) return null;
-            VarStore obj = VarStore.CreateVarStore();
+            VarStore buildState = VarStore.CreateVarStore();
             if (API.DataService.StateRunning<MainCityDataService>())
             {
                 var _mainCityService = API.DataService.Get<MainCityDataService>();
@@ -773,12 +773,12 @@ namespace Civilization.GameLogic.Service
                         }
                     }
 
-                    obj.AddInt((int)state);
-                    obj.AddInt64(timer);
-                    obj.AddInt64(mEndTimer);
+                    buildState.AddInt((int)state);
+                    buildState.AddInt64(timer);
+                    buildState.AddInt64(mEndTimer);
                 }
             }
-            return obj;
+            return buildState;
         }
 
         /// <summary>

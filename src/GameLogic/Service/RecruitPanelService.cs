@@ -161,19 +161,19 @@ namespace Civilization.GameLogic.Service
             for (int i = 0; i < nCount; ++i)
             {
                 int type = args.GetInt(p++);
-                long num = args.GetInt64(p++);
+                long amount = args.GetInt64(p++);
                 // Costs of any type not listed here are read and then dropped; repeated entries of
                 // the same type are added together.
                 switch(type)
                 {
-                case (int)Graphic.GoodsType.Type_Food:      needFood  += num; break;
-                case (int)Graphic.GoodsType.Type_Wood:      needWood  += num; break;
-                case (int)Graphic.GoodsType.Type_Iron:      needIron  += num; break;
-                case (int)Graphic.GoodsType.Type_Money:     needMoney += num; break;
+                case (int)Graphic.GoodsType.Type_Food:      needFood  += amount; break;
+                case (int)Graphic.GoodsType.Type_Wood:      needWood  += amount; break;
+                case (int)Graphic.GoodsType.Type_Iron:      needIron  += amount; break;
+                case (int)Graphic.GoodsType.Type_Money:     needMoney += amount; break;
 
-                case (int)Graphic.GoodsType.Type_Soldier:  needSoldier+= num; break;
-                case (int)Graphic.GoodsType.Type_Gold: needGolder+= num; break;
-                case (int)Graphic.GoodsType.Type_Jade: needJade+= num; break;
+                case (int)Graphic.GoodsType.Type_Soldier:  needSoldier+= amount; break;
+                case (int)Graphic.GoodsType.Type_Gold: needGolder+= amount; break;
+                case (int)Graphic.GoodsType.Type_Jade: needJade+= amount; break;
                 }
             }
 

@@ -345,16 +345,16 @@ namespace Civilization.GameLogic.Service
 			{
 				int @int = uIEvent.data.GetInt(0);
 				long int2 = uIEvent.data.GetInt64(1);
-				long int3 = uIEvent.data.GetInt64(2);
-				long num = 0L;
+				long cooldownEndTime = uIEvent.data.GetInt64(2);
+				long remainSeconds = 0L;
 				string arg = string.Empty;
 				// A non-zero value at index 2 is the server timestamp when the rally cooldown
 				// ends. The remaining seconds are shown and nothing is sent. Zero means no
 				// cooldown, so a confirmation dialog is opened.
-				if (int3 != 0L)
+				if (cooldownEndTime != 0L)
 				{
-					num = int3 - API.GameTime.GetServerTimestamp;
-					arg = API.Tools.ConvertSecondToDate(num);
+					remainSeconds = cooldownEndTime - API.GameTime.GetServerTimestamp;
+					arg = API.Tools.ConvertSecondToDate(remainSeconds);
 					API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceAssemblyCool", new object[]
 					{
 						arg
@@ -706,8 +706,8 @@ namespace Civilization.GameLogic.Service
 							// example a parent of 3012 gives 3. A move into a super region other
 							// than the one the player was born in asks for the cross-region move
 							// first.
-							int num = area.parent / 1000;
-							if (num != API.Role.BornSuperRegion && API.DataService.StateRunning<CityConvertService>())
+							int superRegionId = area.parent / 1000;
+							if (superRegionId != API.Role.BornSuperRegion && API.DataService.StateRunning<CityConvertService>())
 							{
 								CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
 								if (cityConvertService != null)
@@ -1066,13 +1066,13 @@ namespace Civilization.GameLogic.Service
 							API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceBuildPanel25"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 							return false;
 						}
-						int num = 0;
-						int num2 = 0;
+						int tilePosX = 0;
+						int tilePosY = 0;
 						// Data coordinates are converted to tile coordinates through the first
 						// tile map before the Tile lookup. A missing tile rejects the build
 						// without a message.
-						TileMap.list[0].GetTileCoordByData(i, j, ref num, ref num2);
-						Tile tile = Tile.Get(num, num2);
+						TileMap.list[0].GetTileCoordByData(i, j, ref tilePosX, ref tilePosY);
+						Tile tile = Tile.Get(tilePosX, tilePosY);
 						if (tile == null)
 						{
 							return false;
@@ -1085,10 +1085,10 @@ namespace Civilization.GameLogic.Service
 							return false;
 						}
 						LayerSetting.TypeEnum terrainType = tile.GetTerrainType();
-						bool flag = worldRegionService.bHasMyOrAllianceArea(tile.areaID);
+						bool inOwnArea = worldRegionService.bHasMyOrAllianceArea(tile.areaID);
 						// A tile outside the player's or the alliance's area is refused only when
 						// it has a terrain type; tiles with terrain None pass this check.
-						if (!flag && terrainType != LayerSetting.TypeEnum.None)
+						if (!inOwnArea && terrainType != LayerSetting.TypeEnum.None)
 						{
 							API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceBuildPanel24"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 							return false;

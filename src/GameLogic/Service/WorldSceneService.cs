@@ -2182,10 +2182,10 @@ namespace Civilization.GameLogic.Service
             }
 
             //parse
-            int num = args.GetInt(p++);
+            int recordCount = args.GetInt(p++);
             // Each record has a fixed field order. Fields read but never used, such as playerLevel
             // and allianceName, still have to be read so that p stays aligned.
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < recordCount; i++)
             {
                 int tileId = args.GetInt(p++);
                 int smallTreasureLevel = args.GetInt(p++);
@@ -2438,8 +2438,8 @@ namespace Civilization.GameLogic.Service
 
             Dictionary<uint, WorldBuildInfo> newly = new Dictionary<uint, WorldBuildInfo>();
             //parse
-            int num = args.GetInt(p++);
-            for (int i = 0; i < num; i++)
+            int buildCount = args.GetInt(p++);
+            for (int i = 0; i < buildCount; i++)
             {
                 // Stops early when the data runs short. Records after the stop are dropped and no
                 // error is raised.

@@ -145,30 +145,30 @@ namespace Civilization.GameLogic.Service
 
             if (API.Setting.ArmyLighting > SystemSettingManager.ArmyLightingEnum.Close)
             {
-                List<MarchObject> obj = API.SceneService.Get<WorldSceneService>().GetMovingMarchObjects();
-                if (obj != null)
+                List<MarchObject> marchObjects = API.SceneService.Get<WorldSceneService>().GetMovingMarchObjects();
+                if (marchObjects != null)
                 {
-                    for (int i = 0; i < obj.Count; i++)
+                    for (int i = 0; i < marchObjects.Count; i++)
                     {
-                        if (obj[i].data != null)
+                        if (marchObjects[i].data != null)
                         {
                             // Guild armies are lit only at the High setting; beyond that, only
                             // alliance and guild armies are lit. Marches with no data are lit
                             // whatever their relation.
-                            if (obj[i].data.relation == MarchInfo.Relation.REL_TYPE_GUILD &&
+                            if (marchObjects[i].data.relation == MarchInfo.Relation.REL_TYPE_GUILD &&
                                 API.Setting.ArmyLighting != SystemSettingManager.ArmyLightingEnum.High)
                             {
                                 continue;
                             }
 
-                            if (obj[i].data.relation != MarchInfo.Relation.REL_TYPE_ALLIANCE &&
-                                obj[i].data.relation != MarchInfo.Relation.REL_TYPE_GUILD)
+                            if (marchObjects[i].data.relation != MarchInfo.Relation.REL_TYPE_ALLIANCE &&
+                                marchObjects[i].data.relation != MarchInfo.Relation.REL_TYPE_GUILD)
                             {
                                 continue;
                             }
                         }
 
-                        Vector3 pos = obj[i].WorldPos;
+                        Vector3 pos = marchObjects[i].WorldPos;
                         // A zero world position is treated as unplaced and skipped.
                         if (pos != Vector3.zero)
                         {
@@ -235,22 +235,22 @@ namespace Civilization.GameLogic.Service
         public void DisableArmyLighting()
         {
             List<Vector3> tempMarchTileList = new List<Vector3>();
-            List<MarchObject> obj = API.SceneService.Get<WorldSceneService>().GetMovingMarchObjects();
-            if (obj == null)
+            List<MarchObject> marchObjects = API.SceneService.Get<WorldSceneService>().GetMovingMarchObjects();
+            if (marchObjects == null)
             {
                 return;
             }
-            for (int i = 0; i < obj.Count; i++)
+            for (int i = 0; i < marchObjects.Count; i++)
             {
-                if (obj[i].data != null)
+                if (marchObjects[i].data != null)
                 {
-                    if (obj[i].data.relation == MarchInfo.Relation.REL_TYPE_ALLIANCE ||
-                        obj[i].data.relation == MarchInfo.Relation.REL_TYPE_GUILD)
+                    if (marchObjects[i].data.relation == MarchInfo.Relation.REL_TYPE_ALLIANCE ||
+                        marchObjects[i].data.relation == MarchInfo.Relation.REL_TYPE_GUILD)
                     {
                         // Switches off every alliance and guild march at any setting, so a lower
                         // setting still clears what a higher one lit. Marches without data are
                         // left lit.
-                        tempMarchTileList.Add(WorldPos2TilePos(obj[i].WorldPos));
+                        tempMarchTileList.Add(WorldPos2TilePos(marchObjects[i].WorldPos));
                     }
                 }
             }
@@ -292,23 +292,23 @@ namespace Civilization.GameLogic.Service
             }
 
             List<Vector3> tempMarchTileList = new List<Vector3>();
-            List<MarchObject> obj = sceneService.GetMovingMarchObjects();
-            if (obj == null)
+            List<MarchObject> marchObjects = sceneService.GetMovingMarchObjects();
+            if (marchObjects == null)
             {
                 return;
             }
 
-            for (int i = 0; i < obj.Count; i++)
+            for (int i = 0; i < marchObjects.Count; i++)
             {
-                if (obj[i].data != null)
+                if (marchObjects[i].data != null)
                 {
                     // Same relation filter as UpdateViewValue, but here marches without data are
                     // never tracked.
                     if ((API.Setting.ArmyLighting == SystemSettingManager.ArmyLightingEnum.High &&
-                         obj[i].data.relation == MarchInfo.Relation.REL_TYPE_GUILD) ||
-                        obj[i].data.relation == MarchInfo.Relation.REL_TYPE_ALLIANCE)
+                         marchObjects[i].data.relation == MarchInfo.Relation.REL_TYPE_GUILD) ||
+                        marchObjects[i].data.relation == MarchInfo.Relation.REL_TYPE_ALLIANCE)
                     {
-                        tempMarchTileList.Add(WorldPos2TilePos(obj[i].WorldPos));
+                        tempMarchTileList.Add(WorldPos2TilePos(marchObjects[i].WorldPos));
                     }
                 }
             }
