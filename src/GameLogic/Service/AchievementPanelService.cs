@@ -114,8 +114,8 @@ namespace Civilization.GameLogic.Service
 					for (int k = 0; k < arrays.Length; k++)
 					{
 						string str = arrays[k];
-						int num2 = API.StringHelper.IntParse(str, 0);
-						if (num2 == achievementConfigData.AchievementID)
+						int achievementId = API.StringHelper.IntParse(str, 0);
+						if (achievementId == achievementConfigData.AchievementID)
 						{
 							data.Index = k;
 							break;

@@ -298,10 +298,10 @@ namespace Civilization.GameLogic.Service
                             }
                         }
 
-                        ArmyInfoService service2 = API.DataService.Get<ArmyInfoService>();
-                        if(service2 != null)
+                        ArmyInfoService armyInfoService = API.DataService.Get<ArmyInfoService>();
+                        if(armyInfoService != null)
                         {
-                            List<ArmyInfo> armys = service2.GetArmyGeneralsUID();
+                            List<ArmyInfo> armys = armyInfoService.GetArmyGeneralsUID();
                             if(armys != null && armys.Count > 0)
                             {
                                 foreach(var item in armys)
@@ -309,9 +309,9 @@ namespace Civilization.GameLogic.Service
                                     bool bIn = false;
                                     // An army whose city uid matches an owned city is already
                                     // listed through that city, so it is skipped.
-                                    foreach(var item2 in citys)
+                                    foreach(var ownedCity in citys)
                                     {
-                                        if(item2.strUID == item.strCityUID)
+                                        if(ownedCity.strUID == item.strCityUID)
                                         {
                                             bIn = true;
                                         }

@@ -424,20 +424,20 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				MessageBoxType messageBoxType = (MessageBoxType)uIEvent.data.GetInt(2);
 				// Two payloads go to message 101 with the same coordinates: sub-command 13 for the
 				// single-city truce (first OK) and 21 for the all-cities option (second OK). The
 				// dialog type comes from index 2 of the event.
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(13);
-				varStore.AddInt(@int);
-				varStore.AddInt(int2);
+				varStore.AddInt(posX);
+				varStore.AddInt(posY);
 				VarStore varStore2 = VarStore.CreateVarStore();
 				varStore2.AddInt(21);
-				varStore2.AddInt(@int);
-				varStore2.AddInt(int2);
+				varStore2.AddInt(posX);
+				varStore2.AddInt(posY);
 				VarStore varStore3 = VarStore.CreateVarStore();
 				varStore3.AddString("CityAvoidTitle");
 				varStore3.AddString(API.Text.GetUIString("CityAvoidDesc"));
@@ -567,13 +567,13 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				VarStore varStore = VarStore.CreateVarStore();
 				// Sub-command 1 on custom message 303, followed by the fort's x and y.
 				varStore.AddInt(1);
-				varStore.AddInt(@int);
-				varStore.AddInt(int2);
+				varStore.AddInt(posX);
+				varStore.AddInt(posY);
 				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, varStore);
 			}
 		}
@@ -658,14 +658,14 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				if (API.DataService.StateRunning<CityConvertService>())
 				{
 					CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
 					if (cityConvertService != null)
 					{
-						cityConvertService.SetActivityMoveCity(@int, int2);
+						cityConvertService.SetActivityMoveCity(posX, posY);
 					}
 				}
 			}
@@ -736,12 +736,12 @@ namespace Civilization.GameLogic.Service
 		{
 			// The data comes from the move-city event: index 0 is x and index 1 is y. It is sent
 			// with sub-command 5 on custom message 123.
-			int @int = var.GetInt(0);
-			int int2 = var.GetInt(1);
+			int posX = var.GetInt(0);
+			int posY = var.GetInt(1);
 			VarStore varStore = VarStore.CreateVarStore();
 			varStore.AddInt(5);
-			varStore.AddInt(@int);
-			varStore.AddInt(int2);
+			varStore.AddInt(posX);
+			varStore.AddInt(posY);
 			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, varStore);
 		}
 
@@ -767,11 +767,11 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				int type = -1;
 				// Type is not used here; only a non-empty uid proceeds.
-				string cityUIDByPos = this.GetCityUIDByPos(@int, int2, ref type);
+				string cityUIDByPos = this.GetCityUIDByPos(posX, posY, ref type);
 				if (!string.IsNullOrEmpty(cityUIDByPos) && API.DataService.StateRunning<CityConvertService>())
 				{
 					CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
@@ -792,10 +792,10 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				int type = -1;
-				string cityUIDByPos = this.GetCityUIDByPos(@int, int2, ref type);
+				string cityUIDByPos = this.GetCityUIDByPos(posX, posY, ref type);
 				if (!string.IsNullOrEmpty(cityUIDByPos) && API.DataService.StateRunning<CityConvertService>())
 				{
 					CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
@@ -816,10 +816,10 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				int type = -1;
-				string cityUIDByPos = this.GetCityUIDByPos(@int, int2, ref type);
+				string cityUIDByPos = this.GetCityUIDByPos(posX, posY, ref type);
 				LogHelper.LogWarning(new object[]
 				{
 					"OnSubCitySetMainHandler cityUID = " + cityUIDByPos + ",type = " + type
@@ -959,9 +959,9 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
-				City city = this.GetCity(@int, int2);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
+				City city = this.GetCity(posX, posY);
 				if (city != null)
 				{
 					// The castle focus position comes from a config string that differs for main
@@ -1022,9 +1022,9 @@ namespace Civilization.GameLogic.Service
 				{
 					return;
 				}
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
-				if (!this.CanBuild(@int, int2))
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
+				if (!this.CanBuild(posX, posY))
 				{
 					return;
 				}
