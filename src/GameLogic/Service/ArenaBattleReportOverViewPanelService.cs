@@ -43,8 +43,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {
-                BattleArenaDataService arenaBattleReportOverViewDataService = API.DataService.Get<BattleArenaDataService>();
-                return arenaBattleReportOverViewDataService;
+                return API.DataService.Get<BattleArenaDataService>();
             }
         }
 

@@ -40,8 +40,7 @@ namespace Civilization.GameLogic.Service
             // later is still found; the result may be null.
             get
             {
-                var ins = API.DataService.Get<Civilization.GameLogic.Service.BattleArenaDataService>();
-                return ins;
+                return API.DataService.Get<Civilization.GameLogic.Service.BattleArenaDataService>();
             }
         }
 

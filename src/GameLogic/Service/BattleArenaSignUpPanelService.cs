@@ -39,8 +39,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {                
-                BattleArenaDataService dataService = Civilization.GameLogic.API.DataService.Get<BattleArenaDataService>();
-                return dataService;
+                return Civilization.GameLogic.API.DataService.Get<BattleArenaDataService>();
             }
         }
 

@@ -128,8 +128,7 @@ namespace Civilization.GameLogic.Service
 
         public OuterStyle GetOuterStyle(int  id)
         {
-            OuterStyle mitem = mOuterStyleRecord.GetOuterStyle(id);
-            return mitem;
+            return mOuterStyleRecord.GetOuterStyle(id);
         }
 
         public override bool Reset()

@@ -429,8 +429,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         bool RegisterCityObj(string strCityUID)
         {
-            bool ret = API.Recived.CreateVirtualObject(strCityUID, OnCityObjCreate);
-            return ret;
+            return API.Recived.CreateVirtualObject(strCityUID, OnCityObjCreate);
         }
 
         /// <summary>

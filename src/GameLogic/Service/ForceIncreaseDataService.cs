@@ -362,8 +362,7 @@ namespace Civilization.GameLogic.Service
                 LogHelper.LogError("list has null data !!!");
                 return 0;
             }
-            var val = general2.nColor.CompareTo(general1.nColor);
-            return val;
+            return general2.nColor.CompareTo(general1.nColor);
         }
 
         int SortLevel(General general1, General general2)
@@ -373,8 +372,7 @@ namespace Civilization.GameLogic.Service
                 LogHelper.LogError("list has null data !!!");
                 return 0;
             }
-            var val = general2.nLevel.CompareTo(general1.nLevel);
-            return val;
+            return general2.nLevel.CompareTo(general1.nLevel);
         }
 
         int SortSoldierLv(General general1, General general2)
@@ -384,8 +382,7 @@ namespace Civilization.GameLogic.Service
                 LogHelper.LogError("list has null data !!!");
                 return 0;
             }
-            var val = general2.nSoldierLvType.CompareTo(general1.nSoldierLvType);
-            return val;
+            return general2.nSoldierLvType.CompareTo(general1.nSoldierLvType);
         }
 
         int SortTalentPoints(General general1, General general2)
@@ -396,8 +393,7 @@ namespace Civilization.GameLogic.Service
                 return 0;
             }
             // Talent points already spent, computed as total points minus unspent points.
-            var val = (general2.AllTalentPoint - general2.TalentPoint).CompareTo(general1.AllTalentPoint - general1.TalentPoint);
-            return val;
+            return (general2.AllTalentPoint - general2.TalentPoint).CompareTo(general1.AllTalentPoint - general1.TalentPoint);
         }
 
         int SortSkill(General general1, General general2)
@@ -407,8 +403,7 @@ namespace Civilization.GameLogic.Service
                 LogHelper.LogError("list has null data !!!");
                 return 0;
             }
-            var val = general2.skillLevel.CompareTo(general1.skillLevel);
-            return val;
+            return general2.skillLevel.CompareTo(general1.skillLevel);
         }
 
         int SortScore(float l, float r)

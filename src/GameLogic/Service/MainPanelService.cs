@@ -1701,8 +1701,7 @@ namespace Civilization.GameLogic.Service
         {
             if (mPanel != null)
             {
-                int nDeep = mPanel.Deep;
-                return nDeep;
+                return mPanel.Deep;
             }
             return 0;
         }

@@ -605,8 +605,7 @@ namespace Civilization.GameLogic.Service
                 { return 0; }
                 return 1;
             }
-            int result = general2.nColor.CompareTo(general1.nColor);
-            return result;
+            return general2.nColor.CompareTo(general1.nColor);
         }
 
         public void SendDonateMat(string matID, int amount)

@@ -70,8 +70,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {
-                ResearchPanel panel = Helper.GUI.GetPanel<ResearchPanel>();
-                return panel;
+                return Helper.GUI.GetPanel<ResearchPanel>();
             }
         }
 

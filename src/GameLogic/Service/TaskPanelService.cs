@@ -306,15 +306,13 @@ namespace Civilization.GameLogic.Service
         private TaskItemData CreatTile(TaskTypes task)
         {
             // A title row uses ID -1 and is never shown as submittable.
-            TaskItemData item = new TaskItemData(-1, true, TaskDefine.TaskTile(task),false);
-            return item;
+            return new TaskItemData(-1, true, TaskDefine.TaskTile(task),false);
         }
 
         private TaskItemData CreatTask(int taskID, TaskStatusTypes taskStatus)
         {
             // An item is flagged as submittable only in the CANSUBMIT state.
-            TaskItemData item = new TaskItemData(taskID, false, TaskDefine.TaskName(taskID),(taskStatus == TaskStatusTypes.TASK_STATUS_CANSUBMIT));
-            return item;
+            return new TaskItemData(taskID, false, TaskDefine.TaskName(taskID),(taskStatus == TaskStatusTypes.TASK_STATUS_CANSUBMIT));
         }
         public override bool Stop()
         {
