@@ -131,7 +131,7 @@ namespace Civilization.GameLogic.Service
             vars.AddString(GetType().ToString());
             vars.AddInt(Status);
 
-            DispatchEvent(new BubbleEvent(100001, vars));
+            DispatchEvent(new BubbleEvent(DispatchEventDefine.SERVER_STATE_CHANGE, vars));
             API.Event.Send(EventDefine.Reserved_Message_Define_13, vars);
         }
 

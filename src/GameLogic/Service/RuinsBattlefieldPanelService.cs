@@ -49,7 +49,7 @@ namespace Civilization.GameLogic.Service
                 if(mRuinsBattlefieldPanel!=null)
                 {
                     mRuinsBattlefieldPanel.AddEventListener(RuinsBattlefieldPanel.RuinsBattlefieldPanelCloseEvent, OnCloseBtnClick);
-                    mRuinsBattlefieldPanel.AddEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                    mRuinsBattlefieldPanel.AddEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
                 }
             }
 
@@ -64,7 +64,7 @@ namespace Civilization.GameLogic.Service
             if (mRuinsBattlefieldPanel != null)
             {
                 mRuinsBattlefieldPanel.RemoveEventListener(RuinsBattlefieldPanel.RuinsBattlefieldPanelCloseEvent, OnCloseBtnClick);
-                mRuinsBattlefieldPanel.RemoveEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                mRuinsBattlefieldPanel.RemoveEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
                 Helper.GUI.DestroyPanel<RuinsBattlefieldPanel>();
 
             }

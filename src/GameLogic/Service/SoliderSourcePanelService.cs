@@ -329,11 +329,11 @@ namespace Civilization.GameLogic.Service
                 // set of listeners.
                 mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanleShow);
-                mPanel.AddEventListener(10001, OnJumToHandler);
-                mPanel.AddEventListener(10002, OnRedifHanlder);
-                mPanel.AddEventListener(10003, OnRedifHanlder);
-                mPanel.AddEventListener(10004, OnRedifHanlder);
-                mPanel.AddEventListener(10005, OnDissolveHanlder);
+                mPanel.AddEventListener(SoliderSourceCellItem.JUMPTO, OnJumToHandler);
+                mPanel.AddEventListener(SoliderSourceCellItem.REDIFINF, OnRedifHanlder);
+                mPanel.AddEventListener(SoliderSourceCellItem.REDIFCAV, OnRedifHanlder);
+                mPanel.AddEventListener(SoliderSourceCellItem.REDIFARC, OnRedifHanlder);
+                mPanel.AddEventListener(SoliderSourceCellItem.DISSOLVE, OnDissolveHanlder);
             }
         }
         private void OnPanleShow(BubbleEventBase bEvent)
@@ -526,11 +526,11 @@ namespace Civilization.GameLogic.Service
             {
                 mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanleShow);
-                mPanel.RemoveEventListener(10001, OnJumToHandler);
-                mPanel.RemoveEventListener(10002, OnRedifHanlder);
-                mPanel.RemoveEventListener(10003, OnRedifHanlder);
-                mPanel.RemoveEventListener(10004, OnRedifHanlder);
-                mPanel.RemoveEventListener(10005, OnDissolveHanlder);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.JUMPTO, OnJumToHandler);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.REDIFINF, OnRedifHanlder);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.REDIFCAV, OnRedifHanlder);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.REDIFARC, OnRedifHanlder);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.DISSOLVE, OnDissolveHanlder);
             }
             Helper.GUI.HidePanel<SoliderSourcePanel>();
             mPanel = null;
