@@ -372,7 +372,7 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore forceData = VarStore.CreateVarStore();
 				forceData.AddObject(cellData);
-				string message = API.Text.GetUIString("UIFormationMsg17", new object[] { API.Text.GetGameConfigString("MarchArmyRetreat") });
+				string message = API.Text.GetUIString("UIFormationMsg17", new object[] { API.Text.GetGameConfigString(Define.GameConfigDefine.MarchArmyRetreat) });
 				API.CommonUI.ShowMsgBox(message, MessageBoxType.OK_CANCEL, new MessagePanel.MsgOkCallBack(OnForceDissolveArmy), forceData, null, null, string.Empty, string.Empty, string.Empty, false, false);
 			}
 		}

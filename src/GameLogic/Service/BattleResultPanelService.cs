@@ -109,7 +109,7 @@ namespace Civilization.GameLogic.Service
                 Civilization.Launch.Helpers.LogHelper.Log(" OnTurnSceneCloseHandler 300");
                 if (API.Scene.PrevSceneType == SceneManager.SceneType.MainCityScene)
                 {
-                    var castlePos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString("MainCityCastlePos"));
+                    var castlePos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(Define.GameConfigDefine.MainCityCastlePos));
                     API.CommonUI.GotoCityScene(API.Role.MainCityUID, true, castlePos);
                 }
                 else
@@ -169,7 +169,7 @@ namespace Civilization.GameLogic.Service
         {
             if (API.Scene.PrevSceneType == SceneManager.SceneType.MainCityScene)
             {
-                var castlePos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString("MainCityCastlePos"));
+                var castlePos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(Define.GameConfigDefine.MainCityCastlePos));
                 API.CommonUI.GotoCityScene(API.Role.MainCityUID, true, castlePos);
             }
             else

@@ -655,7 +655,7 @@ namespace Civilization.GameLogic.Service
         private bool NotSkipGeneralChallengeReview()
         {
             // When the config entry is missing or cannot be parsed, the skip level is 31.
-            int skipLv = API.StringHelper.IntParse(API.Text.GetGameConfigString("GeneralChallengeSkipLevel"), 31);
+            int skipLv = API.StringHelper.IntParse(API.Text.GetGameConfigString(Define.GameConfigDefine.GeneralChallengeSkipLevel), 31);
 
             if (API.Role.GernalChallengLevel < skipLv)
             {

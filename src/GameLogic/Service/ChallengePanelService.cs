@@ -486,7 +486,7 @@ namespace Civilization.GameLogic.Service
 
                         // The sweep level comes from game config. If the string does not parse, 31
                         // is used.
-                        int SkipLevel = API.StringHelper.IntParse(API.Text.GetGameConfigString("GeneralChallengeSkipLevel"), 31);
+                        int SkipLevel = API.StringHelper.IntParse(API.Text.GetGameConfigString(Define.GameConfigDefine.GeneralChallengeSkipLevel), 31);
                         // The sweep test uses the raw current index, not the fallback index, so
                         // the last round still counts toward sweep eligibility.
                         if (challengeRecordData.mCurIndex >= SkipLevel)

@@ -177,7 +177,7 @@ namespace Civilization.GameLogic.Service
             // without one the city list opens and a warning is logged.
             if (!string.IsNullOrEmpty(API.Role.MainCityUID))
             {
-                Vector3 pos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString("MainCityCastlePos"));
+                Vector3 pos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(Define.GameConfigDefine.MainCityCastlePos));
                 API.CommonUI.GotoCityScene(API.Role.MainCityUID, true, pos, null, null);
             }
             else

@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
                 // again.
                 API.Chat.BeOpenReconnect = true;
 
-                string config2 = API.Text.GetGameConfigString("WorldChatCost");
+                string config2 = API.Text.GetGameConfigString(Define.GameConfigDefine.WorldChatCost);
                 string[] msg2 = API.StringHelper.Split(config2, ',', StringSplitOptions.RemoveEmptyEntries);
                 // All three parts are required: free count, currency type and price per paid
                 // message, for example "10,2,50". If any is missing, Create fails.
@@ -403,7 +403,7 @@ namespace Civilization.GameLogic.Service
                             // before the first call.
                             if (API.Role.WorldChatCount >= MaxTalkCount)
                             {
-                                string config = API.Text.GetGameConfigString("WorldChatCost");
+                                string config = API.Text.GetGameConfigString(Define.GameConfigDefine.WorldChatCost);
                                 string[] msg = API.StringHelper.Split(config, ',', StringSplitOptions.RemoveEmptyEntries);
                                 // msg[0] is read without a length check; Create already required
                                 // this config to split into exactly three parts, so the index

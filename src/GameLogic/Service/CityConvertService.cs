@@ -195,7 +195,7 @@ namespace Civilization.GameLogic.Service
             int moveCount = 0;
             // The config is expected as "count,cost". Any other shape leaves both values at 0,
             // which makes the move free.
-            string[] configs = API.StringHelper.Split(API.Text.GetGameConfigString("ImmediatelyMoveCity"), ',', StringSplitOptions.RemoveEmptyEntries);
+            string[] configs = API.StringHelper.Split(API.Text.GetGameConfigString(Define.GameConfigDefine.ImmediatelyMoveCity), ',', StringSplitOptions.RemoveEmptyEntries);
             if (configs.Length  ==2)
             {
                 moveCount = API.StringHelper.IntParse(configs[0], 0);
@@ -302,7 +302,7 @@ namespace Civilization.GameLogic.Service
 
             int moveCount = 0;
             int dimondCost = 0;
-            string[] configs = API.StringHelper.Split(API.Text.GetGameConfigString("ImmediatelyMoveCity"), ',', StringSplitOptions.RemoveEmptyEntries);
+            string[] configs = API.StringHelper.Split(API.Text.GetGameConfigString(Define.GameConfigDefine.ImmediatelyMoveCity), ',', StringSplitOptions.RemoveEmptyEntries);
             if (configs.Length == 2)
             {
                 moveCount = API.StringHelper.IntParse(configs[0], 0);

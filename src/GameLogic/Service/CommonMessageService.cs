@@ -391,7 +391,7 @@ namespace Civilization.GameLogic.Service
                         if (!string.IsNullOrEmpty(pPostData))
                         {
                             API.StringHelper.ResolveMoreLanguage(Civilization.Launch.Language.Language.LanguageVersion, ref pPostData);
-                            string CMCCBroadCast = API.Text.GetGameConfigString("CMCCBroadCast");
+                            string CMCCBroadCast = API.Text.GetGameConfigString(Define.GameConfigDefine.CMCCBroadCast);
                             SystemBroadCastInfo broadCastInfo = serializer.GetGMCCBroadCastInfo("CMCCBroadCast", CMCCBroadCast);
                             API.CommonUI.PlayBroadCast(pPostData, broadCastInfo);
                         }

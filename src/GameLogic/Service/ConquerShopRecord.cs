@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.Service
     public class ConquerShopRecord : Record<ConquerShopRecordData>
     {
         public ConquerShopRecord()
-            :base("CSShopRec")
+            :base(Define.RecordNameDefine.CSSHOPREC)
         {
 
         }

@@ -19,7 +19,7 @@ namespace Civilization.GameLogic.Service
     public class CountryShopRecord : Record<CountryShopRecordData>
     {
 
-        public CountryShopRecord() : base("nation_shop_buy_rec")
+        public CountryShopRecord() : base(Define.RecordNameDefine.NATION_SHOP_BUY_REC)
         {
 
         }

@@ -1004,7 +1004,7 @@ namespace Civilization.GameLogic.Service
                                         }
                                         if ( cameraPos == Vector3.zero )
                                         {
-                                            cameraPos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString("MainCityCastlePos"));
+                                            cameraPos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(GameConfigDefine.MainCityCastlePos));
                                         }
                                     }
                                     turnSceneData = new FightTurnSceneData( openType, mReportFrom,
@@ -1215,7 +1215,7 @@ namespace Civilization.GameLogic.Service
                         sr_deep = objGround.AddComponent<SpriteRenderDeep>();
                     }
                     // The upground draws on the "Higher" layer, above the battle.
-                    sr_deep.Layer = "Higher";
+                    sr_deep.Layer = Launch.Define.GameLayerSortDefine.Layer_Higher;
                     bgViewScale = objGround.transform.localScale;
 
                     var render = objGround.GetComponent<SpriteRenderer>();

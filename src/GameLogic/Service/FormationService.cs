@@ -436,7 +436,7 @@ namespace Civilization.GameLogic.Service
         private void OnPanelShow(BubbleEventBase bEvent)
         {
             // If WearyValue is missing or doesn't parse as an int, 0 is used.
-            int snum = API.StringHelper.IntParse(API.Text.GetGameConfigString("WearyValue"), 0);
+            int snum = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.WearyValue), 0);
             this.panel.Init(this.mSoldierSubTypeSer, snum, API.Role.FormationHeroNum, this.mHeroItem);
             API.Event.Add(Civilization.Launch.Event.EventDefine.GeneralInfoDataView_Change, new OnEventDelegate(this.OnChangeGeneral));
             API.Event.Add(Civilization.Launch.Event.EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(this.OnChangeArmy));

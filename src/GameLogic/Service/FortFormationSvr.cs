@@ -237,7 +237,7 @@ namespace Civilization.GameLogic.Service
         private void OnPanelShow(BubbleEventBase bEvent)
         {
             // A missing or unparsable WearyValue config falls back to 0.
-            int nWearyValue = API.StringHelper.IntParse(API.Text.GetGameConfigString("WearyValue"), 0);
+            int nWearyValue = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.WearyValue), 0);
             mPanel.Init(mSoldierSubTypeSer, nWearyValue, API.Role.FormationHeroNum, mHeroItem);
 
             // Data change events are subscribed only after the panel reports it is shown, so the

@@ -567,7 +567,7 @@ namespace Civilization.GameLogic.Service
                         mCustomMapSpriteRenderer = mCustomMapSpriteObj.GetComponent<SpriteRenderer>();
                         if (mCustomMapSpriteRenderer != null)
                         {
-                            mCustomMapSpriteRenderer.sortingLayerName = "Default";
+                            mCustomMapSpriteRenderer.sortingLayerName = GameLayerSortDefine.Layer_Default;
                             mCustomMapSpriteRenderer.sortingOrder = 10000;
                         }
                     }

@@ -368,7 +368,7 @@ namespace Civilization.GameLogic.Service
             {             
                 // "MailCount" is read from game config, and 0 is used if it is missing or does not
                 // parse.
-                nMailCount = API.StringHelper.IntParse(API.Text.GetGameConfigString("MailCount"), 0);
+                nMailCount = API.StringHelper.IntParse(API.Text.GetGameConfigString(Define.GameConfigDefine.MailCount), 0);
                 OpenPanel();
                 return true;
             }

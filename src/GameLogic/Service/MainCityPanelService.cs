@@ -70,7 +70,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 //免费时长
-                mFreeTime = API.StringHelper.LongParse(API.Text.GetGameConfigString("FreeTime"), 0);
+                mFreeTime = API.StringHelper.LongParse(API.Text.GetGameConfigString(Define.GameConfigDefine.FreeTime), 0);
                 // Without a running MainCityDataService the panel is not shown and mPanel keeps
                 // its previous value, but the global event listeners below are still registered.
                 if (API.DataService.StateRunning<MainCityDataService>())

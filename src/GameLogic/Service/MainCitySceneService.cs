@@ -467,7 +467,7 @@ namespace Civilization.GameLogic.Service
                 {
                     go.layer = LayerMask.NameToLayer("MainCity");
                     go.transform.SetParent(mBackGroundRoot.transform, false);
-                    render.sortingLayerName = "Lowest";
+                    render.sortingLayerName = GameLayerSortDefine.Layer_Lowest;
                     render.sharedMaterial = MapMaterial;
                     render.drawMode = SpriteDrawMode.Tiled;
                 }

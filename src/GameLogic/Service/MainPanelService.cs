@@ -1239,7 +1239,7 @@ namespace Civilization.GameLogic.Service
             // Without a main city uid the city choice panel opens instead of the scene.
             if (!string.IsNullOrEmpty(API.Role.MainCityUID))
             {
-                Vector3 castlePos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString("MainCityCastlePos"));
+                Vector3 castlePos = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(Define.GameConfigDefine.MainCityCastlePos));
                 API.CommonUI.GotoCityScene(API.Role.MainCityUID, true, castlePos, null, null);
             }
             else

@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.Service
                         varStore.AddInt(challengeInfo.Terrian);
                         
                         // Falls back to 31 when the config string is missing or can't be parsed.
-                        int nSkipLevel = API.StringHelper.IntParse(API.Text.GetGameConfigString("GeneralChallengeSkipLevel"), 31);
+                        int nSkipLevel = API.StringHelper.IntParse(API.Text.GetGameConfigString(Define.GameConfigDefine.GeneralChallengeSkipLevel), 31);
 
                         // Compares the raw mCurIndex, not nCurLevel, so the fallback to the
                         // previous stage does not change the skip flag.

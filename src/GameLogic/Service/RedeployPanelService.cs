@@ -966,7 +966,7 @@ namespace Civilization.GameLogic.Service
 				{
 					// The castle focus position comes from a config string that differs for main
 					// cities and sub cities.
-					Vector3 vector = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(city.nMainCity ? "MainCityCastlePos" : "SubCityCastlePos"));
+					Vector3 vector = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(city.nMainCity ? Define.GameConfigDefine.MainCityCastlePos : Define.GameConfigDefine.SubCityCastlePos));
 					API.CommonUI.GotoCityScene(city.strUID, city.nMainCity, vector, null, null);
 				}
 			}

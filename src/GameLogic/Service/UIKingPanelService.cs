@@ -76,7 +76,7 @@ namespace Civilization.GameLogic.Service
                 list.Add(new DataInfo("PartCityMaxCounts", FromType.Prop, "PartCityMaxCounts", OnPartCityMaxCount));
                 // This row is counted from the city service's extra city list rather than from a
                 // role property, so its Name is a record name.
-                list.Add(new DataInfo("PartCityCount", FromType.Table, "city_rec_extra", OnPartCityCount));
+                list.Add(new DataInfo("PartCityCount", FromType.Table, Define.RecordNameDefine.RECORDNAME_CITYEXTRARECORD, OnPartCityCount));
                 list.Add(new DataInfo("ExtraCityMaxCounts", FromType.Prop, "ExtraCityMaxCounts", OnExtraCityMaxCount));
                 list.Add(new DataInfo("GridAmount", FromType.Prop, "GridAmount", OnGridAmount));
                 list.Add(new DataInfo("GridMaxAmount", FromType.Prop, "GridMaxAmount", OnGridMaxAmount));
@@ -260,7 +260,7 @@ namespace Civilization.GameLogic.Service
         {
             if (data.type == FromType.Table)
             {
-                if (data.Name.Equals("city_rec_extra"))
+                if (data.Name.Equals(Define.RecordNameDefine.RECORDNAME_CITYEXTRARECORD))
                 {
                     // Falls back to 0 if the city service is not running or cannot be found.
                     int count = 0;

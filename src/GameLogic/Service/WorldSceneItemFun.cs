@@ -526,7 +526,7 @@ namespace Civilization.GameLogic.Service
             var ret = styleConfDs.GetDataByID(boatStyle, UI.STYLE_TYPE.STYLE_TYPE_SHIPFLAG);
             var uiPos = (Vector2)Scene.World.WorldMapManager.Instance.TileMap.GetUIPosByData(tileInfo.ServerX, tileInfo.ServerY);
 
-            var sp = new BoatController(spLayer, Vector3.zero, boatStyle, sortLayerCount, "Lower");
+            var sp = new BoatController(spLayer, Vector3.zero, boatStyle, sortLayerCount, Launch.Define.GameLayerSortDefine.Layer_Lower);
             sp.gameObject.name = resStr;
             // The actor is registered before Init so that ClearActor can find it even if later
             // setup steps return early.
@@ -628,7 +628,7 @@ namespace Civilization.GameLogic.Service
             var marStyle = styleConfDs.GetDataByID(marchStyle, UI.STYLE_TYPE.STYLE_TYPE_MARCHFLAG);
             var uiPos = (Vector2)Scene.World.WorldMapManager.Instance.TileMap.GetUIPosByData(tileInfo.ServerX, tileInfo.ServerY);
 
-            var sp = new MapArmyController(false, marchStyle, 1, "Lower", 100);
+            var sp = new MapArmyController(false, marchStyle, 1, Launch.Define.GameLayerSortDefine.Layer_Lower, 100);
             sp.gameObject.name = resStr;
             mListArmyStandDic.Add(tileInfo.Coord, sp);
             sp.Init();
