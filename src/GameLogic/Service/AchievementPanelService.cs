@@ -61,11 +61,11 @@ namespace Civilization.GameLogic.Service
             {
 
 				mPanel = Helper.GUI.ShowPanel<AchievementPanel>(varStore);
-				mPanel.AddEventListener(99001, OnCloseHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				// The list is built on show event 98004, not in Start, and the update subscription
 				// is added at the same time.
-				mPanel.AddEventListener(98004, OnPanelShow);
-				mPanel.AddEventListener (1001, OnClickAchievement);
+				mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+				mPanel.AddEventListener (AchievementPanel.CLICK_ACHIEVEMENT, OnClickAchievement);
                 return true;
             }
 
@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
 			if (evt != null && evt.data != null)
 			{	
                 // The click payload is forwarded as it is under opcode 312.
-                Helper.Net.SendCustom(312, evt.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_RECEIVE_AWARD, evt.data);
 			}
 		}
 		
@@ -114,8 +114,8 @@ namespace Civilization.GameLogic.Service
 					for (int k = 0; k < arrays.Length; k++)
 					{
 						string str = arrays[k];
-						int num2 = API.StringHelper.IntParse(str, 0);
-						if (num2 == achievementConfigData.AchievementID)
+						int achievementId = API.StringHelper.IntParse(str, 0);
+						if (achievementId == achievementConfigData.AchievementID)
 						{
 							data.Index = k;
 							break;
@@ -186,8 +186,8 @@ namespace Civilization.GameLogic.Service
 				// unlike the other services.
 				if (mPanel!=null)
 				{
-					mPanel.RemoveEventListener(99001,OnCloseHandler);
-					mPanel.RemoveEventListener(98004, OnPanelShow);
+					mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE,OnCloseHandler);
+					mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
 					// Unsubscribing here matches the subscription in OnPanelShow. A second show
 					// without Stop would add the handler again.
 					API.Event.Remove(Civilization.Launch.Event.EventDefine.OnAchievementUpdate, OnAchievementUpdateHanlder);

@@ -37,7 +37,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Custom message 216 carries union sub-messages. Only the log reply is handled
                 // here; every other subtype is ignored.
-                API.Recived.RegistCustomCallback(216, this.OnUnionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, this.OnUnionHandler);
                 return true;
             }
         }
@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<UI.AllianceBuildLogPanel>(varStore);
                 // Event 99001 from the panel closes this service through the UI service. The
                 // listener is removed in Stop.
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
 
                 // The request is sent after the panel is shown, so the reply always has an mPanel
@@ -101,7 +101,7 @@ namespace Civilization.GameLogic.Service
             store.AddInt(nDataX);
             store.AddInt(nDataY);
 
-            Helper.Net.SendCustom(119, store);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, store);
         }
 
 
@@ -350,7 +350,7 @@ namespace Civilization.GameLogic.Service
             {
                 // Unregisters the close listener before hiding the panel, then clears mPanel so
                 // late log replies are ignored.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 Helper.GUI.HidePanel<UI.AllianceBuildLogPanel>();
                 mPanel = null;
                 return true;
@@ -370,7 +370,7 @@ namespace Civilization.GameLogic.Service
 
                 // Removes the 216 handler registered in Create. Without this, a destroyed service
                 // would keep receiving replies.
-                API.Recived.UnRegistCustomCallback(216, this.OnUnionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, this.OnUnionHandler);
 
 
                 return true;

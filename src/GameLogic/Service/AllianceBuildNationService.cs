@@ -58,7 +58,7 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Create())
 			{
-				API.Recived.RegistCustomCallback(401, new NetReciveManager.OnCustom(this.OnAllianceHandler));
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, new NetReciveManager.OnCustom(this.OnAllianceHandler));
 				API.Role.BindProp("GuildState", new Action(this.OnGuildPropertyChange), false);
 				return true;
 			}
@@ -89,10 +89,10 @@ namespace Civilization.GameLogic.Service
 			{
 				this.OnSyncLoadConfig();
 				this.mPanel = Helper.GUI.ShowPanel<AllianceBuildNation>(varStore);
-				this.mPanel.AddEventListener(99001, new OnBubbleEventHandler(this.OnCloseHandler));
-				this.mPanel.AddEventListener(1001, new OnBubbleEventHandler(this.OnClickBuildHandler));
-				this.mPanel.AddEventListener(1003, new OnBubbleEventHandler(this.OnAfterShowPanel));
-				this.mPanel.AddEventListener(1010, new OnBubbleEventHandler(this.OnConfirmClr));
+				this.mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(this.OnCloseHandler));
+				this.mPanel.AddEventListener(AllianceBuildNation.ON_CLICK_BUILD, new OnBubbleEventHandler(this.OnClickBuildHandler));
+				this.mPanel.AddEventListener(AllianceBuildNation.AFTER_SHOW_PANEL, new OnBubbleEventHandler(this.OnAfterShowPanel));
+				this.mPanel.AddEventListener(AllianceBuildNation.ON_CHOOSE_CONFIRM_CLR, new OnBubbleEventHandler(this.OnConfirmClr));
 				return true;
 			}
 			return false;
@@ -132,10 +132,10 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				this.mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(this.OnCloseHandler));
-				this.mPanel.RemoveEventListener(1001, new OnBubbleEventHandler(this.OnClickBuildHandler));
-				this.mPanel.RemoveEventListener(1003, new OnBubbleEventHandler(this.OnAfterShowPanel));
-				this.mPanel.RemoveEventListener(1010, new OnBubbleEventHandler(this.OnConfirmClr));
+				this.mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(this.OnCloseHandler));
+				this.mPanel.RemoveEventListener(AllianceBuildNation.ON_CLICK_BUILD, new OnBubbleEventHandler(this.OnClickBuildHandler));
+				this.mPanel.RemoveEventListener(AllianceBuildNation.AFTER_SHOW_PANEL, new OnBubbleEventHandler(this.OnAfterShowPanel));
+				this.mPanel.RemoveEventListener(AllianceBuildNation.ON_CHOOSE_CONFIRM_CLR, new OnBubbleEventHandler(this.OnConfirmClr));
 				Helper.GUI.HidePanel<AllianceBuildNation>();
 				this.mPanel = null;
 				this.promoData.Clear();
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
 			if (base.Destroy())
 			{
 				Helper.GUI.DestroyPanel<AllianceBuildNation>();
-				API.Recived.UnRegistCustomCallback(401, new NetReciveManager.OnCustom(this.OnAllianceHandler));
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, new NetReciveManager.OnCustom(this.OnAllianceHandler));
 				this.promoData.Clear();
 				this.mGuildStateSerial = null;
 				return true;
@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.Service
 			VarStore varStore = VarStore.CreateVarStore();
 			varStore.AddInt(51);
 			varStore.AddInt(this.mClrData.id);
-			Helper.Net.SendCustom(301, varStore);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 		}
 
 		private void SendPromote()
@@ -201,7 +201,7 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(47);
-				Helper.Net.SendCustom(301, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 			}
 			else
 			{
@@ -209,7 +209,7 @@ namespace Civilization.GameLogic.Service
 				varStore2.AddInt(49);
 				// Requests the next state, e.g. state 3 asks for 4.
 				varStore2.AddInt(API.Role.GuildState + 1);
-				Helper.Net.SendCustom(301, varStore2);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore2);
 			}
 		}
 
@@ -223,13 +223,13 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(46);
-				Helper.Net.SendCustom(301, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 			}
 			else
 			{
 				VarStore varStore2 = VarStore.CreateVarStore();
 				varStore2.AddInt(48);
-				Helper.Net.SendCustom(301, varStore2);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore2);
 			}
 		}
 
@@ -277,59 +277,59 @@ namespace Civilization.GameLogic.Service
 			// Founding always checks against the state-2 config row, i.e. the first nation rank.
 			GuildStateConfInfo guildStateConfInfoByState = this.mGuildStateSerial.GetGuildStateConfInfoByState(2);
 			List<AllianceBuildNationService.AlliaNationCondition> list = new List<AllianceBuildNationService.AlliaNationCondition>();
-			List<AllianceBuildNationService.RewardsData> list2 = new List<AllianceBuildNationService.RewardsData>();
+			List<AllianceBuildNationService.RewardsData> rewardList = new List<AllianceBuildNationService.RewardsData>();
 			// The build button is enabled only if every listed condition is achieved; a single
 			// false pair disables it, and an empty payload leaves it enabled.
-			bool flag = true;
+			bool allAchieved = true;
 			// Payload is a flat run of (condition id, achieved flag) pairs, so p advances by 2; an
 			// odd trailing slot would make GetInt(p + 1) read past the end.
 			while (p < args.GetCount())
 			{
-				bool flag2 = args.GetInt(p + 1) > 0;
+				bool achieved = args.GetInt(p + 1) > 0;
 				switch ((AllianceService.BuildNationCondition)args.GetInt(p))
 				{
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_S_CITY:
 					list.Add(new AllianceBuildNationService.AlliaNationCondition
 					{
-						achived = flag2,
+						achived = achieved,
 						condition = API.Text.GetUIString("AllianceNation301", new object[]
 						{
 							allianceService.GuildTitleName,
 							guildStateConfInfoByState.UpgradeFamousCityCount
 						})
 					});
-					if (!flag2)
+					if (!achieved)
 					{
-						flag = flag2;
+						allAchieved = achieved;
 					}
 					break;
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_LEVEL:
 					list.Add(new AllianceBuildNationService.AlliaNationCondition
 					{
-						achived = flag2,
+						achived = achieved,
 						condition = API.Text.GetUIString("AllianceNation304", new object[]
 						{
 							allianceService.GuildTitleName,
 							guildStateConfInfoByState.GuildLevel
 						})
 					});
-					if (!flag2)
+					if (!achieved)
 					{
-						flag = flag2;
+						allAchieved = achieved;
 					}
 					break;
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_OPERA:
 					list.Add(new AllianceBuildNationService.AlliaNationCondition
 					{
-						achived = flag2,
+						achived = achieved,
 						condition = API.Text.GetUIString("AllianceNation300", new object[]
 						{
 							wds.GetTrendName(guildStateConfInfoByState.OpenEra)
 						})
 					});
-					if (!flag2)
+					if (!achieved)
 					{
-						flag = flag2;
+						allAchieved = achieved;
 					}
 					break;
 				case AllianceService.BuildNationCondition.ESTABLISH_COND_LEVEL_COUNT:
@@ -339,16 +339,16 @@ namespace Civilization.GameLogic.Service
 					{
 						list.Add(new AllianceBuildNationService.AlliaNationCondition
 						{
-							achived = flag2,
+							achived = achieved,
 							condition = API.Text.GetUIString("AllianceNation305", new object[]
 							{
 								guildStateConfInfoByState.FamousLevelLimit.ItemName,
 								guildStateConfInfoByState.FamousLevelLimit.ItemVaule
 							})
 						});
-						if (!flag2)
+						if (!achieved)
 						{
-							flag = flag2;
+							allAchieved = achieved;
 						}
 					}
 					break;
@@ -385,13 +385,13 @@ namespace Civilization.GameLogic.Service
 						rewardsData.c1 = API.Text.GetUIString(array[i]);
 						rewardsData.c2 = API.Text.GetUIString(array2[i]);
 						rewardsData.c3 = API.Text.GetUIString(array3[i]);
-						list2.Add(rewardsData);
+						rewardList.Add(rewardsData);
 					}
 				}
 			}
 			this.mPanel.DisplayCondtions(list);
-			this.mPanel.DisplayRewards(list2);
-			this.mPanel.EnableBuildBtn(flag);
+			this.mPanel.DisplayRewards(rewardList);
+			this.mPanel.EnableBuildBtn(allAchieved);
 		}
 
 		public string GetBuildNationIcon(GuildLevel guildLevel)
@@ -473,7 +473,7 @@ namespace Civilization.GameLogic.Service
 			}
 			GuildStateConfInfo guildStateConfInfoByState = this.mGuildStateSerial.GetGuildStateConfInfoByState(num);
 			List<AllianceBuildNationService.AlliaNationCondition> list = new List<AllianceBuildNationService.AlliaNationCondition>();
-			List<AllianceBuildNationService.RewardsData> list2 = new List<AllianceBuildNationService.RewardsData>();
+			List<AllianceBuildNationService.RewardsData> rewardList = new List<AllianceBuildNationService.RewardsData>();
 			// promoData is keyed by row index, so this is the row for index num - 1 (the current
 			// row at state 6); it throws if that index is absent.
 			GuildStateConfInfo guildStateConfInfo = this.promoData[num - 1];
@@ -622,11 +622,11 @@ namespace Civilization.GameLogic.Service
 						rewardsData.c1 = API.Text.GetUIString(array[j]);
 						rewardsData.c2 = API.Text.GetUIString(array2[j]);
 						rewardsData.c3 = API.Text.GetUIString(array3[j]);
-						list2.Add(rewardsData);
+						rewardList.Add(rewardsData);
 					}
 				}
 				this.mPanel.DisplayCondtions(list);
-				this.mPanel.DisplayRewards(list2);
+				this.mPanel.DisplayRewards(rewardList);
 			}
 		}
 
@@ -658,7 +658,7 @@ namespace Civilization.GameLogic.Service
 				this.SendPromote();
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(7);
-				Helper.Net.SendCustom(301, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
 			}
 		}
 

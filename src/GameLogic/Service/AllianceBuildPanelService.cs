@@ -70,9 +70,9 @@ namespace Civilization.GameLogic.Service
                 varStore.Position = 0;
                 nDataPosX = varStore.GetInt();
                 nDataPosY = varStore.GetInt();
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, QueryCreatBuild);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(AllianceBuildPanel.CLICK_BUILD, QueryCreatBuild);
                 mPanel.AddEventListener(2001, OnSelectedBuild);
 
                 // Both replies come through the global event bus, so they must be removed in Stop
@@ -103,7 +103,7 @@ namespace Civilization.GameLogic.Service
                 int nTilePosY = 0;
                 // Converts data coordinates to tile coordinates; terrain is read from the tile,
                 // not from the data grid.
-                TileMap.list[0].GetTileCoordByData((int)nDataPosX, (int)nDataPosY, ref nTilePosX, ref nTilePosY);
+                TileMap.list[0].GetTileCoordByData(nDataPosX, nDataPosY, ref nTilePosX, ref nTilePosY);
                 Tile tempTile = Tile.Get(nTilePosX, nTilePosY);
                 bool isShowInSea = false;
 
@@ -282,16 +282,16 @@ namespace Civilization.GameLogic.Service
                 varStore.AddInt(0);
                 varStore.AddWideStr(name);
                 varStore.AddInt(type);
-                varStore.AddInt((int)nDataPosX);
-                varStore.AddInt((int)nDataPosY);
+                varStore.AddInt(nDataPosX);
+                varStore.AddInt(nDataPosY);
 
-                Helper.Net.SendCustom(303, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, varStore);
             }
         }
 
         private void OnAllianceInfo(ObjectEvent oEvent)
         {
-            VarStore response = oEvent.data as VarStore;
+            VarStore response = oEvent.data;
             if (response == null)
                 return;
 
@@ -308,7 +308,7 @@ namespace Civilization.GameLogic.Service
             // Sub-command 7 on request 301 asks for alliance info; the reply arrives as
             // SC_GUILD_GUILD_INFO.
             varStore.AddInt(7);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         private void QueryCityInfos()
@@ -316,7 +316,7 @@ namespace Civilization.GameLogic.Service
             VarStore varStore = VarStore.CreateVarStore();
             // Sub-command 40 on request 301 asks for the alliance city list.
             varStore.AddInt(40);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         private void OnResponseCityList(ObjectEvent oEvent)
@@ -431,9 +431,9 @@ namespace Civilization.GameLogic.Service
                 return false;
 
             // mPanel is used without a null check; Stop assumes Start found the panel.
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanelShow);
-            mPanel.RemoveEventListener(1001, QueryCreatBuild);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+            mPanel.RemoveEventListener(AllianceBuildPanel.CLICK_BUILD, QueryCreatBuild);
             mPanel.RemoveEventListener(2001, OnSelectedBuild);
 
             API.Event.Remove( EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo );

@@ -43,10 +43,10 @@ namespace Civilization.GameLogic.Service
             mPanel = Helper.GUI.ShowPanel<AllianceBuildUPanel>( varStore );
             if (null != mPanel)
             {
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1003, OnClickBuild);
-                mPanel.AddEventListener(1001, OnClickUpgrade);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(AllianceBuildUPanel.CLICK_BUILDING_ALLIANCE, OnClickBuild);
+                mPanel.AddEventListener(AllianceBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             }
 
             return true;
@@ -75,7 +75,7 @@ namespace Civilization.GameLogic.Service
 
             // The panel's event data is forwarded as the request 303 body unchanged, so the panel
             // must build it in the server's layout.
-            Helper.Net.SendCustom(303, data.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, data.data);
             // Both panels close after sending, so the player returns to the map rather than the
             // build list.
             API.UIService.Close<AllianceBuildUPanelSvr>();
@@ -99,7 +99,7 @@ namespace Civilization.GameLogic.Service
             }
 
             // Request 332 carries the upgrade with the panel's data forwarded as is.
-            Helper.Net.SendCustom(332, data.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, data.data);
             API.UIService.Close<AllianceBuildUPanelSvr>();
             API.UIService.Close<AllianceBuildPanelService>();
 
@@ -187,10 +187,10 @@ namespace Civilization.GameLogic.Service
                 return false;
 
             // mPanel is used without a null check, so Stop assumes Start found the panel.
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanelShow);
-            mPanel.RemoveEventListener(1003, OnClickBuild);
-            mPanel.RemoveEventListener(1001, OnClickUpgrade);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+            mPanel.RemoveEventListener(AllianceBuildUPanel.CLICK_BUILDING_ALLIANCE, OnClickBuild);
+            mPanel.RemoveEventListener(AllianceBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
 
             Helper.GUI.HidePanel<AllianceBuildUPanel>();
 

@@ -47,9 +47,9 @@ namespace Civilization.GameLogic.Service
 
             mPanel = Helper.GUI.ShowPanel<AllianceCityPanel>( varStore );
 
-            mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener( 1001, OnSendCustomMsgAlliance );
-            mPanel.AddEventListener(2003, OnClickMainPos);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.AddEventListener( AllianceCityPanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance );
+            mPanel.AddEventListener(AllianceCityPanel.ON_CLICK_MAINPOS, OnClickMainPos);
 
             return true;
         }
@@ -59,9 +59,9 @@ namespace Civilization.GameLogic.Service
             if (!base.Stop())
                 return false;
 
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(1001, OnSendCustomMsgAlliance);
-            mPanel.RemoveEventListener(2003, OnClickMainPos);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(AllianceCityPanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
+            mPanel.RemoveEventListener(AllianceCityPanel.ON_CLICK_MAINPOS, OnClickMainPos);
 
             Helper.GUI.HidePanel<AllianceCityPanel>();
 
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
             if(null!= evt)
             {
                 // The panel supplies the full request 301 body, including the sub-command.
-                Helper.Net.SendCustom(301, evt.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, evt.data);
             }
         }
     }

@@ -85,8 +85,8 @@ namespace Civilization.GameLogic.Service
                 // Replies arrive on channel 216 for union queries and 403 for fort level info, but
                 // requests go out on 119 and 303. These numbers come in pairs and must change
                 // together.
-                API.Recived.RegistCustomCallback(216, OnUnionHandler);
-                API.Recived.RegistCustomCallback(403, OnFortHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
                 // This guild info listener is added here and is not removed in Destroy.
                 API.Event.Add(EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo);
                 return true;
@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_LOG_REC);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(119, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, outInt);
 
         }
 
@@ -115,7 +115,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_ARMIES);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(119, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, outInt);
 
         }
 
@@ -125,7 +125,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG_UNION.CS_SUB_MSG_QUERY_RES);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(119, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, outInt);
         }
 
         void OnOpenLog(BubbleEventBase bEvent)
@@ -145,7 +145,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_FORT_CANCEL_LEVELUP);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(303, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, outInt);
         }
 
 
@@ -166,7 +166,7 @@ namespace Civilization.GameLogic.Service
                     outInt.AddInt(1);
                     outInt.AddInt(mnDataX);
                     outInt.AddInt(mnDataY);
-                    outInt.AddInt((int)mnType);
+                    outInt.AddInt(mnType);
                     outInt.AddInt(mnLevel);
                     outInt.AddInt64(mUpgradeTime);
                     outInt.AddObject(mResDic);
@@ -192,7 +192,7 @@ namespace Civilization.GameLogic.Service
             outInt.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_FORT_LEVEL_INFO);
             outInt.AddInt(mnDataX);
             outInt.AddInt(mnDataY);
-            Helper.Net.SendCustom(303, outInt);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, outInt);
         }
 
         void OnFortHandler(VarStore args)
@@ -530,7 +530,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The fort name is processed only when a panel exists to show it.
                 fortName = API.ChatDataTool.ProcessBuildName(fortName);
-                mPanel.ShowArmyList(fortName, (int)iCount, (int)num, list, zyID);
+                mPanel.ShowArmyList(fortName, iCount, num, list, zyID);
             }
         }
 
@@ -547,14 +547,14 @@ namespace Civilization.GameLogic.Service
                 // reply arrives.
                 mResDic.Clear();
                 mPanel = Helper.GUI.ShowPanel<AllianceFortMain>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1002, QueryArmyList);
-                mPanel.AddEventListener(1001, QueryResList);
-                mPanel.AddEventListener(1003, QueryLogList);
-                mPanel.AddEventListener(1004, OnOpenLog);
-                mPanel.AddEventListener(1005, OnClickUpgrade);
-                mPanel.AddEventListener(1007, OnClickCancelUpgrade);
-                mPanel.AddEventListener(1006, QueryFortLevelInfo);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYARMY, QueryArmyList);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYRES, QueryResList);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_QUERYLOG, QueryLogList);
+                mPanel.AddEventListener(AllianceFortMain.OPEN_LOG, OnOpenLog);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_UPGRADE, OnClickUpgrade);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_CANCELUPGRADE, OnClickCancelUpgrade);
+                mPanel.AddEventListener(AllianceFortMain.CLICK_SHOWUPGRADE, QueryFortLevelInfo);
                 // Alliance level and order are requested on each open. The reply arrives through
                 // the guild info event registered in Create.
                 QueryAllianceInfo();
@@ -569,14 +569,14 @@ namespace Civilization.GameLogic.Service
             {
                 // Each listener added in Start is removed here, so reopening the screen does not
                 // attach the handlers twice.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1002, QueryArmyList);
-                mPanel.RemoveEventListener(1001, QueryResList);
-                mPanel.RemoveEventListener(1003, QueryLogList);
-                mPanel.RemoveEventListener(1004, OnOpenLog);
-                mPanel.RemoveEventListener(1005, OnClickUpgrade);
-                mPanel.RemoveEventListener(1006, QueryFortLevelInfo);
-                mPanel.RemoveEventListener(1007, OnClickCancelUpgrade);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYARMY, QueryArmyList);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYRES, QueryResList);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_QUERYLOG, QueryLogList);
+                mPanel.RemoveEventListener(AllianceFortMain.OPEN_LOG, OnOpenLog);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_UPGRADE, OnClickUpgrade);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_SHOWUPGRADE, QueryFortLevelInfo);
+                mPanel.RemoveEventListener(AllianceFortMain.CLICK_CANCELUPGRADE, OnClickCancelUpgrade);
                 Helper.GUI.HidePanel<AllianceFortMain>();
                 return true;
             }
@@ -600,8 +600,8 @@ namespace Civilization.GameLogic.Service
                 // Both network callbacks are registered in Create, so they are only dropped on
                 // Destroy and not on Stop. Replies that arrive while the screen is hidden are
                 // still parsed; the panel checks only guard against a null panel.
-                API.Recived.UnRegistCustomCallback(216, OnUnionHandler);
-                API.Recived.UnRegistCustomCallback(403, OnFortHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
                 mPanel = null;
                 Helper.GUI.DestroyPanel<AllianceFortMain>();
                 return true;
@@ -623,7 +623,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(7);
-            Helper.Net.SendCustom(301, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore);
         }
 
         void OnAllianceInfo(ObjectEvent oEvent)

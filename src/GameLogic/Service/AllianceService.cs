@@ -522,7 +522,7 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 //注册换回回调函数 treelist
-                API.Recived.RegistCustomCallback(401, OnAllianceHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
                 //收到军团信息回包
                 API.Event.Add(EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo);
 
@@ -575,7 +575,7 @@ namespace Civilization.GameLogic.Service
 
                 API.Event.Remove(EventDefine.SC_GUILD_GUILD_INFO, OnAllianceInfo);
                 //解除协议回调函数
-                API.Recived.UnRegistCustomCallback(401, OnAllianceHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
                 API.Role.UnBindProp("GuildName", OnGuildNameChange);
                 return true;
             }
@@ -1167,7 +1167,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt((int)CS_SUB_MSG.CS_GUILD_STATE_CHOOSED_COLOUR);
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
 
         /// <summary>
@@ -1311,7 +1311,7 @@ namespace Civilization.GameLogic.Service
             //军团状态0未加入1自由人2军团无国家状态3军团有国家状态
             int iPointAllicanceStatus = 0;
             string allianceText = string.Empty;
-            iPointAllicanceStatus = (int)API.DataService.Get<AllianceService>().State;
+            iPointAllicanceStatus = API.DataService.Get<AllianceService>().State;
             return API.Text.GetUIString(API.StringHelper.StringBuilder(UIString, allianceText));
         }
         #region 发送请求军团信息消息
@@ -1323,7 +1323,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore args = VarStore.CreateVarStore();
             args.AddInt((int)CS_SUB_MSG.CS_GUILD_GUILD_INFO); //军团消息
-            Helper.Net.SendCustom(301, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
         }
         #endregion
         /// <summary>
@@ -1367,7 +1367,7 @@ namespace Civilization.GameLogic.Service
                 return;
             }
 
-            VarStore args = oEvent.data as VarStore;
+            VarStore args = oEvent.data;
             if (args == null) return;
             // Payload starts at 3 because slots 0 to 2 hold the header and sub-command. The read
             // order and types below must match the server field order exactly. One wrong read
@@ -1454,7 +1454,7 @@ namespace Civilization.GameLogic.Service
         {
             if (mClrSeri == null)
             {
-                mClrSeri = API.Serial.GetSerializer<NationColorSerializer>() as NationColorSerializer;
+                mClrSeri = API.Serial.GetSerializer<NationColorSerializer>();
                 if (mClrSeri != null)
                 {
                     mClrSeri.Init();

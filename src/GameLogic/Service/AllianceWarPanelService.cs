@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                API.Recived.RegistCustomCallback(207, OnBattleQueueHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_QUEUE, OnBattleQueueHandler);
                 return true;
             }
             return false;
@@ -92,11 +92,11 @@ namespace Civilization.GameLogic.Service
                 // Start expects a non-null varStore with the army cell data at slot 0.
                 mArmyInfo = varStore.GetObject(0) as ArmyPosCellData;
                 mPanel = Helper.GUI.ShowPanel<AllianceWarPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnChangeArmy);
-                mPanel.AddEventListener(1002, OnSelecteArmy);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(AllianceWarPanel.CLICK_CHANGEARMY, OnChangeArmy);
+                mPanel.AddEventListener(AllianceWarPanel.CLICK_SELECTEARMY, OnSelecteArmy);
                 mPanel.AddEventListener(98004, OnChangeArmy);
-                mPanel.AddEventListener(1003, OnRetreat);
+                mPanel.AddEventListener(AllianceWarPanel.CLICK_RETREAT, OnRetreat);
                 return true;
             }
             return false;
@@ -122,7 +122,7 @@ namespace Civilization.GameLogic.Service
             param.AddInt(armyPos.nCurPosY);
             param.AddInt(armyPos.nReturnX);
             param.AddInt(armyPos.nReturnY);
-            Helper.Net.SendCustom(101, param);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, param);
             API.UIService.Close<AllianceWarPanelService>();
         }
 
@@ -149,7 +149,7 @@ namespace Civilization.GameLogic.Service
                 VarStore param = VarStore.CreateVarStore();
                 param.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_RANDOM_TARGET);
                 param.AddString(mArmyInfo.Source.strArmyUID);
-                Helper.Net.SendCustom(108, param);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_QUEUE, param);
             }
         }
 
@@ -164,7 +164,7 @@ namespace Civilization.GameLogic.Service
                 param.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_CHALLENGE);
                 param.AddString(mArmyInfo.Source.strArmyUID);
                 param.AddString(data.strArmyInfoUID);
-                Helper.Net.SendCustom(108, param);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BATTLE_QUEUE, param);
             }
             // The screen closes after a selection, even when the event is not a UIEvent and
             // nothing was sent.
@@ -175,11 +175,11 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnChangeArmy);
-                mPanel.RemoveEventListener(1002, OnSelecteArmy);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(AllianceWarPanel.CLICK_CHANGEARMY, OnChangeArmy);
+                mPanel.RemoveEventListener(AllianceWarPanel.CLICK_SELECTEARMY, OnSelecteArmy);
                 mPanel.RemoveEventListener(98004, OnChangeArmy);
-                mPanel.RemoveEventListener(1003, OnRetreat);
+                mPanel.RemoveEventListener(AllianceWarPanel.CLICK_RETREAT, OnRetreat);
                 Helper.GUI.HidePanel<AllianceWarPanel>();
                 mPanel = null;
                 return true;
@@ -191,7 +191,7 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(207, OnBattleQueueHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BATTLE_QUEUE, OnBattleQueueHandler);
                 Helper.GUI.DestroyPanel<AllianceWarPanel>();
                 return true;
             }

@@ -201,15 +201,15 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore topInfo = GetTopInfo();
 				mPanel = Helper.GUI.ShowPanel<ArmyPanel>(topInfo);
-				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.AddEventListener(100001, new OnBubbleEventHandler(CreatArmyHandler));
-				mPanel.AddEventListener(100002, new OnBubbleEventHandler(QueryArmyInfoHandler));
-				mPanel.AddEventListener(100005, new OnBubbleEventHandler(DissolveArmyHandler));
-				mPanel.AddEventListener(100003, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
-				mPanel.AddEventListener(100004, new OnBubbleEventHandler(OnShowForceIncrease));
-				API.Recived.RegistCustomCallback(301, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
-				API.Recived.RegistCustomCallback(204, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
-				mPanel.AddEventListener(98004, new OnBubbleEventHandler(OnShowPanel));
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.AddEventListener(ArmyPanel.CREATARMY, new OnBubbleEventHandler(CreatArmyHandler));
+				mPanel.AddEventListener(ArmyPanel.QUERYARMYINFO, new OnBubbleEventHandler(QueryArmyInfoHandler));
+				mPanel.AddEventListener(ArmyPanel.DISSOLVEARMY, new OnBubbleEventHandler(DissolveArmyHandler));
+				mPanel.AddEventListener(ArmyPanel.SHOWREDIFSOURCE, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
+				mPanel.AddEventListener(ArmyPanel.SHOWFORCEINCREASE, new OnBubbleEventHandler(OnShowForceIncrease));
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
+				mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(OnShowPanel));
 				API.Event.Add(EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(OnArmyViewChange));
 				// The property name here must match the one in Stop's UnBindProp, or the binding
 				// is never removed.
@@ -372,7 +372,7 @@ namespace Civilization.GameLogic.Service
 			{
 				VarStore forceData = VarStore.CreateVarStore();
 				forceData.AddObject(cellData);
-				string message = API.Text.GetUIString("UIFormationMsg17", new object[] { API.Text.GetGameConfigString("MarchArmyRetreat") });
+				string message = API.Text.GetUIString("UIFormationMsg17", new object[] { API.Text.GetGameConfigString(Define.GameConfigDefine.MarchArmyRetreat) });
 				API.CommonUI.ShowMsgBox(message, MessageBoxType.OK_CANCEL, new MessagePanel.MsgOkCallBack(OnForceDissolveArmy), forceData, null, null, string.Empty, string.Empty, string.Empty, false, false);
 			}
 		}
@@ -394,7 +394,7 @@ namespace Civilization.GameLogic.Service
 			msg.AddString(cellData.CityUID);
 			msg.AddString(cellData.army.strUID);
 			msg.AddInt(1);
-			Helper.Net.SendCustom(201, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, msg);
 		}
 
 		private void OnForceDissolveArmy(VarStore var)
@@ -412,7 +412,7 @@ namespace Civilization.GameLogic.Service
 			// Forced dissolve to 201 with sub-id 15 needs only the army UID.
 			msg.AddInt(15);
 			msg.AddString(cellData.army.strUID);
-			Helper.Net.SendCustom(201, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, msg);
 		}
 
 		/// <summary>
@@ -579,7 +579,7 @@ namespace Civilization.GameLogic.Service
 		{
 			VarStore msg = VarStore.CreateVarStore();
 			msg.AddInt(3);
-			Helper.Net.SendCustom(105, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, msg);
 		}
 
 		/// <summary>
@@ -589,7 +589,7 @@ namespace Civilization.GameLogic.Service
 		{
 			VarStore msg = VarStore.CreateVarStore();
 			msg.AddInt(14);
-			Helper.Net.SendCustom(201, msg);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, msg);
 		}
 
 		/// <summary>
@@ -600,13 +600,13 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.RemoveEventListener(100001, new OnBubbleEventHandler(CreatArmyHandler));
-				mPanel.RemoveEventListener(100002, new OnBubbleEventHandler(QueryArmyInfoHandler));
-				mPanel.RemoveEventListener(100005, new OnBubbleEventHandler(DissolveArmyHandler));
-				mPanel.RemoveEventListener(98004, new OnBubbleEventHandler(OnShowPanel));
-				mPanel.RemoveEventListener(100003, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
-				mPanel.RemoveEventListener(100004, new OnBubbleEventHandler(OnShowForceIncrease));
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.RemoveEventListener(ArmyPanel.CREATARMY, new OnBubbleEventHandler(CreatArmyHandler));
+				mPanel.RemoveEventListener(ArmyPanel.QUERYARMYINFO, new OnBubbleEventHandler(QueryArmyInfoHandler));
+				mPanel.RemoveEventListener(ArmyPanel.DISSOLVEARMY, new OnBubbleEventHandler(DissolveArmyHandler));
+				mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(OnShowPanel));
+				mPanel.RemoveEventListener(ArmyPanel.SHOWREDIFSOURCE, new OnBubbleEventHandler(OnShowRedifSoucreHanlder));
+				mPanel.RemoveEventListener(ArmyPanel.SHOWFORCEINCREASE, new OnBubbleEventHandler(OnShowForceIncrease));
 				API.Event.Remove(EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(OnArmyViewChange));
 				API.Role.UnBindProp("CreateArmyMaxCounts", new Action(OnArmyMaxCountChange));
 				Helper.GUI.HidePanel<ArmyPanel>();
@@ -620,8 +620,8 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Destroy())
 			{
-				API.Recived.UnRegistCustomCallback(301, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
-				API.Recived.UnRegistCustomCallback(204, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(OnCityArmyCountHandler));
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BUILDING, new NetReciveManager.OnCustom(OnReciveBuildRecruitMsg));
 				Helper.GUI.DestroyPanel<ArmyPanel>();
 				return true;
 			}

@@ -38,10 +38,10 @@ namespace Civilization.GameLogic.Service
 			if (base.Start(varStore))
 			{
 				mPanel = Helper.GUI.ShowPanel<AssistChoicePanel>(varStore);
-				mPanel.AddEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.AddEventListener(1000, new OnBubbleEventHandler(OnAfterShowPanel));
-				mPanel.AddEventListener(2001, new OnBubbleEventHandler(OnClickHire));
-				mPanel.AddEventListener(2002, new OnBubbleEventHandler(OnClickFire));
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.AddEventListener(AssistChoicePanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
+				mPanel.AddEventListener(AssistChoicePanel.ON_CLICK_HIRE, new OnBubbleEventHandler(OnClickHire));
+				mPanel.AddEventListener(AssistChoicePanel.ON_CLICK_FIRE, new OnBubbleEventHandler(OnClickFire));
 				mChoiceOfficeType = (HeroAssistDef.OfficerType)varStore.GetInt(0);
 				return true;
 			}
@@ -52,10 +52,10 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(99001, new OnBubbleEventHandler(OnCloseHandler));
-				mPanel.RemoveEventListener(1000, new OnBubbleEventHandler(OnAfterShowPanel));
-				mPanel.RemoveEventListener(2001, new OnBubbleEventHandler(OnClickHire));
-				mPanel.RemoveEventListener(2002, new OnBubbleEventHandler(OnClickFire));
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, new OnBubbleEventHandler(OnCloseHandler));
+				mPanel.RemoveEventListener(AssistChoicePanel.AFTER_SHOW_PANEL, new OnBubbleEventHandler(OnAfterShowPanel));
+				mPanel.RemoveEventListener(AssistChoicePanel.ON_CLICK_HIRE, new OnBubbleEventHandler(OnClickHire));
+				mPanel.RemoveEventListener(AssistChoicePanel.ON_CLICK_FIRE, new OnBubbleEventHandler(OnClickFire));
 				Helper.GUI.HidePanel<AssistChoicePanel>();
 				mPanel = null;
 				return true;
@@ -110,7 +110,7 @@ namespace Civilization.GameLogic.Service
 				msg.AddInt(general.objIndex);
 				msg.AddInt((int)mChoiceOfficeType);
 				msg.AddInt((int)general.AssistJob);
-				Helper.Net.SendCustom(706, msg);
+				Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_TAKEOFFICE, msg);
 				if (API.UIService.StateRunning<AssistInteractPanelService>())
 				{
 					API.UIService.Get<AssistInteractPanelService>().RefreshSelect(general.objIndex);
@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
 			{
 				API.UIService.Get<AssistInteractPanelService>().RefreshSelect(-1);
 			}
-			Helper.Net.SendCustom(707, var);
+			Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_OM_ASK_RELIEVE, var);
 			API.UIService.Close<AssistChoicePanelService>();
 		}
 

@@ -50,8 +50,7 @@ namespace Civilization.GameLogic.Service
         {
             get
             {                
-                BattleArenaDataService dataService = Civilization.GameLogic.API.DataService.Get<BattleArenaDataService>();
-                return dataService;
+                return Civilization.GameLogic.API.DataService.Get<BattleArenaDataService>();
             }
         }
 
@@ -79,7 +78,7 @@ namespace Civilization.GameLogic.Service
                 panelVarStore.AddObject(grades);
             }
 
-            mBattleArenaStagePanel = Civilization.Core.Helpers.Helper.GUI.ShowPanel<Civilization.GameLogic.UI.BattleArenaStagePanel>(panelVarStore) as Civilization.GameLogic.UI.BattleArenaStagePanel;
+            mBattleArenaStagePanel = Civilization.Core.Helpers.Helper.GUI.ShowPanel<Civilization.GameLogic.UI.BattleArenaStagePanel>(panelVarStore);
 
             if (mBattleArenaStagePanel != null)
             {

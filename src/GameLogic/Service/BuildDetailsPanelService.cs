@@ -71,8 +71,8 @@ namespace Civilization.GameLogic.Service
                                             vs.AddObject(service.detailFactory.Create(mBuildType, _build.GetLevel()));
                                             vs.AddInt(_build.GetLevel());
                                             mPanel = Helper.GUI.ShowPanel<BuildDetailsPanel>(vs);
-                                            mPanel.AddEventListener(99001, OnCloseHandler);
-                                            mPanel.AddEventListener(10003, OnCanleHanlder);
+                                            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                                            mPanel.AddEventListener(BuildDetailsPanel.CanleBuild, OnCanleHanlder);
                                         }
                                     }
                                 }
@@ -120,7 +120,7 @@ namespace Civilization.GameLogic.Service
             mVs.AddInt(mBuildType);
             mVs.AddInt(mBuildID);
             mVs.AddString(GetCityUID());
-            Helper.Net.SendCustom(104, mVs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, mVs);
         }
 
         private string GetCityUID()
@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.Service
             mVs.AddInt(2);
             mVs.AddInt(mBuildType);
             mVs.AddString(GetCityUID());
-            Helper.Net.SendCustom(105, mVs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, mVs);
         }
 
         public override bool Stop()
@@ -150,8 +150,8 @@ namespace Civilization.GameLogic.Service
                 // it exists. Hiding still runs.
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
-                    mPanel.RemoveEventListener(10003, OnCanleHanlder);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                    mPanel.RemoveEventListener(BuildDetailsPanel.CanleBuild, OnCanleHanlder);
                 }
                 Helper.GUI.HidePanel<BuildDetailsPanel>();
                 mPanel = null;

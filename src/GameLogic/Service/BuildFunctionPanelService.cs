@@ -208,7 +208,7 @@ namespace Civilization.GameLogic.Service
         private void OnSureCancleRecruitRedif(VarStore varStore)
         {
             // Custom message 105 carries the cancel-recruit store built in CancleRecruitRedif.
-            Helper.Net.SendCustom(105, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, varStore);
         }
 
         private void OnCanleSpeedUp(VarStore varstore)
@@ -230,7 +230,7 @@ namespace Civilization.GameLogic.Service
 
         private void OnSureCanleUpGrade(VarStore var)
         {
-            Helper.Net.SendCustom(104, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_BUILDING, var);
         }
 
         private void OnIncrease(VarStore varstore)
@@ -541,8 +541,8 @@ namespace Civilization.GameLogic.Service
                         // The listeners are attached only on the success path. Stop removes them
                         // through mPanel, which assumes Start reached this point.
                         mPanel = Helper.GUI.ShowPanelLow<BuildFunctionPanel>(store, true);
-                        mPanel.AddEventListener(99001, OnCloseHandler);
-                        mPanel.AddEventListener(1001, OnSpeedUpHandler);
+                        mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                        mPanel.AddEventListener(BuildFunctionPanel.OnClickItemFunc, OnSpeedUpHandler);
                         return true;
                     }
                 }
@@ -684,8 +684,8 @@ namespace Civilization.GameLogic.Service
             // Start can show it again. Destroy releases it.
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSpeedUpHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(BuildFunctionPanel.OnClickItemFunc, OnSpeedUpHandler);
                 mBuildType = 0;
                 mBuildID = 0;
                 Helper.GUI.HidePanel<BuildFunctionPanel>();

@@ -31,12 +31,12 @@ namespace Civilization.GameLogic.Service
             if (!base.Start(varStore))
                 return false;
             mPanel = Helper.GUI.ShowPanel<ChangePortraitPanel>(varStore);
-            mPanel.AddEventListener(99001, OnCloseHandler);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 
-            mPanel.AddEventListener(1002, OnSureChangeSetPhotoHandler);
+            mPanel.AddEventListener(ChangePortraitPanel.SureChangeSetPhoto, OnSureChangeSetPhotoHandler);
             // The reply handler is registered only while the panel is started and removed in Stop,
             // so replies after Stop show nothing.
-            API.Recived.RegistCustomCallback(1006, OnRecivedSetPhotoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, OnRecivedSetPhotoHandler);
             return true;
         }
 
@@ -46,9 +46,9 @@ namespace Civilization.GameLogic.Service
                 return false;
             // Handlers are removed before the panel is hidden and mPanel cleared, since
             // RemoveEventListener needs the panel reference.
-            API.Recived.UnRegistCustomCallback(1006, OnRecivedSetPhotoHandler);
-            mPanel.RemoveEventListener(1002, OnSureChangeSetPhotoHandler);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SET_PHOTO, OnRecivedSetPhotoHandler);
+            mPanel.RemoveEventListener(ChangePortraitPanel.SureChangeSetPhoto, OnSureChangeSetPhotoHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             Helper.GUI.HidePanel<ChangePortraitPanel>();
             mPanel = null;
             return true;
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_SUB_MSG.CS_SUB_MSG_PLAYER_SET_PHOTO);
             varStore.AddInt(portraitGeneral.headId);
-            Helper.Net.SendCustom(557, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SET_PHOTO, varStore);
         }
 
         /// <summary>

@@ -50,7 +50,7 @@ namespace Civilization.GameLogic.Service
                 // again.
                 API.Chat.BeOpenReconnect = true;
 
-                string config2 = API.Text.GetGameConfigString("WorldChatCost");
+                string config2 = API.Text.GetGameConfigString(Define.GameConfigDefine.WorldChatCost);
                 string[] msg2 = API.StringHelper.Split(config2, ',', StringSplitOptions.RemoveEmptyEntries);
                 // All three parts are required: free count, currency type and price per paid
                 // message, for example "10,2,50". If any is missing, Create fails.
@@ -119,14 +119,14 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<ChatPanel>(vars);
                 // Each listener added here must be removed in Stop with the same id and handler,
                 // or they pile up when the panel is reopened.
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnSwithChatHandler);
-                mPanel.AddEventListener(1002, OnSendMsgHandler);
-                mPanel.AddEventListener(1003, OnClickItemHandler);
-                mPanel.AddEventListener(1004, OnSharePointHandler);
-                mPanel.AddEventListener(98004, OnPanelShowHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(ChatPanel.ONSWITHCHAT, OnSwithChatHandler);
+                mPanel.AddEventListener(ChatPanel.SENDMSG, OnSendMsgHandler);
+                mPanel.AddEventListener(ChatPanel.ONCLICKITEM, OnClickItemHandler);
+                mPanel.AddEventListener(ChatPanel.OnSHAREPOINT, OnSharePointHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
 
-                mPanel.AddEventListener(1005, OnClickYuyinHandler);
+                mPanel.AddEventListener(ChatPanel.ONCLICKYUYIN, OnClickYuyinHandler);
 
                 // The ContinetChatCount binding also updates the area count, because SetWorldCount
                 // chooses what to show from the current channel.
@@ -403,7 +403,7 @@ namespace Civilization.GameLogic.Service
                             // before the first call.
                             if (API.Role.WorldChatCount >= MaxTalkCount)
                             {
-                                string config = API.Text.GetGameConfigString("WorldChatCost");
+                                string config = API.Text.GetGameConfigString(Define.GameConfigDefine.WorldChatCost);
                                 string[] msg = API.StringHelper.Split(config, ',', StringSplitOptions.RemoveEmptyEntries);
                                 // msg[0] is read without a length check; Create already required
                                 // this config to split into exactly three parts, so the index
@@ -733,13 +733,13 @@ namespace Civilization.GameLogic.Service
                 mCurChatChannel = ChatTypeData.CHATROOMTYPE_INVALID;
                 // mPanel is used without a null check, so Stop relies on Start having shown the
                 // panel.
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSwithChatHandler);
-                mPanel.RemoveEventListener(1002, OnSendMsgHandler);
-                mPanel.RemoveEventListener(1003, OnClickItemHandler);
-                mPanel.RemoveEventListener(1004, OnSharePointHandler);
-                mPanel.RemoveEventListener(98004, OnPanelShowHandler);
-                mPanel.RemoveEventListener(1005, OnClickYuyinHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(ChatPanel.ONSWITHCHAT, OnSwithChatHandler);
+                mPanel.RemoveEventListener(ChatPanel.SENDMSG, OnSendMsgHandler);
+                mPanel.RemoveEventListener(ChatPanel.ONCLICKITEM, OnClickItemHandler);
+                mPanel.RemoveEventListener(ChatPanel.OnSHAREPOINT, OnSharePointHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
+                mPanel.RemoveEventListener(ChatPanel.ONCLICKYUYIN, OnClickYuyinHandler);
                 API.Role.UnBindProp("WorldChatCount", OnWorldCountChange);
                 API.Role.UnBindProp("ContinetChatCount", OnWorldCountChange);
                 API.Role.UnBindProp("GuildName", OnPropertyChange);

@@ -58,9 +58,9 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Create())
 			{
-                API.Recived.RegistCustomCallback(301, OnArmyHandler);
-                API.Recived.RegistCustomCallback(201, OnSceneHandler);
-				API.Recived.RegistCustomCallback(401, OnAllianceHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
 				return true;
 			}
 			return false;
@@ -132,10 +132,10 @@ namespace Civilization.GameLogic.Service
 
         void OnArmyCount(int p, VarStore args)
         {
-            int num = args.GetInt(p++);
+            int armyCount = args.GetInt(p++);
             if (mPanel != null)
             {
-                mPanel.OnChuZheng(num);
+                mPanel.OnChuZheng(armyCount);
             }
         }
 		private void OnArmyHandler(VarStore args)
@@ -286,8 +286,8 @@ namespace Civilization.GameLogic.Service
 
 		private void ShowArmyInfo(string armyUID)
 		{
-			long num = 0;
-			long num2 = 0;
+			long weight = 0;
+			long attackCity = 0;
 			int staminaMini = int.MaxValue;
 			string armyName = string.Empty;
 			GeneralInfoService gs = API.DataService.Get<GeneralInfoService>();
@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.Service
 			}
 			// num and num2 are filled by reference with the carry and siege totals that the panel
 			// shows.
-			mGeneralList = gs.GetGeneralByArmyUID(armyUID, mnDataX,mnDataY, ref num, ref num2, RealArmy);
+			mGeneralList = gs.GetGeneralByArmyUID(armyUID, mnDataX,mnDataY, ref weight, ref attackCity, RealArmy);
 			mFormationSer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
 			DFormationInfo formationInfo = mFormationSer.GetFormationById(armyInfo.nFormationID);
 			//城内侦查 圣地侦查 和出征需求一致匹配最小体力
@@ -317,7 +317,7 @@ namespace Civilization.GameLogic.Service
 			}
 			if (mPanel != null)
 			{
-				mPanel.ShowArmyInfo(armyName , num, num2, staminaMini, mGeneralList, formationInfo);
+				mPanel.ShowArmyInfo(armyName , weight, attackCity, staminaMini, mGeneralList, formationInfo);
             }
 		}
 
@@ -394,7 +394,7 @@ namespace Civilization.GameLogic.Service
 		{
 			VarStore args = VarStore.CreateVarStore();
 			args.AddInt(56);
-			Helper.Net.SendCustom(301, args);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, args);
 		}
 
         private void OnClickRecruit(BubbleEventBase bEvent)
@@ -514,7 +514,7 @@ namespace Civilization.GameLogic.Service
 			args.AddInt(12);
 			args.AddInt(mnDataX);
 			args.AddInt(mnDataY);
-			Helper.Net.SendCustom(101, args);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, args);
 		}
 		private void QueryArmyCount(BubbleEventBase bEvent)
 		{
@@ -529,7 +529,7 @@ namespace Civilization.GameLogic.Service
 				args.AddInt(5);
 				args.AddInt(x);
 				args.AddInt(y);
-				Helper.Net.SendCustom(101, args);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, args);
 			}
 		}
 
@@ -548,8 +548,8 @@ namespace Civilization.GameLogic.Service
 			UIEvent evt = bEvent as UIEvent;
 			if (evt != null)
 			{
-				int num = evt.data.GetInt(0);
-				DAllianceBuildInfo buildInfo = buildSer.GetByType(num);
+				int buildType = evt.data.GetInt(0);
+				DAllianceBuildInfo buildInfo = buildSer.GetByType(buildType);
 				if (buildInfo != null)
 				{
 					mPanel.SetBuildInfo(buildInfo);
@@ -636,9 +636,9 @@ namespace Civilization.GameLogic.Service
 			{
 				// The three channel callbacks live from Create to Destroy, so replies can arrive
 				// while the panel is hidden; handlers check mPanel.
-				API.Recived.UnRegistCustomCallback(301, OnArmyHandler);
-				API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
-				API.Recived.UnRegistCustomCallback(401, OnAllianceHandler);
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnArmyHandler);
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+				API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GUILD, OnAllianceHandler);
 				Helper.GUI.DestroyPanel<ChooseArmySurePanel>();
 				mPanel = null;
 				return true;

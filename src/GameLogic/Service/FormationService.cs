@@ -79,8 +79,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Create())
             {
-                API.Recived.RegistCustomCallback(301, new NetReciveManager.OnCustom(this.OnArmyHandler));
-                API.Recived.RegistCustomCallback(216, new NetReciveManager.OnCustom(this.OnUnionHandler));
+                API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(this.OnArmyHandler));
+                API.Recived.RegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_UNION, new NetReciveManager.OnCustom(this.OnUnionHandler));
                 this.QueryCityCanArmyCount();
                 return true;
             }
@@ -134,19 +134,19 @@ namespace Civilization.GameLogic.Service
         {
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(14);
-            Helper.Net.SendCustom(201, store);
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
         }
 
         private void OnLoadHero(UnityEngine.Object oAsset, string strFileName, VarStore varStore)
         {
-            GameObject obj2 = oAsset as GameObject;
-            if (obj2 == null)
+            GameObject heroItem = oAsset as GameObject;
+            if (heroItem == null)
             {
                 LogHelper.LogError(new object[] { "HeroItem is NULL" });
             }
             else
             {
-                this.mHeroItem = obj2;
+                this.mHeroItem = heroItem;
                 this.OpenPanel();
             }
         }
@@ -293,17 +293,17 @@ namespace Civilization.GameLogic.Service
             this.panel = Helper.GUI.ShowPanel<FormationPanel>(varStore);
             if (this.panel != null)
             {
-                this.panel.AddEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
-                this.panel.AddEventListener(0x3e9, new OnBubbleEventHandler(this.OnShowHeroInfo));
-                this.panel.AddEventListener(0x3eb, new OnBubbleEventHandler(this.SendAddGeneral));
-                this.panel.AddEventListener(0x3ec, new OnBubbleEventHandler(this.SendChangeGeneral));
-                this.panel.AddEventListener(0x3ed, new OnBubbleEventHandler(this.SendFormation));
-                this.panel.AddEventListener(0x3ee, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
+                this.panel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnPanelShow));
+                this.panel.AddEventListener(FormationPanel.SHOW_HERO_INFO, new OnBubbleEventHandler(this.OnShowHeroInfo));
+                this.panel.AddEventListener(FormationPanel.ADD_GENERAL, new OnBubbleEventHandler(this.SendAddGeneral));
+                this.panel.AddEventListener(FormationPanel.CHANGE_GENERAL, new OnBubbleEventHandler(this.SendChangeGeneral));
+                this.panel.AddEventListener(FormationPanel.CHANGE_FORMATION, new OnBubbleEventHandler(this.SendFormation));
+                this.panel.AddEventListener(FormationPanel.QUERY_ARMYHERO, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
                 this.panel.AddEventListener(0x17fa1, new OnBubbleEventHandler(this.OnClickPanel));
-                this.panel.AddEventListener(0x3f6, new OnBubbleEventHandler(this.QueryCityCount));
-                this.panel.AddEventListener(0x3f7, new OnBubbleEventHandler(this.DissolveArmy));
-                this.panel.AddEventListener(0x3f8, new OnBubbleEventHandler(this.OpenSaveFormation));
-                this.panel.AddEventListener(0x3fc, new OnBubbleEventHandler(this.OnSelectCity));
+                this.panel.AddEventListener(FormationPanel.QUERY_CITY_COUNT, new OnBubbleEventHandler(this.QueryCityCount));
+                this.panel.AddEventListener(FormationPanel.DISSOLVE_ARMY, new OnBubbleEventHandler(this.DissolveArmy));
+                this.panel.AddEventListener(FormationPanel.OPEN_SAVEFORMATION, new OnBubbleEventHandler(this.OpenSaveFormation));
+                this.panel.AddEventListener(FormationPanel.SELECT_CITY, new OnBubbleEventHandler(this.OnSelectCity));
             }
         }
 
@@ -332,7 +332,7 @@ namespace Civilization.GameLogic.Service
                 // from the event data.
                 store.AddInt(15);
                 store.AddString(this.strArmyId);
-                Helper.Net.SendCustom(201, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -358,13 +358,13 @@ namespace Civilization.GameLogic.Service
             UIEvent event2 = bEvent as UIEvent;
             if ((event2 != null) && (event2.data != null))
             {
-                int num = event2.data.GetInt(0);
+                int formation = event2.data.GetInt(0);
                 VarStore store = VarStore.CreateVarStore();
                 store.AddInt(8);
                 store.AddString(this.strCityId);
                 store.AddString(this.strArmyId);
-                store.AddInt(num);
-                Helper.Net.SendCustom(201, store);
+                store.AddInt(formation);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -396,7 +396,7 @@ namespace Civilization.GameLogic.Service
                 {
                     store.AddInt(chapterId);
                 }
-                Helper.Net.SendCustom(201, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -416,7 +416,7 @@ namespace Civilization.GameLogic.Service
                 store.AddString(this.strCityId);
                 store.AddString(this.strArmyId);
                 store.AddInt(p);
-                Helper.Net.SendCustom(201, store);
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);
             }
         }
 
@@ -436,7 +436,7 @@ namespace Civilization.GameLogic.Service
         private void OnPanelShow(BubbleEventBase bEvent)
         {
             // If WearyValue is missing or doesn't parse as an int, 0 is used.
-            int snum = API.StringHelper.IntParse(API.Text.GetGameConfigString("WearyValue"), 0);
+            int snum = API.StringHelper.IntParse(API.Text.GetGameConfigString(GameConfigDefine.WearyValue), 0);
             this.panel.Init(this.mSoldierSubTypeSer, snum, API.Role.FormationHeroNum, this.mHeroItem);
             API.Event.Add(Civilization.Launch.Event.EventDefine.GeneralInfoDataView_Change, new OnEventDelegate(this.OnChangeGeneral));
             API.Event.Add(Civilization.Launch.Event.EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(this.OnChangeArmy));
@@ -475,7 +475,7 @@ namespace Civilization.GameLogic.Service
                 store.AddString(generalUID);
                 store.AddString(cityUid);
                 store.AddString(armyUid);
-                Helper.Net.SendCustom(345, store);		//自动上阵
+                Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FORMATION_ARYM, store);		//自动上阵
                 ArmyInfoService armyInfoService = API.DataService.Get<ArmyInfoService>();
                 if (customFormationRecData.heroList != null && armyInfoService != null)
                 {
@@ -516,7 +516,7 @@ namespace Civilization.GameLogic.Service
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(7);
             store.AddString(this.strCityId);		//城市UID
-            Helper.Net.SendCustom(201, store);			//查询
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);			//查询
         }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace Civilization.GameLogic.Service
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(7);
             store.AddString(this.strArmyId);
-            Helper.Net.SendCustom(201, store);			//查询
+            Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, store);			//查询
         }
 
         /// <summary>
@@ -581,14 +581,14 @@ namespace Civilization.GameLogic.Service
                     while (count > index)
                     {
                         string cityUid = args.GetString(p++);
-                        int num = args.GetInt(p++);
-                        int num5 = args.GetInt(p++);
+                        int curCount = args.GetInt(p++);
+                        int maxCount = args.GetInt(p++);
                         City data = cityInfoService.GetCityByUID(cityUid);
                         // Cities the local CityInfoService doesn't know are dropped. Their triple
                         // is still consumed and index still advances, so the slots stay aligned.
                         if (data != null)
                         {
-                            CityArmyInfo info = new CityArmyInfo(index, cityUid, data.strName, num, num5, data.nMainCity, data.Level);
+                            CityArmyInfo info = new CityArmyInfo(index, cityUid, data.strName, curCount, maxCount, data.nMainCity, data.Level);
                             if (info.IsMainCity)
                             {
                                 mainCityArmyInfo = info;
@@ -673,10 +673,10 @@ namespace Civilization.GameLogic.Service
             // The first int is read only to advance the position. The second is the army maximum
             // shown by the panel.
             int num = args.GetInt(p++);
-            int num2 = args.GetInt(p++);
+            int armyMax = args.GetInt(p++);
             if (this.panel != null)
             {
-                this.panel.SetArmyMax(num2);
+                this.panel.SetArmyMax(armyMax);
             }
         }
 
@@ -776,11 +776,11 @@ namespace Civilization.GameLogic.Service
         {
             int num = args.GetInt(p++);
             int iFormation = args.GetInt(p++);
-            int num3 = args.GetInt(p++);
+            int generalCount = args.GetInt(p++);
             List<General> generals = new List<General>();
             // Each hero record is five slots: UID, recruit time (Int64), current soldiers, army
             // index, and one slot that is skipped. The p++ keeps the next record aligned.
-            for (int i = 0; i < num3; i++)
+            for (int i = 0; i < generalCount; i++)
             {
                 string uid = args.GetString(p++);
                 long lRecruitTime = args.GetInt64(p++);
@@ -847,16 +847,16 @@ namespace Civilization.GameLogic.Service
                 LogHelper.LogError(new object[] { "list data has null!!!!!" });
                 return 0;
             }
-            int num = general2.nColor.CompareTo(general1.nColor);
-            if (num == 0)
+            int result = general2.nColor.CompareTo(general1.nColor);
+            if (result == 0)
             {
-                num = general2.nLevel.CompareTo(general1.nLevel);
-                if (num == 0)
+                result = general2.nLevel.CompareTo(general1.nLevel);
+                if (result == 0)
                 { 
-                    num = 0;
+                    result = 0;
                 }
             }
-            return num;
+            return result;
         }
 
         private void OnRemoveGeneral(int p, VarStore args)
@@ -864,8 +864,8 @@ namespace Civilization.GameLogic.Service
             // Layout: count followed by that many hero UIDs. A count of 0 still triggers the panel
             // update and the count query.
             List<string> removeUids = new List<string>();
-            int num = args.GetInt(p++);
-            for (int i = 0; i < num; i++)
+            int removeCount = args.GetInt(p++);
+            for (int i = 0; i < removeCount; i++)
             {
                 removeUids.Add(args.GetString(p++));
             }
@@ -897,17 +897,17 @@ namespace Civilization.GameLogic.Service
             {
                 if (this.panel != null)
                 {
-                    this.panel.RemoveEventListener(98004, new OnBubbleEventHandler(this.OnPanelShow));
-                    this.panel.RemoveEventListener(0x3e9, new OnBubbleEventHandler(this.OnShowHeroInfo));
-                    this.panel.RemoveEventListener(0x3eb, new OnBubbleEventHandler(this.SendAddGeneral));
-                    this.panel.RemoveEventListener(0x3ec, new OnBubbleEventHandler(this.SendChangeGeneral));
-                    this.panel.RemoveEventListener(0x3ed, new OnBubbleEventHandler(this.SendFormation));
-                    this.panel.RemoveEventListener(0x3ee, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
+                    this.panel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnPanelShow));
+                    this.panel.RemoveEventListener(FormationPanel.SHOW_HERO_INFO, new OnBubbleEventHandler(this.OnShowHeroInfo));
+                    this.panel.RemoveEventListener(FormationPanel.ADD_GENERAL, new OnBubbleEventHandler(this.SendAddGeneral));
+                    this.panel.RemoveEventListener(FormationPanel.CHANGE_GENERAL, new OnBubbleEventHandler(this.SendChangeGeneral));
+                    this.panel.RemoveEventListener(FormationPanel.CHANGE_FORMATION, new OnBubbleEventHandler(this.SendFormation));
+                    this.panel.RemoveEventListener(FormationPanel.QUERY_ARMYHERO, new OnBubbleEventHandler(this.QueryArmyGeneralInfo));
                     this.panel.RemoveEventListener(0x17fa1, new OnBubbleEventHandler(this.OnClickPanel));
-                    this.panel.RemoveEventListener(0x3f6, new OnBubbleEventHandler(this.QueryCityCount));
-                    this.panel.RemoveEventListener(0x3f7, new OnBubbleEventHandler(this.DissolveArmy));
-                    this.panel.RemoveEventListener(0x3f8, new OnBubbleEventHandler(this.OpenSaveFormation));
-                    this.panel.RemoveEventListener(0x3fc, new OnBubbleEventHandler(this.OnSelectCity));
+                    this.panel.RemoveEventListener(FormationPanel.QUERY_CITY_COUNT, new OnBubbleEventHandler(this.QueryCityCount));
+                    this.panel.RemoveEventListener(FormationPanel.DISSOLVE_ARMY, new OnBubbleEventHandler(this.DissolveArmy));
+                    this.panel.RemoveEventListener(FormationPanel.OPEN_SAVEFORMATION, new OnBubbleEventHandler(this.OpenSaveFormation));
+                    this.panel.RemoveEventListener(FormationPanel.SELECT_CITY, new OnBubbleEventHandler(this.OnSelectCity));
                 }
                 API.Event.Remove(Civilization.Launch.Event.EventDefine.GeneralInfoDataView_Change, new OnEventDelegate(this.OnChangeGeneral));
                 API.Event.Remove(Civilization.Launch.Event.EventDefine.ArmyInfoDataView_Change, new OnEventDelegate(this.OnChangeArmy));
@@ -940,8 +940,8 @@ namespace Civilization.GameLogic.Service
                     this.mSoldierSubTypeSer.Destroy();
                     this.mSoldierSubTypeSer = null;
                 }
-                API.Recived.UnRegistCustomCallback(216, new NetReciveManager.OnCustom(this.OnUnionHandler));
-                API.Recived.UnRegistCustomCallback(301, new NetReciveManager.OnCustom(this.OnArmyHandler));
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_UNION, new NetReciveManager.OnCustom(this.OnUnionHandler));
+                API.Recived.UnRegistCustomCallback(ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, new NetReciveManager.OnCustom(this.OnArmyHandler));
                 Helper.GUI.DestroyPanel<FormationPanel>();
                 return true;
             }

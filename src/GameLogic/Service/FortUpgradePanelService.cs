@@ -36,8 +36,8 @@ namespace Civilization.GameLogic.Service
             {
                 // Handlers stay registered for the life of the service, across Start and Stop, and
                 // are removed only in Destroy.
-                API.Recived.RegistCustomCallback(403, OnFortHandler);
-                API.Recived.RegistCustomCallback(216, OnUnionHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
                 return true;
             }
             return false;
@@ -81,7 +81,7 @@ namespace Civilization.GameLogic.Service
             var.AddInt(5);
             var.AddInt(nDataX);
             var.AddInt(nDataY);
-            Helper.Net.SendCustom(119, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_UNION, var);
         }
 
         void QueryFortLevelInfo()
@@ -189,8 +189,8 @@ namespace Civilization.GameLogic.Service
                 // Listeners are added on every successful open; if both replies came again without
                 // a Stop, handlers would be registered twice.
                 mPanel.AddEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnUpgrade);
-                mPanel.AddEventListener(1002, CancleUpgrade);
+                mPanel.AddEventListener(FortUpgradePanel.CLICK_UPGRADE, OnUpgrade);
+                mPanel.AddEventListener(FortUpgradePanel.CLICK_CANCELUPGRADE, CancleUpgrade);
             }
         }
 
@@ -217,8 +217,8 @@ namespace Civilization.GameLogic.Service
                 if (mPanel != null)
                 {
                     this.mPanel.RemoveEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-                    mPanel.RemoveEventListener(1001, OnUpgrade);
-                    mPanel.RemoveEventListener(1002, CancleUpgrade);
+                    mPanel.RemoveEventListener(FortUpgradePanel.CLICK_UPGRADE, OnUpgrade);
+                    mPanel.RemoveEventListener(FortUpgradePanel.CLICK_CANCELUPGRADE, CancleUpgrade);
                 }
                 Helper.GUI.HidePanel<FortUpgradePanel>();
                 mPanel = null;
@@ -231,8 +231,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Destroy())
             {
-                API.Recived.UnRegistCustomCallback(403, OnFortHandler);
-                API.Recived.UnRegistCustomCallback(216, OnUnionHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_FORT, OnFortHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_UNION, OnUnionHandler);
                 Helper.GUI.DestroyPanel<FortUpgradePanel>();
                 return true;
             }

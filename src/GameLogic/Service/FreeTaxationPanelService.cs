@@ -88,10 +88,10 @@ namespace Civilization.GameLogic.Service
             local.AddObject(GetList());
             mPanel = Helper.GUI.ShowPanel<FreeTaxationPanel>(local);
             mPanel.AddEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-            mPanel.AddEventListener(1001, OnFreeTaxationHandler);
-            mPanel.AddEventListener(1002, OnUseMoneyTaxationHandler);
-            mPanel.AddEventListener(1003, OnGetMoreHandler);
-            mPanel.AddEventListener(98004, OnShowPanelHandler);
+            mPanel.AddEventListener(FreeTaxationPanel.FreeTaxation, OnFreeTaxationHandler);
+            mPanel.AddEventListener(FreeTaxationPanel.UseMoneyTaxation, OnUseMoneyTaxationHandler);
+            mPanel.AddEventListener(FreeTaxationPanel.GetMore, OnGetMoreHandler);
+            mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanelHandler);
         }
 
         List<FreeTaxationData> GetList()
@@ -234,10 +234,10 @@ namespace Civilization.GameLogic.Service
                 mCostTimer = 0;
                 mMaxFreeCount = 0;
                 this.mPanel.RemoveEventListener(GameConst.BUTTON_CLOSE, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnFreeTaxationHandler);
-                mPanel.RemoveEventListener(1002, OnUseMoneyTaxationHandler);
-                mPanel.RemoveEventListener(1003, OnGetMoreHandler);
-                mPanel.RemoveEventListener(98004, OnShowPanelHandler);
+                mPanel.RemoveEventListener(FreeTaxationPanel.FreeTaxation, OnFreeTaxationHandler);
+                mPanel.RemoveEventListener(FreeTaxationPanel.UseMoneyTaxation, OnUseMoneyTaxationHandler);
+                mPanel.RemoveEventListener(FreeTaxationPanel.GetMore, OnGetMoreHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanelHandler);
                 // A new delegate to the same instance method compares equal, so it matches the one
                 // bound earlier.
                 API.Role.UnBindProp("NextTaxationTime", new Action(OnTaxtionTimeChange));

@@ -89,7 +89,7 @@ namespace Civilization.GameLogic.Service
                 API.Event.Add(EventDefine.BuildingRecord_Change, BuildingRecord_Change);
 			    API.Event.Add(EventDefine.BuildingRecruitRecord_Change, BuildingRecruitRecord_Change);
                 API.Event.Add(EventDefine.UnLockAreaRecord_Change, UnLockAreaRecord_Change);
-                API.Recived.RegistCustomCallback((int)SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
+                API.Recived.RegistCustomCallback(SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
                 return true;
 			}
 			return false;
@@ -183,7 +183,7 @@ namespace Civilization.GameLogic.Service
                         var buildonclick = VarStore.CreateVarStore();
                         buildonclick.AddInt(4);
                         buildonclick.AddInt((int)mType);
-                        buildonclick.AddInt((int)mID);
+                        buildonclick.AddInt(mID);
                         API.Event.Send(EventDefine.BuildOnClick, buildonclick);
                     }
 
@@ -580,11 +580,11 @@ namespace Civilization.GameLogic.Service
                 AddBuildHeadInfo(unit.transform, unit, BuildInfo.BuildName, Info.Level, state, mEndTimer, timer);
             else
             {
-                VarStore obj = VarStore.CreateVarStore();
-                obj.AddObject(unit);
-                obj.AddObject(Info);
-                obj.AddObject(BuildInfo);
-                mBuildHeadchace.Add(obj);
+                VarStore cachedInfo = VarStore.CreateVarStore();
+                cachedInfo.AddObject(unit);
+                cachedInfo.AddObject(Info);
+                cachedInfo.AddObject(BuildInfo);
+                mBuildHeadchace.Add(cachedInfo);
             }
         }
 
@@ -597,7 +597,7 @@ namespace Civilization.GameLogic.Service
         {
             if (null == unit || null == Info || null == BuildInfo || null == mData || null == sBuildingInfo) return null;
 
-            VarStore obj = VarStore.CreateVarStore();
+            VarStore buildState = VarStore.CreateVarStore();
             if (API.DataService.StateRunning<MainCityDataService>())
             {
                 var _mainCityService = API.DataService.Get<MainCityDataService>();
@@ -623,12 +623,12 @@ namespace Civilization.GameLogic.Service
                         mEndTimer = mData.TotalTime;
                     }
 
-                    obj.AddInt((int)state);
-                    obj.AddInt64(timer);
-                    obj.AddInt64(mEndTimer);
+                    buildState.AddInt((int)state);
+                    buildState.AddInt64(timer);
+                    buildState.AddInt64(mEndTimer);
                 }
             }
-            return obj;
+            return buildState;
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace Civilization.GameLogic.Service
             // The result holds exactly three entries: state, remaining timer and total time. It is
             // left empty when the city data service is not running, so callers test for a count of
             // 3 and otherwise fall back to None and zeros.
-            VarStore obj = VarStore.CreateVarStore();
+            VarStore buildState = VarStore.CreateVarStore();
             if (API.DataService.StateRunning<MainCityDataService>())
             {
                 var _mainCityService = API.DataService.Get<MainCityDataService>();
@@ -727,12 +727,12 @@ namespace Civilization.GameLogic.Service
                         }
                     }
 
-                    obj.AddInt((int)state);
-                    obj.AddInt64(timer);
-                    obj.AddInt64(mEndTimer);
+                    buildState.AddInt((int)state);
+                    buildState.AddInt64(timer);
+                    buildState.AddInt64(mEndTimer);
                 }
             }
-            return obj;
+            return buildState;
         }
 
         /// <summary>
@@ -742,7 +742,7 @@ namespace Civilization.GameLogic.Service
         VarStore CheckBuildState(BuildUnit unit, InnercityLevelupInfo Info, InnerCityBuildInfo BuildInfo, SBuildingInfo sBuildingInfo)
         {
             if (null == unit || null == Info || null == BuildInfo || null == sBuildingInfo) return null;
-            VarStore obj = VarStore.CreateVarStore();
+            VarStore buildState = VarStore.CreateVarStore();
             if (API.DataService.StateRunning<MainCityDataService>())
             {
                 var _mainCityService = API.DataService.Get<MainCityDataService>();
@@ -773,12 +773,12 @@ namespace Civilization.GameLogic.Service
                         }
                     }
 
-                    obj.AddInt((int)state);
-                    obj.AddInt64(timer);
-                    obj.AddInt64(mEndTimer);
+                    buildState.AddInt((int)state);
+                    buildState.AddInt64(timer);
+                    buildState.AddInt64(mEndTimer);
                 }
             }
-            return obj;
+            return buildState;
         }
 
         /// <summary>
@@ -843,7 +843,7 @@ namespace Civilization.GameLogic.Service
                                     var _mBuildingScene = API.SceneService.Get<MainCitySceneService>();
                                     if (null != _mBuildingScene && _mBuildingScene.buildingHelper != null)
                                     {
-                                        var io = _mBuildingScene.buildingHelper.GetBuildUnit((int)_sBuildInfo.mChunkID);
+                                        var io = _mBuildingScene.buildingHelper.GetBuildUnit(_sBuildInfo.mChunkID);
                                         if (null != io)
                                         {
                                             InnerCityBuildInfo BuildInfo = _mainCityService.GetBuildInfo(_sBuildInfo.mBuildType);
@@ -900,7 +900,7 @@ namespace Civilization.GameLogic.Service
                             if (null != _mBuildingScene && _mBuildingScene.buildingHelper != null)
                             {
 
-                                var io = _mBuildingScene.buildingHelper.GetBuildUnit((int)sdata.mChunkID);
+                                var io = _mBuildingScene.buildingHelper.GetBuildUnit(sdata.mChunkID);
                                 if (null != io)
                                 {
                                     InnerCityBuildInfo BuildInfo = _mainCityService.GetBuildInfo(sdata.mBuildType);
@@ -1040,7 +1040,7 @@ namespace Civilization.GameLogic.Service
 			    API.Event.Remove(EventDefine.BuildingRecord_Change, BuildingRecord_Change);
 			    API.Event.Remove(EventDefine.BuildingRecruitRecord_Change, BuildingRecruitRecord_Change);
                 API.Event.Remove(EventDefine.UnLockAreaRecord_Change, UnLockAreaRecord_Change);
-                API.Recived.UnRegistCustomCallback((int)SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
+                API.Recived.UnRegistCustomCallback(SubOperationType.AddRecruitingredifMsg, OnReciveAddRedifMsg);
 				if (null != mPanel)
 				{
 					mPanel.RemoveEventListener((int)HeadInfoPanel.HeadInfoEvent.Quit, OnCloseHandler);

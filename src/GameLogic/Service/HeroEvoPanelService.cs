@@ -46,16 +46,16 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore) == true)
             {
                 mPanel = Helper.GUI.ShowPanel<HeroEvoPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // Every listener and callback added here has a matching removal in Stop; keep the
                 // two lists in step, or handlers on a closed panel keep firing.
                 mPanel.AddEventListener((int)E_ButtonEvents.EvoHero, SendEvoHero);
-                mPanel.AddEventListener(1444, OnGetWayHandler);
+                mPanel.AddEventListener(HeroEvoPanel.GET_WAY, OnGetWayHandler);
 
                 API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
                 // 402 is the server message that HeroCardInfoPanelService's sub-messages also
                 // decode; this panel only reacts to the unlocked soldier list.
-                API.Recived.RegistCustomCallback(402, OnHeroCardInfoHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
 
                 return true;
             }
@@ -71,10 +71,10 @@ namespace Civilization.GameLogic.Service
                 // because those two outlive the panel.
                 API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
 
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 mPanel.RemoveEventListener((int)E_ButtonEvents.EvoHero, SendEvoHero);
-                mPanel.RemoveEventListener(1444, OnGetWayHandler);
-                API.Recived.UnRegistCustomCallback(402, OnHeroCardInfoHandler);
+                mPanel.RemoveEventListener(HeroEvoPanel.GET_WAY, OnGetWayHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_HERO_CULTIVATE, OnHeroCardInfoHandler);
 
                 Helper.GUI.HidePanel<HeroEvoPanel>();
                 mPanel = null;
@@ -196,7 +196,7 @@ namespace Civilization.GameLogic.Service
                 // The request body is the sub-message index followed by the hero id; the server
                 // reads it in that order.
                 varStore.AddString(id);
-                Helper.Net.SendCustom(317, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_HERO_EVOLUTION, varStore);
             }
         }
 

@@ -99,22 +99,22 @@ namespace Civilization.GameLogic.Service
             mGeneral = varStore.GetObject(0) as General;
             // Shown through the high layer variant; varStore must hold the general at slot 0.
             mPanel = Helper.GUI.ShowPanelHigh<HeroTalentTreePanel>(varStore, true);
-            mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener(1001, OnLoadTalentTree01);
-            mPanel.AddEventListener(1002, OnLoadTalentTree02);
-            mPanel.AddEventListener(1003, OnLoadTalentTree03);
-            mPanel.AddEventListener(1004, OnLoadTalentTree04);
-            mPanel.AddEventListener(1012, OnClickReset);
-            mPanel.AddEventListener(1011, OnQueryInfo);
-            mPanel.AddEventListener(1010, OnClickUpGrade);
-            mPanel.AddEventListener(1013, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
-            mPanel.AddEventListener(1109, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
-            mPanel.AddEventListener(1111, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
-            mPanel.AddEventListener(1112, OnForgotFreeTalentPoint);//忘记天赋点
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE01_LOADCOMPLETE, OnLoadTalentTree01);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE02_LOADCOMPLETE, OnLoadTalentTree02);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE03_LOADCOMPLETE, OnLoadTalentTree03);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_TALENTTREE04_LOADCOMPLETE, OnLoadTalentTree04);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_CLEAR_TREE, OnClickReset);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_CLICK_UPGRADE, OnClickUpGrade);
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TALENT_REDPOINT, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_CLICK_FREE_TALENT_ITEM, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TREE_INFO, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
+            mPanel.AddEventListener(HeroTalentTreePanel.ON_FORGET_FREE_TREE, OnForgotFreeTalentPoint);//忘记天赋点
             // Replies on 421 carry free talent book sub messages, and replies on 404 carry tree
             // point sub messages.
-            API.Recived.RegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
-            API.Recived.RegistCustomCallback(404, OnTalentTreeInfoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
             API.Event.Add(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
 
             return true;
@@ -127,23 +127,23 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
             API.Event.Remove(EventDefine.GeneralInfoDataView_Change, OnGeneralInfoChange);
-            API.Recived.UnRegistCustomCallback(404, OnTalentTreeInfoHandler);
-            API.Recived.UnRegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_TREE, OnTalentTreeInfoHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
             // Stop removes the 1112 listener twice; a maintainer should keep this list in step
             // with the registrations in Start.
-            mPanel.RemoveEventListener(1012, OnClickReset);
-            mPanel.RemoveEventListener(1011, OnQueryInfo);
-            mPanel.RemoveEventListener(1010, OnClickUpGrade);
-            mPanel.RemoveEventListener(1013, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
-            mPanel.RemoveEventListener(1112, OnForgotFreeTalentPoint);//忘记天赋点
-            mPanel.RemoveEventListener(1109, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
-            mPanel.RemoveEventListener(1111, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
-            mPanel.RemoveEventListener(1112, OnForgotFreeTalentPoint);//忘记天赋点
-            mPanel.RemoveEventListener(1001, OnLoadTalentTree01);
-            mPanel.RemoveEventListener(1002, OnLoadTalentTree02);
-            mPanel.RemoveEventListener(1003, OnLoadTalentTree03);
-            mPanel.RemoveEventListener(1004, OnLoadTalentTree04);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_CLEAR_TREE, OnClickReset);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_QUERY_TREE_INFO, OnQueryInfo);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_CLICK_UPGRADE, OnClickUpGrade);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TALENT_REDPOINT, QueryFreeTalentState);//打开自由天赋界面，查询对应天赋信息
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_FORGET_FREE_TREE, OnForgotFreeTalentPoint);//忘记天赋点
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_CLICK_FREE_TALENT_ITEM, OnClickFreeTalentItem);//通知点击自由天赋按钮，打开选天赋弹窗
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_QUERY_FREE_TREE_INFO, OnQueryFreeTalentInfo);//打开弹窗，询问英雄学到的天赋
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_FORGET_FREE_TREE, OnForgotFreeTalentPoint);//忘记天赋点
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE01_LOADCOMPLETE, OnLoadTalentTree01);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE02_LOADCOMPLETE, OnLoadTalentTree02);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE03_LOADCOMPLETE, OnLoadTalentTree03);
+            mPanel.RemoveEventListener(HeroTalentTreePanel.ON_TALENTTREE04_LOADCOMPLETE, OnLoadTalentTree04);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
             Helper.GUI.HidePanel<HeroTalentTreePanel>();
             mPanel = null;
             return true;
@@ -257,7 +257,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_SUB_MSG_LEVEL_UP_POINT);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(304, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, vs);
             }
         }
 
@@ -270,7 +270,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_SUB_MSG_CLEAR_ALL_TREE);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(304, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, vs);
             }
         }
 
@@ -282,7 +282,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_SUB_MSG_QUERY_TREE_INFO);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(304, vs);//去询问服务器相应英雄 分配的技能点信息，后续相应
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_TREE, vs);//去询问服务器相应英雄 分配的技能点信息，后续相应
             }
         }
 
@@ -299,7 +299,7 @@ namespace Civilization.GameLogic.Service
             VarStore vs = VarStore.CreateVarStore();
             vs.AddInt(CS_TALENT_BOOK_HERO_CAN_LEARN_QUERY);
             vs.AddString(mGeneral.strUID);
-            Helper.Net.SendCustom(327, vs);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, vs);
         }
 
         void OnClickFreeTalentItem(BubbleEventBase bEvent)
@@ -348,7 +348,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_TALENT_BOOK_QUERY);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(327, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, vs);
             }
         }
 
@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.Service
                 VarStore vs = VarStore.CreateVarStore();
                 vs.AddInt(CS_TALENT_BOOK_FORGET);
                 vs.Append(e.data);
-                Helper.Net.SendCustom(327, vs);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, vs);
             }
         }
 

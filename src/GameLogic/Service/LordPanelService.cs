@@ -39,7 +39,7 @@ namespace Civilization.GameLogic.Service
                 // The 301 callback is registered once in Create and removed only in Destroy, so it
                 // stays active between Stop and Start. The handler checks mPanel for null for that
                 // reason.
-                API.Recived.RegistCustomCallback(301, OnCityArmyCountHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnCityArmyCountHandler);
                 return true;
             }
             return false;
@@ -54,19 +54,19 @@ namespace Civilization.GameLogic.Service
                 var.AddString(API.Role.UniqueId);
                 API.DataService.Open<LordDataService>(var);
                 mPanel = Helper.GUI.ShowPanel<LordPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-				mPanel.AddEventListener(1001, OnSendCustomMsgPlayer);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+				mPanel.AddEventListener(LordPanel.ON_SEND_CSMSG_PLAYER, OnSendCustomMsgPlayer);
 
-				mPanel.AddEventListener(1002, OnOpenNobilityPanel);
-				mPanel.AddEventListener(1003, OnClickPlayerState);
-				mPanel.AddEventListener(1004, OnClickDomain);
-				mPanel.AddEventListener(1005, OnClickRank);
-				mPanel.AddEventListener(1006, OnClickAchievement);
-				mPanel.AddEventListener(1007, OnClickSystemSetttingHanlder);
-                mPanel.AddEventListener(1008, OnClickFriends);
-                mPanel.AddEventListener(1009, OnClickPortraitHandler);
-                mPanel.AddEventListener(1010, OnClickSkin);
-                mPanel.AddEventListener(1011,OnClickMedal);
+				mPanel.AddEventListener(LordPanel.ON_OPEN_NOBILITY, OnOpenNobilityPanel);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_PLAYER_STATE, OnClickPlayerState);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_DOMAIN, OnClickDomain);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_RANK, OnClickRank);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_ACHIEVEMENT, OnClickAchievement);
+				mPanel.AddEventListener(LordPanel.ON_CLICK_SYSTEMSETTING, OnClickSystemSetttingHanlder);
+                mPanel.AddEventListener(LordPanel.ON_OPEN_FRIENDS, OnClickFriends);
+                mPanel.AddEventListener(LordPanel.ON_CLICK_SHOW_PORTRAIT, OnClickPortraitHandler);
+                mPanel.AddEventListener(LordPanel.ON_CLICK_SHOW_SKIN, OnClickSkin);
+                mPanel.AddEventListener(LordPanel.ON_CLICK_MEDAL,OnClickMedal);
 
 				// Each binding here needs a matching UnBindProp in Stop, using the same property
 				// name and handler. Both territory properties share one handler, and so do both
@@ -94,7 +94,7 @@ namespace Civilization.GameLogic.Service
 
                 // The 220 callback exists only while the panel is started. The handler still
                 // returns early if the panel is gone.
-                API.Recived.RegistCustomCallback(220, OnPlayerMsgHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
 
                 // The army count is requested on every Start, and the answer arrives through the
                 // 301 callback.
@@ -129,20 +129,20 @@ namespace Civilization.GameLogic.Service
 
                 API.Role.UnBindProp("PlayerNotice", OnNoticeChange);
 
-                mPanel.RemoveEventListener(1002, OnOpenNobilityPanel);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSendCustomMsgPlayer);
-                mPanel.RemoveEventListener(1003, OnClickPlayerState);
-                mPanel.RemoveEventListener(1004, OnClickDomain);
-                mPanel.RemoveEventListener(1005, OnClickRank);
-                mPanel.RemoveEventListener(1006, OnClickAchievement);
-                mPanel.RemoveEventListener(1007, OnClickSystemSetttingHanlder);
-                mPanel.RemoveEventListener(1008, OnClickFriends);
-                mPanel.RemoveEventListener(1009, OnClickPortraitHandler);
-                mPanel.RemoveEventListener(1010, OnClickSkin);
-                mPanel.RemoveEventListener(1011, OnClickMedal);
+                mPanel.RemoveEventListener(LordPanel.ON_OPEN_NOBILITY, OnOpenNobilityPanel);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(LordPanel.ON_SEND_CSMSG_PLAYER, OnSendCustomMsgPlayer);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_PLAYER_STATE, OnClickPlayerState);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_DOMAIN, OnClickDomain);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_RANK, OnClickRank);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_ACHIEVEMENT, OnClickAchievement);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_SYSTEMSETTING, OnClickSystemSetttingHanlder);
+                mPanel.RemoveEventListener(LordPanel.ON_OPEN_FRIENDS, OnClickFriends);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_SHOW_PORTRAIT, OnClickPortraitHandler);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_SHOW_SKIN, OnClickSkin);
+                mPanel.RemoveEventListener(LordPanel.ON_CLICK_MEDAL, OnClickMedal);
 
-                API.Recived.UnRegistCustomCallback(220, OnPlayerMsgHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
                 Helper.GUI.HidePanel<LordPanel>();
                 mPanel = null;
                 return true;
@@ -156,7 +156,7 @@ namespace Civilization.GameLogic.Service
             {
                 API.DataService.Close<LordDataService>();
                 Helper.GUI.DestroyPanel<LordPanel>();
-                API.Recived.UnRegistCustomCallback(301, OnCityArmyCountHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_ARMY_MGT, OnCityArmyCountHandler);
                 return true;
             }
             return false;
@@ -181,7 +181,7 @@ namespace Civilization.GameLogic.Service
 			UIEvent evt = bEvent as UIEvent;
 			if (evt != null)
 			{
-				Helper.Net.SendCustom(125, evt.data);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, evt.data);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore var = VarStore.CreateVarStore();
             var.AddInt((int)FormationService.CS_SUB_MSG.CS_SUB_MSG_QUERY_CREATE_ARMIES_COUNT);
-            Helper.Net.SendCustom(201, var);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ARMY_MGT, var);
         }
 
         /// <summary>

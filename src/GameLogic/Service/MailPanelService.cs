@@ -368,7 +368,7 @@ namespace Civilization.GameLogic.Service
             {             
                 // "MailCount" is read from game config, and 0 is used if it is missing or does not
                 // parse.
-                nMailCount = API.StringHelper.IntParse(API.Text.GetGameConfigString("MailCount"), 0);
+                nMailCount = API.StringHelper.IntParse(API.Text.GetGameConfigString(Define.GameConfigDefine.MailCount), 0);
                 OpenPanel();
                 return true;
             }
@@ -381,27 +381,27 @@ namespace Civilization.GameLogic.Service
             if (mPanel != null)
             {
                 //注册响应
-                API.Recived.RegistCustomCallback(405, OnMailHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL, OnMailHandler);
                 //事件响应
                 API.Event.Add(Launch.Event.EventDefine.MailRecord_Change, OnChangeMail);
     
                 //窗口响应
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1013, OnClickMailTime);
-                mPanel.AddEventListener(1002, OnOpenMailByType);
-                mPanel.AddEventListener(1003, QueryMailData);
-                mPanel.AddEventListener(1004, DeleteMail);
-                mPanel.AddEventListener(1014, DeletePlayerMail);
-                mPanel.AddEventListener(1007, DeleteMailAll);
-                mPanel.AddEventListener(1005, ReceiveMail);
-                mPanel.AddEventListener(1006, ReceiveMailAll);
-                mPanel.AddEventListener(1008, OpenWriteMail);
-                mPanel.AddEventListener(1009, QueryChat);
+                mPanel.AddEventListener(Launch.Event.DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(Launch.Event.DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(UI.MailPanel.OPEN_MAIL_TIME, OnClickMailTime);
+                mPanel.AddEventListener(UI.MailPanel.OPEN_MAILTYPE, OnOpenMailByType);
+                mPanel.AddEventListener(UI.MailPanel.QUERY_MAILDATA, QueryMailData);
+                mPanel.AddEventListener(UI.MailPanel.DELETE_MAIL, DeleteMail);
+                mPanel.AddEventListener(UI.MailPanel.DELETE_PLAYER_MAIL, DeletePlayerMail);
+                mPanel.AddEventListener(UI.MailPanel.DELETE_ALLMAIL, DeleteMailAll);
+                mPanel.AddEventListener(UI.MailPanel.RECEIVE_MAIL, ReceiveMail);
+                mPanel.AddEventListener(UI.MailPanel.RECEIVE_ALLMAIL, ReceiveMailAll);
+                mPanel.AddEventListener(UI.MailPanel.OPEN_WRITEMAIL, OpenWriteMail);
+                mPanel.AddEventListener(UI.MailPanel.QUERY_CHAT, QueryChat);
 
-                mPanel.AddEventListener(1010, SendSecretMsg);
-                mPanel.AddEventListener(1011, OnClickItemHandler);
-                mPanel.AddEventListener(1012, OnClickPosHandler);
+                mPanel.AddEventListener(UI.MailPanel.SEND_SECRETMSG, SendSecretMsg);
+                mPanel.AddEventListener(UI.MailPanel.ONCLICKITEM, OnClickItemHandler);
+                mPanel.AddEventListener(UI.MailPanel.ONCLICKPOS, OnClickPosHandler);
             }
         }
 
@@ -530,7 +530,7 @@ namespace Civilization.GameLogic.Service
             // through OnMailHandler.
             Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
             varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_PICK_ALL);
-            Core.Helpers.Helper.Net.SendCustom(305, varStore);
+            Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
         }
 
         /// <summary>
@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.Service
                 Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                 varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_PICK);
                 varStore.AddString(strUid);
-                Core.Helpers.Helper.Net.SendCustom(305, varStore);
+                Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             }
         }
 
@@ -557,7 +557,7 @@ namespace Civilization.GameLogic.Service
         {
             Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
             varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_DELETE_ALL);
-            Core.Helpers.Helper.Net.SendCustom(305, varStore);
+            Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             // The locally received serials are cleared right away, without waiting for the server
             // reply.
             if(API.DataService.StateRunning<MailDataService>())
@@ -580,7 +580,7 @@ namespace Civilization.GameLogic.Service
                 Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                 varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_DELETE);
                 varStore.AddString(strUid);
-                Core.Helpers.Helper.Net.SendCustom(305, varStore);
+                Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             }
         }
 
@@ -660,7 +660,7 @@ namespace Civilization.GameLogic.Service
                 Core.Var.VarStore varStore = Core.Var.VarStore.CreateVarStore();
                 varStore.AddInt((int)MailPanelService.SystemMailSubMsg.MAIL_SUB_MSG_READ);
                 varStore.AddString(strUid);
-                Core.Helpers.Helper.Net.SendCustom(305, varStore);
+                Core.Helpers.Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SYSTEM_MAIL, varStore);
             }
         }
 
@@ -838,21 +838,21 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnPanelShow);
-                mPanel.RemoveEventListener(1013, OnClickMailTime);
-                mPanel.RemoveEventListener(1002, OnOpenMailByType);
-                mPanel.RemoveEventListener(1003, QueryMailData);
-                mPanel.RemoveEventListener(1014, DeletePlayerMail);
-                mPanel.RemoveEventListener(1004, DeleteMail);
-                mPanel.RemoveEventListener(1007, DeleteMailAll);
-                mPanel.RemoveEventListener(1005, ReceiveMail);
-                mPanel.RemoveEventListener(1006, ReceiveMailAll);
-                mPanel.RemoveEventListener(1008, OpenWriteMail);
-                mPanel.RemoveEventListener(1009, QueryChat);
+                mPanel.RemoveEventListener(Launch.Event.DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(Launch.Event.DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.RemoveEventListener(UI.MailPanel.OPEN_MAIL_TIME, OnClickMailTime);
+                mPanel.RemoveEventListener(UI.MailPanel.OPEN_MAILTYPE, OnOpenMailByType);
+                mPanel.RemoveEventListener(UI.MailPanel.QUERY_MAILDATA, QueryMailData);
+                mPanel.RemoveEventListener(UI.MailPanel.DELETE_PLAYER_MAIL, DeletePlayerMail);
+                mPanel.RemoveEventListener(UI.MailPanel.DELETE_MAIL, DeleteMail);
+                mPanel.RemoveEventListener(UI.MailPanel.DELETE_ALLMAIL, DeleteMailAll);
+                mPanel.RemoveEventListener(UI.MailPanel.RECEIVE_MAIL, ReceiveMail);
+                mPanel.RemoveEventListener(UI.MailPanel.RECEIVE_ALLMAIL, ReceiveMailAll);
+                mPanel.RemoveEventListener(UI.MailPanel.OPEN_WRITEMAIL, OpenWriteMail);
+                mPanel.RemoveEventListener(UI.MailPanel.QUERY_CHAT, QueryChat);
 
-                mPanel.RemoveEventListener(1010, SendSecretMsg);
-                mPanel.RemoveEventListener(1011, OnClickItemHandler);
+                mPanel.RemoveEventListener(UI.MailPanel.SEND_SECRETMSG, SendSecretMsg);
+                mPanel.RemoveEventListener(UI.MailPanel.ONCLICKITEM, OnClickItemHandler);
 
                 API.Event.Remove(Launch.Event.EventDefine.MailRecord_Change, OnChangeMail);
 
@@ -873,7 +873,7 @@ namespace Civilization.GameLogic.Service
             {
                 Core.Helpers.Helper.GUI.DestroyPanel<UI.MailPanel>();
                 // The 405 reply callback is only removed here, on Destroy, and not on Stop.
-                API.Recived.UnRegistCustomCallback(405, OnMailHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SYSTEM_MAIL, OnMailHandler);
                 return true;
             }
             return false;

@@ -158,9 +158,9 @@ namespace Civilization.GameLogic.Service
                     store.AddObject(cacheList);
 
                     mPanel = Helper.GUI.ShowPanel<MarketPanel>(store);
-                    mPanel.AddEventListener(99001, OnCloseHandler);
-                    mPanel.AddEventListener(10001, OnBuyItemHandler);
-                    mPanel.AddEventListener(10002, OnFreshItemHandler);
+                    mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                    mPanel.AddEventListener(MarketPanel.OnBuyItem, OnBuyItemHandler);
+                    mPanel.AddEventListener(MarketPanel.OnFreshItem, OnFreshItemHandler);
 
                     // Both the event and the property binding are added only once the panel
                     // exists, and Stop removes both.
@@ -443,11 +443,11 @@ namespace Civilization.GameLogic.Service
             // switch to the world is needed.
             if (API.Scene.CurSceneType == Civilization.GameLogic.Manager.SceneManager.SceneType.MainScene)
             {
-                WorldMapManager.Instance.OnWorldMapGotoPos((int)API.Role.MainCityPos.x, (int)API.Role.MainCityPos.y, true);
+                WorldMapManager.Instance.OnWorldMapGotoPos(API.Role.MainCityPos.x, API.Role.MainCityPos.y, true);
             }
             else
             {
-                API.CommonUI.GotoWorldScene((int)API.Role.MainCityPos.x, (int)API.Role.MainCityPos.y);
+                API.CommonUI.GotoWorldScene(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
             }
         }
 
@@ -464,9 +464,9 @@ namespace Civilization.GameLogic.Service
                 API.Event.Remove(EventDefine.MarketGoodRecord_Change, OnMarketGoodRecordChangeHandler);
                 if (mPanel != null)
                 {
-                    mPanel.RemoveEventListener(99001, OnCloseHandler);
-                    mPanel.RemoveEventListener(10001, OnBuyItemHandler);
-                    mPanel.RemoveEventListener(10002, OnFreshItemHandler);
+                    mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                    mPanel.RemoveEventListener(MarketPanel.OnBuyItem, OnBuyItemHandler);
+                    mPanel.RemoveEventListener(MarketPanel.OnFreshItem, OnFreshItemHandler);
 
                     Helper.GUI.HidePanel<MarketPanel>();
                     mPanel = null;

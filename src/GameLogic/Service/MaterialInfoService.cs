@@ -605,8 +605,7 @@ namespace Civilization.GameLogic.Service
                 { return 0; }
                 return 1;
             }
-            int result = general2.nColor.CompareTo(general1.nColor);
-            return result;
+            return general2.nColor.CompareTo(general1.nColor);
         }
 
         public void SendDonateMat(string matID, int amount)
@@ -617,7 +616,7 @@ namespace Civilization.GameLogic.Service
             vars.AddInt(amount);
             // Use and donate share custom message 558 and differ only in the leading sub-message
             // code.
-            API.Net.SendCustom(558, vars);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER, vars);
         }
 
         public void SendUseItem(string matID, int amount = 1, string targetID = "")
@@ -627,7 +626,7 @@ namespace Civilization.GameLogic.Service
             vars.AddString(matID);
             vars.AddInt(amount);
             vars.AddString(targetID);
-            API.Net.SendCustom(558, vars);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_ITEM_CONTAINER, vars);
         }
     }
 }

@@ -79,9 +79,9 @@ namespace Civilization.GameLogic.Service
             // listeners and the three server events, so any new registration here needs a matching
             // removal there.
             mPanel = Helper.GUI.ShowPanel<OtherAlliancePanel>(varStore);
-            mPanel.AddEventListener(1001, OnSendCustomMsgAlliance);
-            mPanel.AddEventListener(99001, OnCloseHandler);
-            mPanel.AddEventListener(1002, OnSendApplyAlliance);
+            mPanel.AddEventListener(OtherAlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
+            mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.AddEventListener(OtherAlliancePanel.SEND_APPLY_ALLIANCE, OnSendApplyAlliance);
 
             //接受联盟外交操作结果
             API.Event.Add(EventDefine.SC_GUILD_REQUEST_RELATION_RESULT, OnOperateConfrim);
@@ -107,9 +107,9 @@ namespace Civilization.GameLogic.Service
             API.Event.Remove(EventDefine.SC_GUILD_CANCEL_REQUEST_RELATION, OnCancelCallBack);
             API.Event.Remove(EventDefine.SC_GUILD_CANCEL_RELATION_RESULT, OnCancelCallBack);
             API.Event.Remove(EventDefine.SC_GUILD_REQUEST_RELATION_RESULT, OnOperateConfrim);
-            mPanel.RemoveEventListener(1001, OnSendCustomMsgAlliance);
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(1002, OnSendApplyAlliance);
+            mPanel.RemoveEventListener(OtherAlliancePanel.SEND_CSMSG_ALLIANCE, OnSendCustomMsgAlliance);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(OtherAlliancePanel.SEND_APPLY_ALLIANCE, OnSendApplyAlliance);
             Helper.GUI.HidePanel<OtherAlliancePanel>();
             // Cleared so server callbacks arriving after close see a null panel and return early.
             mPanel = null;
@@ -151,7 +151,7 @@ namespace Civilization.GameLogic.Service
                 //	  VarStore:	    int	查看成员详细信息
                 //										wstring	联盟id
                 //										int	前端表格控件返回的
-                Helper.Net.SendCustom(301, uiEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, uiEvent.data);
             }
         }
 
@@ -217,7 +217,7 @@ namespace Civilization.GameLogic.Service
                 // apply request.
                 store.AddInt(3);
                 store.AddWideStr(allianceId);
-                Helper.Net.SendCustom(301, store);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, store);
             }
         }
 

@@ -67,8 +67,8 @@ namespace Civilization.GameLogic.Service
                 }
                 // Start adds these listeners and Stop removes them; running Start twice without
                 // Stop would register them twice.
-                API.Recived.RegistCustomCallback(315, OnReceivePersonalBuild);
-                WorldMapManager.Instance.AddEventListener(1007, OnQueryRangOtherPersonalBuildInfo);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
+                WorldMapManager.Instance.AddEventListener(WorldMapManager.EVENT_QUERY_RANGE_PERSONAL_BUILD, OnQueryRangOtherPersonalBuildInfo);
                 
                 return true;
             }
@@ -147,8 +147,8 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                WorldMapManager.Instance.RemoveEventListener(1007, OnQueryRangOtherPersonalBuildInfo);
-                API.Recived.UnRegistCustomCallback(315, OnReceivePersonalBuild);
+                WorldMapManager.Instance.RemoveEventListener(WorldMapManager.EVENT_QUERY_RANGE_PERSONAL_BUILD, OnQueryRangOtherPersonalBuildInfo);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PERSONAL_BUILDING, OnReceivePersonalBuild);
                 if (perBuildRecord != null)
                 {
                     perBuildRecord.Clear();
@@ -197,7 +197,7 @@ namespace Civilization.GameLogic.Service
         {
             VarStore vars = VarStore.CreateVarStore();
             vars.AddInt(CS_PSBUILDING_QUERY_SEED);
-            API.Net.SendCustom(332, vars);
+            API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, vars);
         }
         #endregion
 
@@ -293,7 +293,7 @@ namespace Civilization.GameLogic.Service
             {
                 // The request payload comes from the world map event unchanged, on the same
                 // message 332 used for the seed query.
-                API.Net.SendCustom(332, be.data);
+                API.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, be.data);
             }
         }
         #endregion

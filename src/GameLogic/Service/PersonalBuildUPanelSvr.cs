@@ -56,10 +56,10 @@ namespace Civilization.GameLogic.Service
             // buttons do nothing.
             if (mPanel != null && mBuildSer != null)
             {
-                mPanel.AddEventListener(98004, OnPanelShow);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1003, OnClickBuild);
-                mPanel.AddEventListener(1001, OnClickUpgrade);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(PersonalBuildUPanel.CLICK_BUILDINGPEROSNAL, OnClickBuild);
+                mPanel.AddEventListener(PersonalBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             }
             return true;
         }
@@ -78,7 +78,7 @@ namespace Civilization.GameLogic.Service
             UIEvent evt = bEvent as UIEvent;
             if (evt == null || evt.data == null)
                 return;
-            Helper.Net.SendCustom(332, evt.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, evt.data);
             API.UIService.Close<PersonalBuildUPanelSvr>();
             API.UIService.Close<PersonalBuildPanelSvr>();
         }
@@ -92,7 +92,7 @@ namespace Civilization.GameLogic.Service
             BubbleEvent evt = bEvent as BubbleEvent;
             if (evt == null || evt.data == null)
                 return;
-            Helper.Net.SendCustom(332, evt.data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, evt.data);
             API.UIService.Close<PersonalBuildUPanelSvr>();
             API.UIService.Close<PersonalBuildPanelSvr>();
         }
@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.Service
                             if (bInArea == false)
                                 return false;
 
-                            LayerSetting.TypeEnum type = (LayerSetting.TypeEnum)tile.GetTerrainType();
+                            LayerSetting.TypeEnum type = tile.GetTerrainType();
                             //3.地块是否特殊地块，是，返回false;
                             if (!LayerSetting.IsWalkableLayer(type))
                                 return false;
@@ -170,10 +170,10 @@ namespace Civilization.GameLogic.Service
                 return false;
             }
 
-            mPanel.RemoveEventListener(99001, OnCloseHandler);
-            mPanel.RemoveEventListener(98004, OnPanelShow);
-            mPanel.RemoveEventListener(1003, OnClickBuild);
-            mPanel.RemoveEventListener(1001, OnClickUpgrade);
+            mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+            mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
+            mPanel.RemoveEventListener(PersonalBuildUPanel.CLICK_BUILDINGPEROSNAL, OnClickBuild);
+            mPanel.RemoveEventListener(PersonalBuildUPanel.CLICK_UPGRADE, OnClickUpgrade);
             Helper.GUI.HidePanel<PersonalBuildUPanel>();
 
             return true;

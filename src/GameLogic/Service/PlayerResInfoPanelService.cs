@@ -70,14 +70,14 @@ namespace Civilization.GameLogic.Service
 
                     // Each event id added here must have a matching RemoveEventListener in Stop,
                     // or handlers stay attached to the panel after it is hidden.
-                    mPlayerResPanel.AddEventListener(98004, OnShowPanel);
+                    mPlayerResPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
                     mPlayerResPanel.AddEventListener(2, ClickCoordEvent);
                     mPlayerResPanel.AddEventListener(4, ClickAbandonEvent);
                     mPlayerResPanel.AddEventListener(6, ClickGobackEvent);
                     mPlayerResPanel.AddEventListener(7, ClickCancelDropPersonalBuildEvent);
                     // Server replies on custom id 201 go to OnSceneHandler until Stop unregisters
                     // them.
-                    API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                    API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                     PersonalBuildDataService pService = API.DataService.Get<PersonalBuildDataService>();
                     if(pService != null)
                     {
@@ -119,12 +119,12 @@ namespace Civilization.GameLogic.Service
                     }
                 }
 
-                mPlayerResPanel.RemoveEventListener(98004, OnShowPanel);
+                mPlayerResPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnShowPanel);
                 mPlayerResPanel.RemoveEventListener(2, ClickCoordEvent);
                 mPlayerResPanel.RemoveEventListener(4, ClickAbandonEvent);
                 mPlayerResPanel.RemoveEventListener(6, ClickGobackEvent);
                 mPlayerResPanel.RemoveEventListener(7, ClickCancelDropPersonalBuildEvent);
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
 
                 Helper.GUI.HidePanel<PlayerResInfoPanel>();
                 
@@ -225,7 +225,7 @@ namespace Civilization.GameLogic.Service
                         store.AddInt(10);
                     store.AddInt(uiEvent.data.GetInt(0));
                     store.AddInt(uiEvent.data.GetInt(1));
-                    Helper.Net.SendCustom(101, store);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, store);
                 }
             }
         }
@@ -248,7 +248,7 @@ namespace Civilization.GameLogic.Service
                         store.AddInt(11);
                     store.AddInt(uiEvent.data.GetInt(0));
                     store.AddInt(uiEvent.data.GetInt(1));
-                    Helper.Net.SendCustom(101, store);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, store);
                 }
             }
         }
@@ -266,7 +266,7 @@ namespace Civilization.GameLogic.Service
                     store.AddInt(6);
                     store.AddInt(uiEvent.data.GetInt(0));
                     store.AddInt(uiEvent.data.GetInt(1));
-                    Helper.Net.SendCustom(332, store);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PERSONAL_BUILDING, store);
                 }
             }
         }

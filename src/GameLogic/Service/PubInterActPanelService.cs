@@ -129,11 +129,11 @@ namespace Civilization.GameLogic.Service
             if (base.Start(varStore))
             {
                 mPanel = Helper.GUI.ShowPanel<PubInterActPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1002, OnClickCheck);
-                mPanel.AddEventListener(1001, OnSendCustomMsgPub);
-                mPanel.AddEventListener(1003, OnClickSolderHandler);
-                API.Recived.RegistCustomCallback(206, OnPubMsgHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(PubInterActPanel.ON_CLICK_CHECK, OnClickCheck);
+                mPanel.AddEventListener(PubInterActPanel.ON_CLICK_INTERACT, OnSendCustomMsgPub);
+                mPanel.AddEventListener(PubInterActPanel.ON_CLICK_SOLDIER, OnClickSolderHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PUB, OnPubMsgHandler);
                 return true;
             }
             return false;
@@ -152,11 +152,11 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                API.Recived.UnRegistCustomCallback(206, OnPubMsgHandler);
-                mPanel.RemoveEventListener(1002, OnClickCheck);
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSendCustomMsgPub);
-                mPanel.RemoveEventListener(1003, OnClickSolderHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_PUB, OnPubMsgHandler);
+                mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_CHECK, OnClickCheck);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_INTERACT, OnSendCustomMsgPub);
+                mPanel.RemoveEventListener(PubInterActPanel.ON_CLICK_SOLDIER, OnClickSolderHandler);
                 Helper.GUI.HidePanel<PubInterActPanel>();
                 mPanel = null;
                 return true;
@@ -390,7 +390,7 @@ namespace Civilization.GameLogic.Service
             UIEvent uEvent = bEvent as UIEvent;
             if (null != uEvent)
             {
-                Helper.Net.SendCustom(107, uEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PUB, uEvent.data);
             }
         }
 

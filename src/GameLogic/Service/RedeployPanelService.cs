@@ -94,57 +94,57 @@ namespace Civilization.GameLogic.Service
 			// Registered on every Start and removed in Stop. Each handler added here must have a
 			// matching RemoveEventListener in Stop with the same id, or it stays attached to the
 			// panel.
-			API.Recived.RegistCustomCallback(217, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
+			API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SUBCITY_NAME_CHANGE, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
 			// The panel is shown before listeners are added, because AddEventListener needs mPanel
 			// and would fail if it were null.
 			this.mPanel = Helper.GUI.ShowPanelLowest<RedeployPanel>(varStore, true);
-			this.mPanel.AddEventListener(98004, new OnBubbleEventHandler(this.OnShowPanelHandler));
-			this.mPanel.AddEventListener(1004, new OnBubbleEventHandler(this.OnClickDuiWu));
-			this.mPanel.AddEventListener(1001, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1000, new OnBubbleEventHandler(this.OnClickDiaoDong));
-			this.mPanel.AddEventListener(1005, new OnBubbleEventHandler(this.OnClickYunLiang));
-			this.mPanel.AddEventListener(1002, new OnBubbleEventHandler(this.OnClickZhuJun));
+			this.mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnShowPanelHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_DUIWU, new OnBubbleEventHandler(this.OnClickDuiWu));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CHUZHEN, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_DIAODONG, new OnBubbleEventHandler(this.OnClickDiaoDong));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_YUNLIANG, new OnBubbleEventHandler(this.OnClickYunLiang));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ZHUJUN, new OnBubbleEventHandler(this.OnClickZhuJun));
 			// Events 1047 to 1055 and 1001 all route to the same army selection as marching.
-			this.mPanel.AddEventListener(1051, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1047, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1048, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1049, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1050, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1052, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1053, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1054, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1055, new OnBubbleEventHandler(this.OnClickChuZheng));
-			this.mPanel.AddEventListener(1003, new OnBubbleEventHandler(this.OnClickZhuCheng));
-			this.mPanel.AddEventListener(1006, new OnBubbleEventHandler(this.OnClickAllinceBuild));
-			this.mPanel.AddEventListener(1007, new OnBubbleEventHandler(this.OnClickAllianceFort));
-			this.mPanel.AddEventListener(1009, new OnBubbleEventHandler(this.OnClickAllinceFortEntrance));
-			this.mPanel.AddEventListener(1010, new OnBubbleEventHandler(this.OnSubCitySetMainHandler));
-			this.mPanel.AddEventListener(1011, new OnBubbleEventHandler(this.OnSubCityToFushuHandler));
-			this.mPanel.AddEventListener(1012, new OnBubbleEventHandler(this.OnFushuCityToSubHandler));
-			this.mPanel.AddEventListener(1013, new OnBubbleEventHandler(this.OnCityStateHandler));
-			this.mPanel.AddEventListener(1014, new OnBubbleEventHandler(this.OnClickWriteMail));
-			this.mPanel.AddEventListener(1016, new OnBubbleEventHandler(this.OnMoveCityHandler));
-			this.mPanel.AddEventListener(1034, new OnBubbleEventHandler(this.OnActivityMoveCityHandler));
-			this.mPanel.AddEventListener(1030, new OnBubbleEventHandler(this.OnOccupationCityS));
-			this.mPanel.AddEventListener(1015, new OnBubbleEventHandler(this.OnBuyPassHandler));
-			this.mPanel.AddEventListener(1017, new OnBubbleEventHandler(this.OnClickOtherLord));
-			this.mPanel.AddEventListener(1018, new OnBubbleEventHandler(this.OnClickChangeName));
-			this.mPanel.AddEventListener(1020, new OnBubbleEventHandler(this.OnClickDeleteFort));
-			this.mPanel.AddEventListener(1021, new OnBubbleEventHandler(this.OnClickExtendFort));
-			this.mPanel.AddEventListener(1022, new OnBubbleEventHandler(this.OnClickAbandonTileEvent));
-			this.mPanel.AddEventListener(1023, new OnBubbleEventHandler(this.OnClickAbandonCityEvent));
-			this.mPanel.AddEventListener(1024, new OnBubbleEventHandler(this.OnClickCancelAbandonTileEvent));
-			this.mPanel.AddEventListener(1025, new OnBubbleEventHandler(this.OnClickCancelAbandonCityEvent));
-			this.mPanel.AddEventListener(1026, new OnBubbleEventHandler(this.OnClickCancelQueryAvoidStateEvent));
-			this.mPanel.AddEventListener(1027, new OnBubbleEventHandler(this.OnClickAvoidEvent));
-			this.mPanel.AddEventListener(1028, new OnBubbleEventHandler(this.OnClickCancelAvoidEvent));
-			this.mPanel.AddEventListener(1031, new OnBubbleEventHandler(this.OnClickAssembly));
-			this.mPanel.AddEventListener(1032, new OnBubbleEventHandler(this.OnClickCancelAssembly));
-			this.mPanel.AddEventListener(1033, new OnBubbleEventHandler(this.OnClickUpgradeCityS));
-			this.mPanel.AddEventListener(1036, new OnBubbleEventHandler(this.OnClickHelp));
-			this.mPanel.AddEventListener(1035, new OnBubbleEventHandler(this.OnClickHelp));
-			this.mPanel.AddEventListener(1037, new OnBubbleEventHandler(this.OnClickCityDefendUpgrade));
-			this.mPanel.AddEventListener(1039, new OnBubbleEventHandler(this.OnClickPersonalBuildInfo));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_PVP, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CaiJi, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_SEARCH, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_SALVAGE, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_TRAIN, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_SEARCH_TREASURE, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_SECRETS, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ADDRESSING, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_PROBE, new OnBubbleEventHandler(this.OnClickChuZheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ZHUCHENG, new OnBubbleEventHandler(this.OnClickZhuCheng));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ALLINCEBUILD, new OnBubbleEventHandler(this.OnClickAllinceBuild));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ALLIANCEINFO, new OnBubbleEventHandler(this.OnClickAllianceFort));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ALLIANCEFORTENTRANCE, new OnBubbleEventHandler(this.OnClickAllinceFortEntrance));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_SUBCITY_SETMAINCITY, new OnBubbleEventHandler(this.OnSubCitySetMainHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_SUBCITY_SETFUSHUCITY, new OnBubbleEventHandler(this.OnSubCityToFushuHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_FUSHUCITY_SUBCITY, new OnBubbleEventHandler(this.OnFushuCityToSubHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CITYSTATE, new OnBubbleEventHandler(this.OnCityStateHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_WRITE_MAIL, new OnBubbleEventHandler(this.OnClickWriteMail));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_MOVECITY, new OnBubbleEventHandler(this.OnMoveCityHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_MOVECITY_ACTIVITY, new OnBubbleEventHandler(this.OnActivityMoveCityHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_OCCUPOTION_CITYS, new OnBubbleEventHandler(this.OnOccupationCityS));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_BUY_PASS, new OnBubbleEventHandler(this.OnBuyPassHandler));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_OHTER_LORD, new OnBubbleEventHandler(this.OnClickOtherLord));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CHANGENAME, new OnBubbleEventHandler(this.OnClickChangeName));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_DELETE, new OnBubbleEventHandler(this.OnClickDeleteFort));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_EXTEND, new OnBubbleEventHandler(this.OnClickExtendFort));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ABANDON_TILE, new OnBubbleEventHandler(this.OnClickAbandonTileEvent));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ABANDON_CITY, new OnBubbleEventHandler(this.OnClickAbandonCityEvent));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CANCLE_ABANDON_TILE, new OnBubbleEventHandler(this.OnClickCancelAbandonTileEvent));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CANCLE_ABANDON_CITY, new OnBubbleEventHandler(this.OnClickCancelAbandonCityEvent));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_QUERY_AVOID_STATE, new OnBubbleEventHandler(this.OnClickCancelQueryAvoidStateEvent));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_AVOID, new OnBubbleEventHandler(this.OnClickAvoidEvent));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CANCLE_AVOID, new OnBubbleEventHandler(this.OnClickCancelAvoidEvent));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_ASSEMBLY, new OnBubbleEventHandler(this.OnClickAssembly));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CANCEL_ASSEMBLY, new OnBubbleEventHandler(this.OnClickCancelAssembly));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CITYS_UPGRADE, new OnBubbleEventHandler(this.OnClickUpgradeCityS));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_HELP_WAR, new OnBubbleEventHandler(this.OnClickHelp));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_HELP_PEACE, new OnBubbleEventHandler(this.OnClickHelp));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_CITY_DEFEND_UPGRADE, new OnBubbleEventHandler(this.OnClickCityDefendUpgrade));
+			this.mPanel.AddEventListener(RedeployPanel.CLICK_PERSONAL_INFO, new OnBubbleEventHandler(this.OnClickPersonalBuildInfo));
 			return true;
 		}
 
@@ -156,55 +156,55 @@ namespace Civilization.GameLogic.Service
 			}
 			if (this.mPanel != null)
 			{
-				this.mPanel.RemoveEventListener(98004, new OnBubbleEventHandler(this.OnShowPanelHandler));
-				this.mPanel.RemoveEventListener(1001, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1000, new OnBubbleEventHandler(this.OnClickDiaoDong));
-				this.mPanel.RemoveEventListener(1004, new OnBubbleEventHandler(this.OnClickDuiWu));
-				this.mPanel.RemoveEventListener(1005, new OnBubbleEventHandler(this.OnClickYunLiang));
-				this.mPanel.RemoveEventListener(1002, new OnBubbleEventHandler(this.OnClickZhuJun));
-				this.mPanel.RemoveEventListener(1050, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1051, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1047, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1048, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1049, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1052, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1053, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1054, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1055, new OnBubbleEventHandler(this.OnClickChuZheng));
-				this.mPanel.RemoveEventListener(1003, new OnBubbleEventHandler(this.OnClickZhuCheng));
-				this.mPanel.RemoveEventListener(1006, new OnBubbleEventHandler(this.OnClickAllinceBuild));
-				this.mPanel.RemoveEventListener(1007, new OnBubbleEventHandler(this.OnClickAllianceFort));
-				this.mPanel.RemoveEventListener(1009, new OnBubbleEventHandler(this.OnClickAllinceFortEntrance));
-				this.mPanel.RemoveEventListener(1010, new OnBubbleEventHandler(this.OnSubCitySetMainHandler));
-				this.mPanel.RemoveEventListener(1011, new OnBubbleEventHandler(this.OnSubCityToFushuHandler));
-				this.mPanel.RemoveEventListener(1012, new OnBubbleEventHandler(this.OnFushuCityToSubHandler));
-				this.mPanel.RemoveEventListener(1013, new OnBubbleEventHandler(this.OnCityStateHandler));
-				this.mPanel.RemoveEventListener(1014, new OnBubbleEventHandler(this.OnClickWriteMail));
-				this.mPanel.RemoveEventListener(1016, new OnBubbleEventHandler(this.OnMoveCityHandler));
-				this.mPanel.RemoveEventListener(1034, new OnBubbleEventHandler(this.OnActivityMoveCityHandler));
-				this.mPanel.RemoveEventListener(1030, new OnBubbleEventHandler(this.OnOccupationCityS));
-				this.mPanel.RemoveEventListener(1015, new OnBubbleEventHandler(this.OnBuyPassHandler));
-				this.mPanel.RemoveEventListener(1017, new OnBubbleEventHandler(this.OnClickOtherLord));
-				this.mPanel.RemoveEventListener(1018, new OnBubbleEventHandler(this.OnClickChangeName));
-				this.mPanel.RemoveEventListener(1020, new OnBubbleEventHandler(this.OnClickDeleteFort));
-				this.mPanel.RemoveEventListener(1021, new OnBubbleEventHandler(this.OnClickExtendFort));
-				this.mPanel.RemoveEventListener(1022, new OnBubbleEventHandler(this.OnClickAbandonTileEvent));
-				this.mPanel.RemoveEventListener(1023, new OnBubbleEventHandler(this.OnClickAbandonCityEvent));
-				this.mPanel.RemoveEventListener(1024, new OnBubbleEventHandler(this.OnClickCancelAbandonTileEvent));
-				this.mPanel.RemoveEventListener(1025, new OnBubbleEventHandler(this.OnClickCancelAbandonCityEvent));
-				this.mPanel.RemoveEventListener(1026, new OnBubbleEventHandler(this.OnClickCancelQueryAvoidStateEvent));
-				this.mPanel.RemoveEventListener(1027, new OnBubbleEventHandler(this.OnClickAvoidEvent));
-				this.mPanel.RemoveEventListener(1028, new OnBubbleEventHandler(this.OnClickCancelAvoidEvent));
-				this.mPanel.RemoveEventListener(1031, new OnBubbleEventHandler(this.OnClickAssembly));
-				this.mPanel.RemoveEventListener(1032, new OnBubbleEventHandler(this.OnClickCancelAssembly));
-				this.mPanel.RemoveEventListener(1033, new OnBubbleEventHandler(this.OnClickUpgradeCityS));
-				this.mPanel.RemoveEventListener(1035, new OnBubbleEventHandler(this.OnClickHelp));
-				this.mPanel.RemoveEventListener(1036, new OnBubbleEventHandler(this.OnClickHelp));
-				this.mPanel.RemoveEventListener(1037, new OnBubbleEventHandler(this.OnClickCityDefendUpgrade));
-				this.mPanel.RemoveEventListener(1039, new OnBubbleEventHandler(this.OnClickPersonalBuildInfo));
+				this.mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, new OnBubbleEventHandler(this.OnShowPanelHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CHUZHEN, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_DIAODONG, new OnBubbleEventHandler(this.OnClickDiaoDong));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_DUIWU, new OnBubbleEventHandler(this.OnClickDuiWu));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_YUNLIANG, new OnBubbleEventHandler(this.OnClickYunLiang));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ZHUJUN, new OnBubbleEventHandler(this.OnClickZhuJun));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_TRAIN, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_PVP, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CaiJi, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_SEARCH, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_SALVAGE, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_SEARCH_TREASURE, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_SECRETS, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ADDRESSING, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_PROBE, new OnBubbleEventHandler(this.OnClickChuZheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ZHUCHENG, new OnBubbleEventHandler(this.OnClickZhuCheng));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ALLINCEBUILD, new OnBubbleEventHandler(this.OnClickAllinceBuild));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ALLIANCEINFO, new OnBubbleEventHandler(this.OnClickAllianceFort));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ALLIANCEFORTENTRANCE, new OnBubbleEventHandler(this.OnClickAllinceFortEntrance));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_SUBCITY_SETMAINCITY, new OnBubbleEventHandler(this.OnSubCitySetMainHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_SUBCITY_SETFUSHUCITY, new OnBubbleEventHandler(this.OnSubCityToFushuHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_FUSHUCITY_SUBCITY, new OnBubbleEventHandler(this.OnFushuCityToSubHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CITYSTATE, new OnBubbleEventHandler(this.OnCityStateHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_WRITE_MAIL, new OnBubbleEventHandler(this.OnClickWriteMail));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_MOVECITY, new OnBubbleEventHandler(this.OnMoveCityHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_MOVECITY_ACTIVITY, new OnBubbleEventHandler(this.OnActivityMoveCityHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_OCCUPOTION_CITYS, new OnBubbleEventHandler(this.OnOccupationCityS));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_BUY_PASS, new OnBubbleEventHandler(this.OnBuyPassHandler));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_OHTER_LORD, new OnBubbleEventHandler(this.OnClickOtherLord));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CHANGENAME, new OnBubbleEventHandler(this.OnClickChangeName));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_DELETE, new OnBubbleEventHandler(this.OnClickDeleteFort));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_EXTEND, new OnBubbleEventHandler(this.OnClickExtendFort));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ABANDON_TILE, new OnBubbleEventHandler(this.OnClickAbandonTileEvent));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ABANDON_CITY, new OnBubbleEventHandler(this.OnClickAbandonCityEvent));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CANCLE_ABANDON_TILE, new OnBubbleEventHandler(this.OnClickCancelAbandonTileEvent));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CANCLE_ABANDON_CITY, new OnBubbleEventHandler(this.OnClickCancelAbandonCityEvent));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_QUERY_AVOID_STATE, new OnBubbleEventHandler(this.OnClickCancelQueryAvoidStateEvent));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_AVOID, new OnBubbleEventHandler(this.OnClickAvoidEvent));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CANCLE_AVOID, new OnBubbleEventHandler(this.OnClickCancelAvoidEvent));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_ASSEMBLY, new OnBubbleEventHandler(this.OnClickAssembly));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CANCEL_ASSEMBLY, new OnBubbleEventHandler(this.OnClickCancelAssembly));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CITYS_UPGRADE, new OnBubbleEventHandler(this.OnClickUpgradeCityS));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_HELP_PEACE, new OnBubbleEventHandler(this.OnClickHelp));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_HELP_WAR, new OnBubbleEventHandler(this.OnClickHelp));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_CITY_DEFEND_UPGRADE, new OnBubbleEventHandler(this.OnClickCityDefendUpgrade));
+				this.mPanel.RemoveEventListener(RedeployPanel.CLICK_PERSONAL_INFO, new OnBubbleEventHandler(this.OnClickPersonalBuildInfo));
 				this.mPanel = null;
 			}
-			API.Recived.UnRegistCustomCallback(217, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
+			API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SUBCITY_NAME_CHANGE, new NetReciveManager.OnCustom(this.OnChangeNameHandler));
 			Helper.GUI.HidePanel<RedeployPanel>();
 			// After hiding the panel, the selected tile's map highlight is reset. The tile's
 			// server coordinates are then broadcast so other listeners can react to the selection
@@ -345,16 +345,16 @@ namespace Civilization.GameLogic.Service
 			{
 				int @int = uIEvent.data.GetInt(0);
 				long int2 = uIEvent.data.GetInt64(1);
-				long int3 = uIEvent.data.GetInt64(2);
-				long num = 0L;
+				long cooldownEndTime = uIEvent.data.GetInt64(2);
+				long remainSeconds = 0L;
 				string arg = string.Empty;
 				// A non-zero value at index 2 is the server timestamp when the rally cooldown
 				// ends. The remaining seconds are shown and nothing is sent. Zero means no
 				// cooldown, so a confirmation dialog is opened.
-				if (int3 != 0L)
+				if (cooldownEndTime != 0L)
 				{
-					num = int3 - API.GameTime.GetServerTimestamp;
-					arg = API.Tools.ConvertSecondToDate(num);
+					remainSeconds = cooldownEndTime - API.GameTime.GetServerTimestamp;
+					arg = API.Tools.ConvertSecondToDate(remainSeconds);
 					API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceAssemblyCool", new object[]
 					{
 						arg
@@ -386,7 +386,7 @@ namespace Civilization.GameLogic.Service
 
 		private void OnSureAssembly(VarStore var)
 		{
-			Helper.Net.SendCustom(301, var);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, var);
 		}
 
 		private void OnClickCancelAvoidEvent(BubbleEventBase bEvent)
@@ -424,20 +424,20 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				MessageBoxType messageBoxType = (MessageBoxType)uIEvent.data.GetInt(2);
 				// Two payloads go to message 101 with the same coordinates: sub-command 13 for the
 				// single-city truce (first OK) and 21 for the all-cities option (second OK). The
 				// dialog type comes from index 2 of the event.
 				VarStore varStore = VarStore.CreateVarStore();
 				varStore.AddInt(13);
-				varStore.AddInt(@int);
-				varStore.AddInt(int2);
+				varStore.AddInt(posX);
+				varStore.AddInt(posY);
 				VarStore varStore2 = VarStore.CreateVarStore();
 				varStore2.AddInt(21);
-				varStore2.AddInt(@int);
-				varStore2.AddInt(int2);
+				varStore2.AddInt(posX);
+				varStore2.AddInt(posY);
 				VarStore varStore3 = VarStore.CreateVarStore();
 				varStore3.AddString("CityAvoidTitle");
 				varStore3.AddString(API.Text.GetUIString("CityAvoidDesc"));
@@ -456,12 +456,12 @@ namespace Civilization.GameLogic.Service
 
 		private void OnSureConver(VarStore var)
 		{
-			Helper.Net.SendCustom(101, var);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, var);
 		}
 
 		private void OnAllSureConver(VarStore var)
 		{
-			Helper.Net.SendCustom(101, var);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, var);
 		}
 
 		private void OnClickCancelQueryAvoidStateEvent(BubbleEventBase bEvent)
@@ -477,7 +477,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(15);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -494,7 +494,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(11);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -511,7 +511,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(10);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -528,7 +528,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(9);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -545,7 +545,7 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(8);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				Helper.Net.SendCustom(101, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_MAP, varStore);
 			}
 		}
 
@@ -567,14 +567,14 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				VarStore varStore = VarStore.CreateVarStore();
 				// Sub-command 1 on custom message 303, followed by the fort's x and y.
 				varStore.AddInt(1);
-				varStore.AddInt(@int);
-				varStore.AddInt(int2);
-				Helper.Net.SendCustom(303, varStore);
+				varStore.AddInt(posX);
+				varStore.AddInt(posY);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_FORT, varStore);
 			}
 		}
 
@@ -588,7 +588,7 @@ namespace Civilization.GameLogic.Service
 				// Sub-command 0 on message 122 carries the new name taken from index 0.
 				varStore.AddInt(0);
 				varStore.AddString(@string);
-				Helper.Net.SendCustom(122, varStore);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_SUBCITY_NAME_CHANGE, varStore);
 			}
 		}
 
@@ -658,14 +658,14 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				if (API.DataService.StateRunning<CityConvertService>())
 				{
 					CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
 					if (cityConvertService != null)
 					{
-						cityConvertService.SetActivityMoveCity(@int, int2);
+						cityConvertService.SetActivityMoveCity(posX, posY);
 					}
 				}
 			}
@@ -706,8 +706,8 @@ namespace Civilization.GameLogic.Service
 							// example a parent of 3012 gives 3. A move into a super region other
 							// than the one the player was born in asks for the cross-region move
 							// first.
-							int num = area.parent / 1000;
-							if (num != API.Role.BornSuperRegion && API.DataService.StateRunning<CityConvertService>())
+							int superRegionId = area.parent / 1000;
+							if (superRegionId != API.Role.BornSuperRegion && API.DataService.StateRunning<CityConvertService>())
 							{
 								CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
 								if (cityConvertService != null)
@@ -736,13 +736,13 @@ namespace Civilization.GameLogic.Service
 		{
 			// The data comes from the move-city event: index 0 is x and index 1 is y. It is sent
 			// with sub-command 5 on custom message 123.
-			int @int = var.GetInt(0);
-			int int2 = var.GetInt(1);
+			int posX = var.GetInt(0);
+			int posY = var.GetInt(1);
 			VarStore varStore = VarStore.CreateVarStore();
 			varStore.AddInt(5);
-			varStore.AddInt(@int);
-			varStore.AddInt(int2);
-			Helper.Net.SendCustom(123, varStore);
+			varStore.AddInt(posX);
+			varStore.AddInt(posY);
+			Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_CITY_MIGRATION, varStore);
 		}
 
 		private void OnCityStateHandler(BubbleEventBase bEvent)
@@ -767,11 +767,11 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				int type = -1;
 				// Type is not used here; only a non-empty uid proceeds.
-				string cityUIDByPos = this.GetCityUIDByPos(@int, int2, ref type);
+				string cityUIDByPos = this.GetCityUIDByPos(posX, posY, ref type);
 				if (!string.IsNullOrEmpty(cityUIDByPos) && API.DataService.StateRunning<CityConvertService>())
 				{
 					CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
@@ -792,10 +792,10 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				int type = -1;
-				string cityUIDByPos = this.GetCityUIDByPos(@int, int2, ref type);
+				string cityUIDByPos = this.GetCityUIDByPos(posX, posY, ref type);
 				if (!string.IsNullOrEmpty(cityUIDByPos) && API.DataService.StateRunning<CityConvertService>())
 				{
 					CityConvertService cityConvertService = API.DataService.Get<CityConvertService>();
@@ -816,10 +816,10 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null && uIEvent.data != null && uIEvent.data.GetCount() > 0)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
 				int type = -1;
-				string cityUIDByPos = this.GetCityUIDByPos(@int, int2, ref type);
+				string cityUIDByPos = this.GetCityUIDByPos(posX, posY, ref type);
 				LogHelper.LogWarning(new object[]
 				{
 					"OnSubCitySetMainHandler cityUID = " + cityUIDByPos + ",type = " + type
@@ -959,14 +959,14 @@ namespace Civilization.GameLogic.Service
 			UIEvent uIEvent = bEvent as UIEvent;
 			if (uIEvent != null)
 			{
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
-				City city = this.GetCity(@int, int2);
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
+				City city = this.GetCity(posX, posY);
 				if (city != null)
 				{
 					// The castle focus position comes from a config string that differs for main
 					// cities and sub cities.
-					Vector3 vector = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(city.nMainCity ? "MainCityCastlePos" : "SubCityCastlePos"));
+					Vector3 vector = API.StringHelper.ParseVector3(API.Text.GetGameConfigString(city.nMainCity ? Define.GameConfigDefine.MainCityCastlePos : Define.GameConfigDefine.SubCityCastlePos));
 					API.CommonUI.GotoCityScene(city.strUID, city.nMainCity, vector, null, null);
 				}
 			}
@@ -1022,9 +1022,9 @@ namespace Civilization.GameLogic.Service
 				{
 					return;
 				}
-				int @int = uIEvent.data.GetInt(0);
-				int int2 = uIEvent.data.GetInt(1);
-				if (!this.CanBuild(@int, int2))
+				int posX = uIEvent.data.GetInt(0);
+				int posY = uIEvent.data.GetInt(1);
+				if (!this.CanBuild(posX, posY))
 				{
 					return;
 				}
@@ -1066,13 +1066,13 @@ namespace Civilization.GameLogic.Service
 							API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceBuildPanel25"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 							return false;
 						}
-						int num = 0;
-						int num2 = 0;
+						int tilePosX = 0;
+						int tilePosY = 0;
 						// Data coordinates are converted to tile coordinates through the first
 						// tile map before the Tile lookup. A missing tile rejects the build
 						// without a message.
-						TileMap.list[0].GetTileCoordByData(i, j, ref num, ref num2);
-						Tile tile = Tile.Get(num, num2);
+						TileMap.list[0].GetTileCoordByData(i, j, ref tilePosX, ref tilePosY);
+						Tile tile = Tile.Get(tilePosX, tilePosY);
 						if (tile == null)
 						{
 							return false;
@@ -1085,10 +1085,10 @@ namespace Civilization.GameLogic.Service
 							return false;
 						}
 						LayerSetting.TypeEnum terrainType = tile.GetTerrainType();
-						bool flag = worldRegionService.bHasMyOrAllianceArea(tile.areaID);
+						bool inOwnArea = worldRegionService.bHasMyOrAllianceArea(tile.areaID);
 						// A tile outside the player's or the alliance's area is refused only when
 						// it has a terrain type; tiles with terrain None pass this check.
-						if (!flag && terrainType != LayerSetting.TypeEnum.None)
+						if (!inOwnArea && terrainType != LayerSetting.TypeEnum.None)
 						{
 							API.CommonUI.ShowSystemText(API.Text.GetUIString("AllianceBuildPanel24"), Civilization.Lanuch.SystemText.SystemType.Text, false);
 							return false;

@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.Service
 
             // Replies of custom type 220 arrive here. The callback is registered before the early
             // return below, so Stop has to remove it even when no panel was opened.
-            API.Recived.RegistCustomCallback(220, OnPlayerMsgHandler); 
+            API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler); 
             // With an empty or missing VarStore no panel is shown and mPanel stays null. Stop
             // then skips removing the panel listeners.
             if (varStore != null && varStore.GetCount() > 0)
@@ -141,13 +141,13 @@ namespace Civilization.GameLogic.Service
                 // The order in GetPanelVar is the order the panel reads back, so it must stay in
                 // step with RoleInfoPanel.
                 mPanel = Helper.GUI.ShowPanel<RoleInfoPanel>(GetPanelVar());
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(1001, OnSendEmailHandler);
-                mPanel.AddEventListener(1002, OnHeadHandler);
-                mPanel.AddEventListener(1003, OnClickCordHandler);
-                mPanel.AddEventListener(1004, OnInformHandler);
-                mPanel.AddEventListener(1005, OnClickGuildHandler);
-                mPanel.AddEventListener(98004, OnPanelShow);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(RoleInfoPanel.SENDEMAIL, OnSendEmailHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_HEAD, OnHeadHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_CORD, OnClickCordHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_INFORM, OnInformHandler);
+                mPanel.AddEventListener(RoleInfoPanel.CLICK_GUILD, OnClickGuildHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShow);
                 
                 API.Event.Add(EventDefine.SC_GUILD_REQUEST_OTHER_GUILD_INFO, OnResponseOtherAlliance);
                 // The request goes out after the listeners are attached, so a reply that arrives
@@ -175,7 +175,7 @@ namespace Civilization.GameLogic.Service
               
                 // Passes the clicked guild's data straight to request 301. The answer comes back
                 // through OnResponseOtherAlliance.
-                Helper.Net.SendCustom(301, bubbleEvent.data);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, bubbleEvent.data);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Civilization.GameLogic.Service
             // 2 carries this same value.
             args.AddInt(2);
             args.AddWideStr(mPlayerName);
-            Helper.Net.SendCustom(125, args);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_PLAYER, args);
         }
         private void OnPlayerMsgHandler(VarStore args)
         {
@@ -300,13 +300,13 @@ namespace Civilization.GameLogic.Service
             // can query it itself.
             if (mPlayerInfo != null)
             {
-                args.AddInt((int)0);
+                args.AddInt(0);
                 args.AddObject(mPlayerInfo);
                 
             }
             else
             {
-                args.AddInt((int)1);
+                args.AddInt(1);
                 args.AddString(mPlayerName);
             }
             API.UIService.Open<OtherLordPanelService>(args);
@@ -369,16 +369,16 @@ namespace Civilization.GameLogic.Service
         {
             if (!base.Stop())
                 return false;
-            API.Recived.UnRegistCustomCallback(220, OnPlayerMsgHandler);
+            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_SERVER_PLAYER, OnPlayerMsgHandler);
             //移除监听
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(1001, OnSendEmailHandler);
-                mPanel.RemoveEventListener(1002, OnHeadHandler);
-                mPanel.RemoveEventListener(1003, OnClickCordHandler);
-                mPanel.RemoveEventListener(1004, OnInformHandler);
-                mPanel.RemoveEventListener(1005, OnClickGuildHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.SENDEMAIL, OnSendEmailHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_HEAD, OnHeadHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_CORD, OnClickCordHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_INFORM, OnInformHandler);
+                mPanel.RemoveEventListener(RoleInfoPanel.CLICK_GUILD, OnClickGuildHandler);
             }
             API.Event.Remove(EventDefine.SC_GUILD_REQUEST_OTHER_GUILD_INFO, OnResponseOtherAlliance);
             // Only hides the panel so it can be shown again. Destroy is what frees it.

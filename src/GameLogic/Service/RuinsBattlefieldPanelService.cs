@@ -48,8 +48,8 @@ namespace Civilization.GameLogic.Service
                 mRuinsBattlefieldPanel = Helper.GUI.ShowPanel<RuinsBattlefieldPanel>(aVar);
                 if(mRuinsBattlefieldPanel!=null)
                 {
-                    mRuinsBattlefieldPanel.AddEventListener(10001, OnCloseBtnClick);
-                    mRuinsBattlefieldPanel.AddEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                    mRuinsBattlefieldPanel.AddEventListener(RuinsBattlefieldPanel.RuinsBattlefieldPanelCloseEvent, OnCloseBtnClick);
+                    mRuinsBattlefieldPanel.AddEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
                 }
             }
 
@@ -63,8 +63,8 @@ namespace Civilization.GameLogic.Service
 
             if (mRuinsBattlefieldPanel != null)
             {
-                mRuinsBattlefieldPanel.RemoveEventListener(10001, OnCloseBtnClick);
-                mRuinsBattlefieldPanel.RemoveEventListener(20001, OnRuinsBattleScrollItemBtnClick);
+                mRuinsBattlefieldPanel.RemoveEventListener(RuinsBattlefieldPanel.RuinsBattlefieldPanelCloseEvent, OnCloseBtnClick);
+                mRuinsBattlefieldPanel.RemoveEventListener(RuinsBattleScrollItem.RuinsBattleScrollItemBtnClick, OnRuinsBattleScrollItemBtnClick);
                 Helper.GUI.DestroyPanel<RuinsBattlefieldPanel>();
 
             }

@@ -63,8 +63,8 @@ namespace Civilization.GameLogic.Service
 				// Shown through ShowPanelHigh, unlike most panels here. Stop hides the panel by
 				// type, so the listeners added here must be removed there.
 				mPanel = Helper.GUI.ShowPanelHigh<SharePosSubPanel>(varStore,true);
-				mPanel.AddEventListener(99001, OnCloseHandler);
-				mPanel.AddEventListener(1008, OnShareHandler);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+				mPanel.AddEventListener(SharePosSubPanel.CLICK_SHARE, OnShareHandler);
 				return true;
 			}
 
@@ -77,8 +77,8 @@ namespace Civilization.GameLogic.Service
 			{
 				// Listeners are removed before the panel is hidden and the reference cleared.
 				// After mPanel is nulled they can no longer be detached.
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
-				mPanel.RemoveEventListener(1008, OnShareHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+				mPanel.RemoveEventListener(SharePosSubPanel.CLICK_SHARE, OnShareHandler);
 				Helper.GUI.HidePanel<SharePosSubPanel>();
 				mPanel = null;
 				return true;

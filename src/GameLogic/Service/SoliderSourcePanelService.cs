@@ -327,13 +327,13 @@ namespace Civilization.GameLogic.Service
                 mPanel = Helper.GUI.ShowPanel<SoliderSourcePanel>(varStore);
                 // The same handler is registered for 10002–10004. Stop must remove exactly this
                 // set of listeners.
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(98004, OnPanleShow);
-                mPanel.AddEventListener(10001, OnJumToHandler);
-                mPanel.AddEventListener(10002, OnRedifHanlder);
-                mPanel.AddEventListener(10003, OnRedifHanlder);
-                mPanel.AddEventListener(10004, OnRedifHanlder);
-                mPanel.AddEventListener(10005, OnDissolveHanlder);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanleShow);
+                mPanel.AddEventListener(SoliderSourceCellItem.JUMPTO, OnJumToHandler);
+                mPanel.AddEventListener(SoliderSourceCellItem.REDIFINF, OnRedifHanlder);
+                mPanel.AddEventListener(SoliderSourceCellItem.REDIFCAV, OnRedifHanlder);
+                mPanel.AddEventListener(SoliderSourceCellItem.REDIFARC, OnRedifHanlder);
+                mPanel.AddEventListener(SoliderSourceCellItem.DISSOLVE, OnDissolveHanlder);
             }
         }
         private void OnPanleShow(BubbleEventBase bEvent)
@@ -360,7 +360,7 @@ namespace Civilization.GameLogic.Service
         }
         private void OnDissolve(VarStore varStore)
         {
-            Helper.Net.SendCustom(105, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_REDIF, varStore);
         }
         /// <summary>
         /// Event data layout: build type, build ID, city UID, virtual city object. Only the count
@@ -524,13 +524,13 @@ namespace Civilization.GameLogic.Service
             API.NextFrame.Remove(OnNextOpen);
             if (mPanel != null)
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnPanleShow);
-                mPanel.RemoveEventListener(10001, OnJumToHandler);
-                mPanel.RemoveEventListener(10002, OnRedifHanlder);
-                mPanel.RemoveEventListener(10003, OnRedifHanlder);
-                mPanel.RemoveEventListener(10004, OnRedifHanlder);
-                mPanel.RemoveEventListener(10005, OnDissolveHanlder);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanleShow);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.JUMPTO, OnJumToHandler);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.REDIFINF, OnRedifHanlder);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.REDIFCAV, OnRedifHanlder);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.REDIFARC, OnRedifHanlder);
+                mPanel.RemoveEventListener(SoliderSourceCellItem.DISSOLVE, OnDissolveHanlder);
             }
             Helper.GUI.HidePanel<SoliderSourcePanel>();
             mPanel = null;

@@ -39,9 +39,9 @@ namespace Civilization.GameLogic.Service
 			if (base.Start(varStore))
 			{
 				mPanel = Helper.GUI.ShowPanel<StratagemPanel>(varStore);
-				mPanel.AddEventListener(99001, OnCloseHandler);
-				mPanel.AddEventListener(1001, OnClickItemOk);
-				mPanel.AddEventListener(1002, OnClickRandom);
+				mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+				mPanel.AddEventListener(StratagemPanel.CLICK_ITEM_OK, OnClickItemOk);
+				mPanel.AddEventListener(StratagemPanel.CLICK_ITEM_RANDOM, OnClickRandom);
 
 				return true;
 			}
@@ -53,10 +53,10 @@ namespace Civilization.GameLogic.Service
 		{
 			if (base.Stop())
 			{
-				mPanel.RemoveEventListener(1001, OnClickItemOk);
+				mPanel.RemoveEventListener(StratagemPanel.CLICK_ITEM_OK, OnClickItemOk);
 
-				mPanel.RemoveEventListener(1002, OnClickRandom);
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(StratagemPanel.CLICK_ITEM_RANDOM, OnClickRandom);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
 				Helper.GUI.HidePanel<StratagemPanel>();
 				mPanel = null;
 				return true;
@@ -116,7 +116,7 @@ namespace Civilization.GameLogic.Service
 					// sends 1 followed by 0.
 					vPara.AddInt(0);
 					vPara.AddInt(evt.data.GetInt(0));
-					Helper.Net.SendCustom(321, vPara);
+					Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_STRATAGEM, vPara);
 				}
 				API.UIService.Close<StratagemPanelService>();
 	
@@ -148,7 +148,7 @@ namespace Civilization.GameLogic.Service
 					vPara.AddInt(evt.data.GetInt(3)); 
 					vPara.AddInt(1);
 					vPara.AddInt(0);
-					Helper.Net.SendCustom(321, vPara);
+					Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_STRATAGEM, vPara);
 
 				}
 				API.UIService.Close<StratagemPanelService>();

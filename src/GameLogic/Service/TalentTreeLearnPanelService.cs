@@ -49,14 +49,14 @@ namespace Civilization.GameLogic.Service
 
 				// Every listener added here has a matching removal in Stop. If a registration is
 				// added without one, handlers pile up after the panel reopens.
-				mPanel.AddEventListener(1110, OnClickLearnTalentPoint);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(2000, OnAfterShow);
-				mPanel.AddEventListener(2001, OnClickTalentItemHandler);
+				mPanel.AddEventListener(TalentTreeLearnPanel.ON_CLICK_FREE_LEARN, OnClickLearnTalentPoint);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(TalentTreeLearnPanel.ShowedEventID, OnAfterShow);
+				mPanel.AddEventListener(TalentTreeLearnPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
 
 				// Callback 421 is shared with TalentTreePreviewPanelService. Each service
 				// unregisters in Stop, so replies reach only the panel that is currently started.
-				API.Recived.RegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+				API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
                 return true;
             }
             return false;
@@ -68,15 +68,15 @@ namespace Civilization.GameLogic.Service
             {
                 // The removals use the same ids and delegates as Start, so the panel can be shown
                 // again without getting duplicate handlers.
-                mPanel.RemoveEventListener(1110, OnClickLearnTalentPoint);
+                mPanel.RemoveEventListener(TalentTreeLearnPanel.ON_CLICK_FREE_LEARN, OnClickLearnTalentPoint);
          
-				mPanel.RemoveEventListener(2000, OnAfterShow);
+				mPanel.RemoveEventListener(TalentTreeLearnPanel.ShowedEventID, OnAfterShow);
 				//Free Talent Point
-				mPanel.RemoveEventListener(2001, OnClickTalentItemHandler);
-				mPanel.RemoveEventListener(99001, OnCloseHandler);
+				mPanel.RemoveEventListener(TalentTreeLearnPanel.OnClickTalentItemEventID, OnClickTalentItemHandler);
+				mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                 // mPanel is set to null right after this. Unregistering first keeps a late 421
                 // reply from reaching OnFreeTalentTreeInfoHandler while mPanel is null.
-                API.Recived.UnRegistCustomCallback(421, OnFreeTalentTreeInfoHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_TALENT_BOOK, OnFreeTalentTreeInfoHandler);
 
                 Helper.GUI.HidePanel<TalentTreeLearnPanel>();
 				mPanel = null;
@@ -133,7 +133,7 @@ namespace Civilization.GameLogic.Service
 
 				varStore.AddInt (talentPointIndex);
 				varStore.Append (uiEvent.data);
-				Helper.Net.SendCustom (327, varStore);
+				Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 
 				// The panel closes as soon as the request is sent, without waiting for a reply. On
 				// failure, nothing here reports it back to the player.
@@ -152,7 +152,7 @@ namespace Civilization.GameLogic.Service
 					// on 421 under case 4.
 					varStore.AddInt (4);
 					varStore.AddString (freeTalentPointCell.mCellData.dfreeItemInfo.ID);
-					Helper.Net.SendCustom (327, varStore);
+					Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 				}
 			}
 		}
@@ -167,7 +167,7 @@ namespace Civilization.GameLogic.Service
 			VarStore varStore = VarStore.CreateVarStore ();
 			// Sub-command 3 asks for the learnt talent counts. The reply is handled under case 3.
 			varStore.AddInt (3);
-			Helper.Net.SendCustom (327, varStore);
+			Helper.Net.SendCustom (Define.ClientMsgDefine.CLIENT_CUSTOMMSG_TALENT_BOOK, varStore);
 		}
 
 		void OnFreeTalentTreeInfoHandler(VarStore args)

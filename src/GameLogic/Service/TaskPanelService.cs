@@ -58,13 +58,13 @@ namespace Civilization.GameLogic.Service
                 CurrentTaskID = varStore.GetInt(0);
                 mPanel = Helper.GUI.ShowPanel<TaskPanel>(varStore);
 
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(98004, OnPanelShowHandler);
-                mPanel.AddEventListener(10001, OnClickTaskItemHandler);
-                mPanel.AddEventListener(10002, OnFinishTaskHandler);
-                mPanel.AddEventListener(10003, OnLocationTaskHandler);
-                mPanel.AddEventListener(10004, OnExChangeTask);
-                mPanel.AddEventListener(10005, OnShowHeoItem);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
+                mPanel.AddEventListener(TaskPanel.OnClickTaskItem, OnClickTaskItemHandler);
+                mPanel.AddEventListener(TaskPanel.FinishTask, OnFinishTaskHandler);
+                mPanel.AddEventListener(TaskPanel.LocationTask, OnLocationTaskHandler);
+                mPanel.AddEventListener(TaskPanel.ExChangeTask, OnExChangeTask);
+                mPanel.AddEventListener(TaskPanel.ShowHeoItem, OnShowHeoItem);
                 // A change to the task record rebuilds the list. This global listener must be
                 // removed in Stop, or it will fire on a stopped panel.
                 API.Event.Add(EventDefine.OnTaskRecordChange, OnTaskRecordChange);
@@ -306,15 +306,13 @@ namespace Civilization.GameLogic.Service
         private TaskItemData CreatTile(TaskTypes task)
         {
             // A title row uses ID -1 and is never shown as submittable.
-            TaskItemData item = new TaskItemData(-1, true, TaskDefine.TaskTile(task),false);
-            return item;
+            return new TaskItemData(-1, true, TaskDefine.TaskTile(task),false);
         }
 
         private TaskItemData CreatTask(int taskID, TaskStatusTypes taskStatus)
         {
             // An item is flagged as submittable only in the CANSUBMIT state.
-            TaskItemData item = new TaskItemData(taskID, false, TaskDefine.TaskName(taskID),(taskStatus == TaskStatusTypes.TASK_STATUS_CANSUBMIT));
-            return item;
+            return new TaskItemData(taskID, false, TaskDefine.TaskName(taskID),(taskStatus == TaskStatusTypes.TASK_STATUS_CANSUBMIT));
         }
         public override bool Stop()
         {
@@ -323,13 +321,13 @@ namespace Civilization.GameLogic.Service
                 // Resetting the task ID means the next Start's store fully decides what gets
                 // selected.
                 CurrentTaskID = 0;
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(98004, OnPanelShowHandler);
-                mPanel.RemoveEventListener(10001, OnClickTaskItemHandler);
-                mPanel.RemoveEventListener(10002, OnFinishTaskHandler);
-                mPanel.RemoveEventListener(10003, OnLocationTaskHandler); 
-                mPanel.RemoveEventListener(10004, OnExChangeTask);
-                mPanel.RemoveEventListener(10005, OnShowHeoItem);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.PANELEVENT_SHOW, OnPanelShowHandler);
+                mPanel.RemoveEventListener(TaskPanel.OnClickTaskItem, OnClickTaskItemHandler);
+                mPanel.RemoveEventListener(TaskPanel.FinishTask, OnFinishTaskHandler);
+                mPanel.RemoveEventListener(TaskPanel.LocationTask, OnLocationTaskHandler); 
+                mPanel.RemoveEventListener(TaskPanel.ExChangeTask, OnExChangeTask);
+                mPanel.RemoveEventListener(TaskPanel.ShowHeoItem, OnShowHeoItem);
 
                 API.Event.Remove(EventDefine.OnTaskRecordChange, OnTaskRecordChange);
                 Helper.GUI.HidePanel<TaskPanel>();

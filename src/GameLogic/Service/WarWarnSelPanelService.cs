@@ -46,10 +46,10 @@ namespace Civilization.GameLogic.Service
                 mFortPosX = varStore.GetInt(0);
                 mFortPosY = varStore.GetInt(1);
                 mPanel = Helper.GUI.ShowPanel<WarWarnSelPanel>(varStore);
-                mPanel.AddEventListener(99001, OnCloseHandler);
-                mPanel.AddEventListener(2002, OnAfterShow);
-                mPanel.AddEventListener(2003, OnSetlWarWarnItem);
-                API.Recived.RegistCustomCallback(416, OnRecWarWarnInfoHandler);
+                mPanel.AddEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.AddEventListener(WarWarnSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
+                mPanel.AddEventListener(WarWarnSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);
                 return true;
             }
             return false;
@@ -59,10 +59,10 @@ namespace Civilization.GameLogic.Service
         {
             if (base.Stop())
             {
-                mPanel.RemoveEventListener(99001, OnCloseHandler);
-                mPanel.RemoveEventListener(2002, OnAfterShow);
-                mPanel.RemoveEventListener(2003, OnSetlWarWarnItem);
-                API.Recived.UnRegistCustomCallback(416, OnRecWarWarnInfoHandler);
+                mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
+                mPanel.RemoveEventListener(WarWarnSelPanel.AFTER_SHOW_PANEL, OnAfterShow);
+                mPanel.RemoveEventListener(WarWarnSelPanel.SEL_WAR_WARN_ITEM, OnSetlWarWarnItem);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_WAR_WARN, OnRecWarWarnInfoHandler);
                 Helper.GUI.HidePanel<WarWarnSelPanel>();
 
                 mPanel = null;
@@ -84,7 +84,7 @@ namespace Civilization.GameLogic.Service
             data.AddInt(1);
             data.AddInt(mFortPosX);
             data.AddInt(mFortPosY);
-            Helper.Net.SendCustom(323, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_WARN_EFFECT, data);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Civilization.GameLogic.Service
             data.AddInt(mWarWarnId);//要选择的战争预警类型
             data.AddInt(mFortPosX);
             data.AddInt(mFortPosY);
-            Helper.Net.SendCustom(323, data);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_WAR_WARN_EFFECT, data);
 
             // The panel closes right after sending the selection, without waiting for the server's
             // reply.

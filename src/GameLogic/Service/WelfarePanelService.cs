@@ -59,20 +59,20 @@ namespace Civilization.GameLogic.Service
                 }
                 // The reply handler is registered before the panel listeners, so replies that come
                 // while the panel is opening are still handled. Stop removes exactly the same set.
-                API.Recived.RegistCustomCallback(223, OnServerCustomLoginReward);// 登录奖励
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);// 登录奖励
                 if (mWelfarePanel != null)
                 {
-                    mWelfarePanel.AddEventListener(10001, ChooseSubPanel);
-                    mWelfarePanel.AddEventListener(10002, OnClosePanel);
-                    mWelfarePanel.AddEventListener(10005, OnPanelShow);
+                    mWelfarePanel.AddEventListener(WelfarePanel.ChooseWelfareSubPanelEvent, ChooseSubPanel);
+                    mWelfarePanel.AddEventListener(WelfarePanel.ClosePanelEvent, OnClosePanel);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnWelfarePanelNextFrameShow, OnPanelShow);
 
-                    mWelfarePanel.AddEventListener(10003, OnFirstChargeGetReward);
-                    mWelfarePanel.AddEventListener(10004, OnFirstChargeGoTo);
+                    mWelfarePanel.AddEventListener(WelfarePanel.FirstChargeGetReward, OnFirstChargeGetReward);
+                    mWelfarePanel.AddEventListener(WelfarePanel.FirstChargeGoTo, OnFirstChargeGoTo);
 
-                    mWelfarePanel.AddEventListener(10006, OnFoundationBuy);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnFoundationBuyEvent, OnFoundationBuy);
                     mWelfarePanel.AddEventListener(20001, GetRewardBtnClick);//领取活动奖励
-                    mWelfarePanel.AddEventListener(10007, OnInvestBuy);
-                    mWelfarePanel.AddEventListener(10008, OnClickHero);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnInvestBuyEvent, OnInvestBuy);
+                    mWelfarePanel.AddEventListener(WelfarePanel.OnClickHeroBtn, OnClickHero);
                     mWelfarePanel.AddEventListener(20002, ActivityAwardLoopScrollItemClick);
                 }
                 return true;
@@ -87,20 +87,20 @@ namespace Civilization.GameLogic.Service
                 // Clearing the chosen tab makes the next opening pick its default tab again,
                 // unless one is passed in.
                 mChooseToggleIndex = WelfarePanel.SubPanel.None;
-                API.Recived.UnRegistCustomCallback(223, OnServerCustomLoginReward);// 登录奖励
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_LOGIN_REWARD, OnServerCustomLoginReward);// 登录奖励
                 if (mWelfarePanel != null)
                 {
-                    mWelfarePanel.RemoveEventListener(10001, ChooseSubPanel);
-                    mWelfarePanel.RemoveEventListener(10002, OnClosePanel);
-                    mWelfarePanel.RemoveEventListener(10005, OnPanelShow);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.ChooseWelfareSubPanelEvent, ChooseSubPanel);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.ClosePanelEvent, OnClosePanel);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnWelfarePanelNextFrameShow, OnPanelShow);
 
-                    mWelfarePanel.RemoveEventListener(10003, OnFirstChargeGetReward);
-                    mWelfarePanel.RemoveEventListener(10004, OnFirstChargeGoTo);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.FirstChargeGetReward, OnFirstChargeGetReward);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.FirstChargeGoTo, OnFirstChargeGoTo);
 
-                    mWelfarePanel.RemoveEventListener(10006, OnFoundationBuy);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnFoundationBuyEvent, OnFoundationBuy);
                     mWelfarePanel.RemoveEventListener(20001, GetRewardBtnClick);//领取活动奖励
-                    mWelfarePanel.RemoveEventListener(10007, OnInvestBuy);
-                    mWelfarePanel.RemoveEventListener(10008, OnClickHero);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnInvestBuyEvent, OnInvestBuy);
+                    mWelfarePanel.RemoveEventListener(WelfarePanel.OnClickHeroBtn, OnClickHero);
                     mWelfarePanel.RemoveEventListener(20002, ActivityAwardLoopScrollItemClick);
                 }
                 return true;
@@ -222,7 +222,7 @@ namespace Civilization.GameLogic.Service
                 // top-up button. The ID is taken from the event.
                 varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_GET_AWARD); // 首充领取
                 varStore.AddInt(ID);
-                Helper.Net.SendCustom(128, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
             }
         }
         #endregion
@@ -249,7 +249,7 @@ namespace Civilization.GameLogic.Service
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_GET_AWARD); // 首充领取
                 varStore.AddInt(ID);
-                Helper.Net.SendCustom(128, varStore);
+                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
             }
         }
         /// <summary>
@@ -293,19 +293,19 @@ namespace Civilization.GameLogic.Service
             // and rebuilds the menu on its own.
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_REWARD_DATA);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
 
             varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_WEEK_AWARD_);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
 
             varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_MONTH_AWARD_);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
 
             varStore = VarStore.CreateVarStore();
             varStore.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_SUPER_WELFARE_DATA);
-            Helper.Net.SendCustom(128, varStore);
+            Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, varStore);
         }
 
         private void DelaySetChooseToggleIndex(VarStore var) {
@@ -800,7 +800,7 @@ namespace Civilization.GameLogic.Service
                         // menu, so the per-item states match the server after a purchase.
                         VarStore vs = VarStore.CreateVarStore();
                         vs.AddInt((int)CS_CUSTOM_FUN.CS_CUSTOM_FIRSTCHARGE_REWARD_DATA);
-                        Helper.Net.SendCustom(128, vs);  
+                        Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_LOGIN_REWARD, vs);  
                     }
                     break;
             }

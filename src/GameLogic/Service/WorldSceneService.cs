@@ -229,15 +229,15 @@ namespace Civilization.GameLogic.Service
                 }
 
                 //High Mode
-                API.Recived.RegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
-                API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 //alliance fort
                 API.Recived.RegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
                 //big treasure
-                API.Recived.RegistCustomCallback(236, OnBigTreasureCallBack);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
                 //grid
-                API.Recived.RegistCustomCallback(1200, OnNewMapGridsHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
                 API.Event.Add(EventDefine.WorldMap_GotoPos, OnWorldMapGotoPosHandler);
                 API.Event.Add(EventDefine.WorldMap_GotoCityByPos, OnWorldMapGotoMainCityHandler);
                 API.Event.Add(EventDefine.March_GotoPos, OnMarchGotoPosHandler);
@@ -303,7 +303,7 @@ namespace Civilization.GameLogic.Service
                 mLoaderQueue.Add(sceneLoader);
                 // 96002 is the queue-complete event. The world map is created only after the scene
                 // asset loads.
-                mLoaderQueue.AddEventListener(96002, OnLoaderQueueComplete);
+                mLoaderQueue.AddEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoaderQueueComplete);
                 mLoaderQueue.Start();
 
                 SendChangeSceneResult(true);
@@ -406,7 +406,7 @@ namespace Civilization.GameLogic.Service
                 API.CommonUI.StopLoading();
                 mPrevLoadQueueVal = 0;
                 // A scene left before its load completed does not build its map afterwards.
-                mLoaderQueue.RemoveEventListener(96002, OnLoaderQueueComplete);
+                mLoaderQueue.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoaderQueueComplete);
 
                 API.Event.Remove(EventDefine.WorldMap_GotoPos, OnWorldMapGotoPosHandler);
                 API.Event.Remove(EventDefine.WorldMap_GotoCityByPos, OnWorldMapGotoMainCityHandler);
@@ -424,10 +424,10 @@ namespace Civilization.GameLogic.Service
 
                 API.Recived.UnRegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
 
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
-                API.Recived.UnRegistCustomCallback(1200, OnNewMapGridsHandler);
-                API.Recived.UnRegistCustomCallback(236, OnBigTreasureCallBack);
-                API.Recived.UnRegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
                 // 清除监听事件
                 WorldMapManager.Instance.RemoveEventListener((int)TileMap.WorldMapEvent.WORLD_MAP_INIT_FINISHED, TileMapInitFinished);
@@ -538,10 +538,10 @@ namespace Civilization.GameLogic.Service
                 API.Role.UnBindProp("GuildName", OnGuildNameChange);
 
                 API.Recived.UnRegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
-                API.Recived.UnRegistCustomCallback(1200, OnNewMapGridsHandler);
-                API.Recived.UnRegistCustomCallback(201, OnSceneHandler);
-                API.Recived.UnRegistCustomCallback(236, OnBigTreasureCallBack);
-                API.Recived.UnRegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
                 // 行軍對象
                 if (mWorldMarch != null)
@@ -552,15 +552,15 @@ namespace Civilization.GameLogic.Service
 
                 #region world map logic message
 
-                API.Recived.RegistCustomCallback(201, OnSceneHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_MAP, OnSceneHandler);
                 // 查询、主城消息
-                API.Recived.RegistCustomCallback(1200, OnNewMapGridsHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_NEW_MAP_GRIDS, OnNewMapGridsHandler);
                 // 盟地、PVP戰斗狀態列表
                 API.Recived.RegistCustomCallback((ushort)OP.OPCode.SC_CUSTOM, OnFortHandler);
                 // 宝箱查询回包
-                API.Recived.RegistCustomCallback(236, OnBigTreasureCallBack);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_BIG_TREASURE, OnBigTreasureCallBack);
                 // High Mode
-                API.Recived.RegistCustomCallback(419, OnCatapultHandler);
+                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CATAPULT_RESULT, OnCatapultHandler);
 
                 API.Event.Add(EventDefine.WorldMap_GotoPos, OnWorldMapGotoPosHandler);
                 API.Event.Add(EventDefine.WorldMap_GotoCityByPos, OnWorldMapGotoMainCityHandler);
@@ -674,7 +674,7 @@ namespace Civilization.GameLogic.Service
             LogHelper.LogWarning(" 流程日志： WorldSceneService  OnScene LoaderQueue Complete");
             SetProgress();
 
-            mLoaderQueue.RemoveEventListener(96002, OnLoaderQueueComplete);
+            mLoaderQueue.RemoveEventListener(DispatchEventDefine.PROGRESSEVENT_COMPLETE, OnLoaderQueueComplete);
             //添加地图事件
             CreateWorldMap();
             // 删除加载队列
@@ -1515,7 +1515,7 @@ namespace Civilization.GameLogic.Service
                 // is forced to SELF before the TileInfo below is built from it.
                 if (perBuildData != null)
                 {
-                    PersonalBuildRecordData recordData = perBuildData.GetPersonalData((ushort)x, (ushort)y);
+                    PersonalBuildRecordData recordData = perBuildData.GetPersonalData(x, y);
                     if (recordData != null)
                     {
                         ads = TileAds.GRID_BELONG_SELF;
@@ -2182,10 +2182,10 @@ namespace Civilization.GameLogic.Service
             }
 
             //parse
-            int num = args.GetInt(p++);
+            int recordCount = args.GetInt(p++);
             // Each record has a fixed field order. Fields read but never used, such as playerLevel
             // and allianceName, still have to be read so that p stays aligned.
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < recordCount; i++)
             {
                 int tileId = args.GetInt(p++);
                 int smallTreasureLevel = args.GetInt(p++);
@@ -2438,8 +2438,8 @@ namespace Civilization.GameLogic.Service
 
             Dictionary<uint, WorldBuildInfo> newly = new Dictionary<uint, WorldBuildInfo>();
             //parse
-            int num = args.GetInt(p++);
-            for (int i = 0; i < num; i++)
+            int buildCount = args.GetInt(p++);
+            for (int i = 0; i < buildCount; i++)
             {
                 // Stops early when the data runs short. Records after the stop are dropped and no
                 // error is raised.
@@ -2924,7 +2924,7 @@ namespace Civilization.GameLogic.Service
         private void OnClickArmyMarch(int armyNo, int dataX, int dataY, int eventType)
         {
             VarStore var = VarStore.CreateVarStore();
-            var.AddInt((int)CS_SUB_MSG_MARCH);
+            var.AddInt(CS_SUB_MSG_MARCH);
             var.AddInt(armyNo);
             var.AddInt(dataX);
             var.AddInt(dataY);
@@ -3050,7 +3050,7 @@ namespace Civilization.GameLogic.Service
                 RefreshWorldSceneItemTypeData(ref worldSceneSubDataList, WorldSceneItemType.AbandonBuild, tileInfo.Coord, (buildInfo.lAbandonTime - API.GameTime.GetServerTimestamp > 0));
 
                 //资源田被占领剩余倒计时
-                RefreshWorldSceneItemTypeData(ref worldSceneSubDataList, (WorldSceneItemType)WorldSceneItemType.OccupyBuildTime, tileInfo.Coord, (buildInfo.lOccupyEndTime - API.GameTime.GetServerTimestamp > 0));
+                RefreshWorldSceneItemTypeData(ref worldSceneSubDataList, WorldSceneItemType.OccupyBuildTime, tileInfo.Coord, (buildInfo.lOccupyEndTime - API.GameTime.GetServerTimestamp > 0));
             }
         }
         #endregion
