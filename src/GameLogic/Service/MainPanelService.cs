@@ -1054,10 +1054,10 @@ namespace Civilization.GameLogic.Service
         }
         private void QueryFight(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = bEvent as BubbleEvent;
-            if (event2 != null && event2.data != null)
+            BubbleEvent bubbleEvent = bEvent as BubbleEvent;
+            if (bubbleEvent != null && bubbleEvent.data != null)
             {
-                API.UIService.Open<AllianceWarPanelService>(event2.data);
+                API.UIService.Open<AllianceWarPanelService>(bubbleEvent.data);
             }
         }
         private void OnAutoArmyChangeHandler(ObjectEvent oEvent)
@@ -1107,10 +1107,10 @@ namespace Civilization.GameLogic.Service
         }
         private void SendMarchPos(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = bEvent as BubbleEvent;
-            if (event2 != null && event2.data != null)
+            BubbleEvent bubbleEvent = bEvent as BubbleEvent;
+            if (bubbleEvent != null && bubbleEvent.data != null)
             {
-                API.Event.Send(EventDefine.March_GotoPos, event2.data);
+                API.Event.Send(EventDefine.March_GotoPos, bubbleEvent.data);
             }
         }
         private void OpenWorldMap(BubbleEventBase bEvents)
@@ -1137,10 +1137,10 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         private void RetreatMarch(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = bEvent as BubbleEvent;
-            if (event2 != null && event2.data != null)
+            BubbleEvent bubbleEvent = bEvent as BubbleEvent;
+            if (bubbleEvent != null && bubbleEvent.data != null)
             {
-                VarStore store = event2.data;
+                VarStore store = bubbleEvent.data;
                 RetreatInfoCellData data = store.GetObject(0) as RetreatInfoCellData;
                 if (data != null)
                 {

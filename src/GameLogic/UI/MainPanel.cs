@@ -260,105 +260,105 @@ namespace Civilization.GameLogic.UI
 
         private void ClickShopHandler(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_SHOP, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_SHOP, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickRank(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_RANK, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_RANK, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickArena(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_ARENA, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_ARENA, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickSenevnLogin(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_SENEVNLOGIN, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_SENEVNLOGIN, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickOtherTask(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_OTHERTASK, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_OTHERTASK, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickBindPhone(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_BINDPHONE, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_BINDPHONE, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickBlueDiamond(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_Blue_Diamond, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_Blue_Diamond, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickQQWelfare(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_QQ_Welfare, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_QQ_Welfare, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickIntraduction(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_INTRADUCTION, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_INTRADUCTION, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickWelfare(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_WELFARE, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_WELFARE, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickAllianceActivity(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_ALLIANCEACTIVITY, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_ALLIANCEACTIVITY, null);
+            DispatchEvent(clickEvent);
         }
 
 
         private void ClickGrowthBtn(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_GROWTHBUTTON, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_GROWTHBUTTON, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickRuinsBattle(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_RUINS_BATTLE, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_RUINS_BATTLE, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickFaceBook(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_FACEBOOK, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_FACEBOOK, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickArmy(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_ARMY, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_ARMY, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickTrend(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_Trend, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_Trend, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickResInfo(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_ResInfo, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_ResInfo, null);
+            DispatchEvent(clickEvent);
         }
 
         /// <summary>
@@ -556,8 +556,8 @@ namespace Civilization.GameLogic.UI
                 {
                     VarStore varStore = VarStore.CreateVarStore();
                     varStore.AddObject(mainLeftArmyCellData);
-                    BubbleEvent event2 = new BubbleEvent(SELECT_MARCH_HANDLE, varStore);
-                    DispatchEvent(event2);
+                    BubbleEvent selectMarchEvent = new BubbleEvent(SELECT_MARCH_HANDLE, varStore);
+                    DispatchEvent(selectMarchEvent);
                     RightMidMainPart rightMidMainPart = mMainPartArray[7] as RightMidMainPart;
                     if (null != rightMidMainPart)
                     {
@@ -570,8 +570,8 @@ namespace Civilization.GameLogic.UI
                         {
                             VarStore var = VarStore.CreateVarStore();
                             var.AddObject(mainLeftArmyCellData);
-                            BubbleEvent event3 = new BubbleEvent(MainPanel.QUERY_FIGHT, var);
-                            DispatchEvent(event3);
+                            BubbleEvent queryFightEvent = new BubbleEvent(MainPanel.QUERY_FIGHT, var);
+                            DispatchEvent(queryFightEvent);
                         }
                     }
                 }
@@ -639,14 +639,14 @@ namespace Civilization.GameLogic.UI
 
         private void OnClickMipMap(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_MIP_MAP, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_MIP_MAP, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickSearchBtn(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_SEARCH, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_SEARCH, null);
+            DispatchEvent(clickEvent);
         }
 
         /// <summary>
@@ -660,8 +660,8 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore varStore = VarStore.CreateVarStore();
                 varStore.AddObject(bubbleEvent.data);
-                BubbleEvent event2 = new BubbleEvent(MainPanel.GOTO_CITY_POS, varStore);
-                DispatchEvent(event2);
+                BubbleEvent gotoCityEvent = new BubbleEvent(MainPanel.GOTO_CITY_POS, varStore);
+                DispatchEvent(gotoCityEvent);
             }
         }
 
@@ -712,8 +712,8 @@ namespace Civilization.GameLogic.UI
 
         private void OpenLandInfo(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_LandInfo, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_LandInfo, null);
+            DispatchEvent(clickEvent);
         }
 
         public void ShowAttackEffect(bool alertFlag)
@@ -808,8 +808,8 @@ namespace Civilization.GameLogic.UI
 
         private void OpenGM(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.OPEN_GM, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.OPEN_GM, null);
+            DispatchEvent(clickEvent);
         }
 
         /// <summary>
@@ -820,8 +820,8 @@ namespace Civilization.GameLogic.UI
             BubbleEvent bubbleEvent = bEvent as BubbleEvent;
             if (bubbleEvent != null && bubbleEvent.data != null)
             {
-                BubbleEvent event2 = new BubbleEvent(MainPanel.RETREAT_MARCH, bubbleEvent.data);
-                DispatchEvent(event2);
+                BubbleEvent retreatEvent = new BubbleEvent(MainPanel.RETREAT_MARCH, bubbleEvent.data);
+                DispatchEvent(retreatEvent);
             }
         }
 
@@ -890,50 +890,50 @@ namespace Civilization.GameLogic.UI
 
         private void ClickActivity(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_ACTIVITY, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_ACTIVITY, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickLoginActivity(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_LOGIN_ACTIVITY, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_LOGIN_ACTIVITY, null);
+            DispatchEvent(clickEvent);
         }
 
         private void OnClickAmericaTreasure(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_AMERICA_TREASURE, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_AMERICA_TREASURE, null);
+            DispatchEvent(clickEvent);
         }
 
         private void OnClickOceaniaTreasure(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_OCEANIA_TREASURE, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_OCEANIA_TREASURE, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickArmyCntActivity(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_ARMY_CNT_ACTIVITY, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_ARMY_CNT_ACTIVITY, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickMail(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_MAIL, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_MAIL, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickBag(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_BAG, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_BAG, null);
+            DispatchEvent(clickEvent);
         }
 
         private void OnClickInnerBag(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_INNER_BAG, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_INNER_BAG, null);
+            DispatchEvent(clickEvent);
         }
 
         /// <summary>
@@ -947,40 +947,40 @@ namespace Civilization.GameLogic.UI
                 BubbleEvent bubbleEvent = bEvent as BubbleEvent;
                 if (bubbleEvent != null)
                 {
-                    BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_TASK, bubbleEvent.data);
-                    DispatchEvent(event2);
+                    BubbleEvent taskEvent = new BubbleEvent(MainPanel.CLICK_TASK, bubbleEvent.data);
+                    DispatchEvent(taskEvent);
                 }
             }
         }
 
         private void ClickAlliance(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_ALLIANCE, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_ALLIANCE, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickMainCity(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_CITY, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_CITY, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickReport(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_REPORT, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_REPORT, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickGM(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_INNER_GM, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_INNER_GM, null);
+            DispatchEvent(clickEvent);
         }
 
         private void ClickInnerCity(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = new BubbleEvent(MainPanel.CLICK_INNER_CITY, null);
-            DispatchEvent(event2);
+            BubbleEvent clickEvent = new BubbleEvent(MainPanel.CLICK_INNER_CITY, null);
+            DispatchEvent(clickEvent);
         }
 
         /// <summary>
