@@ -314,19 +314,19 @@ namespace Civilization.GameLogic.Service
 
         private void OpenSaveFormation(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = bEvent as BubbleEvent;
-            if ((event2 != null) && (event2.data != null))
+            BubbleEvent bubbleEvent = bEvent as BubbleEvent;
+            if ((bubbleEvent != null) && (bubbleEvent.data != null))
             {
-                API.UIService.Open<SaveArmyPanelService>(event2.data);
+                API.UIService.Open<SaveArmyPanelService>(bubbleEvent.data);
             }
         }
 
         private void DissolveArmy(BubbleEventBase bEvent)
         {
-            UIEvent event2 = bEvent as UIEvent;
-            if ((event2 != null) && (event2.data != null))
+            UIEvent uiEvent = bEvent as UIEvent;
+            if ((uiEvent != null) && (uiEvent.data != null))
             {
-                int num = event2.data.GetInt(0);
+                int num = uiEvent.data.GetInt(0);
                 VarStore store = VarStore.CreateVarStore();
                 // Forced dismissal of the current army. The army id comes from this service, not
                 // from the event data.
@@ -338,10 +338,10 @@ namespace Civilization.GameLogic.Service
 
         private void OnClickPanel(BubbleEventBase bEvent)
         {
-            UIEvent event2 = bEvent as UIEvent;
-            if ((event2 != null) && (event2.data != null))
+            UIEvent uiEvent = bEvent as UIEvent;
+            if ((uiEvent != null) && (uiEvent.data != null))
             {
-                bool flag = event2.data.GetBool(0);
+                bool flag = uiEvent.data.GetBool(0);
                 if (flag)
                 {
                     API.UIService.Close<FormationService>();
@@ -355,10 +355,10 @@ namespace Civilization.GameLogic.Service
 
         private void SendFormation(BubbleEventBase bEvent)
         {
-            UIEvent event2 = bEvent as UIEvent;
-            if ((event2 != null) && (event2.data != null))
+            UIEvent uiEvent = bEvent as UIEvent;
+            if ((uiEvent != null) && (uiEvent.data != null))
             {
-                int formation = event2.data.GetInt(0);
+                int formation = uiEvent.data.GetInt(0);
                 VarStore store = VarStore.CreateVarStore();
                 store.AddInt(8);
                 store.AddString(this.strCityId);
@@ -370,19 +370,19 @@ namespace Civilization.GameLogic.Service
 
         private void SendAddGeneral(BubbleEventBase bEvent)
         {
-            UIEvent event2 = bEvent as UIEvent;
-            if ((event2 != null) && (event2.data != null))
+            UIEvent uiEvent = bEvent as UIEvent;
+            if ((uiEvent != null) && (uiEvent.data != null))
             {
                 // Fields are read in a fixed order: army UID, type, hero UID, chapter id, city
                 // UID. The army and city of this service are overwritten, so later requests target
                 // this army.
-                event2.data.Position = 0;
-                strArmyId = event2.data.GetString();
-                int type = event2.data.GetInt();
-                string generalUID = event2.data.GetString();
+                uiEvent.data.Position = 0;
+                strArmyId = uiEvent.data.GetString();
+                int type = uiEvent.data.GetInt();
+                string generalUID = uiEvent.data.GetString();
                 int chapterId = 0;
-                chapterId = event2.data.GetInt();
-                string cityUID = event2.data.GetString();
+                chapterId = uiEvent.data.GetInt();
+                string cityUID = uiEvent.data.GetString();
                 this.strCityId = cityUID;
                 VarStore store = VarStore.CreateVarStore();
                 store.AddInt(1);
@@ -402,15 +402,15 @@ namespace Civilization.GameLogic.Service
 
         private void SendChangeGeneral(BubbleEventBase bEvent)
         {
-            UIEvent event2 = bEvent as UIEvent;
-            if ((event2 != null) && (event2.data != null))
+            UIEvent uiEvent = bEvent as UIEvent;
+            if ((uiEvent != null) && (uiEvent.data != null))
             {
                 // Reading restarts at slot 0. The incoming city and army replace the current ones
                 // before the remove request is built.
-                event2.data.Position = 0;
-                this.strCityId = event2.data.GetString();
-                this.strArmyId = event2.data.GetString();
-                int p = event2.data.GetInt();
+                uiEvent.data.Position = 0;
+                this.strCityId = uiEvent.data.GetString();
+                this.strArmyId = uiEvent.data.GetString();
+                int p = uiEvent.data.GetInt();
                 VarStore store = VarStore.CreateVarStore();
                 store.AddInt(2);
                 store.AddString(this.strCityId);
@@ -422,10 +422,10 @@ namespace Civilization.GameLogic.Service
 
         private void OnShowHeroInfo(BubbleEventBase bEvent)
         {
-            UIEvent event2 = bEvent as UIEvent;
-            if ((event2 != null) && (event2.data != null))
+            UIEvent uiEvent = bEvent as UIEvent;
+            if ((uiEvent != null) && (uiEvent.data != null))
             {
-                API.UIService.Open<NewHeroCardInfoPanelSvr>(event2.data);
+                API.UIService.Open<NewHeroCardInfoPanelSvr>(uiEvent.data);
             }
         }
 
@@ -525,10 +525,10 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         public void QueryArmyGeneralInfo(BubbleEventBase bEvent)
         {
-            UIEvent event2 = bEvent as UIEvent;
-            if ((event2 != null) && (event2.data != null))
+            UIEvent uiEvent = bEvent as UIEvent;
+            if ((uiEvent != null) && (uiEvent.data != null))
             {
-                this.strArmyId = event2.data.GetString(0);
+                this.strArmyId = uiEvent.data.GetString(0);
             }
             VarStore store = VarStore.CreateVarStore();
             store.AddInt(7);

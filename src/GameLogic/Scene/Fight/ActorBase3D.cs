@@ -974,10 +974,10 @@ namespace Civilization.GameLogic.Scene.Fight
 
         private void AnimationSoundHandler(BubbleEventBase bEvent)
         {
-            SpriteAnimationSoundEvent event2 = bEvent as SpriteAnimationSoundEvent;
-            if (event2 != null)
+            SpriteAnimationSoundEvent soundEvent = bEvent as SpriteAnimationSoundEvent;
+            if (soundEvent != null)
             {
-                AnimationSound sound = event2.sound;
+                AnimationSound sound = soundEvent.sound;
                 if ((sound != null) && (this.parentObj != null))
                 {
                     API.Sound.PlayObjectAudio(sound.SoundId, this.parentObj);
@@ -987,10 +987,10 @@ namespace Civilization.GameLogic.Scene.Fight
 
         private void AnimationKeyHandler(BubbleEventBase bEvent)
         {
-            SpriteAnimationKeyEvent event2 = bEvent as SpriteAnimationKeyEvent;
-            if (event2 != null)
+            SpriteAnimationKeyEvent keyEvent = bEvent as SpriteAnimationKeyEvent;
+            if (keyEvent != null)
             {
-                string param = event2.param;
+                string param = keyEvent.param;
                 this.Shoot(param);
             }
         }
