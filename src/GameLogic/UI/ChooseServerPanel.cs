@@ -55,11 +55,11 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void MenuItemClickEvent(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = bEvent as BubbleEvent;
-            if ((event2 != null) && (event2.data != null))
+            BubbleEvent bubbleEvent = bEvent as BubbleEvent;
+            if ((bubbleEvent != null) && (bubbleEvent.data != null))
             {
-                int menuIndex = event2.data.GetInt(0);
-                int itemIndex = event2.data.GetInt(1);
+                int menuIndex = bubbleEvent.data.GetInt(0);
+                int itemIndex = bubbleEvent.data.GetInt(1);
                 if ((this.mMenuData != null) && (this.mMenuData.Count > menuIndex))
                 {
                     MenuType type = this.mMenuData[menuIndex];
@@ -194,10 +194,10 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void MenuLoopScrollItemClickEvent(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = bEvent as BubbleEvent;
-            if ((event2 != null) && (event2.data != null))
+            BubbleEvent bubbleEvent = bEvent as BubbleEvent;
+            if ((bubbleEvent != null) && (bubbleEvent.data != null))
             {
-                int rowIndex = event2.data.GetInt(0);
+                int rowIndex = bubbleEvent.data.GetInt(0);
                 if ((this.mMenu != null) && (this.mMenu.SelectedIndex != rowIndex))
                 {
                     this.mMenu.SelectedIndex = rowIndex;
@@ -217,8 +217,8 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OnSelectoticServerGridItem(BubbleEventBase bEvent)
         {
-            BubbleEvent event2 = bEvent as BubbleEvent;
-            ServerInfo serverInfo = event2.data.GetObject(0) as ServerInfo;
+            BubbleEvent bubbleEvent = bEvent as BubbleEvent;
+            ServerInfo serverInfo = bubbleEvent.data.GetObject(0) as ServerInfo;
             if (serverInfo != null)
             {
                 VarStore varStore = VarStore.CreateVarStore();

@@ -161,12 +161,12 @@ namespace Civilization.GameLogic.UI
 
         private void StepBack4(Civilization.Launch.Event.BubbleEventBase bEvent)
         {
-            Civilization.Launch.Event.BubbleEvent event2 = bEvent as Civilization.Launch.Event.BubbleEvent;
-            if ((event2 != null) && (event2.data != null))
+            Civilization.Launch.Event.BubbleEvent bubbleEvent = bEvent as Civilization.Launch.Event.BubbleEvent;
+            if ((bubbleEvent != null) && (bubbleEvent.data != null))
             {
                 // Slot 0 goes to name and slot 1 to num, matching how StepUI4 fills the payload.
-                this.name = event2.data.GetString(0);
-                this.num = event2.data.GetString(1);
+                this.name = bubbleEvent.data.GetString(0);
+                this.num = bubbleEvent.data.GetString(1);
             }
             this.NextUI();
         }

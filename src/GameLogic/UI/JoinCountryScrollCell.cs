@@ -60,8 +60,8 @@ namespace Civilization.GameLogic.UI
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddInt(base.index);
             varStore.AddObject(base.GetData());
-            BubbleEvent event2 = new BubbleEvent(JoinCountryScrollCellConfirmEvent, varStore);
-            base.DispatchEvent(event2);
+            BubbleEvent confirmEvent = new BubbleEvent(JoinCountryScrollCellConfirmEvent, varStore);
+            base.DispatchEvent(confirmEvent);
         }
 
         private void OnScreenChanged(ObjectEvent oEvent)

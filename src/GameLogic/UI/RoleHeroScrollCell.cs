@@ -52,8 +52,8 @@ namespace Civilization.GameLogic.UI
         {
             VarStore varStore = VarStore.CreateVarStore();
             varStore.AddObject(this.mData);
-            BubbleEvent event2 = new BubbleEvent(CreatPowerPanel.SelectHeroEvent, varStore);
-            base.DispatchEvent(event2);
+            BubbleEvent selectHeroEvent = new BubbleEvent(CreatPowerPanel.SelectHeroEvent, varStore);
+            base.DispatchEvent(selectHeroEvent);
         }
 
         public override void SetData(object value)

@@ -204,50 +204,50 @@ namespace Civilization.GameLogic.UI
 
         void OntTaskClick1()
         {
-            BubbleEvent event1 = new BubbleEvent(OntTaskClickEvent1, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OntTaskClickEvent1, null);
+            DispatchEvent(clickEvent);
         }
 
         void OntTaskClick2()
         {
-            BubbleEvent event1 = new BubbleEvent(OntTaskClickEvent2, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OntTaskClickEvent2, null);
+            DispatchEvent(clickEvent);
         }
 
         void OntTaskClick3()
         {
-            BubbleEvent event1 = new BubbleEvent(OntTaskClickEvent3, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OntTaskClickEvent3, null);
+            DispatchEvent(clickEvent);
         }
 
         void OntTaskClick4()
         {
-            BubbleEvent event1 = new BubbleEvent(OntTaskClickEvent4, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OntTaskClickEvent4, null);
+            DispatchEvent(clickEvent);
         }
 
         void OntTaskClick5()
         {
-            BubbleEvent event1 = new BubbleEvent(OntTaskClickEvent5, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OntTaskClickEvent5, null);
+            DispatchEvent(clickEvent);
         }
 
         void OntTaskClick6()
         {
-            BubbleEvent event1 = new BubbleEvent(OntTaskClickEvent6, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OntTaskClickEvent6, null);
+            DispatchEvent(clickEvent);
         }
 
         void OnClickGoToBtn()
         {
-            BubbleEvent event1 = new BubbleEvent(OnClickGoToBtnEvent, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OnClickGoToBtnEvent, null);
+            DispatchEvent(clickEvent);
         }
 
         void OnClickBtnClose()
         {
-            BubbleEvent event1 = new BubbleEvent(OnClickCloseBtnEvent, null);
-            DispatchEvent(event1);
+            BubbleEvent clickEvent = new BubbleEvent(OnClickCloseBtnEvent, null);
+            DispatchEvent(clickEvent);
         } 
     }
 }

@@ -139,8 +139,8 @@ namespace Civilization.GameLogic.UI
             // Events with no data are dropped and not forwarded.
             if (be != null && be.data != null)
             {
-                BubbleEvent event1 = new BubbleEvent(OnBeginDragEventID, be.data);
-                DispatchEvent(event1);
+                BubbleEvent beginDragEvent = new BubbleEvent(OnBeginDragEventID, be.data);
+                DispatchEvent(beginDragEvent);
             }
         }
 
@@ -149,8 +149,8 @@ namespace Civilization.GameLogic.UI
             BubbleEvent be = bEvent as BubbleEvent;
             if (be != null && be.data != null)
             {
-                BubbleEvent event1 = new BubbleEvent(OnEndDragEventID, be.data);
-                DispatchEvent(event1);
+                BubbleEvent endDragEvent = new BubbleEvent(OnEndDragEventID, be.data);
+                DispatchEvent(endDragEvent);
             }
         }
 
@@ -159,8 +159,8 @@ namespace Civilization.GameLogic.UI
             BubbleEvent be = bEvent as BubbleEvent;
             if (be != null && be.data != null)
             {
-                BubbleEvent event1 = new BubbleEvent(OnDragEventID, be.data);
-                DispatchEvent(event1);
+                BubbleEvent dragEvent = new BubbleEvent(OnDragEventID, be.data);
+                DispatchEvent(dragEvent);
             }
         }
 
@@ -169,8 +169,8 @@ namespace Civilization.GameLogic.UI
             BubbleEvent be = bEvent as BubbleEvent;
             if (be != null && be.data != null)
             {
-                BubbleEvent event1 = new BubbleEvent(OnScrollEventID, be.data);
-                DispatchEvent(event1);
+                BubbleEvent scrollEvent = new BubbleEvent(OnScrollEventID, be.data);
+                DispatchEvent(scrollEvent);
             }
         }
 
@@ -230,8 +230,8 @@ namespace Civilization.GameLogic.UI
             {
                 VarStore var = VarStore.CreateVarStore();
                 var.AddInt(wActivity.ID);
-                BubbleEvent event1 = new BubbleEvent(GetRewardBtnClickEvent, var);
-                DispatchEvent(event1);
+                BubbleEvent getRewardEvent = new BubbleEvent(GetRewardBtnClickEvent, var);
+                DispatchEvent(getRewardEvent);
             }
         }
 

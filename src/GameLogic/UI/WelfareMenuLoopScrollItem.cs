@@ -182,8 +182,8 @@ namespace Civilization.GameLogic.UI
             // that order.
             var.AddInt(index);
             var.AddObject(m_data);
-            BubbleEvent event1 = new BubbleEvent(WELFAREMENUCLICK, var);
-            DispatchEvent(event1);
+            BubbleEvent menuClickEvent = new BubbleEvent(WELFAREMENUCLICK, var);
+            DispatchEvent(menuClickEvent);
         }
     }
 }
