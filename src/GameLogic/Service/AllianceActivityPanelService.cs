@@ -80,13 +80,13 @@ namespace Civilization.GameLogic.Service
                 API.Role.BindProp("HegemonyFlag", OnPropertyChange);
                 // Two hegemony info requests are sent, with arguments 1 and 2, and each needs its
                 // own VarStore. The replies arrive through OnHegemony.
-                VarStore varStore1 = VarStore.CreateVarStore();
-                varStore1.AddInt(1);
-                Helper.Net.SendCustom((int)SendProtoType.sendHegemonyInfo, varStore1);
+                VarStore hegemonyRequest = VarStore.CreateVarStore();
+                hegemonyRequest.AddInt(1);
+                Helper.Net.SendCustom((int)SendProtoType.sendHegemonyInfo, hegemonyRequest);
 
-                varStore1 = VarStore.CreateVarStore();
-                varStore1.AddInt(2);
-                Helper.Net.SendCustom((int)SendProtoType.sendHegemonyInfo, varStore1);
+                hegemonyRequest = VarStore.CreateVarStore();
+                hegemonyRequest.AddInt(2);
+                Helper.Net.SendCustom((int)SendProtoType.sendHegemonyInfo, hegemonyRequest);
 
                 QueryWonderWarRank();
 

@@ -205,11 +205,11 @@ namespace Civilization.GameLogic.Service
 			}
 			else
 			{
-				VarStore varStore2 = VarStore.CreateVarStore();
-				varStore2.AddInt(49);
+				VarStore promoteRequest = VarStore.CreateVarStore();
+				promoteRequest.AddInt(49);
 				// Requests the next state, e.g. state 3 asks for 4.
-				varStore2.AddInt(API.Role.GuildState + 1);
-				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore2);
+				promoteRequest.AddInt(API.Role.GuildState + 1);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, promoteRequest);
 			}
 		}
 
@@ -227,9 +227,9 @@ namespace Civilization.GameLogic.Service
 			}
 			else
 			{
-				VarStore varStore2 = VarStore.CreateVarStore();
-				varStore2.AddInt(48);
-				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, varStore2);
+				VarStore conditionRequest = VarStore.CreateVarStore();
+				conditionRequest.AddInt(48);
+				Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_GUILD, conditionRequest);
 			}
 		}
 

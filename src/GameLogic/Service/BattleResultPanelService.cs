@@ -140,20 +140,20 @@ namespace Civilization.GameLogic.Service
                         API.UIService.Open<BattleOverViewPanelService>(store);
                         break;
                     case FightTurnSceneData.OpenType.ReportPanel:
-                        VarStore store1 = VarStore.CreateVarStore();
-                        store1.AddObject(mFightTurnSceneData);
-                        store1.AddObject(mSelectUnitdata);
-                        API.UIService.Open<BattleReportPanelService>(store1);
+                        VarStore reportPanelStore = VarStore.CreateVarStore();
+                        reportPanelStore.AddObject(mFightTurnSceneData);
+                        reportPanelStore.AddObject(mSelectUnitdata);
+                        API.UIService.Open<BattleReportPanelService>(reportPanelStore);
                         break;
                     case FightTurnSceneData.OpenType.GeneralChallenge:
                         mFightTurnSceneData.DoTurnScene();
                         break;
                     // FormationChallenge reopens the report list exactly as ReportPanel does.
                     case FightTurnSceneData.OpenType.FormationChallenge:
-                        VarStore store2 = VarStore.CreateVarStore();
-                        store2.AddObject(mFightTurnSceneData);
-                        store2.AddObject(mSelectUnitdata);
-                        API.UIService.Open<BattleReportPanelService>(store2);
+                        VarStore formationReportStore = VarStore.CreateVarStore();
+                        formationReportStore.AddObject(mFightTurnSceneData);
+                        formationReportStore.AddObject(mSelectUnitdata);
+                        API.UIService.Open<BattleReportPanelService>(formationReportStore);
                         break;
                 }
                 

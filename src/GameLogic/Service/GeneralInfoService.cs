@@ -1791,12 +1791,12 @@ namespace Civilization.GameLogic.Service
                         //刷新
                         if (API.UIService.StateRunning<NewHeroCardInfoPanelSvr>())
                         {
-                            VarStore store13 = VarStore.CreateVarStore();
+                            VarStore refreshStore = VarStore.CreateVarStore();
                             // This passes the owned general whose config id matches, which may be
                             // null if the evolved hero is not yet in the data view.
-                            store13.AddObject(GetGeneralByID(evoHeroId));
-                            store13.AddInt(0);
-                            API.UIService.Get<NewHeroCardInfoPanelSvr>().RefreshShowing(store13);
+                            refreshStore.AddObject(GetGeneralByID(evoHeroId));
+                            refreshStore.AddInt(0);
+                            API.UIService.Get<NewHeroCardInfoPanelSvr>().RefreshShowing(refreshStore);
                         }
 
                         VarStore store = VarStore.CreateVarStore();
@@ -1857,21 +1857,21 @@ namespace Civilization.GameLogic.Service
                     {
                         case HeroManager.Card_Type.HeroUp:
                         case HeroManager.Card_Type.SoldierUp:
-                            VarStore store16 = VarStore.CreateVarStore();
+                            VarStore upgradeCardStore = VarStore.CreateVarStore();
                             General _hero = new General(heroInfo);
                             _hero.nAmount = amount;
-                            store16.AddInt((int)GetHeroCradPanelService.LayoutType.CardNums);
-                            store16.AddObject(_hero);
-                            API.UIService.Open<GetHeroCradPanelService>(store16);
+                            upgradeCardStore.AddInt((int)GetHeroCradPanelService.LayoutType.CardNums);
+                            upgradeCardStore.AddObject(_hero);
+                            API.UIService.Open<GetHeroCradPanelService>(upgradeCardStore);
                             break;
                         case HeroManager.Card_Type.HeroCard:
                         case HeroManager.Card_Type.EvolveCard:
-                            VarStore store17 = VarStore.CreateVarStore();
-                            store17.AddInt((int)GetHeroCradPanelService.LayoutType.CardNums);
+                            VarStore heroCardStore = VarStore.CreateVarStore();
+                            heroCardStore.AddInt((int)GetHeroCradPanelService.LayoutType.CardNums);
                             General hero = new General(heroInfo, bHandBook: true, tag, getway);
                             hero.nAmount = (amount);
-                            store17.AddObject(hero);
-                            API.UIService.Open<GetHeroCradPanelService>(store17);
+                            heroCardStore.AddObject(hero);
+                            API.UIService.Open<GetHeroCradPanelService>(heroCardStore);
                             break;
                         default:
                             List<AwardItemCellData> mAwardItems = new List<AwardItemCellData>();
@@ -1901,10 +1901,10 @@ namespace Civilization.GameLogic.Service
                 General general = GetGeneralByCfg(itemCfgID);
                 if (general != null && (int)general.nCardType == (int)HeroManager.Card_Type.HeroCard)
                 {
-                    VarStore store16 = VarStore.CreateVarStore();
-                    store16.AddInt(type);
-                    store16.AddObject(general);
-                    API.UIService.Open<GetHeroCradPanelService>(store16);
+                    VarStore cardStore = VarStore.CreateVarStore();
+                    cardStore.AddInt(type);
+                    cardStore.AddObject(general);
+                    API.UIService.Open<GetHeroCradPanelService>(cardStore);
                 }
             }
         }

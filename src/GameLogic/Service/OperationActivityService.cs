@@ -336,11 +336,11 @@ namespace Civilization.GameLogic.Service
 
 
                     // 请求奖励阶段详情消息包
-                    VarStore varStore1 = VarStore.CreateVarStore();
+                    VarStore subInfoRequest = VarStore.CreateVarStore();
                     // Reward tiers come back separately, as SC_DYNAMIC_ACT_SUB_INFO.
-                    varStore1.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
-                    varStore1.AddInt(actIndex.ActivityID);
-                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore1);
+                    subInfoRequest.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
+                    subInfoRequest.AddInt(actIndex.ActivityID);
+                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, subInfoRequest);
                 }
             }
         }
@@ -565,10 +565,10 @@ namespace Civilization.GameLogic.Service
                                     Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore);
 
                                     // 请求奖励阶段详情
-                                    VarStore varStore1 = VarStore.CreateVarStore();
-                                    varStore1.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
-                                    varStore1.AddInt(index.ActivityID);
-                                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore1);
+                                    VarStore subInfoRequest = VarStore.CreateVarStore();
+                                    subInfoRequest.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
+                                    subInfoRequest.AddInt(index.ActivityID);
+                                    Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, subInfoRequest);
                                 }
                             }
                             // 微信2.0跟小72.1功能: (针对发正式版
@@ -592,10 +592,10 @@ namespace Civilization.GameLogic.Service
                                 Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore);
 
                                 // 请求奖励阶段详情
-                                VarStore varStore1 = VarStore.CreateVarStore();
-                                varStore1.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
-                                varStore1.AddInt(index.ActivityID);
-                                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, varStore1);
+                                VarStore subInfoRequest = VarStore.CreateVarStore();
+                                subInfoRequest.AddInt((int)CS_DYNAMIC_ACT.CS_DYNAMIC_ACT_SUB_INFO);
+                                subInfoRequest.AddInt(index.ActivityID);
+                                Helper.Net.SendCustom(Define.ClientMsgDefine.CLIENT_CUSTOMMSG_DYNAMIC_ACTIVITY, subInfoRequest);
                             }
                         }
 

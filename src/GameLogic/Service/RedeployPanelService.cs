@@ -370,16 +370,16 @@ namespace Civilization.GameLogic.Service
 					// The dialog store layout is title key, description text, button flag, OK
 					// delegate with its payload, then an empty delegate and payload pair. Keep
 					// this order when changing it.
-					VarStore varStore2 = VarStore.CreateVarStore();
-					varStore2.AddString("AllianceAssemblyTitle");
-					varStore2.AddString(API.Text.GetUIString("AllianceAssemblyDesc"));
-					varStore2.AddInt(1);
+					VarStore dialogStore = VarStore.CreateVarStore();
+					dialogStore.AddString("AllianceAssemblyTitle");
+					dialogStore.AddString(API.Text.GetUIString("AllianceAssemblyDesc"));
+					dialogStore.AddInt(1);
 					CommonTpsPanelService.MsgOkCallBack value = new CommonTpsPanelService.MsgOkCallBack(this.OnSureAssembly);
-					varStore2.AddDelegate(value);
-					varStore2.AddObject(varStore);
-					varStore2.AddDelegate(null);
-					varStore2.AddObject(null);
-					API.UIService.Open<CommonTpsPanelService>(varStore2);
+					dialogStore.AddDelegate(value);
+					dialogStore.AddObject(varStore);
+					dialogStore.AddDelegate(null);
+					dialogStore.AddObject(null);
+					API.UIService.Open<CommonTpsPanelService>(dialogStore);
 				}
 			}
 		}
@@ -402,16 +402,16 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(14);
 				varStore.AddInt(uIEvent.data.GetInt(0));
 				varStore.AddInt(uIEvent.data.GetInt(1));
-				VarStore varStore2 = VarStore.CreateVarStore();
-				varStore2.AddString("CityCancelAvoidTitle");
-				varStore2.AddString(API.Text.GetUIString("CityCancelAvoidDesc"));
-				varStore2.AddInt(1);
+				VarStore dialogStore = VarStore.CreateVarStore();
+				dialogStore.AddString("CityCancelAvoidTitle");
+				dialogStore.AddString(API.Text.GetUIString("CityCancelAvoidDesc"));
+				dialogStore.AddInt(1);
 				CommonTpsPanelService.MsgOkCallBack value = new CommonTpsPanelService.MsgOkCallBack(this.OnSureConver);
-				varStore2.AddDelegate(value);
-				varStore2.AddObject(varStore);
-				varStore2.AddDelegate(null);
-				varStore2.AddObject(null);
-				API.UIService.Open<CommonTpsPanelService>(varStore2);
+				dialogStore.AddDelegate(value);
+				dialogStore.AddObject(varStore);
+				dialogStore.AddDelegate(null);
+				dialogStore.AddObject(null);
+				API.UIService.Open<CommonTpsPanelService>(dialogStore);
 			}
 		}
 
@@ -434,23 +434,23 @@ namespace Civilization.GameLogic.Service
 				varStore.AddInt(13);
 				varStore.AddInt(posX);
 				varStore.AddInt(posY);
-				VarStore varStore2 = VarStore.CreateVarStore();
-				varStore2.AddInt(21);
-				varStore2.AddInt(posX);
-				varStore2.AddInt(posY);
-				VarStore varStore3 = VarStore.CreateVarStore();
-				varStore3.AddString("CityAvoidTitle");
-				varStore3.AddString(API.Text.GetUIString("CityAvoidDesc"));
-				varStore3.AddInt((int)messageBoxType);
+				VarStore allCitiesRequest = VarStore.CreateVarStore();
+				allCitiesRequest.AddInt(21);
+				allCitiesRequest.AddInt(posX);
+				allCitiesRequest.AddInt(posY);
+				VarStore dialogStore = VarStore.CreateVarStore();
+				dialogStore.AddString("CityAvoidTitle");
+				dialogStore.AddString(API.Text.GetUIString("CityAvoidDesc"));
+				dialogStore.AddInt((int)messageBoxType);
 				AvoidWarTpsPanelService.MsgOkCallBack value = new AvoidWarTpsPanelService.MsgOkCallBack(this.OnSureConver);
 				AvoidWarTpsPanelService.MsgOkCallBack value2 = new AvoidWarTpsPanelService.MsgOkCallBack(this.OnAllSureConver);
-				varStore3.AddDelegate(value);
-				varStore3.AddObject(varStore);
-				varStore3.AddDelegate(value2);
-				varStore3.AddObject(varStore2);
-				varStore3.AddDelegate(null);
-				varStore3.AddObject(null);
-				API.UIService.Open<AvoidWarTpsPanelService>(varStore3);
+				dialogStore.AddDelegate(value);
+				dialogStore.AddObject(varStore);
+				dialogStore.AddDelegate(value2);
+				dialogStore.AddObject(allCitiesRequest);
+				dialogStore.AddDelegate(null);
+				dialogStore.AddObject(null);
+				API.UIService.Open<AvoidWarTpsPanelService>(dialogStore);
 			}
 		}
 
@@ -931,9 +931,9 @@ namespace Civilization.GameLogic.Service
 			// wrapped in the world-map choose-army logic, and this panel closes once the choice
 			// opens.
 			ChooseArmyLogicWorldMap obj = new ChooseArmyLogicWorldMap(varStore);
-			VarStore varStore2 = VarStore.CreateVarStore();
-			varStore2.AddObject(obj);
-			API.UIService.Open<ChooseArmyPanelService>(varStore2);
+			VarStore chooseArmyStore = VarStore.CreateVarStore();
+			chooseArmyStore.AddObject(obj);
+			API.UIService.Open<ChooseArmyPanelService>(chooseArmyStore);
 			if (API.UIService.StateRunning<MainPanelService>())
 			{
 				API.UIService.Get<MainPanelService>().ShowMainLeftMidPart();
