@@ -681,22 +681,22 @@ namespace Civilization.GameLogic.UI
 
 
             VarStore varStore = VarStore.CreateVarStore();
-            VarStore varStore1 = VarStore.CreateVarStore();
+            VarStore armyLogicStore = VarStore.CreateVarStore();
 
             //兵力最大值
             var maxPower = 30;
-            varStore1.AddInt(maxPower);
-            varStore1.AddBool(false);
-            varStore1.AddBool(true);
-            varStore1.AddInt(mnDatax);
-            varStore1.AddInt(mnDatay);
-            varStore1.AddInt(mnTroops);
-            varStore1.AddInt(mLevel);
+            armyLogicStore.AddInt(maxPower);
+            armyLogicStore.AddBool(false);
+            armyLogicStore.AddBool(true);
+            armyLogicStore.AddInt(mnDatax);
+            armyLogicStore.AddInt(mnDatay);
+            armyLogicStore.AddInt(mnTroops);
+            armyLogicStore.AddInt(mLevel);
             // ChooseArmyLogicWorldMap reads these by position, so the order must stay: int, two
             // bools, x, y, troops, level, forbidden object.
-            varStore1.AddObject(new ArmyForbidden(null, null));
+            armyLogicStore.AddObject(new ArmyForbidden(null, null));
 
-            ChooseArmyLogicWorldMap chooseArmyLogicWorldMap = new ChooseArmyLogicWorldMap(varStore1);
+            ChooseArmyLogicWorldMap chooseArmyLogicWorldMap = new ChooseArmyLogicWorldMap(armyLogicStore);
             varStore.AddObject(chooseArmyLogicWorldMap);
             varStore.AddString(mPropLimitType);
             // Only opens when the panel is not already running, so a second copy never opens.
@@ -745,18 +745,18 @@ namespace Civilization.GameLogic.UI
                 return;
             }
             VarStore varStore = VarStore.CreateVarStore();
-            VarStore varStore1 = VarStore.CreateVarStore();
+            VarStore armyLogicStore = VarStore.CreateVarStore();
             // The manual attack sends 0 as the first int, where auto attack sends 30.
-            varStore1.AddInt(0);
-            varStore1.AddBool(false);
-            varStore1.AddBool(true);
-            varStore1.AddInt(mnDatax);
-            varStore1.AddInt(mnDatay);
-            varStore1.AddInt(mnTroops);
-            varStore1.AddInt(mLevel);
-            varStore1.AddObject(new ArmyForbidden(null, null));
+            armyLogicStore.AddInt(0);
+            armyLogicStore.AddBool(false);
+            armyLogicStore.AddBool(true);
+            armyLogicStore.AddInt(mnDatax);
+            armyLogicStore.AddInt(mnDatay);
+            armyLogicStore.AddInt(mnTroops);
+            armyLogicStore.AddInt(mLevel);
+            armyLogicStore.AddObject(new ArmyForbidden(null, null));
 
-            ChooseArmyLogicWorldMap chooseArmyLogicWorldMap = new ChooseArmyLogicWorldMap(varStore1);
+            ChooseArmyLogicWorldMap chooseArmyLogicWorldMap = new ChooseArmyLogicWorldMap(armyLogicStore);
             varStore.AddObject(chooseArmyLogicWorldMap);
             varStore.AddString(mPropLimitType);
             if (!API.UIService.StateRunning<Service.ChooseArmyPanelService>())

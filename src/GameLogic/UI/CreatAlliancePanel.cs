@@ -358,11 +358,11 @@ namespace Civilization.GameLogic.UI
                     mInputCreatAbb.text = string.Empty;
                     return;
                 }
-                VarStore store1 = VarStore.CreateVarStore();
-                store1.AddWideStr(name);
-                store1.AddWideStr(nameAbb);
+                VarStore nameStore = VarStore.CreateVarStore();
+                nameStore.AddWideStr(name);
+                nameStore.AddWideStr(nameAbb);
 
-                DispatchEvent(new UIEvent(CLICK_CREAT, store1));
+                DispatchEvent(new UIEvent(CLICK_CREAT, nameStore));
             }
         }
         /// <summary>

@@ -309,10 +309,10 @@ namespace Civilization.GameLogic.UI
 			string templateString = API.Text.GetUIString ("CreatPowerPanelJoinCountry005");
 			API.CommonUI.ShowMsgBox(templateString, MessageBoxType.OK_CANCEL, delegate(VarStore temp)
 			{
-				VarStore temp2 = VarStore.CreateVarStore();
-				temp2.AddInt(3);
-				temp2.AddInt(0);
-				Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, temp2);
+				VarStore request = VarStore.CreateVarStore();
+				request.AddInt(3);
+				request.AddInt(0);
+				Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CREATE_ROLE, request);
 			}, null, null, null, string.Empty, string.Empty, string.Empty, false, false);
         }
 

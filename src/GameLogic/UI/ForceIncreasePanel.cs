@@ -252,9 +252,9 @@ namespace Civilization.GameLogic.UI
                     // 地图--安排士兵
                     case ForceIncreasePanelService.PromoWayEnum.MapSoldier:
                         CloseUI();
-                        VarStore varStore11 = VarStore.CreateVarStore();
-                        varStore11.AddInt(4);
-                        API.UIService.Open<ResearchPanelService>(varStore11);
+                        VarStore researchStore = VarStore.CreateVarStore();
+                        researchStore.AddInt(4);
+                        API.UIService.Open<ResearchPanelService>(researchStore);
                         break;
                 }
             }

@@ -429,9 +429,9 @@ namespace Civilization.GameLogic.UI
         {
             // Cards 1, 4 and 5 send fixed hero IDs; cards 2 and 3 send the IDs found in
             // ShowHeroImg.
-            var store1 = VarStore.CreateVarStore();
-            store1.AddString("Hero4001");
-            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, store1);
+            var heroStore = VarStore.CreateVarStore();
+            heroStore.AddString("Hero4001");
+            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, heroStore);
             this.DispatchEvent(bEvent4);
         }
 
@@ -440,9 +440,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OntTaskClick2()
         {
-            var store1 = VarStore.CreateVarStore();
-            store1.AddString(mArmyCntHeroID);
-            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, store1);
+            var heroStore = VarStore.CreateVarStore();
+            heroStore.AddString(mArmyCntHeroID);
+            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, heroStore);
             this.DispatchEvent(bEvent4);
         }
 
@@ -451,9 +451,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OntTaskClick3()
         {
-            var store1 = VarStore.CreateVarStore();
-            store1.AddString(mChallengeHeroID);
-            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, store1);
+            var heroStore = VarStore.CreateVarStore();
+            heroStore.AddString(mChallengeHeroID);
+            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, heroStore);
             this.DispatchEvent(bEvent4);
         }
 
@@ -462,9 +462,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OntTaskClick4()
         {
-            var store1 = VarStore.CreateVarStore();
-            store1.AddString("Hero5012");
-            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, store1);
+            var heroStore = VarStore.CreateVarStore();
+            heroStore.AddString("Hero5012");
+            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, heroStore);
             this.DispatchEvent(bEvent4);
         }
 
@@ -473,9 +473,9 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void OntTaskClick5()
         {
-            var store1 = VarStore.CreateVarStore();
-            store1.AddString("Hero5007");
-            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, store1);
+            var heroStore = VarStore.CreateVarStore();
+            heroStore.AddString("Hero5007");
+            BubbleEvent bEvent4 = new BubbleEvent(OntTaskClickEvent, heroStore);
             this.DispatchEvent(bEvent4);
         }
 
