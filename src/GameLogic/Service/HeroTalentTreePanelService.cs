@@ -382,16 +382,16 @@ namespace Civilization.GameLogic.Service
                         }
                         int nPoint = args.GetInt();
                         string tbookGroupID = args.GetString();
-                        FreeTalentPointCellData data1 = new FreeTalentPointCellData();
-                        data1.type = FreeTalentPointCellData.FreeTalentPointCellDataType.Group;
-                        data1.learnt = true;
-                        data1.pointIndex = nPoint;
-                        data1.dfreeItemInfo = dataSer.GetByID(tbookGroupID);
-                        data1.showEffect = true;
+                        FreeTalentPointCellData learntCell = new FreeTalentPointCellData();
+                        learntCell.type = FreeTalentPointCellData.FreeTalentPointCellDataType.Group;
+                        learntCell.learnt = true;
+                        learntCell.pointIndex = nPoint;
+                        learntCell.dfreeItemInfo = dataSer.GetByID(tbookGroupID);
+                        learntCell.showEffect = true;
                         // The panel is updated first and the red point state is queried again
                         // before the cached slot is replaced. A slot missing from the cache is
                         // added to it.
-                        mPanel.OnRefreshTalentPoint(data1);
+                        mPanel.OnRefreshTalentPoint(learntCell);
                         QueryFreeTalentState(null);
                         if (mFreeCellDataList != null)
                         {
@@ -400,14 +400,14 @@ namespace Civilization.GameLogic.Service
                             {
                                 if (mFreeCellDataList[i].pointIndex == nPoint)
                                 {
-                                    mFreeCellDataList[i] = data1;
+                                    mFreeCellDataList[i] = learntCell;
                                     found = true;
                                     break;
                                 }
                             }
                             if (!found)
                             {
-                                mFreeCellDataList.Add(data1);
+                                mFreeCellDataList.Add(learntCell);
                             }
                         }
                         break;
@@ -426,12 +426,12 @@ namespace Civilization.GameLogic.Service
                         {
                             int nPoint = args.GetInt();
                             string tbookGroupID = args.GetString();
-                            FreeTalentPointCellData data2 = new FreeTalentPointCellData();
-                            data2.type = FreeTalentPointCellData.FreeTalentPointCellDataType.Group;
-                            data2.learnt = true;
-                            data2.pointIndex = nPoint;
-                            data2.dfreeItemInfo = dataSer.GetByID(tbookGroupID);
-                            list.Add(data2);
+                            FreeTalentPointCellData slotCell = new FreeTalentPointCellData();
+                            slotCell.type = FreeTalentPointCellData.FreeTalentPointCellDataType.Group;
+                            slotCell.learnt = true;
+                            slotCell.pointIndex = nPoint;
+                            slotCell.dfreeItemInfo = dataSer.GetByID(tbookGroupID);
+                            list.Add(slotCell);
                         }
                         mFreeCellDataList = list;
                         mPanel.SetFreeTalentUI(list);
@@ -443,16 +443,16 @@ namespace Civilization.GameLogic.Service
                         // index. The forgotten book is removed from the cached slot list.
                         string resType = args.GetString();
                         int nPoint = args.GetInt();
-                        FreeTalentPointCellData data3 = new FreeTalentPointCellData();
-                        data3.type = FreeTalentPointCellData.FreeTalentPointCellDataType.Group;
-                        data3.learnt = false;
-                        data3.pointIndex = nPoint;
-                        data3.dfreeItemInfo = null;
+                        FreeTalentPointCellData forgottenCell = new FreeTalentPointCellData();
+                        forgottenCell.type = FreeTalentPointCellData.FreeTalentPointCellDataType.Group;
+                        forgottenCell.learnt = false;
+                        forgottenCell.pointIndex = nPoint;
+                        forgottenCell.dfreeItemInfo = null;
                         if (mFreeCellDataList != null)
                         {
                             mFreeCellDataList.RemoveAll(d => d.pointIndex == nPoint);
                         }
-                        mPanel.OnRefreshTalentPoint(data3);
+                        mPanel.OnRefreshTalentPoint(forgottenCell);
                         break;
                     }
                 case SC_TALENT_BOOK_HERO_CAN_LEARN_QUERY:

@@ -97,20 +97,20 @@ namespace Civilization.GameLogic.UI
         protected virtual void SetCropCost(int curType,int switchType)
         {
             CorpsCostSerializer costSerializer = API.Serial.GetSerializer<CorpsCostSerializer>();
-            CorpsCostInfo info0 = costSerializer.GetCorpsCostInfo(curType);
-            CorpsCostInfo info1 = costSerializer.GetCorpsCostInfo(switchType);
+            CorpsCostInfo curCostInfo = costSerializer.GetCorpsCostInfo(curType);
+            CorpsCostInfo switchCostInfo = costSerializer.GetCorpsCostInfo(switchType);
             // Both costs must exist; if either is missing, all six labels keep whatever text they
             // showed before.
-            if (info0 != null && info1 != null)
+            if (curCostInfo != null && switchCostInfo != null)
             {
                 // Crop is shown as food and Metal as iron.
-                mFoodBefore.text = info0.CostRes.Crop.ToString();
-                mWoodBefore.text = info0.CostRes.Wood.ToString();
-                mIronBefore.text = info0.CostRes.Metal.ToString();
+                mFoodBefore.text = curCostInfo.CostRes.Crop.ToString();
+                mWoodBefore.text = curCostInfo.CostRes.Wood.ToString();
+                mIronBefore.text = curCostInfo.CostRes.Metal.ToString();
 
-                mFoodAfter.text = info1.CostRes.Crop.ToString();
-                mWoodAfter.text = info1.CostRes.Wood.ToString();
-                mIronAfter.text = info1.CostRes.Metal.ToString();
+                mFoodAfter.text = switchCostInfo.CostRes.Crop.ToString();
+                mWoodAfter.text = switchCostInfo.CostRes.Wood.ToString();
+                mIronAfter.text = switchCostInfo.CostRes.Metal.ToString();
             }
         }
 

@@ -353,16 +353,16 @@ namespace Civilization.GameLogic.UI
 				return;
 			}
 			long num = mCardExpInfo.Exp * cardamount;
-			long num2 = mGeneral.lExp + num;
+			long totalExp = mGeneral.lExp + num;
 			if (mHeroLevelSerializer != null)
 			{
 				// GetLevelByExp returns the level the combined experience reaches, starting from
 				// the current level.
-				HeroLevelInfo levelByExp = mHeroLevelSerializer.GetLevelByExp(num2, mGeneral.nLevel);
+				HeroLevelInfo levelByExp = mHeroLevelSerializer.GetLevelByExp(totalExp, mGeneral.nLevel);
 				if (levelByExp != null)
 				{
-					long num3 = 0L;
-					int num4 = 0;
+					long consumedExp = 0L;
+					int levelsGained = 0;
 					// Adds up the experience each level passed through consumes, so num5 is the
 					// leftover within the new level. For example, 50 current exp plus 300 from
 					// cards, with level costs of 100 and 200, reaches two levels higher with 50
@@ -370,29 +370,29 @@ namespace Civilization.GameLogic.UI
 					for (int i = mGeneral.nLevel; i < levelByExp.ID; i++)
 					{
 						HeroLevelInfo heroLevelInfo = mHeroLevelSerializer.GetHeroLevelInfo(i);
-						num3 += heroLevelInfo.Exp;
-						num4++;
+						consumedExp += heroLevelInfo.Exp;
+						levelsGained++;
 					}
-					long num5 = num2 - num3;
+					long num5 = totalExp - consumedExp;
 					string text = API.Text.GetUIString("UIHeroLevelUp009", num5, num, levelByExp.Exp);
 					mLevelUpNum.text = text;
 					// The shown level never drops below the current level.
 					mNewLevel.text = API.Text.GetUIString("UIHeroLevelUp008", (levelByExp.ID >= mGeneral.nLevel) ? levelByExp.ID : mGeneral.nLevel);
 					mLevelSlider.value = (float)num5 / (float)levelByExp.Exp;
-					if (num3 > 0)
+					if (consumedExp > 0)
 					{
 						mSliderImage.ChangeSprite("Common_FrontBar1");
 						mSliderBg.gameObject.SetActive(true);
 						// Each level gained darkens the bar tint: red and blue lose 15 per level
 						// down to a floor of 1, and green loses 9.5 per level down to a floor of
 						// 30. Two levels gives (225, 236, 225).
-						float num6 = 255 - num4 * 15;
-						float num7 = 255 - num4 * 9.5f;
-						float num8 = 255 - num4 * 15;
-						num6 = ((num6 < 1f) ? 1f : num6);
-						num7 = ((num7 < 30f) ? 30f : num7);
-						num8 = ((num8 < 1f) ? 1f : num8);
-						mSliderImage.color = new Color(num6 / 255f, num7 / 255f, num8 / 255f);
+						float redTint = 255 - levelsGained * 15;
+						float greenTint = 255 - levelsGained * 9.5f;
+						float blueTint = 255 - levelsGained * 15;
+						redTint = ((redTint < 1f) ? 1f : redTint);
+						greenTint = ((greenTint < 30f) ? 30f : greenTint);
+						blueTint = ((blueTint < 1f) ? 1f : blueTint);
+						mSliderImage.color = new Color(redTint / 255f, greenTint / 255f, blueTint / 255f);
 					}
 					else
 					{
@@ -456,8 +456,8 @@ namespace Civilization.GameLogic.UI
 				{
 					Slider slider = mAmountSlider;
 					int maxAmount = ((cardCount < value) ? cardCount : value);
-					int num3 = (this.nCurCardAmoutMax = maxAmount);
-					slider.maxValue = num3;
+					int sliderMax = (this.nCurCardAmoutMax = maxAmount);
+					slider.maxValue = sliderMax;
 				}
 			}
 		}
