@@ -634,8 +634,8 @@ namespace Civilization.GameLogic.UI
             if (oEvent != null)
             {
                 oEvent.data.Position = 0;
-                float val1 = oEvent.data.GetFloat();
-                ActiveName(val1 < ScaleDistance);
+                float scrollValue = oEvent.data.GetFloat();
+                ActiveName(scrollValue < ScaleDistance);
             }
         }
 

@@ -431,11 +431,11 @@ namespace Civilization.GameLogic.UI
             // Spaces and newlines become ChatData.no_breaking_space before the length check, so
             // the check and the saved mLastInput both see the converted text.
             string temp = content.Replace(" ", ChatData.no_breaking_space);
-            string temp2 = temp.Replace("\n", ChatData.no_breaking_space);
+            string convertedText = temp.Replace("\n", ChatData.no_breaking_space);
 
             // A negative result means the text is over MaxInputCount. In that case the field goes
             // back to the last accepted value.
-            int checkValue = API.UITools.CheckWordsIsFull(temp2, MaxInputCount);
+            int checkValue = API.UITools.CheckWordsIsFull(convertedText, MaxInputCount);
 
             if (checkValue < 0)
             {
@@ -448,7 +448,7 @@ namespace Civilization.GameLogic.UI
             {
                 // mLastInput keeps the converted form, not the raw content, so a rejected edit
                 // restores text with no_breaking_space in place of spaces and newlines.
-                mLastInput = temp2;
+                mLastInput = convertedText;
             }
         }
 

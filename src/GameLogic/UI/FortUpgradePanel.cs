@@ -111,14 +111,14 @@ namespace Civilization.GameLogic.UI
             mLevelUpData.Add(0, item);
 
             //驻扎上限
-            BuildLevelUpEffect item1 = new BuildLevelUpEffect();
-            item1.PropName = API.Text.GetUIString("UIFortPanel002");
-            mLevelUpData.Add(1, item1);
+            BuildLevelUpEffect garrisonItem = new BuildLevelUpEffect();
+            garrisonItem.PropName = API.Text.GetUIString("UIFortPanel002");
+            mLevelUpData.Add(1, garrisonItem);
 
             //据点坚固度
-            BuildLevelUpEffect item2 = new BuildLevelUpEffect();
-            item2.PropName = API.Text.GetUIString("UIFortPanel003");
-            mLevelUpData.Add(2, item2);
+            BuildLevelUpEffect durabilityItem = new BuildLevelUpEffect();
+            durabilityItem.PropName = API.Text.GetUIString("UIFortPanel003");
+            mLevelUpData.Add(2, durabilityItem);
         }
 
         /// <summary>

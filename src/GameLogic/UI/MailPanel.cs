@@ -486,9 +486,9 @@ namespace Civilization.GameLogic.UI
             if (obj == null) { return; }
             if (obj is ChatData)
             {
-                ChatData data2 = obj as ChatData;
+                ChatData chatData = obj as ChatData;
                 lastClickMail.dataType = LastClickMail.DataType.ChatDataType;
-                lastClickMail.chatData = data2;
+                lastClickMail.chatData = chatData;
             }
             else if (obj is MailData)
             {
