@@ -369,11 +369,11 @@ namespace Civilization.GameLogic.Service
 					{
 						','
 					});
-					string[] array2 = effectTypeInfo.EffectDes1.Split(new char[]
+					string[] effectDes1 = effectTypeInfo.EffectDes1.Split(new char[]
 					{
 						','
 					});
-					string[] array3 = effectTypeInfo.EffectDes2.Split(new char[]
+					string[] effectDes2 = effectTypeInfo.EffectDes2.Split(new char[]
 					{
 						','
 					});
@@ -383,8 +383,8 @@ namespace Civilization.GameLogic.Service
 					{
 						rewardsData = new AllianceBuildNationService.RewardsData();
 						rewardsData.c1 = API.Text.GetUIString(array[i]);
-						rewardsData.c2 = API.Text.GetUIString(array2[i]);
-						rewardsData.c3 = API.Text.GetUIString(array3[i]);
+						rewardsData.c2 = API.Text.GetUIString(effectDes1[i]);
+						rewardsData.c3 = API.Text.GetUIString(effectDes2[i]);
 						rewardList.Add(rewardsData);
 					}
 				}
@@ -608,11 +608,11 @@ namespace Civilization.GameLogic.Service
 					{
 						','
 					});
-					string[] array2 = effectTypeInfo.EffectDes1.Split(new char[]
+					string[] effectDes1 = effectTypeInfo.EffectDes1.Split(new char[]
 					{
 						','
 					});
-					string[] array3 = effectTypeInfo.EffectDes2.Split(new char[]
+					string[] effectDes2 = effectTypeInfo.EffectDes2.Split(new char[]
 					{
 						','
 					});
@@ -620,8 +620,8 @@ namespace Civilization.GameLogic.Service
 					{
 						rewardsData = new AllianceBuildNationService.RewardsData();
 						rewardsData.c1 = API.Text.GetUIString(array[j]);
-						rewardsData.c2 = API.Text.GetUIString(array2[j]);
-						rewardsData.c3 = API.Text.GetUIString(array3[j]);
+						rewardsData.c2 = API.Text.GetUIString(effectDes1[j]);
+						rewardsData.c3 = API.Text.GetUIString(effectDes2[j]);
 						rewardList.Add(rewardsData);
 					}
 				}

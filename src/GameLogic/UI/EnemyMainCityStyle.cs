@@ -259,14 +259,14 @@ namespace Civilization.GameLogic.UI
                 ','
             });
             // DeclaWarWeek lists weekday numbers, matched against DayOfWeek, where Sunday is 0.
-            string[] array2 = gameConfigSerializer.GetGameConfigById("DeclaWarWeek").Split(new char[]
+            string[] warWeekdays = gameConfigSerializer.GetGameConfigById("DeclaWarWeek").Split(new char[]
             {
                 ','
             });
             DateTime localDataTime = API.GameTime.GetLocalDataTime;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < warWeekdays.Length; i++)
             {
-                if ((int)localDataTime.DayOfWeek == API.Tools.IntParse(array2[i], 0))
+                if ((int)localDataTime.DayOfWeek == API.Tools.IntParse(warWeekdays[i], 0))
                 {
                     if (localDataTime.Hour >= API.Tools.IntParse(array[0], 0) && localDataTime.Hour < API.Tools.IntParse(array[1], 0))
                     {

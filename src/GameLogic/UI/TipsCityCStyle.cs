@@ -185,8 +185,8 @@ namespace Civilization.GameLogic.UI
                 return;
             }
 
-            string str1 = API.StringHelper.StringBuilder(API.Text.GetUIString(infoClimate.BuffName), API.Text.GetUIString(mType.ToString()));
-            strValue.Add(new TipsInfo(str1, TipsInfoType.Climate, string.Empty));
+            string climateText = API.StringHelper.StringBuilder(API.Text.GetUIString(infoClimate.BuffName), API.Text.GetUIString(mType.ToString()));
+            strValue.Add(new TipsInfo(climateText, TipsInfoType.Climate, string.Empty));
 
             BufferInfo bufferInfoClimate = API.Buff.GetBufferInfo(infoClimate.BuffID);
             if (bufferInfoClimate != null)

@@ -51,10 +51,10 @@ namespace Civilization.GameLogic.UI
         void SetValueByType(string name)
         {
             // Water always shows level 1 defenders, with the name placed before the level text.
-            string str1 = API.StringHelper.StringBuilder(name, API.Text.GetUIString("UIUnLockRegion007", 1));
+            string defendersText = API.StringHelper.StringBuilder(name, API.Text.GetUIString("UIUnLockRegion007", 1));
             // The text goes in the third argument for Ocean entries, unlike most entries, which
             // use the first.
-            strValue.Add(new TipsInfo(string.Empty, TipsInfoType.Ocean, str1));
+            strValue.Add(new TipsInfo(string.Empty, TipsInfoType.Ocean, defendersText));
 
             string str = API.StringHelper.StringBuilder(API.Text.GetUIString("Redeploy_Tip_ResourceDesc3", name));
             strValue.Add(new TipsInfo(str, TipsInfoType.ResDesc, string.Empty));

@@ -76,13 +76,13 @@ namespace Civilization.GameLogic.UI
                 // build "<level text>x<count>".
                 if (tileDetailInfo.bAddDefend == true)
                 {
-                    string str1 = API.StringHelper.StringBuilder(API.Text.GetUIString("UIUnLockRegion016", tileDetailInfo.nDefendersLevel), "x", tileDetailInfo.nDefendersCount);
-                    strValue.Add(new TipsInfo(str1, TipsInfoType.Defenders, string.Empty));
+                    string addDefendText = API.StringHelper.StringBuilder(API.Text.GetUIString("UIUnLockRegion016", tileDetailInfo.nDefendersLevel), "x", tileDetailInfo.nDefendersCount);
+                    strValue.Add(new TipsInfo(addDefendText, TipsInfoType.Defenders, string.Empty));
                 }
                 else
                 {
-                    string str2 = API.StringHelper.StringBuilder(API.Text.GetUIString("UIUnLockRegion007", tileDetailInfo.nDefendersLevel), "x", tileDetailInfo.nDefendersCount);
-                    strValue.Add(new TipsInfo(str2, TipsInfoType.Defenders, string.Empty));
+                    string defendText = API.StringHelper.StringBuilder(API.Text.GetUIString("UIUnLockRegion007", tileDetailInfo.nDefendersLevel), "x", tileDetailInfo.nDefendersCount);
+                    strValue.Add(new TipsInfo(defendText, TipsInfoType.Defenders, string.Empty));
                 }
             }
 
