@@ -181,7 +181,7 @@ namespace Civilization.GameLogic.Net
                         }
                         else
                         {
-                            CheckUpdateUtils.CheckLibUpdate(result2 =>
+                            CheckUpdateUtils.CheckLibUpdate(libNeedsUpdate =>
                             {
                             });
                         }

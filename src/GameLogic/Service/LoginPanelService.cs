@@ -352,11 +352,11 @@ namespace Civilization.GameLogic.Service
                         isChecking = result;
                         if (!result)
                         {
-                            CheckUpdateUtils.CheckLibUpdate((result2) =>
+                            CheckUpdateUtils.CheckLibUpdate((libNeedsUpdate) =>
                             {
                                 // The panel can be destroyed while these checks are in flight, so
                                 // this null check stops a late callback from touching it.
-                                if (!result2 && panel != null)
+                                if (!libNeedsUpdate && panel != null)
                                 {
                                     panel.SureEnterGame();
                                 }

@@ -127,12 +127,12 @@ namespace Civilization.GameLogic.UI
             }
         }
 
-        private void PlayEffect(int Num,Vector3 vector3)
+        private void PlayEffect(int Num,Vector3 effectPosition)
         {
             if (mEffect != null)
             {
                 numText.Num = Num;
-                mEffect.transform.position = vector3;
+                mEffect.transform.position = effectPosition;
                 mEffect.ResetEffect();
                 mEffect.transform.localScale = Vector3.one;
                 mEffect.gameObject.SetActive(true);
@@ -146,13 +146,13 @@ namespace Civilization.GameLogic.UI
 
         private Vector3 TergetPosition()
         {
-            Vector3 vector3 = Vector3.zero;
+            Vector3 targetPosition = Vector3.zero;
             // Builds the key "FlyTarget_8" for the game config.
             string newKey = API.StringHelper.StringBuilder("FlyTarget_", 8);
             string v = API.Text.GetGameConfigString(newKey);
             // If parsing fails the target stays at the Vector3.zero set above.
-            API.StringHelper.TryParseVector3(v, out vector3);
-            return vector3;
+            API.StringHelper.TryParseVector3(v, out targetPosition);
+            return targetPosition;
         }
 
         private void OnFlyFinish(Civilization.Launch.Event.BubbleEventBase bEvent)
