@@ -477,9 +477,9 @@ public class VitalityPartScoll : ScrollCellBase
                                 CDialogPanelService svr = API.UIService.Get<CDialogPanelService>();
                                 if (svr != null)
                                 {
-                                    // 100001 is the event the dialog panel bubbles. Only a payload
-                                    // whose first string contains "CDialogPanel" and whose second
-                                    // int is 0 triggers the follow-up below.
+                                    // The dialog panel's service bubbles its state changes. Only a payload
+                                    // whose first string (the service's type) contains "CDialogPanel"
+                                    // and whose second int (its status) is NONE triggers the follow-up below.
                                     svr.AddEventListener(DispatchEventDefine.SERVER_STATE_CHANGE, delegate (BubbleEventBase bEvent)
                                     {
                                         if (bEvent == null)

@@ -301,7 +301,7 @@ namespace Civilization.GameLogic.Service
 			{
 				return ;
 			}
-			// num and num2 are filled by reference with the carry and siege totals that the panel
+			// weight and attackCity are filled by reference with the carry and siege totals that the panel
 			// shows.
 			mGeneralList = gs.GetGeneralByArmyUID(armyUID, mnDataX,mnDataY, ref weight, ref attackCity, RealArmy);
 			mFormationSer = API.Serial.GetXmlSerializer<DFormationSer>(string.Empty);
