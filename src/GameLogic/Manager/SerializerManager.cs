@@ -251,8 +251,8 @@ namespace Civilization.GameLogic.Manager
         }
 
         /// <summary>
-        /// The cache is checked under the base path. Keyword resolution happens only on a miss, and
-        /// the loaded table is then stored under the resolved path.
+        /// The keyword is resolved to its file first, and the cache is checked and filled under
+        /// that resolved path.
         /// </summary>
         public T GetCombineSerializer<T>(int KeyWord) where T : Serializer
         {
@@ -263,15 +263,6 @@ namespace Civilization.GameLogic.Manager
             if (!string.IsNullOrEmpty(FilePath))
             {
                 Serializer serializer = null;
-                if (mSerDic.ContainsKey(FilePath))
-                {
-                    serializer = mSerDic[FilePath];
-                    if (serializer != null)
-                    {
-                        serializer.Reset();
-                        return serializer as T;
-                    }
-                }
                 if (relationSerializer != null)
                 {
                     RelationFile relationFile = relationSerializer.GetRelationFile(fileName);
@@ -283,6 +274,15 @@ namespace Civilization.GameLogic.Manager
                             fileName = name;
                             FilePath = API.StringHelper.StringBuilder(ResourceDefine.XMLPath, fileName);
                         }
+                    }
+                }
+                if (mSerDic.ContainsKey(FilePath))
+                {
+                    serializer = mSerDic[FilePath];
+                    if (serializer != null)
+                    {
+                        serializer.Reset();
+                        return serializer as T;
                     }
                 }
                 serializer = LoadSerializer(FilePath);

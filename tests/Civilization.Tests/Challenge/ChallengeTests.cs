@@ -1,12 +1,16 @@
+using System.IO;
 using System.Linq;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic.Define;
+using Civilization.GameLogic.Manager;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Service;
 using Civilization.GameLogic.ServerData;
 using Civilization.Tests.Support;
+using Civilization.Lanuch.Serializer;
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
 namespace Civilization.Tests.Challenge
@@ -242,6 +246,36 @@ namespace Civilization.Tests.Challenge
             Assert.Equal(fights, after.GetInt(2));
             Assert.Equal(round, challenges.GetChallengeData(ServerWorld.CHALLENGE_GENERAL).mCurIndex);
             Assert.Equal(fights, challenges.GetChallengeData(ServerWorld.CHALLENGE_GENERAL).ChallengeCount);
+        }
+
+        /// <summary>
+        /// A challenge's NPC army is read from the army table of its keyword: a keyword with a file
+        /// of its own gets that file, even once the base table is loaded.
+        /// </summary>
+        [Fact]
+        public void AnNpcArmyKeywordWithItsOwnFileReadsThatFileOnceTheBaseTableIsLoaded()
+        {
+            string xml = Path.Combine(Resources.root, ResourceDefine.XMLPath);
+            string relation = Path.Combine(Resources.root, ResourceDefine.RelationSerializerPath + ".json");
+            string variant = Path.Combine(xml, "npc_army_conf_9.json");
+            File.WriteAllText(relation, @"{""m_Script"": ""Civilization.Lanuch.Serializer.RelationSerializer"", ""mFiles"": [
+                {""mFileName"": ""npc_army_conf"", ""mRelations"": [{""mItemName"": 9, ""mItemVaule"": ""npc_army_conf_9""}]}]}");
+            File.WriteAllText(variant, @"{""m_Script"": ""Civilization.Lanuch.Serializer.npc_army_confSerializer"", ""mArrays"": [{""id"": 900, ""formationID"": 1}]}");
+            try
+            {
+                SerializerManager serial = new SerializerManager();
+                serial.Init();
+                Assert.NotNull(serial.GetCombineSerializer<npc_army_confSerializer>(1).GetNpcArmy(1));
+
+                npc_army_confSerializer army = serial.GetCombineSerializer<npc_army_confSerializer>(9);
+                Assert.NotNull(army.GetNpcArmy(900));
+                Assert.Null(army.GetNpcArmy(1));
+            }
+            finally
+            {
+                File.Delete(relation);
+                File.Delete(variant);
+            }
         }
     }
 }
