@@ -47,7 +47,7 @@ namespace Civilization.GameLogic.UI
             if (this.mTileInfo != null)
             {
                 AncientCountrySerializer xmlSerializer2 = API.Serial.GetXmlSerializer<AncientCountrySerializer>(string.Empty);
-                List<LandType> list = null;
+                List<LandType> list = new List<LandType>();
                 AncientCountryInfo ancientCountryInfo = null;
                 int areaId = WorldMapManager.Instance.GetAreaId(this.mTileInfo.ServerX, this.mTileInfo.ServerY);
                 int regionProvinceId = WorldMapManager.Instance.GetRegionProvinceId(areaId);
