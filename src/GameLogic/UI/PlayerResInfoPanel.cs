@@ -232,11 +232,11 @@ namespace Civilization.GameLogic.UI
             mlbSumsArray[3] = tempText;
             tempText = GetChild<UnityEngine.UI.Extends.CText>("landPart/buttonNode/button5/nums");
             mlbSumsArray[4] = tempText;
-            // The counters follow the same swap as the toggles: button7's text is slot 6 (stone
-            // count) and button6's is slot 5 (iron count).
-            tempText = GetChild<UnityEngine.UI.Extends.CText>("landPart/buttonNode/button7/nums");
-            mlbSumsArray[6] = tempText;
+            // The counters follow the same swap as the toggles: button6's text is slot 6 (stone
+            // count) and button7's is slot 5 (iron count).
             tempText = GetChild<UnityEngine.UI.Extends.CText>("landPart/buttonNode/button6/nums");
+            mlbSumsArray[6] = tempText;
+            tempText = GetChild<UnityEngine.UI.Extends.CText>("landPart/buttonNode/button7/nums");
             mlbSumsArray[5] = tempText;
             tempText = GetChild<UnityEngine.UI.Extends.CText>("landPart/buttonNode/button8/nums");
             mlbSumsArray[7] = tempText;
@@ -1584,7 +1584,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void ShowStoneNums(int nums)
         {
-            // Slot 6 holds the text under button7. See the swap in OnStart.
+            // Slot 6 holds the text under button6. See the swap in OnStart.
             mlbSumsArray[6].text = nums.ToString();
         }
         /// <summary>
@@ -1592,7 +1592,7 @@ namespace Civilization.GameLogic.UI
         /// </summary>
         private void ShowIronNums(int nums)
         {
-            // Slot 5 holds the text under button6.
+            // Slot 5 holds the text under button7.
             mlbSumsArray[5].text = nums.ToString();
         }
         /// <summary>
