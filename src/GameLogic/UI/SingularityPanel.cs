@@ -537,8 +537,8 @@ namespace Civilization.GameLogic.UI
             List<TreasureRewardCellData> listReward = null;
             string outContent = null;
             GetReward(bCInfo.Drop, false, ref listReward, ref outContent);
-            // The two reward areas are exclusive. Any hero-exp or stamina entry switches to the
-            // text block, and the item scroll is then not refilled.
+            // Any hero-exp or stamina entry shows the text block below the item scroll, which is
+            // refilled either way.
             if (!string.IsNullOrEmpty(outContent))
             {
                 mRewardText.transform.parent.gameObject.SetActive(true);
@@ -547,10 +547,10 @@ namespace Civilization.GameLogic.UI
             else
             {
                 mRewardText.transform.parent.gameObject.SetActive(false);
-                // GetReward always assigns a new list before any early return, so listReward is
-                // never null here.
-                rewardScroll.SetObjectsToFill(new ArrayList(listReward));
             }
+            // GetReward always assigns a new list before any early return, so listReward is
+            // never null here.
+            rewardScroll.SetObjectsToFill(new ArrayList(listReward));
         }
 
         /// <summary>

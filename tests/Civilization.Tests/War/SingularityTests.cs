@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Civilization.Core.Helpers;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
@@ -7,6 +8,7 @@ using Civilization.GameLogic.Define;
 using Civilization.GameLogic.Manager;
 using Civilization.GameLogic.Scene.World;
 using Civilization.GameLogic.ServerData;
+using Civilization.GameLogic.Xml.Serializer;
 using Civilization.GameLogic.Service;
 using Civilization.Tests.Army;
 using Civilization.Tests.Assist;
@@ -268,6 +270,45 @@ namespace Civilization.Tests.War
             if (formed)
                 Dissolve(explorer);
             Era(era);
+        }
+
+        /// <summary>
+        /// A site whose drop gives an item and stamina shows the item in its reward scroll and the
+        /// stamina in the text below it (the site's row of base_config and the drop's item group
+        /// given so for the test, and put back after).
+        /// </summary>
+        [Fact]
+        public void ASitesRewardShowsItsItemBesideItsStamina()
+        {
+            WorldSceneTests.ToWorld(game);
+            ServerWorld.WorldSingularity site = Site();
+            Dbase_configSer sites = API.Serial.GetXmlSerializer<Dbase_configSer>();
+            DItemGroupSerializer groups = API.Serial.GetXmlSerializer<DItemGroupSerializer>();
+            Array siteRows = (Array)typeof(Dbase_configSer).GetField("mArrays", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sites);
+            Array groupRows = (Array)typeof(DItemGroupSerializer).GetField("mArrays", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(groups);
+            Dbase_configInfo siteRow = sites.GetByType(site.SubType, site.Level);
+            DItemGroupInfo groupRow = groups.GetByItemGroupID(2001);
+            int siteIndex = Array.IndexOf(siteRows, siteRow);
+            int groupIndex = Array.IndexOf(groupRows, groupRow);
+            try
+            {
+                sites.OnLogicExportXml(siteRows.Length, siteIndex, Row("<Property Id=\"1\" Type=\"" + site.SubType + "\" Level=\"" + site.Level + "\" Drop=\"2001\" NickNameID=\"Singularity_Name_1\" />"));
+                groups.OnLogicExportXml(groupRows.Length, groupIndex, Row("<Property ID=\"2001\" ItemGroupID=\"2001\" PrimaryItems=\"7:Exp1001:1\" AffilateItems=\"5:Stamina:10\" RandomItem=\"\" />"));
+                OpenSite(site);
+                Assert.Contains("UI_WorldTreasure_05", game.Tree(Panel + "/Area/RewartPart/PropReward"));
+                Assert.True(game.FramesUntil(() => game.Tree(Panel + "/Area/RewartPart/ItemRewardScroll").Contains("ResName \"Exp1001\""), 30), game.Tree(Panel + "/Area/RewartPart"));
+                game.Click(Panel + "/Area/Close");
+            }
+            finally
+            {
+                siteRows.SetValue(siteRow, siteIndex);
+                groupRows.SetValue(groupRow, groupIndex);
+            }
+        }
+
+        private static Civilization.Lanuch.XML.XMLNode Row(string property)
+        {
+            return new Civilization.Lanuch.XML.XMLParser().Parse("<Object>" + property + "</Object>").GetNode("Object>0>Property>0");
         }
 
         /// <summary>The army the chief leads is dissolved from its formation panel.</summary>
