@@ -216,12 +216,11 @@ namespace Civilization.GameLogic.UI
         }
 
         /// <summary>
-        /// The scroll and click callbacks bound in OnStart are removed here. Showing the panel
-        /// again after a hide does not bind them again.
+        /// The scroll and click callbacks bound in OnStart stay bound while the panel is hidden, so
+        /// showing it again keeps them; OnDestroy removes them.
         /// </summary>
         public override void OnHide()
         {
-            UnBindCallBack();
             base.OnHide();
         }
 
@@ -251,6 +250,7 @@ namespace Civilization.GameLogic.UI
         {
             // Reports are sent as read when the panel is destroyed.
             ClickResetAllreport();
+            UnBindCallBack();
             if (mbtnClose != null)
             {
                 mbtnClose.onClick.RemoveListener(OnClickBtnCloseHandler);

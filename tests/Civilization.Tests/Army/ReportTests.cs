@@ -59,5 +59,32 @@ namespace Civilization.Tests.Army
             mGame.Run("click " + Reports + "/UIFrame/btnClose");
             Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  BattleReportPanel(Clone)"), 60));
         }
+
+        [Fact]
+        public void AReportListHiddenAndShownAgainStillOpensAReport()
+        {
+            mGame.InGame();
+            string uid = mGame.Server.World.AddBattleReport(ArmyTests.Role(mGame), "Raiders", 40, 240, 180);
+            BattleReportDataService reports = API.DataService.Get<BattleReportDataService>();
+            Assert.True(mGame.FramesUntil(() => reports.GetPersonalReports(AttackType.ALL).Any(u => u.mstrBrrColUid == uid), 100));
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(ReportButton).StartsWith("ReportButton"), 300));
+            string list = Reports + "/ReportNode/ReportScroll";
+            mGame.Run("click " + ReportButton);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(list).Contains("__" + uid), 100), mGame.Tree(list));
+
+            // The list's service stops, which hides the panel, and the HUD shows the same panel again.
+            API.UIService.Stop<BattleReportPanelService>();
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  BattleReportPanel(Clone)"), 60));
+            mGame.Run("click " + ReportButton);
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(list).Contains("__" + uid), 100), mGame.Tree(list));
+            string row = mGame.Tree(list).Split('\n').First(l => l.Contains("__" + uid)).Trim();
+            mGame.Run("click " + list + "/" + row + "/Bg");
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(OverView).StartsWith("BattleReportOverView"), 100));
+
+            mGame.Run("click " + OverView + "/UIFrame/btnClose");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("BattleReportOverView(Clone)"), 60));
+            mGame.Run("click " + Reports + "/UIFrame/btnClose");
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  BattleReportPanel(Clone)"), 60));
+        }
     }
 }
