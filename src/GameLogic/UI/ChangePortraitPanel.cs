@@ -72,7 +72,7 @@ namespace Civilization.GameLogic.UI
 
             // A change to the head records rebuilds both lists, which clears any Selected flags
             // until the next selection or role change.
-            API.Event.Add(EventDefine.FriendApplyRecord_Change, OnHeadRecordChange);
+            API.Event.Add(EventDefine.Reserved_Message_Define_3, OnHeadRecordChange);
         }
 
         public override void OnShow(VarStore varStore = null)
@@ -160,7 +160,7 @@ namespace Civilization.GameLogic.UI
                 mMaskBtn.onClick.RemoveListener(OnClickCloseHandler);
                 mMaskBtn = null;
             }
-            API.Event.Remove(EventDefine.FriendApplyRecord_Change, OnHeadRecordChange);
+            API.Event.Remove(EventDefine.Reserved_Message_Define_3, OnHeadRecordChange);
             base.OnDestroy();
         }
        
