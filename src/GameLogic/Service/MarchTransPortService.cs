@@ -72,10 +72,12 @@ namespace Civilization.GameLogic.Service
 		{
 			List<Action<long>> actions = null;
 
-			// Every callback waiting for this uid gets the same value, and then they are all
-			// removed. Later queries must register again.
+			// Every callback waiting for this uid gets the same value. They are removed before
+			// they run, so a query made from one of them waits for its own reply.
 			if (callback.TryGetValue(strArmyUID, out actions))
 			{
+                callback.Remove(strArmyUID);
+
                 if (actions != null && actions.Count > 0)
                 {
                     Action<long> action = null;
@@ -88,8 +90,6 @@ namespace Civilization.GameLogic.Service
                             action(num);
                     }
                 }
-
-                callback.Remove(strArmyUID);
             }
 		}
 

@@ -56,6 +56,26 @@ namespace Civilization.Tests.March
             }
         }
 
+        /// <summary>
+        /// A waiting caller that asks again for the same army from its answer, as a countdown
+        /// refreshes itself, hears back from the next reply, not at once with the old value.
+        /// </summary>
+        [Fact]
+        public void AQueryAskedFromItsOwnAnswerWaitsForTheNextReply()
+        {
+            string uid = MarchTests.ArmyAtHome(game).GetString("UniqueID");
+            MarchTransPortService transport = API.DataService.Get<MarchTransPortService>();
+            int first = -1;
+            int second = -1;
+            transport.QueryTransPortLimit(uid, l =>
+            {
+                first = UnityEngine.Time.frameCount;
+                transport.QueryTransPortLimit(uid, m => second = UnityEngine.Time.frameCount);
+            });
+            Assert.True(game.FramesUntil(() => second >= 0, 60));
+            Assert.True(second > first, first + " " + second);
+        }
+
         /// <summary>What ChooseArmyLogicWorldMap hands the transport: army, cargo pairs, path.</summary>
         private static VarStore Cargo(ServerViewObj army, long amount, ServerWorld.WorldCity city, ServerRole role)
         {
