@@ -130,11 +130,12 @@ namespace Civilization.GameLogic.Service
                     panel.AddEventListener(ResearchPanel.scrollViewItemGoBtnClick, ResearchSubViewScrollItemGoBtnClick); //跳转到搜索结果位置
 
             }
-                // With no centre type chosen yet, the query starts around the stored centre, which
-                // is 0,0 on the first open.
+                // With no centre type chosen yet, the query starts again around the stored centre,
+                // which is 0,0 on the first open, and the results kept from before are dropped.
                 if (mPosType == ResearchPanel.PosType.None)
                 {
                     MapQuery.Step(centerX, centerY, mResType, mLevel, 20, QueryCallback);
+                    InitSearchCondition();
                 }
 
                 // Asks again for the names of every cached result, so occupants shown after a
