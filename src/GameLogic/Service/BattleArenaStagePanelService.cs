@@ -68,8 +68,8 @@ namespace Civilization.GameLogic.Service
             //设置需要传之界面的数据
             Civilization.Core.Var.VarStore panelVarStore = Civilization.Core.Var.VarStore.CreateVarStore();
 
-            // Listens to the same rank event as the main screen but takes every mode, so replies
-            // sent for the main screen also reach this screen's list.
+            // Listens to the same rank event as the main screen; only the replies for the tier
+            // picked here (its grade is the mode) reach this screen's list.
             Civilization.GameLogic.API.Event.Add(Civilization.Launch.Event.EventDefine.ArenaRankDataBack, ArenaRankDataBack);
 
             List<Civilization.GameLogic.Model.ArenaGrade> grades = BattleArenaDataService.GetBattleArenaStages();
@@ -228,7 +228,7 @@ namespace Civilization.GameLogic.Service
             if (bEvent != null && bEvent.data!=null)
             {
                 Civilization.GameLogic.Model.ArenaRankData data = bEvent.data.GetObject(0) as Civilization.GameLogic.Model.ArenaRankData;
-                if (data != null && this.mBattleArenaStagePanel!=null)
+                if (data != null && this.mBattleArenaStagePanel!=null && mArenaGrade != null && data.Mode == (int)mArenaGrade.AGrade)
                 {
                     // The offset is passed on so the panel can put the rows at the right place in
                     // its paged list.

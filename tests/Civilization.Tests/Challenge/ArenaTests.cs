@@ -200,6 +200,42 @@ namespace Civilization.Tests.Challenge
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("OperationActivityPanel(Clone)"), 60), game.Tree("UICamera"));
         }
 
+        /// <summary>
+        /// The tier screen lists the tier picked: a ranking asked meanwhile for the arena's main
+        /// screen (mode 0, the role's own grade) leaves its rows as they are.
+        /// </summary>
+        [Fact]
+        public void TheTierScreenKeepsItsRowsWhenTheMainScreensRankingArrives()
+        {
+            FormedArmy(game);
+            ServerArena arena = game.Server.World.ArenaOf(TrainingTests.Role(game));
+            if (arena.Armies.Count == 0)
+            {
+                API.UIService.Open<BattleArenaSignUpPanelService>();
+                Assert.True(game.FramesUntil(() => game.Tree(SignUp).Contains("Cell(Clone)"), 60), game.Tree("UICamera"));
+                game.Click(SignUp + "/LoopVerticalScrollRect/Cell(Clone)[0]/BaseHero/Hero/Component/imgFrame");
+                game.Click(SignUp + "/BtnSure");
+                Assert.True(game.FramesUntil(() => arena.Armies.Count > 0, 60), game.Tree("UICamera"));
+            }
+            string stage = "UICamera/BattleArenaStagePanel(Clone)/BottomInfo";
+            VarStore grade = VarStore.CreateVarStore();
+            grade.AddInt(1);
+            API.UIService.Open<BattleArenaStagePanelService>(grade);
+            Assert.True(game.FramesUntil(() => game.Tree(stage + "/BottomLeftFrame/Scroll").Contains("Text \"" + RunningGame.RoleName + "\""), 60), game.Tree("UICamera"));
+            // The tier above the role's own lists no one; the main screen's ranking, asked as
+            // it opens, lists the role.
+            int at = game.Log.Length;
+            game.Click(stage + "/BottomRightFrame/Scroll/Cell(Clone)[1]");
+            Assert.True(game.FramesUntil(() => game.Log.IndexOf("BattleRankArenaUserRankCustom", at) >= 0, 60));
+            Assert.DoesNotContain("Cell(Clone)", game.Tree(stage + "/BottomLeftFrame/Scroll"));
+            at = game.Log.Length;
+            API.DataService.Get<BattleArenaDataService>().RequestBattleArenaPanelData();
+            Assert.True(game.FramesUntil(() => game.Log.IndexOf("BattleRankArenaUserRankCustom", at) >= 0, 60));
+            Assert.DoesNotContain(RunningGame.RoleName, game.Tree(stage + "/BottomLeftFrame/Scroll"));
+            game.Click("UICamera/BattleArenaStagePanel(Clone)/UIFrame/btnClose");
+            Assert.DoesNotContain("BattleArenaStagePanel(Clone)", game.Tree("UICamera"));
+        }
+
         private static int Points(ServerRole role)
         {
             IVar points;
