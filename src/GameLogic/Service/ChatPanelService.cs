@@ -205,7 +205,7 @@ namespace Civilization.GameLogic.Service
                 API.Event.Send(EventDefine.OnChatChannelChange, evt);
             }
 
-            if (!API.Role.NewWorldChat && mCurChatChannel == ChatTypeData.CHATROOMTYPE_GUILD)
+            if (!API.Role.NewWorldChat && mCurChatChannel == ChatTypeData.CHATROOMTYPE_NEWWORLD)
             {
                 mCurChatChannel = ChatTypeData.CHATROOMTYPE_WORLD;
                 var evt = VarStore.CreateVarStore();
@@ -436,7 +436,7 @@ namespace Civilization.GameLogic.Service
                             }
                         }
                     }
-                    else if (mCurChatChannel == ChatTypeData.CHATROOMTYPE_WORLD)
+                    else if (mCurChatChannel == ChatTypeData.CHATROOMTYPE_NEWWORLD)
                     {
                         if (API.Role.Level < services.NewWorldChatLevelLimit)
                         {
