@@ -186,6 +186,11 @@ namespace Civilization.GameLogic.UI
                 mBackBtn.gameObject.SetActive(true);
             }
 
+            if (mResult != null)
+            {
+                mResult.gameObject.SetActive(false);
+            }
+
             //血条
             if (varStore != null)
             {
@@ -423,6 +428,8 @@ namespace Civilization.GameLogic.UI
             {
                 side = "idefeat";
             }
+            mResult.ChangeSprite(side);
+            mResult.gameObject.SetActive(true);
 
             // After a general-challenge victory less than 60 s old by server time, the name toggle
             // and end button are hidden.

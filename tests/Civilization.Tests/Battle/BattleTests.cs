@@ -155,12 +155,23 @@ namespace Civilization.Tests.Battle
             // to its end on the engine, and the result panel opens.
             Assert.True(game.FramesUntil(() => game.Log.Substring(mark).Contains("Fight OnStartAnimFinished"), 100), game.Log.Substring(mark));
             Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 1500), game.Tree("UICamera"));
+            // The fight panel shows the battle's result image.
+            Assert.Contains("\n  Result", game.Tree(FightMain));
             Assert.DoesNotContain("Exception", game.Log.Substring(mark));
             // The battlefield's terrain and the fight scene's fog colour come from their tables.
             Assert.DoesNotContain("FileName=BattleTerrainType", game.Log.Substring(mark));
             Assert.DoesNotContain("FileName=SceneEffectColor", game.Log.Substring(mark));
             // The fight scene's general challenge dialogue table ships with no rows.
             Assert.DoesNotContain("FileName=CDialogGeneralChallengeKV", game.Log.Substring(mark));
+
+            // The result's tap opens the report's overview over the fight, whose replay starts
+            // again with no result shown, until its own end.
+            game.Click("UICamera/BattleResultPanel(Clone)/imgShadow");
+            Assert.True(game.FramesUntil(() => game.Tree(OverView + "/BtnGroup").Contains("BtnReview"), 300), game.Tree("UICamera"));
+            game.Click(OverView + "/BtnGroup/BtnReview");
+            Assert.True(game.FramesUntil(() => !game.Tree(FightMain).Contains("\n  Result"), 60), game.Tree(FightMain));
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("BattleResultPanel(Clone)"), 1500), game.Tree("UICamera"));
+            Assert.Contains("\n  Result", game.Tree(FightMain));
         }
     
         /// <summary>
