@@ -179,7 +179,6 @@ namespace Civilization.GameLogic.Scene.Fight
 
         protected void LoadSoldier(string soldierName, float modelHeight = 0f)
         {
-            soldierName = "230030";
             this.mModelName = soldierName;
             // A model already in place means this is a reload: the current buff effects are
             // cleared and the old look is pushed to the low layer at half alpha before the new
