@@ -149,11 +149,10 @@ namespace Civilization.GameLogic.Scene.World
         {
             if (mEffect != null)
             {
+                // strKey is kept, so Actived pops the same effect again when it comes back into
+                // view.
                 API.CityPool.PushItem(strKey, mEffect);
                 mEffect = null;
-                // strKey is cleared afterwards, so Actived does nothing until ChangeResult sets a
-                // key again.
-                strKey = string.Empty;
             }
         }
 
