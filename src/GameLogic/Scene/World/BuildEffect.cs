@@ -147,11 +147,10 @@ namespace Civilization.GameLogic.Scene.World
         {
             if (mEffect != null)
             {
-                // strKey is cleared afterwards, so a later Actived does nothing until ChangeResult
-                // sets a key.
+                // strKey is kept, so a later Actived pops the same effect again when it comes back
+                // into view.
                 API.CityPool.PushItem(strKey, mEffect);
                 mEffect = null;
-                strKey = string.Empty;
             }
         }
 
