@@ -41,7 +41,7 @@ namespace Civilization.GameLogic.UI
             mPropItembase = itemObj.AddComponent<PropItemBase>();
             if (mPropItembase != null)
             {
-                mPropItembase.Init(null);
+                mPropItembase.Init(OnClickPropItem);
             }
         }
 

@@ -45,10 +45,11 @@ namespace Civilization.Tests.Profile
             return Role().Tables[ServerWorld.MEDAL_TABLE].Rows.Find(r => r.GetString(0) == medal).GetShort(3) == 1;
         }
 
-        private void ShowMedal(string medal)
+        /// <summary>348: sub-message 0 shows the medal, 1 takes it off.</summary>
+        private void ShowMedal(string medal, int sub = 0)
         {
             VarStore args = VarStore.CreateVarStore();
-            args.AddInt(0);
+            args.AddInt(sub);
             args.AddString(medal);
             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_MEDAL, args);
         }
@@ -248,6 +249,43 @@ namespace Civilization.Tests.Profile
                 end.AddWideStr(friend.Name);
                 Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_FRIEND, end);
                 Assert.True(mGame.FramesUntil(() => !API.DataService.Get<FriendsDataService>().FriendsData.Exists(f => f.playerName == friend.Name), 100));
+            }
+        }
+
+        /// <summary>
+        /// With no medal picked the collections show the total of the medals on display, a row
+        /// each with its medal's icon; a tap on the icon opens the medal's item use panel.
+        /// </summary>
+        [Fact]
+        public void TheIconOfAMedalOnDisplayOpensItsItemUsePanel()
+        {
+            BagTests.InGame(mGame);
+            if (API.DataService.Get<PlayerMedalDataService>().playerMedalRecord.Data.Count == 0)
+            {
+                mGame.AtLogin();
+                BagTests.InGame(mGame);
+            }
+            ShowMedal("Medal1001");
+            try
+            {
+                Assert.True(mGame.FramesUntil(() => Shown("Medal1001") && API.Role.MedalCur == 1, 60));
+                mGame.Run("click UICamera/MainPanel(Clone)/LeftTopPart/Portrait/btnPortrait");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Lord).Contains("BtnMedal"), 30));
+                mGame.Run("click " + Lord + "/Main/BtnMedal");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Collections + "/Total/PropScroll").Contains("Cell(Clone)"), 30), mGame.Tree(Collections));
+                mGame.Run("click " + Collections + "/Total/PropScroll/Cell(Clone)[0]/PropItem/item/imgBg");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree("UICamera").Contains("ItemUsePanel(Clone)"), 30), mGame.Tree("UICamera"));
+                mGame.Run("click UICamera/ItemUsePanel(Clone)/Mask");
+                Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("ItemUsePanel(Clone)"), 30));
+                CloseCollections();
+            }
+            finally
+            {
+                if (Shown("Medal1001"))
+                {
+                    ShowMedal("Medal1001", 1);
+                    mGame.FramesUntil(() => !Shown("Medal1001") && API.Role.MedalCur == 0, 60);
+                }
             }
         }
     }
