@@ -80,6 +80,9 @@ namespace Civilization.GameLogic.UI
             // Offset from now, e.g. mMaxFrame 105 at frame 103 gives a delay of 2 frames; zero
             // means nothing is booked ahead, so the call runs now.
             mBeginFrameNum = mMaxFrame - Time.frameCount;
+            // Recorded before the call, which may run at once and remove its own ID.
+            if (!mFramNumDic.ContainsKey(frameBeginID)) mFramNumDic.Add(frameBeginID, mMaxFrame);
+            else mFramNumDic[frameBeginID] = mMaxFrame;
             if (mBeginFrameNum != 0)
             {
                 API.NextFrame.Add(mBeginFrameNum, FrameCall, varStore);
@@ -88,8 +91,6 @@ namespace Civilization.GameLogic.UI
             {
                 FrameCall(varStore);
             }
-            if (!mFramNumDic.ContainsKey(frameBeginID)) mFramNumDic.Add(frameBeginID, mMaxFrame);
-            else mFramNumDic[frameBeginID] = mMaxFrame;
         }
         /// <summary>
         /// 注冊资源加载完成调用下一帧执行的方法
