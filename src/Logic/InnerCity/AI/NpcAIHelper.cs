@@ -14,7 +14,7 @@ namespace Civilization.Logic.InnerCity.AI
         /// <summary>
         /// 场景对象列表
         /// </summary>
-        private Dictionary<int, ObejctAI> mSceneObject;
+        private List<ObejctAI> mSceneObject;
         private Dictionary<ActionType, ActionBase> mActions;
         private NpcAIConfSerializer _AIconfSerializer;
         private NpcConditionSerializer _conditionSerializer;
@@ -22,7 +22,7 @@ namespace Civilization.Logic.InnerCity.AI
 
         public NpcAIHelper()
         {
-            mSceneObject = new Dictionary<int, ObejctAI>();
+            mSceneObject = new List<ObejctAI>();
             mActions = new Dictionary<ActionType, ActionBase>();
         }
 
@@ -78,7 +78,7 @@ namespace Civilization.Logic.InnerCity.AI
             switch (type)
             {
                 case 0: return new TimeSpaceCondition();
-                case 1: return new TimeSpaceCondition();
+                case 1: return new PositionCondition();
                 case 2: return new OnClickCondition();
                 default:
                     break;
@@ -135,8 +135,8 @@ namespace Civilization.Logic.InnerCity.AI
             return null;
         }
         /// <summary>
-        /// Keyed by AI config ID; Dictionary.Add throws if the same ID is created twice before
-        /// Destroy.
+        /// Every AI made here is kept until Destroy, so NPCs sharing one AI config ID each keep
+        /// their own.
         /// </summary>
         public PathingObjectAI  CreatePathingObject(PathingObject pathing, int id)
         {
@@ -147,7 +147,7 @@ namespace Civilization.Logic.InnerCity.AI
                 // returns.
                 PathingObjectAI pa = new PathingObjectAI(aiconfinf, pathing);
                 pa.Init(this);
-                mSceneObject.Add(id, pa);
+                mSceneObject.Add(pa);
                 return pa;
             }
             return null;
@@ -157,9 +157,9 @@ namespace Civilization.Logic.InnerCity.AI
         {
             if(mSceneObject != null)
             {
-                foreach(KeyValuePair<int, ObejctAI> sc in mSceneObject)
+                foreach(ObejctAI sc in mSceneObject)
                 {
-                    sc.Value.Destroy();
+                    sc.Destroy();
                 }
                 mSceneObject.Clear();
             }
