@@ -50,20 +50,20 @@ namespace Civilization.Logic.InnerCity.AI
                 mSetTime += 1.0f;
                 if (mSetTime >= mSpaceTime)
                 {
-                    // Reset before dispatching, so a listener calling Condition during this tick
-                    // sees false.
-                    mSetTime = 0;
                     VarStore triggerData = VarStore.CreateVarStore();
                     triggerData.AddInt(ConditionID);
                     DispatchEvent(new BubbleEvent(TriggerCondition, triggerData));
+                    // Reset after dispatching, so a listener calling Condition during this tick
+                    // sees it met.
+                    mSetTime = 0;
                 }
             }
         }
 
         public override bool Condition(VarStore varStore = null)
         {
-            // Zero elapsed time reads as not met, which after the reset above is almost always the
-            // case.
+            // Zero elapsed time reads as not met; the interval counts as met from the tick it
+            // elapses until that tick's dispatch is over.
             if(bInit && mSetTime !=0 && mSpaceTime != 0)
             {
                 return mSetTime >= mSpaceTime; 
