@@ -221,13 +221,13 @@ namespace Civilization.GameLogic.Scene.Fight
                 this.mModel = this.mSoldierPrefabPools.PopItem();
                 this.mModel.gameObject.name = soldierName;
                 this.mAniEventMono = this.mModel.GetComponent<ActorAnimatorEventMono>();
-                // A pooled model may already carry the event component from an earlier use; mActor
-                // is only set when the component is added here.
+                // A pooled model may already carry the event component from an earlier use; it is
+                // pointed at this actor either way.
                 if (this.mAniEventMono == null)
                 {
                     this.mAniEventMono = this.mModel.AddComponent<ActorAnimatorEventMono>();
-                    this.mAniEventMono.mActor = this;
                 }
+                this.mAniEventMono.mActor = this;
                 if (this.parentObj != null)
                 {
                     this.mModel.transform.SetParent(this.parentObj.transform, false);
