@@ -656,9 +656,9 @@ public class PaySevice : IPlatformService
                     bIsWeekend = true;
                 }
 
-                // Night is any hour from 23 through 7. Hour 22 does not count, for example 22:59
-                // is not night but 23:00 is.
-                if (curDateTime.Hour > 22 || curDateTime.Hour < 8)
+                // Night is any hour from 22 through 7, for example 22:00 is night but 8:00 is
+                // not.
+                if (curDateTime.Hour >= 22 || curDateTime.Hour < 8)
                 {
                     bIsPeriod = true;
                 }
