@@ -70,6 +70,7 @@ public class UWPPay : BasePay {
                 gserverId, "&sClientIp=", sClientIp, "&extends=", extends, "&extendInfo=", extendInfo, "&paymentId=", paymentId, "&returnType=", returnType, "&sVerifyStr=", sVerifyStr);
             LogHelper.Log(API.StringHelper.StringBuilder(Civilization.Launch.Utils.Config.uscloudUrl, "/passport/login/createImprestOrder.do"));
             API.UpdateFrame.StartCoroutine.Invoke(GetOrder(url));
+            return GamePay.PayResult.SUCCESS;
         }
         return GamePay.PayResult.CODE_3;
     }

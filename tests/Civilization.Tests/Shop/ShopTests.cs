@@ -1,3 +1,5 @@
+using Civilization.Core.Helpers;
+using Civilization.Launch;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -62,6 +64,43 @@ namespace Civilization.Tests.Shop
             mGame.Run("click UICamera/MessagePanel(Clone)/hideNode/Bg/Close");
             mGame.Run("click " + Panel + "/Close");
             Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  ShopPanel(Clone)") && !mGame.Tree("UICamera").Contains("\n  MessagePanel(Clone)"), 60), mGame.Tree("UICamera"));
+        }
+
+        [Fact]
+        public void AWindowsStoreBuyReportsItsOrderStartedAndStaysUnpaid()
+        {
+            mGame.InGame();
+            Assert.True(mGame.FramesUntil(() => mGame.Tree(Hud).Contains("Damon"), 300), mGame.Tree("UICamera"));
+            ServerRole role = Role();
+            int orders = role.Orders.Count;
+            string props = PropsOf(role);
+            GamePay pay = Helper.Sdk.Gamepay;
+            BasePay kept = pay.mPay;
+            LaunchInfo.bUWP = true;
+            LaunchInfo.bInternet = true;
+            pay.mPay = null;
+            try
+            {
+                mGame.Run("click " + Hud + "/RightTopPart/Resources/Damon/Add");
+                Assert.True(mGame.FramesUntil(() => mGame.Tree(Panel).Contains("BuyBtn"), 60), mGame.Log);
+                int from = mGame.Log.Length;
+
+                mGame.Run("click " + Panel + "/LoopVerticalScrollRect/Cell(Clone)/BuyBtn");
+                Assert.True(mGame.FramesUntil(() => mGame.Log.Substring(from).Contains("Shop_Diamond60 result = "), 30), mGame.Log);
+                Assert.Contains("Shop_Diamond60 result = SUCCESS", mGame.Log.Substring(from));
+                mGame.Frames(10);
+                Assert.Equal(orders, role.Orders.Count);
+                Assert.False(ServerWorld.HasPaid(role));
+                Assert.Equal(props, PropsOf(role));
+            }
+            finally
+            {
+                LaunchInfo.bUWP = false;
+                LaunchInfo.bInternet = false;
+                pay.mPay = kept;
+                mGame.Run("click " + Panel + "/Close");
+            }
+            Assert.True(mGame.FramesUntil(() => !mGame.Tree("UICamera").Contains("\n  ShopPanel(Clone)"), 60), mGame.Tree("UICamera"));
         }
     }
 }
