@@ -908,14 +908,14 @@ public class AidedService : IPlatformService
     }
 
     /// <summary>
-    /// The name and type arguments are not passed to the native call.
+    /// The name and type are passed to the native call; off Android the id is 0.
     /// </summary>
     public int GetPlatformResourceId(string resourceName, string resourceType)
     {
         int resourceId = 0;
         if (LaunchInfo.bAndroid)
         {
-            resourceId =  SnailSDKUtil.CallStaticResult<int>("getResourceId", "com.renveno.mobilesdk.platform.MobileSDKUtil");
+            resourceId =  SnailSDKUtil.CallStaticResult<int>("getResourceId", "com.renveno.mobilesdk.platform.MobileSDKUtil", resourceName, resourceType);
         }
 
         return resourceId;
