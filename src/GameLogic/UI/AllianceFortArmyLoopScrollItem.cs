@@ -121,7 +121,8 @@ namespace Civilization.GameLogic.UI
             {
                 var tempStore = VarStore.CreateVarStore();
                 tempStore.AddInt(cellData.nStar);
-                // The star display is set a frame later; the store carries only the star count.
+                tempStore.AddInt(cellData.nStage);
+                // The star display is set a frame later from the star count and stage.
                 API.NextFrame.Add(1, NextFrameHandler, tempStore);
             }
         }
@@ -129,10 +130,8 @@ namespace Civilization.GameLogic.UI
         private void NextFrameHandler(VarStore varStore)
         {
             int nRank = varStore.GetInt(0);
-            // Only one int was added to the store, so this index reads past what SetData put
-            // there.
-            int cardType = varStore.GetInt(1);
-            HeroManager.Instance.SetHereStar(mLayout, nRank, cardType, HeroManager.Card_Type.HeroCard);
+            int nStage = varStore.GetInt(1);
+            HeroManager.Instance.SetHereStar(mLayout, nRank, nStage, HeroManager.Card_Type.HeroCard);
         }
 
         /// <summary>
