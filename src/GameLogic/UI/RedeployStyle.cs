@@ -381,7 +381,7 @@ namespace Civilization.GameLogic.UI
                                                 }
                                                 if (Flg)
                                                 {
-                                                    btnList.Add(CreateButton(RedeployButtonStyle.Trade_Trade, mParent.OnClickTrade_Repay));
+                                                    btnList.Add(CreateButton((RedeployButtonStyle)itemList[i], mParent.OnClickTrade_Repay));
 
                                                 }
                                             }

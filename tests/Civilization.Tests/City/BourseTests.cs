@@ -210,7 +210,7 @@ namespace Civilization.Tests.City
             ServerTable tasks = MarchTests.Role(game).Tables[ServerWorld.TRADE_TASK_REC];
             Assert.True(game.FramesUntil(() => tasks.Rows.Count == 1 && tasks.Rows[0].GetInt(4) == (int)SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY, 6000));
             Assert.True(game.FramesUntil(() => API.DataService.Get<SearborneTradeDataService>().tradeHouseTaskRecord.GetDataByArmyUID(uid).TaskState == SearborneTradeDataService.TaskState.TH_TASK_STATE_NO_MONEY, 30));
-            MenuButton(House(1), 63, uid, ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_SRC_TO_DST);
+            MenuButton(House(1), 64, uid, ARMY_DYNAMIC_STATUS.ARMY_DYNAMIC_STATUS_TRADE_SRC_TO_DST);
             Assert.True(game.FramesUntil(() => game.Tree(Repay).Contains("GiveupBtn"), 60), game.Tree("UICamera"));
             Assert.Contains("PayBtn [button disabled]", game.Tree(Repay));
             game.Click(Repay + "/SubPanel/GiveupBtn");
