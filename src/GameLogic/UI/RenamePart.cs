@@ -100,7 +100,7 @@ namespace Civilization.GameLogic.UI
                             // Sent only from the OK callback, so cancelling the box sends nothing.
                             Helper.Net.SendCustom(ClientMsgDefine.CLIENT_CUSTOMMSG_CHANGE_NAME, sendArgs);
                         };
-                        API.CommonUI.ShowMsgBox(msg, MessageBoxType.OK, callBack);
+                        API.CommonUI.ShowMsgBox(msg, MessageBoxType.OK_CANCEL, callBack);
                         break;
                     case FilterManager.NameFilterType.Illegality:             //非法字段
                         API.CommonUI.ShowSystemText(API.Text.GetSysString("ErrorCode21109"), SystemType.Text);
