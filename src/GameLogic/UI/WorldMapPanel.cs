@@ -1100,7 +1100,8 @@ namespace Civilization.GameLogic.UI
 
         private void GoToMainCity()
         {
-            GotoDesignatedPos(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
+            IntVector2 home = WorldMapManager.Instance.DataCoordToMiniMap(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
+            GotoDesignatedPos(home.x, home.y);
 
         }
 

@@ -1,3 +1,5 @@
+using Civilization.GameLogic;
+using Civilization.GameLogic.Scene.World;
 using Civilization.Tests.Support;
 using GameServerStandIn;
 using Xunit;
@@ -31,6 +33,27 @@ namespace Civilization.Tests.World
             string panel = game.Tree("UICamera/WorldMapPanel(Clone)");
             Assert.Contains("InputSearch [input", panel);
             Assert.Contains("ButtonPlus [button]", panel);
+
+            game.Run("click UICamera/WorldMapPanel(Clone)/close");
+            Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("WorldMapPanel(Clone)"), 50), game.Tree("UICamera"));
+        }
+
+        /// <summary>
+        /// The overview's home button puts the main city's overview position in the position
+        /// fields, as the overview shows any place.
+        /// </summary>
+        [Fact]
+        public void TheHomeButtonShowsTheMainCitysOverviewPosition()
+        {
+            WorldSceneTests.ToWorld(game);
+            game.Run("click " + Hud + "MinMap/Buttons/btnOpenWorldMap");
+            Assert.True(game.FramesUntil(() => game.Tree("UICamera").Contains("WorldMapPanel(Clone)"), 100), game.Tree("UICamera"));
+            IntVector2 home = WorldMapManager.Instance.DataCoordToMiniMap(API.Role.MainCityPos.x, API.Role.MainCityPos.y);
+
+            game.Run("click UICamera/WorldMapPanel(Clone)/HomeButton");
+            string panel = game.Tree("UICamera/WorldMapPanel(Clone)");
+            Assert.Contains("InputX [input \"" + home.x + "\"]", panel);
+            Assert.Contains("InputY [input \"" + home.y + "\"]", panel);
 
             game.Run("click UICamera/WorldMapPanel(Clone)/close");
             Assert.True(game.FramesUntil(() => !game.Tree("UICamera").Contains("WorldMapPanel(Clone)"), 50), game.Tree("UICamera"));
