@@ -99,6 +99,7 @@ public class MiniMapUI:ISubUI
         mOriginCenter.x = store.GetInt(0);
         mOriginCenter.y = store.GetInt(1);
         // 碎片
+        RemoveFragments(mFragmentNumbersOld);
         mFragmentNumbersOld = API.MapTools.MiniMapFragmentNumbers(mOriginCenter);
         CreateFragments(mFragmentNumbersOld);
         
