@@ -91,15 +91,14 @@ namespace Civilization.GameLogic.Service
         
         public override bool Stop()
         {
-            // The event and callback are removed only when base.Stop() returns false. When it
-            // returns true, this method returns early and both handlers stay registered.
+            // The event and callback that Start registered are removed once the service stops.
             if (base.Stop())
             {
+                API.Event.Remove(Launch.Event.EventDefine.Scene_Switch, OnSwitchScene);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CLIENTFIGHT, OnReciveComputerTask);
                 return true;
             }
 
-            API.Event.Remove(Launch.Event.EventDefine.Scene_Switch, OnSwitchScene);
-            API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_CLIENTFIGHT, OnReciveComputerTask);
             return false;
         }
         

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Civilization.Core.Var;
 using Civilization.GameLogic;
 using Civilization.GameLogic.Define;
@@ -174,6 +175,22 @@ namespace Civilization.Tests.Battle
             Assert.Contains("\n  Result", game.Tree(FightMain));
         }
     
+        /// <summary>
+        /// Job 22: back at login and in the game again, a battle handed to the client's battle
+        /// computer is computed once, by the computer of the game entered, not again by the one of
+        /// the game left.
+        /// </summary>
+        [Fact]
+        public void ABattleHandedToTheClientAfterLoggingInAgainIsComputedOnce()
+        {
+            game.InGame();
+            game.AtLogin();
+            game.InGame();
+            int mark = game.Log.Length;
+            FoughtReport(true);
+            Assert.Single(Regex.Matches(game.Log.Substring(mark), "BattleComputerService::CreateComputer battleManagerId"));
+        }
+
         /// <summary>
         /// Job 22: another role's army marching on the role's main city raises the HUD's attack
         /// alert, the role's client holding it as an enemy coming; its battle is fought there (the
