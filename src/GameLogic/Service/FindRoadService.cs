@@ -94,13 +94,13 @@ namespace Civilization.GameLogic.Service
         }
 
         /// <summary>
-        /// This registers the 221 callback again rather than removing it.
+        /// Removes the 221 callback that Create registered.
         /// </summary>
         public override bool Destroy()
         {
             if (base.Destroy())
             {
-                API.Recived.RegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GM_MARCH, OnRecivedMarchHandler);
+                API.Recived.UnRegistCustomCallback(Define.ServerMsgDefine.SERVER_CUSTOMMSG_GM_MARCH, OnRecivedMarchHandler);
                 return true;
             }
             return false;
