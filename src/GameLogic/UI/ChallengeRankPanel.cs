@@ -278,6 +278,11 @@ namespace Civilization.GameLogic.UI
 				mBtnClose.onClick.RemoveListener(OnClickBtnCloseHandler);
 				mBtnClose = null;
 			}
+			if (mChallengeRankData != null)
+			{
+				mChallengeRankData.Destroy();
+				mChallengeRankData = null;
+			}
 			base.OnDestroy();
 		}
 		private void OnClickBtnCloseHandler()
