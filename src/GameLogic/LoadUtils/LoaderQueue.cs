@@ -163,8 +163,8 @@ namespace Civilization.GameLogic.LoadUtils
         }
 
         /// <summary>
-        /// An error puts the failing loader back at the end of the queue; no new Start follows and
-        /// isLoad stays true.
+        /// An error puts the failing loader back at the end of the queue and the queue goes on with
+        /// its next loader.
         /// </summary>
         void OnError(BubbleEventBase evet)
         {
@@ -177,14 +177,15 @@ namespace Civilization.GameLogic.LoadUtils
                     {
                         if (e.data.GetCount() > 0)
                         {
-                            // The loader is read after rewinding to position 0, with GetObject
-                            // taking the first object entry, which the loaders add after the path
-                            // string.
-                            e.data.Position = 0;
+                            // The loaders add the path string first and themselves second, so
+                            // the loader is read at position 1.
+                            e.data.Position = 1;
                             BaseLoader loader = e.data.GetObject() as BaseLoader;
                             if (loader != null)
                             {
                                 Add(loader);
+                                isLoad = false;
+                                Start();
                             }
                         }
                     }
