@@ -337,9 +337,7 @@ namespace Civilization.GameLogic.Service
                     mPanel.RemoveEventListener(DispatchEventDefine.UIEVENT_CLOSE, OnCloseHandler);
                     mPanel = null;
                 }
-                // Hides AwardPanel, not the RewardPanel type that is shown, so the window's own
-                // visibility is not changed here.
-                API.GUI.HidePanel<AwardPanel>();
+                API.GUI.HidePanel<RewardPanel>();
                 return true;
             }
             return false;
@@ -358,7 +356,7 @@ namespace Civilization.GameLogic.Service
                 {
                     bufferSerializer.Destroy();
                 }
-                API.GUI.DestroyPanel<AwardPanel>();
+                API.GUI.DestroyPanel<RewardPanel>();
                 return true;
             }
 
