@@ -41,8 +41,8 @@ namespace Civilization.GameLogic.Xml.Serializer
         }
 
         /// <summary>
-        /// Stops at the first row whose Level equals level and skips null rows. Returns null when
-        /// the table is not loaded.
+        /// Returns the first row whose Level equals level and skips null rows. Returns null when
+        /// no row holds the level or the table is not loaded.
         /// </summary>
         public PropLimitByLevelInfo GetPropLimitByLevelInfoByLevel(int level)
         {
@@ -56,12 +56,12 @@ namespace Civilization.GameLogic.Xml.Serializer
                     {
                         if (PropLimitByLeveinfo.Level == level)
                         {
-                            break;
+                            return PropLimitByLeveinfo;
                         }
                     }
                 }
             }
-            return PropLimitByLeveinfo;
+            return null;
         }
     }
 }
