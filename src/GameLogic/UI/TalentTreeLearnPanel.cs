@@ -265,15 +265,16 @@ namespace Civilization.GameLogic.UI
             // sizes within this frame.
             Canvas.ForceUpdateCanvases();
 
-	        VarStore varStore = VarStore.CreateVarStore();
-	        varStore.AddObject(cell);
-            DispatchEvent(new UIEvent(OnClickTalentItemEventID, varStore));
-
 	        // The cell's data is copied here so the detail view and the upgrade button act on this
 	        // talent.
 	        mSelTalentCellData = cell.mCellData;
-            // Passing null skips the section that lists generals who already upgraded this talent.
+            // Passing null skips the section that lists generals who already upgraded this talent;
+            // listeners, told next, fill it in by calling OnSelFreeTalentItem with their list.
             OnSelFreeTalentItem(null);
+
+	        VarStore varStore = VarStore.CreateVarStore();
+	        varStore.AddObject(cell);
+            DispatchEvent(new UIEvent(OnClickTalentItemEventID, varStore));
         }
 
         /// <summary>
