@@ -208,14 +208,14 @@ namespace Civilization.GameLogic.UI
             // listeners see the new highlight.
             mIconScroll.RefreshCells();
             Canvas.ForceUpdateCanvases();
-            VarStore varstore = VarStore.CreateVarStore();
-            varstore.AddObject(pointCell);
-            this.DispatchEvent(new UIEvent(OnClickTalentItemEventID, varstore));
 
             // Passing null means the held-by-heroes section is left out; a listener that has the
             // hero ids can call OnSelFreeTalentItem again with them.
             mSelTalentCellData = pointCell.mCellData;
             OnSelFreeTalentItem(null);
+            VarStore varstore = VarStore.CreateVarStore();
+            varstore.AddObject(pointCell);
+            this.DispatchEvent(new UIEvent(OnClickTalentItemEventID, varstore));
         }
 
         /// <summary>
