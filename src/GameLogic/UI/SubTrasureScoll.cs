@@ -32,7 +32,7 @@ namespace Civilization.GameLogic.UI
             if (Idata != null)
             {
                 API.UITools.SetRawImage(cRawImage, Idata.ItemPath);
-                nameTxt.text = API.Text.GetUIString("UI_Item_Num", API.Text.GetUIString(Idata.ItemName));
+                nameTxt.text = API.Text.GetUIString("UI_Item_Num", API.Text.GetUIString(Idata.ItemName), Idata.Count);
             }
 
         }
