@@ -40,7 +40,7 @@ public class SubVitalityPart : ISubUI
     /// </summary>
     private Dictionary<int, ActivityBox> ActivityBoxDic = new Dictionary<int, ActivityBox>();
     /// <summary>
-    /// Claimed flag per box index. It starts false, and FreshBox only ever sets it to true.
+    /// Claimed flag per box index. It starts false, and FreshBox sets it from the box's bit.
     /// </summary>
     private Dictionary<int, bool> ActivityBoxStateDic = new Dictionary<int, bool>();
     private LoopVerticalScrollRect loopVerticalScrollRect;
@@ -287,6 +287,11 @@ public class SubVitalityPart : ISubUI
     private void FreshBox()
     {
         List<int> numList = ToBinaryBits(API.Role.ActivityAward);
+        // A box whose bit is clear (as after the daily reset) is unclaimed again.
+        foreach (int index in ActivityBoxDic.Keys)
+        {
+            ActivityBoxStateDic[index] = false;
+        }
 
         if (null != numList && numList.Count > 0)
         {
