@@ -199,6 +199,7 @@ namespace Civilization.GameLogic.UI
             API.Recived.AddTable("Game.GuildRecNew", 9);
             table.m_callbacks = this.GetVirTableData;
             API.Recived.RegistVirtualTableCallback("Game.GuildRecNew", table);
+            mAllianceList.Clear();
             SendAllianceInfoByPage();
             mAreaText.text = GetAreaDesc();
             mTipsTxt.text = GetTipsDesc();
