@@ -32,7 +32,7 @@ public class AutoAlphaMono : MonoBehaviour
 	private float G = 255f;
 	private float B = 255f;
 
-	public static void StartScaleAnimation(GameObject obj, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 1f)
+	public static void StartScaleAnimation(GameObject obj, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 0.1f)
 	{
 		if (null == obj || (_roundT < 0.001f && _roundT > -0.001f))
 		{
@@ -46,7 +46,7 @@ public class AutoAlphaMono : MonoBehaviour
 		AScaleMono.StartAni(_roundT, _maxScale, _minScale, AutoAlphaMono.ContinueTime.FOREVER);
 	}
 
-	public static void StartScaleAnimation(GameObject obj, AutoAlphaMono.ContinueTime continueT, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 1f)
+	public static void StartScaleAnimation(GameObject obj, AutoAlphaMono.ContinueTime continueT, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 0.1f)
 	{
 		if (null == obj || (_roundT < 0.001f && _roundT > -0.001f))
 		{
