@@ -28,7 +28,7 @@ public class AutoColor : MonoBehaviour {
 
 	private Graphic mGraphic;
 
-	public static void StartScaleAnimation(GameObject obj, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 1f)
+	public static void StartScaleAnimation(GameObject obj, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 0.1f)
 	{
 		if (null == obj || (_roundT < 0.001f && _roundT > -0.001f))
 		{
@@ -42,7 +42,7 @@ public class AutoColor : MonoBehaviour {
 		AScaleMono.StartAni(_roundT, _maxScale, _minScale, AutoColor.ContinueTime.FOREVER);
 	}
 
-	public static void StartScaleAnimation(GameObject obj, AutoColor.ContinueTime continueT, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 1f)
+	public static void StartScaleAnimation(GameObject obj, AutoColor.ContinueTime continueT, float _roundT = 0.6f, float _maxScale = 1.06f, float _minScale = 0.1f)
 	{
 		if (null == obj || (_roundT < 0.001f && _roundT > -0.001f))
 		{
