@@ -240,8 +240,8 @@ namespace Civilization.GameLogic.Service
 
         void OnSkipHandler(BubbleEventBase bEvent)
         {
-            // Skip is blocked while LeftCount is zero or less. In this class LeftCount is only
-            // ever initialised to 0.
+            // Skip is blocked while LeftCount, the day's attempts left that InitGeneralVarstore
+            // counts, is zero or less.
             if (LeftCount <= 0)
             {
                 API.CommonUI.ShowSystemText(API.Text.GetUIString("UIChallenge002"), SystemType.Text);
@@ -351,6 +351,7 @@ namespace Civilization.GameLogic.Service
 
                     if (npcArmySerializer != null)
                     {
+                        LeftCount = challengeConfInfo.DailyCount - challengeRecordData.ChallengeCount;
                         npc_army_confInfo npcArmyConfInfo = npcArmySerializer.GetNpcArmy(challengeInfo.NpcID);
 
                         varStore.AddString(challengeConfInfo.UIChallengeName);
