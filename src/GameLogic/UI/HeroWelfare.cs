@@ -363,11 +363,16 @@ namespace Civilization.GameLogic.UI
 				          HeroWelfareInfo heroWelf = GetHeroWelfareInfoByID(item.TaskID);
                           if (heroWelf == null && mHeroWelfareInfoList != null)
                           {
-                              // The insert runs only when no entry is found, so the value inserted
-                              // is always null; the list can then hold null rows.
-                              mHeroWelfareInfoList.Insert(row, heroWelf);
+                              // A task not in the list (taken out by a removal) is taken again
+                              // from the table and given the row's progress and state below; a task
+                              // the table doesn't hold adds nothing.
+                              heroWelf = API.Serial.GetXmlSerializer<HeroWelfareSerializer>(string.Empty).GetHeroWelfareInfo().Find(info => info != null && info.TaskID == item.TaskID);
+                              if (heroWelf != null)
+                              {
+                                  mHeroWelfareInfoList.Insert(row, heroWelf);
+                              }
                           }
-                          else if (heroWelf != null)
+                          if (heroWelf != null)
                           {
                               heroWelf.Process = item.Progress;
                               heroWelf.mHeroWelfareState = item.mHeroWelfareState;
