@@ -26,6 +26,7 @@ namespace Civilization.GameLogic.Service
         /// </summary>
         private static ResearchPanel.PosType mPosType = ResearchPanel.PosType.None;
         private static int mLevel;
+        private static bool mLevelUnqueried;
         private static int mResType;
         private static int centerX;
         private static int centerY;
@@ -376,11 +377,12 @@ namespace Civilization.GameLogic.Service
             BubbleEvent evt = bEvent as BubbleEvent;
             if (evt != null && evt.data != null)
             {
-                // A repeated value sends no new query. Step is called before the reset so the
-                // reset's Next fetches from the new query.
-                if (mResType != evt.data.GetInt(0))
+                // A repeated value sends no new query, unless a level came before it without one.
+                // Step is called before the reset so the reset's Next fetches from the new query.
+                if (mResType != evt.data.GetInt(0) || mLevelUnqueried)
                 {
                     mResType = evt.data.GetInt(0);
+                    mLevelUnqueried = false;
                     MapQuery.Step(centerX, centerY, mResType, mLevel, 20, QueryCallback);
                     InitSearchCondition();
                 }
@@ -399,9 +401,10 @@ namespace Civilization.GameLogic.Service
                 if (mLevel != evt.data.GetInt(0))
                 {
                     mLevel = evt.data.GetInt(0);
-                    // When false the level is stored but no query runs until another change or a
-                    // search.
+                    // When false the level is stored and the resource type event that follows
+                    // runs the query, whether or not the type changes.
                     bool fetchData = evt.data.GetBool(1);
+                    mLevelUnqueried = !fetchData;
 
                     if (fetchData)
                     {
