@@ -1187,8 +1187,8 @@ namespace Civilization.GameLogic.Scene.World
         }
 
         /// <summary>
-        /// Standalone preview formation. It replaces boatController and armyControllers and uses
-        /// bSelf directly as isEnemy.
+        /// Standalone preview formation. It replaces boatController and armyControllers; bSelf
+        /// marks the player's own army, so isEnemy is its opposite.
         /// </summary>
         public List<MapArmyController> CreateSoldier(UnityEngine.GameObject formation, SoldierType[] soldierTypes, Direction direction, bool bSelf, bool bEuroStyle)
         {
@@ -1200,7 +1200,7 @@ namespace Civilization.GameLogic.Scene.World
 
             float x = Spacing_x;
 
-            isEnemy = bSelf;
+            isEnemy = !bSelf;
             for (int i = 0; i < arriveCount; i++)
             {
                 if (soldierTypes.Length > i)
