@@ -203,7 +203,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                 return 0;
             if(officeLv < AssistPLevelToOLevelArr[0].OfficerLevel)
             {
-                return AssistPLevelToOLevelArr[0].OfficerLevel;
+                return AssistPLevelToOLevelArr[0].PlayerLevel;
             }
             for (int i = 0; i < AssistPLevelToOLevelArr.Length-1; i++)
             {
@@ -217,7 +217,7 @@ namespace Civilization.GameLogic.Xml.Serializer
                     return AssistPLevelToOLevelArr[i].PlayerLevel + 1; //解锁需要提升下一级玩家等级的
                 }
             }
-            return 0;
+            return AssistPLevelToOLevelArr[AssistPLevelToOLevelArr.Length - 1].PlayerLevel;
         }
 
         /// <summary>
